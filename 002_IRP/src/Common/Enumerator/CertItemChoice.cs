@@ -1,0 +1,11 @@
+namespace IRP.Common.Enumerator
+{
+    /// <summary>
+    /// Choice of element names for certificate content.
+    /// </summary>
+    public enum CertItemChoice
+    {
+        Certificate,
+        PKCS7,
+    }
+}

@@ -1,0 +1,12 @@
+namespace IRP.Common.Enumerator
+{
+    /// <summary>
+    /// Choice of element names for a credential.
+    /// </summary>
+    public enum CredentialIdChoice
+    {
+        Password,
+        Passphrase,
+        Credential
+    }
+}

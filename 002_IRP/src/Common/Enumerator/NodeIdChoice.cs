@@ -1,0 +1,8 @@
+namespace IRP.Common.Enumerator
+{
+    public enum NodeIdChoice
+    {
+        Node_Id,
+        NodeId,
+    }
+}

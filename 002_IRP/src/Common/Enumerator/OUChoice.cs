@@ -1,0 +1,8 @@
+namespace IRP.Common.Enumerator
+{
+    public enum OUChoice
+    {
+        Organization_Unit,
+        OrganizationUnit,
+    }
+}

@@ -1,0 +1,5 @@
+public class ModuleCode {
+    public const int Value = 2336;
+    public ModuleCode() {
+    }
+}

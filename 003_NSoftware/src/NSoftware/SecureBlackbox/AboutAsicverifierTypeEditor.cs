@@ -1,0 +1,10 @@
+namespace nsoftware.SecureBlackbox
+{
+	/// <summary>
+	/// Hidden from COM; all of its behaviour comes from the base editor.
+	/// </summary>
+	[System.Runtime.InteropServices.ComVisibleAttribute(false)]
+	public class AboutAsicverifierTypeEditor : AboutTypeEditorBase
+	{
+	}
+}

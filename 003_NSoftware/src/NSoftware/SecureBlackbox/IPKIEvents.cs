@@ -1,0 +1,14 @@
+namespace nsoftware.SecureBlackbox
+{
+	/// <summary>
+	/// Only error and notification callbacks are declared here.
+	/// </summary>
+	public interface IPKIEvents
+	{
+		// Reports an error.
+		void FireError(int ErrorCode, string Description);
+		
+		// Notifies the application about an important event.
+		void FireNotification(string EventID, string EventParam);
+	}
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace nsoftware.SecureBlackbox {
+    /// <summary>Basic exception class for SFTPServer errors.</summary>
+    [Serializable()]
+    public class SecureBlackboxSftpserverException : SecureBlackboxException {
+        public SecureBlackboxSftpserverException() {}
+        public SecureBlackboxSftpserverException(string msg) : base(msg) {}
+        public SecureBlackboxSftpserverException(string msg, Exception e) : base (msg, e) {}
+        /// <summary>
+        /// Only library code can build one from an SBException, keeping that type out of the public
+        /// surface.
+        /// </summary>
+        internal SecureBlackboxSftpserverException(SBException e) : base(e) {}
+    }
+
+}

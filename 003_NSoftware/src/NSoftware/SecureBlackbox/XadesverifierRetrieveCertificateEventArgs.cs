@@ -1,0 +1,20 @@
+using System;
+
+namespace nsoftware.SecureBlackbox {
+  public class XadesverifierRetrieveCertificateEventArgs : EventArgs {
+    internal string Charset;
+    /// <summary>
+    /// Read-only; this type has no member a handler can set.
+    /// </summary>
+    internal string _URI;
+    public  string URI {
+      get {
+        return _URI;
+      }
+    }
+
+    public XadesverifierRetrieveCertificateEventArgs() { }
+
+  }
+
+}

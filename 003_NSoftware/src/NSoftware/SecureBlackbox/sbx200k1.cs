@@ -1,0 +1,270 @@
+using System;
+
+using SBX509;
+using SBX509Ext;
+using SBCRLStorage;
+using SBCertRetriever;
+using SBOCSPClient;
+
+#pragma warning disable CS0219
+#pragma warning disable CS0535
+#pragma warning disable CS1591
+
+namespace nsoftware.SecureBlackbox
+{
+	#if DOCUMENTINTERNALS
+	/// <include file="Help.xml" path="Docs/internals_class/code[@lang='cs']/node()"/>
+	#else
+	/// <exclude/>
+	#endif
+	public class sbx200k1 : sbx200s
+	{
+		protected sbx200af enf;
+		protected sbx200ae eng;
+		protected sbx200ag c;
+
+		protected void a(object sender, TElX509Certificate certificate, TElX509Certificate caCertificate, TSBGeneralName location, string url, ref TElCustomCRLRetriever retriever)
+		{
+			if ((((retriever is SBHTTPCRL.TElHTTPCRLRetriever) && !(((retriever as SBHTTPCRL.TElHTTPCRLRetriever).HTTPClient == null)))))
+			{
+				sbx200o5.a(((retriever as SBHTTPCRL.TElHTTPCRLRetriever).HTTPClient), enf, eng, c);
+			}
+			else if ((((retriever is SBLDAPCRL.TElLDAPCRLRetriever) && !(((retriever as SBLDAPCRL.TElLDAPCRLRetriever).LDAPSClient == null)))))
+			{
+				sbx200m9.a(((retriever as SBLDAPCRL.TElLDAPCRLRetriever).LDAPSClient), enf, eng, c, "");
+			}
+		}
+
+		protected void a(object sender, TElX509Certificate certificate, TSBGeneralName location, string url, ref TElCustomCertificateRetriever retriever)
+		{
+			if ((((retriever is SBHTTPCertRetriever.TElHTTPCertificateRetriever) && !(((retriever as SBHTTPCertRetriever.TElHTTPCertificateRetriever).HTTPClient == null)))))
+			{
+				sbx200o5.a(((retriever as SBHTTPCertRetriever.TElHTTPCertificateRetriever).HTTPClient), enf, eng, c);
+			}
+			else if ((((retriever is SBLDAPCertRetriever.TElLDAPCertificateRetriever) && !(((retriever as SBLDAPCertRetriever.TElLDAPCertificateRetriever).LDAPSClient == null)))))
+			{
+				sbx200m9.a(((retriever as SBLDAPCertRetriever.TElLDAPCertificateRetriever).LDAPSClient), enf, eng, c, "");
+			}
+		}
+
+		protected void a(object sender, TElX509Certificate certificate, TElX509Certificate caCertificate, string url, ref TElOCSPClient client)
+		{
+			if ((((client is SBHTTPOCSPClient.TElHTTPOCSPClient) && !(((client as SBHTTPOCSPClient.TElHTTPOCSPClient).HTTPClient == null)))))
+			{
+				sbx200o5.a(((client as SBHTTPOCSPClient.TElHTTPOCSPClient).HTTPClient), enf, eng, c);
+			}
+		}
+
+		/// <exclude/>
+		public sbx200k1(sbx200af proxySettings, sbx200ae tlsSettings, sbx200ag socketSettings)
+		{
+			enf = proxySettings;
+			eng = tlsSettings;
+			c = socketSettings;
+		}
+
+		/// <exclude/>
+		public override void cj()
+		{
+			enf = null;
+			eng = null;
+			c = null;
+			base.cj();
+		}
+
+		public void a(SBCertValidator.TElX509CertificateValidator validator)
+		{
+			sbx200k1 self = this;
+			if (validator == null)
+			{
+				return ;
+			}
+			self.b(validator);
+			validator.OnBeforeCRLRetrieverUse += new SBCertValidator.TSBBeforeCRLRetrieverUseEvent(a);
+			validator.OnBeforeCertificateRetrieverUse += new SBCertValidator.TSBBeforeCertificateRetrieverUseEvent(a);
+			validator.OnBeforeOCSPClientUse += new SBCertValidator.TSBBeforeOCSPClientUseEvent(a);
+		}
+
+		public void b(SBCertValidator.TElX509CertificateValidator validator)
+		{
+			if (validator == null)
+			{
+				return ;
+			}
+			validator.OnBeforeCRLRetrieverUse -= new SBCertValidator.TSBBeforeCRLRetrieverUseEvent(a);
+			validator.OnBeforeCertificateRetrieverUse -= new SBCertValidator.TSBBeforeCertificateRetrieverUseEvent(a);
+			validator.OnBeforeOCSPClientUse -= new SBCertValidator.TSBBeforeOCSPClientUseEvent(a);
+		}
+	}
+	#if DOCUMENTINTERNALS
+	/// <include file="Help.xml" path="Docs/internals_class/code[@lang='cs']/node()"/>
+	#else
+	/// <exclude/>
+	#endif
+	public class sbx200k8
+	{
+		private bool registered;
+
+		private void RegisterRetrievers()
+		{
+			sbx200k8 self = this;
+			if ((sbx200mf.a().AutoRegisterRevocationRetrievers))
+			{
+				try
+				{
+					self.RegisterHttpCertificateRetriever();
+				}
+				catch (System.Exception)
+				{
+				}
+				try
+				{
+					self.RegisterHttpCrlRetriever();
+				}
+				catch (System.Exception)
+				{
+				}
+				try
+				{
+					self.RegisterHttpOcspClient();
+				}
+				catch (System.Exception)
+				{
+				}
+				try
+				{
+					self.RegisterLdapCertificateRetriever();
+				}
+				catch (System.Exception)
+				{
+				}
+				try
+				{
+					self.RegisterLdapCrlRetriever();
+				}
+				catch (System.Exception)
+				{
+				}
+			}
+		}
+
+		private void UnregisterRetrievers()
+		{
+		}
+
+		public void i()
+		{
+			sbx200k8 self = this;
+			SBUtils.__Global.AcquireGlobalLock();
+			try
+			{
+				try
+				{
+					self.RegisterRetrievers();
+				}
+				catch (System.Exception)
+				{
+				}
+			}
+			finally
+			{
+				SBUtils.__Global.ReleaseGlobalLock();
+			}
+		}
+
+		public void j()
+		{
+			sbx200k8 self = this;
+			if (!(registered))
+			{
+				SBUtils.__Global.AcquireGlobalLock();
+				try
+				{
+					if (!(registered))
+					{
+						try
+						{
+							self.RegisterRetrievers();
+							registered = true;
+						}
+						catch (System.Exception)
+						{
+						}
+					}
+				}
+				finally
+				{
+					SBUtils.__Global.ReleaseGlobalLock();
+				}
+			}
+		}
+
+		public void k()
+		{
+			sbx200k8 self = this;
+			SBUtils.__Global.AcquireGlobalLock();
+			try
+			{
+				try
+				{
+					self.UnregisterRetrievers();
+					registered = false;
+				}
+				catch (System.Exception)
+				{
+				}
+			}
+			finally
+			{
+				SBUtils.__Global.ReleaseGlobalLock();
+			}
+		}
+
+		private void RegisterHttpCertificateRetriever()
+		{
+			SBHTTPCertRetriever.__Global.RegisterHTTPCertificateRetrieverFactory();
+		}
+
+		private void RegisterHttpCrlRetriever()
+		{
+			SBHTTPCRL.__Global.RegisterHTTPCRLRetrieverFactory();
+		}
+
+		private void RegisterHttpOcspClient()
+		{
+			SBHTTPOCSPClient.__Global.RegisterHTTPOCSPClientFactory();
+		}
+
+		private void RegisterLdapCertificateRetriever()
+		{
+			SBLDAPCertRetriever.__Global.RegisterLDAPCertificateRetrieverFactory();
+		}
+
+		private void RegisterLdapCrlRetriever()
+		{
+			SBLDAPCRL.__Global.RegisterLDAPCRLRetrieverFactory();
+		}
+
+		public static sbx200k8 a()
+		{
+			if (sbx200sf.a == null)
+			{
+				SBUtils.__Global.AcquireGlobalLock();
+				try
+				{
+					if (sbx200sf.a == null)
+					{
+						sbx200sf.a = new sbx200k8();
+						SBUtils.__Global.RegisterGlobalObject(sbx200sf.a);
+					}
+				}
+				finally
+				{
+					SBUtils.__Global.ReleaseGlobalLock();
+				}
+			}
+			sbx200k8 instance = sbx200sf.a;
+			return instance;
+		}
+	}
+}

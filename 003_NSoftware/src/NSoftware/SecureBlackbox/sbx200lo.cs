@@ -1,0 +1,19 @@
+#pragma warning disable CS0219
+#pragma warning disable CS0535
+#pragma warning disable CS1591
+
+namespace nsoftware.SecureBlackbox
+{
+	#if DOCUMENTINTERNALS
+	/// <include file="Help.xml" path="Docs/internals_class/code[@lang='cs']/node()"/>
+	#else
+	/// <exclude/>
+	#endif
+	public class sbx200lo
+	{
+		public const string a = "password";
+		public const string b = "otp-h";
+		public const string c = "otp-t";
+		public const string d = "dcauth";
+	}
+}

@@ -1,0 +1,9 @@
+namespace SBBaseClasses
+{
+    public class Component
+    {
+        public Component()
+        {
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using SBBzip2Utils;
+using SBBaseClasses;
+using SBConstants;
+using SBUtils;
+
+namespace SBBzlib
+{
+	/// <summary>
+	/// Inherits the conditional helpers from the bzip2 utilities unit and adds nothing of its own.
+	/// </summary>
+	public class Unit : __Global
+	{
+		public Unit() : base()
+		{
+		}
+	}
+}

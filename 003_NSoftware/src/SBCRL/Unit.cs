@@ -1,0 +1,8 @@
+using SBCRL;
+
+namespace SBCRL
+{
+	public class Unit : __Global
+		{
+    }
+}

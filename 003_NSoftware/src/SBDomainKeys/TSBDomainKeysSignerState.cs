@@ -1,0 +1,11 @@
+namespace SBDomainKeys
+{
+	/// <summary>
+	/// Whether the signer is processing headers or body.
+	/// </summary>
+	public enum TSBDomainKeysSignerState
+	{
+		dksHeaders,
+		dksBody
+	}
+}

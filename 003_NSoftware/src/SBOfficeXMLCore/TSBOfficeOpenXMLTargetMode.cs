@@ -1,0 +1,11 @@
+namespace SBOfficeXMLCore
+{
+    /// <summary>
+    /// Whether a relationship target is inside the package or external.
+    /// </summary>
+    public enum TSBOfficeOpenXMLTargetMode: int
+    {
+        Internal = 0,
+        External = 1,
+    }
+}

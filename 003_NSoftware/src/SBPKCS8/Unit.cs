@@ -1,0 +1,4 @@
+namespace SBPKCS8
+{
+	public class Unit : __Global { }
+}

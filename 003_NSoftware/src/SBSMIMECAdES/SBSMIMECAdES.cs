@@ -1,0 +1,13 @@
+using SBSMIMESignatures;
+
+namespace SBSMIMECAdES
+{
+	public class Unit : SBSMIMECAdES.__Global
+	{
+	}
+
+	public class __Global
+	{
+	}
+
+}

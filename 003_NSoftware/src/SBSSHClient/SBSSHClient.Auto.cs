@@ -1,0 +1,6 @@
+namespace SBSSHClient
+{
+    public partial class TElSSHClient : SBSSHCommon.TElSSHClass
+    {
+    }
+}

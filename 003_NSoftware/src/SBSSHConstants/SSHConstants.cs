@@ -1,0 +1,11 @@
+using SBConstants;
+using SBUtils;
+#pragma warning disable 1591
+namespace SBSSHConstants {
+    /// <summary>
+    /// Holds no members in this file.
+    /// </summary>
+    public class __Global {
+    }
+    public class Unit : __Global {
+    }}

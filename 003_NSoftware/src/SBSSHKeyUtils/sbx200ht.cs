@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using SBConverter;
+using SBEWSParser;
+using SBLicenseManager;
+using SBUtils;
+using SBLDAPUtils;
+
+namespace SBSSHKeyUtils { 
+    /// <summary>
+    /// Typed list of socket settings; a() makes a new empty list of this type and b() makes a new
+    /// item.
+    /// </summary>
+    [sbx200jf("SocketSettingsList", "SocketSettings")]
+    public class sbx200ht : sbx200jp, System.Collections.IList {
+
+        public override sbx200jp a() {
+            sbx200jp list = new sbx200ht();
+            return list;
+        }
+        public override sbx200hl b() {
+            sbx200hl item = new sbx200af();
+            return item;
+        }
+
+        public sbx200ht() : base() {
+        }
+
+        public override void cj() {
+            base.cj();
+        }
+
+        /// <summary>
+        /// Only lists of this same type may be copied in; others are refused first.
+        /// </summary>
+        public override void c(sbx200jp source) {
+            if (!(source is sbx200ht)) {
+                sbx200jo.c();
+            }
+            base.c(source);
+        }
+    }
+}

@@ -1,0 +1,80 @@
+using SBUtils; 
+using SBConstants;
+using SBStrUtils;
+using SBCustomCertStorage;
+using SBASN1Tree;
+using SBASN1;
+using SBAsymmetricKeyMaterial;
+using SBBlowfish;
+using SBCipher;
+using SBCRL;
+using SBDESCore;
+using SBDES;
+using SBDH;
+using SBDSA;
+using SBSHA256;
+using SBSHA51264;
+using SBDSAUtils;
+using SBECUtils;
+using SBEncryptedPrivateKeyInfo;
+using SBHash;
+using SBHMAC;
+using SBKeyPackageMessage;
+using SBDigest;
+using SBMessages;
+using SBNameQuery;
+using SBPEM;
+using SBEccPublicKeyStructure;
+using SBEllipticCurve;
+using SBPrimitives;
+using SBCryptoProv;
+using SBHKDF;
+using SBMACTransforms;
+using SBKeyMaterial;
+using SBPasswordFunctions;
+using SBPKCS11;
+using SBPKCS12;
+using SBPKCS1;
+using SBPKCS5;
+using SBPKCS7;
+using SBPKCS8;
+using SBPRNG;
+using SBPublicKeyCrypto;
+using SBRC2;
+using SBRoleManager;
+using SBRSA;
+using SBRSAPublicKeyStructure;
+using SBRSS;
+using SBSessionPool;
+using SBShield;
+using SBTPRNG;
+using SBRandom;
+using SBSPKAC;
+using SBSS3;
+using SBSymmetricCrypto;
+using SBPEMKeyStorage;
+using SBSymmetricKeyStorage;
+using SBX509;
+using SBASN1Objects;
+using SBSymmetricKeyRecipientInfo;
+using SBFTPCommon;
+using SBSocket;
+using SBSocketSelect;
+using SBSocketClient;
+using SBSSHBaseClient;
+using SBSSHCommon;
+using SBSSHConstants;
+using SBSSHKeyStorage;
+using SBSSHPublicKeyStorage;
+using SBSSHUtils;
+using SBSftpCommon;
+
+namespace SBSftpCommon
+{
+	/// <summary>
+	/// Empty class that exposes the members of __Global under this name.
+	/// </summary>
+	public class Unit : __Global
+	{
+	}
+}

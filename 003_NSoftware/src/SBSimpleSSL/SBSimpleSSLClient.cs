@@ -1,0 +1,741 @@
+using System;
+using SBTypes;
+using System.Runtime.CompilerServices;
+
+namespace SBSimpleSSL
+{
+	/// <summary>
+	/// Each override below only passes its call on to TElCustomSimpleSSLClient; all connection and
+	/// TLS behaviour lives in that base.
+	/// </summary>
+	[PopulateAsyncMethods(true)]
+	public class TElSimpleSSLClient : TElCustomSimpleSSLClient
+	{
+
+		public override void Open()
+		{
+			base.Open();
+		}
+
+		public override bool CanReceive(int Timeout)
+		{
+			bool Result;
+			Result = base.CanReceive(Timeout);
+			return Result;
+		}
+
+		public override void StartTLS()
+		{
+			base.StartTLS();
+		}
+
+		public override void StopTLS(bool Silent)
+		{
+			base.StopTLS(Silent);
+		}
+
+		public override bool Enabled
+        {
+            
+            get
+					{
+						TElSimpleSSLClient tempThis;
+						
+						tempThis = ((TElSimpleSSLClient)this);
+						return tempThis.GetEnabled() ;
+					}
+			set	
+					{
+						TElSimpleSSLClient tempThis;
+						
+						tempThis = ((TElSimpleSSLClient)this);
+						tempThis.SetEnabled(value) ;
+					}
+        }
+
+
+		public override string Address
+            
+                        {
+					get	
+					{
+						// The getter reads the field directly, while the setter goes through
+						// SetAddress, so any checks or side effects happen only when a value is
+						// set.
+						return FAddress;
+					}
+					set	
+					{
+						TElSimpleSSLClient tempThis;
+						
+						tempThis = ((TElSimpleSSLClient)this);
+						tempThis.SetAddress(value) ;
+					}
+            
+        }
+
+
+		public override int Port
+		{
+			get	
+			{
+				// The getter reads FPort directly; writes go through SetPortValue.
+				return FPort ;
+			}
+			set	
+			{
+				TElSimpleSSLClient tempThis;
+				
+				tempThis = ((TElSimpleSSLClient)this);
+				tempThis.SetPortValue(value) ;
+			}
+		}
+
+		public override SBSocket.TElSocket InternalSocket
+		{
+			get	
+			{
+				return FSocket ;
+			}
+		}
+
+		public bool UseInternalSocket
+		{
+			get	
+					{
+						// The getter reads FUseInternalSocket directly; writes go through
+						// SetUseInternalSocket.
+						return FUseInternalSocket;
+					}
+			set	
+					{
+						TElSimpleSSLClient tempThis;
+						
+						tempThis = ((TElSimpleSSLClient)this);
+						tempThis.SetUseInternalSocket(value);
+					}
+		}
+
+
+		public TElSimpleSSLClient(SBBaseClasses.TSBComponentBase AOwner) : base( AOwner)
+		{
+		}
+
+		public TElSimpleSSLClient() : base()
+		{
+		}
+
+	}
+
+	/// <summary>
+	/// Each constructor passes its arguments to the matching EElSocketClientError constructor
+	/// unchanged.
+	/// </summary>
+	public class EElSimpleSSLClientError : SBSocketClient.EElSocketClientError
+	{
+		public EElSimpleSSLClientError(string AMessage) : base( AMessage)
+		{
+		}
+
+		public EElSimpleSSLClientError(int AErrorCode, string AMessage) : base( AErrorCode, AMessage)
+		{
+		}
+
+		public EElSimpleSSLClientError(int AErrorCode, int ASupplErrorCode, string AMessage) : base( AErrorCode, ASupplErrorCode, AMessage)
+		{
+		}
+
+		public EElSimpleSSLClientError(int AErrorCode, string AMessage, System.Exception InnerException) : base( AErrorCode, AMessage, InnerException)
+		{
+		}
+
+		public EElSimpleSSLClientError(int AErrorCode, string AMessage, bool AInsertErrorCodeToMessage) : base( AErrorCode, AMessage, AInsertErrorCodeToMessage)
+		{
+		}
+
+		public EElSimpleSSLClientError(int AErrorCode, string AMessageFormat, string Param1) : base( AErrorCode, AMessageFormat, Param1)
+		{
+		}
+
+		public EElSimpleSSLClientError(int AErrorCode, string AMessageFormat, int Param1) : base( AErrorCode, AMessageFormat, Param1)
+		{
+		}
+
+		public EElSimpleSSLClientError(int AErrorCode, string AMessageFormat, string Param1, int Param2) : base( AErrorCode, AMessageFormat, Param1, Param2)
+		{
+		}
+
+		public EElSimpleSSLClientError(int AErrorCode, string AMessageFormat, int Param1, string Param2) : base( AErrorCode, AMessageFormat, Param1, Param2)
+		{
+		}
+
+		public EElSimpleSSLClientError(int AErrorCode, string AMessageFormat, int Param1, int Param2) : base( AErrorCode, AMessageFormat, Param1, Param2)
+		{
+		}
+
+		public EElSimpleSSLClientError(int AErrorCode, string AMessageFormat, string Param1, string Param2) : base( AErrorCode, AMessageFormat, Param1, Param2)
+		{
+		}
+
+		public EElSimpleSSLClientError(int AErrorCode, string AMessageFormat, string Param1, int Param2, int Param3) : base( AErrorCode, AMessageFormat, Param1, Param2, Param3)
+		{
+		}
+
+		public EElSimpleSSLClientError(int AErrorCode, string AMessageFormat, int Param1, int Param2, int Param3) : base( AErrorCode, AMessageFormat, Param1, Param2, Param3)
+		{
+		}
+
+		public EElSimpleSSLClientError(int AErrorCode, string AMessageFormat, int Param1, int Param2, int Param3, int Param4) : base( AErrorCode, AMessageFormat, Param1, Param2, Param3, Param4)
+		{
+		}
+
+		public EElSimpleSSLClientError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, string Param1) : base( AErrorCode, ASupplErrorCode, AMessageFormat, Param1)
+		{
+		}
+
+		public EElSimpleSSLClientError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, int Param1) : base( AErrorCode, ASupplErrorCode, AMessageFormat, Param1)
+		{
+		}
+
+		public EElSimpleSSLClientError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, int Param1, int Param2) : base( AErrorCode, ASupplErrorCode, AMessageFormat, Param1, Param2)
+		{
+		}
+
+		public EElSimpleSSLClientError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, int Param1, string Param2) : base( AErrorCode, ASupplErrorCode, AMessageFormat, Param1, Param2)
+		{
+		}
+
+		public EElSimpleSSLClientError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, string Param1, string Param2) : base( AErrorCode, ASupplErrorCode, AMessageFormat, Param1, Param2)
+		{
+		}
+	}
+}
+namespace SBSocketClient
+{
+	/// <summary>
+	/// Each constructor passes its arguments to the matching ESecureBlackboxError constructor
+	/// unchanged.
+	/// </summary>
+	public class EElSocketClientError : SBBaseClasses.ESecureBlackboxError
+	{
+		public EElSocketClientError(string AMessage) : base( AMessage)
+		{
+		}
+
+		public EElSocketClientError(int AErrorCode, string AMessage) : base( AErrorCode, AMessage)
+		{
+		}
+
+		public EElSocketClientError(int AErrorCode, int ASupplErrorCode, string AMessage) : base( AErrorCode, ASupplErrorCode, AMessage)
+		{
+		}
+
+		public EElSocketClientError(int AErrorCode, string AMessage, System.Exception InnerException) : base( AErrorCode, AMessage, InnerException)
+		{
+		}
+
+		public EElSocketClientError(int AErrorCode, string AMessage, bool AInsertErrorCodeToMessage) : base( AErrorCode, AMessage, AInsertErrorCodeToMessage)
+		{
+		}
+
+		public EElSocketClientError(int AErrorCode, string AMessageFormat, string Param1) : base( AErrorCode, AMessageFormat, Param1)
+		{
+		}
+
+		public EElSocketClientError(int AErrorCode, string AMessageFormat, int Param1) : base( AErrorCode, AMessageFormat, Param1)
+		{
+		}
+
+		public EElSocketClientError(int AErrorCode, string AMessageFormat, string Param1, int Param2) : base( AErrorCode, AMessageFormat, Param1, Param2)
+		{
+		}
+
+		public EElSocketClientError(int AErrorCode, string AMessageFormat, int Param1, string Param2) : base( AErrorCode, AMessageFormat, Param1, Param2)
+		{
+		}
+
+		public EElSocketClientError(int AErrorCode, string AMessageFormat, int Param1, int Param2) : base( AErrorCode, AMessageFormat, Param1, Param2)
+		{
+		}
+
+		public EElSocketClientError(int AErrorCode, string AMessageFormat, string Param1, string Param2) : base( AErrorCode, AMessageFormat, Param1, Param2)
+		{
+		}
+
+		public EElSocketClientError(int AErrorCode, string AMessageFormat, string Param1, int Param2, int Param3) : base( AErrorCode, AMessageFormat, Param1, Param2, Param3)
+		{
+		}
+
+		public EElSocketClientError(int AErrorCode, string AMessageFormat, int Param1, int Param2, int Param3) : base( AErrorCode, AMessageFormat, Param1, Param2, Param3)
+		{
+		}
+
+		public EElSocketClientError(int AErrorCode, string AMessageFormat, int Param1, int Param2, int Param3, int Param4) : base( AErrorCode, AMessageFormat, Param1, Param2, Param3, Param4)
+		{
+		}
+
+		public EElSocketClientError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, string Param1) : base( AErrorCode, ASupplErrorCode, AMessageFormat, Param1)
+		{
+		}
+
+		public EElSocketClientError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, int Param1) : base( AErrorCode, ASupplErrorCode, AMessageFormat, Param1)
+		{
+		}
+
+		public EElSocketClientError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, int Param1, int Param2) : base( AErrorCode, ASupplErrorCode, AMessageFormat, Param1, Param2)
+		{
+		}
+
+		public EElSocketClientError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, int Param1, string Param2) : base( AErrorCode, ASupplErrorCode, AMessageFormat, Param1, Param2)
+		{
+		}
+
+		public EElSocketClientError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, string Param1, string Param2) : base( AErrorCode, ASupplErrorCode, AMessageFormat, Param1, Param2)
+		{
+		}
+	}
+}
+namespace SBSimpleSSL
+{
+	/// <summary>
+	/// Each constructor passes its arguments to the matching EElSimpleSSLClientError constructor
+	/// unchanged, so handlers that catch that type also catch this one.
+	/// </summary>
+	public class EElSSLClientConnectionLostError : EElSimpleSSLClientError
+	{
+		public EElSSLClientConnectionLostError(string AMessage) : base( AMessage)
+		{
+		}
+
+		public EElSSLClientConnectionLostError(int AErrorCode, string AMessage) : base( AErrorCode, AMessage)
+		{
+		}
+
+		public EElSSLClientConnectionLostError(int AErrorCode, int ASupplErrorCode, string AMessage) : base( AErrorCode, ASupplErrorCode, AMessage)
+		{
+		}
+
+		public EElSSLClientConnectionLostError(int AErrorCode, string AMessage, System.Exception InnerException) : base( AErrorCode, AMessage, InnerException)
+		{
+		}
+
+		public EElSSLClientConnectionLostError(int AErrorCode, string AMessage, bool AInsertErrorCodeToMessage) : base( AErrorCode, AMessage, AInsertErrorCodeToMessage)
+		{
+		}
+
+		public EElSSLClientConnectionLostError(int AErrorCode, string AMessageFormat, string Param1) : base( AErrorCode, AMessageFormat, Param1)
+		{
+		}
+
+		public EElSSLClientConnectionLostError(int AErrorCode, string AMessageFormat, int Param1) : base( AErrorCode, AMessageFormat, Param1)
+		{
+		}
+
+		public EElSSLClientConnectionLostError(int AErrorCode, string AMessageFormat, string Param1, int Param2) : base( AErrorCode, AMessageFormat, Param1, Param2)
+		{
+		}
+
+		public EElSSLClientConnectionLostError(int AErrorCode, string AMessageFormat, int Param1, string Param2) : base( AErrorCode, AMessageFormat, Param1, Param2)
+		{
+		}
+
+		public EElSSLClientConnectionLostError(int AErrorCode, string AMessageFormat, int Param1, int Param2) : base( AErrorCode, AMessageFormat, Param1, Param2)
+		{
+		}
+
+		public EElSSLClientConnectionLostError(int AErrorCode, string AMessageFormat, string Param1, string Param2) : base( AErrorCode, AMessageFormat, Param1, Param2)
+		{
+		}
+
+		public EElSSLClientConnectionLostError(int AErrorCode, string AMessageFormat, string Param1, int Param2, int Param3) : base( AErrorCode, AMessageFormat, Param1, Param2, Param3)
+		{
+		}
+
+		public EElSSLClientConnectionLostError(int AErrorCode, string AMessageFormat, int Param1, int Param2, int Param3) : base( AErrorCode, AMessageFormat, Param1, Param2, Param3)
+		{
+		}
+
+		public EElSSLClientConnectionLostError(int AErrorCode, string AMessageFormat, int Param1, int Param2, int Param3, int Param4) : base( AErrorCode, AMessageFormat, Param1, Param2, Param3, Param4)
+		{
+		}
+
+		public EElSSLClientConnectionLostError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, string Param1) : base( AErrorCode, ASupplErrorCode, AMessageFormat, Param1)
+		{
+		}
+
+		public EElSSLClientConnectionLostError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, int Param1) : base( AErrorCode, ASupplErrorCode, AMessageFormat, Param1)
+		{
+		}
+
+		public EElSSLClientConnectionLostError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, int Param1, int Param2) : base( AErrorCode, ASupplErrorCode, AMessageFormat, Param1, Param2)
+		{
+		}
+
+		public EElSSLClientConnectionLostError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, int Param1, string Param2) : base( AErrorCode, ASupplErrorCode, AMessageFormat, Param1, Param2)
+		{
+		}
+
+		public EElSSLClientConnectionLostError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, string Param1, string Param2) : base( AErrorCode, ASupplErrorCode, AMessageFormat, Param1, Param2)
+		{
+		}
+	}
+
+	public class __Global
+	{
+		
+		
+		/// <summary>
+		/// Message for the case where no certificate validation handler has been assigned, telling
+		/// the user to handle OnCertificateValidate.
+		/// </summary>
+		internal const string SUnassignedValidationHandler = "Certificate validation handler is not assigned. Please handle the OnCertificateValidate event and implement proper certificate validation code there.";
+	}
+
+	public class Unit : __Global
+	{
+	}
+}
+namespace SBCustomCrypto
+{
+	[PopulateAsyncMethods(true)]
+	public partial class TElKeyMaterialStorage : SBBaseClasses.TSBControlBase
+	{
+		protected internal SBSharedResource.TElSharedResource FSharedResource;
+
+	
+		
+		
+
+		protected int GetCount()
+		{
+			int Result;
+			// No lock is taken here, so the count can be stale by the time the caller uses it when
+			// another thread is writing.
+			Result = FKeyList.Count;
+			return Result;
+		}
+
+		public TElKeyMaterial GetKeys(int Index)
+		{
+			TElKeyMaterial Result;
+			FSharedResource.WaitToRead();
+			try
+			{
+				// Index is valid only in 0..Count-1; a negative or too-large index gives null
+				// instead of throwing, so callers must check for null rather than catch an
+				// exception.
+				if (Index >= 0 ? Index >= FKeyList.Count : true)
+					Result = null;
+				else
+					Result = FKeyList[Index] as TElKeyMaterial;
+			}
+			finally
+			{
+				FSharedResource.Done();
+			}
+			return Result;
+		}
+
+		public TElKeyMaterialStorage(SBBaseClasses.Component Owner) : base()
+		{
+			FSharedResource = new SBSharedResource.TElSharedResource();
+			FKeyList = new SBLists.TSBDisposableObjectList();
+		}
+
+		public TElKeyMaterialStorage() : this((SBBaseClasses.Component) null)
+		{
+		}
+
+		public override void Destroy()
+		{
+			object TempObj;
+			// Each entry is extracted from the list before it is freed, so the list does not free
+			// it a second time when the list itself is freed below.
+			while (FKeyList.Count > 0)
+			{
+				TempObj = FKeyList[0];
+				FKeyList.Extract(FKeyList[0]);
+				TempObj = (object)TempObj;
+				SBUtils.__Global.FreeAndNil(ref TempObj);
+			}
+			// The list goes before the shared resource because the loop above reads Count without
+			// taking the lock, and the lock must still exist until every list operation is
+			// finished.
+			TempObj = FKeyList;
+			SBUtils.__Global.FreeAndNil(ref TempObj);
+			FKeyList = (SBLists.TSBDisposableObjectList)TempObj;
+			TempObj = FSharedResource;
+			SBUtils.__Global.FreeAndNil(ref TempObj);
+			FSharedResource = (SBSharedResource.TElSharedResource)TempObj;
+			base.Destroy();
+		}
+
+		public void Clear()
+		{
+			TElKeyMaterialStorage tempThis;
+			tempThis = ((TElKeyMaterialStorage)this);
+			// Removing from the end means no element shifts, and each Remove takes the write lock
+			// on its own, so other threads can run between removals and the storage is not cleared
+			// in one atomic step.
+			while (tempThis.Count > 0)
+			{
+				tempThis.Remove(tempThis.Count - 1);
+			}
+		}
+
+		public void ImportFrom(TElKeyMaterialStorage KeyStorage)
+		{
+			TElKeyMaterialStorage tempThis;
+			int i;
+			int stop;
+			tempThis = ((TElKeyMaterialStorage)this);
+			// When KeyStorage is empty, stop is -1 and the loop body never runs. A null KeyStorage
+			// throws here before anything is added.
+			stop = KeyStorage.Count - 1;
+			i = 0;
+			if (i <= stop)
+			{
+				stop++;
+				do
+				{
+					// Each key is read through the source's indexer under that storage's read lock
+					// and then cloned by Add, so the two storages share no key objects afterwards.
+					tempThis.Add(KeyStorage[i]);
+					i++;
+				}
+				while (i != stop);
+			}
+		}
+
+		public void Add(TElKeyMaterial Key)
+		{
+			// A null key is skipped without error, so Add never stores a null entry and GetKeys
+			// returning null always means an out-of-range index.
+			if (Key == null)
+				return;
+			FSharedResource.WaitToWrite();
+			try
+			{
+				// The storage keeps its own clone, never the caller's object, so the caller still
+				// owns and must free what it passed in, and later changes to it do not reach the
+				// stored copy.
+				TElKeyMaterial pair = Key.Clone();
+				FKeyList.Add(pair);
+			}
+			finally
+			{
+				FSharedResource.Done();
+			}
+		}
+
+		public void Remove(int Index)
+		{
+			FSharedResource.WaitToWrite();
+			try
+			{
+				// Only the upper bound is checked here, so a negative index is passed on to
+				// RemoveAt; an index at or past Count is silently ignored.
+				if (Index < FKeyList.Count)
+				{
+					var _ = FKeyList[Index] as TElKeyMaterial;
+					FKeyList.RemoveAt(Index);
+				}
+			}
+			finally
+			{
+				FSharedResource.Done();
+			}
+		}
+
+		/// <summary>
+		/// This returns the live list with no lock, so code using it directly bypasses the
+		/// shared-resource locking that Add, Remove and GetKeys rely on.
+		/// </summary>
+		public SBLists.TSBDisposableObjectList KeyList
+		{
+			get	
+					{
+						return FKeyList;
+					}
+		}
+
+
+		public int Count
+					{
+						get	
+						{
+							TElKeyMaterialStorage tempThis;
+							tempThis = ((TElKeyMaterialStorage)this);
+							return tempThis.GetCount();
+						}
+					}
+
+		[IndexerName("Keys")]
+		public TElKeyMaterial this[int Index]
+		{
+			get	
+						{
+							TElKeyMaterialStorage tempThis;
+							tempThis = ((TElKeyMaterialStorage)this);
+							return tempThis.GetKeys(Index);
+						}
+		}
+	}
+}
+namespace SBHashFunction
+{
+	public class TElHMACKeyMaterial : SBCustomCrypto.TElKeyMaterial
+	{
+		internal SBCryptoProv.TElCustomCryptoKey FKey;
+		internal SBCryptoProv.TElCustomCryptoProvider FCryptoProvider;
+		internal SBCryptoProv.TElCustomCryptoProviderManager FCryptoProviderManager;
+
+
+		internal byte[] GetKey()
+		{
+			byte[] Result;
+			// This returns whatever array the key object exposes as Value.
+			Result = FKey.Value;
+			return Result;
+		}
+
+		internal void SetKey(byte[] Value)
+		{
+			// The array is cloned before being handed to the key, so later changes to the caller's
+			// buffer do not alter the stored key.
+			FKey.Value = SBUtils.__Global.CloneArray(Value);
+		}
+
+		internal byte[] GetNonce()
+		{
+			byte[] Result;
+			Result = FKey.IV;
+			return Result;
+		}
+
+		internal void SetNonce(byte[] Value)
+		{
+			// The nonce is cloned for the same reason as the key, and it is stored as the key's
+			// IV.
+			FKey.IV = SBUtils.__Global.CloneArray(Value);
+		}
+
+		internal SBCryptoProv.TElCustomCryptoProvider GetCryptoProvider()
+		{
+			SBCryptoProv.TElCustomCryptoProvider Result;
+			Result = FCryptoProvider;
+			return Result;
+		}
+
+		public TElHMACKeyMaterial(SBCryptoProv.TElCustomCryptoProvider Prov = null) : base()
+		{
+
+			if (Prov == null)
+				Prov = SBCryptoProvManager.__Global.DefaultCryptoProviderManager().GetSuitableProvider(11, 29448, 0, null, null);
+			FKey = Prov.CreateKey(29448, 0, (SBCryptoProv.TElCPParameters) null);
+			FCryptoProvider = Prov;
+			FNonceOverridden = false;
+		}
+
+		public TElHMACKeyMaterial(SBCryptoProv.TElCustomCryptoKey Key, SBCryptoProv.TElCustomCryptoProvider Prov = null) : base()
+		{
+			// When only a key is passed, its own provider is used, so a null Key throws here
+			// rather than later.
+			if (Prov == null)
+				Prov = Key.CryptoProvider;
+			FKey = Key;
+			FCryptoProvider = Prov;
+			FNonceOverridden = false;
+		}
+
+		public TElHMACKeyMaterial(SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider Prov) : base()
+		{
+			if (Prov == null)
+			{
+				// The provider argument takes priority; the manager is consulted only when no
+				// provider is given, and the default manager is used only when both are null.
+				if (Manager == null)
+					Manager = SBCryptoProvManager.__Global.DefaultCryptoProviderManager();
+				Prov = Manager.GetSuitableProvider(11, 29448, 0, null, null);
+			}
+			FKey = Prov.CreateKey(29448, 0, (SBCryptoProv.TElCPParameters) null);
+			FCryptoProvider = Prov;
+			// This can still be null when a provider was passed in, because the manager is then
+			// never looked up.
+			FCryptoProviderManager = Manager;
+			FNonceOverridden = false;
+		}
+
+		public TElHMACKeyMaterial(SBCryptoProv.TElCustomCryptoKey Key, SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider Prov) : base()
+		{
+			// The manager is stored as given and is never used to pick a provider here; a null
+			// Prov always falls back to the key's own provider.
+			if (Prov == null)
+				Prov = Key.CryptoProvider;
+			FKey = Key;
+			FCryptoProvider = Prov;
+			FCryptoProviderManager = Manager;
+			FNonceOverridden = false;
+		}
+
+		public override void Destroy()
+		{
+			// The key is released through the provider that owns the key, not through
+			// FCryptoProvider, since a provider passed to the constructor may differ from the
+			// key's own.
+			base.Destroy();
+			if (FKey != null)
+				FKey.CryptoProvider.ReleaseKey(ref FKey);
+			FKey = null;
+			FCryptoProvider = null;
+			FCryptoProviderManager = null;
+		}
+
+		public byte[] Key
+		{
+			get	
+					{
+						TElHMACKeyMaterial tempThis;
+						
+						tempThis = ((TElHMACKeyMaterial)this);
+						return tempThis.GetKey() ;
+					}
+			set	
+					{
+						TElHMACKeyMaterial tempThis;
+						
+						tempThis = ((TElHMACKeyMaterial)this);
+						tempThis.SetKey(value);
+					}
+		}
+
+
+		public byte[] Nonce
+					{
+						get	
+						{
+							TElHMACKeyMaterial tempThis;
+							
+							tempThis = ((TElHMACKeyMaterial)this);
+							return tempThis.GetNonce() ;
+						}
+						set	
+						{
+							TElHMACKeyMaterial tempThis;
+							
+							tempThis = ((TElHMACKeyMaterial)this);
+							tempThis.SetNonce(value) ;
+						}
+					}
+
+		public SBCryptoProv.TElCustomCryptoProvider CryptoProvider
+		{
+			get	
+						{
+							TElHMACKeyMaterial tempThis;
+							tempThis = ((TElHMACKeyMaterial)this);
+							return tempThis.GetCryptoProvider() ;
+						}
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace SBSocket
+{
+    /// <summary>
+    /// Holds only a static Reserved field.
+    /// </summary>
+    internal static class TElWebTunnelAuthentication
+    {
+
+        public static int Reserved;
+    }
+}

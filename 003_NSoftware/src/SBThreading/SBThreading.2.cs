@@ -1,0 +1,7 @@
+namespace SBThreading
+{
+  /// <summary>
+  /// Parameterless callback used as a unit of work for threading helpers.
+  /// </summary>
+  public delegate void TThreadMethod();
+}

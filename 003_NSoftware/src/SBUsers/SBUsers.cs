@@ -1,0 +1,4 @@
+namespace SBUsers
+{
+  public delegate TElCustomUser TSBOnCreateNewUserEvent();
+}

@@ -1,0 +1,1276 @@
+using System;
+using SBWinAzureDataStorage;
+using SBXMLDefs;
+using SBBaseClasses;
+using SBLists;
+using SBRandom;
+using SBStrUtils;
+using SBUtils;
+using SBXMLCore;
+using SBXMLUtils;
+using System.IO;
+using SBSimpleBaseClasses;
+using SBStringList;
+using SBXMLPath;
+using SBDumper;
+using SBEncoding;
+
+
+namespace SBWinAzureDataStorage
+{
+	internal class TElWinAzureObjectListParams: TElWinAzureBaseParams
+	{
+		protected internal string FPrefix;
+
+		protected internal string FDelimiter;
+
+		protected internal int FMaxKeys;
+
+		protected internal bool FIncludeSnapshots;
+
+		protected internal bool FIncludeMetadata;
+
+		protected internal bool FIncludeUncommittedBlobs;
+
+		protected internal TElStringList FPrefixes;
+
+		protected internal string FLastMarker;
+
+		protected internal bool FListAll;
+
+		public TElWinAzureObjectListParams(string ContainerName, string Name, string Prefix, string Delimiter, int MaxKeys, TElStringList Prefixes, bool IncludeSnapshots, bool IncludeMetadata, bool IncludeUncommittedBlobs, TElStringList Headers): base(ContainerName, Name, Headers)
+		{
+
+			FPrefix = Prefix;
+			FMaxKeys = MaxKeys;
+			FDelimiter = Delimiter;
+			FIncludeSnapshots = IncludeSnapshots;
+			FIncludeMetadata = IncludeMetadata;
+			FIncludeUncommittedBlobs = IncludeUncommittedBlobs;
+			FPrefixes = Prefixes;
+			// The first two constructors start with an empty marker and set FListAll; the third
+			// resumes from a given marker and clears FListAll.
+			FLastMarker = "";
+			FListAll = true;
+		}
+
+		public TElWinAzureObjectListParams(string ContainerName, string Name, string SharedAccessSignature, string Prefix, string Delimiter, int MaxKeys, TElStringList Prefixes, bool IncludeSnapshots, bool IncludeMetadata, bool IncludeUncommittedBlobs, TElStringList Headers): base(ContainerName, Name, SharedAccessSignature, Headers)
+		{
+
+			FPrefix = Prefix;
+			FMaxKeys = MaxKeys;
+			FDelimiter = Delimiter;
+			FIncludeSnapshots = IncludeSnapshots;
+			FIncludeMetadata = IncludeMetadata;
+			FIncludeUncommittedBlobs = IncludeUncommittedBlobs;
+			FPrefixes = Prefixes;
+			FLastMarker = "";
+			FListAll = true;
+		}
+
+		public TElWinAzureObjectListParams(string ContainerName, string Name, string SharedAccessSignature, string Prefix, string Delimiter, int MaxKeys, TElStringList Prefixes, bool IncludeSnapshots, bool IncludeMetadata, bool IncludeUncommittedBlobs, TElStringList Headers, string LastMarker): base(ContainerName, Name, SharedAccessSignature, Headers)
+		{
+
+			FPrefix = Prefix;
+			FMaxKeys = MaxKeys;
+			FDelimiter = Delimiter;
+			FIncludeSnapshots = IncludeSnapshots;
+			FIncludeMetadata = IncludeMetadata;
+			FIncludeUncommittedBlobs = IncludeUncommittedBlobs;
+			FPrefixes = Prefixes;
+			FLastMarker = LastMarker;
+			FListAll = false;
+		}
+
+		public string Prefix
+		{
+			get
+			{
+				return FPrefix;
+			}
+		}
+
+		public string Delimiter
+		{
+			get
+			{
+				return FDelimiter;
+			}
+		}
+
+		public int MaxKeys
+		{
+			get
+			{
+				return FMaxKeys;
+			}
+		}
+
+		public bool IncludeSnapshots
+		{
+			get
+			{
+				return FIncludeSnapshots;
+			}
+		}
+
+		public bool IncludeMetadata
+		{
+			get
+			{
+				return FIncludeMetadata;
+			}
+		}
+
+		public bool IncludeUncommittedBlobs
+		{
+			get
+			{
+				return FIncludeUncommittedBlobs;
+			}
+		}
+
+		public TElStringList Prefixes
+		{
+			get
+			{
+				return FPrefixes;
+			}
+		}
+	}
+
+	public class TElWinAzureDataStorageListState: TSBDisposableBase
+	{
+		protected internal string FContainerName;
+
+		protected internal string FSharedAccessSignature;
+
+		protected internal string FPrefix;
+
+		protected internal string FDelimiter;
+
+		protected internal TElStringList FPrefixes;
+
+		protected internal bool FIncludeSnapshots;
+
+		protected internal bool FIncludeMetadata;
+
+		protected internal bool FIncludeUncommittedBlobs;
+
+		protected internal TElStringList FHeaders;
+
+		protected internal string FLastMarker;
+
+		protected internal bool FExecuted;
+
+		protected override void Dispose(bool Disposing)
+		{
+
+			if (!fxg)
+				try
+				{
+					if (Disposing)
+					{
+
+
+						object oo1 = FPrefixes;
+
+						SBUtils.__Global.FreeAndNil(ref oo1);
+
+						FPrefixes = (TElStringList)oo1;
+
+						oo1 = FHeaders;
+
+						SBUtils.__Global.FreeAndNil(ref oo1);
+
+						FHeaders = (TElStringList)oo1;
+
+					}
+				}
+				finally
+				{
+					base.Dispose(Disposing);
+				}
+		}
+
+		public TElWinAzureDataStorageListState(string ContainerName, string SharedAccessSignature, string Prefix, string Delimiter, TElStringList Prefixes, bool IncludeSnapshots, bool IncludeMetadata, bool IncludeUncommittedBlobs, TElStringList Headers) 
+		{
+
+			FContainerName = ContainerName;
+			FSharedAccessSignature = SharedAccessSignature;
+			FPrefix = Prefix;
+			FDelimiter = Delimiter;
+			// Copies are taken, so this state owns its own Prefixes and Headers lists, frees them
+			// on Dispose, and is not affected by later changes to the caller's lists.
+			FPrefixes = new TElStringList();
+			if (Prefixes != null)
+			{
+				FPrefixes.Assign(Prefixes);
+			}
+			FIncludeSnapshots = IncludeSnapshots;
+			FIncludeMetadata = IncludeMetadata;
+			FIncludeUncommittedBlobs = IncludeUncommittedBlobs;
+			FHeaders = new TElStringList();
+			if (Headers != null)
+			{
+				FHeaders.Assign(Headers);
+			}
+			FExecuted = false;
+		}
+
+		public bool Completed()
+		{
+			bool result;
+
+			// Before the first execution the state never reports completion. After it, an empty or
+			// null marker means there are no more pages.
+			if (FExecuted)
+
+				result = FLastMarker == null || FLastMarker.Length == 0;
+			
+			else
+			
+				result = false;
+
+			
+			return result;
+		}
+	}
+
+	public class TElWinAzureAccessPolicy: TSBDisposableBase
+	{
+		protected ArrayList FPolicies;
+
+		protected bool FUseURLEncoding;
+
+		protected string OptionalURLEncode(string S)
+		{
+			string result;
+
+            // Debug trace of the value before encoding; it is written only when a dumper exists
+            // and is not set to total silence.
+            if ((SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperLevel.dlTotalSilence))
+                SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, "", "Cloud", "SBWinAzureDataStorage", "TElWinAzureAccessPolicy", 
+                    "OptionalURLEncode", "S: " + S);
+
+            // This affects only the Start and Expiry values written by SaveToXml. LoadFromXml
+            // always URL-decodes them, so both forms read back the same.
+            if (FUseURLEncoding)
+				result = SBEncoding.__Global.URLEncode(S);
+			else
+				result = S;
+
+            if ((SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperLevel.dlTotalSilence))
+                SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, "", "Cloud", "SBWinAzureDataStorage", "TElWinAzureAccessPolicy", 
+                    "OptionalURLEncode", "Result: " + result);
+			return result;
+
+
+		}
+
+		protected override void Dispose(bool Disposing)
+		{
+			TElWinAzureAccessPolicy Self = this;
+
+
+			if (!fxg)
+				try
+				{
+					if (Disposing)
+					{
+						// Clear disposes each single policy before the list itself is released.
+						Self.Clear();
+
+						object oo1 = FPolicies;
+
+						SBUtils.__Global.FreeAndNil(ref oo1);
+
+						FPolicies = (ArrayList)oo1;
+
+
+					}
+
+					fxg = true;
+				}
+				finally
+				{
+					base.Dispose(Disposing);
+				}
+		}
+
+		protected TElWinAzureSingleAccessPolicy GetAccessPolicy(int Index)
+		{
+			TElWinAzureSingleAccessPolicy result = FPolicies[Index] as TElWinAzureSingleAccessPolicy;
+			return result;
+
+
+		}
+
+		protected int GetCount()
+		{
+			int result = FPolicies.Count;
+			return result;
+
+
+		}
+
+		public TElWinAzureAccessPolicy()
+		{
+			FPolicies = new ArrayList();
+			FUseURLEncoding = false;
+		}
+
+		public int AddPolicy()
+		{
+			int result = FPolicies.Add(new TElWinAzureSingleAccessPolicy());
+			return result;
+
+
+		}
+
+		public void RemovePolicy(int Index)
+		{
+			(FPolicies[Index] as TElWinAzureSingleAccessPolicy).Dispose();
+
+			FPolicies.RemoveAt(Index);
+
+		}
+
+		public void Clear()
+		{
+            int LoopCount, i;
+			LoopCount = FPolicies.Count - 1;
+
+            
+			for (i = 0; i <= LoopCount; i++)
+			{
+				(FPolicies[i] as TElWinAzureSingleAccessPolicy).Dispose();
+			}
+
+			FPolicies.Clear();
+		}
+
+		public void LoadFromXml(string Xml)
+		{
+			TElWinAzureAccessPolicy Self = this;
+			MemoryStream Stream = new MemoryStream();
+
+
+
+
+			try
+			{
+				// The string is turned into UTF-8 bytes and the stream is rewound so that the
+				// stream overload parses from the start. This matches the "utf-8" encoding given
+				// to LoadFromStream.
+				byte[] tmp1 = SBStrUtils.__Global.StrToUTF8(Xml);
+
+				Stream.Write(tmp1, 0, tmp1 != null ? tmp1.Length : 0);
+				Stream.Position = 0;
+				Self.LoadFromXml(Stream);
+			}
+			finally
+			{
+				object oo1 = Stream;
+
+				SBUtils.__Global.FreeAndNil(ref oo1);
+
+				Stream = (MemoryStream)oo1;
+
+
+			}
+
+		}
+
+		public void LoadFromXml(Stream Stream)
+		{
+			TElWinAzureAccessPolicy Self = this;
+			TElXMLDOMDocument Document = new TElXMLDOMDocument();
+
+
+
+
+			int i, Index;
+			TElXMLDOMNodeList List;
+			try
+			{
+				Document.LoadFromStream(Stream, false, 4, "utf-8", false);
+				// The root element must be SignedIdentifiers. This is checked before Clear, so a
+				// wrong document leaves the current policies untouched.
+				if (SBUtils.__Global.CompareStr(Document.DocumentElement.LocalName, "SignedIdentifiers") != 0)
+					throw new EElWinAzureDataStorageError(129035, "Unexpected message");
+				Self.Clear();
+				List = Document.DocumentElement.ChildNodes;
+				if (List != null)
+				{
+                    
+
+                    int LoopCount;
+					LoopCount = List.Length - 1;
+
+					
+					for (i = 0; i <= LoopCount; i++)
+					{
+						// Child nodes that are not elements, or are elements with other names, are
+						// skipped without error.
+						if (List[i] is TElXMLDOMElement && SBUtils.__Global.CompareStr(List[i].LocalName, "SignedIdentifier") == 0)
+						{
+							// The slot is added before parsing. If parsing fails and the handler
+							// does not rethrow, the half-loaded policy is removed and the loop
+							// goes on with the next identifier.
+							Index = Self.AddPolicy();
+                            try
+                            {
+                                Self.GetAccessPolicy(Index).LoadFromXml(List[i] as TElXMLDOMElement);
+                            }
+                            catch (Exception E)
+                            {
+                                if (SBBaseClasses.__Global.DefaultExceptionHandler(E, ""))
+                                    throw;
+                                Self.RemovePolicy(Index);
+                            }
+						}
+					}
+				}
+			}
+			finally
+			{
+				object oo1 = Document;
+
+				SBUtils.__Global.FreeAndNil(ref oo1);
+
+				Document = (TElXMLDOMDocument)oo1;
+
+
+			}
+		}
+
+		public string SaveToXml()
+		{
+			TElWinAzureAccessPolicy Self = this;
+
+
+
+
+			int i;
+			string Xml = "<?xml version=\"1.0\" encoding=\"utf-8\"?><SignedIdentifiers>";
+            int LoopCount = Self.Count - 1;
+            
+			for (i = 0; i <= LoopCount; i++)
+			{
+				Xml = Xml + "<SignedIdentifier><Id>";
+				// A policy with no ID gets a random one here, so saving changes the policy objects
+				// themselves.
+				Self[i].PrepareID();
+				Xml = Xml + Self[i].ID;
+				Xml = Xml + "</Id><AccessPolicy>";
+				// A zero OLE Automation date means "not set", and then the Start element is left
+				// out. Reset uses the same value.
+				if (Self[i].StartTime != SBUtils.__Global.DateTimeFromOADate(0))
+					Xml = Xml + "<Start>" + Self.OptionalURLEncode(SBUtils.__Global.DateTimeToISO8601Time(Self[i].StartTime, false)) + "</Start>";
+
+
+				if (Self[i].ExpiryTime != SBUtils.__Global.DateTimeFromOADate(0))
+					Xml = Xml + "<Expiry>" + Self.OptionalURLEncode(SBUtils.__Global.DateTimeToISO8601Time(Self[i].ExpiryTime, false)) + "</Expiry>";
+
+
+				
+				// Permissions is added as raw text without XML escaping. A null or empty value
+				// leaves the element out.
+				if (Self[i].Permissions != null && Self[i].Permissions.Length > 0)
+					Xml = Xml + "<Permission>" + Self[i].Permissions + "</Permission>";
+				Xml = Xml + "</AccessPolicy></SignedIdentifier>";
+			}
+			Xml = Xml + "</SignedIdentifiers>";
+			return Xml;
+		}
+
+		public void SaveToXml(Stream Stream)
+		{
+			TElWinAzureAccessPolicy Self = this;
+			string Xml = Self.SaveToXml();
+			byte[] tmp1 = SBStrUtils.__Global.StrToUTF8(Xml);
+
+			Stream.Write(tmp1, 0, tmp1 != null ? tmp1.Length : 0);
+		}
+
+        [System.Runtime.CompilerServices.IndexerName("AccessPolicies")]
+		public TElWinAzureSingleAccessPolicy this[int Index]
+		{
+			get
+			{
+				TElWinAzureAccessPolicy Self = this;
+
+                TElWinAzureSingleAccessPolicy ret__val = Self.GetAccessPolicy(Index);
+
+                return ret__val;
+            }
+		}
+
+		public int Count
+		{
+			get
+			{
+				TElWinAzureAccessPolicy Self = this;
+
+
+                var ret__val = Self.GetCount();
+
+
+                return ret__val;
+            }
+		}
+
+		public bool UseURLEncoding
+		{
+			get
+			{
+                bool ret__val = FUseURLEncoding;
+
+                return ret__val;
+            }
+			set
+			{
+				FUseURLEncoding = value;
+			}
+		}
+	}
+
+	public class TElWinAzureSingleAccessPolicy: TSBDisposableBase
+	{
+		protected internal string FID;
+
+		protected internal DateTime FStartTime;
+
+		protected internal DateTime FExpiryTime;
+
+		protected internal string FPermissions;
+
+		protected internal void LoadFromXml(TElXMLDOMElement Elem)
+		{
+			TElWinAzureSingleAccessPolicy Self = this;
+            
+
+            if ((SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperLevel.dlTotalSilence))
+                SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, "", "Cloud", "SBWinAzureDataStorage", "TElWinAzureSingleAccessPolicy",
+                    "LoadFromXml", "Elem: " + Elem.TextContent);
+
+			TElXMLDOMNode Node;
+			string nTextContent;
+			if (SBUtils.__Global.CompareStr(Elem.LocalName, "SignedIdentifier") != 0)
+				throw new EElWinAzureDataStorageError(129035, "Unexpected message");
+			// Reset runs first, so elements missing from the XML come back as empty strings or the
+			// zero date instead of keeping old values.
+			Self.Reset();
+			Node = Elem.FindNode("Id");
+			FID = __Global.GetNodeText(Node);
+			Node = Elem.FindNode("AccessPolicy");
+			if (Node != null)
+			{
+				TElXMLDOMNode Node2 = Node.FindNode("Start");
+				nTextContent = __Global.GetNodeText(Node2);
+				// Start and Expiry are always URL-decoded, whatever UseURLEncoding is set to.
+				FStartTime = SBUtils.__Global.ISO8601TimeToDateTime(SBEncoding.__Global.URLDecode(nTextContent, false));
+				Node2 = Node.FindNode("Expiry");
+				nTextContent = __Global.GetNodeText(Node2);
+				FExpiryTime = SBUtils.__Global.ISO8601TimeToDateTime(SBEncoding.__Global.URLDecode(nTextContent, false));
+				Node2 = Node.FindNode("Permission");
+				FPermissions = __Global.GetNodeText(Node2);
+			}
+		}
+
+		protected override void Dispose(bool Disposing)
+		{
+			base.Dispose(Disposing);
+		}
+
+		public TElWinAzureSingleAccessPolicy()
+		{
+			TElWinAzureSingleAccessPolicy Self = this;
+
+			Self.Reset();
+		}
+
+		public void Reset()
+		{
+			SBUtils.__Global.SetLength(ref FID, 0);
+			FStartTime = SBUtils.__Global.DateTimeFromOADate(0);
+			FExpiryTime = SBUtils.__Global.DateTimeFromOADate(0);
+			FPermissions = "";
+		}
+
+		public void PrepareID()
+		{
+			byte[] TmpID = null;
+            
+          
+            
+			// Only an empty or null ID is replaced: 16 random bytes become 32 uppercase-style
+			// two-digit hex characters. For example, bytes 0x0A and 0xFF give "0AFF".
+			if (FID == null || FID.Length == 0)
+			{
+				
+                
+				SBUtils.__Global.SetLength(ref TmpID, 16);
+				SBRandom.__Global.SBRndGenerate(TmpID, 0, TmpID != null ? TmpID.Length : 0);
+                int LoopCount = TmpID != null ? TmpID.Length : 0;
+
+                
+				for (int i = 0; i < LoopCount; i++)
+				{
+					FID = FID + SBUtils.__Global.IntToHex(TmpID[i], 2);
+				}
+			}
+
+		}
+
+		public string ID
+		{
+			get
+			{
+                string ret__val = FID;
+
+                return ret__val;
+            }
+			set
+			{
+				FID = value;
+			}
+		}
+
+		public DateTime StartTime
+		{
+			get
+			{
+                DateTime ret__val = FStartTime;
+
+                return ret__val;
+            }
+			set
+			{
+				FStartTime = value;
+			}
+		}
+
+		public DateTime ExpiryTime
+		{
+			get
+			{
+                DateTime ret__val = FExpiryTime;
+
+                return ret__val;
+            }
+			set
+			{
+				FExpiryTime = value;
+			}
+		}
+
+		public string Permissions
+		{
+			get
+			{
+                string ret__val = FPermissions;
+
+
+                return ret__val;
+            }
+			set
+			{
+				FPermissions = value;
+			}
+		}
+	}
+}
+
+namespace SBXMLPath
+{
+	public class TElXPath: TSBDisposableBase
+	{
+		protected internal TElXMLNamespaceMap m_NSList;
+
+		protected internal TElXMLVarMap m_VarMap;
+
+		protected internal TSBXPathCustomFunctionEvent FOnCustomFunction;
+
+		protected internal TElXPathNode SyntacticAnalyser(string XPathQuery)
+		{
+			int i, iPosStringValLiteral, iPosStringValLiteral2;
+			TElXPathNode result = null;
+			iPosStringValLiteral = -1;
+			iPosStringValLiteral2 = -1;
+            int LoopCount = __Global.ElLength(XPathQuery) - 1;
+
+            
+			// Quote tracking: while inside a '...' or "..." literal the other quote kind is
+			// ignored and whitespace is left as is; outside literals, tab, CR and LF are each
+			// turned into a space, so the query keeps its length and character positions.
+			for (i = 0; i <= LoopCount; i++)
+			{
+				if (iPosStringValLiteral != -1)
+				{
+					if (XPathQuery[i] == '\'')
+						iPosStringValLiteral = -1;
+				}
+				else if (iPosStringValLiteral2 != -1)
+				{
+					if (XPathQuery[i] == '\"')
+						iPosStringValLiteral2 = -1;
+				}
+				else if (XPathQuery[i] == '\'')
+					iPosStringValLiteral = i;
+				else if (XPathQuery[i] == '\"')
+					iPosStringValLiteral2 = i;
+				else if (XPathQuery[i] == 9 || XPathQuery[i] == 13 || XPathQuery[i] == 10)
+					__Global.XElSetChar(ref XPathQuery, i, ' ');
+
+			}
+
+			try
+			{
+				// A parse failure is passed to DefaultExceptionHandler; if it does not ask for a
+				// rethrow, the result stays null and ProcessQuery adds nothing to the output list.
+				result = TElUnionExprNode.CreateNode(XPathQuery, this);
+			}
+			catch (Exception E)
+			{
+				if (SBBaseClasses.__Global.DefaultExceptionHandler(E, ""))
+					throw;
+			}
+			return result;
+		}
+
+		protected internal ArrayList LexicalAnalyser(TElXPathNode XPathTree, TElXMLDOMNode ContextNode)
+		{
+			ArrayList result = new ArrayList();
+			try
+			{
+				result.Add(ContextNode);
+				// The seed list holds only the context node. The finally block below frees this
+				// seed list even on the success path, so the returned list must be a different
+				// ArrayList from the one passed in.
+				return XPathTree.GetResultList(result);
+			}
+			finally
+			{
+				object oo1 = result;
+
+				SBUtils.__Global.FreeAndNil(ref oo1);
+
+				result = (ArrayList)oo1;
+
+
+			}
+		}
+
+		protected internal string FindNamespace(string sNodeTestNamePrefix)
+		{
+			string result = "";
+			if (m_NSList != null)
+				result = m_NSList.FindNamespace(sNodeTestNamePrefix);
+			return result;
+
+
+		}
+
+		protected internal string FindNamespace(string sNodeTestNamePrefix, TElXMLDOMNode LookInNode)
+		{
+			TElXMLDOMElement Node;
+			int i;
+			string result = "";
+			if (m_NSList != null)
+				result = m_NSList.FindNamespace(sNodeTestNamePrefix);
+
+            
+			// The namespace map is checked first. Only when it gives "" and LookInNode is an
+			// element (NodeType 1) are that element's own xmlns:prefix attributes searched, and
+			// the first match wins. Ancestor elements are never searched.
+			if (result == "" && LookInNode != null && LookInNode.NodeType == 1)
+			{
+				Node = LookInNode as TElXMLDOMElement;
+
+                int LoopCount = Node.Attributes.Count - 1;
+                for (i = 0; i <= LoopCount; i++)
+				{
+					if (Node.Attributes[i].Prefix == "xmlns" && Node.Attributes[i].LocalName == sNodeTestNamePrefix)
+					{
+						result = Node.Attributes[i].NodeValue;
+						break;
+					}
+				}
+			}
+			return result;
+
+
+		}
+
+		protected internal object GetVariableValue(string VarName)
+		{
+			object result = null;
+			if (m_VarMap != null)
+				result = m_VarMap.GetValue(VarName);
+			return result;
+
+
+		}
+
+		public override void Destroy()
+		{
+			m_NSList = null;
+			m_VarMap = null;
+			base.Destroy();
+		}
+
+		public void ProcessQuery(string XPathQuery, TElXMLNodeSet List, TElXMLDOMNode Node, TElXMLNamespaceMap NSList, TElXMLVarMap VarMap = null)
+		{
+            TElXPath Self = this;
+			// The namespace map and variable map stay attached to this instance after the query
+			// ends and are only dropped by Destroy; a later call replaces them.
+			m_NSList = NSList;
+			m_VarMap = VarMap;
+			TElXPathNode XPathTree;
+			ArrayList Results = null;
+			XPathTree = Self.SyntacticAnalyser(XPathQuery);
+
+			if (XPathTree != null)
+				Results = Self.LexicalAnalyser(XPathTree, Node);
+			if (Results != null)
+			{
+				TElXMLDOMNode Item;
+                int LoopCount = Results.Count - 1;
+                for (int i = 0; i <= LoopCount; i++)
+				{
+                    Item = (TElXMLDOMNode)Results[i];
+
+					// Compound text results are split into their parts by AppendTo; every other
+					// node is added to List as it is.
+					if (Item.NodeType == __Global.ntXPathCompoundText)
+						(Item as TElXPathCompoundTextNode).AppendTo(List);
+					else
+						List.Add(Item);
+
+				}
+
+                object oo1 = Results;
+
+                SBUtils.__Global.FreeAndNil(ref oo1);
+
+                Results = (ArrayList)oo1;
+
+
+            }
+			// The parse tree is released on every path that returns normally, including when
+			// parsing gave null or the evaluation returned no list.
+			TElXPathNode.DestroyNode(XPathTree);
+		}
+
+		public event TSBXPathCustomFunctionEvent OnCustomFunction
+		{
+			add
+			{
+				FOnCustomFunction = Delegate.Combine(FOnCustomFunction, value) as TSBXPathCustomFunctionEvent;
+			}
+			remove
+			{
+				FOnCustomFunction = Delegate.Remove(FOnCustomFunction, value) as TSBXPathCustomFunctionEvent;
+			}
+		}
+	}
+
+	public class TElXMLVarMap: TSBDisposableBase
+	{
+		protected internal ArrayList FNames;
+
+		protected internal ArrayList FValues;
+
+		public TElXMLVarMap()
+		{
+			FNames = new ArrayList();
+			FValues = new ArrayList();
+		}
+
+		public override void Destroy()
+		{
+			TElXMLVarMap Self = this;
+
+			Self.Clear();
+
+			object oo1 = FNames;
+
+			SBUtils.__Global.FreeAndNil(ref oo1);
+
+			FNames = (ArrayList)oo1;
+
+			oo1 = FValues;
+
+			SBUtils.__Global.FreeAndNil(ref oo1);
+
+			FValues = (ArrayList)oo1;
+
+			base.Destroy();
+		}
+
+		public void Add(string VarName, object Value)
+		{
+			// Only node sets, booleans, numbers and strings are accepted; null is rejected before
+			// any lookup is done.
+			if (Value == null || !(Value is TElXMLNodeSet || Value is TElBoolean || Value is TElNumber || Value is TElString))
+				throw new EElXMLPathError(725083, "Incorrect value");
+
+            
+			int i;
+            int LoopCount = FNames.Count - 1;
+            for (i = 0; i <= LoopCount; i++)
+			{
+                // Names are compared with ordinal equality, so lookup is case-sensitive. A
+                // duplicate name replaces the value in place and keeps its slot, and the old value
+                // is disposed first.
+                if (((string)FNames[i]) == VarName)
+				{
+					// Ownership: the map disposes the values it holds, so the caller must not keep
+					// using a value after replacing it, deleting it or clearing the map.
+					if (FValues[i] is IDisposable)
+						(FValues[i] as IDisposable).Dispose();
+
+					FValues[i] = Value;
+					return;
+				}
+
+			}
+
+			FNames.Add(VarName);
+			FValues.Add(Value);
+		}
+
+		public void AddNodeList(string VarName, TElXMLNodeSet Value)
+		{
+			TElXMLVarMap Self = this;
+			Self.Add(VarName, Value);
+		}
+
+		public void AddBoolean(string VarName, bool Value)
+		{
+			TElXMLVarMap Self = this;
+			TElBoolean _val = new TElBoolean();
+
+			_val.m_bValue = Value;
+			_val.m_bIsNaN = false;
+			Self.Add(VarName, _val);
+		}
+
+		public void AddNumber(string VarName, double Value)
+		{
+			TElXMLVarMap Self = this;
+			TElNumber _val = new TElNumber();
+
+			_val.SetReal(Value);
+			_val.m_bIsNaN = false;
+			Self.Add(VarName, _val);
+		}
+
+		public void AddString(string VarName, string Value)
+		{
+			TElXMLVarMap Self = this;
+			TElString _val = new TElString();
+
+			_val.m_sValue = Value;
+			_val.m_bIsNaN = false;
+			Self.Add(VarName, _val);
+		}
+
+		public void Clear()
+		{
+            int i;
+            int LoopCount = FValues.Count - 1;
+            for (i = 0; i <= LoopCount; i++)
+			{
+				if (FValues[i] is IDisposable)
+					(FValues[i] as IDisposable).Dispose();
+				FValues[i] = null;
+			}
+			FValues.Clear();
+			FNames.Clear();
+		}
+
+		public void Delete(string VarName)
+		{
+			int i;
+            int LoopCount = FNames.Count - 1;
+            for (i = 0; i <= LoopCount; i++)
+			{
+                if (((string)FNames[i]) == VarName)
+				{
+					if (FValues[i] is IDisposable)
+						(FValues[i] as IDisposable).Dispose();
+
+					// FValues and FNames are parallel lists; they must be removed from at the same
+					// index to stay aligned.
+					FValues.RemoveAt(i);
+					FNames.RemoveAt(i);
+					// Names are unique, because Add replaces an existing entry, so stopping at the
+					// first match is enough.
+					break;
+				}
+
+			}
+		}
+
+		public object GetValue(string VarName)
+		{
+			int i;
+			object result = null;
+            int LoopCount = FNames.Count - 1;
+            for (i = 0; i <= LoopCount; i++)
+			{
+                if (((string)FNames[i]) == VarName)
+				{
+					result = FValues[i];
+					break;
+				}
+
+			}
+			return result;
+		}
+	}
+
+    public class __Global
+    {
+        
+		// Predefined Path Node Types
+        	
+		public const short pntUnknown = 1;
+        
+        	
+		public const short pntUnionExpr = 2;
+        
+        	
+		public const short pntPathExpr = 3;
+        
+        	
+		public const short pntFilterExpr = 4;
+        
+        	
+		public const short pntAbsoluteLocationPath = 5;
+        
+        	
+		public const short pntRelativeLocationPath = 6;
+        
+        	
+		public const short pntStep = 7;
+        
+        	
+		public const short pntPredicate = 8;
+        
+        	
+		public const short pntOrExpr = 9;
+        
+        	
+		public const short pntAndExpr = 10;
+        
+        	
+		public const short pntEqualityExpr = 11;
+        
+        	
+		public const short pntRelationalExpr = 12;
+        
+        	
+		public const short pntAdditiveExpr = 13;
+        
+        	
+		public const short pntMultiplicativeExpr = 14;
+        
+        	
+		public const short pntUnaryExpr = 15;
+        
+        	
+		public const short pntPrimaryExpr = 16;
+        
+        	
+		public const short pntVariableReference = 17;
+        
+        	
+		public const short pntLiteral = 18;
+        
+        	
+		public const short pntNumber = 19;
+        
+        	
+		public const short pntFunctionCall = 20;
+        
+       
+	    // Predefined Path Axis Type
+        
+		public const short atAncestor = 1;
+        
+        	
+		public const short atAncestor_or_self = 2;
+        
+        	
+		public const short atAttribute = 3;
+        
+        	
+		public const short atChild = 4;
+        
+        	
+		public const short atDescendant = 5;
+        
+        	
+		public const short atDescendant_or_self = 6;
+        
+        	
+		public const short atFollowing = 7;
+        
+        	
+		public const short atFollowing_sibling = 8;
+        
+        	
+		public const short atNamespace = 9;
+        
+        	
+		public const short atParent = 10;
+        
+        	
+		public const short atPreceding = 11;
+        
+        	
+		public const short atPreceding_sibling = 12;
+        
+        	
+		public const short atSelf = 13;
+        
+       
+	    // Predefined Path Node Test Type
+        
+		public const short ntNameTest = 1;
+        
+        	
+		public const short ntNodeTypeComent = 2;
+        
+        	
+		public const short ntNodeTypeText = 3;
+        
+        	
+		public const short ntNodeTypeProcessingInstruction = 4;
+        
+        	
+		public const short ntNodeTypeNode = 5;
+        
+       
+	    // Predefined Path Expression Comparer Type
+        
+		public const short eetEqual = 1;
+        
+        	
+		public const short eetUnequal = 2;
+        
+       
+	    // Predefined Path Relational Expression Comparer Type
+        
+		public const short retLess = 1;
+        
+        	
+		public const short retAdvance = 2;
+        
+        	
+		public const short retLessOrEqual = 3;
+        
+        	
+		public const short retAdvanceOrEqual = 4;
+        
+       
+	    // Predefined Path Additive Expression Arithmetic Type
+        
+		public const short aetAdd = 1;
+        
+        	
+		public const short retSub = 2;
+        
+       
+	    // Predefined Path. Multiplicative Expression Math Type 
+        
+		public const short metMul = 1;
+        
+        	
+		public const short metDiv = 2;
+        
+        	
+		public const short metMod = 3;
+        
+       
+        // XML Component Errors
+
+		internal const string SXMLIncorrectValue = "Incorrect value";
+        
+        	
+		internal const string SXMLInvalidNodeType = "Invalid node type";
+        
+		/// <summary>
+		/// This node type value marks compound text results, which ProcessQuery splits before
+		/// adding them to the output.
+		/// </summary>
+		internal const int ntXPathCompoundText = 65539;
+
+        
+        	
+        internal static int XElPos(string SubStr, string Str)
+        {
+            int result = SBStrUtils.__Global.StringIndexOf(Str, SubStr);
+
+            return result;
+
+
+        }
+
+        internal static int ElLength(string Str)
+        {
+            int result;
+            // A null string counts as length 0, so SyntacticAnalyser runs no loop passes for a
+            // null query.
+            if (Str == null)
+                result = 0;
+            else
+                result = Str.Length;
+
+            return result;
+
+
+        }
+        internal static string XElCopy(string Str, int iStart, int iLength)
+        {
+            string result = SBStrUtils.__Global.StringSubstring(Str, iStart, iLength);
+            return result;
+
+
+        }
+
+        
+        internal static void XElSetChar(ref string Str, int iPos, char Value)
+        {
+            // Strings are immutable, so the character is replaced by building a new string, which
+            // keeps the length the same. iPos must be inside the string.
+            Str = Str.Remove(iPos, 1).Insert(iPos, new string(Value, 1));
+
+        }
+        
+        internal static string XGetNodeValue(TElXMLDOMNode Node)
+        {
+            
+            string result;
+            // For an element (NodeType 1) the text is collected from its content; for other nodes
+            // NodeValue is returned as is.
+            if (Node.NodeType == 1)
+            {
+                result = SBXMLUtils.__Global.GetTextFromXMLElement(Node as TElXMLDOMElement);
+                
+            }
+            else
+                result = Node.NodeValue;
+
+            return result;
+		}
+	}
+    
+    public class Unit: __Global
+	{
+	}
+}

@@ -1,0 +1,25 @@
+using SBBaseClasses;
+using SBBoxedTypes;
+using SBCustomCertStorage;
+using SBHashtable;
+using SBINIUtils;
+using SBLDAPUtils;
+using SBLists;
+using SBPDF;
+using SBPDFCore;
+using SBPointers;
+using SBRandom;
+using SBSMIME;
+using SBStrUtils;
+using SBTypes;
+using SBUtils;
+using SBX509;
+using SBXMLConsts;
+using SBXMLCore;
+using SBXMLSAMLCore;
+using SBXMLSig;
+using SBXMLUtils;
+using SBDumper;
+
+namespace SBXMLSAMLProtocol {
+}

@@ -1,0 +1,11 @@
+using SBXML;
+using SBXMLDefs;
+using SBXMLCore;
+
+namespace SBXMLSOAPCore
+{
+	/* Unit SBXMLSOAP */
+	public class Unit : __Global
+	{
+	}
+}

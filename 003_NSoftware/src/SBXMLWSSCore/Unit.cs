@@ -1,0 +1,9 @@
+namespace SBXMLWSSCore
+{
+	/// <summary>
+	/// Empty type deriving from __Global.
+	/// </summary>
+	public class Unit : __Global
+	{
+	}
+}

@@ -1,0 +1,118 @@
+using System;
+
+namespace csCP853
+{
+	/// <summary>
+	/// Charset descriptor for code page 853; conversion behaviour comes from TPlASCII, this class
+	/// only supplies names and registration.
+	/// </summary>
+	public class TPlCP853 : SBChSConvBase.TPlASCII
+	{
+		/// <summary>
+		/// Touching the type registers it once; __Global.Initialize registers the same instance
+		/// again, so the registry sees it twice if both run.
+		/// </summary>
+		static TPlCP853()
+		{
+			SBChSConvBase.__Global.RegisterCharset(TPlCP853.MetaClass.Instance);
+		}
+
+		/// <summary>
+		/// Comma-separated alias list with no spaces; each entry is a separate lookup name.
+		/// </summary>
+		protected internal override string GetAliases()
+		{
+		string result;
+		result = "ibm853,ibm-853,dos-853,cp853,853";
+		return result;
+		}
+
+		public override string GetCategory()
+		{
+		string result;
+		result = "Central European";
+		return result;
+		}
+
+		public override string GetDescription()
+		{
+		string result;
+		result = __Global.SCP853;
+		return result;
+		}
+
+		public override string GetClassNameStr()
+		{
+		string result;
+		result = "TPlCP853";
+		return result;
+		}
+
+		public override SBChSConvBase.TPlCharset.MetaClass GetMetaClass()
+		{
+		SBChSConvBase.TPlCharset.MetaClass result;
+		result = csCP853.TPlCP853.MetaClass.Instance;
+		return result;
+		}
+
+		/// <summary>
+		/// Singleton factory; the protected constructor keeps Instance the only copy, so
+		/// registration and GetMetaClass share one object.
+		/// </summary>
+		public class MetaClass : SBChSConvBase.TPlASCII.MetaClass
+		{
+			public static readonly csCP853.TPlCP853.MetaClass Instance = new csCP853.TPlCP853.MetaClass();
+
+			protected MetaClass()
+			{
+			}
+
+			public override Type ActualType()
+			{
+			Type result;
+			result = typeof(TPlCP853);
+			return result;
+			}
+
+			public override object @new()
+			{
+			csCP853.TPlCP853 result;
+			result = new TPlCP853();
+			return result;
+			}
+		}
+
+	}
+	public static class __Global
+	{
+		internal const string SCP853 = "DOS Multilingual Latin (IBM-853)";
+
+		/// <summary>
+		/// Guarded by bIsInit with no lock, so two threads calling at once can both register.
+		/// </summary>
+		public static void Initialize()
+		{
+			if (!bIsInit)
+			{
+				InternalInitialize();
+				bIsInit = true;
+			}
+		}
+
+
+		internal static bool bIsInit = false;
+
+		internal static void InternalInitialize()
+		{
+			SBChSConvBase.__Global.RegisterCharset(csCP853.TPlCP853.MetaClass.Instance);
+		}
+
+		/// <summary>
+		/// Does not reset bIsInit, so a later Initialize will not register again.
+		/// </summary>
+		internal static void InternalFinalize()
+		{
+			SBChSConvBase.__Global.UnregisterCharset(csCP853.TPlCP853.MetaClass.Instance);
+		}
+	}
+}

@@ -1,0 +1,118 @@
+using System;
+
+namespace csCP857
+{
+	/// <summary>
+	/// Charset descriptor for code page 857; conversion behaviour comes from TPlASCII, this class
+	/// only supplies names and registration.
+	/// </summary>
+	public class TPlCP857 : SBChSConvBase.TPlASCII
+	{
+		/// <summary>
+		/// Touching the type registers it once; __Global.Initialize registers the same instance
+		/// again, so the registry sees it twice if both run.
+		/// </summary>
+		static TPlCP857()
+		{
+			SBChSConvBase.__Global.RegisterCharset(TPlCP857.MetaClass.Instance);
+		}
+
+		/// <summary>
+		/// Comma-separated alias list with no spaces; each entry is a separate lookup name.
+		/// </summary>
+		protected internal override string GetAliases()
+		{
+		string result;
+		result = "ibm857,ibm-857,cp857,857,csIBM857";
+		return result;
+		}
+
+		public override string GetCategory()
+		{
+		string result;
+		result = "South European";
+		return result;
+		}
+
+		public override string GetDescription()
+		{
+		string result;
+		result = __Global.SCP857;
+		return result;
+		}
+
+		public override string GetClassNameStr()
+		{
+		string result;
+		result = "TPlCP857";
+		return result;
+		}
+
+		public override SBChSConvBase.TPlCharset.MetaClass GetMetaClass()
+		{
+		SBChSConvBase.TPlCharset.MetaClass result;
+		result = csCP857.TPlCP857.MetaClass.Instance;
+		return result;
+		}
+
+		/// <summary>
+		/// Singleton factory; the protected constructor keeps Instance the only copy, so
+		/// registration and GetMetaClass share one object.
+		/// </summary>
+		public class MetaClass : SBChSConvBase.TPlASCII.MetaClass
+		{
+			public static readonly csCP857.TPlCP857.MetaClass Instance = new csCP857.TPlCP857.MetaClass();
+
+			protected MetaClass()
+			{
+			}
+
+			public override Type ActualType()
+			{
+			Type result;
+			result = typeof(TPlCP857);
+			return result;
+			}
+
+			public override object @new()
+			{
+			csCP857.TPlCP857 result;
+			result = new TPlCP857();
+			return result;
+			}
+		}
+
+	}
+	public static class __Global
+	{
+		internal const string SCP857 = "Turkish (IBM-857)";
+
+		/// <summary>
+		/// Guarded by bIsInit with no lock, so two threads calling at once can both register.
+		/// </summary>
+		public static void Initialize()
+		{
+			if (!bIsInit)
+			{
+				InternalInitialize();
+				bIsInit = true;
+			}
+		}
+
+
+		internal static bool bIsInit = false;
+
+		internal static void InternalInitialize()
+		{
+			SBChSConvBase.__Global.RegisterCharset(csCP857.TPlCP857.MetaClass.Instance);
+		}
+
+		/// <summary>
+		/// Does not reset bIsInit, so a later Initialize will not register again.
+		/// </summary>
+		internal static void InternalFinalize()
+		{
+			SBChSConvBase.__Global.UnregisterCharset(csCP857.TPlCP857.MetaClass.Instance);
+		}
+	}
+}

@@ -1,0 +1,111 @@
+#region Using directives
+
+using System;
+
+using SBConstants;
+using SBUtils;
+
+using SBChSConvBase;
+
+#endregion
+
+#region Package csMacRoman
+
+namespace csMacRoman
+{
+/// <summary>
+/// *  Basic character set description.
+/// </summary>
+public class TPlMacRoman: SBChSConvBase.TPlASCII
+{
+	public new class MetaClass: SBChSConvBase.TPlASCII.MetaClass
+	{
+	    protected MetaClass()
+	    { }
+	    /// <summary>
+	    /// This single shared descriptor is what both registration and unregistration pass, so they
+	    /// must keep using Instance.
+	    /// </summary>
+	    public static readonly MetaClass Instance = new MetaClass();
+	    
+	    public override System.Type ActualType()
+	    { return typeof(TPlMacRoman); }
+
+		public override Object @new()
+		{ return new TPlMacRoman();}
+	}
+
+	/// <summary>
+	/// Runs on first use of the type, so touching the class registers it even without Initialize.
+	/// </summary>
+	static TPlMacRoman() {
+		SBChSConvBase.__Global.RegisterCharset(TPlMacRoman.MetaClass.Instance);
+	}
+	
+	protected internal override String GetAliases()
+	{
+		// Comma-separated with no spaces; every entry, numeric ones included, is a lookup name.
+		String result; result = "macintosh,x-mac-roman,csMacintosh,mac,macroman,applemac,10000";
+		return result;
+	}
+	
+	public override String GetCategory()
+	{
+		String result; result = "Western European";
+		return result;
+	}
+	
+	public override String GetDescription()
+	{
+		String result; result = "Roman (Mac)";
+		return result;
+	}
+	
+	public override string GetClassNameStr()
+	{
+		String result; result = "TPlMacRoman";
+		return result;
+	}
+
+	public override SBChSConvBase.TPlCharset.MetaClass GetMetaClass()
+	{ return MetaClass.Instance; }
+}
+}
+#endregion
+
+#region Package csMacRoman Initialization 
+
+namespace csMacRoman
+{
+public static class __Global
+{
+    internal const String SMacRoman = "Roman (Mac)";
+
+public static void Initialize()
+{
+  // The guard allows one registration per call chain; the flag is set only after
+  // InternalInitialize returns, so a throw leaves it false.
+  if (!bIsInit)
+  {
+    InternalInitialize();
+    bIsInit = true;
+  }
+}
+
+	internal static bool bIsInit = false;
+    
+    internal static void InternalInitialize()
+    {
+    	// RegisterCharset
+		SBChSConvBase.__Global.RegisterCharset(TPlMacRoman.MetaClass.Instance);
+    }
+    
+    internal static void InternalFinalize()
+    {
+    	// UnregisterCharset
+		SBChSConvBase.__Global.UnregisterCharset(TPlMacRoman.MetaClass.Instance);
+	}
+
+}
+}
+#endregion

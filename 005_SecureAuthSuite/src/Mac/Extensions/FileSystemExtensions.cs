@@ -1,0 +1,24 @@
+using System;
+using System.IO;
+using Xamarin.Essentials;
+using Environment = System.Environment;
+
+namespace Secure.Auth.Suite.Mac.Extensions {
+    public static class FileSystemExtensions {
+        /// <summary>
+        /// Resolves to Library/Application Support/&lt;app name&gt; under the Personal folder. The
+        /// log folder and file hang off this path.
+        /// </summary>
+        internal static string GetAppDir() {
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Library", "Application Support", AppInfo.Name);
+        }
+
+        internal static string GetLogDir() {
+            return Path.Combine(GetAppDir(), "logs");
+        }
+
+        internal static string GetLogFilePath() {
+            return Path.Combine(GetLogDir(), "sas.log");
+        }
+    }
+}
