@@ -27,7 +27,7 @@ namespace IRP
         private readonly List<System.Net.IPEndPoint> _ep;
         private readonly string _domain;
         private readonly ITrustValidation _trustValidation;
-        private TcpClient _tcpClient;
+        private Net.TcpClient _tcpClient;
         private X509Certificate2 _keaCert;
 
 
@@ -885,7 +885,7 @@ namespace IRP
         {
             // A new TcpClient is created each time without disposing the previous one. Connect
             // tries the endpoints in list order.
-            _tcpClient = new TcpClient(_ep)
+            _tcpClient = new Net.TcpClient(_ep)
             {
                 VerifyPeerCert = true,
                 TrustValidation = _trustValidation

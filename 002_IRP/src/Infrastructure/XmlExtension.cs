@@ -80,9 +80,8 @@ namespace IRP.Infrastructure
             }
 
             reader.ReadStartElement();
-            // Stops at the first non-element node. Whitespace between child elements would end the
-            // loop early unless the reader ignores whitespace.
-            while (reader.NodeType == XmlNodeType.Element)
+            // Stops at the first non-element node; whitespace between child elements is skipped.
+            while (reader.MoveToContent() == XmlNodeType.Element)
             {
                 string key = XmlConvert.DecodeName(reader.Name);
                 string strValue;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using DnsClient.Protocol;
 using DnsClient;
+using System.Linq;
 using IRP.Common.Enumerator;
 using System.Net;
 using System;

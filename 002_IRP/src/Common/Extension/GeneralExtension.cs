@@ -57,7 +57,7 @@ namespace IRP.Common.Extension
             {
                 // A field with a DescriptionAttribute is matched only by that description, never
                 // by its name.
-                if (Attribute.GetCustomAttribute(field, typeof(DescriptionAttribute)) is DescriptionAttribute attribute)
+                if (System.Attribute.GetCustomAttribute(field, typeof(DescriptionAttribute)) is DescriptionAttribute attribute)
                 {
                     if (attribute.Description == description)
                         return (T)field.GetValue(null);

@@ -144,9 +144,9 @@ namespace IRP.Common.Extension
                         throw new ObjectNotFoundException(Resources.ErrNodeNotFound, res.FailureInfo);
                     if (errMsg.ToLower().Contains("blocked from performing this action"))
                         throw new UnauthorizedActionException(Resources.ErrDeviceBlocked, res.FailureInfo);
-                    throw new IrpException(Resources.ErrUpdateNodeFailed, res.FailureInfo);
+                    throw new IrpException(Resources.ErrRegNodeFailed, res.FailureInfo);
                 default:
-                    throw new IrpException(Resources.ErrUpdateNodeFailed, res.FailureInfo);
+                    throw new IrpException(Resources.ErrRegNodeFailed, res.FailureInfo);
             }
         }
 
@@ -175,9 +175,9 @@ namespace IRP.Common.Extension
                         throw new LicenseException(Resources.ErrUserNoValidLicense, res.FailureInfo);
                     else if (errMsg.ToLower().Contains("already registered"))
                         throw new DuplicateObjectException(Resources.ErrDuplicateDevice, res.FailureInfo);
-                    throw new IrpException(Resources.ErrRegNodeFailed, res.FailureInfo);
+                    throw new IrpException(Resources.ErrUpdateNodeFailed, res.FailureInfo);
                 default:
-                    throw new IrpException(Resources.ErrRegNodeFailed, res.FailureInfo);
+                    throw new IrpException(Resources.ErrUpdateNodeFailed, res.FailureInfo);
             }
         }
 

@@ -98,7 +98,9 @@ namespace IRP.Message.Base
                 throw new Exception("Internal protocol failure.");
             }
 
-            if (Version != response.Version)
+            // V1_3 and V1_3_Short share the wire text "1.3", which always reads back as V1_3.
+            if (Version != response.Version &&
+                !(Version == ProtocolVersion.V1_3_Short && response.Version == ProtocolVersion.V1_3))
             {
                 throw new Exception($"Server version mismatch: {response.Version}.");
             }

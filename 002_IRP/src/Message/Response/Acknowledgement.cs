@@ -1,13 +1,13 @@
 using System;
 using System.Xml.Serialization;
 using IRP.Message.Base;
-using Interface = IRP.Infrastructure.MessageTypes.Default;
+using Interface = IRP.Infrastructure.MessageTypes;
 using ProtocolVersion = IRP.Common.Enumerator.ProtocolVersion;
 
 namespace IRP.Message.Response
 {
     [XmlRoot(ElementName = "Message", Namespace = "")]
-    public class Acknowledgement : Response
+    public class Acknowledgement : Base.Response
     {
         [XmlElement(ElementName = "Creation_Time")]
         public string Creation_Time_Ele
@@ -32,7 +32,7 @@ namespace IRP.Message.Response
 
         public bool ShouldSerializeUserId()
         {
-            return Version == ProtocolVersion.V1_2 && MessageRequestType == Interface.Upa;
+            return Version == ProtocolVersion.V1_2 && MessageRequestType == Interface.Default.Upa;
         }
     }
 }

@@ -5,7 +5,7 @@ using System.Xml.Serialization;
 
 namespace IRP.Message.Response
 {
-    using IRP.Infrastructure.Extensions;
+    using IRP.Infrastructure;
     using IRP.Message.Base;
     using Item = IRP.Common.Enumerator.ArchiveItemChoice;
 

@@ -3,7 +3,7 @@ using System.Xml.Serialization;
 
 namespace IRP.Message.Response
 {
-    using IRP.Infrastructure.Extensions;
+    using IRP.Infrastructure;
     using IRP.Message.Base;
 
     [XmlRoot(ElementName = "Message", Namespace = "")]

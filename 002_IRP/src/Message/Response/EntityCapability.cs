@@ -4,7 +4,7 @@ namespace IRP.Message.Response
 {
     using IRP.Common.Enumerator;
     using IRP.Common.Interface;
-    using IRP.Infrastructure.Extensions;
+    using IRP.Infrastructure;
     using IRP.Message.Base;
 
     [XmlRoot(ElementName = "Message", Namespace = "")]

@@ -1,5 +1,5 @@
 using ProtocolVersion = IRP.Common.Enumerator.ProtocolVersion;
-using IRP.Infrastructure.MessageTypes;
+using static IRP.Infrastructure.MessageTypes;
 using System;
 using System.Linq;
 using System.Xml.Serialization;
@@ -8,7 +8,7 @@ namespace IRP.Message.Response
 {
     using IRP.Common.Enumerator;
     using IRP.Common.Interface;
-    using IRP.Infrastructure.Extensions;
+    using IRP.Infrastructure;
     using IRP.Message.Base;
     using Item = Common.Enumerator.ArchiveItemChoice;
 

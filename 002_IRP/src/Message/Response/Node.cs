@@ -9,7 +9,6 @@ namespace IRP.Message.Response
     using IRP.Common.Extension;
     using IRP.Common.Interface;
     using IRP.Infrastructure;
-    using IRP.Infrastructure.Extensions;
     using IRP.Message.Base;
     using Item = IRP.Common.Enumerator.ArchiveItemChoice;
 

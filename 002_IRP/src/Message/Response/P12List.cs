@@ -7,7 +7,7 @@ namespace IRP.Message.Response
 {
     using IRP.Common.Enumerator;
     using IRP.Common.Interface;
-    using IRP.Infrastructure.Extensions;
+    using IRP.Infrastructure;
     using IRP.Message.Base;
     using Item = IRP.Common.Enumerator.ArchiveItemChoice;
 

@@ -5,7 +5,7 @@ namespace IRP.Message.Response
 {
     using IRP.Common.Enumerator;
     using IRP.Common.Interface;
-    using IRP.Infrastructure.Extensions;
+    using IRP.Infrastructure;
     using IRP.Message.Base;
     using Item = Common.Enumerator.ArchiveItemChoice;
 
