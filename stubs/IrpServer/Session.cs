@@ -57,8 +57,9 @@ namespace IrpServer
                 {
                     reply = new Reply { Status = e.Status, Failure = e.Message, RetryAfter = e.RetryAfter };
                 }
-                catch (Exception e) when (e is CryptographicException || e is FormatException || e is ArgumentException || e is InvalidOperationException)
+                catch (Exception e)
                 {
+                    // Anything unforeseen is still answered, so the client never sees a dropped connection.
                     reply = new Reply { Status = Status.Internal, Failure = e.Message };
                 }
                 string replyType = (req.Msg == Msg.Unknown ? null : Wire.ReplyName(req.Msg, req.Dialect)) ?? Wire.AckName(req.Dialect);
