@@ -59,10 +59,9 @@ IRP_SERVER_OIDC_ADDITIONAL_ISSUERS. Arguments win over the environment.";
                 string name = args[i].Substring(2);
                 if (name == "auto-approve") { s.AutoApprove = true; continue; }
                 if (name == "quiet") { s.Quiet = true; continue; }
-                if (i + 1 >= args.Length)
-                    throw new ArgumentException("Missing value for " + args[i]);
-                if (!s.Apply(name, args[++i]))
-                    throw new ArgumentException("Unknown argument: " + args[i - 1]);
+                if (i + 1 >= args.Length || !s.Apply(name, args[i + 1]))
+                    throw new ArgumentException("Unknown argument or missing value: " + args[i]);
+                i++;
             }
             return s;
         }
