@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using Foundation;
 using CoreFoundation;
+using ObjCRuntime;
 
 namespace Secure.Auth.Suite.Mac.LoginHelper
 {

@@ -39,7 +39,7 @@ namespace Secure.Auth.Suite.Mac.LoginHelper
                 NSString path = new NSString(NSBundle.MainBundle.BundlePath).DeleteLastPathComponent().DeleteLastPathComponent().DeleteLastPathComponent().DeleteLastPathComponent();
 
                 // 2. Create a path to the main app
-                string mainAppPath = path + "Contents/MacOS/Secure Authentication Suite";
+                string mainAppPath = path + "/Contents/MacOS/Secure Authentication Suite";
                 Log.NSLog($"[{TAG}]: path found: " + mainAppPath);
 
                 // LaunchApplication returns false when the executable path cannot be opened. The
