@@ -34,10 +34,16 @@ namespace AppKit
         /// <summary>The event being handled (a status item click or a typed click).</summary>
         public NSEvent CurrentEvent { get; internal set; }
 
+        /// <summary>
+        /// Prepares the application; as the app launcher does, the current directory becomes the
+        /// bundle's resources folder (the program's folder outside a bundle).
+        /// </summary>
         public static void Init()
         {
             NativeBridge.Register();
             var _ = SharedApplication;
+            var resources = NSBundle.MainBundle.ResourcePath;
+            Environment.CurrentDirectory = System.IO.Directory.Exists(resources) ? resources : NSBundle.ProgramDirectory;
         }
 
         /// <summary>

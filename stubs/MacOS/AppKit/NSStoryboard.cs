@@ -141,7 +141,7 @@ namespace AppKit
             { "view", typeof(NSView) }, { "customView", typeof(NSView) }, { "clipView", typeof(NSView) },
             { "stackView", typeof(NSView) }, { "visualEffectView", typeof(NSView) }, { "splitView", typeof(NSView) },
             { "tabView", typeof(NSView) }, { "textView", typeof(NSView) }, { "collectionView", typeof(NSView) },
-            { "textField", typeof(NSTextField) }, { "secureTextField", typeof(NSTextField) }, { "searchField", typeof(NSTextField) },
+            { "textField", typeof(NSTextField) }, { "secureTextField", typeof(NSSecureTextField) }, { "searchField", typeof(NSTextField) },
             { "button", typeof(NSButton) }, { "popUpButton", typeof(NSButton) }, { "imageView", typeof(NSImageView) },
             { "box", typeof(NSBox) }, { "scrollView", typeof(NSScrollView) }, { "tableView", typeof(NSTableView) },
             { "outlineView", typeof(NSTableView) }, { "progressIndicator", typeof(NSProgressIndicator) },

@@ -223,6 +223,26 @@ namespace AppKit
         }
     }
 
+    /// <summary>A password field: its text is shown as bullets.</summary>
+    public class NSSecureTextField : NSTextField
+    {
+        public NSSecureTextField()
+        {
+        }
+
+        public NSSecureTextField(IntPtr handle) : base(handle)
+        {
+        }
+
+        internal override string Describe()
+        {
+            var text = $"\"{new string('\u2022', StringValue.Length)}\"";
+            if (StringValue.Length == 0 && !string.IsNullOrEmpty(PlaceholderString))
+                text += $" (placeholder \"{PlaceholderString}\")";
+            return (OutletName != null ? OutletName + ": " : "") + text + State;
+        }
+    }
+
     public class NSButton : NSControl
     {
         public NSButton()

@@ -13,7 +13,10 @@ namespace Security
     public enum SecStatusCode
     {
         Success = 0,
+        IO = -36,
         Param = -50,
+        NotAvailable = -25291,
+        ReadOnly = -25292,
         AuthFailed = -25293,
         DuplicateItem = -25299,
         ItemNotFound = -25300,
@@ -93,7 +96,10 @@ namespace Security
                 result = SecStatusCode.Param;
                 return null;
             }
-            var item = Keychain.Load().FirstOrDefault(i => i.Matches(query));
+            var items = Keychain.Load(out result);
+            if (items == null)
+                return null;
+            var item = items.FirstOrDefault(i => i.Matches(query));
             if (item == null)
             {
                 result = SecStatusCode.ItemNotFound;
@@ -165,32 +171,65 @@ namespace Security
 
         static string FilePath => Path.Combine(AppKit.StandInHome.Path, "keychain.json");
 
-        internal static List<Item> Load()
+        internal static List<Item> Load(out SecStatusCode status)
         {
             lock (sync)
             {
-                using (Lock())
-                    return Read();
+                try
+                {
+                    using (Lock())
+                    {
+                        status = SecStatusCode.Success;
+                        return Read();
+                    }
+                }
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is JsonException)
+                {
+                    status = Status(ex, SecStatusCode.NotAvailable);
+                    return null;
+                }
             }
+        }
+
+        /// <summary>An unreadable or unwritable keychain file gives a status, as the keychain services do.</summary>
+        static SecStatusCode Status(Exception ex, SecStatusCode accessDenied)
+        {
+            if (ex is JsonException)
+                return SecStatusCode.Decode;
+            if (ex is UnauthorizedAccessException)
+                return accessDenied;
+            return SecStatusCode.IO;
         }
 
         internal static SecStatusCode Update(Func<List<Item>, SecStatusCode> change)
         {
             lock (sync)
             {
-                using (Lock())
+                try
                 {
-                    var items = Read();
-                    var status = change(items);
-                    if (status == SecStatusCode.Success)
-                    {
-                        var tmp = FilePath + ".tmp";
-                        File.WriteAllText(tmp, JsonSerializer.Serialize(items, new JsonSerializerOptions { WriteIndented = true }));
-                        File.SetUnixFileMode(tmp, UnixFileMode.UserRead | UnixFileMode.UserWrite);
-                        File.Move(tmp, FilePath, true);
-                    }
-                    return status;
+                    return Change(change);
                 }
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is JsonException)
+                {
+                    return Status(ex, SecStatusCode.ReadOnly);
+                }
+            }
+        }
+
+        static SecStatusCode Change(Func<List<Item>, SecStatusCode> change)
+        {
+            using (Lock())
+            {
+                var items = Read();
+                var status = change(items);
+                if (status == SecStatusCode.Success)
+                {
+                    var tmp = FilePath + ".tmp";
+                    File.WriteAllText(tmp, JsonSerializer.Serialize(items, new JsonSerializerOptions { WriteIndented = true }));
+                    File.SetUnixFileMode(tmp, UnixFileMode.UserRead | UnixFileMode.UserWrite);
+                    File.Move(tmp, FilePath, true);
+                }
+                return status;
             }
         }
 
