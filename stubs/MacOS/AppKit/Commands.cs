@@ -335,15 +335,12 @@ namespace AppKit
         /// <summary>
         /// Clicks a button (outlet name) of a visible screen, or calls an [Action]/[Export] method
         /// (selector, with or without ':') of the innermost visible screen that has it. A hidden or
-        /// disabled button cannot be clicked.
+        /// disabled button cannot be clicked, nor anything while an alert is open.
         /// </summary>
         static void Click(string name)
         {
-            if (Screen.TopAlert != null && Screen.TopAlert.SheetParent == null)
-            {
-                Screen.Print("an alert is open: answer it first (alert <n>)");
+            if (AlertOpen())
                 return;
-            }
             var outlet = Screen.FindOutlet(name) as NSControl;
             if (outlet != null)
             {
@@ -399,8 +396,19 @@ namespace AppKit
             return null;
         }
 
+        /// <summary>An open alert (modal, or a sheet on the app's window) takes the clicks and keys.</summary>
+        static bool AlertOpen()
+        {
+            if (Screen.TopAlert == null)
+                return false;
+            Screen.Print("an alert is open: answer it first (alert <n>)");
+            return true;
+        }
+
         static void Type(string arg)
         {
+            if (AlertOpen())
+                return;
             var parts = arg.Split(new[] { ' ' }, 2);
             var field = Screen.FindOutlet(parts[0]) as NSTextField;
             if (field == null)
