@@ -40,6 +40,9 @@ namespace ObjCRuntime
                 registered = true;
             }
             AssemblyLoadContext.Default.ResolvingUnmanagedDll += Resolve;
+            var own = AssemblyLoadContext.GetLoadContext(typeof(NativeBridge).Assembly);
+            if (own != null && own != AssemblyLoadContext.Default)
+                own.ResolvingUnmanagedDll += Resolve;
         }
 
         static IntPtr Resolve(Assembly assembly, string name)
