@@ -278,7 +278,7 @@ namespace SBUtils
 		/// <summary>Reads hex digits of S (others are skipped) into Buffer; Size gets the byte count (0 when the digits are odd in number).</summary>
 		public static void StringToBinary(string S, ref byte[] Buffer, ref int Size)
 		{
-			string hex = FilterHexChars(S ?? "");
+			string hex = HexDigitsOf(S ?? "");
 			if (hex.Length % 2 != 0)
 			{
 				Size = 0;
@@ -287,8 +287,16 @@ namespace SBUtils
 			int n = hex.Length / 2;
 			if (Buffer == null || Buffer.Length < n) Buffer = new byte[n];
 			for (int i = 0; i < n; i++)
-				Buffer[i] = (byte)((HexCharToByte(hex[2 * i]) << 4) | HexCharToByte(hex[2 * i + 1]));
+				Buffer[i] = Convert.ToByte(hex.Substring(2 * i, 2), 16);
 			Size = n;
+		}
+
+		static string HexDigitsOf(string S)
+		{
+			StringBuilder sb = new StringBuilder(S.Length);
+			foreach (char c in S)
+				if ((c >= '0' && c <= '9') || (c >= 'a' && c <= 'f') || (c >= 'A' && c <= 'F')) sb.Append(c);
+			return sb.ToString();
 		}
 
 		/// <summary>Hex text split in groups: every byte's two digits followed by Separator, the last one without.</summary>
@@ -534,7 +542,7 @@ namespace SBUtils
 		/// <summary>Reads a digest from its hex text; false when the text is not 40 hex digits.</summary>
 		public static bool StrToDigest160(string S, ref TMessageDigest160 Digest)
 		{
-			string hex = FilterHexChars(S ?? "");
+			string hex = HexDigitsOf(S ?? "");
 			if (hex.Length != 40) return false;
 			byte[] b = null; int n = 0;
 			StringToBinary(hex, ref b, ref n);
