@@ -34,6 +34,11 @@ namespace SBBaseClasses {
 		/// <summary>
 		/// This overload never sets FSupplErrorCode, so SupplErrorCode reads 0.
 		/// </summary>
+		/// <summary>With AInsertErrorCodeToMessage the message ends with the error code.</summary>
+		public ESecureBlackboxError(int AErrorCode, string AMessage, bool AInsertErrorCodeToMessage) : base(AInsertErrorCodeToMessage ? AMessage + " (error code " + AErrorCode.ToString() + ")" : AMessage) {
+			FErrorCode = AErrorCode;
+		}
+
 		public ESecureBlackboxError(int AErrorCode, string AMessage, Exception InnerException) : base(AMessage, InnerException) {
 			FErrorCode = AErrorCode;
 			FInnerException = InnerException;

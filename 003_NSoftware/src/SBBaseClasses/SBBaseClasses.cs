@@ -41,6 +41,7 @@ namespace SBBaseClasses
         tdStdErr,
         tdStdOut,
         tdFile,
-        tdNone
+        tdNone,
+        tdProc
     }
 }

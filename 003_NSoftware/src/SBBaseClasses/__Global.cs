@@ -4,7 +4,7 @@ using SBDumper;
 using SBUtils;
 namespace SBBaseClasses
 {
-    public static class __Global
+    public static partial class __Global
     {
         public const TSBTraceDestination tdDefault = TSBTraceDestination.tdDefault;
         public const TSBTraceDestination tdDebug = TSBTraceDestination.tdDebug;
