@@ -168,6 +168,7 @@ namespace SBASN1Tree
         tpaContinue = 0,
         tpaSkip = 1,
         tpaTerminate = 2,
+        tpaAbort = tpaTerminate,
     }
 
     /// <summary>

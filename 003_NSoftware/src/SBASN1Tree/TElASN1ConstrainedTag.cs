@@ -11,7 +11,7 @@ using SBUtils;
 
 namespace SBASN1Tree
 {
-    public class TElASN1ConstrainedTag : TElASN1CustomTag
+    public partial class TElASN1ConstrainedTag : TElASN1CustomTag
     {
         protected internal ArrayList FList;
         protected internal ArrayList FStack;
@@ -116,7 +116,7 @@ namespace SBASN1Tree
 
         /// <summary>
         /// Parses a child's content directly out of the root tag's buffer without copying it.
-        /// Offset is where the content starts in FRootTag.FBuffer and Size caps how much the parser
+        /// Offset is where the content starts in ((TElASN1ConstrainedTag)FRootTag).FBuffer and Size caps how much the parser
         /// may consume.
         /// </summary>
         protected internal bool LoadFromRootBuffer(long Offset, long Size)
@@ -157,7 +157,7 @@ namespace SBASN1Tree
                 Parser.AsyncDataMode = FReadOnly;
 
                 FCurrBufferIndex = 0;
-                // FCurrBufferIndex counts from Offset, so reads come from FRootTag.FBuffer at
+                // FCurrBufferIndex counts from Offset, so reads come from ((TElASN1ConstrainedTag)FRootTag).FBuffer at
                 // FRootBufferOffset + FCurrBufferIndex.
                 FRootBufferOffset = Offset;
 
@@ -332,7 +332,7 @@ namespace SBASN1Tree
             if (Size > MaxRead)
                 Size = MaxRead;
 
-            SBUtils.__Global.SBMove(FRootTag.FBuffer, (int)(FRootBufferOffset + FCurrBufferIndex), Buffer, 0, Size);
+            SBUtils.__Global.SBMove(((TElASN1ConstrainedTag)FRootTag).FBuffer, (int)(FRootBufferOffset + FCurrBufferIndex), Buffer, 0, Size);
             FCurrBufferIndex += Size;
 
             if ((FSingleLoad && FDataProcessed) && FSizeLeft > 0)
@@ -388,7 +388,7 @@ namespace SBASN1Tree
             // measured in this tag's own FBuffer.
             if (!FCopyBuffers)
             {
-                Count = SBUtils.__Global.Min(((FRootTag.FBuffer!=null?((Array)FRootTag.FBuffer).LongLength:0)) - FCurrBufferIndex - FRootBufferOffset, Count);
+                Count = SBUtils.__Global.Min(((((TElASN1ConstrainedTag)FRootTag).FBuffer!=null?((Array)((TElASN1ConstrainedTag)FRootTag).FBuffer).LongLength:0)) - FCurrBufferIndex - FRootBufferOffset, Count);
             }
             else
             {

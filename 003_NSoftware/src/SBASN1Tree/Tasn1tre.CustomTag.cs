@@ -165,34 +165,7 @@ namespace SBASN1Tree {
 		
 		public virtual void SaveToStream(System.IO.Stream Stream) {}
 		
-		public static implicit operator TElASN1SimpleTag(TElASN1CustomTag Value)
-		{
-			if (Value == null)
-			{
-				// This inner check can never be true because Value is null here, so a null input
-				// always yields null.
-				if ((Value) != null && SBASN1Tree.__Global.G_StrictTypeChecksEnabled)
-				{
-					throw(new EElASN1Error("Invalid ASN.1 record: constrained tag expected, simple found"));
-				}
-				return null;
-			}
-			// A non-null tag of the wrong subclass throws InvalidCastException from this cast.
-			return (TElASN1SimpleTag)(object)Value;
-		}
-
-		public static implicit operator TElASN1ConstrainedTag(TElASN1CustomTag Value)
-		{
-			if (Value == null)
-			{
-				if ((Value) != null && SBASN1Tree.__Global.G_StrictTypeChecksEnabled)
-				{
-					throw(new EElASN1Error("Invalid ASN.1 record: simple tag expected, constrained found"));
-				}
-				return null;
-			}
-			return (TElASN1ConstrainedTag)(object)Value;
-		}
+		// Conversions to the derived tag classes are plain casts (C# allows no user-defined conversion to a derived type).
 	}
 
 	public partial class TElASN1CustomTag {

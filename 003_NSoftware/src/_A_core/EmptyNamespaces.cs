@@ -1,6 +1,6 @@
 // Namespaces the files name in using directives: declared empty here so the directives resolve while the files
 // declaring them are not yet built (and for good where nothing declares them).
-// Left out: names only used in usings that are also type or alias names elsewhere (a namespace of that name would hide them).
+// Left out: names only used in usings that are also type names, or file-level alias names (a namespace of that name would clash).
 namespace Base { }
 namespace BytesIO { }
 namespace DevClr { }
@@ -144,9 +144,11 @@ namespace SBArchiveUtils { }
 namespace SBArgon2 { }
 namespace SBArmor { }
 namespace SBArmoredData { }
+namespace SBArray { }
 namespace SBArrayBuffer { }
 namespace SBArrayBuilder { }
 namespace SBArrayList { }
+namespace SBArrayUtils { }
 namespace SBAsn1 { }
 namespace SBAsn1Tree { }
 namespace SBAsnUtils { }
@@ -242,6 +244,7 @@ namespace SBBinaryTreeUtils { }
 namespace SBBinaryWriter { }
 namespace SBBindingUtils { }
 namespace SBBitArrays { }
+namespace SBBitConverter { }
 namespace SBBits { }
 namespace SBBlackBoxCAPI { }
 namespace SBBlackBoxCAPIBase { }
@@ -534,6 +537,7 @@ namespace SBConstantTime { }
 namespace SBConstants { }
 namespace SBConstantsEx { }
 namespace SBConstantsNET { }
+namespace SBConsts { }
 namespace SBControl { }
 namespace SBConversion { }
 namespace SBConvert { }
@@ -1317,6 +1321,7 @@ namespace SBKDFIntf { }
 namespace SBKDFKeyContainer { }
 namespace SBKDFUtils { }
 namespace SBKI { }
+namespace SBKMIP { }
 namespace SBKMIPAdmin { }
 namespace SBKMIPAttributes { }
 namespace SBKMIPAttributesFactory { }
@@ -1537,6 +1542,8 @@ namespace SBMailReceiver { }
 namespace SBMailSender { }
 namespace SBMarvin32Random { }
 namespace SBMath { }
+namespace SBMath.Pkcs10 { }
+namespace SBMath.Pkcs12 { }
 namespace SBMathUtils { }
 namespace SBMediaConverter { }
 namespace SBMem { }
@@ -2191,6 +2198,7 @@ namespace SBSAFEBags { }
 namespace SBSAML { }
 namespace SBSAMLArtifact { }
 namespace SBSAMLBind { }
+namespace SBSAMLCommon { }
 namespace SBSAMLCore { }
 namespace SBSAMLIdPBind { }
 namespace SBSAMLIdPProtocol { }
@@ -2897,6 +2905,7 @@ namespace SBUtilityFunctions { }
 namespace SBUtilityObjects { }
 namespace SBUtils { }
 namespace SBUtilsBase { }
+namespace SBUtilsCore { }
 namespace SBUtils_Der2Txt { }
 namespace SBUtils_SingleThreaded_Dummy { }
 namespace SBUtils_X { }

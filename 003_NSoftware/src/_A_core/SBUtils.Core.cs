@@ -26,6 +26,16 @@ namespace SBUtils
 		internal const string SArrayRangeOutOfBounds = "Array range of %d bytes out of bounds (%d available)";
 		internal const string SBufferCannotBeNull = "Buffer cannot be null";
 
+		public static T[] CloneArray<T>(T[] A)
+		{
+			return A == null ? new T[0] : (T[])A.Clone();
+		}
+
+		public static T[] EmptyArray<T>()
+		{
+			return new T[0];
+		}
+
 		/// <summary>Compares two ranges in time independent of where they differ.</summary>
 		static bool IntCompareHashes(byte[] Hash1, int StartIndex1, int Count1, byte[] Hash2, int StartIndex2, int Count2)
 		{
