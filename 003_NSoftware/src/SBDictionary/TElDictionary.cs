@@ -117,9 +117,7 @@ namespace SBDictionary
 				} while (I != stop);
 			}
 			
-			object FEntries_TEMP = FEntries;
-			SBUtils.__Global.SetLength(ref FEntries_TEMP, P);
-			FEntries = (TElDictionaryEntry[])FEntries_TEMP;
+			SBUtils.__Global.SetLength(ref FEntries, P);
 			stop = P - 1;
 			I = 0;
 			if (I <= stop) {
@@ -206,9 +204,7 @@ namespace SBDictionary
 			}
 			int /* integer */ Bucket = default(int);
 			SBUtils.__Global.SetLength(ref FBuckets, NewSize);
-			object FEntries_TEMP = FEntries;
-			SBUtils.__Global.SetLength(ref FEntries_TEMP, NewSize);
-			FEntries = (TElDictionaryEntry[])FEntries_TEMP;
+			SBUtils.__Global.SetLength(ref FEntries, NewSize);
 			int stop = NewSize - 1;
 			I = 0;
 			if (I <= stop) {
@@ -635,9 +631,7 @@ namespace SBDictionary
 			else
 			{
 				SBUtils.__Global.SetLength(ref FBuckets, 0);
-				object FEntries_TEMP = FEntries;
-				SBUtils.__Global.SetLength(ref FEntries_TEMP, 0);
-				FEntries = (TElDictionaryEntry[])FEntries_TEMP;
+				SBUtils.__Global.SetLength(ref FEntries, 0);
 			}
 
 		}
@@ -666,9 +660,7 @@ namespace SBDictionary
 			}
 			
 			SBUtils.__Global.SetLength(ref FBuckets, 0);
-			object FEntries_TEMP = FEntries;
-			SBUtils.__Global.SetLength(ref FEntries_TEMP, 0);
-			FEntries = (TElDictionaryEntry[])FEntries_TEMP;
+			SBUtils.__Global.SetLength(ref FEntries, 0);
 			FCount = 0;
 			base.Destroy();
 		}

@@ -171,7 +171,7 @@ namespace SBDumper
 			bool HasExcludeFilter = false;
 			bool HasIncludeFilter = false;
 			bool Result = false;
-			if (FLevel != TSBDumperDetailLevel.dlNone && Level <= FLevel)
+			if (FLevel != TSBDumperDetailLevel.ddlNone && Level <= FLevel)
 			{
 				HasExcludeFilter = false;
 				HasIncludeFilter = false;
@@ -296,7 +296,7 @@ namespace SBDumper
 						{
 							// Head rotation drops the oldest buffered event to make room for the
 							// new one.
-							if (FRotationMode == TSBDumperRotationMode.drmHeadRotation)
+							if (FRotationMode == TSBDumperRotationMode.drmDeleteOlder)
 							{
 								try
 								{
@@ -309,7 +309,7 @@ namespace SBDumper
 									FEvents.RemoveAt(0);
 								}
 							}
-							else if (FRotationMode == TSBDumperRotationMode.drmTailRotation)
+							else if (FRotationMode == TSBDumperRotationMode.drmKeepOlder)
 							{
 								// Tail rotation drops the entry at the end of the list, which is
 								// the most recently added one.
@@ -338,10 +338,10 @@ namespace SBDumper
 							DoAfterEventRegistered(Evt);
 						}
 
-						// With dfmAfterExceed, the buffer is flushed once it reaches the cap.
+						// With dfmUponReachingMaxCount, the buffer is flushed once it reaches the cap.
 						// Example: with a cap of 100, adding the 100th event triggers Flush.
-						if (FFlushMode == TSBDumperFlushMode.dfmImmediate ||
-							      (FFlushMode == TSBDumperFlushMode.dfmAfterExceed && FMaxEventCount > 0 &&
+						if (FFlushMode == TSBDumperFlushMode.dfmImmediateFlush ||
+							      (FFlushMode == TSBDumperFlushMode.dfmUponReachingMaxCount && FMaxEventCount > 0 &&
 							       FEvents.Count >= FMaxEventCount))
 							Flush();
 					}

@@ -44,6 +44,7 @@ namespace SBEncoding
 		{
 			Tail = null;
 			TailSize = 0;
+			UseExtAlphabet = false;
 		}
 	}
 
@@ -217,6 +218,7 @@ namespace SBEncoding
         {
             Tail = SBUtils.__Global.EmptyArray();
             EncodeRes = "";
+            DecodeRes = null;
             LiberalMode = false;
         }
     }

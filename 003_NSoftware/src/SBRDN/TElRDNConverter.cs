@@ -8,7 +8,7 @@ using SBLists;
 using SBASN1Tree;
 
 namespace SBRDN {
-public class TElRDNConverter : SBBaseClasses.TSBDisposableBase
+public partial class TElRDNConverter : SBBaseClasses.TSBDisposableBase
 {
 	/// <summary>
 	/// FPrefixes[k] is the prefix for FOIDs[k]. The two lists must always stay the same length.

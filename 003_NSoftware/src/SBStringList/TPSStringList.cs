@@ -4,12 +4,7 @@ using SBUtils;
 
 namespace SBStringList
 {
-	public enum TSBTokenizerMode
-	{
-		tAll,
-		tNext,
-		tRest
-	}
+	// TSBTokenizerMode stands in SBCMS/SBCMS.cs (same members and values).
 
 	public static class __Global
 	{

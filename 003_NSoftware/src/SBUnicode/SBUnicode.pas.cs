@@ -1,6 +1,6 @@
 using RemObjects.Elements.System;
 namespace SBUnicode {
-using SBStrUtils = SecureBlackbox.Base.SBStrUtils;
+using SBStrUtils = global::SBStrUtils;
 public class __Global {
   /// <summary>
   /// Installs a Unicode converter as the global string converter; it replaces whatever converter

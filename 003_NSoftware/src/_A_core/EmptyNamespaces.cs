@@ -1,6 +1,6 @@
 // Namespaces the files name in using directives: declared empty here so the directives resolve while the files
 // declaring them are not yet built (and for good where nothing declares them).
-// Left out: names only used in usings that are also type names, or file-level alias names (a namespace of that name would clash).
+// Left out: names whose first part is also a global type name or a file-level alias name (they would clash).
 namespace Base { }
 namespace BytesIO { }
 namespace DevClr { }
@@ -106,6 +106,8 @@ namespace SBAlgIDs { }
 namespace SBAlgReg { }
 namespace SBAlgebraicMath { }
 namespace SBAlgorithm { }
+namespace SBAlgorithm.StatusCodes { }
+namespace SBAlgorithm.StatusInfo { }
 namespace SBAlgorithmDescriptorTable { }
 namespace SBAlgorithmIdentifier { }
 namespace SBAlgorithmIdentifierWrapper { }
@@ -428,6 +430,7 @@ namespace SBCertValidatorUtils { }
 namespace SBCertValidity { }
 namespace SBCertVerifProviderReq { }
 namespace SBCertVerifier { }
+namespace SBCertificate { }
 namespace SBCertificateAttributes { }
 namespace SBCertificateBuilder { }
 namespace SBCertificateChain { }
@@ -770,12 +773,15 @@ namespace SBDataArrayOutputWriter { }
 namespace SBDataBuffer { }
 namespace SBDataBufferingUtils { }
 namespace SBDataCoding { }
+namespace SBDataCoding.Appearance { }
+namespace SBDataCoding.Net { }
 namespace SBDataConvAPI { }
 namespace SBDataConvTypes { }
 namespace SBDataMerger { }
 namespace SBDataStorage { }
 namespace SBDataStorageConst { }
 namespace SBDataStorageConverter { }
+namespace SBDataStorageCore { }
 namespace SBDataStorageEncStreamTable { }
 namespace SBDataStorageEncodings { }
 namespace SBDataStorageFileStream { }
@@ -987,6 +993,7 @@ namespace SBError { }
 namespace SBErrorConsts { }
 namespace SBEventLog { }
 namespace SBEverybodyCertificate { }
+namespace SBException { }
 namespace SBExceptions { }
 namespace SBExprEval { }
 namespace SBExprEvalFm { }
@@ -1109,6 +1116,8 @@ namespace SBHTTPCertRetriever { }
 namespace SBHTTPChallenge { }
 namespace SBHTTPCli { }
 namespace SBHTTPClient { }
+namespace SBHTTPClient.Downloader { }
+namespace SBHTTPClient.Option { }
 namespace SBHTTPClientClasses { }
 namespace SBHTTPClientTransport { }
 namespace SBHTTPClientTunnel { }
@@ -1295,6 +1304,7 @@ namespace SBJSONUI { }
 namespace SBJSONValue { }
 namespace SBJSONWebSignature { }
 namespace SBJWA { }
+namespace SBJWA.Core { }
 namespace SBJWA.JWE { }
 namespace SBJWA.JWK { }
 namespace SBJWA.JWS { }
@@ -2509,6 +2519,7 @@ namespace SBSecondaryResourceCache { }
 namespace SBSecretDecoder { }
 namespace SBSecretKey { }
 namespace SBSecretSharing { }
+namespace SBSecurableDataStorage { }
 namespace SBSecureArray { }
 namespace SBSecureBlackbox { }
 namespace SBSecureBlackbox2 { }
@@ -2709,6 +2720,7 @@ namespace SBSymmetricKeyCryptoProvider { }
 namespace SBSymmetricKeyDecoy { }
 namespace SBSymmetricKeyRecipientInfo { }
 namespace SBSymmetricKeyStorage { }
+namespace SBSynCommon { }
 namespace SBSynchroRecord { }
 namespace SBSynchronization { }
 namespace SBSynchronizedSSLSockets { }
@@ -3269,10 +3281,54 @@ namespace SNTPTypes { }
 namespace SRP { }
 namespace SecureBlackbox { }
 namespace SecureBlackbox.Base { }
+namespace SecureBlackbox.Base.SBArray { }
+namespace SecureBlackbox.Base.SBArrayUtils { }
+namespace SecureBlackbox.Base.SBBaseClasses { }
+namespace SecureBlackbox.Base.SBBinarySearchTrees { }
+namespace SecureBlackbox.Base.SBBitConverter { }
+namespace SecureBlackbox.Base.SBBucket { }
+namespace SecureBlackbox.Base.SBBytes { }
+namespace SecureBlackbox.Base.SBConstants { }
+namespace SecureBlackbox.Base.SBDumper { }
+namespace SecureBlackbox.Base.SBErrorCodes { }
+namespace SecureBlackbox.Base.SBLists { }
+namespace SecureBlackbox.Base.SBPDU { }
+namespace SecureBlackbox.Base.SBPersistentComponents { }
+namespace SecureBlackbox.Base.SBRandom { }
+namespace SecureBlackbox.Base.SBStrUtils { }
+namespace SecureBlackbox.Base.SBStreams { }
+namespace SecureBlackbox.Base.SBTypes { }
+namespace SecureBlackbox.Base.SBUtils { }
+namespace SecureBlackbox.Base.SBUtilsCore { }
+namespace SecureBlackbox.CompoundFile.SBCompoundFileBase { }
+namespace SecureBlackbox.CompoundFile.SBConsts { }
+namespace SecureBlackbox.JSON { }
+namespace SecureBlackbox.Licensing { }
+namespace SecureBlackbox.Licensing.SBLists { }
+namespace SecureBlackbox.Licensing.SBStrUtils { }
+namespace SecureBlackbox.Licensing.SBStringList { }
+namespace SecureBlackbox.Licensing.SBUtils { }
+namespace SecureBlackbox.Licensing.SBX509 { }
+namespace SecureBlackbox.Licensing.SBXMLCore { }
+namespace SecureBlackbox.Licensing.SBXMLSAMLCore { }
+namespace SecureBlackbox.Licensing.SBXMLSAMLURI { }
+namespace SecureBlackbox.Licensing.SBXMLSec { }
+namespace SecureBlackbox.Licensing.SecureBlackboxBase { }
 namespace SecureBlackbox.Log { }
 namespace SecureBlackbox.MessageVerifier { }
 namespace SecureBlackbox.NetStd { }
+namespace SecureBlackbox.OAuthCommon.SBCustomOAuthClient { }
+namespace SecureBlackbox.PKCS11.Base { }
+namespace SecureBlackbox.PKCS11.PublicKeyCrypto { }
 namespace SecureBlackbox.Properties { }
+namespace SecureBlackbox.SBSAMLCommon { }
+namespace SecureBlackbox.SSH { }
+namespace SecureBlackbox.SSH.Common { }
+namespace SecureBlackbox.SSH.KeyStorage { }
+namespace SecureBlackbox.SSH.PubKeyCommon { }
+namespace SecureBlackbox.SSH.SBSSHConstants { }
+namespace SecureBlackbox.SSH.SBSSHUtils { }
+namespace SecureBlackbox.StorageCommon.SBAbstractStorageProvider { }
 namespace SecureBlackbox.TSP { }
 namespace SecureBlackbox.Verify.CAdESVerifier { }
 namespace SecureBlackbox.WebCommon { }
