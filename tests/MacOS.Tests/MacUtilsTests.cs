@@ -71,6 +71,20 @@ namespace MacOS.Tests
             Assert.Throws<ArgumentNullException>(() => utils.ImportPKCS12(NSData.FromArray(new byte[1]), null, false));
         }
 
+        /// <summary>A subclass from another assembly dispatches through objc_msgSendSuper.</summary>
+        class DerivedUtils : MacUtils
+        {
+        }
+
+        [Fact]
+        public void Subclass_ReachesTheNativeMethodsThroughSuper()
+        {
+            var utils = new DerivedUtils();
+
+            Assert.Equal(0, utils.ImportPKCS12(NSData.FromArray(MakePkcs12("pw")), "pw", false));
+            Assert.NotNull(utils.DNSServers);
+        }
+
         [Fact]
         public void DNSServers_AreTheResolversNameServers()
         {
