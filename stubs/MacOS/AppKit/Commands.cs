@@ -15,7 +15,6 @@ namespace AppKit
     {
         static readonly object sync = new object();
         static readonly List<NSPopover> popovers = new List<NSPopover>();
-        static readonly List<NSWindow> windows = new List<NSWindow>();
         static readonly List<NSAlert> alerts = new List<NSAlert>();
         internal static NSMenu OpenMenu;
 
@@ -30,17 +29,15 @@ namespace AppKit
 
         internal static void AddPopover(NSPopover p) { lock (sync) popovers.Add(p); }
         internal static void RemovePopover(NSPopover p) { lock (sync) popovers.Remove(p); }
-        internal static void AddWindow(NSWindow w) { lock (sync) if (!windows.Contains(w)) windows.Add(w); }
-        internal static void RemoveWindow(NSWindow w) { lock (sync) windows.Remove(w); }
         internal static void AddAlert(NSAlert a) { lock (sync) alerts.Add(a); }
         internal static void RemoveAlert(NSAlert a) { lock (sync) alerts.Remove(a); }
         internal static NSAlert TopAlert { get { lock (sync) return alerts.LastOrDefault(); } }
 
-        /// <summary>The root views on screen: open popovers' and windows' content.</summary>
+        /// <summary>The root views on screen: the open popovers' content.</summary>
         internal static List<NSView> Roots()
         {
             lock (sync)
-                return popovers.Select(p => p.Window.ContentView).Concat(windows.Select(w => w.ContentView)).Where(v => v != null).ToList();
+                return popovers.Select(p => p.Window.ContentView).Where(v => v != null).ToList();
         }
 
         /// <summary>The controllers whose views are visible on screen, innermost first.</summary>
@@ -113,7 +110,7 @@ namespace AppKit
             var sb = new StringBuilder("[menu]");
             var i = 1;
             foreach (var item in menu.Items)
-                sb.Append(Environment.NewLine).Append($"  {i++}) {item.Title}{(item.Enabled ? "" : " (disabled)")}");
+                sb.Append(Environment.NewLine).Append($"  {i++}) {item.Title}");
             return sb.ToString();
         }
 
@@ -137,10 +134,10 @@ namespace AppKit
                     sb.AppendLine(item.Button.Describe());
             var roots = Roots();
             if (roots.Count == 0)
-                sb.AppendLine("(no popover or window shown)");
+                sb.AppendLine("(no popover shown)");
             foreach (var root in roots)
             {
-                sb.AppendLine(root.Window?.Title.Length > 0 ? $"[window \"{root.Window.Title}\"]" : "[popover]");
+                sb.AppendLine("[popover]");
                 DescribeTree(root, 1, sb);
             }
             if (OpenMenu != null)
@@ -300,10 +297,7 @@ namespace AppKit
             var button = item.Button;
             foreach (var type in right ? new[] { NSEventType.RightMouseDown, NSEventType.RightMouseUp } : new[] { NSEventType.LeftMouseDown, NSEventType.LeftMouseUp })
             {
-                var e = NSEvent.DispatchLocal(new NSEvent(type));
-                if (e == null)
-                    continue;
-                NSApplication.SharedApplication.CurrentEvent = e;
+                NSApplication.SharedApplication.CurrentEvent = new NSEvent(type);
                 if (button.Enabled && (button.ActionMask & (1UL << (int)type)) != 0)
                     button.SendAction(button);
                 if (Screen.OpenMenu != null)
@@ -323,9 +317,9 @@ namespace AppKit
             int n;
             var item = int.TryParse(arg, out n) && n >= 1 && n <= items.Length ? items[n - 1]
                 : items.FirstOrDefault(i => string.Equals(i.Title, arg, StringComparison.OrdinalIgnoreCase));
-            if (item == null || !item.Enabled)
+            if (item == null)
             {
-                Screen.Print($"no enabled menu item '{arg}'");
+                Screen.Print($"no menu item '{arg}'");
                 return;
             }
             Screen.CloseMenu();

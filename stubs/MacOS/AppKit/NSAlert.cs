@@ -9,8 +9,6 @@ namespace AppKit
     public enum NSAlertStyle : ulong
     {
         Warning = 0,
-        Informational = 1,
-        Critical = 2,
     }
 
     public class NSAlert : NSObject
@@ -26,9 +24,9 @@ namespace AppKit
 
         public string InformativeText { get; set; } = "";
 
-        public NSButton[] Buttons => buttons.ToArray();
+        internal NSButton[] Buttons => buttons.ToArray();
 
-        public NSWindow Window { get; } = new NSWindow();
+        internal NSWindow Window { get; } = new NSWindow();
 
         public NSButton AddButton(string title)
         {
@@ -52,13 +50,6 @@ namespace AppKit
             return Response ?? 0;
         }
 
-        public nint RunModal()
-        {
-            Present(null);
-            MainLoop.Run(() => Response.HasValue);
-            return Response ?? 0;
-        }
-
         void Present(NSWindow sheetWindow)
         {
             if (buttons.Count == 0)
@@ -67,7 +58,6 @@ namespace AppKit
             SheetParent = sheetWindow;
             if (sheetWindow != null)
                 sheetWindow.AttachedSheet = Window;
-            Window.Alert = this;
             Screen.AddAlert(this);
             Screen.Print(Screen.DescribeAlert(this));
         }

@@ -129,13 +129,6 @@ namespace AppKit
         LeftMouseUp = 2,
         RightMouseDown = 3,
         RightMouseUp = 4,
-        MouseMoved = 5,
-        LeftMouseDragged = 6,
-        RightMouseDragged = 7,
-        KeyDown = 10,
-        KeyUp = 11,
-        OtherMouseDown = 25,
-        OtherMouseUp = 26,
         OtherMouseDragged = 27,
     }
 
@@ -143,24 +136,14 @@ namespace AppKit
     public enum NSEventMask : ulong
     {
         LeftMouseDown = 1UL << 1,
-        LeftMouseUp = 1UL << 2,
         RightMouseDown = 1UL << 3,
-        RightMouseUp = 1UL << 4,
-        KeyDown = 1UL << 10,
-        KeyUp = 1UL << 11,
-        OtherMouseDown = 1UL << 25,
-        OtherMouseUp = 1UL << 26,
-        AnyEvent = ulong.MaxValue,
     }
 
     public delegate void GlobalEventHandler(NSEvent theEvent);
 
-    public delegate NSEvent LocalEventHandler(NSEvent theEvent);
-
     public class NSEvent : NSObject
     {
         static readonly List<(NSEventMask Mask, GlobalEventHandler Handler, NSObject Token)> globalMonitors = new List<(NSEventMask, GlobalEventHandler, NSObject)>();
-        static readonly List<(NSEventMask Mask, LocalEventHandler Handler, NSObject Token)> localMonitors = new List<(NSEventMask, LocalEventHandler, NSObject)>();
 
         internal NSEvent(NSEventType type)
         {
@@ -177,18 +160,9 @@ namespace AppKit
             return token;
         }
 
-        /// <summary>Events of the app (typed clicks) reach the handler before they are handled.</summary>
-        public static NSObject AddLocalMonitorForEventsMatchingMask(NSEventMask mask, LocalEventHandler handler)
-        {
-            var token = new NSObject();
-            lock (localMonitors) localMonitors.Add((mask, handler, token));
-            return token;
-        }
-
         public static void RemoveMonitor(NSObject eventMonitor)
         {
             lock (globalMonitors) globalMonitors.RemoveAll(m => m.Token == eventMonitor);
-            lock (localMonitors) localMonitors.RemoveAll(m => m.Token == eventMonitor);
         }
 
         internal static void DispatchGlobal(NSEvent e)
@@ -197,20 +171,6 @@ namespace AppKit
             lock (globalMonitors) handlers = globalMonitors.Where(m => ((ulong)m.Mask & (1UL << (int)e.Type)) != 0).Select(m => m.Handler).ToList();
             foreach (var h in handlers)
                 h(e);
-        }
-
-        /// <summary>Passes an app event through the local monitors; null when one swallowed it.</summary>
-        internal static NSEvent DispatchLocal(NSEvent e)
-        {
-            List<LocalEventHandler> handlers;
-            lock (localMonitors) handlers = localMonitors.Where(m => ((ulong)m.Mask & (1UL << (int)e.Type)) != 0).Select(m => m.Handler).ToList();
-            foreach (var h in handlers)
-            {
-                e = h(e);
-                if (e == null)
-                    return null;
-            }
-            return e;
         }
     }
 }

@@ -10,16 +10,12 @@ namespace AppKit
 {
     public enum NSStatusItemLength
     {
-        Variable = -1,
         Square = -2,
     }
 
     public enum NSRectEdge : ulong
     {
-        MinXEdge = 0,
         MinYEdge = 1,
-        MaxXEdge = 2,
-        MaxYEdge = 3,
     }
 
     public class NSStatusBar : NSObject
@@ -33,14 +29,9 @@ namespace AppKit
 
         public NSStatusItem CreateStatusItem(NSStatusItemLength length)
         {
-            var item = new NSStatusItem(length);
+            var item = new NSStatusItem();
             lock (Items) Items.Add(item);
             return item;
-        }
-
-        public void RemoveStatusItem(NSStatusItem item)
-        {
-            lock (Items) Items.Remove(item);
         }
     }
 
@@ -72,13 +63,10 @@ namespace AppKit
 
     public class NSStatusItem : NSObject
     {
-        internal NSStatusItem(NSStatusItemLength length)
+        internal NSStatusItem()
         {
-            Length = length;
             Button = new NSStatusBarButton { Item = this };
         }
-
-        public NSStatusItemLength Length { get; }
 
         public NSStatusBarButton Button { get; }
 
@@ -93,47 +81,27 @@ namespace AppKit
     {
         readonly List<NSMenuItem> items = new List<NSMenuItem>();
 
-        public NSMenu()
-        {
-        }
-
-        public NSMenu(string title)
-        {
-            Title = title;
-        }
-
-        public string Title { get; set; } = "";
-
         public INSMenuDelegate Delegate { get; set; }
 
-        public NSMenuItem[] Items => items.ToArray();
+        internal NSMenuItem[] Items => items.ToArray();
 
         public void AddItem(NSMenuItem newItem)
         {
             items.Add(newItem);
-            newItem.Menu = this;
         }
     }
 
     public class NSMenuItem : NSObject
     {
-        public NSMenuItem(string title)
+        public NSMenuItem(string title, EventHandler handler)
         {
             Title = title;
-        }
-
-        public NSMenuItem(string title, EventHandler handler) : this(title)
-        {
             Activated += handler;
         }
 
-        public string Title { get; set; }
+        internal string Title { get; }
 
-        public bool Enabled { get; set; } = true;
-
-        public NSMenu Menu { get; internal set; }
-
-        public event EventHandler Activated;
+        event EventHandler Activated;
 
         internal void Activate()
         {
@@ -149,47 +117,27 @@ namespace AppKit
 
         public bool Shown { get; private set; }
 
-        public NSPopoverBehavior Behavior { get; set; }
-
         /// <summary>Shows the content controller's view (loading it first) in the popover's window.</summary>
         public void Show(CGRect relativePositioningRect, NSView positioningView, NSRectEdge preferredEdge)
         {
             if (Shown || ContentViewController == null)
                 return;
             var controller = ContentViewController;
-            var view = controller.View;
-            window.ContentView = view;
-            controller.ViewWillAppear();
+            window.ContentView = controller.View;
             Shown = true;
             Screen.AddPopover(this);
             Screen.Print($"[popover shown: {controller.GetType().Name}]");
-            controller.ViewDidAppear();
         }
 
         public void PerformClose(NSObject sender)
         {
-            Close();
-        }
-
-        public void Close()
-        {
             if (!Shown)
                 return;
-            var controller = ContentViewController;
-            controller?.ViewWillDisappear();
             Shown = false;
             Screen.RemovePopover(this);
             Screen.Print("[popover closed]");
-            controller?.ViewDidDisappear();
         }
 
         internal NSWindow Window => window;
-    }
-
-    public enum NSPopoverBehavior : long
-    {
-        ApplicationDefined = 0,
-        Transient = 1,
-        Semitransient = 2,
     }
 }

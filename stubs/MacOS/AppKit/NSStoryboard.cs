@@ -63,8 +63,6 @@ namespace AppKit
             var obj = RegisteredTypes.CreateFromNative(type);
             if (obj is NSViewController vc)
                 vc.Scene = scene;
-            else if (obj is NSWindowController wc)
-                wc.Scene = scene;
             obj.AwakeFromNib();
             return obj;
         }
@@ -296,15 +294,6 @@ namespace AppKit
                         table.Column = new NSTableColumn((string)column.Attribute("identifier") ?? (string)column.Attribute("id"));
                     break;
             }
-        }
-
-        internal NSWindow BuildWindow(NSWindowController controller)
-        {
-            var windowElement = element.Elements().FirstOrDefault(e => (string)e.Attribute("key") == "window");
-            var window = new NSWindow { Title = (string)windowElement?.Attribute("title") ?? "" };
-            var content = windowElement?.Elements().FirstOrDefault(e => (string)e.Attribute("key") == "contentView");
-            window.ContentView = content != null ? Build(content, controller, new Dictionary<string, Type>(), new Dictionary<string, NSView>()) : new NSView();
-            return window;
         }
     }
 }

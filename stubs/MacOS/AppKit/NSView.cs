@@ -20,28 +20,15 @@ namespace AppKit
         /// <summary>The controller whose root view this is.</summary>
         internal NSViewController Controller;
 
-        public NSView()
-        {
-        }
-
-        public NSView(IntPtr handle) : base(handle)
-        {
-        }
-
-        public NSView(CGRect frameRect)
-        {
-            Frame = frameRect;
-        }
-
         public bool Hidden { get; set; }
 
-        public CGRect Frame { get; set; }
+        internal CGRect Frame { get; set; }
 
         public CGRect Bounds => new CGRect(0, 0, Frame.Width, Frame.Height);
 
-        public NSView Superview { get; private set; }
+        internal NSView Superview { get; private set; }
 
-        public NSView[] Subviews => subviews.ToArray();
+        internal NSView[] Subviews => subviews.ToArray();
 
         public NSWindow Window => OwnWindow ?? Superview?.Window;
 
@@ -89,25 +76,17 @@ namespace AppKit
 
     public class NSControl : NSView
     {
-        public NSControl()
-        {
-        }
-
-        public NSControl(IntPtr handle) : base(handle)
-        {
-        }
-
         public bool Enabled { get; set; } = true;
 
         public virtual string StringValue { get; set; } = "";
 
         public Selector Action { get; set; }
 
-        public NSObject Target { get; set; }
+        internal NSObject Target { get; set; }
 
         public NSFont Font { get; set; } = NSFont.SystemFontOfSize(13);
 
-        public nint Tag { get; set; }
+        internal nint Tag { get; set; }
 
         /// <summary>Bits (1 &lt;&lt; NSEventType) of the mouse events that send the action; mouse up by default.</summary>
         internal ulong ActionMask = 1UL << (int)NSEventType.LeftMouseUp;
@@ -150,20 +129,12 @@ namespace AppKit
     {
         public NSAttributedString PlaceholderAttributedString { get; set; }
 
-        public string PlaceholderString { get; set; }
+        internal string PlaceholderString { get; set; }
     }
 
     public class NSTextField : NSControl
     {
         NSAttributedString attributed;
-
-        public NSTextField()
-        {
-        }
-
-        public NSTextField(IntPtr handle) : base(handle)
-        {
-        }
 
         public override string StringValue
         {
@@ -195,7 +166,7 @@ namespace AppKit
 
         public NSColor TextColor { get; set; }
 
-        public bool Editable { get; set; }
+        internal bool Editable { get; set; }
 
         public bool Selectable { get; set; }
 
@@ -226,14 +197,6 @@ namespace AppKit
     /// <summary>A password field: its text is shown as bullets.</summary>
     public class NSSecureTextField : NSTextField
     {
-        public NSSecureTextField()
-        {
-        }
-
-        public NSSecureTextField(IntPtr handle) : base(handle)
-        {
-        }
-
         internal override string Describe()
         {
             var text = $"\"{new string('\u2022', StringValue.Length)}\"";
@@ -245,14 +208,6 @@ namespace AppKit
 
     public class NSButton : NSControl
     {
-        public NSButton()
-        {
-        }
-
-        public NSButton(IntPtr handle) : base(handle)
-        {
-        }
-
         public string Title { get; set; } = "";
 
         public NSImage Image { get; set; }
@@ -273,14 +228,6 @@ namespace AppKit
 
     public class NSImageView : NSControl
     {
-        public NSImageView()
-        {
-        }
-
-        public NSImageView(IntPtr handle) : base(handle)
-        {
-        }
-
         public NSImage Image { get; set; }
 
         internal override string Describe()
@@ -291,15 +238,7 @@ namespace AppKit
 
     public class NSBox : NSView
     {
-        public NSBox()
-        {
-        }
-
-        public NSBox(IntPtr handle) : base(handle)
-        {
-        }
-
-        public string Title { get; set; } = "";
+        internal string Title { get; set; } = "";
 
         public NSColor FillColor { get; set; }
 
@@ -331,30 +270,22 @@ namespace AppKit
 
     public class NSScrollView : NSView
     {
-        public NSScrollView()
-        {
-        }
-
-        public NSScrollView(IntPtr handle) : base(handle)
-        {
-        }
     }
 
     public enum NSTableViewSelectionHighlightStyle : long
     {
         None = -1,
         Regular = 0,
-        SourceList = 1,
     }
 
     public class NSTableColumn : NSObject
     {
-        public NSTableColumn(string identifier)
+        internal NSTableColumn(string identifier)
         {
             Identifier = identifier;
         }
 
-        public string Identifier { get; set; }
+        internal string Identifier { get; }
     }
 
     public class NSTableViewDataSource : NSObject
@@ -377,14 +308,6 @@ namespace AppKit
     {
         readonly List<NSView> rows = new List<NSView>();
         bool loaded;
-
-        public NSTableView()
-        {
-        }
-
-        public NSTableView(IntPtr handle) : base(handle)
-        {
-        }
 
         internal NSTableColumn Column = new NSTableColumn("Column");
 
@@ -443,7 +366,7 @@ namespace AppKit
             Path = path;
         }
 
-        public string Name { get; }
+        internal string Name { get; }
 
         internal string Path { get; }
 
@@ -484,10 +407,10 @@ namespace AppKit
             this.name = name;
         }
 
-        public double Red { get; }
-        public double Green { get; }
-        public double Blue { get; }
-        public double Alpha { get; }
+        internal double Red { get; }
+        internal double Green { get; }
+        internal double Blue { get; }
+        internal double Alpha { get; }
 
         public static NSColor FromRgb(double red, double green, double blue)
         {

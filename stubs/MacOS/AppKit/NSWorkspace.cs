@@ -18,11 +18,11 @@ namespace AppKit
             LocalizedName = name;
         }
 
-        public int ProcessIdentifier { get; }
-
         public string BundleIdentifier { get; }
 
-        public string LocalizedName { get; }
+        internal int ProcessIdentifier { get; }
+
+        internal string LocalizedName { get; }
 
         internal string BundlePath { get; }
     }

@@ -29,15 +29,10 @@ namespace CoreFoundation
             Runtime.Release(handle);
         }
 
-        public static string FromHandle(IntPtr handle)
+        internal static string FromHandle(IntPtr handle)
         {
             var obj = Runtime.Get(handle);
             return obj is CFString cf ? cf.value : obj?.ToString();
-        }
-
-        public static implicit operator string(CFString str)
-        {
-            return str?.value;
         }
 
         public override string ToString()

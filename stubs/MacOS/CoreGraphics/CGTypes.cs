@@ -5,20 +5,18 @@ namespace CoreGraphics
 {
     public struct CGRect
     {
-        public double X;
-        public double Y;
-        public double Width;
-        public double Height;
+        internal double X;
+        internal double Y;
+        internal double Width;
+        internal double Height;
 
-        public CGRect(double x, double y, double width, double height)
+        internal CGRect(double x, double y, double width, double height)
         {
             X = x;
             Y = y;
             Width = width;
             Height = height;
         }
-
-        public static readonly CGRect Empty = new CGRect();
 
         public override string ToString()
         {
@@ -33,8 +31,6 @@ namespace CoreGraphics
             Components = new[] { red, green, blue, alpha };
         }
 
-        public double[] Components { get; }
-
-        public double Alpha => Components[3];
+        internal double[] Components { get; }
     }
 }

@@ -22,10 +22,5 @@ namespace Xamarin.Essentials
             AppKit.Screen.Print($"[open] {uri.AbsoluteUri}");
             return Task.CompletedTask;
         }
-
-        public static Task OpenAsync(string uri)
-        {
-            return OpenAsync(new Uri(uri));
-        }
     }
 }

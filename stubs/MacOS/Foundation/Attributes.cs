@@ -6,8 +6,6 @@ namespace Foundation
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface)]
     public sealed class RegisterAttribute : Attribute
     {
-        public RegisterAttribute() { }
-
         public RegisterAttribute(string name)
         {
             Name = name;
@@ -19,42 +17,30 @@ namespace Foundation
             IsWrapper = isWrapper;
         }
 
-        public string Name { get; set; }
+        internal string Name { get; }
 
-        public bool IsWrapper { get; set; }
+        internal bool IsWrapper { get; }
     }
 
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor | AttributeTargets.Property)]
     public class ExportAttribute : Attribute
     {
-        public ExportAttribute() { }
-
         public ExportAttribute(string selector)
         {
             Selector = selector;
         }
 
-        public string Selector { get; set; }
+        internal string Selector { get; }
     }
 
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class ActionAttribute : ExportAttribute
     {
-        public ActionAttribute() { }
-
         public ActionAttribute(string selector) : base(selector) { }
     }
 
     [AttributeUsage(AttributeTargets.Property)]
     public sealed class OutletAttribute : Attribute
     {
-        public OutletAttribute() { }
-
-        public OutletAttribute(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; set; }
     }
 }

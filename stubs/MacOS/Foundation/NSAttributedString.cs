@@ -14,7 +14,7 @@ namespace Foundation
             Value = str ?? throw new ArgumentNullException(nameof(str));
         }
 
-        public string Value { get; }
+        internal string Value { get; }
 
         /// <summary>The link runs, as "text -> url", for showing the text.</summary>
         internal IEnumerable<string> Links()

@@ -55,7 +55,7 @@ namespace Foundation
         internal bool IsAppBundle => BundlePath.EndsWith(".app") && Directory.Exists(Path.Combine(BundlePath, "Contents"));
 
         /// <summary>Contents/Resources in a bundle; the program's folder otherwise.</summary>
-        public string ResourcePath => IsAppBundle ? Path.Combine(BundlePath, "Contents", "Resources") : BundlePath;
+        internal string ResourcePath => IsAppBundle ? Path.Combine(BundlePath, "Contents", "Resources") : BundlePath;
 
         internal string InfoPlistPath => IsAppBundle ? Path.Combine(BundlePath, "Contents", "Info.plist") : Path.Combine(BundlePath, "Info.plist");
 

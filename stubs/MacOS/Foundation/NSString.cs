@@ -9,9 +9,7 @@ namespace Foundation
 {
     public enum NSStringEncoding : ulong
     {
-        ASCIIStringEncoding = 1,
         UTF8 = 4,
-        Unicode = 10,
     }
 
     public class NSString : NSObject
@@ -26,11 +24,6 @@ namespace Foundation
         public static implicit operator string(NSString str)
         {
             return str?.value;
-        }
-
-        public static explicit operator NSString(string str)
-        {
-            return str == null ? null : new NSString(str);
         }
 
         /// <summary>The path without its last component: "/a/b.app/" gives "/a"; "/a" gives "/".</summary>
@@ -88,14 +81,12 @@ namespace Foundation
             return new NSData(GetEncoding(encoding).GetBytes(s));
         }
 
-        public ulong Length => (ulong)bytes.Length;
-
-        public byte[] ToArray()
+        internal byte[] ToArray()
         {
             return (byte[])bytes.Clone();
         }
 
-        public string ToString(NSStringEncoding encoding)
+        internal string ToString(NSStringEncoding encoding)
         {
             return GetEncoding(encoding).GetString(bytes);
         }
@@ -107,16 +98,11 @@ namespace Foundation
 
         static Encoding GetEncoding(NSStringEncoding encoding)
         {
-            switch (encoding)
-            {
-                case NSStringEncoding.ASCIIStringEncoding: return Encoding.ASCII;
-                case NSStringEncoding.Unicode: return Encoding.Unicode;
-                default: return Encoding.UTF8;
-            }
+            return Encoding.UTF8;
         }
     }
 
-    public class NSArray : NSObject
+    internal class NSArray : NSObject
     {
         internal readonly object[] Items;
 
@@ -139,7 +125,7 @@ namespace Foundation
     {
         internal readonly Dictionary<object, object> Entries = new Dictionary<object, object>();
 
-        public NSDictionary()
+        internal NSDictionary()
         {
         }
 
@@ -152,15 +138,6 @@ namespace Foundation
         {
             foreach (var e in entries)
                 Entries[e.Key] = e.Value;
-        }
-
-        public NSObject this[NSString key]
-        {
-            get
-            {
-                object v;
-                return Entries.TryGetValue(key, out v) ? v as NSObject : null;
-            }
         }
 
         public override string ToString()
@@ -204,11 +181,11 @@ namespace Foundation
             return new NSUrl(new Uri(System.IO.Path.GetFullPath(path)));
         }
 
-        public string AbsoluteString => uri.AbsoluteUri;
+        internal string AbsoluteString => uri.AbsoluteUri;
 
-        public string Path => uri.IsFile ? uri.LocalPath : uri.AbsolutePath;
+        internal string Path => uri.IsFile ? uri.LocalPath : uri.AbsolutePath;
 
-        public bool IsFileUrl => uri.IsFile;
+        internal bool IsFileUrl => uri.IsFile;
 
         public override string ToString()
         {
@@ -241,9 +218,9 @@ namespace Foundation
             Object = obj;
         }
 
-        public string Name { get; }
+        internal string Name { get; }
 
-        public NSObject Object { get; }
+        internal NSObject Object { get; }
     }
 
     public class NSError : NSObject
@@ -255,11 +232,11 @@ namespace Foundation
             LocalizedDescription = description;
         }
 
-        public string Domain { get; }
+        internal string Domain { get; }
 
-        public nint Code { get; }
+        internal nint Code { get; }
 
-        public string LocalizedDescription { get; }
+        internal string LocalizedDescription { get; }
 
         public override string ToString()
         {

@@ -21,9 +21,9 @@ namespace ObjCRuntime
             Handle = GetHandle(name);
         }
 
-        public string Name { get; }
+        internal string Name { get; }
 
-        public IntPtr Handle { get; }
+        internal IntPtr Handle { get; }
 
         /// <summary>Selectors are interned: one handle per name for the life of the process.</summary>
         public static IntPtr GetHandle(string name)

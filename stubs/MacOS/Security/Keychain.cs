@@ -25,36 +25,20 @@ namespace Security
 
     public enum SecKind
     {
-        InternetPassword,
         GenericPassword,
         Certificate,
-        Key,
         Identity,
     }
 
     public enum SecAccessible
     {
-        Invalid = -1,
         WhenUnlocked = 0,
-        AfterFirstUnlock = 1,
-        Always = 2,
-        WhenUnlockedThisDeviceOnly = 3,
-        AfterFirstUnlockThisDeviceOnly = 4,
-        AlwaysThisDeviceOnly = 5,
-        WhenPasscodeSetThisDeviceOnly = 6,
     }
 
     [Flags]
     public enum SecAccessControlCreateFlags : long
     {
         UserPresence = 1 << 0,
-        BiometryAny = 1 << 1,
-        BiometryCurrentSet = 1 << 3,
-        DevicePasscode = 1 << 4,
-        Or = 1 << 14,
-        And = 1 << 15,
-        PrivateKeyUsage = 1 << 30,
-        ApplicationPassword = 1L << 31,
     }
 
     public class SecAccessControl
@@ -65,9 +49,9 @@ namespace Security
             Flags = flags;
         }
 
-        public SecAccessible Accessible { get; }
+        internal SecAccessible Accessible { get; }
 
-        public SecAccessControlCreateFlags Flags { get; }
+        internal SecAccessControlCreateFlags Flags { get; }
     }
 
     public class SecRecord
@@ -77,7 +61,7 @@ namespace Security
             Kind = secKind;
         }
 
-        public SecKind Kind { get; }
+        internal SecKind Kind { get; }
 
         public string Label { get; set; }
 

@@ -16,7 +16,7 @@ namespace Security
 
         internal X509Certificate2 Certificate { get; }
 
-        public string SubjectSummary => Certificate.GetNameInfo(X509NameType.SimpleName, false);
+        internal string SubjectSummary => Certificate.GetNameInfo(X509NameType.SimpleName, false);
     }
 
     [Flags]
@@ -25,10 +25,7 @@ namespace Security
         None = 0,
         OCSPMethod = 1,
         CRLMethod = 2,
-        PreferCRL = 4,
         RequirePositiveResponse = 8,
-        NetworkAccessDisabled = 16,
-        UseAnyAvailableMethod = OCSPMethod | CRLMethod,
     }
 
     public static class SecPolicyIdentifier
@@ -87,12 +84,9 @@ namespace Security
     {
         Invalid = 0,
         Proceed = 1,
-        Confirm = 2,
-        Deny = 3,
         Unspecified = 4,
         RecoverableTrustFailure = 5,
         FatalTrustFailure = 6,
-        ResultOtherError = 7,
     }
 
     /// <summary>Evaluates the certificate's chain against the anchors (or the system's roots) with X509Chain.</summary>
@@ -172,7 +166,7 @@ namespace Security
                 }
                 p.DisableCertificateDownloads = !NetworkFetchAllowed;
                 p.RevocationMode = !checkRevocation ? X509RevocationMode.NoCheck
-                    : NetworkFetchAllowed && (revocation & SecRevocation.NetworkAccessDisabled) == 0 ? X509RevocationMode.Online : X509RevocationMode.Offline;
+                    : NetworkFetchAllowed ? X509RevocationMode.Online : X509RevocationMode.Offline;
                 p.RevocationFlag = X509RevocationFlag.ExcludeRoot;
                 if ((revocation & SecRevocation.RequirePositiveResponse) == 0)
                     p.VerificationFlags |= X509VerificationFlags.IgnoreEndRevocationUnknown | X509VerificationFlags.IgnoreCertificateAuthorityRevocationUnknown;
