@@ -648,6 +648,9 @@ namespace SBArcBase
         armNever = 1,
         armNewer = 2,
         armReportError = 3,
+        armIgnore = armNever,
+        armIfNewer = armNewer,
+        armOnlyNewer = armNewer,
     }
 
     public delegate void TSBArcWriteEvent(Object Sender, byte[] Buffer, int Index, int Size);

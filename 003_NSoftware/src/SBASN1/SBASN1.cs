@@ -8,7 +8,7 @@ using SysUtils = SBUtils.__Global;
 using SrtUtils = SBStrUtils.__Global;
 
 namespace SBASN1 {
-    public class __Global
+    public partial class __Global
     {
     public const int asn1Boolean = 0x01;
     public const int asn1Integer = 0x02;

@@ -144,12 +144,12 @@ namespace SBASN1Tree {
 			return result;
 		}
 		
-		public bool CheckType(byte TagId, bool Constrained) {
+		public bool CheckType(byte TagId, bool isConstrained) {
 			bool result = false;
 			TElASN1CustomTag self = this;
 			// Both the identifier octet and the constructed flag must match; the tag number alone
 			// is not enough.
-			result = FTagId == TagId && Constrained == self.IsConstrained;
+			result = FTagId == TagId && isConstrained == self.IsConstrained;
 			return result;
 		}
 		

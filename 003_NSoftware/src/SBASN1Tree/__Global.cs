@@ -7,7 +7,7 @@ using SBConstants;
 
 namespace SBASN1Tree
 {
-	public class __Global : System.Object{
+	public partial class __Global : System.Object{
 		public const TSBASN1DisplayFormat adfDefault = TSBASN1DisplayFormat.adfDefault;
         public const TSBASN1DataSourceType dstBuffer = TSBASN1DataSourceType.dstBuffer;
         public const TSBASN1DataSourceType dstStream = TSBASN1DataSourceType.dstStream;

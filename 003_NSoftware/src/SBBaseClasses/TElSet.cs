@@ -88,7 +88,7 @@ namespace SBBaseClasses
         /// Copies the elements as they are, with no duplicate check. A null array gives an empty
         /// set.
         /// </summary>
-        public TElSet(Object[] Elems) : this()
+        public TElSet(params Object[] Elems) : this()
         {
             if (Elems != null)
             {

@@ -395,3 +395,92 @@ namespace SBASN1Tree
 		}
 	}
 }
+
+namespace SBASN1
+{
+	/// <summary>Universal tag numbers (X.680 8.4) under the names the files use with this unit.</summary>
+	public partial class __Global
+	{
+		public const byte SB_ASN1_BOOLEAN = 0x01;
+		public const byte SB_ASN1_INTEGER = 0x02;
+		public const byte SB_ASN1_BIT_STRING = 0x03;
+		public const byte SB_ASN1_OCTETSTRING = 0x04;
+		public const byte SB_ASN1_OCTSTRING = 0x04;
+		public const byte SB_ASN1_NULL = 0x05;
+		public const byte SB_ASN1_OBJECT = 0x06;
+		public const byte SB_ASN1_OBJECT_IDENTIFIER = 0x06;
+		public const byte SB_ASN1_UTF8STRING = 0x0C;
+		public const byte SB_ASN1_UTCTIME = 0x17;
+		public const byte SB_ASN1_GENERALIZEDTIME = 0x18;
+		public const byte SB_ASN1_SEQUENCE = 0x30;
+		public const byte SB_ASN1_SET = 0x31;
+		public const byte SB_ASN1_CONSTRUCTED = 0x20;
+		public const byte SB_ASN1_CONTEXT_SPECIFIC = 0x80;
+	}
+}
+
+namespace SBASN1Tree
+{
+	public partial class __Global
+	{
+		public const int SB_ASN1_BIT_STRING = SB_ASN1_BITSTRING;
+		public const int SB_ASN1_CONSTRUCTED = 0x20;
+		public const int SB_ASN1_CONTEXT_SPECIFIC = 0x80;
+
+		public static readonly SBConstants.TByteArrayConst SB_CERT_OID_NAME_CONSTRAINTS = SBConstants.__Global.SB_CERT_OID_NAME_CONSTRAINTS;
+		public static readonly SBConstants.TByteArrayConst SB_CERT_OID_POLICY_CONSTRAINTS = SBConstants.__Global.SB_CERT_OID_POLICY_CONSTRAINTS;
+		public static readonly SBConstants.TByteArrayConst SB_CERT_OID_EXTENDED_KEY_USAGE = SBConstants.__Global.SB_CERT_OID_EXTENDED_KEY_USAGE;
+
+		/// <summary>The INTEGER content of Tag as a signed (two's complement, big-endian) number.</summary>
+		public static long ASN1ReadInteger64(TElASN1CustomTag Tag)
+		{
+			byte[] c = Tag.AsSimpleTag().Content;
+			if (c == null || c.Length == 0) return 0;
+			long v = (c[0] & 0x80) != 0 ? -1 : 0;
+			for (int i = 0; i < c.Length; i++) v = (v << 8) | c[i];
+			return v;
+		}
+
+		public static int ASN1ReadInteger(TElASN1CustomTag Tag)
+		{
+			return (int)ASN1ReadInteger64(Tag);
+		}
+
+		/// <summary>The magnitude of an unsigned INTEGER: its content without the leading zero octet of the sign.</summary>
+		public static byte[] ReadASN1TagData(TElASN1CustomTag Tag)
+		{
+			byte[] c = Tag.AsSimpleTag().Content ?? new byte[0];
+			if (c.Length > 1 && c[0] == 0)
+			{
+				byte[] r = new byte[c.Length - 1];
+				Array.Copy(c, 1, r, 0, r.Length);
+				return r;
+			}
+			return c;
+		}
+
+		/// <summary>Makes Tag an INTEGER holding the unsigned magnitude Data.</summary>
+		public static void WriteASN1TagData(TElASN1CustomTag Tag, byte[] Data)
+		{
+			asymWriteInteger(Tag.AsSimpleTag(), (Data == null || Data.Length == 0) ? new byte[] { 0 } : Data);
+		}
+
+		/// <summary>Identifier octet and DER length octets for ContentLength content bytes.</summary>
+		public static byte[] ASN1WriteTagAndLength(byte Tag, long ContentLength)
+		{
+			System.Collections.Generic.List<byte> r = new System.Collections.Generic.List<byte>();
+			r.Add(Tag);
+			if (ContentLength < 128)
+				r.Add((byte)ContentLength);
+			else
+			{
+				System.Collections.Generic.List<byte> l = new System.Collections.Generic.List<byte>();
+				long v = ContentLength;
+				while (v > 0) { l.Insert(0, (byte)(v & 0xFF)); v >>= 8; }
+				r.Add((byte)(0x80 | l.Count));
+				r.AddRange(l);
+			}
+			return r.ToArray();
+		}
+	}
+}

@@ -5,29 +5,32 @@ namespace SBConstants
 	public partial class __Global
 	{
 		#region algorithm numbers
-		// Ranges: 0x70xx symmetric ciphers, 0x71xx digests, 0x72xx MACs, 0x73xx other, 0x74xx public-key, 0x75xx signature
-		// algorithms (public key with digest). The numbers the library's files write themselves are kept.
+		// Ranges: 0x70xx symmetric ciphers, 0x71xx digests, 0x73xx MACs, 0x74xx public-key, 0x75xx signature algorithms (public
+		// key with digest), 0x76xx key derivation. The numbers the library's own files write (cipher and digest classes, digest sizes) are kept.
 		public const int SB_ALGORITHM_UNKNOWN = 32767;
-		public const int SB_ALGORITHM_CNT_DES = 28673;
+		public const int SB_ALGORITHM_CNT_DES = 28674;
 		public const int SB_ALGORITHM_CNT_3DES = 28675;
-		public const int SB_ALGORITHM_CNT_AES128 = 28678;
-		public const int SB_ALGORITHM_CNT_AES192 = 28679;
-		public const int SB_ALGORITHM_CNT_AES256 = 28680;
-		public const int SB_ALGORITHM_CNT_BLOWFISH = 28681;
-		public const int SB_ALGORITHM_CNT_RC2 = 28682;
-		public const int SB_ALGORITHM_CNT_CAST128 = 28684;
+		public const int SB_ALGORITHM_CNT_3DES_EDE = 28675;
+		public const int SB_ALGORITHM_CNT_RC2 = 28676;
+		public const int SB_ALGORITHM_CNT_AES128 = 28677;
+		public const int SB_ALGORITHM_CNT_AES192 = 28678;
+		public const int SB_ALGORITHM_CNT_AES256 = 28679;
+		public const int SB_ALGORITHM_CNT_IDENTITY = 28682;
+		public const int SB_ALGORITHM_CNT_BLOWFISH = 28688;
+		public const int SB_ALGORITHM_CNT_TWOFISH = 28689;
 		public const int SB_ALGORITHM_CNT_CAMELLIA = 28690;
-		public const int SB_ALGORITHM_CNT_TWOFISH128 = 28691;
-		public const int SB_ALGORITHM_CNT_TWOFISH192 = 28692;
-		public const int SB_ALGORITHM_CNT_TWOFISH256 = 28693;
-		public const int SB_ALGORITHM_CNT_GOST_28147_1989 = 28695;
+		public const int SB_ALGORITHM_CNT_CAST128 = 28691;
+		public const int SB_ALGORITHM_CNT_TWOFISH128 = 28694;
+		public const int SB_ALGORITHM_CNT_TWOFISH192 = 28695;
+		public const int SB_ALGORITHM_CNT_TWOFISH256 = 28696;
 		public const int SB_ALGORITHM_CNT_CAMELLIA128 = 28697;
 		public const int SB_ALGORITHM_CNT_CAMELLIA192 = 28698;
 		public const int SB_ALGORITHM_CNT_CAMELLIA256 = 28699;
+		public const int SB_ALGORITHM_CNT_SEED = 28704;
+		public const int SB_ALGORITHM_CNT_RABBIT = 28705;
 		public const int SB_ALGORITHM_CNT_RC4 = 28706;
-		public const int SB_ALGORITHM_CNT_AES128_GCM = 28707;
-		public const int SB_ALGORITHM_CNT_AES192_GCM = 28708;
-		public const int SB_ALGORITHM_CNT_AES256_GCM = 28709;
+		public const int SB_ALGORITHM_CNT_GOST_28147_1989 = 28707;
+		public const int SB_ALGORITHM_CNT_CHACHA20 = 28708;
 		public const int SB_ALGORITHM_DGST_SHA1 = 28929;
 		public const int SB_ALGORITHM_DGST_MD5 = 28930;
 		public const int SB_ALGORITHM_DGST_MD2 = 28931;
@@ -35,8 +38,8 @@ namespace SBConstants
 		public const int SB_ALGORITHM_DGST_SHA384 = 28933;
 		public const int SB_ALGORITHM_DGST_SHA512 = 28934;
 		public const int SB_ALGORITHM_DGST_SHA224 = 28935;
-		public const int SB_ALGORITHM_DGST_RIPEMD160 = 28936;
-		public const int SB_ALGORITHM_DGST_SSL3 = 28937;
+		public const int SB_ALGORITHM_DGST_SSL3 = 28936;
+		public const int SB_ALGORITHM_DGST_RIPEMD160 = 28937;
 		public const int SB_ALGORITHM_DGST_CRC32 = 28938;
 		public const int SB_ALGORITHM_DGST_GOST_R3411_1994 = 28939;
 		public const int SB_ALGORITHM_DGST_SHA3_224 = 28943;
@@ -51,13 +54,14 @@ namespace SBConstants
 		public const int SB_ALGORITHM_DGST_BLAKE2B_256 = 28952;
 		public const int SB_ALGORITHM_DGST_BLAKE2B_384 = 28953;
 		public const int SB_ALGORITHM_DGST_BLAKE2B_512 = 28954;
-		public const int SB_ALGORITHM_MAC_HMACSHA1 = 29185;
-		public const int SB_ALGORITHM_MAC_HMACMD5 = 29186;
-		public const int SB_ALGORITHM_MAC_HMACSHA256 = 29187;
-		public const int SB_ALGORITHM_MAC_HMACSHA384 = 29188;
-		public const int SB_ALGORITHM_MAC_HMACSHA512 = 29189;
-		public const int SB_ALGORITHM_MAC_HMACSHA224 = 29190;
-		public const int SB_ALGORITHM_MAC_HMACRIPEMD = 29191;
+		public const int SB_ALGORITHM_MAC_HMACSHA1 = 29441;
+		public const int SB_ALGORITHM_MAC_HMACSHA224 = 29442;
+		public const int SB_ALGORITHM_MAC_HMACSHA256 = 29443;
+		public const int SB_ALGORITHM_MAC_HMACSHA384 = 29444;
+		public const int SB_ALGORITHM_MAC_HMACSHA512 = 29445;
+		public const int SB_ALGORITHM_MAC_HMACMD5 = 29446;
+		public const int SB_ALGORITHM_MAC_HMACRIPEMD = 29447;
+		public const int SB_ALGORITHM_MAC_POLY1305 = 29462;
 		public const int SB_ALGORITHM_PK_RSA = 29697;
 		public const int SB_ALGORITHM_PK_DSA = 29698;
 		public const int SB_ALGORITHM_PK_ELGAMAL = 29699;
@@ -132,15 +136,15 @@ namespace SBConstants
 		public const int SB_ALGORITHM_PKA_EDDSA_ED448 = 30065;
 		public const int SB_ALGORITHM_PKA_EDDSA_ED25519_PH = 30066;
 		public const int SB_ALGORITHM_PKA_EDDSA_ED448_PH = 30067;
-		public const int SB_ALGORITHM_MGF1_SHA1 = 29521;
-		public const int SB_ALGORITHM_MGF1_SHA224 = 29522;
-		public const int SB_ALGORITHM_MGF1_SHA256 = 29523;
-		public const int SB_ALGORITHM_MGF1_SHA384 = 29524;
-		public const int SB_ALGORITHM_MGF1_SHA512 = 29525;
-		public const int SB_ALGORITHM_MGF1_MD5 = 29526;
-		public const int SB_ALGORITHM_MGF1 = 29520;
+		public const int SB_ALGORITHM_MGF1_SHA1 = 30289;
+		public const int SB_ALGORITHM_MGF1_SHA224 = 30290;
+		public const int SB_ALGORITHM_MGF1_SHA256 = 30291;
+		public const int SB_ALGORITHM_MGF1_SHA384 = 30292;
+		public const int SB_ALGORITHM_MGF1_SHA512 = 30293;
+		public const int SB_ALGORITHM_MGF1_MD5 = 30294;
+		public const int SB_ALGORITHM_MGF1 = 30288;
 		public const int SB_ALGORITHM_DIGEST_NULL = 29448;
-		public const int SB_ALGORITHM_PBKDF2 = 29472;
+		public const int SB_ALGORITHM_PBKDF2 = 30240;
 		public const int SB_CERT_ALGORITHM_ID_RSA_ENCRYPTION = 0;
 		public const int SB_CERT_ALGORITHM_ID_RSAENCRYPTION = 0;
 		public const int SB_CERT_ALGORITHM_ID_DSA = 4;
@@ -158,9 +162,6 @@ namespace SBConstants
 			new object[] { SB_ALGORITHM_CNT_AES128, SB_OID_AES128_CBC },
 			new object[] { SB_ALGORITHM_CNT_AES192, SB_OID_AES192_CBC },
 			new object[] { SB_ALGORITHM_CNT_AES256, SB_OID_AES256_CBC },
-			new object[] { SB_ALGORITHM_CNT_AES128_GCM, SB_OID_AES128_GCM },
-			new object[] { SB_ALGORITHM_CNT_AES192_GCM, SB_OID_AES192_GCM },
-			new object[] { SB_ALGORITHM_CNT_AES256_GCM, SB_OID_AES256_GCM },
 			new object[] { SB_ALGORITHM_CNT_BLOWFISH, SB_OID_BLOWFISH_CBC },
 			new object[] { SB_ALGORITHM_CNT_CAST128, SB_OID_CAST5_CBC },
 			new object[] { SB_ALGORITHM_CNT_TWOFISH128, SB_OID_TWOFISH128_MIVAZO },
@@ -349,24 +350,27 @@ namespace SBConstants
 		static readonly object[][] AlgNames = {
 			new object[] { SB_ALGORITHM_CNT_DES, "CNT_DES" },
 			new object[] { SB_ALGORITHM_CNT_3DES, "CNT_3DES" },
+			new object[] { SB_ALGORITHM_CNT_3DES_EDE, "CNT_3DES_EDE" },
+			new object[] { SB_ALGORITHM_CNT_RC2, "CNT_RC2" },
 			new object[] { SB_ALGORITHM_CNT_AES128, "CNT_AES128" },
 			new object[] { SB_ALGORITHM_CNT_AES192, "CNT_AES192" },
 			new object[] { SB_ALGORITHM_CNT_AES256, "CNT_AES256" },
+			new object[] { SB_ALGORITHM_CNT_IDENTITY, "CNT_IDENTITY" },
 			new object[] { SB_ALGORITHM_CNT_BLOWFISH, "CNT_BLOWFISH" },
-			new object[] { SB_ALGORITHM_CNT_RC2, "CNT_RC2" },
-			new object[] { SB_ALGORITHM_CNT_CAST128, "CNT_CAST128" },
+			new object[] { SB_ALGORITHM_CNT_TWOFISH, "CNT_TWOFISH" },
 			new object[] { SB_ALGORITHM_CNT_CAMELLIA, "CNT_CAMELLIA" },
+			new object[] { SB_ALGORITHM_CNT_CAST128, "CNT_CAST128" },
 			new object[] { SB_ALGORITHM_CNT_TWOFISH128, "CNT_TWOFISH128" },
 			new object[] { SB_ALGORITHM_CNT_TWOFISH192, "CNT_TWOFISH192" },
 			new object[] { SB_ALGORITHM_CNT_TWOFISH256, "CNT_TWOFISH256" },
-			new object[] { SB_ALGORITHM_CNT_GOST_28147_1989, "CNT_GOST_28147_1989" },
 			new object[] { SB_ALGORITHM_CNT_CAMELLIA128, "CNT_CAMELLIA128" },
 			new object[] { SB_ALGORITHM_CNT_CAMELLIA192, "CNT_CAMELLIA192" },
 			new object[] { SB_ALGORITHM_CNT_CAMELLIA256, "CNT_CAMELLIA256" },
+			new object[] { SB_ALGORITHM_CNT_SEED, "CNT_SEED" },
+			new object[] { SB_ALGORITHM_CNT_RABBIT, "CNT_RABBIT" },
 			new object[] { SB_ALGORITHM_CNT_RC4, "CNT_RC4" },
-			new object[] { SB_ALGORITHM_CNT_AES128_GCM, "CNT_AES128_GCM" },
-			new object[] { SB_ALGORITHM_CNT_AES192_GCM, "CNT_AES192_GCM" },
-			new object[] { SB_ALGORITHM_CNT_AES256_GCM, "CNT_AES256_GCM" },
+			new object[] { SB_ALGORITHM_CNT_GOST_28147_1989, "CNT_GOST_28147_1989" },
+			new object[] { SB_ALGORITHM_CNT_CHACHA20, "CNT_CHACHA20" },
 			new object[] { SB_ALGORITHM_DGST_SHA1, "DGST_SHA1" },
 			new object[] { SB_ALGORITHM_DGST_MD5, "DGST_MD5" },
 			new object[] { SB_ALGORITHM_DGST_MD2, "DGST_MD2" },
@@ -374,8 +378,8 @@ namespace SBConstants
 			new object[] { SB_ALGORITHM_DGST_SHA384, "DGST_SHA384" },
 			new object[] { SB_ALGORITHM_DGST_SHA512, "DGST_SHA512" },
 			new object[] { SB_ALGORITHM_DGST_SHA224, "DGST_SHA224" },
-			new object[] { SB_ALGORITHM_DGST_RIPEMD160, "DGST_RIPEMD160" },
 			new object[] { SB_ALGORITHM_DGST_SSL3, "DGST_SSL3" },
+			new object[] { SB_ALGORITHM_DGST_RIPEMD160, "DGST_RIPEMD160" },
 			new object[] { SB_ALGORITHM_DGST_CRC32, "DGST_CRC32" },
 			new object[] { SB_ALGORITHM_DGST_GOST_R3411_1994, "DGST_GOST_R3411_1994" },
 			new object[] { SB_ALGORITHM_DGST_SHA3_224, "DGST_SHA3_224" },
@@ -391,12 +395,13 @@ namespace SBConstants
 			new object[] { SB_ALGORITHM_DGST_BLAKE2B_384, "DGST_BLAKE2B_384" },
 			new object[] { SB_ALGORITHM_DGST_BLAKE2B_512, "DGST_BLAKE2B_512" },
 			new object[] { SB_ALGORITHM_MAC_HMACSHA1, "MAC_HMACSHA1" },
-			new object[] { SB_ALGORITHM_MAC_HMACMD5, "MAC_HMACMD5" },
+			new object[] { SB_ALGORITHM_MAC_HMACSHA224, "MAC_HMACSHA224" },
 			new object[] { SB_ALGORITHM_MAC_HMACSHA256, "MAC_HMACSHA256" },
 			new object[] { SB_ALGORITHM_MAC_HMACSHA384, "MAC_HMACSHA384" },
 			new object[] { SB_ALGORITHM_MAC_HMACSHA512, "MAC_HMACSHA512" },
-			new object[] { SB_ALGORITHM_MAC_HMACSHA224, "MAC_HMACSHA224" },
+			new object[] { SB_ALGORITHM_MAC_HMACMD5, "MAC_HMACMD5" },
 			new object[] { SB_ALGORITHM_MAC_HMACRIPEMD, "MAC_HMACRIPEMD" },
+			new object[] { SB_ALGORITHM_MAC_POLY1305, "MAC_POLY1305" },
 			new object[] { SB_ALGORITHM_PK_RSA, "PK_RSA" },
 			new object[] { SB_ALGORITHM_PK_DSA, "PK_DSA" },
 			new object[] { SB_ALGORITHM_PK_ELGAMAL, "PK_ELGAMAL" },

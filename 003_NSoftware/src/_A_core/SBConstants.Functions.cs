@@ -94,7 +94,7 @@ namespace SBConstants
 
 		public static bool IsMACAlgorithm(int Algorithm)
 		{
-			return (Algorithm & 0xFF00) == 0x7200;
+			return (Algorithm & 0xFF00) == 0x7300;
 		}
 
 		/// <summary>Public-key and signature algorithms.</summary>

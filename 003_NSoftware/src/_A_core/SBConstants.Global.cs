@@ -94,6 +94,8 @@ namespace SBConstants
 		public static readonly TByteArrayConst SB_CERT_OID_ORGANIZATION = new TByteArrayConst(new byte[] { 0x55, 0x04, 0x0A });
 		/// <summary>2.5.4.11</summary>
 		public static readonly TByteArrayConst SB_CERT_OID_ORGANIZATION_UNIT = new TByteArrayConst(new byte[] { 0x55, 0x04, 0x0B });
+		/// <summary>1.3.6.1.5.5.7.8.3</summary>
+		public static readonly TByteArrayConst SB_CERT_OID_PERMANENT_IDENTIFIER = new TByteArrayConst(new byte[] { 0x2B, 0x06, 0x01, 0x05, 0x05, 0x07, 0x08, 0x03 });
 		/// <summary>2.5.29.36</summary>
 		public static readonly TByteArrayConst SB_CERT_OID_POLICY_CONSTRAINTS = new TByteArrayConst(new byte[] { 0x55, 0x1D, 0x24 });
 		/// <summary>2.5.29.33</summary>

@@ -26,6 +26,31 @@ namespace SBUtils
 		internal const string SArrayRangeOutOfBounds = "Array range of %d bytes out of bounds (%d available)";
 		internal const string SBufferCannotBeNull = "Buffer cannot be null";
 
+		/// <summary>Sets the string's length: cut, or padded with #0 characters.</summary>
+		public static void SetLength(ref string S, int Length)
+		{
+			S = S ?? "";
+			if (Length < 0) Length = 0;
+			S = S.Length >= Length ? S.Substring(0, Length) : S.PadRight(Length, (char)0);
+		}
+
+		/// <summary>Resizes the array held in A (keeping its element type); a null A becomes a byte array.</summary>
+		public static void SetLength(ref object A, int Length)
+		{
+			if (Length < 0) Length = 0;
+			Array old = A as Array;
+			Type et = old != null ? old.GetType().GetElementType() : typeof(byte);
+			Array r = Array.CreateInstance(et, Length);
+			if (old != null) Array.Copy(old, r, Math.Min(old.Length, Length));
+			A = r;
+		}
+
+		public static void ReleaseArray(ref Array A)
+		{
+			if (A != null && DisposeArraysOnRelease) Array.Clear(A, 0, A.Length);
+			A = null;
+		}
+
 		public static T[] CloneArray<T>(T[] A)
 		{
 			return A == null ? new T[0] : (T[])A.Clone();
@@ -129,6 +154,15 @@ namespace SBUtils
 		static readonly byte[] FTPSBBoxFlags = FlagBit(13);
 		static readonly byte[] HTTPSBBoxFlags = FlagBit(14);
 		static readonly byte[] BizTalkFlags = FlagBit(15);
+	}
+
+	/// <summary>Length of a byte array called as a method of the array (null gives 0).</summary>
+	public static class ByteArrayLengthExtension
+	{
+		public static int GetLength(this byte[] A)
+		{
+			return A == null ? 0 : A.Length;
+		}
 	}
 
 	/// <summary>Single-byte text encoding of the unit (ISO-8859-1: each char below 256 is one byte).</summary>
