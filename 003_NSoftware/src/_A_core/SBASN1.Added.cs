@@ -359,6 +359,66 @@ namespace SBASN1Tree
 		}
 	}
 
+	public partial class TElASN1SimpleTag
+	{
+		/// <summary>
+		/// Writes the tag (DER: identifier, definite length, content; only the content without WriteHeader; the
+		/// indefinite form for a tag of unknown size) at StartIndex. When the Size bytes offered are too few, Size gets
+		/// the length needed and the result is false.
+		/// </summary>
+		public override bool SaveToBuffer(ref byte[] Buffer, int StartIndex, ref int Size)
+		{
+			if (FWriteHeader && (FUndefSize || UnknownSize()))
+				return SaveToBufferUndefSize(ref Buffer, StartIndex, ref Size);
+			byte[] content = GetContent() ?? new byte[0];
+			byte[] header = FWriteHeader ? ComposeHeader(content.Length) : new byte[0];
+			int total = header.Length + content.Length;
+			if (total > Size || Buffer == null || Buffer.Length < StartIndex + total)
+			{
+				Size = total;
+				return false;
+			}
+			Array.Copy(header, 0, Buffer, StartIndex, header.Length);
+			Array.Copy(content, 0, Buffer, StartIndex + header.Length, content.Length);
+			Size = total;
+			return true;
+		}
+	}
+
+	public partial class TElASN1ConstrainedTag
+	{
+		/// <summary>As the simple tag's: the children's encodings make the content.</summary>
+		public override bool SaveToBuffer(ref byte[] Buffer, int StartIndex, ref int Size)
+		{
+			if (FWriteHeader && FUndefSize)
+				return SaveToBufferUndefSize(ref Buffer, StartIndex, ref Size);
+			System.IO.MemoryStream content = new System.IO.MemoryStream();
+			for (int i = 0; i < FList.Count; i++)
+			{
+				TElASN1CustomTag child = FList[i] as TElASN1CustomTag;
+				byte[] cb = null;
+				int cs = 0;
+				child.SaveToBuffer(ref cb, 0, ref cs);
+				cb = new byte[cs];
+				if (!child.SaveToBuffer(ref cb, 0, ref cs))
+					return false;
+				content.Write(cb, 0, cs);
+			}
+			byte[] header = FWriteHeader ? ComposeHeader(content.Length) : new byte[0];
+			int total = header.Length + (int)content.Length;
+			if (total > Size || Buffer == null || Buffer.Length < StartIndex + total)
+			{
+				Size = total;
+				return false;
+			}
+			Array.Copy(header, 0, Buffer, StartIndex, header.Length);
+			content.Position = 0;
+			content.Read(Buffer, StartIndex + header.Length, (int)content.Length);
+			Size = total;
+			return true;
+		}
+	}
+
 	public partial class TElASN1StreamProcessor
 	{
 		/// <summary>

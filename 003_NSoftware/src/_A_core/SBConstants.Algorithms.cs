@@ -154,7 +154,9 @@ namespace SBConstants
 		public const int SB_CERT_ALGORITHM_ID_UNKNOWN = 65535;
 		#endregion
 
-		static readonly object[][] AlgOIDs = {
+		// Built on first use: the OID fields of the other part of this class may not be initialized yet when this one is.
+		static object[][] FAlgOIDs;
+		static object[][] AlgOIDs { get { return FAlgOIDs ?? (FAlgOIDs = new object[][] {
 			new object[] { SB_ALGORITHM_CNT_DES, SB_OID_DES_CBC },
 			new object[] { SB_ALGORITHM_CNT_3DES, SB_OID_DES_EDE3_CBC },
 			new object[] { SB_ALGORITHM_CNT_RC2, SB_OID_RC2_CBC },
@@ -252,9 +254,10 @@ namespace SBConstants
 			new object[] { SB_ALGORITHM_PKA_EDDSA_ED448, SB_OID_EDDSA_ED448 },
 			new object[] { SB_ALGORITHM_PKA_EDDSA_ED25519_PH, SB_OID_EDDSA_ED25519_PH },
 			new object[] { SB_ALGORITHM_PKA_EDDSA_ED448_PH, SB_OID_EDDSA_ED448_PH }
-		};
+		}); } }
 
-		static readonly object[][] AltOIDs = {
+		static object[][] FAltOIDs;
+		static object[][] AltOIDs { get { return FAltOIDs ?? (FAltOIDs = new object[][] {
 			new object[] { SB_ALGORITHM_PKA_RSA_SHA1, SB_OID_SHA1_RSAENCRYPTION2 },
 			new object[] { SB_ALGORITHM_PKA_RSA_SHA1, SB_OID_SHA1_RSA },
 			new object[] { SB_ALGORITHM_PK_DSA, SB_OID_DSA_ALT },
@@ -264,7 +267,7 @@ namespace SBConstants
 			new object[] { SB_ALGORITHM_PK_EDDSA, SB_OID_EDDSA_SIGNATURE },
 			new object[] { SB_ALGORITHM_PK_EC, SB_OID_EC_CURVE25519 },
 			new object[] { SB_ALGORITHM_PK_EC, SB_OID_EC_CURVE448 }
-		};
+		}); } }
 
 		static readonly int[][] SigAlgs = {
 			new int[] { SB_ALGORITHM_PKA_RSA_MD2, SB_ALGORITHM_PK_RSA, SB_ALGORITHM_DGST_MD2 },

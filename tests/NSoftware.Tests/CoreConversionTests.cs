@@ -1,0 +1,63 @@
+using System;
+using System.Text;
+using Xunit;
+
+namespace NSoftware.Tests
+{
+	public class CoreConversionTests
+	{
+		[Fact]
+		public void OidTextAndDerAgreeWithTheStandardEncoding()
+		{
+			// sha256WithRSAEncryption, X.690 8.19: 1.2.840.113549.1.1.11
+			byte[] der = { 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x01, 0x0B };
+			Assert.Equal(der, SBStrUtils.__Global.StrToOID("1.2.840.113549.1.1.11"));
+			Assert.Equal("1.2.840.113549.1.1.11", SBStrUtils.__Global.OIDToStr(der));
+			Assert.Equal(der, (byte[])SBConstants.__Global.SB_OID_SHA256_RSAENCRYPTION);
+			// a joint-iso arc above 80 in the first octet (2.999.3 -> 88 37 03)
+			Assert.Equal(new byte[] { 0x88, 0x37, 0x03 }, SBStrUtils.__Global.StrToOID("2.999.3"));
+			Assert.Equal("2.999.3", SBStrUtils.__Global.OIDToStr(new byte[] { 0x88, 0x37, 0x03 }));
+			Assert.Empty(SBStrUtils.__Global.StrToOID("1.2.x"));
+		}
+
+		[Fact]
+		public void AlgorithmsMapToTheirOidsAndBack()
+		{
+			byte[] oid = SBConstants.__Global.GetOIDByAlgorithm(SBConstants.__Global.SB_ALGORITHM_DGST_SHA256);
+			Assert.Equal("2.16.840.1.101.3.4.2.1", SBStrUtils.__Global.OIDToStr(oid));
+			Assert.Equal(SBConstants.__Global.SB_ALGORITHM_DGST_SHA256, SBConstants.__Global.GetHashAlgorithmByOID(oid));
+			int sig = SBConstants.__Global.GetSigAlgorithmByHashAlgorithm(SBConstants.__Global.SB_ALGORITHM_PK_RSA, SBConstants.__Global.SB_ALGORITHM_DGST_SHA256);
+			Assert.Equal("1.2.840.113549.1.1.11", SBStrUtils.__Global.OIDToStr(SBConstants.__Global.GetOIDBySigAlgorithm(sig)));
+			Assert.Equal(SBConstants.__Global.SB_ALGORITHM_DGST_SHA256, SBConstants.__Global.GetHashAlgorithmBySigAlgorithm(sig));
+			Assert.Equal(SBConstants.__Global.SB_ALGORITHM_UNKNOWN, SBConstants.__Global.GetAlgorithmByOID(new byte[] { 0x2A, 0x03 }, false));
+		}
+
+		[Fact]
+		public void Base64AndHexRoundTripAndRejectBadInput()
+		{
+			byte[] data = Encoding.ASCII.GetBytes("any carnal pleas");
+			string b64 = SBEncoding.__Global.Base64EncodeArray(data, false);
+			Assert.Equal("YW55IGNhcm5hbCBwbGVhcw==", b64);
+			Assert.Equal(data, SBEncoding.__Global.Base64DecodeArray(b64));
+			Assert.Equal(data, SBEncoding.__Global.Base64DecodeArray(SBEncoding.__Global.Base64UrlToBase64(SBEncoding.__Global.Base64ToBase64Url(b64))));
+			byte[] outBuf = new byte[64];
+			int outSize = outBuf.Length;
+			Assert.NotEqual(SBEncoding.TSBEncodingResult.erSuccess, SBEncoding.__Global.Base64Decode(Encoding.ASCII.GetBytes("YW5*"), ref outBuf, ref outSize));
+			// wrapped lines: 64 characters, CRLF
+			string wrapped = SBEncoding.__Global.Base64EncodeArray(new byte[60], true);
+			Assert.Equal(64, wrapped.IndexOf("\r\n"));
+			Assert.Equal("00FF10", SBUtils.__Global.BinaryToString(new byte[] { 0x00, 0xFF, 0x10 }));
+			Assert.Equal("a%20b%2Fc%C3%A9", SBEncoding.__Global.URLEncode("a b/c\u00e9"));
+			Assert.Equal("a b/c\u00e9", SBEncoding.__Global.URLDecode("a+b%2Fc%C3%A9", true));
+		}
+
+		[Fact]
+		public void AsnTimesReadAsUtc()
+		{
+			Assert.Equal(new DateTime(2049, 12, 31, 23, 59, 59, DateTimeKind.Utc), SBUtils.__Global.UTCTimeToDateTime("491231235959Z", false));
+			Assert.Equal(new DateTime(1950, 1, 1, 0, 0, 0, DateTimeKind.Utc), SBUtils.__Global.UTCTimeToDateTime("500101000000Z", false));
+			Assert.Equal(new DateTime(2023, 3, 20, 8, 6, 46, DateTimeKind.Utc), SBUtils.__Global.GeneralizedTimeToDateTime("20230320100646+0200"));
+			Assert.Equal("20230320100646Z", SBUtils.__Global.DateTimeToGeneralizedTime(new DateTime(2023, 3, 20, 10, 6, 46)));
+		}
+	}
+}
