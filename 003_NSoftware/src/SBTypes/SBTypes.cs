@@ -30,7 +30,11 @@ namespace SBTypes
   {
     sccNone,
     sccLower,
-    sccUpper
+    sccUpper,
+    ccLower = sccLower,
+    ccUpper = sccUpper,
+    ccLowerCase = sccLower,
+    ccUpperCase = sccUpper
   }
 
   public enum TSBEOLMarker : int
@@ -45,7 +49,9 @@ namespace SBTypes
   {
     fcmCopy,
     fcmCopyAndDeleteImmediate,
-    fcmCopyAndDeleteOnCompletion
+    fcmCopyAndDeleteOnCompletion,
+    fcmCopyAndDeleteImmediately = fcmCopyAndDeleteImmediate,
+    fcmMove = fcmCopyAndDeleteOnCompletion
   }
 
   public enum TSBFileTransferMode : int
@@ -59,7 +65,11 @@ namespace SBTypes
     ftmResume,
     ftmOverwriteIfDiffSize,
     ftmSaveWithNewName,
-    ftmRenameExistingTarget
+    ftmRenameExistingTarget,
+    ftmCreateNew = ftmOverwrite,
+    ftmPreserveTarget = ftmSkip,
+    ftmUnique = ftmSaveWithNewName,
+    ftmRename = ftmRenameExistingTarget
   }
 
   public enum TSBHostRole : int
@@ -67,14 +77,20 @@ namespace SBTypes
     hrNone,
     hrServer,
     hrClient,
-    hrBoth
+    hrBoth,
+    berServer = hrServer,
+    berClient = hrClient,
+    berBoth = hrBoth
   }
 
   public enum TSBOperationErrorHandling : int
   {
     oehTryAllItems,
     oehStopOnFailure,
-    oehIgnoreErrors
+    oehIgnoreErrors,
+    oehException = oehStopOnFailure,
+    oehRaiseException = oehStopOnFailure,
+    oehIgnore = oehIgnoreErrors
   }
 
   public enum TSBParamQuoteMode : int

@@ -184,3 +184,15 @@ namespace SBUtils
 		}
 	}
 }
+
+namespace SBUtils
+{
+	/// <summary>What an encoding handler can do.</summary>
+	public enum TSBEncodingHandlerFeature
+	{
+		ehfObjectEncoding,
+		ehfObjectDecoding,
+		ehfRandomAccessEncoding,
+		ehfRandomAccessDecoding
+	}
+}
