@@ -1039,3 +1039,60 @@ namespace SBStrUtils
 		#endregion
 	}
 }
+
+namespace SBStrUtils
+{
+	/// <summary>Index of the first character of a string (zero-based strings).</summary>
+	public static class Const
+	{
+		public const int FirstIndex = 0;
+	}
+
+	/// <summary>String helpers grouped under this name by their callers (zero-based positions, -1 when not found).</summary>
+	public static class Str
+	{
+		public static string Copy(string S, int Index)
+		{
+			return __Global.StringSubstring(S, Index);
+		}
+
+		public static string Copy(string S, int Index, int Count)
+		{
+			return __Global.StringSubstring(S, Index, Count);
+		}
+
+		public static int Pos(string S, string Sub)
+		{
+			return __Global.StringIndexOf(S, Sub);
+		}
+
+		public static string IntToStr(long Value)
+		{
+			return __Global.IntToStr(Value);
+		}
+
+		/// <summary>ISO 8601 text of the time, to the second.</summary>
+		public static string DateTimeToStr(DateTime Value)
+		{
+			return Value.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture);
+		}
+	}
+
+	public static class Unicode
+	{
+		public static string Trim(string S)
+		{
+			return __Global.StringTrim(S);
+		}
+
+		public static bool IsEmpty(string S)
+		{
+			return __Global.StringIsEmpty(S);
+		}
+
+		public static int StringToIntDef(string S, int Default)
+		{
+			return __Global.StrToIntDef(S, Default);
+		}
+	}
+}
