@@ -8,7 +8,7 @@ namespace SBChSConv
 	/// output bytes before they are written out. FPosition is the read or write cursor and FSize
 	/// the count of valid bytes.
 	/// </summary>
-	public class TPlConvBuffer : IPlConvBuffer 
+	public partial class TPlConvBuffer : IPlConvBuffer 
     {
     
 		private byte[] FData;
