@@ -14,6 +14,9 @@ namespace SBBaseClasses {
 		/// to the base Exception, so InnerException and this field agree.
 		/// </summary>
 		protected Exception FInnerException;
+		public ESecureBlackboxError() : base() {
+		}
+
 		public ESecureBlackboxError(string AMessage) : base(AMessage) {
 			FErrorCode = 0;
 		}

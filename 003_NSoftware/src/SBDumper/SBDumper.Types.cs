@@ -28,6 +28,11 @@ namespace SBDumper
         ddlInfo = 4,
         ddlDebug = 5,
         ddlTrace = 6,
+        ddlOff = ddlNone,
+        ddlSilent = ddlNone,
+        ddlNoDetails = ddlNone,
+        ddlNoDump = ddlNone,
+        ddlDefault = ddlNone,
     }
 
     public delegate void TSBDumperEventBouncedEvent(object Sender, TElDumperEvent Evt);

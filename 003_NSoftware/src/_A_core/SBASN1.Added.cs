@@ -456,34 +456,14 @@ namespace SBASN1Tree
 	}
 }
 
-namespace SBASN1
-{
-	/// <summary>Universal tag numbers (X.680 8.4) under the names the files use with this unit.</summary>
-	public partial class __Global
-	{
-		public const byte SB_ASN1_BOOLEAN = 0x01;
-		public const byte SB_ASN1_INTEGER = 0x02;
-		public const byte SB_ASN1_BIT_STRING = 0x03;
-		public const byte SB_ASN1_OCTETSTRING = 0x04;
-		public const byte SB_ASN1_OCTSTRING = 0x04;
-		public const byte SB_ASN1_NULL = 0x05;
-		public const byte SB_ASN1_OBJECT = 0x06;
-		public const byte SB_ASN1_OBJECT_IDENTIFIER = 0x06;
-		public const byte SB_ASN1_UTF8STRING = 0x0C;
-		public const byte SB_ASN1_UTCTIME = 0x17;
-		public const byte SB_ASN1_GENERALIZEDTIME = 0x18;
-		public const byte SB_ASN1_SEQUENCE = 0x30;
-		public const byte SB_ASN1_SET = 0x31;
-		public const byte SB_ASN1_CONSTRUCTED = 0x20;
-		public const byte SB_ASN1_CONTEXT_SPECIFIC = 0x80;
-	}
-}
-
 namespace SBASN1Tree
 {
 	public partial class __Global
 	{
 		public const int SB_ASN1_BIT_STRING = SB_ASN1_BITSTRING;
+		public const int SB_ASN1_OCTSTRING = SB_ASN1_OCTETSTRING;
+		public const int SB_ASN1_OBJECT_IDENTIFIER = SB_ASN1_OBJECT;
+		public const int SB_ASN1_OID = SB_ASN1_OBJECT;
 		public const int SB_ASN1_CONSTRUCTED = 0x20;
 		public const int SB_ASN1_CONTEXT_SPECIFIC = 0x80;
 

@@ -8,6 +8,8 @@ namespace SBConstants
 		// Ranges: 0x70xx symmetric ciphers, 0x71xx digests, 0x73xx MACs, 0x74xx public-key, 0x75xx signature algorithms (public
 		// key with digest), 0x76xx key derivation. The numbers the library's own files write (cipher and digest classes, digest sizes) are kept.
 		public const int SB_ALGORITHM_UNKNOWN = 32767;
+		public const int SB_ALGORITHM_SYMMETRIC_RC4 = 28706;
+		public const int SB_ALGORITHM_DIGEST_SHA1 = 28929;
 		public const int SB_ALGORITHM_CNT_DES = 28674;
 		public const int SB_ALGORITHM_CNT_3DES = 28675;
 		public const int SB_ALGORITHM_CNT_3DES_EDE = 28675;
@@ -170,6 +172,13 @@ namespace SBConstants
 			new object[] { SB_ALGORITHM_CNT_TWOFISH192, SB_OID_TWOFISH192_MIVAZO },
 			new object[] { SB_ALGORITHM_CNT_TWOFISH256, SB_OID_TWOFISH256_MIVAZO },
 			new object[] { SB_ALGORITHM_CNT_GOST_28147_1989, SB_OID_GOST_28147_1989 },
+			new object[] { SB_ALGORITHM_CNT_CAMELLIA128, SB_OID_CAMELLIA128_CBC },
+			new object[] { SB_ALGORITHM_CNT_CAMELLIA192, SB_OID_CAMELLIA192_CBC },
+			new object[] { SB_ALGORITHM_CNT_CAMELLIA256, SB_OID_CAMELLIA256_CBC },
+			new object[] { SB_ALGORITHM_CNT_SEED, SB_OID_SEED },
+			new object[] { SB_ALGORITHM_CNT_RABBIT, SB_OID_RABBIT },
+			new object[] { SB_ALGORITHM_CNT_CHACHA20, SB_OID_CHACHA20_MIVAZO },
+			new object[] { SB_ALGORITHM_DGST_GOST_R3411_1994, SB_OID_GOST_R3411_1994 },
 			new object[] { SB_ALGORITHM_DGST_SHA1, SB_OID_SHA1 },
 			new object[] { SB_ALGORITHM_DGST_MD5, SB_OID_MD5 },
 			new object[] { SB_ALGORITHM_DGST_MD2, SB_OID_MD2 },
@@ -351,6 +360,8 @@ namespace SBConstants
 		};
 
 		static readonly object[][] AlgNames = {
+			new object[] { SB_ALGORITHM_SYMMETRIC_RC4, "SYMMETRIC_RC4" },
+			new object[] { SB_ALGORITHM_DIGEST_SHA1, "DIGEST_SHA1" },
 			new object[] { SB_ALGORITHM_CNT_DES, "CNT_DES" },
 			new object[] { SB_ALGORITHM_CNT_3DES, "CNT_3DES" },
 			new object[] { SB_ALGORITHM_CNT_3DES_EDE, "CNT_3DES_EDE" },

@@ -246,6 +246,12 @@ namespace SBConstants
 		public static readonly TByteArrayConst SB_OID_BLAKE2S_256_RSAENCRYPTION_INT = new TByteArrayConst(new byte[] { 0x69, 0x8B, 0xFA, 0xDA, 0xDC, 0xA8, 0xD2, 0xD2, 0x9A, 0xF9, 0xA1, 0x82, 0xEC, 0xBF, 0x8D, 0xFB, 0x9E, 0xCA, 0x51, 0x02, 0x04 });
 		/// <summary>1.3.6.1.4.1.3029.1.2</summary>
 		public static readonly TByteArrayConst SB_OID_BLOWFISH_CBC = new TByteArrayConst(new byte[] { 0x2B, 0x06, 0x01, 0x04, 0x01, 0x97, 0x55, 0x01, 0x02 });
+		/// <summary>1.2.392.200011.61.1.1.1.2</summary>
+		public static readonly TByteArrayConst SB_OID_CAMELLIA128_CBC = new TByteArrayConst(new byte[] { 0x2A, 0x83, 0x08, 0x8C, 0x9A, 0x4B, 0x3D, 0x01, 0x01, 0x01, 0x02 });
+		/// <summary>1.2.392.200011.61.1.1.1.3</summary>
+		public static readonly TByteArrayConst SB_OID_CAMELLIA192_CBC = new TByteArrayConst(new byte[] { 0x2A, 0x83, 0x08, 0x8C, 0x9A, 0x4B, 0x3D, 0x01, 0x01, 0x01, 0x03 });
+		/// <summary>1.2.392.200011.61.1.1.1.4</summary>
+		public static readonly TByteArrayConst SB_OID_CAMELLIA256_CBC = new TByteArrayConst(new byte[] { 0x2A, 0x83, 0x08, 0x8C, 0x9A, 0x4B, 0x3D, 0x01, 0x01, 0x01, 0x04 });
 		/// <summary>1.2.840.113533.7.66.10</summary>
 		public static readonly TByteArrayConst SB_OID_CAST5_CBC = new TByteArrayConst(new byte[] { 0x2A, 0x86, 0x48, 0x86, 0xF6, 0x7D, 0x07, 0x42, 0x0A });
 		/// <summary>1.2.840.113549.1.9.16.2.26</summary>
@@ -262,6 +268,8 @@ namespace SBConstants
 		public static readonly TByteArrayConst SB_OID_CERT_KEY_IDENTIFIER_PROP_ID = new TByteArrayConst(new byte[] { 0x2B, 0x06, 0x01, 0x04, 0x01, 0x82, 0x37, 0x0A, 0x0B, 0x14 });
 		/// <summary>1.3.6.1.4.1.311.10.11.29</summary>
 		public static readonly TByteArrayConst SB_OID_CERT_SUBJECT_NAME_MD5_HASH_PROP_ID = new TByteArrayConst(new byte[] { 0x2B, 0x06, 0x01, 0x04, 0x01, 0x82, 0x37, 0x0A, 0x0B, 0x1D });
+		/// <summary>2.25.7947894283884485943209728504012186961.3.12</summary>
+		public static readonly TByteArrayConst SB_OID_CHACHA20_MIVAZO = new TByteArrayConst(new byte[] { 0x69, 0x8B, 0xFA, 0xDA, 0xDC, 0xA8, 0xD2, 0xD2, 0x9A, 0xF9, 0xA1, 0x82, 0xEC, 0xBF, 0x8D, 0xFB, 0x9E, 0xCA, 0x51, 0x03, 0x0C });
 		/// <summary>1.3.6.1.5.5.7.3.2</summary>
 		public static readonly TByteArrayConst SB_OID_CLIENT_AUTH = new TByteArrayConst(new byte[] { 0x2B, 0x06, 0x01, 0x05, 0x05, 0x07, 0x03, 0x02 });
 		/// <summary>1.3.6.1.5.5.7.3.3</summary>
@@ -588,6 +596,8 @@ namespace SBConstants
 		public static readonly TByteArrayConst SB_OID_GOST_R3410_1994_PARAM_CP_XCHC = new TByteArrayConst(new byte[] { 0x2A, 0x85, 0x03, 0x02, 0x02, 0x21, 0x03 });
 		/// <summary>1.2.643.2.2.19</summary>
 		public static readonly TByteArrayConst SB_OID_GOST_R3410_2001 = new TByteArrayConst(new byte[] { 0x2A, 0x85, 0x03, 0x02, 0x02, 0x13 });
+		/// <summary>1.2.643.2.2.9</summary>
+		public static readonly TByteArrayConst SB_OID_GOST_R3411_1994 = new TByteArrayConst(new byte[] { 0x2A, 0x85, 0x03, 0x02, 0x02, 0x09 });
 		/// <summary>1.2.643.2.2.30.1</summary>
 		public static readonly TByteArrayConst SB_OID_GOST_R3411_1994_PARAM_CP = new TByteArrayConst(new byte[] { 0x2A, 0x85, 0x03, 0x02, 0x02, 0x1E, 0x01 });
 		/// <summary>1.2.643.2.2.30.0</summary>
@@ -632,6 +642,8 @@ namespace SBConstants
 		public static readonly TByteArrayConst SB_OID_PKCS7_DATA = new TByteArrayConst(new byte[] { 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x07, 0x01 });
 		/// <summary>1.2.840.113549.1.9.16.3.9</summary>
 		public static readonly TByteArrayConst SB_OID_PWRI_KEK = new TByteArrayConst(new byte[] { 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x09, 0x10, 0x03, 0x09 });
+		/// <summary>2.25.7947894283884485943209728504012186961.3.11</summary>
+		public static readonly TByteArrayConst SB_OID_RABBIT = new TByteArrayConst(new byte[] { 0x69, 0x8B, 0xFA, 0xDA, 0xDC, 0xA8, 0xD2, 0xD2, 0x9A, 0xF9, 0xA1, 0x82, 0xEC, 0xBF, 0x8D, 0xFB, 0x9E, 0xCA, 0x51, 0x03, 0x0B });
 		/// <summary>1.2.840.113549.3.2</summary>
 		public static readonly TByteArrayConst SB_OID_RC2_CBC = new TByteArrayConst(new byte[] { 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x03, 0x02 });
 		/// <summary>1.2.840.113549.3.4</summary>
@@ -656,6 +668,8 @@ namespace SBConstants
 		public static readonly TByteArrayConst SB_OID_RSASIGNATURE_RIPEMD160_ISO9796 = new TByteArrayConst(new byte[] { 0x2B, 0x24, 0x03, 0x04, 0x03, 0x02, 0x02 });
 		/// <summary>1.2.840.113549.2.7</summary>
 		public static readonly TByteArrayConst SB_OID_RSA_HMACSHA1 = new TByteArrayConst(new byte[] { 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x02, 0x07 });
+		/// <summary>1.2.410.200004.1.4</summary>
+		public static readonly TByteArrayConst SB_OID_SEED = new TByteArrayConst(new byte[] { 0x2A, 0x83, 0x1A, 0x8C, 0x9A, 0x44, 0x01, 0x04 });
 		/// <summary>1.3.6.1.5.5.7.3.1</summary>
 		public static readonly TByteArrayConst SB_OID_SERVER_AUTH = new TByteArrayConst(new byte[] { 0x2B, 0x06, 0x01, 0x05, 0x05, 0x07, 0x03, 0x01 });
 		/// <summary>1.3.14.3.2.26</summary>

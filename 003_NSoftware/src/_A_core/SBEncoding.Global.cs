@@ -252,6 +252,18 @@ namespace SBEncoding
 			Base64Decode(narrow, 0, narrow.Length, ref Out, OutStart, ref OutSize);
 		}
 
+		/// <summary>Base64 text of In on one line.</summary>
+		public static string Base64Encode(byte[] In)
+		{
+			return Base64EncodeArray(In, false);
+		}
+
+		/// <summary>Bytes of the base64 text S; empty when S is no base64.</summary>
+		public static byte[] Base64Decode(string S)
+		{
+			return Base64DecodeArray(S);
+		}
+
 		public static string Base64EncodeArray(byte[] In, bool WrapLines)
 		{
 			return Encoding.ASCII.GetString(Base64EncodeBinary(In, WrapLines));

@@ -167,6 +167,11 @@ namespace SBMath
 			Set(ref R, BigInteger.ModPow(NonNegMod(Big(X), n), Big(E), n));
 		}
 
+		public static void LMModPower(TLInt X, TLInt E, TLInt N, ref TLInt R, TSBMathProgressFunc ProgressFunc)
+		{
+			LMModPower(X, E, N, ref R, ProgressFunc, null, false);
+		}
+
 		/// <summary>G = gcd(A, B); Inv = A^-1 mod B when G is 1.</summary>
 		public static void LGCD(TLInt A, TLInt B, ref TLInt Inv, ref TLInt G)
 		{

@@ -112,6 +112,33 @@ namespace SBUtils
 			if (Buf.Length != size) Array.Resize(ref Buf, size);
 		}
 
+		/// <summary>Big-endian bytes of B into Buf; Size is the room on entry and the byte count on return (false when too small).</summary>
+		public static bool LIntToPointer(TLInt B, ref byte[] Buf, ref int Size)
+		{
+			byte[] tmp = null;
+			LIntToPointer(B, ref tmp);
+			if (tmp.Length > Size)
+			{
+				Size = tmp.Length;
+				return false;
+			}
+			if (Buf == null || Buf.Length < tmp.Length) Buf = new byte[tmp.Length];
+			Array.Copy(tmp, Buf, tmp.Length);
+			Size = tmp.Length;
+			return true;
+		}
+
+		/// <summary>Bytes of hexadecimal text (other characters skipped).</summary>
+		public static byte[] HexBufferToBuffer(string S)
+		{
+			byte[] b = null;
+			int n = 0;
+			StringToBinary(S ?? "", ref b, ref n);
+			if (b == null) return new byte[0];
+			if (b.Length != n) Array.Resize(ref b, n);
+			return b;
+		}
+
 		// Build flags (ExtractLicenseTypes): a 16-bit checksum over the nine flag bytes, and per licence type one
 		// flag bit that must be set.
 		static void Checksum(byte F0, byte F1, byte F2, byte F3, byte F4, byte F5, byte F6, byte F7, byte F8, ref byte C0, ref byte C1)

@@ -204,12 +204,8 @@ namespace SBUtils
 			return Count > 0 ? new string(C, Count) : "";
 		}
 
+		/// <summary>Decimal text of a 16-bit value (the int, long and unsigned forms stand in SBStrUtils).</summary>
 		public static string IntToStr(short Value)
-		{
-			return Value.ToString(CultureInfo.InvariantCulture);
-		}
-
-		public static string IntToStr(int Value)
 		{
 			return Value.ToString(CultureInfo.InvariantCulture);
 		}
