@@ -93,7 +93,7 @@ namespace SBStringList
 /// <summary>
 /// A list of strings.
 /// </summary>
-public class TElStringList : System.Collections.ArrayList
+public partial class TElStringList : System.Collections.ArrayList
 {
 	
 	protected System.Collections.ArrayList fObjects = null;
@@ -1247,7 +1247,7 @@ public enum TSBTokenizerMode
 /// <summary>
 /// Provides tokenization (splitting) services for strings. Tokenizers are needed to extract parts of strings that are separated by specific delimeters or permitted classes of characters from strings and to assemble new token collections from strings.
 /// </summary>
-public class TElStringTokenizer
+public partial class TElStringTokenizer
 {
 	protected int FPosition = 0;
 	protected bool FInQuote = false;

@@ -200,3 +200,54 @@ namespace SBDynStruct
 		}
 	}
 }
+
+namespace SBStringList
+{
+	public partial class TElStringList
+	{
+		/// <summary>Drops the strings and their objects.</summary>
+		public void Dispose()
+		{
+			Clear();
+		}
+	}
+
+	public partial class TElStringTokenizer
+	{
+		public void Dispose()
+		{
+		}
+	}
+}
+
+namespace SBChSUnicode
+{
+	public static class __Global
+	{
+		/// <summary>Lower case of S (culture-independent Unicode mapping).</summary>
+		public static string WideLowerCase(string S)
+		{
+			return (S ?? "").ToLowerInvariant();
+		}
+	}
+}
+
+namespace SBArrayUtils
+{
+	public static class __Global
+	{
+		public static int Length(byte[] A)
+		{
+			return A == null ? 0 : A.Length;
+		}
+	}
+}
+
+namespace SBRDN
+{
+	/// <summary>String types of RDN values, as their ASN.1 tags.</summary>
+	public enum TSBRDNValueType
+	{
+		vtPrintableString = 0x13
+	}
+}
