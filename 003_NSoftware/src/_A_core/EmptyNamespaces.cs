@@ -3107,6 +3107,7 @@ namespace SBXMLATTRRes { }
 namespace SBXMLAdES { }
 namespace SBXMLAdESIntf { }
 namespace SBXMLAttributeCertificateStorage { }
+namespace SBXMLBase { }
 namespace SBXMLC14N { }
 namespace SBXMLCAdES { }
 namespace SBXMLCanon { }
@@ -3185,6 +3186,7 @@ namespace SBXMLSec2 { }
 namespace SBXMLSec4D { }
 namespace SBXMLSec4D83 { }
 namespace SBXMLSecExt { }
+namespace SBXMLSecurity { }
 namespace SBXMLSetting { }
 namespace SBXMLSig { }
 namespace SBXMLSig11Const { }

@@ -128,6 +128,14 @@ namespace SBUtils
 			return true;
 		}
 
+		/// <summary>Appends the strings of Source (with their objects) to Dest.</summary>
+		public static void CopyStringListTo(SBStringList.TElStringList Source, SBStringList.TElStringList Dest)
+		{
+			if (Source == null || Dest == null) return;
+			for (int i = 0; i < Source.Count; i++)
+				Dest.AddObject(Source[i] as string, Source.GetObject(i));
+		}
+
 		/// <summary>Bytes of hexadecimal text (other characters skipped).</summary>
 		public static byte[] HexBufferToBuffer(string S)
 		{
