@@ -55,7 +55,10 @@ namespace SBCryptoProvBuiltIn
 		cctUndefined,                
 		cctSymCrypto,                
 		cctPKICrypto,                
-		cctHash                      
+		cctHash,                     
+		ccxSymmetric = cctSymCrypto,
+		ccxAsymmetric = cctPKICrypto,
+		ccxHash = cctHash
 	}
 
 	/// <summary>

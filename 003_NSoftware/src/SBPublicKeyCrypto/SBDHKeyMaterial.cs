@@ -120,6 +120,10 @@ namespace SBPublicKeyCrypto
 			FCryptoKey.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DH_PRESERVE_GROUP_PARAMS, SBCryptoProvUtils.__Global.GetBufferFromBool(Value));
 		}
 		
+		public TElDHKeyMaterial() : this((TElCustomCryptoProvider)null)
+		{
+		}
+
 		public TElDHKeyMaterial(TElCustomCryptoProvider Prov) : base(Prov)
 		{
 			// The provider creates the key from this numeric algorithm code. Reset then sets the

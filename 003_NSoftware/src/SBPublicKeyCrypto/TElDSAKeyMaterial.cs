@@ -197,6 +197,10 @@ namespace SBPublicKeyCrypto {
 			FCryptoKey.SetKeyProp((byte[]) SBCryptoProv.__Global.SB_KEYPROP_DSA_X, Value);
 		}
 
+		public TElDSAKeyMaterial() : this((TElCustomCryptoProvider)null)
+		{
+		}
+
 		public TElDSAKeyMaterial(TElCustomCryptoProvider Prov) : 
 				base(Prov)
 		{

@@ -472,6 +472,10 @@ namespace SBPublicKeyCrypto
 			return Buffer != null ? Buffer.Length : 0;
 		}
 
+		public TElECKeyMaterial() : this((TElCustomCryptoProvider)null)
+		{
+		}
+
 		public TElECKeyMaterial(TElCustomCryptoProvider Prov) : base(Prov)
 		{
 			FCryptoKey = FProvider.CreateKey(29701, 0, null);

@@ -87,6 +87,10 @@ namespace SBPublicKeyCrypto
 			return Result;
 		}
 
+		public TElEdDSAKeyMaterial() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
+		}
+
 		public TElEdDSAKeyMaterial(SBCryptoProv.TElCustomCryptoProvider Prov) : base(Prov)
 		{
 			// A new material always starts as Ed25519, whatever the provider holds.

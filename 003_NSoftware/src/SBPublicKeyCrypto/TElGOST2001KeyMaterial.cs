@@ -109,6 +109,10 @@ namespace SBPublicKeyCrypto
 			FCryptoKey.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_ENCRYPTION_PARAMSET, Value);
 		}
 
+		public TElGOST2001KeyMaterial() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
+		}
+
 		public TElGOST2001KeyMaterial(SBCryptoProv.TElCustomCryptoProvider Prov) : base(Prov)
 		{
 			this.Reset();

@@ -137,6 +137,10 @@ namespace SBPublicKeyCrypto
 			FCryptoKey.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_ENCRYPTION_PARAMSET, Value);
 		}
 
+		public TElGOST94KeyMaterial() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
+		}
+
 		public TElGOST94KeyMaterial(SBCryptoProv.TElCustomCryptoProvider Prov) : base(Prov)
 		{
 			Reset();

@@ -320,6 +320,10 @@ public partial class TElPublicKeyMaterial : TElKeyMaterial
     /// A null provider falls back to the default provider of the default manager. FProviderManager
     /// stays unset in this constructor.
     /// </summary>
+    public TElPublicKeyMaterial() : this((TElCustomCryptoProvider?)null)
+    {
+    }
+
     public TElPublicKeyMaterial(TElCustomCryptoProvider? Prov)
     {
         if (Prov == null)
