@@ -74,7 +74,7 @@ if (Tag.Count < 2 || Tag.GetField(1).CheckType(SB_ASN1_NULL, false))
 return;
 if (!Tag.GetField(1).CheckType(SB_ASN1_SEQUENCE, true))
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
-TElASN1ConstrainedTag ParamTag = TElASN1CustomTag.op_Implicit((System.Object)Tag.GetField(1));
+TElASN1ConstrainedTag ParamTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)Tag.GetField(1)));
 // There are at most four tagged fields, [0] to [3].
 if (ParamTag.Count > 4)
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
@@ -90,7 +90,7 @@ while ((MinimumValidParamTag < 4) && (i < ParamTag.Count))
 if (!ParamTag.GetField(i).IsConstrained)
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
 TElASN1ConstrainedTag ChildTag;
-ChildTag = TElASN1CustomTag.op_Implicit((System.Object)ParamTag.GetField(i));
+ChildTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)ParamTag.GetField(i)));
 i++;
 // Each tagged field is explicit and wraps exactly one inner element.
 if (ChildTag.Count != 1)
@@ -99,14 +99,14 @@ if (ChildTag.TagId == SB_ASN1_A0)
 {
 if (MinimumValidParamTag > 0 || !ChildTag.GetField(0).IsConstrained)
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
-ChildTag = TElASN1CustomTag.op_Implicit((System.Object)ChildTag.GetField(0));
+ChildTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)ChildTag.GetField(0)));
 // The hash is a SEQUENCE of an OID with an optional NULL. Both the two-element and the one-element
 // form are accepted.
 if (ChildTag.Count > 2 || ChildTag.Count < 1 || !ChildTag.GetField(0).CheckType(SB_ASN1_OBJECT, false))
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
 if ((ChildTag.Count > 1) && !ChildTag.GetField(1).CheckType(SB_ASN1_NULL, false))
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
-FHashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(TElASN1CustomTag.op_Implicit((System.Object)ChildTag.GetField(0)).Content);
+FHashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(((SBASN1Tree.TElASN1SimpleTag)((System.Object)ChildTag.GetField(0))).Content);
 MinimumValidParamTag = 1;
 }
 else
@@ -114,17 +114,17 @@ if (ChildTag.TagId == SB_ASN1_A1)
 {
 if (MinimumValidParamTag > 1 || !ChildTag.GetField(0).IsConstrained)
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
-ChildTag = TElASN1CustomTag.op_Implicit((System.Object)ChildTag.GetField(0));
+ChildTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)ChildTag.GetField(0)));
 if (ChildTag.Count != 2 || !ChildTag.GetField(0).CheckType(SB_ASN1_OBJECT, false) || !ChildTag.GetField(1).CheckType(SB_ASN1_SEQUENCE, true))
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
 // The mask function must be MGF1. Any other OID is reported as unsupported rather than invalid.
-if (!SBUtils.__Global.CompareContent(TElASN1CustomTag.op_Implicit((System.Object)ChildTag.GetField(0)).Content, SBConstants.__Global.SB_OID_MGF1))
+if (!SBUtils.__Global.CompareContent(((SBASN1Tree.TElASN1SimpleTag)((System.Object)ChildTag.GetField(0))).Content, SBConstants.__Global.SB_OID_MGF1))
 throw new EElAlgorithmIdentifierError("Unsupported algorithm parameters");
-ChildTag = TElASN1CustomTag.op_Implicit((System.Object)ChildTag.GetField(1));
+ChildTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)ChildTag.GetField(1)));
 // MGF1's own parameter is a hash identifier with the same OID-plus-optional-NULL shape as [0].
 if (ChildTag.Count > 2 || ChildTag.Count < 1 || !ChildTag.GetField(0).CheckType(SB_ASN1_OBJECT, false) || (ChildTag.Count > 1 && !ChildTag.GetField(1).CheckType(SB_ASN1_NULL, false)))
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
-FMGFHashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(TElASN1CustomTag.op_Implicit((System.Object)ChildTag.GetField(0)).Content);
+FMGFHashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(((SBASN1Tree.TElASN1SimpleTag)((System.Object)ChildTag.GetField(0))).Content);
 MinimumValidParamTag = 2;
 }
 else
@@ -133,7 +133,7 @@ if (ChildTag.TagId == SB_ASN1_A2)
 if (MinimumValidParamTag > 2 || !ChildTag.GetField(0).CheckType(SB_ASN1_INTEGER, false))
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
 // Goes through the SaltSize property, not the field directly.
-s.SaltSize = SBASN1Tree.__Global.ASN1ReadInteger(TElASN1CustomTag.op_Implicit((System.Object)ChildTag.GetField(0)));
+s.SaltSize = SBASN1Tree.__Global.ASN1ReadInteger(((SBASN1Tree.TElASN1SimpleTag)((System.Object)ChildTag.GetField(0))));
 MinimumValidParamTag = 3;
 }
 else
@@ -141,7 +141,7 @@ if (ChildTag.TagId == SB_ASN1_A3)
 {
 if (MinimumValidParamTag > 3 || !ChildTag.GetField(0).CheckType(SB_ASN1_INTEGER, false))
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
-s.TrailerField = SBASN1Tree.__Global.ASN1ReadInteger(TElASN1CustomTag.op_Implicit((System.Object)ChildTag.GetField(0)));
+s.TrailerField = SBASN1Tree.__Global.ASN1ReadInteger(((SBASN1Tree.TElASN1SimpleTag)((System.Object)ChildTag.GetField(0))));
 // Only trailer value 1 is accepted. Any other value throws after it has already been stored in
 // TrailerField.
 if (s.TrailerField != 1)
@@ -177,50 +177,50 @@ return;
 }
 Tag.AddField(true);
 Tag.GetField(1).TagId = SB_ASN1_SEQUENCE;
-Tag = TElASN1CustomTag.op_Implicit((System.Object)Tag.GetField(1));
+Tag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)Tag.GetField(1)));
 if (FHashAlgorithm != 28929)
 {
-OuterTag = TElASN1CustomTag.op_Implicit((System.Object)Tag.GetField(Tag.AddField(true)));
+OuterTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)Tag.GetField(Tag.AddField(true))));
 OuterTag.TagId = SB_ASN1_A0;
-OuterTag = TElASN1CustomTag.op_Implicit((System.Object)OuterTag.GetField(OuterTag.AddField(true)));
+OuterTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)OuterTag.GetField(OuterTag.AddField(true))));
 OuterTag.TagId = SB_ASN1_SEQUENCE;
 // The hash OID is always written followed by a NULL. The loader accepts this form as well as the
 // form without the NULL.
-InnerTag = TElASN1CustomTag.op_Implicit((System.Object)OuterTag.GetField(OuterTag.AddField(false)));
+InnerTag = ((SBASN1Tree.TElASN1SimpleTag)((System.Object)OuterTag.GetField(OuterTag.AddField(false))));
 InnerTag.TagId = SB_ASN1_OBJECT;
 InnerTag.Content = SBConstants.__Global.GetOIDByHashAlgorithm(FHashAlgorithm);
-InnerTag = TElASN1CustomTag.op_Implicit((System.Object)OuterTag.GetField(OuterTag.AddField(false)));
+InnerTag = ((SBASN1Tree.TElASN1SimpleTag)((System.Object)OuterTag.GetField(OuterTag.AddField(false))));
 InnerTag.TagId = SB_ASN1_NULL;
 }
 if (FMGFHashAlgorithm != 28929)
 {
-OuterTag = TElASN1CustomTag.op_Implicit((System.Object)Tag.GetField(Tag.AddField(true)));
+OuterTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)Tag.GetField(Tag.AddField(true))));
 OuterTag.TagId = SB_ASN1_A1;
-OuterTag = TElASN1CustomTag.op_Implicit((System.Object)OuterTag.GetField(OuterTag.AddField(true)));
+OuterTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)OuterTag.GetField(OuterTag.AddField(true))));
 OuterTag.TagId = SB_ASN1_SEQUENCE;
-InnerTag = TElASN1CustomTag.op_Implicit((System.Object)OuterTag.GetField(OuterTag.AddField(false)));
+InnerTag = ((SBASN1Tree.TElASN1SimpleTag)((System.Object)OuterTag.GetField(OuterTag.AddField(false))));
 InnerTag.TagId = SB_ASN1_OBJECT;
 InnerTag.Content = (byte[])SBConstants.__Global.SB_OID_MGF1;
-OuterTag = TElASN1CustomTag.op_Implicit((System.Object)OuterTag.GetField(OuterTag.AddField(true)));
+OuterTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)OuterTag.GetField(OuterTag.AddField(true))));
 OuterTag.TagId = SB_ASN1_SEQUENCE;
-InnerTag = TElASN1CustomTag.op_Implicit((System.Object)OuterTag.GetField(OuterTag.AddField(false)));
+InnerTag = ((SBASN1Tree.TElASN1SimpleTag)((System.Object)OuterTag.GetField(OuterTag.AddField(false))));
 InnerTag.TagId = SB_ASN1_OBJECT;
 InnerTag.Content = SBConstants.__Global.GetOIDByHashAlgorithm(FMGFHashAlgorithm);
-InnerTag = TElASN1CustomTag.op_Implicit((System.Object)OuterTag.GetField(OuterTag.AddField(false)));
+InnerTag = ((SBASN1Tree.TElASN1SimpleTag)((System.Object)OuterTag.GetField(OuterTag.AddField(false))));
 InnerTag.TagId = SB_ASN1_NULL;
 }
 // The salt size is always written, even when it equals the default of 20. Only the hash fields and
 // the trailer are left out when they hold their defaults.
-OuterTag = TElASN1CustomTag.op_Implicit((System.Object)Tag.GetField(Tag.AddField(true)));
+OuterTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)Tag.GetField(Tag.AddField(true))));
 OuterTag.TagId = SB_ASN1_A2;
-InnerTag = TElASN1CustomTag.op_Implicit((System.Object)OuterTag.GetField(OuterTag.AddField(false)));
+InnerTag = ((SBASN1Tree.TElASN1SimpleTag)((System.Object)OuterTag.GetField(OuterTag.AddField(false))));
 InnerTag.TagId = SB_ASN1_INTEGER;
 SBASN1Tree.__Global.ASN1WriteInteger(InnerTag, CustomThis.SaltSize);
 if (FTrailerField != 1)
 {
-OuterTag = TElASN1CustomTag.op_Implicit((System.Object)Tag.GetField(Tag.AddField(true)));
+OuterTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)Tag.GetField(Tag.AddField(true))));
 OuterTag.TagId = SB_ASN1_A3;
-InnerTag = TElASN1CustomTag.op_Implicit((System.Object)OuterTag.GetField(OuterTag.AddField(false)));
+InnerTag = ((SBASN1Tree.TElASN1SimpleTag)((System.Object)OuterTag.GetField(OuterTag.AddField(false))));
 InnerTag.TagId = SB_ASN1_INTEGER;
 SBASN1Tree.__Global.ASN1WriteInteger(InnerTag, CustomThis.TrailerField);
 }
@@ -360,7 +360,7 @@ if (Tag.GetField(1).CheckType(SB_ASN1_NULL, false))
 return;
 if (!Tag.GetField(1).CheckType(SB_ASN1_SEQUENCE, true))
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
-TElASN1ConstrainedTag ParamTag = TElASN1CustomTag.op_Implicit((System.Object)Tag.GetField(1));
+TElASN1ConstrainedTag ParamTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)Tag.GetField(1)));
 // There are at most three tagged fields: hash, mask function and label source.
 if (ParamTag.Count > 3)
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
@@ -371,7 +371,7 @@ while ((MinimumValidParamTag < 3) && (i < ParamTag.Count))
 if (!ParamTag.GetField(i).IsConstrained)
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
 TElASN1ConstrainedTag ChildTag;
-ChildTag = TElASN1CustomTag.op_Implicit((System.Object)ParamTag.GetField(i));
+ChildTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)ParamTag.GetField(i)));
 i++;
 if (!ChildTag.IsConstrained || ChildTag.Count != 1)
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
@@ -379,12 +379,12 @@ if (ChildTag.TagId == SB_ASN1_A0)
 {
 if (MinimumValidParamTag > 0 || !ChildTag.GetField(0).IsConstrained)
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
-ChildTag = TElASN1CustomTag.op_Implicit((System.Object)ChildTag.GetField(0));
+ChildTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)ChildTag.GetField(0)));
 if (ChildTag.Count > 2 || ChildTag.Count < 1 || !ChildTag.GetField(0).CheckType(SB_ASN1_OBJECT, false))
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
 if ((ChildTag.Count > 1) && !ChildTag.GetField(1).CheckType(SB_ASN1_NULL, false))
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
-FHashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(TElASN1CustomTag.op_Implicit((System.Object)ChildTag.GetField(0)).Content);
+FHashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(((SBASN1Tree.TElASN1SimpleTag)((System.Object)ChildTag.GetField(0))).Content);
 MinimumValidParamTag = 1;
 }
 else
@@ -392,16 +392,16 @@ if (ChildTag.TagId == SB_ASN1_A1)
 {
 if (MinimumValidParamTag > 10 || !ChildTag.GetField(0).IsConstrained)
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
-ChildTag = TElASN1CustomTag.op_Implicit((System.Object)ChildTag.GetField(0));
+ChildTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)ChildTag.GetField(0)));
 if (ChildTag.Count != 2 || !ChildTag.GetField(0).CheckType(SB_ASN1_OBJECT, false) || !ChildTag.GetField(1).CheckType(SB_ASN1_SEQUENCE, true))
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
 // The mask function must be MGF1. Any other OID is reported as unsupported.
-if (!SBUtils.__Global.CompareContent(TElASN1CustomTag.op_Implicit((System.Object)ChildTag.GetField(0)).Content, SBConstants.__Global.SB_OID_MGF1))
+if (!SBUtils.__Global.CompareContent(((SBASN1Tree.TElASN1SimpleTag)((System.Object)ChildTag.GetField(0))).Content, SBConstants.__Global.SB_OID_MGF1))
 throw new EElAlgorithmIdentifierError("Unsupported algorithm parameters");
-ChildTag = TElASN1CustomTag.op_Implicit((System.Object)ChildTag.GetField(1));
+ChildTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)ChildTag.GetField(1)));
 if (ChildTag.Count > 2 || ChildTag.Count < 1 || !ChildTag.GetField(0).CheckType(SB_ASN1_OBJECT, false) || (ChildTag.Count > 1 && !ChildTag.GetField(1).CheckType(SB_ASN1_NULL, false)))
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
-FMGFHashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(TElASN1CustomTag.op_Implicit((System.Object)ChildTag.GetField(0)).Content);
+FMGFHashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(((SBASN1Tree.TElASN1SimpleTag)((System.Object)ChildTag.GetField(0))).Content);
 MinimumValidParamTag = 2;
 }
 else
@@ -409,18 +409,18 @@ if (ChildTag.TagId == SB_ASN1_A2)
 {
 if (MinimumValidParamTag > 2 || !ChildTag.GetField(0).CheckType(SB_ASN1_SEQUENCE, true))
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
-ChildTag = TElASN1CustomTag.op_Implicit((System.Object)ChildTag.GetField(0));
+ChildTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)ChildTag.GetField(0)));
 // The label source is a SEQUENCE of exactly an OID and one more element. The OID must be the
 // specified-source OID, and the element must be an OCTET STRING.
 if (ChildTag.Count != 2 || !ChildTag.GetField(0).CheckType(SB_ASN1_OBJECT, false))
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
-if (!SBUtils.__Global.CompareContent(TElASN1CustomTag.op_Implicit((System.Object)ChildTag.GetField(0)).Content, SBConstants.__Global.SB_OID_OAEP_SRC_SPECIFIED))
+if (!SBUtils.__Global.CompareContent(((SBASN1Tree.TElASN1SimpleTag)((System.Object)ChildTag.GetField(0))).Content, SBConstants.__Global.SB_OID_OAEP_SRC_SPECIFIED))
 throw new EElAlgorithmIdentifierError("Unsupported algorithm parameters");
 if (!ChildTag.GetField(1).CheckType(SB_ASN1_OCTSTRING, false))
 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
 // The label bytes are kept as a string. SaveParameters turns them back into bytes with
 // BytesOfString.
-FStrLabel = SBUtils.__Global.StringOfBytes(TElASN1CustomTag.op_Implicit((System.Object)ChildTag.GetField(1)).Content);
+FStrLabel = SBUtils.__Global.StringOfBytes(((SBASN1Tree.TElASN1SimpleTag)((System.Object)ChildTag.GetField(1))).Content);
 MinimumValidParamTag = 3;
 }
 else
@@ -450,50 +450,50 @@ return;
 }
 Tag.AddField(true);
 Tag.GetField(1).TagId = SB_ASN1_SEQUENCE;
-Tag = TElASN1CustomTag.op_Implicit((System.Object)Tag.GetField(1));
+Tag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)Tag.GetField(1)));
 // When WriteDefaults is set, the hash and MGF fields are written even when they hold their
 // defaults, and the SEQUENCE form is always used.
 if (FWriteDefaults || (FHashAlgorithm != 28929))
 {
-OuterTag = TElASN1CustomTag.op_Implicit((System.Object)Tag.GetField(Tag.AddField(true)));
+OuterTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)Tag.GetField(Tag.AddField(true))));
 OuterTag.TagId = SB_ASN1_A0;
-OuterTag = TElASN1CustomTag.op_Implicit((System.Object)OuterTag.GetField(OuterTag.AddField(true)));
+OuterTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)OuterTag.GetField(OuterTag.AddField(true))));
 OuterTag.TagId = SB_ASN1_SEQUENCE;
-InnerTag = TElASN1CustomTag.op_Implicit((System.Object)OuterTag.GetField(OuterTag.AddField(false)));
+InnerTag = ((SBASN1Tree.TElASN1SimpleTag)((System.Object)OuterTag.GetField(OuterTag.AddField(false))));
 InnerTag.TagId = SB_ASN1_OBJECT;
 InnerTag.Content = SBConstants.__Global.GetOIDByHashAlgorithm(FHashAlgorithm);
-InnerTag = TElASN1CustomTag.op_Implicit((System.Object)OuterTag.GetField(OuterTag.AddField(false)));
+InnerTag = ((SBASN1Tree.TElASN1SimpleTag)((System.Object)OuterTag.GetField(OuterTag.AddField(false))));
 InnerTag.TagId = SB_ASN1_NULL;
 }
 if (FWriteDefaults || (FMGFHashAlgorithm != 28929))
 {
-OuterTag = TElASN1CustomTag.op_Implicit((System.Object)Tag.GetField(Tag.AddField(true)));
+OuterTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)Tag.GetField(Tag.AddField(true))));
 OuterTag.TagId = SB_ASN1_A1;
-OuterTag = TElASN1CustomTag.op_Implicit((System.Object)OuterTag.GetField(OuterTag.AddField(true)));
+OuterTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)OuterTag.GetField(OuterTag.AddField(true))));
 OuterTag.TagId = SB_ASN1_SEQUENCE;
-InnerTag = TElASN1CustomTag.op_Implicit((System.Object)OuterTag.GetField(OuterTag.AddField(false)));
+InnerTag = ((SBASN1Tree.TElASN1SimpleTag)((System.Object)OuterTag.GetField(OuterTag.AddField(false))));
 InnerTag.TagId = SB_ASN1_OBJECT;
 InnerTag.Content = (byte[])SBConstants.__Global.SB_OID_MGF1;
-OuterTag = TElASN1CustomTag.op_Implicit((System.Object)OuterTag.GetField(OuterTag.AddField(true)));
+OuterTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)OuterTag.GetField(OuterTag.AddField(true))));
 OuterTag.TagId = SB_ASN1_SEQUENCE;
-InnerTag = TElASN1CustomTag.op_Implicit((System.Object)OuterTag.GetField(OuterTag.AddField(false)));
+InnerTag = ((SBASN1Tree.TElASN1SimpleTag)((System.Object)OuterTag.GetField(OuterTag.AddField(false))));
 InnerTag.TagId = SB_ASN1_OBJECT;
 InnerTag.Content = SBConstants.__Global.GetOIDByHashAlgorithm(FMGFHashAlgorithm);
-InnerTag = TElASN1CustomTag.op_Implicit((System.Object)OuterTag.GetField(OuterTag.AddField(false)));
+InnerTag = ((SBASN1Tree.TElASN1SimpleTag)((System.Object)OuterTag.GetField(OuterTag.AddField(false))));
 InnerTag.TagId = SB_ASN1_NULL;
 }
 // The label field is written only when the label is non-empty, whatever WriteDefaults holds. An
 // empty label is therefore never written as [2] with a zero-length OCTET STRING.
 if (!SBStrUtils.__Global.StringIsEmpty(CustomThis.StrLabel))
 {
-OuterTag = TElASN1CustomTag.op_Implicit((System.Object)Tag.GetField(Tag.AddField(true)));
+OuterTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)Tag.GetField(Tag.AddField(true))));
 OuterTag.TagId = SB_ASN1_A2;
-OuterTag = TElASN1CustomTag.op_Implicit((System.Object)OuterTag.GetField(OuterTag.AddField(true)));
+OuterTag = ((SBASN1Tree.TElASN1ConstrainedTag)((System.Object)OuterTag.GetField(OuterTag.AddField(true))));
 OuterTag.TagId = SB_ASN1_SEQUENCE;
-InnerTag = TElASN1CustomTag.op_Implicit((System.Object)OuterTag.GetField(OuterTag.AddField(false)));
+InnerTag = ((SBASN1Tree.TElASN1SimpleTag)((System.Object)OuterTag.GetField(OuterTag.AddField(false))));
 InnerTag.TagId = SB_ASN1_OBJECT;
 InnerTag.Content = (byte[])SBConstants.__Global.SB_OID_OAEP_SRC_SPECIFIED;
-InnerTag = TElASN1CustomTag.op_Implicit((System.Object)OuterTag.GetField(OuterTag.AddField(false)));
+InnerTag = ((SBASN1Tree.TElASN1SimpleTag)((System.Object)OuterTag.GetField(OuterTag.AddField(false))));
 InnerTag.TagId = SB_ASN1_OCTSTRING;
 InnerTag.Content = SBUtils.__Global.BytesOfString(CustomThis.StrLabel);
 }

@@ -32,7 +32,7 @@ namespace SBAlgorithmIdentifier
                     throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
                 }
                 SBASN1Tree.TElASN1ConstrainedTag V1;
-                V1 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(1));
+                V1 = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1)));
                 // At least three INTEGERs are required; fields beyond the third are accepted and
                 // ignored.
                 if ((V1.Count < 3) ||
@@ -45,11 +45,11 @@ namespace SBAlgorithmIdentifier
                 // The second INTEGER is G and the third is Q, matching the order written by
                 // SaveParameters.
                 FP = SBASN1Tree.__Global.ReadASN1TagData(
-                    SBASN1Tree.TElASN1CustomTag.op_Implicit(V1.GetField(0)));
+                    ((SBASN1Tree.TElASN1SimpleTag)(V1.GetField(0))));
                 FG = SBASN1Tree.__Global.ReadASN1TagData(
-                    SBASN1Tree.TElASN1CustomTag.op_Implicit(V1.GetField(1)));
+                    ((SBASN1Tree.TElASN1SimpleTag)(V1.GetField(1))));
                 FQ = SBASN1Tree.__Global.ReadASN1TagData(
-                    SBASN1Tree.TElASN1CustomTag.op_Implicit(V1.GetField(2)));
+                    ((SBASN1Tree.TElASN1SimpleTag)(V1.GetField(2))));
             }
             else
             {
@@ -66,7 +66,7 @@ namespace SBAlgorithmIdentifier
 
             Tag.AddField(true);
             SBASN1Tree.TElASN1ConstrainedTag V1;
-            V1 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(1));
+            V1 = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1)));
             V1.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
             V1.AddField(false);
             V1.GetField(0).TagId = SBASN1.__Global.SB_ASN1_INTEGER;
@@ -77,11 +77,11 @@ namespace SBAlgorithmIdentifier
             // Write order P, G, Q must match the read order in LoadParameters for values to
             // survive a round trip.
             SBASN1Tree.__Global.WriteASN1TagData(
-                SBASN1Tree.TElASN1CustomTag.op_Implicit(V1.GetField(0)), FP);
+                ((SBASN1Tree.TElASN1SimpleTag)(V1.GetField(0))), FP);
             SBASN1Tree.__Global.WriteASN1TagData(
-                SBASN1Tree.TElASN1CustomTag.op_Implicit(V1.GetField(1)), FG);
+                ((SBASN1Tree.TElASN1SimpleTag)(V1.GetField(1))), FG);
             SBASN1Tree.__Global.WriteASN1TagData(
-                SBASN1Tree.TElASN1CustomTag.op_Implicit(V1.GetField(2)), FQ);
+                ((SBASN1Tree.TElASN1SimpleTag)(V1.GetField(2))), FQ);
         }
 
         internal override bool CheckAlgorithmOID(byte[]  OID)

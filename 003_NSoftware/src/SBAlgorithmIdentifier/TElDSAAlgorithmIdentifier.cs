@@ -55,7 +55,7 @@ namespace SBAlgorithmIdentifier
                 if ((Tag.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true)))
                 {
                     SBASN1Tree.TElASN1ConstrainedTag V1;
-                    V1 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(1));
+                    V1 = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1)));
                     if ((V1.Count != 3) ||
                         (!V1.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false)) ||
                         (!V1.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false)) ||
@@ -64,11 +64,11 @@ namespace SBAlgorithmIdentifier
                         throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
                     }
                     FP = SBASN1Tree.__Global.ReadASN1TagData(
-                        SBASN1Tree.TElASN1CustomTag.op_Implicit(V1.GetField(0)));
+                        ((SBASN1Tree.TElASN1SimpleTag)(V1.GetField(0))));
                     FQ = SBASN1Tree.__Global.ReadASN1TagData(
-                        SBASN1Tree.TElASN1CustomTag.op_Implicit(V1.GetField(1)));
+                        ((SBASN1Tree.TElASN1SimpleTag)(V1.GetField(1))));
                     FG = SBASN1Tree.__Global.ReadASN1TagData(
-                        SBASN1Tree.TElASN1CustomTag.op_Implicit(V1.GetField(2)));
+                        ((SBASN1Tree.TElASN1SimpleTag)(V1.GetField(2))));
                 } else
                 {
                     // Anything other than a SEQUENCE or NULL as parameters for the public key form
@@ -94,7 +94,7 @@ namespace SBAlgorithmIdentifier
                 // GetField(1) relies on.
                 Tag.AddField(true);
                 SBASN1Tree.TElASN1ConstrainedTag V1;
-                V1 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(1));
+                V1 = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1)));
                 V1.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
                 // Each INTEGER field is added and typed before its data is written, so indexes 0,
                 // 1 and 2 line up with P, Q and G.
@@ -105,11 +105,11 @@ namespace SBAlgorithmIdentifier
                 V1.AddField(false);
                 V1.GetField(2).TagId = SBASN1.__Global.SB_ASN1_INTEGER;
                 SBASN1Tree.__Global.WriteASN1TagData(
-                    SBASN1Tree.TElASN1CustomTag.op_Implicit(V1.GetField(0)), FP);
+                    ((SBASN1Tree.TElASN1SimpleTag)(V1.GetField(0))), FP);
                 SBASN1Tree.__Global.WriteASN1TagData(
-                    SBASN1Tree.TElASN1CustomTag.op_Implicit(V1.GetField(1)), FQ);
+                    ((SBASN1Tree.TElASN1SimpleTag)(V1.GetField(1))), FQ);
                 SBASN1Tree.__Global.WriteASN1TagData(
-                    SBASN1Tree.TElASN1CustomTag.op_Implicit(V1.GetField(2)), FG);
+                    ((SBASN1Tree.TElASN1SimpleTag)(V1.GetField(2))), FG);
             }
         }
 

@@ -34,15 +34,15 @@ namespace SBAlgorithmIdentifier
                     // An unrecognised hash OID is stored as whatever GetHashAlgorithmByOID
                     // returns; it is not rejected here.
                     FHashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(
-                        SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(1)).Content);
+                        ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(1))).Content);
                 }
                 else if (Tag.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true) &&
-                    SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(1)).Count == 1 &&
-                    SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(1))
+                    ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).Count == 1 &&
+                    ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1)))
                     .GetField(0).CheckType(SBASN1.__Global.SB_ASN1_OBJECT, false))
                 {
-                    FHashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(SBASN1Tree.TElASN1CustomTag.op_Implicit(
-                        SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(1)).GetField(0)).Content);
+                    FHashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(((SBASN1Tree.TElASN1SimpleTag)(
+                        ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).Content);
                 }
                 else
                 {
@@ -66,7 +66,7 @@ namespace SBAlgorithmIdentifier
             {
                 Tag.GetField(1).TagId = SBASN1.__Global.SB_ASN1_OBJECT;
                 // Encoded as a bare OBJECT, one of the two forms LoadParameters accepts.
-                SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(1)).Content =
+                ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(1))).Content =
                         SBConstants.__Global.GetOIDByHashAlgorithm(FHashAlgorithm);
             }
             else

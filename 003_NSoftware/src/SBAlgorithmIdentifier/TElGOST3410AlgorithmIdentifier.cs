@@ -32,7 +32,7 @@ namespace SBAlgorithmIdentifier
 			// set.
 			if (Tag.GetField(1).CheckType(48, true))
 			{
-				TElASN1ConstrainedTag ParamsTag = TElASN1CustomTag.op_Implicit(Tag.GetField(1));
+				TElASN1ConstrainedTag ParamsTag = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1)));
 				if ((ParamsTag.Count < 2) || (ParamsTag.Count > 3) || (!ParamsTag.GetField(0).CheckType(6, false)) || (!ParamsTag.GetField(1).CheckType(6, false)))
 				{
 					throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
@@ -45,11 +45,11 @@ namespace SBAlgorithmIdentifier
 				}
 				// The parameter sets are read in a fixed position order, so swapping these lines
 				// would assign the wrong OIDs.
-				FPublicKeyParamSet = TElASN1CustomTag.op_Implicit(ParamsTag.GetField(0)).Content;
-				FDigestParamSet = TElASN1CustomTag.op_Implicit(ParamsTag.GetField(1)).Content;
+				FPublicKeyParamSet = ((SBASN1Tree.TElASN1SimpleTag)(ParamsTag.GetField(0))).Content;
+				FDigestParamSet = ((SBASN1Tree.TElASN1SimpleTag)(ParamsTag.GetField(1))).Content;
 				if (ParamsTag.Count == 3)
 				{
-					FEncryptionParamSet = TElASN1CustomTag.op_Implicit(ParamsTag.GetField(2)).Content;
+					FEncryptionParamSet = ((SBASN1Tree.TElASN1SimpleTag)(ParamsTag.GetField(2))).Content;
 				}
 				else
 				{
@@ -75,21 +75,21 @@ namespace SBAlgorithmIdentifier
 				Tag.AddField(true);
 				// The field added just above is assumed to sit at index 1, after the OID at index
 				// 0.
-				TElASN1ConstrainedTag ParamsTag = TElASN1CustomTag.op_Implicit(Tag.GetField(1));
+				TElASN1ConstrainedTag ParamsTag = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1)));
 				ParamsTag.TagId = 48;
 				ParamsTag.AddField(false);
 				ParamsTag.GetField(0).TagId = 6;
-				TElASN1CustomTag.op_Implicit(ParamsTag.GetField(0)).Content = SBUtils.__Global.CloneArray(FPublicKeyParamSet);
+				((SBASN1Tree.TElASN1SimpleTag)(ParamsTag.GetField(0))).Content = SBUtils.__Global.CloneArray(FPublicKeyParamSet);
 				ParamsTag.AddField(false);
 				ParamsTag.GetField(1).TagId = 6;
-				TElASN1CustomTag.op_Implicit(ParamsTag.GetField(1)).Content = SBUtils.__Global.CloneArray(FDigestParamSet);
+				((SBASN1Tree.TElASN1SimpleTag)(ParamsTag.GetField(1))).Content = SBUtils.__Global.CloneArray(FDigestParamSet);
 				// The encryption set is optional and is written only when it is non-empty, which
 				// matches the two- or three-element form that LoadParameters accepts.
 				if (FEncryptionParamSet?.Length > 0)
 				{
 					ParamsTag.AddField(false);
 					ParamsTag.GetField(2).TagId = 6;
-					TElASN1CustomTag.op_Implicit(ParamsTag.GetField(2)).Content = SBUtils.__Global.CloneArray(FEncryptionParamSet);
+					((SBASN1Tree.TElASN1SimpleTag)(ParamsTag.GetField(2))).Content = SBUtils.__Global.CloneArray(FEncryptionParamSet);
 				}
 			}
         }

@@ -27,23 +27,23 @@ namespace SBCryptoProvBuiltIn
                 // The parameters must be exactly one constructed SEQUENCE (tag 48).
                 if ((Tag.Count != 1) || !Tag.GetField(0).CheckType(48, true))
                     throw new EElBuiltInCryptoKeyContainerFileError(88138, "Unsupported S2K algorithm");
-                PBKDF2Params = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+                PBKDF2Params = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0)));
                 I = 0;
                 // Salt must be the first field and an OCTET STRING (tag 4); iteration count must
                 // follow as an INTEGER (tag 2).
                 if ((I >= PBKDF2Params.Count) || !PBKDF2Params.GetField(I).CheckType(4, false))
                     throw new EElBuiltInCryptoKeyContainerFileError(88138, "Unsupported S2K algorithm");
-                FS2KSalt = SBASN1Tree.TElASN1CustomTag.op_Implicit(PBKDF2Params.GetField(I)).Content;
+                FS2KSalt = ((SBASN1Tree.TElASN1SimpleTag)(PBKDF2Params.GetField(I))).Content;
                 I = I + 1;
                 if ((I >= PBKDF2Params.Count) || !PBKDF2Params.GetField(I).CheckType(2, false))
                     throw new EElBuiltInCryptoKeyContainerFileError(88138, "Unsupported S2K algorithm");
-                FS2KIterationCount = (int)SBASN1Tree.__Global.ASN1ReadInteger(SBASN1Tree.TElASN1CustomTag.op_Implicit(PBKDF2Params.GetField(I)));
+                FS2KIterationCount = (int)SBASN1Tree.__Global.ASN1ReadInteger(((SBASN1Tree.TElASN1SimpleTag)(PBKDF2Params.GetField(I))));
                 I = I + 1;
                 // Key length is optional; an INTEGER here is taken as the key length, otherwise
                 // FS2KKeyLength keeps its previous value (zero after Reset).
                 if ((I < PBKDF2Params.Count) && PBKDF2Params.GetField(I).CheckType(2, false))
                 {
-                    FS2KKeyLength = (int)SBASN1Tree.__Global.ASN1ReadInteger(SBASN1Tree.TElASN1CustomTag.op_Implicit(PBKDF2Params.GetField(I)));
+                    FS2KKeyLength = (int)SBASN1Tree.__Global.ASN1ReadInteger(((SBASN1Tree.TElASN1SimpleTag)(PBKDF2Params.GetField(I))));
                     I = I + 1;
                 }
                 if ((I < PBKDF2Params.Count) && PBKDF2Params.GetField(I).CheckType(48, true))
@@ -91,15 +91,15 @@ namespace SBCryptoProvBuiltIn
             try
             {
                 PBKDF2Params.TagId = 48;
-                Tag = SBASN1Tree.TElASN1CustomTag.op_Implicit(PBKDF2Params.GetField(PBKDF2Params.AddField(false)));
+                Tag = ((SBASN1Tree.TElASN1ConstrainedTag)(PBKDF2Params.GetField(PBKDF2Params.AddField(false))));
                 Tag.TagId = 4;
                 Tag.Content = FS2KSalt;
-                Tag = SBASN1Tree.TElASN1CustomTag.op_Implicit(PBKDF2Params.GetField(PBKDF2Params.AddField(false)));
+                Tag = ((SBASN1Tree.TElASN1ConstrainedTag)(PBKDF2Params.GetField(PBKDF2Params.AddField(false))));
                 Tag.TagId = 2;
                 SBASN1Tree.__Global.ASN1WriteInteger(Tag, FS2KIterationCount);
                 // The PRF is always written explicitly, even when it is HMAC-SHA1, and the key
                 // length is never written, so a stored key length does not round-trip.
-                PRF = SBASN1Tree.TElASN1CustomTag.op_Implicit(PBKDF2Params.GetField(PBKDF2Params.AddField(true)));
+                PRF = ((SBASN1Tree.TElASN1ConstrainedTag)(PBKDF2Params.GetField(PBKDF2Params.AddField(true))));
                 PRF.TagId = 48;
                 Buffer = SBConstants.__Global.GetOIDByAlgorithm(FS2KPRF);
                 SBPKCS7Utils.__Global.SaveAlgorithmIdentifier(PRF, Buffer, SBUtils.__Global.EmptyArray(), 0, true);

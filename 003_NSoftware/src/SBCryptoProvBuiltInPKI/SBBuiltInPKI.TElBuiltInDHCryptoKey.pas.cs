@@ -144,16 +144,16 @@ namespace SBCryptoProvBuiltInPKI
 					// The accepted layout is SEQUENCE { INTEGER version, SEQUENCE { INTEGER P,
 					// INTEGER G }, INTEGER Y }. Tag 48 is SEQUENCE and tag 2 is INTEGER. Fields
 					// beyond the third are not inspected.
-					if ((tag.Count == 1) && (tag.GetField(0).CheckType(48, true)) && (TElASN1CustomTag.op_Implicit(tag.GetField(0)).GetField(0).CheckType(2, false)) && (TElASN1CustomTag.op_Implicit(tag.GetField(0)).GetField(1).CheckType(48, true)) && (TElASN1CustomTag.op_Implicit(tag.GetField(0)).GetField(2).CheckType(2, false)))
+					if ((tag.Count == 1) && (tag.GetField(0).CheckType(48, true)) && (((SBASN1Tree.TElASN1ConstrainedTag)(tag.GetField(0))).GetField(0).CheckType(2, false)) && (((SBASN1Tree.TElASN1ConstrainedTag)(tag.GetField(0))).GetField(1).CheckType(48, true)) && (((SBASN1Tree.TElASN1ConstrainedTag)(tag.GetField(0))).GetField(2).CheckType(2, false)))
 					{
 						// Only version 0 is accepted. Any other value is rejected as invalid key
 						// material.
-						if ((SBASN1Tree.__Global.ASN1ReadInteger(TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(tag.GetField(0)).GetField(0)))) != 0)
+						if ((SBASN1Tree.__Global.ASN1ReadInteger(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(tag.GetField(0))).GetField(0))))) != 0)
 						{
 							throw new EElBuiltInCryptoProviderError(88070, "Invalid key material");
 						}
 
-						TElASN1ConstrainedTag dt = TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(tag.GetField(0)).GetField(1));
+						TElASN1ConstrainedTag dt = ((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(tag.GetField(0))).GetField(1)));
 						// The inner group sequence must hold exactly two INTEGERs, P then G.
 						if ((dt.Count != 2) || (!dt.GetField(0).CheckType(2, false)) || (!dt.GetField(1).CheckType(2, false)))
 						{
@@ -162,10 +162,10 @@ namespace SBCryptoProvBuiltInPKI
 
 						// Stored values are the raw INTEGER contents, so any leading zero byte
 						// from DER encoding stays in FP, FG and FY.
-						FP = TElASN1CustomTag.op_Implicit(dt.GetField(0)).Content;
-						FG = TElASN1CustomTag.op_Implicit(dt.GetField(1)).Content;
+						FP = ((SBASN1Tree.TElASN1SimpleTag)(dt.GetField(0))).Content;
+						FG = ((SBASN1Tree.TElASN1SimpleTag)(dt.GetField(1))).Content;
 
-						FY = TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(tag.GetField(0)).GetField(2)).Content;
+						FY = ((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(tag.GetField(0))).GetField(2))).Content;
 						// Only the public flag is set here. FX and FSecretKey keep whatever they
 						// held before the import.
 						FPublicKey = true;
@@ -202,22 +202,22 @@ namespace SBCryptoProvBuiltInPKI
 					{
 						// The standard-format secret uses the same layout as the public one, with
 						// X in the third position instead of Y.
-						if ((tag.Count == 1) && (tag.GetField(0).CheckType(48, true)) && (TElASN1CustomTag.op_Implicit(tag.GetField(0)).GetField(0).CheckType(2, false)) && (TElASN1CustomTag.op_Implicit(tag.GetField(0)).GetField(1).CheckType(48, true)) && (TElASN1CustomTag.op_Implicit(tag.GetField(0)).GetField(2).CheckType(2, false)))
+						if ((tag.Count == 1) && (tag.GetField(0).CheckType(48, true)) && (((SBASN1Tree.TElASN1ConstrainedTag)(tag.GetField(0))).GetField(0).CheckType(2, false)) && (((SBASN1Tree.TElASN1ConstrainedTag)(tag.GetField(0))).GetField(1).CheckType(48, true)) && (((SBASN1Tree.TElASN1ConstrainedTag)(tag.GetField(0))).GetField(2).CheckType(2, false)))
 						{
-							if ((SBASN1Tree.__Global.ASN1ReadInteger(TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(tag.GetField(0)).GetField(0)))) != 0)
+							if ((SBASN1Tree.__Global.ASN1ReadInteger(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(tag.GetField(0))).GetField(0))))) != 0)
 							{
 								throw new EElBuiltInCryptoProviderError(88070, "Invalid key material");
 							}
 
-							TElASN1ConstrainedTag dt = TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(tag.GetField(0)).GetField(1));
+							TElASN1ConstrainedTag dt = ((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(tag.GetField(0))).GetField(1)));
 							if ((dt.Count != 2) || (!dt.GetField(0).CheckType(2, false)) || (!dt.GetField(1).CheckType(2, false)))
 							{
 								throw new EElBuiltInCryptoProviderError(88070, "Invalid key material");
 							}
 
-							FP = TElASN1CustomTag.op_Implicit(dt.GetField(0)).Content;
-							FG = TElASN1CustomTag.op_Implicit(dt.GetField(1)).Content;
-							FX = TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(tag.GetField(0)).GetField(2)).Content;
+							FP = ((SBASN1Tree.TElASN1SimpleTag)(dt.GetField(0))).Content;
+							FG = ((SBASN1Tree.TElASN1SimpleTag)(dt.GetField(1))).Content;
+							FX = ((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(tag.GetField(0))).GetField(2))).Content;
 
 							// FY is left untouched, so a secret import does not derive or clear
 							// the public value.
@@ -268,21 +268,21 @@ namespace SBCryptoProvBuiltInPKI
 			{
 				seq = new TElASN1ConstrainedTag();
 				seq.TagId = 48;
-				TElASN1SimpleTag tag = TElASN1CustomTag.op_Implicit(seq.GetField(seq.AddField(false)));
+				TElASN1SimpleTag tag = ((SBASN1Tree.TElASN1SimpleTag)(seq.GetField(seq.AddField(false))));
 				tag.Content = SBUtils.__Global.GetByteArrayFromByte(0);
 				tag.TagId = 2;
-				TElASN1ConstrainedTag seq2 = TElASN1CustomTag.op_Implicit(seq.GetField(seq.AddField(true)));
+				TElASN1ConstrainedTag seq2 = ((SBASN1Tree.TElASN1ConstrainedTag)(seq.GetField(seq.AddField(true))));
 				seq2.TagId = 48;
 
-				tag = TElASN1CustomTag.op_Implicit(seq2.GetField(seq2.AddField(false)));
+				tag = ((SBASN1Tree.TElASN1SimpleTag)(seq2.GetField(seq2.AddField(false))));
 				tag.Content = FP;
 				tag.TagId = 2;
 
-				tag = TElASN1CustomTag.op_Implicit(seq2.GetField(seq2.AddField(false)));
+				tag = ((SBASN1Tree.TElASN1SimpleTag)(seq2.GetField(seq2.AddField(false))));
 				tag.Content = FG;
 				tag.TagId = 2;
 
-				tag = TElASN1CustomTag.op_Implicit(seq.GetField(seq.AddField(false)));
+				tag = ((SBASN1Tree.TElASN1SimpleTag)(seq.GetField(seq.AddField(false))));
 				tag.Content = FY;
 				tag.TagId = 2;
 
@@ -317,21 +317,21 @@ namespace SBCryptoProvBuiltInPKI
 				{
 					seq = new TElASN1ConstrainedTag();
 					seq.TagId = 48;
-					TElASN1SimpleTag tag = TElASN1CustomTag.op_Implicit(seq.GetField(seq.AddField(false)));
+					TElASN1SimpleTag tag = ((SBASN1Tree.TElASN1SimpleTag)(seq.GetField(seq.AddField(false))));
 					tag.Content = SBUtils.__Global.GetByteArrayFromByte(0);
 					tag.TagId = 2;
-					TElASN1ConstrainedTag seq2 = TElASN1CustomTag.op_Implicit(seq.GetField(seq.AddField(true)));
+					TElASN1ConstrainedTag seq2 = ((SBASN1Tree.TElASN1ConstrainedTag)(seq.GetField(seq.AddField(true))));
 					seq2.TagId = 48;
 
-					tag = TElASN1CustomTag.op_Implicit(seq2.GetField(seq2.AddField(false)));
+					tag = ((SBASN1Tree.TElASN1SimpleTag)(seq2.GetField(seq2.AddField(false))));
 					tag.Content = FP;
 					tag.TagId = 2;
 
-					tag = TElASN1CustomTag.op_Implicit(seq2.GetField(seq2.AddField(false)));
+					tag = ((SBASN1Tree.TElASN1SimpleTag)(seq2.GetField(seq2.AddField(false))));
 					tag.Content = FG;
 					tag.TagId = 2;
 
-					tag = TElASN1CustomTag.op_Implicit(seq.GetField(seq.AddField(false)));
+					tag = ((SBASN1Tree.TElASN1SimpleTag)(seq.GetField(seq.AddField(false))));
 					tag.Content = FX;
 					tag.TagId = 2;
 

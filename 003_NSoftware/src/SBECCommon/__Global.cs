@@ -11,7 +11,7 @@ namespace SBECCommon
     /// that map curve ids to and from OIDs, decode encoded points, and validate key pairs. It keeps
     /// no state beyond its constants.
     /// </summary>
-    public class __Global
+    public partial class __Global
     {
 		internal const string SInvalidDomainParameters = 
     "Invalid domain parameters";

@@ -180,17 +180,17 @@ public class __Global
             try
             {
             Tag.TagId = 48;
-            Atag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+            Atag = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
             Atag.TagId = 2;
             Atag.Content = SBUtils.__Global.GetByteArrayFromByte((byte)1);
-            Atag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+            Atag = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
             Atag.TagId = 4;
             SBUtils.__Global.SetLength(ref Buf, (D != null) ? ((Array)D).Length : 0);
             SBUtils.__Global.SBMove(D, 0, Buf, 0, (D != null) ? ((Array)D).Length : 0);
             Atag.Content = SBUtils.__Global.CloneArray(Buf);
-            ECTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+            ECTag = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
             ECTag.TagId = 160;
-            Atag = SBASN1Tree.TElASN1CustomTag.op_Implicit(ECTag.GetField(ECTag.AddField(false)));
+            Atag = ((SBASN1Tree.TElASN1SimpleTag)(ECTag.GetField(ECTag.AddField(false))));
             Atag.TagId = 6;
             // An unlisted curve leaves the OID tag with no content rather than failing.
             switch (Curve)
@@ -235,9 +235,9 @@ public class __Global
                     Atag.Content = SBUtils.__Global.CloneArray((byte[])SBConstants.__Global.SB_OID_EC_CURVE25519);
                     break;
             }
-            ECTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+            ECTag = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
             ECTag.TagId = 161;
-            Atag = SBASN1Tree.TElASN1CustomTag.op_Implicit(ECTag.GetField(ECTag.AddField(false)));
+            Atag = ((SBASN1Tree.TElASN1SimpleTag)(ECTag.GetField(ECTag.AddField(false))));
             // The bit-string content is a zero unused-bits byte, then 04 for an uncompressed
             // point, then Qx and Qy; with 32-byte coordinates that is 66 bytes.
             SBUtils.__Global.SetLength(ref Buf, ((Qx != null) ? ((Array)Qx).Length : 0) + ((Qy != null) ? ((Array)Qy).Length : 0) + 2);
@@ -285,7 +285,7 @@ public class __Global
             // INTEGER and the key OCTET STRING.
             if (Tag.Count < 1 || Tag.GetField(0).TagId != 48 || !(Tag.GetField(0).IsConstrained))
                 throw new SBBaseClasses.EElBasicCryptoError("");
-            SeqTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+            SeqTag = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0)));
             if (!(SeqTag.CheckType(48, true)) || SeqTag.Count < 2 || !(SeqTag.GetField(0).CheckType(2, false)) ||
             !(SeqTag.GetField(1).CheckType(4, false)))
                 throw new SBBaseClasses.EElBasicCryptoError("");
@@ -298,12 +298,12 @@ public class __Global
                 {
                 if (SeqTag.GetField(i).CheckType(161, true))
                     {
-                    ECPointTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(SeqTag.GetField(i));
+                    ECPointTag = ((SBASN1Tree.TElASN1ConstrainedTag)(SeqTag.GetField(i)));
                     if (ECPointTag.Count != 0)
                         {
-                        TmpQLen = (SBASN1Tree.TElASN1CustomTag.op_Implicit(ECPointTag.GetField(0)).Content != null) ? ((Array)SBASN1Tree.TElASN1CustomTag.op_Implicit(ECPointTag.GetField(0)).Content).Length : 0;
+                        TmpQLen = (((SBASN1Tree.TElASN1SimpleTag)(ECPointTag.GetField(0))).Content != null) ? ((Array)((SBASN1Tree.TElASN1SimpleTag)(ECPointTag.GetField(0))).Content).Length : 0;
                         // A leading zero is the bit-string unused-bits byte and is skipped.
-                        if (TmpQLen > 0 && SBASN1Tree.TElASN1CustomTag.op_Implicit(ECPointTag.GetField(0)).Content[0] == 0)
+                        if (TmpQLen > 0 && ((SBASN1Tree.TElASN1SimpleTag)(ECPointTag.GetField(0))).Content[0] == 0)
                             {
                             PointSepC = 1;
                             TmpQLen -= 1;
@@ -313,7 +313,7 @@ public class __Global
                         // Only uncompressed points (04 prefix) are taken; each coordinate is half
                         // the rest, e.g. 65 bytes give (65 - 1) >> 1 = 32. Any other form leaves
                         // the point length at zero.
-                        if (TmpQLen > 0 && SBASN1Tree.TElASN1CustomTag.op_Implicit(ECPointTag.GetField(0)).Content[PointSepC] == 4)
+                        if (TmpQLen > 0 && ((SBASN1Tree.TElASN1SimpleTag)(ECPointTag.GetField(0))).Content[PointSepC] == 4)
                             {
                             TmpQLen = (TmpQLen - 1) >> 1;
                             PointSepC ++;
@@ -324,13 +324,13 @@ public class __Global
                     }
                 if (SeqTag.GetField(i).CheckType(160, true))
                     {
-                    ECCurveTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(SeqTag.GetField(i));
-                    OIDLen = (SBASN1Tree.TElASN1CustomTag.op_Implicit(ECCurveTag.GetField(0)).Content != null) ? ((Array)SBASN1Tree.TElASN1CustomTag.op_Implicit(ECCurveTag.GetField(0)).Content).Length : 0;
+                    ECCurveTag = ((SBASN1Tree.TElASN1ConstrainedTag)(SeqTag.GetField(i)));
+                    OIDLen = (((SBASN1Tree.TElASN1SimpleTag)(ECCurveTag.GetField(0))).Content != null) ? ((Array)((SBASN1Tree.TElASN1SimpleTag)(ECCurveTag.GetField(0))).Content).Length : 0;
                     }
                 }
-            DLen = (SBASN1Tree.TElASN1CustomTag.op_Implicit(SeqTag.GetField(1)).Content != null) ? ((Array)SBASN1Tree.TElASN1CustomTag.op_Implicit(SeqTag.GetField(1)).Content).Length : 0;
+            DLen = (((SBASN1Tree.TElASN1SimpleTag)(SeqTag.GetField(1))).Content != null) ? ((Array)((SBASN1Tree.TElASN1SimpleTag)(SeqTag.GetField(1))).Content).Length : 0;
             // A leading zero byte of D is dropped from the reported key.
-            if (DLen > 0 && SBASN1Tree.TElASN1CustomTag.op_Implicit(SeqTag.GetField(1)).Content[0] == 0)
+            if (DLen > 0 && ((SBASN1Tree.TElASN1SimpleTag)(SeqTag.GetField(1))).Content[0] == 0)
                 {
                 SepC = 1;
                 DLen -= 1;
@@ -347,17 +347,17 @@ public class __Global
             QySize = TmpQLen;
             if (result)
             {
-            SBUtils.__Global.SBMove(SBASN1Tree.TElASN1CustomTag.op_Implicit(SeqTag.GetField(1)).Content, SepC, D, 0, DSize);
+            SBUtils.__Global.SBMove(((SBASN1Tree.TElASN1SimpleTag)(SeqTag.GetField(1))).Content, SepC, D, 0, DSize);
             if (QxSize > 0)
                 {
-                SBUtils.__Global.SBMove(SBASN1Tree.TElASN1CustomTag.op_Implicit(ECPointTag.GetField(0)).Content, PointSepC, Qx, 0, QxSize);
-                SBUtils.__Global.SBMove(SBASN1Tree.TElASN1CustomTag.op_Implicit(ECPointTag.GetField(0)).Content, PointSepC + QxSize, Qy, 0, QySize);
+                SBUtils.__Global.SBMove(((SBASN1Tree.TElASN1SimpleTag)(ECPointTag.GetField(0))).Content, PointSepC, Qx, 0, QxSize);
+                SBUtils.__Global.SBMove(((SBASN1Tree.TElASN1SimpleTag)(ECPointTag.GetField(0))).Content, PointSepC + QxSize, Qy, 0, QySize);
                 }
             // Curve stays -1 when no curve OID is present or it matches none of the listed curves.
             Curve = -1;
             if (OIDLen > 0)
                 {
-                S = SBASN1Tree.TElASN1CustomTag.op_Implicit(ECCurveTag.GetField(0)).Content;
+                S = ((SBASN1Tree.TElASN1SimpleTag)(ECCurveTag.GetField(0))).Content;
                 // Compares only the length of each known OID against the start of S.
                 if (SBUtils.__Global.CompareMem(SBUtils.__Global.BytesOfString((string)SBConstants.__Global.SB_OID_EC_SECP192R1), 0, S, 0,
                                                 SBUtils.__Global.ConstLength(SBConstants.__Global.SB_OID_EC_SECP192R1)))

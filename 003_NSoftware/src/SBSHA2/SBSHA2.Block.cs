@@ -115,14 +115,14 @@ namespace SBSHA2
 			for (int off = 0; off < tail.Length; off += 128)
 				BlockSHA512(tail, off, ref Context, ref W);
 			SBTypes.TMessageDigest512 result;
-			result.A1 = Swap64(Context.A);
-			result.B1 = Swap64(Context.B);
-			result.C1 = Swap64(Context.C);
-			result.D1 = Swap64(Context.D);
-			result.A2 = Swap64(Context.E);
-			result.B2 = Swap64(Context.F);
-			result.C2 = Swap64(Context.G);
-			result.D2 = Swap64(Context.H);
+			result.A1 = (long)Swap64(Context.A);
+			result.B1 = (long)Swap64(Context.B);
+			result.C1 = (long)Swap64(Context.C);
+			result.D1 = (long)Swap64(Context.D);
+			result.A2 = (long)Swap64(Context.E);
+			result.B2 = (long)Swap64(Context.F);
+			result.C2 = (long)Swap64(Context.G);
+			result.D2 = (long)Swap64(Context.H);
 			return result;
 		}
 	}

@@ -153,14 +153,14 @@ namespace SBWhirlpool
 				w[i] = sw;
 			}
 			SBTypes.TMessageDigest512 result;
-			result.A1 = w[0];
-			result.B1 = w[1];
-			result.C1 = w[2];
-			result.D1 = w[3];
-			result.A2 = w[4];
-			result.B2 = w[5];
-			result.C2 = w[6];
-			result.D2 = w[7];
+			result.A1 = (long)w[0];
+			result.B1 = (long)w[1];
+			result.C1 = (long)w[2];
+			result.D1 = (long)w[3];
+			result.A2 = (long)w[4];
+			result.B2 = (long)w[5];
+			result.C2 = (long)w[6];
+			result.D2 = (long)w[7];
 			return result;
 		}
 	}
