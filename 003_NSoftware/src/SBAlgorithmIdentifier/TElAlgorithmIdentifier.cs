@@ -262,7 +262,7 @@ Result = false;
 			}
 			// The OID alone picks the descendant, and the branches are tested in order. An OID
 			// matching none of them raises "Unknown algorithm identifier".
-			byte[] aOID = Tag.GetField( 0 ).Content;
+			byte[] aOID = ((TElASN1SimpleTag)Tag.GetField( 0 )).Content;
 			
 			if ( SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_RSAENCRYPTION ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_RSASIGNATURE_RIPEMD160 ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_MD2_RSAENCRYPTION ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_MD5_RSAENCRYPTION ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_SHA1_RSAENCRYPTION ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_SHA1_RSAENCRYPTION2 ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_SHA1_RSA ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_SHA224_RSAENCRYPTION ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_SHA256_RSAENCRYPTION ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_SHA384_RSAENCRYPTION ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_SHA512_RSAENCRYPTION ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_SHA3_224_RSAENCRYPTION_INT ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_SHA3_256_RSAENCRYPTION_INT ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_SHA3_384_RSAENCRYPTION_INT ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_SHA3_512_RSAENCRYPTION_INT ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_BLAKE2S_128_RSAENCRYPTION_INT ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_BLAKE2S_160_RSAENCRYPTION_INT ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_BLAKE2S_224_RSAENCRYPTION_INT ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_BLAKE2S_256_RSAENCRYPTION_INT ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_BLAKE2B_160_RSAENCRYPTION_INT ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_BLAKE2B_256_RSAENCRYPTION_INT ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_BLAKE2B_384_RSAENCRYPTION_INT ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_BLAKE2B_512_RSAENCRYPTION_INT ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_EA_RSA ) || SBUtils.__Global.CompareContent( aOID, SBConstants.__Global.SB_OID_MD5 ) )
 			{
@@ -488,13 +488,13 @@ Result = false;
 			{
 				throw new EElAlgorithmIdentifierError( "Invalid algorithm identifier" );
 			}
-			if ( !CheckAlgorithmOID( Tag.GetField( 0 ).Content ) )
+			if ( !CheckAlgorithmOID( ((TElASN1SimpleTag)Tag.GetField( 0 )).Content ) )
 			{
 				throw new EElAlgorithmIdentifierError( "Unknown algorithm identifier" );
 			}
 			// The OID is stored before LoadParameters runs, so descendants can read it while they
 			// parse the parameters.
-			AlgorithmOID = Tag.GetField( 0 ).Content;
+			AlgorithmOID = ((TElASN1SimpleTag)Tag.GetField( 0 )).Content;
 			LoadParameters( Tag );
 		}
 		/// <summary>
@@ -510,7 +510,7 @@ Result = false;
 			Tag.TagId = 48;
 			Tag.AddField( false );
 			Tag.GetField( 0 ).TagId = 6;
-			Tag.GetField( 0 ).Content = FAlgorithmOID;
+			((TElASN1SimpleTag)Tag.GetField( 0 )).Content = FAlgorithmOID;
 			SaveParameters( Tag );
 		}
 		/// <summary>

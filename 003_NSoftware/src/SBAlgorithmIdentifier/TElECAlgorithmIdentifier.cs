@@ -63,7 +63,7 @@ namespace SBAlgorithmIdentifier
 			if (Tag.GetField(1).CheckType(6, false))
 			{
 				// Named curve: only the OID is kept, and both other forms are switched off.
-				FCurve = ((TElASN1CustomTag)Tag.GetField(1)).Content;
+				FCurve = ((TElASN1SimpleTag)Tag.GetField(1)).Content;
 				FSpecifiedCurve = false;
 				FImplicitCurve = false;
 			}
@@ -95,7 +95,7 @@ namespace SBAlgorithmIdentifier
 				if ((CurveTag.Count != 2) || (!CurveTag.GetField(0).CheckType(6, false)))
 					throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
 
-				Content = ((TElASN1CustomTag)CurveTag.GetField(0)).Content;
+				Content = ((TElASN1SimpleTag)CurveTag.GetField(0)).Content;
 				if (SBUtils.__Global.CompareContent(Content, SBConstants.__Global.SB_OID_FLD_TYPE_FP))
 				{
 					if (!CurveTag.GetField(1).CheckType(2, false))
@@ -103,7 +103,7 @@ namespace SBAlgorithmIdentifier
 
 					// Leading zero bytes are removed, so an INTEGER sign-padding byte such as 00
 					// FF becomes FF.
-					FP = SBUtils.__Global.TrimLeadingZeros(((TElASN1CustomTag)CurveTag.GetField(1)).Content);
+					FP = SBUtils.__Global.TrimLeadingZeros(((TElASN1SimpleTag)CurveTag.GetField(1)).Content);
 					FFieldType = FieldTypeFp;
 				}
 				else
@@ -122,11 +122,11 @@ namespace SBAlgorithmIdentifier
 
 						FM = SBASN1Tree.__Global.ASN1ReadInteger((TElASN1CustomTag)CurveTag.GetField(0));
 						// The normal-basis form is recognised but always rejected as unsupported.
-						if (SBUtils.__Global.CompareContent(((TElASN1CustomTag)CurveTag.GetField(1)).Content, SBConstants.__Global.SB_OID_FLD_BASIS_N))
+						if (SBUtils.__Global.CompareContent(((TElASN1SimpleTag)CurveTag.GetField(1)).Content, SBConstants.__Global.SB_OID_FLD_BASIS_N))
 						{
 							throw new EElAlgorithmIdentifierError("Unsupported algorithm parameters");
 						}
-						else if (SBUtils.__Global.CompareContent(((TElASN1CustomTag)CurveTag.GetField(1)).Content, SBConstants.__Global.SB_OID_FLD_BASIS_T))
+						else if (SBUtils.__Global.CompareContent(((TElASN1SimpleTag)CurveTag.GetField(1)).Content, SBConstants.__Global.SB_OID_FLD_BASIS_T))
 						{
 							if (!CurveTag.GetField(2).CheckType(2, false))
 								throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
@@ -140,7 +140,7 @@ namespace SBAlgorithmIdentifier
 							FK4 = 0;
 							FFieldType = FieldTypeF2m;
 						}
-						else if (SBUtils.__Global.CompareContent(((TElASN1CustomTag)CurveTag.GetField(1)).Content, SBConstants.__Global.SB_OID_FLD_BASIS_P))
+						else if (SBUtils.__Global.CompareContent(((TElASN1SimpleTag)CurveTag.GetField(1)).Content, SBConstants.__Global.SB_OID_FLD_BASIS_P))
 						{
 							if (!CurveTag.GetField(2).CheckType(48, true))
 								throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
@@ -187,14 +187,14 @@ namespace SBAlgorithmIdentifier
 					(!CurveTag.GetField(2).CheckType(3, false)))
 					throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
 
-				FA = ((TElASN1CustomTag)CurveTag.GetField(0)).Content;
-				FB = ((TElASN1CustomTag)CurveTag.GetField(1)).Content;
+				FA = ((TElASN1SimpleTag)CurveTag.GetField(0)).Content;
+				FB = ((TElASN1SimpleTag)CurveTag.GetField(1)).Content;
 				if (CurveTag.Count == 3)
-					this.Seed = ((TElASN1CustomTag)CurveTag.GetField(2)).Content;
+					this.Seed = ((TElASN1SimpleTag)CurveTag.GetField(2)).Content;
 
 				CurveTag = (TElASN1ConstrainedTag)Tag.GetField(1);
-				FBase = ((TElASN1CustomTag)CurveTag.GetField(3)).Content;
-				FN = SBUtils.__Global.TrimLeadingZeros(((TElASN1CustomTag)CurveTag.GetField(4)).Content);
+				FBase = ((TElASN1SimpleTag)CurveTag.GetField(3)).Content;
+				FN = SBUtils.__Global.TrimLeadingZeros(((TElASN1SimpleTag)CurveTag.GetField(4)).Content);
 
 				// Elements after the order are optional and may come in any order. An INTEGER sets
 				// the cofactor and a SEQUENCE whose first element is an OID sets the hash
@@ -211,7 +211,7 @@ namespace SBAlgorithmIdentifier
 						if ((((TElASN1ConstrainedTag)CurveTag.GetField(I)).Count > 0) &&
 							(((TElASN1ConstrainedTag)CurveTag.GetField(I)).GetField(0).CheckType(6, false)))
 						{
-							FHashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(((TElASN1CustomTag)((TElASN1ConstrainedTag)CurveTag.GetField(I)).GetField(0)).Content);
+							FHashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(((TElASN1SimpleTag)((TElASN1ConstrainedTag)CurveTag.GetField(I)).GetField(0)).Content);
 						}
 					}
 					else
@@ -245,7 +245,7 @@ namespace SBAlgorithmIdentifier
 			{
 				Tag.AddField(false);
 				Tag.GetField(1).TagId = 6;
-				((TElASN1CustomTag)Tag.GetField(1)).Content = FCurve;
+				((TElASN1SimpleTag)Tag.GetField(1)).Content = FCurve;
 			}
 			else
 			{
@@ -263,16 +263,16 @@ namespace SBAlgorithmIdentifier
 				((TElASN1CustomTag)CurveTag.GetField(0)).TagId = 6;
 				if (this.FieldType == FieldTypeFp)
 				{
-					((TElASN1CustomTag)CurveTag.GetField(0)).Content = SBConstants.__Global.SB_OID_FLD_TYPE_FP;
+					((TElASN1SimpleTag)CurveTag.GetField(0)).Content = SBConstants.__Global.SB_OID_FLD_TYPE_FP;
 					CurveTag.AddField(false);
 					((TElASN1CustomTag)CurveTag.GetField(1)).TagId = 2;
-					((TElASN1CustomTag)CurveTag.GetField(1)).Content = FP;
+					((TElASN1SimpleTag)CurveTag.GetField(1)).Content = FP;
 				}
 				else
 				{
 					if (this.FieldType == FieldTypeF2m)
 					{
-						((TElASN1CustomTag)CurveTag.GetField(0)).Content = SBConstants.__Global.SB_OID_FLD_TYPE_F2M;
+						((TElASN1SimpleTag)CurveTag.GetField(0)).Content = SBConstants.__Global.SB_OID_FLD_TYPE_F2M;
 						CurveTag.AddField(true);
 						CurveTag.GetField(1).TagId = 48;
 						CurveTag = (TElASN1ConstrainedTag)CurveTag.GetField(1);
@@ -284,13 +284,13 @@ namespace SBAlgorithmIdentifier
 						// pentanomial form needs all three exponents.
 						if (this.K2 == 0 || this.K3 == 0)
 						{
-							((TElASN1CustomTag)CurveTag.GetField(1)).Content = SBConstants.__Global.SB_OID_FLD_BASIS_T;
+							((TElASN1SimpleTag)CurveTag.GetField(1)).Content = SBConstants.__Global.SB_OID_FLD_BASIS_T;
 							CurveTag.AddField(false);
 							SBASN1Tree.__Global.ASN1WriteInteger((TElASN1CustomTag)CurveTag.GetField(2), FK1);
 						}
 						else
 						{
-							((TElASN1CustomTag)CurveTag.GetField(1)).Content = SBConstants.__Global.SB_OID_FLD_BASIS_P;
+							((TElASN1SimpleTag)CurveTag.GetField(1)).Content = SBConstants.__Global.SB_OID_FLD_BASIS_P;
 							CurveTag.AddField(true);
 							CurveTag.GetField(2).TagId = 48;
 							CurveTag = (TElASN1ConstrainedTag)CurveTag.GetField(2);
@@ -314,27 +314,27 @@ namespace SBAlgorithmIdentifier
 				CurveTag = (TElASN1ConstrainedTag)CurveTag.GetField(2);
 				CurveTag.AddField(false);
 				CurveTag.GetField(0).TagId = 4;
-				((TElASN1CustomTag)CurveTag.GetField(0)).Content = FA;
+				((TElASN1SimpleTag)CurveTag.GetField(0)).Content = FA;
 				CurveTag.AddField(false);
 				CurveTag.GetField(1).TagId = 4;
-				((TElASN1CustomTag)CurveTag.GetField(1)).Content = FB;
+				((TElASN1SimpleTag)CurveTag.GetField(1)).Content = FB;
 				// The seed is written only when it is non-empty, and a version-1 reader accepts
 				// its absence.
 				if (this.Seed != null && this.Seed.Length > 0)
 				{
 					CurveTag.AddField(false);
 					CurveTag.GetField(2).TagId = 4;
-					((TElASN1CustomTag)CurveTag.GetField(2)).Content = FSeed;
+					((TElASN1SimpleTag)CurveTag.GetField(2)).Content = FSeed;
 				}
 
 				CurveTag = (TElASN1ConstrainedTag)Tag.GetField(1);
 				CurveTag.AddField(false);
 				((TElASN1CustomTag)CurveTag.GetField(3)).TagId = 4;
-				((TElASN1CustomTag)CurveTag.GetField(3)).Content = FBase;
+				((TElASN1SimpleTag)CurveTag.GetField(3)).Content = FBase;
 
 				CurveTag.AddField(false);
 				((TElASN1CustomTag)CurveTag.GetField(4)).TagId = 2;
-				((TElASN1CustomTag)CurveTag.GetField(4)).Content = FN;
+				((TElASN1SimpleTag)CurveTag.GetField(4)).Content = FN;
 
 				// The cofactor is written only when it is positive, so the default of zero leaves
 				// it out.
@@ -354,7 +354,7 @@ namespace SBAlgorithmIdentifier
 					((TElASN1ConstrainedTag)CurveTag.GetField(6)).AddField(false);
 					((TElASN1ConstrainedTag)CurveTag.GetField(6)).AddField(false);
 					((TElASN1CustomTag)((TElASN1ConstrainedTag)CurveTag.GetField(6)).GetField(0)).TagId = 6;
-					((TElASN1CustomTag)((TElASN1ConstrainedTag)CurveTag.GetField(6)).GetField(0)).Content = SBConstants.__Global.GetOIDByHashAlgorithm(FHashAlgorithm);
+					((TElASN1SimpleTag)((TElASN1ConstrainedTag)CurveTag.GetField(6)).GetField(0)).Content = SBConstants.__Global.GetOIDByHashAlgorithm(FHashAlgorithm);
 					((TElASN1CustomTag)((TElASN1ConstrainedTag)CurveTag.GetField(6)).GetField(1)).TagId = 5;
 				}
 			}

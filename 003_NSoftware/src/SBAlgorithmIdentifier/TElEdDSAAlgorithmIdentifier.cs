@@ -34,7 +34,7 @@ namespace SBAlgorithmIdentifier
 				if (!(Tag.GetField(1).CheckType(10, false)))
 					throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
 
-				byte[] cont = ((TElASN1CustomTag)(Tag.GetField(1))).Content;
+				byte[] cont = ((TElASN1SimpleTag)(Tag.GetField(1))).Content;
 				bool ok = true;
 
 				if ((cont) != null && ((System.Array)cont).Length == 1)
@@ -126,7 +126,7 @@ namespace SBAlgorithmIdentifier
 				// Field 1 was just added by AddField, so it exists. Field 0 is taken to be the
 				// OID.
 				Tag.GetField(1).TagId = 10;
-				((TElASN1CustomTag)(Tag.GetField(1))).Content = GetByteArrayFromByte(id);
+				((TElASN1SimpleTag)(Tag.GetField(1))).Content = GetByteArrayFromByte(id);
 			}
 		}
 

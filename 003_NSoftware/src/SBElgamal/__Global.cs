@@ -384,8 +384,8 @@ namespace SBElgamal
                       || (AsnR.GetField(1).TagId != ((Byte)SB_ASN1_INTEGER)))
 						return false;
 
-					RBuf = ((TElASN1CustomTag)(AsnR.GetField(0))).Content;
-					SBuf = ((TElASN1CustomTag)(AsnR.GetField(1))).Content;
+					RBuf = ((TElASN1SimpleTag)(AsnR.GetField(0))).Content;
+					SBuf = ((TElASN1SimpleTag)(AsnR.GetField(1))).Content;
 
 					// The required sizes are reported only on this path; on success, RSize and
 					// SSize become the actual lengths copied.
@@ -397,9 +397,9 @@ namespace SBElgamal
 					}
 
 
-					SBMove(((TElASN1CustomTag)(AsnR.GetField(0))).Content, 0, R, 0, RBuf.Length);
+					SBMove(((TElASN1SimpleTag)(AsnR.GetField(0))).Content, 0, R, 0, RBuf.Length);
 					RSize = RBuf.Length;
-					SBMove(((TElASN1CustomTag)(AsnR.GetField(1))).Content, 0, S, 0, SBuf.Length);
+					SBMove(((TElASN1SimpleTag)(AsnR.GetField(1))).Content, 0, S, 0, SBuf.Length);
 					SSize = SBuf.Length;
 					Result = true;
 				}
@@ -563,22 +563,22 @@ namespace SBElgamal
 						// The sizes are updated even when they are exceeded, so the caller learns
 						// what is needed. Y's check uses the BIT STRING length, which is at least
 						// the length of the INTEGER inside it.
-						SizesExceeded = (((TElASN1CustomTag)(TempTag2.GetField(0))).Content.Length > PSize)
-							|| (((TElASN1CustomTag)(TempTag2.GetField(1))).Content.Length > GSize)
-							|| (((TElASN1CustomTag)(((TElASN1ConstrainedTag)(TempTag1.GetField(0)))
+						SizesExceeded = (((TElASN1SimpleTag)(TempTag2.GetField(0))).Content.Length > PSize)
+							|| (((TElASN1SimpleTag)(TempTag2.GetField(1))).Content.Length > GSize)
+							|| (((TElASN1SimpleTag)(((TElASN1ConstrainedTag)(TempTag1.GetField(0)))
                             .GetField(1))).Content.Length > YSize);
 
-						PSize = ((TElASN1CustomTag)(TempTag2.GetField(0))).Content.Length;
-						GSize = ((TElASN1CustomTag)(TempTag2.GetField(1))).Content.Length;
-						YSize = ((TElASN1CustomTag)(((TElASN1ConstrainedTag)(TempTag1
+						PSize = ((TElASN1SimpleTag)(TempTag2.GetField(0))).Content.Length;
+						GSize = ((TElASN1SimpleTag)(TempTag2.GetField(1))).Content.Length;
+						YSize = ((TElASN1SimpleTag)(((TElASN1ConstrainedTag)(TempTag1
 							.GetField(0))).GetField(1))).Content.Length;
 
 						if (SizesExceeded)
 							return Result;
 
-						SBMove(((TElASN1CustomTag)(TempTag2.GetField(0))).Content, 0, P, 0, PSize);
-						SBMove(((TElASN1CustomTag)(TempTag2.GetField(1))).Content, 0, G, 0, GSize);
-						Content = ((TElASN1CustomTag)(((TElASN1ConstrainedTag)(TempTag1
+						SBMove(((TElASN1SimpleTag)(TempTag2.GetField(0))).Content, 0, P, 0, PSize);
+						SBMove(((TElASN1SimpleTag)(TempTag2.GetField(1))).Content, 0, G, 0, GSize);
+						Content = ((TElASN1SimpleTag)(((TElASN1ConstrainedTag)(TempTag1
 							.GetField(0))).GetField(1))).Content;
 						// The unused-bits byte is dropped before the INTEGER inside the BIT STRING
 						// is read.
@@ -730,23 +730,23 @@ namespace SBElgamal
 							|| !TempTag2.GetField(1).CheckType(SB_ASN1_INTEGER, isConstrained : false)))
 							return Result;
 
-						SizesExceeded = (((TElASN1CustomTag)(TempTag2.GetField(0))).Content.Length > PSize)
-							|| (((TElASN1CustomTag)(TempTag2.GetField(1))).Content.Length > GSize)
-							|| (((TElASN1CustomTag)(((TElASN1ConstrainedTag)(TempTag1
+						SizesExceeded = (((TElASN1SimpleTag)(TempTag2.GetField(0))).Content.Length > PSize)
+							|| (((TElASN1SimpleTag)(TempTag2.GetField(1))).Content.Length > GSize)
+							|| (((TElASN1SimpleTag)(((TElASN1ConstrainedTag)(TempTag1
 							.GetField(0))).GetField(2))).Content.Length > XSize);
 
-						PSize = ((TElASN1CustomTag)(TempTag2.GetField(0))).Content.Length;
-						GSize = ((TElASN1CustomTag)(TempTag2.GetField(1))).Content.Length;
-						XSize = ((TElASN1CustomTag)(((TElASN1ConstrainedTag)(TempTag1
+						PSize = ((TElASN1SimpleTag)(TempTag2.GetField(0))).Content.Length;
+						GSize = ((TElASN1SimpleTag)(TempTag2.GetField(1))).Content.Length;
+						XSize = ((TElASN1SimpleTag)(((TElASN1ConstrainedTag)(TempTag1
 							.GetField(0))).GetField(2))).Content.Length;
 
 						if (SizesExceeded)
 							return Result;
 
-						SBMove(((TElASN1CustomTag)(TempTag2.GetField(0))).Content, 0, P, 0, PSize);
-						SBMove(((TElASN1CustomTag)(TempTag2.GetField(1))).Content, 0, G, 0, GSize);
+						SBMove(((TElASN1SimpleTag)(TempTag2.GetField(0))).Content, 0, P, 0, PSize);
+						SBMove(((TElASN1SimpleTag)(TempTag2.GetField(1))).Content, 0, G, 0, GSize);
 
-						Content = ((TElASN1CustomTag)(((TElASN1ConstrainedTag)(TempTag1
+						Content = ((TElASN1SimpleTag)(((TElASN1ConstrainedTag)(TempTag1
 							.GetField(0))).GetField(2))).Content;
 						if (((Content != null ? Content.Length : 0)> 0) && Content[0] == 0)
 							Content = CloneArray(Content, 1, (Content != null ? Content.Length : 0)- 1);
