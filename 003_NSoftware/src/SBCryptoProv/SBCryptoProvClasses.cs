@@ -389,12 +389,12 @@ namespace SBCryptoProv
 		/// The base class reports nothing as supported, so derived providers must override this to
 		/// advertise their algorithms.
 		/// </summary>
-		public virtual bool IsAlgorithmSupported(int Algorithm, int Mode)
+		public virtual bool IsAlgorithmSupported(int Algorithm, int Mode = 0)
 		{
 			return false;
 		}
 		
-		public virtual bool IsAlgorithmSupported(byte[] AlgOID, byte[] AlgParams, int Mode)
+		public virtual bool IsAlgorithmSupported(byte[] AlgOID, byte[] AlgParams, int Mode = 0)
 		{
 			return false;
 		}

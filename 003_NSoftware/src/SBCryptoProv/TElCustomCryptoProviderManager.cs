@@ -587,7 +587,7 @@ namespace SBCryptoProv
 		/// <summary>
 		/// Returns whether some registered cryptographic provider supports the requested cryptographic algorithm.
 		/// </summary>
-		public bool IsAlgorithmSupported(int Algorithm, int Mode)
+		public bool IsAlgorithmSupported(int Algorithm, int Mode = 0)
 		{
 			bool result = false;
 			FLock.WaitToRead();
@@ -622,7 +622,7 @@ namespace SBCryptoProv
 		/// <summary>
 		/// Returns whether some registered cryptographic provider supports the requested cryptographic algorithm.
 		/// </summary>
-		public bool IsAlgorithmSupported(byte[] AlgOID, byte[] AlgParams, int Mode)
+		public bool IsAlgorithmSupported(byte[] AlgOID, byte[] AlgParams, int Mode = 0)
 		{
 			bool result = false;
 			FLock.WaitToRead();

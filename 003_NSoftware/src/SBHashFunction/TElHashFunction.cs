@@ -13,6 +13,7 @@ namespace SBHashFunction
 		private SBCryptoProv.TElCustomCryptoProviderManager FCryptoProviderManager = null;
 
 		private SBCryptoProv.TElCustomCryptoContext FContext = null;
+		private bool ForceInitContext;
 		private TElHMACKeyMaterial FKey = null;
 
 		private TSBHashEncoding FOutputEncoding;
