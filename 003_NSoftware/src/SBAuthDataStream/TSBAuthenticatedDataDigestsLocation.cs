@@ -10,6 +10,10 @@ namespace SBAuthDataStream
         addlNoDigests,
         addlExternal,
         addlEmbedded,
-        addlAppended 
+        addlAppended,
+        dlNone = addlNoDigests,
+        dlUseExternal = addlExternal,
+        dlFollowData = addlEmbedded,
+        dlSegregateMAChain = addlAppended
     }
 }

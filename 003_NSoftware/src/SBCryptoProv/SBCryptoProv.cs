@@ -11,6 +11,10 @@ namespace SBCryptoProv
     {
 		kcamDefault,
 		kcamTransactional,
-		kcamInstant
+		kcamInstant,
+		kcamLocalMachine,
+		ckcmOpenExisting,
+		ckcmCreateOrOpen,
+		kcamTransacted = kcamTransactional
 	}
 }

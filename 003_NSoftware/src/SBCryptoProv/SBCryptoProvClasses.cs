@@ -168,6 +168,7 @@ namespace SBCryptoProv
 	public abstract class TElCustomCryptoProvider : TSBControlBase
 	{
 		protected internal TElCustomCryptoProviderManager FCryptoProviderManager;
+		private bool fxg;
 
 		/// <summary>
 		/// Random 16-byte identity of this provider instance. Keys, containers and objects store a

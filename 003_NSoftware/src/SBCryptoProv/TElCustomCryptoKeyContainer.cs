@@ -34,7 +34,7 @@ namespace SBCryptoProv
             FCryptoProvider = CryptoProvider;
             // Copies the provider's ID array, so later changes to FUniqueID on the provider do not
             // reach this container. Throws if CryptoProvider is null.
-            FOwnerUniqueID = __Global.CloneArray(CryptoProvider.FUniqueID);
+            FOwnerUniqueID = SBUtils.__Global.CloneArray(CryptoProvider.FUniqueID);
         }
     
         // Abstract methods.

@@ -96,11 +96,11 @@ namespace SBCryptoProvBuiltIn
 			// else is rejected with the same format error as a wrong outer tag.
 			if ((Tag.Count != 2) || (!Tag.GetField(0).CheckType(48, true)) || (!Tag.GetField(1).IsConstrained))
 				throw new EElBuiltInCryptoKeyContainerFileError(88125, "Unsupported container format");
-			this.FUnprotAttributes.LoadFromTag(TElASN1ConstrainedTag.op_Implicit(Tag.GetField(0)), false);
+			this.FUnprotAttributes.LoadFromTag(((TElASN1ConstrainedTag)(Tag.GetField(0))), false);
 			// Inherited protection is handed to the element before it loads, so it is in place
 			// while the element parses its own content.
 			this.FEncapsulatedElement.InheritedProtection = this.FInheritedProtection;
-			this.FEncapsulatedElement.LoadFromTag(TElASN1ConstrainedTag.op_Implicit(Tag.GetField(1)));
+			this.FEncapsulatedElement.LoadFromTag(((TElASN1ConstrainedTag)(Tag.GetField(1))));
 		}
 		
 		/// <summary>
@@ -111,10 +111,10 @@ namespace SBCryptoProvBuiltIn
 		{
 			Tag.Clear();
 			Tag.TagId = 48;
-			TElASN1ConstrainedTag t = TElASN1ConstrainedTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+			TElASN1ConstrainedTag t = ((TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
 			t.TagId = 48;
 			this.FUnprotAttributes.SaveToTag(t);
-			t = TElASN1ConstrainedTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+			t = ((TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
 			t.TagId = 48;
 			this.FEncapsulatedElement.SaveToTag(t);
 		}

@@ -14,7 +14,16 @@ namespace SBCryptoProvBuiltInPKI
 		pkoSign,                     
 		pkoSignDetached,             
 		pkoVerify,                   
-		pkoVerifyDetached            
+		pkoVerifyDetached,           
+		okWrap,
+		okUnwrap,
+		okDecrypt = pkoDecrypt,
+		okSign = pkoSign,
+		okVerify = pkoVerify,
+		kokEncrypt = pkoEncrypt,
+		kokDecrypt = pkoDecrypt,
+		kokSign = pkoSign,
+		kokVerify = pkoVerify
 	}
 
 	/// <summary>

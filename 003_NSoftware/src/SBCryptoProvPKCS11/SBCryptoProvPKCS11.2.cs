@@ -36,7 +36,10 @@ namespace SBCryptoProvPKCS11
 		cctSymCrypto,                
 		cctPKICrypto,                
 		cctHash,                     
-		cctHMAC                      
+		cctHMAC,                     
+		cctSymmetric = cctSymCrypto,
+		cctPublicKey = cctPKICrypto,
+		cctMAC = cctHMAC
 	}
 
 	public enum TSBPKCS11CryptoObjectOperation

@@ -23,6 +23,8 @@ namespace SBCryptoProvWin32
 		cctUndefined,
 		cctSymCrypto,
 		cctPKICrypto,
-		cctHash
+		cctHash,
+		cctSymCrypt = cctSymCrypto,
+		cctPKICrypt = cctPKICrypto
 	}
 }

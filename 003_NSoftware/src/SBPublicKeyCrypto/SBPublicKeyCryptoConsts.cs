@@ -8,7 +8,8 @@ namespace SBPublicKeyCrypto
     public enum TSBDSAKeyFormat { dsaFIPS, dsaX509 }
     public enum TSBKeyStoreFormat { ksfRaw, ksfPKCS8 }
     public enum TSBPublicKeyCryptoEncoding { pkeBinary, pkeBase64 }
-    public enum TSBPublicKeyOperation { pkoEncrypt, pkoDecrypt, pkoSign, pkoSignDetached, pkoVerify, pkoVerifyDetached, pkoDecryptKey }
+    public enum TSBPublicKeyOperation { pkoEncrypt, pkoDecrypt, pkoSign, pkoSignDetached, pkoVerify, pkoVerifyDetached, pkoDecryptKey,
+        kpoEncrypt = pkoEncrypt, kpoDecrypt = pkoDecrypt, kpoSign = pkoSign, kpoSignDetached = pkoSignDetached, kpoVerify = pkoVerify, kpoVerifyDetached = pkoVerifyDetached }
     public enum TSBPublicKeyVerificationResult { pkvrSuccess, pkvrInvalidSignature, pkvrKeyNotFound, pkvrFailure }
     /// <summary>
     /// rsaX509 describes a key format, unlike the padding schemes listed before it.

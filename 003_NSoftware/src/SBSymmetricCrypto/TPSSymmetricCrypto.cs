@@ -25,7 +25,7 @@ namespace SBSymmetricCrypto
     /// <summary>
     /// cmDefault is first, so an unset mode field resolves to the default mode.
     /// </summary>
-    public enum TSBSymmetricCryptoMode { cmDefault, cmECB, cmCBC, cmCTR, cmCFB8, cmGCM, cmCCM, cmAEADChaCha20Poly1305 }
+    public enum TSBSymmetricCryptoMode { cmDefault, cmECB, cmCBC, cmCTR, cmCFB8, cmGCM, cmCCM, cmAEADChaCha20Poly1305, cmCWC, cmChaCha20Poly1305 = cmAEADChaCha20Poly1305 }
 
     public enum TSBKeyDerivationAlgorithm { kdaPKCS5v2, kdaBCrypt, kdaSCrypt, kdaArgon2d, kdaArgon2i, kdaArgon2id }
 }
