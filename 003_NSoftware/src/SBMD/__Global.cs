@@ -108,7 +108,15 @@ namespace SBMD
             uint[] m = new uint[16];
             for (int i = 0; i < 16; i++)
                 m[i] = (uint)(Block[Index + 4 * i] | (Block[Index + 4 * i + 1] << 8) | (Block[Index + 4 * i + 2] << 16) | (Block[Index + 4 * i + 3] << 24));
-            uint a = Context.A, b = Context.B, c = Context.C, d = Context.D;
+            InternalMD5(m, ref Context.A, ref Context.B, ref Context.C, ref Context.D);
+        }
+
+        /// <summary>
+        /// The MD5 compression of one block given as 16 little-endian words.
+        /// </summary>
+        public static void InternalMD5(uint[] Block, ref uint A, ref uint B, ref uint C, ref uint D)
+        {
+            uint a = A, b = B, c = C, d = D;
             for (int i = 0; i < 64; i++)
             {
                 uint f;
@@ -120,11 +128,11 @@ namespace SBMD
                 uint t = d;
                 d = c;
                 c = b;
-                uint x = a + f + MD5K[i] + m[g];
+                uint x = a + f + MD5K[i] + Block[g];
                 b = b + ((x << MD5R[i]) | (x >> (32 - MD5R[i])));
                 a = t;
             }
-            Context.A += a; Context.B += b; Context.C += c; Context.D += d;
+            A += a; B += b; C += c; D += d;
         }
 
         public static void HashMD5(ref TMD5Context Context, byte[] Chunk, uint Size)
