@@ -198,6 +198,29 @@ public class TElGOSTMD : SBGOSTCommon.TElGOSTBase
     }
 
     /// <summary>
+    /// Hashes the zero-padded tail, then the bit length and the block sum, and returns H.
+    /// </summary>
+    public void Final(out byte[] Digest)
+    {
+        if (this.fTailLen > 0)
+        {
+            byte[] block = new byte[32];
+            System.Array.Copy(this.fTail, 0, block, 0, this.fTailLen);
+            this.Process_Block(block, 0);
+            __Global.Sum_Blocks(ref this.fSum, block, 0);
+            this.fTotalLen += this.fTailLen;
+            this.fTailLen = 0;
+        }
+        byte[] len = new byte[32];
+        ulong bits = (ulong)this.fTotalLen * 8;
+        for (int i = 0; i < 8; i++)
+            len[i] = (byte)(bits >> (8 * i));
+        this.Process_Block(len, 0);
+        this.Process_Block(SBUtils.__Global.CloneArray(this.fSum), 0);
+        Digest = SBUtils.__Global.CloneArray(this.fH);
+    }
+
+    /// <summary>
     /// StartIndex and Len are cast to int, so values above int.MaxValue turn negative.
     /// </summary>
     public void Update(byte[] In_Buf, uint StartIndex, uint Len)
@@ -356,6 +379,14 @@ public class __Global
     /// <summary>
     /// Writes the low byte first, which is little-endian.
     /// </summary>
+    /// <summary>
+    /// Reads the low byte first, as Save_Short writes it.
+    /// </summary>
+    internal static ushort Get_Short(byte[] Arr, int Start_Idx)
+    {
+        return (ushort)(Arr[Start_Idx] | (Arr[Start_Idx + 1] << 8));
+    }
+
     internal static void Save_Short(ref byte[] Arr, int Start_Idx, ushort V)
     {
         Arr[Start_Idx] = (byte)(V & 0xFF);
