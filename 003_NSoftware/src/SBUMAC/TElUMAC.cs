@@ -86,6 +86,35 @@ namespace SBUMAC
 			this.UHASH_Init(exkey);
 		}
 		
+		/// <summary>
+		/// Derives the NH, POLY and inner-product keys from the AES key (KDF indexes 1 to 4).
+		/// </summary>
+		protected internal void UHASH_Init(uint[] PRFKey)
+		{
+			byte[] nhKey = __Global.KDF(PRFKey, 1, this.fHash.Hash.NH_Key.Length);
+			Array.Copy(nhKey, this.fHash.Hash.NH_Key, nhKey.Length);
+			byte[] buf = __Global.KDF(PRFKey, 2, (8 * this.fStreams + 4) * 8);
+			for (int i = 0; i < this.fStreams; i++)
+			{
+				ulong k = 0;
+				for (int j = 0; j < 8; j++)
+					k = (k << 8) | buf[24 * i + j];
+				this.fHash.Poly_Key_8[i] = k & 0x01FFFFFF01FFFFFFUL;
+				this.fHash.Poly_Accum[i] = 1;
+			}
+			buf = __Global.KDF(PRFKey, 3, (8 * this.fStreams + 4) * 8);
+			for (int i = 0; i < this.fStreams; i++)
+				for (int j = 0; j < 4; j++)
+				{
+					ulong k = 0;
+					for (int b = 0; b < 8; b++)
+						k = (k << 8) | buf[(8 * i + 4) * 8 + 8 * j + b];
+					this.fHash.IP_Keys[4 * i + j] = k % 0x0000000FFFFFFFFBUL;
+				}
+			byte[] trans = __Global.KDF(PRFKey, 4, this.fStreams * 4);
+			Array.Copy(trans, this.fHash.IP_Trans, trans.Length);
+		}
+
 		protected internal void Init_Members()
 		{
 			this.fHash = new TUHASHContext();
