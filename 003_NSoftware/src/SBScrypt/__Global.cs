@@ -152,6 +152,30 @@ namespace SBScrypt
             }
         } // scryptROMix
 
+        /// <summary>
+        /// scrypt (RFC 7914): PBKDF2-HMAC-SHA256 spreads the password over p blocks of 128*r bytes,
+        /// each block goes through ROMix with cost N, and a second PBKDF2 over the blocks gives
+        /// DkLen bytes.
+        /// </summary>
+        public static byte[] scrypt(string Password, byte[] Salt, ulong N, uint r, uint p, uint DkLen)
+        {
+            byte[] pass = System.Text.Encoding.UTF8.GetBytes(Password ?? "");
+            uint blockLen = 128 * r;
+            byte[] B = System.Security.Cryptography.Rfc2898DeriveBytes.Pbkdf2(pass, Salt ?? new byte[0], 1, System.Security.Cryptography.HashAlgorithmName.SHA256, (int)(p * blockLen));
+            uint[][] V = new uint[N][];
+            for (ulong i = 0; i < N; i++)
+                V[i] = new uint[r * 32];
+            uint[] X = new uint[r * 32], T = new uint[r * 32];
+            byte[] block = new byte[blockLen];
+            for (uint i = 0; i < p; i++)
+            {
+                System.Array.Copy(B, i * blockLen, block, 0, blockLen);
+                scryptROMix(ref block, r, (uint)N, ref V, ref X, ref T);
+                System.Array.Copy(block, 0, B, i * blockLen, blockLen);
+            }
+            return System.Security.Cryptography.Rfc2898DeriveBytes.Pbkdf2(pass, B, 1, System.Security.Cryptography.HashAlgorithmName.SHA256, (int)DkLen);
+        }
+
         private static uint inl(uint a, uint b)
         {
             uint res;
