@@ -52,9 +52,9 @@ namespace SBPublicKeyCrypto {
 		protected internal TSBRSAKeyFormat GetKeyFormat()
 		{
 			byte[] f = GetProp(SBCryptoProv.__Global.SB_KEYPROP_KEYFORMAT);
-			if (SBUtils.__Global.CompareContent(f, SBCryptoProv.__Global.SB_KEYPROP_RSA_KEYFORMAT_OAEP))
+			if (SBUtils.__Global.CompareContent(f, SBCryptoProv.__Global.SB_ALGSCHEME_OAEP))
 				return TSBRSAKeyFormat.rsaOAEP;
-			if (SBUtils.__Global.CompareContent(f, SBCryptoProv.__Global.SB_KEYPROP_RSA_KEYFORMAT_PSS))
+			if (SBUtils.__Global.CompareContent(f, SBCryptoProv.__Global.SB_ALGSCHEME_PSS))
 				return TSBRSAKeyFormat.rsaPSS;
 			return TSBRSAKeyFormat.rsaPKCS1;
 		}
@@ -64,10 +64,10 @@ namespace SBPublicKeyCrypto {
 			switch (Value)
 			{
 				case TSBRSAKeyFormat.rsaOAEP:
-					SetProp(SBCryptoProv.__Global.SB_KEYPROP_KEYFORMAT, (byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_KEYFORMAT_OAEP);
+					SetProp(SBCryptoProv.__Global.SB_KEYPROP_KEYFORMAT, (byte[])SBCryptoProv.__Global.SB_ALGSCHEME_OAEP);
 					break;
 				case TSBRSAKeyFormat.rsaPSS:
-					SetProp(SBCryptoProv.__Global.SB_KEYPROP_KEYFORMAT, (byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_KEYFORMAT_PSS);
+					SetProp(SBCryptoProv.__Global.SB_KEYPROP_KEYFORMAT, (byte[])SBCryptoProv.__Global.SB_ALGSCHEME_PSS);
 					break;
 				default:
 					SetProp(SBCryptoProv.__Global.SB_KEYPROP_KEYFORMAT, (byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_KEYFORMAT_PKCS1);
