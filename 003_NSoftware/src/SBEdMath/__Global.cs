@@ -171,8 +171,8 @@ public static void GE25519_Double_ScalarMult_Vartime(ref TSBGroupElement25519_P2
 	}
 	{var _r = new TSBGroupElement25519_P3(); u = _r;}
 	{var _r = new TSBGroupElement25519_P3(); t2 = _r;}
-	idn(ref aslide, BufA);
-	idn(ref bslide, BufB);
+	Slide(ref aslide, BufA);
+	Slide(ref bslide, BufB);
 
 	// Ai = A^(2i + 1) for i = 0...7
 	
