@@ -84,10 +84,10 @@ namespace SBPKCS5
 		{
 			switch (Alg)
 			{
-				case 28929: case 29185: return HashAlgorithmName.SHA1;
-				case 28932: case 29187: return HashAlgorithmName.SHA256;
-				case 28933: case 29188: return HashAlgorithmName.SHA384;
-				case 28934: case 29189: return HashAlgorithmName.SHA512;
+				case 28929: case 29185: case 29441: return HashAlgorithmName.SHA1;
+				case 28932: case 29187: case 29443: return HashAlgorithmName.SHA256;
+				case 28933: case 29188: case 29444: return HashAlgorithmName.SHA384;
+				case 28934: case 29189: case 29445: return HashAlgorithmName.SHA512;
 				default: throw new EElPKCS5UnsupportedError(string.Format("Unsupported pseudorandom function: {0}", Alg));
 			}
 		}
@@ -378,7 +378,7 @@ namespace SBPKCS5
 						{
 							w.WriteOctetString(FSalt);
 							w.WriteInteger(FIterationCount);
-							if (FHashAlgorithm != 28929 && FHashAlgorithm != 29185)
+							if (PRFName(FHashAlgorithm) != HashAlgorithmName.SHA1)
 								using (w.PushSequence())
 								{
 									w.WriteObjectIdentifier(PRFOid(FHashAlgorithm));
