@@ -163,6 +163,21 @@ namespace SBEdMath
 			return v < P448;
 		}
 
+		/// <summary>
+		/// Ed448 point encoding: y as 56 little-endian bytes, then a byte whose top bit is the low
+		/// bit of x.
+		/// </summary>
+		internal static void GE448_Extensible_ToBytes(byte[] Output, TSBGroupElement448_Extensible P)
+		{
+			BigInteger zi = BigInteger.ModPow(Big(P.Z), P448 - 2, P448);
+			BigInteger x = Mod(Big(P.X) * zi, P448), y = Mod(Big(P.Y) * zi, P448);
+			byte[] b = y.ToByteArray(true, false);
+			Array.Clear(Output, 0, 57);
+			Array.Copy(b, Output, Math.Min(56, b.Length));
+			if (!x.IsEven)
+				Output[56] = 0x80;
+		}
+
 		static BigInteger Big(TSBFieldElement25519 F)
 		{
 			int[] l = { F.V0, F.V1, F.V2, F.V3, F.V4, F.V5, F.V6, F.V7, F.V8, F.V9 };

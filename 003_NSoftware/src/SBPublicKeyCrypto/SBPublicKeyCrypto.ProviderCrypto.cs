@@ -195,9 +195,9 @@ namespace SBPublicKeyCrypto
 		protected internal override bool GetSupportsSigning() { return true; }
 
 		public TElElGamalPublicKeyCrypto() : this((TElCustomCryptoProviderManager)null, null) { }
-		public TElElGamalPublicKeyCrypto(TElCustomCryptoProvider CryptoProvider) : this(null, CryptoProvider) { }
-		public TElElGamalPublicKeyCrypto(byte[] OID, TElCustomCryptoProvider CryptoProvider = null) : this(null, CryptoProvider) { }
-		public TElElGamalPublicKeyCrypto(int Alg, TElCustomCryptoProvider CryptoProvider = null) : this(null, CryptoProvider) { }
+		public TElElGamalPublicKeyCrypto(TElCustomCryptoProvider CryptoProvider) : this((TElCustomCryptoProviderManager)null, CryptoProvider) { }
+		public TElElGamalPublicKeyCrypto(byte[] OID, TElCustomCryptoProvider CryptoProvider = null) : this((TElCustomCryptoProviderManager)null, CryptoProvider) { }
+		public TElElGamalPublicKeyCrypto(int Alg, TElCustomCryptoProvider CryptoProvider = null) : this((TElCustomCryptoProviderManager)null, CryptoProvider) { }
 		public TElElGamalPublicKeyCrypto(byte[] OID, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) : this(Manager, CryptoProvider) { }
 		public TElElGamalPublicKeyCrypto(int Alg, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) : this(Manager, CryptoProvider) { }
 		public TElElGamalPublicKeyCrypto(TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) : base(Manager, CryptoProvider) { }
@@ -234,9 +234,9 @@ namespace SBPublicKeyCrypto
 		protected internal override bool GetSupportsSigning() { return true; }
 
 		public TElGOST94PublicKeyCrypto() : this((TElCustomCryptoProviderManager)null, null) { }
-		public TElGOST94PublicKeyCrypto(TElCustomCryptoProvider CryptoProvider) : this(null, CryptoProvider) { }
-		public TElGOST94PublicKeyCrypto(byte[] OID, TElCustomCryptoProvider CryptoProvider = null) : this(null, CryptoProvider) { }
-		public TElGOST94PublicKeyCrypto(int Alg, TElCustomCryptoProvider CryptoProvider = null) : this(null, CryptoProvider) { }
+		public TElGOST94PublicKeyCrypto(TElCustomCryptoProvider CryptoProvider) : this((TElCustomCryptoProviderManager)null, CryptoProvider) { }
+		public TElGOST94PublicKeyCrypto(byte[] OID, TElCustomCryptoProvider CryptoProvider = null) : this((TElCustomCryptoProviderManager)null, CryptoProvider) { }
+		public TElGOST94PublicKeyCrypto(int Alg, TElCustomCryptoProvider CryptoProvider = null) : this((TElCustomCryptoProviderManager)null, CryptoProvider) { }
 		public TElGOST94PublicKeyCrypto(byte[] OID, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) : this(Manager, CryptoProvider) { }
 		public TElGOST94PublicKeyCrypto(int Alg, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) : this(Manager, CryptoProvider) { }
 		public TElGOST94PublicKeyCrypto(TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) : base(Manager, CryptoProvider) { }
@@ -300,9 +300,9 @@ namespace SBPublicKeyCrypto
 		}
 
 		public TElGOST2001PublicKeyCrypto() : this((TElCustomCryptoProviderManager)null, null) { }
-		public TElGOST2001PublicKeyCrypto(TElCustomCryptoProvider CryptoProvider) : this(null, CryptoProvider) { }
-		public TElGOST2001PublicKeyCrypto(byte[] OID, TElCustomCryptoProvider CryptoProvider = null) : this(null, CryptoProvider) { }
-		public TElGOST2001PublicKeyCrypto(int Alg, TElCustomCryptoProvider CryptoProvider = null) : this(null, CryptoProvider) { }
+		public TElGOST2001PublicKeyCrypto(TElCustomCryptoProvider CryptoProvider) : this((TElCustomCryptoProviderManager)null, CryptoProvider) { }
+		public TElGOST2001PublicKeyCrypto(byte[] OID, TElCustomCryptoProvider CryptoProvider = null) : this((TElCustomCryptoProviderManager)null, CryptoProvider) { }
+		public TElGOST2001PublicKeyCrypto(int Alg, TElCustomCryptoProvider CryptoProvider = null) : this((TElCustomCryptoProviderManager)null, CryptoProvider) { }
 		public TElGOST2001PublicKeyCrypto(byte[] OID, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) : this(Manager, CryptoProvider) { }
 		public TElGOST2001PublicKeyCrypto(int Alg, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) : this(Manager, CryptoProvider) { }
 		public TElGOST2001PublicKeyCrypto(TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) : base(Manager, CryptoProvider) { }
@@ -357,7 +357,7 @@ namespace SBPublicKeyCrypto
 		protected internal override bool GetSupportsSigning() { return false; }
 
 		public TElSRPPublicKeyCrypto() : this((TElCustomCryptoProviderManager)null, null) { }
-		public TElSRPPublicKeyCrypto(TElCustomCryptoProvider CryptoProvider) : this(null, CryptoProvider) { }
+		public TElSRPPublicKeyCrypto(TElCustomCryptoProvider CryptoProvider) : this((TElCustomCryptoProviderManager)null, CryptoProvider) { }
 		public TElSRPPublicKeyCrypto(TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) : base(Manager, CryptoProvider) { }
 	}
 }

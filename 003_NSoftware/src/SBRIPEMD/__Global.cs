@@ -7,14 +7,15 @@ namespace SBRIPEMD
     /// </summary>
     public struct TRMD160Context
     {
-        public long Size;
         public byte[] Buffer;
         public uint BufSize;
-        public uint A;
-        public uint B;
-        public uint C;
-        public uint D;
-        public uint E;
+        public uint MessageSizeLo;
+        public uint MessageSizeHi;
+        public uint h1;
+        public uint h2;
+        public uint h3;
+        public uint h4;
+        public uint h5;
     }
 
     /// <summary>
@@ -55,7 +56,7 @@ namespace SBRIPEMD
             uint[] x = new uint[16];
             for (int i = 0; i < 16; i++)
                 x[i] = BitConverter.ToUInt32(Chunk, Index + 4 * i);
-            uint al = Context.A, bl = Context.B, cl = Context.C, dl = Context.D, el = Context.E;
+            uint al = Context.h1, bl = Context.h2, cl = Context.h3, dl = Context.h4, el = Context.h5;
             uint ar = al, br = bl, cr = cl, dr = dl, er = el;
             for (int j = 0; j < 80; j++)
             {
@@ -64,29 +65,32 @@ namespace SBRIPEMD
                 t = Rol(ar + F(79 - j, br, cr, dr) + x[RR[j]] + KR[j / 16], SR[j]) + er;
                 ar = er; er = dr; dr = Rol(cr, 10); cr = br; br = t;
             }
-            uint tt = Context.B + cl + dr;
-            Context.B = Context.C + dl + er;
-            Context.C = Context.D + el + ar;
-            Context.D = Context.E + al + br;
-            Context.E = Context.A + bl + cr;
-            Context.A = tt;
+            uint tt = Context.h2 + cl + dr;
+            Context.h2 = Context.h3 + dl + er;
+            Context.h3 = Context.h4 + el + ar;
+            Context.h4 = Context.h5 + al + br;
+            Context.h5 = Context.h1 + bl + cr;
+            Context.h1 = tt;
         }
 
         public static void InitializeRMD160(ref TRMD160Context Context)
         {
-            Context.Size = 0;
+            Context.MessageSizeLo = 0;
+            Context.MessageSizeHi = 0;
             Context.Buffer = new byte[64];
             Context.BufSize = 0;
-            Context.A = 0x67452301;
-            Context.B = 0xEFCDAB89;
-            Context.C = 0x98BADCFE;
-            Context.D = 0x10325476;
-            Context.E = 0xC3D2E1F0;
+            Context.h1 = 0x67452301;
+            Context.h2 = 0xEFCDAB89;
+            Context.h3 = 0x98BADCFE;
+            Context.h4 = 0x10325476;
+            Context.h5 = 0xC3D2E1F0;
         }
 
         public static void HashRMD160(ref TRMD160Context Context, byte[] Chunk, uint Size)
         {
-            Context.Size += Size;
+            ulong total = ((ulong)Context.MessageSizeHi << 32 | Context.MessageSizeLo) + Size;
+            Context.MessageSizeLo = (uint)total;
+            Context.MessageSizeHi = (uint)(total >> 32);
             int pos = 0;
             while (Size > 0)
             {
@@ -105,7 +109,7 @@ namespace SBRIPEMD
 
         public static SBTypes.TMessageDigest160 FinalizeRMD160(ref TRMD160Context Context)
         {
-            long bits = Context.Size * 8;
+            ulong bits = ((ulong)Context.MessageSizeHi << 32 | Context.MessageSizeLo) * 8;
             byte[] tail = new byte[Context.BufSize < 56 ? 64 : 128];
             Array.Copy(Context.Buffer, 0, tail, 0, (int)Context.BufSize);
             tail[Context.BufSize] = 0x80;
@@ -114,11 +118,11 @@ namespace SBRIPEMD
             for (int off = 0; off < tail.Length; off += 64)
                 Block(ref Context, tail, off);
             SBTypes.TMessageDigest160 result;
-            result.A = Context.A;
-            result.B = Context.B;
-            result.C = Context.C;
-            result.D = Context.D;
-            result.E = Context.E;
+            result.A = Context.h1;
+            result.B = Context.h2;
+            result.C = Context.h3;
+            result.D = Context.h4;
+            result.E = Context.h5;
             return result;
         }
 
