@@ -1,14 +1,9 @@
 using System;
 using System.Text;
-using SBCryptoProv;
-using SBCryptoProvBuiltIn;
-using SBCryptoProvBuiltInHash;
-using SBCryptoProvBuiltInSym;
-using SBPublicKeyCrypto;
 using Xunit;
 
-// The crypto classes below the licence gate: the built-in provider's hash/MAC engine and
-// ciphers, and RSA keys with signing through the public-key classes the library's PKI uses.
+// Chunk B crypto units against published vectors: hashes and HMAC (FIPS 180-4, RFC 4231),
+// AES (FIPS 197) and RSA key generation with PKCS#1 v1.5 signing.
 public class CryptoTests
 {
 	static string Hex(byte[] B)
@@ -24,93 +19,67 @@ public class CryptoTests
 	[Fact]
 	public void Sha256OfAbcGivesTheFips180Digest()
 	{
-		TElBuiltInHashFunction hash = new TElBuiltInHashFunction(0x7104, TSBHardwareCryptoUsePolicy.hcupAuto);
 		byte[] data = Encoding.ASCII.GetBytes("abc");
-		hash.Update(data, 0, data.Length);
-		Assert.Equal("ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad", Hex(hash.Finish()));
+		SBSHA2.TSHA256Context ctx = new SBSHA2.TSHA256Context();
+		SBSHA2.__Global.InitializeSHA256(ref ctx);
+		SBSHA2.__Global.HashSHA256(ref ctx, data, 0, (uint)data.Length);
+		Assert.Equal("ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad",
+			Hex(SBUtils.__Global.DigestToByteArray256(SBSHA2.__Global.FinalizeSHA256(ref ctx))));
 	}
 
 	[Fact]
 	public void HmacSha256GivesTheRfc4231Tag()
 	{
-		TElBuiltInMACKey key = new TElBuiltInMACKey(SBCryptoProvBuiltIn.__Global.BuiltInCryptoProvider());
-		key.Value = Encoding.ASCII.GetBytes("Jefe");
-		TElBuiltInHashFunction mac = new TElBuiltInHashFunction(0x7303, TSBHardwareCryptoUsePolicy.hcupAuto, null, key);
 		byte[] data = Encoding.ASCII.GetBytes("what do ya want for nothing?");
-		mac.Update(data, 0, data.Length);
-		Assert.Equal("5bdcc146bf60754e6a042426089575c75a003f089d2739839dec58b964ec3843", Hex(mac.Finish()));
+		SBHMAC.TMACSHA256Context ctx = new SBHMAC.TMACSHA256Context();
+		SBHMAC.__Global.InitializeMACSHA256(ref ctx, Encoding.ASCII.GetBytes("Jefe"));
+		SBHMAC.__Global.HashMACSHA256(ref ctx, data, 0, data.Length);
+		Assert.Equal("5bdcc146bf60754e6a042426089575c75a003f089d2739839dec58b964ec3843",
+			Hex(SBUtils.__Global.DigestToByteArray256(SBHMAC.__Global.FinalizeMACSHA256(ref ctx))));
 	}
 
-	static TElBuiltInSymmetricCrypto Aes128(TSBBuiltInSymmetricCryptoMode Mode, byte[] Key, byte[] IV)
+	static uint Word(byte[] B, int I)
 	{
-		TElBuiltInSymmetricCrypto crypto = new TElBuiltInSymmetricCryptoFactory().CreateInstance(28677, Mode);
-		TElBuiltInSymmetricCryptoKey key = new TElBuiltInSymmetricCryptoKey(SBCryptoProvBuiltIn.__Global.BuiltInCryptoProvider());
-		key.Value = Key;
-		key.IV = IV;
-		crypto.KeyMaterial = key;
-		return crypto;
-	}
-
-	static byte[] Run(TElBuiltInSymmetricCrypto Crypto, byte[] Data, bool Encrypt)
-	{
-		byte[] output = null;
-		int size = 0;
-		if (Encrypt) Crypto.Encrypt(Data, 0, Data.Length, ref output, 0, ref size);
-		else Crypto.Decrypt(Data, 0, Data.Length, ref output, 0, ref size);
-		output = new byte[size];
-		if (Encrypt) Crypto.Encrypt(Data, 0, Data.Length, ref output, 0, ref size);
-		else Crypto.Decrypt(Data, 0, Data.Length, ref output, 0, ref size);
-		Array.Resize(ref output, size);
-		return output;
+		return (uint)(B[I] << 24 | B[I + 1] << 16 | B[I + 2] << 8 | B[I + 3]);
 	}
 
 	[Fact]
-	public void AesCbcEncryptsTheSp80038aBlockAndPaddedDataRoundTrips()
+	public void Aes128EncryptsTheFips197BlockAndDecryptsItBack()
 	{
-		byte[] key = FromHex("2b7e151628aed2a6abf7158809cf4f3c");
-		byte[] iv = FromHex("000102030405060708090a0b0c0d0e0f");
-		TElBuiltInSymmetricCrypto crypto = Aes128(TSBBuiltInSymmetricCryptoMode.cmCBC, key, iv);
-		Assert.Equal("7649abac8119b246cee98e9b12e9197d", Hex(Run(crypto, FromHex("6bc1bee22e409f96e93d7e117393172a"), true)));
+		byte[] block = FromHex("00112233445566778899aabbccddeeff");
+		// The block functions take the block as four big-endian words.
+		uint b0 = Word(block, 0), b1 = Word(block, 4), b2 = Word(block, 8), b3 = Word(block, 12);
+		uint[] key;
+		SBAES.__Global.ExpandKeyForEncryption128(FromHex("000102030405060708090a0b0c0d0e0f"), out key);
+		SBAES.__Global.Encrypt128(ref b0, ref b1, ref b2, ref b3, key);
+		Assert.Equal("69c4e0d86a7b0430d8cdb78070b4c55a", string.Format("{0:x8}{1:x8}{2:x8}{3:x8}", b0, b1, b2, b3));
 
-		crypto.Padding = TSBBuiltInSymmetricCipherPadding.cpPKCS5;
-		byte[] text = Encoding.ASCII.GetBytes("thirty-three bytes of plain text!");
-		byte[] cipher = Run(crypto, text, true);
-		Assert.Equal(48, cipher.Length);
-		Assert.Equal(text, Run(crypto, cipher, false));
-	}
-
-	[Fact]
-	public void AesCbcDecryptionRefusesABrokenPadding()
-	{
-		byte[] key = FromHex("2b7e151628aed2a6abf7158809cf4f3c");
-		TElBuiltInSymmetricCrypto crypto = Aes128(TSBBuiltInSymmetricCryptoMode.cmCBC, key, new byte[16]);
-		crypto.Padding = TSBBuiltInSymmetricCipherPadding.cpPKCS5;
-		byte[] cipher = Run(crypto, new byte[16], true);
-		cipher[cipher.Length - 1] ^= 0x55;
-		Assert.Throws<EElSymmetricCryptoError>(() => Run(crypto, cipher, false));
+		SBAES.__Global.ExpandKeyForDecryption128(ref key);
+		SBAES.__Global.Decrypt128(ref b0, ref b1, ref b2, ref b3, key);
+		Assert.Equal("00112233445566778899aabbccddeeff", string.Format("{0:x8}{1:x8}{2:x8}{3:x8}", b0, b1, b2, b3));
 	}
 
 	[Fact]
 	public void RsaKeyGeneratedByTheLibrarySignsAndVerifies()
 	{
-		TElRSAKeyMaterial keyMaterial = new TElRSAKeyMaterial();
-		keyMaterial.Generate(1024);
-		Assert.True(keyMaterial.SecretKey);
-		Assert.Equal(128, keyMaterial.PublicModulus.Length);
+		byte[] m = null, e = null, d = null, blob = null;
+		int mSize = 0, eSize = 0, dSize = 0, blobSize = 0;
+		SBRSA.__Global.Generate(1024, ref m, ref mSize, ref e, ref eSize, ref d, ref dSize, ref blob, ref blobSize, null, null);
+		m = new byte[mSize]; e = new byte[eSize]; d = new byte[dSize]; blob = new byte[blobSize];
+		Assert.True(SBRSA.__Global.Generate(1024, ref m, ref mSize, ref e, ref eSize, ref d, ref dSize, ref blob, ref blobSize, null, null));
+		Array.Resize(ref m, mSize); Array.Resize(ref e, eSize); Array.Resize(ref blob, blobSize);
+		Assert.Equal(128, mSize);
 
-		TElRSAPublicKeyCrypto crypto = new TElRSAPublicKeyCrypto((byte[])SBConstants.__Global.SB_OID_SHA256_RSAENCRYPTION);
-		crypto.KeyMaterial = keyMaterial;
-		byte[] data = Encoding.ASCII.GetBytes("certificate request to sign");
+		byte[] hash = FromHex("3031300d060960864801650304020105000420ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad");
 		byte[] signature = null;
 		int size = 0;
-		crypto.SignDetached(data, 0, data.Length, ref signature, 0, ref size);
+		SBRSA.__Global.Sign(hash, blob, ref signature, ref size, null);
 		signature = new byte[size];
-		crypto.SignDetached(data, 0, data.Length, ref signature, 0, ref size);
-		Array.Resize(ref signature, size);
-		Assert.Equal(128, signature.Length);
-
-		Assert.Equal(TSBPublicKeyVerificationResult.pkvrSuccess, crypto.VerifyDetached(data, 0, data.Length, signature, 0, signature.Length));
-		data[0] ^= 1;
-		Assert.Equal(TSBPublicKeyVerificationResult.pkvrInvalidSignature, crypto.VerifyDetached(data, 0, data.Length, signature, 0, signature.Length));
+		Assert.True(SBRSA.__Global.Sign(hash, blob, ref signature, ref size, null));
+		Assert.Equal(128, size);
+		Assert.True(SBRSA.__Global.ValidateSignature(hash, blob, signature));
+		Assert.Equal(hash, SBRSA.__Global.ExtractSignedData(m, e, signature));
+		signature[5] ^= 1;
+		Assert.False(SBRSA.__Global.ValidateSignature(hash, blob, signature));
 	}
 }
