@@ -229,7 +229,7 @@ Result = false;
 					throw new EElAlgorithmIdentifierError( "Invalid algorithm identifier" );
 				}
 
-				result = CreateFromTag( aTag.GetField( 0 ) );
+				result = CreateFromTag( (TElASN1ConstrainedTag)aTag.GetField( 0 ) );
 			}
 
 			finally
@@ -441,7 +441,7 @@ Result = false;
 					throw new EElAlgorithmIdentifierError( "Invalid algorithm identifier" );
 				}
 
-				this.LoadFromTag( aTag.GetField( 0 ) );
+				this.LoadFromTag( (TElASN1ConstrainedTag)aTag.GetField( 0 ) );
 			}
 
 			finally

@@ -254,7 +254,7 @@ namespace SBAlgorithmIdentifier
 				CurveTag = (TElASN1ConstrainedTag)Tag.GetField(1);
 				CurveTag.AddField(false);
 				// The version is always written as 1, whatever Version holds.
-				SBASN1Tree.__Global.ASN1WriteInteger((TElASN1CustomTag)CurveTag.GetField(0), 1);
+				SBASN1Tree.__Global.ASN1WriteInteger((TElASN1SimpleTag)CurveTag.GetField(0), 1);
 
 				CurveTag.AddField(true);
 				CurveTag = (TElASN1ConstrainedTag)CurveTag.GetField(1);
@@ -277,7 +277,7 @@ namespace SBAlgorithmIdentifier
 						CurveTag.GetField(1).TagId = 48;
 						CurveTag = (TElASN1ConstrainedTag)CurveTag.GetField(1);
 						CurveTag.AddField(false);
-						SBASN1Tree.__Global.ASN1WriteInteger((TElASN1CustomTag)CurveTag.GetField(0), FM);
+						SBASN1Tree.__Global.ASN1WriteInteger((TElASN1SimpleTag)CurveTag.GetField(0), FM);
 						CurveTag.AddField(false);
 						CurveTag.GetField(1).TagId = 6;
 						// A zero K2 or K3 is written as a trinomial basis with only K1. The
@@ -286,7 +286,7 @@ namespace SBAlgorithmIdentifier
 						{
 							((TElASN1SimpleTag)CurveTag.GetField(1)).Content = SBConstants.__Global.SB_OID_FLD_BASIS_T;
 							CurveTag.AddField(false);
-							SBASN1Tree.__Global.ASN1WriteInteger((TElASN1CustomTag)CurveTag.GetField(2), FK1);
+							SBASN1Tree.__Global.ASN1WriteInteger((TElASN1SimpleTag)CurveTag.GetField(2), FK1);
 						}
 						else
 						{
@@ -297,9 +297,9 @@ namespace SBAlgorithmIdentifier
 							CurveTag.AddField(false);
 							CurveTag.AddField(false);
 							CurveTag.AddField(false);
-							SBASN1Tree.__Global.ASN1WriteInteger((TElASN1CustomTag)CurveTag.GetField(0), FK1);
-							SBASN1Tree.__Global.ASN1WriteInteger((TElASN1CustomTag)CurveTag.GetField(1), FK2);
-							SBASN1Tree.__Global.ASN1WriteInteger((TElASN1CustomTag)CurveTag.GetField(2), FK3);
+							SBASN1Tree.__Global.ASN1WriteInteger((TElASN1SimpleTag)CurveTag.GetField(0), FK1);
+							SBASN1Tree.__Global.ASN1WriteInteger((TElASN1SimpleTag)CurveTag.GetField(1), FK2);
+							SBASN1Tree.__Global.ASN1WriteInteger((TElASN1SimpleTag)CurveTag.GetField(2), FK3);
 						}
 					}
 					else
@@ -341,7 +341,7 @@ namespace SBAlgorithmIdentifier
 				if (this.H > 0)
 				{
 					CurveTag.AddField(false);
-					SBASN1Tree.__Global.ASN1WriteInteger((TElASN1CustomTag)CurveTag.GetField(5), FH);
+					SBASN1Tree.__Global.ASN1WriteInteger((TElASN1SimpleTag)CurveTag.GetField(5), FH);
 				}
 
 				// The hash algorithm is written as an OID followed by an ASN.1 NULL unless it

@@ -138,7 +138,7 @@ namespace SBAuthDataStream
 			FCurrBlockDone = 0;
 			FCurrBlockKey = new TElHMACKeyMaterial(null);
 			FCurrBlockKey.Key = GenerateBlockKey(FCurrBlockNumber);
-			FCurrBlockHF = new TElHashFunction(FAlgorithm, null);
+			FCurrBlockHF = new TElHashFunction(FAlgorithm, (SBCryptoProv.TElCustomCryptoProvider)null);
 			FCurrBlockHF.Key = FCurrBlockKey;
 
 			Global.SetLength(ref FSpool, 0);

@@ -91,10 +91,10 @@ namespace SBCryptoProvBuiltIn
             try
             {
                 PBKDF2Params.TagId = 48;
-                Tag = ((SBASN1Tree.TElASN1ConstrainedTag)(PBKDF2Params.GetField(PBKDF2Params.AddField(false))));
+                Tag = ((SBASN1Tree.TElASN1SimpleTag)(PBKDF2Params.GetField(PBKDF2Params.AddField(false))));
                 Tag.TagId = 4;
                 Tag.Content = FS2KSalt;
-                Tag = ((SBASN1Tree.TElASN1ConstrainedTag)(PBKDF2Params.GetField(PBKDF2Params.AddField(false))));
+                Tag = ((SBASN1Tree.TElASN1SimpleTag)(PBKDF2Params.GetField(PBKDF2Params.AddField(false))));
                 Tag.TagId = 2;
                 SBASN1Tree.__Global.ASN1WriteInteger(Tag, FS2KIterationCount);
                 // The PRF is always written explicitly, even when it is HMAC-SHA1, and the key

@@ -814,6 +814,14 @@ public class TElBuiltInHashFunction : TSBDisposableBase {
     }
   }
 
+  /// <summary>
+  /// The algorithm named by its OID (hash or MAC); an OID the library doesn't know is refused as
+  /// an unsupported algorithm.
+  /// </summary>
+  public TElBuiltInHashFunction(byte[] OID, SBCryptoProvBuiltIn.TSBHardwareCryptoUsePolicy HardwareCryptoUsePolicy, SBCryptoProv.TElCPParameters Parameters = null, SBCryptoProv.TElCustomCryptoKey Key = null)
+    : this(SBConstants.__Global.GetAlgorithmByOID(OID), HardwareCryptoUsePolicy, Parameters, Key) {
+  }
+
   public void SetHashFunctionProp(byte[] PropID, byte[] Value) {
     if (FAlgorithm == 0x710C) {
       if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_GOSTR3411_1994_PARAMSET)) {

@@ -77,7 +77,7 @@ namespace SBEdDSA
 				throw new SBBaseClasses.EElBasicCryptoError(SEDDSABadSignatureParamLength);
 			}
 
-			HFunc = new SBHashFunction.TElHashFunction(28934, null);
+			HFunc = new SBHashFunction.TElHashFunction(28934, (SBCryptoProv.TElCustomCryptoProvider)null);
 			try
 			{
 				HFunc.Update(PrivateKey);
@@ -154,7 +154,7 @@ namespace SBEdDSA
 				throw new SBBaseClasses.EElBasicCryptoError(SEDDSABadSignatureParamLength);
 			}
 
-			HFunc = new SBHashFunction.TElHashFunction(28934, null);
+			HFunc = new SBHashFunction.TElHashFunction(28934, (SBCryptoProv.TElCustomCryptoProvider)null);
 			try
 			{
 				HFunc.Update(PrivateKey);
@@ -232,7 +232,7 @@ namespace SBEdDSA
 				throw new SBBaseClasses.EElBasicCryptoError(SEDDSABadSignatureParamLength);
 			}
 
-			HFunc = new SBHashFunction.TElHashFunction(28934, null);
+			HFunc = new SBHashFunction.TElHashFunction(28934, (SBCryptoProv.TElCustomCryptoProvider)null);
 			try
 			{
 
@@ -331,7 +331,7 @@ namespace SBEdDSA
 				throw new SBBaseClasses.EElBasicCryptoError(SEDDSABadSignatureParamLength);
 			}
 
-			HFunc = new SBHashFunction.TElHashFunction(28934, null);
+			HFunc = new SBHashFunction.TElHashFunction(28934, (SBCryptoProv.TElCustomCryptoProvider)null);
 			try
 			{
 
@@ -409,7 +409,7 @@ namespace SBEdDSA
 				throw new SBBaseClasses.EElBasicCryptoError(SEDDSABadContextParamLength);
 			}
 
-			HFunc = new SBHashFunction.TElHashFunction(28934, null);
+			HFunc = new SBHashFunction.TElHashFunction(28934, (SBCryptoProv.TElCustomCryptoProvider)null);
 			try
 			{
 
@@ -489,7 +489,7 @@ namespace SBEdDSA
 				throw new SBBaseClasses.EElBasicCryptoError(SEDDSABadContextParamLength);
 			}
 
-			HFunc = new SBHashFunction.TElHashFunction(28934, null);
+			HFunc = new SBHashFunction.TElHashFunction(28934, (SBCryptoProv.TElCustomCryptoProvider)null);
 			try
 			{
 
@@ -566,7 +566,7 @@ namespace SBEdDSA
 				throw new SBBaseClasses.EElBasicCryptoError(SEDDSABadKeyParamLength);
 			}
 
-			HFunc = new SBHashFunction.TElHashFunction(28934, null);
+			HFunc = new SBHashFunction.TElHashFunction(28934, (SBCryptoProv.TElCustomCryptoProvider)null);
 			try
 			{
 				HFunc.Update(PrivateKey);
@@ -1106,7 +1106,7 @@ namespace SBEdDSA
 			SBUtils.__Global.SBMove(Proto, 0, PrivateKey, SB_GOLDILOCKS_SIGNATURE_LENGTH, SB_ED25519_RAW_KEY_LENGTH);
 
 
-			Oracle = new SBHashFunction.TElHashFunction(28934, null);
+			Oracle = new SBHashFunction.TElHashFunction(28934, (SBCryptoProv.TElCustomCryptoProvider)null);
 			try
 			{
 				Oracle.Update((byte[])SB_GOLDILOCKS_DERIVEPK_SEED);
@@ -1180,7 +1180,7 @@ namespace SBEdDSA
 				throw new SBBaseClasses.EElBasicCryptoError(SEDDSABadSignatureParamLength);
 			}
 
-			Oracle = new SBHashFunction.TElHashFunction(28934, null);
+			Oracle = new SBHashFunction.TElHashFunction(28934, (SBCryptoProv.TElCustomCryptoProvider)null);
 			try
 			{
 				// r = HASH(right(sk,appendix) || m)
@@ -1282,7 +1282,7 @@ namespace SBEdDSA
 
 			Result = false;
 
-			Oracle = new SBHashFunction.TElHashFunction(28934, null);
+			Oracle = new SBHashFunction.TElHashFunction(28934, (SBCryptoProv.TElCustomCryptoProvider)null);
 			try
 			{
 				if (!SBEdMath.__Global.FE448_FromBytes(ref Pub, PublicKey))

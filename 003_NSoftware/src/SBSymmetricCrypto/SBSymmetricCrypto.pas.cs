@@ -461,7 +461,7 @@ namespace SBSymmetricCrypto {
 		protected override void Dispose(bool Disposing)
 		{
 			// fxg guards against a second disposal, so the base Dispose runs only once.
-			if (!(fxg))
+			if (!(FDisposed))
 			{
 				try
 				{
