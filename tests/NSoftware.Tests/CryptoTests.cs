@@ -69,6 +69,10 @@ public class CryptoTests
 		Assert.True(SBRSA.__Global.Generate(1024, ref m, ref mSize, ref e, ref eSize, ref d, ref dSize, ref blob, ref blobSize, null, null));
 		Array.Resize(ref m, mSize); Array.Resize(ref e, eSize); Array.Resize(ref blob, blobSize);
 		Assert.Equal(128, mSize);
+		Assert.True(SBRSA.__Global.IsValidKey(blob));
+		byte[] broken = (byte[])blob.Clone();
+		broken[broken.Length - 3] ^= 1;
+		Assert.False(SBRSA.__Global.IsValidKey(broken));
 
 		byte[] hash = FromHex("3031300d060960864801650304020105000420ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad");
 		byte[] signature = null;

@@ -124,6 +124,11 @@ namespace SBCryptoProvBuiltInHash
 			SBRndGenerate(FValue, 0, FValue != null ? FValue.Length : 0);
 		}
 
+		protected internal override int GetBits()
+		{
+			return ((FValue == null) ? 0 : FValue.Length) << 3;
+		}
+
         public override void ImportPublic(byte[] Buffer, int StartIndex, int Size, TElCPParameters Params = null)
 		{
             // Size bytes starting at StartIndex become the new key, and any previous value is

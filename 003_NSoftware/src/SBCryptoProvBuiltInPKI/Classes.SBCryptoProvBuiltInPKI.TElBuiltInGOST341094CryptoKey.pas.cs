@@ -3,6 +3,11 @@ namespace SBCryptoProvBuiltInPKI
 {
 	internal class TElBuiltInGOST341094CryptoKey  : SBCryptoProvBuiltIn.TElBuiltInCryptoKey
 	{
+		protected internal override int GetBits()
+		{
+			return SBUtils.__Global.BufferBitCount(FP, 0, (FP == null) ? 0 : FP.Length);
+		}
+
 		internal byte[] FP;
 		
 		internal byte[] FQ;

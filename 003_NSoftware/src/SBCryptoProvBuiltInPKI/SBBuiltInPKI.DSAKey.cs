@@ -8,6 +8,11 @@ namespace SBCryptoProvBuiltInPKI
     #endif
     SBCryptoProvBuiltIn.TElBuiltInCryptoKey
     {
+		protected internal override int GetBits()
+		{
+			return SBUtils.__Global.BufferBitCount(FP, 0, (FP == null) ? 0 : FP.Length);
+		}
+
         internal Boolean FPublicKey;
         internal Boolean FSecretKey;
         internal Byte[] FKeyBlob;

@@ -16,6 +16,11 @@ namespace SBCryptoProvBuiltInPKI
 {
 	public class TElBuiltInDHCryptoKey : SBCryptoProvBuiltIn.TElBuiltInCryptoKey
 	{
+		protected internal override int GetBits()
+		{
+			return SBUtils.__Global.BufferBitCount(FP, 0, (FP == null) ? 0 : FP.Length);
+		}
+
 		protected internal override bool GetIsPublic()
 		{
 			bool Result;

@@ -18,6 +18,11 @@ namespace SBCryptoProvBuiltInPKI
 	/// </summary>
 	internal class TElBuiltInRSACryptoKey : sbcryptoprovbuiltin.TElBuiltInCryptoKey
 	{
+		protected internal override int GetBits()
+		{
+			return SBUtils.__Global.BufferBitCount(FM, 0, (FM == null) ? 0 : FM.Length);
+		}
+
 		private byte[] FKeyBlob;
 		private byte[] FPublicKeyBlob;
 		private byte[] FM;

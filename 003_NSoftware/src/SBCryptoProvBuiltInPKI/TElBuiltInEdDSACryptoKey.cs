@@ -12,6 +12,13 @@ namespace SBCryptoProvBuiltInPKI
 {
 	internal class TElBuiltInEdDSACryptoKey : TElBuiltInCryptoKey 
 	{
+		/// <summary>Ed25519 keys count as 256 bits, Ed448 keys as 456; no key gives 0.</summary>
+		protected internal override int GetBits()
+		{
+			int len = FPublicKeyBlob != null ? FPublicKeyBlob.Length : 0;
+			return len == 32 ? 256 : (len == 57 ? 456 : 0);
+		}
+
 		internal byte[] FPublicKeyBlob;
 
 		internal byte[] FSecretKeyBlob;
@@ -155,7 +162,7 @@ namespace SBCryptoProvBuiltInPKI
 					stop = stop + 1;
 					do
 					{
-						SetKeyProp(Params.OIDs[i], Params[i]);
+						SetKeyProp(Params.get_OIDs(i), Params[i]);
 						i = i + 1;
 					}	while (i != stop);
 				}

@@ -109,6 +109,11 @@ namespace SBCryptoProvBuiltInPKI
 	/// </summary>
 	internal class TElBuiltInElgamalCryptoKey : SBCryptoProvBuiltIn.TElBuiltInCryptoKey
 	{
+		protected internal override int GetBits()
+		{
+			return SBUtils.__Global.BufferBitCount(FP, 0, (FP == null) ? 0 : FP.Length);
+		}
+
 		internal byte[] FP;
 		
 		internal byte[] FG;

@@ -152,6 +152,33 @@ namespace SBCryptoProvBuiltInSym
 		/// This method imports symmetric key (that is, both secret and public parts) from the memory 
 		/// buffer pointed by Buffer, starting at position StartIndex. 
 		/// </remarks>
+		protected internal override int GetBits()
+		{
+			return ((FValue == null) ? 0 : FValue.Length) << 3;
+		}
+
+		/// <summary>
+		/// Reads what ExportPublic writes: algorithm (2 bytes), key length (2) and key, IV length
+		/// (2) and IV, then a SHA-256 over all of it; a blob whose digest doesn't match is refused.
+		/// </summary>
+		public override void ImportPublic(byte[] Buffer, int StartIndex, int Size, TElCPParameters Params = null)
+		{
+			if (Size < 38 || Buffer == null || StartIndex + Size > Buffer.Length)
+				throw new EElSymmetricCryptoError(88082, "Invalid key blob");
+			int Length = (Buffer[StartIndex + 2] << 8) | Buffer[StartIndex + 3];
+			if (6 + Length > Size - 32)
+				throw new EElSymmetricCryptoError(88082, "Invalid key blob");
+			int IVLen = (Buffer[StartIndex + 4 + Length] << 8) | Buffer[StartIndex + 5 + Length];
+			if (38 + Length + IVLen != Size)
+				throw new EElSymmetricCryptoError(88082, "Invalid key blob");
+			byte[] Hash = SBUtils.__Global.DigestToByteArray256(SBSHA2.__Global.HashSHA256(Buffer, StartIndex, (uint)(Size - 32)));
+			if (!SBUtils.__Global.CompareMem(Hash, 0, Buffer, StartIndex + Size - 32, 32))
+				throw new EElSymmetricCryptoError(88082, "Invalid key blob");
+			FAlgorithm = (Buffer[StartIndex] << 8) | Buffer[StartIndex + 1];
+			this.Value = SBUtils.__Global.CloneArray(Buffer, StartIndex + 4, Length);
+			this.IV = SBUtils.__Global.CloneArray(Buffer, StartIndex + 6 + Length, IVLen);
+		}
+
         public override void ImportSecret(byte[] Buffer, int StartIndex, int Size, TElCPParameters Params = null)
 		{
 			ImportPublic(Buffer, StartIndex, Size, Params);

@@ -85,6 +85,27 @@ namespace SBRSA
 			}
 		}
 
+		/// <summary>
+		/// Checks a PKCS#1 RSAPrivateKey blob for consistency: n = p*q, d*e = 1 modulo p-1 and q-1,
+		/// the CRT exponents and coefficient match, and a test value survives a round trip.
+		/// </summary>
+		public static bool IsValidKey(byte[] Blob)
+		{
+			byte[][] parts = ParsePrivateKey(Blob);
+			if (parts == null)
+				return false;
+			BigInteger n = ToInt(parts[0]), e = ToInt(parts[1]), d = ToInt(parts[2]), p = ToInt(parts[3]), q = ToInt(parts[4]);
+			BigInteger dp = ToInt(parts[5]), dq = ToInt(parts[6]), u = ToInt(parts[7]);
+			if (n.Sign <= 0 || e <= 1 || d <= 1 || p <= 1 || q <= 1 || p * q != n)
+				return false;
+			if ((d * e) % (p - 1) != 1 || (d * e) % (q - 1) != 1)
+				return false;
+			if (dp != d % (p - 1) || dq != d % (q - 1) || (u * q) % p != 1)
+				return false;
+			BigInteger m = new BigInteger(0x1234567) % n;
+			return BigInteger.ModPow(BigInteger.ModPow(m, e, n), d, n) == m;
+		}
+
 		static byte[] WriteIntegers(params byte[][] Values)
 		{
 			AsnWriter w = new AsnWriter(AsnEncodingRules.DER);
