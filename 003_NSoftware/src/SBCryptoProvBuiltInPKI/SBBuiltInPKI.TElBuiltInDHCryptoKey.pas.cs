@@ -104,6 +104,112 @@ namespace SBCryptoProvBuiltInPKI
 			Reset();
 		}
 		
+		/// <summary>
+		/// Makes a new key pair. The group comes from Params (SB_KEYPROP_DH_P/G) or the current P
+		/// and G when group parameters are preserved; otherwise Bits picks the MODP group of that
+		/// size (RFC 2409 group 2, RFC 3526) or, for other sizes, a freshly searched safe prime,
+		/// with generator 2. X is random in [2, P-2] and Y = G^X mod P.
+		/// </summary>
+		public override void Generate(int Bits, TElCPParameters Params = null, TSBProgressFunc ProgressFunc = null, object ProgressData = null)
+		{
+			if (Params != null)
+			{
+				for (int i = 0; i < Params.Count; i++)
+					SetKeyProp(Params.get_OIDs(i), Params[i]);
+			}
+			bool haveGroup = (FP != null && FP.Length > 0) && (FG != null && FG.Length > 0);
+			if (!(FPreserveGroupParams && haveGroup) && !(Params != null && haveGroup))
+			{
+				if (Bits < 256)
+					throw new EElBuiltInCryptoProviderError(88095, "Unsupported key size");
+				FP = StandardGroupPrime(Bits) ?? SearchSafePrime(Bits);
+				FG = new byte[] { 2 };
+			}
+			System.Numerics.BigInteger p = new System.Numerics.BigInteger(FP, true, true);
+			System.Numerics.BigInteger g = new System.Numerics.BigInteger(FG, true, true);
+			if (p < 7 || g < 2 || g >= p)
+				throw new EElBuiltInCryptoProviderError(88095, "Invalid group parameters");
+			System.Numerics.BigInteger x;
+			byte[] buf = new byte[FP.Length];
+			do
+			{
+				SBRandom.__Global.SBRndGenerate(buf, 0, buf.Length);
+				x = new System.Numerics.BigInteger(buf, true, true) % (p - 3) + 2;
+			}
+			while (x < 2);
+			FX = x.ToByteArray(true, true);
+			FY = System.Numerics.BigInteger.ModPow(g, x, p).ToByteArray(true, true);
+			SBUtils.__Global.SetLength(ref FPeerY, 0);
+			FPublicKey = true;
+			FSecretKey = true;
+		}
+
+		static byte[] StandardGroupPrime(int Bits)
+		{
+			switch (Bits)
+			{
+				case 1024: return SBSRP.__Global.ModpPrime(1024, 129093);
+				case 1536: return SBSRP.__Global.ModpPrime(1536, 741804);
+				case 2048: return SBSRP.__Global.ModpPrime(2048, 124476);
+				case 3072: return SBSRP.__Global.ModpPrime(3072, 1690314);
+				case 4096: return SBSRP.__Global.ModpPrime(4096, 240904);
+				case 6144: return SBSRP.__Global.ModpPrime(6144, 929484);
+				case 8192: return SBSRP.__Global.ModpPrime(8192, 4743158);
+				default: return null;
+			}
+		}
+
+		static bool ProbablePrime(System.Numerics.BigInteger N)
+		{
+			if (N < 2) return false;
+			int[] small = { 2, 3, 5, 7, 11, 13, 17, 19, 23, 29, 31, 37 };
+			foreach (int sp in small)
+			{
+				if (N == sp) return true;
+				if (N % sp == 0) return false;
+			}
+			System.Numerics.BigInteger d = N - 1;
+			int r = 0;
+			while (d.IsEven) { d >>= 1; r++; }
+			byte[] buf = new byte[N.GetByteCount(true)];
+			for (int round = 0; round < 40; round++)
+			{
+				SBRandom.__Global.SBRndGenerate(buf, 0, buf.Length);
+				System.Numerics.BigInteger a = new System.Numerics.BigInteger(buf, true, true) % (N - 3) + 2;
+				System.Numerics.BigInteger y = System.Numerics.BigInteger.ModPow(a, d, N);
+				if (y.IsOne || y == N - 1) continue;
+				bool composite = true;
+				for (int j = 1; j < r && composite; j++)
+				{
+					y = System.Numerics.BigInteger.ModPow(y, 2, N);
+					if (y == N - 1) composite = false;
+				}
+				if (composite) return false;
+			}
+			return true;
+		}
+
+		static byte[] SearchSafePrime(int Bits)
+		{
+			byte[] buf = new byte[(Bits + 7) / 8];
+			while (true)
+			{
+				SBRandom.__Global.SBRndGenerate(buf, 0, buf.Length);
+				System.Numerics.BigInteger q = new System.Numerics.BigInteger(buf, true, true);
+				q &= (System.Numerics.BigInteger.One << (Bits - 1)) - 1;
+				q |= System.Numerics.BigInteger.One << (Bits - 2);
+				q |= 1;
+				// p = 2q + 1 with q prime; p = 23 mod 24 keeps 2 a quadratic residue, so g = 2
+				// generates the subgroup of order q.
+				q += (11 - q % 12 + 12) % 12;
+				for (int k = 0; k < 4096 && q.GetBitLength() <= Bits - 1; k++, q += 12)
+				{
+					if (ProbablePrime(q) && ProbablePrime(2 * q + 1))
+						return (2 * q + 1).ToByteArray(true, true);
+				}
+			}
+		}
+
 		public override void  Destroy()
 		{
 			SBUtils.__Global.ReleaseArray(ref FG);

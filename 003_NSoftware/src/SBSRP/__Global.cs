@@ -42,7 +42,7 @@ namespace SBSRP
 			return sum;
 		}
 
-		static byte[] ModpPrime(int N, int K)
+		internal static byte[] ModpPrime(int N, int K)
 		{
 			int bits = N + 64;
 			BigInteger one = BigInteger.One << bits;
