@@ -12,7 +12,7 @@ using SBUtils;
 
 namespace SBECDSA
 {
-public class __Global
+public partial class __Global
     {
         internal const string SInvalidECParameter = "Invalid EC parameter";
         internal const string SUnsupportedField = "Unsupported field";
