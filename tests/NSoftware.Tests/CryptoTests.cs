@@ -86,4 +86,33 @@ public class CryptoTests
 		signature[5] ^= 1;
 		Assert.False(SBRSA.__Global.ValidateSignature(hash, blob, signature));
 	}
+
+	[Fact]
+	public void EcdsaP256SignatureOfTheLibraryVerifiesBothWays()
+	{
+		using (System.Security.Cryptography.ECDsa ec = System.Security.Cryptography.ECDsa.Create(System.Security.Cryptography.ECCurve.NamedCurves.nistP256))
+		{
+			System.Security.Cryptography.ECParameters ep = ec.ExportExplicitParameters(true);
+			System.Security.Cryptography.ECCurve c = ep.Curve;
+			byte[] hash = System.Security.Cryptography.SHA256.HashData(Encoding.ASCII.GetBytes("abc"));
+			byte[] r = null, s = null;
+			int rl = 0, sl = 0;
+			SBECDSA.__Global.SignEx(hash, ep.D, c.A, c.B, c.G.X, c.G.Y, c.Order, c.Prime, 24577, 24835, 0, ref r, ref rl, ref s, ref sl);
+			r = new byte[rl];
+			s = new byte[sl];
+			Assert.True(SBECDSA.__Global.SignEx(hash, ep.D, c.A, c.B, c.G.X, c.G.Y, c.Order, c.Prime, 24577, 24835, 0, ref r, ref rl, ref s, ref sl));
+			Array.Resize(ref r, rl);
+			Array.Resize(ref s, sl);
+			byte[] plain = new byte[64];
+			Array.Copy(r, 0, plain, 32 - rl, rl);
+			Array.Copy(s, 0, plain, 64 - sl, sl);
+			Assert.True(ec.VerifyHash(hash, plain));
+			Assert.True(SBECDSA.__Global.VerifyEx(hash, ep.Q.X, ep.Q.Y, r, s, c.A, c.B, c.G.X, c.G.Y, c.Order, c.Prime, 24577, 24835, 0));
+
+			byte[] other = ec.SignHash(hash);
+			Assert.True(SBECDSA.__Global.VerifyEx(hash, ep.Q.X, ep.Q.Y, other[..32], other[32..], c.A, c.B, c.G.X, c.G.Y, c.Order, c.Prime, 24577, 0, 0));
+			hash[0] ^= 1;
+			Assert.False(SBECDSA.__Global.VerifyEx(hash, ep.Q.X, ep.Q.Y, other[..32], other[32..], c.A, c.B, c.G.X, c.G.Y, c.Order, c.Prime, 24577, 0, 0));
+		}
+	}
 }
