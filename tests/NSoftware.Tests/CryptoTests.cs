@@ -1,0 +1,118 @@
+using System;
+using System.Text;
+using Xunit;
+
+// Chunk B crypto units against published vectors: hashes and HMAC (FIPS 180-4, RFC 4231),
+// AES (FIPS 197) and RSA key generation with PKCS#1 v1.5 signing.
+public class CryptoTests
+{
+	static string Hex(byte[] B)
+	{
+		return Convert.ToHexString(B).ToLowerInvariant();
+	}
+
+	static byte[] FromHex(string S)
+	{
+		return Convert.FromHexString(S);
+	}
+
+	[Fact]
+	public void Sha256OfAbcGivesTheFips180Digest()
+	{
+		byte[] data = Encoding.ASCII.GetBytes("abc");
+		SBSHA2.TSHA256Context ctx = new SBSHA2.TSHA256Context();
+		SBSHA2.__Global.InitializeSHA256(ref ctx);
+		SBSHA2.__Global.HashSHA256(ref ctx, data, 0, (uint)data.Length);
+		Assert.Equal("ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad",
+			Hex(SBUtils.__Global.DigestToByteArray256(SBSHA2.__Global.FinalizeSHA256(ref ctx))));
+	}
+
+	[Fact]
+	public void HmacSha256GivesTheRfc4231Tag()
+	{
+		byte[] data = Encoding.ASCII.GetBytes("what do ya want for nothing?");
+		SBHMAC.TMACSHA256Context ctx = new SBHMAC.TMACSHA256Context();
+		SBHMAC.__Global.InitializeMACSHA256(ref ctx, Encoding.ASCII.GetBytes("Jefe"));
+		SBHMAC.__Global.HashMACSHA256(ref ctx, data, 0, data.Length);
+		Assert.Equal("5bdcc146bf60754e6a042426089575c75a003f089d2739839dec58b964ec3843",
+			Hex(SBUtils.__Global.DigestToByteArray256(SBHMAC.__Global.FinalizeMACSHA256(ref ctx))));
+	}
+
+	static uint Word(byte[] B, int I)
+	{
+		return (uint)(B[I] << 24 | B[I + 1] << 16 | B[I + 2] << 8 | B[I + 3]);
+	}
+
+	[Fact]
+	public void Aes128EncryptsTheFips197BlockAndDecryptsItBack()
+	{
+		byte[] block = FromHex("00112233445566778899aabbccddeeff");
+		// The block functions take the block as four big-endian words.
+		uint b0 = Word(block, 0), b1 = Word(block, 4), b2 = Word(block, 8), b3 = Word(block, 12);
+		uint[] key;
+		SBAES.__Global.ExpandKeyForEncryption128(FromHex("000102030405060708090a0b0c0d0e0f"), out key);
+		SBAES.__Global.Encrypt128(ref b0, ref b1, ref b2, ref b3, key);
+		Assert.Equal("69c4e0d86a7b0430d8cdb78070b4c55a", string.Format("{0:x8}{1:x8}{2:x8}{3:x8}", b0, b1, b2, b3));
+
+		SBAES.__Global.ExpandKeyForDecryption128(ref key);
+		SBAES.__Global.Decrypt128(ref b0, ref b1, ref b2, ref b3, key);
+		Assert.Equal("00112233445566778899aabbccddeeff", string.Format("{0:x8}{1:x8}{2:x8}{3:x8}", b0, b1, b2, b3));
+	}
+
+	[Fact]
+	public void RsaKeyGeneratedByTheLibrarySignsAndVerifies()
+	{
+		byte[] m = null, e = null, d = null, blob = null;
+		int mSize = 0, eSize = 0, dSize = 0, blobSize = 0;
+		SBRSA.__Global.Generate(1024, ref m, ref mSize, ref e, ref eSize, ref d, ref dSize, ref blob, ref blobSize, null, null);
+		m = new byte[mSize]; e = new byte[eSize]; d = new byte[dSize]; blob = new byte[blobSize];
+		Assert.True(SBRSA.__Global.Generate(1024, ref m, ref mSize, ref e, ref eSize, ref d, ref dSize, ref blob, ref blobSize, null, null));
+		Array.Resize(ref m, mSize); Array.Resize(ref e, eSize); Array.Resize(ref blob, blobSize);
+		Assert.Equal(128, mSize);
+		Assert.True(SBRSA.__Global.IsValidKey(blob));
+		byte[] broken = (byte[])blob.Clone();
+		broken[broken.Length - 3] ^= 1;
+		Assert.False(SBRSA.__Global.IsValidKey(broken));
+
+		byte[] hash = FromHex("3031300d060960864801650304020105000420ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad");
+		byte[] signature = null;
+		int size = 0;
+		SBRSA.__Global.Sign(hash, blob, ref signature, ref size, null);
+		signature = new byte[size];
+		Assert.True(SBRSA.__Global.Sign(hash, blob, ref signature, ref size, null));
+		Assert.Equal(128, size);
+		Assert.True(SBRSA.__Global.ValidateSignature(hash, blob, signature));
+		Assert.Equal(hash, SBRSA.__Global.ExtractSignedData(m, e, signature));
+		signature[5] ^= 1;
+		Assert.False(SBRSA.__Global.ValidateSignature(hash, blob, signature));
+	}
+
+	[Fact]
+	public void EcdsaP256SignatureOfTheLibraryVerifiesBothWays()
+	{
+		using (System.Security.Cryptography.ECDsa ec = System.Security.Cryptography.ECDsa.Create(System.Security.Cryptography.ECCurve.NamedCurves.nistP256))
+		{
+			System.Security.Cryptography.ECParameters ep = ec.ExportExplicitParameters(true);
+			System.Security.Cryptography.ECCurve c = ep.Curve;
+			byte[] hash = System.Security.Cryptography.SHA256.HashData(Encoding.ASCII.GetBytes("abc"));
+			byte[] r = null, s = null;
+			int rl = 0, sl = 0;
+			SBECDSA.__Global.SignEx(hash, ep.D, c.A, c.B, c.G.X, c.G.Y, c.Order, c.Prime, 24577, 24835, 0, ref r, ref rl, ref s, ref sl);
+			r = new byte[rl];
+			s = new byte[sl];
+			Assert.True(SBECDSA.__Global.SignEx(hash, ep.D, c.A, c.B, c.G.X, c.G.Y, c.Order, c.Prime, 24577, 24835, 0, ref r, ref rl, ref s, ref sl));
+			Array.Resize(ref r, rl);
+			Array.Resize(ref s, sl);
+			byte[] plain = new byte[64];
+			Array.Copy(r, 0, plain, 32 - rl, rl);
+			Array.Copy(s, 0, plain, 64 - sl, sl);
+			Assert.True(ec.VerifyHash(hash, plain));
+			Assert.True(SBECDSA.__Global.VerifyEx(hash, ep.Q.X, ep.Q.Y, r, s, c.A, c.B, c.G.X, c.G.Y, c.Order, c.Prime, 24577, 24835, 0));
+
+			byte[] other = ec.SignHash(hash);
+			Assert.True(SBECDSA.__Global.VerifyEx(hash, ep.Q.X, ep.Q.Y, other[..32], other[32..], c.A, c.B, c.G.X, c.G.Y, c.Order, c.Prime, 24577, 0, 0));
+			hash[0] ^= 1;
+			Assert.False(SBECDSA.__Global.VerifyEx(hash, ep.Q.X, ep.Q.Y, other[..32], other[32..], c.A, c.B, c.G.X, c.G.Y, c.Order, c.Prime, 24577, 0, 0));
+		}
+	}
+}
