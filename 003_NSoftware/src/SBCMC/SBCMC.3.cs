@@ -149,7 +149,7 @@ namespace SBCMC
 				throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 			}
 			SBASN1Tree.TElASN1SimpleTag __inst;
-			__inst = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+			__inst = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(0)));
 			FPubMethod = SBASN1Tree.__Global.ASN1ReadInteger(__inst);
 			// The location is created only when present, so after a load PubLocation stays null
 			// for a one-field sequence.
@@ -167,13 +167,13 @@ namespace SBCMC
 		{
 			Tag.TagId = 48;
 			SBASN1Tree.TElASN1SimpleTag __inst;
-			__inst = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+			__inst = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
 			SBASN1Tree.__Global.ASN1WriteInteger(__inst, FPubMethod);
 			// A null location is simply left out, which matches the one-field form that
 			// LoadFromTag accepts.
 			if (FPubLocation != null)
 			{
-				__inst = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+				__inst = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
 				FPubLocation.SaveToTag(__inst);
 			}
 		}
@@ -317,11 +317,11 @@ namespace SBCMC
 			SBASN1Tree.TElASN1ConstrainedTag TAG1;
 			SBASN1Tree.TElASN1ConstrainedTag TAG2;
 			SBASN1Tree.TElASN1SimpleTag __tmp4;
-			__tmp4 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+			__tmp4 = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(0)));
 			FAction = SBASN1Tree.__Global.ASN1ReadInteger(__tmp4);
 			if (Tag.Count == 2)
 			{
-				TAG1 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(1));
+				TAG1 = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1)));
 				int __tmp5;
 				int i;
 				__tmp5 = TAG1.Count - 1;
@@ -330,7 +330,7 @@ namespace SBCMC
 				{
 					do
 					{
-						TAG2 = SBASN1Tree.TElASN1CustomTag.op_Implicit(TAG1.GetField(i));
+						TAG2 = ((SBASN1Tree.TElASN1ConstrainedTag)(TAG1.GetField(i)));
 						__inst.GetInfo(__inst.AddInfo()).LoadFromTag(TAG2);
 						i = i + 1;
 					} while (i != __tmp5 + 1);
@@ -344,7 +344,7 @@ namespace SBCMC
 			SBASN1Tree.TElASN1ConstrainedTag TAG1;
 			SBASN1Tree.TElASN1ConstrainedTag TAG2;
 			SBASN1Tree.TElASN1SimpleTag __tmp0;
-			__tmp0 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+			__tmp0 = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
 			SBASN1Tree.__Global.ASN1WriteInteger(__tmp0, FAction);
 			bool __tmp1;
 			// Publication entries are written only when Action is non-zero and at least one entry
@@ -359,7 +359,7 @@ namespace SBCMC
 			}
 			if (__tmp1)
 			{
-				TAG1 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+				TAG1 = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
 				TAG1.TagId = 48;
 				int __tmp2;
 				int i;
@@ -369,7 +369,7 @@ namespace SBCMC
 				{
 					do
 					{
-						TAG2 = SBASN1Tree.TElASN1CustomTag.op_Implicit(TAG1.GetField(TAG1.AddField(true)));
+						TAG2 = ((SBASN1Tree.TElASN1ConstrainedTag)(TAG1.GetField(TAG1.AddField(true))));
 						((TElSinglePubInfo)FPubInfos[i]).SaveToTag(TAG2);
 						i = i + 1;
 					} while (i != __tmp2 + 1);
@@ -491,11 +491,11 @@ namespace SBCMC
 			DateTime result;
 			if (Tag.CheckType(23, false))
 			{
-				result = SBUtils.__Global.UTCTimeToDateTime(SBUtils.__Global.StringOfBytes(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag).Content), false);
+				result = SBUtils.__Global.UTCTimeToDateTime(SBUtils.__Global.StringOfBytes(((SBASN1Tree.TElASN1SimpleTag)(Tag)).Content), false);
 			}
 			else if (Tag.CheckType(24, false))
 			{
-				result = SBUtils.__Global.GeneralizedTimeToDateTime(SBUtils.__Global.StringOfBytes(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag).Content));
+				result = SBUtils.__Global.GeneralizedTimeToDateTime(SBUtils.__Global.StringOfBytes(((SBASN1Tree.TElASN1SimpleTag)(Tag)).Content));
 			}
 			else
 			{
@@ -538,7 +538,7 @@ namespace SBCMC
 			// date is never written.
 			if (FNotBefore != SBUtils.__Global.DateTimeFromOADate(0))
 			{
-				TAG = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+				TAG = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
 				TAG.WriteHeader = false;
 				if (FNotBefore.Year < 2050)
 				{
@@ -555,7 +555,7 @@ namespace SBCMC
 			}
 			if (FNotAfter != SBUtils.__Global.DateTimeFromOADate(0))
 			{
-				TAG = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+				TAG = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
 				TAG.WriteHeader = false;
 				if (FNotAfter.Year < 2050)
 				{
@@ -701,11 +701,11 @@ namespace SBCMC
 			// value again afterwards.
 			Tag.TagId = 166;
 			SBASN1Tree.TElASN1ConstrainedTag TAG;
-			TAG = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+			TAG = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(true))));
 			// Throws if Algorithm was never assigned, because the constructor leaves it null.
 			FAlgorithm.SaveToTag(TAG);
 			SBASN1Tree.TElASN1SimpleTag __tmp0;
-			__tmp0 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+			__tmp0 = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
 			__tmp0.WriteHeader = false;
 			__tmp0.Content = SBASN1.__Global.WriteBitString(FPublicKey);
 		}
@@ -745,11 +745,11 @@ namespace SBCMC
 			{
 				throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 			}
-			FAlgorithm = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)));
+			FAlgorithm = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(0))));
 			// The stored bytes are the raw bit-string content, unused-bits byte included;
 			// SaveToTag encodes them again as a new bit string, so a load-then-save round trip
 			// does not give back the same bytes.
-			FPublicKey = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(1)).Content;
+			FPublicKey = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(1))).Content;
 		}
 		
 		public TElPublicKeyInfo() : base()
@@ -884,7 +884,7 @@ namespace SBCMC
 			SBASN1Tree.TElASN1ConstrainedTag TAG;
 			if (FValidity != null)
 			{
-				TAG = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+				TAG = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(true))));
 				FValidity.SaveToTag(TAG);
 				// The tag is set after the inner SaveToTag because that call overwrites TagId with
 				// its own value (48 for validity); reversing the order would lose the context tag.
@@ -892,20 +892,20 @@ namespace SBCMC
 			}
 			if (FSubject != null)
 			{
-				TAG = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+				TAG = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(true))));
 				FSubject.SaveToTag(TAG);
 				// Set after FSubject.SaveToTag for the same reason as the validity tag above.
 				TAG.TagId = 165;
 			}
 			// The public key field is always emitted, even when no algorithm has been set.
-			TAG = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+			TAG = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(true))));
 			FSubjectPublicKeyInfo.SaveToTag(TAG);
 			TAG.TagId = 166;
 			SBX509Ext.TElExtensionWriter Writer = new SBX509Ext.TElExtensionWriter(FExtensions, false);
 			try
 			{
 				SBASN1Tree.TElASN1SimpleTag TAG2;
-				TAG2 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+				TAG2 = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(false))));
 				TAG2.WriteHeader = false;
 				{
 					byte[] arr__ = Writer.WriteExtensions();
@@ -980,20 +980,20 @@ namespace SBCMC
 						// A repeated validity or subject field replaces the earlier object without
 						// disposing it.
 						FValidity = new TElOptionalValidity();
-						FValidity.LoadFromTag(SBASN1Tree.TElASN1CustomTag.op_Implicit(TAG));
+						FValidity.LoadFromTag(((SBASN1Tree.TElASN1CustomTag)(TAG)));
 					}
 					else if (TAG.TagId == 165)
 					{
 						FSubject = new SBRDN.TElRelativeDistinguishedName();
-						FSubject.LoadFromTag(SBASN1Tree.TElASN1CustomTag.op_Implicit(TAG), false);
+						FSubject.LoadFromTag(((SBASN1Tree.TElASN1CustomTag)(TAG)), false);
 					}
 					else if (TAG.TagId == 166)
 					{
-						FSubjectPublicKeyInfo.LoadFromTag(SBASN1Tree.TElASN1CustomTag.op_Implicit(TAG));
+						FSubjectPublicKeyInfo.LoadFromTag(((SBASN1Tree.TElASN1CustomTag)(TAG)));
 					}
 					else if (TAG.TagId == 169)
 					{
-						TAG1 = SBASN1Tree.TElASN1CustomTag.op_Implicit(TAG);
+						TAG1 = ((SBASN1Tree.TElASN1ConstrainedTag)(TAG));
 						// Existing extensions are cleared first, so the extension list read from
 						// the tag replaces any extensions added before loading.
 						FExtensions.ClearExtensions();
@@ -1006,7 +1006,7 @@ namespace SBCMC
 							{
 								do
 								{
-									TAG2 = SBASN1Tree.TElASN1CustomTag.op_Implicit(TAG1.GetField(j));
+									TAG2 = ((SBASN1Tree.TElASN1ConstrainedTag)(TAG1.GetField(j)));
 									if (!TAG2.CheckType(48, true))
 									{
 										throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
@@ -1014,7 +1014,7 @@ namespace SBCMC
 									// Each extension must have exactly OID, BOOLEAN and OCTET
 									// STRING in that order; an extension that leaves out the
 									// optional critical flag throws here.
-									TAG3 = SBASN1Tree.TElASN1CustomTag.op_Implicit(TAG2.GetField(0));
+									TAG3 = ((SBASN1Tree.TElASN1SimpleTag)(TAG2.GetField(0)));
 									if (!TAG3.CheckType(6, false))
 									{
 										throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
@@ -1022,13 +1022,13 @@ namespace SBCMC
 									OID = TAG3.Content;
 									try
 									{
-										TAG3 = SBASN1Tree.TElASN1CustomTag.op_Implicit(TAG2.GetField(1));
+										TAG3 = ((SBASN1Tree.TElASN1SimpleTag)(TAG2.GetField(1)));
 										if (!TAG3.CheckType(1, false))
 										{
 											throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 										}
 										Critical = SBASN1Tree.__Global.ASN1ReadBoolean(TAG3);
-										TAG3 = SBASN1Tree.TElASN1CustomTag.op_Implicit(TAG2.GetField(2));
+										TAG3 = ((SBASN1Tree.TElASN1SimpleTag)(TAG2.GetField(2)));
 										if (!TAG3.CheckType(4, false))
 										{
 											throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");

@@ -220,13 +220,13 @@ namespace SBCMC
         	// is treated as a corrupted attribute value.
         	if (Tag.CheckType(23, false))
         	{
-        		return SBUtils.__Global.UTCTimeToDateTime(SBUtils.__Global.StringOfBytes(TElASN1CustomTag.op_Implicit(Tag).Content), false);
+        		return SBUtils.__Global.UTCTimeToDateTime(SBUtils.__Global.StringOfBytes(((SBASN1Tree.TElASN1SimpleTag)(Tag)).Content), false);
         	}
         	else
         	{
         		if (Tag.CheckType(24, false))
         		{
-        			return SBUtils.__Global.GeneralizedTimeToDateTime(SBUtils.__Global.StringOfBytes(TElASN1CustomTag.op_Implicit(Tag).Content));
+        			return SBUtils.__Global.GeneralizedTimeToDateTime(SBUtils.__Global.StringOfBytes(((SBASN1Tree.TElASN1SimpleTag)(Tag)).Content));
         		}
         		else throw new EElCertificateRequestError(SWrongAttribute);
         	}
@@ -661,7 +661,7 @@ namespace SBCMC
         	try
         	{
 	        	Seq.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
-	        	Atag = TElASN1CustomTag.op_Implicit(Seq.GetField(Seq.AddField(false)));
+	        	Atag = ((SBASN1Tree.TElASN1SimpleTag)(Seq.GetField(Seq.AddField(false))));
 	        	SBASN1Tree.__Global.ASN1WriteInteger(Atag, FCMCStatus);
 	        	// The body list is checked only after the status integer has been added to Seq.
 	        	// Seq is still freed by the finally block when this throws.
@@ -670,12 +670,12 @@ namespace SBCMC
 	        		throw new EElCertificateRequestError(__Global.SBodyListMissing);
 	        	}
 	        	// The body list is written as a nested SEQUENCE of INTEGERs following the status.
-	        	Seq2 = TElASN1CustomTag.op_Implicit(Seq.GetField(Seq.AddField(true)));
+	        	Seq2 = ((SBASN1Tree.TElASN1ConstrainedTag)(Seq.GetField(Seq.AddField(true))));
 	        	Seq2.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 	        	int stop0 = FBodyList.Length - 1;
 	        	if (I <= stop0) do
 	        	{
-	        		Atag = TElASN1CustomTag.op_Implicit(Seq2.GetField(Seq2.AddField(false)));
+	        		Atag = ((SBASN1Tree.TElASN1SimpleTag)(Seq2.GetField(Seq2.AddField(false))));
 	        		SBASN1Tree.__Global.ASN1WriteInteger(Atag, FBodyList[I]);
 	        		I++;
 	        	} while (I != stop0 + 1);
@@ -683,7 +683,7 @@ namespace SBCMC
 	        	// keeps its constructor default of an empty string.
 	        	if (FStatusString != null && FStatusString.Length > 0)
 	        	{
-	        		Atag = TElASN1CustomTag.op_Implicit(Seq.GetField(Seq.AddField(false)));
+	        		Atag = ((SBASN1Tree.TElASN1SimpleTag)(Seq.GetField(Seq.AddField(false))));
 	        		Atag.WriteHeader = false;
 	        		Atag.Content = SBASN1.__Global.WriteUTF8String(FStatusString);
 	        	}
@@ -691,7 +691,7 @@ namespace SBCMC
 	        	// written and the pending info is dropped.
 	        	if (FHasFailInfo)
 	        	{
-	        		Atag = TElASN1CustomTag.op_Implicit(Seq.GetField(Seq.AddField(false)));
+	        		Atag = ((SBASN1Tree.TElASN1SimpleTag)(Seq.GetField(Seq.AddField(false))));
 	        		SBASN1Tree.__Global.ASN1WriteInteger(Atag, FFailInfo);
 	        	}
 	        	else
@@ -700,12 +700,12 @@ namespace SBCMC
 	        		// time are read here without a null check.
 	        		if (FHasPendInfo)
 	        		{
-	        			Seq2 = TElASN1CustomTag.op_Implicit(Seq.GetField(Seq.AddField(true)));
+	        			Seq2 = ((SBASN1Tree.TElASN1ConstrainedTag)(Seq.GetField(Seq.AddField(true))));
 	        			Seq2.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
-	        			Atag = TElASN1CustomTag.op_Implicit(Seq2.GetField(Seq2.AddField(false)));
+	        			Atag = ((SBASN1Tree.TElASN1SimpleTag)(Seq2.GetField(Seq2.AddField(false))));
 	        			Atag.WriteHeader = false;
 	        			Atag.Content = SBASN1.__Global.WriteOctetString(FPendInfo.PendToken);
-	        			Atag = TElASN1CustomTag.op_Implicit(Seq2.GetField(Seq2.AddField(false)));
+	        			Atag = ((SBASN1Tree.TElASN1SimpleTag)(Seq2.GetField(Seq2.AddField(false))));
 	        			Atag.WriteHeader = false;
 	        			Atag.Content = SBASN1.__Global.WriteGeneralizedTime(FPendInfo.PendTime);
 	        		}
@@ -747,20 +747,20 @@ namespace SBCMC
 	        	{
 	        		throw new EElCertificateRequestError(__Global.SWrongAttribute);
 	        	}
-	        	Seq2 = TElASN1CustomTag.op_Implicit(Seq.GetField(0));
+	        	Seq2 = ((SBASN1Tree.TElASN1ConstrainedTag)(Seq.GetField(0)));
 	        	// At least two fields are required: a primitive status integer followed by a
 	        	// constrained body list.
 	        	if (Seq2.Count < 2 || Seq2.GetField(0).IsConstrained || !Seq2.GetField(1).IsConstrained)
 	        	{
 	        		throw new EElCertificateRequestError(__Global.SWrongAttribute);
 	        	}
-	        	Atag = TElASN1CustomTag.op_Implicit(Seq2.GetField(0));
+	        	Atag = ((SBASN1Tree.TElASN1SimpleTag)(Seq2.GetField(0)));
 	        	if (!Atag.CheckType(SBASN1Tree.__Global.SB_ASN1_INTEGER, false))
 	        	{
 	        		throw new EElCertificateRequestError(__Global.SWrongAttribute);
 	        	}
 	        	FCMCStatus = SBASN1Tree.__Global.ASN1ReadInteger(Atag);
-	        	BodyListSeq = TElASN1CustomTag.op_Implicit(Seq2.GetField(1));
+	        	BodyListSeq = ((SBASN1Tree.TElASN1ConstrainedTag)(Seq2.GetField(1)));
 	        	if (!BodyListSeq.CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true))
 	        	{
 	        		throw new EElCertificateRequestError(__Global.SWrongAttribute);
@@ -776,7 +776,7 @@ namespace SBCMC
 	        			I++;
 	        			continue;
 	        		}
-	        		Atag = TElASN1CustomTag.op_Implicit(BodyListSeq.GetField(I));
+	        		Atag = ((SBASN1Tree.TElASN1SimpleTag)(BodyListSeq.GetField(I)));
 	        		FBodyList[I] = SBASN1Tree.__Global.ASN1ReadInteger(Atag);
 	        		I++;
 	        	} while (I != stop0 + 1);
@@ -788,7 +788,7 @@ namespace SBCMC
 	        		if (C.CheckType(SBASN1Tree.__Global.SB_ASN1_UTF8STRING, false))
 	        		{
 	        			SSPresent = true;
-	        			Atag = TElASN1CustomTag.op_Implicit(C);
+	        			Atag = ((SBASN1Tree.TElASN1SimpleTag)(C));
 	        			FStatusString = SBStrUtils.__Global.UTF8ToStr(Atag.Content);
 	        		}
 	        		else
@@ -935,13 +935,13 @@ namespace SBCMC
     		{
     			// The caller has already verified two fields with an OCTET STRING first. The time
     			// is then required to be a GeneralizedTime.
-    			TElASN1SimpleTag Atag = TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+    			TElASN1SimpleTag Atag = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(0)));
     			if (!Atag.CheckType(SBASN1Tree.__Global.SB_ASN1_OCTETSTRING, false))
     			{
     				throw new EElCertificateRequestError(__Global.SWrongAttribute);
     			}
     			FPendInfo.FPendToken = Atag.Content;
-    			Atag = TElASN1CustomTag.op_Implicit(Tag.GetField(1));
+    			Atag = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(1)));
     			if (!Atag.CheckType(SBASN1Tree.__Global.SB_ASN1_GENERALIZEDTIME, false))
     			{
     				throw new EElCertificateRequestError(__Global.SWrongAttribute);
@@ -963,11 +963,11 @@ namespace SBCMC
     	{
     		if (Tag.CheckType(SBASN1Tree.__Global.SB_ASN1_INTEGER, false))
     		{
-    			ReadCMCFailInfo(TElASN1CustomTag.op_Implicit(Tag));
+    			ReadCMCFailInfo(((SBASN1Tree.TElASN1CustomTag)(Tag)));
     		}
     		else if (Tag.CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true))
     		{
-    			TElASN1ConstrainedTag Top = TElASN1CustomTag.op_Implicit(Tag);
+    			TElASN1ConstrainedTag Top = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag));
     			// A pending sequence must have exactly a token and a time; any other count is
     			// rejected.
     			if (Top.Count != 2)

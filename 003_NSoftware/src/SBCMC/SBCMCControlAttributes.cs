@@ -65,7 +65,7 @@ namespace SBCMC
 				// value is encoded as an ASN.1 INTEGER.
 				for (I = 0; I <= ((FBodyPartList != null) ? ((System.Array)FBodyPartList).Length : 0) - 1; I++)
 				{
-					tmpSimpleTag = TElASN1CustomTag.op_Implicit(tmpTag.GetField(tmpTag.AddField(false)));
+					tmpSimpleTag = ((SBASN1Tree.TElASN1SimpleTag)(tmpTag.GetField(tmpTag.AddField(false))));
 					SBASN1Tree.__Global.ASN1WriteInteger( tmpSimpleTag, FBodyPartList[I] );
 				}
 
@@ -98,7 +98,7 @@ namespace SBCMC
 					throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
 				}
 				
-				tmpTag2 = TElASN1CustomTag.op_Implicit(tmpTag.GetField( 0 ));
+				tmpTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpTag.GetField( 0 )));
                 
 				if (!tmpTag2.CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, true))
 				{
@@ -110,7 +110,7 @@ namespace SBCMC
 				SBUtils.__Global.SetLength( ref FBodyPartList, tmpTag2.Count );
 				for (I = 0; I <= tmpTag2.Count - 1; I++)
 				{
-					TElASN1SimpleTag tmpSimpleTag = TElASN1CustomTag.op_Implicit(tmpTag2.GetField( I ));
+					TElASN1SimpleTag tmpSimpleTag = ((SBASN1Tree.TElASN1SimpleTag)(tmpTag2.GetField( I )));
 					// Each element must be a primitive INTEGER. A constructed or differently typed
 					// element rejects the whole value.
 					if (!tmpSimpleTag.CheckType((int)SBASN1.__Global.SB_ASN1_INTEGER, false))
@@ -221,7 +221,7 @@ namespace SBCMC
 				// attribute.
 				for (I = 0; I <= ((FBodyPartList != null) ? ((System.Array)FBodyPartList).Length : 0) - 1; I++)
 				{
-					tmpSimpleTag = TElASN1CustomTag.op_Implicit(tmpTag.GetField(tmpTag.AddField(false)));
+					tmpSimpleTag = ((SBASN1Tree.TElASN1SimpleTag)(tmpTag.GetField(tmpTag.AddField(false))));
 					SBASN1Tree.__Global.ASN1WriteInteger( tmpSimpleTag, FBodyPartList[I] );
 				}
 
@@ -252,7 +252,7 @@ namespace SBCMC
 					throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
 				}
 				
-				tmpTag2 = TElASN1CustomTag.op_Implicit(tmpTag.GetField( 0 ));
+				tmpTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpTag.GetField( 0 )));
                 
                 if (!tmpTag2.CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, true))
 				{
@@ -263,7 +263,7 @@ namespace SBCMC
 				SBUtils.__Global.SetLength( ref FBodyPartList, tmpTag2.Count );
 				for (I = 0; I <= tmpTag2.Count - 1; I++)
 				{
-					TElASN1SimpleTag tmpSimpleTag = TElASN1CustomTag.op_Implicit(tmpTag2.GetField( I ));
+					TElASN1SimpleTag tmpSimpleTag = ((SBASN1Tree.TElASN1SimpleTag)(tmpTag2.GetField( I )));
 					if (!tmpSimpleTag.CheckType((int)SBASN1.__Global.SB_ASN1_INTEGER, false))
 					{
 						throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
@@ -410,17 +410,17 @@ namespace SBCMC
             {
 				tmpTag.TagId = (int)SBASN1.__Global.SB_ASN1_SEQUENCE;
                 
-				tmpTag2 = TElASN1CustomTag.op_Implicit(tmpTag.GetField(tmpTag.AddField(true)));
+				tmpTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpTag.GetField(tmpTag.AddField(true))));
 				// The algorithm identifier is written first, then the hash list, then the
 				// publication info. LoadFromBuffer reads the fields back by these positions.
 				FHashAlgorithm.SaveToTag(tmpTag2);
 
-				tmpTag2 = TElASN1CustomTag.op_Implicit(tmpTag.GetField(tmpTag.AddField(true)));
+				tmpTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpTag.GetField(tmpTag.AddField(true))));
 				tmpTag2.TagId = (int)SBASN1.__Global.SB_ASN1_SEQUENCE;
                 
 				for (I = 0; I <= ((FCertHashes != null) ? ((System.Array)FCertHashes).Length : 0) - 1; I++)
 				{
-					tmpSimpleTag = TElASN1CustomTag.op_Implicit(tmpTag2.GetField(tmpTag2.AddField(false)));
+					tmpSimpleTag = ((SBASN1Tree.TElASN1SimpleTag)(tmpTag2.GetField(tmpTag2.AddField(false))));
 					// WriteOctetString returns a complete OCTET STRING encoding, tag and length
 					// included. With the header turned off that encoding is emitted as is, so it
 					// is not wrapped a second time.
@@ -428,7 +428,7 @@ namespace SBCMC
 					tmpSimpleTag.Content = SBASN1.__Global.WriteOctetString( FCertHashes[I] );
 				}
 
-				tmpTag2 = TElASN1CustomTag.op_Implicit(tmpTag.GetField(tmpTag.AddField(true)));
+				tmpTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpTag.GetField(tmpTag.AddField(true))));
 				FPubInfo.SaveToTag(tmpTag2);
 
                 result = tmpTag.SaveToBuffer(ref Buffer, StartIndex, ref Size);
@@ -458,7 +458,7 @@ namespace SBCMC
 					throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
 				}
 				
-				tmpSeqTag = TElASN1CustomTag.op_Implicit(tmpTag.GetField( 0 ));
+				tmpSeqTag = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpTag.GetField( 0 )));
                 
                 // Exactly three fields are required: the algorithm SEQUENCE, the hash SEQUENCE and
                 // the publication info. The third field is not type-checked here; that is left to
@@ -470,13 +470,13 @@ namespace SBCMC
 					throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
 				}
 				// Each load replaces the algorithm object with a new one built from the tag.
-				FHashAlgorithm = TElAlgorithmIdentifier.CreateFromTag(TElASN1CustomTag.op_Implicit(tmpSeqTag.GetField( 0 )));
+				FHashAlgorithm = TElAlgorithmIdentifier.CreateFromTag(((SBASN1Tree.TElASN1CustomTag)(tmpSeqTag.GetField( 0 ))));
 				
-				tmpTag2 = TElASN1CustomTag.op_Implicit(tmpSeqTag.GetField( 1 ));
+				tmpTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpSeqTag.GetField( 1 )));
 				SBUtils.__Global.SetLength( ref FCertHashes, tmpTag2.Count );
 				for (I = 0; I <= tmpTag2.Count - 1; I++)
 				{
-					tmpSimpleTag = TElASN1CustomTag.op_Implicit(tmpTag2.GetField( I ));
+					tmpSimpleTag = ((SBASN1Tree.TElASN1SimpleTag)(tmpTag2.GetField( I )));
 					// Every hash must be a primitive OCTET STRING. Its content bytes are stored
 					// directly as the hash, so an empty sequence gives an empty array.
 					if (!tmpSimpleTag.CheckType((int)SBASN1.__Global.SB_ASN1_OCTETSTRING, false))
@@ -486,7 +486,7 @@ namespace SBCMC
 					// The content array is kept as returned by the tag, with no copy made.
 					FCertHashes[I] = tmpSimpleTag.Content;
 				}
-				tmpTag2 = TElASN1CustomTag.op_Implicit(tmpSeqTag.GetField( 2 ));
+				tmpTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpSeqTag.GetField( 2 )));
 				FPubInfo.LoadFromTag(tmpTag2);
 			}
 			finally
@@ -639,24 +639,24 @@ namespace SBCMC
                 
 				// The field order here is fixed: path, references, replace flag, template.
 				// LoadFromBuffer checks them by position.
-				tmpTag2 = TElASN1CustomTag.op_Implicit(tmpTag.GetField(tmpTag.AddField(true)));
+				tmpTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpTag.GetField(tmpTag.AddField(true))));
 				FPKIDataReference.SaveToTag( (SBASN1Tree.TElASN1CustomTag)tmpTag2 );
 
-				tmpTag2 = TElASN1CustomTag.op_Implicit(tmpTag.GetField(tmpTag.AddField(true)));
+				tmpTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpTag.GetField(tmpTag.AddField(true))));
 				tmpTag2.TagId = (int)SBASN1.__Global.SB_ASN1_SEQUENCE;
                 
 				for (I = 0; I <= ((FCertReferences != null) ? ((System.Array)FCertReferences).Length : 0) - 1; I++)
 				{
-					tmpSimpleTag = TElASN1CustomTag.op_Implicit(tmpTag2.GetField(tmpTag2.AddField(false)));
+					tmpSimpleTag = ((SBASN1Tree.TElASN1SimpleTag)(tmpTag2.GetField(tmpTag2.AddField(false))));
 					SBASN1Tree.__Global.ASN1WriteInteger( tmpSimpleTag, FCertReferences[I] );
 				}
 
 				// The BOOLEAN is written directly into the outer sequence and is not wrapped in a
 				// constructed field.
-				tmpSimpleTag = TElASN1CustomTag.op_Implicit(tmpTag.GetField(tmpTag.AddField(false)));
+				tmpSimpleTag = ((SBASN1Tree.TElASN1SimpleTag)(tmpTag.GetField(tmpTag.AddField(false))));
 				SBASN1Tree.__Global.ASN1WriteBoolean( tmpSimpleTag, FReplace );
 
-				tmpTag2 = TElASN1CustomTag.op_Implicit(tmpTag.GetField(tmpTag.AddField(true)));
+				tmpTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpTag.GetField(tmpTag.AddField(true))));
 				FCertTemplate.SaveToTag(tmpTag2);
 
                 result = tmpTag.SaveToBuffer(ref Buffer, StartIndex, ref Size);
@@ -686,7 +686,7 @@ namespace SBCMC
 					throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
 				}
 				
-				tmpSeqTag = TElASN1CustomTag.op_Implicit(tmpTag.GetField( 0 ));
+				tmpSeqTag = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpTag.GetField( 0 )));
                 
                 // Exactly four fields are required, in this order: a constructed path, a SEQUENCE
                 // of INTEGER references, a BOOLEAN and a constructed template. This is the same
@@ -704,11 +704,11 @@ namespace SBCMC
 				FPKIDataReference = new SBCMC.TElBodyPartPath();
 				FPKIDataReference.LoadFromTag(tmpSeqTag.GetField( 0 ));
 				
-				tmpTag2 = TElASN1CustomTag.op_Implicit(tmpSeqTag.GetField( 1 ));
+				tmpTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpSeqTag.GetField( 1 )));
 				SBUtils.__Global.SetLength( ref FCertReferences, tmpTag2.Count );
 				for (I = 0; I <= tmpTag2.Count - 1; I++)
 				{
-					tmpSimpleTag = TElASN1CustomTag.op_Implicit(tmpTag2.GetField( I ));
+					tmpSimpleTag = ((SBASN1Tree.TElASN1SimpleTag)(tmpTag2.GetField( I )));
 					if (!tmpSimpleTag.CheckType((int)SBASN1.__Global.SB_ASN1_INTEGER, false))
 					{
 						throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
@@ -716,9 +716,9 @@ namespace SBCMC
 					FCertReferences[I] = SBASN1Tree.__Global.ASN1ReadInteger( tmpSimpleTag );
 				}
 				
-				tmpSimpleTag = TElASN1CustomTag.op_Implicit(tmpSeqTag.GetField( 2 ));
+				tmpSimpleTag = ((SBASN1Tree.TElASN1SimpleTag)(tmpSeqTag.GetField( 2 )));
 				FReplace = SBASN1Tree.__Global.ASN1ReadBoolean( tmpSimpleTag );
-				tmpTag2 = TElASN1CustomTag.op_Implicit(tmpSeqTag.GetField( 3 ));
+				tmpTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpSeqTag.GetField( 3 )));
 				FCertTemplate = new SBCMC.TElCertTemplate();
 				FCertTemplate.LoadFromTag(tmpTag2);
 			}
@@ -874,7 +874,7 @@ namespace SBCMC
 				// The list sits inside its own SEQUENCE, which is the first field of the outer
 				// one. LoadFromBuffer reads it from that same position, field 0 of the outer
 				// sequence.
-				tmpTag2 = TElASN1CustomTag.op_Implicit(tmpTag.GetField(tmpTag.AddField(true)));
+				tmpTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpTag.GetField(tmpTag.AddField(true))));
 				tmpTag2.TagId = (int)SBASN1.__Global.SB_ASN1_SEQUENCE;
 				
 				// Each entry goes into the inner sequence as either a bare INTEGER (an ID) or a
@@ -891,13 +891,13 @@ namespace SBCMC
                     
 					if (bIsID)
 					{
-						tmpSimpleTag = TElASN1CustomTag.op_Implicit(tmpTag2.GetField(tmpTag2.AddField(false)));
+						tmpSimpleTag = ((SBASN1Tree.TElASN1SimpleTag)(tmpTag2.GetField(tmpTag2.AddField(false))));
 						((TElBodyPartID)obj).SaveToTag(tmpSimpleTag);
 					}
                     else 
                         if (bIsPath)
                         {
-                            tmpTag3 = TElASN1CustomTag.op_Implicit(tmpTag2.GetField(tmpTag2.AddField(true)));
+                            tmpTag3 = ((SBASN1Tree.TElASN1CustomTag)(tmpTag2.GetField(tmpTag2.AddField(true))));
                             ((TElBodyPartPath)obj).SaveToTag(tmpTag3);
                         }
 				}
@@ -930,7 +930,7 @@ namespace SBCMC
 					throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
 				}
 				
-				tmpTag2 = TElASN1CustomTag.op_Implicit(tmpTag.GetField( 0 ));
+				tmpTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpTag.GetField( 0 )));
 
                 // Only field 0 of the outer sequence is checked and read. Any further fields are
                 // accepted but ignored.
@@ -939,7 +939,7 @@ namespace SBCMC
 					throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
 				}
 				
-				tmpTag3 = TElASN1CustomTag.op_Implicit(tmpTag2.GetField( 0 ));
+				tmpTag3 = ((SBASN1Tree.TElASN1CustomTag)(tmpTag2.GetField( 0 )));
 				
                 // There must be at least one body list
 				if (tmpTag3.Count == 0)
@@ -956,7 +956,7 @@ namespace SBCMC
 					// TElBodyPartPath. Any other tag type rejects the whole value.
 					if (tmpTag3.GetField( I ).CheckType((int)SBASN1.__Global.SB_ASN1_INTEGER, false))
 					{
-						tmpSimpleTag = TElASN1CustomTag.op_Implicit(tmpTag3.GetField( I ));
+						tmpSimpleTag = ((SBASN1Tree.TElASN1SimpleTag)(tmpTag3.GetField( I )));
 						Obj = new SBCMC.TElBodyPartID();
 						((TElBodyPartID)Obj).LoadFromTag(tmpSimpleTag);
 						FBodyList.Add(Obj);
@@ -965,7 +965,7 @@ namespace SBCMC
                         if (tmpTag3.GetField( I ).CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, true))
                         {
                             Obj = new SBCMC.TElBodyPartPath();
-                            ((TElBodyPartPath)Obj).LoadFromTag(TElASN1CustomTag.op_Implicit(tmpTag3.GetField( I )));
+                            ((TElBodyPartPath)Obj).LoadFromTag(((SBASN1Tree.TElASN1CustomTag)(tmpTag3.GetField( I ))));
                             FBodyList.Add(Obj);
                         }
 						else

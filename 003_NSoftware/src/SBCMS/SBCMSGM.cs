@@ -65,18 +65,18 @@ namespace SBCMS
 						
 						if (GetCRLCount() > 0) 
 						{
-							Field = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+							Field = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
 							// Context tag [0] marks the CRL list, [1] marks the OCSP responses and
 							// [2] marks the other revocation data. Each part is written only when
 							// it has content, and always in this order.
 							Field.TagId = 0xa0;
 							
-							ItemsField = TElASN1CustomTag.op_Implicit(Field.GetField(Field.AddField(true)));
+							ItemsField = ((SBASN1Tree.TElASN1ConstrainedTag)(Field.GetField(Field.AddField(true))));
 							ItemsField.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
 							
 							for (i = 0; i < GetCRLCount(); i++) 
 							{
-								FieldItem = TElASN1CustomTag.op_Implicit(ItemsField.GetField(ItemsField.AddField(false)));
+								FieldItem = ((SBASN1Tree.TElASN1SimpleTag)(ItemsField.GetField(ItemsField.AddField(false))));
 								// WriteHeader is off because the saved CRL bytes already carry
 								// their own outer tag and length, so writing a header here would
 								// wrap them a second time.
@@ -98,15 +98,15 @@ namespace SBCMS
 						
 						if (GetOCSPResponseCount() > 0) 
 						{
-							Field = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+							Field = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
 							Field.TagId = 0xa1;
 							
-							ItemsField = TElASN1CustomTag.op_Implicit(Field.GetField(Field.AddField(true)));
+							ItemsField = ((SBASN1Tree.TElASN1ConstrainedTag)(Field.GetField(Field.AddField(true))));
 							ItemsField.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
 							
 							for (i = 0; i < GetOCSPResponseCount(); i++) 
 							{
-								FieldItem = TElASN1CustomTag.op_Implicit(ItemsField.GetField(ItemsField.AddField(false)));
+								FieldItem = ((SBASN1Tree.TElASN1SimpleTag)(ItemsField.GetField(ItemsField.AddField(false))));
 								FieldItem.WriteHeader = false;
 								
 								Count = 0;
@@ -125,16 +125,16 @@ namespace SBCMS
 						// set. A null or empty type skips it, even if other values are present.
 						if ((FOtherRevType != null ? FOtherRevType.Length : 0) > 0) 
 						{
-							Field = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+							Field = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
 							Field.TagId = 0xa2;
 							
-							ItemsField = TElASN1CustomTag.op_Implicit(Field.GetField(Field.AddField(true)));
+							ItemsField = ((SBASN1Tree.TElASN1ConstrainedTag)(Field.GetField(Field.AddField(true))));
 							ItemsField.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
 							
-							FieldItem = TElASN1CustomTag.op_Implicit(ItemsField.GetField(ItemsField.AddField(false)));
+							FieldItem = ((SBASN1Tree.TElASN1SimpleTag)(ItemsField.GetField(ItemsField.AddField(false))));
 							FieldItem.TagId = SBASN1.__Global.SB_ASN1_OBJECT;
 							FieldItem.Content = FOtherRevType;
-							FieldItem = TElASN1CustomTag.op_Implicit(ItemsField.GetField(ItemsField.AddField(false)));
+							FieldItem = ((SBASN1Tree.TElASN1SimpleTag)(ItemsField.GetField(ItemsField.AddField(false))));
 							// The other values are taken to be complete encoded bytes, so no
 							// header is added. With no header, a null value adds nothing after the
 							// type identifier.
@@ -206,7 +206,7 @@ namespace SBCMS
 					throw new EElCMSError(9219, "Invalid revocation values");
 				}
 				
-				Values = TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+				Values = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0)));
 				
 				Index = 0;
 				// An empty sequence is valid and leaves all three parts empty. An early return
@@ -219,12 +219,12 @@ namespace SBCMS
 				// part that is out of order is ignored rather than rejected.
 				if (Values.GetField(Index).CheckType(0xa0, true)) 
 				{
-					Field = TElASN1CustomTag.op_Implicit(Values.GetField(Index));
+					Field = ((SBASN1Tree.TElASN1ConstrainedTag)(Values.GetField(Index)));
 					// A [0] field with the wrong shape is skipped without any error. Index still
 					// moves forward, so the next part is checked at the next position.
 					if ((Field.Count == 1) && Field.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true)) 
 					{
-						Field = TElASN1CustomTag.op_Implicit(Field.GetField(0));
+						Field = ((SBASN1Tree.TElASN1ConstrainedTag)(Field.GetField(0)));
 						for (Cnt = 0; Cnt <= Field.Count - 1; Cnt++) 
 						{
 							SavedLen = 0;
@@ -266,10 +266,10 @@ namespace SBCMS
 				
 				if (Values.GetField(Index).CheckType(0xa1, true)) 
 				{
-					Field = TElASN1CustomTag.op_Implicit(Values.GetField(Index));
+					Field = ((SBASN1Tree.TElASN1ConstrainedTag)(Values.GetField(Index)));
 					if ((Field.Count == 1) && Field.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true)) 
 					{
-						Field = TElASN1CustomTag.op_Implicit(Field.GetField(0));
+						Field = ((SBASN1Tree.TElASN1ConstrainedTag)(Field.GetField(0)));
 						for (Cnt = 0; Cnt <= Field.Count - 1; Cnt++) 
 						{
 							SavedLen = 0;
@@ -302,16 +302,16 @@ namespace SBCMS
 				
 				if (Values.GetField(Index).CheckType(0xa2, true)) 
 				{
-					Field = TElASN1CustomTag.op_Implicit(Values.GetField(Index));
+					Field = ((SBASN1Tree.TElASN1ConstrainedTag)(Values.GetField(Index)));
 					if ((Field.Count == 1) && Field.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true)) 
 					{
-						Field = TElASN1CustomTag.op_Implicit(Field.GetField(0));
+						Field = ((SBASN1Tree.TElASN1ConstrainedTag)(Field.GetField(0)));
 						// The other revocation data is taken only when it is exactly a pair: an
 						// object identifier followed by one value. Any other shape leaves both
 						// fields unset.
 						if ((Field.Count == 2) && Field.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_OBJECT, false)) 
 						{
-							FOtherRevType = TElASN1CustomTag.op_Implicit(Field.GetField(0)).Content;
+							FOtherRevType = ((SBASN1Tree.TElASN1SimpleTag)(Field.GetField(0))).Content;
 							SavedLen = 0;
 							Field.GetField(1).SaveToBuffer(ref temp, ref SavedLen);
 							SBUtils.__Global.SetLength(ref temp, SavedLen);
@@ -535,7 +535,7 @@ namespace SBCMS
 					throw new EElCMSError(9222, "Invalid signer identifier");
 				}
 				
-				INTFld = TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+				INTFld = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0)));
 				// One to three elements are accepted: a hash, or an algorithm plus a hash, each
 				// optionally followed by an issuer and serial.
 				if ((INTFld.Count < 1) || (INTFld.Count > 3)) 
@@ -550,7 +550,7 @@ namespace SBCMS
 				{
 					if (INTFld.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_OCTETSTRING, false)) 
 					{
-						FHash.FHashValue = TElASN1CustomTag.op_Implicit(INTFld.GetField(0)).Content;
+						FHash.FHashValue = ((SBASN1Tree.TElASN1SimpleTag)(INTFld.GetField(0))).Content;
 					}
 					else
 					{
@@ -589,7 +589,7 @@ namespace SBCMS
 							
 							if (INTFld.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_OCTETSTRING, false)) 
 							{
-								FHash.FHashValue = TElASN1CustomTag.op_Implicit(INTFld.GetField(1)).Content;
+								FHash.FHashValue = ((SBASN1Tree.TElASN1SimpleTag)(INTFld.GetField(1))).Content;
 							}
 							else
 							{
@@ -605,7 +605,7 @@ namespace SBCMS
 					}
 					else if (INTFld.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_OCTETSTRING, false)) 
 					{
-						FHash.FHashValue = TElASN1CustomTag.op_Implicit(INTFld.GetField(0)).Content;
+						FHash.FHashValue = ((SBASN1Tree.TElASN1SimpleTag)(INTFld.GetField(0))).Content;
 						FHash.FHashAlgorithm = 28932;
 						i++;
 					}
@@ -618,11 +618,11 @@ namespace SBCMS
 				{
 					if (INTFld.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true)) 
 					{
-						FHash.LoadFromTag(TElASN1CustomTag.op_Implicit(INTFld.GetField(0)));
+						FHash.LoadFromTag(((SBASN1Tree.TElASN1CustomTag)(INTFld.GetField(0))));
 					}
 					else if (INTFld.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_OCTETSTRING, false)) 
 					{
-						FHash.FHashValue = TElASN1CustomTag.op_Implicit(INTFld.GetField(0)).Content;
+						FHash.FHashValue = ((SBASN1Tree.TElASN1SimpleTag)(INTFld.GetField(0))).Content;
 						FHash.FHashAlgorithm = 28929;
 					}
 					else
@@ -642,11 +642,11 @@ namespace SBCMS
 						throw new EElCMSError(9222, "Invalid signer identifier");
 					}
 					
-					IssuerSerial = TElASN1CustomTag.op_Implicit(INTFld.GetField(i));
+					IssuerSerial = ((SBASN1Tree.TElASN1ConstrainedTag)(INTFld.GetField(i)));
 					if ((IssuerSerial.Count == 2) && IssuerSerial.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true) && IssuerSerial.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false)) 
 					{
-						Item = TElASN1CustomTag.op_Implicit(IssuerSerial.GetField(0));
-						Field = TElASN1CustomTag.op_Implicit(IssuerSerial.GetField(1));
+						Item = ((SBASN1Tree.TElASN1ConstrainedTag)(IssuerSerial.GetField(0)));
+						Field = ((SBASN1Tree.TElASN1ConstrainedTag)(IssuerSerial.GetField(1)));
 						FIssuer.LoadFromTag(Item, false);
 						FSerialNumber = Field.Content;
 					}
@@ -681,7 +681,7 @@ namespace SBCMS
 						throw new EElCMSError(9225, "Invalid hash value");
 					}
 					
-					Field = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+					Field = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(false))));
 					Field.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
 					Field.Content = FHash.FHashValue;
 				}
@@ -691,17 +691,17 @@ namespace SBCMS
 					// matches how Load fills in that code for a bare hash.
 					if (FHash.FHashAlgorithm != 28932) 
 					{
-						Item = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+						Item = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
 						SBPKCS7Utils.__Global.SaveAlgorithmIdentifier(Item, SBConstants.__Global.GetOIDByHashAlgorithm(FHash.FHashAlgorithm), FHash.FHashAlgorithmParams, 0, true);
 					}
 					
-					Field = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+					Field = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(false))));
 					Field.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
 					Field.Content = FHash.FHashValue;
 				}
 				else
 				{
-					Item = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true))); //Hash
+					Item = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true)))); //Hash
 					Item.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
 					FHash.SaveToTag(Item);
 				}
@@ -710,10 +710,10 @@ namespace SBCMS
 				// issuer, FSerialNumber is not saved at all.
 				if (FIssuer.Count > 0) 
 				{
-					Item = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+					Item = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
 					Item.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
-					INTFld = TElASN1CustomTag.op_Implicit(Item.GetField(Item.AddField(true))); //Issuer
-					Field = TElASN1CustomTag.op_Implicit(Item.GetField(Item.AddField(false))); //SerialNumber
+					INTFld = ((SBASN1Tree.TElASN1ConstrainedTag)(Item.GetField(Item.AddField(true)))); //Issuer
+					Field = ((SBASN1Tree.TElASN1ConstrainedTag)(Item.GetField(Item.AddField(false)))); //SerialNumber
 					FIssuer.SaveToTag(INTFld);
 					Field.TagId = SBASN1.__Global.SB_ASN1_INTEGER;
 					Field.Content = FSerialNumber;

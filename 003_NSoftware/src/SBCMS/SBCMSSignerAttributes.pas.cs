@@ -61,47 +61,47 @@ namespace SBCMS
 						// In version 2, each part is written only when it is non-empty, so an
 						// empty property encodes as an empty SEQUENCE.
 						if (FClaimedAttributes.Count > 0) {
-							nullTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+							nullTag = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
 							nullTag.TagId = ((byte) 160);
 
-							subTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(nullTag.GetField(nullTag.AddField(true)));
+							subTag = ((SBASN1Tree.TElASN1ConstrainedTag)(nullTag.GetField(nullTag.AddField(true))));
 							SBPKCS7Utils.__Global.SaveAttributes(subTag, FClaimedAttributes, 0x30);
 						}
 
 						if ((FCertifiedAttributesBinary != null ? FCertifiedAttributesBinary.Length : 0) > 0) {
-							nullTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+							nullTag = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
 							nullTag.TagId = ((byte) 161);
-							subTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(nullTag.GetField(nullTag.AddField(true)));
+							subTag = ((SBASN1Tree.TElASN1ConstrainedTag)(nullTag.GetField(nullTag.AddField(true))));
 							subTag.TagId = ((byte) 48);
 							// With no attribute certificate type, certified attributes go under an
 							// implicit [0] with the stored bytes as content. Otherwise they go
 							// under [1] wrapping a SEQUENCE of two OID (tag 6) elements: the type,
 							// then the certified bytes.
 							if ((FAttributeCertificateType != null ? FAttributeCertificateType.Length : 0) == 0) {
-								util = SBASN1Tree.TElASN1CustomTag.op_Implicit(subTag.GetField(subTag.AddField(false)));
+								util = ((SBASN1Tree.TElASN1SimpleTag)(subTag.GetField(subTag.AddField(false))));
 								util.TagId = ((byte) 160);
 								util.Content = FCertifiedAttributesBinary;
 							}
 							else {
-								subTag1 = SBASN1Tree.TElASN1CustomTag.op_Implicit(subTag.GetField(subTag.AddField(true)));
+								subTag1 = ((SBASN1Tree.TElASN1ConstrainedTag)(subTag.GetField(subTag.AddField(true))));
 								subTag1.TagId = ((byte) 161);
-								subTag2 = SBASN1Tree.TElASN1CustomTag.op_Implicit(subTag1.GetField(subTag1.AddField(true)));
+								subTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(subTag1.GetField(subTag1.AddField(true))));
 								subTag2.TagId = ((byte) 48);
 
-								util = SBASN1Tree.TElASN1CustomTag.op_Implicit(subTag2.GetField(subTag2.AddField(false)));
+								util = ((SBASN1Tree.TElASN1SimpleTag)(subTag2.GetField(subTag2.AddField(false))));
 								util.TagId = ((byte) 6);
 								util.Content = FAttributeCertificateType;
 
-								util = SBASN1Tree.TElASN1CustomTag.op_Implicit(subTag2.GetField(subTag2.AddField(false)));
+								util = ((SBASN1Tree.TElASN1SimpleTag)(subTag2.GetField(subTag2.AddField(false))));
 								util.TagId = ((byte) 6);
 								util.Content = FCertifiedAttributesBinary;
 							}
 						}
 
 						if (FSignedAssertions.Count > 0) {
-							nullTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+							nullTag = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
 							nullTag.TagId = ((byte) 162);
-							subTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(nullTag.GetField(nullTag.AddField(true)));
+							subTag = ((SBASN1Tree.TElASN1ConstrainedTag)(nullTag.GetField(nullTag.AddField(true))));
 							SBPKCS7Utils.__Global.SaveAttributes(subTag, FSignedAssertions, 0x30);
 						}
 					}
@@ -111,14 +111,14 @@ namespace SBCMS
 						// empty, [0] is written with the claimed attributes even when there are
 						// none.
 						if ((FCertifiedAttributesBinary != null ? FCertifiedAttributesBinary.Length : 0) > 0) {
-							util = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+							util = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
 							util.TagId = ((byte) 161);
 							util.Content = FCertifiedAttributesBinary;
 						}
 						else {
-							nullTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+							nullTag = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
 							nullTag.TagId = ((byte) 160);
-							subTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(nullTag.GetField(nullTag.AddField(true)));
+							subTag = ((SBASN1Tree.TElASN1ConstrainedTag)(nullTag.GetField(nullTag.AddField(true))));
 							SBPKCS7Utils.__Global.SaveAttributes(subTag, FClaimedAttributes, 0x30);
 						}
 					}
@@ -163,28 +163,28 @@ namespace SBCMS
 					throw new EElCMSError(9240, "Invalid signer attributes");
 				if ((Tag.Count != 1) || (!Tag.GetField(0).CheckType(((byte) 48), true)))
 					throw new EElCMSError(9240, "Invalid signer attributes");
-				F = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+				F = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0)));
 
 				// In version 2, the [0], [1] and [2] parts are optional but must appear in that
 				// order. An element out of order is not examined by any later check.
 				if (FVersion == TSBCMSSignerAttributesVersion.saVersion2) {
 					I = 0;
 					if ((I < F.Count) && F.GetField(I).CheckType(((byte) 160), true)) {
-						if ((SBASN1Tree.TElASN1CustomTag.op_Implicit(F.GetField(0)).Count == 1) && (SBASN1Tree.TElASN1CustomTag.op_Implicit(F.GetField(0)).GetField(0).CheckType(((byte) 48), true))) {
-							N = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(F.GetField(0)).GetField(0));
+						if ((((SBASN1Tree.TElASN1ConstrainedTag)(F.GetField(0))).Count == 1) && (((SBASN1Tree.TElASN1ConstrainedTag)(F.GetField(0))).GetField(0).CheckType(((byte) 48), true))) {
+							N = ((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(F.GetField(0))).GetField(0)));
 							if (SBPKCS7Utils.__Global.ProcessAttributes(N, FClaimedAttributes) != ((byte) 0))
 								throw new EElCMSError(9240, "Invalid signer attributes");
 						}
 						I++;
 					}
 					if ((I < F.Count) && F.GetField(I).CheckType(((byte) 161), true)) {
-						if ((SBASN1Tree.TElASN1CustomTag.op_Implicit(F.GetField(I)).Count == 1) && (SBASN1Tree.TElASN1CustomTag.op_Implicit(F.GetField(I)).GetField(0).CheckType(((byte) 48), true))) {
-							N = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(F.GetField(I)).GetField(0));
+						if ((((SBASN1Tree.TElASN1ConstrainedTag)(F.GetField(I))).Count == 1) && (((SBASN1Tree.TElASN1ConstrainedTag)(F.GetField(I))).GetField(0).CheckType(((byte) 48), true))) {
+							N = ((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(F.GetField(I))).GetField(0)));
 							// An empty inner SEQUENCE is accepted and leaves certified attributes
 							// empty.
 							if (N.Count > 0) {
-								if ((N.GetField(0).CheckType(((byte) 160), true)) && (SBASN1Tree.TElASN1CustomTag.op_Implicit(N.GetField(0)).Count > 0)) {
-									SBASN1Tree.TElASN1CustomTag V = SBASN1Tree.TElASN1CustomTag.op_Implicit(N.GetField(0)).GetField(0);
+								if ((N.GetField(0).CheckType(((byte) 160), true)) && (((SBASN1Tree.TElASN1ConstrainedTag)(N.GetField(0))).Count > 0)) {
+									SBASN1Tree.TElASN1CustomTag V = ((SBASN1Tree.TElASN1ConstrainedTag)(N.GetField(0))).GetField(0);
 									J = 0;
 									// The stored bytes are the full encoding of the first inner
 									// element, including its header, obtained by measuring first
@@ -195,13 +195,13 @@ namespace SBCMS
 									SBUtils.__Global.SetLength(ref FCertifiedAttributesBinary, J);
 								}
 								else
-									if ((N.GetField(0).CheckType(((byte) 161), true)) && (SBASN1Tree.TElASN1CustomTag.op_Implicit(N.GetField(0)).Count > 0) && (SBASN1Tree.TElASN1CustomTag.op_Implicit(N.GetField(0)).GetField(0).CheckType(((byte) 48), true))) {
-									D = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(N.GetField(0)).GetField(0));
+									if ((N.GetField(0).CheckType(((byte) 161), true)) && (((SBASN1Tree.TElASN1ConstrainedTag)(N.GetField(0))).Count > 0) && (((SBASN1Tree.TElASN1ConstrainedTag)(N.GetField(0))).GetField(0).CheckType(((byte) 48), true))) {
+									D = ((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(N.GetField(0))).GetField(0)));
 									// The first element must be a primitive OID to be taken as the
 									// certificate type. A second element, if present, is stored
 									// whole as the certified bytes.
 									if ((D.Count > 0) && (D.GetField(0).CheckType(((byte) 6), false))) {
-										FAttributeCertificateType = SBUtils.__Global.CloneArray(SBASN1Tree.TElASN1CustomTag.op_Implicit(D.GetField(0)).Content);
+										FAttributeCertificateType = SBUtils.__Global.CloneArray(((SBASN1Tree.TElASN1SimpleTag)(D.GetField(0))).Content);
 										if (D.Count > 1) {
 											SBASN1Tree.TElASN1CustomTag V = D.GetField(1);
 											J = 0;
@@ -217,8 +217,8 @@ namespace SBCMS
 						I++;
 					}
 					if ((I < F.Count) && F.GetField(I).CheckType(((byte) 162), true)) {
-						if ((SBASN1Tree.TElASN1CustomTag.op_Implicit(F.GetField(I)).Count == 1) && (SBASN1Tree.TElASN1CustomTag.op_Implicit(F.GetField(I)).GetField(0).CheckType(((byte) 48), true))) {
-							N = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(F.GetField(I)).GetField(0));
+						if ((((SBASN1Tree.TElASN1ConstrainedTag)(F.GetField(I))).Count == 1) && (((SBASN1Tree.TElASN1ConstrainedTag)(F.GetField(I))).GetField(0).CheckType(((byte) 48), true))) {
+							N = ((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(F.GetField(I))).GetField(0)));
 							if (SBPKCS7Utils.__Global.ProcessAttributes(N, FSignedAssertions) != ((byte) 0))
 								throw new EElCMSError(9240, "Invalid signer attributes");
 						}
@@ -229,19 +229,19 @@ namespace SBCMS
 					// [1] is rejected below.
 					if (F.Count != 1)
 						throw new EElCMSError(9240, "Invalid signer attributes");
-					if ((F.GetField(0).CheckType(((byte) 160), true)) && (SBASN1Tree.TElASN1CustomTag.op_Implicit(F.GetField(0)).Count == 1) && (SBASN1Tree.TElASN1CustomTag.op_Implicit(F.GetField(0)).GetField(0).CheckType(((byte) 48), true))) {
-						N = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(F.GetField(0)).GetField(0));
+					if ((F.GetField(0).CheckType(((byte) 160), true)) && (((SBASN1Tree.TElASN1ConstrainedTag)(F.GetField(0))).Count == 1) && (((SBASN1Tree.TElASN1ConstrainedTag)(F.GetField(0))).GetField(0).CheckType(((byte) 48), true))) {
+						N = ((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(F.GetField(0))).GetField(0)));
 						if (SBPKCS7Utils.__Global.ProcessAttributes(N, FClaimedAttributes) != ((byte) 0))
 							throw new EElCMSError(9240, "Invalid signer attributes");
 					}
 					else
-						if ((F.GetField(0).CheckType(((byte) 161), true)) && (SBASN1Tree.TElASN1CustomTag.op_Implicit(F.GetField(0)).Count == 1)) {
+						if ((F.GetField(0).CheckType(((byte) 161), true)) && (((SBASN1Tree.TElASN1ConstrainedTag)(F.GetField(0))).Count == 1)) {
 						I = 0;
 						// The stored bytes are the complete encoding of the single element inside
 						// [1].
-						SBASN1Tree.TElASN1CustomTag.op_Implicit(F.GetField(0)).GetField(0).SaveToBuffer(ref FCertifiedAttributesBinary, ref I);
+						((SBASN1Tree.TElASN1ConstrainedTag)(F.GetField(0))).GetField(0).SaveToBuffer(ref FCertifiedAttributesBinary, ref I);
 						SBUtils.__Global.SetLength(ref FCertifiedAttributesBinary, I);
-						SBASN1Tree.TElASN1CustomTag.op_Implicit(F.GetField(0)).GetField(0).SaveToBuffer(ref FCertifiedAttributesBinary, ref I);
+						((SBASN1Tree.TElASN1ConstrainedTag)(F.GetField(0))).GetField(0).SaveToBuffer(ref FCertifiedAttributesBinary, ref I);
 						SBUtils.__Global.SetLength(ref FCertifiedAttributesBinary, I);
 					}
 					else

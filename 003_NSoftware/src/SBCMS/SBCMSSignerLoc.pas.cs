@@ -51,31 +51,31 @@ namespace SBCMS
 					// An empty or null country is left out entirely rather than written as an
 					// empty [0] element.
 					if ((FCountryName.FValue != null ? FCountryName.FValue.Length : 0) > 0) {
-						util = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+						util = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
 						// 160 is the context-specific constructed [0] tag. It wraps the country's
 						// own string encoding, which is kept as content.
 						util.TagId = ((byte) 160);
 						util.Content = FCountryName.Encode();
 					}
 					if ((FLocalityName.FValue != null ? FLocalityName.FValue.Length : 0) > 0) {
-						util = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+						util = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
 						// 161 is the context-specific constructed [1] tag, used for locality.
 						util.TagId = ((byte) 161);
 						util.Content = FLocalityName.Encode();
 					}
 					if (FPostalAddress.Count > 0) {
-						nullTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+						nullTag = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
 						// 162 is the context-specific constructed [2] tag. It holds a SEQUENCE
 						// (48) of the address lines.
 						nullTag.TagId = ((byte) 162);
-						subTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(nullTag.GetField(nullTag.AddField(true)));
+						subTag = ((SBASN1Tree.TElASN1ConstrainedTag)(nullTag.GetField(nullTag.AddField(true))));
 						subTag.TagId = ((byte) 48);
 						// At most six lines are written. For example, with 8 lines, N = Min(7, 5)
 						// = 5, so indices 0 through 5 are encoded and lines 6 and 7 are dropped.
 						N = (int) SBUtils.__Global.Min(( FPostalAddress.Count - 1 ), 5);
 						for (I = 0; I <= N; I ++)
 						{
-							util = SBASN1Tree.TElASN1CustomTag.op_Implicit(subTag.GetField(subTag.AddField(false)));
+							util = ((SBASN1Tree.TElASN1SimpleTag)(subTag.GetField(subTag.AddField(false))));
 							// Each line's encoding already carries its own string tag, so no extra
 							// header is added around it.
 							util.WriteHeader = false;
@@ -123,7 +123,7 @@ namespace SBCMS
 					throw new EElCMSError(9238, "Invalid signer location");
 				if ((Tag.Count != 1) || (!Tag.GetField(0).CheckType(((byte) 48), true)))
 					throw new EElCMSError(9238, "Invalid signer location");
-				F = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+				F = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0)));
 				// The SEQUENCE may hold at most three elements: country, locality and postal
 				// address.
 				if (F.Count > 3)
@@ -134,7 +134,7 @@ namespace SBCMS
 				// id-at-countryName
 				if (F.GetField(I).CheckType(((byte) 160), true))
 				{
-					N = SBASN1Tree.TElASN1CustomTag.op_Implicit(F.GetField(I));
+					N = ((SBASN1Tree.TElASN1ConstrainedTag)(F.GetField(I)));
 					// A tagged element whose content is not exactly one primitive string is
 					// consumed but ignored.
 					if ((N.Count == 1) && (!N.GetField(0).IsConstrained))
@@ -162,7 +162,7 @@ namespace SBCMS
 						|| (F.GetField(I).TagId == ((byte) 0x1E))     // bmpstring
 						))
 					{
-						FCountryName.Decode(SBASN1Tree.TElASN1CustomTag.op_Implicit(F.GetField(I)));
+						FCountryName.Decode(((SBASN1Tree.TElASN1CustomTag)(F.GetField(I))));
 						I++;
 					}
 				}
@@ -171,7 +171,7 @@ namespace SBCMS
 				// id-at-localityName
 				if (F.GetField(I).CheckType(((byte) 161), true))
 				{
-					N = SBASN1Tree.TElASN1CustomTag.op_Implicit(F.GetField(I));
+					N = ((SBASN1Tree.TElASN1ConstrainedTag)(F.GetField(I)));
 					if ((N.Count == 1) && (!N.GetField(0).IsConstrained))
 					{
 						J = 0;
@@ -193,7 +193,7 @@ namespace SBCMS
 						|| (F.GetField(I).TagId == ((byte) 0x1E))     // bmpstring
 						))
 					{
-						FLocalityName.Decode(SBASN1Tree.TElASN1CustomTag.op_Implicit(F.GetField(I)));
+						FLocalityName.Decode(((SBASN1Tree.TElASN1CustomTag)(F.GetField(I))));
 						I++;
 					}
 				}
@@ -202,12 +202,12 @@ namespace SBCMS
 				// id-aa_ets_postalAddress
 				if (F.GetField(I).CheckType(((byte) 162), true))
 				{
-					N = SBASN1Tree.TElASN1CustomTag.op_Implicit(F.GetField(I));
+					N = ((SBASN1Tree.TElASN1ConstrainedTag)(F.GetField(I)));
 					if ((N.Count == 1) && (N.GetField(0).CheckType(((byte) 48), true)))
 					{
 						// F is reassigned here to the address SEQUENCE. Nothing after this point
 						// reads the outer SEQUENCE.
-						F = SBASN1Tree.TElASN1CustomTag.op_Implicit(N.GetField(0));
+						F = ((SBASN1Tree.TElASN1ConstrainedTag)(N.GetField(0)));
 						int upperBound = F.Count-1;
 						for (J = 0; J <= upperBound; J ++)
 						{
@@ -233,7 +233,7 @@ namespace SBCMS
 				else
 					if (F.GetField(I).CheckType(((byte) 48), true))
 				{
-					F = SBASN1Tree.TElASN1CustomTag.op_Implicit(F.GetField(I));
+					F = ((SBASN1Tree.TElASN1ConstrainedTag)(F.GetField(I)));
 					int upperBound = F.Count-1;
 					for (J = 0; J <= upperBound; J ++)
 					{

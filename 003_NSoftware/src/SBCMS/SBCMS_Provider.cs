@@ -44,7 +44,7 @@ namespace SBCMS {
 					Tag.TagId = 48;
 					// SigningCertificate is a SEQUENCE whose first element is a SEQUENCE of
 					// certificate identifiers; no second element is ever written.
-					CertIDListTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+					CertIDListTag = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
 					CertIDListTag.TagId = 48;
                     for (I = 0; I <= CertIDCount - 1; I ++) {
 						// Each identifier's type is forced to match the attribute type before it
@@ -58,7 +58,7 @@ namespace SBCMS {
 							this[I].SignerIdentifierType = TSBCMSSignerIdentifierType.sitOtherCertID;
 
 						ValueArr = this[I].Save();
-						SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(CertIDListTag.GetField(CertIDListTag.AddField(false)));
+						SimpleTag = ((SBASN1Tree.TElASN1SimpleTag)(CertIDListTag.GetField(CertIDListTag.AddField(false))));
 						// With WriteHeader off, the saved identifier bytes are placed as they are,
 						// because Save already returns a complete encoded element with its own tag
 						// and length.
@@ -108,14 +108,14 @@ namespace SBCMS {
 				if ((Tag.Count != 1) || (!Tag.GetField(0).CheckType(48, true ))) {
 					throw new EElCMSError(9239, "Invalid signing certificate");
 				}
-				CertIDListTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+				CertIDListTag = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0)));
 				// The outer SEQUENCE must hold one or two elements and the first must itself be a
 				// SEQUENCE; that first element is the list of certificate identifiers, and any
 				// second element is not read here.
 				if ((CertIDListTag.Count < 1) || (CertIDListTag.Count > 2) || (!CertIDListTag.GetField(0).CheckType(48, true ))) {
 					throw new EElCMSError(9239, "Invalid signing certificate");
 				} 
-				CertIDListTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(CertIDListTag.GetField(0));
+				CertIDListTag = ((SBASN1Tree.TElASN1ConstrainedTag)(CertIDListTag.GetField(0)));
 				for (I = 0; I <= CertIDListTag.Count - 1; I ++) {
 					Len = 0;
 					CertIDListTag.GetField(I).SaveToBuffer(ref ValueArr, ref Len);
@@ -289,7 +289,7 @@ namespace SBCMS {
 				Tag = SBASN1Tree.TElASN1ConstrainedTag.CreateInstance();
 				try {
 					Tag.TagId = 48;
-					SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+					SimpleTag = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
 					// A non-empty OID is preferred; if the OID is null or empty the URI is written
 					// as an IA5String instead, even when that URI is empty.
 					if (FDocSpecOID == null ? 0 != 0 : FDocSpecOID.Length > 0){
@@ -300,7 +300,7 @@ namespace SBCMS {
 						SimpleTag.TagId = 22;
 						SimpleTag.Content = SBStrUtils.__Global.StrToUTF8(FDocSpecURI);
 					}
-					SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+					SimpleTag = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
 					// Any store type other than pstDocument writes the local URI as an IA5String
 					// instead of the document OCTET STRING.
 					if (FPolicyStoreType == TSBCMSSignaturePolicyStoreType.pstDocument) {
@@ -348,22 +348,22 @@ namespace SBCMS {
 						throw new EElCMSError(9290, "Invalid Signature Policy Store");
 					}
 					bool stmp3 = false;
-					SSSTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(ParentTag.GetField(0));
+					SSSTag = ((SBASN1Tree.TElASN1ConstrainedTag)(ParentTag.GetField(0)));
 					// There must be exactly two primitive elements. A first element that is
 					// neither an OID nor an IA5String is accepted, but then leaves both specifiers
 					// empty.
 					if ((SSSTag.Count == 2) && (!SSSTag.GetField(0).IsConstrained) && (!SSSTag.GetField(1).IsConstrained)) {
 						if (SSSTag.GetField(0).CheckType(6, false )) 
-							FDocSpecOID = SBUtils.__Global.CloneArray(SBASN1Tree.TElASN1CustomTag.op_Implicit(SSSTag.GetField(0)).Content);  
+							FDocSpecOID = SBUtils.__Global.CloneArray(((SBASN1Tree.TElASN1SimpleTag)(SSSTag.GetField(0))).Content);  
 						else if (SSSTag.GetField(0).CheckType(22, false )) 
-							FDocSpecURI = SBStrUtils.__Global.UTF8ToStr(SBASN1Tree.TElASN1CustomTag.op_Implicit(SSSTag.GetField(0)).Content);
+							FDocSpecURI = SBStrUtils.__Global.UTF8ToStr(((SBASN1Tree.TElASN1SimpleTag)(SSSTag.GetField(0))).Content);
 						if (SSSTag.GetField(1).CheckType(4, false )) {
 							FPolicyStoreType = TSBCMSSignaturePolicyStoreType.pstDocument;
-							FEncodedPolicyDocument = SBUtils.__Global.CloneArray(SBASN1Tree.TElASN1CustomTag.op_Implicit(SSSTag.GetField(1)).Content);
+							FEncodedPolicyDocument = SBUtils.__Global.CloneArray(((SBASN1Tree.TElASN1SimpleTag)(SSSTag.GetField(1))).Content);
 						}
 						else {
 							FPolicyStoreType  = TSBCMSSignaturePolicyStoreType.pstURI;
-							FPolicyLocalURI = SBStrUtils.__Global.UTF8ToStr(SBASN1Tree.TElASN1CustomTag.op_Implicit(SSSTag.GetField(1)).Content);
+							FPolicyLocalURI = SBStrUtils.__Global.UTF8ToStr(((SBASN1Tree.TElASN1SimpleTag)(SSSTag.GetField(1))).Content);
 						}
 						stmp3 = true;
 					}
@@ -500,7 +500,7 @@ namespace SBCMS {
 				try {
 					Tag.TagId = 48;
 					for (I = 0; I <= CertIDCount - 1; I ++) {
-						SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+						SimpleTag = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
 						SimpleTag.WriteHeader = false;
 						// Certificate references are always encoded as OtherCertID, so the stored
 						// identifier type is overwritten here before saving.
@@ -542,7 +542,7 @@ namespace SBCMS {
 				if ((ParentTag.Count != 1) || (!ParentTag.GetField(0).CheckType(48, true ))) {
 					throw new EElCMSError(9217, "Invalid certificate references");
 				}
-				CertIDTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(ParentTag.GetField(0));
+				CertIDTag = ((SBASN1Tree.TElASN1ConstrainedTag)(ParentTag.GetField(0)));
 				// Every element is passed to the identifier loader as raw bytes; elements that
 				// fail to load are removed unless the default handler rethrows, so an empty or
 				// fully invalid list gives zero references without an error.
@@ -662,7 +662,7 @@ namespace SBCMS {
 				try {
 					Tag.TagId = 48;
 					for (I = 0; I <= RefCount - 1; I ++) {
-						RecordTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+						RecordTag = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
 						// How each record is written depends on the write mode and the
 						// explicit-tag flag, which are taken at save time; changing either
 						// property does not invalidate an already cached encoding.
@@ -701,7 +701,7 @@ namespace SBCMS {
 				if ((ParentTag.Count != 1) || (!ParentTag.GetField(0).CheckType(48, true ))) {
 					throw new EElCMSError(9218, "Invalid revocation references");
 				}
-				RecordTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(ParentTag.GetField(0));
+				RecordTag = ((SBASN1Tree.TElASN1ConstrainedTag)(ParentTag.GetField(0)));
 				for (i = 0; i <= RecordTag.Count - 1; i ++) {
 					// Primitive elements inside the list are skipped silently; only constructed
 					// elements become revocation references.
@@ -709,7 +709,7 @@ namespace SBCMS {
 						j = Add();
 						// Unlike the certificate lists, a failure here is not caught, so it leaves
 						// a partly filled list behind and propagates out of SetValue.
-						this[j].LoadFromTag(SBASN1Tree.TElASN1CustomTag.op_Implicit(RecordTag.GetField(i)));
+						this[j].LoadFromTag(((SBASN1Tree.TElASN1CustomTag)(RecordTag.GetField(i))));
 					}
 				}
 			}

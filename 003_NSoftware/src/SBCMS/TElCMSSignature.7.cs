@@ -748,11 +748,11 @@ namespace SBCMS
 	        {
 		        Tag = SBASN1Tree.TElASN1ConstrainedTag.CreateInstance();
 		        Tag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
-		        SBASN1Tree.TElASN1SimpleTag t1 = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+		        SBASN1Tree.TElASN1SimpleTag t1 = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
 		        t1.TagId = SBASN1.__Global.SB_ASN1_OBJECT;
 		        t1.Content = OID;
 
-		        t1 = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+		        t1 = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
 		        t1.TagId = SBASN1.__Global.SB_ASN1_SET;
 		        t1.Content = Value;
 		        int i = 0;
@@ -811,12 +811,12 @@ namespace SBCMS
 		        // Inner SEQUENCE
 		        MsgTag = SBASN1Tree.TElASN1ConstrainedTag.CreateInstance();
 		        MsgTag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
-		        MsgTagInternalTag = TElASN1CustomTag.op_Implicit(MsgTag.GetField(MsgTag.AddField(true)));
+		        MsgTagInternalTag = ((SBASN1Tree.TElASN1ConstrainedTag)(MsgTag.GetField(MsgTag.AddField(true))));
 		        // algo id
 		        SBPKCS7Utils.__Global.SaveAlgorithmIdentifier(MsgTagInternalTag, SBConstants.__Global.GetOIDByAlgorithm(a.HashAlgorithm), 
 			        SBUtils.__Global.EmptyArray(), 0, true);
 		        // Certs
-		        MsgTagInternalCertsTag = TElASN1CustomTag.op_Implicit(MsgTag.GetField(MsgTag.AddField(true)));
+		        MsgTagInternalCertsTag = ((SBASN1Tree.TElASN1ConstrainedTag)(MsgTag.GetField(MsgTag.AddField(true))));
 		        MsgTagInternalCertsTag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
 		        stop = Msg.Certificates.Count - 1;
 		        i = 0;
@@ -833,7 +833,7 @@ namespace SBCMS
 				        SBUtils.__Global.SetLength(ref Buffer, Len);
 				        CertHash = CalculateHash(ref a, Buffer, 0, Len, a.HashAlgorithm);
 				        SBUtils.__Global.ReleaseArray(ref Buffer);
-				        CertTag = TElASN1CustomTag.op_Implicit(MsgTagInternalCertsTag.GetField(MsgTagInternalCertsTag.AddField(false)));
+				        CertTag = ((SBASN1Tree.TElASN1SimpleTag)(MsgTagInternalCertsTag.GetField(MsgTagInternalCertsTag.AddField(false))));
 				        CertTag.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
 				        CertTag.Content = CertHash;
 				        SBUtils.__Global.ReleaseArray(ref CertHash);
@@ -842,7 +842,7 @@ namespace SBCMS
 			        while (i != stop);
 		        }
 		        // CRLs
-		        MsgTagInternalCRLsTag = TElASN1CustomTag.op_Implicit(MsgTag.GetField(MsgTag.AddField(true)));
+		        MsgTagInternalCRLsTag = ((SBASN1Tree.TElASN1ConstrainedTag)(MsgTag.GetField(MsgTag.AddField(true))));
 
 		        MsgTagInternalCRLsTag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
 		        stop = Msg.CRLs.Count - 1;
@@ -860,7 +860,7 @@ namespace SBCMS
 				        SBUtils.__Global.SetLength(ref Buffer, Len);
 				        CRLHash = CalculateHash(ref a, Buffer, 0, Len, a.HashAlgorithm);
 				        SBUtils.__Global.ReleaseArray(ref Buffer);
-				        CRLTag = TElASN1CustomTag.op_Implicit(MsgTagInternalCRLsTag.GetField(MsgTagInternalCRLsTag.AddField(false)));
+				        CRLTag = ((SBASN1Tree.TElASN1SimpleTag)(MsgTagInternalCRLsTag.GetField(MsgTagInternalCRLsTag.AddField(false))));
 				        CRLTag.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
 				        CRLTag.Content = CRLHash;
 				        SBUtils.__Global.ReleaseArray(ref CRLHash);
@@ -876,10 +876,10 @@ namespace SBCMS
 			        // OID before it is hashed. Its inner field has no header of its own, so the
 			        // saved response bytes appear unchanged.
 			        MsgTagInternalOCSPResTag.TagId = 1 | SBASN1.__Global.SB_ASN1_CONTEXT_SPECIFIC | SBASN1.__Global.SB_ASN1_CONSTRUCTED;
-			        MsgTagInternalOCSPResTypeTag = TElASN1CustomTag.op_Implicit(MsgTagInternalOCSPResTag.GetField(MsgTagInternalOCSPResTag.AddField(false)));
+			        MsgTagInternalOCSPResTypeTag = ((SBASN1Tree.TElASN1SimpleTag)(MsgTagInternalOCSPResTag.GetField(MsgTagInternalOCSPResTag.AddField(false))));
 			        MsgTagInternalOCSPResTypeTag.TagId = SBASN1.__Global.SB_ASN1_OBJECT;
 			        MsgTagInternalOCSPResTypeTag.Content = SBOCSPCommon.__Global.SB_OID_OCSP_RESPONSE;
-			        MsgTagInternalOCSPResInternalTag = TElASN1CustomTag.op_Implicit(MsgTagInternalOCSPResTag.GetField(MsgTagInternalOCSPResTag.AddField(false)));
+			        MsgTagInternalOCSPResInternalTag = ((SBASN1Tree.TElASN1SimpleTag)(MsgTagInternalOCSPResTag.GetField(MsgTagInternalOCSPResTag.AddField(false))));
 			        MsgTagInternalOCSPResInternalTag.WriteHeader = false;
 			        stop = Msg.OCSPResponses.Count - 1;
 			        i = 0;
@@ -907,7 +907,7 @@ namespace SBCMS
 					        // OCSP hashes go into the same sequence as the CRL hashes, after them.
 					        // This is why VerifyATSHashIndex checks both against a single
 					        // revocation-info list.
-					        CRLTag = TElASN1CustomTag.op_Implicit(MsgTagInternalCRLsTag.GetField(MsgTagInternalCRLsTag.AddField(false)));
+					        CRLTag = ((SBASN1Tree.TElASN1SimpleTag)(MsgTagInternalCRLsTag.GetField(MsgTagInternalCRLsTag.AddField(false))));
 					        CRLTag.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
 					        CRLTag.Content = CRLHash;
 					        SBUtils.__Global.ReleaseArray(ref CRLHash);
@@ -924,7 +924,7 @@ namespace SBCMS
 				        MsgTagInternalOCSPResTag = (TElASN1ConstrainedTag)o;
 			        }
 		        }
-		        MsgTagInternalAttrTag = TElASN1CustomTag.op_Implicit(MsgTag.GetField(MsgTag.AddField(true)));
+		        MsgTagInternalAttrTag = ((SBASN1Tree.TElASN1ConstrainedTag)(MsgTag.GetField(MsgTag.AddField(true))));
 
 		        MsgTagInternalAttrTag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
 		        a.TmpAttrs = new SBPKCS7Utils.TElPKCS7Attributes();
@@ -955,7 +955,7 @@ namespace SBCMS
 				        {
 					        AttrHash = a.TmpAttrs.get_RawAttributeSequences(i);
 					        AttrHash = CalculateHash(ref a, AttrHash, 0, AttrHash != null ? AttrHash.Length : 0, a.HashAlgorithm);
-					        AttrDataTag = TElASN1CustomTag.op_Implicit(MsgTagInternalAttrTag.GetField(MsgTagInternalAttrTag.AddField(false)));
+					        AttrDataTag = ((SBASN1Tree.TElASN1SimpleTag)(MsgTagInternalAttrTag.GetField(MsgTagInternalAttrTag.AddField(false))));
 					        AttrDataTag.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
 					        AttrDataTag.Content = AttrHash;
 					        SBUtils.__Global.ReleaseArray(ref AttrHash);

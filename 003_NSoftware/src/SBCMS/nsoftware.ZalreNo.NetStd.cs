@@ -321,10 +321,10 @@ protected internal static byte[] EncodeAsyncData(byte[] SigID, byte[] ExternalDa
       // Builds a SEQUENCE (tag 48) of two OCTET STRINGs (tag 4): first SigID, then ExternalData.
       // DecodeAsyncData expects exactly this layout.
       Tag.TagId = 48;
-      ATag = (SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false))));
+      ATag = (((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(Tag.AddField(false)))));
       ATag.TagId = 4;
       ATag.Content = SBUtils.__Global.CloneArray(SigID);
-      ATag = (SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false))));
+      ATag = (((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(Tag.AddField(false)))));
       ATag.TagId = 4;
       ATag.Content = SBUtils.__Global.CloneArray(ExternalData);
       // The first SaveToBuffer call with an empty buffer reports the required size in N. The
@@ -368,10 +368,10 @@ protected internal static void DecodeAsyncData(byte[] EncodedData, ref byte[] Si
           // Accepts only an outer SEQUENCE holding exactly two OCTET STRINGs, which is the shape
           // written by EncodeAsyncData. Any other shape, or a parse failure, ends in
           // EElDCProcessingError after the tag is freed.
-          if (Tag.LoadFromBuffer(EncodedData, 0, (EncodedData != null) ? EncodedData.Length : 0) && (Tag.IsConstrained && (Tag.GetField(0).CheckType(48, true) && ((SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0))).Count == 2) && (SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0))).GetField(0).CheckType(4, false) && (SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0))).GetField(1).CheckType(4, false))))
+          if (Tag.LoadFromBuffer(EncodedData, 0, (EncodedData != null) ? EncodedData.Length : 0) && (Tag.IsConstrained && (Tag.GetField(0).CheckType(48, true) && ((((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(0)))).Count == 2) && (((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(0)))).GetField(0).CheckType(4, false) && (((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(0)))).GetField(1).CheckType(4, false))))
           {
-            SigID = SBUtils.__Global.CloneArray((SBASN1Tree.TElASN1CustomTag.op_Implicit((SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0))).GetField(0))).Content);
-            ExternalData = SBUtils.__Global.CloneArray((SBASN1Tree.TElASN1CustomTag.op_Implicit((SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0))).GetField(1))).Content);
+            SigID = SBUtils.__Global.CloneArray((((SBASN1Tree.TElASN1CustomTag)((((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(0)))).GetField(0)))).Content);
+            ExternalData = SBUtils.__Global.CloneArray((((SBASN1Tree.TElASN1CustomTag)((((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(0)))).GetField(1)))).Content);
             Succ = true;
           }
         }

@@ -245,17 +245,17 @@ namespace SBCRL
             {
                 if ((!Tag.GetField(ExtIndex).IsConstrained || (Tag.GetField(ExtIndex).TagId != 0x30)))
                     return result;
-                SingleExtTag = TElASN1CustomTag.op_Implicit(Tag.GetField(ExtIndex));
+                SingleExtTag = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(ExtIndex)));
                 if (SingleExtTag.Count < 2)
                     return result;
                 if ((SingleExtTag.GetField(0).IsConstrained || (SingleExtTag.GetField(0).TagId != 0x06)))
                     return result;
-                OIDArray = TElASN1CustomTag.op_Implicit(SingleExtTag.GetField(0)).Content;
+                OIDArray = ((SBASN1Tree.TElASN1SimpleTag)(SingleExtTag.GetField(0))).Content;
                 if (SingleExtTag.Count == 3)
                 {
                     if ((SingleExtTag.GetField(1).IsConstrained || (SingleExtTag.GetField(1).TagId != 0x01)))
                         return result;
-                    UnusedCritical = ((TElASN1CustomTag.op_Implicit(SingleExtTag.GetField(1)).Content != null ? ((System.Array)TElASN1CustomTag.op_Implicit(SingleExtTag.GetField(1)).Content).Length : 0) > 0) && (TElASN1CustomTag.op_Implicit(SingleExtTag.GetField(1)).Content[0] != 0);
+                    UnusedCritical = ((((SBASN1Tree.TElASN1SimpleTag)(SingleExtTag.GetField(1))).Content != null ? ((System.Array)((SBASN1Tree.TElASN1SimpleTag)(SingleExtTag.GetField(1))).Content).Length : 0) > 0) && (((SBASN1Tree.TElASN1SimpleTag)(SingleExtTag.GetField(1))).Content[0] != 0);
                     StartIndex = 2;
                 }
                 else
@@ -265,7 +265,7 @@ namespace SBCRL
                 }
                 if ((SingleExtTag.GetField(StartIndex).IsConstrained || (SingleExtTag.GetField(StartIndex).TagId != 0x04)))
                     return result;
-                AddExtension(OIDArray, UnusedCritical, (byte[])TElASN1CustomTag.op_Implicit(SingleExtTag.GetField(StartIndex)).Content);
+                AddExtension(OIDArray, UnusedCritical, (byte[])((SBASN1Tree.TElASN1SimpleTag)(SingleExtTag.GetField(StartIndex))).Content);
             } while (ExtIndex++ != stop);}
             FLoaded = true;
             result = (int)0;
@@ -280,31 +280,31 @@ namespace SBCRL
             Tag.TagId = 0x30;
             if ((FIncluded & (int)__Global.crlReasonCode) == (int)__Global.crlReasonCode)
             {
-                SingleExtTag = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+                SingleExtTag = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
                 FReasonCode.SaveDefaultASN1Tags = FSaveDefaultASN1Tags;
                 FReasonCode.SaveToTag(SingleExtTag);
             }
             if ((FIncluded & (int)__Global.crlHoldInstructionCode) == (int)__Global.crlHoldInstructionCode)
             {
-                SingleExtTag = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+                SingleExtTag = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
                 FHoldInstructionCode.SaveDefaultASN1Tags = FSaveDefaultASN1Tags;
                 FHoldInstructionCode.SaveToTag(SingleExtTag);
             }
             if ((FIncluded & (int)__Global.crlInvalidityDate) == (int)__Global.crlInvalidityDate)
             {
-                SingleExtTag = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+                SingleExtTag = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
                 FInvalidityDate.SaveDefaultASN1Tags = FSaveDefaultASN1Tags;
                 FInvalidityDate.SaveToTag(SingleExtTag);
             }
             if ((FIncluded & (int)__Global.crlCertificateIssuer) == (int)__Global.crlCertificateIssuer)
             {
-                SingleExtTag = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+                SingleExtTag = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
                 FCertificateIssuer.SaveDefaultASN1Tags = FSaveDefaultASN1Tags;
                 FCertificateIssuer.SaveToTag(SingleExtTag);
             }
             {int stop = OtherCount - 1; i = 0; if (i <= stop) do
             {
-                SingleExtTag = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+                SingleExtTag = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
                 this[i].SaveDefaultASN1Tags = FSaveDefaultASN1Tags;
                 this[i].SaveToTag(SingleExtTag);
             } while (i++ != stop);}

@@ -127,7 +127,7 @@ namespace SBCRL
 				// The version field is optional. When present it must be a single content byte of
 				// 0x01 or 0x02, and either value marks the list as v2. When it is absent FVersion
 				// stays 0, which later rejects extensions.
-				if ( ( Tag.GetField( i ).TagId != SB_ASN1_INTEGER ) || ( ( TElASN1CustomTag.op_Implicit(Tag.GetField( i )).Content != null ? TElASN1CustomTag.op_Implicit(Tag.GetField( i )).Content.Length : 0 ) != 1 ) || ( ( TElASN1CustomTag.op_Implicit(Tag.GetField( i )).Content[0] != 0x02 ) && ( TElASN1CustomTag.op_Implicit(Tag.GetField( i )).Content[0] != 0x01 ) ) )
+				if ( ( Tag.GetField( i ).TagId != SB_ASN1_INTEGER ) || ( ( ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField( i ))).Content != null ? ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField( i ))).Content.Length : 0 ) != 1 ) || ( ( ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField( i ))).Content[0] != 0x02 ) && ( ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField( i ))).Content[0] != 0x01 ) ) )
 				{
 					return result;
 				}
@@ -140,7 +140,7 @@ namespace SBCRL
 				object Obj = FSignatureAlgorithm; SBUtils.__Global.FreeAndNil( ref Obj ); FSignatureAlgorithm = (TElAlgorithmIdentifier) Obj;
 			}
 			try	{
-				FSignatureAlgorithm = TElAlgorithmIdentifier.CreateFromTag(TElASN1CustomTag.op_Implicit(Tag.GetField( i )));
+				FSignatureAlgorithm = TElAlgorithmIdentifier.CreateFromTag(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField( i ))));
 
 			}
 			catch (Exception E3)
@@ -169,7 +169,7 @@ namespace SBCRL
 			{
 				return result;
 			}
-			if ( !FIssuer.LoadFromTag( TElASN1CustomTag.op_Implicit(Tag.GetField( i )), false ) )
+			if ( !FIssuer.LoadFromTag( ((SBASN1Tree.TElASN1CustomTag)(Tag.GetField( i ))), false ) )
 			{
 				return result;
 			}
@@ -185,13 +185,13 @@ namespace SBCRL
 			}
 			if ( Tag.GetField( i ).TagId == SB_ASN1_UTCTIME )
 			{
-				FThisUpdate = SBUtils.__Global.UTCTimeToDateTime( SBUtils.__Global.StringOfBytes( TElASN1CustomTag.op_Implicit(Tag.GetField( i )).Content ), false );
+				FThisUpdate = SBUtils.__Global.UTCTimeToDateTime( SBUtils.__Global.StringOfBytes( ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField( i ))).Content ), false );
 			}
 			else
 			{
 				if ( Tag.GetField( i ).TagId == SB_ASN1_GENERALIZEDTIME )
 				{
-					FThisUpdate = SBUtils.__Global.GeneralizedTimeToDateTime( SBUtils.__Global.StringOfBytes( TElASN1CustomTag.op_Implicit(Tag.GetField( i )).Content ) );
+					FThisUpdate = SBUtils.__Global.GeneralizedTimeToDateTime( SBUtils.__Global.StringOfBytes( ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField( i ))).Content ) );
 				}
 				else
 				{
@@ -212,13 +212,13 @@ namespace SBCRL
 			{
 				if ( Tag.GetField( i ).TagId == SB_ASN1_UTCTIME )
 				{
-					FNextUpdate = SBUtils.__Global.UTCTimeToDateTime( SBUtils.__Global.StringOfBytes( TElASN1CustomTag.op_Implicit(Tag.GetField( i )).Content ), false );
+					FNextUpdate = SBUtils.__Global.UTCTimeToDateTime( SBUtils.__Global.StringOfBytes( ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField( i ))).Content ), false );
 				}
 				else
 				{
 					if  (Tag.GetField( i ).TagId == SB_ASN1_GENERALIZEDTIME )
 					{
-						FNextUpdate = SBUtils.__Global.GeneralizedTimeToDateTime( SBUtils.__Global.StringOfBytes( TElASN1CustomTag.op_Implicit(Tag.GetField( i )).Content ) );
+						FNextUpdate = SBUtils.__Global.GeneralizedTimeToDateTime( SBUtils.__Global.StringOfBytes( ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField( i ))).Content ) );
 					}
 					else
 					{
@@ -239,7 +239,7 @@ namespace SBCRL
 				// and the result stays 0.
 				if ( LoadAllCerts || ( Cert != null ) )
 				{
-					result = ParseRevokedCertificates( TElASN1CustomTag.op_Implicit(Tag.GetField( i )), Cert, ref Item );
+					result = ParseRevokedCertificates( ((SBASN1Tree.TElASN1CustomTag)(Tag.GetField( i ))), Cert, ref Item );
 				};
 				i = i + 1;
 			}
@@ -258,7 +258,7 @@ namespace SBCRL
 				};
 				// The return value of LoadFromTag is not checked here, so malformed extensions do
 				// not fail the load.
-				FExtensions.LoadFromTag( TElASN1CustomTag.op_Implicit(Tag.GetField( i )) );
+				FExtensions.LoadFromTag( ((SBASN1Tree.TElASN1CustomTag)(Tag.GetField( i ))) );
 			}
 			else
 			{
@@ -292,7 +292,7 @@ namespace SBCRL
 				{
 					return result;
 				}
-				CertTag = TElASN1CustomTag.op_Implicit(Tag.GetField( i ));
+				CertTag = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField( i )));
 				if ( CertTag.Count < 2 )
 				{
 					return result;
@@ -301,7 +301,7 @@ namespace SBCRL
 				{
 					return result;
 				}
-				SN = TElASN1CustomTag.op_Implicit(CertTag.GetField( 0 )).Content;
+				SN = ((SBASN1Tree.TElASN1SimpleTag)(CertTag.GetField( 0 ))).Content;
 				if ( Cert != null )
 				{
 					CorrectCert = SBX509.__Global.SerialNumberCorresponds( Cert, SN );
@@ -316,13 +316,13 @@ namespace SBCRL
 				{
 					if ( !CertTag.GetField( 1 ).IsConstrained && ( CertTag.GetField( 1 ).TagId == SB_ASN1_UTCTIME ) )
 					{
-						RevDate = SBUtils.__Global.UTCTimeToDateTime( SBUtils.__Global.StringOfBytes( TElASN1CustomTag.op_Implicit(CertTag.GetField( 1 )).Content ), false );
+						RevDate = SBUtils.__Global.UTCTimeToDateTime( SBUtils.__Global.StringOfBytes( ((SBASN1Tree.TElASN1SimpleTag)(CertTag.GetField( 1 ))).Content ), false );
 					}
 					else
 					{
 						if ( !CertTag.GetField( 1 ).IsConstrained && ( CertTag.GetField( 1 ).TagId == SB_ASN1_GENERALIZEDTIME ) )
 						{
-							RevDate = SBUtils.__Global.GeneralizedTimeToDateTime( SBUtils.__Global.StringOfBytes( TElASN1CustomTag.op_Implicit(CertTag.GetField( 1 )).Content ) );
+							RevDate = SBUtils.__Global.GeneralizedTimeToDateTime( SBUtils.__Global.StringOfBytes( ((SBASN1Tree.TElASN1SimpleTag)(CertTag.GetField( 1 ))).Content ) );
 						}
 						else
 						{
@@ -340,7 +340,7 @@ namespace SBCRL
 					if ( CertTag.Count == 3 )
 					{
 						// If several entries match, Item ends up as the last one.
-						result = Item1.Extensions.LoadFromTag( TElASN1CustomTag.op_Implicit(CertTag.GetField( 2 )) );
+						result = Item1.Extensions.LoadFromTag( ((SBASN1Tree.TElASN1CustomTag)(CertTag.GetField( 2 ))) );
 					}
 					Item1.SerialNumber = SN;
 					Item1.RevocationDate = RevDate;
@@ -541,7 +541,7 @@ namespace SBCRL
 					result = SB_CERTIFICATE_ERROR_ASN_FORMAT;
 					return result;
 				}
-				Child = TElASN1CustomTag.op_Implicit(Tag.GetField( 0 ));
+				Child = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField( 0 )));
 				// A CertificateList must be exactly a three-element SEQUENCE: tbsCertList,
 				// signatureAlgorithm and signatureValue.
 				if ( !Child.IsConstrained || ( Child.TagId != SB_ASN1_SEQUENCE ) || ( Child.Count != 3 ) )
@@ -555,7 +555,7 @@ namespace SBCRL
 					return result;
 				}
 				Item = null;
-				result = ParseCertList( TElASN1CustomTag.op_Implicit(Child.GetField( 0 )), false, null, ref Item );
+				result = ParseCertList( ((SBASN1Tree.TElASN1CustomTag)(Child.GetField( 0 ))), false, null, ref Item );
 				if ( result != 0 )
 				{
 					return result;
@@ -573,7 +573,7 @@ namespace SBCRL
 				}
 				try
 				{
-					AI = TElAlgorithmIdentifier.CreateFromTag(TElASN1CustomTag.op_Implicit(Child.GetField( 1 )));
+					AI = TElAlgorithmIdentifier.CreateFromTag(((SBASN1Tree.TElASN1CustomTag)(Child.GetField( 1 ))));
 
 				}
 				catch (Exception E4)
@@ -605,7 +605,7 @@ namespace SBCRL
 					result = SB_CERTIFICATE_ERROR_ASN_FORMAT;
 					return result;
 				}
-				FSignature = TElASN1CustomTag.op_Implicit(Child.GetField( 2 )).Content;
+				FSignature = ((SBASN1Tree.TElASN1SimpleTag)(Child.GetField( 2 ))).Content;
 				if ( ( FSignature != null ? FSignature.Length : 0 ) > 0 )
 				{
 					// The first content byte of a BIT STRING counts its unused bits. It is

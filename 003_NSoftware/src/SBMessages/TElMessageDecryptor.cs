@@ -367,12 +367,12 @@ namespace SBMessages {
                     return Result;
                 if (Tag.Count != 1 || !(Tag.GetField(0).IsConstrained))
                     return Result;
-                Tag1 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+                Tag1 = ((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(0)));
                 if (Tag1.Count != 2 || !(Tag1.GetField(0).CheckType(SB_ASN1_OCTETSTRING,false)) ||
                     !(Tag1.GetField(1).CheckType(SB_ASN1_OBJECT,false)))
                     return Result;
-                IV = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag1.GetField(0)).Content;
-                ParamSet = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag1.GetField(1)).Content;
+                IV = ((SBASN1Tree.TElASN1SimpleTag)(Tag1.GetField(0))).Content;
+                ParamSet = ((SBASN1Tree.TElASN1SimpleTag)(Tag1.GetField(1))).Content;
                 Result = true;
                 return Result;
             }
@@ -403,7 +403,7 @@ namespace SBMessages {
                 {
                     if (Tag.Count != 1 || !(Tag.GetField(0).CheckType(SB_ASN1_OCTETSTRING, false)))
                         return Result;
-                    Tag2 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+                    Tag2 = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(0)));
                     // The nonce is assigned before the MAC length is checked, so it may change
                     // even when the method returns false.
                     Nonce = Tag2.Content;
@@ -415,12 +415,12 @@ namespace SBMessages {
                 {
                     if (Tag.Count != 1 || !(Tag.GetField(0).IsConstrained))
                         return Result;
-                    Tag1 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+                    Tag1 = ((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(0)));
                     if (Tag1.Count != 2 || !(Tag1.GetField(0).CheckType(SB_ASN1_OCTETSTRING, false)) ||
                         !(Tag1.GetField(1).CheckType(SB_ASN1_INTEGER, false)))
                         return Result;
-                    Nonce = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag1.GetField(0)).Content;
-                    Content1 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag1.GetField(1)).Content;
+                    Nonce = ((SBASN1Tree.TElASN1SimpleTag)(Tag1.GetField(0))).Content;
+                    Content1 = ((SBASN1Tree.TElASN1SimpleTag)(Tag1.GetField(1))).Content;
                     if ((Content1==null?0:Content1.Length) != 1 || Content1[0] != (Mac==null?0:Mac.Length))
                         return Result;
                     if ((Mac==null?0:Mac.Length) < 12 || (Mac==null?0:Mac.Length) > 16)

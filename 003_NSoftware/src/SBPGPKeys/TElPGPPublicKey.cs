@@ -1686,7 +1686,7 @@ namespace SBPGPKeys
 						Certificate.GetRSAParams(ref Modulus, ref nLen, ref Exponent, ref eLen);
 						if ((eLen <= 0) || (nLen <= 0))
 						{
-							throw new EElCertificateError("Invalid X.509 certificate");
+							throw new SBBaseClasses.EElCertificateError("Invalid X.509 certificate");
 						}
 
 						SBUtils.__Global.SetLength(ref Modulus, nLen);
@@ -1708,7 +1708,7 @@ namespace SBPGPKeys
 						Certificate.GetDSSParams(ref P, ref pLen, ref G, ref gLen, ref PublicSpeedParameter, ref kLen, ref Y, ref yLen);
 						if ((pLen <= 0) || (gLen <= 0) || (kLen <= 0) || (yLen <= 0))
 						{
-							throw new EElCertificateError("Invalid X.509 certificate");
+							throw new SBBaseClasses.EElCertificateError("Invalid X.509 certificate");
 						}
 
 						SBUtils.__Global.SetLength(ref P, pLen);
@@ -1732,7 +1732,7 @@ namespace SBPGPKeys
 						Certificate.GetDHParams(ref P, ref pLen, ref G, ref gLen, ref Y, ref yLen);
 						if ((pLen <= 0) || (gLen <= 0) || (yLen <= 0))
 						{
-							throw new EElCertificateError("Invalid X.509 certificate");
+							throw new SBBaseClasses.EElCertificateError("Invalid X.509 certificate");
 						}
 
 						SBUtils.__Global.SetLength(ref P, pLen);

@@ -987,7 +987,7 @@ namespace SBPGPKeys
 								(KM as SBPublicKeyCrypto.TElRSAKeyMaterial).DecodePrivateKey(Buff1, 0, DSize, ref n, 0, ref NLen, ref e, 0, ref ELen, ref d, 0, ref DLen, ref p, 0, ref PLen, ref q, 0, ref QLen, ref dp, 0, ref DPLen, ref dq, 0, ref DQLen, ref qinv, 0, ref QInvLen);
 								if ((NLen <= 0) || (ELen <= 0) || (DLen <= 0) || (PLen <= 0) || (QLen <= 0) || (DPLen <= 0) || (DQLen <= 0) || (QInvLen <= 0))
 								{
-									throw new SBX509Ext.EElCertificateError("Invalid X.509 certificate");
+									throw new SBBaseClasses.EElCertificateError("Invalid X.509 certificate");
 								}
 								SBUtils.__Global.SetLength(ref n, NLen);
 								SBUtils.__Global.SetLength(ref e, ELen);
@@ -999,7 +999,7 @@ namespace SBPGPKeys
 								SBUtils.__Global.SetLength(ref qinv, QInvLen);
 								if (!(KM as SBPublicKeyCrypto.TElRSAKeyMaterial).DecodePrivateKey(Buff1, 0, DSize, ref n, 0, ref NLen, ref e, 0, ref ELen, ref d, 0, ref DLen, ref p, 0, ref PLen, ref q, 0, ref QLen, ref dp, 0, ref DPLen, ref dq, 0, ref DQLen, ref qinv, 0, ref QInvLen))
 								{
-									throw new SBX509Ext.EElCertificateError("Invalid X.509 certificate");
+									throw new SBBaseClasses.EElCertificateError("Invalid X.509 certificate");
 								}
 								SBUtils.__Global.SetLength(ref d, DLen);
 								SBUtils.__Global.SetLength(ref p, PLen);
@@ -1051,7 +1051,7 @@ namespace SBPGPKeys
 								(KM as SBPublicKeyCrypto.TElDSAKeyMaterial).DecodePrivateKey(Buff1, 0, DSize, ref p, 0, ref PLen, ref q, 0, ref QLen, ref g, 0, ref GLen, ref y, 0, ref YLen, ref x, 0, ref XLen);
 								if ((PLen <= 0) || (QLen <= 0) || (GLen <= 0) || (YLen <= 0) || (XLen <= 0))
 								{
-									throw new SBX509Ext.EElCertificateError("Invalid X.509 certificate");
+									throw new SBBaseClasses.EElCertificateError("Invalid X.509 certificate");
 								}
 								SBUtils.__Global.SetLength(ref p, PLen);
 								SBUtils.__Global.SetLength(ref q, QLen);
@@ -1060,7 +1060,7 @@ namespace SBPGPKeys
 								SBUtils.__Global.SetLength(ref x, XLen);
 								if (!(KM as SBPublicKeyCrypto.TElDSAKeyMaterial).DecodePrivateKey(Buff1, 0, DSize, ref p, 0, ref PLen, ref q, 0, ref QLen, ref g, 0, ref GLen, ref y, 0, ref YLen, ref x, 0, ref XLen))
 								{
-									throw new SBX509Ext.EElCertificateError("Invalid X.509 certificate");
+									throw new SBBaseClasses.EElCertificateError("Invalid X.509 certificate");
 								}
 								SBUtils.__Global.SetLength(ref x, XLen);
 								// For DSA, only the private value x is kept as the secret data.

@@ -289,11 +289,11 @@ namespace SBX509
 				{
 					if (!Seq.GetField(i).CheckType(0x31, true))
 					{
-						throw new SBX509Ext.EElCertificateError(
+						throw new SBBaseClasses.EElCertificateError(
 							20493, "Invalid certificate data");
 					}
 
-					s = SBASN1Tree.TElASN1CustomTag.op_Implicit(Seq.GetField(i));
+					s = ((SBASN1Tree.TElASN1ConstrainedTag)(Seq.GetField(i)));
 					int lastAttr = s.Count - 1;
 					j = 0;
 
@@ -305,28 +305,28 @@ namespace SBX509
 							if (!s.GetField(j).CheckType(
 								0x30, true))
 							{
-								throw new SBX509Ext.EElCertificateError(
+								throw new SBBaseClasses.EElCertificateError(
 									20493,
 									"Invalid certificate data");
 							}
 
-							t = SBASN1Tree.TElASN1CustomTag.op_Implicit(s.GetField(j));
+							t = ((SBASN1Tree.TElASN1ConstrainedTag)(s.GetField(j)));
 							if ((t.Count != 2) || (!t.GetField(0).CheckType(0x06, false)))
 							{
-								throw new SBX509Ext.EElCertificateError(
+								throw new SBBaseClasses.EElCertificateError(
 									20493, 
 									"Invalid certificate data");
 							}
 
-							oid = SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).Content;
+							oid = ((SBASN1Tree.TElASN1SimpleTag)(t.GetField(0))).Content;
 							if (!t.GetField(1).IsConstrained)
 							{
 								// A primitive value is stored with its own tag id, while a
 								// constructed value is stored as its full DER encoding with tag 0.
 								// The group index i ties attributes from the same multi-valued SET
 								// together.
-								k = Name.Add(oid, SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(1)).Content,
-									SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(1)).TagId);
+								k = Name.Add(oid, ((SBASN1Tree.TElASN1SimpleTag)(t.GetField(1))).Content,
+									((SBASN1Tree.TElASN1CustomTag)(t.GetField(1))).TagId);
 								Name.set_Groups(k, i);
 							}
 							else
@@ -365,15 +365,15 @@ namespace SBX509
 			System.DateTime result;
 			if (Tag.CheckType(0x17, false))
 			{
-				result = SBUtils.__Global.UTCTimeToDateTime(SBUtils.__Global.StringOfBytes(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag).Content), false);
+				result = SBUtils.__Global.UTCTimeToDateTime(SBUtils.__Global.StringOfBytes(((SBASN1Tree.TElASN1SimpleTag)(Tag)).Content), false);
 			}
 			else if (Tag.CheckType(0x18, false))
 			{
-				result = SBUtils.__Global.GeneralizedTimeToDateTime(SBUtils.__Global.StringOfBytes(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag).Content));
+				result = SBUtils.__Global.GeneralizedTimeToDateTime(SBUtils.__Global.StringOfBytes(((SBASN1Tree.TElASN1SimpleTag)(Tag)).Content));
 			}
 			else
 			{
-				throw new SBX509Ext.EElCertificateError(
+				throw new SBBaseClasses.EElCertificateError(
 					20493, "Invalid certificate data");
 			}
 			return result;
@@ -395,7 +395,7 @@ namespace SBX509
 						{
 							FtbsCertificate.FSubjectPublicKeyInfo.FAlgorithm = 
 								SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag(
-								SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)));
+								((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(0))));
 						}
 						catch (SBAlgorithmIdentifier.EElAlgorithmIdentifierError algError)
 						{
@@ -409,13 +409,13 @@ namespace SBX509
 						Tag.SaveToBuffer(ref SPKIASN, 0, ref G);
 						FtbsCertificate.FSubjectPublicKeyInfo.FFullData = SBUtils.__Global.CloneArray(SPKIASN);
 
-						ff = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(1)).Content;
+						ff = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(1))).Content;
 						// The first content byte of a BIT STRING holds the number of unused
 						// trailing bits. A key must be byte-aligned, so an empty bit string or a
 						// nonzero count is rejected.
 						if (((ff == null) ? 0 : ff.Length) < 1 || ff[0] != 0)
 						{
-							throw new SBX509Ext.EElCertificateError(
+							throw new SBBaseClasses.EElCertificateError(
 								20493,
 								"Invalid certificate data");
 						}
@@ -450,7 +450,7 @@ namespace SBX509
 									if (FtbsCertificate.FSubjectPublicKeyInfo.PublicKeyAlgorithm != 65535 && 
 										FtbsCertificate.FSubjectPublicKeyInfo.PublicKeyAlgorithm != 32767)
 									{
-										throw new SBX509Ext.EElCertificateError(
+										throw new SBBaseClasses.EElCertificateError(
 											20493,
 											"Invalid certificate data");
 									}
@@ -474,13 +474,13 @@ namespace SBX509
 						if (SBBaseClasses.__Global.DefaultExceptionHandler(E, InternalObjectID))
 							throw;
 
-						throw new SBX509Ext.EElCertificateError(
+						throw new SBBaseClasses.EElCertificateError(
 							20493, "Invalid certificate data");
 					}
 				}
 				else
 				{
-					throw new SBX509Ext.EElCertificateError(
+					throw new SBBaseClasses.EElCertificateError(
 						20493, "Invalid certificate data");
 				}
 			}
@@ -502,11 +502,11 @@ namespace SBX509
 			FCertificateOffset = (int)Tag.TagOffset;
 			FCertificateSize = (int)Tag.TagSize;
 			if ((Tag.GetField(i).CheckType(0xA0, true)) && 
-				(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i)).Count == 1) && 
-				(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i)).GetField(0).CheckType(
+				(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(i))).Count == 1) && 
+				(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(i))).GetField(0).CheckType(
 				0x02, false)))
 			{
-				byte[] tmp = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i)).GetField(0)).Content;
+				byte[] tmp = ((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(i))).GetField(0))).Content;
 				if (((tmp == null) ? 0 : tmp.Length) > 0)
 				{
 					// The version field is stored zero-based, so an encoded 2 becomes FVersion 3.
@@ -527,17 +527,17 @@ namespace SBX509
 
 			if (i >= Tag.Count)
 			{
-				throw new SBX509Ext.EElCertificateError(
+				throw new SBBaseClasses.EElCertificateError(
 					20493, "Invalid certificate data");
 			}
 
 			if (!Tag.GetField(i).CheckType(0x02, false))
 			{
-				throw new SBX509Ext.EElCertificateError(
+				throw new SBBaseClasses.EElCertificateError(
 					20493, "Invalid certificate data");
 			}
 
-			byte[] tmp2 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i)).Content;
+			byte[] tmp2 = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(i))).Content;
 			FtbsCertificate.FSerialNumber = SBUtils.__Global.CloneArray(tmp2);
 			FNegativeSerial = false;
 			// An INTEGER with empty content is normalised to a single zero byte, so later code can
@@ -562,20 +562,20 @@ namespace SBX509
 
 			if (i >= Tag.Count)
 			{
-				throw new SBX509Ext.EElCertificateError(
+				throw new SBBaseClasses.EElCertificateError(
 					20493, "Invalid certificate data");
 			}
 
 			if (!Tag.GetField(i).CheckType(0x30, true))
 			{
-				throw new SBX509Ext.EElCertificateError(
+				throw new SBBaseClasses.EElCertificateError(
 					20493, "Invalid certificate data");
 			}
 
 			try
 			{
 				FtbsCertificate.FSignatureIdentifier = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag(
-					SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i)));
+					((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(i))));
 			}
 			catch (SBAlgorithmIdentifier.EElAlgorithmIdentifierError ex)
 			{
@@ -587,17 +587,17 @@ namespace SBX509
 			i = i + 1;
 			if (i >= Tag.Count)
 			{
-				throw new SBX509Ext.EElCertificateError(
+				throw new SBBaseClasses.EElCertificateError(
 					20493, "Invalid certificate data");
 			}
 
 			if (!Tag.GetField(i).CheckType(0x30, true))
 			{
-				throw new SBX509Ext.EElCertificateError(
+				throw new SBBaseClasses.EElCertificateError(
 					20493, "Invalid certificate data");
 			}
 
-			ParseRDN(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i)), FIssuerRDN);
+			ParseRDN(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(i))), FIssuerRDN);
 			int last = FIssuerRDN.Count - 1;
 			int j;
 
@@ -619,45 +619,45 @@ namespace SBX509
 			// Copies the issuer's raw DER bytes from FPData using the tag's offset and size, so
 			// the exact original encoding is kept. This step needs FPData to hold the same buffer
 			// the tag tree was parsed from.
-			SBUtils.__Global.SetLength(ref FEncodedIssuer, (int)SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i)).TagSize);
-			SBUtils.__Global.SBMove(FPData, (int)SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i)).TagOffset, FEncodedIssuer, 0, (FEncodedIssuer == null) ? 0 : FEncodedIssuer.Length);
+			SBUtils.__Global.SetLength(ref FEncodedIssuer, (int)((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(i))).TagSize);
+			SBUtils.__Global.SBMove(FPData, (int)((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(i))).TagOffset, FEncodedIssuer, 0, (FEncodedIssuer == null) ? 0 : FEncodedIssuer.Length);
 			i = i + 1;
 			if (i >= Tag.Count)
 			{
-				throw new SBX509Ext.EElCertificateError(
+				throw new SBBaseClasses.EElCertificateError(
 					20493, "Invalid certificate data");
 			}
 
 			if (!Tag.GetField(i).CheckType(0x30, true))
 			{
-				throw new SBX509Ext.EElCertificateError(
+				throw new SBBaseClasses.EElCertificateError(
 					20493, "Invalid certificate data");
 			}
 
-			if (SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i)).Count != 2)
+			if (((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(i))).Count != 2)
 			{
-				throw new SBX509Ext.EElCertificateError(
+				throw new SBBaseClasses.EElCertificateError(
 					20493, "Invalid certificate data");
 			}
 
 
-			FtbsCertificate.FValidity.NotBefore = ParseTime(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i)).GetField(0));
-			FtbsCertificate.FValidity.NotAfter = ParseTime(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i)).GetField(1));
+			FtbsCertificate.FValidity.NotBefore = ParseTime(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(i))).GetField(0));
+			FtbsCertificate.FValidity.NotAfter = ParseTime(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(i))).GetField(1));
 			i = i + 1;
 
 			if (i >= Tag.Count)
 			{
-				throw new SBX509Ext.EElCertificateError(
+				throw new SBBaseClasses.EElCertificateError(
 					20493, "Invalid certificate data");
 			}
 
 			if (!Tag.GetField(i).CheckType(0x30, true))
 			{
-				throw new SBX509Ext.EElCertificateError(
+				throw new SBBaseClasses.EElCertificateError(
 					20493, "Invalid certificate data");
 			}
 
-			ParseRDN(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i)), FSubjectRDN);
+			ParseRDN(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(i))), FSubjectRDN);
 			last = FSubjectRDN.Count - 1;
 			j = 0;
 
@@ -676,17 +676,17 @@ namespace SBX509
 			i = i + 1;
 			if (i >= Tag.Count)
 			{
-				throw new SBX509Ext.EElCertificateError(
+				throw new SBBaseClasses.EElCertificateError(
 					20493, "Invalid certificate data");
 			}
 
 			if (!Tag.GetField(i).CheckType(0x30, true))
 			{
-				throw new SBX509Ext.EElCertificateError(
+				throw new SBBaseClasses.EElCertificateError(
 					20493, "Invalid certificate data");
 			}
 
-			ParseSubjectPublicKeyInfo(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i)));
+			ParseSubjectPublicKeyInfo(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(i))));
 			i = i + 1;
 
 			// Fields after the public key are allowed only from version 2 onward, and the block at
@@ -694,7 +694,7 @@ namespace SBX509
 			// off.
 			if ((!FIgnoreVersion) && (FtbsCertificate.FVersion <= 1) && (i < Tag.Count))
 			{
-				throw new SBX509Ext.EElCertificateError(
+				throw new SBBaseClasses.EElCertificateError(
 					20493, "Invalid certificate data");
 			}
 
@@ -705,7 +705,7 @@ namespace SBX509
 
 			if (Tag.GetField(i).CheckType(0x81, false))
 			{
-				FtbsCertificate.FIssuerUniqueID = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i)).Content;
+				FtbsCertificate.FIssuerUniqueID = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(i))).Content;
 				// A leading zero byte, which is the BIT STRING unused-bits count, is dropped from
 				// the unique id.
 				if (((FtbsCertificate.FIssuerUniqueID == null) ? 0 : FtbsCertificate.FIssuerUniqueID.Length) > 0 && FtbsCertificate.FIssuerUniqueID[0] == 0)
@@ -724,7 +724,7 @@ namespace SBX509
 
 			if (Tag.GetField(i).CheckType(0x82, false))
 			{
-				FtbsCertificate.FSubjectUniqueID = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i)).Content;
+				FtbsCertificate.FSubjectUniqueID = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(i))).Content;
 				if (((FtbsCertificate.FSubjectUniqueID == null) ? 0 : FtbsCertificate.FSubjectUniqueID.Length) > 0 && FtbsCertificate.FSubjectUniqueID[0] == 0)
 				{
 					FtbsCertificate.FSubjectUniqueID = SBStrUtils.__Global.SBCopy(FtbsCertificate.FSubjectUniqueID, 1,
@@ -736,7 +736,7 @@ namespace SBX509
 
 			if ((!FIgnoreVersion) && (FtbsCertificate.FVersion <= 2) && (i < Tag.Count))
 			{
-				throw new SBX509Ext.EElCertificateError(
+				throw new SBBaseClasses.EElCertificateError(
 					20493, "Invalid certificate data");
 			}
 
@@ -749,15 +749,15 @@ namespace SBX509
 			// SEQUENCE. Any other tag throws, as does anything left after it.
 			if (Tag.GetField(i).CheckType(0xA3, true))
 			{
-				if ((SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i)).Count == 1) &&
-					(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i)).GetField(0).CheckType(0x30, true)))
+				if ((((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(i))).Count == 1) &&
+					(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(i))).GetField(0).CheckType(0x30, true)))
 				{
 					SBX509Ext.TElExtensionReader ER = new SBX509Ext.TElExtensionReader(FCertificateExtensions, 
 						FStrictMode);
 					try
 					{
-						int lastExt = SBASN1Tree.TElASN1CustomTag.op_Implicit(
-							SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i)).GetField(0)).Count - 1;
+						int lastExt = ((SBASN1Tree.TElASN1ConstrainedTag)(
+							((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(i))).GetField(0))).Count - 1;
 						j = 0;
 
 						if (j <= lastExt)
@@ -765,26 +765,26 @@ namespace SBX509
 							int endExt = lastExt + 1;
 							do
 							{
-								if (!SBASN1Tree.TElASN1CustomTag.op_Implicit(
-									SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i)).GetField(0)).GetField(j).CheckType(0x30, true))
+								if (!((SBASN1Tree.TElASN1ConstrainedTag)(
+									((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(i))).GetField(0))).GetField(j).CheckType(0x30, true))
 								{
-									throw new SBX509Ext.EElCertificateError(
+									throw new SBBaseClasses.EElCertificateError(
 										20493, "Invalid certificate data");
 								}
 
 								int v = 0;
-								SBASN1Tree.TElASN1ConstrainedTag DS = SBASN1Tree.TElASN1CustomTag.op_Implicit(
-									SBASN1Tree.TElASN1CustomTag.op_Implicit(
-									SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i)).GetField(0)).GetField(j));
+								SBASN1Tree.TElASN1ConstrainedTag DS = ((SBASN1Tree.TElASN1ConstrainedTag)(
+									((SBASN1Tree.TElASN1ConstrainedTag)(
+									((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(i))).GetField(0))).GetField(j)));
 
 								byte[] oid;
 								if ((v < DS.Count) && (DS.GetField(v).CheckType(0x06, false)))
 								{
-									oid = SBASN1Tree.TElASN1CustomTag.op_Implicit(DS.GetField(v)).Content;
+									oid = ((SBASN1Tree.TElASN1SimpleTag)(DS.GetField(v))).Content;
 								}
 								else
 								{
-									throw new SBX509Ext.EElCertificateError(
+									throw new SBBaseClasses.EElCertificateError(
 										20493,
 										"Invalid certificate data");
 								}
@@ -793,7 +793,7 @@ namespace SBX509
 								bool critical;
 								if ((v < DS.Count) && (DS.GetField(v).CheckType(0x01, false)))
 								{
-									SBASN1Tree.TElASN1SimpleTag S = SBASN1Tree.TElASN1CustomTag.op_Implicit(DS.GetField(v));
+									SBASN1Tree.TElASN1SimpleTag S = ((SBASN1Tree.TElASN1SimpleTag)(DS.GetField(v)));
 									// An extension is critical only when the BOOLEAN is exactly
 									// one byte equal to 0xFF. A missing BOOLEAN means not
 									// critical.
@@ -809,11 +809,11 @@ namespace SBX509
 								byte[] value;
 								if ((v < DS.Count) && (DS.GetField(v).CheckType(0x04, false)))
 								{
-									value = SBASN1Tree.TElASN1CustomTag.op_Implicit(DS.GetField(v)).Content;
+									value = ((SBASN1Tree.TElASN1SimpleTag)(DS.GetField(v))).Content;
 								}
 								else
 								{
-									throw new SBX509Ext.EElCertificateError(
+									throw new SBBaseClasses.EElCertificateError(
 										20493,
 										"Invalid certificate data");
 								}
@@ -835,20 +835,20 @@ namespace SBX509
 				}
 				else
 				{
-					throw new SBX509Ext.EElCertificateError(
+					throw new SBBaseClasses.EElCertificateError(
 						20493, "Invalid certificate data");
 				}
 			}
 			else
 			{
-				throw new SBX509Ext.EElCertificateError(
+				throw new SBBaseClasses.EElCertificateError(
 					20493, "Invalid certificate data");
 			}
 
 			i = i + 1;
 			if (i < Tag.Count)
 			{
-				throw new SBX509Ext.EElCertificateError(
+				throw new SBBaseClasses.EElCertificateError(
 					20493, "Invalid certificate data");
 			}
 		}

@@ -166,10 +166,10 @@ namespace SBX509
 				TBSCertificate = (TElASN1ConstrainedTag)((TElASN1ConstrainedTag)Sequence.GetField(0)).GetField(0);
 				// This must run before SetupKeyMaterial, which reads the subject public key info
 				// and FSubjectRDN that this call fills in.
-				SetupTBSCertificate(TBSCertificate);
+				ParseTBSCertificate(TBSCertificate);
 
 				// load signatureAlgorithm
-				LoadSignatureAlgorithmIdentifier((TElASN1ConstrainedTag)((TElASN1ConstrainedTag)Sequence.GetField(0)).GetField(1));
+				ParseSignatureAlgorithm((TElASN1ConstrainedTag)((TElASN1ConstrainedTag)Sequence.GetField(0)).GetField(1));
 
 				// load signatureValue
 				byte[] signatureValue = ((TElASN1SimpleTag)((TElASN1ConstrainedTag)Sequence.GetField(0)).GetField(2)).Content;

@@ -241,7 +241,7 @@ namespace SBX509Ext
 						result = this.DirectoryNameCorresponds(Subtree.FDirectoryName, Name.FDirectoryName);
 #line 451 "SBCertificateExtensions.pas"
 						break;
-					case TSBGeneralName.gnIpAddress:
+					case TSBGeneralName.gnIPAddress:
 #line 453 "SBCertificateExtensions.pas"
 						result = this.IPAddressCorresponds(Subtree.IpAddressBytes, Name.IpAddressBytes);
 #line 454 "SBCertificateExtensions.pas"
@@ -1175,7 +1175,7 @@ namespace SBX509Ext
 			else
 			{
 #line 210 "SBCertificateExtensions.pas"
-				throw new EElCertificateError("List index out of bounds");
+				throw new SBBaseClasses.EElCertificateError("List index out of bounds");
 			}
 #line 212 "SBCertificateExtensions.pas"
 			return result;
@@ -1194,7 +1194,7 @@ namespace SBX509Ext
 			else
 			{
 #line 221 "SBCertificateExtensions.pas"
-				throw new EElCertificateError("List index out of bounds");
+				throw new SBBaseClasses.EElCertificateError("List index out of bounds");
 			}
 		}
 		
@@ -1236,7 +1236,7 @@ namespace SBX509Ext
 			if (Index < 0 || Index >= this.FCustomUsages.Count)
 			{
 #line 237 "SBCertificateExtensions.pas"
-				throw new EElCertificateError("List index out of bounds");
+				throw new SBBaseClasses.EElCertificateError("List index out of bounds");
 			}
 			this.FCustomUsages.Delete(Index);
 		}

@@ -34,7 +34,7 @@ public class TElNetscapeString : TElCustomExtension
 				// unchanged without an error.
 				if (t.Count == 1 && (!t.GetField(0).IsConstrained) && (t.GetField(0).TagId == 22 || 
 					t.GetField(0).TagId == 19 || t.GetField(0).TagId == 26))
-					FContent = SBASN1Tree.__Global.ASN1ReadString(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).Content, t.GetField(0).TagId);
+					FContent = SBASN1Tree.__Global.ASN1ReadString(((SBASN1Tree.TElASN1SimpleTag)(t.GetField(0))).Content, t.GetField(0).TagId);
 			}
 			else
 				_this.RaiseInvalidExtensionError();
@@ -149,19 +149,19 @@ public class TElSubjectDirectoryAttributesExtension : TElCustomExtension
 			{
 				if (t.Count == 1 && t.GetField(0).CheckType(48, true)) 
 				{
-					ts2 = SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0));
+					ts2 = ((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0)));
 					for (i = 0; i <= ts2.Count - 1; i++) 
 					{
 						if (ts2.GetField(i).CheckType(48, true)) 
 						{
-							tc = SBASN1Tree.TElASN1CustomTag.op_Implicit(ts2.GetField(i));
+							tc = ((SBASN1Tree.TElASN1ConstrainedTag)(ts2.GetField(i)));
 							// Each attribute must be exactly an OID followed by a SET (tag 49);
 							// other shapes are skipped silently rather than raising an error.
 							if ((tc.Count == 2) && (tc.GetField(0).CheckType(6, false)) && (tc.GetField(1).CheckType(49, true))) 
 							{
 								FAttributes.Count = FAttributes.Count + 1;
-								FAttributes[FAttributes.Count - 1] = SBASN1Tree.TElASN1CustomTag.op_Implicit(tc.GetField(0)).Content;
-								tv = SBASN1Tree.TElASN1CustomTag.op_Implicit(tc.GetField(1));
+								FAttributes[FAttributes.Count - 1] = ((SBASN1Tree.TElASN1SimpleTag)(tc.GetField(0))).Content;
+								tv = ((SBASN1Tree.TElASN1ConstrainedTag)(tc.GetField(1)));
 								for (j = 0; j <= tv.Count - 1; j++) 
 								{
 									// Same two-pass pattern: the first SaveToBuffer with len 0
@@ -356,23 +356,23 @@ public class TElQualifiedStatementsExtension : TElCustomExtension
 			{
 				if (t.Count == 1 && t.GetField(0).CheckType(48, true)) 
 				{
-					for (i = 0; i <= SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).Count - 1; i++) 
+					for (i = 0; i <= ((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).Count - 1; i++) 
 					{
-						if (SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i).CheckType(48, true)) 
+						if (((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i).CheckType(48, true)) 
 						{
 
 							// Statements with no leading OID are skipped silently, while a
 							// statement element that is not a SEQUENCE raises an error.
-							if (SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).Count >= 1 && 
-								SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(0).CheckType(6, false))
+							if (((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).Count >= 1 && 
+								((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(0).CheckType(6, false))
 							{
-								if (SBUtils.__Global.CompareContent(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(0)).Content, __Global.SB_CERT_OID_QS_COMPLIANCE))
+								if (SBUtils.__Global.CompareContent(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(0))).Content, __Global.SB_CERT_OID_QS_COMPLIANCE))
 									FEuQcCompliance = true;
-								else if (SBUtils.__Global.CompareContent(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(0)).Content, __Global.SB_CERT_OID_QS_LIMITVALUE)) 
+								else if (SBUtils.__Global.CompareContent(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(0))).Content, __Global.SB_CERT_OID_QS_LIMITVALUE)) 
 								{
-									if ((SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).Count > 1) && (SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(1).CheckType(48, true))) 
+									if ((((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).Count > 1) && (((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(1).CheckType(48, true))) 
 									{
-										tctag = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(1));
+										tctag = ((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(1)));
 										// The currency may be an alphabetic PrintableString (19)
 										// or a numeric INTEGER (2); the numeric form is stored as
 										// its decimal text so both fit in one string. The amount
@@ -381,13 +381,13 @@ public class TElQualifiedStatementsExtension : TElCustomExtension
 										if ((tctag.Count == 3) && (tctag.GetField(0).TagId == 19 || tctag.GetField(0).TagId == 2) && (tctag.GetField(1).CheckType(2, false)) && (tctag.GetField(2).CheckType(2, false))) 
 										{
 											if (tctag.GetField(0).TagId == 19) 
-												FEuQcLimitValueCurrency = SBASN1Tree.__Global.ASN1ReadString(SBASN1Tree.TElASN1CustomTag.op_Implicit(tctag.GetField(0)).Content, tctag.GetField(0).TagId);
+												FEuQcLimitValueCurrency = SBASN1Tree.__Global.ASN1ReadString(((SBASN1Tree.TElASN1SimpleTag)(tctag.GetField(0))).Content, tctag.GetField(0).TagId);
 											else 
-												FEuQcLimitValueCurrency = SBStrUtils.__Global.IntToStr(SBASN1Tree.__Global.ASN1ReadInteger(SBASN1Tree.TElASN1CustomTag.op_Implicit(tctag.GetField(0))));
+												FEuQcLimitValueCurrency = SBStrUtils.__Global.IntToStr(SBASN1Tree.__Global.ASN1ReadInteger(((SBASN1Tree.TElASN1CustomTag)(tctag.GetField(0)))));
 											// Amount and exponent are read into int, so the
 											// encoded integers must fit in 32 bits.
-											FEuQcLimitValueAmount = SBASN1Tree.__Global.ASN1ReadInteger(SBASN1Tree.TElASN1CustomTag.op_Implicit(tctag.GetField(1)));
-											FEuQcLimitValueExponent = SBASN1Tree.__Global.ASN1ReadInteger(SBASN1Tree.TElASN1CustomTag.op_Implicit(tctag.GetField(2)));
+											FEuQcLimitValueAmount = SBASN1Tree.__Global.ASN1ReadInteger(((SBASN1Tree.TElASN1CustomTag)(tctag.GetField(1))));
+											FEuQcLimitValueExponent = SBASN1Tree.__Global.ASN1ReadInteger(((SBASN1Tree.TElASN1CustomTag)(tctag.GetField(2))));
 										} 
 										else 
 											_this.RaiseInvalidExtensionError();
@@ -395,26 +395,26 @@ public class TElQualifiedStatementsExtension : TElCustomExtension
 									else 
 										_this.RaiseInvalidExtensionError();
 								} 
-								else if (SBUtils.__Global.CompareContent(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(0)).Content, __Global.SB_CERT_OID_QS_RETENTIONPERIOD)) 
+								else if (SBUtils.__Global.CompareContent(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(0))).Content, __Global.SB_CERT_OID_QS_RETENTIONPERIOD)) 
 								{
-									if ((SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).Count > 1) && (SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(1).CheckType(2, false))) 
-										FEuQcRetentionPeriod = SBASN1Tree.__Global.ASN1ReadInteger(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(1)));
+									if ((((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).Count > 1) && (((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(1).CheckType(2, false))) 
+										FEuQcRetentionPeriod = SBASN1Tree.__Global.ASN1ReadInteger(((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(1))));
 									else 
 										_this.RaiseInvalidExtensionError();
 								} 
-								else if (SBUtils.__Global.CompareContent(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(0)).Content, __Global.SB_CERT_OID_QS_SSCD))
+								else if (SBUtils.__Global.CompareContent(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(0))).Content, __Global.SB_CERT_OID_QS_SSCD))
 									FEuQcSSCD = true;
-								else if (SBUtils.__Global.CompareContent(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(0)).Content, __Global.SB_CERT_OID_QS_PDS)) 
+								else if (SBUtils.__Global.CompareContent(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(0))).Content, __Global.SB_CERT_OID_QS_PDS)) 
 								{
-									if ((SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).Count > 1) && (SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(1).CheckType(48, true))) 
+									if ((((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).Count > 1) && (((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(1).CheckType(48, true))) 
 									{
-										tctag = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(1));
+										tctag = ((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(1)));
 										for (j = 0; j <= tctag.Count - 1; j++) 
 										{
-											if (SBASN1Tree.TElASN1CustomTag.op_Implicit(tctag.GetField(j)).CheckType(48, true)) 
+											if (((SBASN1Tree.TElASN1CustomTag)(tctag.GetField(j))).CheckType(48, true)) 
 											{
-												if ((SBASN1Tree.TElASN1CustomTag.op_Implicit(tctag.GetField(j)).Count >= 2) && (SBASN1Tree.TElASN1CustomTag.op_Implicit(tctag.GetField(j)).GetField(0).CheckType(22, false)) && (SBASN1Tree.TElASN1CustomTag.op_Implicit(tctag.GetField(j)).GetField(1).CheckType(19, false)))
-													FEuQcPdsLocations.Add(string.Concat(SBASN1Tree.__Global.ASN1ReadString(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(tctag.GetField(j)).GetField(1)).Content, SBASN1Tree.TElASN1CustomTag.op_Implicit(tctag.GetField(j)).GetField(1).TagId), "=", SBASN1Tree.__Global.ASN1ReadString(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(tctag.GetField(j)).GetField(0)).Content, SBASN1Tree.TElASN1CustomTag.op_Implicit(tctag.GetField(j)).GetField(0).TagId)));
+												if ((((SBASN1Tree.TElASN1ConstrainedTag)(tctag.GetField(j))).Count >= 2) && (((SBASN1Tree.TElASN1ConstrainedTag)(tctag.GetField(j))).GetField(0).CheckType(22, false)) && (((SBASN1Tree.TElASN1ConstrainedTag)(tctag.GetField(j))).GetField(1).CheckType(19, false)))
+													FEuQcPdsLocations.Add(string.Concat(SBASN1Tree.__Global.ASN1ReadString(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(tctag.GetField(j))).GetField(1))).Content, ((SBASN1Tree.TElASN1ConstrainedTag)(tctag.GetField(j))).GetField(1).TagId), "=", SBASN1Tree.__Global.ASN1ReadString(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(tctag.GetField(j))).GetField(0))).Content, ((SBASN1Tree.TElASN1ConstrainedTag)(tctag.GetField(j))).GetField(0).TagId)));
 											} 
 											else 
 												_this.RaiseInvalidExtensionError();
@@ -423,45 +423,45 @@ public class TElQualifiedStatementsExtension : TElCustomExtension
 									else 
 										_this.RaiseInvalidExtensionError();
 								}
-								else if (SBUtils.__Global.CompareContent(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(0)).Content, __Global.SB_CERT_OID_QS_TYPE)) 
+								else if (SBUtils.__Global.CompareContent(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(0))).Content, __Global.SB_CERT_OID_QS_TYPE)) 
 								{
-									if ((SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).Count > 1) && (SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(1).CheckType(48, true))) 
+									if ((((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).Count > 1) && (((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(1).CheckType(48, true))) 
 									{
-										tctag = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(1));
+										tctag = ((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(1)));
 										for (j = 0; j <= tctag.Count - 1; j++) 
 										{
 											// Non-OID entries in the type list are skipped without
 											// an error; accepted types are stored in dotted text
 											// form.
 											if (tctag.GetField(j).CheckType(6, false)) 
-												FEuQcCertTypes.Add(SBStrUtils.__Global.OIDToStr(SBASN1Tree.TElASN1CustomTag.op_Implicit(tctag.GetField(j)).Content));
+												FEuQcCertTypes.Add(SBStrUtils.__Global.OIDToStr(((SBASN1Tree.TElASN1SimpleTag)(tctag.GetField(j))).Content));
 										}
 									} 
 									else 
 										_this.RaiseInvalidExtensionError();
 								}
-								else if (SBUtils.__Global.CompareContent(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(0)).Content, __Global.SB_CERT_OID_QS_LEGISLATION)) 
+								else if (SBUtils.__Global.CompareContent(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(0))).Content, __Global.SB_CERT_OID_QS_LEGISLATION)) 
 								{
-									if ((SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).Count > 1) && (SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(1).CheckType(48, true))) 
+									if ((((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).Count > 1) && (((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(1).CheckType(48, true))) 
 									{
-										tctag = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(1));
+										tctag = ((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(1)));
 										for (j = 0; j <= tctag.Count - 1; j++) 
 										{
 											// Only PrintableString (19) country codes are kept;
 											// other entries are ignored.
 											if (tctag.GetField(j).CheckType(19, false)) 
-												FEuQcLegislations.Add(SBASN1Tree.__Global.ASN1ReadString(SBASN1Tree.TElASN1CustomTag.op_Implicit(tctag.GetField(j)).Content, tctag.GetField(j).TagId));
+												FEuQcLegislations.Add(SBASN1Tree.__Global.ASN1ReadString(((SBASN1Tree.TElASN1SimpleTag)(tctag.GetField(j))).Content, tctag.GetField(j).TagId));
 										}
 									} 
 									else 
 										_this.RaiseInvalidExtensionError();
 								}
-								else if (SBUtils.__Global.CompareContent(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(0)).Content, __Global.SB_CERT_OID_QS_TR_CONFORMITY)) 
+								else if (SBUtils.__Global.CompareContent(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(0))).Content, __Global.SB_CERT_OID_QS_TR_CONFORMITY)) 
 								{
 									// The conformity value must be a UTF8String (12) and is
 									// decoded from UTF-8.
-									if ((SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).Count > 1) && (SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(1).CheckType(12, false)))
-										FTrQcConformity = SBStrUtils.__Global.UTF8ToStr(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(1)).Content);
+									if ((((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).Count > 1) && (((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(1).CheckType(12, false)))
+										FTrQcConformity = SBStrUtils.__Global.UTF8ToStr(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(1))).Content);
 									else 
 										_this.RaiseInvalidExtensionError();
 								} 
@@ -472,27 +472,27 @@ public class TElQualifiedStatementsExtension : TElCustomExtension
 									// order, so it can be read back through
 									// OtherQualifiedStatements and OtherCount.
 									otherq = new TElQualifiedStatement();
-									otherq.FStatementId = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(0)).Content;
+									otherq.FStatementId = ((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(0))).Content;
 									// The statement info is optional; when it is absent
 									// StatementInfo stays unset and TagId keeps its constructor
 									// default of 6.
-									if (SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).Count > 1) 
+									if (((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).Count > 1) 
 									{
 										j = 0;
 										// Measuring pass: with a zero length and the buffer still
 										// unset, SaveToBuffer only reports the encoded size in j,
 										// which the following SetLength uses to allocate the
 										// buffer.
-										SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(1).SaveToBuffer(ref tmpContent, ref j);
+										((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(1).SaveToBuffer(ref tmpContent, ref j);
 										SBUtils.__Global.SetLength(ref tmpContent, j);
 										// Second pass writes the encoded statement info (its full
 										// tag, not just its content) into the buffer sized above;
 										// the final SetLength trims the buffer to the bytes
 										// actually written.
-										SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(1).SaveToBuffer(ref tmpContent, 0, ref j);
+										((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(1).SaveToBuffer(ref tmpContent, 0, ref j);
 										SBUtils.__Global.SetLength(ref tmpContent, j);
 										otherq.StatementInfo = tmpContent;
-										otherq.TagId = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(t.GetField(0)).GetField(i)).GetField(1).TagId;
+										otherq.TagId = ((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(t.GetField(0))).GetField(i))).GetField(1).TagId;
 									}
 									
 									FList.Add(otherq);
