@@ -138,15 +138,15 @@ namespace SBPKCS12
 			}
 		}
 
-		internal static TByteArrayConst SB_OID_KEY_BAG = "\x2B\x06\x01\x04\x01\x97\x55\x01\x05\x01";
-		internal static TByteArrayConst SB_OID_PKCS8_SHROUDED_KEY_BAG = "\x2B\x06\x01\x04\x01\x97\x55\x01\x05\x02";
-		internal static TByteArrayConst SB_OID_CERT_BAG = "\x2B\x06\x01\x04\x01\x97\x55\x01\x05\x03";
-		internal static TByteArrayConst SB_OID_CRL_BAG = "\x2B\x06\x01\x04\x01\x97\x55\x01\x05\x04";
-		internal static TByteArrayConst SB_OID_SECRET_BAG = "\x2B\x06\x01\x04\x01\x97\x55\x01\x05\x05";
-		internal static TByteArrayConst SB_OID_SAFE_CONTENTS_BAG = "\x2B\x06\x01\x04\x01\x97\x55\x01\x05\x06";
+		internal static TByteArrayConst SB_OID_KEY_BAG = "\x2A\x86\x48\x86\xF7\x0D\x01\x0C\x0A\x01\x01";
+		internal static TByteArrayConst SB_OID_PKCS8_SHROUDED_KEY_BAG = "\x2A\x86\x48\x86\xF7\x0D\x01\x0C\x0A\x01\x02";
+		internal static TByteArrayConst SB_OID_CERT_BAG = "\x2A\x86\x48\x86\xF7\x0D\x01\x0C\x0A\x01\x03";
+		internal static TByteArrayConst SB_OID_CRL_BAG = "\x2A\x86\x48\x86\xF7\x0D\x01\x0C\x0A\x01\x04";
+		internal static TByteArrayConst SB_OID_SECRET_BAG = "\x2A\x86\x48\x86\xF7\x0D\x01\x0C\x0A\x01\x05";
+		internal static TByteArrayConst SB_OID_SAFE_CONTENTS_BAG = "\x2A\x86\x48\x86\xF7\x0D\x01\x0C\x0A\x01\x06";
 		internal static TByteArrayConst SB_OID_LOCAL_KEY_ID = "\x2A\x86\x48\x86\xF7\x0D\x01\x09\x15";
-		internal static TByteArrayConst SB_OID_CERT_TYPE_X509 = "\x2B\x06\x01\x05\x05\x07\x30\x01";
-		internal static TByteArrayConst SB_OID_CRL_TYPE_X509 = "\x2A\x86\x48\x86\xF7\x0D\x01\x09\x17";
+		internal static TByteArrayConst SB_OID_CERT_TYPE_X509 = "\x2A\x86\x48\x86\xF7\x0D\x01\x09\x16\x01";
+		internal static TByteArrayConst SB_OID_CRL_TYPE_X509 = "\x2A\x86\x48\x86\xF7\x0D\x01\x09\x17\x01";
 
 		internal const int SB_PKCS12_KEYDERIVATION_ID_KEY = 0x01;
 		internal const int SB_PKCS12_KEYDERIVATION_ID_IV = 0x02;

@@ -692,7 +692,7 @@ namespace SBX509
       /// first that succeeds. It returns 0 when none does. One scratch certificate is reused for
       /// all attempts and freed at the end.
       /// </summary>
-      protected internal static int DetectCertFileFormat(TElX509Certificate.MetaClass AClass, byte[] Buffer, int Index, int Size)
+      protected internal static int DoDetectCertFileFormatOld(TElX509Certificate.MetaClass AClass, byte[] Buffer, int Index, int Size)
       {
         int Res;
         TElX509Certificate Cert = new TElX509Certificate((SBBaseClasses.TSBComponentBase)null);

@@ -329,21 +329,6 @@ namespace SBX509
 			return DetectKeyFileFormat(Meta, Buffer, Index, Size, Password);
 		}
 
-		/// <summary>
-		/// The fallback detector, asked when the format probes all fail: a PEM marker gives 2, a
-		/// leading constructed SEQUENCE gives 1 (DER), anything else 0.
-		/// </summary>
-		protected internal static int DoDetectCertFileFormatOld(MetaClass Meta, byte[] Buffer, int Index, int Size)
-		{
-			if (Buffer == null || Size <= 0 || Index < 0 || Index + Size > Buffer.Length)
-				return 0;
-			if (IndexOf(SBUtils.__Global.CloneArray(Buffer, Index, Size), SBUtils.__Global.BytesOfString("-----BEGIN"), 0) >= 0)
-				return 2;
-			if (Buffer[Index] == 0x30)
-				return 1;
-			return 0;
-		}
-
 		internal static int fxm(MetaClass Meta, byte[] Buffer, int Index, int Size)
 		{
 			return DoDetectCertFileFormatOld(Meta, Buffer, Index, Size);
