@@ -160,16 +160,6 @@ namespace SBX509
       return result;
     }
     
-    [StructLayout(LayoutKind.Sequential)]
-    private struct TPVKHeader
-    {
-      public UInt32 magic;
-      public UInt32 reserved;
-      public UInt32 keytype;
-      public UInt32 encrypted;
-      public UInt32 saltlen;
-      public UInt32 keylen;
-    }
     
     public unsafe Int32 LoadKeyFromBufferPVK(Byte[] Buffer, Int32 StartIndex, 
       Int32 Count, String Password)

@@ -329,6 +329,105 @@ namespace SBX509
 			return DetectKeyFileFormat(Meta, Buffer, Index, Size, Password);
 		}
 
+		public int LoadFromBufferSPC(byte[] Buffer)
+		{
+			return LoadFromBufferSPC(Buffer, 0, Buffer == null ? 0 : Buffer.Length);
+		}
+
+		/// <summary>
+		/// Stores the friendly name in the Windows certificate context (property 11). Without a
+		/// certificate handle the name cannot be kept.
+		/// </summary>
+		protected internal void SetFriendlyName(string Value)
+		{
+			IntPtr Handle = GetCertHandle();
+			if (Handle == IntPtr.Zero)
+				throw new EElX509Error(SB_X509_ERROR_CANT_SET_FRIENDLY_NAME, "Cannot set friendly name");
+			byte[] Data = System.Text.Encoding.Unicode.GetBytes((Value ?? "") + "\0");
+			IntPtr DataPtr = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(Data.Length);
+			IntPtr Blob = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(IntPtr.Size * 2);
+			try
+			{
+				System.Runtime.InteropServices.Marshal.Copy(Data, 0, DataPtr, Data.Length);
+				// CRYPT_DATA_BLOB: a 32-bit length followed, pointer-aligned, by the data pointer.
+				System.Runtime.InteropServices.Marshal.WriteInt32(Blob, 0, Data.Length);
+				System.Runtime.InteropServices.Marshal.WriteIntPtr(Blob, IntPtr.Size, DataPtr);
+				if (SBWinCrypt.__Global.CertSetCertificateContextProperty(Handle, 11, 0, Blob) == 0)
+					throw new EElX509Error(SB_X509_ERROR_CANT_SET_FRIENDLY_NAME, "Cannot set friendly name");
+			}
+			finally
+			{
+				System.Runtime.InteropServices.Marshal.FreeCoTaskMem(Blob);
+				System.Runtime.InteropServices.Marshal.FreeCoTaskMem(DataPtr);
+			}
+		}
+
+		/// <summary>
+		/// The PBKDF2 key of the PKCS#15 key loader.
+		/// </summary>
+		private void GenerateDES3PBKDF2Key(string Password, byte[] Salt, int Iterations, int Size, ref byte[] Key)
+		{
+			DeriveKeyPBKDF2(Password, Salt, Iterations, Size, ref Key);
+		}
+
+		/// <summary>
+		/// One PBKDF2 round: HMAC-SHA1 keyed with the password.
+		/// </summary>
+		private static byte[] fxu(string Pass, byte[] Block)
+		{
+			using (System.Security.Cryptography.HMACSHA1 H = new System.Security.Cryptography.HMACSHA1(SBUtils.__Global.BytesOfString(Pass ?? "")))
+				return H.ComputeHash(Block ?? new byte[0]);
+		}
+
+		/// <summary>
+		/// Triple DES CBC decryption of Count bytes of Data from Start into Output at OutStart.
+		/// With Unpad the PKCS#5 padding is checked and removed and the plaintext length returned
+		/// (-1 for bad padding); otherwise Count is returned.
+		/// </summary>
+		private static int BlockDecrypt(byte[] Key, byte[] IV, byte[] Data, int Start, int Count, ref byte[] Output, int OutStart, bool Unpad)
+		{
+			byte[] Plain;
+			using (System.Security.Cryptography.TripleDES C = System.Security.Cryptography.TripleDES.Create())
+			{
+				C.Key = Key;
+				Plain = C.DecryptCbc(new ReadOnlySpan<byte>(Data, Start, Count), IV, System.Security.Cryptography.PaddingMode.None);
+			}
+			int Len = Plain.Length;
+			if (Unpad)
+			{
+				int Pad = Len > 0 ? Plain[Len - 1] : 0;
+				if (Pad < 1 || Pad > 8 || Pad > Len)
+					return -1;
+				for (int i = Len - Pad; i < Len; i++)
+					if (Plain[i] != Pad)
+						return -1;
+				Len -= Pad;
+			}
+			if (Output == null || Output.Length < OutStart + Len)
+				SBUtils.__Global.SetLength(ref Output, OutStart + Len);
+			Array.Copy(Plain, 0, Output, OutStart, Len);
+			return Unpad ? Len : Count;
+		}
+
+		/// <summary>
+		/// A fresh random 16-byte PVK salt.
+		/// </summary>
+		private static byte[] GetPVKSalt()
+		{
+			return System.Security.Cryptography.RandomNumberGenerator.GetBytes(16);
+		}
+
+		/// <summary>
+		/// RC4-encrypts the PVK key data in place, as one stream from its magic onwards (the
+		/// reverse of the PVK loader's decryption).
+		/// </summary>
+		private static void PVK_Encrypt(byte[] Key, ref byte[] Data)
+		{
+			SBRC4.TRC4Context Context = default(SBRC4.TRC4Context);
+			SBRC4.__Global.Initialize(ref Context, Key);
+			SBRC4.__Global.Encrypt(ref Context, Data, ref Data, (uint)(Data == null ? 0 : Data.Length));
+		}
+
 		internal static int fxm(MetaClass Meta, byte[] Buffer, int Index, int Size)
 		{
 			return DoDetectCertFileFormatOld(Meta, Buffer, Index, Size);
