@@ -153,24 +153,24 @@ namespace Secure.Auth.Suite.Mac.Models
                                     switch (PublicKeyAlgorithm)
                                     {
                                         case 88:
-                                            (keyMaterial as TElEdDSAKeyMaterial).Variant = TSBEdDSAAlgorithmVariant.edaEdDSA;
+                                            (keyMaterial as TElEdDSAKeyMaterial).Variant = TSBEdDSAAlgorithmVariant.edvEd25519;
                                             break;
                                         case 90:
                                             (keyMaterial as TElEdDSAKeyMaterial).Variant =
-                                                TSBEdDSAAlgorithmVariant.edaEdDSAPrehashWithShake128;
+                                                TSBEdDSAAlgorithmVariant.edvEd25519ph;
                                             break;
                                         case 89:
                                             (keyMaterial as TElEdDSAKeyMaterial).Variant =
-                                                TSBEdDSAAlgorithmVariant.edaEdDSAPrehashWithShake256;
+                                                TSBEdDSAAlgorithmVariant.edvEd448;
                                             break;
                                         case 91:
                                             (keyMaterial as TElEdDSAKeyMaterial).Variant =
-                                                TSBEdDSAAlgorithmVariant.edaEdDSAPrehashWithSHA512;
+                                                TSBEdDSAAlgorithmVariant.edvEd448ph;
                                             break;
                                         // An unlisted EdDSA code falls back to the plain EdDSA
                                         // variant.
                                         default:
-                                            (keyMaterial as TElEdDSAKeyMaterial).Variant = TSBEdDSAAlgorithmVariant.edaEdDSA;
+                                            (keyMaterial as TElEdDSAKeyMaterial).Variant = TSBEdDSAAlgorithmVariant.edvEd25519;
                                             break;
                                     }
                                 }
