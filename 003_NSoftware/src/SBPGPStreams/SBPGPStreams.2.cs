@@ -66,7 +66,6 @@ namespace SBPGPStreams
     using TElPGPKeyring = SBPGPKeys.TElPGPKeyring;
     using TElSymmetricCrypto = SBSymmetricCrypto.TElSymmetricCrypto;
     using TSBPGPEncryptedSymmetricKey = SBPGPUtils.TSBPGPEncryptedSymmetricKey;
-    using TElPGPStream = SBPGPStreams.TElPGPStream;
     using TSBPGPProtectionType = SBPGPConstants.TSBPGPProtectionType;
     using TElStringList = SBStringList.TElStringList;
     using TSBPGPTemporaryStreamEvent = SBPGPEntities.TSBPGPTemporaryStreamEvent;
