@@ -415,7 +415,7 @@ namespace SBCertValidator
 			{
 				AddCertificatesToStoreLocal(ref recDOA, AdditionalCertificates, false);
 			}
-			if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+			if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 			{
 				return;
 			}
@@ -437,7 +437,7 @@ namespace SBCertValidator
 					}
 					// Under cstStopOnFirstPath the loop ends after the first cache hit, whether or
 					// not that hit was added to Res.
-					if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath)
+					if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic)
 					{
 						return;
 					}
@@ -448,31 +448,31 @@ namespace SBCertValidator
 			{
 				storage.EndRead();
 			}
-			if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+			if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 			{
 				return;
 			}
 			
 			AddCertificatesToStoreLocal(ref recDOA, FChainCertificates, true);
-			if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+			if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 			{
 				return;
 			}
 			AddCertificatesToStoreLocal(ref recDOA, FCachedCACertificates, false);
-			if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+			if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 			{
 				return;
 			}
 			for (i = 0; i <= FTrustedCertificates.Count - 1; i++)
 			{
 				AddCertificatesToStoreLocal(ref recDOA, FTrustedCertificates[i] as TElCustomCertStorage, true);
-				if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+				if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 				{
 					return;
 				}
 			}
 			AddCertificatesToStoreLocal(ref recDOA, FAcquiredTrustedCertificates, true);
-			if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+			if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 			{
 				return;
 			}
@@ -482,13 +482,13 @@ namespace SBCertValidator
 				// System trust stores contribute trusted entries unless FIgnoreSystemTrust is set.
 				// The CA stores never do.
 				AddCertificatesToStoreLocal(ref recDOA, FWinStorageTrust, !FIgnoreSystemTrust);
-				if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+				if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 				{
 					return;
 				}
 
 				AddCertificatesToStoreLocal(ref recDOA, FWinStorageCA, false);
-				if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+				if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 				{
 					return;
 				}
@@ -497,13 +497,13 @@ namespace SBCertValidator
 			if (FUseSystemStorages && (FSystemStoreFlags & 2) == 2)
 			{
 				AddCertificatesToStoreLocal(ref recDOA, FAppleStorageTrust, !FIgnoreSystemTrust);
-				if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+				if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 				{
 					return;
 				}
 
 				AddCertificatesToStoreLocal(ref recDOA, FAppleStorageCA, false);
-				if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+				if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 				{
 					return;
 				}
@@ -512,13 +512,13 @@ namespace SBCertValidator
 			if (FUseSystemStorages)
 			{
 				AddCertificatesToStoreLocal(ref recDOA, FNetStdStorageTrust, !FIgnoreSystemTrust);
-				if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+				if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 				{
 					return;
 				}
 
 				AddCertificatesToStoreLocal(ref recDOA, FNetStdStorageCA, false);
-				if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+				if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 				{
 					return;
 				}
@@ -527,7 +527,7 @@ namespace SBCertValidator
 			for (i = 0; i <= FKnownCertificates.Count - 1; i++)
 			{
 				AddCertificatesToStoreLocal(ref recDOA, FKnownCertificates[i] as TElCustomCertStorage, false);
-				if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+				if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 				{
 					return;
 				}
@@ -600,7 +600,7 @@ namespace SBCertValidator
 			try
 			{
 				AddCertificatesToStoreLocal(ref recDOA, AdditionalCertificates, false);
-				if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+				if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 				{
 					return;
 				}
@@ -626,13 +626,13 @@ namespace SBCertValidator
 				{
 					storage.EndRead();
 				}
-				if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+				if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 				{
 					return;
 				}
 
 				AddCertificatesToStoreLocal(ref recDOA, FChainCertificates, false);
-				if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+				if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 				{
 					return;
 				}
@@ -643,7 +643,7 @@ namespace SBCertValidator
 				{
 					AddCertificatesToStoreLocal(ref recDOA, FTrustedCertificates[i] as TElCustomCertStorage, true);
 				}
-				if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+				if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 				{
 					return;
 				}
@@ -652,19 +652,19 @@ namespace SBCertValidator
 				{
 					AddCertificatesToStoreLocal(ref recDOA, FKnownCertificates[i] as TElCustomCertStorage, false);
 				}
-				if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+				if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 				{
 					return;
 				}
 
 				AddCertificatesToStoreLocal(ref recDOA, FCachedCACertificates, false);
-				if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+				if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 				{
 					return;
 				}
 
 				AddCertificatesToStoreLocal(ref recDOA, FAcquiredTrustedCertificates, true);
-				if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+				if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 				{
 					return;
 				}
@@ -674,7 +674,7 @@ namespace SBCertValidator
 					AddCertificatesToStoreLocal(ref recDOA, FWinStorageTrust, !FIgnoreSystemTrust);
 					AddCertificatesToStoreLocal(ref recDOA, FWinStorageCA, false);
 				}
-				if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+				if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 				{
 					return;
 				}
@@ -684,7 +684,7 @@ namespace SBCertValidator
 					AddCertificatesToStoreLocal(ref recDOA, FAppleStorageTrust, !FIgnoreSystemTrust);
 					AddCertificatesToStoreLocal(ref recDOA, FAppleStorageCA, false);
 				}
-				if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+				if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 				{
 					return;
 				}
@@ -694,7 +694,7 @@ namespace SBCertValidator
 					AddCertificatesToStoreLocal(ref recDOA, FNetStdStorageTrust, !FIgnoreSystemTrust);
 					AddCertificatesToStoreLocal(ref recDOA, FNetStdStorageCA, false);
 				}
-				if (FCrossCertificationValidationStrategy == TSBCrossCertificationValidationStrategy.cstStopOnFirstPath && recDOA.Res.Count > 0)
+				if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 				{
 					return;
 				}

@@ -176,11 +176,11 @@ var CurrMatch = Cert.SignatureAlgorithm == FSignatureAlgorithm;
 var CurrMatch = default(bool);
 					// Each option reads the bound field named in its own branch. An unknown option
 					// never matches.
-					if (FKeySizeLookupOption == TSBKeySizeLookupOption.klMaximum)
-						CurrMatch = Cert.GetPublicKeySize() <= FPublicKeySizeMin;
-					else if (FKeySizeLookupOption == TSBKeySizeLookupOption.klMinimum)
-						CurrMatch = Cert.GetPublicKeySize() >= FPublicKeySizeMax;
-					else if (FKeySizeLookupOption == TSBKeySizeLookupOption.klRange)
+					if (FKeySizeLookupOption == TSBKeySizeLookupOption.ksloSmaller)
+						CurrMatch = Cert.GetPublicKeySize() <= FPublicKeySizeMax;
+					else if (FKeySizeLookupOption == TSBKeySizeLookupOption.ksloGreater)
+						CurrMatch = Cert.GetPublicKeySize() >= FPublicKeySizeMin;
+					else if (FKeySizeLookupOption == TSBKeySizeLookupOption.ksloBetween)
 						CurrMatch = ((Cert.GetPublicKeySize() <= FPublicKeySizeMax) && (Cert.GetPublicKeySize() >= FPublicKeySizeMin));
 					else
 						CurrMatch = false;

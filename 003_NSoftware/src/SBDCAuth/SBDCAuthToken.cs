@@ -55,7 +55,7 @@ namespace SBDCAuth
 
                   // Only the raw OID content bytes are compared; the tag and length header are not
                   // part of Content.
-                  byte[] OID = ((TElASN1CustomTag)(Tag.GetField(0))).Content;
+                  byte[] OID = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(0))).Content;
                   // A token whose type identifier differs byte for byte is rejected before any
                   // content is parsed, so LoadFromTag only sees content under an identifier it
                   // accepts.

@@ -669,12 +669,13 @@ namespace SBPKCS10
 			return Result;
 		}
 
+		private bool fxg;
+
 		public TElCertificateRequest(TSBComponentBase Owner)  : base()
 		{
 			FName = new TElRelativeDistinguishedName();
 			FAttributes = new TElPKCS7Attributes();
 			FExtensions = new TElCertificateExtensions();
-			// fxg is assigned here but not declared in this file.
 			fxg = false;
 			FKeyMaterial = null;
 			FSignatureAlgorithmIdentifier = null;

@@ -71,35 +71,35 @@ namespace SBPKCS7
 				return Result;
 			if (Tag.GetField(0).IsConstrained || Tag.GetField(0).TagId != 0x06)
 				return Result;
-			ContentType = ((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(0))).Content;
+			ContentType = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(0))).Content;
 			if (Tag.Count == 2)
 			{
 				if (!Tag.GetField(1).IsConstrained || Tag.GetField(1).TagId != 0xA0)
 					return Result;
-				if (((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).Count < 1)
+				if (((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).Count < 1)
 					return Result;
-				if (!((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0).IsConstrained)
+				if (!((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0).IsConstrained)
 				{
 					int LenSize = Size;
-					int LenContent = ((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0))).Content != null ? ((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0))).Content.Length : 0;
+					int LenContent = ((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).Content != null ? ((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).Content.Length : 0;
 					if (LenSize < LenContent)
 					{
-						Size = ((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0))).Content != null ? ((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0))).Content.Length : 0;
+						Size = ((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).Content != null ? ((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).Content.Length : 0;
 						Result = false;
 					}
 					else
 					{
-						Size = ((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0))).Content != null ? ((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0))).Content.Length : 0;
-						SBUtils.__Global.SBMove(((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0))).Content, 0, Buffer, 0, Size);
+						Size = ((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).Content != null ? ((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).Content.Length : 0;
+						SBUtils.__Global.SBMove(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).Content, 0, Buffer, 0, Size);
 						Result = true;
 					}
 				}
 				else
 				{
-					if ((((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0)).TagNum == 0x04)
-						Result = ((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0))).SaveContentToBuffer(ref Buffer, ref Size);
+					if ((((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0)).TagNum == 0x04)
+						Result = ((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).SaveContentToBuffer(ref Buffer, ref Size);
 					else
-						Result = ((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0))).SaveToBuffer(ref Buffer, ref Size);
+						Result = ((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).SaveToBuffer(ref Buffer, ref Size);
 				}
 			}
 			else
@@ -121,21 +121,21 @@ namespace SBPKCS7
 				return Result;
 			if (Tag.GetField(0).IsConstrained || Tag.GetField(0).TagId != 0x06)
 				return Result;
-			ContentType = ((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(0))).Content;
+			ContentType = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(0))).Content;
 			if (Tag.Count == 2)
 			{
 				if (!Tag.GetField(1).IsConstrained || Tag.GetField(1).TagId != 0xA0)
 					return Result;
-				if (((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).Count < 1)
+				if (((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).Count < 1)
 					return Result;
-				if (!((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0).IsConstrained)
+				if (!((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0).IsConstrained)
 				{
 					if (PKCS7Data is TElPKCS7AuthenticatedData)
-						((TElPKCS7AuthenticatedData)(PKCS7Data)).AddContentPart(((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0))).DataSource);
+						((TElPKCS7AuthenticatedData)(PKCS7Data)).AddContentPart(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).DataSource);
 					else if (PKCS7Data is TElPKCS7SignedData)
 					{
 						((TElPKCS7SignedData)(PKCS7Data)).FIsMultipart = false; 
-						((TElPKCS7SignedData)(PKCS7Data)).AddContentPart(((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0))).DataSource);
+						((TElPKCS7SignedData)(PKCS7Data)).AddContentPart(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).DataSource);
 					}
 					else if (PKCS7Data is TElPKCS7DigestedData)
 					{
@@ -146,37 +146,37 @@ namespace SBPKCS7
 				}
 				else
 				{
-					if ((((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0)).TagNum == 0x04 && ReadOnly)
+					if ((((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0)).TagNum == 0x04 && ReadOnly)
 					{
 						I = 0;
-						if (I <= ((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0))).Count - 1)
+						if (I <= ((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).Count - 1)
 						{
 							do
 							{
 								if (PKCS7Data is TElPKCS7AuthenticatedData)
-									((TElPKCS7AuthenticatedData)(PKCS7Data)).AddContentPart(((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0))).GetField(I))).DataSource);
+									((TElPKCS7AuthenticatedData)(PKCS7Data)).AddContentPart(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).GetField(I))).DataSource);
 								else if (PKCS7Data is TElPKCS7SignedData)
 								{
 									((TElPKCS7SignedData)(PKCS7Data)).FIsMultipart = true; 
-									((TElPKCS7SignedData)(PKCS7Data)).AddContentPart(((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0))).GetField(I))).DataSource);
+									((TElPKCS7SignedData)(PKCS7Data)).AddContentPart(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).GetField(I))).DataSource);
 								}
 							}
-							while (I++ != ((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0))).Count - 1);
+							while (I++ != ((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).Count - 1);
 						}
 					}
 					else
 					{
 						Size = 0;
-						((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0))).SaveToBuffer(ref Buffer2, ref Size);
+						((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).SaveToBuffer(ref Buffer2, ref Size);
 						SBUtils.__Global.SetLength(ref Buffer2, Size);
-						((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0))).SaveToBuffer(ref Buffer2, ref Size);
+						((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).SaveToBuffer(ref Buffer2, ref Size);
 						SBUtils.__Global.SetLength(ref Buffer2, Size);
-						if ((((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0)).TagNum == 0x04)
+						if ((((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0)).TagNum == 0x04)
 						{
 							Size = 0;
-							((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0))).SaveContentToBuffer(ref Buffer1, ref Size);
+							((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).SaveContentToBuffer(ref Buffer1, ref Size);
 							SBUtils.__Global.SetLength(ref Buffer1, Size);
-							((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(1))).GetField(0))).SaveContentToBuffer(ref Buffer1, ref Size);
+							((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).SaveContentToBuffer(ref Buffer1, ref Size);
 							SBUtils.__Global.SetLength(ref Buffer1, Size);
 						}
 						else
@@ -300,22 +300,22 @@ namespace SBPKCS7
 				Result = 7699;
 				return Result;
 			}
-			if (((SBASN1Tree.TElASN1CustomTag)(Tag)).Count < 5)
+			if (((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).Count < 5)
 			{
 				Result = 7699;
 				return Result;
 			}
-			if (((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(0).IsConstrained || ((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(0).TagId != 0x02)
+			if (((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(0).IsConstrained || ((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(0).TagId != 0x02)
 			{
 				Result = 7699;
 				return Result;
 			}
-			if (!SBUtils.__Global.CompareContent(((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(0))).Content, SBUtils.__Global.GetByteArrayFromByte((byte)1)) && !SBUtils.__Global.CompareContent(((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(0))).Content, SBUtils.__Global.GetByteArrayFromByte((byte)3)) && !SBUtils.__Global.CompareContent(((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(0))).Content, SBUtils.__Global.GetByteArrayFromByte((byte)0)))
+			if (!SBUtils.__Global.CompareContent(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(0))).Content, SBUtils.__Global.GetByteArrayFromByte((byte)1)) && !SBUtils.__Global.CompareContent(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(0))).Content, SBUtils.__Global.GetByteArrayFromByte((byte)3)) && !SBUtils.__Global.CompareContent(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(0))).Content, SBUtils.__Global.GetByteArrayFromByte((byte)0)))
 			{
 				Result = 7698;
 				return Result;
 			}
-			PKCS7ProcessSignerInfo_SetPlainText(ref coro, ((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(0));
+			PKCS7ProcessSignerInfo_SetPlainText(ref coro, ((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(0));
 			coro.Sz = 0;
 			Tag.SaveToBuffer(ref coro.SignerInfo.FContent, ref coro.Sz);
 			SBUtils.__Global.SetLength(ref coro.SignerInfo.FContent, coro.Sz);
@@ -323,38 +323,38 @@ namespace SBPKCS7
 			SBUtils.__Global.SetLength(ref coro.SignerInfo.FContent, coro.Sz);
 			// Issuer and serial object
 			Result = -1;
-			if (((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(1).CheckType(0x30, true))
+			if (((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(1).CheckType(0x30, true))
 			{
 				coro.SignerInfo.FVersion = 1;
-				Result = ProcessIssuerAndSerialNumber(((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(1), coro.SignerInfo.FIssuer);
+				Result = ProcessIssuerAndSerialNumber(((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(1), coro.SignerInfo.FIssuer);
 			}
-			else if (((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(1).CheckType(0x80, false))
+			else if (((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(1).CheckType(0x80, false))
 			{
 				coro.SignerInfo.FVersion = 3;
-				coro.SignerInfo.FIssuer.SubjectKeyIdentifier = ((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(1))).Content;
+				coro.SignerInfo.FIssuer.SubjectKeyIdentifier = ((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(1))).Content;
 				coro.SignerInfo.FIssuer.IssuerType = SBPKCS7Utils.TSBPKCS7IssuerType.itSubjectKeyIdentifier;
 				Result = 0;
 			}
 			if (Result != 0)
 				return Result;
-			PKCS7ProcessSignerInfo_SetPlainText(ref coro, ((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(1));
+			PKCS7ProcessSignerInfo_SetPlainText(ref coro, ((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(1));
 			// digestAlgorithm
-			Result = SBPKCS7Utils.__Global.ProcessAlgorithmIdentifier(((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(2), ref coro.SignerInfo.FDigestAlgorithm, ref coro.SignerInfo.FDigestAlgorithmParams, false);
+			Result = SBPKCS7Utils.__Global.ProcessAlgorithmIdentifier(((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(2), ref coro.SignerInfo.FDigestAlgorithm, ref coro.SignerInfo.FDigestAlgorithmParams, false);
 			if (Result != 0)
 				return Result;
-			PKCS7ProcessSignerInfo_SetPlainText(ref coro, ((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(2));
+			PKCS7ProcessSignerInfo_SetPlainText(ref coro, ((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(2));
 			// authenticatedAttributes
 			int ret3=3;
-			if (((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(ret3).IsConstrained && ((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(ret3).TagId == 0xA0)
+			if (((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(ret3).IsConstrained && ((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(ret3).TagId == 0xA0)
 			{
-				Result = SBPKCS7Utils.__Global.ProcessAttributes(((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(3), coro.SignerInfo.FAuthenticatedAttributes);
+				Result = SBPKCS7Utils.__Global.ProcessAttributes(((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(3), coro.SignerInfo.FAuthenticatedAttributes);
 				if (Result != 0)
 					return Result;
 				coro.Sz = 0;
 				SBUtils.__Global.SetLength(ref coro.SignerInfo.FAuthenticatedAttributesPlain, coro.Sz);
-				((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(3).SaveToBuffer(ref coro.SignerInfo.FAuthenticatedAttributesPlain, ref coro.Sz);
+				((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(3).SaveToBuffer(ref coro.SignerInfo.FAuthenticatedAttributesPlain, ref coro.Sz);
 				SBUtils.__Global.SetLength(ref coro.SignerInfo.FAuthenticatedAttributesPlain, coro.Sz);
-				((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(3).SaveToBuffer(ref coro.SignerInfo.FAuthenticatedAttributesPlain, ref coro.Sz);
+				((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(3).SaveToBuffer(ref coro.SignerInfo.FAuthenticatedAttributesPlain, ref coro.Sz);
 				coro.SignerInfo.FAuthenticatedAttributesPlain[0] = 0x31;
 				Attributes1 = new SBPKCS7Utils.TElPKCS7Attributes();
 				try
@@ -373,38 +373,38 @@ namespace SBPKCS7
 					Object AttributesObject = Attributes1;SBUtils.__Global.FreeAndNil(ref AttributesObject); Attributes1 = (SBPKCS7Utils.TElPKCS7Attributes)AttributesObject;
 				}
 				ret3 = ret3+1;
-				PKCS7ProcessSignerInfo_SetPlainText(ref coro, ((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(3));
+				PKCS7ProcessSignerInfo_SetPlainText(ref coro, ((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(3));
 			}
 			// digestEncryptionAlgorithm
-			Result = SBPKCS7Utils.__Global.ProcessAlgorithmIdentifier(((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(ret3), ref coro.SignerInfo.FDigestEncryptionAlgorithm, ref coro.SignerInfo.FDigestEncryptionAlgorithmParams, false);
+			Result = SBPKCS7Utils.__Global.ProcessAlgorithmIdentifier(((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(ret3), ref coro.SignerInfo.FDigestEncryptionAlgorithm, ref coro.SignerInfo.FDigestEncryptionAlgorithmParams, false);
 			if (Result != 0)
 				return Result;
-			coro.SignerInfo.FWriteNullInDigestEncryptionAlgID = ((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(ret3))).Count > 1;
-			PKCS7ProcessSignerInfo_SetPlainText(ref coro, ((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(ret3));
+			coro.SignerInfo.FWriteNullInDigestEncryptionAlgID = ((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(ret3))).Count > 1;
+			PKCS7ProcessSignerInfo_SetPlainText(ref coro, ((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(ret3));
 			ret3 = ret3+1;
-			if (ret3 >= ((SBASN1Tree.TElASN1CustomTag)(Tag)).Count)
+			if (ret3 >= ((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).Count)
 			{
 				Result = 7699;
 				return Result;
 			}
 			// encryptedDigest
-			if (((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(ret3).IsConstrained || ((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(ret3).TagId != 0x04)
+			if (((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(ret3).IsConstrained || ((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(ret3).TagId != 0x04)
 			{
 				Result = 7699;
 				return Result;
 			}
-			coro.SignerInfo.FEncryptedDigest = (byte[])(((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(ret3))).Content);
-			PKCS7ProcessSignerInfo_SetPlainText(ref coro, ((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(ret3));
+			coro.SignerInfo.FEncryptedDigest = (byte[])(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(ret3))).Content);
+			PKCS7ProcessSignerInfo_SetPlainText(ref coro, ((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(ret3));
 			// unauthenticatedAttributes
 			ret3 = ret3+1;
-			if (ret3 >= ((SBASN1Tree.TElASN1CustomTag)(Tag)).Count)
+			if (ret3 >= ((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).Count)
 			{
 				Result = 0;
 				return Result;
 			}
-			if (((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(ret3).IsConstrained && ((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(ret3).TagId == 0xA1)
+			if (((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(ret3).IsConstrained && ((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(ret3).TagId == 0xA1)
 			{
-				Result = SBPKCS7Utils.__Global.ProcessAttributes(((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(ret3), coro.SignerInfo.FUnauthenticatedAttributes);
+				Result = SBPKCS7Utils.__Global.ProcessAttributes(((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(ret3), coro.SignerInfo.FUnauthenticatedAttributes);
 				if (Result != 0)
 					return Result;
 			}
@@ -466,80 +466,80 @@ namespace SBPKCS7
 				Result = 7693;
 				return Result;
 			}
-			if (((SBASN1Tree.TElASN1CustomTag)(Tag)).Count < 2)
+			if (((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).Count < 2)
 			{
 				Result = 7693;
 				return Result;
 			}
-			IandS = ((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(0);
+			IandS = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(0);
 			if (!(IandS.IsConstrained) || IandS.TagId != 0x30)
 			{
 				Result = 7693;
 				return Result;
 			}
-			for (I = 0; I <= ((SBASN1Tree.TElASN1CustomTag)(IandS)).Count - 1; I++)
+			for (I = 0; I <= ((SBASN1Tree.TElASN1ConstrainedTag)(IandS)).Count - 1; I++)
 			{
-				Container = ((SBASN1Tree.TElASN1CustomTag)(IandS)).GetField(I);
+				Container = ((SBASN1Tree.TElASN1ConstrainedTag)(IandS)).GetField(I);
 				if (!(Container.IsConstrained) || Container.TagId != 0x31)
 				{
 					Result = 7693;
 					return Result;
 				}
 				// Container contains sequences: OID and value are inside them
-				if (((SBASN1Tree.TElASN1CustomTag)(Container)).Count < 1)
+				if (((SBASN1Tree.TElASN1ConstrainedTag)(Container)).Count < 1)
 				{
 					Result = 7693;
 					return Result;
 				}
-				for (J = 0; J <= ((SBASN1Tree.TElASN1CustomTag)(Container)).Count - 1; J++)
+				for (J = 0; J <= ((SBASN1Tree.TElASN1ConstrainedTag)(Container)).Count - 1; J++)
 				{
-					Tag2 = ((SBASN1Tree.TElASN1CustomTag)(Container)).GetField(J);
+					Tag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(Container)).GetField(J);
 					if (!(Tag2.IsConstrained) || Tag2.TagId != 0x30)
 					{
 						Result = 7693;
 						return Result;
 					}
 					// Tag2 contains OID-Value pair
-					if (((SBASN1Tree.TElASN1CustomTag)(Tag2)).Count != 2)
+					if (((SBASN1Tree.TElASN1ConstrainedTag)(Tag2)).Count != 2)
 					{
 						Result = 7693;
 						return Result;
 					}
 					// OID
-					if ((((SBASN1Tree.TElASN1CustomTag)(Tag2)).GetField(0)).IsConstrained || (((SBASN1Tree.TElASN1CustomTag)(Tag2)).GetField(0)).TagId != 0x06)
+					if ((((SBASN1Tree.TElASN1ConstrainedTag)(Tag2)).GetField(0)).IsConstrained || (((SBASN1Tree.TElASN1ConstrainedTag)(Tag2)).GetField(0)).TagId != 0x06)
 					{
 						Result = 7693;
 						return Result;
 					}
-					if ((((SBASN1Tree.TElASN1CustomTag)(Tag2)).GetField(1)).IsConstrained)
+					if ((((SBASN1Tree.TElASN1ConstrainedTag)(Tag2)).GetField(1)).IsConstrained)
 					{
 						Index = 0;
 						SBUtils.__Global.SetLength(ref Buffer, Index);
-						((SBASN1Tree.TElASN1CustomTag)((((SBASN1Tree.TElASN1CustomTag)(Tag2)).GetField(1)))).SaveToBuffer(ref Buffer, ref Index);
+						((SBASN1Tree.TElASN1CustomTag)((((SBASN1Tree.TElASN1ConstrainedTag)(Tag2)).GetField(1)))).SaveToBuffer(ref Buffer, ref Index);
 						SBUtils.__Global.SetLength(ref Buffer, Index);
-						((SBASN1Tree.TElASN1CustomTag)((((SBASN1Tree.TElASN1CustomTag)(Tag2)).GetField(1)))).SaveToBuffer(ref Buffer, ref Index);
+						((SBASN1Tree.TElASN1CustomTag)((((SBASN1Tree.TElASN1ConstrainedTag)(Tag2)).GetField(1)))).SaveToBuffer(ref Buffer, ref Index);
 						_Tag = (byte)(0x04);
 					}
 					else
 					{
-						Buffer = ((SBASN1Tree.TElASN1CustomTag)((((SBASN1Tree.TElASN1CustomTag)(Tag2)).GetField(1)))).Content;
-						_Tag = ((SBASN1Tree.TElASN1CustomTag)(Tag2)).GetField(1).TagId;
+						Buffer = ((SBASN1Tree.TElASN1SimpleTag)((((SBASN1Tree.TElASN1ConstrainedTag)(Tag2)).GetField(1)))).Content;
+						_Tag = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag2)).GetField(1).TagId;
 					}
 					Issuer.Issuer.Count = Issuer.Issuer.Count + 1;
-					Issuer.Issuer.set_OIDs(Issuer.Issuer.Count - 1, ((SBASN1Tree.TElASN1CustomTag)((((SBASN1Tree.TElASN1CustomTag)(Tag2)).GetField(0)))).Content);
+					Issuer.Issuer.set_OIDs(Issuer.Issuer.Count - 1, ((SBASN1Tree.TElASN1SimpleTag)((((SBASN1Tree.TElASN1ConstrainedTag)(Tag2)).GetField(0)))).Content);
 					Issuer.Issuer[Issuer.Issuer.Count - 1] = (byte[])(Buffer);
 					Issuer.Issuer.set_Tags(Issuer.Issuer.Count - 1, _Tag);
 					Issuer.Issuer.set_Groups(Issuer.Issuer.Count - 1, I);
 				}
 			}
 			// Serial number
-			Tag2 = ((SBASN1Tree.TElASN1CustomTag)(Tag)).GetField(1);
+			Tag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag)).GetField(1);
 			if (Tag2.IsConstrained || Tag2.TagId != 0x02)
 			{
 				Result = 7693;
 				return Result;
 			}
-			Issuer.SerialNumber = ((SBASN1Tree.TElASN1CustomTag)(Tag2)).Content;
+			Issuer.SerialNumber = ((SBASN1Tree.TElASN1SimpleTag)(Tag2)).Content;
 			Issuer.IssuerType = SBPKCS7Utils.TSBPKCS7IssuerType.itIssuerAndSerialNumber;
 			Result = 0;
 			return Result;
