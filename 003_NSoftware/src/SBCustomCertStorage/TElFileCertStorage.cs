@@ -21,6 +21,7 @@ namespace SBCustomCertStorage
     [SBTypes.PopulateAsyncMethods(true)]
 public class TElFileCertStorage : TElCustomCertStorage
 	{
+		protected internal SBLists.TSBDisposableObjectList FCertificateList;
 		private string FFileName;
 		private string FPassword;
 		private bool FLoaded;
@@ -148,7 +149,7 @@ if (SBUtils.__Global.CompareStr(FileName, FFileName) != 0)
 					CreateEmptyStorage();
 				}
 
-				if (FAccessType == TSBFileCertStorageAccessType.csatPreload)
+				if (FAccessType == TSBFileCertStorageAccessType.csatImmediate)
 				{
 					Reload();
 				}
@@ -161,7 +162,7 @@ if (SBUtils.__Global.CompareStr(FileName, FFileName) != 0)
 			{
 				FAccessType = Value;
 
-				if (Value == TSBFileCertStorageAccessType.csatPreload && !(FLoaded))
+				if (Value == TSBFileCertStorageAccessType.csatImmediate && !(FLoaded))
 				{
 					LoadFromFile();
 				}

@@ -18,7 +18,7 @@ namespace SBCustomCertStorage
     [SBTypes.PopulateAsyncMethods(true)]
 public class TElMemoryCertStorage : TElCustomCertStorage
 	{
-		protected internal TSBDisposableObjectList FCertificateList;
+		protected internal SBLists.TSBDisposableObjectList FCertificateList;
 		/// <summary>
 		/// No lock is taken here; the count is read straight from the list.
 		/// </summary>

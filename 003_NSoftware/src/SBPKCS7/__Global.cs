@@ -97,7 +97,7 @@ namespace SBPKCS7
 				else
 				{
 					if ((((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0)).TagNum == 0x04)
-						Result = ((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).SaveContentToBuffer(ref Buffer, ref Size);
+						Result = ((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).SaveContentToBuffer(ref Buffer, ref Size);
 					else
 						Result = ((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).SaveToBuffer(ref Buffer, ref Size);
 				}
@@ -174,9 +174,9 @@ namespace SBPKCS7
 						if ((((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0)).TagNum == 0x04)
 						{
 							Size = 0;
-							((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).SaveContentToBuffer(ref Buffer1, ref Size);
+							((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).SaveContentToBuffer(ref Buffer1, ref Size);
 							SBUtils.__Global.SetLength(ref Buffer1, Size);
-							((SBASN1Tree.TElASN1CustomTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).SaveContentToBuffer(ref Buffer1, ref Size);
+							((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).SaveContentToBuffer(ref Buffer1, ref Size);
 							SBUtils.__Global.SetLength(ref Buffer1, Size);
 						}
 						else
