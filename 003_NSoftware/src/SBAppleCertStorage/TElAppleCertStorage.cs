@@ -25,6 +25,7 @@ namespace SBAppleCertStorage
 	/// </summary>
 	public class TElAppleCertStorage : TElCustomCertStorage
 	{
+		protected internal SBLists.TSBDisposableObjectList FList;
 		public class MetaClass : TElCustomCertStorage.MetaClass
 		{
 			/// <summary>

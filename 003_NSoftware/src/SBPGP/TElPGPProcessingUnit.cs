@@ -2,6 +2,7 @@ namespace SBPGP
 {
     public partial class TElPGPProcessingUnit : SBBaseClasses.TSBDisposableBase
     {
+        protected internal SBLists.TSBDisposableObjectList FSigPackets;
         protected internal SBPGPStreams.TElPGPStream FStream;
 
         protected internal byte[] FInputSpool;

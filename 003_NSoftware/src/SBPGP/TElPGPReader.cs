@@ -36,6 +36,8 @@ namespace SBPGP
 	[PopulateAsyncMethods(true)]
 	public class TElPGPReader : TSBComponentBase
 	{
+		protected internal SBLists.TSBDisposableObjectList FProcessingUnits;
+		protected internal SBLists.TSBDisposableObjectList FSignatures;
 		/// <summary>
 		/// OnArmored event is fired when the PGP message to be verified is encoded using Radix 64, and the reader reaches that encoding.
 		/// </summary>

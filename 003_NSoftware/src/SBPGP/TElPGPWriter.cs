@@ -30,6 +30,8 @@ namespace SBPGP
     [SBTypes.PopulateAsyncMethods(true)]
     public partial class TElPGPWriter : SBBaseClasses.TSBComponentBase
 	{
+		protected internal SBLists.TSBDisposableObjectList FSignatures;
+		protected internal SBLists.TSBDisposableObjectList FStreams;
 		private const uint SeqEnveloping = 1;
 		
 		private const uint SeqCompressing = 2;

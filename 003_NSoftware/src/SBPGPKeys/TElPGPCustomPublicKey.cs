@@ -19,6 +19,7 @@ namespace SBPGPKeys
 	[SBTypes.PopulateAsyncMethods(true)]
 	public partial class TElPGPCustomPublicKey : TSBDisposableBase
 	{
+		protected internal SBLists.TSBDisposableObjectList FSignatures;
 		/// <summary>
 		/// Write handler used while packets are serialized for hashing: it appends each chunk to
 		/// FPacketData, growing it by Size bytes. Callers clear FPacketData before each Save whose

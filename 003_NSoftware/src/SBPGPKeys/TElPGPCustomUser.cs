@@ -9,6 +9,7 @@ namespace SBPGPKeys
 {
 	public partial class TElPGPCustomUser : TSBDisposableBase
 	{
+		protected internal SBLists.TSBDisposableObjectList FSignatures;
 		protected internal TElPGPTrust FTrust;
 		protected internal bool FReadOnly;
 

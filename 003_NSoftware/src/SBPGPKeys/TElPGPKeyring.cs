@@ -27,6 +27,8 @@ namespace SBPGPKeys
 	[PopulateAsyncMethods(true)]
 	public partial class TElPGPKeyring : TSBControlBase
 	{
+		protected internal SBLists.TSBDisposableObjectList FSecretList;
+		protected internal SBLists.TSBDisposableObjectList FPublicList;
 		SBSharedResource.TElSharedResource FSharedResource;
 
         private bool FSaveSecretKeySignatures;

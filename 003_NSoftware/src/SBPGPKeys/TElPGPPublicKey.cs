@@ -15,6 +15,9 @@ namespace SBPGPKeys
 	[PopulateAsyncMethods(true)]
 	public class TElPGPPublicKey : TElPGPCustomPublicKey
 	{
+		protected internal SBLists.TSBDisposableObjectList FUserAttrs;
+		protected internal SBLists.TSBDisposableObjectList FUsers;
+		protected internal SBLists.TSBDisposableObjectList FSubkeys;
 		internal TElPGPSignature FLastSignature;
 
 		internal TElPGPCustomUser FLastUser;

@@ -21,6 +21,7 @@ namespace SBPGPKeys
 	[SBTypes.PopulateAsyncMethods(true)]
 	public class TElPGPSecretKey : TElPGPCustomSecretKey
 	{
+		protected internal SBLists.TSBDisposableObjectList FSubkeys;
 
 		internal TElPGPSignature FLastSignature;
 

@@ -32,6 +32,7 @@ namespace SBWinCertStorage
     [PopulateAsyncMethods(true)]
     public class TElWinCertStorage : TElCustomCertStorage
     {
+        protected internal SBLists.TSBDisposableObjectList FList;
         private TElStringList FStores;
         private TElStringList FPhysicalStores;
         private TSBStorageType FStorageType;
