@@ -1399,7 +1399,7 @@ namespace SBCAdES
 				throw new EElCAdESSignatureProcessorError((int)9474, "No signature object found");
 			}
 
-			if ((int)FSignature.State == (int)TSBCMSSignerStateType.sstValidated)
+			if ((int)FSignature.State == (int)TSBCMSSignatureState.cssSigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}
@@ -1424,7 +1424,7 @@ namespace SBCAdES
 				throw new EElCAdESSignatureProcessorError((int)9474, "No signature object found");
 			}
 
-			if ((int)FSignature.State == (int)TSBCMSSignerStateType.sstValidated)
+			if ((int)FSignature.State == (int)TSBCMSSignatureState.cssSigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}
@@ -1844,7 +1844,7 @@ namespace SBCAdES
 		/// </summary>
 		public void CreateBES(TElX509Certificate Cert, TElCustomCertStorage Chain, byte[] ContentType)
 		{
-			if ((int)FSignature.State != (int)TSBCMSSignerStateType.sstInitial)
+			if ((int)FSignature.State != (int)TSBCMSSignatureState.cssUnsigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}
@@ -1855,7 +1855,7 @@ namespace SBCAdES
 		
 		public TElDCAsyncState CreateBESAsync(TElX509Certificate Cert, TElCustomCertStorage Chain, byte[] ContentType, TElDCParameters Pars, byte[] AdditionalData)
 		{
-			if ((int)FSignature.State != (int)TSBCMSSignerStateType.sstInitial)
+			if ((int)FSignature.State != (int)TSBCMSSignatureState.cssUnsigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}
@@ -1877,7 +1877,7 @@ namespace SBCAdES
 		
 		public void CreateEPES(TElX509Certificate Cert, TElCustomCertStorage Chain, byte[] ContentType, byte[] PolicyID, int PolicyHashAlg, byte[] PolicyHash, string URI, string UNOrganization, int[] UNNumbers, string ExplicitText)
 		{
-			if ((int)FSignature.State != (int)TSBCMSSignerStateType.sstInitial)
+			if ((int)FSignature.State != (int)TSBCMSSignatureState.cssUnsigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}
@@ -1888,7 +1888,7 @@ namespace SBCAdES
 		
 		public TElDCAsyncState CreateEPESAsync(TElX509Certificate Cert, TElCustomCertStorage Chain, byte[] PolicyID, int PolicyHashAlg, byte[] PolicyHash, string URI, string UNOrganization, int[] UNNumbers, string ExplicitText, byte[] ContentType, TElDCParameters Pars, byte[] AdditionalData)
 		{
-			if ((int)FSignature.State != (int)TSBCMSSignerStateType.sstInitial)
+			if ((int)FSignature.State != (int)TSBCMSSignatureState.cssUnsigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}
@@ -1904,7 +1904,7 @@ namespace SBCAdES
 		
 		public void CreateT(TElX509Certificate Cert, TElCustomCertStorage Chain, byte[] ContentType, TElCustomTSPClient TSPClient)
 		{
-			if ((int)FSignature.State != (int)TSBCMSSignerStateType.sstInitial)
+			if ((int)FSignature.State != (int)TSBCMSSignatureState.cssUnsigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}
@@ -2401,7 +2401,7 @@ namespace SBCAdES
 				throw new EElCAdESSignatureProcessorError((int)9474, "No signature object found");
 			}
 
-			if ((int)FSignature.State != (int)TSBCMSSignerStateType.sstValidated)
+			if ((int)FSignature.State != (int)TSBCMSSignatureState.cssSigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}
@@ -2445,7 +2445,7 @@ namespace SBCAdES
 				throw new EElCAdESSignatureProcessorError((int)9474, "No signature object found");
 			}
 
-			if ((int)FSignature.State != (int)TSBCMSSignerStateType.sstValidated)
+			if ((int)FSignature.State != (int)TSBCMSSignatureState.cssSigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}
@@ -2518,7 +2518,7 @@ namespace SBCAdES
 				throw new EElCAdESSignatureProcessorError((int)9474, "No signature object found");
 			}
 
-			if ((int)FSignature.State != (int)TSBCMSSignerStateType.sstValidated)
+			if ((int)FSignature.State != (int)TSBCMSSignatureState.cssSigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}
@@ -2563,7 +2563,7 @@ namespace SBCAdES
 				throw new EElCAdESSignatureProcessorError((int)9474, "No signature object found");
 			}
 
-			if ((int)FSignature.State != (int)TSBCMSSignerStateType.sstValidated)
+			if ((int)FSignature.State != (int)TSBCMSSignatureState.cssSigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}
@@ -2615,7 +2615,7 @@ namespace SBCAdES
 				throw new EElCAdESSignatureProcessorError((int)9474, "No signature object found");
 			}
 
-			if ((int)FSignature.State != (int)TSBCMSSignerStateType.sstValidated)
+			if ((int)FSignature.State != (int)TSBCMSSignatureState.cssSigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}
@@ -2639,7 +2639,7 @@ namespace SBCAdES
 				throw new EElCAdESSignatureProcessorError((int)9474, "No signature object found");
 			}
 
-			if ((int)FSignature.State != (int)TSBCMSSignerStateType.sstValidated)
+			if ((int)FSignature.State != (int)TSBCMSSignatureState.cssSigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}
@@ -2662,7 +2662,7 @@ namespace SBCAdES
 				throw new EElCAdESSignatureProcessorError((int)9474, "No signature object found");
 			}
 
-			if ((int)FSignature.State != (int)TSBCMSSignerStateType.sstValidated)
+			if ((int)FSignature.State != (int)TSBCMSSignatureState.cssSigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}
@@ -2704,7 +2704,7 @@ namespace SBCAdES
 				throw new EElCAdESSignatureProcessorError((int)9474, "No signature object found");
 			}
 
-			if ((int)FSignature.State != (int)TSBCMSSignerStateType.sstValidated)
+			if ((int)FSignature.State != (int)TSBCMSSignatureState.cssSigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}
@@ -2750,7 +2750,7 @@ namespace SBCAdES
 				throw new EElCAdESSignatureProcessorError((int)9474, "No signature object found");
 			}
 
-			if ((int)FSignature.State != (int)TSBCMSSignerStateType.sstValidated)
+			if ((int)FSignature.State != (int)TSBCMSSignatureState.cssSigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}
@@ -2819,7 +2819,7 @@ namespace SBCAdES
 				throw new EElCAdESSignatureProcessorError((int)9474, "No signature object found");
 			}
 
-			if ((int)FSignature.State != (int)TSBCMSSignerStateType.sstValidated)
+			if ((int)FSignature.State != (int)TSBCMSSignatureState.cssSigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}
@@ -2866,7 +2866,7 @@ namespace SBCAdES
 				throw new EElCAdESSignatureProcessorError((int)9474, "No signature object found");
 			}
 
-			if ((int)FSignature.State != (int)TSBCMSSignerStateType.sstValidated)
+			if ((int)FSignature.State != (int)TSBCMSSignatureState.cssSigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}
@@ -2915,7 +2915,7 @@ namespace SBCAdES
 				throw new EElCAdESSignatureProcessorError((int)9474, "No signature object found");
 			}
 
-			if ((int)FSignature.State != (int)TSBCMSSignerStateType.sstValidated)
+			if ((int)FSignature.State != (int)TSBCMSSignatureState.cssSigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}
@@ -2960,7 +2960,7 @@ namespace SBCAdES
 				throw new EElCAdESSignatureProcessorError((int)9474, "No signature object found");
 			}
 
-			if ((int)FSignature.State != (int)TSBCMSSignerStateType.sstValidated)
+			if ((int)FSignature.State != (int)TSBCMSSignatureState.cssSigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}
@@ -2980,7 +2980,7 @@ namespace SBCAdES
 				throw new EElCAdESSignatureProcessorError((int)9474, "No signature object found");
 			}
 
-			if ((int)FSignature.State != (int)TSBCMSSignerStateType.sstValidated)
+			if ((int)FSignature.State != (int)TSBCMSSignatureState.cssSigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}
@@ -3000,7 +3000,7 @@ namespace SBCAdES
 				throw new EElCAdESSignatureProcessorError((int)9474, "No signature object found");
 			}
 
-			if ((int)FSignature.State != (int)TSBCMSSignerStateType.sstValidated)
+			if ((int)FSignature.State != (int)TSBCMSSignatureState.cssSigned)
 			{
 				throw new EElCAdESSignatureProcessorError((int)9505, "Bad signature state");
 			}

@@ -401,7 +401,7 @@ namespace SBCertValidator
 		}
 
 		/// <summary>
-		/// Collects matches into Res in store priority order. Under cstStopOnFirstPath the search
+		/// Collects matches into Res in store priority order. Under csvsOptimistic the search
 		/// stops at the first source that yields anything.
 		/// </summary>
 		protected internal void FindCertificates(TElCustomCertStorage AdditionalCertificates, TElCertificateLookup Lookup, TElX509CACertificateList Res)
@@ -435,7 +435,7 @@ namespace SBCertValidator
 					{
 						recDOA.Res.Add(storage[recDOA.SearchResult], true, true);
 					}
-					// Under cstStopOnFirstPath the loop ends after the first cache hit, whether or
+					// Under csvsOptimistic the loop ends after the first cache hit, whether or
 					// not that hit was added to Res.
 					if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic)
 					{
@@ -638,7 +638,7 @@ namespace SBCertValidator
 				}
 
 				// Unlike FindCertificates, every trusted storage (and every known storage below)
-				// is scanned before the cstStopOnFirstPath check.
+				// is scanned before the csvsOptimistic check.
 				for (i = 0; i <= FTrustedCertificates.Count - 1; i++)
 				{
 					AddCertificatesToStoreLocal(ref recDOA, FTrustedCertificates[i] as TElCustomCertStorage, true);
