@@ -671,7 +671,7 @@ namespace SBAppleCertStorage
 	
 					SB_SecKeychainStatus KeychainStatus = (SB_SecKeychainStatus)(int)pKsCmName;
 					// Unlock the keychain unless it is already reported as unlocked
-					if(KeychainStatus != SB_SecKeychainStatus.kSecUnlockStateStatus && KeychainStatus != (SB_SecKeychainStatus.kSecUnlockStateStatus | SB_SecKeychainStatus.kSecWritePermStatus) && KeychainStatus != (SB_SecKeychainStatus.kSecUnlockStateStatus | SB_SecKeychainStatus.kSecReadPermStatus | SB_SecKeychainStatus.kSecWritePermStatus))
+					if(KeychainStatus != SB_SecKeychainStatus.SB_kSecUnlockStateStatus && KeychainStatus != (SB_SecKeychainStatus.SB_kSecUnlockStateStatus | SB_SecKeychainStatus.SB_kSecWritePermStatus) && KeychainStatus != (SB_SecKeychainStatus.SB_kSecUnlockStateStatus | SB_SecKeychainStatus.SB_kSecReadPermStatus | SB_SecKeychainStatus.SB_kSecWritePermStatus))
 					{ 
 						unmanagedPassword = ConvertToSecString(password);
 						unmanagedPasswordLength = unmanagedPassword != null ? unmanagedPassword.Length : 0;
@@ -683,7 +683,7 @@ namespace SBAppleCertStorage
 					}
 					// User interaction is enabled unless the status reports the keychain as
 					// writable, so the system may ask for confirmation during deletion.
-					if(KeychainStatus != SB_SecKeychainStatus.kSecWritePermStatus && KeychainStatus != (SB_SecKeychainStatus.kSecUnlockStateStatus | SB_SecKeychainStatus.kSecWritePermStatus) && KeychainStatus != (SB_SecKeychainStatus.kSecUnlockStateStatus | SB_SecKeychainStatus.kSecReadPermStatus | SB_SecKeychainStatus.kSecWritePermStatus))
+					if(KeychainStatus != SB_SecKeychainStatus.SB_kSecWritePermStatus && KeychainStatus != (SB_SecKeychainStatus.SB_kSecUnlockStateStatus | SB_SecKeychainStatus.SB_kSecWritePermStatus) && KeychainStatus != (SB_SecKeychainStatus.SB_kSecUnlockStateStatus | SB_SecKeychainStatus.SB_kSecReadPermStatus | SB_SecKeychainStatus.SB_kSecWritePermStatus))
 					{
 						status = SB_SecKeychainSetUserInteractionAllowed(true);
 						if(status != 0) throw new EElCertStorageError(19, status, "Unable to delete keychain due to Apple Security Framework error: " + GetOSStatusString(status));
@@ -1623,7 +1623,7 @@ namespace SBAppleCertStorage
 									// case-insensitive comparison
 									compareOptions = 1;
 									cmpRslt = SB_CFStringCompare(dilname2, dilname, compareOptions);
-									if(cmpRslt == SB_CFComparisionResult.kCFCompareEqualTo)
+									if(cmpRslt == SB_CFComparisionResult.SB_kCFCompareEqualTo)
 									{
 										found = true;
 										break;
@@ -2097,7 +2097,7 @@ namespace SBAppleCertStorage
 					// case-insensitive comparison
 					compareOptions = 1;
 					cmpRslt = SB_CFStringCompare(pptugad, digitle, compareOptions);
-					if(cmpRslt == SB_CFComparisionResult.kCFCompareEqualTo)
+					if(cmpRslt == SB_CFComparisionResult.SB_kCFCompareEqualTo)
 					{
 						if(!__Global.IsIOS)
 						{
