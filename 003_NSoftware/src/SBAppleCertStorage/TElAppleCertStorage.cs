@@ -710,7 +710,7 @@ namespace SBAppleCertStorage
 
 		TElStringList FKeychains;
 		IntPtr[] FKeychainsRefs;
-		ArrayList FKeychainIndexes;
+		SBLists.ArrayList FKeychainIndexes;
 		IntPtr[] FCertRefs;
 		TElCustomCryptoProvider FCryptoProvider;
 		bool FReadOnly;
@@ -821,7 +821,7 @@ namespace SBAppleCertStorage
 			if(!__Global.IsIOS)
 			{
 				FKeychains.OnChange += new TNotifyEvent(HandleKeychainsChange);
-				FKeychainIndexes = new ArrayList();
+				FKeychainIndexes = new SBLists.ArrayList();
 			}
 			FList = new TSBDisposableObjectList();
 			FReadOnly = false;
@@ -854,7 +854,7 @@ namespace SBAppleCertStorage
 			{
 				tmpVar = FKeychainIndexes;
 				FreeAndNil(ref tmpVar);
-				FKeychainIndexes = (ArrayList)tmpVar;
+				FKeychainIndexes = (SBLists.ArrayList)tmpVar;
 			}
 			FCryptoProvider = null;
 			// The Security and Core Foundation library handles are closed when this instance is

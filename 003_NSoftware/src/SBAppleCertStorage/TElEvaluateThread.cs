@@ -10,7 +10,6 @@ namespace SBAppleCertStorage
 	/// AResCode is only meaningful when evaluation ran; ATrust may be zero when trust creation
 	/// failed.
 	/// </summary>
-	internal delegate void TElEvaluationResultEvent(object Sender, string AResult, SBAppleCommon.SB_SecTrustResultType AResCode, System.IntPtr ATrust);
 	/// <summary>
 	/// Worker that evaluates one certificate against the basic X.509 policy and reports the outcome
 	/// to ShowResult and then to its owner.

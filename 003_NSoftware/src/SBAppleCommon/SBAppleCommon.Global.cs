@@ -130,6 +130,10 @@ namespace SBAppleCommon
 			public long Length;
 		}
 
+		[DllImport(CoreFoundationLib, EntryPoint = "CFArrayCreate")]
+		private static extern IntPtr CFArrayCreate(IntPtr Allocator, IntPtr Values, long NumValues, IntPtr CallBacks);
+
+		public static IntPtr SB_CFArrayCreate(IntPtr Allocator, IntPtr Values, int NumValues, IntPtr CallBacks) { return CFArrayCreate(Allocator, Values, NumValues, CallBacks); }
 		public static int SB_CFArrayGetCount(IntPtr Array) { return (int)CFArrayGetCount(Array); }
 		public static IntPtr SB_CFArrayGetValueAtIndex(IntPtr Array, int Index) { return CFArrayGetValueAtIndex(Array, Index); }
 		public static IntPtr SB_CFArrayCreateMutable(IntPtr Allocator, int Capacity, IntPtr CallBacks) { return CFArrayCreateMutable(Allocator, Capacity, CallBacks); }
@@ -227,6 +231,30 @@ namespace SBAppleCommon
 		public static extern int SB_SecIdentityCreateWithCertificate(IntPtr KeychainOrArray, IntPtr Certificate, ref IntPtr Identity);
 		[DllImport(SecurityLib, EntryPoint = "SecTrustSettingsSetTrustSettings")]
 		public static extern int SB_SecTrustSettingsSetTrustSettings(IntPtr Certificate, SB_SecTrustSettingsDomain Domain, IntPtr TrustSettingsDictOrArray);
+
+		[DllImport(SecurityLib, EntryPoint = "SecPolicyCreateBasicX509")]
+		public static extern IntPtr SB_SecPolicyCreateBasicX509();
+		[DllImport(SecurityLib, EntryPoint = "SecTrustCreateWithCertificates")]
+		public static extern int SB_SecTrustCreateWithCertificates(IntPtr Certificates, IntPtr Policies, ref IntPtr Trust);
+		[DllImport(SecurityLib, EntryPoint = "SecTrustSetAnchorCertificates")]
+		public static extern int SB_SecTrustSetAnchorCertificates(IntPtr Trust, IntPtr AnchorCertificates);
+		[DllImport(SecurityLib, EntryPoint = "SecTrustSetAnchorCertificatesOnly")]
+		public static extern int SB_SecTrustSetAnchorCertificatesOnly(IntPtr Trust, [MarshalAs(UnmanagedType.I1)] bool AnchorCertificatesOnly);
+		[DllImport(SecurityLib, EntryPoint = "SecTrustCopyExceptions")]
+		public static extern IntPtr SB_SecTrustCopyExceptions(IntPtr Trust);
+		[DllImport(SecurityLib, EntryPoint = "SecTrustSetExceptions")]
+		[return: MarshalAs(UnmanagedType.I1)]
+		public static extern bool SB_SecTrustSetExceptions(IntPtr Trust, IntPtr Exceptions);
+		[DllImport(SecurityLib, EntryPoint = "SecTrustEvaluate")]
+		private static extern int SecTrustEvaluate(IntPtr Trust, ref uint Result);
+
+		public static int SB_SecTrustEvaluate(IntPtr Trust, ref SB_SecTrustResultType Result)
+		{
+			uint R = (uint)Result;
+			int Status = SecTrustEvaluate(Trust, ref R);
+			Result = (SB_SecTrustResultType)R;
+			return Status;
+		}
 
 		/// <summary>
 		/// The Security framework's text for an OSStatus code, or the bare number when it has none.
