@@ -61,7 +61,7 @@ namespace SBCMC
             // The integer is read as a signed value and cast to uint, so the stored id follows
             // whatever ASN1ReadInteger returns.
             FBodyPartId = (uint)(ASN1ReadInteger(Tag.GetField(0)));
-            TElASN1ConstrainedTag t = (Tag.GetField(1));
+            TElASN1ConstrainedTag t = (SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1));
             // Loads into the existing content info object rather than creating a new one.
             FContentInfo.LoadFromTag(t);
         }
@@ -73,10 +73,10 @@ namespace SBCMC
         {
             Tag.TagId = (byte)(SB_ASN1_SEQUENCE);
             TElASN1ConstrainedTag t;
-            TElASN1SimpleTag t2 = (Tag.GetField((int)Tag.AddField(false)));
+            TElASN1SimpleTag t2 = (SBASN1Tree.TElASN1SimpleTag)(Tag.GetField((int)Tag.AddField(false)));
             // The uint id is cast to int for writing.
             ASN1WriteInteger(t2, (int)(FBodyPartId));
-            t = (Tag.GetField((int)Tag.AddField(true)));
+            t = (SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField((int)Tag.AddField(true)));
             FContentInfo.SaveToTag(t);
         }
 
@@ -138,7 +138,7 @@ namespace SBCMC
             // included.
             if (!Tag.GetField(2).IsConstrained)
                 throw new EElCertificateRequestError("Invalid full PKI request data");
-            TElASN1ConstrainedTag t = (Tag.GetField(2));
+            TElASN1ConstrainedTag t = (SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(2));
             // The serialisation runs in two passes. The first pass, into an empty buffer, only
             // reports the needed size in i. The second pass fills a buffer of that size, and the
             // final SetLength trims it to the written length.
@@ -159,12 +159,12 @@ namespace SBCMC
             TElASN1SimpleTag t;
             TElASN1ConstrainedTag t2;
 
-            TElASN1SimpleTag t3 = (Tag.GetField((int)Tag.AddField(false)));
+            TElASN1SimpleTag t3 = (SBASN1Tree.TElASN1SimpleTag)(Tag.GetField((int)Tag.AddField(false)));
             ASN1WriteInteger(t3, (int)FBodyPartId);
-            t = (Tag.GetField((int)Tag.AddField(false)));
+            t = (SBASN1Tree.TElASN1SimpleTag)(Tag.GetField((int)Tag.AddField(false)));
             t.TagId = (byte)(SB_ASN1_OBJECT);
             t.Content = FMsgType;
-            t2 = (Tag.GetField((int)Tag.AddField(true)));
+            t2 = (SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField((int)Tag.AddField(true)));
             // The value bytes already carry their own header, so the wrapper tag writes none and
             // the stored encoding is emitted unchanged.
             t2.WriteHeader = false;
@@ -345,37 +345,37 @@ namespace SBCMC
             {
                 T.TagId = (byte)SB_ASN1_SEQUENCE;
 
-                TElASN1ConstrainedTag t1 = (T.GetField((int)T.AddField(true)));
+                TElASN1ConstrainedTag t1 = (SBASN1Tree.TElASN1ConstrainedTag)(T.GetField((int)T.AddField(true)));
                 t1.TagId = (byte)(SB_ASN1_SEQUENCE);
                 for (int i = 0; i <= FControlSequence.Count - 1; i++)
                 {
-                    TElASN1ConstrainedTag t = (t1.GetField((int)t1.AddField(true)));
+                    TElASN1ConstrainedTag t = (SBASN1Tree.TElASN1ConstrainedTag)(t1.GetField((int)t1.AddField(true)));
                     // The `as` cast yields null for a wrong-typed entry, and the following call
                     // then throws a NullReferenceException.
                     TElTaggedAttribute p = FControlSequence[i] as TElTaggedAttribute;
                     p.SaveToTag(t);
                 }
-                t1 = (T.GetField((int)T.AddField(true)));
+                t1 = (SBASN1Tree.TElASN1ConstrainedTag)(T.GetField((int)T.AddField(true)));
                 t1.TagId = (byte)(SB_ASN1_SEQUENCE);
                 for (int i = 0; i <= FReqSequence.Count - 1; i++)
                 {
-                    TElASN1ConstrainedTag t = (t1.GetField((int)t1.AddField(true)));
+                    TElASN1ConstrainedTag t = (SBASN1Tree.TElASN1ConstrainedTag)(t1.GetField((int)t1.AddField(true)));
                     TElTaggedRequest p = FReqSequence[i] as TElTaggedRequest;
                     p.SaveToTag(t);
                 }
-                t1 = (T.GetField((int)T.AddField(true)));
+                t1 = (SBASN1Tree.TElASN1ConstrainedTag)(T.GetField((int)T.AddField(true)));
                 t1.TagId = (byte)(SB_ASN1_SEQUENCE);
                 for (int i = 0; i <= FCMSSequence.Count - 1; i++)
                 {
-                    TElASN1ConstrainedTag t = (t1.GetField((int)t1.AddField(true)));
+                    TElASN1ConstrainedTag t = (SBASN1Tree.TElASN1ConstrainedTag)(t1.GetField((int)t1.AddField(true)));
                     TElTaggedContentInfo p = FCMSSequence[i] as TElTaggedContentInfo;
                     p.SaveToTag(t);
                 }
-                t1 = (T.GetField((int)T.AddField(true)));
+                t1 = (SBASN1Tree.TElASN1ConstrainedTag)(T.GetField((int)T.AddField(true)));
                 t1.TagId = (byte)(SB_ASN1_SEQUENCE);
                 for (int i = 0; i <= FOtherMsgSequence.Count - 1; i++)
                 {
-                    TElASN1ConstrainedTag t = (t1.GetField((int)t1.AddField(true)));
+                    TElASN1ConstrainedTag t = (SBASN1Tree.TElASN1ConstrainedTag)(t1.GetField((int)t1.AddField(true)));
                     TElOtherMsg p = FOtherMsgSequence[i] as TElOtherMsg;
                     p.SaveToTag(t);
                 }
@@ -405,7 +405,7 @@ namespace SBCMC
                 // after it are ignored.
                 if ((T.Count == 0) || (!T.GetField(0).IsConstrained))
 					throw new EElCertificateRequestError("Invalid full PKI request data");
-                T = (T.GetField(0));
+                T = (SBASN1Tree.TElASN1ConstrainedTag)(T.GetField(0));
 
                 // All four fields must be present, even when empty, and each must be a SEQUENCE.
                 if (!T.CheckType((byte)SB_ASN1_SEQUENCE, true) || (T.Count != 4) || (!T.GetField(0).CheckType((byte)SB_ASN1_SEQUENCE, true))
@@ -413,14 +413,14 @@ namespace SBCMC
                     || (!T.GetField(3).CheckType((byte)SB_ASN1_SEQUENCE, true)))
 						throw new EElCertificateRequestError("Invalid full PKI request data");
 
-                TElASN1ConstrainedTag t1 = (T.GetField(0));
+                TElASN1ConstrainedTag t1 = (SBASN1Tree.TElASN1ConstrainedTag)(T.GetField(0));
                 for (int i = 0; i <= t1.Count - 1; i++)
                 {
                     TElTaggedAttribute o = new TElTaggedAttribute();
                     // If one item fails, that item is freed and the error is rethrown. Items added
                     // before it stay in the lists.
                     try {
-                        o.LoadFromTag(t1.GetField(i));
+                        o.LoadFromTag((SBASN1Tree.TElASN1ConstrainedTag)t1.GetField(i));
                         FControlSequence.Add(o);
                     }
                     catch (Exception) {
@@ -430,12 +430,12 @@ namespace SBCMC
                           }
                 }
 
-                t1 = (T.GetField(1));
+                t1 = (SBASN1Tree.TElASN1ConstrainedTag)(T.GetField(1));
                 for (int i = 0; i <= t1.Count - 1; i++)
                 {
                     TElTaggedRequest o = new TElTaggedRequest();
                     try {
-                        o.LoadFromTag(t1.GetField(i));
+                        o.LoadFromTag((SBASN1Tree.TElASN1ConstrainedTag)t1.GetField(i));
                         FReqSequence.Add(o);
                     }
                     catch (Exception) {
@@ -445,12 +445,12 @@ namespace SBCMC
                           }
                 }
 
-                t1 = (T.GetField(2));
+                t1 = (SBASN1Tree.TElASN1ConstrainedTag)(T.GetField(2));
                 for (int i = 0; i <= t1.Count - 1; i++)
                 {
                     TElTaggedContentInfo o = new TElTaggedContentInfo();
                     try {
-                        o.LoadFromTag(t1.GetField(i));
+                        o.LoadFromTag((SBASN1Tree.TElASN1ConstrainedTag)t1.GetField(i));
                         FCMSSequence.Add(o);
                     }
                     catch (Exception) {
@@ -460,12 +460,12 @@ namespace SBCMC
                           }
                 }
 
-                t1 = (T.GetField(3));
+                t1 = (SBASN1Tree.TElASN1ConstrainedTag)(T.GetField(3));
                 for (int i = 0; i <= t1.Count - 1; i++)
                 {
                     TElOtherMsg o = new TElOtherMsg();
                     try {
-                        o.LoadFromTag(t1.GetField(i));
+                        o.LoadFromTag((SBASN1Tree.TElASN1ConstrainedTag)t1.GetField(i));
                         FOtherMsgSequence.Add(o);
                     }
                     catch (Exception) {
@@ -612,27 +612,27 @@ namespace SBCMC
             {
                 T.TagId = (byte)SB_ASN1_SEQUENCE;
 
-                TElASN1ConstrainedTag t1 = (T.GetField((int)T.AddField(true)));
+                TElASN1ConstrainedTag t1 = (SBASN1Tree.TElASN1ConstrainedTag)(T.GetField((int)T.AddField(true)));
                 t1.TagId = (byte)(SB_ASN1_SEQUENCE);
                 for (int i = 0; i <= FControlSequence.Count - 1; i++)
                 {
-                    TElASN1ConstrainedTag t = (t1.GetField((int)t1.AddField(true)));
+                    TElASN1ConstrainedTag t = (SBASN1Tree.TElASN1ConstrainedTag)(t1.GetField((int)t1.AddField(true)));
                     TElTaggedAttribute p = FControlSequence[i] as TElTaggedAttribute;
                     p.SaveToTag(t);
                 }
-                t1 = (T.GetField((int)T.AddField(true)));
+                t1 = (SBASN1Tree.TElASN1ConstrainedTag)(T.GetField((int)T.AddField(true)));
                 t1.TagId = (byte)(SB_ASN1_SEQUENCE);
                 for (int i = 0; i <= FCMSSequence.Count - 1; i++)
                 {
-                    TElASN1ConstrainedTag t = (t1.GetField((int)t1.AddField(true)));
+                    TElASN1ConstrainedTag t = (SBASN1Tree.TElASN1ConstrainedTag)(t1.GetField((int)t1.AddField(true)));
                     TElTaggedContentInfo p = FCMSSequence[i] as TElTaggedContentInfo;
                     p.SaveToTag(t);
                 }
-                t1 = (T.GetField((int)T.AddField(true)));
+                t1 = (SBASN1Tree.TElASN1ConstrainedTag)(T.GetField((int)T.AddField(true)));
                 t1.TagId = (byte)(SB_ASN1_SEQUENCE);
                 for (int i = 0; i <= FOtherMsgSequence.Count - 1; i++)
                 {
-                    TElASN1ConstrainedTag t = (t1.GetField((int)t1.AddField(true)));
+                    TElASN1ConstrainedTag t = (SBASN1Tree.TElASN1ConstrainedTag)(t1.GetField((int)t1.AddField(true)));
                     TElOtherMsg p = FOtherMsgSequence[i] as TElOtherMsg;
                     p.SaveToTag(t);
                 }
@@ -661,7 +661,7 @@ namespace SBCMC
                     throw new EElCertificateRequestError("Invalid full PKI request data");
                 if ((T.Count == 0) || (!T.GetField(0).IsConstrained))
 					throw new EElCertificateRequestError("Invalid full PKI request data");
-                T = (T.GetField(0));
+                T = (SBASN1Tree.TElASN1ConstrainedTag)(T.GetField(0));
 
                 // Exactly three SEQUENCE fields are accepted. A four-field PKIData encoding is
                 // rejected here.
@@ -674,7 +674,7 @@ namespace SBCMC
                     o1 = new TElTaggedAttribute();
                     try
                     {
-                        o1.LoadFromTag(t1.GetField(i));
+                        o1.LoadFromTag((SBASN1Tree.TElASN1ConstrainedTag)t1.GetField(i));
                         FControlSequence.Add(o1);
                     }
                     catch (Exception) {
@@ -690,7 +690,7 @@ namespace SBCMC
                     o2 = new TElTaggedContentInfo();
                     try
                     {
-                        o2.LoadFromTag(t1.GetField(i));
+                        o2.LoadFromTag((SBASN1Tree.TElASN1ConstrainedTag)t1.GetField(i));
                         FCMSSequence.Add(o2);
                     }
                     catch (Exception) {
@@ -706,7 +706,7 @@ namespace SBCMC
                     o3 = new TElOtherMsg();
                     try
                     {
-                        o3.LoadFromTag(t1.GetField(i));
+                        o3.LoadFromTag((SBASN1Tree.TElASN1ConstrainedTag)t1.GetField(i));
                         FOtherMsgSequence.Add(o3);
                     }
                     catch (Exception) {
@@ -886,7 +886,7 @@ namespace SBCMC
         {
             if (Tag != null)
             {
-                ASN1WriteInteger(Tag, FBodyPartID);
+                ASN1WriteInteger((SBASN1Tree.TElASN1SimpleTag)Tag, FBodyPartID);
             }
             else
                 throw new SBPKCS10.EElCertificateRequestError("Wrong ASN.1 tag type");
@@ -979,7 +979,7 @@ namespace SBCMC
                 // becomes SEQUENCE { 1, 3 }.
                 for (int i = 0; i <= (FBodyPartPath != null ? FBodyPartPath.Length : 0) - 1; i++)
                 {
-                    TElASN1SimpleTag t2 = (t.GetField((int)t.AddField(false)));
+                    TElASN1SimpleTag t2 = (SBASN1Tree.TElASN1SimpleTag)(t.GetField((int)t.AddField(false)));
                     ASN1WriteInteger(t2, FBodyPartPath[i]);
                 }
             }
@@ -1001,7 +1001,7 @@ namespace SBCMC
                 for (int i = 0; i <= t.Count - 1; i++)
                 {
                     // Each field is taken as a simple tag and read as an integer.
-                    TElASN1SimpleTag t2 = (t.GetField(i));
+                    TElASN1SimpleTag t2 = (SBASN1Tree.TElASN1SimpleTag)(t.GetField(i));
                     FBodyPartPath[i] = (int)(ASN1ReadInteger(t2));
                 }
             }

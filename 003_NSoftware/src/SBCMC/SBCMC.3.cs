@@ -745,7 +745,7 @@ namespace SBCMC
 			{
 				throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 			}
-			FAlgorithm = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(0))));
+			FAlgorithm = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0))));
 			// The stored bytes are the raw bit-string content, unused-bits byte included;
 			// SaveToTag encodes them again as a new bit string, so a load-then-save round trip
 			// does not give back the same bytes.
@@ -980,16 +980,16 @@ namespace SBCMC
 						// A repeated validity or subject field replaces the earlier object without
 						// disposing it.
 						FValidity = new TElOptionalValidity();
-						FValidity.LoadFromTag(((SBASN1Tree.TElASN1CustomTag)(TAG)));
+						FValidity.LoadFromTag(((SBASN1Tree.TElASN1ConstrainedTag)(TAG)));
 					}
 					else if (TAG.TagId == 165)
 					{
 						FSubject = new SBRDN.TElRelativeDistinguishedName();
-						FSubject.LoadFromTag(((SBASN1Tree.TElASN1CustomTag)(TAG)), false);
+						FSubject.LoadFromTag(((SBASN1Tree.TElASN1ConstrainedTag)(TAG)), false);
 					}
 					else if (TAG.TagId == 166)
 					{
-						FSubjectPublicKeyInfo.LoadFromTag(((SBASN1Tree.TElASN1CustomTag)(TAG)));
+						FSubjectPublicKeyInfo.LoadFromTag(((SBASN1Tree.TElASN1ConstrainedTag)(TAG)));
 					}
 					else if (TAG.TagId == 169)
 					{

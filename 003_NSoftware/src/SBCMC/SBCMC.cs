@@ -963,7 +963,7 @@ namespace SBCMC
     	{
     		if (Tag.CheckType(SBASN1Tree.__Global.SB_ASN1_INTEGER, false))
     		{
-    			ReadCMCFailInfo(((SBASN1Tree.TElASN1CustomTag)(Tag)));
+    			ReadCMCFailInfo(((SBASN1Tree.TElASN1SimpleTag)(Tag)));
     		}
     		else if (Tag.CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true))
     		{

@@ -470,7 +470,7 @@ namespace SBCMC
 					throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
 				}
 				// Each load replaces the algorithm object with a new one built from the tag.
-				FHashAlgorithm = TElAlgorithmIdentifier.CreateFromTag(((SBASN1Tree.TElASN1CustomTag)(tmpSeqTag.GetField( 0 ))));
+				FHashAlgorithm = TElAlgorithmIdentifier.CreateFromTag(((SBASN1Tree.TElASN1ConstrainedTag)(tmpSeqTag.GetField( 0 ))));
 				
 				tmpTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpSeqTag.GetField( 1 )));
 				SBUtils.__Global.SetLength( ref FCertHashes, tmpTag2.Count );
@@ -897,7 +897,7 @@ namespace SBCMC
                     else 
                         if (bIsPath)
                         {
-                            tmpTag3 = ((SBASN1Tree.TElASN1CustomTag)(tmpTag2.GetField(tmpTag2.AddField(true))));
+                            tmpTag3 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpTag2.GetField(tmpTag2.AddField(true))));
                             ((TElBodyPartPath)obj).SaveToTag(tmpTag3);
                         }
 				}
@@ -939,7 +939,7 @@ namespace SBCMC
 					throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
 				}
 				
-				tmpTag3 = ((SBASN1Tree.TElASN1CustomTag)(tmpTag2.GetField( 0 )));
+				tmpTag3 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpTag2.GetField( 0 )));
 				
                 // There must be at least one body list
 				if (tmpTag3.Count == 0)

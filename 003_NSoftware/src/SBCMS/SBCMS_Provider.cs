@@ -709,7 +709,7 @@ namespace SBCMS {
 						j = Add();
 						// Unlike the certificate lists, a failure here is not caught, so it leaves
 						// a partly filled list behind and propagates out of SetValue.
-						this[j].LoadFromTag(((SBASN1Tree.TElASN1CustomTag)(RecordTag.GetField(i))));
+						this[j].LoadFromTag(((SBASN1Tree.TElASN1ConstrainedTag)(RecordTag.GetField(i))));
 					}
 				}
 			}

@@ -162,7 +162,7 @@ namespace SBCMS
 							{
 								if ((Tag.Count == 1) && Tag.GetField(0).CheckType((byte)0x30, true))
 								{
-									asn1Tag = Tag.GetField(0);
+									asn1Tag = (SBASN1Tree.TElASN1ConstrainedTag)Tag.GetField(0);
 									ValueCount = asn1Tag.Count;
 									ValueIndex = 0;
 									while (ValueIndex < ValueCount)

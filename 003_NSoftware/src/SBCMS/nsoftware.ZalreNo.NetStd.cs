@@ -321,10 +321,10 @@ protected internal static byte[] EncodeAsyncData(byte[] SigID, byte[] ExternalDa
       // Builds a SEQUENCE (tag 48) of two OCTET STRINGs (tag 4): first SigID, then ExternalData.
       // DecodeAsyncData expects exactly this layout.
       Tag.TagId = 48;
-      ATag = (((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(Tag.AddField(false)))));
+      ATag = (((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)))));
       ATag.TagId = 4;
       ATag.Content = SBUtils.__Global.CloneArray(SigID);
-      ATag = (((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(Tag.AddField(false)))));
+      ATag = (((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)))));
       ATag.TagId = 4;
       ATag.Content = SBUtils.__Global.CloneArray(ExternalData);
       // The first SaveToBuffer call with an empty buffer reports the required size in N. The

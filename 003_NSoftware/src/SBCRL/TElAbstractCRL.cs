@@ -140,7 +140,7 @@ namespace SBCRL
 				object Obj = FSignatureAlgorithm; SBUtils.__Global.FreeAndNil( ref Obj ); FSignatureAlgorithm = (TElAlgorithmIdentifier) Obj;
 			}
 			try	{
-				FSignatureAlgorithm = TElAlgorithmIdentifier.CreateFromTag(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField( i ))));
+				FSignatureAlgorithm = TElAlgorithmIdentifier.CreateFromTag(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField( i ))));
 
 			}
 			catch (Exception E3)
@@ -169,7 +169,7 @@ namespace SBCRL
 			{
 				return result;
 			}
-			if ( !FIssuer.LoadFromTag( ((SBASN1Tree.TElASN1CustomTag)(Tag.GetField( i ))), false ) )
+			if ( !FIssuer.LoadFromTag( ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField( i ))), false ) )
 			{
 				return result;
 			}
@@ -239,7 +239,7 @@ namespace SBCRL
 				// and the result stays 0.
 				if ( LoadAllCerts || ( Cert != null ) )
 				{
-					result = ParseRevokedCertificates( ((SBASN1Tree.TElASN1CustomTag)(Tag.GetField( i ))), Cert, ref Item );
+					result = ParseRevokedCertificates( ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField( i ))), Cert, ref Item );
 				};
 				i = i + 1;
 			}
@@ -258,7 +258,7 @@ namespace SBCRL
 				};
 				// The return value of LoadFromTag is not checked here, so malformed extensions do
 				// not fail the load.
-				FExtensions.LoadFromTag( ((SBASN1Tree.TElASN1CustomTag)(Tag.GetField( i ))) );
+				FExtensions.LoadFromTag( ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField( i ))) );
 			}
 			else
 			{
@@ -340,7 +340,7 @@ namespace SBCRL
 					if ( CertTag.Count == 3 )
 					{
 						// If several entries match, Item ends up as the last one.
-						result = Item1.Extensions.LoadFromTag( ((SBASN1Tree.TElASN1CustomTag)(CertTag.GetField( 2 ))) );
+						result = Item1.Extensions.LoadFromTag( ((SBASN1Tree.TElASN1ConstrainedTag)(CertTag.GetField( 2 ))) );
 					}
 					Item1.SerialNumber = SN;
 					Item1.RevocationDate = RevDate;
@@ -555,7 +555,7 @@ namespace SBCRL
 					return result;
 				}
 				Item = null;
-				result = ParseCertList( ((SBASN1Tree.TElASN1CustomTag)(Child.GetField( 0 ))), false, null, ref Item );
+				result = ParseCertList( ((SBASN1Tree.TElASN1ConstrainedTag)(Child.GetField( 0 ))), false, null, ref Item );
 				if ( result != 0 )
 				{
 					return result;
@@ -573,7 +573,7 @@ namespace SBCRL
 				}
 				try
 				{
-					AI = TElAlgorithmIdentifier.CreateFromTag(((SBASN1Tree.TElASN1CustomTag)(Child.GetField( 1 ))));
+					AI = TElAlgorithmIdentifier.CreateFromTag(((SBASN1Tree.TElASN1ConstrainedTag)(Child.GetField( 1 ))));
 
 				}
 				catch (Exception E4)

@@ -367,7 +367,7 @@ namespace SBMessages {
                     return Result;
                 if (Tag.Count != 1 || !(Tag.GetField(0).IsConstrained))
                     return Result;
-                Tag1 = ((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(0)));
+                Tag1 = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0)));
                 if (Tag1.Count != 2 || !(Tag1.GetField(0).CheckType(SB_ASN1_OCTETSTRING,false)) ||
                     !(Tag1.GetField(1).CheckType(SB_ASN1_OBJECT,false)))
                     return Result;
@@ -415,7 +415,7 @@ namespace SBMessages {
                 {
                     if (Tag.Count != 1 || !(Tag.GetField(0).IsConstrained))
                         return Result;
-                    Tag1 = ((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(0)));
+                    Tag1 = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0)));
                     if (Tag1.Count != 2 || !(Tag1.GetField(0).CheckType(SB_ASN1_OCTETSTRING, false)) ||
                         !(Tag1.GetField(1).CheckType(SB_ASN1_INTEGER, false)))
                         return Result;

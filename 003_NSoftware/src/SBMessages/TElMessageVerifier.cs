@@ -645,7 +645,7 @@ namespace SBMessages
                         {
                             if (t.LoadFromBuffer(val) && t.Count == 1 && t.GetField(0).CheckType(ASN1_SEQUENCE, true))
                             {
-                                Tag2 = t.GetField(0);
+                                Tag2 = (SBASN1Tree.TElASN1ConstrainedTag)t.GetField(0);
                                 if (Tag2.Count == 2 && Tag2.GetField(0).CheckType(ASN1_SEQUENCE, true) && Tag2.GetField(1).CheckType(ASN1_SEQUENCE, true))
                                 {
                                     saveLength = 0;
@@ -679,7 +679,7 @@ namespace SBMessages
                             // and an OCTET STRING holding the hash.
                             if (t.LoadFromBuffer(imprint) && t.Count == 1 && t.GetField(0).CheckType(ASN1_SEQUENCE, true))
                             {
-                                Tag2 = t.GetField(0);
+                                Tag2 = (SBASN1Tree.TElASN1ConstrainedTag)t.GetField(0);
                                 if (Tag2.Count == 2 && Tag2.GetField(0).CheckType(ASN1_SEQUENCE, true) &&
                                     Tag2.GetField(1).CheckType(ASN1_OCTETSTRING, false))
                                 {
@@ -701,7 +701,7 @@ namespace SBMessages
                                             FreeObject(ref hash);
                                         }
 
-                                        TElASN1SimpleTag imprintTag = Tag2.GetField(1);
+                                        TElASN1SimpleTag imprintTag = (SBASN1Tree.TElASN1SimpleTag)Tag2.GetField(1);
                                         content = imprintTag.Content;
                                         if (((content == null ? 0 : content.Length) == (hsh == null ? 0 : hsh.Length)) && SBUtils.__Global.CompareContent(content, hsh))
                                             code = NO_ERROR;

@@ -395,7 +395,7 @@ namespace SBX509
 						{
 							FtbsCertificate.FSubjectPublicKeyInfo.FAlgorithm = 
 								SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag(
-								((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(0))));
+								((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0))));
 						}
 						catch (SBAlgorithmIdentifier.EElAlgorithmIdentifierError algError)
 						{
@@ -575,7 +575,7 @@ namespace SBX509
 			try
 			{
 				FtbsCertificate.FSignatureIdentifier = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag(
-					((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(i))));
+					((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(i))));
 			}
 			catch (SBAlgorithmIdentifier.EElAlgorithmIdentifierError ex)
 			{
@@ -597,7 +597,7 @@ namespace SBX509
 					20493, "Invalid certificate data");
 			}
 
-			ParseRDN(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(i))), FIssuerRDN);
+			ParseRDN(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(i))), FIssuerRDN);
 			int last = FIssuerRDN.Count - 1;
 			int j;
 
@@ -657,7 +657,7 @@ namespace SBX509
 					20493, "Invalid certificate data");
 			}
 
-			ParseRDN(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(i))), FSubjectRDN);
+			ParseRDN(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(i))), FSubjectRDN);
 			last = FSubjectRDN.Count - 1;
 			j = 0;
 
@@ -686,7 +686,7 @@ namespace SBX509
 					20493, "Invalid certificate data");
 			}
 
-			ParseSubjectPublicKeyInfo(((SBASN1Tree.TElASN1CustomTag)(Tag.GetField(i))));
+			ParseSubjectPublicKeyInfo(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(i))));
 			i = i + 1;
 
 			// Fields after the public key are allowed only from version 2 onward, and the block at
