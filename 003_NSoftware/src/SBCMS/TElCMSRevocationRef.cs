@@ -184,10 +184,10 @@ public class TElCMSRevocationRef : TSBDisposableBase
         // CRL IDs are written when the mode asks for them or when there are no OCSP IDs. With
         // slbDSSAndOCSPs, 2 CRL IDs and 0 OCSP IDs, the CRLs are still written, so that mode never
         // yields an empty result when only CRLs exist.
-        B = (WriteMode == TSBCMSRevocationRefsWriteMode.slbAll) || (WriteMode == TSBCMSRevocationRefsWriteMode.slbDSSAndCRLs) || ((this.OCSPIDCount == 0));
+        B = (WriteMode == TSBCMSRevocationRefsWriteMode.rrwmWriteAll) || (WriteMode == TSBCMSRevocationRefsWriteMode.rrwmWriteCRLIfPresent) || ((this.OCSPIDCount == 0));
         // OCSP IDs are written under the mirror rule: the mode asks for them, or there are no CRL
         // IDs.
-        D = (WriteMode == TSBCMSRevocationRefsWriteMode.slbAll) || (WriteMode == TSBCMSRevocationRefsWriteMode.slbDSSAndOCSPs) || ((this.CRLIDCount == 0));
+        D = (WriteMode == TSBCMSRevocationRefsWriteMode.rrwmWriteAll) || (WriteMode == TSBCMSRevocationRefsWriteMode.rrwmWriteOCSPIfPresent) || ((this.CRLIDCount == 0));
 
         // With AddASN1ExplicitTagsForEmptyRecords the [0] wrapper is always emitted. If the mode
         // excludes CRLs, it is emitted with an empty inner SEQUENCE.
@@ -229,9 +229,9 @@ public class TElCMSRevocationRef : TSBDisposableBase
             }
         }
 
-        // The other reference is written only in slbAll mode and only when a type is set. A null
+        // The other reference is written only in rrwmWriteAll mode and only when a type is set. A null
         // or empty type omits [2] even if references are stored.
-        if ((WriteMode == TSBCMSRevocationRefsWriteMode.slbAll) && ((FOtherRevType != null ? FOtherRevType.Length : 0) > 0))
+        if ((WriteMode == TSBCMSRevocationRefsWriteMode.rrwmWriteAll) && ((FOtherRevType != null ? FOtherRevType.Length : 0) > 0))
         {
             SubTag = Tag.GetField(Tag.AddField(true)) as TElASN1ConstrainedTag;
             SubTag.TagId = SB_ASN1_A2;

@@ -763,7 +763,7 @@ namespace SBCMS
 			{
 				InitiateAsyncSignPKCS1(Cert, Chain, Pars, SBUtils.__Global.EmptyArray(), ref State);
 			}
-			else if (Pars.AsyncSignMethod == TSBDCAsyncSignMethod.asmPKCS7Digest)
+			else if (Pars.AsyncSignMethod == TSBDCAsyncSignMethod.asmPKCS7)
 			{
 				InitiateAsyncSignPKCS7(Pars, SBUtils.__Global.EmptyArray(), ref State);
 			}
@@ -784,7 +784,7 @@ namespace SBCMS
 			{
 				InitiateAsyncSignPKCS1(null, null, null, SBUtils.__Global.EmptyArray(), ref State);
 			}
-			else if (AsyncSignMethod == TSBDCAsyncSignMethod.asmPKCS7Digest)
+			else if (AsyncSignMethod == TSBDCAsyncSignMethod.asmPKCS7)
 			{
 				InitiateAsyncSignPKCS7(null, SBUtils.__Global.EmptyArray(), ref State);
 			}
@@ -817,7 +817,7 @@ namespace SBCMS
 			{
 				InitiateAsyncSignPKCS1(Cert, Chain, Pars, AdditionalData, ref State);
 			}
-			else if (AsyncSignMethod == TSBDCAsyncSignMethod.asmPKCS7Digest)
+			else if (AsyncSignMethod == TSBDCAsyncSignMethod.asmPKCS7)
 			{
 				InitiateAsyncSignPKCS7(Pars, AdditionalData, ref State);
 			}

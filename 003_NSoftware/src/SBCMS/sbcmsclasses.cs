@@ -216,7 +216,7 @@ namespace SBCMS
 
                 // A CRL without the CRL number extension gets -1, which SaveToTag treats as
                 // "absent" and leaves out of the encoding. A value of 0 is still written.
-                if ((CRL.Extensions.Included & SBCRLExt.TSBCRLExtType.etCRLNumber) == SBCRLExt.TSBCRLExtType.etCRLNumber)
+                if ((CRL.Extensions.Included & SBCRL.__Global.crlCRLNumber) == SBCRL.__Global.crlCRLNumber)
                 {
                     FCRLIdentifier.FNumber = CRL.Extensions.CRLNumber.Number;
                 }
@@ -274,7 +274,7 @@ namespace SBCMS
                     // identifiers built with any algorithm can be checked.
                     Result = (CompareContent(Hash, FCRLHash.FHashValue))
                     && ((FCRLIdentifier.FTime == CRL.ThisUpdate) || (FCRLIdentifier.FTime == DateTimeFromOADate(0)))
-                    && (((CRL.Extensions.Included & SBCRLExt.TSBCRLExtType.etCRLNumber) != 0) ? (FCRLIdentifier.FNumber == CRL.Extensions.CRLNumber.Number) || (FCRLIdentifier.FNumber == 0) : true);
+                    && (((CRL.Extensions.Included & SBCRL.__Global.crlCRLNumber) != 0) ? (FCRLIdentifier.FNumber == CRL.Extensions.CRLNumber.Number) || (FCRLIdentifier.FNumber == 0) : true);
 
 
                 }

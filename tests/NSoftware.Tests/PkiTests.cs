@@ -1,0 +1,164 @@
+// Compiled once chunk C's certificate, PKCS#10/#12 and extension units are in the 003 build:
+// define NSOFTWARE_PKI in NSoftware.Tests.csproj (see NOTES-sbc.md).
+#if NSOFTWARE_PKI
+using System;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using Xunit;
+
+namespace NSoftware.Tests
+{
+    /// <summary>
+    /// Certificates, PKCS#12 and extensions as the 005 certificate jobs use them, on data made by
+    /// System.Security.Cryptography. Certificate and PKCS#12 parsing are not licence-gated;
+    /// certificate request parsing is, and ends in the library's licence error.
+    /// </summary>
+    public class PkiTests
+    {
+        private static X509Certificate2 MakeCertificate(out RSA Key)
+        {
+            Key = RSA.Create(2048);
+            var req = new CertificateRequest("CN=Device One, O=Example Org, C=DE", Key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            var san = new SubjectAlternativeNameBuilder();
+            san.AddEmailAddress("user@example.org");
+            san.AddDnsName("device.example.org");
+            req.CertificateExtensions.Add(san.Build());
+            req.CertificateExtensions.Add(new X509KeyUsageExtension(X509KeyUsageFlags.DigitalSignature | X509KeyUsageFlags.KeyEncipherment, true));
+            req.CertificateExtensions.Add(new X509EnhancedKeyUsageExtension(new OidCollection { new Oid("1.3.6.1.5.5.7.3.2") }, false));
+            req.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, true, 2, true));
+            return req.CreateSelfSigned(new DateTimeOffset(2024, 1, 1, 0, 0, 0, TimeSpan.Zero), new DateTimeOffset(2034, 1, 1, 0, 0, 0, TimeSpan.Zero));
+        }
+
+        [Fact]
+        public void CertificateFromDerReadsSubjectValidityAndExtensions()
+        {
+            RSA key;
+            using var made = MakeCertificate(out key);
+            var cert = new SBX509.TElX509Certificate();
+            cert.LoadFromBuffer(made.RawData);
+
+            Assert.Equal(made.RawData.Length, cert.CertificateSize);
+            Assert.Equal(new DateTime(2024, 1, 1), cert.ValidFrom);
+            Assert.Equal(new DateTime(2034, 1, 1), cert.ValidTo);
+            Assert.Equal(made.SerialNumber.TrimStart('0'), Convert.ToHexString(cert.SerialNumber).TrimStart('0'));
+            Assert.Equal("Device One", cert.SubjectRDN.GetFirstStringValueByOID(SBConstants.__Global.SB_CERT_OID_COMMON_NAME));
+            Assert.Equal("Example Org", cert.SubjectRDN.GetFirstStringValueByOID(SBConstants.__Global.SB_CERT_OID_ORGANIZATION));
+            var ext = cert.Extensions;
+            Assert.Equal(4 | 64 | 256 | 2048, ext.Included & (4 | 64 | 256 | 2048));
+            Assert.True(ext.KeyUsage.DigitalSignature);
+            Assert.True(ext.KeyUsage.KeyEncipherment);
+            Assert.False(ext.KeyUsage.NonRepudiation);
+            Assert.True(ext.KeyUsage.Critical);
+            Assert.True(ext.ExtendedKeyUsage.ClientAuthentication);
+            Assert.False(ext.ExtendedKeyUsage.ServerAuthentication);
+            Assert.True(ext.BasicConstraints.CA);
+            Assert.Equal(2, ext.BasicConstraints.PathLenConstraint);
+            Assert.True(ext.SubjectAlternativeName.Content.ContainsEmailAddress("USER@example.org"));
+            int dns = ext.SubjectAlternativeName.Content.FindNameByType(SBX509Ext.TSBGeneralName.gnDNSName, 0);
+            Assert.Equal("device.example.org", ext.SubjectAlternativeName.Content[dns].DNSName);
+        }
+
+        [Fact]
+        public void NonCertificateDataIsRefused()
+        {
+            var cert = new SBX509.TElX509Certificate();
+            Assert.ThrowsAny<Exception>(() => cert.LoadFromBuffer(new byte[] { 0x30, 0x03, 0x02, 0x01, 0x01 }));
+        }
+
+        [Fact]
+        public void Pkcs12FromDotNetYieldsCertificateWithItsPrivateKey()
+        {
+            RSA key;
+            using var made = MakeCertificate(out key);
+            byte[] pfx = made.Export(X509ContentType.Pkcs12, "pa55word");
+
+            var msg = new SBPKCS12.TElPKCS12Message();
+            msg.Password = "pa55word";
+            Assert.Equal(0, msg.LoadFromBuffer(pfx));
+            Assert.Equal(1, msg.Certificates.Count);
+            Assert.True(msg.Certificates[0].PrivateKeyExists);
+            Assert.Equal(made.RawData, SBUtils.__Global.CloneArray(msg.Certificates[0].CertificateBinary, 0, msg.Certificates[0].CertificateSize));
+
+            var wrong = new SBPKCS12.TElPKCS12Message();
+            wrong.Password = "not it";
+            Assert.Equal(SBPKCS12.__Global.SB_PKCS12_ERROR_INVALID_PASSWORD, wrong.LoadFromBuffer(pfx));
+        }
+
+        [Fact]
+        public void CertificateWithKeySavedAsPfxLoadsInDotNet()
+        {
+            RSA key;
+            using var made = MakeCertificate(out key);
+            var msg = new SBPKCS12.TElPKCS12Message();
+            msg.Password = "";
+            Assert.Equal(0, msg.LoadFromBuffer(made.Export(X509ContentType.Pkcs12, "")));
+            var cert = msg.Certificates[0];
+
+            int size = 0;
+            byte[] output = new byte[0];
+            cert.SaveToBufferPFX(ref output, 0, ref size, "secret");
+            output = new byte[size];
+            Assert.Equal(0, cert.SaveToBufferPFX(ref output, 0, ref size, "secret"));
+
+            using var back = new X509Certificate2(output, "secret", X509KeyStorageFlags.Exportable);
+            Assert.True(back.HasPrivateKey);
+            Assert.Equal(made.Thumbprint, back.Thumbprint);
+            byte[] sig = back.GetRSAPrivateKey().SignData(new byte[] { 1, 2, 3 }, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            Assert.True(key.VerifyData(new byte[] { 1, 2, 3 }, sig, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+        }
+
+        [Fact]
+        public void RequestExtensionsWrittenAsDotNetReadsThem()
+        {
+            var exts = new SBX509Ext.TElCertificateExtensions();
+            exts.ExtendedKeyUsage.EmailProtection = true;
+            exts.KeyUsage.DigitalSignature = true;
+            exts.KeyUsage.NonRepudiation = true;
+            exts.Included = 2116;
+            int i = exts.SubjectAlternativeName.Content.Add();
+            var name = exts.SubjectAlternativeName.Content.get_Names(i);
+            name.NameType = SBX509Ext.TSBGeneralName.gnRFC822Name;
+            name.RFC822Name = "user@example.org";
+
+            var writer = new SBX509Ext.TElExtensionWriter(exts, false);
+            byte[] der = writer.WriteExtensions();
+
+            var seq = new System.Formats.Asn1.AsnReader(der, System.Formats.Asn1.AsnEncodingRules.DER).ReadSequence();
+            var found = new System.Collections.Generic.Dictionary<string, byte[]>();
+            while (seq.HasData)
+            {
+                var e = seq.ReadSequence();
+                string oid = e.ReadObjectIdentifier();
+                if (e.PeekTag().HasSameClassAndValue(System.Formats.Asn1.Asn1Tag.Boolean))
+                    e.ReadBoolean();
+                found[oid] = e.ReadOctetString();
+            }
+            Assert.Equal(3, found.Count);
+            var ku = new X509KeyUsageExtension(new AsnEncodedData("2.5.29.15", found["2.5.29.15"]), false);
+            Assert.Equal(X509KeyUsageFlags.DigitalSignature | X509KeyUsageFlags.NonRepudiation, ku.KeyUsages);
+            var eku = new X509EnhancedKeyUsageExtension(new AsnEncodedData("2.5.29.37", found["2.5.29.37"]), false);
+            Assert.Equal("1.3.6.1.5.5.7.3.4", eku.EnhancedKeyUsages[0].Value);
+            var sanReader = new System.Formats.Asn1.AsnReader(found["2.5.29.17"], System.Formats.Asn1.AsnEncodingRules.DER).ReadSequence();
+            Assert.Equal("user@example.org", sanReader.ReadCharacterString(System.Formats.Asn1.UniversalTagNumber.IA5String, new System.Formats.Asn1.Asn1Tag(System.Formats.Asn1.TagClass.ContextSpecific, 1)));
+
+            // And read back through the library's own reader.
+            var back = new SBX509Ext.TElCertificateExtensions();
+            var reader = new SBX509Ext.TElExtensionReader(back, true);
+            foreach (var kv in found)
+                reader.ParseExtension(SBStrUtils.__Global.StrToOID(kv.Key), false, kv.Value);
+            Assert.Equal(2116, back.Included);
+            Assert.True(back.ExtendedKeyUsage.EmailProtection);
+            Assert.True(back.SubjectAlternativeName.Content.ContainsEmailAddress("user@example.org"));
+        }
+
+        [Fact]
+        public void CertificateRequestParsingStopsAtTheLicenceCheck()
+        {
+            using var rsa = RSA.Create(2048);
+            byte[] csr = new CertificateRequest("CN=x", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1).CreateSigningRequest();
+            var req = new SBPKCS10.TElCertificateRequest();
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => req.LoadFromBuffer(csr));
+        }
+    }
+}
+#endif
