@@ -7,6 +7,7 @@ namespace SBCRL
     [SBTypes.PopulateAsyncMethods(true)]
     public class TElCertificateRevocationList : TElAbstractCRL
     {
+        protected internal bool fxg;
         protected internal SBLists.ArrayList FItems;
         protected internal int FAsyncLoadResult;
         protected internal byte[] FAsyncExtOID;
@@ -284,14 +285,14 @@ namespace SBCRL
             if (FThisUpdate.Year < 2050)
             {
                 simpleTag.TagId = 23;
-                content = SBUtils.__Global.DateTimeToUTCTime(FThisUpdate, false);
+                content = SBUtils.__Global.BytesOfString(SBUtils.__Global.DateTimeToUTCTime(FThisUpdate, false));
                 simpleTag.Content = content;
                 SBUtils.__Global.ReleaseArray(ref content);
             }
             else
             {
                 simpleTag.TagId = 24;
-                content = SBUtils.__Global.DateTimeToGeneralizedTime(FThisUpdate);
+                content = SBUtils.__Global.BytesOfString(SBUtils.__Global.DateTimeToGeneralizedTime(FThisUpdate));
                 simpleTag.Content = content;
                 SBUtils.__Global.ReleaseArray(ref content);
             }
@@ -303,14 +304,14 @@ namespace SBCRL
                 if (FNextUpdate.Year < 2050)
                 {
                     simpleTag.TagId = 23;
-                    content = SBUtils.__Global.DateTimeToUTCTime(FNextUpdate, false);
+                    content = SBUtils.__Global.BytesOfString(SBUtils.__Global.DateTimeToUTCTime(FNextUpdate, false));
                     simpleTag.Content = content;
                     SBUtils.__Global.ReleaseArray(ref content);
                 }
                 else
                 {
                     simpleTag.TagId = 24;
-                    content = SBUtils.__Global.DateTimeToGeneralizedTime(FNextUpdate);
+                    content = SBUtils.__Global.BytesOfString(SBUtils.__Global.DateTimeToGeneralizedTime(FNextUpdate));
                     simpleTag.Content = content;
                     SBUtils.__Global.ReleaseArray(ref content);
                 }
@@ -356,14 +357,14 @@ namespace SBCRL
                 if (revocationDate.Year < 2050)
                 {
                     simpleTag.TagId = 23;
-                    content = SBUtils.__Global.DateTimeToUTCTime(item.RevocationDate, false);
+                    content = SBUtils.__Global.BytesOfString(SBUtils.__Global.DateTimeToUTCTime(item.RevocationDate, false));
                     simpleTag.Content = content;
                     SBUtils.__Global.ReleaseArray(ref content);
                 }
                 else
                 {
                     simpleTag.TagId = 24;
-                    content = SBUtils.__Global.DateTimeToGeneralizedTime(item.RevocationDate);
+                    content = SBUtils.__Global.BytesOfString(SBUtils.__Global.DateTimeToGeneralizedTime(item.RevocationDate));
                     simpleTag.Content = content;
                     SBUtils.__Global.ReleaseArray(ref content);
                 }

@@ -48,7 +48,7 @@ namespace SBCertValidator
 					CrossCertificationValidationStrategy) + " strategy will be applied to construct the final validation" +
 					" result if conflicting intermediary results are encountered");
 
-				if (CrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsNone)
+				if (CrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsNoCrossCertification)
 					GetDefaultLogger().AddLogEntry("As cross certification validation strategy is set to 'no cross certification'," +
 						" only the first CA validation result will be considered, and the rest will be discarded");
 			}
@@ -58,7 +58,7 @@ namespace SBCertValidator
 			// With the 'none' strategy the first result is taken as-is, including its Trusted and
 			// DoContinue flags, and the list is left untouched. Later entries still stay in the
 			// list, unlike the filtering done by the other strategies.
-			if ((ValidationResults.Count >= 1) && (CrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsNone))
+			if ((ValidationResults.Count >= 1) && (CrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsNoCrossCertification))
 			{
 				Validity = ValidationResults[0].Validity;
 				Reason = ValidationResults[0].Reason;

@@ -268,8 +268,8 @@ namespace SBCertValidator
         // included.
         if ((!DSUCheck &&
               (Certificate.Extensions.Included & 2048) == 2048 &&
-              (HostRole == SBTypes.TSBHostRole.berServer || HostRole == SBTypes.TSBHostRole.berBoth) && Certificate.Extensions.ExtendedKeyUsage.ServerAuthentication) ||
-            ((HostRole == SBTypes.TSBHostRole.berClient || HostRole == SBTypes.TSBHostRole.berBoth) &&
+              (HostRole == SBTypes.TSBHostRole.hrServer || HostRole == SBTypes.TSBHostRole.hrBoth) && Certificate.Extensions.ExtendedKeyUsage.ServerAuthentication) ||
+            ((HostRole == SBTypes.TSBHostRole.hrClient || HostRole == SBTypes.TSBHostRole.hrBoth) &&
               Certificate.Extensions.ExtendedKeyUsage.ClientAuthentication))
         {
           DSUCheck = true;

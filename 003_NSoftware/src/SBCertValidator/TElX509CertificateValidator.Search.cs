@@ -42,6 +42,48 @@ namespace SBCertValidator
 	public partial class TElX509CertificateValidator
 	{
 		/// <summary>
+		/// Copies the certificates of the system store Name (current user and local machine) into
+		/// Storage.
+		/// </summary>
+		protected internal void gcc(TElMemoryCertStorage Storage, System.Security.Cryptography.X509Certificates.StoreName Name)
+		{
+			foreach (System.Security.Cryptography.X509Certificates.StoreLocation Location in new[] {
+				System.Security.Cryptography.X509Certificates.StoreLocation.CurrentUser,
+				System.Security.Cryptography.X509Certificates.StoreLocation.LocalMachine })
+			{
+				try
+				{
+					using (System.Security.Cryptography.X509Certificates.X509Store Store = new System.Security.Cryptography.X509Certificates.X509Store(Name, Location))
+					{
+						Store.Open(System.Security.Cryptography.X509Certificates.OpenFlags.ReadOnly | System.Security.Cryptography.X509Certificates.OpenFlags.OpenExistingOnly);
+						foreach (System.Security.Cryptography.X509Certificates.X509Certificate2 C in Store.Certificates)
+						{
+							TElX509Certificate Cert = new TElX509Certificate((SBBaseClasses.TSBComponentBase)null);
+							try
+							{
+								Cert.LoadFromBuffer(C.RawData);
+								Storage.Add(Cert, false);
+							}
+							catch (System.Exception E)
+							{
+								if (SBBaseClasses.__Global.DefaultExceptionHandler(E, ""))
+									throw;
+							}
+							finally
+							{
+								Cert.Free();
+							}
+						}
+					}
+				}
+				catch (System.Security.Cryptography.CryptographicException)
+				{
+					// A store that does not exist for this location holds nothing to copy.
+				}
+			}
+		}
+
+		/// <summary>
 		/// Adds the certificates of Storage that match the context's lookup to its result list,
 		/// marked Trusted or not; a certificate already listed is not added again.
 		/// </summary>
