@@ -33,7 +33,7 @@ namespace SBCMS
 				}
 				// Signers are named either by issuer and serial number or by subject key
 				// identifier; the search criteria follow whichever form the signer uses.
-				if (FPKCS7Signer.Issuer.IssuerType == TSBPKCS7IssuerType.itIssuerAndSN)
+				if (FPKCS7Signer.Issuer.IssuerType == SBPKCS7Utils.TSBPKCS7IssuerType.itIssuerAndSerialNumber)
 				{
 					Lookup.IssuerRDN.Assign(FPKCS7Signer.Issuer.Issuer);
 					Lookup.SerialNumber = FPKCS7Signer.Issuer.SerialNumber;
@@ -183,7 +183,7 @@ namespace SBCMS
 					Self[I].BeforeSave();
 					Idx = FMessage.SignedData.AddSigner();
 					FMessage.SignedData[Idx].Assign(Self[I].FPKCS7Signer);
-					if (FMessage.SignedData[Idx].Issuer.IssuerType != TSBPKCS7IssuerType.itIssuerAndSN)
+					if (FMessage.SignedData[Idx].Issuer.IssuerType != SBPKCS7Utils.TSBPKCS7IssuerType.itIssuerAndSerialNumber)
 					{
 						HasRef = true;
 					}

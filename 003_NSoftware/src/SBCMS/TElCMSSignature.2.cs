@@ -389,9 +389,9 @@ namespace SBCMS
             {
                 Value = FSigningCertificate.GetValue();
                 // Any other certificate reference type is computed but never added.
-                if (FSigningCertificate.SigningCertificateType == TSBSigningCertificateType.sctSigningCertificate)
+                if (FSigningCertificate.SigningCertificateType == TSBCMSSigningCertificateType.sctESSSigningCertificate)
                     AddSignedAttribute(ref Ctx, SBConstants.__Global.SB_OID_SIGNING_CERTIFICATE, Value);
-                else if (FSigningCertificate.SigningCertificateType == TSBSigningCertificateType.sctSigningCertificateV2)
+                else if (FSigningCertificate.SigningCertificateType == TSBCMSSigningCertificateType.sctESSSigningCertificateV2)
                     AddSignedAttribute(ref Ctx, SBConstants.__Global.SB_OID_SIGNING_CERTIFICATEV2, Value);
             }
             if (FContentHints.Included)

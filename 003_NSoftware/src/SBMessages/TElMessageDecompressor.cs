@@ -150,7 +150,7 @@ namespace SBMessages
 						Result = 8198;
 					return Result;
 				}
-				if (msg.ContentType != TSBPKCS7MessageType.mctCompressedData)
+				if (msg.ContentType != TSBPKCS7ContentType.ctCompressedData)
 				{
 					Result = 8222;
 
@@ -217,7 +217,7 @@ namespace SBMessages
 					Result = err;
 					return Result;
 				}
-				if (msg.ContentType != TSBPKCS7MessageType.mctCompressedData)
+				if (msg.ContentType != TSBPKCS7ContentType.ctCompressedData)
 				{
 					err = 8222;
 
