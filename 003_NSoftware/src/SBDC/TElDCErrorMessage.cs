@@ -28,7 +28,7 @@ namespace SBDC
 		{
 			TElDCErrorMessage _;
 			_ = this;
-			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlDisabled)
+			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
 			{
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, _.InternalObjectID, "Base", "SBDC", "TElDCErrorMessage", "CustomSaveToNode", "Code: " + SBStrUtils.__Global.IntToStr(FCode));
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, _.InternalObjectID, "Base", "SBDC", "TElDCErrorMessage", "CustomSaveToNode", "ErrorMessage: " + FErrorMessage);
@@ -41,7 +41,7 @@ namespace SBDC
 		{
 			TElDCErrorMessage _;
 			_ = this;
-			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlDisabled)
+			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
 			{
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, _.InternalObjectID, "Base", "SBDC", "TElDCErrorMessage", "CustomLoadFromNode", "Code: " + SBStrUtils.__Global.IntToStr(Node.ReadInteger("Code", 0, false)));
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, _.InternalObjectID, "Base", "SBDC", "TElDCErrorMessage", "CustomLoadFromNode", "ErrorMessage: " + Node.ReadString("ErrorMessage", "", false));

@@ -42,7 +42,7 @@ namespace SBDC
 		{
 			TElDCOperationRequestMessage _;
 			_ = this;
-			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlDisabled)
+			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
 			{
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, _.InternalObjectID, "Base", "SBDC", "TElDCOperationRequestMessage", "CustomSaveToNode", "Operation: " + __Global.OperationTypeToStr(FOperation));
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, _.InternalObjectID, "Base", "SBDC", "TElDCOperationRequestMessage", "CustomSaveToNode", "OperationID: " + FOperationID);
@@ -77,7 +77,7 @@ namespace SBDC
 		{
 			TElDCOperationRequestMessage _;
 			_ = this;
-			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlDisabled)
+			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
 			{
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, _.InternalObjectID, "Base", "SBDC", "TElDCOperationRequestMessage", "CustomLoadFromNode", "Operation: " + Node.ReadString("Operation", "Unknown", false));
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, _.InternalObjectID, "Base", "SBDC", "TElDCOperationRequestMessage", "CustomLoadFromNode", "OperationID: " + Node.ReadString("OperationID", "", false));

@@ -35,7 +35,7 @@ namespace SBDC
 		{
 			TElDCOperationResponseMessage _;
 			_ = this;
-			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlDisabled)
+			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
 			{
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, _.InternalObjectID, "Base", "SBDC", "TElDCOperationResponseMessage", "CustomSaveToNode", "Operation: " + __Global.OperationTypeToStr(FOperation));
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, _.InternalObjectID, "Base", "SBDC", "TElDCOperationResponseMessage", "CustomSaveToNode", "OperationResult: " + SBUtils.__Global.BinaryToString(FOperationResult));
@@ -51,7 +51,7 @@ namespace SBDC
 		{
 			TElDCOperationResponseMessage _;
 			_ = this;
-			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlDisabled)
+			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
 			{
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, _.InternalObjectID, "Base", "SBDC", "TElDCOperationResponseMessage", "CustomLoadFromNode", "Operation: " + Node.ReadString("Operation", "Unknown", false));
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, _.InternalObjectID, "Base", "SBDC", "TElDCOperationResponseMessage", "CustomLoadFromNode", "OperationResult: " + Node.ReadString("OperationResult", "", false));

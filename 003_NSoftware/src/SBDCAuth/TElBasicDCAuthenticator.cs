@@ -96,7 +96,7 @@ namespace SBDCAuth
 				}
 				catch (EElDCProcessingError E)
 				{
-					if ((SBDumper.__Global.Dumper != null) && (SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlDisabled))
+					if ((SBDumper.__Global.Dumper != null) && (SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone))
 						SBDumper.__Global.Dumper.WriteException(TSBDumperDetailLevel.ddlDebug, InternalObjectID,
 							"DC", "SBDCAuth", "TElBasicDCAuthenticator", "ProcessState", E);
 					return Result;

@@ -107,7 +107,7 @@ namespace SBDCCMS
         {
             // Inputs are logged at debug level only when a dumper exists and is enabled. A null
             // Signature or Hash is logged as zero bytes.
-            if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlDisabled)
+            if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone)
             {
                 SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCCMS",
                     "TElDCCMSSignOperationHandler", "ValidateSignature", "Signature:");
