@@ -393,7 +393,7 @@ namespace SBArcZip
 			if (Header.Extensions.SignatureCount > 0)
 			{
 				int I;
-				SBZipEntities.TElZipSignatureExtension Ext;
+				SBZipEntities.TElZipEntitySignatureExtension Ext;
 				TElZipStrongEncryptionSignatureInfo Info;
 				((TElZipArchiveDirectoryEntry) _this).ClearSignatures();
 				int stop = Header.Extensions.SignatureCount - 1;

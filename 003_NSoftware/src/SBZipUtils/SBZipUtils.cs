@@ -334,6 +334,24 @@ namespace SBZipUtils
 		}
 
 		/// <summary>
+		/// Little-endian reads matching the writes above: 34 12 gives 0x1234.
+		/// </summary>
+		public static ushort BufferToUINT16(byte[] Buffer, int Index)
+		{
+			return (ushort)(Buffer[Index] | (Buffer[Index + 1] << 8));
+		}
+
+		public static uint BufferToUINT32(byte[] Buffer, int Index)
+		{
+			return (uint)Buffer[Index] | ((uint)Buffer[Index + 1] << 8) | ((uint)Buffer[Index + 2] << 16) | ((uint)Buffer[Index + 3] << 24);
+		}
+
+		public static ulong BufferToUINT64(byte[] Buffer, int Index)
+		{
+			return (ulong)BufferToUINT32(Buffer, Index) | ((ulong)BufferToUINT32(Buffer, Index + 4) << 32);
+		}
+
+		/// <summary>
 		/// Returns a new reversed copy and leaves the input unchanged. A null input gives an empty
 		/// array.
 		/// </summary>
