@@ -12,24 +12,7 @@ using SBTypes;
 namespace SBArcGZip
 {
 	
-	public enum TSBGZipFileSystem
-	{
-		fsFAT,
-		fsAmiga,
-		fsVMS,
-		fsUnix,
-		fmVMCMS,
-		fsAtariTOS,
-		fsHPFS,
-		fsMacintosh,
-		fdZSystem,
-		fsCPM,
-		fsTOPS20,
-		fsNTFS,
-		fsQDOS,
-		fsAcornRISCOS,
-		fsUnknown
-	}
+	// TSBGZipFileSystem is declared once, in SBASN1/SBASN1.3.cs.
 	
 	public class __Global
 	{

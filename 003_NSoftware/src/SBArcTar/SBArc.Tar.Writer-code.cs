@@ -185,7 +185,7 @@ namespace SBArcTar
         protected internal void InternalBeginCompression()
         {
 
-            if ((FCompressionMethod != TSBTarCompressionMethod.tcmNone) && ((CompressionLevel < 1) || (CompressionLevel > 9)))
+            if ((FCompressionMethod != TSBTarCompressMethod.cmNone) && ((CompressionLevel < 1) || (CompressionLevel > 9)))
             {
                 // The range 1 to 9 is checked only when a compression method is chosen; an
                 // uncompressed tar ignores the level.
@@ -285,7 +285,7 @@ namespace SBArcTar
         protected internal void InternalFinishCompression()
         {
 
-            if (FCompressionMethod == TSBTarCompressionMethod.tcmNone)
+            if (FCompressionMethod == TSBTarCompressMethod.cmNone)
             {
                 // Without compression the temporary tar is copied as it is to the output, starting
                 // at the offset recorded when the run began.
@@ -299,7 +299,7 @@ namespace SBArcTar
                 Stream Buf = new System.IO.MemoryStream();
                 try
                 {
-                    if (FCompressionMethod == TSBTarCompressionMethod.tcmGZip)
+                    if (FCompressionMethod == TSBTarCompressMethod.cmGZip)
                     {
                         CompressGZip(ref Buf);
                     }
@@ -832,7 +832,7 @@ namespace SBArcTar
                         {
                             // The file mask filters only files. Subdirectories are always entered
                             // so that matches deeper down are found.
-                            if (((FFileMask?.Length) ?? 0) > 0 && LE[I].FileType == TSBFileType.ftFile && !FSAdapter.NameMatchesMask(LE[I].Name, FFileMask))
+                            if (((FFileMask?.Length) ?? 0) > 0 && LE[I].FileType == TSBFileType.sftFile && !FSAdapter.NameMatchesMask(LE[I].Name, FFileMask))
                             {
                                 continue;
                             }

@@ -254,6 +254,14 @@ namespace SBTar {
 		}
 
 		/// <summary>
+		/// Reads a TAR octal number field: "0000644" gives 420; an empty field gives 0.
+		/// </summary>
+		internal static long Oct2Dec(string Oct)
+		{
+			return SBTarUtils.__Global.Oct2Dec(Oct);
+		}
+
+		/// <summary>
 		/// B must start at the USTAR part, not at the start of the block, because the offsets here
 		/// begin at 0: Magic 0, UName 8, GName 40, DevMajor 72, DevMinor 80. Copy lengths come from
 		/// the record's arrays, as in ByteToBaseHeader.
