@@ -17,6 +17,7 @@ namespace SBArcBase
         protected TElArchiveDirectoryEntry FDirectory;
         protected SBCustomFSAdapter.TSBFileShareMode FFileShareMode;
         protected bool FDisposed;
+        protected SBLists.TSBDisposableObjectList FProcessingUnits;
         public abstract void Open(string FileName, bool ReadOnly);
 
         public abstract void Open(Stream Stream);

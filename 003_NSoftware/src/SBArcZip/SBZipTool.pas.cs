@@ -88,6 +88,34 @@ namespace SBArcZip
 		 	}
 		 }
 		 
+		 /// <summary>
+		 /// Key derivation of the strong encryption scheme: the SHA-1 hash of Data is XORed into a
+		 /// 64-byte block of 0x36 and one of 0x5C, both blocks are hashed again, and the key is the
+		 /// first KeyBits / 8 bytes of the two hashes joined.
+		 /// </summary>
+		 protected byte[] DeriveKey(byte[] Data, int KeyBits)
+		 {
+		 	byte[] Hash = System.Security.Cryptography.SHA1.HashData(Data ?? new byte[0]);
+		 	byte[] Inner = new byte[64];
+		 	byte[] Outer = new byte[64];
+		 	for (int i = 0; i < 64; i++)
+		 	{
+		 		Inner[i] = 0x36;
+		 		Outer[i] = 0x5C;
+		 	}
+		 	for (int i = 0; i < Hash.Length; i++)
+		 	{
+		 		Inner[i] ^= Hash[i];
+		 		Outer[i] ^= Hash[i];
+		 	}
+		 	byte[] Joined = new byte[40];
+		 	System.Buffer.BlockCopy(System.Security.Cryptography.SHA1.HashData(Inner), 0, Joined, 0, 20);
+		 	System.Buffer.BlockCopy(System.Security.Cryptography.SHA1.HashData(Outer), 0, Joined, 20, 20);
+		 	byte[] Result = new byte[System.Math.Min(40, KeyBits / 8)];
+		 	System.Buffer.BlockCopy(Joined, 0, Result, 0, Result.Length);
+		 	return Result;
+		 }
+		 
 		 protected void DoPasswordNeeded(object Param, ref string Passphrase, ref bool Cancel)
 		 {
 		 	// A preset password takes priority over the event. Cancel is set to true both when it
@@ -256,6 +284,7 @@ namespace SBArcZip
 	  {
 	  	 internal uint FHashAlgorithm;
 		 internal byte[] FHash;
+		 internal SBLists.TSBDisposableObjectList FHashFunctions;
 		 
 		 internal void ClearHashFunctions()
 		 {
