@@ -16,6 +16,16 @@ namespace SBXMLDefs
 		public const short xcmCanon_v1_1 = 6;
 		public const short xcmCanonComment_v1_1 = 7;
 
+		/// <summary>
+		/// DOM node-type codes, as TElXMLDOMNode.NodeType returns them (SBXMLCore.__Global).
+		/// </summary>
+		public const int ELEMENT_NODE = 1;
+		public const int TEXT_NODE = 3;
+		public const int CDATA_SECTION_NODE = 4;
+		public const int ntText = 3;
+		public const int ntProcessingInstruction = 7;
+		public const int ntComment = 8;
+
 		public const short ttNormal = 0;
 		public const short ttBase64 = 1;
 

@@ -37,6 +37,17 @@ public class TElXPathNode : SBBaseClasses.TSBDisposableBase
   private const short tnLiteral = 18;
   private const short tnNumber = 19;
   private const short tnFunctionCall = 20;
+  // the same kinds under the names the expression nodes use
+  protected internal const short xntOrExpr = tnOrExpr;
+  protected internal const short xntAndExpr = tnAndExpr;
+  protected internal const short xntMultiplicativeExpr = tnMultiplicativeExpr;
+  protected internal const short xntUnaryExpr = tnUnaryExpr;
+  protected internal const short xntVariableReference = tnVariableReference;
+  protected internal const short xntLiteral = tnLiteral;
+  protected internal const short xntFunctionCall = tnFunctionCall;
+  // the quote characters that open and close XPath string literals
+  protected internal const char SQUOTE = '\'';
+  protected internal const char DQUOTE = '"';
 
   protected internal TElXPath m_XPath;
   protected internal short m_iNodeType;
