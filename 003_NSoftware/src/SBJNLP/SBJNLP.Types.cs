@@ -8,7 +8,9 @@ namespace SBJNLP
     public enum TSBJNLPSecurityValue
     {
         jsvSandbox          =   0,
-        jsvAllPermissions   =   1
+        jsvAllPermissions   =   1,
+        // other names the callers use
+        None = 2
     }
     
     public static class __Global

@@ -22,6 +22,17 @@ namespace SBOfficeCommon
         OpenXML = 2,
         OpenXPS = 3,
         OpenDocument = 4,
+        // other names the callers use
+        dfBinary = Binary,
+        dfMSOffice = Binary,
+        sbdfBinary = Binary,
+        dfOpenXML = OpenXML,
+        dfOOXML = OpenXML,
+        dfOpenXPS = OpenXPS,
+        dfXPS = OpenXPS,
+        dfOpenDocument = OpenDocument,
+        dfOpenOffice = OpenDocument,
+        odfOpenDocumentFormat = OpenDocument
     }
     /// <summary>
     /// Types of document in the binary format.
@@ -32,6 +43,13 @@ namespace SBOfficeCommon
         Document = 1,
         Spreadsheet = 2,
         Presentation = 3,
+        // other names the callers use
+        dtUnknown = Unknown,
+        dtWord = Document,
+        dtExcel = Spreadsheet,
+        dtPowerPoint = Presentation,
+        sbodtWord = Document,
+        sbodtExcel = Spreadsheet
     }
 
     /// <summary>
@@ -50,6 +68,8 @@ namespace SBOfficeCommon
         PresentationTemplate = 8,
         PresentationSlideshow = 9,
         PresentationAddIn = 10,
+        // other names the callers use
+        Workbook = Spreadsheet
     }
 
     /// <summary>

@@ -15,6 +15,9 @@ namespace SBOfficeSecurity
         InvalidPackageObjectReferenceDigest = 5,
         InvalidApplicationObjectReferenceDigest = 6,
         InvalidReferenceDigest = 7,
+        // other names the callers use
+        BadTimestamp = 8,
+        ValidButNotTrusted = 9
     }
     /// <summary>
     /// Result of checking one signed entry.
@@ -39,6 +42,9 @@ namespace SBOfficeSecurity
         InvalidSignature = 3,
         NoCertificate = 4,
         InvalidReferenceDigest = 5,
+        // other names the callers use
+        CRLError = 6,
+        NoCACert = 7
     }
     public enum TSBOpenOfficeEntryValidationStatus : int
     {
@@ -73,6 +79,8 @@ namespace SBOfficeSecurity
         InvalidPackageObjectReferenceDigest = 5,
         InvalidApplicationObjectReferenceDigest = 6,
         InvalidReferenceDigest = 7,
+        // other names the callers use
+        ValidButNotPackageObject = 8
     }
 
     /// <summary>

@@ -7,5 +7,8 @@ namespace SBOfficeXMLCore
     {
         Internal = 0,
         External = 1,
+        // other names the callers use
+        tmInternal = Internal,
+        tmExternal = External
     }
 }

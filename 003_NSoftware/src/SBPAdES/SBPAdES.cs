@@ -26,6 +26,9 @@ namespace SBPAdES
         psesSmart = 1,
         psesSmartAndTrialTimestamp = 2,
         psesPredefinedSize = 3,
+        // other names the callers use
+        psesExact = psesSmartAndTrialTimestamp,
+        psesPredefined = psesPredefinedSize
     }
 
     /// <summary>

@@ -27,6 +27,9 @@ namespace SBPDF
         pitMask = 2,
         pitMaskInverted = 3,
         pitCustom = 4,
+        // other names the callers use
+        pitBitmap = 5,
+        pitBitmask = 6
     }
     /// <summary>
     /// Handler maps a Unicode code point to a glyph name.

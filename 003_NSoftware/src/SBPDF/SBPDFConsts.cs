@@ -29,7 +29,9 @@ namespace SBPDF
     }
 
     public enum TSBPDFWidgetBackgroundPosition {pbpCenter, pbpCustom}
-    public enum TSBPDFWidgetBackgroundStyle {pbsDefault, pbsNoBackground, pbsCustom}
+    public enum TSBPDFWidgetBackgroundStyle {pbsDefault, pbsNoBackground, pbsCustom,
+	// other names the callers use
+	pbsPadlockBackgroundS1 = 3}
     /// <summary>
     /// ppaDefault is zero, so an unset anchor falls back to whatever default placement the caller
     /// applies.

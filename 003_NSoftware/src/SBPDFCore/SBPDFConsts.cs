@@ -6,7 +6,10 @@ namespace SBPDFCore
     /// </summary>
     public enum TPDFAssembleType { atAppendChanges, atReassemble }
 
-    public enum TPDFStringEncoding { seBinary, seHexadecimal, seOctal }
+    public enum TPDFStringEncoding { seBinary, seHexadecimal, seOctal,
+	// other names the callers use
+	seHex = seHexadecimal,
+	seBinaryOctets = seOctal }
 
     public enum TPDFXrefEntryType { etGeneric, etObjStream }
 

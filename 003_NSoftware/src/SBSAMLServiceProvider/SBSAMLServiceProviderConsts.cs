@@ -7,5 +7,9 @@ namespace SBSAMLServiceProvider
     /// <summary>
     /// Stages follow a service provider session, from spsStart to spsFinish.
     /// </summary>
-    public enum TSBSAMLSPStage { spsStart, spsAuthnRequestSent, spsResponseReceived, spsResourceSupplied, spsLogoutRequestSent, spsLogoutResponseReceived, spsLogoutRequestRecv, spsLogoutResponseSent, spsArtifactResolveRecv, spsArtifactResponseSent, spsFinish }
+    public enum TSBSAMLSPStage { spsStart, spsAuthnRequestSent, spsResponseReceived, spsResourceSupplied, spsLogoutRequestSent, spsLogoutResponseReceived, spsLogoutRequestRecv, spsLogoutResponseSent, spsArtifactResolveRecv, spsArtifactResponseSent, spsFinish,
+	// other names the callers use
+	spsInitial = spsStart,
+	spsAuthenticated = spsResponseReceived,
+	spsSessionEstablished = spsResourceSupplied }
 }

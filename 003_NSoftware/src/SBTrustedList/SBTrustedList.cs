@@ -18,6 +18,9 @@ namespace SBTrustedList
     Valid,
     InvalidSignature,
     NoCertificate,
-    InvalidReferenceDigest
+    InvalidReferenceDigest,
+    // other names the callers use
+    tsxsvsOK = Valid,
+    InvalidPublicKey = 5
   }
 }

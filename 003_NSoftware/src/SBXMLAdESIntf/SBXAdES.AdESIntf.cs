@@ -20,7 +20,10 @@ public enum TSBXAdESValidity : int
 {
 	xsvInvalid,
 	xsvIncomplete,
-	xsvValid
+	xsvValid,
+	// other names the callers use
+	xvValid = xsvValid,
+	XAVGood = xsvValid
 }
 #nullable restore
 #pragma warning restore

@@ -107,7 +107,11 @@ public enum TSBSAMLDataType : int
 	sdtNone,
 	sdtRequest,
 	sdtResponse,
-	sdtArtifact
+	sdtArtifact,
+	// other names the callers use
+	sbsdRequest = sdtRequest,
+	sbsdResponse = sdtResponse,
+	sbsdArtifact = sdtArtifact
 }
 /// <summary>
 /// Selects which side of the POST binding is in use; values are ordinal.

@@ -98,7 +98,10 @@ using SBXMLConsts;
 public enum TSBSAMLAccessLevel : int
 {
 	salDomain,
-	salExactURL
+	salExactURL,
+	// other names the callers use
+	salAppLevel = 2,
+	salAuthenticatedUsers = 3
 }
 public delegate void TSBSAMLBeforeBindingUseEvent(object Sender, TElSAMLBinding Binding, TSBSAMLBindingMode BindingMode);
 public delegate void TSBSAMLBeforeHTTPSClientUseEvent(object Sender, object HTTPSClient);
@@ -111,7 +114,12 @@ public enum TSBSAMLBindingMode : int
 	sbmIncomingRequest,
 	sbmOutgoingResponse,
 	sbmOutgoingRequest,
-	sbmIncomingResponse
+	sbmIncomingResponse,
+	// other names the callers use
+	bmReceiveRequest = sbmIncomingRequest,
+	bmSendResponse = sbmOutgoingResponse,
+	bmSendRequest = sbmOutgoingRequest,
+	bmReceiveResponse = sbmIncomingResponse
 }
 public delegate void TSBSAMLLogoutEvent(object Sender, TElSAMLSession Session, SBHTTPSServer.TElHTTPServerResponseParams ResponseParams);
 public delegate void TSBSAMLMetadataPreparedEvent(object Sender, TElSAMLMetadata Metadata);

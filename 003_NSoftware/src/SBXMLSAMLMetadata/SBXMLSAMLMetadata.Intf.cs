@@ -62,7 +62,11 @@ public enum TSBSAMLKeyUse : int
 {
 	skuNone,
 	skuEncryption,
-	skuSigning
+	skuSigning,
+	// other names the callers use
+	kuBoth = skuNone,
+	kuEncryption = skuEncryption,
+	kuSigning = skuSigning
 }
 /// <summary>
 /// Tells whether the metadata root holds one entity or a list of entities.

@@ -25,5 +25,7 @@ namespace SBXMLSAMLProtocol {
     /// <summary>
     /// The values equal the acrt codes: 0 unknown, 1 class, 2 declaration.
     /// </summary>
-    internal enum TSBSAMLAuthnContextRefType { actUnknown = 0, actClass, actDecl }
+    internal enum TSBSAMLAuthnContextRefType { actUnknown = 0, actClass, actDecl,
+	// other names the callers use
+	acrClass = actClass }
 }

@@ -97,7 +97,12 @@ public enum TSBXMLSOAPSignatureValidationStatus : int
 	Valid,
 	InvalidSignature,
 	InvalidReferenceDigest,
-	NoKey
+	NoKey,
+	// other names the callers use
+	ssvsValid = Valid,
+	ssvsCertificateChainNotValidated = 5,
+	ssvsValidButPartialSignature = 6,
+	ssvsValidOnlyInShell = 7
 }
 #pragma warning restore
 }

@@ -39,7 +39,10 @@ public enum TSBXMLWSSEmbedCertificate : int
 	InBinarySecurityToken,
 	InSignedBinarySecurityToken,
 	InBinarySecurityTokenAndSignature,
-	None
+	None,
+	// other names the callers use
+	Reference = 5,
+	Other = 6
 }
 #pragma warning restore
 }

@@ -84,7 +84,9 @@ public enum TElXMLRDNCompatibilityMode : int
 {
 	RFC,
 	DotNET,
-	Custom
+	Custom,
+	// other names the callers use
+	Microsoft = DotNET
 }
 /// <summary>
 /// The handler sets the whitespace placed around the element's tags, given its nesting Level and
