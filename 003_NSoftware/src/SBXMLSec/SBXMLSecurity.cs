@@ -72,6 +72,39 @@ namespace SBXMLSec
 		    base.Destroy();
 		}
 
+		/// <summary>
+		/// Metaclass of the key-info data kinds: each kind's metaclass creates its own instances.
+		/// The base kind is abstract in use, so its metaclass only names the type.
+		/// </summary>
+		public class MetaClass
+		{
+			public static readonly MetaClass Instance = new MetaClass();
+
+			protected MetaClass()
+			{
+			}
+
+			public virtual System.Type ActualType()
+			{
+				return typeof(TElXMLKeyInfoData);
+			}
+
+			public virtual object @new(bool OwnResources)
+			{
+				return new TElXMLKeyInfoData(OwnResources);
+			}
+
+			public virtual object @new(bool AOwnResources, SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider Prov)
+			{
+				return new TElXMLKeyInfoData(AOwnResources, Manager, Prov);
+			}
+		}
+
+		public virtual MetaClass GetMetaClass()
+		{
+			return MetaClass.Instance;
+		}
+
 		public bool OwnResources
 		{
 		    get

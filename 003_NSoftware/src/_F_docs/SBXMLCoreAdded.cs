@@ -187,3 +187,13 @@ namespace SBXMLCharsets
 		}
 	}
 }
+
+namespace SBXMLSec
+{
+	/// <summary>
+	/// The unit's functions under the name Unit, as other units expose theirs.
+	/// </summary>
+	public class Unit : __Global
+	{
+	}
+}
