@@ -45,3 +45,200 @@ namespace SBOfficeSecurity
 		efAES = 0x20,
 	}
 }
+
+namespace SBOfficeXMLCore
+{
+	using System;
+	using SBXMLCore;
+
+	/// <summary>
+	/// Base of the Office Open XML parts mapped to DOM elements; it tracks unsaved changes.
+	/// Clear resets the flag, so a freshly loaded element starts out unmodified.
+	/// </summary>
+	public abstract class TElOfficeOpenXMLElement : TElXMLCustomElement
+	{
+		protected internal bool FModified;
+
+		protected TElOfficeOpenXMLElement() : base()
+		{
+			FModified = false;
+		}
+
+		public override void Destroy()
+		{
+			base.Destroy();
+		}
+
+		protected virtual bool GetIsModified()
+		{
+			return FModified;
+		}
+
+		protected virtual void SetIsModified(bool Value)
+		{
+			FModified = Value;
+		}
+
+		public override void Clear()
+		{
+			base.Clear();
+			FModified = false;
+		}
+
+		public bool IsModified
+		{
+			get
+			{
+				return GetIsModified();
+			}
+			set
+			{
+				SetIsModified(value);
+			}
+		}
+	}
+}
+
+namespace SBOfficeXMLCore
+{
+	public partial class __Global
+	{
+		/// <summary>
+		/// Brings a part URI to its normal form: backslashes become '/', the name starts with one
+		/// '/', empty and "." segments go, and ".." removes the segment before it, so
+		/// "/word/theme/../media/a.png" gives "/word/media/a.png". Case is kept (ComparePartURI
+		/// ignores it).
+		/// </summary>
+		public static string NormalizePartURI(string URI)
+		{
+			if (string.IsNullOrEmpty(URI))
+				return "/";
+			string[] Parts = URI.Replace('\\', '/').Split('/');
+			System.Collections.Generic.List<string> Kept = new System.Collections.Generic.List<string>();
+			foreach (string Part in Parts)
+			{
+				if (Part.Length == 0 || Part == ".")
+					continue;
+				if (Part == "..")
+				{
+					if (Kept.Count > 0)
+						Kept.RemoveAt(Kept.Count - 1);
+					continue;
+				}
+				Kept.Add(Part);
+			}
+			return "/" + string.Join("/", Kept);
+		}
+	}
+}
+
+namespace SBOfficeBinaryCore
+{
+	public partial class __Global
+	{
+		/// <summary>
+		/// Time values of the signature structures keep the two 32-bit halves of the FILETIME in
+		/// swapped order (high part first); swapping twice gives the value back.
+		/// </summary>
+		public static long SwapTimeEncoding(long Value)
+		{
+			ulong V = (ulong)Value;
+			return (long)((V << 32) | (V >> 32));
+		}
+
+		/// <summary>
+		/// Little-endian signed reads: bytes 01 00 00 00 give 1.
+		/// </summary>
+		public static int BufferToInt32(byte[] Buffer, int Index)
+		{
+			return Buffer[Index] | (Buffer[Index + 1] << 8) | (Buffer[Index + 2] << 16) | (Buffer[Index + 3] << 24);
+		}
+
+		public static long BufferToInt64(byte[] Buffer, int Index)
+		{
+			return (long)(uint)BufferToInt32(Buffer, Index) | ((long)BufferToInt32(Buffer, Index + 4) << 32);
+		}
+	}
+}
+
+namespace SBOfficeBinaryCore
+{
+/// <summary>
+/// Stream reads of the binary structures, the counterparts of the writes in
+/// SBOfficeBinaryCore.net.cs: little-endian integers, the version pair, and length-prefixed or
+/// zero-terminated UTF-16 strings. A short read raises EElOfficeReadError.
+/// </summary>
+public abstract partial class TElOfficeBinaryObject
+{
+	private byte[] ReadExact(System.IO.Stream Stream, int Count)
+	{
+		byte[] Buf = new byte[Count];
+		int Total = 0;
+		while (Total < Count)
+		{
+			int N = Stream.Read(Buf, Total, Count - Total);
+			if (N <= 0)
+				throw new SBOfficeCommon.EElOfficeReadError(733954, "Failed to read value");
+			Total += N;
+		}
+		return Buf;
+	}
+
+	protected ushort ReadUInt16(System.IO.Stream Stream)
+	{
+		byte[] B = ReadExact(Stream, 2);
+		return (ushort)(B[0] | (B[1] << 8));
+	}
+
+	protected uint ReadUInt32(System.IO.Stream Stream)
+	{
+		byte[] B = ReadExact(Stream, 4);
+		return (uint)(B[0] | (B[1] << 8) | (B[2] << 16) | (B[3] << 24));
+	}
+
+	protected int ReadInt32(System.IO.Stream Stream)
+	{
+		return (int)ReadUInt32(Stream);
+	}
+
+	protected long ReadInt64(System.IO.Stream Stream)
+	{
+		uint Lo = ReadUInt32(Stream);
+		uint Hi = ReadUInt32(Stream);
+		return (long)(((ulong)Hi << 32) | Lo);
+	}
+
+	protected SBOfficeCommon.TSBOfficeVersion ReadVersion(System.IO.Stream Stream)
+	{
+		SBOfficeCommon.TSBOfficeVersion Result;
+		Result.Major = ReadUInt16(Stream);
+		Result.Minor = ReadUInt16(Stream);
+		return Result;
+	}
+
+	/// <summary>
+	/// Reads UTF-16 characters up to a zero character (as WriteUnicodeStringPtr writes them).
+	/// </summary>
+	protected string ReadUnicodeStringPtr(System.IO.Stream Stream)
+	{
+		System.Text.StringBuilder Sb = new System.Text.StringBuilder();
+		ushort C;
+		while ((C = ReadUInt16(Stream)) != 0)
+			Sb.Append((char)C);
+		return Sb.ToString();
+	}
+
+	/// <summary>
+	/// The counterpart of ReadUnicodeString: the byte length, the UTF-16 bytes, then two zero
+	/// bytes when needed to end on a 4-byte boundary.
+	/// </summary>
+	protected void WriteUnicodeString(System.IO.Stream Stream, string Value)
+	{
+		byte[] Buf = System.Text.Encoding.Unicode.GetBytes(Value ?? "");
+		WriteInt32(Stream, Buf.Length);
+		Stream.Write(Buf, 0, Buf.Length);
+		if ((Buf.Length & 2) > 0)
+			GetBytes16(Stream, 0);
+	}
+}
+}
