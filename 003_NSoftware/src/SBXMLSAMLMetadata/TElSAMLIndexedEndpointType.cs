@@ -2,19 +2,12 @@ namespace SBXMLSAMLMetadata
 {
 	using SBSAMLCommon = SecureBlackbox.SBSAMLCommon;
 	
-	using SBStrUtils = SecureBlackbox.Licensing.SBStrUtils;
 	
-	using SBUtils = SecureBlackbox.Licensing.SBUtils;
 	
-	using SBX509 = SecureBlackbox.Licensing.SBX509;
 	
-	using SBXMLCore = SecureBlackbox.Licensing.SBXMLCore;
 	
-	using SBXMLSAMLCore = SecureBlackbox.Licensing.SBXMLSAMLCore;
 	
-	using SBXMLSec = SecureBlackbox.Licensing.SBXMLSec;
 	
-	using SecureBlackboxBase = SecureBlackbox.Licensing.SecureBlackboxBase;
 	
 	/// <summary>
 	/// Endpoint that carries a required index and an optional isDefault flag.

@@ -1,20 +1,13 @@
 namespace SBXMLSAMLMetadata
 {
-	using SBLists = SecureBlackbox.Licensing.SBLists;
 	
 	using SBSAMLCommon = SecureBlackbox.SBSAMLCommon;
 	
-	using SBUtils = SecureBlackbox.Licensing.SBUtils;
 	
-	using SBX509 = SecureBlackbox.Licensing.SBX509;
 	
-	using SBXMLCore = SecureBlackbox.Licensing.SBXMLCore;
 	
-	using SBXMLSAMLCore = SecureBlackbox.Licensing.SBXMLSAMLCore;
 	
-	using SBXMLSec = SecureBlackbox.Licensing.SBXMLSec;
 	
-	using SecureBlackboxBase = SecureBlackbox.Licensing.SecureBlackboxBase;
 	
 	/// <summary>
 	/// KeyDescriptor entry: an optional key use, optional KeyInfo and any number of

@@ -1,26 +1,16 @@
 namespace SBXMLSAMLMetadata
 {
-	using SBLists = SecureBlackbox.Licensing.SBLists;
 	
 	using SBSAMLCommon = SecureBlackbox.SBSAMLCommon;
 	
-	using SBStrUtils = SecureBlackbox.Licensing.SBStrUtils;
 	
-	using SBStringList = SecureBlackbox.Licensing.SBStringList;
 	
-	using SBUtils = SecureBlackbox.Licensing.SBUtils;
 	
-	using SBX509 = SecureBlackbox.Licensing.SBX509;
 	
-	using SBXMLCore = SecureBlackbox.Licensing.SBXMLCore;
 	
-	using SBXMLSAMLCore = SecureBlackbox.Licensing.SBXMLSAMLCore;
 	
-	using SBXMLSAMLURI = SecureBlackbox.Licensing.SBXMLSAMLURI;
 	
-	using SBXMLSec = SecureBlackbox.Licensing.SBXMLSec;
 	
-	using SecureBlackboxBase = SecureBlackbox.Licensing.SecureBlackboxBase;
 	
 	/// <summary>
 	/// SSO descriptor content shared by metadata roles: artifact resolution, single logout and
