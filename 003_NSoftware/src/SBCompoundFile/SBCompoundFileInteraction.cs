@@ -30,6 +30,19 @@ public class TElCompoundFileTableStream : TElCompoundFileVirtualStream
 		int Written =  result.Write(Buffer, 4);
 		return Written;
 	}
+
+	/// <summary>
+	/// Reads one little-endian 32-bit table value; returns the byte count read, 4 on success,
+	/// and leaves Value unchanged on a short read.
+	/// </summary>
+	public int Read(ref UInt32 Value)
+	{
+		Byte[] Buffer = new Byte[4];
+		int ReadCount = Read(Buffer, 0, 4);
+		if (ReadCount == 4)
+			Value = (UInt32)(Buffer[0] | (Buffer[1] << 8) | (Buffer[2] << 16) | (Buffer[3] << 24));
+		return ReadCount;
+	}
 }
 
 public class TElCompoundFileDirectoryStream : TElCompoundFileVirtualStream
