@@ -606,6 +606,8 @@ namespace SBXMLSec
 		public int Count { get { return GetCount(); } }
 		[System.Runtime.CompilerServices.IndexerName("Items")]
 		public TElXMLKeyInfoItem this[int Index] { get { return GetItems(Index); } }
+		// the default indexed property as a method
+		public TElXMLKeyInfoItem get_ItemsDefault(int Index) { return GetItems(Index); }
 		public SBCryptoProv.TElCustomCryptoProviderManager CryptoProviderManager
 		{
 			get { return FCryptoProviderManager; }

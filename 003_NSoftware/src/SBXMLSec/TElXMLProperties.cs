@@ -245,6 +245,14 @@ namespace SBXMLSec
             get { return GetProperty(Index); }
         }
 
+        /// <summary>
+        /// The default indexed property as a method.
+        /// </summary>
+        public TElXMLProperty get_PropertiesDefault(int Index)
+        {
+            return GetProperty(Index);
+        }
+
     }
 
     

@@ -156,5 +156,13 @@ namespace SBXMLSec
             get { return GetReference(Index); }
         }
 
+        /// <summary>
+        /// The default indexed property as a method.
+        /// </summary>
+        public TElXMLReference get_ReferenceDefault(int Index)
+        {
+            return GetReference(Index);
+        }
+
     }
 }
