@@ -242,3 +242,88 @@ public abstract partial class TElOfficeBinaryObject
 	}
 }
 }
+
+namespace SBOffice
+{
+	using System;
+	using SBXMLCore;
+
+	/// <summary>
+	/// The Dublin Core date element (dc:date) of document signatures. Value holds the text as
+	/// read or set; ValueUTC converts it from and to a date-time written in DateTimeFormat, with
+	/// a "Z" zone when IncludeTimeZone is set and no zone otherwise.
+	/// </summary>
+	public class TElOfficeXMLDCDate : SBOfficeXMLCore.TElOfficeOpenXMLElement
+	{
+		private const string DCNamespace = "http://purl.org/dc/elements/1.1/";
+		private string FValue;
+		private SBXMLUtils.TSBXMLDateTimeFormat FDateTimeFormat;
+		private bool FIncludeTimeZone;
+
+		public TElOfficeXMLDCDate() : base()
+		{
+			FValue = SBXMLDefs.__Global.EmptyXMLString;
+			FDateTimeFormat = SBXMLUtils.TSBXMLDateTimeFormat.xdfDateTimeWithSeconds;
+			FIncludeTimeZone = true;
+		}
+
+		public override void Clear()
+		{
+			base.Clear();
+			FValue = SBXMLDefs.__Global.EmptyXMLString;
+		}
+
+		public override void LoadFromXML(TElXMLDOMElement Element)
+		{
+			Clear();
+			if (Element == null)
+				throw new SBOfficeCommon.EElOfficeXMLParseError(734211, "No XML element available");
+			if (Element.LocalName != "date" || Element.NamespaceURI != DCNamespace)
+				throw new SBOfficeCommon.EElOfficeXMLParseError(734210, "Invalid XML element");
+			FXMLElement = Element;
+			FValue = SBXMLUtils.__Global.GetStrictTextFromXMLElement(Element);
+		}
+
+		public override TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document, TElXMLCustomFormatter Formatter)
+		{
+			if (Document == null)
+				throw new SBOfficeCommon.EElOfficeXMLError(734212, "No XML document available");
+			TElXMLDOMElement Result = Document.CreateElementNS(DCNamespace, "date");
+			FXMLElement = Result;
+			TElXMLCustomFormatter.AppendText(Formatter, Result, FValue, 0);
+			return Result;
+		}
+
+		public string Value
+		{
+			get { return FValue; }
+			set
+			{
+				FValue = value;
+				FModified = true;
+			}
+		}
+
+		public DateTime ValueUTC
+		{
+			get { return SBXMLUtils.__Global.XMLStringToDateTime(FValue); }
+			set
+			{
+				FValue = SBXMLUtils.__Global.DateTimeToXMLString(value, FDateTimeFormat, FIncludeTimeZone ? 0 : SBXMLUtils.__Global.SB_XML_DATETIME_SKIP_TIMEZONE);
+				FModified = true;
+			}
+		}
+
+		public SBXMLUtils.TSBXMLDateTimeFormat DateTimeFormat
+		{
+			get { return FDateTimeFormat; }
+			set { FDateTimeFormat = value; }
+		}
+
+		public bool IncludeTimeZone
+		{
+			get { return FIncludeTimeZone; }
+			set { FIncludeTimeZone = value; }
+		}
+	}
+}
