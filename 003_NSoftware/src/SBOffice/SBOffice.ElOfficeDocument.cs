@@ -316,11 +316,11 @@ namespace SBOffice
 			}
 			else if (this.FOpenXMLDocument != null)
 			{
-				Result = this.FOpenXMLDocument[Index];
+				Result = ((TElOfficeOpenXMLPackage)this.FOpenXMLDocument)[Index];
 			}
 			else if (this.FOpenXPSDocument != null)
 			{
-				Result = this.FOpenXPSDocument[Index];
+				Result = ((TElOfficeOpenXMLPackage)this.FOpenXPSDocument)[Index];
 			}
 			else if (this.FOpenDocument != null)
 			{

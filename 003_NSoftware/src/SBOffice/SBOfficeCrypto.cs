@@ -11,7 +11,7 @@ using SBXMLDefs;
 
 namespace SBOffice
 {
-	public class __Global
+	public partial class __Global
 	{
 				public const TSBOfficeWorkbookCalculationMode Unknown = TSBOfficeWorkbookCalculationMode.Unknown;
 				public const TSBOfficeWorkbookCalculationMode Manual = TSBOfficeWorkbookCalculationMode.Manual;

@@ -103,6 +103,22 @@ namespace SBOfficeBinaryCore
         }
 
         /// <summary>
+        /// Writes the count in the top 12 bits and the persist id in the low 20 bits, then the
+        /// offsets, as LoadFromStream reads them.
+        /// </summary>
+        public override void SaveToStream(Stream Stream)
+        {
+            if (Stream == null)
+                throw new EElOfficeWriteError(733956,
+                    "No Stream Available");
+
+            int Count = FPersistOffsets == null ? 0 : FPersistOffsets.Length;
+            GetBytes32(Stream, ((uint)Count << 20) | (FPersistId & 0xFFFFF));
+            for (int i = 0; i < Count; i++)
+                GetBytes32(Stream, FPersistOffsets[i]);
+        }
+
+        /// <summary>
         /// The persist object identifier of the first entry
         /// </summary>
         public uint PersistId
@@ -196,6 +212,32 @@ namespace SBOfficeBinaryCore
             }
         }
 
+
+        /// <summary>
+        /// Reads the blocks in the order SaveToStream writes them; each variable-length block is
+        /// preceded by its 16-bit element count.
+        /// </summary>
+        public override void LoadFromStream(Stream Stream)
+        {
+            if (Stream == null)
+                throw new EElOfficeReadError(733956,
+                    "No Stream Available");
+
+            FFIBBase.LoadFromStream(Stream);
+            FFIBRgW = ReadBlock(Stream, ReadUInt16(Stream) * 2);
+            FFIBRgLw = ReadBlock(Stream, ReadUInt16(Stream) * 4);
+            FFIBRgFcLcb.LoadFromStream(Stream);
+            FFIBRgCswNew = ReadBlock(Stream, ReadUInt16(Stream) * 2);
+        }
+
+        private static byte[] ReadBlock(Stream Stream, int Size)
+        {
+            byte[] Result = new byte[Size];
+            if (Stream.Read(Result, 0, Size) != Size)
+                throw new EElOfficeReadError(733954,
+                    "Failed to read value");
+            return Result;
+        }
 
         /// <summary>
         /// Each variable-length block is preceded by its 16-bit element count, not its byte length.

@@ -40,6 +40,18 @@ namespace SBOfficeBinaryCore
 			Stream.Write(FBlob, 0, (FBlob == null)?0:FBlob.Length);
 		}
 		
+		/// <summary>
+		/// Reads the count of 8-byte pairs and then that many pairs, as SaveToStream writes them.
+		/// </summary>
+		public override void  LoadFromStream(Stream Stream)
+		{
+			if (Stream == null)
+				throw new EElOfficeReadError(733956, "No Stream Available");
+			int Size = ReadUInt16(Stream) << 3;
+			FBlob = new byte[Size];
+			if (Stream.Read(FBlob, 0, Size) != Size)
+				throw new EElOfficeReadError(733954, "Failed to read value");
+		}
 		public  void  ChangeOffsets(int Shift)
 		{
 			// Blobs shorter than 744 bytes are left untouched, so no offset is shifted.

@@ -327,3 +327,22 @@ namespace SBOffice
 		}
 	}
 }
+
+namespace SBOfficeBinaryCore
+{
+	public partial class TElOfficePowerPointRecordHeader
+	{
+		/// <summary>
+		/// Writes the header as LoadFromStream reads it: version in the low 4 bits and instance in
+		/// the high 12 bits of the first 16-bit value, then the type and the length.
+		/// </summary>
+		public override void SaveToStream(System.IO.Stream Stream)
+		{
+			if (Stream == null)
+				throw new SBOfficeCommon.EElOfficeWriteError(733956, "No Stream Available");
+			GetBytes16(Stream, (ushort)((FRecordInstance << 4) | (FRecordVersion & 15)));
+			GetBytes16(Stream, FRecordType);
+			GetBytes32(Stream, FRecordLength);
+		}
+	}
+}
