@@ -5,7 +5,7 @@ namespace SBXMLUtils
 {
 	// -- Conversion Utils --
 
-	public class __Global
+	public partial class __Global
 	{
 		public const TSBXMLDateTimeFormat
 			xdfYear = TSBXMLDateTimeFormat.xdfYear,

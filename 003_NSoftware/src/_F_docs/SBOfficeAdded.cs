@@ -346,3 +346,107 @@ namespace SBOfficeBinaryCore
 		}
 	}
 }
+
+namespace SBOfficeXMLCore
+{
+	public partial class __Global
+	{
+		/// <summary>
+		/// The reverse of EncodeXMLNameSimple: every "_xHHHH_" (or "_xHHHHHHHH_" for a surrogate
+		/// pair) becomes the UTF-16 units it holds, so "a_x0020_b" gives "a b". Other text is
+		/// kept as it is.
+		/// </summary>
+		public static string DecodeXMLName(string Str)
+		{
+			if (string.IsNullOrEmpty(Str))
+				return Str ?? "";
+			System.Text.StringBuilder Builder = new System.Text.StringBuilder(Str.Length);
+			int i = 0;
+			while (i < Str.Length)
+			{
+				if (Str[i] == '_' && i + 1 < Str.Length && Str[i + 1] == 'x')
+				{
+					int End = Str.IndexOf('_', i + 2);
+					int Digits = End - i - 2;
+					if (End > 0 && (Digits == 4 || Digits == 8) && IsHex(Str, i + 2, Digits))
+					{
+						for (int k = 0; k < Digits; k += 4)
+							Builder.Append((char)System.Convert.ToUInt16(Str.Substring(i + 2 + k, 4), 16));
+						i = End + 1;
+						continue;
+					}
+				}
+				Builder.Append(Str[i]);
+				i++;
+			}
+			return Builder.ToString();
+		}
+
+		private static bool IsHex(string Str, int Start, int Count)
+		{
+			for (int k = Start; k < Start + Count; k++)
+				if (!System.Uri.IsHexDigit(Str[k]))
+					return false;
+			return true;
+		}
+	}
+}
+
+namespace SBXMLUtils
+{
+	public partial class __Global
+	{
+		/// <summary>
+		/// The reverse of ConvertIRIToURI: runs of "%HH" escapes that form UTF-8 become the
+		/// characters they encode, so "%C3%A9" gives "é"; escapes that are not valid UTF-8, and
+		/// the rest of the text, are kept as they are.
+		/// </summary>
+		public static string ConvertURIToIRI(string URI)
+		{
+			if (string.IsNullOrEmpty(URI) || URI.IndexOf('%') < 0)
+				return URI ?? "";
+			System.Text.StringBuilder Builder = new System.Text.StringBuilder(URI.Length);
+			System.Text.Encoding Strict = new System.Text.UTF8Encoding(false, true);
+			int i = 0;
+			while (i < URI.Length)
+			{
+				if (URI[i] == '%')
+				{
+					int j = i;
+					System.Collections.Generic.List<byte> Bytes = new System.Collections.Generic.List<byte>();
+					while (j + 2 < URI.Length && URI[j] == '%' && System.Uri.IsHexDigit(URI[j + 1]) && System.Uri.IsHexDigit(URI[j + 2]))
+					{
+						Bytes.Add(System.Convert.ToByte(URI.Substring(j + 1, 2), 16));
+						j += 3;
+					}
+					if (Bytes.Count > 0)
+					{
+						try
+						{
+							string Decoded = Strict.GetString(Bytes.ToArray());
+							bool Printable = true;
+							foreach (char C in Decoded)
+								if (C < 128)
+									Printable = false;
+							if (Printable)
+							{
+								Builder.Append(Decoded);
+								i = j;
+								continue;
+							}
+						}
+						catch (System.ArgumentException)
+						{
+						}
+						Builder.Append(URI, i, j - i);
+						i = j;
+						continue;
+					}
+				}
+				Builder.Append(URI[i]);
+				i++;
+			}
+			return Builder.ToString();
+		}
+	}
+}
