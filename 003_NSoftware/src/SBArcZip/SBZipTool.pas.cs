@@ -156,7 +156,7 @@ namespace SBArcZip
 		 }
 	  }
 	  
-	  internal class TElZipOldStyleDecryptingUnit : TElZipProcessingUnit
+	  internal partial class TElZipOldStyleDecryptingUnit : TElZipProcessingUnit
 	  {
 	  	 protected SBZipUtils.TSBZIPEncryptionContext FCtx;
 		 protected string FPassword;
