@@ -1210,7 +1210,7 @@ namespace SBXMLAdES
           {
             if (DigestInfo.Count == 1 && DigestInfo.GetField(0).CheckType(0x30, true))
             {
-              DigestIdentifier = TElASN1CustomTag.op_Implicit(DigestInfo.GetField(0));
+              DigestIdentifier = ((TElASN1ConstrainedTag)(DigestInfo.GetField(0)));
               
               if (DigestIdentifier.Count == 2 && DigestIdentifier.GetField(0).CheckType(0x30, true) && DigestIdentifier.GetField(1).CheckType(0x04,
               false))
@@ -1224,7 +1224,7 @@ namespace SBXMLAdES
                 if (Result == 0)
                 {
                   HashAlg = SBConstants.__Global.GetHashAlgorithmByOID(DigestAlgorithm);
-                  DigestData = TElASN1CustomTag.op_Implicit(DigestIdentifier.GetField(1)).Content;
+                  DigestData = ((TElASN1SimpleTag)(DigestIdentifier.GetField(1))).Content;
                 }
                 
               }

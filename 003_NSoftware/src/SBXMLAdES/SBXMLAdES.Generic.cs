@@ -51,7 +51,6 @@ using TSHA2_32bitWords = SBSHA2.TSHA2_32bitWords;
 using TSHA2_64bitWords = SBSHA2.TSHA2_64bitWords;
 using TXMLAttribute = SBXMLCore.TXMLAttribute;
 using TXMLAttributesList = SBXMLCore.TXMLAttributesList;
-using TXMLNamespacesList = SBXMLCore.TXMLNamespacesList;
 using TElXMLParserAttributes = SBXMLDefs.TElXMLParserAttributes;
 using TElXMLParserNamespaces = SBXMLDefs.TElXMLParserNamespaces;
 using SBStringList;

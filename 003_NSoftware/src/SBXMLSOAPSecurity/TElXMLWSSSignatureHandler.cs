@@ -26,7 +26,7 @@ using static SBRandom.__Global;
 using static SBXMLCore.__Global;
 using static SBXMLWSSCore.__Global;
 
-public class TElXMLWSSSignatureHandler : TElXMLSOAPBaseSignatureHandler
+public partial class TElXMLWSSSignatureHandler : TElXMLSOAPBaseSignatureHandler
 {
     private const string WSSENamespaceURI = "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd";
     private const string WSUNamespaceURI = "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd";

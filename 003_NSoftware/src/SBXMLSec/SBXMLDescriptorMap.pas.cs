@@ -483,6 +483,112 @@ public class TElXMLDescriptorMap : TSBDisposableBase
 		return Result;
 	}
 
+	/// <summary>
+	/// The reverse of SaveToDNString: reads "descriptor=value" pairs separated by the separator,
+	/// ',', ';' or '+', with backslash escapes (a character, or two hex digits) and "#hex" values
+	/// holding a BER-encoded string. Descriptors are looked up in the map or read as dotted OIDs
+	/// (an "OID." prefix is allowed). Text values are added as UTF8String; with ReverseOrder the
+	/// pairs are added last to first.
+	/// </summary>
+	public void LoadFromDNString(TElRelativeDistinguishedName RDN, string S)
+	{
+		System.Collections.Generic.List<string> Pairs = new System.Collections.Generic.List<string>();
+		System.Text.StringBuilder Cur = new System.Text.StringBuilder();
+		string Sep = FSeparator ?? "";
+		bool InQuotes = false;
+		for (int i = 0; S != null && i < S.Length; i++)
+		{
+			char C = S[i];
+			if (C == '\\' && i + 1 < S.Length)
+			{
+				Cur.Append(C).Append(S[i + 1]);
+				i++;
+				continue;
+			}
+			if (C == '"')
+				InQuotes = !InQuotes;
+			if (!InQuotes && Sep.Length > 0 && string.CompareOrdinal(S, i, Sep, 0, Sep.Length) == 0)
+			{
+				Pairs.Add(Cur.ToString());
+				Cur.Clear();
+				i += Sep.Length - 1;
+				continue;
+			}
+			if (!InQuotes && (C == ',' || C == ';' || C == '+'))
+			{
+				Pairs.Add(Cur.ToString());
+				Cur.Clear();
+				continue;
+			}
+			Cur.Append(C);
+		}
+		if (Cur.ToString().Trim().Length > 0)
+			Pairs.Add(Cur.ToString());
+		if (FReverseOrder)
+			Pairs.Reverse();
+		foreach (string Pair in Pairs)
+		{
+			int Eq = Pair.IndexOf('=');
+			if (Eq <= 0)
+				continue;
+			string Descriptor = Pair.Substring(0, Eq).Trim();
+			string Value = Pair.Substring(Eq + 1).Trim();
+			byte[] OID = FindOID(Descriptor);
+			if (OID == null || OID.Length == 0)
+			{
+				string Dotted = Descriptor.StartsWith("OID.", StringComparison.OrdinalIgnoreCase) ? Descriptor.Substring(4) : Descriptor;
+				OID = StrToOID(Dotted);
+			}
+			if (OID == null || OID.Length == 0)
+				continue;
+			if (Value.Length > 1 && Value[0] == '#')
+			{
+				byte[] Ber = new byte[(Value.Length - 1) / 2];
+				for (int k = 0; k < Ber.Length; k++)
+					Ber[k] = Convert.ToByte(Value.Substring(1 + k * 2, 2), 16);
+				if (Ber.Length >= 2)
+				{
+					int Len = Ber[1];
+					int Start = 2;
+					if ((Len & 0x80) != 0)
+					{
+						int N = Len & 0x7F;
+						Len = 0;
+						for (int k = 0; k < N && Start < Ber.Length; k++)
+							Len = (Len << 8) | Ber[Start++];
+					}
+					Len = Math.Max(0, Math.Min(Len, Ber.Length - Start));
+					byte[] Content = new byte[Len];
+					Array.Copy(Ber, Start, Content, 0, Len);
+					RDN.Add(OID, Content, Ber[0]);
+				}
+				continue;
+			}
+			if (Value.Length >= 2 && Value[0] == '"' && Value[Value.Length - 1] == '"')
+				Value = Value.Substring(1, Value.Length - 2);
+			System.Text.StringBuilder Plain = new System.Text.StringBuilder();
+			for (int k = 0; k < Value.Length; k++)
+			{
+				if (Value[k] == '\\' && k + 1 < Value.Length)
+				{
+					if (k + 2 < Value.Length && Uri.IsHexDigit(Value[k + 1]) && Uri.IsHexDigit(Value[k + 2]))
+					{
+						Plain.Append((char)Convert.ToByte(Value.Substring(k + 1, 2), 16));
+						k += 2;
+					}
+					else
+					{
+						Plain.Append(Value[k + 1]);
+						k++;
+					}
+				}
+				else
+					Plain.Append(Value[k]);
+			}
+			RDN.Add(OID, System.Text.Encoding.UTF8.GetBytes(Plain.ToString()), 0x0C);
+		}
+	}
+
 	public TElXMLRDNCompatibilityMode CompatibilityMode
 	{
 		get { return FCompatibilityMode; }

@@ -123,7 +123,7 @@ namespace SBXMLWSSCore
 				// adds nothing.
 				if (ptr != -1 && PKIPath.Count == 1 && PKIPath.GetField(0).CheckType(48, true))
 				{
-					TElASN1ConstrainedTag Seq = TElASN1CustomTag.op_Implicit(PKIPath.GetField(0));
+					TElASN1ConstrainedTag Seq = ((TElASN1ConstrainedTag)(PKIPath.GetField(0)));
 					int LastIndex = Seq.Count - 1;
 					for (int i = 0; i <= LastIndex; ++i)
 					{
@@ -178,7 +178,7 @@ namespace SBXMLWSSCore
 				int LastIndex = CertStorage.Count - 1;
 				for (int i = 0; i <= LastIndex; ++i)
 				{
-					TElASN1SimpleTag Tag = TElASN1CustomTag.op_Implicit(PKIPath.GetField(PKIPath.AddField(false)));
+					TElASN1SimpleTag Tag = ((TElASN1SimpleTag)(PKIPath.GetField(PKIPath.AddField(false))));
 					// With the header off, the tag content is the full DER certificate written as
 					// is, not wrapped in another tag.
 					Tag.WriteHeader = false;

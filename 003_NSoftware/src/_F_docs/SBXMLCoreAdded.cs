@@ -197,3 +197,15 @@ namespace SBXMLSec
 	{
 	}
 }
+
+namespace SBXMLSec
+{
+	/// <summary>
+	/// Text kinds passed to the formatter for element text: ilIndentBefore is base64 data, which
+	/// the formatter puts on its own indented line (SBXMLDefs ttBase64).
+	/// </summary>
+	public static class TextItemLayout
+	{
+		public const short ilIndentBefore = SBXMLDefs.__Global.ttBase64;
+	}
+}
