@@ -1475,7 +1475,7 @@ namespace SBHTTPSServer
 				}
 			}
 
-			result = ((RequestInfo.Method == TSBHTTPMethod.hmGET) && (RequestInfo.HTTPVersion == THTTPVersion.hvHTTP11) &&
+			result = ((RequestInfo.Method == TSBHTTPMethod.hmGET) && (RequestInfo.HTTPVersion == SBHTTPSConstants.TSBHTTPVersion.hvHTTP11) &&
 				(!String.IsNullOrEmpty(RequestInfo.Host)) && (upgrade.ToUpper().IndexOf("WEBSOCKET") >= 0) && (conn.ToUpper().IndexOf("UPGRADE") >= 0) &&
 				(!SBStrUtils.__Global.StringEquals(TElHTTPUtils.GetHeaderByName(RequestInfo.CustomHeaders, "Sec-WebSocket-Key"), "")) &&
 				(SBStrUtils.__Global.StringEquals(TElHTTPUtils.GetHeaderByName(RequestInfo.CustomHeaders, "Sec-WebSocket-Version"), "13")));
@@ -2072,7 +2072,7 @@ namespace SBHTTPSServer
 				{
 					header.Add("Connection: keep-alive");
 				}
-				else if (ResponseParameters.FHTTPVersion != THTTPVersion.hvHTTP10)
+				else if (ResponseParameters.FHTTPVersion != SBHTTPSConstants.TSBHTTPVersion.hvHTTP10)
 				{
 					header.Add("Connection: close");
 				}
@@ -3427,7 +3427,7 @@ namespace SBHTTPSServer
 			FCurrentResponseParams = ResponseParameters;
 			ResponseParameters.FHTTPVersion = RequestParameters.FHTTPVersion;
 			ResponseParameters.FRealKeepAlive = RequestParameters.KeepAlive && ResponseParameters.UseKeepAlive;
-			ResponseParameters.FRealChunked = (ResponseParameters.FHTTPVersion != THTTPVersion.hvHTTP10) && (ResponseParameters.UseChunkedTransfer);
+			ResponseParameters.FRealChunked = (ResponseParameters.FHTTPVersion != SBHTTPSConstants.TSBHTTPVersion.hvHTTP10) && (ResponseParameters.UseChunkedTransfer);
 			ResponseParameters.FGZipped = RequestParameters.FAcceptGZip;
 			ResponseParameters.FDeflated = RequestParameters.FAcceptDeflate;
 			ResponseParameters.FPreferGzip = RequestParameters.FPreferGzip;

@@ -280,7 +280,7 @@ namespace SBIMAPClient {
 			FValue = AValue;
 		}
 
-		public SBIMAPCommon.TElIMAPFetchResponseItemType ItemType { get { return FItemType; } }
+		public SBIMAPClient.TElIMAPFetchResponseItemType ItemType { get { return FItemType; } }
 
 		public string Name { get { return FName; } }
 

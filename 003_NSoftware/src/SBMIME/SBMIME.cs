@@ -27,6 +27,7 @@ namespace SBMIME
         he8bit = 1,
         heBase64 = 2,
         heQuotedPrintable = 3,
+        heNone = heAutoDetect,
     }
     /// <summary>
     /// Token kinds from the header lexer; ltEos marks end of input.

@@ -184,9 +184,7 @@ namespace SBMIME
 			bool result = __Global.IsEmail(fAddress);
 			if(result)
 			{
-				// The local part is cut at st - 1, so it stops two characters before '@'. For
-				// "ab@x", st is 2 and LocalEmail is "a".
-				LocalEmail = fAddress.Substring(0, st - 1);
+				LocalEmail = fAddress.Substring(0, st);
 				Domain = fAddress.Substring(st + 1);
 				if(LocalEmail.StartsWith("\""))
 					if (LocalEmail.EndsWith("\""))
@@ -216,7 +214,7 @@ namespace SBMIME
 
 		public int Assemble(string HeaderName, ref byte[] sResult, string Charset, TElConverter Conv)
 		{
-			return Assemble(HeaderName, ref sResult, Charset, Conv, SBMIMECommon.TElHeaderEncoding.heNone, false);
+			return Assemble(HeaderName, ref sResult, Charset, Conv, SBMIME.TElHeaderEncoding.heNone, false);
 		}
 
 		public int Assemble(string HeaderName, ref byte[] sResult, string Charset, TElConverter Conv, TElHeaderEncoding Encoding)

@@ -171,19 +171,19 @@ namespace SBSSLClient
 			{
 				int i = 0;
 				// Clear master key
-				if ((FSSL2CurrentCipherSuite.EncryptAlgorithm == TSSL2AlgType.ssl2atRC4) || (FSSL2CurrentCipherSuite.EncryptAlgorithm == TSSL2AlgType.ssl2atRC2Cbc) || (FSSL2CurrentCipherSuite.EncryptAlgorithm == TSSL2AlgType.ssl2atIdea))
+				if ((FSSL2CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaRC4) || (FSSL2CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaRC2) || (FSSL2CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaIDEA))
 				{
 					SBUtils.__Global.SetLength(ref FSSL2MasterKey, 16);
 				}
 				else
 				{
-					if ((FSSL2CurrentCipherSuite.EncryptAlgorithm == TSSL2AlgType.ssl2atDes))
+					if ((FSSL2CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaDES))
 					{
 						SBUtils.__Global.SetLength(ref FSSL2MasterKey, 8);
 					}
 					else
 					{
-						if ((FSSL2CurrentCipherSuite.EncryptAlgorithm == TSSL2AlgType.ssl2at3Des))
+						if ((FSSL2CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.ea3DES))
 						{
 							SBUtils.__Global.SetLength(ref FSSL2MasterKey, 24);
 						}
@@ -258,7 +258,7 @@ namespace SBSSLClient
 				FOutBuffer[7] = (byte)((MasterKeyKeyOffset) & 0xff);
 				FOutBuffer[8] = (byte)((i) >> 8);
 				FOutBuffer[9] = (byte)((i) & 0xff);
-				if (FSSL2CurrentCipherSuite.EncryptAlgorithm == TSSL2AlgType.ssl2atDes || FSSL2CurrentCipherSuite.EncryptAlgorithm == TSSL2AlgType.ssl2at3Des || FSSL2CurrentCipherSuite.EncryptAlgorithm == TSSL2AlgType.ssl2atIdea || FSSL2CurrentCipherSuite.EncryptAlgorithm == TSSL2AlgType.ssl2atRC2Cbc)
+				if (FSSL2CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaDES || FSSL2CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.ea3DES || FSSL2CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaIDEA || FSSL2CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaRC2)
 				{
 					MasterKeyStringCount = 8;
 				}

@@ -582,7 +582,7 @@ public partial class TElSSLClient : TElSSLClass
 		// Records are decrypted and MAC-checked unless the connection is in the encrypted-transfer
 		// or finished-sent state with no secure handshake in progress; during a secure handshake
 		// the previous suite applies.
-		if (!((int) FSSL3State == (int)SBSSLCommon.TSSL3State.st3EncryptedDataTransfer || (int) FSSL3State == (int)SBSSLCommon.TSSL3State.st3FinishedSent) || FSecureHandshake)
+		if (!((int) FSSL3State == (int)SBSSLClient.TSSL3State.st3EncryptedDataTransfer || (int) FSSL3State == (int)SBSSLClient.TSSL3State.st3FinishedSent) || FSecureHandshake)
 		{
 			IVCheckOK = true;
 

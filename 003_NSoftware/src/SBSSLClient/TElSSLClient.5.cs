@@ -30,12 +30,12 @@ namespace SBSSLClient
 
                 // RSA always uses the full 48 bytes; the DH suites use whatever length the agreed
                 // DH secret has, which may be zero when that secret is null.
-                if (FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == TSSL3KeyExchangeAlgorithm.keaRSA)
+                if (FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == TSBKeyExchangeAlgorithm.kaRSA)
                 {
                     PreMasterSecret = FSSL3PreMasterSecret;
                     PreMasterSecretLength = 48;
                 }
-                else if (FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == TSSL3KeyExchangeAlgorithm.keaDHE || FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == TSSL3KeyExchangeAlgorithm.keaDHAnon || FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == TSSL3KeyExchangeAlgorithm.keaDH)
+                else if (FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == TSBKeyExchangeAlgorithm.kaDHE || FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == TSBKeyExchangeAlgorithm.kaDHanon || FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == TSBKeyExchangeAlgorithm.kaDH)
                 {
                     PreMasterSecret = FSSL3DHPreMasterSecret;
                     PreMasterSecretLength = (FSSL3DHPreMasterSecret != null) ? FSSL3DHPreMasterSecret.Length : 0;
@@ -151,35 +151,35 @@ namespace SBSSLClient
             // Maps the suite's cipher to a factory identifier; any algorithm not listed falls
             // through to the last value.
             int Cipher = 0;
-            if (FSSL3CurrentCipherSuite.EncryptAlgorithm == TSSL3EncryptAlgorithm.ea3DES)
+            if (FSSL3CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.ea3DES)
             {
                 Cipher = 28673;
             }
-            else if (FSSL3CurrentCipherSuite.EncryptAlgorithm == TSSL3EncryptAlgorithm.eaIDEA)
+            else if (FSSL3CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaIDEA)
             {
                 Cipher = 28692;
             }
-            else if (FSSL3CurrentCipherSuite.EncryptAlgorithm == TSSL3EncryptAlgorithm.eaRC4)
+            else if (FSSL3CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaRC4)
             {
                 Cipher = 28674;
             }
-            else if (FSSL3CurrentCipherSuite.EncryptAlgorithm == TSSL3EncryptAlgorithm.eaDES)
+            else if (FSSL3CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaDES)
             {
                 Cipher = 28675;
             }
-            else if (FSSL3CurrentCipherSuite.EncryptAlgorithm == TSSL3EncryptAlgorithm.eaRC2)
+            else if (FSSL3CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaRC2)
             {
                 Cipher = 28676;
             }
-            else if (FSSL3CurrentCipherSuite.EncryptAlgorithm == TSSL3EncryptAlgorithm.eaAES128)
+            else if (FSSL3CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaAES128)
             {
                 Cipher = 28677;
             }
-            else if (FSSL3CurrentCipherSuite.EncryptAlgorithm == TSSL3EncryptAlgorithm.eaAES256)
+            else if (FSSL3CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaAES256)
             {
                 Cipher = 28679;
             }
-            else if (FSSL3CurrentCipherSuite.EncryptAlgorithm == TSSL3EncryptAlgorithm.eaSEED)
+            else if (FSSL3CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaSeed)
             {
                 Cipher = 28704;
             }
@@ -355,7 +355,7 @@ namespace SBSSLClient
 
             try
             {
-                if (FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == TSSL3KeyExchangeAlgorithm.keaDHE || FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == TSSL3KeyExchangeAlgorithm.keaDH || FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == TSSL3KeyExchangeAlgorithm.keaDHAnon)
+                if (FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == TSBKeyExchangeAlgorithm.kaDHE || FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == TSBKeyExchangeAlgorithm.kaDH || FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == TSBKeyExchangeAlgorithm.kaDHanon)
                 {
                     FSSL3PreMasterSecret[0] = (byte)(FSSLVersion.Major);
                     FSSL3PreMasterSecret[1] = (byte)(FSSLVersion.Minor);

@@ -184,7 +184,7 @@ namespace SBSSLServer
 
 					Hash = new SBHashFunction.TElHashFunction(28930);
 					try {
-						if (EndPoint == SBSSLCommon.TSBEndPoint.epServer)
+						if (EndPoint == SBSSLServer.TSBEndPoint.epServer)
 							Hash.Update(FSSL3SecureParams.ServerWriteMACSecret, 0, 16);
 						else
 							Hash.Update(FSSL3SecureParams.ClientWriteMACSecret, 0, 16);
@@ -194,7 +194,7 @@ namespace SBSSLServer
 						}
 						Hash.Update(LocalBuffer);
 
-						if (EndPoint == SBSSLCommon.TSBEndPoint.epServer)
+						if (EndPoint == SBSSLServer.TSBEndPoint.epServer)
 							V = FServerSeqNum;
 						else
 							V = FClientSeqNum;
@@ -220,7 +220,7 @@ namespace SBSSLServer
 						InnerHash = Hash.Finish();
 						Hash.Reset();
 
-						if (EndPoint == SBSSLCommon.TSBEndPoint.epServer)
+						if (EndPoint == SBSSLServer.TSBEndPoint.epServer)
 							Hash.Update(FSSL3SecureParams.ServerWriteMACSecret, 0, 16);
 						else
 							Hash.Update(FSSL3SecureParams.ClientWriteMACSecret, 0, 16);
@@ -248,7 +248,7 @@ namespace SBSSLServer
 					Hash = new SBHashFunction.TElHashFunction(28929);
 					try {
 
-						if (EndPoint == SBSSLCommon.TSBEndPoint.epServer)
+						if (EndPoint == SBSSLServer.TSBEndPoint.epServer)
 							Hash.Update(FSSL3SecureParams.ServerWriteMACSecret, 0, 20);
 						else
 							Hash.Update(FSSL3SecureParams.ClientWriteMACSecret, 0, 20);
@@ -258,7 +258,7 @@ namespace SBSSLServer
 						}
 						Hash.Update(LocalBuffer, 0, 40);
 
-						if (EndPoint == SBSSLCommon.TSBEndPoint.epServer)
+						if (EndPoint == SBSSLServer.TSBEndPoint.epServer)
 							V = FServerSeqNum;
 						else
 							V = FClientSeqNum;
@@ -284,7 +284,7 @@ namespace SBSSLServer
 						InnerHash = Hash.Finish();
 						Hash.Reset();
 
-						if (EndPoint == SBSSLCommon.TSBEndPoint.epServer)
+						if (EndPoint == SBSSLServer.TSBEndPoint.epServer)
 							Hash.Update(FSSL3SecureParams.ServerWriteMACSecret, 0, 20);
 						else
 							Hash.Update(FSSL3SecureParams.ClientWriteMACSecret, 0, 20);
@@ -332,7 +332,7 @@ namespace SBSSLServer
 
 
 			SBUtils.__Global.SetLength(ref LocalBuffer, 48);
-			if (EndPoint == SBSSLCommon.TSBEndPoint.epClient) {
+			if (EndPoint == SBSSLServer.TSBEndPoint.epClient) {
 				B = (byte[])SBSSLConstants.__Global.SB_SSL_CLNT;
 			}
 			else {
@@ -578,12 +578,12 @@ namespace SBSSLServer
 
 					ResultSize = 20;
 					if ((Size - 16 - (PadLength + 1)) < 0) {
-						Self.SSL3CalculateMAC(Buffer, StartIndex, (int)(SBUtils.__Global.Max(Size - 16, 0)), ContentType, SBSSLCommon.TSBEndPoint.epClient, ref OurMAC, 0, ref ResultSize);
+						Self.SSL3CalculateMAC(Buffer, StartIndex, (int)(SBUtils.__Global.Max(Size - 16, 0)), ContentType, SBSSLServer.TSBEndPoint.epClient, ref OurMAC, 0, ref ResultSize);
 						SBUtils.__Global.CompareMem(OurMAC, 0, OurMAC, 0, 16);
 						Result = false;
 					}
 					else {
-						Self.SSL3CalculateMAC(Buffer, StartIndex, Size - 16 - (PadLength + 1), ContentType, SBSSLCommon.TSBEndPoint.epClient, ref OurMAC, 0, ref ResultSize);
+						Self.SSL3CalculateMAC(Buffer, StartIndex, Size - 16 - (PadLength + 1), ContentType, SBSSLServer.TSBEndPoint.epClient, ref OurMAC, 0, ref ResultSize);
 						Result = (ResultSize >= 16) && SBUtils.__Global.CompareMem(OurMAC, 0, Buffer, StartIndex + Size - 16 - (PadLength + 1), 16);
 					}
 
@@ -592,12 +592,12 @@ namespace SBSSLServer
 
 					ResultSize = 20;
 					if ((Size - 20 - (PadLength + 1)) < 0) {
-						Self.SSL3CalculateMAC(Buffer, StartIndex, (int)(SBUtils.__Global.Max(Size - 20, 0)), ContentType, SBSSLCommon.TSBEndPoint.epClient, ref OurMAC, 0, ref ResultSize);
+						Self.SSL3CalculateMAC(Buffer, StartIndex, (int)(SBUtils.__Global.Max(Size - 20, 0)), ContentType, SBSSLServer.TSBEndPoint.epClient, ref OurMAC, 0, ref ResultSize);
 						SBUtils.__Global.CompareMem(OurMAC, 0, OurMAC, 0, 20);
 						Result = false;
 					}
 					else {
-						Self.SSL3CalculateMAC(Buffer, StartIndex, Size - 20 - (PadLength + 1), ContentType, SBSSLCommon.TSBEndPoint.epClient, ref OurMAC, 0, ref ResultSize);
+						Self.SSL3CalculateMAC(Buffer, StartIndex, Size - 20 - (PadLength + 1), ContentType, SBSSLServer.TSBEndPoint.epClient, ref OurMAC, 0, ref ResultSize);
 						Result = (ResultSize >= 20) && SBUtils.__Global.CompareMem(OurMAC, 0, Buffer, StartIndex + Size - 20 - (PadLength + 1), 20);
 					}
 					break;

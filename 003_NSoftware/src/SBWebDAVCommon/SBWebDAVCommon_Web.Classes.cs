@@ -77,7 +77,7 @@ namespace SBWebDAVCommon
 	/// Error type raised by the WebDAV server code; every constructor passes its arguments straight
 	/// to the base DAV error.
 	/// </summary>
-	public class EElWebDAVServerError : SBException.EElWebDAVError
+	public class EElWebDAVServerError : SBWebDAVCommon.EElWebDAVError
 	{
 		public EElWebDAVServerError(string AMessage) : base(AMessage)
 		{
@@ -209,7 +209,7 @@ namespace SBWebDAVCommon
 				if (SBStrUtils.__Global.StringEquals(Attr.Value, "i;octet"))
 					FCollation = TSBWebDAVFilterTextMatchCollation.wdfcOctet;
 				else 
-					throw new SBException.EElWebDAVError(178692, "Precondition error");
+					throw new SBWebDAVCommon.EElWebDAVError(178692, "Precondition error");
 			}
 
 			Attr = Element.GetAttributeNode("negate-condition");

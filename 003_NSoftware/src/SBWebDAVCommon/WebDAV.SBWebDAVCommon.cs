@@ -9,42 +9,42 @@ namespace SBWebDAVCommon
 {
 	public class __Global
 	{
-		public const SBSynCommon.TSBWebDAVDepth wddZero = SBSynCommon.TSBWebDAVDepth.wddZero;
-		public const SBSynCommon.TSBWebDAVDepth wddOne = SBSynCommon.TSBWebDAVDepth.wddOne;
-		public const SBSynCommon.TSBWebDAVDepth wddInfinity = SBSynCommon.TSBWebDAVDepth.wddInfinity;
-		public const SBSynCommon.TSBWebDAVLockScope wlsExclusive = SBSynCommon.TSBWebDAVLockScope.wlsExclusive;
-		public const SBSynCommon.TSBWebDAVLockScope wlsShared = SBSynCommon.TSBWebDAVLockScope.wlsShared;
-		public const SBSynCommon.TSBWebDAVFilterTest wdftAnyOf = SBSynCommon.TSBWebDAVFilterTest.wdftAnyOf;
-		public const SBSynCommon.TSBWebDAVFilterTest wdftAllOf = SBSynCommon.TSBWebDAVFilterTest.wdftAllOf;
-		public const SBSynCommon.TSBWebDAVFilterTextMatchCollation wdfcAscii = SBSynCommon.TSBWebDAVFilterTextMatchCollation.wdfcAscii;
-		public const SBSynCommon.TSBWebDAVFilterTextMatchCollation wdfcUnicode = SBSynCommon.TSBWebDAVFilterTextMatchCollation.wdfcUnicode;
-		public const SBSynCommon.TSBWebDAVFilterTextMatchCollation wdfcOctet = SBSynCommon.TSBWebDAVFilterTextMatchCollation.wdfcOctet;
-		public const SBSynCommon.TSBWebDAVFilterTextMatchType wdfmEquals = SBSynCommon.TSBWebDAVFilterTextMatchType.wdfmEquals;
-		public const SBSynCommon.TSBWebDAVFilterTextMatchType wdfmContains = SBSynCommon.TSBWebDAVFilterTextMatchType.wdfmContains;
-		public const SBSynCommon.TSBWebDAVFilterTextMatchType wdfmStartsWith = SBSynCommon.TSBWebDAVFilterTextMatchType.wdfmStartsWith;
-		public const SBSynCommon.TSBWebDAVFilterTextMatchType wdfmEndsWith = SBSynCommon.TSBWebDAVFilterTextMatchType.wdfmEndsWith;
-		public const SBSynCommon.TSBPrincipalType wptNone = SBSynCommon.TSBPrincipalType.wptNone;
-		public const SBSynCommon.TSBPrincipalType wptAll = SBSynCommon.TSBPrincipalType.wptAll;
-		public const SBSynCommon.TSBPrincipalType wptAuthenticated = SBSynCommon.TSBPrincipalType.wptAuthenticated;
-		public const SBSynCommon.TSBPrincipalType wptUnauthenticated = SBSynCommon.TSBPrincipalType.wptUnauthenticated;
-		public const SBSynCommon.TSBPrincipalType wptSelf = SBSynCommon.TSBPrincipalType.wptSelf;
-		public const SBSynCommon.TSBPrincipalType wptHref = SBSynCommon.TSBPrincipalType.wptHref;
-		public const SBSynCommon.TSBPrincipalType wptProperty = SBSynCommon.TSBPrincipalType.wptProperty;
-		public const SBSynCommon.TSBPrincipalType wptPropertyOwner = SBSynCommon.TSBPrincipalType.wptPropertyOwner;
-		public const SBSynCommon.TSBPrincipalType wptPropertyGroup = SBSynCommon.TSBPrincipalType.wptPropertyGroup;
-		public const SBSynCommon.TSBWebDAVACLError waeNone = SBSynCommon.TSBWebDAVACLError.waeNone;
-		public const SBSynCommon.TSBWebDAVACLError waeNoACEConflict = SBSynCommon.TSBWebDAVACLError.waeNoACEConflict;
-		public const SBSynCommon.TSBWebDAVACLError waeNoProtectedACEConflict = SBSynCommon.TSBWebDAVACLError.waeNoProtectedACEConflict;
-		public const SBSynCommon.TSBWebDAVACLError waeNoInheritedACEConflict = SBSynCommon.TSBWebDAVACLError.waeNoInheritedACEConflict;
-		public const SBSynCommon.TSBWebDAVACLError waeLimitedNumberOfACEs = SBSynCommon.TSBWebDAVACLError.waeLimitedNumberOfACEs;
-		public const SBSynCommon.TSBWebDAVACLError waeDenyBeforeGrant = SBSynCommon.TSBWebDAVACLError.waeDenyBeforeGrant;
-		public const SBSynCommon.TSBWebDAVACLError waeGrantOnly = SBSynCommon.TSBWebDAVACLError.waeGrantOnly;
-		public const SBSynCommon.TSBWebDAVACLError waeNoInvert = SBSynCommon.TSBWebDAVACLError.waeNoInvert;
-		public const SBSynCommon.TSBWebDAVACLError waeNoAbstract = SBSynCommon.TSBWebDAVACLError.waeNoAbstract;
-		public const SBSynCommon.TSBWebDAVACLError waeNoSupportedPrivilege = SBSynCommon.TSBWebDAVACLError.waeNoSupportedPrivilege;
-		public const SBSynCommon.TSBWebDAVACLError waeMissingRequiredPrincipal = SBSynCommon.TSBWebDAVACLError.waeMissingRequiredPrincipal;
-		public const SBSynCommon.TSBWebDAVACLError waeRecognizedPrincipal = SBSynCommon.TSBWebDAVACLError.waeRecognizedPrincipal;
-		public const SBSynCommon.TSBWebDAVACLError wasAllowedPrincipal = SBSynCommon.TSBWebDAVACLError.wasAllowedPrincipal;
+		public const SBWebDAVCommon.TSBWebDAVDepth wddZero = SBWebDAVCommon.TSBWebDAVDepth.wddZero;
+		public const SBWebDAVCommon.TSBWebDAVDepth wddOne = SBWebDAVCommon.TSBWebDAVDepth.wddOne;
+		public const SBWebDAVCommon.TSBWebDAVDepth wddInfinity = SBWebDAVCommon.TSBWebDAVDepth.wddInfinity;
+		public const SBWebDAVCommon.TSBWebDAVLockScope wlsExclusive = SBWebDAVCommon.TSBWebDAVLockScope.wlsExclusive;
+		public const SBWebDAVCommon.TSBWebDAVLockScope wlsShared = SBWebDAVCommon.TSBWebDAVLockScope.wlsShared;
+		public const SBWebDAVCommon.TSBWebDAVFilterTest wdftAnyOf = SBWebDAVCommon.TSBWebDAVFilterTest.wdftAnyOf;
+		public const SBWebDAVCommon.TSBWebDAVFilterTest wdftAllOf = SBWebDAVCommon.TSBWebDAVFilterTest.wdftAllOf;
+		public const SBWebDAVCommon.TSBWebDAVFilterTextMatchCollation wdfcAscii = SBWebDAVCommon.TSBWebDAVFilterTextMatchCollation.wdfcAscii;
+		public const SBWebDAVCommon.TSBWebDAVFilterTextMatchCollation wdfcUnicode = SBWebDAVCommon.TSBWebDAVFilterTextMatchCollation.wdfcUnicode;
+		public const SBWebDAVCommon.TSBWebDAVFilterTextMatchCollation wdfcOctet = SBWebDAVCommon.TSBWebDAVFilterTextMatchCollation.wdfcOctet;
+		public const SBWebDAVCommon.TSBWebDAVFilterTextMatchType wdfmEquals = SBWebDAVCommon.TSBWebDAVFilterTextMatchType.wdfmEquals;
+		public const SBWebDAVCommon.TSBWebDAVFilterTextMatchType wdfmContains = SBWebDAVCommon.TSBWebDAVFilterTextMatchType.wdfmContains;
+		public const SBWebDAVCommon.TSBWebDAVFilterTextMatchType wdfmStartsWith = SBWebDAVCommon.TSBWebDAVFilterTextMatchType.wdfmStartsWith;
+		public const SBWebDAVCommon.TSBWebDAVFilterTextMatchType wdfmEndsWith = SBWebDAVCommon.TSBWebDAVFilterTextMatchType.wdfmEndsWith;
+		public const SBWebDAVCommon.TSBPrincipalType wptNone = SBWebDAVCommon.TSBPrincipalType.wptNone;
+		public const SBWebDAVCommon.TSBPrincipalType wptAll = SBWebDAVCommon.TSBPrincipalType.wptAll;
+		public const SBWebDAVCommon.TSBPrincipalType wptAuthenticated = SBWebDAVCommon.TSBPrincipalType.wptAuthenticated;
+		public const SBWebDAVCommon.TSBPrincipalType wptUnauthenticated = SBWebDAVCommon.TSBPrincipalType.wptUnauthenticated;
+		public const SBWebDAVCommon.TSBPrincipalType wptSelf = SBWebDAVCommon.TSBPrincipalType.wptSelf;
+		public const SBWebDAVCommon.TSBPrincipalType wptHref = SBWebDAVCommon.TSBPrincipalType.wptHref;
+		public const SBWebDAVCommon.TSBPrincipalType wptProperty = SBWebDAVCommon.TSBPrincipalType.wptProperty;
+		public const SBWebDAVCommon.TSBPrincipalType wptPropertyOwner = SBWebDAVCommon.TSBPrincipalType.wptPropertyOwner;
+		public const SBWebDAVCommon.TSBPrincipalType wptPropertyGroup = SBWebDAVCommon.TSBPrincipalType.wptPropertyGroup;
+		public const SBWebDAVCommon.TSBWebDAVACLError waeNone = SBWebDAVCommon.TSBWebDAVACLError.waeNone;
+		public const SBWebDAVCommon.TSBWebDAVACLError waeNoACEConflict = SBWebDAVCommon.TSBWebDAVACLError.waeNoACEConflict;
+		public const SBWebDAVCommon.TSBWebDAVACLError waeNoProtectedACEConflict = SBWebDAVCommon.TSBWebDAVACLError.waeNoProtectedACEConflict;
+		public const SBWebDAVCommon.TSBWebDAVACLError waeNoInheritedACEConflict = SBWebDAVCommon.TSBWebDAVACLError.waeNoInheritedACEConflict;
+		public const SBWebDAVCommon.TSBWebDAVACLError waeLimitedNumberOfACEs = SBWebDAVCommon.TSBWebDAVACLError.waeLimitedNumberOfACEs;
+		public const SBWebDAVCommon.TSBWebDAVACLError waeDenyBeforeGrant = SBWebDAVCommon.TSBWebDAVACLError.waeDenyBeforeGrant;
+		public const SBWebDAVCommon.TSBWebDAVACLError waeGrantOnly = SBWebDAVCommon.TSBWebDAVACLError.waeGrantOnly;
+		public const SBWebDAVCommon.TSBWebDAVACLError waeNoInvert = SBWebDAVCommon.TSBWebDAVACLError.waeNoInvert;
+		public const SBWebDAVCommon.TSBWebDAVACLError waeNoAbstract = SBWebDAVCommon.TSBWebDAVACLError.waeNoAbstract;
+		public const SBWebDAVCommon.TSBWebDAVACLError waeNoSupportedPrivilege = SBWebDAVCommon.TSBWebDAVACLError.waeNoSupportedPrivilege;
+		public const SBWebDAVCommon.TSBWebDAVACLError waeMissingRequiredPrincipal = SBWebDAVCommon.TSBWebDAVACLError.waeMissingRequiredPrincipal;
+		public const SBWebDAVCommon.TSBWebDAVACLError waeRecognizedPrincipal = SBWebDAVCommon.TSBWebDAVACLError.waeRecognizedPrincipal;
+		public const SBWebDAVCommon.TSBWebDAVACLError wasAllowedPrincipal = SBWebDAVCommon.TSBWebDAVACLError.wasAllowedPrincipal;
 		public const string SNotImplemented = "Not implemented";
 		public const string SInternalError = "Internal error";
 		public const string SNotAllPropertiesSet = "Not all standard WebDAV property classes set";
@@ -228,7 +228,7 @@ namespace SBWebDAVCommon
 			return Result;
 		}
 		
-		public static string DepthToStr(SBSynCommon.TSBWebDAVDepth Depth)
+		public static string DepthToStr(SBWebDAVCommon.TSBWebDAVDepth Depth)
 		{
 			string Result = null;
 			switch (Depth)
@@ -256,9 +256,9 @@ namespace SBWebDAVCommon
 			return Result;
 		}
 		
-		public static SBSynCommon.TSBWebDAVDepth StrToDepth(string Depth)
+		public static SBWebDAVCommon.TSBWebDAVDepth StrToDepth(string Depth)
 		{
-			SBSynCommon.TSBWebDAVDepth Result;
+			SBWebDAVCommon.TSBWebDAVDepth Result;
 			
 			// "0" and "1" must match exactly, while "infinity" is compared case-insensitively.
 			// Anything else, including null, throws an invalid-depth error.
@@ -274,7 +274,7 @@ namespace SBWebDAVCommon
 			return Result;
 		}
 		
-		public static string ScopeToStr(SBSynCommon.TSBWebDAVLockScope Scope)
+		public static string ScopeToStr(SBWebDAVCommon.TSBWebDAVLockScope Scope)
 		{
 			string Result = null;
 			switch (Scope)
@@ -296,9 +296,9 @@ namespace SBWebDAVCommon
 			return Result;
 		}
 		
-		public static SBSynCommon.TSBWebDAVLockScope StrToScope(string Scope)
+		public static SBWebDAVCommon.TSBWebDAVLockScope StrToScope(string Scope)
 		{
-			SBSynCommon.TSBWebDAVLockScope Result;
+			SBWebDAVCommon.TSBWebDAVLockScope Result;
 			
 			// Accepts the bare word or the empty XML element form, case-insensitively.
 			if ((SBStrUtils.__Global.LowerCase(Scope) == "exclusive") || (SBStrUtils.__Global.LowerCase(Scope) == "<exclusive/>"))

@@ -25,276 +25,276 @@ namespace SBWebDAVServer
 			TElWebDAVServer localThis = this;
 			if ((SBDumper.__Global.Dumper != null && !(SBDumper.__Global.Dumper.Level == 0)))
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, localThis.InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "SetupStandardProperties", "Setup standard properties");
-			SBWebDAVCommon.TElWebDAVProperty prop;
+			SBWebDAVServer.TElWebDAVProperty prop;
 			int i = 0;
 			// Each existing property is freed before the list is cleared. Clearing alone would
 			// drop the references without releasing the objects.
 			int stop = (FPropList.Count - 1);
 			while (i <= stop)
 			{
-				prop = FPropList[i] as SBWebDAVCommon.TElWebDAVProperty;
+				prop = FPropList[i] as SBWebDAVServer.TElWebDAVProperty;
 				object TempObjProp0 = prop;
 				SBUtils.__Global.FreeAndNil(ref TempObjProp0);
 				// FreeAndNil works through a ref object, so the nil result is copied back into
 				// prop to keep it from pointing at a released object.
-				prop = (SBWebDAVCommon.TElWebDAVProperty)((SBWebDAVCommon.TElWebDAVProperty)TempObjProp0);
+				prop = (SBWebDAVServer.TElWebDAVProperty)((SBWebDAVServer.TElWebDAVProperty)TempObjProp0);
 				i++;
 			}
 			FPropList.Clear();
 			// displayname is the only standard property marked searchable here.
-			prop = new SBWebDAVCommon.TElWebDAVProperty(this, "DAV:", "displayname", true, false, false, false, false, false, false, true);
+			prop = new SBWebDAVServer.TElWebDAVProperty(this, "DAV:", "displayname", true, false, false, false, false, false, false, true);
 			prop.Search = true;
 			prop.Description = "Full name";
 			localThis.AddProperty(prop);
-			localThis.AddProperty(new SBWebDAVCommon.TElWebDAVProperty(this, "DAV:", "getcontentlanguage", true, false, false, false, false, false, false, true));
-			localThis.AddProperty(new SBWebDAVCommon.TElWebDAVProperty(this, "DAV:", "getcontenttype", true, false, false, false, false, false, false, true));
-			localThis.AddProperty(new SBWebDAVCommon.TElWebDAVProperty(this, "DAV:", "getetag", true, false, false, false, false, false, false, true));
+			localThis.AddProperty(new SBWebDAVServer.TElWebDAVProperty(this, "DAV:", "getcontentlanguage", true, false, false, false, false, false, false, true));
+			localThis.AddProperty(new SBWebDAVServer.TElWebDAVProperty(this, "DAV:", "getcontenttype", true, false, false, false, false, false, false, true));
+			localThis.AddProperty(new SBWebDAVServer.TElWebDAVProperty(this, "DAV:", "getetag", true, false, false, false, false, false, false, true));
 			// Properties created with a null owner take their value only from the handlers
 			// attached below. The write and remove stubs report success without changing anything
 			// stored.
-			prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "creationdate", true, true, false, false, false, false, false, false);
-			prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoCreationDateReadValue);
-			prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoCreationDateWriteValue);
-			prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+			prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "creationdate", true, true, false, false, false, false, false, false);
+			prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoCreationDateReadValue);
+			prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoCreationDateWriteValue);
+			prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 			localThis.AddProperty(prop);
-			prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "getlastmodified", true, true, false, false, false, false, false, false);
-			prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoLastModifiedReadValue);
-			prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoLastModifiedWriteValue);
-			prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+			prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "getlastmodified", true, true, false, false, false, false, false, false);
+			prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoLastModifiedReadValue);
+			prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoLastModifiedWriteValue);
+			prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 			localThis.AddProperty(prop);
-			prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "getcontentlength", true, true, false, false, false, false, false, false);
-			prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoContentLengthReadValue);
-			prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-			prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+			prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "getcontentlength", true, true, false, false, false, false, false, false);
+			prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoContentLengthReadValue);
+			prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+			prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 			localThis.AddProperty(prop);
 			// resourcetype, lockdiscovery and supportedlock set the third flag, which
 			// creationdate, getlastmodified and getcontentlength leave clear.
-			prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "resourcetype", true, true, true, false, false, false, false, false);
-			prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoResourceTypeReadValue);
-			prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-			prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+			prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "resourcetype", true, true, true, false, false, false, false, false);
+			prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoResourceTypeReadValue);
+			prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+			prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 			localThis.AddProperty(prop);
-			prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "lockdiscovery", true, true, true, false, false, false, false, false);
-			prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoLockdiscoveryReadValue);
-			prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-			prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+			prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "lockdiscovery", true, true, true, false, false, false, false, false);
+			prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoLockdiscoveryReadValue);
+			prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+			prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 			localThis.AddProperty(prop);
-			prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "supportedlock", true, true, true, false, false, false, false, false);
-			prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoSupportedlockReadValue);
-			prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-			prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+			prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "supportedlock", true, true, true, false, false, false, false, false);
+			prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoSupportedlockReadValue);
+			prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+			prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 			localThis.AddProperty(prop);
 			// The Win32 properties are only offered when Microsoft compatibility is switched on.
 			if (FMSCompatible)
 			{
-				prop = new SBWebDAVCommon.TElWebDAVProperty(this, "urn:schemas-microsoft-com:", "Win32FileAttributes", true, false, false, false, false, false, false, true);
+				prop = new SBWebDAVServer.TElWebDAVProperty(this, "urn:schemas-microsoft-com:", "Win32FileAttributes", true, false, false, false, false, false, false, true);
 				// The DoReadProperty handler is removed before the Win32 reader is added, so only
 				// the specific reader answers for this property.
 				prop.OnReadValue -= DoReadProperty;
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoWin32FileAttributesReadValue);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoWin32FileAttributesReadValue);
 				localThis.AddProperty(prop);
 				// Unlike Win32FileAttributes, the three Win32 time properties pass false as the
 				// first flag.
-				prop = new SBWebDAVCommon.TElWebDAVProperty(this, "urn:schemas-microsoft-com:", "Win32CreationTime", false, false, false, false, false, false, false, true);
+				prop = new SBWebDAVServer.TElWebDAVProperty(this, "urn:schemas-microsoft-com:", "Win32CreationTime", false, false, false, false, false, false, false, true);
 				prop.OnReadValue -= DoReadProperty;
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoWin32CreationTimeReadValue);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoWin32CreationTimeReadValue);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(this, "urn:schemas-microsoft-com:", "Win32LastAccessTime", false, false, false, false, false, false, false, true);
+				prop = new SBWebDAVServer.TElWebDAVProperty(this, "urn:schemas-microsoft-com:", "Win32LastAccessTime", false, false, false, false, false, false, false, true);
 				prop.OnReadValue -= DoReadProperty;
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoWin32LastAccessTimeReadValue);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoWin32LastAccessTimeReadValue);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(this, "urn:schemas-microsoft-com:", "Win32LastModifiedTime", false, false, false, false, false, false, false, true);
+				prop = new SBWebDAVServer.TElWebDAVProperty(this, "urn:schemas-microsoft-com:", "Win32LastModifiedTime", false, false, false, false, false, false, false, true);
 				prop.OnReadValue -= DoReadProperty;
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoWin32LastModifiedTimeReadValue);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoWin32LastModifiedTimeReadValue);
 				localThis.AddProperty(prop);
 			}
 			// Quota properties are only published when a quota handler is assigned, because their
 			// read handlers need it to produce values.
 			if (FOnQueryQuota != null)
 			{
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "quota-available-bytes", true, true, false, false, false, false, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoQuotaAvailableReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "quota-available-bytes", true, true, false, false, false, false, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoQuotaAvailableReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "quota-used-bytes", true, true, false, false, false, false, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoQuotaUsedReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "quota-used-bytes", true, true, false, false, false, false, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoQuotaUsedReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
 			}
 			// ACL properties need both the ACL switch and a principal backend. With either
 			// missing, none of these properties exist, and lookups for them find nothing.
 			if (localThis.ACLOptions.UseACL && localThis.ACLOptions.PrincipalBackend != null)
 			{
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "alternate-URI-set", true, true, true, false, true, false, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoAltURISetReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "alternate-URI-set", true, true, true, false, true, false, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoAltURISetReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "principal-URL", true, true, true, true, true, false, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoPrincipalURLReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "principal-URL", true, true, true, true, true, false, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoPrincipalURLReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "group-member-set", true, true, true, false, true, false, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoGroupMemberSetReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "group-member-set", true, true, true, false, true, false, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoGroupMemberSetReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "group-membership", true, true, true, false, true, false, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoGroupMembershipReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "group-membership", true, true, true, false, true, false, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoGroupMembershipReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "owner", true, true, true, true, false, false, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoOwnerReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "owner", true, true, true, true, false, false, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoOwnerReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "group", true, true, true, true, false, false, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoGroupReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "group", true, true, true, true, false, false, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoGroupReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "current-user-privilege-set", true, true, true, false, false, false, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoCurrentUserPrivilegeSetReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "current-user-privilege-set", true, true, true, false, false, false, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoCurrentUserPrivilegeSetReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "supported-privilege-set", true, true, true, false, false, false, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoSupportedPrivilegeSetReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "supported-privilege-set", true, true, true, false, false, false, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoSupportedPrivilegeSetReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "acl-restrictions", true, true, true, false, false, false, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoAclRestrictionsReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "acl-restrictions", true, true, true, false, false, false, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoAclRestrictionsReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "acl", true, true, true, false, false, false, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoAclReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoAclWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "acl", true, true, true, false, false, false, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoAclReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoAclWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "inherited-acl-set", true, true, true, false, false, false, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoInheritedAclSetReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "inherited-acl-set", true, true, true, false, false, false, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoInheritedAclSetReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "principal-collection-set", true, true, true, false, false, false, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoPrincipalCollectionSetReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "principal-collection-set", true, true, true, false, false, false, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoPrincipalCollectionSetReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "supported-report-set", true, true, true, false, false, false, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoSupportedReportSetReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "supported-report-set", true, true, true, false, false, false, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoSupportedReportSetReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "DAV:", "current-user-principal", true, true, true, false, false, false, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoCurrentUserPrincipalReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "DAV:", "current-user-principal", true, true, true, false, false, false, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoCurrentUserPrincipalReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
 			}
 			if (localThis.CardDAVOptions.UseCardDAV)
 			{
 				// addressbook-description is owned by the server and has no custom handlers, so
 				// its value is kept like any other stored property.
-				prop = new SBWebDAVCommon.TElWebDAVProperty(this, "urn:ietf:params:xml:ns:carddav", "addressbook-description", true, false, false, false, false, true, false, true);
+				prop = new SBWebDAVServer.TElWebDAVProperty(this, "urn:ietf:params:xml:ns:carddav", "addressbook-description", true, false, false, false, false, true, false, true);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:carddav", "supported-address-data", true, true, true, false, false, true, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoSupportedAddressDataReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:carddav", "supported-address-data", true, true, true, false, false, true, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoSupportedAddressDataReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:carddav", "max-resource-size", true, true, false, false, false, true, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoMaxCardResourceSizeReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:carddav", "max-resource-size", true, true, false, false, false, true, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoMaxCardResourceSizeReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:carddav", "addressbook-home-set", true, true, true, true, true, false, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoAddressBookHomeSetReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:carddav", "addressbook-home-set", true, true, true, true, true, false, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoAddressBookHomeSetReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(this, "urn:ietf:params:xml:ns:carddav", "principal-address", true, true, true, true, true, false, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoPrincipalAddressReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(this, "urn:ietf:params:xml:ns:carddav", "principal-address", true, true, true, true, true, false, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoPrincipalAddressReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:carddav", "supported-collation-set", true, true, true, false, false, false, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoCardSupportedCollationSetReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:carddav", "supported-collation-set", true, true, true, false, false, false, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoCardSupportedCollationSetReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
 				// address-data is read through OnReadExValue rather than OnReadValue, unlike the
 				// other CardDAV properties here.
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:carddav", "address-data", true, true, true, false, false, false, false, false);
-				prop.OnReadExValue += new SBWebDAVCommon.TSBWebDAVPropertyReadExValueEvent(DoAddressDataReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:carddav", "address-data", true, true, true, false, false, false, false, false);
+				prop.OnReadExValue += new SBWebDAVServer.TSBWebDAVPropertyReadExValueEvent(DoAddressDataReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
 			}
 			if (localThis.CalDAVOptions.UseCalDAV)
 			{
 				// calendar-description and calendar-timezone are owned by the server and use the
 				// default handling, while the rest of the CalDAV group is computed by handlers.
-				prop = new SBWebDAVCommon.TElWebDAVProperty(this, "urn:ietf:params:xml:ns:caldav", "calendar-description", true, false, false, false, false, false, true, true);
+				prop = new SBWebDAVServer.TElWebDAVProperty(this, "urn:ietf:params:xml:ns:caldav", "calendar-description", true, false, false, false, false, false, true, true);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(this, "urn:ietf:params:xml:ns:caldav", "calendar-timezone", true, false, false, false, false, false, true, true);
+				prop = new SBWebDAVServer.TElWebDAVProperty(this, "urn:ietf:params:xml:ns:caldav", "calendar-timezone", true, false, false, false, false, false, true, true);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:caldav", "supported-calendar-data", true, true, true, false, false, false, true, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoSupportedCalendarDataReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:caldav", "supported-calendar-data", true, true, true, false, false, false, true, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoSupportedCalendarDataReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:caldav", "supported-calendar-component-set", true, true, true, false, false, false, true, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoSupportedCalendarComponentSetReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:caldav", "supported-calendar-component-set", true, true, true, false, false, false, true, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoSupportedCalendarComponentSetReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:caldav", "max-resource-size", true, true, false, false, false, false, true, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoMaxCalResourceSizeReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:caldav", "max-resource-size", true, true, false, false, false, false, true, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoMaxCalResourceSizeReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:caldav", "min-date-time", true, true, false, false, false, false, true, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoMinDataTimeReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:caldav", "min-date-time", true, true, false, false, false, false, true, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoMinDataTimeReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:caldav", "max-date-time", true, true, false, false, false, false, true, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoMaxDataTimeReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:caldav", "max-date-time", true, true, false, false, false, false, true, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoMaxDataTimeReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:caldav", "max-instances", true, true, false, false, false, false, true, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoMaxInstancesReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:caldav", "max-instances", true, true, false, false, false, false, true, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoMaxInstancesReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:caldav", "max-attendees-per-instance", true, true, false, false, false, false, true, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoMaxAttendeesPerInstanceReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:caldav", "max-attendees-per-instance", true, true, false, false, false, false, true, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoMaxAttendeesPerInstanceReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:caldav", "calendar-home-set", true, true, true, false, true, false, false, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoCalendarHomeSetReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:caldav", "calendar-home-set", true, true, true, false, true, false, false, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoCalendarHomeSetReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:caldav", "supported-collation-set", true, true, true, false, false, false, true, false);
-				prop.OnReadValue += new SBWebDAVCommon.TSBWebDAVPropertyReadValueEvent(DoCalSupportedCollationSetReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:caldav", "supported-collation-set", true, true, true, false, false, false, true, false);
+				prop.OnReadValue += new SBWebDAVServer.TSBWebDAVPropertyReadValueEvent(DoCalSupportedCollationSetReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
 				// calendar-data, like address-data, uses the extended read event.
-				prop = new SBWebDAVCommon.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:caldav", "calendar-data", true, true, true, false, false, false, false, false);
-				prop.OnReadExValue += new SBWebDAVCommon.TSBWebDAVPropertyReadExValueEvent(DoCalendarDataReadValue);
-				prop.OnWriteValue += new SBWebDAVCommon.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
-				prop.OnRemove += new SBWebDAVCommon.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
+				prop = new SBWebDAVServer.TElWebDAVProperty(null, "urn:ietf:params:xml:ns:caldav", "calendar-data", true, true, true, false, false, false, false, false);
+				prop.OnReadExValue += new SBWebDAVServer.TSBWebDAVPropertyReadExValueEvent(DoCalendarDataReadValue);
+				prop.OnWriteValue += new SBWebDAVServer.TSBWebDAVPropertyWriteValueEvent(DoSuccessStubWriteValue);
+				prop.OnRemove += new SBWebDAVServer.TSBWebDAVPropertyRemoveEvent(DoSuccessStubRemove);
 				localThis.AddProperty(prop);
 			}
 		}

@@ -66,7 +66,7 @@ public partial class TElWebDAVServer
 	{
 		// PUT and POST need InitProcessPutReq to succeed before any body arrives. If it fails, the
 		// response goes out at once and FSkipData makes the incoming body be ignored.
-		if ((FCurrentRequest.Method == SBHTTPSCommon.THTTPSMethod.hmPut || FCurrentRequest.Method == SBHTTPSCommon.THTTPSMethod.hmPost) && !(InitProcessPutReq()))
+		if ((FCurrentRequest.Method == SBHTTPSCommon.TSBHTTPMethod.hmPut || FCurrentRequest.Method == SBHTTPSCommon.TSBHTTPMethod.hmPost) && !(InitProcessPutReq()))
 		{
 			SendResponse();
 			FSkipData = true;
@@ -119,7 +119,7 @@ public partial class TElWebDAVServer
 		
 		// This follows the same PUT/POST and no-body rules as DoAfterAuthorization, for requests
 		// whose headers are handed in directly.
-		if ((FCurrentRequest.Method == SBHTTPSCommon.THTTPSMethod.hmPut || FCurrentRequest.Method == SBHTTPSCommon.THTTPSMethod.hmPost) && !(InitProcessPutReq()))
+		if ((FCurrentRequest.Method == SBHTTPSCommon.TSBHTTPMethod.hmPut || FCurrentRequest.Method == SBHTTPSCommon.TSBHTTPMethod.hmPost) && !(InitProcessPutReq()))
 		{
 			SendResponse();
 			FSkipData = true;
