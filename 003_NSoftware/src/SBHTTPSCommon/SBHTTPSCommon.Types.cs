@@ -18,6 +18,7 @@ namespace SBHTTPSCommon
         gzFileComment = 7,
         gzCRC = 8,
         gzAll = 9,
+        gzData = gzAll,
     }
 
     /// <summary>

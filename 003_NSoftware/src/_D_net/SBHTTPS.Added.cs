@@ -47,6 +47,50 @@ namespace SBHTTPSCommon
 			return 0;
 		}
 
+		/// <summary>
+		/// Finds the blank line that ends a header block in Buffer[Index, Size): CRLFCRLF, or LFLF
+		/// when there is none. Delimiter gets the line break used (CRLF or LF), Hdrs the header
+		/// bytes before the blank line, DlmLen the length of the line break. False when neither
+		/// form is there.
+		/// </summary>
+		public static bool HTTPHeaderGetDelimiter(byte[] Buffer, int Index, int Size, ref byte[] Delimiter, ref byte[] Hdrs, ref int DlmLen)
+		{
+			int end = Math.Min(Size, Buffer == null ? 0 : Buffer.Length);
+			int p = IndexOfBytes(Buffer, Index, end, new byte[] { 13, 10, 13, 10 });
+			if (p >= 0)
+				Delimiter = new byte[] { 13, 10 };
+			else
+			{
+				p = IndexOfBytes(Buffer, Index, end, new byte[] { 10, 10 });
+				if (p < 0)
+					return false;
+				Delimiter = new byte[] { 10 };
+			}
+			Hdrs = SBStrUtils.__Global.SBCopy(Buffer, Index, p - Index);
+			DlmLen = Delimiter.Length;
+			return true;
+		}
+
+		internal static int IndexOfBytes(byte[] Buffer, int From, int To, byte[] What)
+		{
+			for (int i = From; i <= To - What.Length; i++)
+			{
+				int j = 0;
+				while (j < What.Length && Buffer[i + j] == What[j])
+					j++;
+				if (j == What.Length)
+					return i;
+			}
+			return -1;
+		}
+
+		/// <summary>True for the characters a multipart boundary may hold (RFC 2046 5.1.1 bchars).</summary>
+		public static bool IsBoundaryChar(char C)
+		{
+			return (C >= 'a' && C <= 'z') || (C >= 'A' && C <= 'Z') || (C >= '0' && C <= '9')
+				|| "'()+_,-./:=? ".IndexOf(C) >= 0;
+		}
+
 		/// <summary>"hh:mm:ss" (seconds optional) to a time of day; a malformed value is a date/time error.</summary>
 		public static TimeSpan StrToTimeEx(string S)
 		{
