@@ -91,6 +91,9 @@ namespace SBMIME
         pstBodyPartBefore = 13,
         pstBodyPartAfter = 14,
         pstDecode = 15,
+        pstActivate = pstDecode,
+        pstProcessEnd = pstAfter,
+        opsBodyData = pstDecode,
     }
     /// <summary>
     /// States of the header field parser, ending at psEnd.
@@ -107,5 +110,6 @@ namespace SBMIME
         psNameAddr = 7,
         psEncodedWord = 8,
         psEnd = 9,
+        psUnstructuredField = 10,
     }
 }

@@ -820,7 +820,7 @@ return GetCount(); } }
                         I_tests += 1;
                         do
                         {
-                            if ((FStatusType == TSBCertificateStatusType.cstOCSP) || (FStatusType == TSBCertificateStatusType.cstOCSPMulti))
+                            if ((FStatusType == TSBCertificateStatusType.cstOCSP) || (FStatusType == TSBCertificateStatusType.cstMultiOCSP))
                             {
                                 SBUtils.__Global.SetLength(ref chunk, 3);
                                 // Each item begins with status type 2, followed by 2 bytes
@@ -990,7 +990,7 @@ return GetCount(); } }
                 }
                 else
                 {
-                    if ((FStatusType == TSBCertificateStatusType.cstOCSP) || (FStatusType == TSBCertificateStatusType.cstOCSPMulti))
+                    if ((FStatusType == TSBCertificateStatusType.cstOCSP) || (FStatusType == TSBCertificateStatusType.cstMultiOCSP))
                     {
                         SBUtils.__Global.SetLength(ref temp, 1);
                         // The single-request form begins with status type 1 and has no item
@@ -1258,7 +1258,7 @@ return GetCount(); } }
         public override void Clear ()
         {
             int I;
-            if (FStatusType == TSBCertificateStatusType.cstOCSPMulti)
+            if (FStatusType == TSBCertificateStatusType.cstMultiOCSP)
                 FStatusType = TSBCertificateStatusType.cstOCSP;
 			
             int I_tests = FOCSPStatusRequestList.Count - 1;

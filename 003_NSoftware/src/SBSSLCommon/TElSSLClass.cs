@@ -1085,7 +1085,7 @@ namespace SBSSLCommon
 			tempVar = (( (PSKCompound != null) ? PSKCompound.Length : 0 ) > 0) ? PSKCompound : zeros;
 			res = temp.HKDFExtract(HashAlg, zeros, tempVar);
 
-			if (Level == TSBTLS13SecrecyLevel.tsslEarly)
+			if (Level == TSBTLS13SecrecyLevel.slEarly)
 			{
 				return res;
 			}
@@ -1096,7 +1096,7 @@ namespace SBSSLCommon
 			tempVar = (( (DHECompound != null) ? DHECompound.Length : 0 ) > 0) ? DHECompound : zeros;
 			res = temp.HKDFExtract(HashAlg, res, tempVar);
 
-			if (Level == TSBTLS13SecrecyLevel.tsslHandshake)
+			if (Level == TSBTLS13SecrecyLevel.slHandshake)
 			{
 				return res;
 			}
@@ -1104,7 +1104,7 @@ namespace SBSSLCommon
 			res = temp.HKDFExpandLabel(HashAlg, res, SBStrUtils.__Global.StrToUTF8("derived"), emptyMsgsHash, l);
 			res = temp.HKDFExtract(HashAlg, res, zeros);
 
-			if (Level == TSBTLS13SecrecyLevel.tsslMaster)
+			if (Level == TSBTLS13SecrecyLevel.slMaster)
 			{
 				return res;
 			}

@@ -57,7 +57,7 @@ public class TElServerNameSSLExtension : TElCustomSSLExtension {
             result = new byte[2];
             for (i = 0; i <= _.Count - 1; i++)
             {
-                if (_[i].FNameType == TSBSSLServerNameType.sntHostName)
+                if (_[i].FNameType == TSBSSLServerNameType.ntHostName)
                 {
                     buf = SBStrUtils.__Global.StrToUTF8(_[i].FName);
                     len = (buf != null ? buf.Length : 0);
@@ -65,7 +65,7 @@ public class TElServerNameSSLExtension : TElCustomSSLExtension {
                     // Each entry takes three header bytes: the name type and a 16-bit length of
                     // the UTF-8 name.
                     SBUtils.__Global.SetLength(ref result, oldLen + len + 3);
-                    result[oldLen] = (byte)(int)TSBSSLServerNameType.sntHostName;
+                    result[oldLen] = (byte)(int)TSBSSLServerNameType.ntHostName;
                     result[oldLen + 1] = (byte)((len >> 8) & 255);
                     result[oldLen + 2] = (byte)(len & 255);
                     SBUtils.__Global.SBMove(buf, 0, result, oldLen + 3, len);

@@ -322,3 +322,15 @@ namespace SBSSLCommon
 		}
 	}
 }
+
+namespace SBSSLCommon
+{
+	public partial class TElSignatureAlgorithmsSSLExtension
+	{
+		/// <summary>The TLS 1.3 scheme code of entry Index: hash value in the high byte, signature value in the low (the inverse of SetTLS13Algorithm).</summary>
+		protected int GetTLS13Algorithm(int Index)
+		{
+			return ((FHashAlgorithms[Index] & 0xFF) << 8) | (FSigAlgorithms[Index] & 0xFF);
+		}
+	}
+}
