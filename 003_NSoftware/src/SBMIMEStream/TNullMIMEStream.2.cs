@@ -26,8 +26,6 @@ namespace SBMIMEStream
 	using TSBMessageHandle = System.IntPtr;
 	using TSBMessageIndex = System.Int32;
 	using TSBHandle = System.IntPtr;
-	using TByteArray = System.Byte[];
-	using TCharArray = System.Char[];
 
 	public partial class TNullMIMEStream : TElCustomMIMEStream
 		{

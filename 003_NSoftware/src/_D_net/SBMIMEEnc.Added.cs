@@ -63,5 +63,31 @@ namespace SBMIMEEnc
 			Out[2] = (byte)(((c & 3) << 6) | d);
 			OutLen = 3;
 		}
+
+		/// <summary>One full Base64 quantum: three bytes to four characters in OutCh[0..3].</summary>
+		public static void ToBase64(byte B1, byte B2, byte B3, ref byte[] OutCh)
+		{
+			if (OutCh == null || OutCh.Length < 4)
+				SBUtils.__Global.SetLength(ref OutCh, 4);
+			OutCh[0] = Base64Digit((byte)(B1 >> 2));
+			OutCh[1] = Base64Digit((byte)(((B1 & 3) << 4) | (B2 >> 4)));
+			OutCh[2] = Base64Digit((byte)(((B2 & 15) << 2) | (B3 >> 6)));
+			OutCh[3] = Base64Digit((byte)(B3 & 63));
+		}
+
+		/// <summary>A two-byte tail: three characters and one '=' pad.</summary>
+		public static void ToBase64(byte B1, byte B2, ref byte[] OutCh)
+		{
+			ToBase64(B1, B2, 0, ref OutCh);
+			OutCh[3] = 61;
+		}
+
+		/// <summary>A one-byte tail: two characters and two '=' pads.</summary>
+		public static void ToBase64(byte B1, ref byte[] OutCh)
+		{
+			ToBase64(B1, 0, 0, ref OutCh);
+			OutCh[2] = 61;
+			OutCh[3] = 61;
+		}
 	}
 }
