@@ -15,8 +15,8 @@ namespace SBPortKnock
 	public class TElPortKnock : TSBControlBase
 	{
 		private const int KnockTimeout = 1000;
-		protected List<TElPortKnockEntry> FOpenEntries = new List<TElPortKnockEntry>();
-		protected List<TElPortKnockEntry> FCloseEntries = new List<TElPortKnockEntry>();
+		private List<TElPortKnockEntry> FOpenEntries = new List<TElPortKnockEntry>();
+		private List<TElPortKnockEntry> FCloseEntries = new List<TElPortKnockEntry>();
 		protected string FOpenRules = "";
 		protected string FCloseRules = "";
 
