@@ -71,8 +71,8 @@ namespace SBLDAPSCore
 				if (Tag.Count != (int)2 || !(bool)(Tag.CheckType((byte)(48), (bool)(true))))
 					throw new EElLDAPSClientError(82, "Wrong message content");
 				
-				Element = ((TElASN1CustomTag)(Tag.GetField(0)));
-				Attribute = ((TElASN1CustomTag)(Tag.GetField(1)));
+				Element = ((TElASN1SimpleTag)(Tag.GetField(0)));
+				Attribute = ((TElASN1ConstrainedTag)(Tag.GetField(1)));
 				if (!(bool)(Attribute.CheckType((byte)(49), (bool)(true))))
 					throw new EElLDAPSClientError(82, "Wrong message content");
 				// The type name is read as raw bytes, while InternalSave writes it back with
@@ -84,7 +84,7 @@ namespace SBLDAPSCore
 				FBinary = (bool)(SBStrUtils.__Global.StringIndexOf(FType, ";binary") > 0);
 				for (int i = (int)(0), to_ = (int)(Attribute.Count - 1); i <= to_; i++)
 				{
-					Element = ((TElASN1CustomTag)(Attribute.GetField(i)));
+					Element = ((TElASN1SimpleTag)(Attribute.GetField(i)));
 					FVals.Add(new TElLDAPAttributeValue(Element.Content));
 				}
 			}
@@ -147,7 +147,7 @@ namespace SBLDAPSCore
 					InternalSave(ref Tag);
 				else
 				{
-					TElASN1SimpleTag Integer = ((TElASN1CustomTag)(Tag.GetField(Tag.AddField((bool)(false)))));
+					TElASN1SimpleTag Integer = ((TElASN1SimpleTag)(Tag.GetField(Tag.AddField((bool)(false)))));
 					// Tag 10 is ENUMERATED; the codes are add 0, delete 1, replace 2.
 					Integer.TagId = (byte)(10);
 					switch (FOperation)
@@ -168,7 +168,7 @@ namespace SBLDAPSCore
 					
 					// The new constructed field keeps the tag id AddField gives it; only the outer
 					// Tag's own id is left to the caller.
-					Attribute = ((TElASN1CustomTag)(Tag.GetField(Tag.AddField((bool)(true)))));
+					Attribute = ((TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField((bool)(true)))));
 					InternalSave(ref Attribute);
 				}
 			}
@@ -196,14 +196,14 @@ namespace SBLDAPSCore
 			TElASN1ConstrainedTag Values;
 			TElASN1SimpleTag Value;
 			
-			TElASN1SimpleTag Type_ = ((TElASN1CustomTag)(Tag.GetField(Tag.AddField((bool)(false)))));
+			TElASN1SimpleTag Type_ = ((TElASN1SimpleTag)(Tag.GetField(Tag.AddField((bool)(false)))));
 			Type_.TagId = (byte)(4);
 			Type_.Content = SBUtils.__Global.BytesOfString(FType);
-			Values = ((TElASN1CustomTag)(Tag.GetField(Tag.AddField((bool)(true)))));
+			Values = ((TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField((bool)(true)))));
 			Values.TagId = (byte)(49);
 			for (int i = (int)(0), to_ = (int)(FVals.Count - 1); i <= to_; i++)
 			{
-				Value = ((TElASN1CustomTag)(Values.GetField(Values.AddField((bool)(false)))));
+				Value = ((TElASN1SimpleTag)(Values.GetField(Values.AddField((bool)(false)))));
 				Value.TagId = (byte)(4);
 				Value.Content = ((TElLDAPAttributeValue)((FVals[i]) as TElLDAPAttributeValue)).Value;
 			}
@@ -271,18 +271,18 @@ namespace SBLDAPSCore
 				TElASN1ConstrainedTag Attributes;
 				TElASN1ConstrainedTag Attribute_;
 				
-				Operation = ((TElASN1CustomTag)(FOpTag));
+				Operation = ((TElASN1ConstrainedTag)(FOpTag));
 				// The operation must hold exactly the object name and the attribute list.
 				if (Operation.Count != (int)2 || FCode != 100)
 					throw new EElLDAPSClientError(82, "Wrong message content");
 				
-				TElASN1SimpleTag Element = ((TElASN1CustomTag)(Operation.GetField(0)));
-				Attributes = ((TElASN1CustomTag)(Operation.GetField(1)));
+				TElASN1SimpleTag Element = ((TElASN1SimpleTag)(Operation.GetField(0)));
+				Attributes = ((TElASN1ConstrainedTag)(Operation.GetField(1)));
 				FObjectName = SBUtils.__Global.StringOfBytes(Element.Content);
 				FAttributes = new ArrayList();
 				for (int i = (int)(0), to_ = (int)(Attributes.Count - 1); i <= to_; i++)
 				{
-					Attribute_ = ((TElASN1CustomTag)(Attributes.GetField(i)));
+					Attribute_ = ((TElASN1ConstrainedTag)(Attributes.GetField(i)));
 					Attribute = new TElLDAPPartialAttribute(ref Attribute_);
 					FAttributes.Add(Attribute);
 				}
@@ -369,7 +369,7 @@ namespace SBLDAPSCore
 				
 				if (FRootTag.Count != (int)1 || !(bool)(FRootTag.GetField(0).CheckType((byte)(48), (bool)(true))))
 					throw new EElLDAPSClientError(82, "Wrong message content");
-				TaggedMes = ((TElASN1CustomTag)(FRootTag.GetField(0)));
+				TaggedMes = ((TElASN1ConstrainedTag)(FRootTag.GetField(0)));
 				TElASN1SimpleTag Integer;
 				int temp_;
 				// Between 2 and 3 fields are accepted, for example 3 when controls follow the
@@ -380,7 +380,7 @@ namespace SBLDAPSCore
 					temp_ = (int)(1);
 				if ((int)temp_ == (int)(0))
 					throw new EElLDAPSClientError(82, "Wrong message content");
-				Integer = ((TElASN1CustomTag)(TaggedMes.GetField(0)));
+				Integer = ((TElASN1SimpleTag)(TaggedMes.GetField(0)));
 				FOpTag = ((TElASN1CustomTag)(TaggedMes.GetField(1)));
 				if (Integer != null && FOpTag != null)
 				{
@@ -429,7 +429,7 @@ namespace SBLDAPSCore
 			{
 				FRootTag = TElASN1ConstrainedTag.CreateInstance();
 				FRootTag.TagId = (byte)(48);
-				TElASN1SimpleTag MessageIDTag = ((TElASN1CustomTag)(FRootTag.GetField(FRootTag.AddField((bool)(false)))));
+				TElASN1SimpleTag MessageIDTag = ((TElASN1SimpleTag)(FRootTag.GetField(FRootTag.AddField((bool)(false)))));
 				MessageIDTag.TagId = (byte)(2);
 				SBASN1Tree.__Global.ASN1WriteInteger(MessageIDTag, MessageID);
 				FMessageID = MessageID;

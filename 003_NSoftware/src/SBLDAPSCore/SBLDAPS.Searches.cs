@@ -37,12 +37,12 @@ namespace SBLDAPSCore
 			try
 			{
 				FOpTag = ((TElASN1CustomTag)(FRootTag.GetField(FRootTag.AddField((bool)(true)))));
-				TElASN1ConstrainedTag Search = ((TElASN1CustomTag)(FOpTag));
+				TElASN1ConstrainedTag Search = ((TElASN1ConstrainedTag)(FOpTag));
 				Search.TagId = (byte)(99);
-				TElASN1SimpleTag Element = ((TElASN1CustomTag)(Search.GetField(Search.AddField((bool)(false)))));
+				TElASN1SimpleTag Element = ((TElASN1SimpleTag)(Search.GetField(Search.AddField((bool)(false)))));
 				Element.TagId = (byte)(4);
 				Element.Content = SBStrUtils.__Global.StrToUTF8(BaseDN);
-				Element = ((TElASN1CustomTag)(Search.GetField(Search.AddField((bool)(false)))));
+				Element = ((TElASN1SimpleTag)(Search.GetField(Search.AddField((bool)(false)))));
 				// An unlisted Scope writes no value, leaving the field empty.
 				switch (Scope)
 				{
@@ -62,16 +62,16 @@ namespace SBLDAPSCore
 				
 				Element.TagId = (byte)(10);
 				// Dereference is always 0, and size and time limits are 0 each.
-				Element = ((TElASN1CustomTag)(Search.GetField(Search.AddField((bool)(false)))));
+				Element = ((TElASN1SimpleTag)(Search.GetField(Search.AddField((bool)(false)))));
 				SBASN1Tree.__Global.ASN1WriteInteger(Element, (int)(0));
 				Element.TagId = (byte)(10);
-				Element = ((TElASN1CustomTag)(Search.GetField(Search.AddField((bool)(false)))));
+				Element = ((TElASN1SimpleTag)(Search.GetField(Search.AddField((bool)(false)))));
 				Element.TagId = (byte)(2);
 				SBASN1Tree.__Global.ASN1WriteInteger(Element, (int)(0));
-				Element = ((TElASN1CustomTag)(Search.GetField(Search.AddField((bool)(false)))));
+				Element = ((TElASN1SimpleTag)(Search.GetField(Search.AddField((bool)(false)))));
 				Element.TagId = (byte)(2);
 				SBASN1Tree.__Global.ASN1WriteInteger(Element, (int)(0));
-				Element = ((TElASN1CustomTag)(Search.GetField(Search.AddField((bool)(false)))));
+				Element = ((TElASN1SimpleTag)(Search.GetField(Search.AddField((bool)(false)))));
 				Element.TagId = (byte)(2);
 				// The types-only flag is written as a BOOLEAN but tagged 2 after the write.
 				SBASN1Tree.__Global.ASN1WriteBoolean(Element, AttrsOnly);
@@ -79,21 +79,21 @@ namespace SBLDAPSCore
 				// An empty filter becomes "(objectclass=*)", which matches every entry.
 				if (SBStrUtils.__Global.StringIsEmpty(Filter))
 					Filter = "(objectclass=*)";
-				Filter_ = ((TElASN1CustomTag)(Search.GetField(Search.AddField((bool)(true)))));
+				Filter_ = ((TElASN1ConstrainedTag)(Search.GetField(Search.AddField((bool)(true)))));
 				Filter_.TagId = (byte)(160);
 				FFilterTag = Filter_;
 				// The filter text "---" leaves the filter tag empty; FilterTag exposes that tag so
 				// the caller can fill it.
 				if (!SBStrUtils.__Global.StringEquals(Filter, "---"))
 					__Global.PutFilterList(ref Filter_, Filter);
-				Filter_ = ((TElASN1CustomTag)(Search.GetField(Search.AddField((bool)(true)))));
+				Filter_ = ((TElASN1ConstrainedTag)(Search.GetField(Search.AddField((bool)(true)))));
 				Filter_.TagId = (byte)(48);
 				// Null Attrs writes an empty attribute SEQUENCE.
 				if (Attrs != null)
 				{
 					for (int i = (int)(0); i < Attrs.Length; i++)
 					{
-						Element = ((TElASN1CustomTag)(Filter_.GetField(Filter_.AddField((bool)(false)))));
+						Element = ((TElASN1SimpleTag)(Filter_.GetField(Filter_.AddField((bool)(false)))));
 						Element.TagId = (byte)(4);
 						byte[] temp_ = SBUtils.__Global.BytesOfString(Attrs[i]);
 						Element.Content = ((byte[])(temp_));
