@@ -184,7 +184,7 @@ namespace SBTCPServer
                     {
                         // A nonzero result with some bytes written still counts as progress, and
                         // the loop keeps going.
-                        if ((FSocket.Send(Buffer, idx, rest, Owner.SocketTimeout, out wbt) != 0) && (wbt == 0))
+                        if ((FSocket.Send(Buffer, idx, rest, Owner.SocketTimeout, ref wbt) != 0) && (wbt == 0))
                         {
                             FSocket.Close(true);
                             break;
@@ -215,7 +215,7 @@ namespace SBTCPServer
             Written = 0;
             if (FSocket.CanReceive(0))
             {
-                result = FSocket.Receive(ref Buffer, MaxSize, Owner.SocketTimeout, out Written);
+                result = FSocket.Receive(ref Buffer, MaxSize, Owner.SocketTimeout, ref Written);
                 // A readable socket that returns no bytes and a zero result means the peer has
                 // closed, so the socket is closed forcibly.
                 if ((result == 0) && (Written == 0))
