@@ -3,6 +3,7 @@ using CoreFoundation;
 using Foundation;
 using Secure.Auth.Suite.Common.Extensions;
 using Secure.Auth.Suite.Common.Utils;
+using Secure.Auth.Suite.Mac.Data;
 using Secure.Auth.Suite.Mac.Models;
 using Secure.Auth.Suite.Mac.Utilities;
 using Secure.Auth.Suite.Mac.Views;
@@ -68,6 +69,8 @@ namespace Secure.Auth.Suite.Mac
         public override void DidFinishLaunching(NSNotification notification)
         {
             INSTANCE = this;
+            using (var dbCtx = new AppDbContext(false))
+                dbCtx.Init();
             log.Info("Application started");
             NSUserNotificationCenter.DefaultUserNotificationCenter.Delegate = new NotificationHandler();
             eventMonitor = new EventMonitor(NSEventMask.LeftMouseDown | NSEventMask.RightMouseDown, HandleGlobalEvents);

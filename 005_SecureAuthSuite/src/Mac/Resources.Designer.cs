@@ -417,5 +417,23 @@ namespace Secure.Auth.Suite.Mac {
                 return ResourceManager.GetString("ErrDeviceSync", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The device is waiting for approval by the administrator..
+        /// </summary>
+        internal static string ErrApprovalPending {
+            get {
+                return ResourceManager.GetString("ErrApprovalPending", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Operation completed successfully..
+        /// </summary>
+        internal static string LblOperationComplete {
+            get {
+                return ResourceManager.GetString("LblOperationComplete", resourceCulture);
+            }
+        }
     }
 }

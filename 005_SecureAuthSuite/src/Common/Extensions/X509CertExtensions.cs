@@ -7,6 +7,14 @@ namespace Secure.Auth.Suite.Common.Extensions
     public static class X509CertExtensions
     {
         /// <summary>
+        /// The stored certificate (DER content) as an X509Certificate2.
+        /// </summary>
+        public static X509Certificate2 GetX509Certificate2(this Certificate certificate)
+        {
+            return certificate.Content.ToXCert();
+        }
+
+        /// <summary>
         /// Returns VALID, INVALID, REVOKED, or null when revocation could not be determined.
         /// _statusFlag keeps the chain status that set the result.
         /// </summary>

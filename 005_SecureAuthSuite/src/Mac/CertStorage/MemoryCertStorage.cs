@@ -23,6 +23,18 @@ namespace Secure.Auth.Suite.Mac.CertStorage
         protected X509Certificate2 _certInternal;
         protected RSACryptoServiceProvider _keyInternal;
         protected bool _inMemory = true;
+        private readonly Logger _log;
+
+        public MemoryCertStorage(Logger log)
+        {
+            _log = log;
+        }
+
+        public void Dispose()
+        {
+            _certInternal?.Dispose();
+            _keyInternal?.Dispose();
+        }
 
         public virtual X509Certificate2 Cert => _certInternal;
 
@@ -55,7 +67,7 @@ namespace Secure.Auth.Suite.Mac.CertStorage
             //Initialize certificate extension
             switch (certType)
             {
-                case CertificateType.EmailSigning:
+                case CertificateType.SMIMEDUAL:
                     csr.Extensions.ExtendedKeyUsage.EmailProtection = true;
                     csr.Extensions.KeyUsage.DigitalSignature = true;
                     csr.Extensions.KeyUsage.KeyEncipherment = true;
@@ -63,7 +75,7 @@ namespace Secure.Auth.Suite.Mac.CertStorage
                     TElCertificateRequestExtension.SetRFC822Name(csr.Extensions, user.EmailAddress);
                     TElCertificateRequestExtension.SetUPN(csr.Extensions, user.Id);
                     break;
-                case CertificateType.Signing:
+                case CertificateType.SMIMESIGNING:
                     csr.Extensions.ExtendedKeyUsage.EmailProtection = true;
                     csr.Extensions.KeyUsage.DigitalSignature = true;
                     csr.Extensions.KeyUsage.NonRepudiation = true;
@@ -72,7 +84,7 @@ namespace Secure.Auth.Suite.Mac.CertStorage
                     TElCertificateRequestExtension.SetRFC822Name(csr.Extensions, user.EmailAddress);
                     TElCertificateRequestExtension.SetUPN(csr.Extensions, user.Id);
                     break;
-                case CertificateType.Encrypt:
+                case CertificateType.SMIMEENCRYPTION:
                     csr.Extensions.ExtendedKeyUsage.EmailProtection = true;
                     csr.Extensions.KeyUsage.KeyEncipherment = true;
                     csr.Extensions.Included = CsrIncludedExtensions;
@@ -80,7 +92,7 @@ namespace Secure.Auth.Suite.Mac.CertStorage
                     TElCertificateRequestExtension.SetRFC822Name(csr.Extensions, user.EmailAddress);
                     TElCertificateRequestExtension.SetUPN(csr.Extensions, user.Id);
                     break;
-                case CertificateType.ClientAuthenticationWithDNSName:
+                case CertificateType.DEVICEAUTH:
                     csr.Extensions.ExtendedKeyUsage.ClientAuthentication = true;
                     csr.Extensions.KeyUsage.DigitalSignature = true;
                     csr.Extensions.Included = CsrIncludedExtensions;

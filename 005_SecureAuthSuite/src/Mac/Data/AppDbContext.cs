@@ -57,9 +57,10 @@ namespace Secure.Auth.Suite.Mac.Data
             var dbPath = System.IO.Path.Combine(dbDir, "secure_auth_suite.db");
 
             // The passphrase from the app delegate is put in the connection string, so every
-            // context opens the same file with the same key; Cache=Shared lets contexts share one
-            // cache.
-            var connStrBuilder = new SqliteConnectionStringBuilder($"Data Source={dbPath};Cache=Shared")
+            // context opens the same file with the same key. No shared cache: the encrypting
+            // SQLite can't open the read-only connection EF uses to check the file in a shared
+            // cache ("malformed database schema").
+            var connStrBuilder = new SqliteConnectionStringBuilder($"Data Source={dbPath}")
             {
                 Mode = SqliteOpenMode.ReadWriteCreate,
                 Password = AppDelegate.INSTANCE.DbPassphrase

@@ -7,6 +7,17 @@ using Secure.Auth.Suite.Mac.Data;
 namespace Secure.Auth.Suite.Mac.Extensions {
     public static class DatabaseExtensions {
         /// <summary>
+        /// A context that opens the database with the given connection string.
+        /// </summary>
+        internal static AppDbContext NewContext(string connectionString)
+        {
+            var dbCtx = new AppDbContext(false);
+            dbCtx.Database.SetConnectionString(connectionString);
+            dbCtx.Database.OpenConnection();
+            return dbCtx;
+        }
+
+        /// <summary>
         /// This walks up by issuer hash, adding each found authority, until it reaches a root or an
         /// unknown hash. An unknown starting hash returns an empty collection.
         /// </summary>

@@ -57,22 +57,22 @@ namespace Secure.Auth.Suite.Mac.Extensions {
 		}
 
 		/// <summary>
-		/// Active maps to APPROVED unless the default is already ACTIVE; in that case the default
+		/// PROVISIONED maps to APPROVED unless the default is already ACTIVE; in that case the default
 		/// is kept. Any status not listed also falls back to the default.
 		/// </summary>
 		internal static DeviceStatus ToDbModel(this NodeStatus status, DeviceStatus defaultStatus)
 		{
 			switch (status)
 			{
-				case NodeStatus.Pending:
+				case NodeStatus.INACTIVE:
 					return DeviceStatus.PENDING;
-				case NodeStatus.Approved:
+				case NodeStatus.ALLOWED:
 					return DeviceStatus.APPROVED;
-				case NodeStatus.Active when defaultStatus != DeviceStatus.ACTIVE:
+				case NodeStatus.PROVISIONED when defaultStatus != DeviceStatus.ACTIVE:
 					return DeviceStatus.APPROVED;
-				case NodeStatus.Blocked:
+				case NodeStatus.BLOCKED:
 					return DeviceStatus.BLOCKED;
-				case NodeStatus.Rejected:
+				case NodeStatus.DEACTIVATED:
 					return DeviceStatus.REJECTED;
 				default:
 					return defaultStatus;
@@ -83,11 +83,11 @@ namespace Secure.Auth.Suite.Mac.Extensions {
 		{
 			switch (eCap)
 			{
-				case EntityCapabilities.SmartCardLogon:
+				case EntityCapabilities.HARDWARETOKEN:
 					return Product.SMARTCARD_LOGON;
-				case EntityCapabilities.PasswordLessWorkstationLogon:
+				case EntityCapabilities.SECUREAUTHENTICATION:
 					return Product.PASSWORDLESS_WORKSTATION_LOGON;
-				case EntityCapabilities.StrongDeviceAuthentication:
+				case EntityCapabilities.DEVICE:
 					return Product.STRONG_DEVICE_AUTHENTICATION;
 				default:
 					return Product.UNKNOWN;

@@ -7,6 +7,7 @@ using Secure.Auth.Suite.Common.Models.Data;
 using Secure.Auth.Suite.Mac.Data;
 using Secure.Auth.Suite.Mac.Extensions;
 using Attribute = Secure.Auth.Suite.Common.Models.Data.Attribute;
+using Certificate = Secure.Auth.Suite.Common.Models.Data.Certificate;
 
 namespace Secure.Auth.Suite.Mac.Models;
 
@@ -20,6 +21,12 @@ internal class SessionDevice
     internal string DeviceId => Device.DeviceId;
     internal int Id => Device.Id;
     internal Product ProductId => Device.Product;
+
+    /// <summary>
+    /// The latest certificate while it is valid or expiring, otherwise null.
+    /// </summary>
+    internal SessionCertificate ActiveCertificate => GetLatestCertificate() is { } c &&
+        (c.Certificate.Status == CertificateStatus.VALID || c.Certificate.Status == CertificateStatus.EXPIRING) ? c : null;
 
     private SessionDevice()
     {

@@ -1,11 +1,16 @@
 using System;
+using System.Linq;
 using AppKit;
 using Foundation;
 using Secure.Auth.Suite.Mac.Classes;
 using Securely.SDK;
+using Secure.Auth.Suite.Mac.Data;
+using Secure.Auth.Suite.Mac.Views.Helpers;
 namespace Secure.Auth.Suite.Mac.Views {
 	public partial class AccountsController : BaseController {
 		#region Custom Properties
+		AccountsDataSource _accountsSource;
+		AccountsTableDelegate _accountsDelegate;
 		#endregion
 
 		#region Constructors
@@ -26,6 +31,13 @@ namespace Secure.Auth.Suite.Mac.Views {
 		#region Override Methods
 		public override void ViewDidLoad() {
 			base.ViewDidLoad();
+			using (var dbCtx = new AppDbContext()) {
+				_accountsSource = new AccountsDataSource { Accounts = dbCtx.Accounts.ToList() };
+			}
+			_accountsDelegate = new AccountsTableDelegate(_accountsSource);
+			AccountsTable.DataSource = _accountsSource;
+			AccountsTable.Delegate = _accountsDelegate;
+			AccountsTable.ReloadData();
 		}
 
 		/// <summary>

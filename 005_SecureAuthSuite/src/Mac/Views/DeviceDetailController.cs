@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using CertificateStatus = Secure.Auth.Suite.Common.Models.Data.CertificateStatus;
+using Profile = Secure.Auth.Suite.Common.Models.Data.Profile;
 
 namespace Secure.Auth.Suite.Mac.Views
 {
@@ -175,7 +176,7 @@ namespace Secure.Auth.Suite.Mac.Views
 				    && sessionCert.Certificate.Status != CertificateStatus.EXPIRED)
 				{
 					// Sync status: REVOKED/VALID from server, otherwise keep the local status
-					CertificateStatus status = irpCert.Status == IRP.Common.Enumerator.CertificateStatus.CERT_STATUS_REVOKED ? CertificateStatus.REVOKED : irpCert.Status == IRP.Common.Enumerator.CertificateStatus.CERT_STATUS_VALID ? CertificateStatus.VALID : sessionCert.Certificate.Status;                    
+					CertificateStatus status = irpCert.Status == IRP.Common.Enumerator.CertificateStatus.REVOKED ? CertificateStatus.REVOKED : irpCert.Status == IRP.Common.Enumerator.CertificateStatus.ISSUED ? CertificateStatus.VALID : sessionCert.Certificate.Status;                    
 					// The store is written only on a real change.
 					if(status != sessionCert.Certificate.Status)
 					{
@@ -794,7 +795,7 @@ namespace Secure.Auth.Suite.Mac.Views
 
 					// Handle back click pressed during refresh.
 					if(this._currentDevice.Status == DeviceStatus.PENDING 
-					   && sender.GetType() == typeof(IRP.Client))
+					   && sender?.GetType() == typeof(IRP.Client))
 					{
 						// send as param(null) to avoid infinite looping
 						this.OnVerifyclicked(null);          

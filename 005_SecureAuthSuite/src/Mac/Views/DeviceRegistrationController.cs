@@ -6,7 +6,7 @@ using AppKit;
 using Foundation;
 using IRP.Common;
 using IRP.Common.Enumerator;
-using IRP.Common.Exceptions;
+using IRP.Common.CustomException;
 using Secure.Auth.Suite.Common;
 using Secure.Auth.Suite.Common.Extensions;
 using Secure.Auth.Suite.Common.Models.Data;
@@ -16,6 +16,7 @@ using Secure.Auth.Suite.Mac.Data;
 using Secure.Auth.Suite.Mac.Extensions;
 using Secure.Auth.Suite.Mac.Models;
 using Secure.Auth.Suite.Mac.Utilities;
+using CertificateStatus = Secure.Auth.Suite.Common.Models.Data.CertificateStatus;
 
 namespace Secure.Auth.Suite.Mac.Views
 {
@@ -119,11 +120,11 @@ namespace Secure.Auth.Suite.Mac.Views
         {
             var nodeToReg = new Node
             {
-                Status = NodeStatus.ACTIVE,
+                Status = NodeStatus.ALLOWED,
                 Id = SystemInformation.Instance.VendorDeviceId,
                 Name = SystemInformation.Instance.DeviceName,
                 MacId = SystemInformation.Instance.MacAddress,
-                SerialNumber = SystemInformation.Instance.VendorDeviceId
+                SerialNumber = SystemInformation.Instance.SerialNumber
             };
 
             nodeToReg.AddAttribute("Vendor Device Id", SystemInformation.Instance.VendorDeviceId);
@@ -271,6 +272,31 @@ namespace Secure.Auth.Suite.Mac.Views
             UpdateView();
         }
 
+        /// <summary>
+        /// Shows the stage the device is in: waiting for approval, or the start with Connect.
+        /// </summary>
+        void UpdateView()
+        {
+            HideAllViews();
+            if (_currentDevice?.Status == DeviceStatus.PENDING)
+                VPendingApprovalStage.Show();
+            else
+                VInitialstage.Show();
+        }
+
+        void LogErrorToConsole(Exception e, string message)
+        {
+            log.Error(e, message);
+        }
+
+        /// <summary>
+        /// Reports the outcome of a step through the parent's toast; callable from any thread.
+        /// </summary>
+        void UpdateStatusbar(string status, bool success = true)
+        {
+            _sharedActions.DisplayToast(success ? ToastType.SUCCESS : ToastType.ERROR, status);
+        }
+
         void HideAllViews()
         {
             VInitialstage.Hide();
@@ -336,7 +362,7 @@ namespace Secure.Auth.Suite.Mac.Views
                             }
                         }
                     }
-                    catch (NotFoundException e)
+                    catch (ObjectNotFoundException e)
                     {
                         log.Warn(e, "Device not found");
                         exists = false;
@@ -376,7 +402,7 @@ namespace Secure.Auth.Suite.Mac.Views
                     if (_currentDevice.Status == DeviceStatus.PENDING)
                     {
                         var approveDevice = _sharedActions.IrpClient.GetNode();
-                        if (approveDevice.Status == NodeStatus.ACTIVE)
+                        if (approveDevice.Status == NodeStatus.ALLOWED)
                             _currentDevice.Status = DeviceStatus.APPROVED;
                     }
 

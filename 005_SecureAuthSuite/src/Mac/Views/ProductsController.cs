@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using AppKit;
 using Foundation;
@@ -400,7 +401,7 @@ namespace Secure.Auth.Suite.Mac.Views
                 {
                     // Devices whose product matches none of the three branches in SetStatus are
                     // processed here but change nothing on screen.
-                    foreach (SessionDevice sessionDevice in _sharedActions.SessionUser.Devices)
+                    foreach (SessionDevice sessionDevice in _sharedActions.SessionUser.Devices ?? new List<SessionDevice> ())
                     {
                         CheckRenewalStatus (dbCtx, sessionDevice);
 
