@@ -45,7 +45,7 @@ namespace Secure.Auth.Suite.Mac.Data
             base.OnConfiguring(optionsBuilder);
 
             var dbDir = System.IO.Path.Combine(
-                Environment.GetFolderPath(Environment.SpecialFolder.Personal),
+                Environment.GetFolderPath(Environment.SpecialFolder.UserProfile),
                 "Library",
                 "Application Support",
                 AppInfo.Name);

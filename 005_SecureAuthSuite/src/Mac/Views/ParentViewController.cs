@@ -271,8 +271,8 @@ namespace Secure.Auth.Suite.Mac.Views
         }
 
         /// <summary>
-        /// A product is offered when the user holds its capability with a valid licence; its device
-        /// record is created inactive, or set unavailable when the licence is gone.
+        /// A product is offered when the user holds its capability, or may take it, with a licence
+        /// in force; its device record is created inactive, or set unavailable otherwise.
         /// </summary>
         private void SyncProduct(AppDbContext dbCtx, Account account, EntityCapabilities capability, DateTime date)
         {
@@ -284,8 +284,8 @@ namespace Secure.Auth.Suite.Mac.Views
                 var entityCap = IrpClient.GetEntityCapability(capability, account.UserId);
                 token = entityCap.Token;
                 available = token.IsNotNullNorEmpty()
-                    ? new LicenseModel(token) is { } licence && licence.Status == LicenseStatus.VALID && licence.ExpiresOn > DateTime.Now
-                    : entityCap.Status == EntityCapStatus.VALID;
+                    ? new LicenseModel(token) is { } licence && licence.Status != LicenseStatus.INVALID && licence.ExpiresOn > DateTime.Now
+                    : entityCap.Status != EntityCapStatus.INVALID;
             }
             catch (IrpException e)
             {
