@@ -17,7 +17,7 @@ internal class SessionDevice
     internal List<Attribute> Attributes;
     internal List<SessionCertificate> Certificates;
 
-    internal DeviceStatus Status => Device.Status;
+    internal DeviceStatus Status { get => Device.Status; set => Device.Status = value; }
     internal string DeviceId => Device.DeviceId;
     internal int Id => Device.Id;
     internal Product ProductId => Device.Product;

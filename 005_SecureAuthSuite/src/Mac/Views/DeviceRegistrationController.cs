@@ -156,6 +156,7 @@ namespace Secure.Auth.Suite.Mac.Views
             {
                 dbDevice.Status = DeviceStatus.PENDING;
                 dbDevice.ModifiedTime = DateTime.UtcNow;
+                _currentDevice.UpdateDevice(dbDevice);
             }
         }
 
@@ -191,7 +192,7 @@ namespace Secure.Auth.Suite.Mac.Views
                 var renewalThreshold = profile?.RenewalThreshold;
                 var trustAuths = dbCtx.GetTrustedAuthorities(issuerDNHash);
 
-                var status = x509Cert.GetStatus(null, trustAuths);
+                var status = x509Cert.GetStatus(0, trustAuths);
                 // When the profile has no renewal threshold the comparison with null is false, so
                 // only revocation can trigger a new request here. Example: a certificate valid for
                 // 12 more days with a threshold of 30 is renewed.
@@ -385,6 +386,7 @@ namespace Secure.Auth.Suite.Mac.Views
                         try
                         {
                             RegisterDevice(dbCtx, !exists);
+                            dbCtx.SaveChanges();
                         }
                         catch (Exception e)
                         {
