@@ -110,8 +110,9 @@ namespace Secure.Auth.Suite.Common.Models.IRP
         }
 
         /// <summary>
-        /// The protocol has no message to remove a node; the nearest is an update that sets the
-        /// node DEACTIVATED.
+        /// The protocol has no message to remove a node, and a node's status is set by the
+        /// server's administrator, not by the client; the nearest message is the node update,
+        /// sent with the node marked DEACTIVATED (the server keeps its own status).
         /// </summary>
         public void UnRegisterNode(string nodeId)
         {
