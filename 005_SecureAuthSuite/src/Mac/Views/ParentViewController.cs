@@ -73,10 +73,11 @@ namespace Secure.Auth.Suite.Mac.Views
             base.ViewDidLoad();
             VToast.Hide();
 
-            // Without a default account the user signs in first.
+            // Without a default account the user signs in first; the sign-in returns to Settings,
+            // which syncs the new account (its products' devices, profiles and authorities).
             SessionUser = SessionUser.Build();
             if (SessionUser == null)
-                Navigate(ViewState.Authentication, ViewState.Products);
+                Navigate(ViewState.Authentication, ViewState.Settings);
             else
                 Navigate(ViewState.Products, null);
         }
@@ -97,6 +98,8 @@ namespace Secure.Auth.Suite.Mac.Views
                 }
                 screens[state] = screen;
                 AddChildViewController(screen);
+                // Loaded before it gets its data, so that its outlets are connected.
+                _ = screen.View;
             }
 
             VToast.Hide();
