@@ -359,6 +359,66 @@ namespace SBASN1Tree
 		}
 	}
 
+	public partial class TElASN1SimpleTag
+	{
+		/// <summary>
+		/// Writes the tag (DER: identifier, definite length, content; only the content without WriteHeader; the
+		/// indefinite form for a tag of unknown size) at StartIndex. When the Size bytes offered are too few, Size gets
+		/// the length needed and the result is false.
+		/// </summary>
+		public override bool SaveToBuffer(ref byte[] Buffer, int StartIndex, ref int Size)
+		{
+			if (FWriteHeader && (FUndefSize || UnknownSize()))
+				return SaveToBufferUndefSize(ref Buffer, StartIndex, ref Size);
+			byte[] content = GetContent() ?? new byte[0];
+			byte[] header = FWriteHeader ? ComposeHeader(content.Length) : new byte[0];
+			int total = header.Length + content.Length;
+			if (total > Size || Buffer == null || Buffer.Length < StartIndex + total)
+			{
+				Size = total;
+				return false;
+			}
+			Array.Copy(header, 0, Buffer, StartIndex, header.Length);
+			Array.Copy(content, 0, Buffer, StartIndex + header.Length, content.Length);
+			Size = total;
+			return true;
+		}
+	}
+
+	public partial class TElASN1ConstrainedTag
+	{
+		/// <summary>As the simple tag's: the children's encodings make the content.</summary>
+		public override bool SaveToBuffer(ref byte[] Buffer, int StartIndex, ref int Size)
+		{
+			if (FWriteHeader && FUndefSize)
+				return SaveToBufferUndefSize(ref Buffer, StartIndex, ref Size);
+			System.IO.MemoryStream content = new System.IO.MemoryStream();
+			for (int i = 0; i < FList.Count; i++)
+			{
+				TElASN1CustomTag child = FList[i] as TElASN1CustomTag;
+				byte[] cb = null;
+				int cs = 0;
+				child.SaveToBuffer(ref cb, 0, ref cs);
+				cb = new byte[cs];
+				if (!child.SaveToBuffer(ref cb, 0, ref cs))
+					return false;
+				content.Write(cb, 0, cs);
+			}
+			byte[] header = FWriteHeader ? ComposeHeader(content.Length) : new byte[0];
+			int total = header.Length + (int)content.Length;
+			if (total > Size || Buffer == null || Buffer.Length < StartIndex + total)
+			{
+				Size = total;
+				return false;
+			}
+			Array.Copy(header, 0, Buffer, StartIndex, header.Length);
+			content.Position = 0;
+			content.Read(Buffer, StartIndex + header.Length, (int)content.Length);
+			Size = total;
+			return true;
+		}
+	}
+
 	public partial class TElASN1StreamProcessor
 	{
 		/// <summary>
@@ -392,6 +452,95 @@ namespace SBASN1Tree
 					break;
 				CloseCurrentTag();
 			}
+		}
+	}
+}
+
+namespace SBASN1
+{
+	/// <summary>Universal tag numbers (X.680 8.4) under the names the files use with this unit.</summary>
+	public partial class __Global
+	{
+		public const byte SB_ASN1_BOOLEAN = 0x01;
+		public const byte SB_ASN1_INTEGER = 0x02;
+		public const byte SB_ASN1_BIT_STRING = 0x03;
+		public const byte SB_ASN1_OCTETSTRING = 0x04;
+		public const byte SB_ASN1_OCTSTRING = 0x04;
+		public const byte SB_ASN1_NULL = 0x05;
+		public const byte SB_ASN1_OBJECT = 0x06;
+		public const byte SB_ASN1_OBJECT_IDENTIFIER = 0x06;
+		public const byte SB_ASN1_UTF8STRING = 0x0C;
+		public const byte SB_ASN1_UTCTIME = 0x17;
+		public const byte SB_ASN1_GENERALIZEDTIME = 0x18;
+		public const byte SB_ASN1_SEQUENCE = 0x30;
+		public const byte SB_ASN1_SET = 0x31;
+		public const byte SB_ASN1_CONSTRUCTED = 0x20;
+		public const byte SB_ASN1_CONTEXT_SPECIFIC = 0x80;
+	}
+}
+
+namespace SBASN1Tree
+{
+	public partial class __Global
+	{
+		public const int SB_ASN1_BIT_STRING = SB_ASN1_BITSTRING;
+		public const int SB_ASN1_CONSTRUCTED = 0x20;
+		public const int SB_ASN1_CONTEXT_SPECIFIC = 0x80;
+
+		public static readonly SBConstants.TByteArrayConst SB_CERT_OID_NAME_CONSTRAINTS = SBConstants.__Global.SB_CERT_OID_NAME_CONSTRAINTS;
+		public static readonly SBConstants.TByteArrayConst SB_CERT_OID_POLICY_CONSTRAINTS = SBConstants.__Global.SB_CERT_OID_POLICY_CONSTRAINTS;
+		public static readonly SBConstants.TByteArrayConst SB_CERT_OID_EXTENDED_KEY_USAGE = SBConstants.__Global.SB_CERT_OID_EXTENDED_KEY_USAGE;
+
+		/// <summary>The INTEGER content of Tag as a signed (two's complement, big-endian) number.</summary>
+		public static long ASN1ReadInteger64(TElASN1CustomTag Tag)
+		{
+			byte[] c = Tag.AsSimpleTag().Content;
+			if (c == null || c.Length == 0) return 0;
+			long v = (c[0] & 0x80) != 0 ? -1 : 0;
+			for (int i = 0; i < c.Length; i++) v = (v << 8) | c[i];
+			return v;
+		}
+
+		public static int ASN1ReadInteger(TElASN1CustomTag Tag)
+		{
+			return (int)ASN1ReadInteger64(Tag);
+		}
+
+		/// <summary>The magnitude of an unsigned INTEGER: its content without the leading zero octet of the sign.</summary>
+		public static byte[] ReadASN1TagData(TElASN1CustomTag Tag)
+		{
+			byte[] c = Tag.AsSimpleTag().Content ?? new byte[0];
+			if (c.Length > 1 && c[0] == 0)
+			{
+				byte[] r = new byte[c.Length - 1];
+				Array.Copy(c, 1, r, 0, r.Length);
+				return r;
+			}
+			return c;
+		}
+
+		/// <summary>Makes Tag an INTEGER holding the unsigned magnitude Data.</summary>
+		public static void WriteASN1TagData(TElASN1CustomTag Tag, byte[] Data)
+		{
+			asymWriteInteger(Tag.AsSimpleTag(), (Data == null || Data.Length == 0) ? new byte[] { 0 } : Data);
+		}
+
+		/// <summary>Identifier octet and DER length octets for ContentLength content bytes.</summary>
+		public static byte[] ASN1WriteTagAndLength(byte Tag, long ContentLength)
+		{
+			System.Collections.Generic.List<byte> r = new System.Collections.Generic.List<byte>();
+			r.Add(Tag);
+			if (ContentLength < 128)
+				r.Add((byte)ContentLength);
+			else
+			{
+				System.Collections.Generic.List<byte> l = new System.Collections.Generic.List<byte>();
+				long v = ContentLength;
+				while (v > 0) { l.Insert(0, (byte)(v & 0xFF)); v >>= 8; }
+				r.Add((byte)(0x80 | l.Count));
+				r.AddRange(l);
+			}
+			return r.ToArray();
 		}
 	}
 }
