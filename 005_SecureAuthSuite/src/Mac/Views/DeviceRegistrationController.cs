@@ -6,7 +6,7 @@ using AppKit;
 using Foundation;
 using IRP.Common;
 using IRP.Common.Enumerator;
-using IRP.Common.Exceptions;
+using IRP.Common.CustomException;
 using Secure.Auth.Suite.Common;
 using Secure.Auth.Suite.Common.Extensions;
 using Secure.Auth.Suite.Common.Models.Data;
@@ -16,6 +16,7 @@ using Secure.Auth.Suite.Mac.Data;
 using Secure.Auth.Suite.Mac.Extensions;
 using Secure.Auth.Suite.Mac.Models;
 using Secure.Auth.Suite.Mac.Utilities;
+using CertificateStatus = Secure.Auth.Suite.Common.Models.Data.CertificateStatus;
 
 namespace Secure.Auth.Suite.Mac.Views
 {
@@ -119,11 +120,11 @@ namespace Secure.Auth.Suite.Mac.Views
         {
             var nodeToReg = new Node
             {
-                Status = NodeStatus.ACTIVE,
+                Status = NodeStatus.ALLOWED,
                 Id = SystemInformation.Instance.VendorDeviceId,
                 Name = SystemInformation.Instance.DeviceName,
                 MacId = SystemInformation.Instance.MacAddress,
-                SerialNumber = SystemInformation.Instance.VendorDeviceId
+                SerialNumber = SystemInformation.Instance.SerialNumber
             };
 
             nodeToReg.AddAttribute("Vendor Device Id", SystemInformation.Instance.VendorDeviceId);
@@ -155,6 +156,7 @@ namespace Secure.Auth.Suite.Mac.Views
             {
                 dbDevice.Status = DeviceStatus.PENDING;
                 dbDevice.ModifiedTime = DateTime.UtcNow;
+                _currentDevice.UpdateDevice(dbDevice);
             }
         }
 
@@ -190,7 +192,7 @@ namespace Secure.Auth.Suite.Mac.Views
                 var renewalThreshold = profile?.RenewalThreshold;
                 var trustAuths = dbCtx.GetTrustedAuthorities(issuerDNHash);
 
-                var status = x509Cert.GetStatus(null, trustAuths);
+                var status = x509Cert.GetStatus(0, trustAuths);
                 // When the profile has no renewal threshold the comparison with null is false, so
                 // only revocation can trigger a new request here. Example: a certificate valid for
                 // 12 more days with a threshold of 30 is renewed.
@@ -271,6 +273,31 @@ namespace Secure.Auth.Suite.Mac.Views
             UpdateView();
         }
 
+        /// <summary>
+        /// Shows the stage the device is in: waiting for approval, or the start with Connect.
+        /// </summary>
+        void UpdateView()
+        {
+            HideAllViews();
+            if (_currentDevice?.Status == DeviceStatus.PENDING)
+                VPendingApprovalStage.Show();
+            else
+                VInitialstage.Show();
+        }
+
+        void LogErrorToConsole(Exception e, string message)
+        {
+            log.Error(e, message);
+        }
+
+        /// <summary>
+        /// Reports the outcome of a step through the parent's toast; callable from any thread.
+        /// </summary>
+        void UpdateStatusbar(string status, bool success = true)
+        {
+            _sharedActions.DisplayToast(success ? ToastType.SUCCESS : ToastType.ERROR, status);
+        }
+
         void HideAllViews()
         {
             VInitialstage.Hide();
@@ -336,7 +363,7 @@ namespace Secure.Auth.Suite.Mac.Views
                             }
                         }
                     }
-                    catch (NotFoundException e)
+                    catch (ObjectNotFoundException e)
                     {
                         log.Warn(e, "Device not found");
                         exists = false;
@@ -359,6 +386,7 @@ namespace Secure.Auth.Suite.Mac.Views
                         try
                         {
                             RegisterDevice(dbCtx, !exists);
+                            dbCtx.SaveChanges();
                         }
                         catch (Exception e)
                         {
@@ -376,7 +404,7 @@ namespace Secure.Auth.Suite.Mac.Views
                     if (_currentDevice.Status == DeviceStatus.PENDING)
                     {
                         var approveDevice = _sharedActions.IrpClient.GetNode();
-                        if (approveDevice.Status == NodeStatus.ACTIVE)
+                        if (approveDevice.Status == NodeStatus.ALLOWED)
                             _currentDevice.Status = DeviceStatus.APPROVED;
                     }
 
