@@ -28,7 +28,7 @@ namespace AppKit
 
         internal NSView Superview { get; private set; }
 
-        internal NSView[] Subviews => subviews.ToArray();
+        public NSView[] Subviews => subviews.ToArray();
 
         public NSWindow Window => OwnWindow ?? Superview?.Window;
 

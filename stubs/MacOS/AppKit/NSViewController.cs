@@ -41,6 +41,8 @@ namespace AppKit
 
         public NSViewController ParentViewController { get; private set; }
 
+        public NSViewController[] ChildViewControllers => children.ToArray();
+
         public virtual NSObject RepresentedObject { get; set; }
 
         public virtual void ViewDidLoad()
