@@ -27,7 +27,7 @@ namespace SBAlgorithmIdentifier
             // is rejected.
             if (Tag.Count == 2)
             {
-                if (!(Tag.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true)))
+                if (!(Tag.GetField(1).CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)))
                 {
                     throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
                 }
@@ -36,9 +36,9 @@ namespace SBAlgorithmIdentifier
                 // At least three INTEGERs are required; fields beyond the third are accepted and
                 // ignored.
                 if ((V1.Count < 3) ||
-                    (!V1.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false)) ||
-                    (!V1.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false)) ||
-                    (!V1.GetField(2).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false)))
+                    (!V1.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_INTEGER, false)) ||
+                    (!V1.GetField(1).CheckType(SBASN1Tree.__Global.SB_ASN1_INTEGER, false)) ||
+                    (!V1.GetField(2).CheckType(SBASN1Tree.__Global.SB_ASN1_INTEGER, false)))
                 {
                     throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
                 }
@@ -67,13 +67,13 @@ namespace SBAlgorithmIdentifier
             Tag.AddField(true);
             SBASN1Tree.TElASN1ConstrainedTag V1;
             V1 = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1)));
-            V1.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+            V1.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
             V1.AddField(false);
-            V1.GetField(0).TagId = SBASN1.__Global.SB_ASN1_INTEGER;
+            V1.GetField(0).TagId = SBASN1Tree.__Global.SB_ASN1_INTEGER;
             V1.AddField(false);
-            V1.GetField(1).TagId = SBASN1.__Global.SB_ASN1_INTEGER;
+            V1.GetField(1).TagId = SBASN1Tree.__Global.SB_ASN1_INTEGER;
             V1.AddField(false);
-            V1.GetField(2).TagId = SBASN1.__Global.SB_ASN1_INTEGER;
+            V1.GetField(2).TagId = SBASN1Tree.__Global.SB_ASN1_INTEGER;
             // Write order P, G, Q must match the read order in LoadParameters for values to
             // survive a round trip.
             SBASN1Tree.__Global.WriteASN1TagData(

@@ -41,7 +41,7 @@ namespace SBAlgorithmIdentifier
                     SBConstants.__Global.SB_OID_DSA_BLAKE2S_224_INT, FAlgorithmOID) ||
                 SBUtils.__Global.CompareContent(
                     SBConstants.__Global.SB_OID_DSA_BLAKE2S_256_INT, FAlgorithmOID)) &&
-                (Tag.Count > 1) && (Tag.GetField(1).TagId != SBASN1.__Global.SB_ASN1_NULL))
+                (Tag.Count > 1) && (Tag.GetField(1).TagId != SBASN1Tree.__Global.SB_ASN1_NULL))
             {
                 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
             }
@@ -52,14 +52,14 @@ namespace SBAlgorithmIdentifier
             {
                 // The parameters SEQUENCE must hold exactly three INTEGERs, stored in the order P,
                 // Q, G; a fourth field is rejected.
-                if ((Tag.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true)))
+                if ((Tag.GetField(1).CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)))
                 {
                     SBASN1Tree.TElASN1ConstrainedTag V1;
                     V1 = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1)));
                     if ((V1.Count != 3) ||
-                        (!V1.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false)) ||
-                        (!V1.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false)) ||
-                        (!V1.GetField(2).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false)))
+                        (!V1.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_INTEGER, false)) ||
+                        (!V1.GetField(1).CheckType(SBASN1Tree.__Global.SB_ASN1_INTEGER, false)) ||
+                        (!V1.GetField(2).CheckType(SBASN1Tree.__Global.SB_ASN1_INTEGER, false)))
                     {
                         throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
                     }
@@ -73,7 +73,7 @@ namespace SBAlgorithmIdentifier
                 {
                     // Anything other than a SEQUENCE or NULL as parameters for the public key form
                     // is rejected.
-                    if (!(Tag.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_NULL, false)))
+                    if (!(Tag.GetField(1).CheckType(SBASN1Tree.__Global.SB_ASN1_NULL, false)))
                     {
                         throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
                     }
@@ -95,15 +95,15 @@ namespace SBAlgorithmIdentifier
                 Tag.AddField(true);
                 SBASN1Tree.TElASN1ConstrainedTag V1;
                 V1 = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1)));
-                V1.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+                V1.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
                 // Each INTEGER field is added and typed before its data is written, so indexes 0,
                 // 1 and 2 line up with P, Q and G.
                 V1.AddField(false);
-                V1.GetField(0).TagId = SBASN1.__Global.SB_ASN1_INTEGER;
+                V1.GetField(0).TagId = SBASN1Tree.__Global.SB_ASN1_INTEGER;
                 V1.AddField(false);
-                V1.GetField(1).TagId = SBASN1.__Global.SB_ASN1_INTEGER;
+                V1.GetField(1).TagId = SBASN1Tree.__Global.SB_ASN1_INTEGER;
                 V1.AddField(false);
-                V1.GetField(2).TagId = SBASN1.__Global.SB_ASN1_INTEGER;
+                V1.GetField(2).TagId = SBASN1Tree.__Global.SB_ASN1_INTEGER;
                 SBASN1Tree.__Global.WriteASN1TagData(
                     ((SBASN1Tree.TElASN1SimpleTag)(V1.GetField(0))), FP);
                 SBASN1Tree.__Global.WriteASN1TagData(

@@ -29,17 +29,17 @@ namespace SBAlgorithmIdentifier
                 {
                     throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
                 }
-                if (Tag.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_OBJECT, false))
+                if (Tag.GetField(1).CheckType(SBASN1Tree.__Global.SB_ASN1_OBJECT, false))
                 {
                     // An unrecognised hash OID is stored as whatever GetHashAlgorithmByOID
                     // returns; it is not rejected here.
                     FHashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(
                         ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(1))).Content);
                 }
-                else if (Tag.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true) &&
+                else if (Tag.GetField(1).CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true) &&
                     ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).Count == 1 &&
                     ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1)))
-                    .GetField(0).CheckType(SBASN1.__Global.SB_ASN1_OBJECT, false))
+                    .GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_OBJECT, false))
                 {
                     FHashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(((SBASN1Tree.TElASN1SimpleTag)(
                         ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(1))).GetField(0))).Content);
@@ -49,7 +49,7 @@ namespace SBAlgorithmIdentifier
                     throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
                 }
             }
-            else if ((Tag.Count == 2) && (!Tag.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_NULL, false)))
+            else if ((Tag.Count == 2) && (!Tag.GetField(1).CheckType(SBASN1Tree.__Global.SB_ASN1_NULL, false)))
             {
                 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
             }
@@ -64,14 +64,14 @@ namespace SBAlgorithmIdentifier
             Tag.AddField(false);
             if (SBUtils.__Global.CompareContent(FAlgorithmOID, SBConstants.__Global.SB_OID_ECDSA_SPECIFIED))
             {
-                Tag.GetField(1).TagId = SBASN1.__Global.SB_ASN1_OBJECT;
+                Tag.GetField(1).TagId = SBASN1Tree.__Global.SB_ASN1_OBJECT;
                 // Encoded as a bare OBJECT, one of the two forms LoadParameters accepts.
                 ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(1))).Content =
                         SBConstants.__Global.GetOIDByHashAlgorithm(FHashAlgorithm);
             }
             else
             {
-                Tag.GetField(1).TagId = SBASN1.__Global.SB_ASN1_NULL;
+                Tag.GetField(1).TagId = SBASN1Tree.__Global.SB_ASN1_NULL;
             }
 
         }

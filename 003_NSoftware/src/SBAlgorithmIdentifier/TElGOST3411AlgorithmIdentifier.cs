@@ -19,7 +19,7 @@ namespace SBAlgorithmIdentifier
 		{
 			// Writes an explicit ASN.1 NULL as field 1, right after the OID field.
 			Tag.AddField(false);
-			Tag.GetField(1).TagId = SBASN1.__Global.SB_ASN1_NULL;
+			Tag.GetField(1).TagId = SBASN1Tree.__Global.SB_ASN1_NULL;
 		}
 
 		internal override bool CheckAlgorithmOID(byte[] OID)

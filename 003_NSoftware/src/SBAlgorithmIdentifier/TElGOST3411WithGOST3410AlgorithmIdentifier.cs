@@ -16,7 +16,7 @@ namespace SBAlgorithmIdentifier
 		/// </summary>
 		internal override void LoadParameters(TElASN1ConstrainedTag Tag)
 		{
-			if ((Tag.Count != 1 && (Tag.Count != 2 || !(Tag.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_NULL, false)))))
+			if ((Tag.Count != 1 && (Tag.Count != 2 || !(Tag.GetField(1).CheckType(SBASN1Tree.__Global.SB_ASN1_NULL, false)))))
 				throw new EElAlgorithmIdentifierError("Invalid algorithm identifier parameters");
 		}
 

@@ -4,6 +4,7 @@ using SBBaseClasses;
 using static SBStrUtils.__Global;
 using static SBUtils.__Global;
 using static SBRandom.__Global;
+using static SBBCrypt.__Global;
 
 namespace SBBCrypt
 {

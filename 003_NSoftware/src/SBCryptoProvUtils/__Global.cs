@@ -133,38 +133,47 @@ namespace SBCryptoProvUtils
 		/// <summary>
 		/// Reads the IV (and, for RC2, the effective key length in bits) from symmetric
 		/// AlgorithmIdentifier parameters: an OCTET STRING, or SEQUENCE { version INTEGER, iv }.
+		/// True when parameters were present and read; empty or malformed ones leave KeyLen and IV
+		/// as they were and give false.
 		/// </summary>
-		public static void ExtractSymmetricCipherParams(byte[] AlgOID, byte[] AlgParams, ref int KeyLen, ref byte[] IV)
+		public static bool ExtractSymmetricCipherParams(byte[] AlgOID, byte[] AlgParams, ref int KeyLen, ref byte[] IV)
 		{
 			if (Len(AlgParams) == 0)
-				return;
+				return false;
 			try
 			{
 				AsnReader reader = new AsnReader(AlgParams, AsnEncodingRules.BER);
 				Asn1Tag tag = reader.PeekTag();
 				if (tag.HasSameClassAndValue(Asn1Tag.PrimitiveOctetString))
+				{
 					IV = reader.ReadOctetString();
-				else if (tag.HasSameClassAndValue(Asn1Tag.Sequence))
+					return true;
+				}
+				if (tag.HasSameClassAndValue(Asn1Tag.Sequence))
 				{
 					AsnReader seq = reader.ReadSequence();
+					int keyLen = KeyLen;
 					if (seq.PeekTag().HasSameClassAndValue(Asn1Tag.Integer))
 					{
 						int version = (int)seq.ReadInteger();
 						switch (version)
 						{
-							case 160: KeyLen = 40; break;
-							case 120: KeyLen = 64; break;
-							case 58: KeyLen = 128; break;
-							default: KeyLen = version; break;
+							case 160: keyLen = 40; break;
+							case 120: keyLen = 64; break;
+							case 58: keyLen = 128; break;
+							default: keyLen = version; break;
 						}
 					}
-					if (seq.HasData)
-						IV = seq.ReadOctetString();
+					byte[] iv = seq.HasData ? seq.ReadOctetString() : IV;
+					KeyLen = keyLen;
+					IV = iv;
+					return true;
 				}
 			}
 			catch (Exception)
 			{
 			}
+			return false;
 		}
 	}
 

@@ -460,7 +460,7 @@ namespace SBElgamal
 				Tag2.TagId = SB_ASN1_SEQUENCE;
                 
 				Tag3 = (TElASN1SimpleTag)(Tag2.GetField(Tag2.AddField(false)));
-				Tag3.TagId = ((Byte)SBASN1.__Global.SB_ASN1_OBJECT);
+				Tag3.TagId = ((Byte)SBASN1Tree.__Global.SB_ASN1_OBJECT);
 				Tag3.Content = StrToOID(SB_ELGAMAL_OID);
 
 				Tag2 = (TElASN1ConstrainedTag)(Tag2.GetField(Tag2.AddField(true)));
@@ -629,7 +629,7 @@ namespace SBElgamal
 				Tag2.TagId = SB_ASN1_SEQUENCE;
                 
 				Tag3 = (TElASN1SimpleTag)(Tag2.GetField(Tag2.AddField(false)));
-				Tag3.TagId = ((Byte)SBASN1.__Global.SB_ASN1_OBJECT);
+				Tag3.TagId = ((Byte)SBASN1Tree.__Global.SB_ASN1_OBJECT);
 				Tag3.Content = StrToOID(SB_ELGAMAL_OID);
 
 				Tag2 = (TElASN1ConstrainedTag)(Tag2.GetField(Tag2.AddField(true)));

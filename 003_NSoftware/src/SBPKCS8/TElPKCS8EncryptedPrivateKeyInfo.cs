@@ -9,6 +9,7 @@ using SBBaseClasses;
 using System.IO;
 using static SBUtils.__Global;
 using static SBASN1.__Global;
+using static SBASN1Tree.__Global;
 using static SBPKCS8.__Global;
 
 namespace SBPKCS8

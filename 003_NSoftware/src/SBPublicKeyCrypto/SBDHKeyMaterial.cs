@@ -214,7 +214,7 @@ namespace SBPublicKeyCrypto
 			TElASN1SimpleTag Tag = TElASN1SimpleTag.CreateInstance();
 			try
 			{
-				Tag.TagId = SBASN1.__Global.SB_ASN1_INTEGER;
+				Tag.TagId = SBASN1Tree.__Global.SB_ASN1_INTEGER;
 				byte[] Value = FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DH_Y, null);
 				Tag.Content = Value;
 				int SavedLen = 0;
