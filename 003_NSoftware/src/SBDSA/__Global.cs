@@ -711,7 +711,7 @@ namespace SBDSA
 				{
 					return false;
 				}
-				TBits = SBMath.__Global.LBitCount(LP);
+				TBits = (uint)SBMath.__Global.LBitCount(LP);
 				// P must be at least 512 bits and a multiple of 64 bits. For example, 1024 passes
 				// and 1000 fails.
 				if ((TBits < 512) || ((TBits & 63) != 0))
