@@ -17,7 +17,7 @@ using static SBBaseClasses.__Global;
 
 namespace SBElgamal
 {
-	public class __Global
+	public partial class __Global
 	{
 		internal const String SB_ELGAMAL_OID = "1.3.14.7.2.1.1";
 
