@@ -15,6 +15,9 @@ namespace SBPGPKeys
 	[PopulateAsyncMethods(true)]
 	public class TElPGPPublicKey : TElPGPCustomPublicKey
 	{
+		protected internal SBLists.TSBDisposableObjectList FUserAttrs;
+		protected internal SBLists.TSBDisposableObjectList FUsers;
+		protected internal SBLists.TSBDisposableObjectList FSubkeys;
 		internal TElPGPSignature FLastSignature;
 
 		internal TElPGPCustomUser FLastUser;
@@ -1686,7 +1689,7 @@ namespace SBPGPKeys
 						Certificate.GetRSAParams(ref Modulus, ref nLen, ref Exponent, ref eLen);
 						if ((eLen <= 0) || (nLen <= 0))
 						{
-							throw new EElCertificateError("Invalid X.509 certificate");
+							throw new SBBaseClasses.EElCertificateError("Invalid X.509 certificate");
 						}
 
 						SBUtils.__Global.SetLength(ref Modulus, nLen);
@@ -1708,7 +1711,7 @@ namespace SBPGPKeys
 						Certificate.GetDSSParams(ref P, ref pLen, ref G, ref gLen, ref PublicSpeedParameter, ref kLen, ref Y, ref yLen);
 						if ((pLen <= 0) || (gLen <= 0) || (kLen <= 0) || (yLen <= 0))
 						{
-							throw new EElCertificateError("Invalid X.509 certificate");
+							throw new SBBaseClasses.EElCertificateError("Invalid X.509 certificate");
 						}
 
 						SBUtils.__Global.SetLength(ref P, pLen);
@@ -1732,7 +1735,7 @@ namespace SBPGPKeys
 						Certificate.GetDHParams(ref P, ref pLen, ref G, ref gLen, ref Y, ref yLen);
 						if ((pLen <= 0) || (gLen <= 0) || (yLen <= 0))
 						{
-							throw new EElCertificateError("Invalid X.509 certificate");
+							throw new SBBaseClasses.EElCertificateError("Invalid X.509 certificate");
 						}
 
 						SBUtils.__Global.SetLength(ref P, pLen);
