@@ -115,4 +115,56 @@ public class CryptoTests
 			Assert.False(SBECDSA.__Global.VerifyEx(hash, ep.Q.X, ep.Q.Y, other[..32], other[32..], c.A, c.B, c.G.X, c.G.Y, c.Order, c.Prime, 24577, 0, 0));
 		}
 	}
+
+	[Fact]
+	public void BcryptGivesTheOpenBsdHashAndChecksPasswords()
+	{
+		byte[] salt = SBBCrypt.__Global.Base64Decode("CCCCCCCCCCCCCCCCCCCCC.");
+		Assert.Equal("$2a$05$CCCCCCCCCCCCCCCCCCCCC.E5YPO9kmyuRGyh0XouQYb4YMJKvyOeW", SBBCrypt.TElBCrypt.EncryptPassword("U*U", salt, 5));
+		Assert.True(SBBCrypt.TElBCrypt.CheckPassword("U*U", "$2a$05$CCCCCCCCCCCCCCCCCCCCC.E5YPO9kmyuRGyh0XouQYb4YMJKvyOeW"));
+		Assert.False(SBBCrypt.TElBCrypt.CheckPassword("U*V", "$2a$05$CCCCCCCCCCCCCCCCCCCCC.E5YPO9kmyuRGyh0XouQYb4YMJKvyOeW"));
+	}
+
+	[Fact]
+	public void DsaKeyOfTheLibrarySignsAndVerifiesBothWays()
+	{
+		byte[] p = null, q = null, g = null, y = null, x = null;
+		int ps = 0, qs = 0, gs = 0, ys = 0, xs = 0;
+		SBDSA.__Global.GenerateEx(1024, 160, ref p, ref ps, ref q, ref qs, ref g, ref gs, ref y, ref ys, ref x, ref xs);
+		Assert.True(SBDSA.__Global.GenerateEx(1024, 160, ref p, ref ps, ref q, ref qs, ref g, ref gs, ref y, ref ys, ref x, ref xs));
+		Array.Resize(ref p, ps); Array.Resize(ref q, qs); Array.Resize(ref g, gs); Array.Resize(ref y, ys); Array.Resize(ref x, xs);
+		Assert.Equal(128, ps);
+		Assert.Equal(20, qs);
+
+		byte[] hash = System.Security.Cryptography.SHA1.HashData(Encoding.ASCII.GetBytes("abc"));
+		byte[] r = null, s = null;
+		int rs = 0, ss = 0;
+		SBDSA.__Global.SignEx(hash, hash.Length, p, ps, q, qs, g, gs, x, xs, ref r, ref rs, ref s, ref ss);
+		r = new byte[rs];
+		s = new byte[ss];
+		Assert.True(SBDSA.__Global.SignEx(hash, hash.Length, p, ps, q, qs, g, gs, x, xs, ref r, ref rs, ref s, ref ss));
+		Array.Resize(ref r, rs);
+		Array.Resize(ref s, ss);
+		Assert.True(SBDSA.__Global.ValidateSignature(hash, p, q, g, y, r, s));
+
+		using (System.Security.Cryptography.DSA dsa = System.Security.Cryptography.DSA.Create())
+		{
+			dsa.ImportParameters(new System.Security.Cryptography.DSAParameters { P = p, Q = q, G = Pad(g, 128), Y = Pad(y, 128) });
+			byte[] plain = new byte[40];
+			Array.Copy(r, 0, plain, 20 - rs, rs);
+			Array.Copy(s, 0, plain, 40 - ss, ss);
+			Assert.True(dsa.VerifySignature(hash, plain));
+		}
+		hash[0] ^= 1;
+		Assert.False(SBDSA.__Global.ValidateSignature(hash, p, q, g, y, r, s));
+	}
+
+	static byte[] Pad(byte[] B, int N)
+	{
+		if (B.Length >= N)
+			return B;
+		byte[] r = new byte[N];
+		Array.Copy(B, 0, r, N - B.Length, B.Length);
+		return r;
+	}
 }
