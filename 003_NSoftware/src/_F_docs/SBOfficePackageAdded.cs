@@ -80,3 +80,70 @@ namespace SBOfficePackage
 		}
 	}
 }
+
+namespace SBOfficePackage
+{
+	public partial class TElOfficeZipPackage
+	{
+		private void AddZipEntries(TElZipWriter ZipWriter, TElZipArchiveDirectoryEntry DirEntry)
+		{
+			for (int I = 0; I <= DirEntry.EntriesCount - 1; I++)
+			{
+				TElZipArchiveDirectoryEntry Entry = DirEntry[I];
+				if (Entry.IsDirectory)
+				{
+					AddZipEntries(ZipWriter, Entry);
+					continue;
+				}
+				if (FDeletedPathes.IndexOf(Entry.Path) >= 0)
+					continue;
+				AdjustPartCompressionLevel(ZipWriter.Directory.AddEntry(Entry.Path));
+			}
+		}
+
+		/// <summary>
+		/// The package as a ZIP stream. While no part was written, created or deleted this is the
+		/// source stream itself; otherwise a new ZIP is built once in a temporary stream (kept
+		/// until CloseZipPackageStream) from every stored entry less the deleted ones and every
+		/// part created since, each entry's data coming from the part's current stream.
+		/// </summary>
+		public override Stream GetZipPackageStream()
+		{
+			if (FZipPackageStream != null)
+				return FZipPackageStream;
+			bool Changed = FDeletedPathes.Count > 0 || !FZipReader.Opened;
+			for (int I = 0; I < FStreamList.Count; I++)
+				if (FStreamList[I] is TElOfficeZipStreamInfo Info && !Info.IsReadOnly)
+					Changed = true;
+			if (!Changed)
+				return FStream;
+			TElZipWriter ZipWriter = new TElZipWriter();
+			try
+			{
+				ZipWriter.CreateArchive();
+				ZipWriter.OnCompressionStreamNeeded += HandleCompressionStreamNeeded;
+				ZipWriter.OnCompressionFinished += HandleCompressionFinished;
+				if (FZipReader.Opened)
+					AddZipEntries(ZipWriter, FZipReader.Directory);
+				for (int I = 0; I < FStreamList.Count; I++)
+				{
+					TElOfficeZipStreamInfo Info = FStreamList[I] as TElOfficeZipStreamInfo;
+					if (Info != null && !Info.CustomData && ZipWriter.Directory.EntryWithPath(Info.Path) == null)
+						AdjustPartCompressionLevel(ZipWriter.Directory.AddEntry(Info.Path));
+				}
+				Stream Result = null;
+				bool FreeOnClose = true;
+				DoCreateTemporaryStream(0, ref Result, ref FreeOnClose);
+				FZipPackageStream = Result;
+				FOwnZipPackageStream = FreeOnClose;
+				ZipWriter.Compress(FZipPackageStream);
+				FZipPackageStream.Position = 0;
+			}
+			finally
+			{
+				ZipWriter.Free();
+			}
+			return FZipPackageStream;
+		}
+	}
+}
