@@ -386,7 +386,7 @@ namespace SBASiCContainer {
       FVersion = __Global.GetManifestAttribute(Element, @"version");
       // Children that are not file-entry elements, such as text or comments, are skipped silently.
       for (TElXMLDOMNode xmlChild = Element.FirstChild; xmlChild != null; xmlChild = xmlChild.NextSibling) {
-        if (((xmlChild.NodeType == TXMLNodeType.IntXMLElementNode) && ((xmlChild).LocalName == @"file-entry")) && (Element.NamespaceURI == @"urn:oasis:names:tc:opendocument:xmlns:manifest:1.0")) {
+        if (((xmlChild.NodeType == SBXMLDefs.TXMLNodeType.IntXMLElementNode) && ((xmlChild).LocalName == @"file-entry")) && (Element.NamespaceURI == @"urn:oasis:names:tc:opendocument:xmlns:manifest:1.0")) {
           TElOpenDocumentXMLManifestFileEntry FileEntry = new TElOpenDocumentXMLManifestFileEntry();
           // If an entry fails to load, it is freed and the exception rethrown. Entries already
           // added stay in the list.
