@@ -102,7 +102,7 @@ public class TElXMLCustomFormatter : SBBaseClasses.TSBDisposableBase
         return Result;
     }
 
-    public static void AppendElementWithText(TElXMLCustomFormatter Formatter, TElXMLDOMElement Parent, TElXMLDOMElement Child, string ChildText, short ChildTextType)
+    public static void AppendElementWithText(TElXMLCustomFormatter Formatter, TElXMLDOMElement Parent, TElXMLDOMElement Child, string ChildText, short ChildTextType = 0)
     {
         if (Formatter != null)
             Formatter.InternalAppendElementWithText(Parent, Child, ChildText, ChildTextType);
@@ -113,7 +113,7 @@ public class TElXMLCustomFormatter : SBBaseClasses.TSBDisposableBase
         }
     }
 
-    public static void AppendText(TElXMLCustomFormatter Formatter, TElXMLDOMElement Parent, string Text, short TextType)
+    public static void AppendText(TElXMLCustomFormatter Formatter, TElXMLDOMElement Parent, string Text, short TextType = 0)
     {
         if (Formatter != null)
             Formatter.InternalAppendText(Parent, Text, TextType);

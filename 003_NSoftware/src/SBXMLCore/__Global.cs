@@ -9,7 +9,7 @@ namespace SBXMLCore
 	/// Static holder for the parser's shared tables and helpers. Every character test below reads
 	/// XMLCharProps, so InitializeXMLCharProps must have run first.
 	/// </summary>
-	public class __Global
+	public partial class __Global
 	{
 		/// <summary>
 		/// Node-type codes from 1 to 12, in the same order and numbering as the DOM node types.

@@ -13,6 +13,10 @@ namespace SBXMLEnc
 {
 	public class __Global
 	{
+		// key encryption kinds, as SBXMLSec names them
+		public const short xetKeyTransport = SBXMLSec.__Global.xetKeyTransport;
+		public const short xetKeyWrap = SBXMLSec.__Global.xetKeyWrap;
+
 		public const int SB_XML_ENC_ERROR_OK = 0x00000000;
 
 		public const int SB_XML_ENC_ERROR_NO_ENCRYPTEDDATA = 0x8501;

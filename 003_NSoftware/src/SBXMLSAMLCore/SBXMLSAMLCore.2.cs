@@ -14,6 +14,17 @@ namespace SBXMLSAMLCore
 	#region Global Constants
 	public class __Global
 	{
+		/// <summary>
+		/// SAML bindings, as bit values so that sets of bindings can be kept in one number; the
+		/// service provider compares them as 8 (redirect), 16 (POST) and 32 (artifact).
+		/// </summary>
+		public const short csbtNone = 0;
+		public const short csbtSOAP = 2;
+		public const short csbtPAOS = 4;
+		public const short csbtRedirect = 8;
+		public const short csbtPOST = 16;
+		public const short csbtArtifact = 32;
+
 		public const TSBSAMLXMLSignatureValidity ssvValid = TSBSAMLXMLSignatureValidity.ssvValid;
 			public const TSBSAMLXMLSignatureValidity ssvUnknown = TSBSAMLXMLSignatureValidity.ssvUnknown;
 			public const TSBSAMLXMLSignatureValidity ssvCorrupted = TSBSAMLXMLSignatureValidity.ssvCorrupted;

@@ -307,7 +307,7 @@ namespace SBXMLSOAPCore
             // Only element children become entries. Text, whitespace and comment nodes between
             // them are skipped.
             for (TElXMLDOMNode cn = FXMLElement.FirstChild; cn != null; cn = cn.NextSibling)
-                if (cn.NodeType == TXMLNodeType.ntElementNode)
+                if (cn.NodeType == SBXMLDefs.TXMLNodeType.ntElementNode)
                 {
                     TElXMLSOAPBodyEntry e = new TElXMLSOAPBodyEntry(FNamespaceURI);
                     // If an entry fails to load, it is freed and the error is rethrown. Entries
@@ -541,7 +541,7 @@ namespace SBXMLSOAPCore
             for (int i = 0; i <= Element.Attributes.Count - 1; i++)
             {
                 TElXMLDOMNode n = Element.Attributes[i];
-                if ((n.NodeType == TXMLNodeType.ntAttribute) &&
+                if ((n.NodeType == SBXMLDefs.TXMLNodeType.ntAttribute) &&
                     ((n.LocalName == "Id") ||
                       (n.LocalName == "ID") ||
                       (n.LocalName == "id")
@@ -570,7 +570,7 @@ namespace SBXMLSOAPCore
             for (int i = 0; i <= Element.Attributes.Count - 1; i++)
             {
                 TElXMLDOMNode n = Element.Attributes[i];
-                if ((n.NodeType == TXMLNodeType.ntAttribute) &&
+                if ((n.NodeType == SBXMLDefs.TXMLNodeType.ntAttribute) &&
                     ((n.LocalName == "Id") ||
                       (n.LocalName == "ID") ||
                       (n.LocalName == "id")

@@ -100,7 +100,7 @@ namespace SBXMLSOAPCore
 
             // Only element children are loaded as blocks. Non-element nodes are skipped.
             for (TElXMLDOMNode cn = FXMLElement.FirstChild; cn != null; cn = cn.NextSibling)
-                if (cn.NodeType == TXMLNodeType.ntElementNode)
+                if (cn.NodeType == SBXMLDefs.TXMLNodeType.ntElementNode)
                     _this.LoadBlockFromXML((TElXMLDOMElement)cn);
         }
         

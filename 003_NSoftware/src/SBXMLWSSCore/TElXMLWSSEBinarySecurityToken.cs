@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using SBConstants;
 using SBUtils;
 using SBXMLUtils;
-using Constants = SBXMLWSSConstants.Constants;
 using SBASN1;
 using SBASN1Tree;
 using SBBaseClasses;

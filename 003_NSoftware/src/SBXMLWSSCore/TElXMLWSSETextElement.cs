@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using SBConstants;
 using SBUtils;
 using SBXMLUtils;
-using Constants = SBXMLWSSConstants.Constants;
 using SBASN1;
 using SBASN1Tree;
 using SBBaseClasses;

@@ -20,8 +20,8 @@ namespace SBSAMLServiceProvider
 	/// </summary>
 	public static class TSBSAMLBinding
 	{
-		public const short sbHTTPRedirectBinding = 8;
-		public const short sbHTTPPostBinding = 16;
-		public const short sbHTTPArtifactBinding = 32;
+		public const short sbHTTPRedirectBinding = SBXMLSAMLCore.__Global.csbtRedirect;
+		public const short sbHTTPPostBinding = SBXMLSAMLCore.__Global.csbtPOST;
+		public const short sbHTTPArtifactBinding = SBXMLSAMLCore.__Global.csbtArtifact;
 	}
 }

@@ -209,3 +209,29 @@ namespace SBXMLSec
 		public const short ilIndentBefore = SBXMLDefs.__Global.ttBase64;
 	}
 }
+
+namespace SBXMLCore
+{
+	public partial class __Global
+	{
+		/// <summary>
+		/// Text kinds passed with element text to the formatter's OnFormatText: plain text (the
+		/// SBXMLDefs ttNormal kind) and text meant as character data.
+		/// </summary>
+		public const short tntNone = SBXMLDefs.__Global.ttNormal;
+		public const short fetText = SBXMLDefs.__Global.ttNormal;
+		public const short fetCData = 2;
+	}
+}
+
+namespace SBXMLTree
+{
+	/// <summary>
+	/// DOM node-type codes under the tree unit's name.
+	/// </summary>
+	public class __Global
+	{
+		public const int ntElement = SBXMLCore.__Global.ntElement;
+		public const int ntAttribute = SBXMLCore.__Global.ntAttribute;
+	}
+}
