@@ -5,7 +5,7 @@ namespace SBXMLEnc
 {
 	/// <summary>Encapsulates the XML decryption logic.</summary>
 	[PopulateAsyncMethods(true)]
-	public class TElXMLDecryptor : TElXMLEncProcessor
+	public partial class TElXMLDecryptor : TElXMLEncProcessor
 	{
 		protected SBXMLCore.TElXMLDOMNode FDecryptedNode;
 

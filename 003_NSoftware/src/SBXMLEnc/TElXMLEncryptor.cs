@@ -29,7 +29,7 @@ using SBUtils;
 namespace SBXMLEnc
 {
     [SBTypes.PopulateAsyncMethods(true)]
-    public class TElXMLEncryptor : TElXMLEncProcessor
+    public partial class TElXMLEncryptor : TElXMLEncProcessor
     {
         protected bool FIncludeKeyEncryptionKey;
 
