@@ -274,7 +274,7 @@ namespace SBXMLSec
 		/// whether or not Update was called. An unknown aMethod throws before any hash object is
 		/// created.
 		/// </summary>
-		public static byte[] CalculateDigest(byte[] Buf, short aMethod, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider Prov)
+		public static byte[] CalculateDigest(byte[] Buf, short aMethod, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider Prov = null)
 		{
 		    byte[] Result = default(byte[]);
 			TElHashFunction Hash = default(TElHashFunction);
@@ -302,7 +302,7 @@ namespace SBXMLSec
 		/// Same as the overload above, but the crypto provider parameters come from Parameters.
 		/// Those parameters are freed here together with the hash once the digest is done.
 		/// </summary>
-		public static byte[] CalculateDigest(byte[] Buf, short aMethod, TElXMLAlgorithmParameters Parameters, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider Prov)
+		public static byte[] CalculateDigest(byte[] Buf, short aMethod, TElXMLAlgorithmParameters Parameters, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider Prov = null)
 		{
 		    byte[] Result = default(byte[]);
 			TElHashFunction Hash = default(TElHashFunction);

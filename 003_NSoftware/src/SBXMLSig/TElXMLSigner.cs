@@ -7,7 +7,7 @@ using System.Security;
 namespace SBXMLSig
 {
     [SBTypes.PopulateAsyncMethods(true)]
-	public class TElXMLSigner : TElXMLSigProcessor
+	public partial class TElXMLSigner : TElXMLSigProcessor
 	{
 		protected SBXMLAdESIntf.TElXAdESSigner FXAdESProcessor;
 		protected short FSignatureType;

@@ -17,7 +17,7 @@ using SBXMLCore;
 namespace SBXMLSig
 {
     [PopulateAsyncMethods(true)]
-    public class TElXMLVerifier : TElXMLSigProcessor
+    public partial class TElXMLVerifier : TElXMLSigProcessor
     {
         protected TElXAdESVerifier FXAdESProcessor;
         protected TElXMLKeyInfoHMACData FHMACKey;
