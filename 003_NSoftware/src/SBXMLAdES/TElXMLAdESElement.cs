@@ -182,11 +182,11 @@ namespace SBXMLAdES
 			{
 				return typeof(TElXMLAdESElement);
 			}
-			public object @new(short AVersion)
+			public virtual object @new(short AVersion)
 			{
 				throw new Exception("abstract method");
 			}
-			public object @new(short AVersion, string AName)
+			public virtual object @new(short AVersion, string AName)
 			{
 				throw new Exception("abstract method");
 			}

@@ -16,6 +16,9 @@ namespace SBXMLEnc
 		// key encryption kinds, as SBXMLSec names them
 		public const short xetKeyTransport = SBXMLSec.__Global.xetKeyTransport;
 		public const short xetKeyWrap = SBXMLSec.__Global.xetKeyWrap;
+		public const short xedtElement = SBXMLSec.__Global.xedtElement;
+		public const short xemAES = SBXMLSec.__Global.xemAES;
+		public const short xktRSAOAEP = SBXMLSec.__Global.xktRSAOAEP;
 
 		public const int SB_XML_ENC_ERROR_OK = 0x00000000;
 
@@ -249,7 +252,7 @@ namespace SBXMLEnc
 					object Ref = Result;
 					SBUtils.Unit.FreeAndNil(ref Ref);
 					Result = null;
-					throw new EElXMLEncryptionError(726041, SXMLNoCipherValue);
+					throw new EElXMLEncryptionError(726041, __Global.SXMLNoCipherValue);
 				}
 			}
 			finally

@@ -847,7 +847,7 @@ public class MetaClass {
 		return typeof(TElXMLSOAPCustomParameter);
 	}
 
-	public object @new() {
+	public virtual object @new() {
 		return new TElXMLSOAPCustomParameter();
 	}
 

@@ -235,3 +235,21 @@ namespace SBXMLTree
 		public const int ntAttribute = SBXMLCore.__Global.ntAttribute;
 	}
 }
+
+namespace SBXMLAdES
+{
+	/// <summary>
+	/// Encoding codes of encapsulated PKI data (TElXMLEncapsulatedPKIData.Encoding): DER, CER,
+	/// BER, PER, XER. etMIME names the base64 text of DER data the revocation values write,
+	/// saved with the DER Encoding URI.
+	/// </summary>
+	public static class TBAXMLEncodingType
+	{
+		public const short etDER = 1;
+		public const short etCER = 2;
+		public const short etBER = 3;
+		public const short etPER = 4;
+		public const short etXER = 5;
+		public const short etMIME = etDER;
+	}
+}

@@ -7,5 +7,8 @@ namespace SBXMLSOAPSecurity
 		/// (SBXMLWSSCore wsrtReference).
 		/// </summary>
 		protected const short rtDirectReference = SBXMLWSSCore.__Global.wsrtReference;
+		protected const short rtKeyIdentifier = SBXMLWSSCore.__Global.wsrtKeyIdentifier;
+		protected const short rtEmbedded = SBXMLWSSCore.__Global.wsrtEmbeddedReference;
+		protected const int xeElement = SBXMLCore.__Global.ntElement;
 	}
 }
