@@ -575,9 +575,8 @@ namespace SBXMLSAMLCommon
         }
     }
 
-    public delegate void TSBHTTPSAMLStateChanged(System.Object Sender, Int16 OldValue);
-
-    public delegate void TSBHTTPSAMLCredentialsChallenge(System.Object Sender, String TargetURL, Byte[] AuthnRequest, ref String URL, SBStringList.TElStringList Params);
+    // TSBHTTPSAMLStateChanged and TSBHTTPSAMLCredentialsChallenge are declared once, in
+    // SBXMLSAMLCommon/SBXMLSAMLCommon.Intf.cs.
 
     public class TElSAMLAdapter : SBHTTPSCommon.TElCustomSAMLAdapter
     {
