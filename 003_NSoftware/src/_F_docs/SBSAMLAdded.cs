@@ -25,3 +25,37 @@ namespace SBSAMLServiceProvider
 		public const short sbHTTPArtifactBinding = SBXMLSAMLCore.__Global.csbtArtifact;
 	}
 }
+
+namespace SBSAMLServiceProvider
+{
+	/// <summary>
+	/// Base of the assertion replay caches: the service provider looks an assertion up with Find
+	/// and records it with Add, so an assertion marked for one-time use is accepted once.
+	/// Lock/Unlock guard a cache shared between sessions; FLocked tells whether it is held.
+	/// </summary>
+	public abstract class TElSAMLCustomOneTimeUseCache : SBBaseClasses.TSBDisposableBase
+	{
+		protected bool FLocked;
+
+		protected TElSAMLCustomOneTimeUseCache() : base()
+		{
+			FLocked = false;
+		}
+
+		public abstract void Lock();
+
+		public abstract void Unlock();
+
+		public abstract void Clear();
+
+		/// <summary>
+		/// Records the assertion; returns its index in the cache.
+		/// </summary>
+		public abstract int Add(SBXMLSAMLCore.TElSAMLAssertionElement Assertion);
+
+		/// <summary>
+		/// True when the assertion was recorded before.
+		/// </summary>
+		public abstract bool Find(SBXMLSAMLCore.TElSAMLAssertionElement Assertion);
+	}
+}
