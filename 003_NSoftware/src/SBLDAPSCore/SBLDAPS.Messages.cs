@@ -148,8 +148,7 @@ namespace SBLDAPSCore
 				else
 				{
 					TElASN1SimpleTag Integer = ((TElASN1SimpleTag)(Tag.GetField(Tag.AddField((bool)(false)))));
-					// Tag 10 is ENUMERATED; the codes are add 0, delete 1, replace 2.
-					Integer.TagId = (byte)(10);
+					// The codes are add 0, delete 1, replace 2.
 					switch (FOperation)
 					{
 						case TSBLDAPModifyOperation.moAdd: 
@@ -165,6 +164,8 @@ namespace SBLDAPSCore
 							break;
 						
 					}
+					// Tag 10 is ENUMERATED; set after the value, as ASN1WriteInteger writes an INTEGER tag.
+					Integer.TagId = (byte)(10);
 					
 					// The new constructed field keeps the tag id AddField gives it; only the outer
 					// Tag's own id is left to the caller.
