@@ -70,6 +70,37 @@ namespace SBOAuth2
 		protected internal string FState;
 		protected internal string FURI;
 
+		/// <summary>
+		/// An error the authorization server returned (RFC 6749 4.1.2.1, 5.2): its error name picks
+		/// the code, the description (or the name when there is none) is the message.
+		/// </summary>
+		public EElOAuth2ServerError(string Error, string Description, string URI, string State)
+			: base(ServerErrorCode(Error), string.IsNullOrEmpty(Description) ? Error : Description)
+		{
+			FError = Error;
+			FDescription = Description;
+			FURI = URI;
+			FState = State;
+		}
+
+		private static int ServerErrorCode(string Error)
+		{
+			switch (Error)
+			{
+				case "access_denied": return __Global.SB_OAUTH2_SERVER_ERROR_ACCESS_DENIED;
+				case "invalid_client": return __Global.SB_OAUTH2_SERVER_ERROR_INVALID_CLIENT;
+				case "invalid_grant": return __Global.SB_OAUTH2_SERVER_ERROR_INVALID_GRANT;
+				case "invalid_request": return __Global.SB_OAUTH2_SERVER_ERROR_INVALID_REQUEST;
+				case "invalid_scope": return __Global.SB_OAUTH2_SERVER_ERROR_INVALID_SCOPE;
+				case "server_error": return __Global.SB_OAUTH2_SERVER_ERROR_SERVER_FAILURE;
+				case "temporarily_unavailable": return __Global.SB_OAUTH2_SERVER_ERROR_TEMPORARILY;
+				case "unauthorized_client": return __Global.SB_OAUTH2_SERVER_ERROR_UNAUTH_CLIENT;
+				case "unsupported_grant_type": return __Global.SB_OAUTH2_SERVER_ERROR_UNSUPPORTED_GRANT;
+				case "unsupported_response_type": return __Global.SB_OAUTH2_SERVER_ERROR_UNSUPPORTED_RESPONSE;
+				default: return __Global.SB_OAUTH2_SERVER_ERROR_UNKNOWN;
+			}
+		}
+
 		public string Description
 		{
 			get { return FDescription; }

@@ -1,11 +1,5 @@
 namespace SBWebSocketCommon
 {
-  public enum TSBMsgType
-  {
-    wmtNone,
-    wmtBinary,
-    wmtText
-  }
 
 
   public delegate void TSBWSBeforeMsgSendEvent(object Sender, TElWebSocketMessage Msg);

@@ -1,0 +1,9 @@
+namespace SBWebSocketCommon
+{
+  public enum TSBMsgType
+  {
+    wmtNone,
+    wmtBinary,
+    wmtText
+  }
+}
