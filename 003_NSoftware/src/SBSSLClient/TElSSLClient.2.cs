@@ -336,7 +336,7 @@ namespace SBSSLClient
 							SignEngine.InputIsHash = true;
 							SignEngine.UseAlgorithmPrefix = true;
 							SignEngine.CryptoType = SBPublicKeyCrypto.TSBRSAPublicKeyCryptoType.rsapktPKCS1;
-							if (FRemoteSigningParams.CertificateIndex < 0 || FOnRemoteSign == (SBPrivateKeyStorage.TSBOnRemoteSign)(null))
+							if (FRemoteSigningParams.CertificateIndex < 0 || FOnRemoteSign == null)
 							{
 								SignatureLength = 0;
 								SignEngine.SignDetached(Mac, 0, (Mac != null) ? (((System.Array)(

@@ -430,13 +430,13 @@ namespace SBWebDAVCommon
 		/// Checks if the lock is compatible with another lock on the same resource.
 		public bool CompatibleWith(TElWebDAVLock Lock)
 		{
-			bool result = (int)FScope == (int)TSBWebDAVLockScope.wdlsSHARED && (int)Lock.Scope == (int)TSBWebDAVLockScope.wdlsSHARED;
+			bool result = (int)FScope == (int)TSBWebDAVLockScope.wlsShared && (int)Lock.Scope == (int)TSBWebDAVLockScope.wlsShared;
 			return result;
 		}
 		/// Checks if the lock conflicts with another lock.
 		public bool ConflictsWith(TElWebDAVLock Lock)
 		{
-			bool result = (int)Lock.Scope == (int)TSBWebDAVLockScope.wdlsEXCLUSIVE && Lock.LocksURL(FURL);
+			bool result = (int)Lock.Scope == (int)TSBWebDAVLockScope.wlsExclusive && Lock.LocksURL(FURL);
 			return result;
 		}
 		/// Refreshes the lock.

@@ -162,11 +162,11 @@ namespace SBWebDAVServer
                         ACE = (SBWebDAVCommon.TElWebDAVACE)Principals[I];
                         // Only URL, owner and group entries add a principal; ACEs of any other
                         // principal type are skipped.
-                        if (ACE.PrincipalType == SBWebDAVCommon.TSBWebDAVPrincipalType.ptURL) {
+                        if (ACE.PrincipalType == SBWebDAVCommon.TSBPrincipalType.wptHref) {
                             if (Selected.IndexOf(ACE.Value) < 0) {
                                 Selected.Add(ACE.Value);
                             }
-                        } else if (ACE.PrincipalType == SBWebDAVCommon.TSBWebDAVPrincipalType.ptOwner) {
+                        } else if (ACE.PrincipalType == SBWebDAVCommon.TSBPrincipalType.wptPropertyOwner) {
                             // The owner is read once per owner ACE, into S. A failed read aborts
                             // the whole report with 500 and nothing written.
                             Server.DoOwnerReadValue(this, FCurrentRequest.URL, "", "", ref S, null, ref B1);
@@ -177,7 +177,7 @@ namespace SBWebDAVServer
                             if (Selected.IndexOf(S) < 0) {
                                 Selected.Add(S);
                             }
-                        } else if (ACE.PrincipalType == SBWebDAVCommon.TSBWebDAVPrincipalType.ptGroup) {
+                        } else if (ACE.PrincipalType == SBWebDAVCommon.TSBPrincipalType.wptPropertyGroup) {
                             // Same as the owner case, but the group value of the resource is read.
                             Server.DoGroupReadValue(this, FCurrentRequest.URL, "", "", ref S, null, ref B1);
                             if (!B1) {

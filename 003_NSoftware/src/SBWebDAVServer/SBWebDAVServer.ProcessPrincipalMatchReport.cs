@@ -146,7 +146,7 @@ namespace SBWebDAVServer
                 Server.DoStatusCode(401);
                 return;
             }
-            if (Depth != SBWebDAVCommon.TSBWebDAVDepth.ddZero) {
+            if (Depth != SBWebDAVCommon.TSBWebDAVDepth.wddZero) {
                 Server.DoStatusCode(400);
                 return;
             }

@@ -130,7 +130,7 @@ namespace SBWebDAVServer
                 SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, Server.InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "ProcessPrincipalPropertySearchReport", "FCurrentRequest URL: " + FCurrentRequest.URL);
             }
             // Check the Depth header
-            if (Depth != SBWebDAVCommon.TSBWebDAVDepth.ddZero) {
+            if (Depth != SBWebDAVCommon.TSBWebDAVDepth.wddZero) {
                 Server.DoStatusCode(400);
                 return;
             }

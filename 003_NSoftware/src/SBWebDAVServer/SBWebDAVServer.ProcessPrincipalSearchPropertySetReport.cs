@@ -121,7 +121,7 @@ namespace SBWebDAVServer
 		protected internal void ProcessPrincipalSearchPropertySetReport(SBWebDAVCommon.TSBWebDAVDepth Depth, SBXMLCore.TElXMLDOMElement Base)
 		{
 			TElWebDAVServer Server = this;
-			if (Depth != SBWebDAVCommon.TSBWebDAVDepth.ddZero) {
+			if (Depth != SBWebDAVCommon.TSBWebDAVDepth.wddZero) {
 				Server.DoStatusCode(400);
 				return;
 			}

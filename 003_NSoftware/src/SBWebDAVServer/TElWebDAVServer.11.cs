@@ -769,7 +769,7 @@ public partial class TElWebDAVServer
 		Exists = ResourceExists(URL, ref Cont);
 		// An existing collection at the URL is refused. So is an existing resource that
 		// ResourceExists flags through Cont.
-		if (Exists && (Cont || ResourceType(URL) == SBWebDAVCommon.TWebDAVResourceType.wdrtCollection))
+		if (Exists && (Cont || ResourceType(URL) == SBCustomFSAdapter.TSBFileType.sftDirectory))
 			throw new SBWebDAVCommon.EElWebDAVError(0x2BA05, "Resource already exists or is protected");
 
 		Parent = SBWebDAVCommon.__Global.URLExtractParent(URL);

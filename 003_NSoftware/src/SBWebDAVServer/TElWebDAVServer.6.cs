@@ -74,18 +74,18 @@ namespace SBWebDAVServer
             // The starting value is what the loop returns when no entry decides early: all-of with
             // every entry matching gives true, any-of with none matching gives false. A test value
             // other than the two handled ones skips every entry and returns false.
-            bool Result = (int)(Filter.Test) == (int)SBWebDAVCommon.TSBWebDAVFilterTest.wdlAllOf;
+            bool Result = (int)(Filter.Test) == (int)SBWebDAVCommon.TSBWebDAVFilterTest.wdftAllOf;
             for (int i = 0; i <= Filter.Filters.Count - 1; i++)
             {
                 SBWebDAVCommon.TElCardDavPropFilter subfilter = Filter.Filters[i] as SBWebDAVCommon.TElCardDavPropFilter;
-                if ((int)(Filter.Test) == (int)SBWebDAVCommon.TSBWebDAVFilterTest.wdlAnyOf)
+                if ((int)(Filter.Test) == (int)SBWebDAVCommon.TSBWebDAVFilterTest.wdftAnyOf)
                 {
                     if (EvaluateSubFilter(VCard, subfilter))
                     {
                         return true;
                     }
                 }
-                else if ((int)(Filter.Test) == (int)SBWebDAVCommon.TSBWebDAVFilterTest.wdlAllOf)
+                else if ((int)(Filter.Test) == (int)SBWebDAVCommon.TSBWebDAVFilterTest.wdftAllOf)
                 {
                     if (!EvaluateSubFilter(VCard, subfilter))
                     {
@@ -460,21 +460,21 @@ namespace SBWebDAVServer
             // As in the address-book filter, the starting value only survives when no entry
             // decides early: all-of reaches it with every entry matching (true), any-of with none
             // matching (false).
-            bool Result = (int)(SubFilter.Test) == (int)SBWebDAVCommon.TSBWebDAVFilterTest.wdlAllOf;   // initial value = AND
+            bool Result = (int)(SubFilter.Test) == (int)SBWebDAVCommon.TSBWebDAVFilterTest.wdftAllOf;   // initial value = AND
             for (int i = 0; i <= SubFilter.SubFilterCount - 1; i++)
             {
                 SBWebDAVCommon.TElWebDAVFilter subfilter = SubFilter[i];
                 if (subfilter is SBWebDAVCommon.TElWebDAVTextMatchFilter)
                 {
                     SBWebDAVCommon.TElWebDAVTextMatchFilter textMatchFilter = (SBWebDAVCommon.TElWebDAVTextMatchFilter)subfilter;
-                    if ((int)(SubFilter.Test) == (int)SBWebDAVCommon.TSBWebDAVFilterTest.wdlAnyOf)
+                    if ((int)(SubFilter.Test) == (int)SBWebDAVCommon.TSBWebDAVFilterTest.wdftAnyOf)
                     {
                         if (EvaluateTextMatch(Properties, textMatchFilter))
                         {
                             return true;
                         }
                     }
-                    else if ((int)(SubFilter.Test) == (int)SBWebDAVCommon.TSBWebDAVFilterTest.wdlAllOf)
+                    else if ((int)(SubFilter.Test) == (int)SBWebDAVCommon.TSBWebDAVFilterTest.wdftAllOf)
                     {
                         if (!EvaluateTextMatch(Properties, textMatchFilter))
                         {
@@ -485,14 +485,14 @@ namespace SBWebDAVServer
                 else if (subfilter is SBWebDAVCommon.TElCardDavParamFilter)
                 {
                     SBWebDAVCommon.TElCardDavParamFilter paramFilter = (SBWebDAVCommon.TElCardDavParamFilter)subfilter;
-                    if ((int)(SubFilter.Test) == (int)SBWebDAVCommon.TSBWebDAVFilterTest.wdlAnyOf)
+                    if ((int)(SubFilter.Test) == (int)SBWebDAVCommon.TSBWebDAVFilterTest.wdftAnyOf)
                     {
                         if (EvaluateParamFilter(Properties, paramFilter))
                         {
                             return true;
                         }
                     }
-                    else if ((int)(SubFilter.Test) == (int)SBWebDAVCommon.TSBWebDAVFilterTest.wdlAllOf)
+                    else if ((int)(SubFilter.Test) == (int)SBWebDAVCommon.TSBWebDAVFilterTest.wdftAllOf)
                     {
                         if (!EvaluateParamFilter(Properties, paramFilter))
                         {

@@ -52,7 +52,7 @@ namespace SBWebDAVServer
 				_self.DoStatusCode(403);
 				return _result;
 			}
-			if ((itemExists && _self.ResourceType(FPutURL) == TSBFileType.ftDirectory))
+			if ((itemExists && _self.ResourceType(FPutURL) == TSBFileType.sftDirectory))
 			{
 				_self.DoStatusCode(405);
 				return _result;
@@ -315,7 +315,7 @@ namespace SBWebDAVServer
 					{
 						fullPath = _self.CurrentPath(pathComponents, i + 1);
 						pathType = _self.ResourceType(fullPath, ref parentExists, ref pathCompIsPersonal);
-						if (pathType == TSBFileType.ftDirectory && pathCompIsPersonal)
+						if (pathType == TSBFileType.sftDirectory && pathCompIsPersonal)
 						{
 							_self.DoStatusCode(403);
 							return;
@@ -673,7 +673,7 @@ namespace SBWebDAVServer
 			}
 			_self.DoStatusCode(200);
 			// Directories get a type but no length.
-			if (_self.ResourceType(FCurrentRequest.URL) == TSBFileType.ftDirectory)
+			if (_self.ResourceType(FCurrentRequest.URL) == TSBFileType.sftDirectory)
 			{
 				FCurrentResponse.ContentType = "httpd/unix-directory";
 				return;

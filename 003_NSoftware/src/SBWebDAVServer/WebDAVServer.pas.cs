@@ -102,7 +102,7 @@ namespace SBWebDAVServer
 					ReportNeedPrivileges(parentURL, 16);
 					return;
 				}
-				if (ResourceType(FCurrentRequest.URL) == SBCustomFSAdapter.TSBFileType.ftDirectory)
+				if (ResourceType(FCurrentRequest.URL) == SBCustomFSAdapter.TSBFileType.sftDirectory)
 				{
 					try
 					{
@@ -135,7 +135,7 @@ namespace SBWebDAVServer
 						{
 							for (int i = 0; i < entries.Count; i++)
 							{
-								if (entries[i].FileType == SBCustomFSAdapter.TSBFileType.ftDirectory)
+								if (entries[i].FileType == SBCustomFSAdapter.TSBFileType.sftDirectory)
 								{
 									// Subdirectories get a trailing slash, the same form as the
 									// directory URL added above.
@@ -546,7 +546,7 @@ namespace SBWebDAVServer
 			fileType = ResourceType(FCurrentRequest.URL);
 			// This applies only to directories; an infinite-depth PROPFIND on a file is allowed
 			// through.
-			if (!FAllowInfinity && fileType == SBCustomFSAdapter.TSBFileType.ftDirectory && depth == SBWebDAVCommon.TSBWebDAVDepth.wddInfinity)
+			if (!FAllowInfinity && fileType == SBCustomFSAdapter.TSBFileType.sftDirectory && depth == SBWebDAVCommon.TSBWebDAVDepth.wddInfinity)
 			{
 				FRespXML = "<?xml version=\"1.0\" encoding=\"utf-8\" ?><D:error xmlns:D=\"DAV:\"><D:propfind-finite-depth><D:href>" + XmlEscapeText(FCurrentRequest.URL) + "</D:href></D:propfind-finite-depth></D:error>";
 				DoStatusCode(403);
@@ -675,7 +675,7 @@ namespace SBWebDAVServer
 				}
 				// Address-book reports need a collection and a depth other than zero. Calendar
 				// reports have no such check.
-				if (isCardDAV && (fileType != SBCustomFSAdapter.TSBFileType.ftDirectory || depth == SBWebDAVCommon.TSBWebDAVDepth.wddZero))
+				if (isCardDAV && (fileType != SBCustomFSAdapter.TSBFileType.sftDirectory || depth == SBWebDAVCommon.TSBWebDAVDepth.wddZero))
 				{
 					DoStatusCode(400);
 					return;
@@ -689,7 +689,7 @@ namespace SBWebDAVServer
 				if (!isReport || SBStrUtils.__Global.StringEndsWith(request.ReportName, "-query"))
 				{
 					// A restricted resource lists only itself, even when it is a directory.
-					if (!restricted && fileType == SBCustomFSAdapter.TSBFileType.ftDirectory && depth != SBWebDAVCommon.TSBWebDAVDepth.wddZero)
+					if (!restricted && fileType == SBCustomFSAdapter.TSBFileType.sftDirectory && depth != SBWebDAVCommon.TSBWebDAVDepth.wddZero)
 					{
 						try
 						{
@@ -715,7 +715,7 @@ namespace SBWebDAVServer
 									{
 										entryURL = SBWebDAVCommon.__Global.URLAddPostfixSlash(FCurrentRequest.URL) + SBWebDAVCommon.__Global.URLFixSlashes(entries[i].FullName);
 									}
-									if (entries[i].FileType == SBCustomFSAdapter.TSBFileType.ftDirectory)
+									if (entries[i].FileType == SBCustomFSAdapter.TSBFileType.sftDirectory)
 									{
 										entryURL += "/";
 									}
