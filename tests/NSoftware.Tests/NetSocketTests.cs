@@ -98,6 +98,53 @@ namespace NSoftware.Tests
 			Assert.Throws<SBPortKnock.EElPortKnockError>(() => knock.OpenRules = rules);
 		}
 
+		// The library's only concrete TCP server is the TLS one (not built yet); this one adds no
+		// sessions, so it shows the listening thread's accept loop on its own.
+		private class BareTcpServer : SBTCPServer.TElTCPServer
+		{
+			protected override SBTCPServer.TElTCPServerClientThread CreateSessionThread()
+			{
+				throw new InvalidOperationException("no sessions in this test");
+			}
+		}
+
+		[Fact]
+		public void TcpServerListensOnLoopbackAndHandsEachConnectionToOnAccept()
+		{
+			BareTcpServer server = new BareTcpServer();
+			server.Host = "127.0.0.1";
+			server.Port = 0;
+			int offered = 0;
+			string peer = null;
+			System.Threading.ManualResetEvent seen = new System.Threading.ManualResetEvent(false);
+			server.OnAccept += delegate (object sender, SBSocket.TElSocket s, ref bool accept)
+			{
+				offered++;
+				peer = s.RemoteIPAddress;
+				accept = false; // refused: the listener closes it
+				seen.Set();
+			};
+			server.Active = true;
+			try
+			{
+				Assert.True(server.BoundPort > 0);
+				using (TcpClient c = new TcpClient())
+				{
+					c.Connect(IPAddress.Loopback, server.BoundPort);
+					Assert.True(seen.WaitOne(5000));
+					Assert.Equal(1, offered);
+					Assert.Equal("127.0.0.1", peer);
+					c.ReceiveTimeout = 5000;
+					Assert.Equal(0, c.GetStream().Read(new byte[1], 0, 1)); // closed by the server
+				}
+			}
+			finally
+			{
+				server.Active = false;
+			}
+			Assert.False(server.Active);
+		}
+
 		private static int Port(TcpListener l)
 		{
 			return ((IPEndPoint)l.LocalEndpoint).Port;
