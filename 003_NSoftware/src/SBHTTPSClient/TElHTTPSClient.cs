@@ -3284,7 +3284,7 @@ namespace SBHTTPSClient
                 if ((RelatedType != null ? RelatedType.Length : 0) > 0)
                     FRequestParameters.ContentType = FRequestParameters.ContentType + "; type=\"" + RelatedType + "\"";
             }
-            else if (State.MultipartMode == TSBHTTPMultipartMode.hmpForm)
+            else if (State.MultipartMode == TSBHTTPMultipartMode.hmpFormData)
                 FRequestParameters.ContentType = "multipart/form-data;" + " boundary="
                                                  + SBStrUtils.__Global.StringSubstring(Bnd, 2, Bnd.Length - 2);
             if ((SBDumper.__Global.Dumper != null) && (SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperLevel.dlNoDump))
@@ -3346,7 +3346,7 @@ namespace SBHTTPSClient
                 // An automatic form-data disposition is built only in form mode when the part has
                 // none. If the part has its own disposition, it is set later and replaces it.
                 if (((Part.ContentDisposition != null ? Part.ContentDisposition.Length : 0) == 0) &&
-                    (State.MultipartMode == TSBHTTPMultipartMode.hmpForm))
+                    (State.MultipartMode == TSBHTTPMultipartMode.hmpFormData))
                 {
                     Disposition = "form-data; name=\"" + State.Client.EncodeFieldValue(Part.FieldName, State.Charset) + "\"";
                     if ((Part.Filename != null ? Part.Filename.Length : 0) > 0)
