@@ -167,4 +167,32 @@ public class CryptoTests
 		Array.Copy(B, 0, r, N - B.Length, B.Length);
 		return r;
 	}
+
+	[Fact]
+	public void Cast128CamelliaAndSeedGiveTheirRfcVectorsAndDecryptBack()
+	{
+		uint[] ck;
+		SBCAST128.__Global.ExpandKey(FromHex("0123456712345678234567893456789A"), out ck);
+		uint c0 = 0x01234567, c1 = 0x89ABCDEF;
+		SBCAST128.__Global.Encrypt16(ref c0, ref c1, ref ck);
+		Assert.Equal("238b4fe5847e44b2", string.Format("{0:x8}{1:x8}", c0, c1));
+		SBCAST128.__Global.Decrypt16(ref c0, ref c1, ref ck);
+		Assert.Equal("0123456789abcdef", string.Format("{0:x8}{1:x8}", c0, c1));
+
+		byte[] key = FromHex("0123456789abcdeffedcba9876543210");
+		SBCamellia.TSBCamelliaExpandedKey ek, dk;
+		SBCamellia.__Global.ExpandKeyForEncryption(key, out ek);
+		SBCamellia.__Global.ExpandKeyForDecryption(key, out dk);
+		uint b0 = Word(key, 0), b1 = Word(key, 4), b2 = Word(key, 8), b3 = Word(key, 12);
+		SBCamellia.__Global.EncryptBlock(ref b0, ref b1, ref b2, ref b3, ek, false);
+		Assert.Equal("67673138549669730857065648eabe43", string.Format("{0:x8}{1:x8}{2:x8}{3:x8}", b0, b1, b2, b3));
+		SBCamellia.__Global.EncryptBlock(ref b0, ref b1, ref b2, ref b3, dk, false);
+		Assert.Equal("0123456789abcdeffedcba9876543210", string.Format("{0:x8}{1:x8}{2:x8}{3:x8}", b0, b1, b2, b3));
+
+		uint s0 = 0x00010203, s1 = 0x04050607, s2 = 0x08090A0B, s3 = 0x0C0D0E0F;
+		SBSeed.__Global.SeedCoding(ref s0, ref s1, ref s2, ref s3, new byte[16], 0);
+		Assert.Equal("5ebac6e0054e166819aff1cc6d346cdb", string.Format("{0:x8}{1:x8}{2:x8}{3:x8}", s0, s1, s2, s3));
+		SBSeed.__Global.SeedCoding(ref s0, ref s1, ref s2, ref s3, new byte[16], 1);
+		Assert.Equal("000102030405060708090a0b0c0d0e0f", string.Format("{0:x8}{1:x8}{2:x8}{3:x8}", s0, s1, s2, s3));
+	}
 }
