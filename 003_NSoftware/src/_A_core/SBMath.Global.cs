@@ -172,8 +172,8 @@ namespace SBMath
 			LMModPower(X, E, N, ref R, ProgressFunc, null, false);
 		}
 
-		/// <summary>G = gcd(A, B); Inv = A^-1 mod B when G is 1.</summary>
-		public static void LGCD(TLInt A, TLInt B, ref TLInt Inv, ref TLInt G)
+		/// <summary>G = gcd(A, B); Inv = A^-1 mod B when G is 1 (callers read the GCD third, the inverse fourth).</summary>
+		public static void LGCD(TLInt A, TLInt B, ref TLInt G, ref TLInt Inv)
 		{
 			BigInteger a = Big(A), b = Big(B);
 			BigInteger old_r = a, r = b, old_s = 1, s = 0;
