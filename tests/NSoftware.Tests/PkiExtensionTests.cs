@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.Formats.Asn1;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using SBX509Ext;
+using Xunit;
+
+namespace NSoftware.Tests
+{
+    /// <summary>
+    /// The certificate-request extensions 005 builds (key usage, extended key usage, subject
+    /// alternative names with e-mail, UPN other-name and DNS name), written by the library and read
+    /// by System.Security.Cryptography, and read back by the library. These paths are not
+    /// licence-gated.
+    /// </summary>
+    public class PkiExtensionTests
+    {
+        private const int CsrIncludedExtensions = 2116;
+
+        private static TElCertificateExtensions RequestExtensions()
+        {
+            var exts = new TElCertificateExtensions();
+            exts.ExtendedKeyUsage.EmailProtection = true;
+            exts.KeyUsage.DigitalSignature = true;
+            exts.KeyUsage.KeyEncipherment = true;
+            exts.Included = CsrIncludedExtensions;
+            var names = exts.SubjectAlternativeName.Content;
+
+            var mail = names.get_Names(names.Add());
+            mail.NameType = TSBGeneralName.gnRFC822Name;
+            mail.RFC822Name = "user@example.org";
+
+            var upn = names.get_Names(names.Add());
+            upn.NameType = TSBGeneralName.gnOtherName;
+            upn.OtherName.OID = SBStrUtils.__Global.StrToOID("1.3.6.1.4.1.311.20.2.3");
+            upn.OtherName.Value = SBASN1.__Global.WriteUTF8String("user-42");
+
+            var dns = names.get_Names(names.Add());
+            dns.NameType = TSBGeneralName.gnDNSName;
+            dns.DNSName = "device.example.org";
+            return exts;
+        }
+
+        private static Dictionary<string, (bool Critical, byte[] Value)> ReadExtensions(byte[] der)
+        {
+            var result = new Dictionary<string, (bool, byte[])>();
+            var seq = new AsnReader(der, AsnEncodingRules.DER).ReadSequence();
+            while (seq.HasData)
+            {
+                var e = seq.ReadSequence();
+                string oid = e.ReadObjectIdentifier();
+                bool critical = e.PeekTag().HasSameClassAndValue(Asn1Tag.Boolean) && e.ReadBoolean();
+                result[oid] = (critical, e.ReadOctetString());
+            }
+            return result;
+        }
+
+        [Fact]
+        public void RequestExtensionsAreReadByDotNet()
+        {
+            byte[] der = new TElExtensionWriter(RequestExtensions(), false).WriteExtensions();
+            var found = ReadExtensions(der);
+
+            Assert.Equal(new[] { "2.5.29.15", "2.5.29.17", "2.5.29.37" }, new SortedSet<string>(found.Keys));
+            var ku = new X509KeyUsageExtension(new AsnEncodedData("2.5.29.15", found["2.5.29.15"].Value), false);
+            Assert.Equal(X509KeyUsageFlags.DigitalSignature | X509KeyUsageFlags.KeyEncipherment, ku.KeyUsages);
+            var eku = new X509EnhancedKeyUsageExtension(new AsnEncodedData("2.5.29.37", found["2.5.29.37"].Value), false);
+            Assert.Single(eku.EnhancedKeyUsages);
+            Assert.Equal("1.3.6.1.5.5.7.3.4", eku.EnhancedKeyUsages[0].Value);
+
+            var san = new AsnReader(found["2.5.29.17"].Value, AsnEncodingRules.DER).ReadSequence();
+            Assert.Equal("user@example.org", san.ReadCharacterString(UniversalTagNumber.IA5String, new Asn1Tag(TagClass.ContextSpecific, 1)));
+            var other = san.ReadSequence(new Asn1Tag(TagClass.ContextSpecific, 0));
+            Assert.Equal("1.3.6.1.4.1.311.20.2.3", other.ReadObjectIdentifier());
+            var value = other.ReadSequence(new Asn1Tag(TagClass.ContextSpecific, 0, true));
+            Assert.Equal("user-42", value.ReadCharacterString(UniversalTagNumber.UTF8String));
+            Assert.Equal("device.example.org", san.ReadCharacterString(UniversalTagNumber.IA5String, new Asn1Tag(TagClass.ContextSpecific, 2)));
+            Assert.False(san.HasData);
+        }
+
+        [Fact]
+        public void WrittenExtensionsReadBackIntoTheSameFields()
+        {
+            byte[] der = new TElExtensionWriter(RequestExtensions(), false).WriteExtensions();
+            var back = new TElCertificateExtensions();
+            var reader = new TElExtensionReader(back, true);
+            foreach (var kv in ReadExtensions(der))
+                reader.ParseExtension(SBStrUtils.__Global.StrToOID(kv.Key), kv.Value.Critical, kv.Value.Value);
+
+            Assert.Equal(CsrIncludedExtensions, back.Included);
+            Assert.True(back.KeyUsage.DigitalSignature);
+            Assert.True(back.KeyUsage.KeyEncipherment);
+            Assert.False(back.KeyUsage.NonRepudiation);
+            Assert.True(back.ExtendedKeyUsage.EmailProtection);
+            var names = back.SubjectAlternativeName.Content;
+            Assert.Equal(3, names.Count);
+            Assert.True(names.ContainsEmailAddress("USER@example.org"));
+            Assert.Equal(2, names.FindNameByType(TSBGeneralName.gnDNSName, 0));
+            Assert.Equal(-1, names.FindNameByType(TSBGeneralName.gnDNSName, 3));
+            Assert.Equal(0, back.OtherCount);
+        }
+
+        [Fact]
+        public void CertificateExtensionsAreWrappedForTheCertificateAndUnknownOnesKept()
+        {
+            var exts = RequestExtensions();
+            exts.BasicConstraints.CA = true;
+            exts.BasicConstraints.PathLenConstraint = 0;
+            exts.BasicConstraints.Critical = true;
+            exts.Included = exts.Included | 256;
+            byte[] der = new TElExtensionWriter(exts, true).WriteExtensions();
+
+            var outer = new AsnReader(der, AsnEncodingRules.DER);
+            var inner = outer.ReadSequence(new Asn1Tag(TagClass.ContextSpecific, 3, true));
+            var found = ReadExtensions(inner.ReadEncodedValue().ToArray());
+            Assert.True(found["2.5.29.19"].Critical);
+            var bc = new X509BasicConstraintsExtension(new AsnEncodedData("2.5.29.19", found["2.5.29.19"].Value), true);
+            Assert.True(bc.CertificateAuthority);
+            Assert.True(bc.HasPathLengthConstraint);
+            Assert.Equal(0, bc.PathLengthConstraint);
+
+            var back = new TElCertificateExtensions();
+            var reader = new TElExtensionReader(back, false);
+            reader.ParseExtension(SBStrUtils.__Global.StrToOID("1.2.3.4.5"), false, new byte[] { 0x05, 0x00 });
+            Assert.Equal(0, back.Included);
+            Assert.Equal(1, back.OtherCount);
+            Assert.Equal(new byte[] { 0x05, 0x00 }, back[0].Value);
+        }
+    }
+}
