@@ -63,7 +63,7 @@ public class TElFullPKIRequest : TSBDisposableBase
       throw new ArgumentOutOfRangeException("Index out of range");
     }
 
-    if((FPKIData.ReqSequence[Index] as TElTaggedRequest).RequestType == TElTaggedRequestType.trReq)
+    if((FPKIData.ReqSequence[Index] as TElTaggedRequest).RequestType == TSBTaggedRequestType.trtPKCS10)
     {
       Result = (FPKIData.ReqSequence[Index] as TElTaggedRequest).TaggedCertificationRequest.CertificationRequest;
     }
@@ -758,7 +758,7 @@ public class TElFullPKIRequest : TSBDisposableBase
         SetLength(ref Data, s);
         for (i = 0; i <= FPKIData.ReqSequence.Count - 1; i++)
         {
-          if((FPKIData.ReqSequence[i] as TElTaggedRequest).RequestType == TElTaggedRequestType.trReq)
+          if((FPKIData.ReqSequence[i] as TElTaggedRequest).RequestType == TSBTaggedRequestType.trtPKCS10)
           {
             Req1 = (FPKIData.ReqSequence[i] as TElTaggedRequest).TaggedCertificationRequest.CertificationRequest;
             SetLength(ref Data1, 0);

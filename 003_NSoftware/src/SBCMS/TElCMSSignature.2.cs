@@ -449,7 +449,7 @@ namespace SBCMS
                 Value = FSignerAttributes.GetValue();
                 // Version 1 of signer attributes is written under the V2 OID, and every other
                 // version under the plain OID.
-                if (FSignerAttributes.Version == TElCMSSignerAttributesVersion.cmsVersion1)
+                if (FSignerAttributes.Version == TSBCMSSignerAttributesVersion.saVersion1)
                     AddSignedAttribute(ref Ctx, SBConstants.__Global.SB_OID_SIGNER_ATTRIBUTESV2, Value);
                 else
                     AddSignedAttribute(ref Ctx, SBConstants.__Global.SB_OID_SIGNER_ATTRIBUTES, Value);

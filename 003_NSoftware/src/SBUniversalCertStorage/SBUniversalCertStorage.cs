@@ -607,11 +607,11 @@ namespace SBUniversalCertStorage
 				}
 				if ((FCriteria & 32) == 32)
 				{
-					if (FKeySizeLookupOption == TKeySizeLookupOption.elksMinimal)
-						ok = _cert.GetPublicKeySize() <= FPublicKeySizeMin;
-					else if (FKeySizeLookupOption == TKeySizeLookupOption.elksMaximal)
-						ok = _cert.GetPublicKeySize() >= FPublicKeySizeMax;
-					else if (FKeySizeLookupOption == TKeySizeLookupOption.elksCorresponds)
+					if (FKeySizeLookupOption == TSBKeySizeLookupOption.ksloSmaller)
+						ok = _cert.GetPublicKeySize() <= FPublicKeySizeMax;
+					else if (FKeySizeLookupOption == TSBKeySizeLookupOption.ksloGreater)
+						ok = _cert.GetPublicKeySize() >= FPublicKeySizeMin;
+					else if (FKeySizeLookupOption == TSBKeySizeLookupOption.ksloBetween)
 						ok = _cert.GetPublicKeySize() <= FPublicKeySizeMax && _cert.GetPublicKeySize() >= FPublicKeySizeMin;
 					else
 						ok = false;
