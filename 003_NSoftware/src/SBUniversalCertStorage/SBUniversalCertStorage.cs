@@ -194,7 +194,7 @@ namespace SBUniversalCertStorage
 				if (Index < 0)
 					throw new EElUniversalCertStorageError(ERROR_KS_FAILED_TO_ADD_KEY, SFailedToAddKey);
 
-				_KeyID = this[Index].KeyID;
+				_KeyID = ((SBUniversalKeyStorage.TElUniversalKeyStorage)this)[Index].KeyID;
 			}
 			else
 				_KeyID = KeyID;

@@ -112,7 +112,7 @@ namespace SBUniversalCertStorageEx
 				{
 					throw new EElUniversalCertStorageError(152067, "Failed to add key");
 				}
-				ID = this[k].KeyID;
+				ID = ((SBUniversalKeyStorage.TElUniversalKeyStorage)this)[k].KeyID;
 				Prms = new TElCPParameters();
 				try
 				{
