@@ -5,7 +5,7 @@ namespace SBSSHConstants {
     /// <summary>
     /// Holds no members in this file.
     /// </summary>
-    public class __Global {
+    public partial class __Global {
     }
     public class Unit : __Global {
     }}

@@ -1,0 +1,112 @@
+namespace SBSSHConstants
+{
+	public partial class __Global
+	{
+		// SSH-2 message numbers (RFC 4250, 4253, 4419, 4432, 4462, 5656, 8308); key-exchange numbers are shared between methods
+		public const int SSH2_MSG_DISCONNECT = 1;
+		public const int SSH_MSG_DISCONNECT = 1;
+		public const int SSH2_MSG_IGNORE = 2;
+		public const int SSH_MSG_IGNORE = 2;
+		public const int SSH2_MSG_UNIMPLEMENTED = 3;
+		public const int SSH_MSG_UNIMPLEMENTED = 3;
+		public const int SSH2_MSG_DEBUG = 4;
+		public const int SSH_MSG_DEBUG = 4;
+		public const int SSH2_MSG_SERVICE_REQUEST = 5;
+		public const int SSH_MSG_SERVICE_REQUEST = 5;
+		public const int SSH2_MSG_SERVICE_ACCEPT = 6;
+		public const int SSH_MSG_SERVICE_ACCEPT = 6;
+		public const int SSH2_MSG_EXT_INFO = 7;
+		public const int SSH2_MSG_KEXINIT = 20;
+		public const int SSH_MSG_KEXINIT = 20;
+		public const int SSH2_MSG_NEWKEYS = 21;
+		public const int SSH_MSG_NEWKEYS = 21;
+		public const int SSH2_MSG_KEXDH_INIT = 30;
+		public const int SSH2_MSG_KEXDH_REPLY = 31;
+		public const int SSH2_MSG_KEX_ECDH_INIT = 30;
+		public const int SSH_MSG_KEX_ECDH_INIT = 30;
+		public const int SSH2_MSG_KEX_ECDH_REPLY = 31;
+		public const int SSH2_MSG_KEXRSA_PUBKEY = 30;
+		public const int SSH2_MSG_KEXRSA_SECRET = 31;
+		public const int SSH_MSG_KEXRSA_SECRET = 31;
+		public const int SSH2_MSG_KEXRSA_DONE = 32;
+		public const int SSH2_MSG_KEX_DH_GEX_GROUP = 31;
+		public const int SSH2_MSG_KEX_DH_GEX_INIT = 32;
+		public const int SSH_MSG_KEXDH_GEX_INIT = 32;
+		public const int SSH2_MSG_KEX_DH_GEX_REPLY = 33;
+		public const int SSH2_MSG_KEX_DH_GEX_REQUEST = 34;
+		public const int SSH_MSG_KEXGSS_INIT = 30;
+		public const int SSH_MSG_KEXGSS_CONTINUE = 31;
+		public const int SSH_MSG_KEXGSS_COMPLETE = 32;
+		public const int SSH_MSG_KEXGSS_HOSTKEY = 33;
+		public const int SSH_MSG_KEXGSS_ERROR = 34;
+		public const int SSH2_MSG_USERAUTH_REQUEST = 50;
+		public const int SSH_MSG_USERAUTH_REQUEST = 50;
+		public const int SSH2_MSG_USERAUTH_FAILURE = 51;
+		public const int SSH_MSG_USERAUTH_FAILURE = 51;
+		public const int SSH2_MSG_USERAUTH_SUCCESS = 52;
+		public const int SSH_MSG_USERAUTH_SUCCESS = 52;
+		public const int SSH2_MSG_USERAUTH_BANNER = 53;
+		public const int SSH_MSG_USERAUTH_BANNER = 53;
+		public const int SSH2_MSG_USERAUTH_PK_OK = 60;
+		public const int SSH_MSG_USERAUTH_PK_OK = 60;
+		public const int SSH2_MSG_USERAUTH_INFO_REQUEST = 60;
+		public const int SSH_MSG_USERAUTH_INFO_REQUEST = 60;
+		public const int SSH2_MSG_USERAUTH_PASSWD_CHANGEREQ = 60;
+		public const int SSH_MSG_USERAUTH_GSSAPI_RESPONSE = 60;
+		public const int SSH2_MSG_USERAUTH_INFO_RESPONSE = 61;
+		public const int SSH_MSG_USERAUTH_INFO_RESPONSE = 61;
+		public const int SSH_MSG_USERAUTH_GSSAPI_TOKEN = 61;
+		public const int SSH2_MSG_GLOBAL_REQUEST = 80;
+		public const int SSH_MSG_GLOBAL_REQUEST = 80;
+		public const int SSH2_MSG_REQUEST_SUCCESS = 81;
+		public const int SSH_MSG_REQUEST_SUCCESS = 81;
+		public const int SSH2_MSG_GLOBAL_REQUEST_SUCCESS = 81;
+		public const int SSH2_MSG_REQUEST_FAILURE = 82;
+		public const int SSH_MSG_REQUEST_FAILURE = 82;
+		public const int SSH2_MSG_GLOBAL_REQUEST_FAILURE = 82;
+		public const int SSH2_MSG_CHANNEL_OPEN = 90;
+		public const int SSH_MSG_CHANNEL_OPEN = 90;
+		public const int SSH2_MSG_CHANNEL_OPEN_CONFIRMATION = 91;
+		public const int SSH_MSG_CHANNEL_OPEN_CONFIRMATION = 91;
+		public const int SSH2_MSG_CHANNEL_OPEN_FAILURE = 92;
+		public const int SSH_MSG_CHANNEL_OPEN_FAILURE = 92;
+		public const int SSH2_MSG_CHANNEL_WINDOW_ADJUST = 93;
+		public const int SSH_MSG_CHANNEL_WINDOW_ADJUST = 93;
+		public const int SSH2_MSG_CHANNEL_DATA = 94;
+		public const int SSH_MSG_CHANNEL_DATA = 94;
+		public const int SSH2_MSG_CHANNEL_EXTENDED_DATA = 95;
+		public const int SSH_MSG_CHANNEL_EXTENDED_DATA = 95;
+		public const int SSH2_MSG_CHANNEL_EOF = 96;
+		public const int SSH_MSG_CHANNEL_EOF = 96;
+		public const int SSH2_MSG_CHANNEL_CLOSE = 97;
+		public const int SSH_MSG_CHANNEL_CLOSE = 97;
+		public const int SSH2_MSG_CHANNEL_REQUEST = 98;
+		public const int SSH_MSG_CHANNEL_REQUEST = 98;
+		public const int SSH2_MSG_CHANNEL_SUCCESS = 99;
+		public const int SSH_MSG_CHANNEL_SUCCESS = 99;
+		public const int SSH2_MSG_CHANNEL_FAILURE = 100;
+		public const int SSH_MSG_CHANNEL_FAILURE = 100;
+
+		public const int SSH2_DISCONNECT_PROTOCOL_ERROR = 2;
+		public const int SSH2_DISCONNECT_SERVICE_NOT_AVAILABLE = 7;
+		public const int SSH2_DISCONNECT_BY_APPLICATION = 11;
+		public const int SSH_CONST_DISCONNECT_PROTOCOL_ERROR = 2;
+		public const int SSH_CONST_DISCONNECT_SERVICE_NOT_AVAILABLE = 7;
+
+		// public-key algorithm names (RFC 4253, 5656, 6187, 8332, 8709)
+		public static readonly SBConstants.TByteArrayConst SSH_RSA_ID = "ssh-rsa";
+		public static readonly SBConstants.TByteArrayConst SSH_DSS_ID = "ssh-dss";
+		public static readonly SBConstants.TByteArrayConst SSH_ECDSA_ID = "ecdsa-sha2-";
+		public static readonly SBConstants.TByteArrayConst SSH_ED25519_ID = "ssh-ed25519";
+		public static readonly SBConstants.TByteArrayConst SSH_ED448_ID = "ssh-ed448";
+		public static readonly SBConstants.TByteArrayConst SSH_RSA_SHA256_ID = "rsa-sha2-256";
+		public static readonly SBConstants.TByteArrayConst SSH_RSA_SHA512_ID = "rsa-sha2-512";
+		public static readonly SBConstants.TByteArrayConst SSH_X509V3_SSH_RSA_ID = "x509v3-ssh-rsa";
+		public static readonly SBConstants.TByteArrayConst SSH_X509V3_SSH_DSS_ID = "x509v3-ssh-dss";
+		public static readonly SBConstants.TByteArrayConst SSH_X509V3_RSA2048_SHA2_ID = "x509v3-rsa2048-sha256";
+		public static readonly SBConstants.TByteArrayConst SSH_X509V3_ECDSA_SHA2_ID = "x509v3-ecdsa-sha2-";
+		public static readonly SBConstants.TByteArrayConst SSH_X509_SIGN_RSA_ID = "x509v3-sign-rsa";
+		public static readonly SBConstants.TByteArrayConst SSH_X509_SIGN_DSS_ID = "x509v3-sign-dss";
+		public static readonly SBConstants.TByteArrayConst SSH_IDENTIFIER = "SSH-";
+	}
+}
