@@ -125,7 +125,7 @@ namespace SBSftpCommon
 					OldStartIndex = Block.FStartIndex;
 					Result = true;
 				}
-				if (FDirection == TSBSftpTransferDirection.stdDownload)
+				if (FDirection == TSBSftpTransferDirection.tdDownload)
 				{
 					if (FBuffer != null)
 						SBMove(Buffer, StartIndex, FBuffer, OldStartIndex, Count);
@@ -158,13 +158,13 @@ namespace SBSftpCommon
 				TElSftpTransferBlock Block = (FBlocks[i] as TElSftpTransferBlock);
 				if (Block.FState == TSBSftpTransferBlockState.bsPostponed)
 				{
-					if (FDirection == TSBSftpTransferDirection.stdDownload)
+					if (FDirection == TSBSftpTransferDirection.tdDownload)
 					{
 						if (FOnReadRequest != null)
 							FOnReadRequest(this, FHandle, Block.FOffset, (int)Block.FSize, ref Block.FId);
 					}
 					else
-                    if (FDirection == TSBSftpTransferDirection.stdUpload)
+                    if (FDirection == TSBSftpTransferDirection.tdUpload)
 					{
 						if (FOnWriteRequest != null)
 							FOnWriteRequest(this, FHandle, FBuffer, Block.FStartIndex, Block.FOffset, (int)Block.FSize, ref Block.FId, i == FBlocks.Count - 1);
