@@ -153,4 +153,33 @@ namespace SBChSConv
 		{
 		}
 	}
+
+	public partial class __Global
+	{
+		private static TPlAnsiStringStreamPool G_AnsiStringStreamPool;
+		private static TPlWideStringStreamPool G_WideStringStreamPool;
+		private static readonly object G_StringStreamPoolLock = new object();
+
+		/// <summary>The shared pool of Ansi string streams the converters borrow from (made on first use).</summary>
+		internal static TPlAnsiStringStreamPool GetAnsiStringStreamPool()
+		{
+			lock (G_StringStreamPoolLock)
+			{
+				if (G_AnsiStringStreamPool == null)
+					G_AnsiStringStreamPool = new TPlAnsiStringStreamPool();
+				return G_AnsiStringStreamPool;
+			}
+		}
+
+		/// <summary>The shared pool of wide string streams the converters borrow from (made on first use).</summary>
+		internal static TPlWideStringStreamPool GetWideStringStreamPool()
+		{
+			lock (G_StringStreamPoolLock)
+			{
+				if (G_WideStringStreamPool == null)
+					G_WideStringStreamPool = new TPlWideStringStreamPool();
+				return G_WideStringStreamPool;
+			}
+		}
+	}
 }
