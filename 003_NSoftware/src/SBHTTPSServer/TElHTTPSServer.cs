@@ -1475,7 +1475,7 @@ namespace SBHTTPSServer
 				}
 			}
 
-			result = ((RequestInfo.Method == TSBHTTPMethod.hmGET) && (RequestInfo.HTTPVersion == SBHTTPSConstants.TSBHTTPVersion.hvHTTP11) &&
+			result = ((RequestInfo.Method == TSBHTTPMethod.hmGet) && (RequestInfo.HTTPVersion == SBHTTPSConstants.TSBHTTPVersion.hvHTTP11) &&
 				(!String.IsNullOrEmpty(RequestInfo.Host)) && (upgrade.ToUpper().IndexOf("WEBSOCKET") >= 0) && (conn.ToUpper().IndexOf("UPGRADE") >= 0) &&
 				(!SBStrUtils.__Global.StringEquals(TElHTTPUtils.GetHeaderByName(RequestInfo.CustomHeaders, "Sec-WebSocket-Key"), "")) &&
 				(SBStrUtils.__Global.StringEquals(TElHTTPUtils.GetHeaderByName(RequestInfo.CustomHeaders, "Sec-WebSocket-Version"), "13")));
