@@ -42,7 +42,7 @@ namespace SBWebDAVServer
 	{
 		protected internal void ProcessMkCalendarReq()
 		{
-			SBWebDAVProperties.TElWebDAVProperty property = null;
+			SBWebDAVServer.TElWebDAVProperty property = null;
 			int errorCode = 0;
 			bool isCollection = false;
 			string parentURL = "";
