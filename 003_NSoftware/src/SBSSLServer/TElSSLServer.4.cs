@@ -319,7 +319,7 @@ namespace SBSSLServer // SBSSLServer
                     // AEAD mode
 
                     Nonce = TLS13PrepareAEADNonce(FServerSeqNum, FTLS1SecureParams.ServerWriteIV);
-                    if (FTLS1SecureParams.CipherSuite.EncryptAlgorithm != TSBEncryptAlgorithm.eaAES128CCM8) {
+                    if (FTLS1SecureParams.CipherSuite.EncryptAlgorithm != SBSSLCommon.TSBEncryptAlgorithm.eaAES128CCM8) {
                         Enc.TagSize = 16;
                     }
                     else {
@@ -404,12 +404,12 @@ namespace SBSSLServer // SBSSLServer
                         }
                     }
                     else {
-                        if (((FTLS1SecureParams.CipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaAES128CCM8) && (Len < 8)) || ((FTLS1SecureParams.CipherSuite.EncryptAlgorithm != TSBEncryptAlgorithm.eaAES128CCM8) && (Len < 16))) {
+                        if (((FTLS1SecureParams.CipherSuite.EncryptAlgorithm == SBSSLCommon.TSBEncryptAlgorithm.eaAES128CCM8) && (Len < 8)) || ((FTLS1SecureParams.CipherSuite.EncryptAlgorithm != SBSSLCommon.TSBEncryptAlgorithm.eaAES128CCM8) && (Len < 16))) {
                             return Result;
                         }
 
                         Nonce = TLS13PrepareAEADNonce(dSeqNum, dIV);
-                        if (FTLS1SecureParams.CipherSuite.EncryptAlgorithm != TSBEncryptAlgorithm.eaAES128CCM8) {
+                        if (FTLS1SecureParams.CipherSuite.EncryptAlgorithm != SBSSLCommon.TSBEncryptAlgorithm.eaAES128CCM8) {
                             Dec.TagSize = 16;
                         }
                         else {
