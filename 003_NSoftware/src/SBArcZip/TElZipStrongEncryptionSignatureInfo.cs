@@ -36,7 +36,7 @@ namespace SBArcZip
 				if (!issuer_tag.LoadFromBuffer(issuer_data, 0, (issuer_data != null) ? issuer_data.Length : 0)
 				    || (issuer_tag.Count != 1)
 				    || !issuer_tag.GetField(0).IsConstrained
-				    || !FIssuer.LoadFromTag(issuer_tag.GetField(0), false))
+				    || !FIssuer.LoadFromTag((SBASN1Tree.TElASN1ConstrainedTag)issuer_tag.GetField(0), false))
 				{
 					throw new EElZipError(__Global.SB_ZIP_ERROR_INVALID_SIGNATURE_DATA, __Global.SInvalidSignatureData);
 				}
