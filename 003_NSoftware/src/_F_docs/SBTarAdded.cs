@@ -72,7 +72,8 @@ namespace SBTarEntities
 	/// DataAvailable call reads the next header and raises OnTarFileHeaderLoaded with it (the
 	/// header's offset and size tell where the entry data starts), then skips the data.
 	/// PAX extended headers ('x', their "path" record) and GNU long names ('L') give the name
-	/// of the entry that follows; global PAX headers ('g') are skipped. Two zero blocks or the
+	/// of the entry that follows; global PAX headers ('g') and GNU long link names ('K') are
+	/// skipped. Two zero blocks or the
 	/// end of the stream end the archive (Processed). A bad header checksum or a truncated
 	/// header goes to OnArchiveError; without TryContinue it raises EElTarError.
 	/// </summary>
@@ -226,7 +227,7 @@ namespace SBTarEntities
 				long DataSize = SBTarUtils.__Global.Oct2Dec(Encoding.ASCII.GetString(Block, 124, 12));
 				long Padded = (DataSize + 511) / 512 * 512;
 				char TypeFlag = (char)Block[156];
-				if (TypeFlag == 'x' || TypeFlag == 'L' || TypeFlag == 'g')
+				if (TypeFlag == 'x' || TypeFlag == 'L' || TypeFlag == 'K' || TypeFlag == 'g')
 				{
 					byte[] Data = new byte[DataSize];
 					if (ReadFull(Data, (int)DataSize) < DataSize)
@@ -253,7 +254,7 @@ namespace SBTarEntities
 				if (FOnTarFileHeaderLoaded != null)
 					FOnTarFileHeaderLoaded(this, Header, Name);
 				// directories, links and devices carry no data
-				if (TypeFlag == '0' || TypeFlag == '\0' || TypeFlag == '7')
+				if (TypeFlag != '1' && TypeFlag != '2' && TypeFlag != '3' && TypeFlag != '4' && TypeFlag != '5' && TypeFlag != '6')
 					Skip(Padded);
 			}
 			finally
