@@ -253,3 +253,19 @@ namespace SBXMLAdES
 		public const short etMIME = etDER;
 	}
 }
+
+namespace SBXMLDefs
+{
+	/// <summary>
+	/// Signature types as TElXMLSigner.SignatureType holds them (bit values: 1 detached,
+	/// 2 enveloping, 4 enveloped). A counter signature is a kind of its own (8); the signer
+	/// treats it as detached, its references point into the countersigned signature.
+	/// </summary>
+	public static class TElXMLSignatureType
+	{
+		public const short stDetached = SBXMLSec.__Global.xstDetached;
+		public const short stEnveloping = SBXMLSec.__Global.xstEnveloping;
+		public const short stEnveloped = SBXMLSec.__Global.xstEnveloped;
+		public const short stCounterSignature = 8;
+	}
+}
