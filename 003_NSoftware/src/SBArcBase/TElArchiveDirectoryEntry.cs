@@ -203,7 +203,7 @@ namespace SBArcBase
                 ClearEntries();
             }
             object p = FEntries;
-            __Global.FreeAndNil(ref p);
+            if (p is IDisposable pDisposable) pDisposable.Dispose(); p = null;
             FEntries = (SBLists.ArrayList)p;
             FOwner = null;
             FParent = null;

@@ -233,7 +233,7 @@ namespace SBArcZip
         public override void Destroy()
         {
             object p = FStrongEncryptionExtension;
-            __Global.FreeAndNil(ref p);
+            if (p is IDisposable pDisposable) pDisposable.Dispose(); p = null;
             FStrongEncryptionExtension = (SBZipEntities.TElZipEntityStrongEncryptionExtension)p;
             base.Destroy();
         }

@@ -205,7 +205,7 @@ namespace SBSAMLServiceProvider
 					if (Dumper != null && Dumper.Level != TSBDumperDetailLevel.ddlNone)
 					{
 						Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "SAMLSP", "SBSAMLServiceProvider", "TElSAMLServiceProvider", "LoadRequest", "Result Version: " + Result.Version);
-						Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "SAMLSP", "SBSAMLServiceProvider", "TElSAMLServiceProvider", "LoadRequest", "Result IssueInstant: " + DateTimeToString(Result.IssueInstant));
+						Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "SAMLSP", "SBSAMLServiceProvider", "TElSAMLServiceProvider", "LoadRequest", "Result IssueInstant: " + SBXMLSAMLCore.__Global.DateTimeToString(Result.IssueInstant));
 						Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "SAMLSP", "SBSAMLServiceProvider", "TElSAMLServiceProvider", "LoadRequest", "Result Destination: " + Result.Destination);
 					}
 
@@ -442,7 +442,7 @@ namespace SBSAMLServiceProvider
 					if (Dumper != null && Dumper.Level != TSBDumperDetailLevel.ddlNone)
 					{
 						Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "SAMLSP", "SBSAMLServiceProvider", "TElSAMLServiceProvider", "LoadResponse", "Result Version: " + Result.Version);
-						Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "SAMLSP", "SBSAMLServiceProvider", "TElSAMLServiceProvider", "LoadResponse", "Result IssueInstant: " + DateTimeToString(Result.IssueInstant));
+						Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "SAMLSP", "SBSAMLServiceProvider", "TElSAMLServiceProvider", "LoadResponse", "Result IssueInstant: " + SBXMLSAMLCore.__Global.DateTimeToString(Result.IssueInstant));
 						Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "SAMLSP", "SBSAMLServiceProvider", "TElSAMLServiceProvider", "LoadResponse", "Result InResponseTo: " + Result.InResponseTo);
 						Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "SAMLSP", "SBSAMLServiceProvider", "TElSAMLServiceProvider", "LoadResponse", "Result Status: " + Result.Status.StatusCode.Value);
 					}

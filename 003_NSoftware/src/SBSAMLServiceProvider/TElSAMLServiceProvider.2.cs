@@ -158,7 +158,7 @@ public partial class TElSAMLServiceProvider : TElTransportControlBase
 					try
 					{
 						art.Initialize(FURL + FMetadataURL);
-						art.EndPointIndex = ((short)(1));
+						art.EndPointIndex = ((ushort)(1));
 						if ((FSourceID != null) && (FSourceID.Length > 0))
 							art.SourceID = FSourceID;
 						int n = 0;

@@ -537,9 +537,9 @@ namespace SBXMLAdES
                     stop++;
                     do  
                     {
-                        FCertifiedRoles[I].FName = "CertifiedRole";
+                        ((TElXMLEncapsulatedPKIDataList)FCertifiedRoles)[I].FName = "CertifiedRole";
                         SBXMLCore.TElXMLCustomFormatter.AppendElement(Formatter, E, 
-                            FCertifiedRoles[I], Document);
+                            ((TElXMLEncapsulatedPKIDataList)FCertifiedRoles)[I], Document);
                         I++;
                     }
                     while (I != stop);

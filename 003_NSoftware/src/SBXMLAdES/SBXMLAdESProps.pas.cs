@@ -156,7 +156,7 @@ namespace SBXMLAdES
 			{
 				try
 				{
-					vHash = new SBHashFunction.TElHashFunction(SBXMLSec.__Global.DigestMethodToHashAlgorithm(SBXMLSec.__Global.URIToDigestMethod(CertDigest.DigestMethod)), null);
+					vHash = new SBHashFunction.TElHashFunction(SBXMLSec.__Global.DigestMethodToHashAlgorithm(SBXMLSec.__Global.URIToDigestMethod(CertDigest.DigestMethod)), (SBCryptoProv.TElCustomCryptoProvider)null);
 					try
 					{
 						vHash.Update(Cert.CertificateBinary, 0, Cert.CertificateSize);
@@ -387,7 +387,7 @@ namespace SBXMLAdES
 			{
 				try
 				{
-					vHash = new SBHashFunction.TElHashFunction(SBXMLSec.__Global.DigestMethodToHashAlgorithm(SBXMLSec.__Global.URIToDigestMethod(CertDigest.DigestMethod)), null);
+					vHash = new SBHashFunction.TElHashFunction(SBXMLSec.__Global.DigestMethodToHashAlgorithm(SBXMLSec.__Global.URIToDigestMethod(CertDigest.DigestMethod)), (SBCryptoProv.TElCustomCryptoProvider)null);
 					try
 					{
 						vHash.Update(Cert.CertificateBinary, 0, Cert.CertificateSize);

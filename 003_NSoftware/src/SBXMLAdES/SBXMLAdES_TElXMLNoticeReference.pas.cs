@@ -167,7 +167,7 @@ namespace SBXMLAdES
 			// The formatter is pushed at the parent while the "int" children are added to
 			// NoticeNumbers, then popped before NoticeNumbers is appended. The push and pop calls
 			// must stay balanced.
-			SBXMLCore.TElXMLCustomFormatter.Push(Formatter, (SBXMLCore.TElXMLDOMNode)Result);
+			SBXMLCore.TElXMLCustomFormatter.Push(Formatter, Result);
 			{
 				// With an empty array the bound is -1, so no "int" elements are written.
 				int _TmpUInt_0 = unchecked((int)((uint)(int)(SBUtils.__Global.Length(FNoticeNumbers) - 1)));

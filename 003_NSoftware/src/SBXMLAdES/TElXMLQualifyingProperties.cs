@@ -237,11 +237,11 @@ namespace SBXMLAdES
             // produces an empty element.
             if ((FSignedProperties != null) ? !FSignedProperties.IsEmpty() : false)
             {
-                SBXMLCore.TElXMLCustomFormatter.AppendElement((SBXMLCore.TElXMLCustomFormatter)Formatter, (SBXMLCore.TElXMLCustomElement)a, (SBXMLCore.TElXMLCustomElement)FSignedProperties, (SBXMLCore.TElXMLDOMDocument)Document);
+                SBXMLCore.TElXMLCustomFormatter.AppendElement((SBXMLCore.TElXMLCustomFormatter)Formatter, a, (SBXMLCore.TElXMLCustomElement)FSignedProperties, (SBXMLCore.TElXMLDOMDocument)Document);
             }
             if ((FUnsignedProperties != null) ? !FUnsignedProperties.IsEmpty() : false)
             {
-                SBXMLCore.TElXMLCustomFormatter.AppendElement((SBXMLCore.TElXMLCustomFormatter)Formatter, (SBXMLCore.TElXMLCustomElement)a, (SBXMLCore.TElXMLCustomElement)FUnsignedProperties, (SBXMLCore.TElXMLDOMDocument)Document);
+                SBXMLCore.TElXMLCustomFormatter.AppendElement((SBXMLCore.TElXMLCustomFormatter)Formatter, a, (SBXMLCore.TElXMLCustomElement)FUnsignedProperties, (SBXMLCore.TElXMLDOMDocument)Document);
             }
             return a;
         }

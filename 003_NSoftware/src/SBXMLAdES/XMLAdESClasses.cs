@@ -1192,8 +1192,8 @@ namespace SBXMLAdES
                         // Each item is renamed before it is written, so entries built under
                         // another name still serialise as EncapsulatedX509Certificate directly
                         // under this element, with no wrapper.
-                        FEncapsulatedX509Certificates[I].FName = "EncapsulatedX509Certificate";
-                        TElXMLCustomFormatter.AppendElement(Formatter, Result, FEncapsulatedX509Certificates[I], Document);
+                        ((TElXMLEncapsulatedPKIDataList)FEncapsulatedX509Certificates)[I].FName = "EncapsulatedX509Certificate";
+                        TElXMLCustomFormatter.AppendElement(Formatter, Result, ((TElXMLEncapsulatedPKIDataList)FEncapsulatedX509Certificates)[I], Document);
                         I++;
                     }
                     while (I != stop + 1);

@@ -123,8 +123,8 @@ namespace SBXMLSAMLBind
 			P1 = SBStrUtils.__Global.SBCopy(Artifact, 0, 2);
 			P2 = SBStrUtils.__Global.SBCopy(Artifact, 2, 2);
 
-			FTypeCode = SBUtils.__Global.GetWordBEFromByteArray(P1, 0);
-			FEndPointIndex = SBUtils.__Global.GetWordBEFromByteArray(P2, 0);
+			FTypeCode = (ushort)SBUtils.__Global.GetWordBEFromByteArray(P1, 0);
+			FEndPointIndex = (ushort)SBUtils.__Global.GetWordBEFromByteArray(P2, 0);
 			// The offsets follow the layout written by SaveToBuffer. Bytes 4..23 are the source ID
 			// and 24..43 are the message handle.
 			FSourceID = SBStrUtils.__Global.SBCopy(Artifact, 4, 20);

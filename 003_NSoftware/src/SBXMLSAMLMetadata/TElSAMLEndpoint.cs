@@ -12,7 +12,7 @@ namespace SBXMLSAMLMetadata
 	/// <summary>
 	/// Plain endpoint value holder with a numeric binding; it has no XML load or save of its own.
 	/// </summary>
-	public class TElSAMLEndpoint : SecureBlackbox.Licensing.SBBaseClasses.TSBDisposableBase
+	public class TElSAMLEndpoint : SBBaseClasses.TSBDisposableBase
 	{
 		
 		private short FBinding;

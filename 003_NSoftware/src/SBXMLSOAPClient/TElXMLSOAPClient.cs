@@ -570,7 +570,7 @@ namespace SBXMLSOAPClient
 			// throws with the code attached, and the raw stream stays in ResponseStream.
 			if (!((FHTTPStatusCode >= 200 && FHTTPStatusCode <= 299) || (FHTTPStatusCode >= 500 && FHTTPStatusCode <= 599)))
 			{
-				throw new EElXMLSOAPError(0xB2301, FHTTPStatusCode, "Unexpected HTTP status code: {0}", new object[]{ FHTTPStatusCode });
+				throw new EElXMLSOAPError(0xB2301, FHTTPStatusCode, String.Format("Unexpected HTTP status code: {0}", FHTTPStatusCode));
 			}
 			// Parsing stops at the first stage that equals ExpectedResponseType, so with Stream
 			// expected no XML is parsed and ResponseXMLDocument and ResponseSOAPMessage stay null.

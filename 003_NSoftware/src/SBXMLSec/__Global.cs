@@ -1716,7 +1716,7 @@ namespace SBXMLSec
             // Requires ds:KeyValue by both local name and namespace; a prefix alone is not enough.
             if ((KeyValueElement == null) || (KeyValueElement.LocalName != "KeyValue") || (KeyValueElement.NamespaceURI != "http://www.w3.org/2000/09/xmldsig#"))
             {
-                throw new EElXMLError(725009, "Invalid XML element: expected {0}:{1} element", new object[] { "ds", "KeyValue" } );
+                throw new EElXMLError(725009, "Invalid XML element: expected {0}:{1} element", "ds", "KeyValue");
             }
 			Result = null;
 			Node = KeyValueElement.FirstChild;
