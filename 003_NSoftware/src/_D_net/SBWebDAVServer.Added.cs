@@ -16,6 +16,12 @@ namespace SBWebDAVServer
 			get { return FCardDAVOptions; }
 		}
 
+		/// <summary>How many properties the server knows (standard and added ones).</summary>
+		public int PropertiesCount
+		{
+			get { return GetPropertiesCount(); }
+		}
+
 		/// <summary>CalDAV (RFC 4791) settings.</summary>
 		public TElCalDAVOptions CalDAVOptions
 		{
@@ -104,6 +110,37 @@ namespace SBWebDAVServer
 		{
 			TimeSpan D = new TimeSpan(Weeks * 7 + Days, Hours, Minutes, Seconds);
 			return IsNegative ? Start - D : Start + D;
+		}
+	
+		/// <summary>
+		/// One supported-privilege element of the supported privilege set (RFC 3744 5.3): the
+		/// privilege, "abstract" when the ACL options list it as abstract, and its description with
+		/// the description's language. Read-free-busy is the CalDAV privilege (RFC 4791 6.1.1).
+		/// </summary>
+		protected internal SBXMLCore.TElXMLDOMElement hhm(SBXMLCore.TElXMLDOMDocument D, short Privilege)
+		{
+			string NS = "DAV:", Name;
+			if (Privilege == __Global.wdpCalReadFreeBusy)
+			{
+				Name = "read-free-busy";
+				NS = "urn:ietf:params:xml:ns:caldav";
+			}
+			else
+				Name = __Global.PrivilegeToStr(Privilege);
+			SBXMLCore.TElXMLDOMElement Result = D.CreateElementNS("DAV:", AppendPrefix("DAV:", "supported-privilege"));
+			SBXMLCore.TElXMLDOMElement P = D.CreateElementNS("DAV:", AppendPrefix("DAV:", "privilege"));
+			Result.AppendChild(P);
+			P.AppendChild(D.CreateElementNS(NS, AppendPrefix(NS, Name)));
+			short[] Abstract = ACLOptions.FAbstractPrivileges;
+			if (Abstract != null && Array.IndexOf(Abstract, Privilege) >= 0)
+				Result.AppendChild(D.CreateElementNS("DAV:", AppendPrefix("DAV:", "abstract")));
+			string Description = "", Language = "en";
+			DoGetPrivilegeDescription(Privilege, ref Description, ref Language);
+			SBXMLCore.TElXMLDOMElement Desc = D.CreateElementNS("DAV:", AppendPrefix("DAV:", "description"));
+			Desc.SetAttributeNS("http://www.w3.org/XML/1998/namespace", "lang", Language);
+			Desc.TextContent = Description;
+			Result.AppendChild(Desc);
+			return Result;
 		}
 	}
 }
