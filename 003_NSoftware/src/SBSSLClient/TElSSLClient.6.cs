@@ -69,10 +69,10 @@ namespace SBSSLClient
 			Certificate = null;
 			DER = EmptyArray();
 			RawKey = null;
-			if ((SBDumper.Dumper != null) &&
-				!(SBDumper.Dumper.Level == TSBDumperLevel.dlOff))
+			if ((SBDumper.__Global.Dumper != null) &&
+				!(SBDumper.__Global.Dumper.Level == TSBDumperLevel.dlOff))
 			{
-				SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, this.InternalObjectID, "SSLClient", "SBSSLClient", "TElSSLClient", "TLS1SendCertificateVerify", "Start");
+				SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, this.InternalObjectID, "SSLClient", "SBSSLClient", "TElSSLClient", "TLS1SendCertificateVerify", "Start");
 			}
 
 			try
@@ -116,7 +116,7 @@ namespace SBSSLClient
 					{
 						// Hash creation throws for an algorithm it cannot build. That is treated
 						// as a handshake failure rather than sending an unsigned message.
-						if (SBBaseClasses.DefaultExceptionHandler(E, this.InternalObjectID))
+						if (SBBaseClasses.__Global.DefaultExceptionHandler(E, this.InternalObjectID))
 							throw;
 						SSLSendAlert(TSBAlertLevel.alFatal, TSBAlertDescription.adHandshakeFailure);
 						DoError(ConvertAlertDescriptionToErrorCode(TSBAlertDescription.adHandshakeFailure), true, false);
@@ -253,12 +253,12 @@ namespace SBSSLClient
 								}
 								finally
 								{
-									SBUtils.FreeAndNil(ref RSA);
+									SBUtils.__Global.FreeAndNil(ref RSA);
 								}
 							}
 							finally
 							{
-								SBUtils.FreeAndNil(ref RSAMaterial);
+								SBUtils.__Global.FreeAndNil(ref RSAMaterial);
 							}
 						}
 						else if ((LocalCertificates &&
@@ -324,12 +324,12 @@ namespace SBSSLClient
 								}
 								finally
 								{
-									SBUtils.FreeAndNil(ref DSA);
+									SBUtils.__Global.FreeAndNil(ref DSA);
 								}
 							}
 							finally
 							{
-								SBUtils.FreeAndNil(ref DSAMaterial);
+								SBUtils.__Global.FreeAndNil(ref DSAMaterial);
 							}
 						}
 						else if ((LocalCertificates &&
@@ -402,12 +402,12 @@ namespace SBSSLClient
 								}
 								finally
 								{
-									SBUtils.FreeAndNil(ref EC);
+									SBUtils.__Global.FreeAndNil(ref EC);
 								}
 							}
 							finally
 							{
-								SBUtils.FreeAndNil(ref ECMaterial);
+								SBUtils.__Global.FreeAndNil(ref ECMaterial);
 							}
 						}
 						else
@@ -415,7 +415,7 @@ namespace SBSSLClient
 					}
 					catch (System.Exception E)
 					{
-						if (SBBaseClasses.DefaultExceptionHandler(E, this.InternalObjectID))
+						if (SBBaseClasses.__Global.DefaultExceptionHandler(E, this.InternalObjectID))
 							throw;
 						// When a signing error is swallowed, an empty signature is sent and the
 						// pair bytes are zeroed. DataLength still counts signHashOffset, so those
@@ -487,7 +487,7 @@ namespace SBSSLClient
 								}
 								finally
 								{
-									SBUtils.FreeAndNil(ref RSA);
+									SBUtils.__Global.FreeAndNil(ref RSA);
 								}
 							}
 							else if (FExtensions.ClientCertURLs[0].PrivateKey is TElDSAKeyMaterial)
@@ -532,12 +532,12 @@ namespace SBSSLClient
 									}
 									finally
 									{
-										SBUtils.FreeAndNil(ref DSA);
+										SBUtils.__Global.FreeAndNil(ref DSA);
 									}
 								}
 								finally
 								{
-									SBUtils.FreeAndNil(ref DSAMaterial);
+									SBUtils.__Global.FreeAndNil(ref DSAMaterial);
 								}
 							}			
 							else
@@ -545,7 +545,7 @@ namespace SBSSLClient
 						}
 						catch (System.Exception E)
 						{
-							if (SBBaseClasses.DefaultExceptionHandler(E, this.InternalObjectID))
+							if (SBBaseClasses.__Global.DefaultExceptionHandler(E, this.InternalObjectID))
 								throw;
 							SignatureLength = 0;
 						}					
@@ -570,10 +570,10 @@ namespace SBSSLClient
 		protected internal void TLS1SendChangeCipherSpec()
 		{
 			TElSSLClient self = this;
-			if ((SBDumper.Dumper != null) &&
-				!(SBDumper.Dumper.Level == TSBDumperLevel.dlOff))
+			if ((SBDumper.__Global.Dumper != null) &&
+				!(SBDumper.__Global.Dumper.Level == TSBDumperLevel.dlOff))
 			{
-				SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, self.InternalObjectID, "SSLClient", "SBSSLClient", "TElSSLClient", "TLS1SendChangeCipherSpec", "Start");
+				SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, self.InternalObjectID, "SSLClient", "SBSSLClient", "TElSSLClient", "TLS1SendChangeCipherSpec", "Start");
 			}
 			self.TLS1SendOnChangeCipherSpecLayer();
 		}
@@ -582,10 +582,10 @@ namespace SBSSLClient
 			TElSSLClient self = this;
 			byte[] AHashSrv;
 
-			if ((SBDumper.Dumper != null) &&
-				!(SBDumper.Dumper.Level == TSBDumperLevel.dlOff))
+			if ((SBDumper.__Global.Dumper != null) &&
+				!(SBDumper.__Global.Dumper.Level == TSBDumperLevel.dlOff))
 			{
-				SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, self.InternalObjectID, "SSLClient", "SBSSLClient", "TElSSLClient", "TLS1SendClientFinished", "Start");
+				SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, self.InternalObjectID, "SSLClient", "SBSSLClient", "TElSSLClient", "TLS1SendClientFinished", "Start");
 			}
 
 			// A secure handshake restarts the client sequence number at 0 before Finished is sent.

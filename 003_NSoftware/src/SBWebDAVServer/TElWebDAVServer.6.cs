@@ -11,14 +11,14 @@ namespace SBWebDAVServer
         /// </summary>
         protected internal void BuildCompPropList(TElWebDAVComp Comp, SBStringList.TElStringList Names)
         {
-            if (SBDumper.Dumper != null && SBDumper.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone && Comp != null)
+            if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone && Comp != null)
             {
-                SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                     InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "BuildCompPropList", "Comp FullPath: " + Comp.FullPath);
-                SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "BuildCompPropList", "Comp Props Count: " + SBStrUtils.IntToStr(Comp.Props.Count));
-                SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "BuildCompPropList", "Comp Comps Count: " + SBStrUtils.IntToStr(Comp.Comps.Count));
+                SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "BuildCompPropList", "Comp Props Count: " + SBStrUtils.__Global.IntToStr(Comp.Props.Count));
+                SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "BuildCompPropList", "Comp Comps Count: " + SBStrUtils.__Global.IntToStr(Comp.Comps.Count));
             }
 
             // Each component is listed as "C:" plus its full path, followed by one "P:" entry per
@@ -33,33 +33,33 @@ namespace SBWebDAVServer
             for (int i = 0; i <= Comp.Comps.Count - 1; i++)
                 BuildCompPropList(Comp.Comps[i] as TElWebDAVComp, Names);
 
-            if (SBDumper.Dumper != null && SBDumper.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone && Names != null)
+            if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone && Names != null)
             {
-                SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace,
-                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "BuildCompPropList", "Names: " + SBStrUtils.IntToStr(Names.Count));
+                SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace,
+                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "BuildCompPropList", "Names: " + SBStrUtils.__Global.IntToStr(Names.Count));
                 for (int i = 0; i <= Names.Count - 1; i++)
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace,
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace,
                         InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "BuildCompPropList", Names[i]);
             }
         }
 
         protected internal bool EvaluateFilter(SBVCard.TElVCard VCard, TElWebDAVAddressBookRequest Filter)
         {
-            if (SBDumper.Dumper != null && SBDumper.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
+            if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
             {
                 if (Filter != null)
                 {
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "BuildCompPropList", "Filter Filters Count: " + SBStrUtils.IntToStr(Filter.Filters.Count));
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "BuildCompPropList", "Filter Test: " + SBStrUtils.IntToStr((int)(Filter.Test)));
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "BuildCompPropList", "Filter Filters Count: " + SBStrUtils.__Global.IntToStr(Filter.Filters.Count));
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "BuildCompPropList", "Filter Test: " + SBStrUtils.__Global.IntToStr((int)(Filter.Test)));
                 }
 
                 if (VCard != null)
                 {
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                         InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "BuildCompPropList", "VCard Name: " + VCard.Name);
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                         InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "BuildCompPropList", "VCard FullPath: " + VCard.FullPath);
                 }
             }
@@ -98,16 +98,16 @@ namespace SBWebDAVServer
 
         protected internal bool EvaluateFilter(SBVCard.TElVCalendar VCal, TElWebDAVCalendarRequest Filter)
         {
-            if (SBDumper.Dumper != null && SBDumper.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
+            if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
             {
                 if (Filter.CompFilter != null)
                 {
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                         InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateFilter", "Filter CompFilter: NOT NULL");
                 }
                 else
                 {
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                         InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateFilter", "Filter CompFilter: NULL");
                 }
             }
@@ -123,22 +123,22 @@ namespace SBWebDAVServer
         /// </summary>
         protected internal bool EvaluateCompFilter(SBVCard.TElDirInfo Section, TElCalDAVCompFilter Filter)
         {
-            if (SBDumper.Dumper != null && SBDumper.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
+            if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
             {
                 if (Filter != null)
                 {
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                         InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateCompFilter", "Filter Name: " + Filter.Name);
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateCompFilter", "Filter Empty: " + SBUtils.SBBoolToStr(Filter.Empty));
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateCompFilter", "Filter SubFilters Count: " + SBStrUtils.IntToStr(Filter.SubFilters.Count));
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateCompFilter", "Filter Empty: " + SBUtils.__Global.SBBoolToStr(Filter.Empty));
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateCompFilter", "Filter SubFilters Count: " + SBStrUtils.__Global.IntToStr(Filter.SubFilters.Count));
                 }
                 if (Section != null)
                 {
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                         InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateCompFilter", "Section Name: " + Section.Name);
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                         InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateCompFilter", "Section FullPath: " + Section.FullPath);
                 }
             }
@@ -147,11 +147,11 @@ namespace SBWebDAVServer
             // "VCALENDAR" is compared against the section passed in rather than looked up below
             // it, so a top-level filter tests the calendar object itself and any other name is
             // resolved as a child section by name.
-            if (!SBStrUtils.StringEquals(Filter.Name, "VCALENDAR"))
+            if (!SBStrUtils.__Global.StringEquals(Filter.Name, "VCALENDAR"))
                 Section = Section.SectionByName(Filter.Name);
 
             // Check whether subcomp exists in calendar
-            if (Section == null || !SBStrUtils.StringEquals(Filter.Name, Section.Name))
+            if (Section == null || !SBStrUtils.__Global.StringEquals(Filter.Name, Section.Name))
                 return Result;
 
             // An empty filter needs only the named component to exist; the time range and
@@ -167,10 +167,10 @@ namespace SBWebDAVServer
             if (Filter.TimeRange != null)
             {
                 Result = EvaluateTimeRange(Section, Filter.TimeRange);
-                if (SBDumper.Dumper != null && SBDumper.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
+                if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
                 {
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateCompFilter", "Result: " + SBUtils.SBBoolToStr(Result));
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateCompFilter", "Result: " + SBUtils.__Global.SBBoolToStr(Result));
                 }
                 if (!Result)
                 {
@@ -202,10 +202,10 @@ namespace SBWebDAVServer
                     return Result;
                 }
             }
-            if (SBDumper.Dumper != null && SBDumper.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
+            if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
             {
-                SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateCompFilter", "Result: " + SBUtils.SBBoolToStr(Result));
+                SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateCompFilter", "Result: " + SBUtils.__Global.SBBoolToStr(Result));
             }
             return Result;
 
@@ -217,31 +217,31 @@ namespace SBWebDAVServer
         /// </summary>
         protected internal bool EvaluatePropFilter(SBVCard.TElDirInfo Section, TElCalDavPropFilter Filter)
         {
-            if (SBDumper.Dumper != null && SBDumper.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
+            if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
             {
                 if (Filter != null)
                 {
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                         InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluatePropFilter", "Filter Name: " + Filter.Name);
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluatePropFilter", "Filter Empty: " + SBUtils.SBBoolToStr(Filter.Empty));
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluatePropFilter", "Filter IsNotDefined: " + SBUtils.SBBoolToStr(Filter.IsNotDefined));
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluatePropFilter", "Filter Empty: " + SBUtils.__Global.SBBoolToStr(Filter.Empty));
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluatePropFilter", "Filter IsNotDefined: " + SBUtils.__Global.SBBoolToStr(Filter.IsNotDefined));
                 }
                 if (Section != null)
                 {
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                         InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluatePropFilter", "Section Name: " + Section.Name);
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                         InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluatePropFilter", "Section FullPath: " + Section.FullPath);
                 }
             }
 
             bool Result = false;
             SBVCard.TElDirInfoPropertiesList PropList = Section[Filter.Name];
-            if (SBDumper.Dumper != null && SBDumper.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone && PropList == null)
+            if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone && PropList == null)
             {
-                SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                     InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluatePropFilter", "PropList: NULL");
             }
 
@@ -300,10 +300,10 @@ namespace SBWebDAVServer
                 throw new SBWebDAVCommon.EElWebDAVError("Internal error!");
             }
 
-            if (SBDumper.Dumper != null && SBDumper.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
+            if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
             {
-                SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluatePropFilter", "Result: " + SBUtils.SBBoolToStr(Result));
+                SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluatePropFilter", "Result: " + SBUtils.__Global.SBBoolToStr(Result));
             }
             return Result;
         }
@@ -314,21 +314,21 @@ namespace SBWebDAVServer
         /// </summary>
         protected internal bool EvaluateParamFilter(SBVCard.TElDirInfoProperty Prop, TElCalDavParamFilter ParamFilter)
         {
-            if (SBDumper.Dumper != null && SBDumper.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone && ParamFilter != null)
+            if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone && ParamFilter != null)
             {
-                SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                     InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateParamFilter", "ParamFilter Name: " + ParamFilter.Name);
-                SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateParamFilter", "ParamFilter Empty: " + SBUtils.SBBoolToStr(ParamFilter.Empty));
-                SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateParamFilter", "ParamFilter IsNotDefined: " + SBUtils.SBBoolToStr(ParamFilter.IsNotDefined));
+                SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateParamFilter", "ParamFilter Empty: " + SBUtils.__Global.SBBoolToStr(ParamFilter.Empty));
+                SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateParamFilter", "ParamFilter IsNotDefined: " + SBUtils.__Global.SBBoolToStr(ParamFilter.IsNotDefined));
             }
 
             bool Result = false;
             SBVCard.TElDirInfoAttribute Attr = Prop.AttributeByName(ParamFilter.Name);
-            if (SBDumper.Dumper != null && SBDumper.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone && Attr == null)
+            if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone && Attr == null)
             {
-                SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                     InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateParamFilter", "Attr: NULL");
             }
 
@@ -353,10 +353,10 @@ namespace SBWebDAVServer
                 Result = EvaluateTextMatchSingle(Attr, (SBWebDAVCommon.TElWebDAVTextMatchFilter)ParamFilter.TextMatch);
             }
 
-            if (SBDumper.Dumper != null && SBDumper.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
+            if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
             {
-                SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateParamFilter", "Result: " + SBUtils.SBBoolToStr(Result));
+                SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateParamFilter", "Result: " + SBUtils.__Global.SBBoolToStr(Result));
             }
             return Result;
 
@@ -368,31 +368,31 @@ namespace SBWebDAVServer
         protected internal bool EvaluateParamFilter(SBVCard.TElDirInfoPropertiesList PropList, SBWebDAVCommon.TElCardDavParamFilter ParamFilter)
         {
 
-            if (SBDumper.Dumper != null && SBDumper.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
+            if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
             {
                 if (PropList != null)
                 {
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateParamFilter", "PropList: " + SBStrUtils.IntToStr(PropList.SubPropertyCount));
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateParamFilter", "PropList: " + SBStrUtils.__Global.IntToStr(PropList.SubPropertyCount));
                     for (int i = 0; i <= PropList.SubPropertyCount - 1; i++)
                     {
-                        SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                        SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                             InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateParamFilter", "Name: " + PropList[i].Name);
-                        SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                        SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                             InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateParamFilter", "Value: " + PropList[i].Value);
                     }
                 }
 
                 if (ParamFilter != null)
                 {
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                         InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateParamFilter", "SubFilter Name: " + ParamFilter.Name);
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                         InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateParamFilter", "SubFilter FullPath: " + ParamFilter.FullPath);
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateParamFilter", "SubFilter Empty: " + SBUtils.SBBoolToStr(ParamFilter.Empty));
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateParamFilter", "SubFilter IsNotDefined: " + SBUtils.SBBoolToStr(ParamFilter.IsNotDefined));
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateParamFilter", "SubFilter Empty: " + SBUtils.__Global.SBBoolToStr(ParamFilter.Empty));
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateParamFilter", "SubFilter IsNotDefined: " + SBUtils.__Global.SBBoolToStr(ParamFilter.IsNotDefined));
                 }
             }
 
@@ -435,16 +435,16 @@ namespace SBWebDAVServer
 
         protected internal bool EvaluateSubFilter(SBVCard.TElVCard VCard, SBWebDAVCommon.TElCardDavPropFilter SubFilter)
         {
-            if (SBDumper.Dumper != null && SBDumper.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone && SubFilter != null)
+            if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone && SubFilter != null)
             {
-                SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                     InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateSubFilter", "SubFilter Name: " + SubFilter.Name);
-                SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateSubFilter", "SubFilter Test: " + SBStrUtils.IntToStr((int)SubFilter.Test));
-                SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateSubFilter", "SubFilter SubFilterCount: " + SBStrUtils.IntToStr(SubFilter.SubFilterCount));
-                SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateSubFilter", "SubFilter IsNotDefined: " + SBUtils.SBBoolToStr(SubFilter.IsNotDefined));
+                SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateSubFilter", "SubFilter Test: " + SBStrUtils.__Global.IntToStr((int)SubFilter.Test));
+                SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateSubFilter", "SubFilter SubFilterCount: " + SBStrUtils.__Global.IntToStr(SubFilter.SubFilterCount));
+                SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateSubFilter", "SubFilter IsNotDefined: " + SBUtils.__Global.SBBoolToStr(SubFilter.IsNotDefined));
             }
 
             // A missing property matches only when the filter asks for it to be absent; a present
@@ -517,31 +517,31 @@ namespace SBWebDAVServer
         /// </summary>
         protected internal bool EvaluateTextMatch(SBVCard.TElDirInfoPropertiesList PropList, SBWebDAVCommon.TElWebDAVTextMatchFilter TextMatch)
         {
-            if (SBDumper.Dumper != null && SBDumper.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
+            if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
             {
                 if (PropList != null)
                 {
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateTextMatch", "PropList: " + SBStrUtils.IntToStr(PropList.SubPropertyCount));
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateTextMatch", "PropList: " + SBStrUtils.__Global.IntToStr(PropList.SubPropertyCount));
                     for (int i = 0; i <= PropList.SubPropertyCount - 1; i++)
                     {
-                        SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                        SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                             InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateTextMatch", "Name: " + PropList[i].Name);
-                        SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                        SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                             InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateTextMatch", "Value: " + PropList[i].Value);
                     }
                 }
 
                 if (TextMatch != null)
                 {
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateTextMatch", "TextMatch Collation: " + SBStrUtils.IntToStr((int)TextMatch.Collation));
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateTextMatch", "TextMatch MatchType: " + SBStrUtils.IntToStr((int)TextMatch.MatchType));
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateTextMatch", "TextMatch Collation: " + SBStrUtils.__Global.IntToStr((int)TextMatch.Collation));
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateTextMatch", "TextMatch MatchType: " + SBStrUtils.__Global.IntToStr((int)TextMatch.MatchType));
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
                         InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateTextMatch", "TextMatch Value: " + TextMatch.Value);
-                    SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateTextMatch", "TextMatch NegateCondition: " + SBUtils.SBBoolToStr(TextMatch.NegateCondition));
+                    SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                        InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateTextMatch", "TextMatch NegateCondition: " + SBUtils.__Global.SBBoolToStr(TextMatch.NegateCondition));
                 }
             }
 
@@ -590,9 +590,9 @@ namespace SBWebDAVServer
             }
             catch (Exception E)
             {
-                if (SBDumper.Dumper != null && SBDumper.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
+                if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
                 {
-                    SBDumper.Dumper.WriteException(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    SBDumper.__Global.Dumper.WriteException(SBDumper.TSBDumperDetailLevel.ddlDebug,
                         InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateTextMatch", E);
                 }
                 // Any failure while creating the collation or comparing, such as an unsupported
@@ -601,10 +601,10 @@ namespace SBWebDAVServer
                 return Result;
             }
 
-            if (SBDumper.Dumper != null && SBDumper.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
+            if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
             {
-                SBDumper.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateTextMatch", "Result: " + SBUtils.SBBoolToStr(Result));
+                SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
+                    InternalObjectID, "DAVServer", "SBWebDAVServer", "TElWebDAVServer", "EvaluateTextMatch", "Result: " + SBUtils.__Global.SBBoolToStr(Result));
             }
             return Result;
         }
