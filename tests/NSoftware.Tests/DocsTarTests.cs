@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using System.Formats.Tar;
+using System.Text;
+using Xunit;
+
+namespace NSoftware.Tests
+{
+    /// <summary>
+    /// TAR header classes of chunk F read a ustar header written by System.Formats.Tar and
+    /// compute the same checksum the writer stored.
+    /// </summary>
+    public class DocsTarTests
+    {
+        private static byte[] FirstHeaderBlock(string name, byte[] data)
+        {
+            var ms = new MemoryStream();
+            using (var w = new TarWriter(ms, TarEntryFormat.Ustar, leaveOpen: true))
+            {
+                var e = new UstarTarEntry(TarEntryType.RegularFile, name);
+                e.DataStream = new MemoryStream(data);
+                e.UserName = "alice";
+                w.WriteEntry(e);
+            }
+            var block = new byte[512];
+            Array.Copy(ms.ToArray(), block, 512);
+            return block;
+        }
+
+        [Fact]
+        public void UstarHeaderLoadsAndChecksumMatches()
+        {
+            byte[] data = Encoding.ASCII.GetBytes("hello tar");
+            byte[] block = FirstHeaderBlock("dir/hello.txt", data);
+
+            var hdr = new SBTarEntities.TElTarFileHeader();
+            hdr.Base.LoadFromBuffer(block);
+            var ustarPart = new byte[243];
+            Array.Copy(block, 257, ustarPart, 0, 243);
+            hdr.HasUStar = true;
+            hdr.UStar = new SBTarEntities.TElUStarTarHeader();
+            hdr.UStar.LoadFromBuffer(ustarPart);
+
+            Assert.Equal("dir/hello.txt", Encoding.ASCII.GetString(hdr.Base.Name).TrimEnd('\0'));
+            Assert.StartsWith("ustar", Encoding.ASCII.GetString(hdr.UStar.Magic));
+            Assert.Equal("alice", Encoding.ASCII.GetString(hdr.UStar.UName).TrimEnd('\0'));
+
+            string storedSum = Encoding.ASCII.GetString(hdr.Base.CheckSum).TrimEnd('\0', ' ');
+            Assert.Equal(Convert.ToInt64(storedSum, 8), hdr.CalculateCheckSum());
+
+            string storedSize = Encoding.ASCII.GetString(hdr.Base.Size).TrimEnd('\0', ' ');
+            Assert.Equal(data.Length, Convert.ToInt64(storedSize, 8));
+            Assert.Equal(storedSize.TrimStart('0'), SBTarUtils.__Global.Dec2Oct(data.Length, 0));
+            Assert.Equal("00000000011", SBTarUtils.__Global.Dec2Oct(9, 11));
+
+            // Saving gives back the 257-byte base block and the 243-byte ustar block unchanged.
+            Assert.Equal(block[..257], hdr.Base.SaveToBuffer());
+            Assert.Equal(ustarPart, hdr.UStar.SaveToBuffer());
+        }
+    }
+}
