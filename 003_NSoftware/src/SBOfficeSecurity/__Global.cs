@@ -527,7 +527,7 @@ namespace SBOfficeSecurity
 		{
 			SBHashFunction.TElHashFunction H;
 			var result = new byte[0];
-			H = new SBHashFunction.TElHashFunction(SBXMLSec.__Global.DigestMethodToHashAlgorithm(DigestMethod), null, Manager, Prov);
+			H = new SBHashFunction.TElHashFunction(SBXMLSec.__Global.DigestMethodToHashAlgorithm(DigestMethod), (SBCryptoProv.TElCPParameters)null, Manager, Prov);
 			try
 			{
 				UpdateDigestForWorkbookStream(Stream, H);
@@ -546,7 +546,7 @@ namespace SBOfficeSecurity
 		{
 			SBHashFunction.TElHashFunction H;
 			var result = new byte[0];
-			H = new SBHashFunction.TElHashFunction(SBXMLSec.__Global.DigestMethodToHashAlgorithm(DigestMethod), null, Manager, Prov);
+			H = new SBHashFunction.TElHashFunction(SBXMLSec.__Global.DigestMethodToHashAlgorithm(DigestMethod), (SBCryptoProv.TElCPParameters)null, Manager, Prov);
 			try
 			{
 				result = H.Finish();

@@ -289,7 +289,7 @@ namespace SBXMLAdES
             return Result;
         }
 
-        Hash = new TElHashFunction(H, null, Manager, Prov);
+        Hash = new TElHashFunction(H, (SBCryptoProv.TElCPParameters)null, Manager, Prov);
         try
         {
             int Last = FHashDataInfos.Count - 1;
@@ -363,7 +363,7 @@ namespace SBXMLAdES
         {
             // The digest algorithm has to be the client's own, since the authority puts it into
             // the message imprint that CheckTimestamp later parses.
-            Hash = new TElHashFunction(TSPClient.HashAlgorithm, null, Manager, Prov);
+            Hash = new TElHashFunction(TSPClient.HashAlgorithm, (SBCryptoProv.TElCPParameters)null, Manager, Prov);
             try
             {
                 int Last = FHashDataInfos.Count - 1;

@@ -305,7 +305,7 @@ namespace SBXMLAdES
             return Result;
         }
 
-        Hash = new TElHashFunction(HAlg, null, Manager, Prov);
+        Hash = new TElHashFunction(HAlg, (SBCryptoProv.TElCPParameters)null, Manager, Prov);
         try
         {
             int Last = FIncludes.Count - 1;
@@ -370,7 +370,7 @@ namespace SBXMLAdES
 
         try
         {
-            Hash = new TElHashFunction(TSPClient.HashAlgorithm, null, Manager, Prov);
+            Hash = new TElHashFunction(TSPClient.HashAlgorithm, (SBCryptoProv.TElCPParameters)null, Manager, Prov);
             try
             {
                 int Last = FIncludes.Count - 1;

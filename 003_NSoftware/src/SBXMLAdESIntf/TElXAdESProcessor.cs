@@ -1743,7 +1743,7 @@ namespace SBXMLAdESIntf
                 self.FLastCertificateValidity = validity;
                 self.FLastCertificateValidityReason = reason;
                 // Validity values other than valid or invalid leave the result as xsvIncomplete.
-                if (validity == TSBCertificateValidity.cvValid)
+                if (validity == TSBCertificateValidity.cvOk)
                 {
                     result = TSBXAdESValidity.xsvValid;
                 }

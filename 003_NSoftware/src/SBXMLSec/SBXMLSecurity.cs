@@ -356,6 +356,18 @@ namespace SBXMLSec
 		    }
 		}
 
+		/// <summary>Updates the digest value with the given crypto provider manager (no provider).</summary>
+		public void UpdateDigestValue(SBCryptoProv.TElCustomCryptoProviderManager Manager)
+		{
+		    UpdateDigestValue(Manager, (SBCryptoProv.TElCustomCryptoProvider) null);
+		}
+
+		/// <summary>Updates the digest value in the given canonicalization mode (0 default, 1 and 2 the variants tried by the verifier).</summary>
+		internal void UpdateDigestValue(int Mode, SBCryptoProv.TElCustomCryptoProviderManager Manager)
+		{
+		    UpdateDigestValue(Mode, Manager, (SBCryptoProv.TElCustomCryptoProvider) null);
+		}
+
 		public void UpdateDigestValue()
 		{
 		    UpdateDigestValue((SBCryptoProv.TElCustomCryptoProviderManager) null, (SBCryptoProv.TElCustomCryptoProvider) null);

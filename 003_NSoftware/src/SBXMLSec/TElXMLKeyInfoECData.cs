@@ -90,7 +90,7 @@ namespace SBXMLSec
 
 			if (((Element as TElXMLDOMElement) != null ? Element.LocalName != "KeyValue" : true) || (Element.NamespaceURI != "http://www.w3.org/2000/09/xmldsig#" && Element.Prefix != "ds"))
 			{
-				throw new EElXMLError(ERROR_INVALID_XML_ELEMENT, "Invalid XML element: expected {0}:{1} element", new object[]{"ds", "KeyValue"});
+				throw new EElXMLError(ERROR_INVALID_XML_ELEMENT, "Invalid XML element: expected {0}:{1} element", "ds", "KeyValue");
 			}
 
 			TElXMLDOMElement ECKeyValueNode, ECParametersNode, CurveNode, FieldIDNode, FieldElementNode, PublicKeyNode = default(TElXMLDOMElement);
@@ -253,7 +253,7 @@ namespace SBXMLSec
 				ECKeyValueNode = SBXMLUtils.__Global.FindChildElement(Element as TElXMLDOMElement, "ECDSAKeyValue", "http://www.w3.org/2001/04/xmldsig-more#", FECDSAPrefix);
 				if (ECKeyValueNode == null)
 				{
-					throw new EElXMLError(ERROR_XML_ELEMENT_NOT_FOUND, "XML element '{0}' not found.", new object[]{"ECKeyValue/ECDSAKeyValue"});
+					throw new EElXMLError(ERROR_XML_ELEMENT_NOT_FOUND, "XML element '{0}' not found.", "ECKeyValue/ECDSAKeyValue");
 				}
 
 				FKeyValueFormat = 0;

@@ -215,7 +215,7 @@ namespace SBXMLTransform
                 }
                 else
                 {
-                    SetLength(ref ReferenceNodeList, FinalCnt + with_2.Nodes.Count);
+                    XPathFilterUtils.SetLength(ref ReferenceNodeList, FinalCnt + with_2.Nodes.Count);
                 }
 
                 if (NodeList != null)
@@ -253,7 +253,7 @@ namespace SBXMLTransform
                         RootNode.AppendChild(GetAttributesWithChildren(ref with_2, N));
                     }
                 }
-                SetLength(ref ReferenceNodeList, FinalCnt);
+                XPathFilterUtils.SetLength(ref ReferenceNodeList, FinalCnt);
             }
         }
         protected internal bool ExpressionHasHereFunction()
@@ -646,7 +646,7 @@ namespace SBXMLTransform
                 ExpandedNodes = FreeAndNil(ref ExpandedNodes);
                 if (nodes != null)
                 {
-                    SetLength(ref nodes, 0);
+                    XPathFilterUtils.SetLength(ref nodes, 0);
                 }
                 nodes = null;
             }
@@ -732,7 +732,7 @@ namespace SBXMLTransform
                 ExpandedNodes = FreeAndNil(ref ExpandedNodes);
                 // Unlike the single-node overload, this relies on SetLength accepting a null
                 // array.
-                SetLength(ref nodes, 0);
+                XPathFilterUtils.SetLength(ref nodes, 0);
                 nodes = null;
             }
             return result;
@@ -1134,9 +1134,7 @@ namespace SBXMLTransform
 
         internal static void SetLength<T>(ref T[] Arr, int Length)
         {
-            object o = Arr;
-            SBUtils.__Global.SetLength(ref o, Length);
-            Arr = (T[])o;
+            System.Array.Resize(ref Arr, Length);
         }
     }
 }
