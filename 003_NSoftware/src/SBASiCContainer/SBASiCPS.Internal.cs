@@ -506,55 +506,6 @@ namespace SBASiCContainer {
   
 }
 
-namespace SBXMLCore {
-  using SBBaseClasses;
-  
-  /// <summary>
-  /// Base class for objects mapped to a DOM element. XMLElement holds the element last loaded or
-  /// saved, and Clear drops it.
-  /// </summary>
-  public abstract class TElXMLCustomElement : TSBDisposableBase {
-    protected TElXMLDOMElement FXMLElement;
-    
-    public TElXMLCustomElement() : base() {
-      FXMLElement = null;
-    }
-    
-    public override void Destroy()  {
-      FXMLElement = null;
-      base.Destroy();
-    }
-    
-    public virtual void Clear()  {
-      FXMLElement = null;
-    }
-    
-    /// <summary>
-    /// Saves without a formatter.
-    /// </summary>
-    public TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document)  {
-      TElXMLDOMElement Result = SaveToXML(Document, null);
-      return Result;
-    }
-    
-    public abstract void LoadFromXML(TElXMLDOMElement Element);
-    
-    public abstract TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document, TElXMLCustomFormatter Formatter);
-    
-    public TElXMLDOMElement XMLElement
-    {
-      get
-      {
-        return FXMLElement;
-      }
-      set {
-        FXMLElement = value;
-      }
-    }
-    
-  }
-  
-}
 
 namespace SBASiCContainer {
   using SBASiC;

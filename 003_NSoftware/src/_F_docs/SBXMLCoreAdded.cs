@@ -191,16 +191,6 @@ namespace SBXMLCharsets
 namespace SBXMLSec
 {
 	/// <summary>
-	/// The unit's functions under the name Unit, as other units expose theirs.
-	/// </summary>
-	public class Unit : __Global
-	{
-	}
-}
-
-namespace SBXMLSec
-{
-	/// <summary>
 	/// Text kinds passed to the formatter for element text: ilIndentBefore is base64 data, which
 	/// the formatter puts on its own indented line (SBXMLDefs ttBase64).
 	/// </summary>
@@ -263,9 +253,9 @@ namespace SBXMLDefs
 	/// </summary>
 	public static class TElXMLSignatureType
 	{
-		public const short stDetached = SBXMLSec.__Global.xstDetached;
-		public const short stEnveloping = SBXMLSec.__Global.xstEnveloping;
-		public const short stEnveloped = SBXMLSec.__Global.xstEnveloped;
+		public const short stDetached = 1;   // SBXMLSec.__Global.xstDetached
+		public const short stEnveloping = 2; // SBXMLSec.__Global.xstEnveloping
+		public const short stEnveloped = 4;  // SBXMLSec.__Global.xstEnveloped
 		public const short stCounterSignature = 8;
 	}
 }

@@ -1,0 +1,10 @@
+// Chunk F: SBXMLSec additions that need SBXMLSec.__Global (which waits on the crypto core).
+namespace SBXMLSec
+{
+	/// <summary>
+	/// The unit's functions under the name Unit, as other units expose theirs.
+	/// </summary>
+	public class Unit : __Global
+	{
+	}
+}
