@@ -58,5 +58,30 @@ namespace NSoftware.Tests
 			Assert.Equal((byte[])G.SB_KMIP_TAG_PROTOCOL_VERSION_MAJOR, G.TagValueByName("Protocol Version Major", false));
 			Assert.Throws<EElKMIPError>(() => G.TagValueByName("Protocol Version Major"));
 		}
+			[Fact]
+		public void PasswordCredentialTravelsThroughTtlv()
+		{
+			TElKMIPNode node = new TElKMIPNode();
+			new SBKMIPCommon.TElKMIPPasswordCredential("alice", "s3cret").SaveToNode(node);
+			TElKMIPTTLVEncoder enc = new TElKMIPTTLVEncoder();
+			byte[] msg = null;
+			enc.Encode(node, ref msg);
+			TElKMIPNode back = new TElKMIPNode();
+			enc.Decode(msg, back);
+			Assert.Equal("Credential", G.TagNameByValue(back.TagName));
+			Assert.Equal((int)TKMIPCredentialType.ctUsernameAndPassword, back[0].ValueAsInteger);
+
+			SBKMIPCommon.TElKMIPPasswordCredential read = new SBKMIPCommon.TElKMIPPasswordCredential();
+			read.LoadFromNode(back);
+			TElKMIPNode again = new TElKMIPNode();
+			read.SaveToNode(again);
+			byte[] msg2 = null;
+			enc.Encode(again, ref msg2);
+			Assert.Equal(msg, msg2);
+
+			Assert.Throws<EElKMIPError>(() => new SBKMIPCommon.TElKMIPPasswordCredential().SaveToNode(new TElKMIPNode()));
+			back[0].ValueAsInteger = (int)TKMIPCredentialType.ctDevice;
+			Assert.Throws<EElKMIPError>(() => new SBKMIPCommon.TElKMIPPasswordCredential().LoadFromNode(back));
+		}
 	}
 }

@@ -44,3 +44,14 @@ namespace SBKMIPConstants
 		Interval = 0x0A
 	}
 }
+
+namespace SBKMIPConstants
+{
+	/// <summary>KMIP Credential Type enumeration values.</summary>
+	public enum TKMIPCredentialType
+	{
+		ctUsernameAndPassword = 1,
+		ctDevice = 2,
+		ctAttestation = 3
+	}
+}
