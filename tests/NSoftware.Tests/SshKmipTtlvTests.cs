@@ -58,7 +58,8 @@ namespace NSoftware.Tests
 			Assert.Equal((byte[])G.SB_KMIP_TAG_PROTOCOL_VERSION_MAJOR, G.TagValueByName("Protocol Version Major", false));
 			Assert.Throws<EElKMIPError>(() => G.TagValueByName("Protocol Version Major"));
 		}
-			[Fact]
+
+		[Fact]
 		public void PasswordCredentialTravelsThroughTtlv()
 		{
 			TElKMIPNode node = new TElKMIPNode();
