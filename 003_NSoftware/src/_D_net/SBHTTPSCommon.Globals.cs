@@ -77,13 +77,13 @@ namespace SBHTTPSCommon
 				|| "'()+_,-./:=? ".IndexOf(C) >= 0;
 		}
 
-		/// <summary>"hh:mm:ss" (seconds optional) to a time of day; a malformed value is a date/time error.</summary>
+		/// <summary>"hh:mm:ss" (the time-of-day of an HTTP date) to a time of day; a malformed value is a date/time error.</summary>
 		public static TimeSpan StrToTimeEx(string S)
 		{
 			string[] parts = (S ?? "").Trim().Split(':');
 			int h, m, s = 0;
-			if (parts.Length < 2 || parts.Length > 3 || !int.TryParse(parts[0], out h) || !int.TryParse(parts[1], out m)
-				|| (parts.Length == 3 && !int.TryParse(parts[2], out s)) || h < 0 || h > 23 || m < 0 || m > 59 || s < 0 || s > 60)
+			if (parts.Length != 3 || !int.TryParse(parts[0], out h) || !int.TryParse(parts[1], out m)
+				|| !int.TryParse(parts[2], out s) || h < 0 || h > 23 || m < 0 || m > 59 || s < 0 || s > 60)
 				throw new EElHTTPSError(100356, "Invalid date/time parameter");
 			return new TimeSpan(h, m, s);
 		}

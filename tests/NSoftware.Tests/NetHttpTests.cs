@@ -1,0 +1,128 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using Xunit;
+
+namespace NSoftware.Tests
+{
+	// HTTP message rules of the network chunk, through the library's HTTP common classes.
+	public class NetHttpTests
+	{
+		private static byte[] Decode(SBHTTPSCommon.TElHTTPCompressedProcessor p, byte[] body, int pieceSize, out bool end)
+		{
+			MemoryStream outp = new MemoryStream();
+			end = false;
+			for (int i = 0; i < body.Length; i += pieceSize)
+			{
+				int n = Math.Min(pieceSize, body.Length - i);
+				int used = 0;
+				byte[] got = p.DecodeData(body, i, n, ref used, ref end);
+				Assert.Equal(n, used);
+				if (got != null)
+					outp.Write(got, 0, got.Length);
+			}
+			return outp.ToArray();
+		}
+
+		[Theory]
+		[InlineData(1)]      // the gzip header arrives byte by byte
+		[InlineData(7)]
+		[InlineData(100000)]
+		public void GzipBodyWithOptionalHeaderFieldsIsInflatedInPieces(int pieceSize)
+		{
+			byte[] text = Encoding.ASCII.GetBytes(string.Concat(System.Linq.Enumerable.Repeat("Hello, compressed HTTP body. ", 200)));
+			MemoryStream deflated = new MemoryStream();
+			using (DeflateStream d = new DeflateStream(deflated, CompressionLevel.Optimal, true))
+				d.Write(text, 0, text.Length);
+			// RFC 1952 member: magic, CM 8, FLG = FEXTRA|FNAME|FCOMMENT|FHCRC, mtime, xfl, os,
+			// XLEN 3 + 3 bytes, "name\0", "comment\0", CRC16, deflate data, CRC32, ISIZE.
+			MemoryStream gz = new MemoryStream();
+			gz.Write(new byte[] { 31, 139, 8, 4 | 8 | 16 | 2, 0, 0, 0, 0, 0, 255, 3, 0, 1, 2, 3 });
+			gz.Write(Encoding.ASCII.GetBytes("body.txt\0a comment\0"));
+			gz.Write(new byte[] { 0xAB, 0xCD });
+			gz.Write(deflated.ToArray());
+			gz.Write(new byte[8]);
+
+			SBHTTPSCommon.TElHTTPCompressedProcessor p = new SBHTTPSCommon.TElHTTPCompressedProcessor();
+			p.Initialize(false);
+			p.Gzipped = true;
+			bool end;
+			Assert.Equal(text, Decode(p, gz.ToArray(), pieceSize, out end));
+			Assert.True(end);
+		}
+
+		[Fact]
+		public void DeflateBodyIsTakenZlibWrappedOrRaw()
+		{
+			byte[] text = Encoding.ASCII.GetBytes("deflate content-coding, RFC 9110 8.4.1.2");
+			MemoryStream z = new MemoryStream();
+			using (ZLibStream s = new ZLibStream(z, CompressionLevel.Optimal, true))
+				s.Write(text, 0, text.Length);
+			MemoryStream raw = new MemoryStream();
+			using (DeflateStream s = new DeflateStream(raw, CompressionLevel.Optimal, true))
+				s.Write(text, 0, text.Length);
+			foreach (byte[] body in new[] { z.ToArray(), raw.ToArray() })
+			{
+				SBHTTPSCommon.TElHTTPCompressedProcessor p = new SBHTTPSCommon.TElHTTPCompressedProcessor();
+				p.Initialize(false);
+				p.Deflated = true;
+				bool end;
+				Assert.Equal(text, Decode(p, body, body.Length, out end));
+			}
+		}
+
+		[Fact]
+		public void BadGzipMagicIsRefused()
+		{
+			SBHTTPSCommon.TElHTTPCompressedProcessor p = new SBHTTPSCommon.TElHTTPCompressedProcessor();
+			p.Initialize(false);
+			p.Gzipped = true;
+			bool end;
+			Assert.Throws<SBHTTPSCommon.EElHTTPSError>(() => Decode(p, new byte[] { 0x50, 0x4B, 3, 4, 0, 0, 0, 0, 0, 0, 0 }, 11, out end));
+		}
+
+		[Fact]
+		public void MultipartFormDataIsSplitIntoNamedParts()
+		{
+			string body =
+				"preamble\r\n" +
+				"--XyZ\r\n" +
+				"Content-Disposition: form-data; name=\"field1\"\r\n\r\n" +
+				"value one\r\n" +
+				"--XyZ\r\n" +
+				"Content-Disposition: form-data; name=\"file\"; filename=\"a.txt\"\r\n" +
+				"Content-Type: text/plain\r\n\r\n" +
+				"line 1\r\nline 2\r\n" +
+				"--XyZ--\r\n";
+			byte[] b = Encoding.ASCII.GetBytes(body);
+			SBHTTPSCommon.TElHTTPMultipartReaderList list = new SBHTTPSCommon.TElHTTPMultipartReaderList();
+			list.Parse("multipart/form-data; boundary=XyZ", b, 0, b.Length);
+			Assert.Equal(2, list.Count);
+			Assert.Equal("value one", Encoding.ASCII.GetString(list["field1"].Content));
+			Assert.Equal("a.txt", list["file"].FileName);
+			Assert.Equal("line 1\r\nline 2", Encoding.ASCII.GetString(list["file"].Content));
+		}
+
+		[Theory]
+		[InlineData("Sun, 06 Nov 1994 08:49:37 GMT")]   // IMF-fixdate
+		[InlineData("Sunday, 06-Nov-94 08:49:37 GMT")]  // RFC 850
+		[InlineData("Sun Nov  6 08:49:37 1994")]        // asctime
+		public void HttpDateFormsReadTheSameInstant(string s)
+		{
+			Assert.Equal(new DateTime(1994, 11, 6, 8, 49, 37), SBHTTPSCommon.TElHTTPUtils.HTTPTimeToDateTime(s));
+		}
+
+		[Fact]
+		public void HttpDateIsWrittenInImfFixdate()
+		{
+			Assert.Equal("Sun, 06 Nov 1994 08:49:37 GMT", SBHTTPSCommon.TElHTTPUtils.DateTimeToHTTPTime(new DateTime(1994, 11, 6, 8, 49, 37)));
+		}
+
+		[Fact]
+		public void MalformedHttpTimeIsRefused()
+		{
+			Assert.Throws<SBHTTPSCommon.EElHTTPSError>(() => SBHTTPSCommon.TElHTTPUtils.HTTPTimeToDateTime("Sun, 06 Nov 1994 08:49 GMT"));
+		}
+	}
+}
