@@ -191,16 +191,6 @@ namespace SBXMLCharsets
 namespace SBXMLSec
 {
 	/// <summary>
-	/// The unit's functions under the name Unit, as other units expose theirs.
-	/// </summary>
-	public class Unit : __Global
-	{
-	}
-}
-
-namespace SBXMLSec
-{
-	/// <summary>
 	/// Text kinds passed to the formatter for element text: ilIndentBefore is base64 data, which
 	/// the formatter puts on its own indented line (SBXMLDefs ttBase64).
 	/// </summary>
@@ -251,5 +241,21 @@ namespace SBXMLAdES
 		public const short etPER = 4;
 		public const short etXER = 5;
 		public const short etMIME = etDER;
+	}
+}
+
+namespace SBXMLDefs
+{
+	/// <summary>
+	/// Signature types as TElXMLSigner.SignatureType holds them (bit values: 1 detached,
+	/// 2 enveloping, 4 enveloped). A counter signature is a kind of its own (8); the signer
+	/// treats it as detached, its references point into the countersigned signature.
+	/// </summary>
+	public static class TElXMLSignatureType
+	{
+		public const short stDetached = 1;   // SBXMLSec.__Global.xstDetached
+		public const short stEnveloping = 2; // SBXMLSec.__Global.xstEnveloping
+		public const short stEnveloped = 4;  // SBXMLSec.__Global.xstEnveloped
+		public const short stCounterSignature = 8;
 	}
 }
