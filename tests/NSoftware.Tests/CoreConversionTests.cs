@@ -59,5 +59,33 @@ namespace NSoftware.Tests
 			Assert.Equal(new DateTime(2023, 3, 20, 8, 6, 46, DateTimeKind.Utc), SBUtils.__Global.GeneralizedTimeToDateTime("20230320100646+0200"));
 			Assert.Equal("20230320100646Z", SBUtils.__Global.DateTimeToGeneralizedTime(new DateTime(2023, 3, 20, 10, 6, 46)));
 		}
+
+		[Fact]
+		public void UnicodeCharsetsConvertSurrogatePairsBothWays()
+		{
+			string t = "a\u00e9\u20ac\U0001F600z";
+			byte[] d;
+			new SBChSConv.TPlConverter("utf-16", "utf-8").Convert(Encoding.Unicode.GetBytes(t), out d, 0);
+			Assert.Equal(Encoding.UTF8.GetBytes(t), d);
+			new SBChSConv.TPlConverter("UTF-8", "utf-16be").Convert(Encoding.UTF8.GetBytes(t), out d, 0);
+			Assert.Equal(Encoding.BigEndianUnicode.GetBytes(t), d);
+		}
+
+		[Fact]
+		public void XmlReadsUtf8AndUtf16ThroughTheCharsetBufferDecoders()
+		{
+			var doc = new SBXMLCore.TElXMLDOMDocument();
+			doc.LoadFromStream(new System.IO.MemoryStream(Encoding.UTF8.GetBytes("<?xml version=\"1.0\"?><d a=\"\u00e9\u20ac\U0001F600\"/>")));
+			Assert.Equal("\u00e9\u20ac\U0001F600", doc.DocumentElement.GetAttribute("a"));
+			byte[] le = Encoding.Unicode.GetBytes("\uFEFF<?xml version=\"1.0\" encoding=\"UTF-16\"?><d a=\"\U0001F600\"/>");
+			doc = new SBXMLCore.TElXMLDOMDocument();
+			doc.LoadFromStream(new System.IO.MemoryStream(le));
+			Assert.Equal("\U0001F600", doc.DocumentElement.GetAttribute("a"));
+			// an overlong form of '/' (C0 AF) is not UTF-8
+			byte[] bad = Encoding.ASCII.GetBytes("<d a=\"xx\"/>");
+			bad[7] = 0xC0; bad[8] = 0xAF;
+			doc = new SBXMLCore.TElXMLDOMDocument();
+			Assert.Throws<SBXMLDefs.EElXMLEncodingError>(() => doc.LoadFromStream(new System.IO.MemoryStream(bad)));
+		}
 	}
 }

@@ -102,6 +102,83 @@ namespace SBChSConv {
 		return Result;
 		}
 
+		/// <summary>
+		/// Reads one character: a byte order mark sets the byte order and gives the ignore mark, a surrogate pair one
+		/// character, an unpaired surrogate U+FFFD. Returns the bytes read, 0 at the end of the stream.
+		/// </summary>
+		public override Int32 ConvertToUCS(System.IO.Stream Stream, out UInt32 Char)
+		{
+			bool ok = false;
+			UInt32 w = this.Buffer.GetWide(Stream, ref ok);
+			Char = (UInt32)SBChSConvBase.__Global.UCSCharIllegal;
+			if (!ok)
+				return 0;
+			if (w == 0xFEFF || w == 0xFFFE)
+			{
+				fByteOrderBE = (w == 0xFFFE);
+				Char = (UInt32)SBChSConvBase.__Global.UCSCharIgnore;
+				return 2;
+			}
+			if (fByteOrderBE)
+				w = __Global.SwapWord((UInt16)w);
+			if ((w & 0xFC00) == 0xDC00)
+				return 2;
+			if ((w & 0xFC00) != 0xD800)
+			{
+				Char = w;
+				return 2;
+			}
+			UInt32 w2 = this.Buffer.GetWide(Stream, ref ok);
+			if (!ok)
+				return 2;
+			if (fByteOrderBE)
+				w2 = __Global.SwapWord((UInt16)w2);
+			if ((w2 & 0xFC00) != 0xDC00)
+			{
+				this.Buffer.ReturnBytes(2);
+				return 2;
+			}
+			Char = 0x10000 + ((w - 0xD800) << 10) + (w2 - 0xDC00);
+			return 4;
+		}
+
+		/// <summary>
+		/// Decodes the code unit (or surrogate pair) at Offset in the current byte order: returns the bytes taken and
+		/// the character. A byte order mark sets the order and gives uint.MaxValue (bytes taken, no character); an
+		/// unpaired surrogate or a unit cut off at the end of Count gives 0 and U+FFFD.
+		/// </summary>
+		public override Int32 ConvertBufferToUCS(byte[] Buffer, Int32 Offset, Int32 Count, bool IsLastChunk, out UInt32 Char)
+		{
+			Char = (UInt32)SBChSConvBase.__Global.UCSCharIllegal;
+			if (Buffer == null || Count < 2)
+				return 0;
+			UInt32 w = (UInt32)(Buffer[Offset] | (Buffer[Offset + 1] << 8));
+			if (w == 0xFEFF || w == 0xFFFE)
+			{
+				fByteOrderBE = (w == 0xFFFE);
+				Char = UInt32.MaxValue;
+				return 2;
+			}
+			if (fByteOrderBE)
+				w = __Global.SwapWord((UInt16)w);
+			if ((w & 0xFC00) == 0xDC00)
+				return 0;
+			if ((w & 0xFC00) != 0xD800)
+			{
+				Char = w;
+				return 2;
+			}
+			if (Count < 4)
+				return 0;
+			UInt32 w2 = (UInt32)(Buffer[Offset + 2] | (Buffer[Offset + 3] << 8));
+			if (fByteOrderBE)
+				w2 = __Global.SwapWord((UInt16)w2);
+			if ((w2 & 0xFC00) != 0xDC00)
+				return 0;
+			Char = 0x10000 + ((w - 0xD800) << 10) + (w2 - 0xDC00);
+			return 4;
+		}
+
 		public override SBChSConvBase.TPlCharset.MetaClass GetMetaClass() 
 		{
 			return MetaClass.Instance;

@@ -33,6 +33,11 @@ namespace SBDumper
         ddlNoDetails = ddlNone,
         ddlNoDump = ddlNone,
         ddlDefault = ddlNone,
+        ddlDisabled = ddlNone,
+        ddlNothing = ddlNone,
+        dlNone = ddlNone,
+        ddlCritical = ddlFatal,
+        ddlDetailedDebug = ddlTrace,
     }
 
     public delegate void TSBDumperEventBouncedEvent(object Sender, TElDumperEvent Evt);

@@ -41,11 +41,13 @@ namespace SBChSConv
 			return ByteSet(sb.ToString());
 		}
 
-		/// <summary>A converter for the registered charset whose name or one of whose aliases is Name (any case); null if none.</summary>
+		/// <summary>A converter for the charset (registered first if not yet) whose name or one of whose aliases is Name (any case); null if none.</summary>
 		public static IPlCharset CreateCharset(string Name)
 		{
 			string n = (Name ?? "").Trim();
-			foreach (object o in SBChSConvBase.__Global.CharsetsList)
+			SBChSConvCharsets.__Global.Initialize();
+			// A snapshot: making an instance runs the class's registration, which adds to the list.
+			foreach (object o in SBChSConvBase.__Global.CharsetsList.ToArray())
 			{
 				TPlCharset.MetaClass m = o as TPlCharset.MetaClass;
 				if (m == null) continue;
@@ -161,6 +163,34 @@ namespace SBChSConv
 			else return -1;
 			Buffer.Put(b, 0, b.Length);
 			return b.Length;
+		}
+
+		/// <summary>
+		/// Decodes the UTF-8 sequence at Offset: returns its length and the character. A malformed or overlong sequence,
+		/// a surrogate or a value past U+10FFFF gives 0 and U+FFFD; so does a sequence cut off at the end of Count.
+		/// </summary>
+		public override int ConvertBufferToUCS(byte[] Buffer, int Offset, int Count, bool IsLastChunk, out uint Char)
+		{
+			Char = (uint)SBChSConvBase.__Global.UCSCharIllegal;
+			if (Buffer == null || Count <= 0) return 0;
+			byte b = Buffer[Offset];
+			int need;
+			uint c, min;
+			if (b < 0x80) { Char = b; return 1; }
+			else if ((b & 0xE0) == 0xC0) { need = 1; c = (uint)(b & 0x1F); min = 0x80; }
+			else if ((b & 0xF0) == 0xE0) { need = 2; c = (uint)(b & 0x0F); min = 0x800; }
+			else if ((b & 0xF8) == 0xF0) { need = 3; c = (uint)(b & 0x07); min = 0x10000; }
+			else return 0;
+			if (Count < need + 1) return 0;
+			for (int i = 1; i <= need; i++)
+			{
+				byte n = Buffer[Offset + i];
+				if ((n & 0xC0) != 0x80) return 0;
+				c = (c << 6) | (uint)(n & 0x3F);
+			}
+			if (c < min || c > 0x10FFFF || (c >= 0xD800 && c <= 0xDFFF)) return 0;
+			Char = c;
+			return need + 1;
 		}
 
 		/// <summary>Reads one UTF-8 sequence; a malformed one gives U+FFFD. A byte order mark gives the ignore mark.</summary>

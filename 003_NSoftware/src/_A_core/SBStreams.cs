@@ -135,6 +135,11 @@ namespace SBStreams
 		{
 		}
 
+		/// <summary>A stream over a copy-free view of Data (empty when null), owned and closed once sent.</summary>
+		public TElDataStream(byte[] Data) : this(new MemoryStream(Data ?? new byte[0], false), true)
+		{
+		}
+
 		public TElDataStream(Stream Stream, bool FreeOnSent)
 		{
 			this.Stream = Stream;
