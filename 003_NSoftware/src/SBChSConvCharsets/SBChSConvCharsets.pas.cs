@@ -82,11 +82,18 @@ namespace SBChSConvCharsets
     public class __Global
     {
         /// <summary>
-        /// Guard flag: Initialize runs its body only once, however many times it is called. It is
-        /// not synchronized, so two threads calling it at the same time could both run the body.
+        /// Guard flag: Initialize runs its body only once, however many times it is called. The
+        /// body runs under InitLock, so a second thread waits until the charsets are registered.
         /// </summary>
         internal static bool bIsInit = false;
+        static readonly object InitLock = new object();
         public static void Initialize()
+        {
+            lock (InitLock)
+                InitializeOnce();
+        }
+
+        static void InitializeOnce()
         {
             if (bIsInit)
             {
