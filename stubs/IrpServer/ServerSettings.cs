@@ -21,6 +21,8 @@ namespace IrpServer
         public bool AutoApprove;
         public List<string> Capabilities = new List<string> { "TLS", "SCA", "UPA", "OIDC", "KEYESCROW", "KEYRECOVERY" };
         public string Organization = "IRP Stand-in";
+        public string ContactEmail = "pki-admin@irp-stand-in.example";
+        public string ContactPhone = "+1 555 0100";
         public string OidcClientId = "irp-stand-in";
         public string OidcIssuer = "https://127.0.0.1/oidc";
         public List<string> OidcAdditionalIssuers = new List<string>();
@@ -29,10 +31,11 @@ namespace IrpServer
         public const string Usage =
 @"IrpServer [--host 127.0.0.1] [--port 4343] [--user ID:PASSWORD[:nolicense]]... [--ca-file PATH]
           [--auto-approve] [--capabilities TLS,SCA,UPA,OIDC,KEYESCROW,KEYRECOVERY] [--organization NAME]
+          [--contact-email ADDRESS] [--contact-phone NUMBER]
           [--oidc-client-id ID] [--oidc-issuer URI] [--oidc-additional-issuers URI,URI] [--quiet]
 Each option may also come from the environment: IRP_SERVER_HOST, IRP_SERVER_PORT, IRP_SERVER_USERS
 (ID:PASSWORD pairs separated by ';'), IRP_SERVER_CA_FILE, IRP_SERVER_AUTO_APPROVE (1/true),
-IRP_SERVER_CAPABILITIES, IRP_SERVER_ORGANIZATION, IRP_SERVER_OIDC_CLIENT_ID, IRP_SERVER_OIDC_ISSUER,
+IRP_SERVER_CAPABILITIES, IRP_SERVER_ORGANIZATION, IRP_SERVER_CONTACT_EMAIL, IRP_SERVER_CONTACT_PHONE, IRP_SERVER_OIDC_CLIENT_ID, IRP_SERVER_OIDC_ISSUER,
 IRP_SERVER_OIDC_ADDITIONAL_ISSUERS. Arguments win over the environment.";
 
         public static ServerSettings Load(string[] args, Func<string, string> env)
@@ -48,6 +51,8 @@ IRP_SERVER_OIDC_ADDITIONAL_ISSUERS. Arguments win over the environment.";
                 s.AutoApprove = true;
             s.Apply("capabilities", env("IRP_SERVER_CAPABILITIES"));
             s.Apply("organization", env("IRP_SERVER_ORGANIZATION"));
+            s.Apply("contact-email", env("IRP_SERVER_CONTACT_EMAIL"));
+            s.Apply("contact-phone", env("IRP_SERVER_CONTACT_PHONE"));
             s.Apply("oidc-client-id", env("IRP_SERVER_OIDC_CLIENT_ID"));
             s.Apply("oidc-issuer", env("IRP_SERVER_OIDC_ISSUER"));
             s.Apply("oidc-additional-issuers", env("IRP_SERVER_OIDC_ADDITIONAL_ISSUERS"));
@@ -77,6 +82,8 @@ IRP_SERVER_OIDC_ADDITIONAL_ISSUERS. Arguments win over the environment.";
                 case "ca-file": CaFile = value; break;
                 case "capabilities": Capabilities = Split(value); break;
                 case "organization": Organization = value; break;
+                case "contact-email": ContactEmail = value; break;
+                case "contact-phone": ContactPhone = value; break;
                 case "oidc-client-id": OidcClientId = value; break;
                 case "oidc-issuer": OidcIssuer = value; break;
                 case "oidc-additional-issuers": OidcAdditionalIssuers = Split(value); break;

@@ -270,7 +270,9 @@ namespace IrpServer
             CheckHierarchy(req.Get("Hierarchy_Name"));
             var reply = new Reply()
                 .Add("Hierarchy_Name", _server.Pki.HierarchyName)
-                .Add(req.V12 ? "ContactName" : "Contact_Name", _server.Settings.Organization + " PKI administrator");
+                .Add(req.V12 ? "ContactName" : "Contact_Name", _server.Settings.Organization + " PKI administrator")
+                .Add(req.V12 ? "ContactEmail" : "Contact_Email", _server.Settings.ContactEmail)
+                .Add(req.V12 ? "ContactPhone" : "Contact_Phone", _server.Settings.ContactPhone);
             if (req.V12)
             {
                 // 1.2 has no profile messages: the profiles travel as "type:years:keystore" entries of the hierarchy.
