@@ -23,7 +23,7 @@ namespace SBArcGZip
 
 		protected virtual void UpdateCRC32(byte[] Buffer, int Index, int Size)
 		{
-			FCRC32 = SBCRC.__Global.CRC32(Buffer, Index, Size, FCRC32);
+			FCRC32 = ~SBCRC.__Global.CRC32(Buffer, Index, Size, ~FCRC32); // raw table update: SBCRC.CRC32 inverts in and out
 		}
 
 		protected virtual void FinalizeCRC32()
@@ -113,7 +113,7 @@ namespace SBArcGZip
 
 		protected virtual void UpdateCRC32(byte[] Buffer, int Index, int Size)
 		{
-			FCRC32 = SBCRC.__Global.CRC32(Buffer, Index, Size, FCRC32);
+			FCRC32 = ~SBCRC.__Global.CRC32(Buffer, Index, Size, ~FCRC32); // raw table update: SBCRC.CRC32 inverts in and out
 		}
 
 		protected virtual void FinalizeCRC32()

@@ -233,7 +233,7 @@ namespace SBArcZip
 			SBUtils.__Global.SetLength(ref Block, RandomBlockSize);
 
 			SBRandom.__Global.SBRndGenerate(Block, 0, RandomBlockSize - 4);
-			uint CRC = SBCRC.__Global.CRC32(Block, 0, RandomBlockSize - 4, 0xFFFFFFFF) ^ 0xFFFFFFFF;
+			uint CRC = SBCRC.__Global.CRC32(Block, 0, RandomBlockSize - 4); // standard CRC-32 (SBCRC.CRC32 inverts in and out)
 
 			SBZipUtils.__Global.UINT32ToBuffer(ref Block, RandomBlockSize - 4, CRC);
 

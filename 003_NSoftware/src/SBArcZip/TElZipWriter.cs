@@ -79,7 +79,7 @@ public class TElZipWriter : TElZipReader
         {
             Reserved_TmpCount = Stream.Read(Reserved_Buffer, 0, 65536);
             rest -= (ulong)Reserved_TmpCount;
-            result = SBCRC.__Global.CRC32(Reserved_Buffer, 0, Reserved_TmpCount, result);
+            result = ~SBCRC.__Global.CRC32(Reserved_Buffer, 0, Reserved_TmpCount, ~result); // raw table update: SBCRC.CRC32 inverts in and out
         }
         SBUtils.__Global.ReleaseArray(ref Reserved_Buffer);
         result ^= 0xFFFFFFFF;

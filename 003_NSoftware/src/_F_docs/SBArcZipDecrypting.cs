@@ -239,7 +239,7 @@ namespace SBArcZip
 				Used = Take;
 				if (FCheckData.Length == FCheckSize && FCheckSize >= 4)
 				{
-					uint Crc = SBCRC.__Global.CRC32(FCheckData, 0, FCheckSize - 4, 0xFFFFFFFF) ^ 0xFFFFFFFF;
+					uint Crc = SBCRC.__Global.CRC32(FCheckData, 0, FCheckSize - 4); // standard CRC-32 (SBCRC.CRC32 inverts in and out)
 					if (Crc != U32(FCheckData, FCheckSize - 4))
 						throw new EElZipInvalidPasswordError(124931, "Invalid password");
 				}
