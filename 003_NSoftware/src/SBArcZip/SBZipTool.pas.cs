@@ -335,11 +335,11 @@ namespace SBArcZip
 		 			{
 		 				if (((SBHashFunction.TElHashFunction)(FHashFunctions[j])).Algorithm == Algorithm)
 		 				{
-		 					Algorithm = SBConstants.SB_ALGORITHM_UNKNOWN;
+		 					Algorithm = SBConstants.__Global.SB_ALGORITHM_UNKNOWN;
 		 					break;
 		 				}
 		 			}
-		 			if (Algorithm != SBConstants.SB_ALGORITHM_UNKNOWN)
+		 			if (Algorithm != SBConstants.__Global.SB_ALGORITHM_UNKNOWN)
 		 			{
 		 				HashFunction = new SBHashFunction.TElHashFunction(Algorithm, (SBCryptoProv.TElCPParameters)(null), FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)(null));
 		 				FHashFunctions.Add(HashFunction);
@@ -349,7 +349,7 @@ namespace SBArcZip
 		 	else
 		 	{
 		 		Algorithm = SBZipUtils.__Global.ZipHashAlgorithmToSBB((int)(FHashAlgorithm));
-		 		if (Algorithm != SBConstants.SB_ALGORITHM_UNKNOWN)
+		 		if (Algorithm != SBConstants.__Global.SB_ALGORITHM_UNKNOWN)
 		 		{
 		 			HashFunction = new SBHashFunction.TElHashFunction(Algorithm, (SBCryptoProv.TElCPParameters)(null), FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)(null));
 		 			FHashFunctions.Add(HashFunction);

@@ -26,6 +26,25 @@ namespace SBZipUtils
 
 	public class __Global
 	{
+		/// <summary>
+		/// CRC-32 table (reflected polynomial 0xEDB88320) for the classic ZIP key update, which
+		/// steps the keys one byte at a time through the raw table.
+		/// </summary>
+		private static readonly uint[] CRC32Table = BuildCRC32Table();
+
+		private static uint[] BuildCRC32Table()
+		{
+			uint[] t = new uint[256];
+			for (uint i = 0; i < 256; i++)
+			{
+				uint c = i;
+				for (int k = 0; k < 8; k++)
+					c = ((c & 1) != 0) ? (0xEDB88320u ^ (c >> 1)) : (c >> 1);
+				t[i] = c;
+			}
+			return t;
+		}
+
 		#region Constants and Structures
 
 		// ZIP LFH signature
@@ -403,7 +422,7 @@ namespace SBZipUtils
 			for (I = Index; I <= stop; I++)
 			{
 				// Update key values
-				Context.K0 = SBCRC.__Global.CRC32Table[(int)(Context.K0 ^ Buffer[I]) & 0xFF] ^ Context.K0 >> 8;
+				Context.K0 = CRC32Table[(int)(Context.K0 ^ Buffer[I]) & 0xFF] ^ Context.K0 >> 8;
 
 				// Only the low byte of K0 is added. K1 is a uint, so the multiply-add below wraps
 				// modulo 2^32 as the scheme requires.
@@ -413,7 +432,7 @@ namespace SBZipUtils
 
 				// Only the top byte of the fresh K1 feeds K2, so K1 must be updated before K2 in
 				// every round.
-				Context.K2 = SBCRC.__Global.CRC32Table[(int)(Context.K2 ^ (Context.K1 >> 24)) & 0xFF] ^ Context.K2 >> 8;
+				Context.K2 = CRC32Table[(int)(Context.K2 ^ (Context.K1 >> 24)) & 0xFF] ^ Context.K2 >> 8;
 			}
 		}
 
@@ -440,13 +459,13 @@ namespace SBZipUtils
 				OutBuffer[OutIndex + I] = (byte)(Buffer[Index + I] ^ Tmp);
 
 				// Update keys
-				Context.K0 = SBCRC.__Global.CRC32Table[(int)(Context.K0 ^ Buffer[Index + I]) & 0xFF] ^ Context.K0 >> 8;
+				Context.K0 = CRC32Table[(int)(Context.K0 ^ Buffer[Index + I]) & 0xFF] ^ Context.K0 >> 8;
 
 				Context.K1 = Context.K1 + (uint)(Context.K0 & 0xFF);
 
 				Context.K1 = Context.K1 * 0x08088405 + 1;
 
-				Context.K2 = SBCRC.__Global.CRC32Table[(int)(Context.K2 ^ (Context.K1 >> 24)) & 0xFF] ^ Context.K2 >> 8;
+				Context.K2 = CRC32Table[(int)(Context.K2 ^ (Context.K1 >> 24)) & 0xFF] ^ Context.K2 >> 8;
 			}
 		}
 
@@ -474,13 +493,13 @@ namespace SBZipUtils
 				OutBuffer[OutIndex + I] = (byte)(Buffer[Index + I] ^ Tmp);
 
 				// Update keys
-				Context.K0 = SBCRC.__Global.CRC32Table[(int)(Context.K0 ^ OutBuffer[OutIndex + I]) & 0xFF] ^ Context.K0 >> 8;
+				Context.K0 = CRC32Table[(int)(Context.K0 ^ OutBuffer[OutIndex + I]) & 0xFF] ^ Context.K0 >> 8;
 
 				Context.K1 = Context.K1 + (uint)(Context.K0 & 0xFF);
 
 				Context.K1 = Context.K1 * 0x08088405 + 1;
 
-				Context.K2 = SBCRC.__Global.CRC32Table[(int)(Context.K2 ^ (Context.K1 >> 24)) & 0xFF] ^ Context.K2 >> 8;
+				Context.K2 = CRC32Table[(int)(Context.K2 ^ (Context.K1 >> 24)) & 0xFF] ^ Context.K2 >> 8;
 			}
 		}
 
