@@ -18,6 +18,44 @@ namespace SBSAMLServiceProvider
 {
     public partial class TElSAMLServiceProvider
     {
+        /// <summary>
+        /// Offers each entity descriptor of a multi-entity metadata file (nested groups
+        /// included, in document order) to OnChooseMetadataIDPDescriptor; the descriptor for which
+        /// the handler sets Stop is chosen. Descr stays null when the handler stops at none.
+        /// </summary>
+        protected internal void DoOnChooseMetadataIDPDescriptor(TElSAMLEntitiesDescriptorElement Entities, out TElSAMLEntityDescriptorElement Descr)
+        {
+            Descr = null;
+            if (Entities == null || FOnChooseMetadataIDPDescriptor == null)
+                return;
+            bool Stop = false;
+            Descr = ChooseMetadataDescriptor(Entities, ref Stop);
+        }
+
+        private TElSAMLEntityDescriptorElement ChooseMetadataDescriptor(TElSAMLEntitiesDescriptorElement Entities, ref bool Stop)
+        {
+            if (Entities.Entities == null)
+                return null;
+            for (int i = 0; i < Entities.Entities.Count; i++)
+            {
+                object item = Entities.Entities[i];
+                if (item is TElSAMLEntityDescriptorElement)
+                {
+                    TElSAMLEntityDescriptorElement d = (TElSAMLEntityDescriptorElement)item;
+                    FOnChooseMetadataIDPDescriptor(this, d, ref Stop);
+                    if (Stop)
+                        return d;
+                }
+                else if (item is TElSAMLEntitiesDescriptorElement)
+                {
+                    TElSAMLEntityDescriptorElement d = ChooseMetadataDescriptor((TElSAMLEntitiesDescriptorElement)item, ref Stop);
+                    if (Stop)
+                        return d;
+                }
+            }
+            return null;
+        }
+
         // connects SP standalone to an external IdP using the specified metadata
         protected internal void ConfigureFromMetadata()
         {

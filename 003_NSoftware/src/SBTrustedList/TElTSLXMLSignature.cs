@@ -850,7 +850,7 @@ public class TElTSLXMLSignature : SBBaseClasses.TSBDisposableBase {
       SBX509.TElX509Certificate FCert;
       // The certificate is read from the async state and freed afterwards, so it must not be kept
       // by the caller.
-      FCert = __Global.ExtractCertificateFromAsyncState(State);
+      FCert = SBXMLUtils.__Global.ExtractSigningCertificateFromAsyncState(State);
       try {
           CompleteAsyncSign(State, FCert, true);
       } finally {

@@ -353,7 +353,7 @@ public class TElSAMLRedirectBinding : TElSAMLBinding
     {
       sigalg.KeyMaterial = FKeyMaterial;
       signature = SBStrUtils.__Global.StrToUTF8(Input);
-      Result = sigalg.VerifyDetached(signature, 0, (signature != null) ? signature.Length : 0, Sign, 0, (Sign != null) ? Sign.Length : 0) == TSBPublicKeyVerificationResult.vrOK;
+      Result = sigalg.VerifyDetached(signature, 0, (signature != null) ? signature.Length : 0, Sign, 0, (Sign != null) ? Sign.Length : 0) == TSBPublicKeyVerificationResult.pkvrSuccess;
       SBUtils.__Global.ReleaseArray(ref signature);
     }
     finally
