@@ -75,7 +75,7 @@ namespace SBOfficeSecurity
 				SBRndGenerate(ref FSalt, FSalt == null ? 0 : FSalt.Length);
 				SBRndGenerate(ref tmpVerifier, tmpVerifier == null ? 0 : tmpVerifier.Length);
 
-				TElHashFunction hashFunc = new TElHashFunction(cSHA1AlgorithmID, null, FCryptoProviderManager, null);
+				TElHashFunction hashFunc = new TElHashFunction(cSHA1AlgorithmID, (SBCryptoProv.TElCPParameters)null, FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
 				try
 				{
 					hashFunc.Update(tmpVerifier, 0, tmpVerifier == null ? 0 : tmpVerifier.Length);
@@ -87,8 +87,8 @@ namespace SBOfficeSecurity
 					FreeAndNil(ref tmpObj);
 				}
 				
-				TElSymmetricKeyMaterial keyMaterial = new TElSymmetricKeyMaterial(FCryptoProviderManager);
-				TElRC4SymmetricCrypto crypto = new TElRC4SymmetricCrypto(cRC4AlgorithmID, TSBSymmetricCryptoMode.cmDefault, FCryptoProviderManager);
+				TElSymmetricKeyMaterial keyMaterial = new TElSymmetricKeyMaterial(FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
+				TElRC4SymmetricCrypto crypto = new TElRC4SymmetricCrypto(cRC4AlgorithmID, TSBSymmetricCryptoMode.cmDefault, FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
 				try
 				{
 					// The verifier is always encrypted under the block-0 key. IsPasswordValid
@@ -143,7 +143,7 @@ namespace SBOfficeSecurity
                 return result;
             }
 			if (FHashFunc == null)
-				FHashFunc = new TElHashFunction(cSHA1AlgorithmID, null, FCryptoProviderManager, null);
+				FHashFunc = new TElHashFunction(cSHA1AlgorithmID, (SBCryptoProv.TElCPParameters)null, FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
 			else
 				FHashFunc.Reset();
 
@@ -492,8 +492,8 @@ namespace SBOfficeSecurity
 			// changes per block.
 			if (FCrypto == null)
 			{
-				FKeyMaterial = new TElSymmetricKeyMaterial(FCryptoProviderManager);
-				FCrypto = new TElRC4SymmetricCrypto(cRC4AlgorithmID, TSBSymmetricCryptoMode.cmDefault, FCryptoProviderManager);
+				FKeyMaterial = new TElSymmetricKeyMaterial(FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
+				FCrypto = new TElRC4SymmetricCrypto(cRC4AlgorithmID, TSBSymmetricCryptoMode.cmDefault, FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
 				FCrypto.KeyMaterial = FKeyMaterial;
 				FCrypto.Padding = TSBSymmetricCipherPadding.cpNone;
 			}
@@ -555,8 +555,8 @@ namespace SBOfficeSecurity
 				throw new EElOfficeSecurityError(cSB_ERR_INSUFFICIENT_DATA, "Insufficient data");
 			if (FCrypto == null)
 			{
-				FKeyMaterial = new TElSymmetricKeyMaterial(FCryptoProviderManager);
-				FCrypto = new TElRC4SymmetricCrypto(cRC4AlgorithmID, TSBSymmetricCryptoMode.cmDefault, FCryptoProviderManager);
+				FKeyMaterial = new TElSymmetricKeyMaterial(FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
+				FCrypto = new TElRC4SymmetricCrypto(cRC4AlgorithmID, TSBSymmetricCryptoMode.cmDefault, FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
 				FCrypto.KeyMaterial = FKeyMaterial;
 				FCrypto.Padding = TSBSymmetricCipherPadding.cpNone;
 			}
@@ -684,8 +684,8 @@ namespace SBOfficeSecurity
 					return result;
 				}
 				
-				keyMaterial = new TElSymmetricKeyMaterial(FCryptoProviderManager);
-				crypto = new TElRC4SymmetricCrypto(cRC4AlgorithmID, TSBSymmetricCryptoMode.cmDefault, FCryptoProviderManager);
+				keyMaterial = new TElSymmetricKeyMaterial(FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
+				crypto = new TElRC4SymmetricCrypto(cRC4AlgorithmID, TSBSymmetricCryptoMode.cmDefault, FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
 				try
 				{
 					keyMaterial.Key = GenerateEncryptionKey(0);
@@ -710,7 +710,7 @@ namespace SBOfficeSecurity
 					FreeAndNil(ref tmpObj);
 				}
 
-				hashFunc = new TElHashFunction(cSHA1AlgorithmID, null, FCryptoProviderManager, null);
+				hashFunc = new TElHashFunction(cSHA1AlgorithmID, (SBCryptoProv.TElCPParameters)null, FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
 				try
 				{
 					hashFunc.Update(tmpHash, 0, tmpHash == null ? 0 : tmpHash.Length);

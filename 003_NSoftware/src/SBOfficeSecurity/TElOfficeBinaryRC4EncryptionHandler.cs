@@ -35,7 +35,7 @@ public class TElOfficeBinaryRC4EncryptionHandler : SBOffice.TElOfficeBinaryCusto
 			tmp = new byte[16];
 			SBRandom.__Global.SBRndGenerate(ref FSalt, FSalt.Length);
 			SBRandom.__Global.SBRndGenerate(ref tmp, tmp.Length);
-			SBHashFunction.TElHashFunction hashFunction = new SBHashFunction.TElHashFunction(HashAlgorithmId, null, this.FCryptoProviderManager);
+			SBHashFunction.TElHashFunction hashFunction = new SBHashFunction.TElHashFunction(HashAlgorithmId, (SBCryptoProv.TElCPParameters)null, this.FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
 			try {
 				hashFunction.Update(tmp, 0, tmp.Length);
 				calculatedVerifierHash = hashFunction.Finish();
@@ -43,8 +43,8 @@ public class TElOfficeBinaryRC4EncryptionHandler : SBOffice.TElOfficeBinaryCusto
 				object obj = hashFunction;
 				SBUtils.__Global.FreeAndNil(ref obj);
 			}
-			SBSymmetricCrypto.TElSymmetricKeyMaterial cryptoKeyMaterial = new SBSymmetricCrypto.TElSymmetricKeyMaterial(this.FCryptoProviderManager);
-			SBSymmetricCrypto.TElRC4SymmetricCrypto crypto = new SBSymmetricCrypto.TElRC4SymmetricCrypto(RC4AlgorithmId, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault, this.FCryptoProviderManager);
+			SBSymmetricCrypto.TElSymmetricKeyMaterial cryptoKeyMaterial = new SBSymmetricCrypto.TElSymmetricKeyMaterial(this.FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
+			SBSymmetricCrypto.TElRC4SymmetricCrypto crypto = new SBSymmetricCrypto.TElRC4SymmetricCrypto(RC4AlgorithmId, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault, this.FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
 			try {
 				cryptoKeyMaterial.Key = this.GenerateEncryptionKey(0);
 				crypto.KeyMaterial = cryptoKeyMaterial;
@@ -82,7 +82,7 @@ public class TElOfficeBinaryRC4EncryptionHandler : SBOffice.TElOfficeBinaryCusto
 			return result;
 		}
 		if (FHashFunc == null)
-			FHashFunc = new SBHashFunction.TElHashFunction(HashAlgorithmId, null, this.FCryptoProviderManager);
+			FHashFunc = new SBHashFunction.TElHashFunction(HashAlgorithmId, (SBCryptoProv.TElCPParameters)null, this.FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
 		else
 			FHashFunc.Reset();
 		byte[] pwd = null;
@@ -207,8 +207,8 @@ public class TElOfficeBinaryRC4EncryptionHandler : SBOffice.TElOfficeBinaryCusto
 				result = FPasswordValid;
 				return result;
 			}
-			SBSymmetricCrypto.TElSymmetricKeyMaterial cryptoKeyMaterial = new SBSymmetricCrypto.TElSymmetricKeyMaterial(this.FCryptoProviderManager);
-			SBSymmetricCrypto.TElRC4SymmetricCrypto crypto = new SBSymmetricCrypto.TElRC4SymmetricCrypto(RC4AlgorithmId, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault, this.FCryptoProviderManager);
+			SBSymmetricCrypto.TElSymmetricKeyMaterial cryptoKeyMaterial = new SBSymmetricCrypto.TElSymmetricKeyMaterial(this.FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
+			SBSymmetricCrypto.TElRC4SymmetricCrypto crypto = new SBSymmetricCrypto.TElRC4SymmetricCrypto(RC4AlgorithmId, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault, this.FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
 			try {
 				cryptoKeyMaterial.Key = this.GenerateEncryptionKey(0);
 				crypto.KeyMaterial = cryptoKeyMaterial;
@@ -226,7 +226,7 @@ public class TElOfficeBinaryRC4EncryptionHandler : SBOffice.TElOfficeBinaryCusto
 				obj = cryptoKeyMaterial;
 				SBUtils.__Global.FreeAndNil(ref obj);
 			}
-			SBHashFunction.TElHashFunction hashFunction = new SBHashFunction.TElHashFunction(HashAlgorithmId, null, this.FCryptoProviderManager);
+			SBHashFunction.TElHashFunction hashFunction = new SBHashFunction.TElHashFunction(HashAlgorithmId, (SBCryptoProv.TElCPParameters)null, this.FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
 			try {
 				hashFunction.Update(decryptedVerifierHash, 0, decryptedVerifierHash == null ? 0 : decryptedVerifierHash.Length);
 				digest = hashFunction.Finish();
@@ -361,8 +361,8 @@ public class TElOfficeBinaryRC4EncryptionHandler : SBOffice.TElOfficeBinaryCusto
 		if (!IgnoreData && Source.Length - Source.Position < Count)
 			throw new SBOfficeCommon.EElOfficeSecurityError(733460, "Insufficient data");
 		if (FCrypto == null) {
-			FKeyMaterial = new SBSymmetricCrypto.TElSymmetricKeyMaterial(this.FCryptoProviderManager);
-			FCrypto = new SBSymmetricCrypto.TElRC4SymmetricCrypto(RC4AlgorithmId, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault, this.FCryptoProviderManager);
+			FKeyMaterial = new SBSymmetricCrypto.TElSymmetricKeyMaterial(this.FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
+			FCrypto = new SBSymmetricCrypto.TElRC4SymmetricCrypto(RC4AlgorithmId, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault, this.FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
 			FCrypto.KeyMaterial = FKeyMaterial;
 			FCrypto.Padding = SBSymmetricCrypto.TSBSymmetricCipherPadding.cpNone;
 		}
@@ -413,8 +413,8 @@ public class TElOfficeBinaryRC4EncryptionHandler : SBOffice.TElOfficeBinaryCusto
 		if (!IgnoreData && Source.Length - Source.Position < Count)
 			throw new SBOfficeCommon.EElOfficeSecurityError(733460, "Insufficient data");
 		if (FCrypto == null) {
-			FKeyMaterial = new SBSymmetricCrypto.TElSymmetricKeyMaterial(this.FCryptoProviderManager);
-			FCrypto = new SBSymmetricCrypto.TElRC4SymmetricCrypto(RC4AlgorithmId, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault, this.FCryptoProviderManager);
+			FKeyMaterial = new SBSymmetricCrypto.TElSymmetricKeyMaterial(this.FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
+			FCrypto = new SBSymmetricCrypto.TElRC4SymmetricCrypto(RC4AlgorithmId, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault, this.FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
 			FCrypto.KeyMaterial = FKeyMaterial;
 			FCrypto.Padding = SBSymmetricCrypto.TSBSymmetricCipherPadding.cpNone;
 		}
@@ -455,15 +455,15 @@ public class TElOfficeBinaryRC4EncryptionHandler : SBOffice.TElOfficeBinaryCusto
 		if (FHashFunc != null) {
 			object obj = FHashFunc;
 			SBUtils.__Global.FreeAndNil(ref obj);
-			FHashFunc = new SBHashFunction.TElHashFunction(HashAlgorithmId, null, this.FCryptoProviderManager);
+			FHashFunc = new SBHashFunction.TElHashFunction(HashAlgorithmId, (SBCryptoProv.TElCPParameters)null, this.FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
 		}
 		if (FCrypto != null) {
 			object obj = FCrypto;
 			SBUtils.__Global.FreeAndNil(ref obj);
 			obj = FKeyMaterial;
 			SBUtils.__Global.FreeAndNil(ref obj);
-			FKeyMaterial = new SBSymmetricCrypto.TElSymmetricKeyMaterial(this.FCryptoProviderManager);
-			FCrypto = new SBSymmetricCrypto.TElRC4SymmetricCrypto(RC4AlgorithmId, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault, this.FCryptoProviderManager);
+			FKeyMaterial = new SBSymmetricCrypto.TElSymmetricKeyMaterial(this.FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
+			FCrypto = new SBSymmetricCrypto.TElRC4SymmetricCrypto(RC4AlgorithmId, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault, this.FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
 			FCrypto.KeyMaterial = FKeyMaterial;
 			FCrypto.Padding = SBSymmetricCrypto.TSBSymmetricCipherPadding.cpNone;
 		}
