@@ -37,5 +37,22 @@ namespace NSoftware.Tests
             Assert.Equal("<a:x xmlns:a=\"http://a\" xmlns:u=\"http://unused\" a:k=\"v\">t</a:x>", x.GetOuterXMLCanonical(SBXMLDefs.__Global.xcmCanon));
             Assert.Equal("<a:x xmlns:a=\"http://a\" a:k=\"v\">t</a:x>", x.GetOuterXMLCanonical(SBXMLDefs.__Global.xcmExclCanon));
         }
+
+        [Fact(Skip = "Waits on chunk A charsets: SBChSConv.CreateCharset modifies CharsetsList while enumerating it, TPlUTF8.ConvertBufferToUCS not implemented (sba-requests.md, sbf 12:17)")]
+        public void BuiltDocumentCanonicalisesWithoutParsing()
+        {
+            var doc = new SBXMLCore.TElXMLDOMDocument();
+            var root = doc.CreateElementNS("urn:r", "r:root");
+            doc.AppendChild(root);
+            root.SetAttribute("z", "1 < 2 & \"q\"");
+            root.SetAttribute("a", "x");
+            var child = doc.CreateElementNS("urn:r", "r:item");
+            root.AppendChild(child);
+            child.AppendChild(doc.CreateTextNode("a<b>&c\r"));
+            root.AppendChild(doc.CreateComment(" c "));
+            string c14n = root.GetOuterXMLCanonical(SBXMLDefs.__Global.xcmCanon);
+            Assert.Equal("<r:root xmlns:r=\"urn:r\" a=\"x\" z=\"1 &lt; 2 &amp; &quot;q&quot;\"><r:item>a&lt;b&gt;&amp;c&#xD;</r:item></r:root>", c14n);
+            Assert.EndsWith("<!-- c --></r:root>", root.GetOuterXMLCanonical(SBXMLDefs.__Global.xcmCanonComment));
+        }
     }
 }
