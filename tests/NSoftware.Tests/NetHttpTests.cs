@@ -126,3 +126,28 @@ namespace NSoftware.Tests
 		}
 	}
 }
+
+namespace NSoftware.Tests
+{
+	public class NetCookieTests
+	{
+		[Fact]
+		public void CookiesGoBackOnlyToMatchingPathsAndSecureOnlyOverHttps()
+		{
+			SBCookieMgr.TElCookieManager jar = new SBCookieMgr.TElCookieManager();
+			SBStringList.TElStringList set = new SBStringList.TElStringList();
+			set.Add("sid=abc123; Path=/app");
+			set.Add("theme=dark; Path=/; Secure");
+			jar.SetCookiesForURL("http://shop.example.org/app/login", set, DateTime.UtcNow, SBCookieMgr.__Global.cfUndefined);
+			int fmt;
+			string plain = jar.GetCookiesForURL("http://shop.example.org/app/cart", false, out fmt);
+			Assert.StartsWith("sid=abc123", plain);
+			Assert.DoesNotContain("theme", plain);
+			string both = jar.GetCookiesForURL("https://shop.example.org/app/cart", false, out fmt);
+			Assert.Contains("sid=abc123", both);
+			Assert.Contains("theme=dark", both);
+			Assert.Equal("", jar.GetCookiesForURL("http://shop.example.org/other", false, out fmt));
+			Assert.Equal("", jar.GetCookiesForURL("http://example.com/app/cart", false, out fmt));
+		}
+	}
+}
