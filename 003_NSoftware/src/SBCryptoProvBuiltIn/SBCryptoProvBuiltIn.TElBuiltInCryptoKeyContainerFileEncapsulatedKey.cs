@@ -50,6 +50,10 @@ using SBSHA;
 
 
 using BareInteger = System.Numerics.BigInteger;
+using static SBASN1Tree.__Global;
+using static SBUtils.__Global;
+using static SBConstants.__Global;
+using static SBPKCS7Utils.__Global;
 
 
 

@@ -1,4 +1,5 @@
 using System;
+using SBUtils;
 
 namespace SBCryptoProvBuiltInPKI
 {

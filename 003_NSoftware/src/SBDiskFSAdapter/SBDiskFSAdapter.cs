@@ -18,7 +18,7 @@ using TElPointer = System.Int32;
 
 namespace SBDiskFSAdapter
 {
-    public class __Global 
+    public partial class __Global 
     {
 
 		#region Native methods

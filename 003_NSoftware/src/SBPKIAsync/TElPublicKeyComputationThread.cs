@@ -297,7 +297,7 @@ namespace SBPKIAsync
 				SetLength(ref PKeyBlob, DERKeyBlobLength);
 				if (!SBRSA.__Global.Generate(FBits, ref PRSAM, ref RSAMLength, ref PRSAPubExp,
 					ref OutPrimeLength2, ref PRSAPrivExp, ref OutPrimeLength, ref PKeyBlob,
-					ref DERKeyBlobLength, ProgressHandler, this))
+					ref DERKeyBlobLength, (long Total, long Current, object Data, ref bool Cancel) => { Cancel = !ProgressHandler(Data); }, this))
 				{
 					throw new EElPublicKeyAsyncCalculatorError("RSA generation failed");
 				}

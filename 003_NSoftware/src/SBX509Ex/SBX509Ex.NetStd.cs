@@ -184,27 +184,27 @@ namespace SBCustomFSAdapter
     
     public class __Global
     {
-        public const TSBFileShareMode ssmExclusive = SBSharedResource.TSBFileShareMode.ssmExclusive; 
+        public const TSBFileShareMode ssmExclusive = TSBFileShareMode.ssmExclusive; 
 
-        public const TSBFileShareMode ssmDenyRead = SBSharedResource.TSBFileShareMode.ssmDenyRead;
+        public const TSBFileShareMode ssmDenyRead = TSBFileShareMode.ssmDenyRead;
         
-        public const TSBFileShareMode ssmDenyWrite = SBSharedResource.TSBFileShareMode.ssmDenyWrite;
+        public const TSBFileShareMode ssmDenyWrite = TSBFileShareMode.ssmDenyWrite;
         
-        public const TSBFileShareMode ssmNone = SBSharedResource.TSBFileShareMode.ssmNone;
+        public const TSBFileShareMode ssmNone = TSBFileShareMode.ssmNone;
 
-        public const TSBFileType sftUnknown = SBSharedResource.TSBFileType.sftUnknown;
+        public const TSBFileType sftUnknown = TSBFileType.sftUnknown;
 
-        public const TSBFileType sftFile = SBSharedResource.TSBFileType.sftFile;
+        public const TSBFileType sftFile = TSBFileType.sftFile;
         
-        public const TSBFileType sftDirectory = SBSharedResource.TSBFileType.sftDirectory;
+        public const TSBFileType sftDirectory = TSBFileType.sftDirectory;
         
-        public const TSBFileType sftSymLink = SBSharedResource.TSBFileType.sftSymLink;
+        public const TSBFileType sftSymLink = TSBFileType.sftSymLink;
         
-        public const TSBFileSeekOrigin sfsoBegin = SBSharedResource.TSBFileSeekOrigin.sfsoBegin;
+        public const TSBFileSeekOrigin sfsoBegin = TSBFileSeekOrigin.sfsoBegin;
         
-        public const TSBFileSeekOrigin sfsoCurrent = SBSharedResource.TSBFileSeekOrigin.sfsoCurrent;
+        public const TSBFileSeekOrigin sfsoCurrent = TSBFileSeekOrigin.sfsoCurrent;
         
-        public const TSBFileSeekOrigin sfsoEnd = SBSharedResource.TSBFileSeekOrigin.sfsoEnd;
+        public const TSBFileSeekOrigin sfsoEnd = TSBFileSeekOrigin.sfsoEnd;
  
         #region constants
 	/// <summary>

@@ -150,6 +150,7 @@ namespace SBConstants
 		public const int SB_CERT_ALGORITHM_ID_RSA_ENCRYPTION = 0;
 		public const int SB_CERT_ALGORITHM_ID_RSAENCRYPTION = 0;
 		public const int SB_CERT_ALGORITHM_ID_DSA = 4;
+		public const int SB_CERT_ALGORITHM_ID_DSA_SHA1 = 5;
 		public const int SB_CERT_ALGORITHM_ID_RSAOAEP = 12;
 		public const int SB_CERT_ALGORITHM_ID_GOST2001 = 24;
 		public const int SB_CERT_ALGORITHM_ID_ECDSA = 25;
