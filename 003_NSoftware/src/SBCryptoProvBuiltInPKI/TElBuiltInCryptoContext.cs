@@ -61,6 +61,19 @@ namespace SBCryptoProvBuiltInPKI
 			}
 		}
 
+		// The RSA and DSA built-in classes take certificate algorithm ids (SB_CERT_ALGORITHM_ID_*) where
+		// the public-key classes hand the provider SB_ALGORITHM_PK_* numbers; -1 where there is no such id.
+		static int CertAlgorithmId(int Algorithm)
+		{
+			switch (Algorithm)
+			{
+				case SBConstants.__Global.SB_ALGORITHM_PK_RSA: return SBConstants.__Global.SB_CERT_ALGORITHM_ID_RSA_ENCRYPTION;
+				case SBConstants.__Global.SB_ALGORITHM_PK_RSAOAEP: return SBConstants.__Global.SB_CERT_ALGORITHM_ID_RSAOAEP;
+				case SBConstants.__Global.SB_ALGORITHM_PK_DSA: return SBConstants.__Global.SB_CERT_ALGORITHM_ID_DSA;
+				default: return -1;
+			}
+		}
+
 		TSBHardwareCryptoUsePolicy HardwarePolicy()
 		{
 			if (FProvider != null && FProvider.Options is TElBuiltInCryptoProviderOptions)
@@ -98,10 +111,16 @@ namespace SBCryptoProvBuiltInPKI
 			else if (SBConstants.__Global.IsPublicKeyAlgorithm(Algorithm))
 			{
 				FContextType = TSBBuiltInCryptoContextType.ccxAsymmetric;
+				int certAlg = CertAlgorithmId(Algorithm);
 				foreach (TElBuiltInPublicKeyCrypto.MetaClass cls in PKIClasses)
 					if (cls.IsAlgorithmSupported(Algorithm))
 					{
 						FPKICrypto = (TElBuiltInPublicKeyCrypto)cls.@new(Algorithm);
+						break;
+					}
+					else if (certAlg >= 0 && cls.IsAlgorithmSupported(certAlg))
+					{
+						FPKICrypto = (TElBuiltInPublicKeyCrypto)cls.@new(certAlg);
 						break;
 					}
 				if (FPKICrypto == null)

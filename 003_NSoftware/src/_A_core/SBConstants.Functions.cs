@@ -54,6 +54,7 @@ namespace SBConstants
 
 		public static byte[] GetOIDByPKAlgorithm(int Algorithm)
 		{
+			Algorithm = NormalizeAlgorithmConstant(Algorithm);
 			return (Algorithm & 0xFF00) == 0x7400 ? GetOIDByAlgorithm(Algorithm) : new byte[0];
 		}
 
@@ -65,6 +66,7 @@ namespace SBConstants
 
 		public static byte[] GetOIDBySigAlgorithm(int Algorithm)
 		{
+			Algorithm = NormalizeAlgorithmConstant(Algorithm);
 			return (Algorithm & 0xFF00) == 0x7500 ? GetOIDByAlgorithm(Algorithm) : new byte[0];
 		}
 
@@ -142,6 +144,17 @@ namespace SBConstants
 			switch (Algorithm)
 			{
 				case SB_CERT_ALGORITHM_ID_RSA_ENCRYPTION: return SB_ALGORITHM_PK_RSA;
+				// The RSA classes' certificate algorithm ids (md2/md5/sha1 with RSA 1-3, sha224..512 with RSA 7-10, RSA-PSS 11).
+				case 1: return SB_ALGORITHM_PKA_RSA_MD2;
+				case 2: return SB_ALGORITHM_PKA_RSA_MD5;
+				case 3: return SB_ALGORITHM_PKA_RSA_SHA1;
+				case SB_CERT_ALGORITHM_ID_DSA_SHA1: return SB_ALGORITHM_PKA_DSA_SHA1;
+				case 6: return SB_ALGORITHM_PK_DH;
+				case 7: return SB_ALGORITHM_PKA_RSA_SHA224;
+				case 8: return SB_ALGORITHM_PKA_RSA_SHA256;
+				case 9: return SB_ALGORITHM_PKA_RSA_SHA384;
+				case 10: return SB_ALGORITHM_PKA_RSA_SHA512;
+				case 11: return SB_ALGORITHM_PK_RSAPSS;
 				case SB_CERT_ALGORITHM_ID_DSA: return SB_ALGORITHM_PK_DSA;
 				case SB_CERT_ALGORITHM_ID_RSAOAEP: return SB_ALGORITHM_PK_RSAOAEP;
 				case SB_CERT_ALGORITHM_ID_GOST2001: return SB_ALGORITHM_PK_GOST_R3410_2001;

@@ -1,0 +1,39 @@
+using System;
+using System.Text;
+using Xunit;
+
+// The same jobs through the library's provider classes (built-in crypto provider chosen by the default manager):
+// SHA-256 and HMAC-SHA256 against FIPS 180-4 / RFC 4231, RSA generation with SHA-256 PKCS#1 sign and verify.
+public class CryptoProviderTests
+{
+	[Fact]
+	public void HashFunctionGivesTheFips180AndRfc4231Digests()
+	{
+		byte[] sha = SBHashFunction.TElHashFunction.Hash(SBConstants.__Global.SB_ALGORITHM_DGST_SHA256, Encoding.ASCII.GetBytes("abc"));
+		Assert.Equal("ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad", Convert.ToHexString(sha).ToLowerInvariant());
+
+		SBHashFunction.TElHMACKeyMaterial key = new SBHashFunction.TElHMACKeyMaterial();
+		key.Key = Encoding.ASCII.GetBytes("Jefe");
+		byte[] mac = SBHashFunction.TElHashFunction.Hash(SBConstants.__Global.SB_ALGORITHM_MAC_HMACSHA256, key, Encoding.ASCII.GetBytes("what do ya want for nothing?"));
+		Assert.Equal("5bdcc146bf60754e6a042426089575c75a003f089d2739839dec58b964ec3843", Convert.ToHexString(mac).ToLowerInvariant());
+	}
+
+	[Fact]
+	public void RsaPublicKeyCryptoSignsAndVerifiesAndRejectsATamperedMessage()
+	{
+		SBPublicKeyCrypto.TElRSAKeyMaterial km = new SBPublicKeyCrypto.TElRSAKeyMaterial();
+		km.Generate(1024);
+		SBPublicKeyCrypto.TElRSAPublicKeyCrypto crypto = new SBPublicKeyCrypto.TElRSAPublicKeyCrypto((byte[])SBConstants.__Global.SB_OID_SHA256_RSAENCRYPTION);
+		crypto.KeyMaterial = km;
+		byte[] data = Encoding.ASCII.GetBytes("certificate request body");
+		byte[] sig = null;
+		int size = 0;
+		crypto.SignDetached(data, 0, data.Length, ref sig, 0, ref size);
+		sig = new byte[size];
+		crypto.SignDetached(data, 0, data.Length, ref sig, 0, ref size);
+		Assert.Equal(128, size);
+		Assert.Equal(SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrSuccess, crypto.VerifyDetached(data, 0, data.Length, sig, 0, size));
+		data[0] ^= 1;
+		Assert.Equal(SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrInvalidSignature, crypto.VerifyDetached(data, 0, data.Length, sig, 0, size));
+	}
+}
