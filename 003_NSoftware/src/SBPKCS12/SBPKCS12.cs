@@ -168,7 +168,7 @@ namespace SBPKCS12
 				{
 					return result;
 				}
-				if (!Tag.GetField(0).IsConstrained || (Tag.GetField(0).TagId != SBASN1.__Global.SB_ASN1_SEQUENCE))
+				if (!Tag.GetField(0).IsConstrained || (Tag.GetField(0).TagId != SBASN1Tree.__Global.SB_ASN1_SEQUENCE))
 				{
 					return result;
 				}
@@ -176,8 +176,8 @@ namespace SBPKCS12
 				{
 					return result;
 				}
-				if (((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0))).GetField(0).IsConstrained || (((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0))).GetField(0).TagId != SBASN1.__Global.SB_ASN1_OCTETSTRING) ||
-					((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0))).GetField(1).IsConstrained || (((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0))).GetField(1).TagId != SBASN1.__Global.SB_ASN1_INTEGER))
+				if (((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0))).GetField(0).IsConstrained || (((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0))).GetField(0).TagId != SBASN1Tree.__Global.SB_ASN1_OCTETSTRING) ||
+					((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0))).GetField(1).IsConstrained || (((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0))).GetField(1).TagId != SBASN1Tree.__Global.SB_ASN1_INTEGER))
 				{
 					return result;
 				}
@@ -203,12 +203,12 @@ namespace SBPKCS12
 
 			if (PBE == null)
 			{
-				Tag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+				Tag.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 				Field = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
-				Field.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
+				Field.TagId = SBASN1Tree.__Global.SB_ASN1_OCTETSTRING;
 				Field.Content = SBUtils.__Global.CloneArray(Salt);
 				Field = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
-				Field.TagId = SBASN1.__Global.SB_ASN1_INTEGER;
+				Field.TagId = SBASN1Tree.__Global.SB_ASN1_INTEGER;
 				Field.Content = IntToBuf(Iterations);
 			}
 			else
