@@ -98,7 +98,7 @@ namespace SBCRL
 				// 	onlyContainsAttributeCerts  [5] BOOLEAN DEFAULT FALSE}
 				
 				ctag = TElASN1ConstrainedTag.CreateInstance();
-				ctag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+				ctag.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 				
 				// Here we're adding distribution point field:
 				if (FDistributionPoint.Count > 0)

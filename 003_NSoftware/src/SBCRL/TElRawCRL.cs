@@ -99,7 +99,7 @@ namespace SBCRL
 					TElASN1ConstrainedTag outerSequence = (TElASN1ConstrainedTag)tag.GetField(0);
 					// The CRL must be exactly one SEQUENCE of three fields: tbsCertList,
 					// algorithm, signature.
-					if (!outerSequence.IsConstrained || (outerSequence.TagId != SBASN1.__Global.SB_ASN1_SEQUENCE) || (outerSequence.Count != 3))
+					if (!outerSequence.IsConstrained || (outerSequence.TagId != SBASN1Tree.__Global.SB_ASN1_SEQUENCE) || (outerSequence.Count != 3))
 						return Result;
 	
 					// trying to load tbsCertificate
@@ -147,7 +147,7 @@ namespace SBCRL
 					}
 					
 					// load signature
-					if (outerSequence.GetField(2).IsConstrained || (outerSequence.GetField(2).TagId != SBASN1.__Global.SB_ASN1_BIT_STRING))
+					if (outerSequence.GetField(2).IsConstrained || (outerSequence.GetField(2).TagId != SBASN1Tree.__Global.SB_ASN1_BIT_STRING))
 					{
 						Result = 0x2201;
 						return Result;
