@@ -1,6 +1,4 @@
-// Compiled once chunk C's certificate, PKCS#10/#12 and extension units are in the 003 build:
-// define NSOFTWARE_PKI in NSoftware.Tests.csproj (see NOTES-sbc.md).
-#if NSOFTWARE_PKI
+// Chunk C's certificate, PKCS#10/#12 and extension units of the 003 build.
 using System;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -161,4 +159,3 @@ namespace NSoftware.Tests
         }
     }
 }
-#endif
