@@ -118,7 +118,7 @@ namespace SBUtils
 		public static void CheckLicenseKey()
 		{
 			if (!SwSLicenseKeySet())
-				throw new EElLicenseError("No valid SecureBlackbox license key is set. Please call SetLicenseKey with your license key before using the components.");
+				throw new EElLicenseError("No valid license key is set. Please call SetLicenseKey with your license key before using the components.");
 		}
 
 		/// <summary>True when the set key includes the package (or all packages, 0) and does not exclude it.</summary>
