@@ -13,5 +13,10 @@ namespace Secure.Auth.Suite.Mac.Utilities
         /// by the DNS SRV record of the account's domain.
         /// </summary>
         internal const string IrpServerVariable = "SAS_IRP_SERVER";
+
+        /// <summary>
+        /// Environment variable naming a PEM file of CA certificates the IRP server's TLS chain may end in.
+        /// </summary>
+        internal const string IrpCaVariable = "SAS_IRP_CA";
     }
 }

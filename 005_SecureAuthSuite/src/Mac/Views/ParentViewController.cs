@@ -225,7 +225,6 @@ namespace Secure.Auth.Suite.Mac.Views
                     }
                 }
 
-                SessionUser = SessionUser.Build();
                 log.Info("User configuration synced");
             }
             catch (Exception e)

@@ -131,7 +131,7 @@ namespace Secure.Auth.Suite.Common.Models.IRP
             public bool ValidateTrust(X509Certificate2 cert)
             {
                 var anchors = new X509Certificate2Collection();
-                var caFile = Environment.GetEnvironmentVariable("SAS_IRP_CA");
+                var caFile = Environment.GetEnvironmentVariable(Constants.IrpCaVariable);
                 if (caFile.IsNotNullNorEmpty())
                     anchors.ImportFromPemFile(caFile);
                 using (var dbCtx = new AppDbContext())
