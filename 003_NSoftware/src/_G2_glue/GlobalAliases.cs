@@ -1,0 +1,19 @@
+// Joins for the glue's callers outside the declaring namespaces: the root-namespace and SB* files name these
+// types unqualified.
+global using sbx200n = nsoftware.SecureBlackbox.sbx200n;
+global using sbx200c = nsoftware.SecureBlackbox.sbx200c;
+global using sbx200f = nsoftware.SecureBlackbox.sbx200f;
+global using sbx200d = nsoftware.SecureBlackbox.sbx200d;
+global using sbx200p = nsoftware.SecureBlackbox.sbx200p;
+global using sbx200jcAttribute = nsoftware.async.ZalreNo.sbx200jc;
+global using sbx200jdAttribute = nsoftware.async.ZalreNo.sbx200jd;
+global using sbx200jeAttribute = nsoftware.async.ZalreNo.sbx200je;
+global using sbx200jfAttribute = nsoftware.async.ZalreNo.sbx200jf;
+global using sbx200jgAttribute = nsoftware.async.ZalreNo.sbx200jg;
+global using sbx200jhAttribute = nsoftware.async.ZalreNo.sbx200jh;
+global using sbx200jiAttribute = nsoftware.async.ZalreNo.sbx200ji;
+global using sbx200jjAttribute = nsoftware.async.ZalreNo.sbx200jj;
+global using sbx200jkAttribute = nsoftware.async.ZalreNo.sbx200jk;
+global using sbx200jlAttribute = nsoftware.async.ZalreNo.sbx200jl;
+global using sbx200jmAttribute = nsoftware.async.ZalreNo.sbx200jm;
+global using sbx200jnAttribute = nsoftware.async.ZalreNo.sbx200jn;

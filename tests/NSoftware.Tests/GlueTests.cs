@@ -1,0 +1,87 @@
+using System;
+using Xunit;
+using CoreException = nsoftware.SecureBlackbox.sbx200n;
+
+namespace NSoftware.Tests
+{
+	public class GlueTests
+	{
+		[Fact]
+		public void CoreExceptionKeepsCodesAndWrapsForeignErrors()
+		{
+			var lib = new SBBaseClasses.ESecureBlackboxError(0x100004, "bad value");
+			var wrapped = new CoreException(lib);
+			Assert.Equal(0x100004, wrapped.a());
+			Assert.Equal("bad value", wrapped.b());
+			Assert.Same(lib, wrapped.InnerException);
+			Assert.Equal(-1, new CoreException(new InvalidOperationException("x")).a());
+			Assert.Equal(-1, new CoreException("plain").a());
+
+			// raisers of the glue
+			var e = Assert.Throws<CoreException>(() => sbx200jo.b(1048578, "No key provided"));
+			Assert.Equal(1048578, e.a());
+			e = Assert.Throws<CoreException>(() => sbx200jo.a(28311555, "failed: 0x{0}", new object[] { sbx200jo.a(0x1F, 5) }));
+			Assert.Equal("failed: 0x0001F", e.b());
+
+			// the glue object keeps the first error, wrapped, until cleared
+			var obj = new sbx200t(null, null);
+			obj.a(new InvalidOperationException("first"));
+			obj.a(new CoreException(7, "second"));
+			Assert.IsType<CoreException>(obj.fu());
+			Assert.Equal("first", obj.fu().Message);
+			obj.a((Exception)null);
+			obj.a(new CoreException(7, "second"));
+			Assert.Equal(7, ((CoreException)obj.fu()).a());
+		}
+
+		[Fact]
+		public void SettingTextIsParsedAndWritten()
+		{
+			// indexed property names
+			Assert.True(sbx200jo.q("MessageHeaderSubject[3]"));
+			Assert.False(sbx200jo.q("Subject"));
+			Assert.Equal("MessageHeaderSubject", sbx200jo.s("MessageHeaderSubject[3]"));
+			Assert.Equal(3, sbx200jo.r("MessageHeaderSubject[3]"));
+			Assert.Throws<CoreException>(() => sbx200jo.r("Name[x]"));
+
+			// page lists, splits and joins
+			Assert.Equal(new[] { 0, 2, 3, 4, 7 }, sbx200jo.u("0, 2-4,x,7"));
+			Assert.Equal(new[] { "charset", "utf-8" }, sbx200jo.a(" charset = utf-8 ", '=', true));
+			Assert.Equal("b,c", sbx200jo.a(new[] { "a", "b", "c" }, ',', 1));
+
+			// hex both ways; bad text raises the core exception
+			Assert.Equal("00FF10", sbx200jo.b(new byte[] { 0, 255, 16 }, 0, 3));
+			Assert.Equal(new byte[] { 0, 255, 16 }, sbx200jo.e("00 ff10"));
+			Assert.Throws<CoreException>(() => sbx200jo.e("0g"));
+
+			// typed conversions of the setting strings and the name=value form
+			Assert.Equal(new[] { 1, 2, 30 }, sbx200t.lj.akm.a("1,2,30", (int[])null));
+			Assert.Equal(new[] { 9 }, sbx200t.lj.akm.a("1,z", new[] { 9 }));
+			Assert.Equal("1,2,30", sbx200t.a(new[] { 1, 2, 30 }));
+			Assert.False(sbx200t.lj.akm.a("No", true));
+			Assert.Equal(-5L, sbx200t.a("x", -5L));
+			var obj = new sbx200t(null, null);
+			Assert.Equal("", obj.ce("CodePage=65001"));
+			Assert.Equal(65001, obj.CodePage);
+			Assert.Equal("65001", obj.ce(" CodePage "));
+			Assert.Throws<CoreException>(() => obj.ce("Nope"));
+
+			// dates: empty time gives empty text, ISO text round-trips
+			Assert.Equal("", sbx200jo.d(sbx200jo.g()));
+			var t = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc);
+			Assert.Equal(t, sbx200jo.w(sbx200jo.d(t)));
+		}
+
+		[Fact]
+		public void ComponentLicenceCheckRefusesWithoutKey()
+		{
+			nsoftware.SecureBlackbox.sbx200f.a();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => nsoftware.SecureBlackbox.sbx200c.a(274, typeof(GlueTests), (string)null));
+			int dummy = 0;
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => nsoftware.SecureBlackbox.sbx200c.a(274, typeof(GlueTests), ref dummy));
+			// a runtime key that the library's processing does not accept leaves the check refusing
+			nsoftware.SecureBlackbox.sbx200f.a("00112233");
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => nsoftware.SecureBlackbox.sbx200c.a(274, typeof(GlueTests), "00112233"));
+		}
+	}
+}
