@@ -17,3 +17,6 @@ global using sbx200jkAttribute = nsoftware.async.ZalreNo.sbx200jk;
 global using sbx200jlAttribute = nsoftware.async.ZalreNo.sbx200jl;
 global using sbx200jmAttribute = nsoftware.async.ZalreNo.sbx200jm;
 global using sbx200jnAttribute = nsoftware.async.ZalreNo.sbx200jn;
+global using sbx200hn = SBSSHKeyUtils.sbx200hn;
+global using sbx200ho = SBSSHKeyUtils.sbx200ho;
+global using sbx200hp = SBSSHKeyUtils.sbx200hp;

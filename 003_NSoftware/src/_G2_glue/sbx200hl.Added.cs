@@ -34,7 +34,7 @@ public class sbx200hl : sbx200s
 public delegate object sbx200hm(object A_0);
 
 /// <summary>Sorts through a comparer of either kind (an IComparer or a typed IComparer&lt;T&gt;).</summary>
-public class sbx200jw : IComparer
+public class sbx200jw : IComparer, IComparer<object>
 {
 	Comparison<object> compare;
 
