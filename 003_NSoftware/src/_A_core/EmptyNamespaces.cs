@@ -3446,8 +3446,6 @@ namespace nsoftware.SecureBlackbox.NetStd { }
 namespace nsoftware.SecureBlackbox.OfficeEncryptor { }
 namespace nsoftware.SecureBlackbox.POP3 { }
 namespace nsoftware.SecureBlackbox.Sharp { }
-namespace nsoftware.System { }
-namespace nsoftware.System.Collections { }
 namespace nsoftware.WinSSH { }
 namespace nsoftware.ZalreNo { }
 namespace nsoftware.async.ZalreNo { }

@@ -1,4 +1,4 @@
-using nsoftware.System.Collections;
+using System.Collections;
 using System;
 
 namespace nsoftware.SecureBlackbox

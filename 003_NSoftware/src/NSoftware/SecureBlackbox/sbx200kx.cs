@@ -1,4 +1,4 @@
-using nsoftware.System;
+using System;
 
 namespace nsoftware.SecureBlackbox
 {
