@@ -7,7 +7,7 @@ using SBUtils;
 
 namespace SBIDEA
 {
-    public class __Global
+    public partial class __Global
     {
         public const int TIDEAExpandedKeyLength = 52;
 public const int TIDEAExpandedKeySize 
