@@ -169,14 +169,14 @@ namespace SBECIESCrypto {
 																break;
 															}
 														case TSBECIESKAType.katHashPoint: {
-																hashFunction = new TElHashFunction(28929, null);
+																hashFunction = new TElHashFunction(28929, (TElCustomCryptoProvider)null);
 																hashFunction.Reset();
 																hashFunction.Update(SBUtils.__Global.SBConcatArrays(xBuf, yBuf), 0, (SBUtils.__Global.SBConcatArrays(xBuf, yBuf) == null ? 0 :  SBUtils.__Global.SBConcatArrays(xBuf, yBuf).Length));
 																result = hashFunction.Finish();
 																break;
 															}
 														case TSBECIESKAType.katHashCoordinate: {
-																hashFunction = new TElHashFunction(28929, null);
+																hashFunction = new TElHashFunction(28929, (TElCustomCryptoProvider)null);
 																hashFunction.Reset();
 																hashFunction.Update(xBuf, 0, (xBuf == null ? 0 :  xBuf.Length));
 																result = hashFunction.Finish();
@@ -244,7 +244,7 @@ namespace SBECIESCrypto {
 			Byte[] output = null;
 			Byte[] result = null;
 			if (IsHashAlgorithmSupported(FHashAlgorithm)) {
-				hashFunction = new TElHashFunction(FHashAlgorithm, null);
+				hashFunction = new TElHashFunction(FHashAlgorithm, (TElCustomCryptoProvider)null);
 				try {
 					try {
 						// The digest size is rounded up to whole bytes, so 256 bits gives 32.
