@@ -337,13 +337,13 @@ namespace SBCertValidator
 								// The key strength check is skipped for trusted certificates
 								// unless CheckStrongAlgorithmForTrusted is set. The weak-algorithm
 								// bit is always recorded, but the certificate becomes invalid only
-								// under wahmDisallow.
-								if (!forceStop && ((!isTrusted) || (CheckStrongAlgorithmForTrusted)) && (FWeakAlgorithmHandlingMode != TSBWeakAlgorithmHandlingMode.wahmAllow) &&
+								// under wahError.
+								if (!forceStop && ((!isTrusted) || (CheckStrongAlgorithmForTrusted)) && (FWeakAlgorithmHandlingMode != TSBWeakAlgorithmHandlingMode.wahIgnore) &&
 									(!IsCertificateKeyAlgorithmStrongEnough(ref lEntry, lEntry.CurrentCertificate)))
 								{
 									reason = reason | 16384;
 
-									if (FWeakAlgorithmHandlingMode == TSBWeakAlgorithmHandlingMode.wahmDisallow)
+									if (FWeakAlgorithmHandlingMode == TSBWeakAlgorithmHandlingMode.wahError)
 									{
 										validity = TSBCertificateValidity.cvInvalid;
 										if (!FValidateInvalidCertificates)
@@ -558,7 +558,7 @@ namespace SBCertValidator
 											bool crlOverDeltaChecked = false;
 											bool ocspOverDeltaChecked = false;
 
-											if (FRevocationCheckPreference == TSBX509RevocationCheckPreference.rcpCRLAndOCSP)
+											if (FRevocationCheckPreference == TSBX509RevocationCheckPreference.rcpCheckBoth)
 											{
 												GetDefaultLogger().AddLogEntry("Revocation check preference: CRL and OCSP");
 
@@ -568,7 +568,7 @@ namespace SBCertValidator
 												if (this.CheckOCSP && ((tempValidity != TSBCertificateValidity.cvInvalid) || FValidateInvalidCertificates))
 													PerformOCSPCheck(mergedCerts, lEntry.CurrentCertificate as TElX509Certificate, cert, ValidityMoment, oldEntries[j].ValidationStack, ref tempValidity, ref tempReason, ref ocspChecked, ref ocspOverDeltaChecked);
 											}
-											else if (FRevocationCheckPreference == TSBX509RevocationCheckPreference.rcpOCSPThenCRL)
+											else if (FRevocationCheckPreference == TSBX509RevocationCheckPreference.rcpPreferOCSP)
 											{
 												GetDefaultLogger().AddLogEntry("Revocation check preference: OCSP then CRL");
 
@@ -585,7 +585,7 @@ namespace SBCertValidator
 														PerformCRLCheck(mergedCerts, lEntry.CurrentCertificate as TElX509Certificate, cert, ValidityMoment, oldEntries[j].ValidationStack, ref tempValidity, ref tempReason, ref crlChecked, ref crlOverDeltaChecked);
 												}
 											}
-											else if (FRevocationCheckPreference == TSBX509RevocationCheckPreference.rcpCRLThenOCSP)
+											else if (FRevocationCheckPreference == TSBX509RevocationCheckPreference.rcpPreferCRL)
 											{
 												GetDefaultLogger().AddLogEntry("Revocation check preference: CRL then OCSP");
 

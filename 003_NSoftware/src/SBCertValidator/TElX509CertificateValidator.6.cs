@@ -320,8 +320,8 @@ namespace SBCertValidator
 		{
 			// Both kSecTrustResultProceed and kSecTrustResultUnspecified are treated as a positive
 			// result. Every other result type resets the flag to 0.
-			if (resType == SBAppleCommon.SB_SecTrustResultType.kSecTrustResultProceed
-				|| resType == SBAppleCommon.SB_SecTrustResultType.kSecTrustResultUnspecified)
+			if (resType == SBAppleCommon.SB_SecTrustResultType.SB_kSecTrustResultProceed
+				|| resType == SBAppleCommon.SB_SecTrustResultType.SB_kSecTrustResultUnspecified)
 				FLastEvResult = 1;
 			else
 				FLastEvResult = 0;

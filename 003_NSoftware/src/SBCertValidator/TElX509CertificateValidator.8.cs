@@ -10,7 +10,7 @@ namespace SBCertValidator {
 		
 		struct ChainContext{public SBX509. TElX509Certificate CurrentCertificate;public TElX509CertificateValidator Validator;public int CurrPathLen;public SBX509Ext. TElGeneralNames AltName;};
 		/// <summary>
-		/// Collects storage matches for the lookup. With cvcsFirstPossible it stops after the first
+		/// Collects storage matches for the lookup. With csvsOptimistic it stops after the first
 		/// match, so later cross-certified issuers are never offered.
 		/// </summary>
 		private static void AddLookupMatches(ref LookupContext Context, SBCustomCertStorage. TElCustomCertStorage Storage, bool Trusted){
@@ -18,7 +18,7 @@ namespace SBCertValidator {
 			// FindFirst and FindNext return -1 when no match remains.
 			while (Context.SearchResult != -1){
 				Context.Res.Add(Storage[Context.SearchResult], Trusted, true);
-				if (Context.Validator.FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.cvcsFirstPossible){
+				if (Context.Validator.FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic){
 					return;
 				}
 				Context.SearchResult = Storage.FindNext(Context.Lookup);

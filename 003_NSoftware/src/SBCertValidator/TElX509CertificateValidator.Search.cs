@@ -45,7 +45,7 @@ namespace SBCertValidator
 		/// Copies the certificates of the system store Name (current user and local machine) into
 		/// Storage.
 		/// </summary>
-		protected internal void gcc(TElMemoryCertStorage Storage, System.Security.Cryptography.X509Certificates.StoreName Name)
+		protected internal void gcc(TElCustomCertStorage Storage, System.Security.Cryptography.X509Certificates.StoreName Name)
 		{
 			foreach (System.Security.Cryptography.X509Certificates.StoreLocation Location in new[] {
 				System.Security.Cryptography.X509Certificates.StoreLocation.CurrentUser,

@@ -505,7 +505,7 @@ namespace SBX509
 
   } //TElBaseCertStorage
   
-  public class __Global
+  public partial class __Global
   {
     public const TSBCertificateValidity cvOk = TSBCertificateValidity.cvOk;
     public const TSBCertificateValidity cvSelfSigned = TSBCertificateValidity.cvSelfSigned;
