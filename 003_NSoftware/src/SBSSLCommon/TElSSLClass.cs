@@ -1263,7 +1263,7 @@ namespace SBSSLCommon
 		{
 			bool result = (KeyMaterial is SBPublicKeyCrypto.TElRSAKeyMaterial && (SigScheme == 513 || SigScheme == 1025 || SigScheme == 1281 || SigScheme == 1537 || SigScheme == 2052 || SigScheme == 2053 || SigScheme == 2065 || SigScheme == 2057 || SigScheme == 2064 || SigScheme == 2054)) ||
 				(KeyMaterial is SBPublicKeyCrypto.TElECKeyMaterial && ((SigScheme == 1027 && (KeyMaterial as SBPublicKeyCrypto.TElECKeyMaterial).Curve == 25101) || (SigScheme == 1283 && (KeyMaterial as SBPublicKeyCrypto.TElECKeyMaterial).Curve == 25102) || (SigScheme == 1539 && (KeyMaterial as SBPublicKeyCrypto.TElECKeyMaterial).Curve == 25103))) ||
-				(KeyMaterial is SBPublicKeyCrypto.TElEdDSAKeyMaterial && ((SigScheme == 2055 && (KeyMaterial as SBPublicKeyCrypto.TElEdDSAKeyMaterial).Variant == SBPublicKeyCrypto.TSBEdDSAVariant.edvEd25519) || (SigScheme == 2056 && (KeyMaterial as SBPublicKeyCrypto.TElEdDSAKeyMaterial).Variant == SBPublicKeyCrypto.TSBEdDSAVariant.edvEd448)));
+				(KeyMaterial is SBPublicKeyCrypto.TElEdDSAKeyMaterial && ((SigScheme == 2055 && (KeyMaterial as SBPublicKeyCrypto.TElEdDSAKeyMaterial).Variant == SBAlgorithmIdentifier.TSBEdDSAAlgorithmVariant.edvEd25519) || (SigScheme == 2056 && (KeyMaterial as SBPublicKeyCrypto.TElEdDSAKeyMaterial).Variant == SBAlgorithmIdentifier.TSBEdDSAAlgorithmVariant.edvEd448)));
 			if (result && EnforceExtendedReqs)
 			{
 				if (KeyMaterial is SBPublicKeyCrypto.TElRSAKeyMaterial && SigScheme != 2052 && SigScheme != 2053 && SigScheme != 2054 && SigScheme != 2057 && SigScheme != 2064 && SigScheme != 2065)
