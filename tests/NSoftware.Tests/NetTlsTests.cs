@@ -43,5 +43,40 @@ namespace NSoftware.Tests
 			// One byte short of the announced payload: not a whole frame yet.
 			Assert.False(new SBWebSocketCommon.TElWebSocketMessage().LoadFromBuffer(big, 0, big.Length - 1));
 		}
+
+		// Reaches the engine's protected key derivation the way the client and server do.
+		private sealed class PrfProbe : SBSSLCommon.TElSSLClass
+		{
+			public byte[] Prf(short version, byte[] secret, string label, byte[] seed, int len)
+			{
+				FVersion = version;
+				return TLS1PRF(secret, Encoding.ASCII.GetBytes(label), seed, len);
+			}
+		}
+
+		private static byte[] Hex(string s)
+		{
+			return Convert.FromHexString(s);
+		}
+
+		[Fact]
+		public void Tls1PrfMatchesKnownOutputsOfBothConstructions()
+		{
+			PrfProbe p = new PrfProbe();
+			// TLS 1.2, P_SHA256: the test vector circulated on the IETF TLS list.
+			byte[] out12 = p.Prf(SBSSLConstants.__Global.sbTLS12, Hex("9bbe436ba940f017b17652849a71db35"), "test label",
+				Hex("a0ba9f936cda311827a6f796ffd5198c"), 100);
+			Assert.Equal("e3f229ba727be17b8d122620557cd453c2aab21d07c3d495329b52d4e61edb5a6b301791e90d35c9c9a46b4e14baf9af"
+				+ "0fa022f7077def17abfd3797c0564bab4fbc91666e9def9b97fce34f796789baa48082d122ee42c5a72e5a5110fff70187347b66",
+				Convert.ToHexString(out12).ToLowerInvariant());
+			// TLS 1.0: P_MD5 over the first half XOR P_SHA1 over the second; 23 secret bytes share the middle one.
+			byte[] secret = new byte[23];
+			for (int i = 0; i < secret.Length; i++) secret[i] = (byte)(i + 1);
+			byte[] seed = new byte[32];
+			for (int i = 0; i < seed.Length; i++) seed[i] = (byte)(0x40 + i);
+			byte[] out10 = p.Prf(SBSSLConstants.__Global.sbTLS1, secret, "key expansion", seed, 50);
+			Assert.Equal("49ca081b7b9c0c16b75a8f22b3ebc93ef8d64fd1b114c9de75ae54c87ab5b25225c32300696c6e5ca350e18bf8d348601ea4",
+				Convert.ToHexString(out10).ToLowerInvariant());
+		}
 	}
 }

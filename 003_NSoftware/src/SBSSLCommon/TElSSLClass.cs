@@ -8,7 +8,7 @@ using SBSSLConstants;
 
 namespace SBSSLCommon
 {
-	public class TElSSLClass : SBBaseClasses.TElTransportControlBase, IElSSLCertificateHandlerContainer
+	public partial class TElSSLClass : SBBaseClasses.TElTransportControlBase, IElSSLCertificateHandlerContainer
 	{
 		protected internal bool FActive;
 		protected internal short FCompressionAlgorithm;
