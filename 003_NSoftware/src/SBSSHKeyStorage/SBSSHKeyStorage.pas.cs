@@ -156,13 +156,13 @@ namespace SBSSHKeyStorage
 			FIsPrivate = FCert.PrivateKeyExists;
 			if (FCert.KeyMaterial is SBPublicKeyCrypto.TElEdDSAKeyMaterial)
 			{
-				if ((FCert.KeyMaterial as SBPublicKeyCrypto.TElEdDSAKeyMaterial).Variant == SBPublicKeyCrypto.TSBEdwardsCurveVariant.ecvCurve25519Based)
+				if ((FCert.KeyMaterial as SBPublicKeyCrypto.TElEdDSAKeyMaterial).Variant == SBAlgorithmIdentifier.TSBEdDSAAlgorithmVariant.edvEd25519 || (FCert.KeyMaterial as SBPublicKeyCrypto.TElEdDSAKeyMaterial).Variant == SBAlgorithmIdentifier.TSBEdDSAAlgorithmVariant.edvEd25519ph)
 				{
 					// Curve IDs 12 and 13 are the Edwards entries. FCurveID stays unchanged for
 					// any other variant.
 					FCurveID = 12;
 				}
-				else if ((FCert.KeyMaterial as SBPublicKeyCrypto.TElEdDSAKeyMaterial).Variant == SBPublicKeyCrypto.TSBEdwardsCurveVariant.ecvCurve448Based)
+				else if ((FCert.KeyMaterial as SBPublicKeyCrypto.TElEdDSAKeyMaterial).Variant == SBAlgorithmIdentifier.TSBEdDSAAlgorithmVariant.edvEd448 || (FCert.KeyMaterial as SBPublicKeyCrypto.TElEdDSAKeyMaterial).Variant == SBAlgorithmIdentifier.TSBEdDSAAlgorithmVariant.edvEd448ph)
 				{
 					FCurveID = 13;
 				}
