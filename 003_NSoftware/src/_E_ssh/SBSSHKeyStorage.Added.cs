@@ -162,6 +162,27 @@ namespace SBSSHKeyStorage
 		private const int SB_SSH_E_INVALID_PASSPHRASE = 3337;
 		private const int SB_SSH_E_SMALL_BUFFER = 3335;
 
+		public TElSSHKey() : base()
+		{
+			FHeaders = new SBStringList.TElStringList();
+			Clear();
+			FCurveID = -1;
+			// OpenSSH's default bcrypt_pbkdf round count for new-format private keys.
+			FKDFRounds = 16;
+			FKDFSalt = SBUtils.__Global.EmptyArray();
+		}
+
+		public override void Destroy()
+		{
+			object obj = FCert;
+			SBUtils.__Global.FreeAndNil(ref obj);
+			FCert = null;
+			if (FHeaders != null)
+				FHeaders.Clear();
+			SBUtils.__Global.ReleaseArrays(ref FKeyBlob, ref FRSAPrivateExponent, ref FDSSX, ref FECCD, ref FECEdPrivate);
+			base.Destroy();
+		}
+
 		// Bit sizes of the entries of SSH2CurveIdentifierStrings.
 		private static readonly int[] SSHCurveBits = new int[] { 256, 384, 521, 163, 192, 224, 233, 233, 283, 409, 409, 571, 256, 448 };
 
@@ -334,6 +355,64 @@ namespace SBSSHKeyStorage
 		protected internal string GetFingerprintSHA256String()
 		{
 			return Convert.ToBase64String(SHA256.HashData(GetSSHBlobForFingerprint())).TrimEnd('=');
+		}
+
+		/// <summary>
+		/// Loads a public key: one-line OpenSSH, RFC 4716 envelope, PEM (RSA) or SSH-1 text.
+		/// Returns 0 or 3330.
+		/// </summary>
+		public int LoadPublicKey(byte[] Buffer, int Size)
+		{
+			if (Buffer == null || Size <= 0)
+				return SB_SSH_E_KEY_FORMAT_UNSUPPORTED;
+			if (!ParsePublicKey(Buffer, Math.Min(Size, Buffer.Length)))
+				return SB_SSH_E_KEY_FORMAT_UNSUPPORTED;
+			RegenerateSSHBlob();
+			return 0;
+		}
+
+		public int LoadPublicKey(System.IO.Stream KeyStream)
+		{
+			byte[] buf = new byte[KeyStream.Length - KeyStream.Position];
+			int read = 0;
+			while (read < buf.Length)
+			{
+				int n = KeyStream.Read(buf, read, buf.Length - read);
+				if (n <= 0)
+					break;
+				read += n;
+			}
+			return LoadPublicKey(buf, read);
+		}
+
+		public int LoadPublicKey(string PublicKeyFile)
+		{
+			try
+			{
+				using (System.IO.Stream stream = new System.IO.FileStream(PublicKeyFile, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+					return LoadPublicKey(stream);
+			}
+			catch (Exception E)
+			{
+				if (SBBaseClasses.__Global.DefaultExceptionHandler(E, ""))
+					throw;
+				return 3332;
+			}
+		}
+
+		public int LoadPrivateKey(string PrivateKeyFile, string Passphrase = "")
+		{
+			try
+			{
+				using (System.IO.Stream stream = new System.IO.FileStream(PrivateKeyFile, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+					return LoadPrivateKey(stream, Passphrase);
+			}
+			catch (Exception E)
+			{
+				if (SBBaseClasses.__Global.DefaultExceptionHandler(E, ""))
+					throw;
+				return 3332;
+			}
 		}
 
 		private static bool StartsWith(byte[] Buffer, int Size, string Prefix)

@@ -1,0 +1,187 @@
+using System;
+using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
+using Xunit;
+using SBSSHKeyStorage;
+
+namespace NSoftware.Tests
+{
+	public class SshMoreTests
+	{
+		static byte[] SshString(byte[] s)
+		{
+			byte[] r = new byte[4 + s.Length];
+			r[0] = (byte)(s.Length >> 24); r[1] = (byte)(s.Length >> 16); r[2] = (byte)(s.Length >> 8); r[3] = (byte)s.Length;
+			Array.Copy(s, 0, r, 4, s.Length);
+			return r;
+		}
+
+		static byte[] Mpint(byte[] v)
+		{
+			int i = 0;
+			while (i < v.Length - 1 && v[i] == 0) i++;
+			byte[] t = new byte[v.Length - i];
+			Array.Copy(v, i, t, 0, t.Length);
+			if (t[0] >= 0x80)
+			{
+				byte[] p = new byte[t.Length + 1];
+				Array.Copy(t, 0, p, 1, t.Length);
+				t = p;
+			}
+			return SshString(t);
+		}
+
+		static byte[] Cat(params byte[][] parts)
+		{
+			List<byte> l = new List<byte>();
+			foreach (byte[] p in parts) l.AddRange(p);
+			return l.ToArray();
+		}
+
+		static byte[] Ascii(string s) { return Encoding.ASCII.GetBytes(s); }
+
+		// the key keeps integers in SSH mpint form (a zero byte before a set top bit)
+		static byte[] Unsigned(byte[] v)
+		{
+			int i = 0;
+			while (i < v.Length - 1 && v[i] == 0) i++;
+			byte[] r = new byte[v.Length - i];
+			Array.Copy(v, i, r, 0, r.Length);
+			return r;
+		}
+
+		static string Lines(byte[] data, out int count)
+		{
+			string b64 = Convert.ToBase64String(data);
+			StringBuilder sb = new StringBuilder();
+			count = 0;
+			for (int i = 0; i < b64.Length; i += 64, count++)
+				sb.Append(b64, i, Math.Min(64, b64.Length - i)).Append("\r\n");
+			return sb.ToString();
+		}
+
+		static readonly RSAParameters Rsa = MakeRsa();
+
+		static RSAParameters MakeRsa()
+		{
+			using (RSA r = RSA.Create(1024))
+				return r.ExportParameters(true);
+		}
+
+		static byte[] RsaBlob() { return Cat(SshString(Ascii("ssh-rsa")), Mpint(Rsa.Exponent), Mpint(Rsa.Modulus)); }
+
+		[Fact]
+		public void OpenSshPublicKeyLineLoadsWithFingerprintsAndWritesBack()
+		{
+			byte[] blob = RsaBlob();
+			string line = "ssh-rsa " + Convert.ToBase64String(blob) + " user@host";
+			TElSSHKey key = new TElSSHKey();
+			Assert.Equal(0, key.LoadPublicKey(Ascii(line), line.Length));
+			Assert.Equal(0, key.Algorithm);
+			Assert.Equal(1024, key.Bits);
+			Assert.Equal("user@host", key.Comment);
+			Assert.Equal(Rsa.Modulus, Unsigned(key.RSAPublicModulus));
+			Assert.Equal(Convert.ToBase64String(SHA256.HashData(blob)).TrimEnd('='), key.FingerprintSHA256String);
+			Assert.Equal(BitConverter.ToString(MD5.HashData(blob)).Replace('-', ':').ToLowerInvariant(), key.FingerprintMD5String);
+
+			byte[] outBuf = null;
+			int size = 0;
+			Assert.Equal(3335, key.SavePublicKey(ref outBuf, ref size, SBTypes.TSBEOLMarker.emLF));
+			outBuf = new byte[size];
+			Assert.Equal(0, key.SavePublicKey(ref outBuf, ref size, SBTypes.TSBEOLMarker.emLF));
+			Assert.Equal(line + "\n", Encoding.ASCII.GetString(outBuf, 0, size));
+
+			// the same key in the RFC 4716 envelope
+			int n;
+			string ietf = "---- BEGIN SSH2 PUBLIC KEY ----\r\nComment: \"a long \\\r\ncomment\"\r\n" + Lines(blob, out n) + "---- END SSH2 PUBLIC KEY ----\r\n";
+			TElSSHKey k2 = new TElSSHKey();
+			Assert.Equal(0, k2.LoadPublicKey(Ascii(ietf), ietf.Length));
+			Assert.Equal(TSBSSHKeyFormat.kfIETF, k2.KeyFormat);
+			Assert.Equal("\"a long comment\"", k2.Comment);
+			Assert.Equal(key.FingerprintSHA256String, k2.FingerprintSHA256String);
+
+			string bad = "ssh-rsa " + Convert.ToBase64String(blob, 0, 20) + " x";
+			Assert.Equal(3330, new TElSSHKey().LoadPublicKey(Ascii(bad), bad.Length));
+		}
+
+		[Fact]
+		public void EcdsaBlobNamesItsCurveAndKeepsThePoint()
+		{
+			using (ECDsa ec = ECDsa.Create(ECCurve.NamedCurves.nistP384))
+			{
+				ECParameters p = ec.ExportParameters(false);
+				byte[] point = Cat(new byte[] { 4 }, p.Q.X, p.Q.Y);
+				byte[] blob = Cat(SshString(Ascii("ecdsa-sha2-nistp384")), SshString(Ascii("nistp384")), SshString(point));
+				string line = "ecdsa-sha2-nistp384 " + Convert.ToBase64String(blob);
+				TElSSHKey key = new TElSSHKey();
+				Assert.Equal(0, key.LoadPublicKey(Ascii(line), line.Length));
+				Assert.Equal(2, key.Algorithm);
+				Assert.Equal(1, key.CurveID);
+				Assert.Equal(384, key.Bits);
+				Assert.Equal(Unsigned(p.Q.X), Unsigned(key.ECCQX));
+				Assert.Equal(Convert.ToBase64String(SHA256.HashData(blob)).TrimEnd('='), key.FingerprintSHA256String);
+			}
+		}
+
+		static string PuttyV2(string comment, byte[] macKeyOverride)
+		{
+			byte[] pub = RsaBlob();
+			byte[] priv = Cat(Mpint(Rsa.D), Mpint(Rsa.P), Mpint(Rsa.Q), Mpint(Rsa.InverseQ));
+			byte[] macData = Cat(SshString(Ascii("ssh-rsa")), SshString(Ascii("none")), SshString(Encoding.UTF8.GetBytes(comment)), SshString(pub), SshString(priv));
+			byte[] macKey = macKeyOverride ?? SHA1.HashData(Ascii("putty-private-key-file-mac-key"));
+			string mac = Convert.ToHexString(HMACSHA1.HashData(macKey, macData)).ToLowerInvariant();
+			int pl, vl;
+			string pubLines = Lines(pub, out pl);
+			string privLines = Lines(priv, out vl);
+			return "PuTTY-User-Key-File-2: ssh-rsa\r\nEncryption: none\r\nComment: " + comment + "\r\nPublic-Lines: " + pl + "\r\n" + pubLines +
+				"Private-Lines: " + vl + "\r\n" + privLines + "Private-MAC: " + mac + "\r\n";
+		}
+
+		[Fact]
+		public void PuttyKeyFileLoadsAndItsMacIsChecked()
+		{
+			string ppk = PuttyV2("rsa-key-1", null);
+			TElSSHKey key = new TElSSHKey();
+			Assert.Equal(0, key.LoadPrivateKey(Ascii(ppk), ppk.Length, ""));
+			Assert.True(key.IsPrivate);
+			Assert.Equal(TSBSSHKeyFormat.kfPuTTY, key.KeyFormat);
+			Assert.Equal("rsa-key-1", key.Comment);
+			Assert.Equal(Unsigned(Rsa.D), Unsigned(key.RSAPrivateExponent));
+			Assert.Equal(Rsa.Modulus, Unsigned(key.RSAPublicModulus));
+
+			string forged = PuttyV2("rsa-key-1", new byte[20]);
+			Assert.Equal(3337, new TElSSHKey().LoadPrivateKey(Ascii(forged), forged.Length, ""));
+			string cut = ppk.Substring(0, ppk.IndexOf("Private-Lines", StringComparison.Ordinal));
+			Assert.Equal(3330, new TElSSHKey().LoadPrivateKey(Ascii(cut), cut.Length, ""));
+		}
+
+		[Fact]
+		public void PemPrivateKeyRoundTripsThroughTheWriter()
+		{
+			string pem;
+			using (RSA r = RSA.Create())
+			{
+				r.ImportParameters(Rsa);
+				pem = r.ExportRSAPrivateKeyPem();
+			}
+			TElSSHKey key = new TElSSHKey();
+			Assert.Equal(0, key.LoadPrivateKey(Ascii(pem), pem.Length, ""));
+			Assert.True(key.IsPrivate);
+			Assert.Equal(Rsa.Modulus, Unsigned(key.RSAPublicModulus));
+
+			byte[] buf = null;
+			int size = 0;
+			key.SavePrivateKey(ref buf, ref size, "");
+			buf = new byte[size];
+			Assert.Equal(0, key.SavePrivateKey(ref buf, ref size, ""));
+			string written = Encoding.ASCII.GetString(buf, 0, size);
+			Assert.StartsWith("-----BEGIN RSA PRIVATE KEY-----", written);
+			using (RSA back = RSA.Create())
+			{
+				back.ImportFromPem(written);
+				Assert.Equal(Rsa.D, back.ExportParameters(true).D);
+			}
+		}
+	}
+}
