@@ -1,7 +1,7 @@
 using System;
 
 namespace SBKMIPConstants {
-	public class __Global {
+	public partial class __Global {
 		public const TSBKMIPKeyInformationType kitEncryption = TSBKMIPKeyInformationType.kitEncryption;
 		public const TSBKMIPKeyInformationType kitMACSignature = TSBKMIPKeyInformationType.kitMACSignature;
 		public const TSBKMIPTemplateAttributeType tatDefault = TSBKMIPTemplateAttributeType.tatDefault;

@@ -14,7 +14,7 @@ using SBKMIPEncodingCommon;
 /// Request for reading selected attributes of one stored object. The payload holds an optional
 /// unique identifier and zero or more attribute names.
 /// </summary>
-public class TElKMIPGetAttributesRequest : SBKMIPEncodingCommon.TElKMIPRequestBatchItem {
+public class TElKMIPGetAttributesRequest : SBKMIPOperations.TElKMIPRequestBatchItem {
 	#region Fields
 	protected internal string FUniqueIdentifier;
 	protected internal SBStringList.TElStringList FAttributeNames;
@@ -26,7 +26,7 @@ public class TElKMIPGetAttributesRequest : SBKMIPEncodingCommon.TElKMIPRequestBa
 		string Result;
 		// Only the upper bound is checked here. An index at or past Count throws with a list-index
 		// message.
-		if (Index < FAttributeNames.Count) ((Result = FAttributeNames[Index]));
+		if (Index < FAttributeNames.Count) Result = FAttributeNames[Index];
 		else throw new SBKMIPConstants.EElKMIPError("List index out of bounds");
 		return Result;
 	}
@@ -238,7 +238,7 @@ public class TElKMIPGetAttributesRequest : SBKMIPEncodingCommon.TElKMIPRequestBa
 /// Request for listing the attribute names of one stored object. The payload carries only an
 /// optional unique identifier.
 /// </summary>
-public class TElKMIPGetAttributeListRequest : SBKMIPEncodingCommon.TElKMIPRequestBatchItem {
+public class TElKMIPGetAttributeListRequest : SBKMIPOperations.TElKMIPRequestBatchItem {
 	#region Fields
 	protected internal string FUniqueIdentifier;
 
@@ -358,7 +358,7 @@ public class TElKMIPGetAttributeListRequest : SBKMIPEncodingCommon.TElKMIPReques
 /// Request for adding one attribute to a stored object. It is complete only when an attribute is
 /// present and that attribute reports itself as set.
 /// </summary>
-public class TElKMIPAddAttributeRequest : SBKMIPEncodingCommon.TElKMIPRequestBatchItem {
+public class TElKMIPAddAttributeRequest : SBKMIPOperations.TElKMIPRequestBatchItem {
 	#region Fields
 	protected internal string FUniqueIdentifier;
 	protected internal SBKMIPAttributes.TElKMIPAttribute FAttribute;
@@ -584,7 +584,7 @@ public class TElKMIPAddAttributeRequest : SBKMIPEncodingCommon.TElKMIPRequestBat
 /// Request for changing one attribute of a stored object. Its layout and checks match the
 /// add-attribute request, with a different operation code passed to the base.
 /// </summary>
-public class TElKMIPModifyAttributeRequest : SBKMIPEncodingCommon.TElKMIPRequestBatchItem {
+public class TElKMIPModifyAttributeRequest : SBKMIPOperations.TElKMIPRequestBatchItem {
 	#region Fields
 	protected internal string FUniqueIdentifier;
 	protected internal SBKMIPAttributes.TElKMIPAttribute FAttribute;
@@ -803,7 +803,7 @@ public class TElKMIPModifyAttributeRequest : SBKMIPEncodingCommon.TElKMIPRequest
 /// Request for deleting one attribute of a stored object, chosen by name and optionally by index. A
 /// name is required, and the index is sent only when it has been assigned.
 /// </summary>
-public class TElKMIPDeleteAttributeRequest : SBKMIPEncodingCommon.TElKMIPRequestBatchItem {
+public class TElKMIPDeleteAttributeRequest : SBKMIPOperations.TElKMIPRequestBatchItem {
 	#region Fields
 	protected internal string FUniqueIdentifier;
 	protected internal string FAttributeName;

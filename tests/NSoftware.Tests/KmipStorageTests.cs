@@ -1,0 +1,94 @@
+using System;
+using Xunit;
+using SBKMIPConstants;
+using SBKMIPEncodingCommon;
+using SBKMIPMessage;
+using SBKMIPMessageEncoding;
+using SBKMIPOperations;
+using SBKMIPAttributes;
+using C = SBKMIPConstants.__Global;
+using G = SBKMIPEncodingCommon.__Global;
+
+namespace NSoftware.Tests
+{
+	public class KmipStorageTests
+	{
+		static byte[] EncodeCreateRequest()
+		{
+			TElKMIPRequestMessage msg = new TElKMIPRequestMessage(1, 2);
+			int i = msg.AddBatchItem(C.SB_KMIP_OPERATION_CREATE);
+			TElKMIPCreateRequest create = (TElKMIPCreateRequest)msg[i];
+			create.ObjectType = C.SB_KMIP_OBJECT_TYPE_SYMMETRIC_KEY;
+			create.TemplateAttribute.AddCryptographicAlgorithm(3); // AES
+			create.TemplateAttribute.AddCryptographicLength(256);
+			create.TemplateAttribute.AddCryptographicUsageMask(0x0C); // Encrypt | Decrypt
+			create.TemplateAttribute.AddName("key-1", C.SB_KMIP_NAME_TYPE_TEXT);
+			TElKMIPNode node = new TElKMIPNode();
+			msg.SaveToNode(node);
+			byte[] bytes = null;
+			new TElKMIPTTLVEncoder().Encode(node, ref bytes);
+			return bytes;
+		}
+
+		static TElKMIPRequestMessage Parse(byte[] bytes, bool liberal)
+		{
+			TElKMIPNode node = new TElKMIPNode();
+			new TElKMIPTTLVEncoder().Decode(bytes, node);
+			TElKMIPRequestMessage msg = new TElKMIPRequestMessage();
+			msg.LoadFromNode(node, liberal);
+			return msg;
+		}
+
+		[Fact]
+		public void CreateRequestWithTemplateAttributesRoundTripsThroughTtlv()
+		{
+			byte[] bytes = EncodeCreateRequest();
+			Assert.Equal(new byte[] { 0x42, 0x00, 0x78, 0x01 }, bytes[0..4]);
+
+			TElKMIPRequestMessage back = Parse(bytes, false);
+			Assert.Equal(C.SB_KMIP_LOAD_RESULT_SUCCESS, back.LoadResult);
+			Assert.Equal(1, back.ProtocolVersion.Major);
+			Assert.Equal(2, back.ProtocolVersion.Minor);
+			Assert.Equal(1, back.BatchCount);
+			TElKMIPCreateRequest create = Assert.IsType<TElKMIPCreateRequest>(back[0]);
+			Assert.Equal(C.SB_KMIP_OPERATION_CREATE, create.Operation);
+			Assert.Equal(C.SB_KMIP_OBJECT_TYPE_SYMMETRIC_KEY, create.ObjectType);
+			TElKMIPTemplateAttribute t = create.TemplateAttribute;
+			Assert.Equal(3, ((TElKMIPCryptographicAlgorithmAttribute)t.GetItemByName("Cryptographic Algorithm")).Value);
+			Assert.Equal(256, ((TElKMIPCryptographicLengthAttribute)t.GetItemByName("Cryptographic Length")).Value);
+			Assert.Equal(0x0C, ((TElKMIPCryptographicUsageMaskAttribute)t.GetItemByName("Cryptographic Usage Mask")).Value);
+			Assert.Equal("key-1", ((TElKMIPNameAttribute)t.GetItemByName("Name")).NameValue);
+		}
+
+		[Fact]
+		public void ParsingErrorIsRecordedInLiberalModeAndRaisedInStrictMode()
+		{
+			// Give the Create payload an Object Type outside the enumeration (byte 0x2F after the tag
+			// 42 00 57, type 05, length 4 and three zero bytes).
+			byte[] bytes = EncodeCreateRequest();
+			int at = IndexOf(bytes, new byte[] { 0x42, 0x00, 0x57, 0x05, 0, 0, 0, 4, 0, 0, 0 });
+			Assert.True(at > 0);
+			bytes[at + 11] = 0x2F;
+
+			TElKMIPRequestMessage liberal = Parse(bytes, true);
+			TElKMIPCreateRequest create = (TElKMIPCreateRequest)liberal[0];
+			Assert.Equal(C.SB_KMIP_LOAD_RESULT_UNKNOWN_ENUM, create.LoadResult);
+			Assert.Equal("Unknown Object Type", create.LoadErrorMessage);
+			Assert.Equal(0x2F, create.ObjectType);
+
+			EElKMIPError e = Assert.Throws<EElKMIPError>(() => Parse(bytes, false));
+			Assert.Equal(C.SB_KMIP_LOAD_RESULT_UNKNOWN_ENUM, e.ErrorCode);
+		}
+
+		static int IndexOf(byte[] hay, byte[] needle)
+		{
+			for (int i = 0; i + needle.Length <= hay.Length; i++)
+			{
+				int j = 0;
+				while (j < needle.Length && hay[i + j] == needle[j]) j++;
+				if (j == needle.Length) return i;
+			}
+			return -1;
+		}
+	}
+}
