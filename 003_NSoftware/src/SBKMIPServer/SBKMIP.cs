@@ -40,7 +40,7 @@ namespace SBKMIPServer
 		}
 	}
 	
-	internal class TSBKMIPOperation
+	internal partial class TSBKMIPOperation
 	{
 		public static int Value;
 		
@@ -49,7 +49,7 @@ namespace SBKMIPServer
 		}
 	}
 	
-	internal class TSBKMIPResultStatus
+	internal partial class TSBKMIPResultStatus
 	{
 		public static int Value;
 		

@@ -37,19 +37,8 @@ namespace SBKMIPServer
 	/// fixed operation to FResponseMessage. It then validates the reply and, on success, may record
 	/// the identifier of the affected object in FIDPlaceholder.
 	/// </summary>
-	public abstract class TElKMIPBaseServer : TSBComponentBase
+	public abstract partial class TElKMIPBaseServer : TSBComponentBase
 	{
-		/// <summary>
-		/// This holds the identifier of the object from the most recent successful reply built
-		/// here. RekeyKeyPair, DeriveKey, Certify and ReCertify set it on status 0 and otherwise
-		/// leave it alone. Locate sets it or clears it to "".
-		/// </summary>
-		protected internal string FIDPlaceholder;
-		/// <summary>
-		/// Replies accumulate here as batch items. A reply that fails its required-field check is
-		/// removed again before the exception leaves the method.
-		/// </summary>
-		protected internal TElKMIPResponseMessage FResponseMessage;
 		/// <summary>
 		/// This adds a rekey-key-pair reply carrying both new key identifiers and optional per-key
 		/// templates. It throws EElKMIPError when the finished item reports required fields

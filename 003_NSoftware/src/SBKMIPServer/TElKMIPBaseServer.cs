@@ -39,12 +39,21 @@ namespace SBKMIPServer
 
     private const int LoadResultMessageCannotBeParsed = 5;
 
+    /// <summary>
+    /// This holds the identifier of the object from the most recent successful reply built
+    /// here. RekeyKeyPair, DeriveKey, Certify and ReCertify set it on status 0 and otherwise
+    /// leave it alone. Locate sets it or clears it to "".
+    /// </summary>
     protected internal string FIDPlaceholder;
     
     protected internal bool FCanUseIDPlaceholder;
     
     protected internal SBKMIPCommon.TElKMIPProtocolVersion FRequestProtocolVersion;
     
+    /// <summary>
+    /// Replies accumulate here as batch items. A reply that fails its required-field check is
+    /// removed again before the exception leaves the method.
+    /// </summary>
     protected internal SBKMIPMessage.TElKMIPResponseMessage FResponseMessage;
     
     protected internal SBLists.ArrayList FRequests;

@@ -87,6 +87,45 @@ namespace SBKMIPCommon
 			}
 			SBKMIPEncodingCommon.__Global.DumperKMIPNode(Level, ObjectID, SourcePackage, SourceModule, SourceClass, SourceMethod, Node);
 		}
+
+		/// <summary>Writes a managed object to the dumper as its node tree (or names it when incomplete).</summary>
+		public static void DumperKMIPObject(SBDumper.TSBDumperDetailLevel Level, string ObjectID, string SourcePackage, string SourceModule, string SourceClass, string SourceMethod, TElKMIPObject Value)
+		{
+			if (SBDumper.__Global.Dumper == null)
+				return;
+			if (Value == null)
+			{
+				SBDumper.__Global.Dumper.WriteString(Level, ObjectID, SourcePackage, SourceModule, SourceClass, SourceMethod, "Object: none");
+				return;
+			}
+			SBKMIPEncodingCommon.TElKMIPNode Node = new SBKMIPEncodingCommon.TElKMIPNode();
+			try
+			{
+				Value.SaveToNode(Node);
+			}
+			catch (Exception E)
+			{
+				SBDumper.__Global.Dumper.WriteString(Level, ObjectID, SourcePackage, SourceModule, SourceClass, SourceMethod, Value.GetType().Name + " (not complete: " + E.Message + ")");
+				return;
+			}
+			SBKMIPEncodingCommon.__Global.DumperKMIPNode(Level, ObjectID, SourcePackage, SourceModule, SourceClass, SourceMethod, Node);
+		}
+
+		/// <summary>Writes each set credential of the list as its node tree; unset ones are skipped.</summary>
+		public static void DumperKMIPCredentials(SBDumper.TSBDumperDetailLevel Level, string ObjectID, string SourcePackage, string SourceModule, string SourceClass, string SourceMethod, TElKMIPCredentialList Value)
+		{
+			if (SBDumper.__Global.Dumper == null || Value == null)
+				return;
+			SBDumper.__Global.Dumper.WriteString(Level, ObjectID, SourcePackage, SourceModule, SourceClass, SourceMethod, "Credentials: " + Value.Count.ToString());
+			for (int i = 0; i < Value.Count; i++)
+			{
+				if (Value[i] == null || !Value[i].IsSet())
+					continue;
+				SBKMIPEncodingCommon.TElKMIPNode Node = new SBKMIPEncodingCommon.TElKMIPNode();
+				Value[i].SaveToNode(Node);
+				SBKMIPEncodingCommon.__Global.DumperKMIPNode(Level, ObjectID, SourcePackage, SourceModule, SourceClass, SourceMethod, Node);
+			}
+		}
 	}
 }
 
