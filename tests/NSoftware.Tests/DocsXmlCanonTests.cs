@@ -18,7 +18,7 @@ namespace NSoftware.Tests
             return doc;
         }
 
-        [Fact(Skip = "Waits on chunk A charsets: SBChSConv.CreateCharset modifies CharsetsList while enumerating it, TPlUTF8.ConvertBufferToUCS not implemented (sba-requests.md, sbf 12:17)")]
+        [Fact]
         public void InclusiveCanonicalFormSortsAttributesAndExpandsEmptyElements()
         {
             var doc = Load("<?xml version=\"1.0\"?>\n<doc xmlns:b=\"http://b\" xmlns:a=\"http://a\"><!-- note --><e1   /><e2 b:attr=\"2\" a:attr=\"1\" attr=\"0\"></e2><e3 name = \"elem3\" id='elem3' />&#x41;&gt;</doc>");
@@ -29,7 +29,7 @@ namespace NSoftware.Tests
             Assert.Contains("<!-- note -->", withComments);
         }
 
-        [Fact(Skip = "Waits on chunk A charsets: SBChSConv.CreateCharset modifies CharsetsList while enumerating it, TPlUTF8.ConvertBufferToUCS not implemented (sba-requests.md, sbf 12:17)")]
+        [Fact]
         public void ExclusiveCanonicalFormDropsUnusedNamespaces()
         {
             var doc = Load("<r xmlns:a=\"http://a\" xmlns:u=\"http://unused\"><a:x a:k=\"v\">t</a:x></r>");
@@ -38,7 +38,7 @@ namespace NSoftware.Tests
             Assert.Equal("<a:x xmlns:a=\"http://a\" a:k=\"v\">t</a:x>", x.GetOuterXMLCanonical(SBXMLDefs.__Global.xcmExclCanon));
         }
 
-        [Fact(Skip = "Waits on chunk A charsets: SBChSConv.CreateCharset modifies CharsetsList while enumerating it, TPlUTF8.ConvertBufferToUCS not implemented (sba-requests.md, sbf 12:17)")]
+        [Fact]
         public void BuiltDocumentCanonicalisesWithoutParsing()
         {
             var doc = new SBXMLCore.TElXMLDOMDocument();

@@ -617,7 +617,7 @@ namespace SBChSConvBase
 	/// <summary>
 	/// Class factory for the TPlISO_8859_1's meta class
 	/// </summary>
-	public class TPlISO_8859_1 : SBChSConvBase.TPlASCII
+	public partial class TPlISO_8859_1 : SBChSConvBase.TPlASCII
 	{
 		static TPlISO_8859_1()
 		{

@@ -6,7 +6,7 @@ namespace SBChSConvBase
 /// <summary>
 /// US-ASCII table charset. The static constructor registers it once the type is first used.
 /// </summary>
-public class TPlASCII : TPlTableCharset
+public partial class TPlASCII : TPlTableCharset
 {
     static TPlASCII()
     {

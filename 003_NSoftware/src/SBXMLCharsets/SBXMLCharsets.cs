@@ -467,7 +467,7 @@ namespace SBXMLCharsets
 	/// <summary>
 	/// Use this codec to construct or parse XML docs in string format.
 	/// </summary>
-	public class TElXMLStringCodec : TElXMLCodec
+	public partial class TElXMLStringCodec : TElXMLCodec
 	{
 		protected char[] fBuffer;
 		protected int fSize, fPosition;

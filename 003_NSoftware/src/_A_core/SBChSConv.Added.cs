@@ -41,11 +41,15 @@ namespace SBChSConv
 			return ByteSet(sb.ToString());
 		}
 
-		/// <summary>A converter for the charset (registered first if not yet) whose name or one of whose aliases is Name (any case); null if none.</summary>
+		/// <summary>A converter for the charset (registered first if not yet) whose name or one of whose aliases is Name (any case); null if none. No name means the system default charset.</summary>
 		public static IPlCharset CreateCharset(string Name)
 		{
 			string n = (Name ?? "").Trim();
+			if (n.Length == 0)
+				n = GetSystemDefaultCharsetName();
 			SBChSConvCharsets.__Global.Initialize();
+			SBChSConvBase.__Global.RegisterCharset(TPlASCII.MetaClass.Instance);
+			SBChSConvBase.__Global.RegisterCharset(TPlISO_8859_1.MetaClass.Instance);
 			// A snapshot: making an instance runs the class's registration, which adds to the list.
 			foreach (object o in SBChSConvBase.__Global.CharsetsList.ToArray())
 			{

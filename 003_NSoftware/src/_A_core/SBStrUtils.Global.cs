@@ -483,9 +483,13 @@ namespace SBStrUtils
 			return SBCopy(Source, StartIndex, (int)(EndIndex - StartIndex + 1));
 		}
 
+		/// <summary>The UTF-16LE text in the bytes of Source from StartIndex to EndIndex inclusive (an odd last byte is dropped).</summary>
 		public static string WideStringOfEx(byte[] Source, int StartIndex, long EndIndex)
 		{
-			return AnsiStringToByteWideString(StringOfEx(Source, StartIndex, EndIndex));
+			int count = (int)(EndIndex - StartIndex + 1);
+			if (Source == null || count < 2)
+				return "";
+			return System.Text.Encoding.Unicode.GetString(Source, StartIndex, count & ~1);
 		}
 
 		/// <summary>Copies Count bytes of Source from Index into Dest (a new array, or Source itself when it is all of it).</summary>

@@ -80,14 +80,16 @@ namespace SBXMLCore
 	}
 
 	/// <summary>
-	/// Saving methods: general (0, as SaveToStream(.., 0, ..) writes documents) and the
-	/// canonical ones, numbered as SBXMLDefs xcmCanon (1) and xcmCanonComment (2).
+	/// Saving methods, numbered as SBXMLDefs xcm* (general = 0). smCanonical and smC14N are the two
+	/// methods that keep the document's own form of an attribute (its parsed quote char, and &amp;apos;
+	/// for that quote inside the value, as TElXMLDOMText writes it): the plain save (0) and minimal
+	/// canonicalisation (5). The C14N methods (1-4, 6, 7) always quote with '"'.
 	/// </summary>
 	public static class TXMLSavingMode
 	{
 		public const short smGeneral = SBXMLDefs.__Global.xcmNone;
-		public const short smCanonical = SBXMLDefs.__Global.xcmCanon;
-		public const short smC14N = SBXMLDefs.__Global.xcmCanonComment;
+		public const short smCanonical = SBXMLDefs.__Global.xcmNone;
+		public const short smC14N = SBXMLDefs.__Global.xcmMinCanon;
 	}
 }
 

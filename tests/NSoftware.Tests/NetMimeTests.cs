@@ -54,7 +54,8 @@ namespace NSoftware.Tests
 			Assert.DoesNotContain("\u00f6", header);
 
 			SBMIME.TElMailAddressList back = NewList();
-			Assert.Equal(0, back.Parse(header.Substring(3), "utf-8", false));
+			// The field value is parsed without its line end: text after the last address is kept as its alias.
+			Assert.Equal(0, back.Parse(header.Substring(3).TrimEnd(), "utf-8", false));
 			Assert.Equal("joerg@example.org", back.GetAddress(0).Address);
 			Assert.Equal("J\u00f6rg M\u00fcller", back.GetAddress(0).Alias);
 		}

@@ -1,0 +1,37 @@
+using System;
+using System.Text;
+using Xunit;
+
+namespace NSoftware.Tests
+{
+    /// <summary>
+    /// Chunk F: charset conversion (table charsets decoded through the converter), ...
+    /// </summary>
+    public class DocsMoreTests
+    {
+        private static string Decode(string charset, byte[] data)
+        {
+            var conv = new SBMIME.TElConverter(charset, "utf-16");
+            string d = null;
+            Assert.True(conv.Convert(data, ref d, 0));
+            return d;
+        }
+
+        [Fact]
+        public void TableCharsetsDecodeAndEncodeThroughTheConverter()
+        {
+            // Latin-1: every byte is its own code point.
+            Assert.Equal("A\u00e9\u00ff", Decode("iso-8859-1", new byte[] { 0x41, 0xE9, 0xFF }));
+            Assert.Equal("J\u00f6rg", Decode("utf-8", Encoding.UTF8.GetBytes("J\u00f6rg")));
+
+            var enc = new SBChSConv.TPlConverter("utf-8", "latin1");
+            enc.Convert(Encoding.UTF8.GetBytes("M\u00fcller"), out byte[] latin, 0);
+            Assert.Equal(new byte[] { 0x4D, 0xFC, 0x6C, 0x6C, 0x65, 0x72 }, latin);
+
+            // US-ASCII has no mapping above 127: such a byte decodes to the default char, not to itself.
+            string ascii = Decode("us-ascii", new byte[] { 0x41, 0xE9 });
+            Assert.StartsWith("A", ascii);
+            Assert.DoesNotContain("\u00e9", ascii);
+        }
+    }
+}
