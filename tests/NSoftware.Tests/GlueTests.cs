@@ -17,8 +17,16 @@ namespace NSoftware.Tests
 			Assert.Equal(-1, new CoreException(new InvalidOperationException("x")).a());
 			Assert.Equal(-1, new CoreException("plain").a());
 
+			// failures turned into the core exception: library codes kept, context text first
+			var e = Assert.Throws<CoreException>(() => sbx200ki.a(lib, "Server listener error"));
+			Assert.Equal(0x100004, e.a());
+			Assert.Equal("Server listener error: bad value", e.b());
+			var core = new CoreException(5, "as is");
+			Assert.Same(core, Assert.Throws<CoreException>(() => sbx200ki.a(core)));
+			Assert.Equal(-1, Assert.Throws<CoreException>(() => sbx200ki.a(new System.IO.IOException("disk"))).a());
+
 			// raisers of the glue
-			var e = Assert.Throws<CoreException>(() => sbx200jo.b(1048578, "No key provided"));
+			e = Assert.Throws<CoreException>(() => sbx200jo.b(1048578, "No key provided"));
 			Assert.Equal(1048578, e.a());
 			e = Assert.Throws<CoreException>(() => sbx200jo.a(28311555, "failed: 0x{0}", new object[] { sbx200jo.a(0x1F, 5) }));
 			Assert.Equal("failed: 0x0001F", e.b());
