@@ -418,7 +418,7 @@ public interface sbx200gw {
 public interface sbx200gy {
 }
 
-/// <summary>Events of ProxySettings the core raises.</summary>
+/// <summary>An object that lists its descriptive property names and says whether it should be serialized.</summary>
 public interface sbx200hk {
 	string[] GetDescriptiveProps();
 	bool GetShouldSerialize();
