@@ -7,7 +7,7 @@ namespace nsoftware.SecureBlackbox
 	/// a message. a() gives the code, b() the message. Wrapping another exception keeps it as the inner one and
 	/// takes over its code when it is a library error (ESecureBlackboxError), otherwise -1.
 	/// </summary>
-	public class sbx200n : Exception
+	public partial class sbx200n : Exception
 	{
 		readonly int code;
 
