@@ -1,0 +1,76 @@
+using System;
+using System.Linq;
+using nsoftware.SecureBlackbox;
+using Xunit;
+
+namespace NSoftware.Tests
+{
+	// G1: a component (Rnd) over its core class (RndCore); no licence key is set in these tests.
+	public class ComponentTests
+	{
+		[Fact]
+		public void ComponentRefusesWithoutLicenceButKeepsItsUngatedPlumbing()
+		{
+			using var rnd = new Rnd();
+			// properties go to the core without a check
+			rnd.Alphabet = "xyz";
+			Assert.Equal("xyz", rnd.Alphabet);
+			var root = new object();
+			rnd.SyncRoot = root;
+			Assert.Same(root, rnd.SyncRoot);
+
+			// every operation passes the component licence check first
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => rnd.NextBytes(8));
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => rnd.NextString(4));
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => rnd.Config("NodeID"));
+			// and stays refused on the next call
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => rnd.SeedInt(1));
+			// a runtime key given to the constructor is checked there
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => new Rnd("not-a-key"));
+		}
+
+		[Fact]
+		public void HandlerErrorsOfEventsReachOnError()
+		{
+			using var rnd = new Rnd();
+			string seenId = null, seenParam = null;
+			int errorCode = 0;
+			string errorText = null;
+			rnd.OnNotification += (s, e) => { seenId = e.EventID; seenParam = e.EventParam; throw new InvalidOperationException("boom"); };
+			rnd.OnError += (s, e) => { errorCode = e.ErrorCode; errorText = e.Description; };
+
+			rnd.FireNotification("Ev", "Param");
+
+			Assert.Equal("Ev", seenId);
+			Assert.Equal("Param", seenParam);
+			Assert.Equal(-1, errorCode);
+			Assert.Equal("An unhandled error occurred in the Notification event handler: boom", errorText);
+		}
+
+		[Fact]
+		public void CoreDrawsFromAlphabetAndPasswordClasses()
+		{
+			using var rnd = new Rnd();
+			var core = new RndCore(rnd, null);
+
+			Assert.Throws<sbx200n>(() => core.NextString(5)); // no alphabet yet
+			core.SetAlphabet("ab");
+			string s = core.NextString(64);
+			Assert.Equal(64, s.Length);
+			Assert.True(s.All(c => c == 'a' || c == 'b'));
+
+			string digits = core.NextPass(false, false, true, false, 40);
+			Assert.Equal(40, digits.Length);
+			Assert.True(digits.All(char.IsDigit));
+			string mixed = core.NextPass(true, true, false, false, 200);
+			Assert.True(mixed.All(char.IsLetter));
+			Assert.Throws<sbx200n>(() => core.NextPass(false, false, false, false, 8));
+
+			Assert.Equal(16, core.NextBytes(16).Length);
+			Assert.Throws<sbx200n>(() => core.NextBytes(-1));
+			// the component's config reaches the core base ("CodePage" is its one setting)
+			Assert.Equal("", core.Config("CodePage=65001"));
+			Assert.Equal("65001", core.Config("CodePage"));
+		}
+	}
+}
