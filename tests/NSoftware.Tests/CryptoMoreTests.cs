@@ -4,7 +4,8 @@ using Xunit;
 using SBCryptoProv;
 using SBSymmetricCrypto;
 
-// Chunk B pieces written in issue #9: IDEA in the extended built-in provider, ECIES (TElECIESCrypto).
+// Chunk B pieces written in issue #9: IDEA in the extended built-in provider, ECIES (TElECIESCrypto),
+// JSON Web Key / Encryption (TElJWKey, TElJWEncryption) under the JWS and JWE classes.
 public class CryptoMoreTests
 {
 	static byte[] Run(TElSymmetricCrypto c, byte[] data, bool encrypt)
@@ -105,5 +106,86 @@ public class CryptoMoreTests
 		ct[70] ^= 1;
 		EciesRun(dec, ct, false, out ok);
 		Assert.False(ok);
+	}
+
+	[Fact]
+	public void JwsValidatesTheRfc7515VectorAndSignsWithAJwkFromAKeyMaterial()
+	{
+		SBJWCrypto.TElJWSignature jws = new SBJWCrypto.TElJWSignature();
+		SBJWCrypto.TElJWKey hmac = jws.CreateKey("{\"kty\":\"oct\",\"k\":\"AyM1SysPpbyDfgZld3umj1qzKObwVMkoqQ-EstJQLr_T-1qS0gZH75aKtMN3Yj0iPS4hcgUuTwjAzZr1Z9CAow\"}");
+		string rfc = "eyJ0eXAiOiJKV1QiLA0KICJhbGciOiJIUzI1NiJ9.eyJpc3MiOiJqb2UiLA0KICJleHAiOjEzMDA4MTkzODAsDQogImh0dHA6Ly9leGFtcGxlLmNvbS9pc19yb290Ijp0cnVlfQ.dBjftJeZ4CVP-mB92K27uhbUJU1p1r_wW1gFWFOEjXk";
+		Assert.True(jws.Validate(rfc, hmac));
+		Assert.False(jws.Validate(rfc.Replace(".dBj", ".eBj"), hmac));
+
+		// EC key material -> JWK (private) -> ES256 signature; the public JWK text alone verifies it.
+		SBPublicKeyCrypto.TElECKeyMaterial km = new SBPublicKeyCrypto.TElECKeyMaterial();
+		km.Curve = 25101;
+		km.Generate();
+		jws = new SBJWCrypto.TElJWSignature();
+		SBJWCrypto.TElJWKey priv = new SBJWCrypto.TElJWKey(jws);
+		priv.LoadFromKeyMaterial(km);
+		priv.KeyID = "k1";
+		Assert.Equal(SBJWCrypto.TSBJWSignAlgorithm.jwsalES256, priv.GetSignAlgorithm());
+		jws.PayloadAsString = "{\"sub\":\"device\"}";
+		string signed = jws.SignToCompact(priv);
+		string pubText = priv.SaveToString("", true, false);
+		Assert.DoesNotContain("\"d\"", pubText);
+		SBJWCrypto.TElJWSignature check = new SBJWCrypto.TElJWSignature();
+		Assert.True(check.Validate(signed, check.CreateKey(pubText, true)));
+		Assert.Contains("\"ES256\"", SBJWCrypto.__Global.Base64UrlDecode(signed.Split('.')[0]));
+		Assert.Equal("{\"sub\":\"device\"}", check.PayloadAsString);
+	}
+
+	[Fact]
+	public void JweOpensTheRfc7516A3VectorAndRoundTripsThroughEachKeyFamily()
+	{
+		SBJWCrypto.TElJWEncryption jwe = new SBJWCrypto.TElJWEncryption();
+		SBJWCrypto.TElJWKey kw = jwe.CreateKey("{\"kty\":\"oct\",\"k\":\"GawgguFyGrWKav7AX4VKUg\"}");
+		string rfc = "eyJhbGciOiJBMTI4S1ciLCJlbmMiOiJBMTI4Q0JDLUhTMjU2In0.6KB707dM9YTIgHtLvtgWQ8mKwboJW3of9locizkDTHzBC2IlrT1oOQ.AxY8DCtDaGlsbGljb3RoZQ.KDlTtXchhZTGufMYmOYGS4HffxPSUrfmqCHXaI9wOGY.U0m_YmjN04DJvceFICbCVQ";
+		Assert.True(jwe.TryDecrypt(rfc, kw));
+		Assert.Equal("Live long and prosper.", jwe.PlaintextAsString);
+		Assert.False(jwe.TryDecrypt(rfc.Substring(0, rfc.Length - 2) + "QQ", kw));
+		Assert.Equal(SBJWCrypto.TSBJWDecryptionResult.jwdrInvalidAuthTag, jwe.Results[0]);
+
+		// RSA-OAEP + A256GCM with deflate, and ECDH-ES + A128CBC-HS256 in JSON form with aad.
+		SBPublicKeyCrypto.TElRSAKeyMaterial rsaKm = new SBPublicKeyCrypto.TElRSAKeyMaterial();
+		rsaKm.Generate(2048);
+		SBPublicKeyCrypto.TElECKeyMaterial ecKm = new SBPublicKeyCrypto.TElECKeyMaterial();
+		ecKm.Curve = 25102;
+		ecKm.Generate();
+		foreach (SBPublicKeyCrypto.TElPublicKeyMaterial km in new SBPublicKeyCrypto.TElPublicKeyMaterial[] { rsaKm, ecKm })
+		{
+			SBJWCrypto.TElJWKey priv = new SBJWCrypto.TElJWKey(jwe);
+			priv.LoadFromKeyMaterial(km);
+			SBJWCrypto.TElJWKey pub = jwe.CreateKey(priv.SaveToString("", true, true), true);
+			SBJWCrypto.TElJWEncryption enc = new SBJWCrypto.TElJWEncryption();
+			enc.PlaintextAsString = "moved by key family " + pub.KeyType;
+			string text;
+			if (pub.KeyType == SBJWCrypto.TSBJWKeyType.jwkRSA)
+			{
+				enc.EncAlgorithm = SBJWCrypto.TSBJWEncAlgorithm.jwealA256GCM;
+				enc.Compression = SBJWCrypto.TSBJWCompression.jwcDeflate;
+				text = enc.EncryptToCompact(pub);
+				Assert.Contains("RSA-OAEP", SBJWCrypto.__Global.Base64UrlDecode(text.Split('.')[0]));
+			}
+			else
+			{
+				enc.AddAuthData = new byte[] { 1, 2, 3 };
+				text = enc.EncryptToJSON(pub).Write();
+				Assert.Contains("\"aad\"", text);
+			}
+			SBJWCrypto.TElJWEncryption dec = new SBJWCrypto.TElJWEncryption();
+			Assert.True(dec.TryDecrypt(text, priv));
+			Assert.Equal("moved by key family " + pub.KeyType, dec.PlaintextAsString);
+		}
+
+		// A JWK saved under a password (PBES2-HS256+A128KW) loads back only with that password.
+		SBJWCrypto.TElJWKey secret = jwe.CreatePasswordKey("0123456789abcdef");
+		string wrapped = secret.SaveToString("pass word", false, false);
+		Assert.Equal(5, wrapped.Split('.').Length);
+		SBJWCrypto.TElJWKey back = new SBJWCrypto.TElJWKey(jwe);
+		back.LoadFromString(wrapped, "pass word", SBJWCrypto.TSBJWKeyUse.jwuseUnknown, SBJWCrypto.TSBJWKeyType.jwkUnknown);
+		Assert.Equal(Encoding.ASCII.GetBytes("0123456789abcdef"), back.KeyValue);
+		Assert.ThrowsAny<Exception>(() => back.LoadFromString(wrapped, "other", SBJWCrypto.TSBJWKeyUse.jwuseUnknown, SBJWCrypto.TSBJWKeyType.jwkUnknown));
 	}
 }

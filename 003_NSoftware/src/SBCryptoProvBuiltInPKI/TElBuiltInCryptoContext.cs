@@ -286,6 +286,14 @@ namespace SBCryptoProvBuiltInPKI
 					else if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_MGF_ALGORITHM))
 						rsa.MGFAlgorithm = SBConstants.__Global.GetAlgorithmByOID(Value, false);
 				}
+				TElBuiltInECDSAPublicKeyCrypto ecdsa = FPKICrypto as TElBuiltInECDSAPublicKeyCrypto;
+				if (ecdsa != null)
+				{
+					if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_EC_PLAIN_ECDSA))
+						ecdsa.PlainECDSA = SBCryptoProvUtils.__Global.GetBoolFromBuffer(Value, false);
+					else if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_HASH_ALGORITHM) && Value != null && Value.Length > 0)
+						ecdsa.HashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(Value);
+				}
 			}
 		}
 

@@ -758,7 +758,7 @@ namespace SBJWCrypto
 				}
 				catch (Exception rExc)
 				{
-					if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlUnknown)
+					if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone)
 						SBDumper.__Global.Dumper.WriteException(TSBDumperDetailLevel.ddlError, InternalObjectID, "Base", "SBJWCrypto", "TElJWSignature", "ValidateParsed", rExc);
 
 					throw new EElJWCryptoError("Invalid encoded JSON signing/encryption header");

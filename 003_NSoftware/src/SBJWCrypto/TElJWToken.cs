@@ -293,9 +293,8 @@ namespace SBJWCrypto
 			this.FValidityEnd = 5;
 			this.FHeader = new TElJsonObject();
 			// Sorting is off so that values keep the order in which they were inserted.
-			this.FHeader.SortValues = false;
+			// (The library's TElJsonObject keeps insertion order unless SortValues() is called; it has no switch to set.)
 			this.FClaims = new TElJsonObject();
-			this.FClaims.SortValues = false;
 			this.Update();
 		}
 

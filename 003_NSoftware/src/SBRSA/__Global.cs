@@ -149,7 +149,7 @@ namespace SBRSA
 			ref byte[] PrivateExponent, ref int PrivateExponentSize, ref byte[] PrivateKeyBlob, ref int PrivateKeyBlobSize, TSBProgressFunc ProgressFunc, object Data)
 		{
 			int k = (Bits + 7) / 8;
-			int blobMax = k * 4 + 128;
+			int blobMax = k * 5 + 128;
 			if (PublicModulusSize < k || PublicExponentSize < 4 || PrivateExponentSize < k || PrivateKeyBlobSize < blobMax
 				|| PublicModulus == null || PublicExponent == null || PrivateExponent == null || PrivateKeyBlob == null)
 			{

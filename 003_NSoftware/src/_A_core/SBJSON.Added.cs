@@ -579,7 +579,7 @@ namespace SBJSON
 	}
 
 	/// <summary>A JSON array.</summary>
-	public class TElJsonArray : TElJsonEntity
+	public partial class TElJsonArray : TElJsonEntity
 	{
 		readonly List<TElJsonEntity> FItems = new List<TElJsonEntity>();
 
