@@ -1,0 +1,82 @@
+using System;
+using System.Text;
+using Xunit;
+
+namespace NSoftware.Tests
+{
+	// TLS-side units of the network chunk and what sits on them (SASL, WebSocket framing).
+	public class NetTlsTests
+	{
+		[Fact]
+		public void CramMd5AnswersTheRfc2195Challenge()
+		{
+			SBSASL.TElSASLClient c = SBSASL.__Global.CreateSASLClient("CRAM-MD5");
+			c["UserName"] = "tim";
+			c["Password"] = "tanstaaftanstaaf";
+			byte[] resp;
+			c.ProcessChallenge(null, out resp);
+			c.ProcessChallenge(Encoding.ASCII.GetBytes("<1896.697170952@postoffice.reston.mci.net>"), out resp);
+			Assert.Equal("tim b913a602c7eda7a495b4e6e7334d3890", Encoding.ASCII.GetString(resp));
+			Assert.True(c.Complete);
+		}
+
+		[Fact]
+		public void WebSocketFramesParseMaskedAnd16BitLengths()
+		{
+			// RFC 6455 5.7: a masked "Hello" from the client.
+			byte[] masked = { 0x81, 0x85, 0x37, 0xfa, 0x21, 0x3d, 0x7f, 0x9f, 0x4d, 0x51, 0x58 };
+			SBWebSocketCommon.TElWebSocketMessage m = new SBWebSocketCommon.TElWebSocketMessage();
+			Assert.True(m.LoadFromBuffer(masked, 0, masked.Length));
+			Assert.Equal("Hello", Encoding.ASCII.GetString(m.PayloadData));
+			Assert.True(m.IsFinal);
+
+			// 256 bytes of binary data: the length stands big-endian in two bytes after 126.
+			byte[] big = new byte[4 + 256];
+			big[0] = 0x82; big[1] = 0x7E; big[2] = 0x01; big[3] = 0x00;
+			for (int i = 0; i < 256; i++)
+				big[4 + i] = (byte)i;
+			m = new SBWebSocketCommon.TElWebSocketMessage();
+			Assert.True(m.LoadFromBuffer(big, 0, big.Length));
+			Assert.Equal(256, m.PayloadLen);
+			Assert.Equal(260, m.FullSize);
+			Assert.Equal(255, m.PayloadData[255]);
+			// One byte short of the announced payload: not a whole frame yet.
+			Assert.False(new SBWebSocketCommon.TElWebSocketMessage().LoadFromBuffer(big, 0, big.Length - 1));
+		}
+
+		// Reaches the engine's protected key derivation the way the client and server do.
+		private sealed class PrfProbe : SBSSLCommon.TElSSLClass
+		{
+			public byte[] Prf(short version, byte[] secret, string label, byte[] seed, int len)
+			{
+				FVersion = version;
+				return TLS1PRF(secret, Encoding.ASCII.GetBytes(label), seed, len);
+			}
+		}
+
+		private static byte[] Hex(string s)
+		{
+			return Convert.FromHexString(s);
+		}
+
+		[Fact]
+		public void Tls1PrfMatchesKnownOutputsOfBothConstructions()
+		{
+			PrfProbe p = new PrfProbe();
+			// TLS 1.2, P_SHA256: the test vector circulated on the IETF TLS list.
+			byte[] out12 = p.Prf(SBSSLConstants.__Global.sbTLS12, Hex("9bbe436ba940f017b17652849a71db35"), "test label",
+				Hex("a0ba9f936cda311827a6f796ffd5198c"), 100);
+			Assert.Equal("e3f229ba727be17b8d122620557cd453c2aab21d07c3d495329b52d4e61edb5a6b301791e90d35c9c9a46b4e14baf9af"
+				+ "0fa022f7077def17abfd3797c0564bab4fbc91666e9def9b97fce34f796789baa48082d122ee42c5a72e5a5110fff70187347b66",
+				Convert.ToHexString(out12).ToLowerInvariant());
+			// TLS 1.0: P_MD5 over the first half XOR P_SHA1 over the second; 23 secret bytes share the middle one.
+			byte[] secret = new byte[23];
+			for (int i = 0; i < secret.Length; i++) secret[i] = (byte)(i + 1);
+			byte[] seed = new byte[32];
+			for (int i = 0; i < seed.Length; i++) seed[i] = (byte)(0x40 + i);
+			byte[] out10 = p.Prf(SBSSLConstants.__Global.sbTLS1, secret, "key expansion", seed, 50);
+			Assert.Equal("49ca081b7b9c0c16b75a8f22b3ebc93ef8d64fd1b114c9de75ae54c87ab5b25225c32300696c6e5ca350e18bf8d348601ea4",
+				Convert.ToHexString(out10).ToLowerInvariant());
+		}
+	}
+}
