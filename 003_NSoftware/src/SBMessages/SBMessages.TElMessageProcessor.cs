@@ -128,7 +128,7 @@ namespace SBMessages
             bool retValue = false;
             try
             {
-                CryptoRSAAsym = new TElRSAPublicKeyCrypto(FCryptoProviderManager);
+                CryptoRSAAsym = new TElRSAPublicKeyCrypto(FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
                 try
                 {
                     RSAPrivateKeyMaterial = new TElRSAKeyMaterial(FCryptoProviderManager);
@@ -188,7 +188,7 @@ namespace SBMessages
             bool retValue = false;
             try
             {
-                CryptoRSAAsym = new TElRSAPublicKeyCrypto(FCryptoProviderManager);
+                CryptoRSAAsym = new TElRSAPublicKeyCrypto(FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
                 try
                 {
                     RSAPrivateKeyMaterial = new TElRSAKeyMaterial(FCryptoProviderManager);
@@ -391,7 +391,7 @@ namespace SBMessages
             var retValue = true;
             try
             {
-                CryptoRsaAsym = new TElRSAPublicKeyCrypto(FCryptoProviderManager);
+                CryptoRsaAsym = new TElRSAPublicKeyCrypto(FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
                 try
                 {
                     RsaPrivateKeyMaterial = new TElRSAKeyMaterial(FCryptoProviderManager);
@@ -454,7 +454,7 @@ namespace SBMessages
             var retValue = false;
             try
             {
-                CryptoRsaAsym = new TElRSAPublicKeyCrypto(FCryptoProviderManager);
+                CryptoRsaAsym = new TElRSAPublicKeyCrypto(FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
                 try
                 {
                     RsaPrivateKeyMaterial = new TElRSAKeyMaterial(FCryptoProviderManager);
@@ -514,7 +514,7 @@ namespace SBMessages
             bool retValue;
             try
             {
-                CryptoRsaAsym = new TElRSAPublicKeyCrypto(FCryptoProviderManager);
+                CryptoRsaAsym = new TElRSAPublicKeyCrypto(FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
                 try
                 {
                     RsaPrivateKeyMaterial = new TElRSAKeyMaterial(FCryptoProviderManager);
@@ -830,10 +830,10 @@ namespace SBMessages
             var retValue = false;
             try
             {
-                CryptoDsaAsym = new TElDSAPublicKeyCrypto(FCryptoProviderManager);
+                CryptoDsaAsym = new TElDSAPublicKeyCrypto(FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
                 try
                 {
-                    private_key = new TElDSAKeyMaterial(FCryptoProviderManager);
+                    private_key = new TElDSAKeyMaterial(FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
                     try
                     {
                         private_key.Assign(Certificate.KeyMaterial);
@@ -881,10 +881,10 @@ namespace SBMessages
             var retValue = false;
             try
             {
-                CryptoECDSAAsym = new TElECDSAPublicKeyCrypto(Signer.DigestEncryptionAlgorithm, FCryptoProviderManager);
+                CryptoECDSAAsym = new TElECDSAPublicKeyCrypto(Signer.DigestEncryptionAlgorithm, FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
                 try
                 {
-                    ECPrivateKeyMaterial = new TElECKeyMaterial(FCryptoProviderManager);
+                    ECPrivateKeyMaterial = new TElECKeyMaterial(FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
                     try
                     {
                         ECPrivateKeyMaterial.Assign(Certificate.KeyMaterial);
@@ -932,10 +932,10 @@ namespace SBMessages
             var retValue = false;
             try
             {
-                CryptoGOSTAsym = new TElGOST2001PublicKeyCrypto(Signer.DigestEncryptionAlgorithm, FCryptoProviderManager);
+                CryptoGOSTAsym = new TElGOST2001PublicKeyCrypto(Signer.DigestEncryptionAlgorithm, FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
                 try
                 {
-                    GOSTPrivateKeyMaterial = new TElGOST2001KeyMaterial(FCryptoProviderManager);
+                    GOSTPrivateKeyMaterial = new TElGOST2001KeyMaterial(FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
                     try
                     {
                         GOSTPrivateKeyMaterial.Assign(Certificate.KeyMaterial);
@@ -985,7 +985,7 @@ namespace SBMessages
             retValue = false;
             try
             {
-                CryptoRSAAsym = new TElRSAPublicKeyCrypto(FCryptoProviderManager);
+                CryptoRSAAsym = new TElRSAPublicKeyCrypto(FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
                 try
                 {
                     CryptoRSAAsym.KeyMaterial = Certificate.KeyMaterial;
@@ -1100,7 +1100,7 @@ namespace SBMessages
             bool retValue = false;
             try
             {
-                CipherFactory = new TElPublicKeyCryptoFactory(FCryptoProviderManager);
+                CipherFactory = new TElPublicKeyCryptoFactory(FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
                 try
                 {
                     CipherObj = CipherFactory.CreateInstance(Recipient.KeyEncryptionAlgorithm);
@@ -1281,7 +1281,7 @@ namespace SBMessages
             KeyMaterial.Key = Key;
             try
             {
-                Hash = new TElHashFunction(MacAlg, KeyMaterial, FCryptoProviderManager);
+                Hash = new TElHashFunction(MacAlg, KeyMaterial, FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
             }
             catch (Exception E)
             {
@@ -1464,7 +1464,7 @@ namespace SBMessages
                 BA = new TElByteArrayList();
                 try
                 {
-                    Hash = new TElHashFunction(Alg, (TElCPParameters)null, FCryptoProviderManager);
+                    Hash = new TElHashFunction(Alg, (TElCPParameters)null, FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
                     try
                     {
                         HashContexts.Add(Hash);

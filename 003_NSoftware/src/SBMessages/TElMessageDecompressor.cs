@@ -9,7 +9,7 @@ using SBZlib;
 namespace SBMessages
 {
 	[PopulateAsyncMethods(true)]
-	public class TElMessageDecompressor : TElMessageProcessor 
+	public partial class TElMessageDecompressor : TElMessageProcessor 
 	{
 		private byte[] FZLibSpool;
 

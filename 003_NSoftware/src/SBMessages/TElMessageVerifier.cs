@@ -21,7 +21,7 @@ namespace SBMessages
 	/// Implements message verification capabilities
 	/// </summary>
 	[SBTypes.PopulateAsyncMethods(true)]
-	public class TElMessageVerifier : TElMessageProcessor	
+	public partial class TElMessageVerifier : TElMessageProcessor	
 	{
 		// result codes
 		private const int NO_ERROR = 0;

@@ -437,7 +437,7 @@ namespace SBPublicKeyCrypto {
 			return TElRSAKeyMaterial.MetaClass.Instance;
 		}
 
-		public new class MetaClass : TElPublicKeyMaterial.MetaClass
+		public new partial class MetaClass : TElPublicKeyMaterial.MetaClass
 		{
 			public static new readonly MetaClass Instance = new MetaClass();
 
