@@ -36,37 +36,37 @@ namespace SBCertValidator
 			try
 			{
 				if ( Tag.LoadFromBuffer(Buffer, StartIndex, Len) && 
-					( Tag.Count == 1 && Tag.GetField(0).CheckType((byte)(SBASN1.__Global.SB_ASN1_CONSTRUCTED | SBASN1.__Global.SB_ASN1_SEQUENCE), true) ) )
+					( Tag.Count == 1 && Tag.GetField(0).CheckType((byte)(SBASN1Tree.__Global.SB_ASN1_CONSTRUCTED | SBASN1Tree.__Global.SB_ASN1_SEQUENCE), true) ) )
 				{
 					CTL = (SBASN1Tree.TElASN1ConstrainedTag)Tag.GetField(0);
 					// The list body must be exactly five elements: subject usage sequence, serial
 					// number INTEGER, UTC or generalized time, algorithm identifier sequence, and
 					// item sequence. Any other shape returns silently and leaves the object
 					// unchanged.
-					if ( CTL.Count != 5 || !CTL.GetField(0).CheckType((byte)(SBASN1.__Global.SB_ASN1_CONSTRUCTED | SBASN1.__Global.SB_ASN1_SEQUENCE), true) || 
-						!CTL.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false) ||
-						( !CTL.GetField(2).CheckType(SBASN1.__Global.SB_ASN1_UTCTIME, false) && !CTL.GetField(2).CheckType(SBASN1.__Global.SB_ASN1_GENERALIZEDTIME, false) ) ||
-						!CTL.GetField(3).CheckType((byte)(SBASN1.__Global.SB_ASN1_CONSTRUCTED | SBASN1.__Global.SB_ASN1_SEQUENCE), true) || 
-						!CTL.GetField(4).CheckType((byte)(SBASN1.__Global.SB_ASN1_CONSTRUCTED | SBASN1.__Global.SB_ASN1_SEQUENCE), true ) )
+					if ( CTL.Count != 5 || !CTL.GetField(0).CheckType((byte)(SBASN1Tree.__Global.SB_ASN1_CONSTRUCTED | SBASN1Tree.__Global.SB_ASN1_SEQUENCE), true) || 
+						!CTL.GetField(1).CheckType(SBASN1Tree.__Global.SB_ASN1_INTEGER, false) ||
+						( !CTL.GetField(2).CheckType(SBASN1Tree.__Global.SB_ASN1_UTCTIME, false) && !CTL.GetField(2).CheckType(SBASN1Tree.__Global.SB_ASN1_GENERALIZEDTIME, false) ) ||
+						!CTL.GetField(3).CheckType((byte)(SBASN1Tree.__Global.SB_ASN1_CONSTRUCTED | SBASN1Tree.__Global.SB_ASN1_SEQUENCE), true) || 
+						!CTL.GetField(4).CheckType((byte)(SBASN1Tree.__Global.SB_ASN1_CONSTRUCTED | SBASN1Tree.__Global.SB_ASN1_SEQUENCE), true ) )
 						return;
                     
 					
 					SubjectID = (SBASN1Tree.TElASN1ConstrainedTag)CTL.GetField(0);
 					// The first subject usage OID must be the root list signer OID. Otherwise the
 					// list is ignored, even though its signature has already been verified.
-					if ( SubjectID.Count < 1 || !SubjectID.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_OBJECT, false) || 
+					if ( SubjectID.Count < 1 || !SubjectID.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_OBJECT, false) || 
 						!SBUtils.__Global.CompareContent(((SBASN1Tree.TElASN1SimpleTag)SubjectID.GetField(0)).Content, SBConstants.__Global.SB_OID_ROOT_LIST_SIGNER ) )
 						return;
 					FSerialNumber = SBUtils.__Global.CloneArray(((SBASN1Tree.TElASN1SimpleTag)CTL.GetField(1)).Content);
 					FTimestamp = SBUtils.__Global.UTCTimeToDateTime(
 						((SBStrUtils.__Global.UTF8ToStr(((SBASN1Tree.TElASN1SimpleTag)CTL.GetField(2)).Content))), 
-						( (SBASN1Tree.TElASN1CustomTag)CTL.GetField(2) ).TagId == SBASN1.__Global.SB_ASN1_GENERALIZEDTIME
+						( (SBASN1Tree.TElASN1CustomTag)CTL.GetField(2) ).TagId == SBASN1Tree.__Global.SB_ASN1_GENERALIZEDTIME
 						);
 					//parse alg idfr
 					SubjectID = (SBASN1Tree.TElASN1ConstrainedTag)CTL.GetField(3);
 					// If the algorithm identifier has no OID, 0x7FFF is stored as the hash
 					// algorithm, the same value the constructor sets.
-					if ( SubjectID.Count > 0 && SubjectID.GetField(0).CheckType( SBASN1.__Global.SB_ASN1_OBJECT, false ) )
+					if ( SubjectID.Count > 0 && SubjectID.GetField(0).CheckType( SBASN1Tree.__Global.SB_ASN1_OBJECT, false ) )
 						FHashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID( ( (SBASN1Tree.TElASN1SimpleTag)SubjectID.GetField(0) ).Content );
 					else
 						FHashAlgorithm = 0x7FFF;
@@ -76,7 +76,7 @@ namespace SBCertValidator
 					{
 						// Entries that are not sequences are skipped, so one malformed entry does
 						// not reject the whole list.
-						if (SubjectID.GetField(i).CheckType((byte)(SBASN1.__Global.SB_ASN1_CONSTRUCTED | SBASN1.__Global.SB_ASN1_SEQUENCE), true))
+						if (SubjectID.GetField(i).CheckType((byte)(SBASN1Tree.__Global.SB_ASN1_CONSTRUCTED | SBASN1Tree.__Global.SB_ASN1_SEQUENCE), true))
 							ProcessCTLItem((SBASN1Tree.TElASN1ConstrainedTag) (SubjectID.GetField(i)));
 					}
 				}
@@ -98,8 +98,8 @@ namespace SBCertValidator
 			
 			// An entry must be an OCTET STRING hash followed by a SET of attributes. Entries of
 			// any other shape are dropped without notice.
-			if ( Tag.Count == 2 && Tag.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_OCTETSTRING, false) && 
-				Tag.GetField(1).CheckType((byte)(SBASN1.__Global.SB_ASN1_CONSTRUCTED|SBASN1.__Global.SB_ASN1_SET), true) )
+			if ( Tag.Count == 2 && Tag.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_OCTETSTRING, false) && 
+				Tag.GetField(1).CheckType((byte)(SBASN1Tree.__Global.SB_ASN1_CONSTRUCTED|SBASN1Tree.__Global.SB_ASN1_SET), true) )
 			{
 				item = new TElCTLItem();
 				try
@@ -108,18 +108,18 @@ namespace SBCertValidator
 					list = (SBASN1Tree.TElASN1ConstrainedTag)Tag.GetField(1);
 					for ( i = 0; i <= list.Count - 1; i++)
 					{
-						if (list.GetField(i).CheckType((byte)(SBASN1.__Global.SB_ASN1_CONSTRUCTED | SBASN1.__Global.SB_ASN1_SEQUENCE), true) && 
+						if (list.GetField(i).CheckType((byte)(SBASN1Tree.__Global.SB_ASN1_CONSTRUCTED | SBASN1Tree.__Global.SB_ASN1_SEQUENCE), true) && 
 							( (SBASN1Tree.TElASN1ConstrainedTag)(list.GetField(i)) ).Count == 2)
 						{
 							prop = (SBASN1Tree.TElASN1ConstrainedTag)(list.GetField(i));
-							if (prop.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_OBJECT, false) &&
-								prop.GetField(1).CheckType((byte)(SBASN1.__Global.SB_ASN1_CONSTRUCTED | SBASN1.__Global.SB_ASN1_SET), true))
+							if (prop.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_OBJECT, false) &&
+								prop.GetField(1).CheckType((byte)(SBASN1Tree.__Global.SB_ASN1_CONSTRUCTED | SBASN1Tree.__Global.SB_ASN1_SET), true))
 							{
 								attrid = ((SBASN1Tree.TElASN1SimpleTag)prop.GetField(0)).Content;
 								// attrvalue is set before the loop and never reset. An attribute
 								// whose SET does not hold exactly one OCTET STRING is added with
 								// the previous attribute's value, or null if it is the first.
-								if ( ( (SBASN1Tree.TElASN1ConstrainedTag) (prop.GetField(1)) ).Count == 1 && ( (SBASN1Tree.TElASN1ConstrainedTag) (prop.GetField(1)) ).GetField(0).CheckType(SBASN1.__Global.SB_ASN1_OCTETSTRING, false) )
+								if ( ( (SBASN1Tree.TElASN1ConstrainedTag) (prop.GetField(1)) ).Count == 1 && ( (SBASN1Tree.TElASN1ConstrainedTag) (prop.GetField(1)) ).GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_OCTETSTRING, false) )
 									attrvalue = ( (SBASN1Tree.TElASN1SimpleTag) ( (SBASN1Tree.TElASN1ConstrainedTag) (prop.GetField(1)) ).GetField(0) ).Content;
 								item.FProps.Add(attrid, attrvalue, 0);
 							}
@@ -225,10 +225,10 @@ namespace SBCertValidator
 							// Searches the embedded certificates for the signer. Because of
 							// operator precedence, the SubjectKeyIdentifier length test (more than
 							// 4 bytes) applies only to the subject key identifier branch.
-							if ( ( verifier[i].IssuerType == TSBMessageCertIDType.idtIssuerAndSerial && 
+							if ( ( verifier[i].IssuerType == SBPKCS7Utils.TSBPKCS7IssuerType.itIssuerAndSerialNumber && 
 								SBRDN.__Global.CompareRDN(verifier[i].Issuer, verifier.Certificates[j].IssuerRDN) && 
 								SBUtils.__Global.CompareContent(verifier[i].SerialNumber, verifier.Certificates[j].SerialNumber) ) || 
-								( verifier[i].IssuerType == TSBMessageCertIDType.idtSubjectKeyIdentifier && 
+								( verifier[i].IssuerType == SBPKCS7Utils.TSBPKCS7IssuerType.itSubjectKeyIdentifier && 
 								SBUtils.__Global.CompareContent(verifier[i].SubjectKeyIdentifier, verifier.Certificates[j].Extensions.SubjectKeyIdentifier.KeyIdentifier) ) &&
 								( (verifier[i].SubjectKeyIdentifier != null ? verifier[i].SubjectKeyIdentifier.Length : 0) > 4 ))
 							{

@@ -1,0 +1,105 @@
+// Chunk C's messaging, time-stamp and one-time-password units of the 003 build.
+using System;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using Xunit;
+
+namespace NSoftware.Tests
+{
+    /// <summary>
+    /// One-time passwords against the RFC 4226 / RFC 6238 vectors, RSA-PSS parameters as RFC 4055 encodes
+    /// them, CMS signer identifiers matched to certificates, and the time-stamp token reader, which stops
+    /// at the licence check of the message verifier it goes through.
+    /// </summary>
+    public class PkiMoreTests
+    {
+        [Fact]
+        public void HotpAndTotpGiveTheRfcValues()
+        {
+            var hotp = new SBOTPCommon.TElHOTPPasswordGenerator(Encoding.ASCII.GetBytes("12345678901234567890"), 6);
+            string[] expected = { "755224", "287082", "359152", "969429", "338314", "254676", "287922", "162583", "399871", "520489" };
+            for (int counter = 0; counter < expected.Length; counter++)
+                Assert.Equal(expected[counter], hotp.GeneratePassword(counter));
+
+            var totp = new SBOTPCommon.TElTOTPPasswordGenerator(Encoding.ASCII.GetBytes("12345678901234567890"), 8);
+            Assert.Equal(30, totp.TimeInterval);
+            Assert.Equal("94287082", totp.GeneratePassword(new DateTime(1970, 1, 1, 0, 0, 59)));
+            Assert.Equal("07081804", totp.GeneratePassword(new DateTime(2005, 3, 18, 1, 58, 29)));
+            totp.HashAlgorithm = SBConstants.__Global.SB_ALGORITHM_MAC_HMACSHA256;
+            totp.KeySecret = Encoding.ASCII.GetBytes("12345678901234567890123456789012");
+            Assert.Equal("46119246", totp.GeneratePassword(new DateTime(1970, 1, 1, 0, 0, 59)));
+            totp.HashAlgorithm = SBConstants.__Global.SB_ALGORITHM_MAC_HMACSHA512;
+            totp.KeySecret = Encoding.ASCII.GetBytes("1234567890123456789012345678901234567890123456789012345678901234");
+            Assert.Equal("38618901", totp.GeneratePassword(new DateTime(2033, 5, 18, 3, 33, 20)));
+
+            Assert.Throws<SBOTPCommon.EElOTPError>(() => new SBOTPCommon.TElHOTPPasswordGenerator(new byte[] { 1 }, 0).GeneratePassword(0));
+            // The client hands out passwords only behind the licence check.
+            var client = new SBOTPClient.TElHOTPClient(Encoding.ASCII.GetBytes("12345678901234567890"), 6);
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => client.GetPassword(0));
+        }
+
+        [Fact]
+        public void PssParametersReadAndWrite()
+        {
+            // RSASSA-PSS-params: SHA-256, MGF1 with SHA-256, salt 32 (trailer absent = 1)
+            byte[] der = Convert.FromHexString(
+                "3034A00F300D06096086480165030402010500A11C301A06092A864886F70D010108300D06096086480165030402010500A203020120");
+            var meta = SBPublicKeyCrypto.TElRSAKeyMaterial.MetaClass.Instance;
+            int hash = 0, salt = 0, mgf = 0, mgfHash = 0, trailer = 0;
+            Assert.True(meta.ReadPSSParams(der, 0, der.Length, ref hash, ref salt, ref mgf, ref mgfHash, ref trailer));
+            Assert.Equal(SBConstants.__Global.SB_ALGORITHM_DGST_SHA256, hash);
+            Assert.Equal(SBConstants.__Global.SB_ALGORITHM_DGST_SHA256, mgfHash);
+            Assert.Equal(32, salt);
+            Assert.Equal(1, trailer);
+
+            byte[] written = meta.WritePSSParams(SBConstants.__Global.SB_ALGORITHM_DGST_SHA384, 48, mgf, 1);
+            Assert.True(meta.ReadPSSParams(written, 0, written.Length, ref hash, ref salt, ref mgf, ref mgfHash, ref trailer));
+            Assert.Equal(SBConstants.__Global.SB_ALGORITHM_DGST_SHA384, hash);
+            Assert.Equal(SBConstants.__Global.SB_ALGORITHM_DGST_SHA384, mgfHash);
+            Assert.Equal(48, salt);
+
+            // no parameters: the RFC 4055 defaults; a trailer other than 1 is refused
+            Assert.True(meta.ReadPSSParams(null, 0, 0, ref hash, ref salt, ref mgf, ref mgfHash, ref trailer));
+            Assert.Equal(SBConstants.__Global.SB_ALGORITHM_DGST_SHA1, hash);
+            Assert.Equal(20, salt);
+            byte[] badTrailer = Convert.FromHexString("3005A303020102");
+            Assert.False(meta.ReadPSSParams(badTrailer, 0, badTrailer.Length, ref hash, ref salt, ref mgf, ref mgfHash, ref trailer));
+        }
+
+        [Fact]
+        public void SignerIdentifierMatchesCertificate()
+        {
+            using var key = RSA.Create(2048);
+            var req = new CertificateRequest("CN=Signer, O=Example Org", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            req.CertificateExtensions.Add(new X509SubjectKeyIdentifierExtension(req.PublicKey, false));
+            using var made = req.Create(new X500DistinguishedName("CN=Issuing CA, O=Example Org"), X509SignatureGenerator.CreateForRSA(key, RSASignaturePadding.Pkcs1),
+                new DateTimeOffset(2024, 1, 1, 0, 0, 0, TimeSpan.Zero), new DateTimeOffset(2030, 1, 1, 0, 0, 0, TimeSpan.Zero), new byte[] { 0x01, 0x23, 0x45 });
+            var cert = new SBX509.TElX509Certificate();
+            cert.LoadFromBuffer(made.RawData);
+
+            var id = new SBPKCS7Utils.TElPKCS7Issuer();
+            id.Issuer.Assign(cert.IssuerRDN);
+            id.SerialNumber = new byte[] { 0x01, 0x23, 0x45 };
+            Assert.True(SBMessages.__Global.CertCorrespondsToIssuer(cert, id));
+            id.SerialNumber = new byte[] { 0x01, 0x23, 0x46 };
+            Assert.False(SBMessages.__Global.CertCorrespondsToIssuer(cert, id));
+
+            id.IssuerType = SBPKCS7Utils.TSBPKCS7IssuerType.itSubjectKeyIdentifier;
+            id.SubjectKeyIdentifier = new X509SubjectKeyIdentifierExtension(req.PublicKey, false).RawData[2..];
+            Assert.True(SBMessages.__Global.CertCorrespondsToIssuer(cert, id));
+            id.SubjectKeyIdentifier = new byte[] { 1, 2, 3, 4, 5 };
+            Assert.False(SBMessages.__Global.CertCorrespondsToIssuer(cert, id));
+        }
+
+        [Fact]
+        public void TimestampTokenReadStopsAtTheLicenceCheck()
+        {
+            // ContentInfo { signedData, [0] SignedData { version 3, digestAlgorithms {}, eContentInfo { id-ct-TSTInfo } , signerInfos {} } }
+            byte[] token = Convert.FromHexString(
+                "3025" + "06092A864886F70D010702" + "A018" + "3016" + "020103" + "3100" + "300D060B2A864886F70D0109100104" + "3100");
+            var info = new SBTSPClient.TElClientTSPInfo();
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => info.ParseCMS(token));
+        }
+    }
+}
