@@ -4,7 +4,7 @@ using SBPublicKeyCrypto;
 
 namespace SBSSLCommon
 {
-	public class __Global
+	public partial class __Global
 	{
 		public static TElSSLEnvironment G_SSLEnvironment;
 		private static readonly object G_SSLEnvironmentLock = new object();
