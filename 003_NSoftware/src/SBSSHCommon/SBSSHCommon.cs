@@ -162,7 +162,7 @@ namespace SBSSHCommon
 	/// <summary>
 	/// Contains references to the TElSSHCustomTunnel objects.
 	/// </summary>
-	public class TElSSHTunnelList : TSBControlBase
+	public partial class TElSSHTunnelList : TSBControlBase
 	{
 		protected internal SBLists.ArrayList FList;
 		

@@ -1,19 +1,11 @@
 using System;
 using System.Text;
-using SBBaseClasses = ZalreNo.Base;
-using SBLists = ZalreNo.Base;
-using SBStrUtils = ZalreNo.Base;
-using SBUtils = ZalreNo.Base;
-using SBChSConv = ZalreNo.Base;
-using SBSSHUtils = ZalreNo.SSHCommon;
-namespace ZalreNo
-{
 	namespace SBSftpCommon
 	{
 		/// <summary>
 		/// Error type for SFTP helper failures; the single-argument form uses code 0.
 		/// </summary>
-		public class EElSFTPError : ZalreNo.Base.EZalreNoError
+		public class EElSFTPError : SBBaseClasses.ESecureBlackboxError
 		{
 			public EElSFTPError(string Comment)
 			: base(0, Comment) { }
@@ -1048,5 +1040,3 @@ namespace ZalreNo
 			}
 		}
 	}
-
-}

@@ -744,4 +744,10 @@ namespace SBSSHKeyStorage
 			return PutOut(SBUtils.__Global.CloneArray(pem, 0, pemSize), ref Buffer, ref Size);
 		}
 	}
+
+	public partial class TElSSHMemoryKeyStorage
+	{
+		/// <summary>The keys (TElSSHKey) the storage owns.</summary>
+		protected internal SBLists.TSBDisposableObjectList FList;
+	}
 }

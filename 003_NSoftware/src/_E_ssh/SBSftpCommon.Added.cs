@@ -1,18 +1,5 @@
 namespace SBSftpCommon
 {
-	/// <summary>SFTP protocol and helper errors; the one-argument form uses code 0.</summary>
-	public class EElSFTPError : SBBaseClasses.ESecureBlackboxError
-	{
-		public EElSFTPError(string Comment) : base(0, Comment) { }
-
-		public EElSFTPError(int AErrorCode, string Comment) : base(AErrorCode, Comment) { }
-
-		public static EElSFTPError CreateCode(int AErrorCode, string Comment)
-		{
-			return new EElSFTPError(AErrorCode, Comment);
-		}
-	}
-
 	/// <summary>SSH_FXP_STATUS codes (SFTP protocol drafts, versions 3-6).</summary>
 	public enum TSBSFTPCode
 	{
