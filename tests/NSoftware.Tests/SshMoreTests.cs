@@ -183,5 +183,78 @@ namespace NSoftware.Tests
 				Assert.Equal(Rsa.D, back.ExportParameters(true).D);
 			}
 		}
+	
+		[Fact]
+		public void SftpV3AttributesFollowTheDraftLayoutAndReadBack()
+		{
+			SBSftpCommon.TElSftpFileAttributes a = new SBSftpCommon.TElSftpFileAttributes();
+			a.Size = 0x123456789L;
+			a.UID = 1000;
+			a.GID = 100;
+			a.Permissions = 0x81A4; // regular file, 0644
+			a.ATimeInt64 = 1700000000;
+			a.MTimeInt64 = 1700000100;
+			int e = a.AddExtendedAttribute();
+			a[e].ExtType = Ascii("x@example.org");
+			a[e].ExtData = new byte[] { 1, 2, 3 };
+			a.IncludedAttributes = 1 | 8 | 16 | 32 | 64 | 128 | 4096;
+			byte[] wire = a.SaveToBuffer(3);
+			byte[] expected = Cat(new byte[] { 0x80, 0, 0, 0x0F }, new byte[] { 0, 0, 0, 1, 0x23, 0x45, 0x67, 0x89 },
+				new byte[] { 0, 0, 3, 0xE8, 0, 0, 0, 100, 0, 0, 0x81, 0xA4 },
+				new byte[] { 0x65, 0x53, 0xF1, 0x00, 0x65, 0x53, 0xF1, 0x64 }, new byte[] { 0, 0, 0, 1 },
+				SshString(Ascii("x@example.org")), SshString(new byte[] { 1, 2, 3 }));
+			Assert.Equal(expected, wire);
+
+			SBSftpCommon.TElSftpFileAttributes b = new SBSftpCommon.TElSftpFileAttributes();
+			byte[] packet = Cat(wire, new byte[] { 0xEE });
+			Assert.Equal(wire.Length, b.LoadFromBuffer(packet, packet.Length, 3));
+			Assert.Equal(a.Size, b.Size);
+			Assert.Equal(1000, b.UID);
+			Assert.Equal(100, b.GID);
+			Assert.Equal(0x81A4u, b.Permissions);
+			Assert.Equal(1700000100L, b.MTimeInt64);
+			Assert.Equal(1, b.ExtendedAttributeCount);
+			Assert.Equal(new byte[] { 1, 2, 3 }, b[0].ExtData);
+
+			Assert.ThrowsAny<Exception>(() => b.LoadFromBuffer(wire, wire.Length - 2, 3));
+		}
+
+		[Fact]
+		public void SftpV6AttributesRoundTripAndOlderVersionsRefuseV6Fields()
+		{
+			SBSftpCommon.TElSftpFileAttributes a = new SBSftpCommon.TElSftpFileAttributes();
+			a.FileTypeByte = 1;
+			a.Size = 4096;
+			a.AllocationSize = 8192;
+			a.Owner = Ascii("alice");
+			a.Group = Ascii("staff");
+			a.Permissions = 0x1A4;
+			a.MTimeInt64 = 1700000000;
+			a.MTimeMS = 500000000;
+			a.LinkCount = 3;
+			a.MimeType = "text/plain";
+			a.UntranslatedName = "notes.txt";
+			a.TextHint = SBSftpCommon.TSBSftpTextHint.thKnownText;
+			a.IncludedAttributes = 1 | 2 | 4 | 32 | 128 | 512 | 16384 | 65536 | 131072 | 262144 | -32768;
+			byte[] wire = a.SaveToBuffer(6);
+
+			SBSftpCommon.TElSftpFileAttributes b = new SBSftpCommon.TElSftpFileAttributes();
+			Assert.Equal(wire.Length, b.LoadFromBuffer(wire, wire.Length, 6));
+			Assert.Equal(1, b.FileTypeByte);
+			Assert.Equal(4096L, b.Size);
+			Assert.Equal(8192L, b.AllocationSize);
+			Assert.Equal(Ascii("alice"), b.Owner);
+			Assert.Equal(Ascii("staff"), b.Group);
+			Assert.Equal(1700000000L, b.MTimeInt64);
+			Assert.Equal(500000000u, b.MTimeMS);
+			Assert.Equal(3u, b.LinkCount);
+			Assert.Equal("text/plain", b.MimeType);
+			Assert.Equal("notes.txt", b.UntranslatedName);
+			Assert.Equal(SBSftpCommon.TSBSftpTextHint.thKnownText, b.TextHint);
+			Assert.Equal(a.IncludedAttributes, b.IncludedAttributes);
+
+			// the same packet read as version 4: text hint, MIME type, link count are version 6 fields
+			Assert.Throws<SBSftpCommon.EElSFTPError>(() => new SBSftpCommon.TElSftpFileAttributes().LoadFromBuffer(wire, wire.Length, 4));
+		}
 	}
 }
