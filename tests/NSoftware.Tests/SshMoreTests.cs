@@ -92,6 +92,20 @@ namespace NSoftware.Tests
 			Assert.Equal(0, key.SavePublicKey(ref outBuf, ref size, SBTypes.TSBEOLMarker.emLF));
 			Assert.Equal(line + "\n", Encoding.ASCII.GetString(outBuf, 0, size));
 
+			// SSH-1 text form: "bits exponent modulus comment"
+			key.KeyFormat = TSBSSHKeyFormat.kfSSH1;
+			size = 0;
+			Assert.Equal(3335, key.SavePublicKey(ref outBuf, ref size, SBTypes.TSBEOLMarker.emLF));
+			outBuf = new byte[size];
+			Assert.Equal(0, key.SavePublicKey(ref outBuf, ref size, SBTypes.TSBEOLMarker.emLF));
+			string ssh1 = Encoding.ASCII.GetString(outBuf, 0, size);
+			System.Numerics.BigInteger nn = new System.Numerics.BigInteger(Rsa.Modulus, true, true);
+			Assert.Equal("1024 65537 " + nn.ToString() + " user@host\n", ssh1);
+			TElSSHKey k1 = new TElSSHKey();
+			Assert.Equal(0, k1.LoadPublicKey(outBuf, size));
+			Assert.Equal(TSBSSHKeyFormat.kfSSH1, k1.KeyFormat);
+			Assert.Equal(key.FingerprintSHA256String, k1.FingerprintSHA256String);
+
 			// the same key in the RFC 4716 envelope
 			int n;
 			string ietf = "---- BEGIN SSH2 PUBLIC KEY ----\r\nComment: \"a long \\\r\ncomment\"\r\n" + Lines(blob, out n) + "---- END SSH2 PUBLIC KEY ----\r\n";

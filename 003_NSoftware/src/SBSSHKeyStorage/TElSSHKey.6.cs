@@ -363,7 +363,7 @@ namespace SBSSHKeyStorage
                 // that order. Modulus, public exponent and the two CRT exponents are decoded but
                 // never stored here.
                 SBUtils.__Global.SetLength(ref (AllFields), 4 + PrivateExponentSize + 2 + Prime1Size + 2 + Prime2Size + 2 + CoefficientSize + 2);
-                Value = SBRandom.__Global.SBRndGenerate(65535);
+                Value = SBRandom.__Global.SBRndGenerate(65535u);
                 // The same 16-bit random value is written twice, so the first four bytes read back
                 // as two equal pairs.
                 AllFields[0] = (byte)((Value >> 8) & 0xFF);
@@ -411,7 +411,7 @@ namespace SBSSHKeyStorage
                 // An empty or null passphrase leaves the fields unencrypted.
                 if (((State.Passphrase != null) ? State.Passphrase.Length : 0) > 0)
                 {
-                    TElHashFunction Hash = new SBHashFunction.TElHashFunction(28930, null);
+                    TElHashFunction Hash = new SBHashFunction.TElHashFunction(28930, (SBCryptoProv.TElCustomCryptoProvider)null);
                     Digest = SBUtils.__Global.BytesOfString(State.Passphrase);
                     Hash.Update((Digest));
                     Digest = Hash.Finish();

@@ -656,6 +656,27 @@ namespace SBSSHKeyStorage
 			}
 		}
 
+		// Frames of the key writers, shared with their helper routines: the key and the caller's
+		// output buffer and size (public key), the key and the passphrase (SSH-1 private fields).
+		private struct aev
+		{
+			public TElSSHKey hdy;
+			public byte[] Buffer;
+			public int Size;
+		}
+
+		private struct aew
+		{
+			public TElSSHKey hdz;
+			public string Passphrase;
+		}
+
+		/// <summary>Number of significant bits of an unsigned big-endian value.</summary>
+		private static int hdq(ref aew State, byte[] Value)
+		{
+			return (int)__Global.ToBig(Value).GetBitLength();
+		}
+
 		private static int PutOut(byte[] Data, ref byte[] Buffer, ref int Size)
 		{
 			if (Buffer == null || Size < Data.Length || Buffer.Length < Data.Length)
@@ -683,14 +704,27 @@ namespace SBSSHKeyStorage
 			string comment = GetComment() ?? "";
 			string eol = Encoding.ASCII.GetString(EOLBytes(EOLMarker));
 			StringBuilder sb = new StringBuilder();
+			if (FKeyFormat == TSBSSHKeyFormat.kfSSH1 && FAlgorithm == SB_SSH_KEY_ALGORITHM_RSA)
+			{
+				// "bits exponent modulus comment" and LF
+				aev frame = new aev();
+				frame.hdy = this;
+				frame.Buffer = Buffer;
+				frame.Size = Buffer == null ? 0 : Math.Min(Size, Buffer.Length);
+				int r = WriteSSH1PublicKey(ref frame);
+				Size = frame.Size;
+				return r;
+			}
 			if (FKeyFormat == TSBSSHKeyFormat.kfIETF)
 			{
 				sb.Append(Encoding.ASCII.GetString(SBSSHConstants.__Global.SSHKEY_BEGIN_MARKER)).Append(eol);
-				string subject = GetSubject() ?? "";
-				if (subject.Length > 0)
-					sb.Append("Subject: ").Append(subject).Append(eol);
-				if (comment.Length > 0)
-					sb.Append("Comment: \"").Append(comment).Append('"').Append(eol);
+				// Subject and Comment headers are brought in line with the key's fields first;
+				// the other headers read with the key are written as they were.
+				aev frame = new aev();
+				frame.hdy = this;
+				UpdateHeaders(ref frame);
+				for (int i = 0; i < FHeaders.Count; i++)
+					sb.Append(FHeaders[i]).Append(eol);
 				for (int i = 0; i < b64.Length; i += 64)
 					sb.Append(b64, i, Math.Min(64, b64.Length - i)).Append(eol);
 				sb.Append(Encoding.ASCII.GetString(SBSSHConstants.__Global.SSHKEY_END_MARKER)).Append(eol);
