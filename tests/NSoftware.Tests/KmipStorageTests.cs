@@ -6,6 +6,8 @@ using SBKMIPMessage;
 using SBKMIPMessageEncoding;
 using SBKMIPOperations;
 using SBKMIPAttributes;
+using SBKMIPMessageJSONEncoding;
+using SBKMIPMessageXMLEncoding;
 using C = SBKMIPConstants.__Global;
 using G = SBKMIPEncodingCommon.__Global;
 
@@ -78,6 +80,43 @@ namespace NSoftware.Tests
 
 			EElKMIPError e = Assert.Throws<EElKMIPError>(() => Parse(bytes, false));
 			Assert.Equal(C.SB_KMIP_LOAD_RESULT_UNKNOWN_ENUM, e.ErrorCode);
+		}
+
+		[Fact]
+		public void TextEncodingsWriteEnumsAndMasksByNameAndReadThemBack()
+		{
+			byte[] ttlv = EncodeCreateRequest();
+			TElKMIPNode node = new TElKMIPNode();
+			new TElKMIPTTLVEncoder().Decode(ttlv, node);
+
+			TElKMIPJSONEncoder json = new TElKMIPJSONEncoder();
+			json.EnumsAsText = true;
+			json.MasksAsText = true;
+			json.TagsAsText = true;
+			byte[] text = null;
+			json.Encode(node, ref text);
+			string s = System.Text.Encoding.UTF8.GetString(text);
+			Assert.Contains("\"SymmetricKey\"", s);   // Object Type enumeration by name
+			Assert.Contains("Encrypt|Decrypt", s);      // usage mask 0x0C by bit names
+			Assert.Contains("\"Create\"", s);         // Operation
+			TElKMIPNode fromJson = new TElKMIPNode();
+			json.Decode(text, fromJson);
+			byte[] again = null;
+			new TElKMIPTTLVEncoder().Encode(fromJson, ref again);
+			Assert.Equal(ttlv, again);
+
+			TElKMIPXMLEncoder xml = new TElKMIPXMLEncoder();
+			byte[] xtext = null;
+			xml.Encode(node, ref xtext);
+			TElKMIPNode fromXml = new TElKMIPNode();
+			xml.Decode(xtext, fromXml);
+			again = null;
+			new TElKMIPTTLVEncoder().Encode(fromXml, ref again);
+			Assert.Equal(ttlv, again);
+
+			Assert.Equal(C.SB_KMIP_OBJECT_TYPE_SYMMETRIC_KEY, G.GetEnumValue(G.SB_KMIP_TAG_OBJECT_TYPE, "symmetric key", true, true));
+			Assert.Throws<EElKMIPError>(() => G.GetEnumValue(G.SB_KMIP_TAG_OBJECT_TYPE, "symmetric key", false, true));
+			Assert.Throws<EElKMIPError>(() => G.GetMaskValue(G.SB_KMIP_TAG_CRYPTOGRAPHIC_USAGE_MASK, "Encrypt|Fly", "|"));
 		}
 
 		static int IndexOf(byte[] hay, byte[] needle)

@@ -315,6 +315,7 @@ namespace SBKMIPEncodingCommon
 		public void SetValueAsString(string Value)
 		{		
 				FValue = Value;
+				FByteArrayValue = StrToUTF8(Value);
 		}
 
 		/// <summary>
