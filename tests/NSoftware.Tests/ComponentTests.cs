@@ -72,5 +72,23 @@ namespace NSoftware.Tests
 			Assert.Equal("", core.Config("CodePage=65001"));
 			Assert.Equal("65001", core.Config("CodePage"));
 		}
+
+		[Fact]
+		public void WrapperPropertiesLiveInItsCoreAndCloneCopiesTheCore()
+		{
+			var a = new MailAddress("Alice", "alice@example.org");
+			Assert.Equal("Alice", a.DisplayName);
+			Assert.Equal("alice@example.org", a.Address);
+			a.GroupName = "team";
+			var b = (MailAddress)a.Clone();
+			b.Address = "bob@example.org";
+			b.GroupName = "other";
+			Assert.Equal("alice@example.org", a.Address);
+			Assert.Equal("team", a.GroupName);
+			Assert.Equal("Alice", b.DisplayName);
+			Assert.Empty(a.GetDescriptiveProps());
+			a.Dispose();
+			Assert.Throws<NullReferenceException>(() => a.Address);
+		}
 	}
 }

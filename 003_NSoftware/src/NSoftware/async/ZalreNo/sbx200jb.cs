@@ -5,7 +5,7 @@ namespace nsoftware.async.ZalreNo {
   /// <summary>
   /// Registers the class under the name "XMLKeyInfoItem" with ID 1802 and an empty trailing string.
   /// </summary>
-  [sbx200jd("XMLKeyInfoItem", 1802, "")]
+  [@sbx200jd("XMLKeyInfoItem", 1802, "")]
   public class sbx200jb : sbx200hl {
 
     public string egh; /* IssuerRDN */
