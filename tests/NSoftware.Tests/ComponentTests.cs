@@ -90,5 +90,19 @@ namespace NSoftware.Tests
 			a.Dispose();
 			Assert.Throws<NullReferenceException>(() => a.Address);
 		}
+			[Fact]
+		public void WrapperTurnsCoreErrorsIntoItsExceptionAndClonesThroughTheGlueCopy()
+		{
+			var js = new nsoftware.SecureBlackbox.JWSettings();
+			js.ProtectedHeader = "{\"alg\":\"ES256\"}";
+			var copy = (nsoftware.SecureBlackbox.JWSettings)js.Clone();
+			Assert.Contains("ES256", copy.ProtectedHeader);
+			copy.ProtectedHeader = "";
+			Assert.Contains("ES256", js.ProtectedHeader);
+
+			// the core refuses text that is no JSON object; the wrapper raises its own exception with the core's code
+			var e = Assert.Throws<SecureBlackboxException>(() => js.ProtectedHeader = "not json");
+			Assert.Equal(1048580, e.Code);
+		}
 	}
 }
