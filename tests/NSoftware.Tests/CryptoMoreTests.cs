@@ -5,7 +5,7 @@ using SBCryptoProv;
 using SBSymmetricCrypto;
 
 // Chunk B pieces written in issue #9: IDEA in the extended built-in provider, ECIES (TElECIESCrypto),
-// JSON Web Key / Encryption (TElJWKey, TElJWEncryption) under the JWS and JWE classes.
+// JSON Web Key / Encryption (TElJWKey, TElJWEncryption) under the JWS and JWE classes, RSA private key from N, E, D.
 public class CryptoMoreTests
 {
 	static byte[] Run(TElSymmetricCrypto c, byte[] data, bool encrypt)
@@ -187,5 +187,29 @@ public class CryptoMoreTests
 		back.LoadFromString(wrapped, "pass word", SBJWCrypto.TSBJWKeyUse.jwuseUnknown, SBJWCrypto.TSBJWKeyType.jwkUnknown);
 		Assert.Equal(Encoding.ASCII.GetBytes("0123456789abcdef"), back.KeyValue);
 		Assert.ThrowsAny<Exception>(() => back.LoadFromString(wrapped, "other", SBJWCrypto.TSBJWKeyUse.jwuseUnknown, SBJWCrypto.TSBJWKeyType.jwkUnknown));
+	}
+
+	[Fact]
+	public void RsaPrivateKeyIsRebuiltFromModulusAndExponentsAlone()
+	{
+		using System.Security.Cryptography.RSA rsa = System.Security.Cryptography.RSA.Create(1024);
+		System.Security.Cryptography.RSAParameters p = rsa.ExportParameters(true);
+		SBPublicKeyCrypto.TElRSAKeyMaterial km = new SBPublicKeyCrypto.TElRSAKeyMaterial();
+		byte[] blob = null;
+		int size = 0;
+		Assert.False(km.EncodePrivateKey(p.Modulus, p.Exponent, p.D, ref blob, ref size));
+		blob = new byte[size];
+		Assert.True(km.EncodePrivateKey(p.Modulus, p.Exponent, p.D, ref blob, ref size));
+		using System.Security.Cryptography.RSA back = System.Security.Cryptography.RSA.Create();
+		back.ImportRSAPrivateKey(blob.AsSpan(0, size), out _);
+		System.Security.Cryptography.RSAParameters q = back.ExportParameters(true);
+		Assert.True(new System.Numerics.BigInteger(q.P, true, true) * new System.Numerics.BigInteger(q.Q, true, true) == new System.Numerics.BigInteger(p.Modulus, true, true));
+		byte[] sig = back.SignData(new byte[] { 1, 2, 3 }, System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1);
+		Assert.True(rsa.VerifyData(new byte[] { 1, 2, 3 }, sig, System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1));
+		byte[] wrongD = (byte[])p.D.Clone();
+		wrongD[^1] ^= 2;
+		size = 4096;
+		blob = new byte[size];
+		Assert.False(km.EncodePrivateKey(p.Modulus, p.Exponent, wrongD, ref blob, ref size));
 	}
 }
