@@ -5,7 +5,7 @@ using SBCryptoProv;
 using SBSymmetricCrypto;
 
 // Chunk B pieces written in issue #9: IDEA in the extended built-in provider, ECIES (TElECIESCrypto),
-// JSON Web Key / Encryption (TElJWKey, TElJWEncryption) under the JWS and JWE classes, RSA private key from N, E, D.
+// JSON Web Key / Encryption (TElJWKey, TElJWEncryption) under the JWS and JWE classes, RSA private key from N, E, D, GCM in the built-in engine.
 public class CryptoMoreTests
 {
 	static byte[] Run(TElSymmetricCrypto c, byte[] data, bool encrypt)
@@ -211,5 +211,46 @@ public class CryptoMoreTests
 		size = 4096;
 		blob = new byte[size];
 		Assert.False(km.EncodePrivateKey(p.Modulus, p.Exponent, wrongD, ref blob, ref size));
+	}
+
+	static byte[] Aead(TElSymmetricCrypto c, byte[] aad, byte[] data, bool encrypt)
+	{
+		byte[] outBuf = null;
+		int size = 0;
+		if (encrypt) c.EncryptAEAD(aad, 0, aad.Length, data, 0, data.Length, ref outBuf, 0, ref size); else c.DecryptAEAD(aad, 0, aad.Length, data, 0, data.Length, ref outBuf, 0, ref size);
+		outBuf = new byte[size];
+		if (encrypt) c.EncryptAEAD(aad, 0, aad.Length, data, 0, data.Length, ref outBuf, 0, ref size); else c.DecryptAEAD(aad, 0, aad.Length, data, 0, data.Length, ref outBuf, 0, ref size);
+		Array.Resize(ref outBuf, size);
+		return outBuf;
+	}
+
+	[Fact]
+	public void AesGcmGivesTheNistVectorAgreesWithDotNetAndRejectsATamperedTag()
+	{
+		TElSymmetricKeyMaterial km = new TElSymmetricKeyMaterial();
+		km.Key = new byte[16];
+		TElAESSymmetricCrypto gcm = new TElAESSymmetricCrypto(28677, TSBSymmetricCryptoMode.cmGCM);
+		gcm.KeyMaterial = km;
+		gcm.Nonce = new byte[12];
+		// SP 800-38D test case 2: zero key, zero IV, one zero block.
+		Assert.Equal("0388DACE60B6A392F328C2B971B2FE78AB6E47D42CEC13BDF53A67B21257BDDF", Convert.ToHexString(Aead(gcm, new byte[0], new byte[16], true)));
+
+		// Odd-sized associated data and payload against .NET's AesGcm.
+		byte[] key = Convert.FromHexString("FEFFE9928665731C6D6A8F9467308308FEFFE9928665731C6D6A8F9467308308");
+		byte[] nonce = Convert.FromHexString("CAFEBABEFACEDBADDECAF888");
+		byte[] aad = Encoding.ASCII.GetBytes("header of twenty-one");
+		byte[] msg = Encoding.ASCII.GetBytes("payload that spans a few blocks, 53 bytes in total..");
+		byte[] expectC = new byte[msg.Length], expectT = new byte[16];
+		using (System.Security.Cryptography.AesGcm net = new System.Security.Cryptography.AesGcm(key, 16))
+			net.Encrypt(nonce, msg, expectC, expectT, aad);
+		km.Key = key;
+		TElAESSymmetricCrypto gcm256 = new TElAESSymmetricCrypto(28679, TSBSymmetricCryptoMode.cmGCM);
+		gcm256.KeyMaterial = km;
+		gcm256.Nonce = nonce;
+		byte[] sealedBox = Aead(gcm256, aad, msg, true);
+		Assert.Equal(Convert.ToHexString(expectC) + Convert.ToHexString(expectT), Convert.ToHexString(sealedBox));
+		Assert.Equal(msg, Aead(gcm256, aad, sealedBox, false));
+		sealedBox[sealedBox.Length - 1] ^= 1;
+		Assert.ThrowsAny<Exception>(() => Aead(gcm256, aad, sealedBox, false));
 	}
 }

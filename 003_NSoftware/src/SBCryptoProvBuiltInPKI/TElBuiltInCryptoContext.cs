@@ -253,6 +253,10 @@ namespace SBCryptoProvBuiltInPKI
 					SetPadding(SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(Value, FPadding));
 				else if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_AEAD_NONCE))
 					FSymCrypto.Nonce = SBUtils.__Global.CloneArray(Value);
+				else if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_AEAD_TAG_SIZE))
+					FSymCrypto.TagSize = SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(Value, 16);
+				else if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_AEAD_ASSOCIATED_DATA))
+					FSymCrypto.AssociatedData = SBCryptoProvUtils.__Global.GetBoolFromBuffer(Value, false);
 			}
 			else if (FPKICrypto != null)
 			{

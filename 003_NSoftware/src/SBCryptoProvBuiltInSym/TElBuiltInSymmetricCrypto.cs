@@ -10,7 +10,7 @@ namespace SBCryptoProvBuiltInSym
 	/// supply (EncryptBlock8/16, DecryptBlock8/16), or hands data straight to EncryptStreamBlock and
 	/// DecryptStreamBlock for stream ciphers. Words of a block are read big-endian.
 	/// </summary>
-	public class TElBuiltInSymmetricCrypto : TSBDisposableBase
+	public partial class TElBuiltInSymmetricCrypto : TSBDisposableBase
 	{
 		protected internal TElCustomCryptoKey FKeyMaterial;
 		protected internal TSBBuiltInSymmetricCryptoMode FMode;
@@ -174,9 +174,14 @@ namespace SBCryptoProvBuiltInSym
 			if (FKeyMaterial == null)
 				throw new EElSymmetricCryptoError(88070, "Invalid key material");
 			TSBBuiltInSymmetricCryptoMode m = EffectiveMode();
+			if (!GetIsStreamCipher() && m == TSBBuiltInSymmetricCryptoMode.cmGCM)
+			{
+				GcmStart(Op);
+				return;
+			}
 			if (!GetIsStreamCipher())
 			{
-				if (m == TSBBuiltInSymmetricCryptoMode.cmGCM || m == TSBBuiltInSymmetricCryptoMode.cmCCM || m == TSBBuiltInSymmetricCryptoMode.cmAEADChaCha20Poly1305)
+				if (m == TSBBuiltInSymmetricCryptoMode.cmCCM || m == TSBBuiltInSymmetricCryptoMode.cmAEADChaCha20Poly1305)
 					throw new EElSymmetricCryptoError(88076, "Invalid cipher mode of operation");
 				if (FBlockSize != 8 && FBlockSize != 16)
 					throw new EElSymmetricCryptoError(88071, "Invalid block size");
@@ -305,6 +310,11 @@ namespace SBCryptoProvBuiltInSym
 			TSBBuiltInSymmetricCryptoOperation op = Encrypt ? TSBBuiltInSymmetricCryptoOperation.coEncryption : TSBBuiltInSymmetricCryptoOperation.coDecryption;
 			if (FOperation != op)
 				throw new EElSymmetricCryptoError(88075, "Cipher not initialized");
+			if (IsGcm())
+			{
+				GcmUpdate(InBuffer, InIndex, InSize, ref OutBuffer, OutIndex, ref OutSize, Encrypt);
+				return;
+			}
 			int needed = UpdateOutputSize(InSize, Encrypt);
 			bool query;
 			CheckOutput(ref OutBuffer, OutIndex, ref OutSize, needed, out query);
@@ -368,6 +378,11 @@ namespace SBCryptoProvBuiltInSym
 		{
 			if (FOperation != TSBBuiltInSymmetricCryptoOperation.coEncryption)
 				throw new EElSymmetricCryptoError(88075, "Cipher not initialized");
+			if (IsGcm())
+			{
+				GcmFinal(ref OutBuffer, OutIndex, ref OutSize, true);
+				return;
+			}
 			int needed = 0;
 			if (IsBlockMode())
 			{
@@ -400,6 +415,11 @@ namespace SBCryptoProvBuiltInSym
 		{
 			if (FOperation != TSBBuiltInSymmetricCryptoOperation.coDecryption)
 				throw new EElSymmetricCryptoError(88075, "Cipher not initialized");
+			if (IsGcm())
+			{
+				GcmFinal(ref OutBuffer, OutIndex, ref OutSize, false);
+				return;
+			}
 			if (!UsesPadding())
 			{
 				if (IsBlockMode() && FTailSize != 0)
