@@ -5,7 +5,7 @@ using SBCryptoProv;
 using SBSymmetricCrypto;
 
 // Chunk B pieces written in issue #9: IDEA in the extended built-in provider, ECIES (TElECIESCrypto),
-// JSON Web Key / Encryption (TElJWKey, TElJWEncryption) under the JWS and JWE classes, RSA private key from N, E, D, GCM in the built-in engine.
+// JSON Web Key / Encryption (TElJWKey, TElJWEncryption) under the JWS and JWE classes, RSA private key from N, E, D, GCM and CCM in the built-in engine.
 public class CryptoMoreTests
 {
 	static byte[] Run(TElSymmetricCrypto c, byte[] data, bool encrypt)
@@ -252,5 +252,33 @@ public class CryptoMoreTests
 		Assert.Equal(msg, Aead(gcm256, aad, sealedBox, false));
 		sealedBox[sealedBox.Length - 1] ^= 1;
 		Assert.ThrowsAny<Exception>(() => Aead(gcm256, aad, sealedBox, false));
+	}
+
+	[Fact]
+	public void AesCcmAgreesWithDotNetForTlsAndRfc3610ShapesAndRejectsATamperedTag()
+	{
+		// (nonce length, tag length): TLS CCM_8 (12, 8), RFC 3610 packets (13, 8), a long nonce-less counter (7, 16).
+		foreach ((int nl, int tl) in new[] { (12, 8), (13, 8), (7, 16) })
+		{
+			byte[] key = Convert.FromHexString("C0C1C2C3C4C5C6C7C8C9CACBCCCDCECF");
+			byte[] nonce = new byte[nl];
+			for (int i = 0; i < nl; i++) nonce[i] = (byte)(0xA0 + i);
+			byte[] aad = Encoding.ASCII.GetBytes("record header 13");
+			byte[] msg = Encoding.ASCII.GetBytes("a CCM payload of thirty-nine bytes long.");
+			byte[] expectC = new byte[msg.Length], expectT = new byte[tl];
+			using (System.Security.Cryptography.AesCcm net = new System.Security.Cryptography.AesCcm(key))
+				net.Encrypt(nonce, msg, expectC, expectT, aad);
+			TElSymmetricKeyMaterial km = new TElSymmetricKeyMaterial();
+			km.Key = key;
+			TElAESSymmetricCrypto ccm = new TElAESSymmetricCrypto(28677, TSBSymmetricCryptoMode.cmCCM);
+			ccm.KeyMaterial = km;
+			ccm.Nonce = nonce;
+			ccm.TagSize = tl;
+			byte[] sealedBox = Aead(ccm, aad, msg, true);
+			Assert.Equal(Convert.ToHexString(expectC) + Convert.ToHexString(expectT), Convert.ToHexString(sealedBox));
+			Assert.Equal(msg, Aead(ccm, aad, sealedBox, false));
+			sealedBox[3] ^= 0x40;
+			Assert.ThrowsAny<Exception>(() => Aead(ccm, aad, sealedBox, false));
+		}
 	}
 }

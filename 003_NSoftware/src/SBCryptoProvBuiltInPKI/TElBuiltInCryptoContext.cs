@@ -257,6 +257,10 @@ namespace SBCryptoProvBuiltInPKI
 					FSymCrypto.TagSize = SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(Value, 16);
 				else if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_AEAD_ASSOCIATED_DATA))
 					FSymCrypto.AssociatedData = SBCryptoProvUtils.__Global.GetBoolFromBuffer(Value, false);
+				else if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_CCM_ASSOCIATED_DATA_SIZE))
+					FSymCrypto.AssociatedDataSize = SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(Value, 0);
+				else if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_CCM_PAYLOAD_SIZE))
+					FSymCrypto.PayloadSize = SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(Value, 0);
 			}
 			else if (FPKICrypto != null)
 			{

@@ -179,9 +179,14 @@ namespace SBCryptoProvBuiltInSym
 				GcmStart(Op);
 				return;
 			}
+			if (!GetIsStreamCipher() && m == TSBBuiltInSymmetricCryptoMode.cmCCM)
+			{
+				CcmStart(Op);
+				return;
+			}
 			if (!GetIsStreamCipher())
 			{
-				if (m == TSBBuiltInSymmetricCryptoMode.cmCCM || m == TSBBuiltInSymmetricCryptoMode.cmAEADChaCha20Poly1305)
+				if (m == TSBBuiltInSymmetricCryptoMode.cmAEADChaCha20Poly1305)
 					throw new EElSymmetricCryptoError(88076, "Invalid cipher mode of operation");
 				if (FBlockSize != 8 && FBlockSize != 16)
 					throw new EElSymmetricCryptoError(88071, "Invalid block size");
@@ -315,6 +320,11 @@ namespace SBCryptoProvBuiltInSym
 				GcmUpdate(InBuffer, InIndex, InSize, ref OutBuffer, OutIndex, ref OutSize, Encrypt);
 				return;
 			}
+			if (IsCcm())
+			{
+				CcmUpdate(InBuffer, InIndex, InSize, ref OutBuffer, OutIndex, ref OutSize, Encrypt);
+				return;
+			}
 			int needed = UpdateOutputSize(InSize, Encrypt);
 			bool query;
 			CheckOutput(ref OutBuffer, OutIndex, ref OutSize, needed, out query);
@@ -383,6 +393,11 @@ namespace SBCryptoProvBuiltInSym
 				GcmFinal(ref OutBuffer, OutIndex, ref OutSize, true);
 				return;
 			}
+			if (IsCcm())
+			{
+				CcmFinal(ref OutBuffer, OutIndex, ref OutSize, true);
+				return;
+			}
 			int needed = 0;
 			if (IsBlockMode())
 			{
@@ -418,6 +433,11 @@ namespace SBCryptoProvBuiltInSym
 			if (IsGcm())
 			{
 				GcmFinal(ref OutBuffer, OutIndex, ref OutSize, false);
+				return;
+			}
+			if (IsCcm())
+			{
+				CcmFinal(ref OutBuffer, OutIndex, ref OutSize, false);
 				return;
 			}
 			if (!UsesPadding())

@@ -258,7 +258,7 @@ namespace SBCryptoProvBuiltInSym
 		}
 
 		/// <summary>
-		/// True while updates are GCM associated data; setting false starts the payload.
+		/// True while updates are GCM/CCM associated data; setting false starts the payload.
 		/// </summary>
 		public bool AssociatedData
 		{
@@ -269,6 +269,8 @@ namespace SBCryptoProvBuiltInSym
 					FAssociatedData = true;
 				else if (FOperation != TSBBuiltInSymmetricCryptoOperation.coNone && IsGcm())
 					GcmEndAssociatedData();
+				else if (FOperation != TSBBuiltInSymmetricCryptoOperation.coNone && IsCcm())
+					CcmEndAssociatedData();
 				else
 					FAssociatedData = false;
 			}
