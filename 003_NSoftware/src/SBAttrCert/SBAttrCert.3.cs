@@ -616,7 +616,7 @@ namespace SBAttrCert
 
 					// [0] holds the permitted attribute spec. On a parse failure it is freed and
 					// reset to null before the exception is rethrown.
-					case SB_ASN1_A0_CONSTRUCTED:
+					case SB_ASN1_A0:
 						FPermittedAttrs = new TElACAttrSpec();
 						try
 						{
@@ -630,7 +630,7 @@ namespace SBAttrCert
 						}
 						break;
 
-					case SB_ASN1_A1_CONSTRUCTED:
+					case SB_ASN1_A1:
 						FExcludedAttrs = new TElACAttrSpec();
 						try
 						{
@@ -1088,7 +1088,7 @@ namespace SBAttrCert
 							throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
 					}
 					else
-						if (ConstrainedTag.TagId == SB_ASN1_A0_CONSTRUCTED)
+						if (ConstrainedTag.TagId == SB_ASN1_A0)
 						{
 							if (ConstrainedTag.Count != 1)
 								throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
@@ -1102,7 +1102,7 @@ namespace SBAttrCert
 							}
 						}
 						else
-							if (ConstrainedTag.TagId == SB_ASN1_A1_CONSTRUCTED)
+							if (ConstrainedTag.TagId == SB_ASN1_A1)
 							{
 								if (ConstrainedTag.Count != 1)
 									throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");

@@ -286,13 +286,13 @@ namespace SBCRLEx
 				// The outer sequence holds, in order, the TBS list, the signature algorithm and
 				// the signature bit string; that order defines the encoding.
 				RCerts = TElASN1ConstrainedTag.CreateInstance();
-				RCerts.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+				RCerts.TagId = (byte)SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 				CTag = (TElASN1ConstrainedTag)RCerts.GetField(RCerts.AddField(true));
 				SaveCertList(CTag, Certificate);
 				RCert = (TElASN1ConstrainedTag)RCerts.GetField(RCerts.AddField(true));
 				FSignatureAlgorithm.SaveToTag(RCert);
 				STag = (TElASN1SimpleTag)RCerts.GetField(RCerts.AddField(false));
-				STag.TagId = SBASN1.__Global.SB_ASN1_BIT_STRING;
+				STag.TagId = (byte)SBASN1Tree.__Global.SB_ASN1_BIT_STRING;
 				OutSize = 0;
 				SBUtils.__Global.SetLength(ref Arr, 0);
 				// Same two-pass sizing: the first call only fills OutSize, the second writes into

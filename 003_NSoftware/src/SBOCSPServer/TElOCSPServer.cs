@@ -252,9 +252,9 @@ namespace SBOCSPServer
 					{
 						return result;
 					}
-					P = SBOCSPCommon.__Global.ReadAsnInteger(((SBASN1Tree.TElASN1PrimitiveTag)(((SBASN1Tree.TElASN1ConstrainedTag)(AlgParamReader.GetField(0))).GetField(0))).Content);
-					Q = SBOCSPCommon.__Global.ReadAsnInteger(((SBASN1Tree.TElASN1PrimitiveTag)(((SBASN1Tree.TElASN1ConstrainedTag)(AlgParamReader.GetField(0))).GetField(1))).Content);
-					G = SBOCSPCommon.__Global.ReadAsnInteger(((SBASN1Tree.TElASN1PrimitiveTag)(((SBASN1Tree.TElASN1ConstrainedTag)(AlgParamReader.GetField(0))).GetField(2))).Content);
+					P = SBOCSPCommon.__Global.ReadAsnInteger(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(AlgParamReader.GetField(0))).GetField(0))).Content);
+					Q = SBOCSPCommon.__Global.ReadAsnInteger(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(AlgParamReader.GetField(0))).GetField(1))).Content);
+					G = SBOCSPCommon.__Global.ReadAsnInteger(((SBASN1Tree.TElASN1SimpleTag)(((SBASN1Tree.TElASN1ConstrainedTag)(AlgParamReader.GetField(0))).GetField(2))).Content);
 					Tag = 0;
 					Cert.KeyMaterial.SavePublic(ref buf, 0, ref Tag);
 					SBUtils.__Global.SetLength(ref buf, Tag);
@@ -264,7 +264,7 @@ namespace SBOCSPServer
 					{
 						return result;
 					}
-					YA = SBOCSPCommon.__Global.ReadAsnInteger(((SBASN1Tree.TElASN1PrimitiveTag)(AlgParamReader.GetField(0))).Content);
+					YA = SBOCSPCommon.__Global.ReadAsnInteger(((SBASN1Tree.TElASN1SimpleTag)(AlgParamReader.GetField(0))).Content);
 					((PublicKeyCrypto as SBPublicKeyCrypto.TElDSAPublicKeyCrypto).KeyMaterial as SBPublicKeyCrypto.TElDSAKeyMaterial).ImportPublicKey(P, 0, (P==null ? 0 : P.Length), Q, 0, (Q==null ? 0 : Q.Length), G, 0, (G==null ? 0 : G.Length), YA, 0, (YA==null ? 0 : YA.Length));
 				}
 				finally
@@ -416,7 +416,7 @@ namespace SBOCSPServer
 						{
 							RaiseInvalidRequest();
 						}
-						k = SBASN1Tree.__Global.ASN1ReadInteger((SBASN1Tree.TElASN1PrimitiveTag)(Extension.GetField(0)));
+						k = SBASN1Tree.__Global.ASN1ReadInteger((SBASN1Tree.TElASN1SimpleTag)(Extension.GetField(0)));
 						if (k != 0)
 						{
 							RaiseInvalidRequest();
@@ -478,9 +478,9 @@ namespace SBOCSPServer
 								{
 									RaiseInvalidRequest();
 								}
-								IssuerNameHash = ((SBASN1Tree.TElASN1PrimitiveTag)(CertReq.GetField(1))).Content;
-								IssuerKeyHash = ((SBASN1Tree.TElASN1PrimitiveTag)(CertReq.GetField(2))).Content;
-								CertificateSN = ((SBASN1Tree.TElASN1PrimitiveTag)(CertReq.GetField(3))).Content;
+								IssuerNameHash = ((SBASN1Tree.TElASN1SimpleTag)(CertReq.GetField(1))).Content;
+								IssuerKeyHash = ((SBASN1Tree.TElASN1SimpleTag)(CertReq.GetField(2))).Content;
+								CertificateSN = ((SBASN1Tree.TElASN1SimpleTag)(CertReq.GetField(3))).Content;
 							}
 							// Singlerequest extensions aren't supported to date
 							if (FOnCertificateCheck != null)
@@ -518,7 +518,7 @@ namespace SBOCSPServer
 								}
 								if (ExtendedRequest.GetField(k).CheckType((Byte)(6), false) == true)
 								{
-									ExtID = ((SBASN1Tree.TElASN1PrimitiveTag)(ExtendedRequest.GetField(k))).Content;
+									ExtID = ((SBASN1Tree.TElASN1SimpleTag)(ExtendedRequest.GetField(k))).Content;
 									k = k + 1;
 								}
 								if (k >= ExtendedRequest.Count)
@@ -535,7 +535,7 @@ namespace SBOCSPServer
 								}
 								if (ExtendedRequest.GetField(k).CheckType((Byte)(4), false) == true)
 								{
-									ExtValue = ((SBASN1Tree.TElASN1PrimitiveTag)(ExtendedRequest.GetField(k))).Content;
+									ExtValue = ((SBASN1Tree.TElASN1SimpleTag)(ExtendedRequest.GetField(k))).Content;
 								}
 								if (SBUtils.__Global.CompareContent(ExtID, SBOCSPCommon.__Global.SB_OCSP_OID_NONCE))
 								{
@@ -565,7 +565,7 @@ namespace SBOCSPServer
 						}
 						if (SigData.GetField(1).CheckType((Byte)(3), false) == true)
 						{
-							FSignatureValue = ((SBASN1Tree.TElASN1PrimitiveTag)(SigData.GetField(1))).Content;
+							FSignatureValue = ((SBASN1Tree.TElASN1SimpleTag)(SigData.GetField(1))).Content;
 						}
 						else
 						{
