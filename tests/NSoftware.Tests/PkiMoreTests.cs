@@ -9,8 +9,8 @@ namespace NSoftware.Tests
 {
     /// <summary>
     /// One-time passwords against the RFC 4226 / RFC 6238 vectors, RSA-PSS parameters as RFC 4055 encodes
-    /// them, CMS signer identifiers matched to certificates, and the time-stamp token reader, which stops
-    /// at the licence check of the message verifier it goes through.
+    /// them, CMS signer identifiers matched to certificates, and the time-stamp token reader and the
+    /// envelope decryptor, which stop at the licence check of the message classes.
     /// </summary>
     public class PkiMoreTests
     {
@@ -93,13 +93,18 @@ namespace NSoftware.Tests
         }
 
         [Fact]
-        public void TimestampTokenReadStopsAtTheLicenceCheck()
+        public void TokenAndEnvelopeReadersStopAtTheLicenceCheck()
         {
             // ContentInfo { signedData, [0] SignedData { version 3, digestAlgorithms {}, eContentInfo { id-ct-TSTInfo } , signerInfos {} } }
             byte[] token = Convert.FromHexString(
                 "3025" + "06092A864886F70D010702" + "A018" + "3016" + "020103" + "3100" + "300D060B2A864886F70D0109100104" + "3100");
             var info = new SBTSPClient.TElClientTSPInfo();
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => info.ParseCMS(token));
+
+            var decryptor = new SBMessages.TElMessageDecryptor(null);
+            byte[] output = new byte[token.Length];
+            int size = output.Length;
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => decryptor.Decrypt(token, ref output, ref size));
         }
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 namespace SBMessages {
     [SBTypes.PopulateAsyncMethods(true)]
-    public class TElMessageDecryptor :  TElMessageProcessor {
+    public partial class TElMessageDecryptor :  TElMessageProcessor {
         private const int PKCS7_E_MESSAGE_INCOMPLETE = 8238;
         private const int PKCS7_LOAD_E_NO_DATA = 7715;
         private const int SB_PKCS7_E_INVALID_STRUCTURE = 8193;
@@ -275,7 +275,7 @@ namespace SBMessages {
 				}
             }
             if (FOnCertIDs != null)
-                (FOnCertIDs)(this,FCertIDs);
+                FOnCertIDs(this,FCertIDs);
         }
 
         /// <summary>
