@@ -197,6 +197,48 @@ namespace SBSSLCommon
 			}
 		}
 
+		/// <summary>
+		/// The wire alert-description byte of an alert (RFC 5246 7.2, RFC 8446 6.2); no_shared_cipher,
+		/// which has no code of its own, goes out as handshake_failure.
+		/// </summary>
+		public static byte ConvertAlertDescriptionToSSLError(TSBAlertDescription Alert)
+		{
+			switch (Alert)
+			{
+				case TSBAlertDescription.adCloseNotify: return 0;
+				case TSBAlertDescription.adUnexpectedMessage: return 10;
+				case TSBAlertDescription.adBadRecordMac: return 20;
+				case TSBAlertDescription.adDecryptionFailed: return 21;
+				case TSBAlertDescription.adRecordOverflow: return 22;
+				case TSBAlertDescription.adDecompressionFailure: return 30;
+				case TSBAlertDescription.adNoCertificate: return 41;
+				case TSBAlertDescription.adBadCertificate: return 42;
+				case TSBAlertDescription.adUnsupportedCertificate: return 43;
+				case TSBAlertDescription.adCertificateRevoked: return 44;
+				case TSBAlertDescription.adCertificateExpired: return 45;
+				case TSBAlertDescription.adCertificateUnknown: return 46;
+				case TSBAlertDescription.adIllegalParameter: return 47;
+				case TSBAlertDescription.adUnknownCa: return 48;
+				case TSBAlertDescription.adAccessDenied: return 49;
+				case TSBAlertDescription.adDecodeError: return 50;
+				case TSBAlertDescription.adDecryptError: return 51;
+				case TSBAlertDescription.adExportRestriction: return 60;
+				case TSBAlertDescription.adProtocolVersion: return 70;
+				case TSBAlertDescription.adInsufficientSecurity: return 71;
+				case TSBAlertDescription.adInternalError: return 80;
+				case TSBAlertDescription.adInappropriateFallback: return 86;
+				case TSBAlertDescription.adUserCanceled: return 90;
+				case TSBAlertDescription.adNoRenegotiation: return 100;
+				case TSBAlertDescription.adUnsupportedExtension: return 110;
+				case TSBAlertDescription.adCertificateUnobtainable: return 111;
+				case TSBAlertDescription.adUnrecognizedName: return 112;
+				case TSBAlertDescription.adBadCertificateStatusResponse: return 113;
+				case TSBAlertDescription.adBadCertificateHashValue: return 114;
+				case TSBAlertDescription.adUnknownPSKIdentity: return 115;
+				default: return 40;
+			}
+		}
+
 		/// <summary>The library error code that reports an alert.</summary>
 		public static int ConvertAlertDescriptionToErrorCode(TSBAlertDescription Alert)
 		{

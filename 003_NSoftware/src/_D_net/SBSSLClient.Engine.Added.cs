@@ -1,0 +1,604 @@
+using System;
+using SBSSLCommon;
+using SBSSLConstants;
+using SBSymmetricCrypto;
+using SBHashFunction;
+
+namespace SBSSLClient
+{
+	/// <summary>
+	/// The TLS 1.0-1.3 send side of the client: alerts, the handshake and change-cipher-spec layers,
+	/// record protection (RFC 5246 6.2.3, RFC 8446 5.2), key derivation (RFC 5246 6.3 and 8.1,
+	/// RFC 7627) and the Finished verify data (RFC 5246 7.4.9).
+	/// </summary>
+	public partial class TElSSLClient
+	{
+		protected internal const int SB_ALGORITHM_DGST_SHA1 = SBConstants.__Global.SB_ALGORITHM_DGST_SHA1;
+
+		protected internal static void SBMove(byte[] Src, int SrcIndex, byte[] Dst, int DstIndex, int Count)
+		{
+			SBUtils.__Global.SBMove(Src, SrcIndex, Dst, DstIndex, Count);
+		}
+
+		protected internal static void SetLength(ref byte[] Arr, int Len)
+		{
+			SBUtils.__Global.SetLength(ref Arr, Len);
+		}
+
+		protected internal static void ReleaseArray(ref byte[] Arr)
+		{
+			SBUtils.__Global.ReleaseArray(ref Arr);
+		}
+
+		protected internal static byte[] CloneArray(byte[] Arr, int Index, int Len)
+		{
+			return SBUtils.__Global.CloneArray(Arr, Index, Len);
+		}
+
+		/// <summary>The TLS 1.2 HashAlgorithm code of a hash (RFC 5246 7.4.1.4.1); 0 (none) for others.</summary>
+		protected internal static int gop(int HashAlg)
+		{
+			switch (HashAlg)
+			{
+				case SBConstants.__Global.SB_ALGORITHM_DGST_MD5: return 1;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA1: return 2;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA224: return 3;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA256: return 4;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA384: return 5;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA512: return 6;
+				default: return 0;
+			}
+		}
+
+		/// <summary>The TLS 1.2 PRF hash is the one the negotiated suite names.</summary>
+		protected internal override int GetTLS1PRFHashAlgorithm()
+		{
+			if (FTLS1CurrentCipherSuite.PRFHashAlgorithm != 0)
+				return FTLS1CurrentCipherSuite.PRFHashAlgorithm;
+			return base.GetTLS1PRFHashAlgorithm();
+		}
+
+		/// <summary>Whether records the client sends are protected by the negotiated keys.</summary>
+		protected internal bool TLS1OutputEncrypted()
+		{
+			return FTLS1State == TSSL3State.st3ClientChangeCipherSpecSent || FTLS1State == TSSL3State.st3FinishedSent
+				|| FTLS1State == TSSL3State.st3ServerChangeCipherSpecReceived || FTLS1State == TSSL3State.st3ServerFinishedReceived
+				|| FTLS1State == TSSL3State.st3EncryptedDataTransfer || FSecureHandshake;
+		}
+
+		/// <summary>Sends an alert with the record layer of the negotiated version.</summary>
+		protected internal void SSLSendAlert(TSBAlertLevel AlertLevel, TSBAlertDescription AlertDescription)
+		{
+			if (FVersion == SBSSLConstants.__Global.sbSSL2)
+				SSL2SendAlert(AlertDescription);
+			else if (FVersion == SBSSLConstants.__Global.sbSSL3)
+				SSL3SendAlert(AlertLevel, AlertDescription);
+			else
+				TLS1SendAlert(AlertLevel, AlertDescription);
+		}
+
+		/// <summary>
+		/// Sends a TLS alert (level, description; RFC 5246 7.2). It is protected once the client's
+		/// keys are in use; a warning close_notify also closes the connection.
+		/// </summary>
+		protected internal void TLS1SendAlert(TSBAlertLevel AlertLevel, TSBAlertDescription AlertDescription)
+		{
+			byte[] Alert = new byte[2];
+			Alert[0] = (byte)(AlertLevel == TSBAlertLevel.alWarning ? 1 : 2);
+			Alert[1] = SBSSLCommon.__Global.ConvertAlertDescriptionToSSLError(AlertDescription);
+			if (FVersion == SBSSLConstants.__Global.sbTLS13 && FOutputCrypto != null)
+				TLS13SendEncrypted(TSSL3ContentType.ctAlert, Alert, 0, 2);
+			else if (TLS1OutputEncrypted() && FOutputCrypto != null)
+				TLS1SendEncrypted(TSSL3ContentType.ctAlert, Alert, 0, 2, FTLS1ClientEpoch);
+			else
+				TLS1SendOnRecordLayer(TSSL3ContentType.ctAlert, Alert, 0, 2, FTLS1ClientEpoch);
+			if (AlertLevel == TSBAlertLevel.alWarning && AlertDescription == TSBAlertDescription.adCloseNotify)
+				DoCloseConnection(SBUtils.TSBCloseReason.crClose);
+		}
+
+		/// <summary>
+		/// Sends one handshake message: type, 24-bit length (DTLS adds message_seq, fragment offset
+		/// and fragment length, RFC 6347 4.2.2) and the body; header and body go into the transcript.
+		/// </summary>
+		protected internal void TLS1SendOnHandshakeLayer(TSSL3HandshakeType HandshakeType, byte[] Buffer, int StartIndex, int Len)
+		{
+			int HdrLen = FUseDTLS ? 12 : 4;
+			byte[] Msg = new byte[HdrLen + Len];
+			Msg[0] = __Global.SSL3HandshakeTypes[(int)HandshakeType];
+			Msg[1] = (byte)(Len >> 16);
+			Msg[2] = (byte)(Len >> 8);
+			Msg[3] = (byte)Len;
+			if (FUseDTLS)
+			{
+				Msg[4] = (byte)(FDTLSHandshakeMessageSeq >> 8);
+				Msg[5] = (byte)FDTLSHandshakeMessageSeq;
+				// fragment_offset stays 0, fragment_length is the whole body
+				Msg[9] = (byte)(Len >> 16);
+				Msg[10] = (byte)(Len >> 8);
+				Msg[11] = (byte)Len;
+				DTLSIncHandshakeMessageSeq();
+			}
+			SBUtils.__Global.SBMove(Buffer, StartIndex, Msg, HdrLen, Len);
+			SSL3AddToHash(Msg, 0, Msg.Length);
+			if (FVersion == SBSSLConstants.__Global.sbTLS13 && FOutputCrypto != null)
+				TLS13SendEncrypted(TSSL3ContentType.ctHandshake, Msg, 0, Msg.Length);
+			else if (TLS1OutputEncrypted() && FOutputCrypto != null)
+				TLS1SendEncrypted(TSSL3ContentType.ctHandshake, Msg, 0, Msg.Length, FTLS1ClientEpoch);
+			else
+				TLS1SendOnRecordLayer(TSSL3ContentType.ctHandshake, Msg, 0, Msg.Length, FTLS1ClientEpoch);
+		}
+
+		/// <summary>
+		/// Sends ChangeCipherSpec (RFC 5246 7.1) and makes the pending write state current: the
+		/// sequence number restarts at 0 and a DTLS epoch moves on.
+		/// </summary>
+		protected internal void TLS1SendOnChangeCipherSpecLayer()
+		{
+			byte[] Ccs = new byte[] { 1 };
+			if (FSecureHandshake && FOutputCrypto != null)
+				TLS1SendEncrypted(TSSL3ContentType.ctChangeCipherSpec, Ccs, 0, 1, FTLS1ClientEpoch);
+			else
+				TLS1SendOnRecordLayer(TSSL3ContentType.ctChangeCipherSpec, Ccs, 0, 1, FTLS1ClientEpoch);
+			FTLS1State = TSSL3State.st3ClientChangeCipherSpecSent;
+			if (FUseDTLS)
+			{
+				FTLS1PrevClientSeqNum = FTLS1ClientSeqNum;
+				FTLS1ClientEpoch++;
+			}
+			FTLS1ClientSeqNum = 0;
+		}
+
+		/// <summary>Sends data split into records of at most FMaxFragmentLength bytes.</summary>
+		protected internal void TLS1SendFragmented(TSSL3ContentType ContentType, byte[] Buffer1, int StartIndex1, int Len1,
+			byte[] Buffer2, int StartIndex2, int Len2, byte[] Buffer3, int StartIndex3, int Len3, bool Encrypted, int Epoch)
+		{
+			byte[] All = new byte[Len1 + Len2 + Len3];
+			SBUtils.__Global.SBMove(Buffer1, StartIndex1, All, 0, Len1);
+			SBUtils.__Global.SBMove(Buffer2, StartIndex2, All, Len1, Len2);
+			SBUtils.__Global.SBMove(Buffer3, StartIndex3, All, Len1 + Len2, Len3);
+			int Max = FMaxFragmentLength > 0 ? FMaxFragmentLength : 16384;
+			int Index = 0;
+			do
+			{
+				int Size = Math.Min(Max, All.Length - Index);
+				if (Encrypted)
+					TLS1SendEncrypted(ContentType, All, Index, Size, Epoch);
+				else
+				{
+					// one record per piece, written as the record layer writes it
+					int HdrLen = FUseDTLS ? 13 : 5;
+					long SeqNum = (!FUseDTLS || Epoch == FTLS1ClientEpoch) ? FTLS1ClientSeqNum : FTLS1PrevClientSeqNum;
+					byte[] Rec = TLS1MakeRecordHeader(ContentType, Size, Epoch, SeqNum);
+					SBUtils.__Global.SetLength(ref Rec, HdrLen + Size);
+					SBUtils.__Global.SBMove(All, Index, Rec, HdrLen, Size);
+					DoSend(Rec, 0, Rec.Length);
+					if (!FUseDTLS || Epoch == FTLS1ClientEpoch)
+						FTLS1ClientSeqNum++;
+					else
+						FTLS1PrevClientSeqNum++;
+				}
+				Index += Size;
+			}
+			while (Index < All.Length);
+		}
+
+		/// <summary>A record header: type, version, (DTLS: epoch and 48-bit sequence number), length.</summary>
+		protected internal byte[] TLS1MakeRecordHeader(TSSL3ContentType ContentType, int Len, int Epoch, long SeqNum)
+		{
+			byte[] Hdr = new byte[FUseDTLS ? 13 : 5];
+			Hdr[0] = __Global.SSL3ContentTypes[(int)ContentType];
+			Hdr[1] = FSSLVersion.Major;
+			Hdr[2] = FUseDTLS ? FSSLVersion.Minor : (byte)PickMinorVersionNumberForTLS13();
+			int i = 3;
+			if (FUseDTLS)
+			{
+				Hdr[3] = (byte)(Epoch >> 8);
+				Hdr[4] = (byte)Epoch;
+				for (int j = 0; j < 6; j++)
+					Hdr[5 + j] = (byte)(SeqNum >> (40 - 8 * j));
+				i = 11;
+			}
+			Hdr[i] = (byte)(Len >> 8);
+			Hdr[i + 1] = (byte)Len;
+			return Hdr;
+		}
+
+		/// <summary>
+		/// The 8 bytes of the record sequence number in MAC and AEAD input: the 64-bit counter, or
+		/// for DTLS the epoch and the 48-bit counter (RFC 6347 4.1.2.1).
+		/// </summary>
+		protected internal byte[] TLS1SeqNumBytes(long SeqNum, int Epoch)
+		{
+			byte[] Result = new byte[8];
+			for (int j = 0; j < 8; j++)
+				Result[j] = (byte)(SeqNum >> (56 - 8 * j));
+			if (FUseDTLS)
+			{
+				Result[0] = (byte)(Epoch >> 8);
+				Result[1] = (byte)Epoch;
+			}
+			return Result;
+		}
+
+		protected internal static bool TLS1IsAEAD(TSBEncryptAlgorithm Alg)
+		{
+			return Alg == TSBEncryptAlgorithm.eaAES128GCM || Alg == TSBEncryptAlgorithm.eaAES256GCM
+				|| Alg == TSBEncryptAlgorithm.eaCamellia128GCM || Alg == TSBEncryptAlgorithm.eaCamellia256GCM
+				|| Alg == TSBEncryptAlgorithm.eaAES128CCM || Alg == TSBEncryptAlgorithm.eaAES128CCM8
+				|| Alg == TSBEncryptAlgorithm.eaChaCha20Poly1305;
+		}
+
+		/// <summary>
+		/// HMAC(MAC_write_key, seq_num | type | version | length | fragment) (RFC 5246 6.2.3.1) with
+		/// the suite's hash.
+		/// </summary>
+		protected internal byte[] TLS1CalculateMAC(byte[] MACKey, TSBDigestAlgorithm Digest, byte[] SeqBytes, byte ContentType,
+			byte[] Buffer, int StartIndex, int Len)
+		{
+			int MacAlg = SBConstants.__Global.GetHMACAlgorithmByHashAlgorithm(SBSSLCommon.__Global.ConvertSSLDigestAlgorithm(Digest));
+			TElHMACKeyMaterial km = new TElHMACKeyMaterial((SBCryptoProv.TElCustomCryptoProvider)null);
+			TElHashFunction func = null;
+			try
+			{
+				km.Key = MACKey;
+				func = new TElHashFunction(MacAlg, km);
+				byte[] Hdr = new byte[5];
+				Hdr[0] = ContentType;
+				Hdr[1] = FSSLVersion.Major;
+				Hdr[2] = FSSLVersion.Minor;
+				Hdr[3] = (byte)(Len >> 8);
+				Hdr[4] = (byte)Len;
+				func.Update(SeqBytes);
+				func.Update(Hdr);
+				func.Update(Buffer, StartIndex, Len);
+				return func.Finish();
+			}
+			finally
+			{
+				object o = func;
+				SBUtils.__Global.FreeAndNil(ref o);
+				o = km;
+				SBUtils.__Global.FreeAndNil(ref o);
+			}
+		}
+
+		/// <summary>
+		/// Protects one TLS 1.0-1.2 record and sends it: MAC-then-encrypt with block padding (TLS 1.1
+		/// and later put a random explicit IV block first) for block and stream ciphers, or AEAD
+		/// with the 4-byte implicit salt and the sequence number as the explicit nonce (RFC 5288 3),
+		/// resp. the IV XOR the sequence number for ChaCha20-Poly1305 (RFC 7905 2).
+		/// </summary>
+		protected internal void TLS1SendEncrypted(TSSL3ContentType ContentType, byte[] Buffer, int StartIndex, int Len, int Epoch)
+		{
+			if (Len > FMaxFragmentLength && FMaxFragmentLength > 0)
+			{
+				TLS1SendFragmented(ContentType, Buffer, StartIndex, Len, SBUtils.__Global.EmptyArray(), 0, 0, SBUtils.__Global.EmptyArray(), 0, 0, true, Epoch);
+				return;
+			}
+			long SeqNum = (!FUseDTLS || Epoch == FTLS1ClientEpoch) ? FTLS1ClientSeqNum : FTLS1PrevClientSeqNum;
+			byte[] SeqBytes = TLS1SeqNumBytes(SeqNum, Epoch);
+			byte Type = __Global.SSL3ContentTypes[(int)ContentType];
+			TSSL3CipherSuite Suite = FTLS1CurrentCipherSuite;
+			byte[] Record;
+			if (TLS1IsAEAD(Suite.EncryptAlgorithm))
+			{
+				byte[] Aad = new byte[13];
+				SBUtils.__Global.SBMove(SeqBytes, 0, Aad, 0, 8);
+				Aad[8] = Type;
+				Aad[9] = FSSLVersion.Major;
+				Aad[10] = FSSLVersion.Minor;
+				Aad[11] = (byte)(Len >> 8);
+				Aad[12] = (byte)Len;
+				byte[] Nonce;
+				int Explicit;
+				if (Suite.EncryptAlgorithm == TSBEncryptAlgorithm.eaChaCha20Poly1305)
+				{
+					Nonce = SBUtils.__Global.CloneArray(FTLS1ClientWriteIV, 0, 12);
+					for (int j = 0; j < 8; j++)
+						Nonce[4 + j] ^= SeqBytes[j];
+					Explicit = 0;
+				}
+				else
+				{
+					Nonce = new byte[12];
+					SBUtils.__Global.SBMove(FTLS1ClientWriteIV, 0, Nonce, 0, 4);
+					SBUtils.__Global.SBMove(SeqBytes, 0, Nonce, 4, 8);
+					Explicit = 8;
+				}
+				byte[] Sealed = TLS1SealAEAD(Nonce, Aad, Buffer, StartIndex, Len);
+				Record = new byte[Explicit + Sealed.Length];
+				SBUtils.__Global.SBMove(SeqBytes, 0, Record, 0, Explicit);
+				SBUtils.__Global.SBMove(Sealed, 0, Record, Explicit, Sealed.Length);
+			}
+			else
+			{
+				byte[] Mac = (Suite.HashSize > 0)
+					? TLS1CalculateMAC(FTLS1ClientWriteMACSecret, Suite.DigestAlgorithm, SeqBytes, Type, Buffer, StartIndex, Len)
+					: SBUtils.__Global.EmptyArray();
+				bool Block = FOutputCrypto != null && !FOutputCrypto.IsStreamCipher;
+				int BlockSize = Block ? FOutputCrypto.BlockSize : 0;
+				int IVLen = (Block && FVersion != SBSSLConstants.__Global.sbTLS1) ? BlockSize : 0;
+				int PadLen = Block ? BlockSize - ((Len + Mac.Length + 1) % BlockSize) : -1;
+				byte[] Plain = new byte[IVLen + Len + Mac.Length + PadLen + 1];
+				if (IVLen > 0)
+					SBRandom.__Global.SBRndGenerate(Plain, 0, IVLen);
+				SBUtils.__Global.SBMove(Buffer, StartIndex, Plain, IVLen, Len);
+				SBUtils.__Global.SBMove(Mac, 0, Plain, IVLen + Len, Mac.Length);
+				for (int j = IVLen + Len + Mac.Length; j < Plain.Length; j++)
+					Plain[j] = (byte)PadLen;
+				if (FOutputCrypto == null)
+					Record = Plain;
+				else
+				{
+					Record = new byte[Plain.Length + BlockSize];
+					int OutLen = Record.Length;
+					FOutputCrypto.EncryptUpdate(Plain, 0, Plain.Length, ref Record, 0, ref OutLen);
+					SBUtils.__Global.SetLength(ref Record, OutLen);
+				}
+			}
+			TLS1SendOnRecordLayer(ContentType, Record, 0, Record.Length, Epoch);
+		}
+
+		/// <summary>AEAD encryption of one record with the output cipher: ciphertext followed by the tag.</summary>
+		protected internal byte[] TLS1SealAEAD(byte[] Nonce, byte[] Aad, byte[] Buffer, int StartIndex, int Len)
+		{
+			FOutputCrypto.Nonce = Nonce;
+			if (Suite_IsCCM())
+			{
+				FOutputCrypto.AssociatedDataSize = Aad.Length;
+				FOutputCrypto.PayloadSize = Len;
+			}
+			FOutputCrypto.InitializeEncryption();
+			byte[] Out = new byte[Len + 64];
+			int Index = 0;
+			FOutputCrypto.AssociatedData = true;
+			byte[] Tmp = new byte[1];
+			int TmpLen = 1;
+			FOutputCrypto.EncryptUpdate(Aad, 0, Aad.Length, ref Tmp, 0, ref TmpLen);
+			FOutputCrypto.AssociatedData = false;
+			int OutLen = Out.Length;
+			FOutputCrypto.EncryptUpdate(Buffer ?? new byte[0], StartIndex, Len, ref Out, 0, ref OutLen);
+			Index = OutLen;
+			OutLen = Out.Length - Index;
+			FOutputCrypto.FinalizeEncryption(ref Out, Index, ref OutLen);
+			SBUtils.__Global.SetLength(ref Out, Index + OutLen);
+			return Out;
+		}
+
+		private bool Suite_IsCCM()
+		{
+			return FTLS1CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaAES128CCM
+				|| FTLS1CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaAES128CCM8;
+		}
+
+		/// <summary>
+		/// A TLS 1.3 record (RFC 8446 5.2): TLSInnerPlaintext (content, type) sealed under the
+		/// per-record nonce (write IV XOR padded sequence number) with the outer header as
+		/// additional data; the outer type is application_data and the version 0x0303.
+		/// </summary>
+		protected internal void TLS13SendEncrypted(TSSL3ContentType ContentType, byte[] Buffer, int StartIndex, int Len)
+		{
+			byte[] Inner = new byte[Len + 1];
+			SBUtils.__Global.SBMove(Buffer, StartIndex, Inner, 0, Len);
+			Inner[Len] = __Global.SSL3ContentTypes[(int)ContentType];
+			int TagLen = FTLS1CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaAES128CCM8 ? 8 : 16;
+			int OuterLen = Inner.Length + TagLen;
+			byte[] Aad = new byte[] { 23, 3, 3, (byte)(OuterLen >> 8), (byte)OuterLen };
+			byte[] Nonce = SBUtils.__Global.CloneArray(FTLS1ClientWriteIV, 0, 12);
+			for (int j = 0; j < 8; j++)
+				Nonce[4 + j] ^= (byte)(FTLS1ClientSeqNum >> (56 - 8 * j));
+			byte[] Sealed = TLS1SealAEAD(Nonce, Aad, Inner, 0, Inner.Length);
+			byte[] Rec = new byte[5 + Sealed.Length];
+			Rec[0] = 23;
+			Rec[1] = 3;
+			Rec[2] = 3;
+			Rec[3] = (byte)(Sealed.Length >> 8);
+			Rec[4] = (byte)Sealed.Length;
+			SBUtils.__Global.SBMove(Sealed, 0, Rec, 5, Sealed.Length);
+			DoSend(Rec, 0, Rec.Length);
+			FTLS1ClientSeqNum++;
+		}
+
+		/// <summary>
+		/// Derives the client write key and IV from ClientSecret (RFC 8446 7.3) and builds the
+		/// outbound cipher from them; the TLS 1.3 sequence number restarts at 0.
+		/// </summary>
+		protected internal void TLS13DeriveApplyClientEncryptionKeys(int HashAlg, byte[] ClientSecret)
+		{
+			FTLS1ClientWriteKey = HKDFExpandLabel(HashAlg, ClientSecret, SBStrUtils.__Global.StrToUTF8("key"), SBUtils.__Global.EmptyArray(), FTLS1CurrentCipherSuite.KeySize);
+			FTLS1ClientWriteIV = HKDFExpandLabel(HashAlg, ClientSecret, SBStrUtils.__Global.StrToUTF8("iv"), SBUtils.__Global.EmptyArray(), FTLS1CurrentCipherSuite.IVSize);
+			TLS1InstallOutputCipher(FTLS1ClientWriteKey, null);
+			FTLS1ClientSeqNum = 0;
+		}
+
+		/// <summary>
+		/// Builds the outbound cipher of the current suite: CBC (with IV) or stream for TLS 1.0-1.2
+		/// MAC-then-encrypt, GCM/CCM/ChaCha20-Poly1305 for AEAD (nonces are set per record).
+		/// </summary>
+		protected internal void TLS1InstallOutputCipher(byte[] Key, byte[] IV)
+		{
+			int Alg;
+			int MacAlg = 32767;
+			TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmCBC;
+			switch (FTLS1CurrentCipherSuite.EncryptAlgorithm)
+			{
+				case TSBEncryptAlgorithm.eaNULL:
+					ResetOutputCipher();
+					return;
+				case TSBEncryptAlgorithm.eaRC4: Alg = SBConstants.__Global.SB_ALGORITHM_CNT_RC4; Mode = TSBSymmetricCryptoMode.cmDefault; break;
+				case TSBEncryptAlgorithm.eaRC2: Alg = SBConstants.__Global.SB_ALGORITHM_CNT_RC2; break;
+				case TSBEncryptAlgorithm.eaDES: Alg = SBConstants.__Global.SB_ALGORITHM_CNT_DES; break;
+				case TSBEncryptAlgorithm.ea3DES: Alg = SBConstants.__Global.SB_ALGORITHM_CNT_3DES; break;
+				case TSBEncryptAlgorithm.eaAES128: Alg = SBConstants.__Global.SB_ALGORITHM_CNT_AES128; break;
+				case TSBEncryptAlgorithm.eaAES256: Alg = SBConstants.__Global.SB_ALGORITHM_CNT_AES256; break;
+				case TSBEncryptAlgorithm.eaCamellia128: Alg = SBConstants.__Global.SB_ALGORITHM_CNT_CAMELLIA128; break;
+				case TSBEncryptAlgorithm.eaCamellia256: Alg = SBConstants.__Global.SB_ALGORITHM_CNT_CAMELLIA256; break;
+				case TSBEncryptAlgorithm.eaSeed: Alg = SBConstants.__Global.SB_ALGORITHM_CNT_SEED; break;
+				case TSBEncryptAlgorithm.eaAES128GCM: Alg = SBConstants.__Global.SB_ALGORITHM_CNT_AES128; Mode = TSBSymmetricCryptoMode.cmGCM; break;
+				case TSBEncryptAlgorithm.eaAES256GCM: Alg = SBConstants.__Global.SB_ALGORITHM_CNT_AES256; Mode = TSBSymmetricCryptoMode.cmGCM; break;
+				case TSBEncryptAlgorithm.eaCamellia128GCM: Alg = SBConstants.__Global.SB_ALGORITHM_CNT_CAMELLIA128; Mode = TSBSymmetricCryptoMode.cmGCM; break;
+				case TSBEncryptAlgorithm.eaCamellia256GCM: Alg = SBConstants.__Global.SB_ALGORITHM_CNT_CAMELLIA256; Mode = TSBSymmetricCryptoMode.cmGCM; break;
+				case TSBEncryptAlgorithm.eaAES128CCM:
+				case TSBEncryptAlgorithm.eaAES128CCM8: Alg = SBConstants.__Global.SB_ALGORITHM_CNT_AES128; Mode = TSBSymmetricCryptoMode.cmCCM; break;
+				case TSBEncryptAlgorithm.eaChaCha20Poly1305:
+					Alg = SBConstants.__Global.SB_ALGORITHM_CNT_CHACHA20; MacAlg = SBConstants.__Global.SB_ALGORITHM_MAC_POLY1305;
+					Mode = TSBSymmetricCryptoMode.cmAEADChaCha20Poly1305; break;
+				default:
+					throw new EElSSLError(SBSSLCommon.__Global.ConvertAlertDescriptionToErrorCode(TSBAlertDescription.adIllegalParameter), "Unsupported cipher");
+			}
+			ResetOutputCipher();
+			TElSymmetricCryptoFactory Factory = new TElSymmetricCryptoFactory();
+			try
+			{
+				FOutputKeyMaterial = new TElSymmetricKeyMaterial(FCryptoProviderManager, null);
+				FOutputCrypto = (MacAlg != 32767) ? Factory.CreateInstance(Alg, MacAlg, Mode) : Factory.CreateInstance(Alg, Mode);
+				if (FOutputCrypto == null)
+					throw new EElSSLError(SBSSLCommon.__Global.ConvertAlertDescriptionToErrorCode(TSBAlertDescription.adIllegalParameter), "Unsupported cipher");
+				FOutputCrypto.KeyMaterial = FOutputKeyMaterial;
+				FOutputKeyMaterial.Key = Key;
+				if (IV != null && Mode == TSBSymmetricCryptoMode.cmCBC)
+					FOutputKeyMaterial.IV = IV;
+				FOutputCrypto.Padding = TSBSymmetricCipherPadding.cpNone;
+				if (Mode == TSBSymmetricCryptoMode.cmCCM)
+					FOutputCrypto.TagSize = FTLS1CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaAES128CCM8 ? 8 : 16;
+				else if (Mode == TSBSymmetricCryptoMode.cmGCM)
+					FOutputCrypto.TagSize = 16;
+				if (Mode != TSBSymmetricCryptoMode.cmGCM && Mode != TSBSymmetricCryptoMode.cmCCM && Mode != TSBSymmetricCryptoMode.cmAEADChaCha20Poly1305)
+					FOutputCrypto.InitializeEncryption();
+			}
+			finally
+			{
+				object o = Factory;
+				SBUtils.__Global.FreeAndNil(ref o);
+			}
+		}
+
+		private void ResetOutputCipher()
+		{
+			object o = FOutputCrypto;
+			SBUtils.__Global.FreeAndNil(ref o);
+			FOutputCrypto = null;
+			o = FOutputKeyMaterial;
+			SBUtils.__Global.FreeAndNil(ref o);
+			FOutputKeyMaterial = null;
+		}
+
+		/// <summary>Frees the current and previous record ciphers of both directions.</summary>
+		protected internal void ResetCryptos()
+		{
+			ResetOutputCipher();
+			object o = FInputCrypto;
+			SBUtils.__Global.FreeAndNil(ref o);
+			FInputCrypto = null;
+			o = FInputKeyMaterial;
+			SBUtils.__Global.FreeAndNil(ref o);
+			FInputKeyMaterial = null;
+			o = FPrevInputCrypto;
+			SBUtils.__Global.FreeAndNil(ref o);
+			FPrevInputCrypto = null;
+			o = FPrevOutputCrypto;
+			SBUtils.__Global.FreeAndNil(ref o);
+			FPrevOutputCrypto = null;
+			o = FPrevInputKeyMaterial;
+			SBUtils.__Global.FreeAndNil(ref o);
+			FPrevInputKeyMaterial = null;
+			o = FPrevOutputKeyMaterial;
+			SBUtils.__Global.FreeAndNil(ref o);
+			FPrevOutputKeyMaterial = null;
+		}
+
+		/// <summary>The premaster secret of the negotiated key exchange.</summary>
+		protected internal byte[] TLS1GetPreMasterSecret()
+		{
+			switch (FTLS1CurrentCipherSuite.KeyExchangeAlgorithm)
+			{
+				case TSBKeyExchangeAlgorithm.kaDH:
+				case TSBKeyExchangeAlgorithm.kaDHE:
+				case TSBKeyExchangeAlgorithm.kaDHanon:
+					return FTLS1DHPreMasterSecret;
+				case TSBKeyExchangeAlgorithm.kaECDH_ECDSA:
+				case TSBKeyExchangeAlgorithm.kaECDHE_ECDSA:
+				case TSBKeyExchangeAlgorithm.kaECDH_RSA:
+				case TSBKeyExchangeAlgorithm.kaECDHE_RSA:
+				case TSBKeyExchangeAlgorithm.kaECDH_anon:
+					return FTLS1ECPreMasterSecret;
+				case TSBKeyExchangeAlgorithm.kaPSK:
+				case TSBKeyExchangeAlgorithm.kaDHEPSK:
+				case TSBKeyExchangeAlgorithm.kaRSAPSK:
+				case TSBKeyExchangeAlgorithm.kaECDHE_PSK:
+					return FTLS1PSKPreMasterSecret;
+				default:
+					return FTLS1PreMasterSecret;
+			}
+		}
+
+		/// <summary>
+		/// The master secret (RFC 5246 8.1; with the extended master secret, RFC 7627 4, over the
+		/// hash of the handshake up to ClientKeyExchange) and the key block (RFC 5246 6.3): client
+		/// and server MAC keys, write keys and IVs (IVs only for TLS 1.0 and AEAD suites). The
+		/// client's write state is built at once; the server's keys wait for its ChangeCipherSpec.
+		/// </summary>
+		protected internal void TLS1CalculateKeys()
+		{
+			byte[] ClientServer = SBUtils.__Global.SBConcatArrays(FTLS1ClientRandom, FTLS1ServerRandom);
+			byte[] ServerClient = SBUtils.__Global.SBConcatArrays(FTLS1ServerRandom, FTLS1ClientRandom);
+			if (FUseExtendedMasterSecret && FPeerExtensions != null && FPeerExtensions.ExtendedMasterSecret.Enabled)
+			{
+				byte[] SessionHash = TLS1HandshakeHash(FHandshakeBufferToSecretIndex > 0 ? FHandshakeBufferToSecretIndex : FByteHandshakeBufferIndex);
+				FTLS1MasterSecret = TLS1PRF(TLS1GetPreMasterSecret(), SBSSLConstants.__Global.SB_SSL_EXTENDED_MASTER_SECRET, SessionHash, 48);
+			}
+			else
+				FTLS1MasterSecret = TLS1PRF(TLS1GetPreMasterSecret(), SBSSLConstants.__Global.SB_SSL_MASTER_SECRET, ClientServer, 48);
+			bool Aead = TLS1IsAEAD(FTLS1CurrentCipherSuite.EncryptAlgorithm);
+			int MacLen = Aead ? 0 : FTLS1CurrentCipherSuite.HashSize;
+			int KeyLen = FTLS1CurrentCipherSuite.KeySize;
+			int IVLen = (Aead || FVersion == SBSSLConstants.__Global.sbTLS1) ? FTLS1CurrentCipherSuite.IVSize : 0;
+			byte[] Block = TLS1PRF(FTLS1MasterSecret, SBSSLConstants.__Global.SB_SSL_KEY_EXPANSION, ServerClient, 2 * (MacLen + KeyLen + IVLen));
+			int i = 0;
+			FTLS1ClientWriteMACSecret = SBUtils.__Global.CloneArray(Block, i, MacLen); i += MacLen;
+			FTLS1ServerWriteMACSecret = SBUtils.__Global.CloneArray(Block, i, MacLen); i += MacLen;
+			FTLS1ClientWriteKey = SBUtils.__Global.CloneArray(Block, i, KeyLen); i += KeyLen;
+			FTLS1ServerWriteKey = SBUtils.__Global.CloneArray(Block, i, KeyLen); i += KeyLen;
+			FTLS1ClientWriteIV = SBUtils.__Global.CloneArray(Block, i, IVLen); i += IVLen;
+			FTLS1ServerWriteIV = SBUtils.__Global.CloneArray(Block, i, IVLen);
+			FTLS1TempServerWriteMACSecret = SBUtils.__Global.CloneArray(FTLS1ServerWriteMACSecret);
+			SBUtils.__Global.ReleaseArray(ref Block);
+			TLS1InstallOutputCipher(FTLS1ClientWriteKey, (IVLen > 0 && !Aead) ? FTLS1ClientWriteIV : null);
+		}
+
+		/// <summary>The transcript hash over the first Count bytes of the handshake buffer (the PRF hash; MD5|SHA-1 before TLS 1.2).</summary>
+		protected internal byte[] TLS1HandshakeHash(int Count)
+		{
+			if (FVersion == SBSSLConstants.__Global.sbTLS1 || FVersion == SBSSLConstants.__Global.sbTLS11)
+			{
+				byte[] Md5, Sha1;
+				using (TElHashFunction H = new TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_MD5, (SBCryptoProv.TElCustomCryptoProvider)null))
+				{
+					H.Update(FByteHandshakeBuffer, 0, Count);
+					Md5 = H.Finish();
+				}
+				using (TElHashFunction H = new TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_SHA1, (SBCryptoProv.TElCustomCryptoProvider)null))
+				{
+					H.Update(FByteHandshakeBuffer, 0, Count);
+					Sha1 = H.Finish();
+				}
+				return SBUtils.__Global.SBConcatArrays(Md5, Sha1);
+			}
+			using (TElHashFunction H = new TElHashFunction(GetTLS1PRFHashAlgorithm(), (SBCryptoProv.TElCustomCryptoProvider)null))
+			{
+				H.Update(FByteHandshakeBuffer, 0, Count);
+				return H.Finish();
+			}
+		}
+
+		/// <summary>
+		/// verify_data = PRF(master_secret, "client finished" / "server finished",
+		/// Hash(handshake_messages)) cut to 12 bytes (RFC 5246 7.4.9).
+		/// </summary>
+		protected internal byte[] TLS1CalculateFinishedDigest(TSBRole Side)
+		{
+			byte[] Lbl = (Side == TSBRole.sClient) ? (byte[])SBSSLConstants.__Global.SB_SSL_CLIENT_FINISHED : (byte[])SBSSLConstants.__Global.SB_SSL_SERVER_FINISHED;
+			return TLS1PRF(FTLS1MasterSecret, Lbl, TLS1HandshakeHash(FByteHandshakeBufferIndex), 12);
+		}
+	}
+}
