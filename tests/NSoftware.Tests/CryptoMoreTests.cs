@@ -1,0 +1,191 @@
+using System;
+using System.Text;
+using Xunit;
+using SBCryptoProv;
+using SBSymmetricCrypto;
+
+// Chunk B pieces written in issue #9: IDEA in the extended built-in provider, ECIES (TElECIESCrypto),
+// JSON Web Key / Encryption (TElJWKey, TElJWEncryption) under the JWS and JWE classes.
+public class CryptoMoreTests
+{
+	static byte[] Run(TElSymmetricCrypto c, byte[] data, bool encrypt)
+	{
+		byte[] outBuf = null;
+		int size = 0;
+		if (encrypt) c.Encrypt(data, 0, data.Length, ref outBuf, 0, ref size); else c.Decrypt(data, 0, data.Length, ref outBuf, 0, ref size);
+		outBuf = new byte[size];
+		if (encrypt) c.Encrypt(data, 0, data.Length, ref outBuf, 0, ref size); else c.Decrypt(data, 0, data.Length, ref outBuf, 0, ref size);
+		Array.Resize(ref outBuf, size);
+		return outBuf;
+	}
+
+	[Fact]
+	public void IdeaGivesTheLaiMasseyVectorAndCbcRoundTrips()
+	{
+		TElCustomCryptoProvider prov = SBCryptoProvBuiltInEx.__Global.BuiltInCryptoProviderEx();
+		TElSymmetricKeyMaterial km = new TElSymmetricKeyMaterial(prov);
+		km.Key = Convert.FromHexString("00010002000300040005000600070008");
+		TElIDEASymmetricCrypto ecb = new TElIDEASymmetricCrypto(28692, TSBSymmetricCryptoMode.cmECB, prov);
+		ecb.KeyMaterial = km;
+		ecb.Padding = TSBSymmetricCipherPadding.cpNone;
+		byte[] ct = Run(ecb, Convert.FromHexString("0000000100020003"), true);
+		Assert.Equal("11FBED2B01986DE5", Convert.ToHexString(ct));
+		Assert.Equal("0000000100020003", Convert.ToHexString(Run(ecb, ct, false)));
+
+		// CBC with PKCS#5 padding over several blocks, a key with 0 words (the 65536 case of the multiplication).
+		km.Key = Convert.FromHexString("000000000000000000000000FFFF0001");
+		km.IV = Convert.FromHexString("0102030405060708");
+		TElIDEASymmetricCrypto cbc = new TElIDEASymmetricCrypto(28692, TSBSymmetricCryptoMode.cmCBC, prov);
+		cbc.KeyMaterial = km;
+		cbc.Padding = TSBSymmetricCipherPadding.cpPKCS5;
+		byte[] msg = Encoding.ASCII.GetBytes("IDEA runs 8.5 rounds over 16-bit words.");
+		byte[] enc = Run(cbc, msg, true);
+		// Value from a second IDEA implementation (the Python cryptography package).
+		Assert.Equal("CEB22A591A35832D0A5FE72856065538AF8CC7D00A36D2DF45D597674EAF315008A58D7EB974CAE2", Convert.ToHexString(enc));
+		Assert.Equal(msg, Run(cbc, enc, false));
+	}
+
+	static byte[] EciesRun(SBECIESCrypto.TElECIESCrypto c, byte[] data, bool encrypt, out bool ok)
+	{
+		byte[] outBuf = null;
+		int size = 0;
+		ok = true;
+		if (encrypt) c.Encrypt(data, 0, data.Length, ref outBuf, 0, ref size); else c.Decrypt(data, 0, data.Length, ref outBuf, 0, ref size);
+		outBuf = new byte[size];
+		if (encrypt) c.Encrypt(data, 0, data.Length, ref outBuf, 0, ref size); else ok = c.Decrypt(data, 0, data.Length, ref outBuf, 0, ref size);
+		Array.Resize(ref outBuf, size);
+		return outBuf;
+	}
+
+	[Fact]
+	public void EciesOutputOpensWithDotNetEcdhAndDecryptionChecksTheTag()
+	{
+		using System.Security.Cryptography.ECDiffieHellman peer = System.Security.Cryptography.ECDiffieHellman.Create(System.Security.Cryptography.ECCurve.NamedCurves.nistP256);
+		System.Security.Cryptography.ECParameters pp = peer.ExportParameters(false);
+		SBPublicKeyCrypto.TElECKeyMaterial pub = new SBPublicKeyCrypto.TElECKeyMaterial();
+		pub.Curve = 25101; // secp256r1
+		pub.QX = pp.Q.X;
+		pub.QY = pp.Q.Y;
+		// AES-128-CBC, KDF1 over SHA-256, HMAC-SHA256 tag; X coordinate as the shared secret (the default).
+		SBECIESCrypto.TElECIESCrypto enc = new SBECIESCrypto.TElECIESCrypto(28677, 28932, 29443, (TElCustomCryptoProvider)null);
+		enc.KeyMaterial = pub;
+		byte[] msg = Encoding.ASCII.GetBytes("ECIES message of more than one block");
+		byte[] ct = EciesRun(enc, msg, true, out bool ok);
+		Assert.Equal(65 + 48 + 32, ct.Length);
+
+		// Open it by hand: ECDH with the ephemeral key, KDF1 (counters 0 and 1), CBC with a zero IV, tag over the ciphertext.
+		System.Security.Cryptography.ECParameters ep = new System.Security.Cryptography.ECParameters { Curve = System.Security.Cryptography.ECCurve.NamedCurves.nistP256, Q = new System.Security.Cryptography.ECPoint { X = ct[1..33], Y = ct[33..65] } };
+		using System.Security.Cryptography.ECDiffieHellman eph = System.Security.Cryptography.ECDiffieHellman.Create(ep);
+		byte[] z = peer.DeriveRawSecretAgreement(eph.PublicKey);
+		byte[] kdf = new byte[64];
+		for (uint i = 0; i < 2; i++)
+		{
+			byte[] block = new byte[36];
+			z.CopyTo(block, 0);
+			System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(block.AsSpan(32), i);
+			System.Security.Cryptography.SHA256.HashData(block).CopyTo(kdf, 32 * (int)i);
+		}
+		byte[] body = ct[65..^32];
+		Assert.Equal(System.Security.Cryptography.HMACSHA256.HashData(kdf[16..48], body), ct[^32..]);
+		using (System.Security.Cryptography.Aes aes = System.Security.Cryptography.Aes.Create())
+		{
+			aes.Key = kdf[..16];
+			Assert.Equal(msg, aes.DecryptCbc(body, new byte[16]));
+		}
+
+		// The library's own decryption with a generated key; a flipped ciphertext bit fails the tag.
+		SBPublicKeyCrypto.TElECKeyMaterial km = new SBPublicKeyCrypto.TElECKeyMaterial();
+		km.Curve = 25101;
+		km.Generate();
+		enc.KeyMaterial = km;
+		ct = EciesRun(enc, msg, true, out ok);
+		SBECIESCrypto.TElECIESCrypto dec = new SBECIESCrypto.TElECIESCrypto(28677, 28932, 29443, (TElCustomCryptoProvider)null);
+		dec.KeyMaterial = km;
+		Assert.Equal(msg, EciesRun(dec, ct, false, out ok));
+		Assert.True(ok);
+		ct[70] ^= 1;
+		EciesRun(dec, ct, false, out ok);
+		Assert.False(ok);
+	}
+
+	[Fact]
+	public void JwsValidatesTheRfc7515VectorAndSignsWithAJwkFromAKeyMaterial()
+	{
+		SBJWCrypto.TElJWSignature jws = new SBJWCrypto.TElJWSignature();
+		SBJWCrypto.TElJWKey hmac = jws.CreateKey("{\"kty\":\"oct\",\"k\":\"AyM1SysPpbyDfgZld3umj1qzKObwVMkoqQ-EstJQLr_T-1qS0gZH75aKtMN3Yj0iPS4hcgUuTwjAzZr1Z9CAow\"}");
+		string rfc = "eyJ0eXAiOiJKV1QiLA0KICJhbGciOiJIUzI1NiJ9.eyJpc3MiOiJqb2UiLA0KICJleHAiOjEzMDA4MTkzODAsDQogImh0dHA6Ly9leGFtcGxlLmNvbS9pc19yb290Ijp0cnVlfQ.dBjftJeZ4CVP-mB92K27uhbUJU1p1r_wW1gFWFOEjXk";
+		Assert.True(jws.Validate(rfc, hmac));
+		Assert.False(jws.Validate(rfc.Replace(".dBj", ".eBj"), hmac));
+
+		// EC key material -> JWK (private) -> ES256 signature; the public JWK text alone verifies it.
+		SBPublicKeyCrypto.TElECKeyMaterial km = new SBPublicKeyCrypto.TElECKeyMaterial();
+		km.Curve = 25101;
+		km.Generate();
+		jws = new SBJWCrypto.TElJWSignature();
+		SBJWCrypto.TElJWKey priv = new SBJWCrypto.TElJWKey(jws);
+		priv.LoadFromKeyMaterial(km);
+		priv.KeyID = "k1";
+		Assert.Equal(SBJWCrypto.TSBJWSignAlgorithm.jwsalES256, priv.GetSignAlgorithm());
+		jws.PayloadAsString = "{\"sub\":\"device\"}";
+		string signed = jws.SignToCompact(priv);
+		string pubText = priv.SaveToString("", true, false);
+		Assert.DoesNotContain("\"d\"", pubText);
+		SBJWCrypto.TElJWSignature check = new SBJWCrypto.TElJWSignature();
+		Assert.True(check.Validate(signed, check.CreateKey(pubText, true)));
+		Assert.Contains("\"ES256\"", SBJWCrypto.__Global.Base64UrlDecode(signed.Split('.')[0]));
+		Assert.Equal("{\"sub\":\"device\"}", check.PayloadAsString);
+	}
+
+	[Fact]
+	public void JweOpensTheRfc7516A3VectorAndRoundTripsThroughEachKeyFamily()
+	{
+		SBJWCrypto.TElJWEncryption jwe = new SBJWCrypto.TElJWEncryption();
+		SBJWCrypto.TElJWKey kw = jwe.CreateKey("{\"kty\":\"oct\",\"k\":\"GawgguFyGrWKav7AX4VKUg\"}");
+		string rfc = "eyJhbGciOiJBMTI4S1ciLCJlbmMiOiJBMTI4Q0JDLUhTMjU2In0.6KB707dM9YTIgHtLvtgWQ8mKwboJW3of9locizkDTHzBC2IlrT1oOQ.AxY8DCtDaGlsbGljb3RoZQ.KDlTtXchhZTGufMYmOYGS4HffxPSUrfmqCHXaI9wOGY.U0m_YmjN04DJvceFICbCVQ";
+		Assert.True(jwe.TryDecrypt(rfc, kw));
+		Assert.Equal("Live long and prosper.", jwe.PlaintextAsString);
+		Assert.False(jwe.TryDecrypt(rfc.Substring(0, rfc.Length - 2) + "QQ", kw));
+		Assert.Equal(SBJWCrypto.TSBJWDecryptionResult.jwdrInvalidAuthTag, jwe.Results[0]);
+
+		// RSA-OAEP + A256GCM with deflate, and ECDH-ES + A128CBC-HS256 in JSON form with aad.
+		SBPublicKeyCrypto.TElRSAKeyMaterial rsaKm = new SBPublicKeyCrypto.TElRSAKeyMaterial();
+		rsaKm.Generate(2048);
+		SBPublicKeyCrypto.TElECKeyMaterial ecKm = new SBPublicKeyCrypto.TElECKeyMaterial();
+		ecKm.Curve = 25102;
+		ecKm.Generate();
+		foreach (SBPublicKeyCrypto.TElPublicKeyMaterial km in new SBPublicKeyCrypto.TElPublicKeyMaterial[] { rsaKm, ecKm })
+		{
+			SBJWCrypto.TElJWKey priv = new SBJWCrypto.TElJWKey(jwe);
+			priv.LoadFromKeyMaterial(km);
+			SBJWCrypto.TElJWKey pub = jwe.CreateKey(priv.SaveToString("", true, true), true);
+			SBJWCrypto.TElJWEncryption enc = new SBJWCrypto.TElJWEncryption();
+			enc.PlaintextAsString = "moved by key family " + pub.KeyType;
+			string text;
+			if (pub.KeyType == SBJWCrypto.TSBJWKeyType.jwkRSA)
+			{
+				enc.EncAlgorithm = SBJWCrypto.TSBJWEncAlgorithm.jwealA256GCM;
+				enc.Compression = SBJWCrypto.TSBJWCompression.jwcDeflate;
+				text = enc.EncryptToCompact(pub);
+				Assert.Contains("RSA-OAEP", SBJWCrypto.__Global.Base64UrlDecode(text.Split('.')[0]));
+			}
+			else
+			{
+				enc.AddAuthData = new byte[] { 1, 2, 3 };
+				text = enc.EncryptToJSON(pub).Write();
+				Assert.Contains("\"aad\"", text);
+			}
+			SBJWCrypto.TElJWEncryption dec = new SBJWCrypto.TElJWEncryption();
+			Assert.True(dec.TryDecrypt(text, priv));
+			Assert.Equal("moved by key family " + pub.KeyType, dec.PlaintextAsString);
+		}
+
+		// A JWK saved under a password (PBES2-HS256+A128KW) loads back only with that password.
+		SBJWCrypto.TElJWKey secret = jwe.CreatePasswordKey("0123456789abcdef");
+		string wrapped = secret.SaveToString("pass word", false, false);
+		Assert.Equal(5, wrapped.Split('.').Length);
+		SBJWCrypto.TElJWKey back = new SBJWCrypto.TElJWKey(jwe);
+		back.LoadFromString(wrapped, "pass word", SBJWCrypto.TSBJWKeyUse.jwuseUnknown, SBJWCrypto.TSBJWKeyType.jwkUnknown);
+		Assert.Equal(Encoding.ASCII.GetBytes("0123456789abcdef"), back.KeyValue);
+		Assert.ThrowsAny<Exception>(() => back.LoadFromString(wrapped, "other", SBJWCrypto.TSBJWKeyUse.jwuseUnknown, SBJWCrypto.TSBJWKeyType.jwkUnknown));
+	}
+}
