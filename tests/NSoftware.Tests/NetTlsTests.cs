@@ -78,5 +78,18 @@ namespace NSoftware.Tests
 			Assert.Equal("49ca081b7b9c0c16b75a8f22b3ebc93ef8d64fd1b114c9de75ae54c87ab5b25225c32300696c6e5ca350e18bf8d348601ea4",
 				Convert.ToHexString(out10).ToLowerInvariant());
 		}
+
+		[Fact]
+		public void AlertDescriptionsRoundTripThroughTheirWireBytes()
+		{
+			foreach (SBSSLCommon.TSBAlertDescription a in Enum.GetValues(typeof(SBSSLCommon.TSBAlertDescription)))
+			{
+				byte code = SBSSLCommon.__Global.ConvertAlertDescriptionToSSLError(a);
+				if (a == SBSSLCommon.TSBAlertDescription.adNoSharedCipher)
+					Assert.Equal(40, code); // no code of its own: handshake_failure
+				else
+					Assert.Equal(a, SBSSLCommon.__Global.ConvertSSLError(code));
+			}
+		}
 	}
 }
