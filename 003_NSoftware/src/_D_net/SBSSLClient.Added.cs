@@ -6,6 +6,35 @@ namespace SBSSLClient
 	/// <summary>Unit globals of the TLS client; the cipher-suite and wire-value tables are the engine's (SBSSLCommon).</summary>
 	public class __Global : SBSSLCommon.__Global
 	{
+		internal static long G_TickCounter = 0;
+
+		internal static void TickCounter()
+		{
+			G_TickCounter++;
+		}
+
+		/// <summary>
+		/// Whether Count bytes at Index start with a DTLS record header (RFC 6347 4.1): a content
+		/// type 20-24, major version 0xFE and a length that fits the datagram.
+		/// </summary>
+		internal static bool LooksLikeDTLSPacket(byte[] Buffer, int Index, int Count)
+		{
+			if (Buffer == null || Count < 13 || Index < 0 || Index + Count > Buffer.Length)
+				return false;
+			byte Type = Buffer[Index];
+			if (Type < 20 || Type > 24 || Buffer[Index + 1] != 0xFE)
+				return false;
+			int Len = (Buffer[Index + 11] << 8) | Buffer[Index + 12];
+			return Len <= Count - 13;
+		}
+	}
+
+	/// <summary>Connection details of a TLS client session.</summary>
+	public class TElClientSSLConnectionInfo : SBSSLCommon.TElSSLConnectionInfo
+	{
+		public TElClientSSLConnectionInfo(SBSSLCommon.TElSSLClass Owner) : base(Owner)
+		{
+		}
 	}
 
 	/// <summary>

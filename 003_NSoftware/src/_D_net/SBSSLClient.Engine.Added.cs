@@ -15,6 +15,23 @@ namespace SBSSLClient
 	{
 		protected internal const int SB_ALGORITHM_DGST_SHA1 = SBConstants.__Global.SB_ALGORITHM_DGST_SHA1;
 
+		protected internal const int SB_ALGORITHM_DGST_MD5 = SBConstants.__Global.SB_ALGORITHM_DGST_MD5;
+
+		protected internal static byte[] EmptyArray()
+		{
+			return SBUtils.__Global.EmptyArray();
+		}
+
+		protected internal static byte[] BytesOfString(string S)
+		{
+			return SBUtils.__Global.BytesOfString(S);
+		}
+
+		protected internal static int ConvertAlertDescriptionToErrorCode(TSBAlertDescription Alert)
+		{
+			return SBSSLCommon.__Global.ConvertAlertDescriptionToErrorCode(Alert);
+		}
+
 		protected internal static void SBMove(byte[] Src, int SrcIndex, byte[] Dst, int DstIndex, int Count)
 		{
 			SBUtils.__Global.SBMove(Src, SrcIndex, Dst, DstIndex, Count);
@@ -599,6 +616,205 @@ namespace SBSSLClient
 		{
 			byte[] Lbl = (Side == TSBRole.sClient) ? (byte[])SBSSLConstants.__Global.SB_SSL_CLIENT_FINISHED : (byte[])SBSSLConstants.__Global.SB_SSL_SERVER_FINISHED;
 			return TLS1PRF(FTLS1MasterSecret, Lbl, TLS1HandshakeHash(FByteHandshakeBufferIndex), 12);
+		}
+
+		public TElClientSSLExtensions Extensions
+		{
+			get { return FExtensions; }
+		}
+
+		public TElServerSSLExtensions PeerExtensions
+		{
+			get { return FPeerExtensions; }
+		}
+
+		public string SRPUsername
+		{
+			get { return FSRPUsername; }
+			set { SetSRPUsername(value); }
+		}
+
+		public string SRPPassword
+		{
+			get { return FSRPPassword; }
+			set { FSRPPassword = value; }
+		}
+
+		/// <summary>The Index-th server certificate type the client asks for (RFC 7250).</summary>
+		protected internal TElSSLCertificateType FGetCertType(int Index)
+		{
+			return FExtensions.ServerCertificateType[Index];
+		}
+
+		protected internal void FSetCertType(int Index, TElSSLCertificateType Value)
+		{
+			FExtensions.ServerCertificateType.Enabled = true;
+			FExtensions.ServerCertificateType[Index] = Value;
+			FExtensions.ServerCertificateType.ExtensionType = 9;
+		}
+
+		protected internal TElSSLCertificateType FGetClientCertType(int Index)
+		{
+			return FExtensions.ClientCertificateType[Index];
+		}
+
+		protected internal void FSetClientCertType(int Index, TElSSLCertificateType Value)
+		{
+			FExtensions.ClientCertificateType.Enabled = true;
+			FExtensions.ClientCertificateType[Index] = Value;
+			FExtensions.ClientCertificateType.ExtensionType = 19;
+		}
+
+		/// <summary>Whether the named curve (TLS group id) is offered in supported_groups.</summary>
+		protected internal bool FGetECCurves(int Index)
+		{
+			return FExtensions.ECCurves.IsCurveEnabled(Index);
+		}
+
+		protected internal void FSetECCurves(int Index, bool Value)
+		{
+			FExtensions.ECCurves.SetCurves(Index, Value);
+		}
+
+		/// <summary>Whether the EC point format is offered in ec_point_formats.</summary>
+		protected internal bool FGetECPoints(int Index)
+		{
+			return FExtensions.ECPoints.GetPointType((byte)Index);
+		}
+
+		protected internal void FSetECPoints(int Index, bool Value)
+		{
+			FExtensions.ECPoints.SetPointType((byte)Index, Value);
+		}
+
+		/// <summary>
+		/// Whether the crypto providers can do a suite: its cipher, hash and the public-key
+		/// algorithms of its key exchange and signature.
+		/// </summary>
+		protected internal bool IsCipherSuiteSupportedByCryptoProvider(TSBEncryptAlgorithm Encryption, TSBDigestAlgorithm Digest,
+			TSBKeyExchangeAlgorithm Exchange, TSBSignatureAlgorithm Signature)
+		{
+			SBCryptoProv.TElCustomCryptoProviderManager Manager = FCryptoProviderManager ?? SBCryptoProvManager.__Global.DefaultCryptoProviderManager();
+			int Cipher = TLS1CipherAlgorithm(Encryption);
+			if (Cipher != 0 && !Manager.IsAlgorithmSupported(Cipher))
+				return false;
+			int Hash = SBSSLCommon.__Global.ConvertSSLDigestAlgorithm(Digest);
+			if (Digest != TSBDigestAlgorithm.daNULL && !Manager.IsAlgorithmSupported(Hash))
+				return false;
+			switch (Exchange)
+			{
+				case TSBKeyExchangeAlgorithm.kaRSA:
+				case TSBKeyExchangeAlgorithm.kaRSAPSK:
+					if (!Manager.IsAlgorithmSupported(SBConstants.__Global.SB_ALGORITHM_PK_RSA)) return false;
+					break;
+				case TSBKeyExchangeAlgorithm.kaDH:
+				case TSBKeyExchangeAlgorithm.kaDHE:
+				case TSBKeyExchangeAlgorithm.kaDHanon:
+				case TSBKeyExchangeAlgorithm.kaDHEPSK:
+					if (!Manager.IsAlgorithmSupported(SBConstants.__Global.SB_ALGORITHM_PK_DH)) return false;
+					break;
+				case TSBKeyExchangeAlgorithm.kaECDH_ECDSA:
+				case TSBKeyExchangeAlgorithm.kaECDHE_ECDSA:
+				case TSBKeyExchangeAlgorithm.kaECDH_RSA:
+				case TSBKeyExchangeAlgorithm.kaECDHE_RSA:
+				case TSBKeyExchangeAlgorithm.kaECDH_anon:
+				case TSBKeyExchangeAlgorithm.kaECDHE_PSK:
+					if (!Manager.IsAlgorithmSupported(SBConstants.__Global.SB_ALGORITHM_PK_ECDH)) return false;
+					break;
+			}
+			if (Signature == TSBSignatureAlgorithm.saDSA && !Manager.IsAlgorithmSupported(SBConstants.__Global.SB_ALGORITHM_PK_DSA))
+				return false;
+			if (Signature == TSBSignatureAlgorithm.saECDSA && !Manager.IsAlgorithmSupported(SBConstants.__Global.SB_ALGORITHM_PK_ECDSA))
+				return false;
+			return true;
+		}
+
+		/// <summary>The symmetric algorithm id of a suite cipher, 0 for the null cipher.</summary>
+		protected internal static int TLS1CipherAlgorithm(TSBEncryptAlgorithm Alg)
+		{
+			switch (Alg)
+			{
+				case TSBEncryptAlgorithm.eaRC4: return SBConstants.__Global.SB_ALGORITHM_CNT_RC4;
+				case TSBEncryptAlgorithm.eaRC2: return SBConstants.__Global.SB_ALGORITHM_CNT_RC2;
+				case TSBEncryptAlgorithm.eaDES: return SBConstants.__Global.SB_ALGORITHM_CNT_DES;
+				case TSBEncryptAlgorithm.ea3DES: return SBConstants.__Global.SB_ALGORITHM_CNT_3DES;
+				case TSBEncryptAlgorithm.eaAES128:
+				case TSBEncryptAlgorithm.eaAES128GCM:
+				case TSBEncryptAlgorithm.eaAES128CCM:
+				case TSBEncryptAlgorithm.eaAES128CCM8: return SBConstants.__Global.SB_ALGORITHM_CNT_AES128;
+				case TSBEncryptAlgorithm.eaAES256:
+				case TSBEncryptAlgorithm.eaAES256GCM: return SBConstants.__Global.SB_ALGORITHM_CNT_AES256;
+				case TSBEncryptAlgorithm.eaCamellia128:
+				case TSBEncryptAlgorithm.eaCamellia128GCM: return SBConstants.__Global.SB_ALGORITHM_CNT_CAMELLIA128;
+				case TSBEncryptAlgorithm.eaCamellia256:
+				case TSBEncryptAlgorithm.eaCamellia256GCM: return SBConstants.__Global.SB_ALGORITHM_CNT_CAMELLIA256;
+				case TSBEncryptAlgorithm.eaSeed: return SBConstants.__Global.SB_ALGORITHM_CNT_SEED;
+				case TSBEncryptAlgorithm.eaChaCha20Poly1305: return SBConstants.__Global.SB_ALGORITHM_CNT_CHACHA20;
+				default: return 0;
+			}
+		}
+
+		/// <summary>
+		/// Builds the TLS suites to offer: enabled, supported by the crypto providers and usable
+		/// with an enabled version (TLS 1.3 suites only with TLS 1.3, AEAD and SHA-256/384 suites
+		/// from TLS 1.2, RC4 never over DTLS, RFC 6347 4.1.2.2), in the priority order of the sort
+		/// helper.
+		/// </summary>
+		protected internal void TLS1GetCipherSuites()
+		{
+			SBLists.ArrayList TempList = new SBLists.ArrayList();
+			try
+			{
+				for (int i = 0; i < __Global.TLS1Suites.Length; i++)
+				{
+					bool Tls13 = __Global.TLS1SuitesFirsts[i] == 0x13;
+					bool Tls12Only = !Tls13 && (TLS1IsAEAD(__Global.TLS1SuitesEncryptions[i])
+						|| __Global.TLS1SuitesDigests[i] == TSBDigestAlgorithm.daSHA256 || __Global.TLS1SuitesDigests[i] == TSBDigestAlgorithm.daSHA384);
+					if (!GetCipherSuite(__Global.TLS1Suites[i]))
+						continue;
+					if (Tls13 && !VersionEnabled(SBSSLConstants.__Global.sbTLS13))
+						continue;
+					if (Tls12Only && !VersionEnabled(SBSSLConstants.__Global.sbTLS12))
+						continue;
+					if (!Tls13 && !VersionEnabled(SBSSLConstants.__Global.sbTLS1) && !VersionEnabled(SBSSLConstants.__Global.sbTLS11) && !VersionEnabled(SBSSLConstants.__Global.sbTLS12))
+						continue;
+					if (FUseDTLS && __Global.TLS1SuitesEncryptions[i] == TSBEncryptAlgorithm.eaRC4)
+						continue;
+					if (!IsCipherSuiteSupportedByCryptoProvider(__Global.TLS1SuitesEncryptions[i], __Global.TLS1SuitesDigests[i], __Global.TLS1SuitesExchanges[i], __Global.TLS1SuitesSignatures[i]))
+						continue;
+					TempList.Add(new TElCipherSuiteSortHelper(__Global.TLS1Suites[i], i, this));
+				}
+				TempList.Sort(new TCipherSuiteSortFuncClass());
+				FTLS1CipherSuites = new TSSL3CipherSuite[TempList.Count];
+				for (int i = 0; i < TempList.Count; i++)
+					FTLS1CipherSuites[i] = TLS1SuiteFromTable((TempList[i] as TElCipherSuiteSortHelper).FPrivateIndex);
+			}
+			finally
+			{
+				object o = TempList;
+				SBUtils.__Global.FreeAndNil(ref o);
+			}
+		}
+
+		/// <summary>The suite description of entry Index of the TLS tables.</summary>
+		protected internal static TSSL3CipherSuite TLS1SuiteFromTable(int Index)
+		{
+			TSSL3CipherSuite Result = default(TSSL3CipherSuite);
+			Result.Index = __Global.TLS1Suites[Index];
+			Result.First = __Global.TLS1SuitesFirsts[Index];
+			Result.Second = __Global.TLS1SuitesSeconds[Index];
+			Result.EncryptAlgorithm = __Global.TLS1SuitesEncryptions[Index];
+			Result.DigestAlgorithm = __Global.TLS1SuitesDigests[Index];
+			Result.KeyExchangeAlgorithm = __Global.TLS1SuitesExchanges[Index];
+			Result.SignatureAlgorithm = __Global.TLS1SuitesSignatures[Index];
+			Result.Exportable = __Global.TLS1SuitesExportables[Index];
+			Result.KeySize = (byte)__Global.TLS1SuitesKeySizes[Index];
+			Result.IVSize = (byte)__Global.TLS1SuitesIVSizes[Index];
+			Result.HashSize = (byte)__Global.TLS1SuitesHashSizes[Index];
+			Result.RealHashSize = (byte)__Global.TLS1SuitesRealHashSizes[Index];
+			Result.PRFHashAlgorithm = (__Global.TLS1SuitesDigests[Index] == TSBDigestAlgorithm.daSHA384)
+				? SBConstants.__Global.SB_ALGORITHM_DGST_SHA384 : SBConstants.__Global.SB_ALGORITHM_DGST_SHA256;
+			return Result;
 		}
 	}
 }

@@ -11,6 +11,12 @@ namespace SBSSLCommon
 		/// the second half (an odd-length secret shares its middle byte); TLS 1.2 (RFC 5246 5)
 		/// uses P_hash with the PRF hash of the cipher suite.
 		/// </summary>
+		/// <summary>Priorities of the cipher suites by suite index (the sort helpers read them).</summary>
+		protected internal int[] CipherSuitePriorities
+		{
+			get { return FCipherSuitePriorities; }
+		}
+
 		protected internal byte[] TLS1PRF(byte[] Secret, byte[] Lbl, byte[] Seed, int Len)
 		{
 			byte[] LabelSeed = SBUtils.__Global.SBConcatArrays(Lbl ?? new byte[0], Seed ?? new byte[0]);
