@@ -816,5 +816,341 @@ namespace SBSSLClient
 				? SBConstants.__Global.SB_ALGORITHM_DGST_SHA384 : SBConstants.__Global.SB_ALGORITHM_DGST_SHA256;
 			return Result;
 		}
+
+		/// <summary>
+		/// Takes the complete records out of the receive buffer (SSL 2.0 two/three-byte headers,
+		/// SSL 3.0/TLS five-byte headers, DTLS thirteen-byte headers) and hands each to the record
+		/// layer of the negotiated version; an incomplete record stays for the next read.
+		/// </summary>
+		protected internal void AnalyzeBuffer()
+		{
+			int Index = 0;
+			while (!FSessionClosed)
+			{
+				int Avail = FByteBufferIndex - Index;
+				if (FVersion == SBSSLConstants.__Global.sbSSL2)
+				{
+					if (Avail < 2)
+						break;
+					int HdrLen, RecLen;
+					if ((FByteBuffer[Index] & 0x80) != 0)
+					{
+						HdrLen = 2;
+						RecLen = ((FByteBuffer[Index] & 0x7F) << 8) | FByteBuffer[Index + 1];
+						FSSL2PaddingLength = 0;
+					}
+					else
+					{
+						if (Avail < 3)
+							break;
+						HdrLen = 3;
+						RecLen = ((FByteBuffer[Index] & 0x3F) << 8) | FByteBuffer[Index + 1];
+						FSSL2PaddingLength = FByteBuffer[Index + 2];
+					}
+					if (Avail < HdrLen + RecLen)
+						break;
+					SSL2ParseOnRecordLayer(SBUtils.__Global.CloneArray(FByteBuffer, Index + HdrLen, RecLen), RecLen);
+					Index += HdrLen + RecLen;
+					continue;
+				}
+				int Hdr = FUseDTLS ? 13 : 5;
+				if (Avail < Hdr)
+					break;
+				int Len = (FByteBuffer[Index + Hdr - 2] << 8) | FByteBuffer[Index + Hdr - 1];
+				if (Len > 16384 + 2048)
+				{
+					SSLSendAlert(TSBAlertLevel.alFatal, TSBAlertDescription.adRecordOverflow);
+					DoError(SBSSLCommon.__Global.ConvertAlertDescriptionToErrorCode(TSBAlertDescription.adRecordOverflow), true, false);
+					DoCloseConnection(SBUtils.TSBCloseReason.crError);
+					FByteBufferIndex = 0;
+					return;
+				}
+				if (Avail < Hdr + Len)
+				{
+					if (FUseDTLS)
+						Index = FByteBufferIndex; // a cut datagram is dropped (RFC 6347 4.1.2.7)
+					break;
+				}
+				TSSL3ContentType ContentType = TSSL3ContentType.ctUnknown;
+				for (int j = 0; j < __Global.SSL3ContentTypes.Length - 1; j++)
+					if (__Global.SSL3ContentTypes[j] == FByteBuffer[Index])
+						ContentType = (TSSL3ContentType)j;
+				byte[] Body = SBUtils.__Global.CloneArray(FByteBuffer, Index + Hdr, Len);
+				int Epoch = FUseDTLS ? ((FByteBuffer[Index + 3] << 8) | FByteBuffer[Index + 4]) : 0;
+				long SeqNum = 0;
+				if (FUseDTLS)
+					for (int j = 0; j < 6; j++)
+						SeqNum = (SeqNum << 8) | FByteBuffer[Index + 5 + j];
+				Index += Hdr + Len;
+				if (ContentType == TSSL3ContentType.ctUnknown)
+				{
+					SSLSendAlert(TSBAlertLevel.alFatal, TSBAlertDescription.adUnexpectedMessage);
+					DoError(SBSSLCommon.__Global.ConvertAlertDescriptionToErrorCode(TSBAlertDescription.adUnexpectedMessage), true, false);
+					DoCloseConnection(SBUtils.TSBCloseReason.crError);
+					Index = FByteBufferIndex;
+					break;
+				}
+				if (FVersion == SBSSLConstants.__Global.sbSSL3)
+					SSL3ParseOnRecordLayer(Body, Len, ContentType);
+				else
+					TLS1ParseOnRecordLayer(Body, ContentType, Epoch, SeqNum);
+			}
+			if (Index > 0)
+			{
+				int Rest = FByteBufferIndex - Index;
+				if (Rest > 0)
+					SBUtils.__Global.SBMove(FByteBuffer, Index, FByteBuffer, 0, Rest);
+				FByteBufferIndex = Rest > 0 ? Rest : 0;
+			}
+		}
+
+		/// <summary>Whether records from the server are protected (its ChangeCipherSpec, or the TLS 1.3 handshake keys, are in force).</summary>
+		protected internal bool TLS1InputEncrypted()
+		{
+			return FInputCrypto != null || (FTLS1State == TSSL3State.st3ServerChangeCipherSpecReceived && FTLS1CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaNULL)
+				|| FTLS1State == TSSL3State.st3ServerFinishedReceived || FTLS1State == TSSL3State.st3EncryptedDataTransfer;
+		}
+
+		/// <summary>
+		/// One TLS record from the server: removes its protection (TLS 1.3 AEAD and inner content
+		/// type; TLS 1.0-1.2 AEAD, or decryption, padding and MAC check done without an early
+		/// exit), then handles ChangeCipherSpec, alerts, application data and handshake data.
+		/// </summary>
+		protected internal void TLS1ParseOnRecordLayer(byte[] Body, TSSL3ContentType ContentType, int Epoch, long SeqNum)
+		{
+			if (FNegotiationFailed)
+			{
+				DoError(SBSSLCommon.__Global.ConvertAlertDescriptionToErrorCode(TSBAlertDescription.adHandshakeFailure), true, false);
+				DoCloseConnection(SBUtils.TSBCloseReason.crError);
+				return;
+			}
+			if (!FUseDTLS)
+				SeqNum = FTLS1ServerSeqNum;
+			byte[] Data = Body;
+			bool Protected = ContentType != TSSL3ContentType.ctChangeCipherSpec && TLS1InputEncrypted()
+				&& (!FUseDTLS || Epoch == FTLS1ServerEpoch);
+			if (Protected)
+			{
+				Data = (FVersion == SBSSLConstants.__Global.sbTLS13)
+					? TLS13OpenRecord(Body, ref ContentType, SeqNum)
+					: TLS1OpenRecord(Body, ContentType, SeqNum, Epoch);
+				if (Data == null)
+				{
+					SSLSendAlert(TSBAlertLevel.alFatal, TSBAlertDescription.adBadRecordMac);
+					DoError(SBSSLCommon.__Global.ConvertAlertDescriptionToErrorCode(TSBAlertDescription.adBadRecordMac), true, false);
+					DoCloseConnection(SBUtils.TSBCloseReason.crError);
+					return;
+				}
+			}
+			if (!FUseDTLS || Epoch == FTLS1ServerEpoch)
+				FTLS1ServerSeqNum++;
+			switch (ContentType)
+			{
+				case TSSL3ContentType.ctChangeCipherSpec:
+					if (FVersion != SBSSLConstants.__Global.sbTLS13)
+						TLS1ParseOnChangeCipherSpecLayer();
+					break;
+				case TSSL3ContentType.ctApplicationData:
+					SSL3ParseApplicationData(Data);
+					break;
+				case TSSL3ContentType.ctAlert:
+					if (Data != null && Data.Length >= 2)
+					{
+						if (Data[0] == 1 && SBSSLCommon.__Global.ConvertSSLError(Data[1]) == TSBAlertDescription.adCloseNotify)
+						{
+							DoCloseConnection(SBUtils.TSBCloseReason.crClose);
+							FSessionClosed = true;
+						}
+						else if (Data[0] == 2 || FVersion == SBSSLConstants.__Global.sbTLS13)
+						{
+							DoError(SBSSLCommon.__Global.ConvertAlertDescriptionToErrorCode(SBSSLCommon.__Global.ConvertSSLError(Data[1])), true, true);
+							DoCloseConnection(SBUtils.TSBCloseReason.crError);
+						}
+						else
+							DoError(SBSSLCommon.__Global.ConvertAlertDescriptionToErrorCode(SBSSLCommon.__Global.ConvertSSLError(Data[1])), false, true);
+					}
+					else
+						DoCloseConnection(SBUtils.TSBCloseReason.crError);
+					break;
+				case TSSL3ContentType.ctHandshake:
+					SSL3ParseOnHandshakeLayer(Data);
+					break;
+				case TSSL3ContentType.ctHeartbeat:
+					break;
+			}
+		}
+
+		/// <summary>
+		/// The server's ChangeCipherSpec: its keys from the key block take over the read side and
+		/// its sequence number restarts at 0 (the record itself was counted before).
+		/// </summary>
+		protected internal void TLS1ParseOnChangeCipherSpecLayer()
+		{
+			FTLS1State = TSSL3State.st3ServerChangeCipherSpecReceived;
+			bool Aead = TLS1IsAEAD(FTLS1CurrentCipherSuite.EncryptAlgorithm);
+			TLS1InstallInputCipher(FTLS1ServerWriteKey, (!Aead && FTLS1ServerWriteIV != null && FTLS1ServerWriteIV.Length > 0) ? FTLS1ServerWriteIV : null);
+			FTLS1ServerWriteMACSecret = SBUtils.__Global.CloneArray(FTLS1TempServerWriteMACSecret);
+			if (FUseDTLS)
+				FTLS1ServerEpoch++;
+			FTLS1ServerSeqNum = 0;
+		}
+
+		/// <summary>Builds the inbound cipher of the current suite (like the outbound one).</summary>
+		protected internal void TLS1InstallInputCipher(byte[] Key, byte[] IV)
+		{
+			TElSymmetricCrypto SavedCrypto = FOutputCrypto;
+			TElSymmetricKeyMaterial SavedKey = FOutputKeyMaterial;
+			FOutputCrypto = null;
+			FOutputKeyMaterial = null;
+			try
+			{
+				TLS1InstallOutputCipher(Key, IV);
+				object o = FInputCrypto;
+				SBUtils.__Global.FreeAndNil(ref o);
+				o = FInputKeyMaterial;
+				SBUtils.__Global.FreeAndNil(ref o);
+				FInputCrypto = FOutputCrypto;
+				FInputKeyMaterial = FOutputKeyMaterial;
+				if (FInputCrypto != null && !TLS1IsAEAD(FTLS1CurrentCipherSuite.EncryptAlgorithm))
+					FInputCrypto.InitializeDecryption();
+			}
+			finally
+			{
+				FOutputCrypto = SavedCrypto;
+				FOutputKeyMaterial = SavedKey;
+			}
+		}
+
+		/// <summary>AEAD decryption of one record (ciphertext followed by the tag); null when the tag does not verify.</summary>
+		protected internal byte[] TLS1OpenAEAD(byte[] Nonce, byte[] Aad, byte[] Buffer, int StartIndex, int Len)
+		{
+			try
+			{
+				FInputCrypto.Nonce = Nonce;
+				int TagLen = FInputCrypto.TagSize;
+				if (FTLS1CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaAES128CCM
+					|| FTLS1CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaAES128CCM8)
+				{
+					FInputCrypto.AssociatedDataSize = Aad.Length;
+					FInputCrypto.PayloadSize = Len - TagLen;
+				}
+				FInputCrypto.InitializeDecryption();
+				FInputCrypto.AssociatedData = true;
+				byte[] Tmp = new byte[1];
+				int TmpLen = 1;
+				FInputCrypto.DecryptUpdate(Aad, 0, Aad.Length, ref Tmp, 0, ref TmpLen);
+				FInputCrypto.AssociatedData = false;
+				byte[] Out = new byte[Len + 64];
+				int OutLen = Out.Length;
+				FInputCrypto.DecryptUpdate(Buffer, StartIndex, Len, ref Out, 0, ref OutLen);
+				int Index = OutLen;
+				OutLen = Out.Length - Index;
+				FInputCrypto.FinalizeDecryption(ref Out, Index, ref OutLen);
+				SBUtils.__Global.SetLength(ref Out, Index + OutLen);
+				return Out;
+			}
+			catch (EElSymmetricCryptoError)
+			{
+				return null;
+			}
+		}
+
+		/// <summary>Removes the protection of a TLS 1.0-1.2 record; null when it does not verify.</summary>
+		protected internal byte[] TLS1OpenRecord(byte[] Body, TSSL3ContentType ContentType, long SeqNum, int Epoch)
+		{
+			TSSL3CipherSuite Suite = FTLS1CurrentCipherSuite;
+			byte[] SeqBytes = TLS1SeqNumBytes(SeqNum, Epoch);
+			byte Type = __Global.SSL3ContentTypes[(int)ContentType];
+			int Len = (Body != null) ? Body.Length : 0;
+			if (TLS1IsAEAD(Suite.EncryptAlgorithm))
+			{
+				int Explicit = (Suite.EncryptAlgorithm == TSBEncryptAlgorithm.eaChaCha20Poly1305) ? 0 : 8;
+				int TagLen = (Suite.EncryptAlgorithm == TSBEncryptAlgorithm.eaAES128CCM8) ? 8 : 16;
+				int PlainLen = Len - Explicit - TagLen;
+				if (PlainLen < 0)
+					return null;
+				byte[] Nonce;
+				if (Explicit == 0)
+				{
+					Nonce = SBUtils.__Global.CloneArray(FTLS1ServerWriteIV, 0, 12);
+					for (int j = 0; j < 8; j++)
+						Nonce[4 + j] ^= SeqBytes[j];
+				}
+				else
+				{
+					Nonce = new byte[12];
+					SBUtils.__Global.SBMove(FTLS1ServerWriteIV, 0, Nonce, 0, 4);
+					SBUtils.__Global.SBMove(Body, 0, Nonce, 4, 8);
+				}
+				byte[] Aad = new byte[] { 0, 0, 0, 0, 0, 0, 0, 0, Type, FSSLVersion.Major, FSSLVersion.Minor, (byte)(PlainLen >> 8), (byte)PlainLen };
+				SBUtils.__Global.SBMove(SeqBytes, 0, Aad, 0, 8);
+				return TLS1OpenAEAD(Nonce, Aad, Body, Explicit, Len - Explicit);
+			}
+			byte[] Plain = Body;
+			bool Block = FInputCrypto != null && !FInputCrypto.IsStreamCipher;
+			if (FInputCrypto != null)
+			{
+				if (Block && (Len == 0 || Len % FInputCrypto.BlockSize != 0))
+					return null;
+				Plain = new byte[Len + 64];
+				int OutLen = Plain.Length;
+				FInputCrypto.DecryptUpdate(Body, 0, Len, ref Plain, 0, ref OutLen);
+				SBUtils.__Global.SetLength(ref Plain, OutLen);
+			}
+			int MacLen = Suite.HashSize;
+			int Start = (Block && FVersion != SBSSLConstants.__Global.sbTLS1) ? FInputCrypto.BlockSize : 0;
+			int End = Plain.Length;
+			bool Ok = true;
+			if (Block)
+			{
+				int Pad = Plain.Length > 0 ? Plain[Plain.Length - 1] : 0;
+				if (Pad + 1 + MacLen + Start > Plain.Length)
+				{
+					Ok = false;
+					Pad = 0;
+				}
+				for (int j = Plain.Length - 1 - Pad; j < Plain.Length; j++)
+					Ok &= Plain[j] == Pad;
+				End = Plain.Length - Pad - 1;
+			}
+			int DataLen = End - MacLen - Start;
+			if (DataLen < 0)
+				return null;
+			if (MacLen > 0)
+			{
+				byte[] Mac = TLS1CalculateMAC(FTLS1ServerWriteMACSecret, Suite.DigestAlgorithm, SeqBytes, Type, Plain, Start, DataLen);
+				int Diff = 0;
+				for (int j = 0; j < MacLen; j++)
+					Diff |= Mac[j] ^ Plain[Start + DataLen + j];
+				Ok &= Diff == 0;
+			}
+			return Ok ? SBUtils.__Global.CloneArray(Plain, Start, DataLen) : null;
+		}
+
+		/// <summary>
+		/// Opens a TLS 1.3 record (RFC 8446 5.2): AEAD with the header as additional data, then the
+		/// zero padding is stripped and the last non-zero byte gives the real content type.
+		/// </summary>
+		protected internal byte[] TLS13OpenRecord(byte[] Body, ref TSSL3ContentType ContentType, long SeqNum)
+		{
+			int Len = (Body != null) ? Body.Length : 0;
+			byte[] Aad = new byte[] { 23, 3, 3, (byte)(Len >> 8), (byte)Len };
+			byte[] Nonce = SBUtils.__Global.CloneArray(FTLS1ServerWriteIV, 0, 12);
+			for (int j = 0; j < 8; j++)
+				Nonce[4 + j] ^= (byte)(SeqNum >> (56 - 8 * j));
+			byte[] Inner = TLS1OpenAEAD(Nonce, Aad, Body, 0, Len);
+			if (Inner == null)
+				return null;
+			int i = Inner.Length - 1;
+			while (i >= 0 && Inner[i] == 0)
+				i--;
+			if (i < 0)
+				return null;
+			ContentType = TSSL3ContentType.ctUnknown;
+			for (int j = 0; j < __Global.SSL3ContentTypes.Length - 1; j++)
+				if (__Global.SSL3ContentTypes[j] == Inner[i])
+					ContentType = (TSSL3ContentType)j;
+			return SBUtils.__Global.CloneArray(Inner, 0, i);
+		}
 	}
 }
