@@ -973,7 +973,7 @@ namespace SBSSLClient
 						DoCloseConnection(SBUtils.TSBCloseReason.crError);
 					break;
 				case TSSL3ContentType.ctHandshake:
-					SSL3ParseOnHandshakeLayer(Data);
+					TLS1ParseOnHandshakeLayer(Data);
 					break;
 				case TSSL3ContentType.ctHeartbeat:
 					break;
@@ -1151,6 +1151,82 @@ namespace SBSSLClient
 				if (__Global.SSL3ContentTypes[j] == Inner[i])
 					ContentType = (TSSL3ContentType)j;
 			return SBUtils.__Global.CloneArray(Inner, 0, i);
+		}
+
+		/// <summary>
+		/// SSL 3.0 handshake data from the server: messages (type, 24-bit length, body) may span
+		/// records or share one, so an incomplete tail waits in FHandshakeSpool. Each message but
+		/// HelloRequest goes into the transcript before it is handled (Finished adds itself when
+		/// it is answered); a message the client never receives ends the connection with
+		/// unexpected_message.
+		/// </summary>
+		protected internal void SSL3ParseOnHandshakeLayer(byte[] Data)
+		{
+			byte[] Buf = SBUtils.__Global.SBConcatArrays(FHandshakeSpool ?? SBUtils.__Global.EmptyArray(), Data ?? SBUtils.__Global.EmptyArray());
+			int Index = 0;
+			while (Buf.Length - Index >= 4 && !FSessionClosed)
+			{
+				int Len = (Buf[Index + 1] << 16) | (Buf[Index + 2] << 8) | Buf[Index + 3];
+				if (Buf.Length - Index - 4 < Len)
+					break;
+				byte Type = Buf[Index];
+				byte[] Body = SBUtils.__Global.CloneArray(Buf, Index + 4, Len);
+				if (Type != 0 && Type != 20)
+					SSL3AddToHash(Buf, Index, 4 + Len);
+				Index += 4 + Len;
+				switch (Type)
+				{
+					case 0:
+						SSL3ParseServerHelloRequest();
+						break;
+					case 2:
+						SSL3ParseServerHello(Body);
+						break;
+					case 11:
+						SSL3ParseCertificate(Body);
+						break;
+					case 12:
+						SSL3ParseServerKeyExchange(Body);
+						break;
+					case 13:
+						SSL3ParseCertificateRequest(Body);
+						break;
+					case 14:
+						SSL3ParseServerHelloDone();
+						break;
+					case 20:
+						SSL3ParseServerFinished(Body);
+						break;
+					default:
+						SSL3SendAlert(TSBAlertLevel.alFatal, TSBAlertDescription.adUnexpectedMessage);
+						DoError(SBSSLCommon.__Global.ConvertAlertDescriptionToErrorCode(TSBAlertDescription.adUnexpectedMessage), true, false);
+						DoCloseConnection(SBUtils.TSBCloseReason.crError);
+						Index = Buf.Length;
+						break;
+				}
+			}
+			FHandshakeSpool = SBUtils.__Global.CloneArray(Buf, Index, Buf.Length - Index);
+		}
+
+		/// <summary>
+		/// The server's Certificate message (RFC 6101 5.6.2): a 24-bit-length list of 24-bit-length
+		/// DER certificates, the server's own first. Its key is taken (and the certificate
+		/// validated); an empty or cut list is a bad_certificate.
+		/// </summary>
+		protected internal void SSL3ParseCertificate(byte[] Body)
+		{
+			int Len = (Body != null) ? Body.Length : 0;
+			int ListLen = (Len >= 3) ? ((Body[0] << 16) | (Body[1] << 8) | Body[2]) : -1;
+			int CertLen = (Len >= 6) ? ((Body[3] << 16) | (Body[4] << 8) | Body[5]) : -1;
+			if (ListLen != Len - 3 || CertLen <= 0 || CertLen > ListLen - 3)
+			{
+				SSL3SendAlert(TSBAlertLevel.alFatal, TSBAlertDescription.adBadCertificate);
+				DoError(SBSSLCommon.__Global.ConvertAlertDescriptionToErrorCode(TSBAlertDescription.adBadCertificate), true, false);
+				DoCloseConnection(SBUtils.TSBCloseReason.crError);
+				return;
+			}
+			FSSL3State = TSSL3State.st3CertificateReceived;
+			GetKeyFromCertificate(SBUtils.__Global.CloneArray(Body, 6, CertLen), true);
 		}
 	}
 }
