@@ -270,5 +270,12 @@ namespace NSoftware.Tests
 			// the same packet read as version 4: text hint, MIME type, link count are version 6 fields
 			Assert.Throws<SBSftpCommon.EElSFTPError>(() => new SBSftpCommon.TElSftpFileAttributes().LoadFromBuffer(wire, wire.Length, 4));
 		}
+	
+		[Fact]
+		public void SftpServerStartsOnlyBehindTheLicenceCheck()
+		{
+			SBSftpServer.TElSFTPServer server = new SBSftpServer.TElSFTPServer();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => server.Open());
+		}
 	}
 }

@@ -629,7 +629,7 @@ namespace SBSftpServer
 					DoRequestAbsolutePath(sPath, ref sRealPath, rp_control, ComposePath, ref FErrorCode,
 						ref FComment);
 					if (FErrorCode == 0 &&
-						(rp_control == TSBSftpRealpathControl.rcStat || rp_control == TSBSftpRealpathControl.rcStatIfPossible))
+						(rp_control == TSBSftpRealpathControl.rcStatAlways || rp_control == TSBSftpRealpathControl.rcStatIf))
 					{
 						TElSftpFileInfo info = new TElSftpFileInfo();
 						try
@@ -646,7 +646,7 @@ namespace SBSftpServer
 							}
 							else
 							{
-								if (rp_control == TSBSftpRealpathControl.rcStatIfPossible)
+								if (rp_control == TSBSftpRealpathControl.rcStatIf)
 									sftpSendFxpName0(id, sRealPath);
 								else
 								{
