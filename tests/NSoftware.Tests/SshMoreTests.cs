@@ -277,5 +277,99 @@ namespace NSoftware.Tests
 			SBSftpServer.TElSFTPServer server = new SBSftpServer.TElSFTPServer();
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => server.Open());
 		}
+	
+		static byte[] U32(uint v) { return new byte[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v }; }
+
+		static string Armor(string begin, byte[] body, string end, string headers)
+		{
+			string b64 = Convert.ToBase64String(body);
+			StringBuilder sb = new StringBuilder(begin + "\n" + headers);
+			for (int i = 0; i < b64.Length; i += 70)
+				sb.Append(b64, i, Math.Min(70, b64.Length - i)).Append('\n');
+			return sb.Append(end).Append('\n').ToString();
+		}
+
+		static byte[] OpenSshV1(uint check1, uint check2)
+		{
+			byte[] priv = Cat(U32(check1), U32(check2), SshString(Ascii("ssh-rsa")), Mpint(Rsa.Modulus), Mpint(Rsa.Exponent),
+				Mpint(Rsa.D), Mpint(Rsa.InverseQ), Mpint(Rsa.P), Mpint(Rsa.Q), SshString(Ascii("me@box")));
+			List<byte> padded = new List<byte>(priv);
+			for (byte k = 1; padded.Count % 8 != 0; k++) padded.Add(k);
+			return Cat(Ascii("openssh-key-v1"), new byte[] { 0 }, SshString(Ascii("none")), SshString(Ascii("none")), SshString(new byte[0]),
+				U32(1), SshString(RsaBlob()), SshString(padded.ToArray()));
+		}
+
+		[Fact]
+		public void OpenSshV1PrivateKeyLoadsThroughItsArmor()
+		{
+			string file = Armor("-----BEGIN OPENSSH PRIVATE KEY-----", OpenSshV1(0xDEADBEEF, 0xDEADBEEF), "-----END OPENSSH PRIVATE KEY-----", "");
+			TElSSHKey key = new TElSSHKey();
+			Assert.Equal(0, key.LoadPrivateKey(Ascii(file), file.Length, ""));
+			Assert.True(key.IsPrivate);
+			Assert.Equal(TSBSSHKeyFormat.kfOpenSSH2, key.KeyFormat);
+			Assert.Equal("me@box", key.Comment);
+			Assert.Equal(Unsigned(Rsa.D), Unsigned(key.RSAPrivateExponent));
+			Assert.Equal(Convert.ToBase64String(SHA256.HashData(RsaBlob())).TrimEnd('='), key.FingerprintSHA256String);
+
+			// check integers that differ mean a wrong password; so does a password for a plain file
+			string bad = Armor("-----BEGIN OPENSSH PRIVATE KEY-----", OpenSshV1(0xDEADBEEF, 0xDEADBEEE), "-----END OPENSSH PRIVATE KEY-----", "");
+			Assert.Equal(3337, new TElSSHKey().LoadPrivateKey(Ascii(bad), bad.Length, ""));
+			Assert.Equal(3337, new TElSSHKey().LoadPrivateKey(Ascii(file), file.Length, "secret"));
+		}
+
+		static byte[] SshComMpint(byte[] v)
+		{
+			byte[] u = Unsigned(v);
+			System.Numerics.BigInteger b = new System.Numerics.BigInteger(u, true, true);
+			return Cat(U32((uint)b.GetBitLength()), u);
+		}
+
+		static string SshComFile(string passphrase)
+		{
+			byte[] fields = Cat(SshComMpint(Rsa.Exponent), SshComMpint(Rsa.D), SshComMpint(Rsa.Modulus), SshComMpint(Rsa.InverseQ),
+				SshComMpint(Rsa.P), SshComMpint(Rsa.Q));
+			byte[] data = Cat(U32((uint)fields.Length), fields);
+			string cipher = "none";
+			if (passphrase != null)
+			{
+				cipher = "3des-cbc";
+				List<byte> pad = new List<byte>(data);
+				while (pad.Count % 8 != 0) pad.Add(0);
+				byte[] p = Ascii(passphrase);
+				byte[] h1 = MD5.HashData(p);
+				byte[] h2 = MD5.HashData(Cat(p, h1));
+				using (TripleDES des = TripleDES.Create())
+				{
+					des.Key = Cat(h1, h2).AsSpan(0, 24).ToArray();
+					data = des.EncryptCbc(pad.ToArray(), new byte[8], PaddingMode.None);
+				}
+			}
+			byte[] rest = Cat(SshString(Ascii("if-modn{sign{rsa-pkcs1-sha1},encrypt{rsa-pkcs1v2-oaep}}")), SshString(Ascii(cipher)), SshString(data));
+			byte[] blob = Cat(U32(0x3f6ff9eb), U32((uint)(rest.Length + 8)), rest);
+			return Armor("---- BEGIN SSH2 ENCRYPTED PRIVATE KEY ----", blob, "---- END SSH2 ENCRYPTED PRIVATE KEY ----", "Comment: \"rsa-key\"\n");
+		}
+
+		[Fact]
+		public void SshComPrivateKeyLoadsPlainAndTripleDesEncrypted()
+		{
+			string plain = SshComFile(null);
+			TElSSHKey key = new TElSSHKey();
+			Assert.Equal(0, key.LoadPrivateKey(Ascii(plain), plain.Length, ""));
+			Assert.True(key.IsPrivate);
+			Assert.Equal(TSBSSHKeyFormat.kfIETF, key.KeyFormat);
+			Assert.Equal("\"rsa-key\"", key.Comment);
+			Assert.Equal(Rsa.Modulus, Unsigned(key.RSAPublicModulus));
+
+			string enc = SshComFile("pass phrase");
+			TElSSHKey k2 = new TElSSHKey();
+			Assert.Equal(0, k2.LoadPrivateKey(Ascii(enc), enc.Length, "pass phrase"));
+			Assert.Equal(Unsigned(Rsa.D), Unsigned(k2.RSAPrivateExponent));
+			// a wrong passphrase leaves undecodable data: an error code, or the library's exception
+			// when the default exception handler rethrows (its standard setting)
+			int r;
+			try { r = new TElSSHKey().LoadPrivateKey(Ascii(enc), enc.Length, "wrong"); }
+			catch (SBBaseClasses.ESecureBlackboxError) { r = -1; }
+			Assert.NotEqual(0, r);
+		}
 	}
 }

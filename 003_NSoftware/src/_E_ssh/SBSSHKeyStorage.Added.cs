@@ -212,8 +212,9 @@ namespace SBSSHKeyStorage
 		}
 
 		/// <summary>
-		/// Big-endian 32-bit length at Offset; -1 when fewer than four bytes are left (Size counts
-		/// the bytes the caller allows) or the value does not fit an int.
+		/// Big-endian 32-bit value at Offset, as int (lengths of 2^31 and more come out negative,
+		/// which the length checks refuse; check integers are cast back to uint); -1 when fewer
+		/// than four bytes are left (Size counts the bytes the caller allows).
 		/// </summary>
 		protected internal int ReadLength(byte[] Buffer, int Size, int Offset)
 		{
@@ -221,9 +222,7 @@ namespace SBSSHKeyStorage
 			if (Size < 4 || Offset < 0 || Offset + 4 > len)
 				return -1;
 			uint v = ((uint)Buffer[Offset] << 24) | ((uint)Buffer[Offset + 1] << 16) | ((uint)Buffer[Offset + 2] << 8) | Buffer[Offset + 3];
-			if (v > int.MaxValue)
-				return -1;
-			return (int)v;
+			return unchecked((int)v);
 		}
 
 		protected internal void SetKDFSalt(byte[] Value)
@@ -427,6 +426,21 @@ namespace SBSSHKeyStorage
 		/// 3330 for an unknown or malformed file, 3337 for a missing or wrong passphrase.
 		/// </summary>
 		protected internal int ParsePrivateKey(byte[] Buffer, int Size, string Passphrase)
+		{
+			try
+			{
+				return ParsePrivateKeyFormats(Buffer, Size, Passphrase);
+			}
+			catch (Exception E)
+			{
+				// a parser meeting undecodable data (e.g. a wrong passphrase) reports a malformed key
+				if (SBBaseClasses.__Global.DefaultExceptionHandler(E, ""))
+					throw;
+				return SB_SSH_E_KEY_FORMAT_UNSUPPORTED;
+			}
+		}
+
+		private int ParsePrivateKeyFormats(byte[] Buffer, int Size, string Passphrase)
 		{
 			if (Buffer == null || Size <= 0)
 				return SB_SSH_E_KEY_FORMAT_UNSUPPORTED;
