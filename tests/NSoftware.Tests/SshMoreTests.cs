@@ -371,5 +371,32 @@ namespace NSoftware.Tests
 			catch (SBBaseClasses.ESecureBlackboxError) { r = -1; }
 			Assert.NotEqual(0, r);
 		}
+	
+		[Fact]
+		public void PublicKeySubsystemServerAnswersVersionAndRefusesUnknownRequests()
+		{
+			SBSSHPubKeyServer.TElSSHPublicKeyServer server = new SBSSHPubKeyServer.TElSSHPublicKeyServer();
+			Queue<byte> input = new Queue<byte>();
+			List<byte[]> sent = new List<byte[]>();
+			server.OnReceive += delegate (object sender, ref byte[] buffer, int maxSize, ref int written)
+			{
+				written = 0;
+				while (written < maxSize && input.Count > 0)
+					buffer[written++] = input.Dequeue();
+			};
+			server.OnSend += delegate (object sender, byte[] buffer, int offset, int size)
+			{
+				sent.Add(buffer.AsSpan(offset, size).ToArray());
+			};
+			server.Open();
+			foreach (byte b in SshString(Cat(SshString(Ascii("version")), U32(2)))) input.Enqueue(b);
+			server.DataAvailable();
+			Assert.Equal(SshString(Cat(SshString(Ascii("version")), U32(2))), sent[0]);
+			Assert.Equal(2, server.Version);
+
+			foreach (byte b in SshString(SshString(Ascii("frobnicate")))) input.Enqueue(b);
+			server.DataAvailable();
+			Assert.Equal(SshString(Cat(SshString(Ascii("status")), U32(8), SshString(new byte[0]), SshString(new byte[0]))), sent[1]);
+		}
 	}
 }

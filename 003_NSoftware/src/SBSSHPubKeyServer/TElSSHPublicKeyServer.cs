@@ -60,7 +60,7 @@ namespace SBSSHPubKeyServer
 		protected void SendReply(byte[] Buffer)
 		{
 			SBUtils.__Global.SBMove(Buffer, 0, FOutBuffer, 4, ((Buffer != null) ? (Buffer.Length) : (0)));
-			SendReply(4 + ((Buffer != null) ? (Buffer.Length) : (0)));
+			SendReply((Buffer != null) ? (Buffer.Length) : (0));
 		}
 
 		protected bool CheckAttrs(TElSSHPublicKeyAttributes attrs)
@@ -104,7 +104,6 @@ namespace SBSSHPubKeyServer
 					result = false;
 					return result;
 				}
-				L = SBUtils.__Global.SwapInt32(L);
 				if ((L < 1) || (L > 1024*16))
 				{
 					SendStatus(7, "", "");
