@@ -30,35 +30,35 @@ namespace SBDataStorage
 
 	public class __Global
 {
-		public const SBSecurableDataStorage.TSBDSDataAuthInfoType aitNone = SBSecurableDataStorage.TSBDSDataAuthInfoType.aitNone;
-		public const SBSecurableDataStorage.TSBDSDataAuthInfoType aitBasic = SBSecurableDataStorage.TSBDSDataAuthInfoType.aitBasic;
-		public const SBSecurableDataStorage.TSBDSDataAuthInfoType aitExtended = SBSecurableDataStorage.TSBDSDataAuthInfoType.aitExtended;
+		public const TSBDSDataAuthInfoType aitNone = TSBDSDataAuthInfoType.aitNone;
+		public const TSBDSDataAuthInfoType aitBasic = TSBDSDataAuthInfoType.aitBasic;
+		public const TSBDSDataAuthInfoType aitExtended = TSBDSDataAuthInfoType.aitExtended;
 		
-		public const SBSecurableDataStorage.TSBDSDigestLocation dlLocal = SBSecurableDataStorage.TSBDSDigestLocation.dlLocal;
-		public const SBSecurableDataStorage.TSBDSDigestLocation dlAppended = SBSecurableDataStorage.TSBDSDigestLocation.dlAppended;
-		public const SBSecurableDataStorage.TSBDSDigestLocation dlEmbedded = SBSecurableDataStorage.TSBDSDigestLocation.dlEmbedded;
+		public const TSBDSDigestLocation dlLocal = TSBDSDigestLocation.dlLocal;
+		public const TSBDSDigestLocation dlAppended = TSBDSDigestLocation.dlAppended;
+		public const TSBDSDigestLocation dlEmbedded = TSBDSDigestLocation.dlEmbedded;
 		
-		public const SBDataStorageCore.TSBDataStorageOperation dsoNone = SBDataStorageCore.TSBDataStorageOperation.dsoNone;
-		public const SBDataStorageCore.TSBDataStorageOperation dsoRead = SBDataStorageCore.TSBDataStorageOperation.dsoRead;
-		public const SBDataStorageCore.TSBDataStorageOperation dsoWrite = SBDataStorageCore.TSBDataStorageOperation.dsoWrite;
-		public const SBDataStorageCore.TSBDataStorageOperation dsoList = SBDataStorageCore.TSBDataStorageOperation.dsoList;
-		public const SBDataStorageCore.TSBDataStorageOperation dsoDelete = SBDataStorageCore.TSBDataStorageOperation.dsoDelete;
-		public const SBDataStorageCore.TSBDataStorageOperation dsoCopy = SBDataStorageCore.TSBDataStorageOperation.dsoCopy;
-		public const SBDataStorageCore.TSBDataStorageOperation dsoRename = SBDataStorageCore.TSBDataStorageOperation.dsoRename;
-		public const SBDataStorageCore.TSBDataStorageOperation dsoReadInfo = SBDataStorageCore.TSBDataStorageOperation.dsoReadInfo;
-		public const SBDataStorageCore.TSBDataStorageOperation dsoWriteInfo = SBDataStorageCore.TSBDataStorageOperation.dsoWriteInfo;
-		public const SBDataStorageCore.TSBDataStorageOperation dsoOther = SBDataStorageCore.TSBDataStorageOperation.dsoOther;
-		public const SBDataStorageCore.TSBDataStorageOperation dsoLock = SBDataStorageCore.TSBDataStorageOperation.dsoLock;
-		public const SBDataStorageCore.TSBDataStorageOperation dsoUnlock = SBDataStorageCore.TSBDataStorageOperation.dsoUnlock;
+		public const TSBDataStorageOperation dsoNone = TSBDataStorageOperation.dsoNone;
+		public const TSBDataStorageOperation dsoRead = TSBDataStorageOperation.dsoRead;
+		public const TSBDataStorageOperation dsoWrite = TSBDataStorageOperation.dsoWrite;
+		public const TSBDataStorageOperation dsoList = TSBDataStorageOperation.dsoList;
+		public const TSBDataStorageOperation dsoDelete = TSBDataStorageOperation.dsoDelete;
+		public const TSBDataStorageOperation dsoCopy = TSBDataStorageOperation.dsoCopy;
+		public const TSBDataStorageOperation dsoRename = TSBDataStorageOperation.dsoRename;
+		public const TSBDataStorageOperation dsoReadInfo = TSBDataStorageOperation.dsoReadInfo;
+		public const TSBDataStorageOperation dsoWriteInfo = TSBDataStorageOperation.dsoWriteInfo;
+		public const TSBDataStorageOperation dsoOther = TSBDataStorageOperation.dsoOther;
+		public const TSBDataStorageOperation dsoLock = TSBDataStorageOperation.dsoLock;
+		public const TSBDataStorageOperation dsoUnlock = TSBDataStorageOperation.dsoUnlock;
 		
-		public const SBDataStorageCore.TSBDSDataStorageFeature dsfObjectRead = SBDataStorageCore.TSBDSDataStorageFeature.dsfObjectRead;
-		public const SBDataStorageCore.TSBDSDataStorageFeature dsfObjectWrite = SBDataStorageCore.TSBDSDataStorageFeature.dsfObjectWrite;
-		public const SBDataStorageCore.TSBDSDataStorageFeature dsfBlockRead = SBDataStorageCore.TSBDSDataStorageFeature.dsfBlockRead;
-		public const SBDataStorageCore.TSBDSDataStorageFeature dsfBlockWrite = SBDataStorageCore.TSBDSDataStorageFeature.dsfBlockWrite;
-		public const SBDataStorageCore.TSBDSDataStorageFeature dsfMetadataGet = SBDataStorageCore.TSBDSDataStorageFeature.dsfMetadataGet;
-		public const SBDataStorageCore.TSBDSDataStorageFeature dsfMetadataSet = SBDataStorageCore.TSBDSDataStorageFeature.dsfMetadataSet;
-		public const SBDataStorageCore.TSBDSDataStorageFeature dsfCopy = SBDataStorageCore.TSBDSDataStorageFeature.dsfCopy;
-		public const SBDataStorageCore.TSBDSDataStorageFeature dsfDelete = SBDataStorageCore.TSBDSDataStorageFeature.dsfDelete;
+		public const TSBDSDataStorageFeature dsfObjectRead = TSBDSDataStorageFeature.dsfObjectRead;
+		public const TSBDSDataStorageFeature dsfObjectWrite = TSBDSDataStorageFeature.dsfObjectWrite;
+		public const TSBDSDataStorageFeature dsfBlockRead = TSBDSDataStorageFeature.dsfBlockRead;
+		public const TSBDSDataStorageFeature dsfBlockWrite = TSBDSDataStorageFeature.dsfBlockWrite;
+		public const TSBDSDataStorageFeature dsfMetadataGet = TSBDSDataStorageFeature.dsfMetadataGet;
+		public const TSBDSDataStorageFeature dsfMetadataSet = TSBDSDataStorageFeature.dsfMetadataSet;
+		public const TSBDSDataStorageFeature dsfCopy = TSBDSDataStorageFeature.dsfCopy;
+		public const TSBDSDataStorageFeature dsfDelete = TSBDSDataStorageFeature.dsfDelete;
 		
 		public const SBUtils.TSBEncodingHandlerFeature ehfObjectEncoding = SBUtils.TSBEncodingHandlerFeature.ehfObjectEncoding;
 		public const SBUtils.TSBEncodingHandlerFeature ehfObjectDecoding = SBUtils.TSBEncodingHandlerFeature.ehfObjectDecoding;
@@ -313,16 +313,16 @@ namespace SBDataStorage
 		
 		protected void RegisterDefaultHandlers()
 		{
-			RegisterHandler(SBSecurableDataStorage.TElDSEnvelopedDataKeyProtectionHandler.MetaClass.Instance);
-			RegisterHandler(SBSecurableDataStorage.TElDSEncryptedDataKeyProtectionHandler.MetaClass.Instance);
-			RegisterHandler(SBSecurableDataStorage.TElDSPlainKeyProtectionHandler.MetaClass.Instance);
+			RegisterHandler(TElDSEnvelopedDataKeyProtectionHandler.MetaClass.Instance);
+			RegisterHandler(TElDSEncryptedDataKeyProtectionHandler.MetaClass.Instance);
+			RegisterHandler(TElDSPlainKeyProtectionHandler.MetaClass.Instance);
 		}
 		
-		protected SBSecurableDataStorage.TElDSCustomKeyProtectionHandler GetRegisteredHandler(int Index)
+		protected TElDSCustomKeyProtectionHandler GetRegisteredHandler(int Index)
 		{
-			SBSecurableDataStorage.TElDSCustomKeyProtectionHandler result;
+			TElDSCustomKeyProtectionHandler result;
 
-			result = FList[Index] as SBSecurableDataStorage.TElDSCustomKeyProtectionHandler;
+			result = FList[Index] as TElDSCustomKeyProtectionHandler;
 			return result;
 		}
 		
@@ -337,7 +337,7 @@ namespace SBDataStorage
 			int count = FList.Count;
 			for (int i = 0; i < count; i++)
 			{
-				(FList[i] as SBSecurableDataStorage.TElDSCustomKeyProtectionHandler).Free();
+				(FList[i] as TElDSCustomKeyProtectionHandler).Free();
 			}
 			object listObj = FList;
 			SBUtils.__Global.FreeAndNil(ref listObj);
@@ -345,9 +345,9 @@ namespace SBDataStorage
 			base.Destroy();
 		}
 		
-		public void RegisterHandler(SBSecurableDataStorage.TElDSCustomKeyProtectionHandler.MetaClass Cls)
+		public void RegisterHandler(TElDSCustomKeyProtectionHandler.MetaClass Cls)
 		{
-			SBSecurableDataStorage.TElDSCustomKeyProtectionHandler handler = Cls.@new() as SBSecurableDataStorage.TElDSCustomKeyProtectionHandler;
+			TElDSCustomKeyProtectionHandler handler = Cls.@new() as TElDSCustomKeyProtectionHandler;
 			try
 			{
 				int count = RegisteredHandlerCount;
@@ -355,7 +355,7 @@ namespace SBDataStorage
 				{
 					if (SBUtils.__Global.CompareContent(this[index].GetOID(), handler.GetOID()))
 					{
-						throw new SBSecurableDataStorage.EElKeyProtectionHandlerError(String.Format(__Global.SHandlerAlreadyRegisteredStr, SBStrUtils.__Global.OIDToStr(handler.GetOID())));
+						throw new EElKeyProtectionHandlerError(String.Format(__Global.SHandlerAlreadyRegisteredStr, SBStrUtils.__Global.OIDToStr(handler.GetOID())));
 					}
 				}
 				
@@ -365,18 +365,18 @@ namespace SBDataStorage
 			{
 				object handlerObj = handler;
 				SBUtils.__Global.FreeAndNil(ref handlerObj);
-				handler = (SBSecurableDataStorage.TElDSCustomKeyProtectionHandler)handlerObj;
+				handler = (TElDSCustomKeyProtectionHandler)handlerObj;
 				throw;
 			}
 		}
 		
 		public void UnregisterHandler(int Index)
 		{
-			(FList[Index] as SBSecurableDataStorage.TElDSCustomKeyProtectionHandler).Free();
+			(FList[Index] as TElDSCustomKeyProtectionHandler).Free();
 			FList.RemoveAt(Index);
 		}
 		
-		public SBSecurableDataStorage.TElDSCustomKeyProtectionHandler CreateInstance(byte[] OID)
+		public TElDSCustomKeyProtectionHandler CreateInstance(byte[] OID)
 		{
 			int count = RegisteredHandlerCount;
 			for (int index = 0; index < count; index++)
@@ -387,11 +387,11 @@ namespace SBDataStorage
 				}
 			}
 			
-			throw new SBSecurableDataStorage.EElKeyProtectionHandlerError(String.Format(__Global.SHandlerNotFoundStr, SBStrUtils.__Global.OIDToStr(OID)));
+			throw new EElKeyProtectionHandlerError(String.Format(__Global.SHandlerNotFoundStr, SBStrUtils.__Global.OIDToStr(OID)));
 		}    
 		
 		[System.Runtime.CompilerServices.IndexerName("RegisteredHandlers")]
-		public SBSecurableDataStorage.TElDSCustomKeyProtectionHandler this[int Index]{
+		public TElDSCustomKeyProtectionHandler this[int Index]{
 			get {
 				return GetRegisteredHandler(Index);
 			}

@@ -5,6 +5,7 @@ using SBComprStream;
 using SBConstants;
 using SBStrUtils;
 using SBUtils;
+using TSBEncodingHandlerFeature = SBDataStorage.TSBEncodingHandlerFeature;
 
 namespace SBDataStorageEncodings
 {
