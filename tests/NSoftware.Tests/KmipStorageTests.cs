@@ -119,6 +119,24 @@ namespace NSoftware.Tests
 			Assert.Throws<EElKMIPError>(() => G.GetMaskValue(G.SB_KMIP_TAG_CRYPTOGRAPHIC_USAGE_MASK, "Encrypt|Fly", "|"));
 		}
 
+		[Fact]
+		public void FtpReplyTextIsLookedUpByCommandThenByCode()
+		{
+			SBFTPSServer.TElFTPSServerMessageTable t = new SBFTPSServer.TElFTPSServerMessageTable();
+			t.SetDefaults();
+			Assert.Equal("Entering Passive Mode (%address%)", t.GetMessage(227, "pasv"));
+			Assert.Equal("Restarting at %pos%", t.GetMessage(350, "REST"));
+			Assert.Equal("Requested file action pending further information", t.GetMessage(350, "RNFR"));
+			Assert.Equal("", t.GetMessage(214, "HELP USER")); // no topic text: the server falls back to HELP
+			Assert.StartsWith("Recognized commands:", t.GetMessage(214, "HELP"));
+			Assert.Equal("", t.GetMessage(299, ""));
+
+			t.SetMessage(214, "USER <name>", "HELP USER");
+			t.SetMessage(550, "No such file");
+			Assert.Equal("USER <name>", t.GetMessage(214, "help user"));
+			Assert.Equal("No such file", t.GetMessage(550, "DELE"));
+		}
+
 		static int IndexOf(byte[] hay, byte[] needle)
 		{
 			for (int i = 0; i + needle.Length <= hay.Length; i++)
