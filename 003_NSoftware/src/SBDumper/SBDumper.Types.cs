@@ -38,6 +38,7 @@ namespace SBDumper
         dlNone = ddlNone,
         ddlCritical = ddlFatal,
         ddlDetailedDebug = ddlTrace,
+        ddlTraceOff = ddlNone,
     }
 
     public delegate void TSBDumperEventBouncedEvent(object Sender, TElDumperEvent Evt);
