@@ -67,18 +67,18 @@ namespace SBRandom
 			SBRndGenerate(Buffer, 0, Count);
 		}
 
-		/// <summary>A random number from 0 to Max - 1 (0 when Max is 0).</summary>
+		/// <summary>A random number from 0 to Max - 1 (any 32-bit value when Max is 0: the KMIP batch IDs and TLS ticket ages ask so).</summary>
 		public static uint SBRndGenerate(uint Max)
 		{
-			if (Max == 0) return 0;
 			byte[] b = new byte[8];
 			SBRndGenerate(b, 0, 8);
-			return (uint)(BitConverter.ToUInt64(b, 0) % Max);
+			ulong v = BitConverter.ToUInt64(b, 0);
+			return Max == 0 ? (uint)v : (uint)(v % Max);
 		}
 
 		public static int SBRndGenerate(int Max)
 		{
-			return Max <= 0 ? 0 : (int)SBRndGenerate((uint)Max);
+			return Max < 0 ? 0 : (int)SBRndGenerate((uint)Max);
 		}
 
 		const string RndChars = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
