@@ -80,6 +80,56 @@ namespace NSoftware.Tests
 			Assert.Equal(t, sbx200jo.w(sbx200jo.d(t)));
 		}
 
+		// a typed list as the glue declares them: items copy through i()/j(), the list makes items through b()
+		class NamedItem : sbx200hl
+		{
+			public string Name = "";
+			public bool Released;
+			public override sbx200hl i() { return new NamedItem(); }
+			public override void j(sbx200hl source)
+			{
+				if (!(source is NamedItem)) sbx200jo.c();
+				Name = ((NamedItem)source).Name;
+			}
+			public override void cj() { Released = true; }
+		}
+
+		class NamedList : sbx200jp
+		{
+			public override sbx200jp a() { return new NamedList(); }
+			public override sbx200hl b() { return new NamedItem { Name = "new" }; }
+		}
+
+		[Fact]
+		public void TypedListsHoldCopiesAndReleaseWhatTheyDrop()
+		{
+			var list = new NamedList();
+			var original = new NamedItem { Name = "a" };
+			list.Add(original);
+			original.Name = "changed";
+			var stored = (NamedItem)list[0];
+			Assert.NotSame(original, stored);
+			Assert.Equal("a", stored.Name);
+
+			list.Count = 3;
+			Assert.Equal("new", ((NamedItem)list[2]).Name);
+			var dropped = (NamedItem)list[2];
+			list.Count = 2;
+			Assert.True(dropped.Released);
+
+			var copy = (NamedList)list.k();
+			Assert.Equal(2, copy.Count);
+			Assert.Equal("a", ((NamedItem)copy[0]).Name);
+			Assert.NotSame(list[0], copy[0]);
+
+			// an item that is not a glue object cannot be copied; Assign of another class raises too
+			list.d(new object());
+			Assert.Throws<CoreException>(() => new NamedList().c(list));
+			Assert.Throws<CoreException>(() => new NamedItem().j(new sbx200hl()));
+			// the base class has no create-new of its own
+			Assert.Throws<CoreException>(() => new sbx200hl().ex());
+		}
+
 		[Fact]
 		public void ComponentLicenceCheckRefusesWithoutKey()
 		{
