@@ -1868,7 +1868,7 @@ namespace SecureBlackbox
 			// is plain MGF1 (513), and the key is not already in PSS format. For example, with
 			// SHA256 the salt size becomes 32. A digest size of 0 or less leaves the salt
 			// untouched.
-			if ((!saltSizeSet) && (!SBStrUtils.__Global.StringIsEmpty(hashAlgorithm)) && ((certificate.KeyMaterial as SBPublicKeyCrypto.TElRSAKeyMaterial).MGFAlgorithm == 513) && ((certificate.KeyMaterial as SBPublicKeyCrypto.TElRSAKeyMaterial).KeyFormat != SBRSA.TRSAKeyFormat.kfrPSS))
+			if ((!saltSizeSet) && (!SBStrUtils.__Global.StringIsEmpty(hashAlgorithm)) && ((certificate.KeyMaterial as SBPublicKeyCrypto.TElRSAKeyMaterial).MGFAlgorithm == 513) && ((certificate.KeyMaterial as SBPublicKeyCrypto.TElRSAKeyMaterial).KeyFormat != SBPublicKeyCrypto.TSBRSAKeyFormat.rsaPSS))
 			{
 				saltSize = SBUtils.__Global.GetDigestSizeBytes(e(hashAlgorithm));
 				if (saltSize > 0)
@@ -1891,7 +1891,7 @@ namespace SecureBlackbox
 			if (certificate != null ? certificate.KeyMaterial is SBPublicKeyCrypto.TElRSAKeyMaterial : false)
 			{
 				keyMaterial = certificate.KeyMaterial as SBPublicKeyCrypto.TElRSAKeyMaterial;
-				if (keyMaterial.KeyFormat == SBRSA.TRSAKeyFormat.kfrPSS)
+				if (keyMaterial.KeyFormat == SBPublicKeyCrypto.TSBRSAKeyFormat.rsaPSS)
 				{
 					mgfAlgorithm = keyMaterial.MGFAlgorithm;
 					trailerField = keyMaterial.TrailerField;
