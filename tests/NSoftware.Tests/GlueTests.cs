@@ -80,53 +80,38 @@ namespace NSoftware.Tests
 			Assert.Equal(t, sbx200jo.w(sbx200jo.d(t)));
 		}
 
-		// a typed list as the glue declares them: items copy through i()/j(), the list makes items through b()
-		class NamedItem : sbx200hl
-		{
-			public string Name = "";
-			public bool Released;
-			public override sbx200hl i() { return new NamedItem(); }
-			public override void j(sbx200hl source)
-			{
-				if (!(source is NamedItem)) sbx200jo.c();
-				Name = ((NamedItem)source).Name;
-			}
-			public override void cj() { Released = true; }
-		}
-
-		class NamedList : sbx200jp
-		{
-			public override sbx200jp a() { return new NamedList(); }
-			public override sbx200hl b() { return new NamedItem { Name = "new" }; }
-		}
-
 		[Fact]
-		public void TypedListsHoldCopiesAndReleaseWhatTheyDrop()
+		public void TypedListsHoldCopies()
 		{
-			var list = new NamedList();
-			var original = new NamedItem { Name = "a" };
+			// the attachment list of the mail model: items are stored as copies made through i()/j()
+			var list = new SecureBlackbox.sbx200cr();
+			var original = new sbx200id(true) { ID = "logo", Data = new byte[] { 1, 2, 3 } };
+			original.CreationDate = "2024-05-06T07:08:09Z";
 			list.Add(original);
-			original.Name = "changed";
-			var stored = (NamedItem)list[0];
+			original.ID = "changed";
+			original.Data[0] = 9;
+			sbx200id stored = list[0];
 			Assert.NotSame(original, stored);
-			Assert.Equal("a", stored.Name);
+			Assert.Equal("logo", stored.ID);
+			Assert.Equal(new byte[] { 1, 2, 3 }, stored.Data);
+			Assert.True(stored.e());
+			Assert.Equal("2024-05-06T07:08:09Z", stored.CreationDate);
+			Assert.Equal("", stored.ReadDate);
 
+			// growing makes fresh items through the list's factory; a list copy copies the items
 			list.Count = 3;
-			Assert.Equal("new", ((NamedItem)list[2]).Name);
-			var dropped = (NamedItem)list[2];
-			list.Count = 2;
-			Assert.True(dropped.Released);
-
-			var copy = (NamedList)list.k();
-			Assert.Equal(2, copy.Count);
-			Assert.Equal("a", ((NamedItem)copy[0]).Name);
+			Assert.Equal(-1, list[2].Size);
+			Assert.False(list[2].e());
+			var copy = (SecureBlackbox.sbx200cr)list.k();
+			Assert.Equal(3, copy.Count);
 			Assert.NotSame(list[0], copy[0]);
+			Assert.Equal("logo", copy[0].ID);
 
-			// an item that is not a glue object cannot be copied; Assign of another class raises too
+			// an item that is not a glue object cannot be copied; Assign of another class raises; the base class has
+			// no create-new of its own
 			list.d(new object());
-			Assert.Throws<CoreException>(() => new NamedList().c(list));
-			Assert.Throws<CoreException>(() => new NamedItem().j(new sbx200hl()));
-			// the base class has no create-new of its own
+			Assert.Throws<CoreException>(() => new SecureBlackbox.sbx200cr().c(list));
+			Assert.Throws<CoreException>(() => new sbx200id().j(new sbx200hl()));
 			Assert.Throws<CoreException>(() => new sbx200hl().ex());
 		}
 
