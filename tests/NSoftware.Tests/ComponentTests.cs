@@ -87,6 +87,18 @@ namespace NSoftware.Tests
 			Assert.Equal("team", a.GroupName);
 			Assert.Equal("Alice", b.DisplayName);
 			Assert.Empty(a.GetDescriptiveProps());
+
+			// the list keeps the cores and hands out wrappers over them; its Clone copies the items
+			var list = new MailAddressList();
+			list.Add(a);
+			list.Add(b);
+			list[0].DisplayName = "A.";
+			Assert.Equal("A.", a.DisplayName);
+			Assert.Equal(new[] { "alice@example.org", "bob@example.org" }, list.Cast<MailAddress>().Select(x => x.Address));
+			var copy = (MailAddressList)list.Clone();
+			copy[1].Address = "carol@example.org";
+			Assert.Equal("bob@example.org", list[1].Address);
+
 			a.Dispose();
 			Assert.Throws<NullReferenceException>(() => a.Address);
 		}
