@@ -33,7 +33,7 @@ namespace nsoftware.SecureBlackbox
     /// <summary>
     /// Internal only, so library core errors are converted here and never built by callers.
     /// </summary>
-    internal SecureBlackboxAsicverifierException(nsoftware.SecureBlackbox.CoreException e)
+    internal SecureBlackboxAsicverifierException(CoreException e)
       : base(e)
     {
     }
