@@ -81,6 +81,41 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void TypedListsHoldCopies()
+		{
+			// the attachment list of the mail model: items are stored as copies made through i()/j()
+			var list = new SecureBlackbox.sbx200cr();
+			var original = new sbx200id(true) { ID = "logo", Data = new byte[] { 1, 2, 3 } };
+			original.CreationDate = "2024-05-06T07:08:09Z";
+			list.Add(original);
+			original.ID = "changed";
+			original.Data[0] = 9;
+			sbx200id stored = list[0];
+			Assert.NotSame(original, stored);
+			Assert.Equal("logo", stored.ID);
+			Assert.Equal(new byte[] { 1, 2, 3 }, stored.Data);
+			Assert.True(stored.e());
+			Assert.Equal("2024-05-06T07:08:09Z", stored.CreationDate);
+			Assert.Equal("", stored.ReadDate);
+
+			// growing makes fresh items through the list's factory; a list copy copies the items
+			list.Count = 3;
+			Assert.Equal(-1, list[2].Size);
+			Assert.False(list[2].e());
+			var copy = (SecureBlackbox.sbx200cr)list.k();
+			Assert.Equal(3, copy.Count);
+			Assert.NotSame(list[0], copy[0]);
+			Assert.Equal("logo", copy[0].ID);
+
+			// an item that is not a glue object cannot be copied; Assign of another class raises; the base class has
+			// no create-new of its own
+			list.d(new object());
+			Assert.Throws<CoreException>(() => new SecureBlackbox.sbx200cr().c(list));
+			Assert.Throws<CoreException>(() => new sbx200id().j(new sbx200hl()));
+			Assert.Throws<CoreException>(() => new sbx200hl().ex());
+		}
+
+		[Fact]
 		public void ComponentLicenceCheckRefusesWithoutKey()
 		{
 			nsoftware.SecureBlackbox.sbx200f.a();
