@@ -1,11 +1,12 @@
 using System;
+using System.Linq;
 using System.Text;
 using Xunit;
 using SBCryptoProv;
 using SBSymmetricCrypto;
 
 // Chunk B pieces written in issue #9: IDEA in the extended built-in provider, ECIES (TElECIESCrypto),
-// JSON Web Key / Encryption (TElJWKey, TElJWEncryption) under the JWS and JWE classes, RSA private key from N, E, D, GCM and CCM in the built-in engine.
+// JSON Web Key / Encryption (TElJWKey, TElJWEncryption) under the JWS and JWE classes, RSA private key from N, E, D and signature from N, D, GCM and CCM in the built-in engine.
 public class CryptoMoreTests
 {
 	static byte[] Run(TElSymmetricCrypto c, byte[] data, bool encrypt)
@@ -206,6 +207,15 @@ public class CryptoMoreTests
 		Assert.True(new System.Numerics.BigInteger(q.P, true, true) * new System.Numerics.BigInteger(q.Q, true, true) == new System.Numerics.BigInteger(p.Modulus, true, true));
 		byte[] sig = back.SignData(new byte[] { 1, 2, 3 }, System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1);
 		Assert.True(rsa.VerifyData(new byte[] { 1, 2, 3 }, sig, System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1));
+		// PKCS#1 v1.5 signature from modulus and private exponent alone; .NET verifies it.
+		byte[] hash = System.Security.Cryptography.SHA256.HashData(new byte[] { 4, 5, 6 });
+		byte[] digestInfo = Convert.FromHexString("3031300D060960864801650304020105000420").Concat(hash).ToArray();
+		byte[] rawSig = null;
+		int rawSize = 0;
+		SBRSA.__Global.Sign(digestInfo, p.Modulus, p.D, ref rawSig, ref rawSize, null);
+		rawSig = new byte[rawSize];
+		Assert.True(SBRSA.__Global.Sign(digestInfo, p.Modulus, p.D, ref rawSig, ref rawSize, null));
+		Assert.True(rsa.VerifyHash(hash, rawSig, System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1));
 		byte[] wrongD = (byte[])p.D.Clone();
 		wrongD[^1] ^= 2;
 		size = 4096;

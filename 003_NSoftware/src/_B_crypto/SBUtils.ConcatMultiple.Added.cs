@@ -3,17 +3,16 @@ namespace SBUtils
 	public partial class __Global
 	{
 		/// <summary>
-		/// The two- and three-array forms the callers write (SBECIESCrypto); same result as the
-		/// array-of-arrays form.
+		/// The forms with the arrays as separate arguments that callers write (ECIES, the SSH
+		/// client); same result as the array-of-arrays form.
 		/// </summary>
-		public static byte[] SBConcatMultipleArrays(byte[] A1, byte[] A2)
+		public static byte[] SBConcatMultipleArrays(byte[] First, params byte[][] Rest)
 		{
-			return SBConcatMultipleArrays(new byte[][] { A1, A2 });
-		}
-
-		public static byte[] SBConcatMultipleArrays(byte[] A1, byte[] A2, byte[] A3)
-		{
-			return SBConcatMultipleArrays(new byte[][] { A1, A2, A3 });
+			byte[][] all = new byte[(Rest == null ? 0 : Rest.Length) + 1][];
+			all[0] = First;
+			if (Rest != null)
+				System.Array.Copy(Rest, 0, all, 1, Rest.Length);
+			return SBConcatMultipleArrays(all);
 		}
 	}
 }
