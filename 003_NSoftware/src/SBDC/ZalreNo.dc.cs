@@ -490,7 +490,7 @@ public class TElDCUnsupportedMessage : TElDCBaseMessage {
 		// Assign accepts only the same message class. This keeps Clone from silently producing a
 		// partially filled object from a different message type.
 		if (!(Source is TElDCUnsupportedMessage)) {
-			throw new EElDCMessageError(SBadObjectType);
+			throw new EElDCMessageError(__Global.SBadObjectType);
 		}
 		base.Assign(Source);
 	}
@@ -590,7 +590,7 @@ public class TElDCMessageMDCMessage : TElDCBaseMessage {
 		// The type check comes before base.Assign, so a mismatched source changes nothing before
 		// the exception.
 		if (!(Source is TElDCMessageMDCMessage)) {
-			throw new EElDCMessageError(SBadObjectType);
+			throw new EElDCMessageError(__Global.SBadObjectType);
 		}
 		base.Assign(Source);
 		// The TargetID string is assigned directly, since strings are immutable.
@@ -699,7 +699,7 @@ public class TElDCDataMessage : TElDCBaseMessage {
 
 	public override void Assign(TElDCBaseMessage Source) {
 		if (!(Source is TElDCDataMessage)) {
-			throw new EElDCMessageError(SBadObjectType);
+			throw new EElDCMessageError(__Global.SBadObjectType);
 		}
 		base.Assign(Source);
 		// The payload is copied so that the clone does not share a buffer with the source.
@@ -789,7 +789,7 @@ public class TElDCParametersMessage : TElDCBaseMessage {
 
 	public override void Assign(TElDCBaseMessage Source) {
 		if (!(Source is TElDCParametersMessage)) {
-			throw new EElDCMessageError(SBadObjectType);
+			throw new EElDCMessageError(__Global.SBadObjectType);
 		}
 		base.Assign(Source);
 	}

@@ -76,9 +76,9 @@ public class TElDCDefaultRequestFactory : SBBaseClasses.TSBDisposableBase
                 // The expiration time is passed in unsigned, so a negative RequestExpirationTime
                 // turns into a very large window.
                 vres = mdc.VerifyMDC(TargetMsg, MdcMsg, GetCurrentDCEpoch(), (uint)FRequestExpirationTime, FMDCKey);
-                if (vres == TSBDCMDCVerificationResult.mvrSuccess)
+                if (vres == TSBDCMDCVerificationResult.mdcSuccess)
                     result = TSBDCResponseVerificationResult.rvrSuccess;
-                else if (vres == TSBDCMDCVerificationResult.mvrExpired)
+                else if (vres == TSBDCMDCVerificationResult.mdcExpired)
                     result = TSBDCResponseVerificationResult.rvrExpired;
                 else
                     result = TSBDCResponseVerificationResult.rvrBadSignature;

@@ -197,7 +197,7 @@ namespace SBDCDef
 			byte[] lValue = SBUtils.__Global.EmptyArray();
 			// L is the prefix length used to cut the prefix off custom-option keys, so the stored
 			// identifier keeps only the part after it.
-			int L = SBDCPKIConstants.__Global.SB_OID_DC_P7_CUSTOMOP_PFX == null ? 0 : SBDCPKIConstants.__Global.SB_OID_DC_P7_CUSTOMOP_PFX.Length;
+			int L = SBDCPKIConstants.__Global.SB_OID_DC_P7_CUSTOMOP_PFX == null ? 0 : SBDCPKIConstants.__Global.SB_OID_DC_P7_CUSTOMOP_PFX.Length();
 			i = 0;
 			int stop = Rdn.Count - 1;
 			// An empty Rdn makes stop -1 and the guard skips the loop; without it the first pass

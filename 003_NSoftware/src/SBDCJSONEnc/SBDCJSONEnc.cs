@@ -30,7 +30,7 @@ public class TElDCJSONEncoding : TElDCEncoding {
             a = new TElJsonArray();
             if ((v as TElJsonValue) != null) {
                 o = new TElJsonObject();
-                o.SetStringValue("value", (v as TElJsonValue).Value);
+                o.SetStringValue("value", (v as TElJsonValue).AsString);
                 a.Append(o);
             }
             else {
@@ -94,7 +94,7 @@ public class TElDCJSONEncoding : TElDCEncoding {
         TElDCNode cn = null;
         idx = Elem.IndexOf("value");
         if ((idx >= 0) && (Elem.ValueAtIndex(idx) as TElJsonValue) != null) {
-            Node.Value = (Elem.ValueAtIndex(idx) as TElJsonValue).Value;
+            Node.Value = (Elem.ValueAtIndex(idx) as TElJsonValue).AsString;
             for (i = 0; i <= Elem.Count - 1; i++) {
                 if (((i != idx) && ((Elem.ValueAtIndex(i) as TElJsonValue) != null))) {
                     Node.Params.Add(Elem.NameAtIndex(i) + "=" + (Elem.ValueAtIndex(i) as TElJsonValue).Value);
@@ -108,7 +108,7 @@ public class TElDCJSONEncoding : TElDCEncoding {
                     j = Node.AddNode();
                     cn = Node[j];
                     cn.Name = Elem.NameAtIndex(i);
-                    cn.Value = (e as TElJsonValue).Value;
+                    cn.Value = (e as TElJsonValue).AsString;
                 }
 
                 else if ((e as TElJsonObject) != null) {

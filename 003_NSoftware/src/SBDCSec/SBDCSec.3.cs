@@ -9,16 +9,6 @@ namespace SBDCSec
     /// </summary>
     public delegate void TSBDCBeforePKCS1SignEvent(object Sender, TElPublicKeyCrypto Crypto);
 
-    /// <summary>
-    /// Result of an MDC check; mdcSuccess is 0.
-    /// </summary>
-    public enum TSBDCMDCVerificationResult
-    {
-        mdcSuccess = 0x00000000,
-        mdcFailure = 0x00000001,
-        mdcExpired = 0x00000002,
-    }
-
 	public static class __Global 	{
 		public const TSBDCMDCVerificationResult mdcSuccess = TSBDCMDCVerificationResult.mdcSuccess;
 		public const TSBDCMDCVerificationResult mdcFailure = TSBDCMDCVerificationResult.mdcFailure;

@@ -127,7 +127,7 @@ namespace SBDCServer
 				SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCServer", "TElDCSignOperationHandler", "IsOperationSupported", "Operation: " + SBStrUtils.__Global.IntToStr((int)(Operation)));
 				SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCServer", "TElDCSignOperationHandler", "IsOperationSupported", "OperationID: " + OperationID);
 			}
-			Result = Operation == TSBDCOperation.doSign;
+			Result = Operation == TSBDCOperation.dcRawSign;
 			if (Result)
 			{
 				// A non-empty operation ID must appear in AcceptedOperationIDs. An empty or null
@@ -311,7 +311,7 @@ namespace SBDCServer
 			}
 			// Walks issuer links until a self-signed certificate or an issuer missing from Storage
 			// is reached. The signing certificate itself is not added to OtherCerts.
-			if (RequestedCertificates == TSBDCRequestedCertificatesOption.rcoFullChain)
+			if (RequestedCertificates == TSBDCRequestedCertificatesOption.rcoChain)
 			{
 				Parent = SigningCert;
 				do
@@ -331,7 +331,7 @@ namespace SBDCServer
 			}
 			else
 			{
-				if (RequestedCertificates == TSBDCRequestedCertificatesOption.rcoAllCerts)
+				if (RequestedCertificates == TSBDCRequestedCertificatesOption.rcoAllAvailable)
 				{
 					i = Storage.Count - 1;
 					j = 0;

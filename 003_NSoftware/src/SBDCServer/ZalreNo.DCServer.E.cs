@@ -96,8 +96,8 @@ namespace SBDCServer {
 					crypto.InputIsHash = true;
 					crypto.HashAlgorithm = HashAlgorithm;
 					crypto.KeyMaterial = SigningCert.KeyMaterial;
-					PPublicKeyCrypto.TSBPublicKeyVerificationResult SBVarTemp1 = crypto.VerifyDetached(Hash, 0, (Hash != null ? Hash.Length : 0), Signature, 0, (Signature != null ? Signature.Length : 0));
-					if ((SBVarTemp1) != PPublicKeyCrypto.TSBPublicKeyVerificationResult.cvrSuccess) {
+					SBPublicKeyCrypto.TSBPublicKeyVerificationResult SBVarTemp1 = crypto.VerifyDetached(Hash, 0, (Hash != null ? Hash.Length : 0), Signature, 0, (Signature != null ? Signature.Length : 0));
+					if ((SBVarTemp1) != SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrSuccess) {
 						throw new EElDCServerError("Invalid originator's signature");
 					}
 				} finally {
