@@ -106,5 +106,27 @@ namespace NSoftware.Tests
             int size = output.Length;
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => decryptor.Decrypt(token, ref output, ref size));
         }
+
+        [Fact]
+        public void DistributedSigningNodeTreeRoundTripsThroughJson()
+        {
+            var root = new SBDCEnc.TElDCNode();
+            root.Name = "request";
+            root.AddNode("operation", "sign");
+            root.AddNode("hashalg", 28932);
+            root.AddNode("detached", true);
+            var stream = new System.IO.MemoryStream();
+            var encoding = SBDCJSONEnc.__Global.DCJSONEncoding();
+            encoding.Encode(root, stream);
+            Assert.Contains("\"operation\"", Encoding.ASCII.GetString(stream.ToArray()));
+
+            stream.Position = 0;
+            var back = new SBDCEnc.TElDCNode();
+            encoding.Decode(back, stream, -1);
+            Assert.Equal("request", back.Name);
+            Assert.Equal("sign", back.ReadString("operation", "", true));
+            Assert.Equal(28932, back.ReadInteger("hashalg", 0, true));
+            Assert.True(back.ReadBoolean("detached", false, true));
+        }
     }
 }
