@@ -4,7 +4,8 @@ using Xunit;
 using SBCryptoProv;
 using SBSymmetricCrypto;
 
-// Chunk B pieces written in issue #9: IDEA in the extended built-in provider, ECIES (TElECIESCrypto).
+// Chunk B pieces written in issue #9: IDEA in the extended built-in provider, ECIES (TElECIESCrypto),
+// JSON Web Key / Encryption (TElJWKey, TElJWEncryption) under the JWS and JWE classes, RSA private key from N, E, D, GCM and CCM in the built-in engine.
 public class CryptoMoreTests
 {
 	static byte[] Run(TElSymmetricCrypto c, byte[] data, bool encrypt)
@@ -105,5 +106,179 @@ public class CryptoMoreTests
 		ct[70] ^= 1;
 		EciesRun(dec, ct, false, out ok);
 		Assert.False(ok);
+	}
+
+	[Fact]
+	public void JwsValidatesTheRfc7515VectorAndSignsWithAJwkFromAKeyMaterial()
+	{
+		SBJWCrypto.TElJWSignature jws = new SBJWCrypto.TElJWSignature();
+		SBJWCrypto.TElJWKey hmac = jws.CreateKey("{\"kty\":\"oct\",\"k\":\"AyM1SysPpbyDfgZld3umj1qzKObwVMkoqQ-EstJQLr_T-1qS0gZH75aKtMN3Yj0iPS4hcgUuTwjAzZr1Z9CAow\"}");
+		string rfc = "eyJ0eXAiOiJKV1QiLA0KICJhbGciOiJIUzI1NiJ9.eyJpc3MiOiJqb2UiLA0KICJleHAiOjEzMDA4MTkzODAsDQogImh0dHA6Ly9leGFtcGxlLmNvbS9pc19yb290Ijp0cnVlfQ.dBjftJeZ4CVP-mB92K27uhbUJU1p1r_wW1gFWFOEjXk";
+		Assert.True(jws.Validate(rfc, hmac));
+		Assert.False(jws.Validate(rfc.Replace(".dBj", ".eBj"), hmac));
+
+		// EC key material -> JWK (private) -> ES256 signature; the public JWK text alone verifies it.
+		SBPublicKeyCrypto.TElECKeyMaterial km = new SBPublicKeyCrypto.TElECKeyMaterial();
+		km.Curve = 25101;
+		km.Generate();
+		jws = new SBJWCrypto.TElJWSignature();
+		SBJWCrypto.TElJWKey priv = new SBJWCrypto.TElJWKey(jws);
+		priv.LoadFromKeyMaterial(km);
+		priv.KeyID = "k1";
+		Assert.Equal(SBJWCrypto.TSBJWSignAlgorithm.jwsalES256, priv.GetSignAlgorithm());
+		jws.PayloadAsString = "{\"sub\":\"device\"}";
+		string signed = jws.SignToCompact(priv);
+		string pubText = priv.SaveToString("", true, false);
+		Assert.DoesNotContain("\"d\"", pubText);
+		SBJWCrypto.TElJWSignature check = new SBJWCrypto.TElJWSignature();
+		Assert.True(check.Validate(signed, check.CreateKey(pubText, true)));
+		Assert.Contains("\"ES256\"", SBJWCrypto.__Global.Base64UrlDecode(signed.Split('.')[0]));
+		Assert.Equal("{\"sub\":\"device\"}", check.PayloadAsString);
+	}
+
+	[Fact]
+	public void JweOpensTheRfc7516A3VectorAndRoundTripsThroughEachKeyFamily()
+	{
+		SBJWCrypto.TElJWEncryption jwe = new SBJWCrypto.TElJWEncryption();
+		SBJWCrypto.TElJWKey kw = jwe.CreateKey("{\"kty\":\"oct\",\"k\":\"GawgguFyGrWKav7AX4VKUg\"}");
+		string rfc = "eyJhbGciOiJBMTI4S1ciLCJlbmMiOiJBMTI4Q0JDLUhTMjU2In0.6KB707dM9YTIgHtLvtgWQ8mKwboJW3of9locizkDTHzBC2IlrT1oOQ.AxY8DCtDaGlsbGljb3RoZQ.KDlTtXchhZTGufMYmOYGS4HffxPSUrfmqCHXaI9wOGY.U0m_YmjN04DJvceFICbCVQ";
+		Assert.True(jwe.TryDecrypt(rfc, kw));
+		Assert.Equal("Live long and prosper.", jwe.PlaintextAsString);
+		Assert.False(jwe.TryDecrypt(rfc.Substring(0, rfc.Length - 2) + "QQ", kw));
+		Assert.Equal(SBJWCrypto.TSBJWDecryptionResult.jwdrInvalidAuthTag, jwe.Results[0]);
+
+		// RSA-OAEP + A256GCM with deflate, and ECDH-ES + A128CBC-HS256 in JSON form with aad.
+		SBPublicKeyCrypto.TElRSAKeyMaterial rsaKm = new SBPublicKeyCrypto.TElRSAKeyMaterial();
+		rsaKm.Generate(2048);
+		SBPublicKeyCrypto.TElECKeyMaterial ecKm = new SBPublicKeyCrypto.TElECKeyMaterial();
+		ecKm.Curve = 25102;
+		ecKm.Generate();
+		foreach (SBPublicKeyCrypto.TElPublicKeyMaterial km in new SBPublicKeyCrypto.TElPublicKeyMaterial[] { rsaKm, ecKm })
+		{
+			SBJWCrypto.TElJWKey priv = new SBJWCrypto.TElJWKey(jwe);
+			priv.LoadFromKeyMaterial(km);
+			SBJWCrypto.TElJWKey pub = jwe.CreateKey(priv.SaveToString("", true, true), true);
+			SBJWCrypto.TElJWEncryption enc = new SBJWCrypto.TElJWEncryption();
+			enc.PlaintextAsString = "moved by key family " + pub.KeyType;
+			string text;
+			if (pub.KeyType == SBJWCrypto.TSBJWKeyType.jwkRSA)
+			{
+				enc.EncAlgorithm = SBJWCrypto.TSBJWEncAlgorithm.jwealA256GCM;
+				enc.Compression = SBJWCrypto.TSBJWCompression.jwcDeflate;
+				text = enc.EncryptToCompact(pub);
+				Assert.Contains("RSA-OAEP", SBJWCrypto.__Global.Base64UrlDecode(text.Split('.')[0]));
+			}
+			else
+			{
+				enc.AddAuthData = new byte[] { 1, 2, 3 };
+				text = enc.EncryptToJSON(pub).Write();
+				Assert.Contains("\"aad\"", text);
+			}
+			SBJWCrypto.TElJWEncryption dec = new SBJWCrypto.TElJWEncryption();
+			Assert.True(dec.TryDecrypt(text, priv));
+			Assert.Equal("moved by key family " + pub.KeyType, dec.PlaintextAsString);
+		}
+
+		// A JWK saved under a password (PBES2-HS256+A128KW) loads back only with that password.
+		SBJWCrypto.TElJWKey secret = jwe.CreatePasswordKey("0123456789abcdef");
+		string wrapped = secret.SaveToString("pass word", false, false);
+		Assert.Equal(5, wrapped.Split('.').Length);
+		SBJWCrypto.TElJWKey back = new SBJWCrypto.TElJWKey(jwe);
+		back.LoadFromString(wrapped, "pass word", SBJWCrypto.TSBJWKeyUse.jwuseUnknown, SBJWCrypto.TSBJWKeyType.jwkUnknown);
+		Assert.Equal(Encoding.ASCII.GetBytes("0123456789abcdef"), back.KeyValue);
+		Assert.ThrowsAny<Exception>(() => back.LoadFromString(wrapped, "other", SBJWCrypto.TSBJWKeyUse.jwuseUnknown, SBJWCrypto.TSBJWKeyType.jwkUnknown));
+	}
+
+	[Fact]
+	public void RsaPrivateKeyIsRebuiltFromModulusAndExponentsAlone()
+	{
+		using System.Security.Cryptography.RSA rsa = System.Security.Cryptography.RSA.Create(1024);
+		System.Security.Cryptography.RSAParameters p = rsa.ExportParameters(true);
+		SBPublicKeyCrypto.TElRSAKeyMaterial km = new SBPublicKeyCrypto.TElRSAKeyMaterial();
+		byte[] blob = null;
+		int size = 0;
+		Assert.False(km.EncodePrivateKey(p.Modulus, p.Exponent, p.D, ref blob, ref size));
+		blob = new byte[size];
+		Assert.True(km.EncodePrivateKey(p.Modulus, p.Exponent, p.D, ref blob, ref size));
+		using System.Security.Cryptography.RSA back = System.Security.Cryptography.RSA.Create();
+		back.ImportRSAPrivateKey(blob.AsSpan(0, size), out _);
+		System.Security.Cryptography.RSAParameters q = back.ExportParameters(true);
+		Assert.True(new System.Numerics.BigInteger(q.P, true, true) * new System.Numerics.BigInteger(q.Q, true, true) == new System.Numerics.BigInteger(p.Modulus, true, true));
+		byte[] sig = back.SignData(new byte[] { 1, 2, 3 }, System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1);
+		Assert.True(rsa.VerifyData(new byte[] { 1, 2, 3 }, sig, System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1));
+		byte[] wrongD = (byte[])p.D.Clone();
+		wrongD[^1] ^= 2;
+		size = 4096;
+		blob = new byte[size];
+		Assert.False(km.EncodePrivateKey(p.Modulus, p.Exponent, wrongD, ref blob, ref size));
+	}
+
+	static byte[] Aead(TElSymmetricCrypto c, byte[] aad, byte[] data, bool encrypt)
+	{
+		byte[] outBuf = null;
+		int size = 0;
+		if (encrypt) c.EncryptAEAD(aad, 0, aad.Length, data, 0, data.Length, ref outBuf, 0, ref size); else c.DecryptAEAD(aad, 0, aad.Length, data, 0, data.Length, ref outBuf, 0, ref size);
+		outBuf = new byte[size];
+		if (encrypt) c.EncryptAEAD(aad, 0, aad.Length, data, 0, data.Length, ref outBuf, 0, ref size); else c.DecryptAEAD(aad, 0, aad.Length, data, 0, data.Length, ref outBuf, 0, ref size);
+		Array.Resize(ref outBuf, size);
+		return outBuf;
+	}
+
+	[Fact]
+	public void AesGcmGivesTheNistVectorAgreesWithDotNetAndRejectsATamperedTag()
+	{
+		TElSymmetricKeyMaterial km = new TElSymmetricKeyMaterial();
+		km.Key = new byte[16];
+		TElAESSymmetricCrypto gcm = new TElAESSymmetricCrypto(28677, TSBSymmetricCryptoMode.cmGCM);
+		gcm.KeyMaterial = km;
+		gcm.Nonce = new byte[12];
+		// SP 800-38D test case 2: zero key, zero IV, one zero block.
+		Assert.Equal("0388DACE60B6A392F328C2B971B2FE78AB6E47D42CEC13BDF53A67B21257BDDF", Convert.ToHexString(Aead(gcm, new byte[0], new byte[16], true)));
+
+		// Odd-sized associated data and payload against .NET's AesGcm.
+		byte[] key = Convert.FromHexString("FEFFE9928665731C6D6A8F9467308308FEFFE9928665731C6D6A8F9467308308");
+		byte[] nonce = Convert.FromHexString("CAFEBABEFACEDBADDECAF888");
+		byte[] aad = Encoding.ASCII.GetBytes("header of twenty-one");
+		byte[] msg = Encoding.ASCII.GetBytes("payload that spans a few blocks, 53 bytes in total..");
+		byte[] expectC = new byte[msg.Length], expectT = new byte[16];
+		using (System.Security.Cryptography.AesGcm net = new System.Security.Cryptography.AesGcm(key, 16))
+			net.Encrypt(nonce, msg, expectC, expectT, aad);
+		km.Key = key;
+		TElAESSymmetricCrypto gcm256 = new TElAESSymmetricCrypto(28679, TSBSymmetricCryptoMode.cmGCM);
+		gcm256.KeyMaterial = km;
+		gcm256.Nonce = nonce;
+		byte[] sealedBox = Aead(gcm256, aad, msg, true);
+		Assert.Equal(Convert.ToHexString(expectC) + Convert.ToHexString(expectT), Convert.ToHexString(sealedBox));
+		Assert.Equal(msg, Aead(gcm256, aad, sealedBox, false));
+		sealedBox[sealedBox.Length - 1] ^= 1;
+		Assert.ThrowsAny<Exception>(() => Aead(gcm256, aad, sealedBox, false));
+	}
+
+	[Fact]
+	public void AesCcmAgreesWithDotNetForTlsAndRfc3610ShapesAndRejectsATamperedTag()
+	{
+		// (nonce length, tag length): TLS CCM_8 (12, 8), RFC 3610 packets (13, 8), a long nonce-less counter (7, 16).
+		foreach ((int nl, int tl) in new[] { (12, 8), (13, 8), (7, 16) })
+		{
+			byte[] key = Convert.FromHexString("C0C1C2C3C4C5C6C7C8C9CACBCCCDCECF");
+			byte[] nonce = new byte[nl];
+			for (int i = 0; i < nl; i++) nonce[i] = (byte)(0xA0 + i);
+			byte[] aad = Encoding.ASCII.GetBytes("record header 13");
+			byte[] msg = Encoding.ASCII.GetBytes("a CCM payload of thirty-nine bytes long.");
+			byte[] expectC = new byte[msg.Length], expectT = new byte[tl];
+			using (System.Security.Cryptography.AesCcm net = new System.Security.Cryptography.AesCcm(key))
+				net.Encrypt(nonce, msg, expectC, expectT, aad);
+			TElSymmetricKeyMaterial km = new TElSymmetricKeyMaterial();
+			km.Key = key;
+			TElAESSymmetricCrypto ccm = new TElAESSymmetricCrypto(28677, TSBSymmetricCryptoMode.cmCCM);
+			ccm.KeyMaterial = km;
+			ccm.Nonce = nonce;
+			ccm.TagSize = tl;
+			byte[] sealedBox = Aead(ccm, aad, msg, true);
+			Assert.Equal(Convert.ToHexString(expectC) + Convert.ToHexString(expectT), Convert.ToHexString(sealedBox));
+			Assert.Equal(msg, Aead(ccm, aad, sealedBox, false));
+			sealedBox[3] ^= 0x40;
+			Assert.ThrowsAny<Exception>(() => Aead(ccm, aad, sealedBox, false));
+		}
 	}
 }

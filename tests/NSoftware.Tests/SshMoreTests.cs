@@ -92,6 +92,20 @@ namespace NSoftware.Tests
 			Assert.Equal(0, key.SavePublicKey(ref outBuf, ref size, SBTypes.TSBEOLMarker.emLF));
 			Assert.Equal(line + "\n", Encoding.ASCII.GetString(outBuf, 0, size));
 
+			// SSH-1 text form: "bits exponent modulus comment"
+			key.KeyFormat = TSBSSHKeyFormat.kfSSH1;
+			size = 0;
+			Assert.Equal(3335, key.SavePublicKey(ref outBuf, ref size, SBTypes.TSBEOLMarker.emLF));
+			outBuf = new byte[size];
+			Assert.Equal(0, key.SavePublicKey(ref outBuf, ref size, SBTypes.TSBEOLMarker.emLF));
+			string ssh1 = Encoding.ASCII.GetString(outBuf, 0, size);
+			System.Numerics.BigInteger nn = new System.Numerics.BigInteger(Rsa.Modulus, true, true);
+			Assert.Equal("1024 65537 " + nn.ToString() + " user@host\n", ssh1);
+			TElSSHKey k1 = new TElSSHKey();
+			Assert.Equal(0, k1.LoadPublicKey(outBuf, size));
+			Assert.Equal(TSBSSHKeyFormat.kfSSH1, k1.KeyFormat);
+			Assert.Equal(key.FingerprintSHA256String, k1.FingerprintSHA256String);
+
 			// the same key in the RFC 4716 envelope
 			int n;
 			string ietf = "---- BEGIN SSH2 PUBLIC KEY ----\r\nComment: \"a long \\\r\ncomment\"\r\n" + Lines(blob, out n) + "---- END SSH2 PUBLIC KEY ----\r\n";
@@ -182,6 +196,207 @@ namespace NSoftware.Tests
 				back.ImportFromPem(written);
 				Assert.Equal(Rsa.D, back.ExportParameters(true).D);
 			}
+		}
+	
+		[Fact]
+		public void SftpV3AttributesFollowTheDraftLayoutAndReadBack()
+		{
+			SBSftpCommon.TElSftpFileAttributes a = new SBSftpCommon.TElSftpFileAttributes();
+			a.Size = 0x123456789L;
+			a.UID = 1000;
+			a.GID = 100;
+			a.Permissions = 0x81A4; // regular file, 0644
+			a.ATimeInt64 = 1700000000;
+			a.MTimeInt64 = 1700000100;
+			int e = a.AddExtendedAttribute();
+			a[e].ExtType = Ascii("x@example.org");
+			a[e].ExtData = new byte[] { 1, 2, 3 };
+			a.IncludedAttributes = 1 | 8 | 16 | 32 | 64 | 128 | 4096;
+			byte[] wire = a.SaveToBuffer(3);
+			byte[] expected = Cat(new byte[] { 0x80, 0, 0, 0x0F }, new byte[] { 0, 0, 0, 1, 0x23, 0x45, 0x67, 0x89 },
+				new byte[] { 0, 0, 3, 0xE8, 0, 0, 0, 100, 0, 0, 0x81, 0xA4 },
+				new byte[] { 0x65, 0x53, 0xF1, 0x00, 0x65, 0x53, 0xF1, 0x64 }, new byte[] { 0, 0, 0, 1 },
+				SshString(Ascii("x@example.org")), SshString(new byte[] { 1, 2, 3 }));
+			Assert.Equal(expected, wire);
+
+			SBSftpCommon.TElSftpFileAttributes b = new SBSftpCommon.TElSftpFileAttributes();
+			byte[] packet = Cat(wire, new byte[] { 0xEE });
+			Assert.Equal(wire.Length, b.LoadFromBuffer(packet, packet.Length, 3));
+			Assert.Equal(a.Size, b.Size);
+			Assert.Equal(1000, b.UID);
+			Assert.Equal(100, b.GID);
+			Assert.Equal(0x81A4u, b.Permissions);
+			Assert.Equal(1700000100L, b.MTimeInt64);
+			Assert.Equal(1, b.ExtendedAttributeCount);
+			Assert.Equal(new byte[] { 1, 2, 3 }, b[0].ExtData);
+
+			Assert.ThrowsAny<Exception>(() => b.LoadFromBuffer(wire, wire.Length - 2, 3));
+		}
+
+		[Fact]
+		public void SftpV6AttributesRoundTripAndOlderVersionsRefuseV6Fields()
+		{
+			SBSftpCommon.TElSftpFileAttributes a = new SBSftpCommon.TElSftpFileAttributes();
+			a.FileTypeByte = 1;
+			a.Size = 4096;
+			a.AllocationSize = 8192;
+			a.Owner = Ascii("alice");
+			a.Group = Ascii("staff");
+			a.Permissions = 0x1A4;
+			a.MTimeInt64 = 1700000000;
+			a.MTimeMS = 500000000;
+			a.LinkCount = 3;
+			a.MimeType = "text/plain";
+			a.UntranslatedName = "notes.txt";
+			a.TextHint = SBSftpCommon.TSBSftpTextHint.thKnownText;
+			a.IncludedAttributes = 1 | 2 | 4 | 32 | 128 | 512 | 16384 | 65536 | 131072 | 262144 | -32768;
+			byte[] wire = a.SaveToBuffer(6);
+
+			SBSftpCommon.TElSftpFileAttributes b = new SBSftpCommon.TElSftpFileAttributes();
+			Assert.Equal(wire.Length, b.LoadFromBuffer(wire, wire.Length, 6));
+			Assert.Equal(1, b.FileTypeByte);
+			Assert.Equal(4096L, b.Size);
+			Assert.Equal(8192L, b.AllocationSize);
+			Assert.Equal(Ascii("alice"), b.Owner);
+			Assert.Equal(Ascii("staff"), b.Group);
+			Assert.Equal(1700000000L, b.MTimeInt64);
+			Assert.Equal(500000000u, b.MTimeMS);
+			Assert.Equal(3u, b.LinkCount);
+			Assert.Equal("text/plain", b.MimeType);
+			Assert.Equal("notes.txt", b.UntranslatedName);
+			Assert.Equal(SBSftpCommon.TSBSftpTextHint.thKnownText, b.TextHint);
+			Assert.Equal(a.IncludedAttributes, b.IncludedAttributes);
+
+			// the same packet read as version 4: text hint, MIME type, link count are version 6 fields
+			Assert.Throws<SBSftpCommon.EElSFTPError>(() => new SBSftpCommon.TElSftpFileAttributes().LoadFromBuffer(wire, wire.Length, 4));
+		}
+	
+		[Fact]
+		public void SftpServerStartsOnlyBehindTheLicenceCheck()
+		{
+			SBSftpServer.TElSFTPServer server = new SBSftpServer.TElSFTPServer();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => server.Open());
+		}
+	
+		static byte[] U32(uint v) { return new byte[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v }; }
+
+		static string Armor(string begin, byte[] body, string end, string headers)
+		{
+			string b64 = Convert.ToBase64String(body);
+			StringBuilder sb = new StringBuilder(begin + "\n" + headers);
+			for (int i = 0; i < b64.Length; i += 70)
+				sb.Append(b64, i, Math.Min(70, b64.Length - i)).Append('\n');
+			return sb.Append(end).Append('\n').ToString();
+		}
+
+		static byte[] OpenSshV1(uint check1, uint check2)
+		{
+			byte[] priv = Cat(U32(check1), U32(check2), SshString(Ascii("ssh-rsa")), Mpint(Rsa.Modulus), Mpint(Rsa.Exponent),
+				Mpint(Rsa.D), Mpint(Rsa.InverseQ), Mpint(Rsa.P), Mpint(Rsa.Q), SshString(Ascii("me@box")));
+			List<byte> padded = new List<byte>(priv);
+			for (byte k = 1; padded.Count % 8 != 0; k++) padded.Add(k);
+			return Cat(Ascii("openssh-key-v1"), new byte[] { 0 }, SshString(Ascii("none")), SshString(Ascii("none")), SshString(new byte[0]),
+				U32(1), SshString(RsaBlob()), SshString(padded.ToArray()));
+		}
+
+		[Fact]
+		public void OpenSshV1PrivateKeyLoadsThroughItsArmor()
+		{
+			string file = Armor("-----BEGIN OPENSSH PRIVATE KEY-----", OpenSshV1(0xDEADBEEF, 0xDEADBEEF), "-----END OPENSSH PRIVATE KEY-----", "");
+			TElSSHKey key = new TElSSHKey();
+			Assert.Equal(0, key.LoadPrivateKey(Ascii(file), file.Length, ""));
+			Assert.True(key.IsPrivate);
+			Assert.Equal(TSBSSHKeyFormat.kfOpenSSH2, key.KeyFormat);
+			Assert.Equal("me@box", key.Comment);
+			Assert.Equal(Unsigned(Rsa.D), Unsigned(key.RSAPrivateExponent));
+			Assert.Equal(Convert.ToBase64String(SHA256.HashData(RsaBlob())).TrimEnd('='), key.FingerprintSHA256String);
+
+			// check integers that differ mean a wrong password; so does a password for a plain file
+			string bad = Armor("-----BEGIN OPENSSH PRIVATE KEY-----", OpenSshV1(0xDEADBEEF, 0xDEADBEEE), "-----END OPENSSH PRIVATE KEY-----", "");
+			Assert.Equal(3337, new TElSSHKey().LoadPrivateKey(Ascii(bad), bad.Length, ""));
+			Assert.Equal(3337, new TElSSHKey().LoadPrivateKey(Ascii(file), file.Length, "secret"));
+		}
+
+		static byte[] SshComMpint(byte[] v)
+		{
+			byte[] u = Unsigned(v);
+			System.Numerics.BigInteger b = new System.Numerics.BigInteger(u, true, true);
+			return Cat(U32((uint)b.GetBitLength()), u);
+		}
+
+		static string SshComFile(string passphrase)
+		{
+			byte[] fields = Cat(SshComMpint(Rsa.Exponent), SshComMpint(Rsa.D), SshComMpint(Rsa.Modulus), SshComMpint(Rsa.InverseQ),
+				SshComMpint(Rsa.P), SshComMpint(Rsa.Q));
+			byte[] data = Cat(U32((uint)fields.Length), fields);
+			string cipher = "none";
+			if (passphrase != null)
+			{
+				cipher = "3des-cbc";
+				List<byte> pad = new List<byte>(data);
+				while (pad.Count % 8 != 0) pad.Add(0);
+				byte[] p = Ascii(passphrase);
+				byte[] h1 = MD5.HashData(p);
+				byte[] h2 = MD5.HashData(Cat(p, h1));
+				using (TripleDES des = TripleDES.Create())
+				{
+					des.Key = Cat(h1, h2).AsSpan(0, 24).ToArray();
+					data = des.EncryptCbc(pad.ToArray(), new byte[8], PaddingMode.None);
+				}
+			}
+			byte[] rest = Cat(SshString(Ascii("if-modn{sign{rsa-pkcs1-sha1},encrypt{rsa-pkcs1v2-oaep}}")), SshString(Ascii(cipher)), SshString(data));
+			byte[] blob = Cat(U32(0x3f6ff9eb), U32((uint)(rest.Length + 8)), rest);
+			return Armor("---- BEGIN SSH2 ENCRYPTED PRIVATE KEY ----", blob, "---- END SSH2 ENCRYPTED PRIVATE KEY ----", "Comment: \"rsa-key\"\n");
+		}
+
+		[Fact]
+		public void SshComPrivateKeyLoadsPlainAndTripleDesEncrypted()
+		{
+			string plain = SshComFile(null);
+			TElSSHKey key = new TElSSHKey();
+			Assert.Equal(0, key.LoadPrivateKey(Ascii(plain), plain.Length, ""));
+			Assert.True(key.IsPrivate);
+			Assert.Equal(TSBSSHKeyFormat.kfIETF, key.KeyFormat);
+			Assert.Equal("\"rsa-key\"", key.Comment);
+			Assert.Equal(Rsa.Modulus, Unsigned(key.RSAPublicModulus));
+
+			string enc = SshComFile("pass phrase");
+			TElSSHKey k2 = new TElSSHKey();
+			Assert.Equal(0, k2.LoadPrivateKey(Ascii(enc), enc.Length, "pass phrase"));
+			Assert.Equal(Unsigned(Rsa.D), Unsigned(k2.RSAPrivateExponent));
+			// a wrong passphrase leaves undecodable data: an error code, or the library's exception
+			// when the default exception handler rethrows (its standard setting)
+			int r;
+			try { r = new TElSSHKey().LoadPrivateKey(Ascii(enc), enc.Length, "wrong"); }
+			catch (SBBaseClasses.ESecureBlackboxError) { r = -1; }
+			Assert.NotEqual(0, r);
+		}
+	
+		[Fact]
+		public void PublicKeySubsystemServerAnswersVersionAndRefusesUnknownRequests()
+		{
+			SBSSHPubKeyServer.TElSSHPublicKeyServer server = new SBSSHPubKeyServer.TElSSHPublicKeyServer();
+			Queue<byte> input = new Queue<byte>();
+			List<byte[]> sent = new List<byte[]>();
+			server.OnReceive += delegate (object sender, ref byte[] buffer, int maxSize, ref int written)
+			{
+				written = 0;
+				while (written < maxSize && input.Count > 0)
+					buffer[written++] = input.Dequeue();
+			};
+			server.OnSend += delegate (object sender, byte[] buffer, int offset, int size)
+			{
+				sent.Add(buffer.AsSpan(offset, size).ToArray());
+			};
+			server.Open();
+			foreach (byte b in SshString(Cat(SshString(Ascii("version")), U32(2)))) input.Enqueue(b);
+			server.DataAvailable();
+			Assert.Equal(SshString(Cat(SshString(Ascii("version")), U32(2))), sent[0]);
+			Assert.Equal(2, server.Version);
+
+			foreach (byte b in SshString(SshString(Ascii("frobnicate")))) input.Enqueue(b);
+			server.DataAvailable();
+			Assert.Equal(SshString(Cat(SshString(Ascii("status")), U32(8), SshString(new byte[0]), SshString(new byte[0]))), sent[1]);
 		}
 	}
 }

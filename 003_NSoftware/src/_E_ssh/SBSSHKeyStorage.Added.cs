@@ -212,8 +212,9 @@ namespace SBSSHKeyStorage
 		}
 
 		/// <summary>
-		/// Big-endian 32-bit length at Offset; -1 when fewer than four bytes are left (Size counts
-		/// the bytes the caller allows) or the value does not fit an int.
+		/// Big-endian 32-bit value at Offset, as int (lengths of 2^31 and more come out negative,
+		/// which the length checks refuse; check integers are cast back to uint); -1 when fewer
+		/// than four bytes are left (Size counts the bytes the caller allows).
 		/// </summary>
 		protected internal int ReadLength(byte[] Buffer, int Size, int Offset)
 		{
@@ -221,9 +222,7 @@ namespace SBSSHKeyStorage
 			if (Size < 4 || Offset < 0 || Offset + 4 > len)
 				return -1;
 			uint v = ((uint)Buffer[Offset] << 24) | ((uint)Buffer[Offset + 1] << 16) | ((uint)Buffer[Offset + 2] << 8) | Buffer[Offset + 3];
-			if (v > int.MaxValue)
-				return -1;
-			return (int)v;
+			return unchecked((int)v);
 		}
 
 		protected internal void SetKDFSalt(byte[] Value)
@@ -427,6 +426,21 @@ namespace SBSSHKeyStorage
 		/// 3330 for an unknown or malformed file, 3337 for a missing or wrong passphrase.
 		/// </summary>
 		protected internal int ParsePrivateKey(byte[] Buffer, int Size, string Passphrase)
+		{
+			try
+			{
+				return ParsePrivateKeyFormats(Buffer, Size, Passphrase);
+			}
+			catch (Exception E)
+			{
+				// a parser meeting undecodable data (e.g. a wrong passphrase) reports a malformed key
+				if (SBBaseClasses.__Global.DefaultExceptionHandler(E, ""))
+					throw;
+				return SB_SSH_E_KEY_FORMAT_UNSUPPORTED;
+			}
+		}
+
+		private int ParsePrivateKeyFormats(byte[] Buffer, int Size, string Passphrase)
 		{
 			if (Buffer == null || Size <= 0)
 				return SB_SSH_E_KEY_FORMAT_UNSUPPORTED;
@@ -656,6 +670,27 @@ namespace SBSSHKeyStorage
 			}
 		}
 
+		// Frames of the key writers, shared with their helper routines: the key and the caller's
+		// output buffer and size (public key), the key and the passphrase (SSH-1 private fields).
+		private struct aev
+		{
+			public TElSSHKey hdy;
+			public byte[] Buffer;
+			public int Size;
+		}
+
+		private struct aew
+		{
+			public TElSSHKey hdz;
+			public string Passphrase;
+		}
+
+		/// <summary>Number of significant bits of an unsigned big-endian value.</summary>
+		private static int hdq(ref aew State, byte[] Value)
+		{
+			return (int)__Global.ToBig(Value).GetBitLength();
+		}
+
 		private static int PutOut(byte[] Data, ref byte[] Buffer, ref int Size)
 		{
 			if (Buffer == null || Size < Data.Length || Buffer.Length < Data.Length)
@@ -683,14 +718,27 @@ namespace SBSSHKeyStorage
 			string comment = GetComment() ?? "";
 			string eol = Encoding.ASCII.GetString(EOLBytes(EOLMarker));
 			StringBuilder sb = new StringBuilder();
+			if (FKeyFormat == TSBSSHKeyFormat.kfSSH1 && FAlgorithm == SB_SSH_KEY_ALGORITHM_RSA)
+			{
+				// "bits exponent modulus comment" and LF
+				aev frame = new aev();
+				frame.hdy = this;
+				frame.Buffer = Buffer;
+				frame.Size = Buffer == null ? 0 : Math.Min(Size, Buffer.Length);
+				int r = WriteSSH1PublicKey(ref frame);
+				Size = frame.Size;
+				return r;
+			}
 			if (FKeyFormat == TSBSSHKeyFormat.kfIETF)
 			{
 				sb.Append(Encoding.ASCII.GetString(SBSSHConstants.__Global.SSHKEY_BEGIN_MARKER)).Append(eol);
-				string subject = GetSubject() ?? "";
-				if (subject.Length > 0)
-					sb.Append("Subject: ").Append(subject).Append(eol);
-				if (comment.Length > 0)
-					sb.Append("Comment: \"").Append(comment).Append('"').Append(eol);
+				// Subject and Comment headers are brought in line with the key's fields first;
+				// the other headers read with the key are written as they were.
+				aev frame = new aev();
+				frame.hdy = this;
+				UpdateHeaders(ref frame);
+				for (int i = 0; i < FHeaders.Count; i++)
+					sb.Append(FHeaders[i]).Append(eol);
 				for (int i = 0; i < b64.Length; i += 64)
 					sb.Append(b64, i, Math.Min(64, b64.Length - i)).Append(eol);
 				sb.Append(Encoding.ASCII.GetString(SBSSHConstants.__Global.SSHKEY_END_MARKER)).Append(eol);
@@ -743,5 +791,11 @@ namespace SBSSHKeyStorage
 				return SB_SSH_E_KEY_FORMAT_UNSUPPORTED;
 			return PutOut(SBUtils.__Global.CloneArray(pem, 0, pemSize), ref Buffer, ref Size);
 		}
+	}
+
+	public partial class TElSSHMemoryKeyStorage
+	{
+		/// <summary>The keys (TElSSHKey) the storage owns.</summary>
+		protected internal SBLists.TSBDisposableObjectList FList;
 	}
 }
