@@ -48,8 +48,8 @@ namespace SBDCStateStorage
 			string Result = "";
 			byte[] Rnd = default;
 			Rnd = new byte[12];
-			SBRandom.SBRndGenerate(Rnd, 0, Rnd.Length);
-			Result = "temp_" + SBUtils.IntToHex((int)SBUtils.GetTickCount(), 8) + SBUtils.BinaryToString(Rnd);
+			SBRandom.__Global.SBRndGenerate(Rnd, 0, Rnd.Length);
+			Result = "temp_" + SBUtils.__Global.IntToHex((int)SBUtils.__Global.GetTickCount(), 8) + SBUtils.__Global.BinaryToString(Rnd);
 			return Result;
 		}
 		
@@ -82,10 +82,10 @@ namespace SBDCStateStorage
 			}
 			FStreamInfos.Clear();
 			object tempObj = FCS;
-			SBUtils.FreeAndNil(ref tempObj);
+			SBUtils.__Global.FreeAndNil(ref tempObj);
 			FCS = (SBSharedResource.TElSharedResource)tempObj;
 			object tempObj2 = FDefaultFSAdapter;
-			SBUtils.FreeAndNil(ref tempObj2);
+			SBUtils.__Global.FreeAndNil(ref tempObj2);
 			FDefaultFSAdapter = (SBCustomFSAdapter.TElCustomFileSystemAdapter)tempObj2;
 			base.Destroy();
 		}
@@ -111,7 +111,7 @@ namespace SBDCStateStorage
 				Root = FStorageRoot;
 				// Appends a separator only if the root does not already end with either one. An
 				// empty root therefore becomes just the separator.
-				if (! SBStrUtils.StringEndsWith(Root, Convert.ToChar(FSAdapter.PathSeparator).ToString()) && ! SBStrUtils.StringEndsWith(Root, Convert.ToChar(FSAdapter.PathSeparator2).ToString()))
+				if (! SBStrUtils.__Global.StringEndsWith(Root, Convert.ToChar(FSAdapter.PathSeparator).ToString()) && ! SBStrUtils.__Global.StringEndsWith(Root, Convert.ToChar(FSAdapter.PathSeparator2).ToString()))
 					Root += Convert.ToChar(FSAdapter.PathSeparator);
 				I = 0;
 				while (true)
@@ -189,12 +189,12 @@ namespace SBDCStateStorage
 							object tempObj = Stream;
 							// The stream must be closed before the move; the file was opened
 							// exclusively and could not be renamed while open.
-							SBUtils.FreeAndNil(ref tempObj);
+							SBUtils.__Global.FreeAndNil(ref tempObj);
 							Stream = (System.IO.Stream)tempObj;
 						}
 						FSAdapter = CurrentFSAdapter();
 						NewFileName = FStorageRoot;
-						if (! SBStrUtils.StringEndsWith(NewFileName, Convert.ToChar(FSAdapter.PathSeparator).ToString()) && ! SBStrUtils.StringEndsWith(NewFileName, Convert.ToChar(FSAdapter.PathSeparator2).ToString()))
+						if (! SBStrUtils.__Global.StringEndsWith(NewFileName, Convert.ToChar(FSAdapter.PathSeparator).ToString()) && ! SBStrUtils.__Global.StringEndsWith(NewFileName, Convert.ToChar(FSAdapter.PathSeparator2).ToString()))
 							NewFileName += Convert.ToChar(FSAdapter.PathSeparator);
 						NewFileName += TransactionID + ".pre";
 						// An existing result for the same transaction is not overwritten; the call
@@ -211,7 +211,7 @@ namespace SBDCStateStorage
 					{
 						{
 							object tempObj2 = StreamInfo;
-							SBUtils.FreeAndNil(ref tempObj2);
+							SBUtils.__Global.FreeAndNil(ref tempObj2);
 							StreamInfo = (TElFileDCStateStorageStreamInfo)tempObj2;
 						}
 					}
@@ -265,7 +265,7 @@ namespace SBDCStateStorage
 							object tempObj = Stream;
 							// Freed before deletion, because the exclusive handle would block the
 							// delete.
-							SBUtils.FreeAndNil(ref tempObj);
+							SBUtils.__Global.FreeAndNil(ref tempObj);
 							Stream = (System.IO.Stream)tempObj;
 						}
 						FSAdapter = CurrentFSAdapter();
@@ -277,7 +277,7 @@ namespace SBDCStateStorage
 					{
 						{
 							object tempObj2 = StreamInfo;
-							SBUtils.FreeAndNil(ref tempObj2);
+							SBUtils.__Global.FreeAndNil(ref tempObj2);
 							StreamInfo = (TElFileDCStateStorageStreamInfo)tempObj2;
 						}
 					}
@@ -307,7 +307,7 @@ namespace SBDCStateStorage
 			{
 				FSAdapter = CurrentFSAdapter();
 				FullFileName = FStorageRoot;
-				if (! SBStrUtils.StringEndsWith(FullFileName, Convert.ToChar(FSAdapter.PathSeparator).ToString()) && ! SBStrUtils.StringEndsWith(FullFileName, Convert.ToChar(FSAdapter.PathSeparator2).ToString())) 
+				if (! SBStrUtils.__Global.StringEndsWith(FullFileName, Convert.ToChar(FSAdapter.PathSeparator).ToString()) && ! SBStrUtils.__Global.StringEndsWith(FullFileName, Convert.ToChar(FSAdapter.PathSeparator2).ToString())) 
 					FullFileName += Convert.ToChar(FSAdapter.PathSeparator);
 				FullFileName += TransactionID + ".pre";
 				if (!FSAdapter.FileExists(FullFileName))
@@ -340,7 +340,7 @@ namespace SBDCStateStorage
 			{
 				FSAdapter = CurrentFSAdapter();
 				FullFileName = FStorageRoot;
-				if (! SBStrUtils.StringEndsWith(FullFileName, Convert.ToChar(FSAdapter.PathSeparator).ToString()) && ! SBStrUtils.StringEndsWith(FullFileName, Convert.ToChar(FSAdapter.PathSeparator2).ToString())) 
+				if (! SBStrUtils.__Global.StringEndsWith(FullFileName, Convert.ToChar(FSAdapter.PathSeparator).ToString()) && ! SBStrUtils.__Global.StringEndsWith(FullFileName, Convert.ToChar(FSAdapter.PathSeparator2).ToString())) 
 					FullFileName += Convert.ToChar(FSAdapter.PathSeparator);
 				FullFileName += TransactionID + ".pre";
 				if (!FSAdapter.FileExists(FullFileName))
