@@ -84,7 +84,7 @@ namespace SBLDAPCRL
 			};
 			// Directory names are accepted with any location; URLs only when non-null and starting
 			// with LDAP, case-insensitive, so LDAPS addresses also match.
-			bool Result = ((NameType == SBX509Ext.TSBGeneralName.gnURL) && (Location != null)) && (Location.ToUpper().IndexOf("LDAP") == 0) || (NameType == SBX509Ext.TSBGeneralName.gnDirectory);
+			bool Result = ((NameType == SBX509Ext.TSBGeneralName.gnUniformResourceIdentifier) && (Location != null)) && (Location.ToUpper().IndexOf("LDAP") == 0) || (NameType == SBX509Ext.TSBGeneralName.gnDirectoryName);
 			if((SBDumper.__Global.Dumper != null) && !(SBDumper.__Global.Dumper.Level == SBDumper.TSBDumpLevel.dmpNone))
 			{
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "LDAP", "SBLDAPCRL", "TElLDAPCRLRetriever", "Supports", "Result: " + SBUtils.__Global.SBBoolToStr(Result));
@@ -107,7 +107,7 @@ namespace SBLDAPCRL
 			int Flag;
 			object Tmp;
 			SBCRL.TElAbstractCRL Result = null;
-			if(((NameType == SBX509Ext.TSBGeneralName.gnDirectory) || (NameType == SBX509Ext.TSBGeneralName.gnURL)) && !SBStrUtils.__Global.StringIsEmpty(Location))
+			if(((NameType == SBX509Ext.TSBGeneralName.gnDirectoryName) || (NameType == SBX509Ext.TSBGeneralName.gnUniformResourceIdentifier)) && !SBStrUtils.__Global.StringIsEmpty(Location))
 			{
 				try
 				{
@@ -325,7 +325,7 @@ namespace SBLDAPCRL
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, "", "LDAP", "SBLDAPCRL", "TElLDAPCRLRetrieverFactory", "Supports", "NameType: " + SBStrUtils.__Global.IntToStr((int)NameType));
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, "", "LDAP", "SBLDAPCRL", "TElLDAPCRLRetrieverFactory", "Supports", "Location: " + Location);
 			};
-			bool Result = ((NameType == SBX509Ext.TSBGeneralName.gnURL) && (Location != null)) && (Location.ToUpper().IndexOf("LDAP") == 0) || (NameType == SBX509Ext.TSBGeneralName.gnDirectory);
+			bool Result = ((NameType == SBX509Ext.TSBGeneralName.gnUniformResourceIdentifier) && (Location != null)) && (Location.ToUpper().IndexOf("LDAP") == 0) || (NameType == SBX509Ext.TSBGeneralName.gnDirectoryName);
 			if((SBDumper.__Global.Dumper != null) && !(SBDumper.__Global.Dumper.Level == SBDumper.TSBDumpLevel.dmpNone))
 			{
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, "", "LDAP", "SBLDAPCRL", "TElLDAPCRLRetrieverFactory", "Supports", "Result: " + SBUtils.__Global.SBBoolToStr(Result));
