@@ -434,10 +434,15 @@ namespace SBSSLClient
 		/// </summary>
 		protected internal void TLS1InstallOutputCipher(byte[] Key, byte[] IV)
 		{
+			InstallOutputCipher(FTLS1CurrentCipherSuite, Key, IV);
+		}
+
+		protected internal void InstallOutputCipher(TSSL3CipherSuite Suite, byte[] Key, byte[] IV)
+		{
 			int Alg;
 			int MacAlg = 32767;
 			TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmCBC;
-			switch (FTLS1CurrentCipherSuite.EncryptAlgorithm)
+			switch (Suite.EncryptAlgorithm)
 			{
 				case TSBEncryptAlgorithm.eaNULL:
 					ResetOutputCipher();
@@ -477,7 +482,7 @@ namespace SBSSLClient
 					FOutputKeyMaterial.IV = IV;
 				FOutputCrypto.Padding = TSBSymmetricCipherPadding.cpNone;
 				if (Mode == TSBSymmetricCryptoMode.cmCCM)
-					FOutputCrypto.TagSize = FTLS1CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaAES128CCM8 ? 8 : 16;
+					FOutputCrypto.TagSize = Suite.EncryptAlgorithm == TSBEncryptAlgorithm.eaAES128CCM8 ? 8 : 16;
 				else if (Mode == TSBSymmetricCryptoMode.cmGCM)
 					FOutputCrypto.TagSize = 16;
 				if (Mode != TSBSymmetricCryptoMode.cmGCM && Mode != TSBSymmetricCryptoMode.cmCCM && Mode != TSBSymmetricCryptoMode.cmAEADChaCha20Poly1305)
@@ -1227,6 +1232,39 @@ namespace SBSSLClient
 			}
 			FSSL3State = TSSL3State.st3CertificateReceived;
 			GetKeyFromCertificate(SBUtils.__Global.CloneArray(Body, 6, CertLen), true);
+		}
+
+		/// <summary>
+		/// The SSL 3.0 key block (RFC 6101 6.2.2): MD5(master | SHA("A" | master | server_random |
+		/// client_random)), then "BB", "CCC", ... until it covers both MAC secrets, keys and IVs.
+		/// The client's write state is built at once; the server's keys wait for its
+		/// ChangeCipherSpec (SSL3SetInputKeys). Export suites are not offered, so no final-key step.
+		/// </summary>
+		protected internal void SSL3CalculateKeys()
+		{
+			TSSL3CipherSuite Suite = FSSL3CurrentCipherSuite;
+			bool Block = Suite.EncryptAlgorithm != TSBEncryptAlgorithm.eaRC4 && Suite.EncryptAlgorithm != TSBEncryptAlgorithm.eaNULL;
+			int MacLen = Suite.HashSize;
+			int KeyLen = Suite.KeySize;
+			int IVLen = Block ? Suite.IVSize : 0;
+			int Need = 2 * (MacLen + KeyLen + IVLen);
+			byte[] KeyBlock = new byte[((Need + 15) / 16) * 16];
+			byte[] Part = null;
+			for (int i = 0; i * 16 < Need; i++)
+			{
+				SSL3CalculateSingleKeyBlock(SBSSLCommon.__Global.SingleKeys3[i], ref Part);
+				SBUtils.__Global.SBMove(Part, 0, KeyBlock, i * 16, 16);
+			}
+			SBUtils.__Global.ReleaseArray(ref Part);
+			int Pos = 0;
+			FSSL3ClientWriteMACSecret = SBUtils.__Global.CloneArray(KeyBlock, Pos, MacLen); Pos += MacLen;
+			FSSL3TempServerWriteMACSecret = SBUtils.__Global.CloneArray(KeyBlock, Pos, MacLen); Pos += MacLen;
+			FSSL3ClientWriteKey = SBUtils.__Global.CloneArray(KeyBlock, Pos, KeyLen); Pos += KeyLen;
+			FSSL3ServerWriteKey = SBUtils.__Global.CloneArray(KeyBlock, Pos, KeyLen); Pos += KeyLen;
+			FSSL3ClientWriteIV = SBUtils.__Global.CloneArray(KeyBlock, Pos, IVLen); Pos += IVLen;
+			FSSL3ServerWriteIV = SBUtils.__Global.CloneArray(KeyBlock, Pos, IVLen);
+			SBUtils.__Global.ReleaseArray(ref KeyBlock);
+			InstallOutputCipher(Suite, FSSL3ClientWriteKey, IVLen > 0 ? FSSL3ClientWriteIV : null);
 		}
 	}
 }
