@@ -91,5 +91,35 @@ namespace NSoftware.Tests
 					Assert.Equal(a, SBSSLCommon.__Global.ConvertSSLError(code));
 			}
 		}
+
+		[Fact]
+		public void CipherSuiteTablesStayParallelAndDistinct()
+		{
+			int n = SBSSLCommon.__Global.TLS1Suites.Length;
+			Assert.Equal(n, SBSSLCommon.__Global.TLS1SuitesFirsts.Length);
+			Assert.Equal(n, SBSSLCommon.__Global.TLS1SuitesSeconds.Length);
+			Assert.Equal(n, SBSSLCommon.__Global.TLS1SuitesEncryptions.Length);
+			Assert.Equal(n, SBSSLCommon.__Global.TLS1SuitesExchanges.Length);
+			Assert.Equal(n, SBSSLCommon.__Global.TLS1SuitesIVSizes.Length);
+			Assert.Equal(n, SBSSLCommon.__Global.TLS1SuitesHashSizes.Length);
+			System.Collections.Generic.HashSet<int> codes = new System.Collections.Generic.HashSet<int>();
+			System.Collections.Generic.HashSet<short> indexes = new System.Collections.Generic.HashSet<short>();
+			for (int i = 0; i < n; i++)
+			{
+				Assert.True(codes.Add((SBSSLCommon.__Global.TLS1SuitesFirsts[i] << 8) | SBSSLCommon.__Global.TLS1SuitesSeconds[i]));
+				Assert.True(indexes.Add(SBSSLCommon.__Global.TLS1Suites[i]));
+				if (SBSSLCommon.__Global.TLS1SuitesFirsts[i] == 0x13) // TLS 1.3: no key exchange in the suite, 12-byte IV
+				{
+					Assert.Equal(SBSSLCommon.TSBKeyExchangeAlgorithm.kaNULL, SBSSLCommon.__Global.TLS1SuitesExchanges[i]);
+					Assert.Equal(12, SBSSLCommon.__Global.TLS1SuitesIVSizes[i]);
+				}
+			}
+			// TLS_ECDHE_RSA_WITH_AES_128_GCM_SHA256 is C0 2F: AEAD, so no record MAC, 4-byte implicit salt
+			int k = Array.IndexOf(SBSSLCommon.__Global.TLS1Suites, SBSSLConstants.__Global.SB_SUITE_ECDHE_RSA_AES128_GCM_SHA256);
+			Assert.Equal(0xC0, SBSSLCommon.__Global.TLS1SuitesFirsts[k]);
+			Assert.Equal(0x2F, SBSSLCommon.__Global.TLS1SuitesSeconds[k]);
+			Assert.Equal(0, SBSSLCommon.__Global.TLS1SuitesHashSizes[k]);
+			Assert.Equal(4, SBSSLCommon.__Global.TLS1SuitesIVSizes[k]);
+		}
 	}
 }
