@@ -83,6 +83,12 @@ namespace SBSSLClient
 				|| FTLS1State == TSSL3State.st3EncryptedDataTransfer || FSecureHandshake;
 		}
 
+		/// <summary>Whether write keys are in place: a cipher, or (null-cipher suites) a MAC secret.</summary>
+		protected internal bool TLS1WriteKeysActive()
+		{
+			return FOutputCrypto != null || (FTLS1ClientWriteMACSecret != null && FTLS1ClientWriteMACSecret.Length > 0);
+		}
+
 		/// <summary>Sends an alert with the record layer of the negotiated version.</summary>
 		protected internal void SSLSendAlert(TSBAlertLevel AlertLevel, TSBAlertDescription AlertDescription)
 		{
@@ -105,7 +111,7 @@ namespace SBSSLClient
 			Alert[1] = SBSSLCommon.__Global.ConvertAlertDescriptionToSSLError(AlertDescription);
 			if (FVersion == SBSSLConstants.__Global.sbTLS13 && FOutputCrypto != null)
 				TLS13SendEncrypted(TSSL3ContentType.ctAlert, Alert, 0, 2);
-			else if (TLS1OutputEncrypted() && FOutputCrypto != null)
+			else if (TLS1OutputEncrypted() && TLS1WriteKeysActive())
 				TLS1SendEncrypted(TSSL3ContentType.ctAlert, Alert, 0, 2, FTLS1ClientEpoch);
 			else
 				TLS1SendOnRecordLayer(TSSL3ContentType.ctAlert, Alert, 0, 2, FTLS1ClientEpoch);
@@ -139,7 +145,7 @@ namespace SBSSLClient
 			SSL3AddToHash(Msg, 0, Msg.Length);
 			if (FVersion == SBSSLConstants.__Global.sbTLS13 && FOutputCrypto != null)
 				TLS13SendEncrypted(TSSL3ContentType.ctHandshake, Msg, 0, Msg.Length);
-			else if (TLS1OutputEncrypted() && FOutputCrypto != null)
+			else if (TLS1OutputEncrypted() && TLS1WriteKeysActive())
 				TLS1SendEncrypted(TSSL3ContentType.ctHandshake, Msg, 0, Msg.Length, FTLS1ClientEpoch);
 			else
 				TLS1SendOnRecordLayer(TSSL3ContentType.ctHandshake, Msg, 0, Msg.Length, FTLS1ClientEpoch);
@@ -152,7 +158,7 @@ namespace SBSSLClient
 		protected internal void TLS1SendOnChangeCipherSpecLayer()
 		{
 			byte[] Ccs = new byte[] { 1 };
-			if (FSecureHandshake && FOutputCrypto != null)
+			if (FSecureHandshake && TLS1WriteKeysActive())
 				TLS1SendEncrypted(TSSL3ContentType.ctChangeCipherSpec, Ccs, 0, 1, FTLS1ClientEpoch);
 			else
 				TLS1SendOnRecordLayer(TSSL3ContentType.ctChangeCipherSpec, Ccs, 0, 1, FTLS1ClientEpoch);
