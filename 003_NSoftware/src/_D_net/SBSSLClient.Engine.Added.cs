@@ -1272,5 +1272,52 @@ namespace SBSSLClient
 			SBUtils.__Global.ReleaseArray(ref KeyBlock);
 			InstallOutputCipher(Suite, FSSL3ClientWriteKey, IVLen > 0 ? FSSL3ClientWriteIV : null);
 		}
+
+		/// <summary>
+		/// Sends a TLS 1.3 KeyUpdate (RFC 8446 4.6.3) under the current keys, asking the server to
+		/// update its keys too when RequestUpdate is set; post-handshake, so not in the transcript.
+		/// The caller moves the client's own keys on afterwards.
+		/// </summary>
+		protected internal void TLS13SendKeyUpdateRequest(bool RequestUpdate)
+		{
+			byte[] Msg = new byte[] { __Global.SSL3HandshakeTypes[(int)TSSL3HandshakeType.htKeyUpdateRequest], 0, 0, 1, (byte)(RequestUpdate ? 1 : 0) };
+			TLS13SendEncrypted(TSSL3ContentType.ctHandshake, Msg, 0, Msg.Length);
+			FLastKeyUpdateTick = SBUtils.__Global.GetTickCount();
+		}
+
+		/// <summary>
+		/// The certificate_authorities of a CertificateRequest (RFC 5246 7.4.4): a 16-bit-length
+		/// list of 16-bit-length DER distinguished names, kept as the peer's acceptable CAs. False
+		/// when the list is cut or a name does not parse.
+		/// </summary>
+		protected internal bool ProcessAcceptableCAs(byte[] Buffer, int Index, int Count)
+		{
+			FPeerExtensions.ClearAcceptableCAs();
+			if (Count < 2)
+				return false;
+			int ListLen = (Buffer[Index] << 8) | Buffer[Index + 1];
+			if (ListLen > Count - 2)
+				return false;
+			int i = Index + 2;
+			int End = i + ListLen;
+			while (i < End)
+			{
+				if (End - i < 2)
+					return false;
+				int Len = (Buffer[i] << 8) | Buffer[i + 1];
+				i += 2;
+				if (Len > End - i)
+					return false;
+				SBRDN.TElRelativeDistinguishedName Name = new SBRDN.TElRelativeDistinguishedName();
+				if (!Name.LoadFromBuffer(Buffer, i, Len))
+				{
+					Name.Free();
+					return false;
+				}
+				FPeerExtensions.AddAcceptableCAs(Name);
+				i += Len;
+			}
+			return true;
+		}
 	}
 }
