@@ -398,5 +398,33 @@ namespace NSoftware.Tests
 			server.DataAvailable();
 			Assert.Equal(SshString(Cat(SshString(Ascii("status")), U32(8), SshString(new byte[0]), SshString(new byte[0]))), sent[1]);
 		}
+	
+		class LoopConnection : SBSSHCommon.TElSSHTunnelConnection
+		{
+			public readonly System.Collections.Concurrent.BlockingCollection<byte[]> Sent = new System.Collections.Concurrent.BlockingCollection<byte[]>();
+			public override void SendData(byte[] Buffer) { SendData(Buffer, 0, Buffer.Length); }
+			public override void SendData(byte[] Buffer, int Offset, int Size) { Sent.Add(Buffer.AsSpan(Offset, Size).ToArray()); }
+			public override void SendData(byte[] B1, int O1, int S1, byte[] B2, int O2, int S2) { SendData(B1, O1, S1); SendData(B2, O2, S2); }
+			public override void SendExtendedData(byte[] Buffer) { }
+			public override void SendExtendedData(byte[] Buffer, int Offset, int Size) { }
+			public void Receive(byte[] data) { DoData(data); }
+			public void RemoteClose() { DoClose(SBSSHCommon.TSSHCloseType.ctReturn); }
+		}
+
+		[Fact]
+		public void PublicKeySubsystemHandlerServesItsChannelOnItsOwnThread()
+		{
+			LoopConnection conn = new LoopConnection();
+			SBSSHPubKeyHandler.TElPublicKeySSHSubsystemHandler handler = new SBSSHPubKeyHandler.TElPublicKeySSHSubsystemHandler(conn, false);
+			byte[] request = SshString(Cat(SshString(Ascii("version")), U32(2)));
+			// the packet arrives split over two channel data messages
+			conn.Receive(request.AsSpan(0, 6).ToArray());
+			conn.Receive(request.AsSpan(6).ToArray());
+			byte[] reply;
+			Assert.True(conn.Sent.TryTake(out reply, 5000));
+			Assert.Equal(request, reply);
+			conn.RemoteClose();
+			Assert.False(handler.Connected);
+		}
 	}
 }
