@@ -409,6 +409,19 @@ namespace NSoftware.Tests
 			public override void SendExtendedData(byte[] Buffer, int Offset, int Size) { }
 			public void Receive(byte[] data) { DoData(data); }
 			public void RemoteClose() { DoClose(SBSSHCommon.TSSHCloseType.ctReturn); }
+			public void Attach(SBSSHCommon.TElSSHClass Owner) { SetParent(Owner); }
+		}
+
+		class RecordingSSH : SBSSHCommon.TElSSHClass
+		{
+			public volatile bool TunnelClosed;
+			protected override void ConnectTunnel(SBSSHCommon.TElCustomSSHTunnel Tunnel, object Data = null, SBSSHCommon.TElCustomSSHTunnelParams Params = null) { }
+			protected override void CancelTunnel(SBSSHCommon.TElCustomSSHTunnel Tunnel) { }
+			protected override void CloseTunnel(SBSSHCommon.TElSSHTunnelConnection Tunnel, bool FlushCachedData = false) { TunnelClosed = true; }
+			protected override void SendTunnelData(uint RemoteChannel, byte[] Buffer, int Offset, int Size) { }
+			protected override void SendTunnelSignal(uint RemoteChannel, byte[] Signal) { }
+			protected override void SendTunnelEOF(uint RemoteChannel) { }
+			protected override void SendTerminalResize(uint RemoteChannel, int Cols, int Rows, int Width, int Height) { }
 		}
 
 		[Fact]
@@ -425,6 +438,54 @@ namespace NSoftware.Tests
 			Assert.Equal(request, reply);
 			conn.RemoteClose();
 			Assert.False(handler.Connected);
+		}
+	
+		[Fact]
+		public void ForwardingHandlerCopiesBetweenChannelAndSocket()
+		{
+			System.Net.Sockets.TcpListener peer = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			peer.Start();
+			SBSocket.TElSocket socket = new SBSocket.TElSocket();
+			try
+			{
+				socket.Address = "127.0.0.1";
+				socket.Port = ((System.Net.IPEndPoint)peer.LocalEndpoint).Port;
+				Assert.Equal(0, socket.Connect(5000));
+				using (System.Net.Sockets.TcpClient remote = peer.AcceptTcpClient())
+				{
+					System.Net.Sockets.NetworkStream rs = remote.GetStream();
+					rs.ReadTimeout = 5000;
+					LoopConnection conn = new LoopConnection();
+					SBSSHForwardingHandlers.TElBuiltinServerTCPForwardingSSHSubsystemHandler handler =
+						new SBSSHForwardingHandlers.TElBuiltinServerTCPForwardingSSHSubsystemHandler(conn, true);
+					handler.Socket = socket;
+					handler.Timeout = 1000;
+					System.Threading.Tasks.Task run = System.Threading.Tasks.Task.Run(() => handler.Run());
+
+					conn.Receive(Ascii("ping"));
+					byte[] got = new byte[4];
+					int n = 0;
+					while (n < 4) n += rs.Read(got, n, 4 - n);
+					Assert.Equal("ping", Encoding.ASCII.GetString(got));
+
+					rs.Write(Ascii("pong"), 0, 4);
+					byte[] back;
+					Assert.True(conn.Sent.TryTake(out back, 5000));
+					Assert.Equal("pong", Encoding.ASCII.GetString(back));
+
+					// the socket's peer goes away: the handler ends and closes the channel
+					RecordingSSH owner = new RecordingSSH();
+					conn.Attach(owner);
+					remote.Close();
+					Assert.True(run.Wait(5000));
+					Assert.True(owner.TunnelClosed);
+					Assert.False(handler.Connected);
+				}
+			}
+			finally
+			{
+				peer.Stop();
+			}
 		}
 	}
 }
