@@ -108,9 +108,29 @@ namespace SBSSHCommon
 			}
 		}
 
+		/// <summary>
+		/// Whether the handler should stop: after Terminate, or when OnTerminateRequest (asked on
+		/// each check) agrees to stop.
+		/// </summary>
 		protected bool Terminated()
 		{
+			if (!FTerminated && FOnTerminateRequest != null)
+			{
+				bool stop = false;
+				FOnTerminateRequest(this, ref stop);
+				if (stop)
+					FTerminated = true;
+			}
 			return FTerminated;
+		}
+
+		private TSBSSHSubsystemHandlerTerminateRequest FOnTerminateRequest;
+
+		/// <summary>Lets the owner (e.g. the thread running the handler) ask it to stop.</summary>
+		public event TSBSSHSubsystemHandlerTerminateRequest OnTerminateRequest
+		{
+			add { FOnTerminateRequest += value; }
+			remove { FOnTerminateRequest -= value; }
 		}
 
 		/// <summary>Whether the channel is still open (no close seen).</summary>
