@@ -432,6 +432,7 @@ namespace NSoftware.Tests
 			byte[] request = SshString(Cat(SshString(Ascii("version")), U32(2)));
 			// the packet arrives split over two channel data messages
 			conn.Receive(request.AsSpan(0, 6).ToArray());
+			System.Threading.Thread.Sleep(150); // the handler sees the first part alone
 			conn.Receive(request.AsSpan(6).ToArray());
 			byte[] reply;
 			Assert.True(conn.Sent.TryTake(out reply, 5000));

@@ -157,11 +157,17 @@ namespace SBSSHCommon
 			}
 		}
 
-		/// <summary>Moves up to Size received bytes into Buffer at Offset; returns how many.</summary>
+		/// <summary>
+		/// Moves Size received bytes into Buffer at Offset, waiting for them while the channel is
+		/// open and the handler runs; returns how many were moved (fewer only when the channel
+		/// closed or the handler was terminated meanwhile).
+		/// </summary>
 		protected int ReceiveData(ref byte[] Buffer, int Offset, int Size)
 		{
 			lock (FLock)
 			{
+				while (FInputLength < Size && FConnected && !FTerminated)
+					Monitor.Wait(FLock, 100);
 				int n = Math.Min(Size, FInputLength);
 				if (n <= 0)
 					return 0;
