@@ -5,7 +5,7 @@ using SBCryptoProv;
 using SBSymmetricCrypto;
 
 // Chunk B pieces written in issue #9: IDEA in the extended built-in provider, ECIES (TElECIESCrypto),
-// JSON Web Key / Encryption (TElJWKey, TElJWEncryption) under the JWS and JWE classes.
+// JSON Web Key / Encryption (TElJWKey, TElJWEncryption) under the JWS and JWE classes, RSA private key from N, E, D, GCM and CCM in the built-in engine.
 public class CryptoMoreTests
 {
 	static byte[] Run(TElSymmetricCrypto c, byte[] data, bool encrypt)
@@ -187,5 +187,98 @@ public class CryptoMoreTests
 		back.LoadFromString(wrapped, "pass word", SBJWCrypto.TSBJWKeyUse.jwuseUnknown, SBJWCrypto.TSBJWKeyType.jwkUnknown);
 		Assert.Equal(Encoding.ASCII.GetBytes("0123456789abcdef"), back.KeyValue);
 		Assert.ThrowsAny<Exception>(() => back.LoadFromString(wrapped, "other", SBJWCrypto.TSBJWKeyUse.jwuseUnknown, SBJWCrypto.TSBJWKeyType.jwkUnknown));
+	}
+
+	[Fact]
+	public void RsaPrivateKeyIsRebuiltFromModulusAndExponentsAlone()
+	{
+		using System.Security.Cryptography.RSA rsa = System.Security.Cryptography.RSA.Create(1024);
+		System.Security.Cryptography.RSAParameters p = rsa.ExportParameters(true);
+		SBPublicKeyCrypto.TElRSAKeyMaterial km = new SBPublicKeyCrypto.TElRSAKeyMaterial();
+		byte[] blob = null;
+		int size = 0;
+		Assert.False(km.EncodePrivateKey(p.Modulus, p.Exponent, p.D, ref blob, ref size));
+		blob = new byte[size];
+		Assert.True(km.EncodePrivateKey(p.Modulus, p.Exponent, p.D, ref blob, ref size));
+		using System.Security.Cryptography.RSA back = System.Security.Cryptography.RSA.Create();
+		back.ImportRSAPrivateKey(blob.AsSpan(0, size), out _);
+		System.Security.Cryptography.RSAParameters q = back.ExportParameters(true);
+		Assert.True(new System.Numerics.BigInteger(q.P, true, true) * new System.Numerics.BigInteger(q.Q, true, true) == new System.Numerics.BigInteger(p.Modulus, true, true));
+		byte[] sig = back.SignData(new byte[] { 1, 2, 3 }, System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1);
+		Assert.True(rsa.VerifyData(new byte[] { 1, 2, 3 }, sig, System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1));
+		byte[] wrongD = (byte[])p.D.Clone();
+		wrongD[^1] ^= 2;
+		size = 4096;
+		blob = new byte[size];
+		Assert.False(km.EncodePrivateKey(p.Modulus, p.Exponent, wrongD, ref blob, ref size));
+	}
+
+	static byte[] Aead(TElSymmetricCrypto c, byte[] aad, byte[] data, bool encrypt)
+	{
+		byte[] outBuf = null;
+		int size = 0;
+		if (encrypt) c.EncryptAEAD(aad, 0, aad.Length, data, 0, data.Length, ref outBuf, 0, ref size); else c.DecryptAEAD(aad, 0, aad.Length, data, 0, data.Length, ref outBuf, 0, ref size);
+		outBuf = new byte[size];
+		if (encrypt) c.EncryptAEAD(aad, 0, aad.Length, data, 0, data.Length, ref outBuf, 0, ref size); else c.DecryptAEAD(aad, 0, aad.Length, data, 0, data.Length, ref outBuf, 0, ref size);
+		Array.Resize(ref outBuf, size);
+		return outBuf;
+	}
+
+	[Fact]
+	public void AesGcmGivesTheNistVectorAgreesWithDotNetAndRejectsATamperedTag()
+	{
+		TElSymmetricKeyMaterial km = new TElSymmetricKeyMaterial();
+		km.Key = new byte[16];
+		TElAESSymmetricCrypto gcm = new TElAESSymmetricCrypto(28677, TSBSymmetricCryptoMode.cmGCM);
+		gcm.KeyMaterial = km;
+		gcm.Nonce = new byte[12];
+		// SP 800-38D test case 2: zero key, zero IV, one zero block.
+		Assert.Equal("0388DACE60B6A392F328C2B971B2FE78AB6E47D42CEC13BDF53A67B21257BDDF", Convert.ToHexString(Aead(gcm, new byte[0], new byte[16], true)));
+
+		// Odd-sized associated data and payload against .NET's AesGcm.
+		byte[] key = Convert.FromHexString("FEFFE9928665731C6D6A8F9467308308FEFFE9928665731C6D6A8F9467308308");
+		byte[] nonce = Convert.FromHexString("CAFEBABEFACEDBADDECAF888");
+		byte[] aad = Encoding.ASCII.GetBytes("header of twenty-one");
+		byte[] msg = Encoding.ASCII.GetBytes("payload that spans a few blocks, 53 bytes in total..");
+		byte[] expectC = new byte[msg.Length], expectT = new byte[16];
+		using (System.Security.Cryptography.AesGcm net = new System.Security.Cryptography.AesGcm(key, 16))
+			net.Encrypt(nonce, msg, expectC, expectT, aad);
+		km.Key = key;
+		TElAESSymmetricCrypto gcm256 = new TElAESSymmetricCrypto(28679, TSBSymmetricCryptoMode.cmGCM);
+		gcm256.KeyMaterial = km;
+		gcm256.Nonce = nonce;
+		byte[] sealedBox = Aead(gcm256, aad, msg, true);
+		Assert.Equal(Convert.ToHexString(expectC) + Convert.ToHexString(expectT), Convert.ToHexString(sealedBox));
+		Assert.Equal(msg, Aead(gcm256, aad, sealedBox, false));
+		sealedBox[sealedBox.Length - 1] ^= 1;
+		Assert.ThrowsAny<Exception>(() => Aead(gcm256, aad, sealedBox, false));
+	}
+
+	[Fact]
+	public void AesCcmAgreesWithDotNetForTlsAndRfc3610ShapesAndRejectsATamperedTag()
+	{
+		// (nonce length, tag length): TLS CCM_8 (12, 8), RFC 3610 packets (13, 8), a long nonce-less counter (7, 16).
+		foreach ((int nl, int tl) in new[] { (12, 8), (13, 8), (7, 16) })
+		{
+			byte[] key = Convert.FromHexString("C0C1C2C3C4C5C6C7C8C9CACBCCCDCECF");
+			byte[] nonce = new byte[nl];
+			for (int i = 0; i < nl; i++) nonce[i] = (byte)(0xA0 + i);
+			byte[] aad = Encoding.ASCII.GetBytes("record header 13");
+			byte[] msg = Encoding.ASCII.GetBytes("a CCM payload of thirty-nine bytes long.");
+			byte[] expectC = new byte[msg.Length], expectT = new byte[tl];
+			using (System.Security.Cryptography.AesCcm net = new System.Security.Cryptography.AesCcm(key))
+				net.Encrypt(nonce, msg, expectC, expectT, aad);
+			TElSymmetricKeyMaterial km = new TElSymmetricKeyMaterial();
+			km.Key = key;
+			TElAESSymmetricCrypto ccm = new TElAESSymmetricCrypto(28677, TSBSymmetricCryptoMode.cmCCM);
+			ccm.KeyMaterial = km;
+			ccm.Nonce = nonce;
+			ccm.TagSize = tl;
+			byte[] sealedBox = Aead(ccm, aad, msg, true);
+			Assert.Equal(Convert.ToHexString(expectC) + Convert.ToHexString(expectT), Convert.ToHexString(sealedBox));
+			Assert.Equal(msg, Aead(ccm, aad, sealedBox, false));
+			sealedBox[3] ^= 0x40;
+			Assert.ThrowsAny<Exception>(() => Aead(ccm, aad, sealedBox, false));
+		}
 	}
 }
