@@ -93,11 +93,6 @@ public enum TSBSAMLAuthnContextChoice : int
 	sacV1,
 	sacV2
 }
-public delegate void TSBSAMLCertValidatorFinishedEvent(object Sender, TElX509CertificateValidator CertValidator, TElX509Certificate Cert, TSBCertificateValidity Validity, int Reason);
-/// <summary>
-/// CertValidator is passed by reference so the handler may substitute its own validator for Cert.
-/// </summary>
-public delegate void TSBSAMLCertValidatorPreparedEvent(object Sender, ref TElX509CertificateValidator CertValidator, TElX509Certificate Cert);
 /// <summary>
 /// Ordinal order is fixed: Permit is 0, Deny 1, Indeterminate 2.
 /// </summary>
@@ -107,11 +102,6 @@ public enum TSBSAMLDecision : int
 	sadnDeny,
 	sadnIndeterminate
 }
-/// <summary>
-/// Passed by reference so the handler can configure or replace the decryptor.
-/// </summary>
-public delegate void TSBSAMLXMLDecryptorPreparedEvent(object Sender, ref TElXMLDecryptor Decryptor);
-public delegate void TSBSAMLXMLEncryptorPreparedEvent(object Sender, ref TElXMLEncryptor Encryptor);
 /// <summary>
 /// CertFound tells whether the signer certificate was located; clearing the ref flags skips
 /// signature or chain checking.
@@ -133,10 +123,5 @@ public enum TSBSAMLXMLSignatureValidity : int
 	ssvFailure,
 	ssvReferenceCorrupted
 }
-/// <summary>
-/// Passed by reference so the handler can configure or replace the signer and verifier.
-/// </summary>
-public delegate void TSBSAMLXMLSignerPreparedEvent(object Sender, ref TElXMLSigner Signer);
-public delegate void TSBSAMLXMLVerifierPreparedEvent(object Sender, ref TElXMLVerifier Verifier);
 #pragma warning restore
 }
