@@ -72,5 +72,37 @@ namespace NSoftware.Tests
 			Assert.Equal("", core.Config("CodePage=65001"));
 			Assert.Equal("65001", core.Config("CodePage"));
 		}
+
+		[Fact]
+		public void WrapperPropertiesLiveInItsCoreAndCloneCopiesTheCore()
+		{
+			var a = new MailAddress("Alice", "alice@example.org");
+			Assert.Equal("Alice", a.DisplayName);
+			Assert.Equal("alice@example.org", a.Address);
+			a.GroupName = "team";
+			var b = (MailAddress)a.Clone();
+			b.Address = "bob@example.org";
+			b.GroupName = "other";
+			Assert.Equal("alice@example.org", a.Address);
+			Assert.Equal("team", a.GroupName);
+			Assert.Equal("Alice", b.DisplayName);
+			Assert.Empty(a.GetDescriptiveProps());
+			a.Dispose();
+			Assert.Throws<NullReferenceException>(() => a.Address);
+		}
+			[Fact]
+		public void WrapperTurnsCoreErrorsIntoItsExceptionAndClonesThroughTheGlueCopy()
+		{
+			var js = new nsoftware.SecureBlackbox.JWSettings();
+			js.ProtectedHeader = "{\"alg\":\"ES256\"}";
+			var copy = (nsoftware.SecureBlackbox.JWSettings)js.Clone();
+			Assert.Contains("ES256", copy.ProtectedHeader);
+			copy.ProtectedHeader = "";
+			Assert.Contains("ES256", js.ProtectedHeader);
+
+			// the core refuses text that is no JSON object; the wrapper raises its own exception with the core's code
+			var e = Assert.Throws<SecureBlackboxException>(() => js.ProtectedHeader = "not json");
+			Assert.Equal(1048580, e.Code);
+		}
 	}
 }
