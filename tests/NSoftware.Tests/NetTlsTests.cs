@@ -121,5 +121,36 @@ namespace NSoftware.Tests
 			Assert.Equal(0, SBSSLCommon.__Global.TLS1SuitesHashSizes[k]);
 			Assert.Equal(4, SBSSLCommon.__Global.TLS1SuitesIVSizes[k]);
 		}
+
+		[Fact]
+		public void SocketClosesAfterAReceiveWaitTimedOut()
+		{
+			// The transports under the TLS client: a timed-out CanReceive leaves its receive
+			// pending, and the graceful Close must wait for it instead of starting a second one.
+			SBSocket.TElSocket listener = new SBSocket.TElSocket();
+			SBSocket.TElSocket client = new SBSocket.TElSocket();
+			SBSocket.TElSocket accepted = null;
+			try
+			{
+				listener.ListenBinding.LocalIntfAddress = "127.0.0.1";
+				listener.ListenBinding.Port = 0;
+				Assert.Equal(0, listener.Bind());
+				Assert.Equal(0, listener.Listen());
+				client.Address = "127.0.0.1";
+				client.Port = listener.BoundPort;
+				Assert.Equal(0, client.Connect(5000));
+				Assert.True(listener.CanAccept(5000));
+				listener.Accept(5000, ref accepted);
+				Assert.False(client.CanReceive(10));
+				client.Close(false);
+				Assert.Equal(SBSocket.TSBSocketState.ssUnconnected, client.State);
+			}
+			finally
+			{
+				if (accepted != null)
+					accepted.Close(true);
+				listener.Close(true);
+			}
+		}
 	}
 }

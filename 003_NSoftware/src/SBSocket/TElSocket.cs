@@ -1219,7 +1219,9 @@ namespace SBSocket
 		protected internal int InternalReceive(ref byte[] Data, int DataLen, int Timeout)
 		{
 			int Result;
-			
+			int Wait = (Timeout == 0) ? -1 : Timeout;
+			if (!SLPendingReceiveCleared(ref Wait))
+				throw new SocketException(10060 /* ETIMEDOUT */);
 			Result = SLReceive(Data, DataLen, Timeout);
 			return Result;
 		}
