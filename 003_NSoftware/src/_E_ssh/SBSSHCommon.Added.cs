@@ -89,10 +89,11 @@ namespace SBSSHCommon
 				FOnKeyValidate(this, ServerKey, ref Validate);
 		}
 
-		public TSSHKeyValidateEvent OnKeyValidate
+		/// <summary>Virtual: the client and server re-declare it over this one.</summary>
+		public virtual event TSSHKeyValidateEvent OnKeyValidate
 		{
-			get { return FOnKeyValidate; }
-			set { FOnKeyValidate = value; }
+			add { FOnKeyValidate += value; }
+			remove { FOnKeyValidate -= value; }
 		}
 
 		/// <summary>Whether the connection is established.</summary>
