@@ -83,6 +83,12 @@ namespace SBSSLClient
 				|| FTLS1State == TSSL3State.st3EncryptedDataTransfer || FSecureHandshake;
 		}
 
+		/// <summary>Whether write keys are in place: a cipher, or (null-cipher suites) a MAC secret.</summary>
+		protected internal bool TLS1WriteKeysActive()
+		{
+			return FOutputCrypto != null || (FTLS1ClientWriteMACSecret != null && FTLS1ClientWriteMACSecret.Length > 0);
+		}
+
 		/// <summary>Sends an alert with the record layer of the negotiated version.</summary>
 		protected internal void SSLSendAlert(TSBAlertLevel AlertLevel, TSBAlertDescription AlertDescription)
 		{
@@ -105,7 +111,7 @@ namespace SBSSLClient
 			Alert[1] = SBSSLCommon.__Global.ConvertAlertDescriptionToSSLError(AlertDescription);
 			if (FVersion == SBSSLConstants.__Global.sbTLS13 && FOutputCrypto != null)
 				TLS13SendEncrypted(TSSL3ContentType.ctAlert, Alert, 0, 2);
-			else if (TLS1OutputEncrypted() && FOutputCrypto != null)
+			else if (TLS1OutputEncrypted() && TLS1WriteKeysActive())
 				TLS1SendEncrypted(TSSL3ContentType.ctAlert, Alert, 0, 2, FTLS1ClientEpoch);
 			else
 				TLS1SendOnRecordLayer(TSSL3ContentType.ctAlert, Alert, 0, 2, FTLS1ClientEpoch);
@@ -139,7 +145,7 @@ namespace SBSSLClient
 			SSL3AddToHash(Msg, 0, Msg.Length);
 			if (FVersion == SBSSLConstants.__Global.sbTLS13 && FOutputCrypto != null)
 				TLS13SendEncrypted(TSSL3ContentType.ctHandshake, Msg, 0, Msg.Length);
-			else if (TLS1OutputEncrypted() && FOutputCrypto != null)
+			else if (TLS1OutputEncrypted() && TLS1WriteKeysActive())
 				TLS1SendEncrypted(TSSL3ContentType.ctHandshake, Msg, 0, Msg.Length, FTLS1ClientEpoch);
 			else
 				TLS1SendOnRecordLayer(TSSL3ContentType.ctHandshake, Msg, 0, Msg.Length, FTLS1ClientEpoch);
@@ -152,7 +158,7 @@ namespace SBSSLClient
 		protected internal void TLS1SendOnChangeCipherSpecLayer()
 		{
 			byte[] Ccs = new byte[] { 1 };
-			if (FSecureHandshake && FOutputCrypto != null)
+			if (FSecureHandshake && TLS1WriteKeysActive())
 				TLS1SendEncrypted(TSSL3ContentType.ctChangeCipherSpec, Ccs, 0, 1, FTLS1ClientEpoch);
 			else
 				TLS1SendOnRecordLayer(TSSL3ContentType.ctChangeCipherSpec, Ccs, 0, 1, FTLS1ClientEpoch);
@@ -434,10 +440,15 @@ namespace SBSSLClient
 		/// </summary>
 		protected internal void TLS1InstallOutputCipher(byte[] Key, byte[] IV)
 		{
+			InstallOutputCipher(FTLS1CurrentCipherSuite, Key, IV);
+		}
+
+		protected internal void InstallOutputCipher(TSSL3CipherSuite Suite, byte[] Key, byte[] IV)
+		{
 			int Alg;
 			int MacAlg = 32767;
 			TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmCBC;
-			switch (FTLS1CurrentCipherSuite.EncryptAlgorithm)
+			switch (Suite.EncryptAlgorithm)
 			{
 				case TSBEncryptAlgorithm.eaNULL:
 					ResetOutputCipher();
@@ -477,7 +488,7 @@ namespace SBSSLClient
 					FOutputKeyMaterial.IV = IV;
 				FOutputCrypto.Padding = TSBSymmetricCipherPadding.cpNone;
 				if (Mode == TSBSymmetricCryptoMode.cmCCM)
-					FOutputCrypto.TagSize = FTLS1CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaAES128CCM8 ? 8 : 16;
+					FOutputCrypto.TagSize = Suite.EncryptAlgorithm == TSBEncryptAlgorithm.eaAES128CCM8 ? 8 : 16;
 				else if (Mode == TSBSymmetricCryptoMode.cmGCM)
 					FOutputCrypto.TagSize = 16;
 				if (Mode != TSBSymmetricCryptoMode.cmGCM && Mode != TSBSymmetricCryptoMode.cmCCM && Mode != TSBSymmetricCryptoMode.cmAEADChaCha20Poly1305)
@@ -1227,6 +1238,86 @@ namespace SBSSLClient
 			}
 			FSSL3State = TSSL3State.st3CertificateReceived;
 			GetKeyFromCertificate(SBUtils.__Global.CloneArray(Body, 6, CertLen), true);
+		}
+
+		/// <summary>
+		/// The SSL 3.0 key block (RFC 6101 6.2.2): MD5(master | SHA("A" | master | server_random |
+		/// client_random)), then "BB", "CCC", ... until it covers both MAC secrets, keys and IVs.
+		/// The client's write state is built at once; the server's keys wait for its
+		/// ChangeCipherSpec (SSL3SetInputKeys). Export suites are not offered, so no final-key step.
+		/// </summary>
+		protected internal void SSL3CalculateKeys()
+		{
+			TSSL3CipherSuite Suite = FSSL3CurrentCipherSuite;
+			bool Block = Suite.EncryptAlgorithm != TSBEncryptAlgorithm.eaRC4 && Suite.EncryptAlgorithm != TSBEncryptAlgorithm.eaNULL;
+			int MacLen = Suite.HashSize;
+			int KeyLen = Suite.KeySize;
+			int IVLen = Block ? Suite.IVSize : 0;
+			int Need = 2 * (MacLen + KeyLen + IVLen);
+			byte[] KeyBlock = new byte[((Need + 15) / 16) * 16];
+			byte[] Part = null;
+			for (int i = 0; i * 16 < Need; i++)
+			{
+				SSL3CalculateSingleKeyBlock(SBSSLCommon.__Global.SingleKeys3[i], ref Part);
+				SBUtils.__Global.SBMove(Part, 0, KeyBlock, i * 16, 16);
+			}
+			SBUtils.__Global.ReleaseArray(ref Part);
+			int Pos = 0;
+			FSSL3ClientWriteMACSecret = SBUtils.__Global.CloneArray(KeyBlock, Pos, MacLen); Pos += MacLen;
+			FSSL3TempServerWriteMACSecret = SBUtils.__Global.CloneArray(KeyBlock, Pos, MacLen); Pos += MacLen;
+			FSSL3ClientWriteKey = SBUtils.__Global.CloneArray(KeyBlock, Pos, KeyLen); Pos += KeyLen;
+			FSSL3ServerWriteKey = SBUtils.__Global.CloneArray(KeyBlock, Pos, KeyLen); Pos += KeyLen;
+			FSSL3ClientWriteIV = SBUtils.__Global.CloneArray(KeyBlock, Pos, IVLen); Pos += IVLen;
+			FSSL3ServerWriteIV = SBUtils.__Global.CloneArray(KeyBlock, Pos, IVLen);
+			SBUtils.__Global.ReleaseArray(ref KeyBlock);
+			InstallOutputCipher(Suite, FSSL3ClientWriteKey, IVLen > 0 ? FSSL3ClientWriteIV : null);
+		}
+
+		/// <summary>
+		/// Sends a TLS 1.3 KeyUpdate (RFC 8446 4.6.3) under the current keys, asking the server to
+		/// update its keys too when RequestUpdate is set; post-handshake, so not in the transcript.
+		/// The caller moves the client's own keys on afterwards.
+		/// </summary>
+		protected internal void TLS13SendKeyUpdateRequest(bool RequestUpdate)
+		{
+			byte[] Msg = new byte[] { __Global.SSL3HandshakeTypes[(int)TSSL3HandshakeType.htKeyUpdateRequest], 0, 0, 1, (byte)(RequestUpdate ? 1 : 0) };
+			TLS13SendEncrypted(TSSL3ContentType.ctHandshake, Msg, 0, Msg.Length);
+			FLastKeyUpdateTick = SBUtils.__Global.GetTickCount();
+		}
+
+		/// <summary>
+		/// The certificate_authorities of a CertificateRequest (RFC 5246 7.4.4): a 16-bit-length
+		/// list of 16-bit-length DER distinguished names, kept as the peer's acceptable CAs. False
+		/// when the list is cut or a name does not parse.
+		/// </summary>
+		protected internal bool ProcessAcceptableCAs(byte[] Buffer, int Index, int Count)
+		{
+			FPeerExtensions.ClearAcceptableCAs();
+			if (Count < 2)
+				return false;
+			int ListLen = (Buffer[Index] << 8) | Buffer[Index + 1];
+			if (ListLen > Count - 2)
+				return false;
+			int i = Index + 2;
+			int End = i + ListLen;
+			while (i < End)
+			{
+				if (End - i < 2)
+					return false;
+				int Len = (Buffer[i] << 8) | Buffer[i + 1];
+				i += 2;
+				if (Len > End - i)
+					return false;
+				SBRDN.TElRelativeDistinguishedName Name = new SBRDN.TElRelativeDistinguishedName();
+				if (!Name.LoadFromBuffer(Buffer, i, Len))
+				{
+					Name.Free();
+					return false;
+				}
+				FPeerExtensions.AddAcceptableCAs(Name);
+				i += Len;
+			}
+			return true;
 		}
 	}
 }
