@@ -108,6 +108,25 @@ namespace NSoftware.Tests
         }
 
         [Fact]
+        public void MessageSignerStopsAtTheLicenceCheck()
+        {
+            using var key = RSA.Create(2048);
+            var req = new CertificateRequest("CN=Signer", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            using var made = req.CreateSelfSigned(new DateTimeOffset(2024, 1, 1, 0, 0, 0, TimeSpan.Zero), new DateTimeOffset(2030, 1, 1, 0, 0, 0, TimeSpan.Zero));
+            var cert = new SBX509.TElX509Certificate();
+            cert.LoadFromBuffer(made.RawData);
+            var storage = new SBCustomCertStorage.TElMemoryCertStorage();
+            storage.Add(cert, false);
+
+            var signer = new SBMessages.TElMessageSigner();
+            signer.CertStorage = storage;
+            signer.HashAlgorithm = SBConstants.__Global.SB_ALGORITHM_DGST_SHA256;
+            byte[] output = null;
+            int size = 0;
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => signer.Sign(Encoding.ASCII.GetBytes("content"), ref output, ref size, false));
+        }
+
+        [Fact]
         public void DistributedSigningNodeTreeRoundTripsThroughJson()
         {
             var root = new SBDCEnc.TElDCNode();
