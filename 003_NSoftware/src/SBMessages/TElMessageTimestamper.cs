@@ -7,7 +7,7 @@ using SBTypes;
 namespace SBMessages
 {
 	[PopulateAsyncMethods(true)]
-	public class TElMessageTimestamper : TElMessageProcessor
+	public partial class TElMessageTimestamper : TElMessageProcessor
 	{
 		private bool FIncludeContent;
 		private bool FProtectMetadata;
@@ -381,7 +381,7 @@ namespace SBMessages
 							{
 								// RFC 3161 mode writes only the token; the remaining mode writes
 								// the authority's raw reply from the first client.
-								if (FTimestampType == TSBMessageTimestamperTimestampType.mttRFC3161)
+								if (FTimestampType == TSBMessageTimestamperTimestampType.mttCMS)
 									OutStream.Write(tst, 0, tst != null ? tst.Length : 0);
 								else
 									OutStream.Write(this[0].ReplyBlob, 0, this[0].ReplyBlob != null ? this[0].ReplyBlob.Length : 0);
