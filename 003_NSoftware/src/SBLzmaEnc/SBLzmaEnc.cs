@@ -114,7 +114,7 @@ using TSBDynamicCharArray = System.Char[];
 /// Working state of one encoder: probability models, price tables, the range coder and the match
 /// finder.
 /// </summary>
-internal class TElLzmaEnc
+internal partial class TElLzmaEnc
 {
     public object matchFinderObj;
     public IMatchFinder matchFinder;
