@@ -1433,7 +1433,7 @@ public class TElZipWriter : TElZipReader
                         // The file mask filters regular files only; subdirectories are always
                         // entered.
                         if ((FFileMask != null && FFileMask.Length > 0)
-                            && (info[i].FileType == TSBVFSEntryType.fstRegular)
+                            && (info[i].FileType == TSBFileType.sftFile)
                             && !cFSAdapter.NameMatchesMask(info[i].Name, FFileMask))
                             continue;
                         if (Add(resEntry, SBStrUtils.__Global.PathConcatenate(m, info[i].Name)) != null)
