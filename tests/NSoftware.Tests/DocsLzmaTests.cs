@@ -112,5 +112,14 @@ namespace NSoftware.Tests
             }
             Assert.NotEqual(Sample(), result);
         }
+
+        [Fact]
+        public void ZipReaderAndWriter_NeedALicence()
+        {
+            var writer = new SBArcZip.TElZipWriter();
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => writer.CreateArchive());
+            var reader = new SBArcZip.TElZipReader();
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => reader.Open(new MemoryStream(new byte[22])));
+        }
     }
 }
