@@ -316,13 +316,13 @@ namespace SBPKCS11Base {
                 // loader receives a null pointer with length 0.
                 if ((NSSParams != null && NSSParams.UseNSSMode) || NoImplicitSlotInfoUpdates || ProcAccess != TSBPKCS11ProcAccess.ppaAuto) {
                     switch (ProcAccess) {
-                        case TSBPKCS11ProcAccess.ppaImplicit:
+                        case TSBPKCS11ProcAccess.ppaAutoRelaxed:
                             InitFlags = 1;
                             break;
-                        case TSBPKCS11ProcAccess.ppaUseStrongNaming:
+                        case TSBPKCS11ProcAccess.ppaGetFunctionList:
                             InitFlags = 2;
                             break;
-                        case TSBPKCS11ProcAccess.ppaUseRelaxedNaming:
+                        case TSBPKCS11ProcAccess.ppaGetProcAddress:
                             InitFlags = 3;
                             break;
                         default:

@@ -26,14 +26,17 @@ namespace SBPKCS11Base
     public enum TSBPKCS11ProcAccess { ppaAuto, ppaAutoRelaxed, ppaGetFunctionList, ppaGetProcAddress }
     /// <summary>
     /// semNoMonitoring turns slot event watching off; the other two select how events are waited
-    /// for.
+    /// for. semAdvanced (certificate storage) and semStandardEx (SSH key storage) are the callers' names
+    /// of the third mode: both hand the monitoring thread the same flag semSynchronous stands for.
     /// </summary>
-    public enum TSBPKCS11SlotEventMonitoringMode { semNoMonitoring, semStandard, semSynchronous }
+    public enum TSBPKCS11SlotEventMonitoringMode { semNoMonitoring, semStandard, semSynchronous,
+        semAdvanced = semSynchronous, semStandardEx = semSynchronous }
     public enum TSBPKCS11TextEncodingMode { temStandard, temANSI, temSmart }
     /// <summary>
     /// ptmEnforceSingleThreaded forbids multithreaded use, while ptmTrySingleThreaded only prefers
     /// it.
     /// </summary>
     public enum TSBPKCS11ThreadingMode { ptmDefault, ptmTrySingleThreaded, ptmEnforceSingleThreaded }
-    public enum TSBPKCS11TokenAccessMode { tamCompatible, tamFull }
+    /// <summary>tamCached: the session's objects keep their attributes once read (TElPKCS11SessionInfo).</summary>
+    public enum TSBPKCS11TokenAccessMode { tamCompatible, tamFull, tamCached }
 }
