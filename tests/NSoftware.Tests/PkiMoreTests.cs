@@ -128,5 +128,38 @@ namespace NSoftware.Tests
             Assert.Equal(28932, back.ReadInteger("hashalg", 0, true));
             Assert.True(back.ReadBoolean("detached", false, true));
         }
+
+        [Fact]
+        public void PgpPacketHeadersFollowRfc4880()
+        {
+            // New format, 2-octet length (RFC 4880 4.2.2.2): 1000 = ((0xC3 - 192) << 8) + 0x28 + 192.
+            var uid = new SBPGPEntities.TElPGPUserIDEntity { Name = new string('a', 1000) };
+            var ms = new System.IO.MemoryStream();
+            uid.SaveToStream(ms);
+            byte[] packet = ms.ToArray();
+            Assert.Equal(new byte[] { 0xCD, 0xC3, 0x28 }, packet[..3]);
+            Assert.Equal(1003, packet.Length);
+            var back = new SBPGPEntities.TElPGPUserIDEntity();
+            back.LoadFromStream(new System.IO.MemoryStream(packet));
+            Assert.Equal(uid.Name, back.Name);
+
+            // Old format, 1-octet length: tag 13 in bits 5..2.
+            var old = new SBPGPEntities.TElPGPUserIDEntity { Name = "Bob", OldPacket = true };
+            ms = new System.IO.MemoryStream();
+            old.SaveToStream(ms);
+            Assert.Equal(new byte[] { 0xB4, 0x03, (byte)'B', (byte)'o', (byte)'b' }, ms.ToArray());
+
+            // Partial body lengths: 0xE9 = 1 << 9 octets, then a definite 5.
+            byte[] partial = new byte[2 + 512 + 1 + 5];
+            partial[0] = 0xCD; partial[1] = 0xE9;
+            for (int i = 2; i < partial.Length; i++) partial[i] = (byte)'x';
+            partial[2 + 512] = 0x05;
+            back.LoadFromStream(new System.IO.MemoryStream(partial));
+            Assert.Equal(new string('x', 517), back.Name);
+
+            // A header octet without bit 7, and a packet of another tag, are refused.
+            Assert.Throws<SBPGPExceptions.EElPGPInvalidPacketException>(() => back.LoadFromStream(new System.IO.MemoryStream(new byte[] { 0x4D, 0x00 })));
+            Assert.Throws<SBPGPExceptions.EElPGPInvalidPacketException>(() => back.LoadFromStream(new System.IO.MemoryStream(new byte[] { 0xCC, 0x00 })));
+        }
     }
 }

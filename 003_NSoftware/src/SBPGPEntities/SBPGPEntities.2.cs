@@ -7,7 +7,7 @@ using SBPGPRingTrust;
 
 namespace SBPGPEntities
 {
-	public class TElPGPStreamingEntity : TElPGPEntity
+	public partial class TElPGPStreamingEntity : TElPGPEntity
 	{
 		protected internal bool FHeaderWritten;
 		protected internal bool FHeaderLoaded;

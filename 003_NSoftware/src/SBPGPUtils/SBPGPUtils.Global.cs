@@ -7,7 +7,7 @@ namespace SBPGPUtils
 	/// OpenPGP helpers: multiprecision integers (2-byte bit count then the big-endian value),
 	/// key IDs and fingerprints, algorithm and curve numbers, time stamps and message encodings.
 	/// </summary>
-	public class __Global
+	public partial class __Global
 	{
 		internal static long G_TickCounter = 0L;
 

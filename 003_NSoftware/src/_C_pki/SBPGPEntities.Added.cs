@@ -1,0 +1,367 @@
+using System;
+using SBPGPExceptions;
+
+namespace SBPGPEntities
+{
+	// Packet framing of TElPGPEntity (RFC 4880, 4.2): the header octet, old-format lengths (1, 2, 4
+	// octets or indeterminate) and new-format lengths (1, 2, 5 octets or partial body lengths).
+	public partial class TElPGPEntity
+	{
+		private bool FPartialChunk;
+
+		private int ReadExact(byte[] Buffer, int Count, ref bool Last)
+		{
+			int Total = 0;
+			byte[] Part = new byte[Count];
+			Last = false;
+			while ((Total < Count) && !Last)
+			{
+				int Written = 0;
+				DoRead(ref Part, Count - Total, ref Written, ref Last);
+				SBUtils.__Global.SBMove(Part, 0, Buffer, Total, Written);
+				Total += Written;
+				if ((Written == 0) && !Last && AsyncMode)
+					break;
+			}
+			return Total;
+		}
+
+		private uint ReadLengthOctets(int Count)
+		{
+			byte[] Buf = new byte[Count];
+			bool Last = false;
+			if (ReadExact(Buf, Count, ref Last) < Count)
+				throw new EElPGPInvalidPacketException("Invalid PGP packet");
+			uint Result = 0;
+			for (int i = 0; i < Count; i++)
+				Result = (Result << 8) | Buf[i];
+			return Result;
+		}
+
+		private void ReadNewLength()
+		{
+			uint First = ReadLengthOctets(1);
+			FPartialChunk = false;
+			if (First < 192)
+				FBytesNeeded = First;
+			else if (First < 224)
+				FBytesNeeded = ((First - 192) << 8) + ReadLengthOctets(1) + 192;
+			else if (First == 255)
+				FBytesNeeded = ReadLengthOctets(4);
+			else
+			{
+				FBytesNeeded = (uint)1 << (int)(First & 0x1F);
+				FPartialChunk = true;
+			}
+			FPacketSize += (int)FBytesNeeded;
+			FLoadState = TSBPGPLoadState.lsChunk;
+		}
+
+		private void FinishLoad()
+		{
+			FLoadState = TSBPGPLoadState.lsFinished;
+			FLoading = false;
+			if (FOnFinish != null)
+				FOnFinish(this);
+		}
+
+		private void LoadStep()
+		{
+			bool Last = false;
+			switch (FLoadState)
+			{
+				case TSBPGPLoadState.lsHeader:
+				{
+					byte[] Hdr = new byte[1];
+					if (ReadExact(Hdr, 1, ref Last) < 1)
+						throw new EElPGPInvalidPacketException("Invalid PGP packet");
+					if ((Hdr[0] & 0x80) == 0)
+						throw new EElPGPInvalidPacketException("Invalid PGP packet");
+					FOldPacket = (Hdr[0] & 0x40) == 0;
+					FPacketType = FOldPacket ? (byte)((Hdr[0] & 0x3C) >> 2) : (byte)(Hdr[0] & 0x3F);
+					if (!IsValidType(FPacketType))
+						throw new EElPGPInvalidPacketException("Invalid PGP packet");
+					FPacketSize = 0;
+					if (!FOldPacket)
+						ReadNewLength();
+					else
+					{
+						int LenType = Hdr[0] & 0x03;
+						if (LenType == 3)
+							FLoadState = TSBPGPLoadState.lsUndefSizeChunk;
+						else
+						{
+							FBytesNeeded = ReadLengthOctets(1 << LenType);
+							FPacketSize = (int)FBytesNeeded;
+							FPartialChunk = false;
+							FLoadState = TSBPGPLoadState.lsChunk;
+						}
+					}
+					if ((FLoadState == TSBPGPLoadState.lsChunk) && (FBytesNeeded == 0) && !FPartialChunk)
+					{
+						LoadBodyChunk(new byte[0], true);
+						FinishLoad();
+					}
+					break;
+				}
+				case TSBPGPLoadState.lsChunk:
+				{
+					int Size = (int)Math.Min(FBytesNeeded, (uint)__Global.SB_PGP_BLOCK_SIZE);
+					byte[] Data = new byte[Size];
+					int Got = ReadExact(Data, Size, ref Last);
+					if ((Got < Size) && !AsyncMode)
+						throw new EElPGPInvalidPacketException("Invalid PGP packet");
+					SBUtils.__Global.SetLength(ref Data, Got);
+					FBytesNeeded -= (uint)Got;
+					bool Done = (FBytesNeeded == 0) && !FPartialChunk;
+					LoadBodyChunk(Data, Done);
+					if (Done)
+						FinishLoad();
+					else if (FBytesNeeded == 0)
+						ReadNewLength();
+					break;
+				}
+				case TSBPGPLoadState.lsUndefSizeChunk:
+				{
+					byte[] Data = new byte[__Global.SB_PGP_BLOCK_SIZE];
+					int Got = ReadExact(Data, Data.Length, ref Last);
+					SBUtils.__Global.SetLength(ref Data, Got);
+					FPacketSize += Got;
+					LoadBodyChunk(Data, Last);
+					if (Last)
+						FinishLoad();
+					break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Reads one packet (header, length, body) through OnRead. In async mode only the state is
+		/// set; each DataAvailable call then takes the next step.
+		/// </summary>
+		public virtual void Load(object AReadUserData, object AWriteUserData)
+		{
+			FReadUserData = AReadUserData;
+			FWriteUserData = AWriteUserData;
+			FLoading = true;
+			FPartialChunk = false;
+			SBUtils.__Global.SetLength(ref FBuffer, 0);
+			BeforeLoad();
+			FLoadState = TSBPGPLoadState.lsHeader;
+			if (!AsyncMode)
+			{
+				while (FLoadState != TSBPGPLoadState.lsFinished)
+					LoadStep();
+			}
+		}
+
+		public virtual void DataAvailable()
+		{
+			if (FLoading && (FLoadState != TSBPGPLoadState.lsFinished))
+				LoadStep();
+		}
+
+		/// <summary>
+		/// Writes the packet through OnWrite: the body from BeforeSave/SaveBodyChunk behind an
+		/// old-format header (OldPacket, tags below 16) or a new-format header.
+		/// </summary>
+		public virtual void Save(object AReadUserData, object AWriteUserData)
+		{
+			FReadUserData = AReadUserData;
+			FWriteUserData = AWriteUserData;
+			FLoading = false;
+			BeforeSave();
+			byte[] Body = new byte[0];
+			byte[] Chunk = new byte[__Global.SB_PGP_BLOCK_SIZE];
+			bool Last = false;
+			while (!Last)
+			{
+				int Size = SaveBodyChunk(ref Chunk, Chunk.Length, ref Last);
+				int Old = Body.Length;
+				SBUtils.__Global.SetLength(ref Body, Old + Size);
+				SBUtils.__Global.SBMove(Chunk, 0, Body, Old, Size);
+			}
+			byte[] Hdr = MakePacketHeader(FPacketType, Body.Length, FOldPacket && (FPacketType < 16));
+			DoWrite(Hdr, 0, Hdr.Length);
+			if (Body.Length > 0)
+				DoWrite(Body, 0, Body.Length);
+			FLoadState = TSBPGPLoadState.lsFinished;
+			if (FOnFinish != null)
+				FOnFinish(this);
+		}
+
+		internal static byte[] MakePacketHeader(byte PacketType, int Length, bool OldFormat)
+		{
+			uint Len = (uint)Length;
+			if (OldFormat)
+			{
+				int LenType = Len < 0x100 ? 0 : (Len < 0x10000 ? 1 : 2);
+				int Octets = 1 << LenType;
+				byte[] Res = new byte[1 + Octets];
+				Res[0] = (byte)(0x80 | (PacketType << 2) | LenType);
+				for (int i = 0; i < Octets; i++)
+					Res[Octets - i] = (byte)(Len >> (8 * i));
+				return Res;
+			}
+			if (Len < 192)
+				return new byte[] { (byte)(0xC0 | PacketType), (byte)Len };
+			if (Len < 8384)
+				return new byte[] { (byte)(0xC0 | PacketType), (byte)(((Len - 192) >> 8) + 192), (byte)((Len - 192) & 0xFF) };
+			return new byte[] { (byte)(0xC0 | PacketType), 0xFF, (byte)(Len >> 24), (byte)(Len >> 16), (byte)(Len >> 8), (byte)Len };
+		}
+	}
+}
+
+namespace SBPGPEntities
+{
+	// Streaming save (RFC 4880, 4.2.2.4): the packet header is written once; data whose end is not
+	// known yet goes out in partial body lengths (powers of two, the first at least 512 octets), the
+	// rest behind a definite length when the last chunk comes.
+	public partial class TElPGPStreamingEntity
+	{
+		private byte[] FPendingOut;
+
+		protected internal void SaveBodyChunk(byte[] Buffer, bool Last)
+		{
+			int BufLen = Buffer == null ? 0 : Buffer.Length;
+			int Old = FPendingOut == null ? 0 : FPendingOut.Length;
+			if (!FHeaderWritten && (FBuffer != null) && (FBuffer.Length > 0) && (Old == 0))
+			{
+				FPendingOut = SBUtils.__Global.CloneArray(FBuffer);
+				SBUtils.__Global.SetLength(ref FBuffer, 0);
+				Old = FPendingOut.Length;
+			}
+			SBUtils.__Global.SetLength(ref FPendingOut, Old + BufLen);
+			if (BufLen > 0)
+				SBUtils.__Global.SBMove(Buffer, 0, FPendingOut, Old, BufLen);
+			if (!FHeaderWritten && Last)
+			{
+				byte[] Hdr = MakePacketHeader(FPacketType, FPendingOut.Length, false);
+				DoWrite(FWriteUserData, Hdr, 0, Hdr.Length);
+				FHeaderWritten = true;
+			}
+			else if (!FHeaderWritten && (FPendingOut.Length >= 512))
+			{
+				DoWrite(FWriteUserData, new byte[] { (byte)(0xC0 | FPacketType) }, 0, 1);
+				FHeaderWritten = true;
+			}
+			if (!FHeaderWritten)
+				return;
+			int Pos = 0;
+			int Left = FPendingOut.Length;
+			if (!Last)
+			{
+				while (Left >= 512)
+				{
+					int Power = 9;
+					while ((Power < 30) && ((1 << (Power + 1)) <= Left))
+						Power++;
+					DoWrite(FWriteUserData, new byte[] { (byte)(224 + Power) }, 0, 1);
+					DoWrite(FWriteUserData, FPendingOut, Pos, 1 << Power);
+					Pos += 1 << Power;
+					Left -= 1 << Power;
+				}
+				byte[] Rest = new byte[Left];
+				SBUtils.__Global.SBMove(FPendingOut, Pos, Rest, 0, Left);
+				FPendingOut = Rest;
+				return;
+			}
+			byte[] Len = MakePacketHeader(FPacketType, Left, false);
+			DoWrite(FWriteUserData, Len, 1, Len.Length - 1);
+			if (Left > 0)
+				DoWrite(FWriteUserData, FPendingOut, 0, Left);
+			FPendingOut = null;
+		}
+	}
+}
+
+namespace SBPGPEntities
+{
+	// Public-key packet body (RFC 4880, 5.5.2; RFC 6637 for EC): version, creation time, (v2/v3:
+	// validity days,) algorithm, then the algorithm's MPIs; each slot of FKeyMaterial keeps the MPI
+	// with its bit-count prefix, as SavePublicKeyFields writes it back.
+	public partial class TElPGPPublicKeyEntity
+	{
+		private byte[] TakeMPI(ref int pos, ref int len)
+		{
+			int Size = SBPGPUtils.__Global.MPIntSize(FBuffer, pos, len);
+			if ((Size < 2) || (Size > len))
+				throw new SBPGPExceptions.EElPGPInvalidPacketException("Invalid PGP packet");
+			byte[] Res = new byte[Size];
+			SBUtils.__Global.SBMove(FBuffer, pos, Res, 0, Size);
+			pos += Size;
+			len -= Size;
+			return Res;
+		}
+
+		private byte[] TakeOID(ref int pos, ref int len)
+		{
+			if (len < 1)
+				throw new SBPGPExceptions.EElPGPInvalidPacketException("Invalid PGP packet");
+			int Size = FBuffer[pos];
+			if ((Size == 0) || (Size == 255) || (Size > len - 1))
+				throw new SBPGPExceptions.EElPGPInvalidPacketException("Invalid PGP packet");
+			byte[] Res = new byte[Size];
+			SBUtils.__Global.SBMove(FBuffer, pos + 1, Res, 0, Size);
+			pos += Size + 1;
+			len -= Size + 1;
+			return Res;
+		}
+
+		protected internal void LoadPublicKeyFields(ref int pos, ref int len)
+		{
+			if (len < 1)
+				throw new SBPGPExceptions.EElPGPInvalidPacketException("Invalid PGP packet");
+			FVersion = FBuffer[pos];
+			int Fixed = (FVersion == 4) ? 6 : (((FVersion == 2) || (FVersion == 3)) ? 8 : 0);
+			if ((Fixed == 0) || (len < Fixed))
+				throw new SBPGPExceptions.EElPGPInvalidPacketException("Invalid PGP packet");
+			FOrigTimestamp = ((uint)FBuffer[pos + 1] << 24) | ((uint)FBuffer[pos + 2] << 16) | ((uint)FBuffer[pos + 3] << 8) | FBuffer[pos + 4];
+			FTimestamp = DateTimeOffset.FromUnixTimeSeconds(FOrigTimestamp).UtcDateTime;
+			if (Fixed == 8)
+			{
+				FExpires = (FBuffer[pos + 5] << 8) | FBuffer[pos + 6];
+				FPublicKeyAlgorithm = FBuffer[pos + 7];
+			}
+			else
+			{
+				FExpires = 0;
+				FPublicKeyAlgorithm = FBuffer[pos + 5];
+			}
+			pos += Fixed;
+			len -= Fixed;
+			for (int i = 0; i < FKeyMaterial.Length; i++)
+				FKeyMaterial[i] = null;
+			int Count;
+			if (Fixed == 8)
+				Count = 2;
+			else
+			{
+				switch (FPublicKeyAlgorithm)
+				{
+					case 1: case 2: case 3: Count = 2; break;
+					case 17: Count = 4; break;
+					case 16: case 20: Count = 3; break;
+					case 18: case 19: case 22:
+						FCurveOID = TakeOID(ref pos, ref len);
+						Count = 1;
+						break;
+					default:
+						throw new SBPGPExceptions.EElPGPInvalidPacketException("Invalid PGP packet");
+				}
+			}
+			for (int i = 0; i < Count; i++)
+				FKeyMaterial[i] = TakeMPI(ref pos, ref len);
+			if ((Fixed == 6) && (FPublicKeyAlgorithm == 18))
+			{
+				// KDF parameters: size 3, reserved 0x01, hash algorithm, key-wrap algorithm.
+				if ((len < 4) || (FBuffer[pos] != 3) || (FBuffer[pos + 1] != 1))
+					throw new SBPGPExceptions.EElPGPInvalidPacketException("Invalid PGP packet");
+				FKDFHashAlgorithm = FBuffer[pos + 2];
+				FKEKSymmetricAlgorithm = FBuffer[pos + 3];
+				pos += 4;
+				len -= 4;
+			}
+		}
+	}
+}
