@@ -161,5 +161,30 @@ namespace NSoftware.Tests
             Assert.Throws<SBPGPExceptions.EElPGPInvalidPacketException>(() => back.LoadFromStream(new System.IO.MemoryStream(new byte[] { 0x4D, 0x00 })));
             Assert.Throws<SBPGPExceptions.EElPGPInvalidPacketException>(() => back.LoadFromStream(new System.IO.MemoryStream(new byte[] { 0xCC, 0x00 })));
         }
+
+        [Fact]
+        public void PgpStreamProcessorSkipsPacketsNoHandlerTakes()
+        {
+            // Marker packet (old format, tag 10), a tag-60 packet in partial lengths (512 + 2), then a user ID.
+            var data = new System.IO.MemoryStream();
+            data.Write(new byte[] { 0xA8, 0x03, (byte)'P', (byte)'G', (byte)'P', 0xFC, 0xE9 });
+            data.Write(new byte[512]);
+            data.Write(new byte[] { 0x02, 0x00, 0x00, 0xCD, 0x05 });
+            data.Write(Encoding.ASCII.GetBytes("Alice"));
+            data.Position = 0;
+
+            var tags = new System.Collections.Generic.List<byte>();
+            SBPGPEntities.TElPGPUserIDEntity uid = null;
+            var proc = new SBPGPEntities.TElPGPStreamProcessor();
+            proc.OnPacket += (object sender, byte type, ref SBPGPEntities.TElPGPEntity entity, ref bool stop) =>
+            {
+                tags.Add(type);
+                if (type == 13)
+                    entity = uid = new SBPGPEntities.TElPGPUserIDEntity();
+            };
+            proc.ProcessStream(data);
+            Assert.Equal(new byte[] { 10, 60, 13 }, tags);
+            Assert.Equal("Alice", uid.Name);
+        }
     }
 }

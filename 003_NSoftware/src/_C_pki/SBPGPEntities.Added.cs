@@ -365,3 +365,92 @@ namespace SBPGPEntities
 		}
 	}
 }
+
+namespace SBPGPEntities
+{
+	// Skipping a packet no handler takes (RFC 4880, 4.2): the header octet is already read into
+	// FBuffer[0]; the length octets and the body are read and dropped. Found reports the end of input.
+	public partial class TElPGPStreamProcessor
+	{
+		private bool SkipRead(int Count, ref bool Found)
+		{
+			byte[] Buf = new byte[Math.Max(Count, 1)];
+			while ((Count > 0) && !Found)
+			{
+				int Written = 0;
+				DoRead(ref Buf, Math.Min(Count, Buf.Length), ref Written, ref Found);
+				if (Written <= 0)
+					return false;
+				Count -= Written;
+			}
+			return Count == 0;
+		}
+
+		private long SkipReadLength(int Octets, ref bool Found)
+		{
+			byte[] Buf = new byte[Octets];
+			int Got = 0;
+			while ((Got < Octets) && !Found)
+			{
+				int Written = 0;
+				byte[] Part = new byte[Octets - Got];
+				DoRead(ref Part, Octets - Got, ref Written, ref Found);
+				if (Written <= 0)
+					break;
+				SBUtils.__Global.SBMove(Part, 0, Buf, Got, Written);
+				Got += Written;
+			}
+			if (Got < Octets)
+				throw new EElPGPInvalidPacketException("Invalid PGP packet");
+			long Res = 0;
+			for (int i = 0; i < Octets; i++)
+				Res = (Res << 8) | Buf[i];
+			return Res;
+		}
+
+		protected void SkipPacket(byte Header, ref bool Found)
+		{
+			SBUtils.__Global.SetLength(ref FBuffer, 0);
+			if ((Header & 0x40) == 0)
+			{
+				int LenType = Header & 0x03;
+				if (LenType == 3)
+				{
+					while (!Found && SkipRead(TElPGPEntity.MaxSkipChunk, ref Found)) { }
+					Found = true;
+					return;
+				}
+				long Len = SkipReadLength(1 << LenType, ref Found);
+				if (!SkipRead((int)Len, ref Found) && (Len > 0))
+					throw new EElPGPInvalidPacketException("Invalid PGP packet");
+				return;
+			}
+			while (true)
+			{
+				long First = SkipReadLength(1, ref Found);
+				long Len;
+				bool Partial = false;
+				if (First < 192)
+					Len = First;
+				else if (First < 224)
+					Len = ((First - 192) << 8) + SkipReadLength(1, ref Found) + 192;
+				else if (First == 255)
+					Len = SkipReadLength(4, ref Found);
+				else
+				{
+					Len = 1L << (int)(First & 0x1F);
+					Partial = true;
+				}
+				if (!SkipRead((int)Len, ref Found) && (Len > 0))
+					throw new EElPGPInvalidPacketException("Invalid PGP packet");
+				if (!Partial)
+					return;
+			}
+		}
+	}
+
+	public partial class TElPGPEntity
+	{
+		internal const int MaxSkipChunk = 65536;
+	}
+}
