@@ -423,7 +423,7 @@ namespace SBPGPKeys
 		protected internal SBPGPEntities.TElPGPTrustEntity FTrust;
 	}
 	
-	public class TElPGPUserAttr : TElPGPCustomUser
+	public partial class TElPGPUserAttr : TElPGPCustomUser
 	{
 		public TElPGPJpegImage GetImages(int Index)
 		{
