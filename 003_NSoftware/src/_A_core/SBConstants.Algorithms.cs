@@ -40,10 +40,10 @@ namespace SBConstants
 		public const int SB_ALGORITHM_DGST_SHA384 = 28933;
 		public const int SB_ALGORITHM_DGST_SHA512 = 28934;
 		public const int SB_ALGORITHM_DGST_SHA224 = 28935;
-		public const int SB_ALGORITHM_DGST_SSL3 = 28936;
+		public const int SB_ALGORITHM_DGST_SSL3 = 28939;
 		public const int SB_ALGORITHM_DGST_RIPEMD160 = 28937;
 		public const int SB_ALGORITHM_DGST_CRC32 = 28938;
-		public const int SB_ALGORITHM_DGST_GOST_R3411_1994 = 28939;
+		public const int SB_ALGORITHM_DGST_GOST_R3411_1994 = 28940;
 		public const int SB_ALGORITHM_DGST_SHA3_224 = 28943;
 		public const int SB_ALGORITHM_DGST_SHA3_384 = 28944;
 		public const int SB_ALGORITHM_DGST_SHA3_512 = 28945;
