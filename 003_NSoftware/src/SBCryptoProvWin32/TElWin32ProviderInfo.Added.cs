@@ -27,7 +27,6 @@ namespace SBCryptoProvWin32
 		private const int CALG_RC2 = 0x6602;
 		private const int CALG_RC4 = 0x6801;
 		private const int SB_ALGORITHM_HMAC = 29448; // what the provider asks for to test generic HMAC support
-		private const int SB_ALGORITHM_MD5SHA1 = 28939; // the provider's id of the SSL3 MD5+SHA-1 pair (HashInit, VerifyPKI)
 		private const string MS_KEY_STORAGE_PROVIDER = "Microsoft Software Key Storage Provider";
 		private const uint NCRYPT_CIPHER_OPERATION = 1;
 		private const uint NCRYPT_HASH_OPERATION = 2;
@@ -178,7 +177,7 @@ namespace SBCryptoProvWin32
 				case SBWinCrypt.__Global.CALG_SHA_256: AddHash(SBConstants.__Global.SB_ALGORITHM_DGST_SHA256, AlgId, 256, Name); break;
 				case SBWinCrypt.__Global.CALG_SHA_384: AddHash(SBConstants.__Global.SB_ALGORITHM_DGST_SHA384, AlgId, 384, Name); break;
 				case SBWinCrypt.__Global.CALG_SHA_512: AddHash(SBConstants.__Global.SB_ALGORITHM_DGST_SHA512, AlgId, 512, Name); break;
-				case SBWinCrypt.__Global.CALG_SSL3_SHAMD5: AddHash(SB_ALGORITHM_MD5SHA1, AlgId, 288, Name); break;
+				case SBWinCrypt.__Global.CALG_SSL3_SHAMD5: AddHash(SBConstants.__Global.SB_ALGORITHM_DGST_SSL3, AlgId, 288, Name); break;
 				case SBWinCrypt.__Global.CALG_HMAC:
 					Info = NewInfo(SB_ALGORITHM_HMAC, AlgId, BitLen, Name);
 					Info.FCanDigest = true;
