@@ -19,7 +19,7 @@ using static SBStrUtils.__Global;
 namespace SBCmdSSLClient
 {
 	[PopulateAsyncMethodsAttribute(true)]
-	public class TElCommandSSLClient : SBSimpleSSL.TElSimpleSSLClient
+	public partial class TElCommandSSLClient : SBSimpleSSL.TElSimpleSSLClient
 	{
 		protected int FCommandBufferSize;
 		protected string FLastGotString;

@@ -538,7 +538,7 @@ namespace SBSSLClient
 			FOutBuffer[8] = (byte)(Len & 0xff);
 			This.SSL3AddToHash(FOutBuffer, 5, 4);
 			This.SSL3AddToHash(Buffer, StartIndex, Len);
-			if (HandshakeType == TSSL3HandshakeType.htHandshakeFinished)
+			if (HandshakeType == TSSL3HandshakeType.htFinished)
 			{
 				SBUtils.__Global.SBMove(Buffer, StartIndex, FOutBuffer, 9, Len);
 				This.SSL3SendEncrypted(SBSSLCommon.TSSL3ContentType.ctHandshake, Len + 4);

@@ -26,7 +26,7 @@ public partial class TElSSLClient : TElSSLClass
 		{
 
 
-        if ((int) FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == (int)SBSSLCommon.TSBKeyExchangeAlgorithm.keaRSA) {
+        if ((int) FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == (int)SBSSLCommon.TSBKeyExchangeAlgorithm.kaRSA) {
 			// The pre-master secret starts with the highest version the client offered, not the
 			// negotiated one, so the server can spot a version rollback.
 			FSSL3PreMasterSecret[0] = FClientMaxVersion.Major;
@@ -97,7 +97,7 @@ public partial class TElSSLClient : TElSSLClass
 			SBUtils.__Global.SBMove(data, 0, FOutBuffer, 9, len);
 			dummy.SSL3SendOnHandshakeLayer(TSSL3HandshakeType.htClientKeyExchange, FOutBuffer, 9, len);
 		}
-		else if (((int) FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == (int)SBSSLCommon.TSBKeyExchangeAlgorithm.keaDH) || ((int) FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == (int)SBSSLCommon.TSBKeyExchangeAlgorithm.keaDHE) || ((int) FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == (int)SBSSLCommon.TSBKeyExchangeAlgorithm.keaDHAnon))
+		else if (((int) FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == (int)SBSSLCommon.TSBKeyExchangeAlgorithm.kaDH) || ((int) FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == (int)SBSSLCommon.TSBKeyExchangeAlgorithm.kaDHE) || ((int) FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == (int)SBSSLCommon.TSBKeyExchangeAlgorithm.kaDHanon))
 		{
 			for (i = 0; i <= 47; i++)
 			{
@@ -456,7 +456,7 @@ public partial class TElSSLClient : TElSSLClass
 		{
 			alg = FSSL3CurrentCipherSuite.DigestAlgorithm;
 		}
-		if ((alg == SBSSLCommon.TSBDigestAlgorithm.daNone))
+		if ((alg == SBSSLCommon.TSBDigestAlgorithm.daNULL))
 			EMLen = (int)0;
 		else
 		{
@@ -504,7 +504,7 @@ public partial class TElSSLClient : TElSSLClass
 			{
 				alg = FSSL3CurrentCipherSuite.DigestAlgorithm;
 			}
-			if ((alg == SBSSLCommon.TSBDigestAlgorithm.daNone))
+			if ((alg == SBSSLCommon.TSBDigestAlgorithm.daNULL))
 				EMLen = (int)0;
 			else
 			{
@@ -599,7 +599,7 @@ public partial class TElSSLClient : TElSSLClass
 				HashSize = FSSL3CurrentCipherSuite.HashSize;
 			}
 
-			if ((Alg != SBSSLCommon.TSBEncryptAlgorithm.eaNone))
+			if ((Alg != SBSSLCommon.TSBEncryptAlgorithm.eaNULL))
 			{
 				dummy.SSL3DecryptRecord(data, ref data);
 			}
@@ -760,7 +760,7 @@ public partial class TElSSLClient : TElSSLClass
 
 		dummy.SSL3GetCipherSuite(FSSL3CurrentCipherSuite.First, FSSL3CurrentCipherSuite.Second);
 		// The suite the server chose must be one this client has enabled.
-		if (!(this[FSSL3CurrentCipherSuite.Index]))
+		if (!(GetCipherSuite(FSSL3CurrentCipherSuite.Index)))
 		{
 			dummy.SSL3SendAlert(TSBAlertLevel.alFatal, TSBAlertDescription.adIllegalParameter);
 

@@ -132,7 +132,7 @@ namespace SBSSLClient
 
         protected internal void SSL3ParseServerKeyExchange(byte[] Buffer)
         {
-            if ( FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == TSBKeyExchangeAlgorithm.kaDHE_DSS || FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == TSBKeyExchangeAlgorithm.kaDHE_RSA )
+            if ( FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == TSBKeyExchangeAlgorithm.kaDHE )
                 SSLParseDHEKeyExchange(Buffer, 0, ((Buffer == null) ? (0) : (((System.Array)Buffer).Length)));
             else if (FSSL3CurrentCipherSuite.KeyExchangeAlgorithm == TSBKeyExchangeAlgorithm.kaRSA)
                 SSLParseRSAKeyExchange(Buffer, 0, ((Buffer == null) ? (0) : (((System.Array)Buffer).Length)));
@@ -266,7 +266,7 @@ namespace SBSSLClient
 					EA = FSSL3CurrentCipherSuite.EncryptAlgorithm;
 					HashSize = FSSL3CurrentCipherSuite.HashSize;
 				}
-				if (DA == TSBDigestAlgorithm.daNone)
+				if (DA == TSBDigestAlgorithm.daNULL)
 				{
 					return true;
 				}

@@ -153,7 +153,7 @@ namespace SBSSLClient
             int Cipher = 0;
             if (FSSL3CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.ea3DES)
             {
-                Cipher = 28673;
+                Cipher = 28675;
             }
             else if (FSSL3CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaIDEA)
             {
@@ -161,11 +161,11 @@ namespace SBSSLClient
             }
             else if (FSSL3CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaRC4)
             {
-                Cipher = 28674;
+                Cipher = 28706;
             }
             else if (FSSL3CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaDES)
             {
-                Cipher = 28675;
+                Cipher = 28674;
             }
             else if (FSSL3CurrentCipherSuite.EncryptAlgorithm == TSBEncryptAlgorithm.eaRC2)
             {
@@ -249,7 +249,7 @@ namespace SBSSLClient
         protected internal TSSL3CipherSuite SSL3GetCipherSuite(byte Byte1, byte Byte2)
         {
             int i = -1;
-            for (int j = 0; j <= 45; j++)
+            for (int j = 0; j < __Global.SSL3Suites.Length; j++)
             {
                 if ((__Global.SSL3SuitesFirsts[j] == Byte1) && (__Global.SSL3SuitesSeconds[j] == Byte2))
                 {
@@ -299,9 +299,9 @@ namespace SBSSLClient
             int ExtCTS = 0;
             // The first count covers enabled suites only, so the array may be longer than needed;
             // it is cut to TempList.Count once provider support is checked.
-            for (i = 0; i <= 45; i++)
+            for (i = 0; i < __Global.SSL3Suites.Length; i++)
             {
-                if (this[__Global.SSL3Suites[i]])
+                if (GetCipherSuite(__Global.SSL3Suites[i]))
                     ExtCTS++;
             }
 
@@ -312,9 +312,9 @@ namespace SBSSLClient
 
                 try
                 {
-                    for (i = 0; i <= 45; i++)
+                    for (i = 0; i < __Global.SSL3Suites.Length; i++)
                     {
-                        if (this[__Global.SSL3Suites[i]] && this.IsCipherSuiteSupportedByCryptoProvider(__Global.SSL3SuitesEncryptions[i], __Global.SSL3SuitesDigests[i], __Global.SSL3SuitesExchanges[i], __Global.SSL3SuitesSignatures[i]))
+                        if (GetCipherSuite(__Global.SSL3Suites[i]) && this.IsCipherSuiteSupportedByCryptoProvider(__Global.SSL3SuitesEncryptions[i], __Global.SSL3SuitesDigests[i], __Global.SSL3SuitesExchanges[i], __Global.SSL3SuitesSignatures[i]))
                         {
                             TElCipherSuiteSortHelper Item = new TElCipherSuiteSortHelper(__Global.SSL3Suites[i], i, this);
                             TempList.Add(Item);

@@ -70,9 +70,9 @@ namespace SBSSLClient
 			DER = EmptyArray();
 			RawKey = null;
 			if ((SBDumper.__Global.Dumper != null) &&
-				!(SBDumper.__Global.Dumper.Level == TSBDumperLevel.dlOff))
+				!(SBDumper.__Global.Dumper.Level == SBDumper.TSBDumperDetailLevel.ddlOff))
 			{
-				SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, this.InternalObjectID, "SSLClient", "SBSSLClient", "TElSSLClient", "TLS1SendCertificateVerify", "Start");
+				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, this.InternalObjectID, "SSLClient", "SBSSLClient", "TElSSLClient", "TLS1SendCertificateVerify", "Start");
 			}
 
 			try
@@ -130,8 +130,8 @@ namespace SBSSLClient
 				CertURLs = FExtensions.ClientCertURLs.Enabled && FPeerExtensions.ClientCertURLs.Enabled;
 				// X.509 certificates are used unless the peer negotiated some other certificate
 				// type. RawKeyProvided is true only when the peer negotiated raw public keys.
-				LocalCertificates = !(FPeerExtensions.ClientCertificateType.Enabled && ((int)FPeerExtensions.ClientCertificateType.CertType != (int)TSBCertificateType.ctX509));
-				RawKeyProvided = FPeerExtensions.ClientCertificateType.Enabled && ((int)FPeerExtensions.ClientCertificateType.CertType == (int)TSBCertificateType.ctRawPublicKey);
+				LocalCertificates = !(FPeerExtensions.ClientCertificateType.Enabled && ((int)FPeerExtensions.ClientCertificateType.CertType != (int)SBSSLConstants.TElSSLCertificateType.ctX509));
+				RawKeyProvided = FPeerExtensions.ClientCertificateType.Enabled && ((int)FPeerExtensions.ClientCertificateType.CertType == (int)SBSSLConstants.TElSSLCertificateType.ctRawKey);
 				CertTypeHandler = null;
 
 				if (!CertURLs)
@@ -571,9 +571,9 @@ namespace SBSSLClient
 		{
 			TElSSLClient self = this;
 			if ((SBDumper.__Global.Dumper != null) &&
-				!(SBDumper.__Global.Dumper.Level == TSBDumperLevel.dlOff))
+				!(SBDumper.__Global.Dumper.Level == SBDumper.TSBDumperDetailLevel.ddlOff))
 			{
-				SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, self.InternalObjectID, "SSLClient", "SBSSLClient", "TElSSLClient", "TLS1SendChangeCipherSpec", "Start");
+				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, self.InternalObjectID, "SSLClient", "SBSSLClient", "TElSSLClient", "TLS1SendChangeCipherSpec", "Start");
 			}
 			self.TLS1SendOnChangeCipherSpecLayer();
 		}
@@ -583,9 +583,9 @@ namespace SBSSLClient
 			byte[] AHashSrv;
 
 			if ((SBDumper.__Global.Dumper != null) &&
-				!(SBDumper.__Global.Dumper.Level == TSBDumperLevel.dlOff))
+				!(SBDumper.__Global.Dumper.Level == SBDumper.TSBDumperDetailLevel.ddlOff))
 			{
-				SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, self.InternalObjectID, "SSLClient", "SBSSLClient", "TElSSLClient", "TLS1SendClientFinished", "Start");
+				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, self.InternalObjectID, "SSLClient", "SBSSLClient", "TElSSLClient", "TLS1SendClientFinished", "Start");
 			}
 
 			// A secure handshake restarts the client sequence number at 0 before Finished is sent.
@@ -631,9 +631,9 @@ namespace SBSSLClient
 				{
 					AFullRec[0] = (byte)TSBCertChainType.cctIndividualCerts;
 				}
-				else if (this.FExtensions.ClientCertURLs.ChainType == TSBCertChainType.cctPkiPath)
+				else if (this.FExtensions.ClientCertURLs.ChainType == TSBCertChainType.cctPKIPath)
 				{
-					AFullRec[0] = (byte)TSBCertChainType.cctPkiPath;
+					AFullRec[0] = (byte)TSBCertChainType.cctPKIPath;
 				}
 				else
 				{
@@ -704,7 +704,7 @@ namespace SBSSLClient
 
 				/* ClientCertURL message header. Send the thing. */
 				this.TLS1SendOnHandshakeLayer(
-					TSSL3HandshakeType.htClientCertificateURL, AFullRec, 0,
+					TSSL3HandshakeType.htCertificateURL, AFullRec, 0,
 					(AFullRec != null ? AFullRec.Length : 0));
 			}
 			finally

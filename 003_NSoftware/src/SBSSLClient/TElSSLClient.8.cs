@@ -252,7 +252,7 @@ namespace SBSSLClient {
 					Validity = SBX509.TSBCertificateValidity.cvInvalid;
 					Reason = 0;
 					Self.DoCertificateValidate(Chain[I], ref Validity, ref Reason);
-					if (Validity != SBX509.TSBCertificateValidity.cvOK)
+					if (Validity != SBX509.TSBCertificateValidity.cvOk)
 						break;
 				}
 			} else {

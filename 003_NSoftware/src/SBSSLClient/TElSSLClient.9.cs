@@ -333,7 +333,7 @@ namespace SBSSLClient
 				{
 					// A key update is refused in any state other than connected, so that a
 					// handshake still in progress is not disturbed.
-					if (FTLS1State != SBSSLClient.TSSL3State.stTLS13Connected)
+					if (FTLS1State != SBSSLClient.TSSL3State.st3EncryptedDataTransfer)
 						throw new EElSecureClientError("Invalid protocol state");
 					
 					__self.TLS13SendKeyUpdateRequest(true);

@@ -37,7 +37,7 @@ namespace SBSSLClient
 						case SBSSLCommon.TSBEncryptAlgorithm.eaRC2:
 						case SBSSLCommon.TSBEncryptAlgorithm.eaIDEA:
 							{
-								Hash = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_MD5, null);
+								Hash = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_MD5, (SBCryptoProv.TElCustomCryptoProvider)null);
 								try {
 									Hash.Update(FSSL2MasterKey, 0, (FSSL2MasterKey != null ? FSSL2MasterKey.Length : 0));
 									Hash.Update(SBUtils.__Global.GetByteArrayFromByte((byte)48), 0, 1);
@@ -52,7 +52,7 @@ namespace SBSSLClient
 								SBUtils.__Global.SetLength(ref FSSL2ClientReadKey, (KeyBase != null ? KeyBase.Length : 0));
 								SBUtils.__Global.SBMove(KeyBase, 0, FSSL2ClientReadKey, 0, (KeyBase != null ? KeyBase.Length : 0));
 
-								Hash = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_MD5, null);
+								Hash = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_MD5, (SBCryptoProv.TElCustomCryptoProvider)null);
 								try {
 									Hash.Update(FSSL2MasterKey, 0, (FSSL2MasterKey != null ? FSSL2MasterKey.Length : 0));
 									Hash.Update(SBUtils.__Global.GetByteArrayFromByte((byte)49), 0, 1);
@@ -102,7 +102,7 @@ namespace SBSSLClient
 							{
 								SBUtils.__Global.SetLength(ref FSSL2ClientReadKey, 0x8 /* 8 */);
 								SBUtils.__Global.SetLength(ref FSSL2ClientWriteKey, 0x8 /* 8 */);
-								Hash = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_MD5, null);
+								Hash = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_MD5, (SBCryptoProv.TElCustomCryptoProvider)null);
 								try {
 									Hash.Update(FSSL2MasterKey, 0, (FSSL2MasterKey != null ? FSSL2MasterKey.Length : 0));
 									Hash.Update(SBUtils.__Global.GetByteArrayFromByte((byte)48), 0, 1);
@@ -133,7 +133,7 @@ namespace SBSSLClient
 							{
 								SBUtils.__Global.SetLength(ref FSSL2ClientReadKey, 0x18 /* 24 */);
 								SBUtils.__Global.SetLength(ref FSSL2ClientWriteKey, 0x18 /* 24 */);
-								Hash = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_MD5, null);
+								Hash = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_MD5, (SBCryptoProv.TElCustomCryptoProvider)null);
 								try {
 									Hash.Update(FSSL2MasterKey, 0, (FSSL2MasterKey != null ? FSSL2MasterKey.Length : 0));
 									Hash.Update(SBUtils.__Global.GetByteArrayFromByte((byte)48), 0, 1);
@@ -146,7 +146,7 @@ namespace SBSSLClient
 									Hash = (SBHashFunction.TElHashFunction)HashObj;
 								}
 								SBUtils.__Global.SBMove(KeyBase, 0, FSSL2ClientReadKey, 0, 0x10 /* 16 */);
-								Hash = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_MD5, null);
+								Hash = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_MD5, (SBCryptoProv.TElCustomCryptoProvider)null);
 								try {
 									Hash.Update(FSSL2MasterKey, 0, (FSSL2MasterKey != null ? FSSL2MasterKey.Length : 0));
 									Hash.Update(SBUtils.__Global.GetByteArrayFromByte((byte)49), 0, 1);
@@ -160,7 +160,7 @@ namespace SBSSLClient
 								}
 								SBUtils.__Global.SBMove(KeyBase, 0, FSSL2ClientReadKey, 0x10 /* 16 */, 8);
 								SBUtils.__Global.SBMove(KeyBase, 8, FSSL2ClientWriteKey, 0, 8);
-								Hash = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_MD5, null);
+								Hash = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_MD5, (SBCryptoProv.TElCustomCryptoProvider)null);
 								try {
 									Hash.Update(FSSL2MasterKey, 0, (FSSL2MasterKey != null ? FSSL2MasterKey.Length : 0));
 									Hash.Update(SBUtils.__Global.GetByteArrayFromByte((byte)50), 0, 1);
@@ -220,7 +220,7 @@ namespace SBSSLClient
 			int count = 0;
 			for (int i = 0; i <= 0x6 /* High(SSL2Suites) */ ; ++i)
 			{
-				if (self[__Global.SSL2Suites[i]])
+				if (self.GetCipherSuite(__Global.SSL2Suites[i]))
 					count++;
 			}
 
@@ -232,7 +232,7 @@ namespace SBSSLClient
 				try {
 					for (int i = 0; i <= 0x6 /* High(SSL2Suites) */ ; ++i)
 					{
-						if (self[__Global.SSL2Suites[i]])
+						if (self.GetCipherSuite(__Global.SSL2Suites[i]))
 						{
 							if (IsCipherSuiteSupportedByCryptoProvider(__Global.SSL2SuitesEncryptions[i], SBSSLCommon.TSBDigestAlgorithm.daMD5, SBSSLCommon.TSBKeyExchangeAlgorithm.kaNULL, SBSSLCommon.TSBSignatureAlgorithm.saRSA))
 							{
@@ -305,7 +305,7 @@ namespace SBSSLClient
 			byte[] DecryptedBuffer = null;
 			try {
 				FSSL2ServerSequenceNumber++;
-				if (FSSL2State == TSSL2State.stHello)
+				if (FSSL2State == TSSL2State.stClientHelloSent)
 					self.SSL2ParseRecord(SBStrUtils.__Global.Copy(Buffer, 0, Size));
 				else
 				{
@@ -332,7 +332,7 @@ namespace SBSSLClient
 					case (byte)4: case (byte)5: case (byte)6: case (byte)7: 
 						if (Buffer[0] == (byte)7)
 						{
-							if ((FSSL2State == TSSL2State.stServerVerify) || (FSSL2State == TSSL2State.stServerHello))
+							if ((FSSL2State == TSSL2State.stClientFinishedSent) || (FSSL2State == TSSL2State.stClientMasterKeySent))
 								self.SSL2ParseRequestCertificate(Buffer);
 							else
 							if (FSSL2State != TSSL2State.stEncryptedDataTransfer)
@@ -341,19 +341,19 @@ namespace SBSSLClient
 						else
 							switch (Buffer[0]) {
 								case (byte)4: 
-									if (FSSL2State == TSSL2State.stHello)
+									if (FSSL2State == TSSL2State.stClientHelloSent)
 										self.SSL2ParseServerHello(Buffer);
 									else
 										self.SSL2Error(SBSSLCommon.TSBAlertDescription.adUnexpectedMessage, false);
 									break;
 								case (byte)5: 
-									if ((FSSL2State == TSSL2State.stConnected) || (FSSL2State == TSSL2State.stServerHello))
+									if ((FSSL2State == TSSL2State.stServerVerifyReceived) || (FSSL2State == TSSL2State.stClientMasterKeySent))
 										self.SSL2ParseServerVerify(Buffer);
 									else
 										self.SSL2Error(SBSSLCommon.TSBAlertDescription.adUnexpectedMessage, false);
 									break;
 								case (byte)6: 
-									if ((FSSL2State == TSSL2State.stServerHello) || (FSSL2State == TSSL2State.stServerVerify))
+									if ((FSSL2State == TSSL2State.stClientMasterKeySent) || (FSSL2State == TSSL2State.stClientFinishedSent))
 										self.SSL2ParseServerFinished(Buffer);
 									else
 										self.SSL2Error(SBSSLCommon.TSBAlertDescription.adUnexpectedMessage, false);

@@ -480,13 +480,13 @@ public class TElCustomSimpleSSLClient : SBSocketClient.TElBaseSocketClient,
     }
 
     public bool GetCipherSuite(short Index) {
-        bool Result = FClient[Index];
+        bool Result = FClient.GetCipherSuite(Index);
 
         return Result;
     }
 
     public void SetCipherSuite(short Index, bool Value) {
-        FClient[Index] = Value;
+        FClient.SetCipherSuite(Index, Value);
     }
 
     public bool GetECCurve(int Index) {

@@ -30,7 +30,7 @@ namespace SBWinCertStorage
     /// is built lazily on first access.
     /// </summary>
     [PopulateAsyncMethods(true)]
-    public class TElWinCertStorage : TElCustomCertStorage
+    public partial class TElWinCertStorage : TElCustomCertStorage
     {
         protected internal SBLists.TSBDisposableObjectList FList;
         private TElStringList FStores;

@@ -953,7 +953,8 @@ namespace SBSSLClient
 					return;
 				}
 			}
-			if (!FUseDTLS || Epoch == FTLS1ServerEpoch)
+			// a TLS 1.3 compatibility ChangeCipherSpec is not protected and not counted (RFC 8446 5, D.4)
+			if ((!FUseDTLS || Epoch == FTLS1ServerEpoch) && (Protected || FVersion != SBSSLConstants.__Global.sbTLS13))
 				FTLS1ServerSeqNum++;
 			switch (ContentType)
 			{
@@ -1032,7 +1033,7 @@ namespace SBSSLClient
 			}
 		}
 
-		/// <summary>AEAD decryption of one record (ciphertext followed by the tag); null when the tag does not verify.</summary>
+		/// <summary>AEAD decryption of one record (ciphertext followed by the tag); null when the tag does not verify (the provider reports it by its own error class).</summary>
 		protected internal byte[] TLS1OpenAEAD(byte[] Nonce, byte[] Aad, byte[] Buffer, int StartIndex, int Len)
 		{
 			try
@@ -1060,7 +1061,7 @@ namespace SBSSLClient
 				SBUtils.__Global.SetLength(ref Out, Index + OutLen);
 				return Out;
 			}
-			catch (EElSymmetricCryptoError)
+			catch (SBBaseClasses.ESecureBlackboxError)
 			{
 				return null;
 			}

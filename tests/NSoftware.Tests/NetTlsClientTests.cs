@@ -1,0 +1,340 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace NSoftware.Tests
+{
+	// The TLS client's handshake pieces. Opening a connection is behind the licence check, so the
+	// tests drive the ungated pieces: the ClientHello (read back, and answered by a .NET SslStream
+	// server on 127.0.0.1), the server's ServerHello, Certificate and ServerKeyExchange as that
+	// server sends them, the TLS 1.3 handshake keys (the server's first protected record opens),
+	// and a ServerKeyExchange made by hand.
+	public class NetTlsClientTests
+	{
+		private class Probe : SBSSLClient.TElSSLClient
+		{
+			public readonly MemoryStream Sent = new MemoryStream();
+			public readonly List<int> Errors = new List<int>();
+
+			public Probe(short Versions, string Host)
+			{
+				this.Versions = Versions;
+				FRemoteHost = Host;
+				OnSend += (s, b) => Sent.Write(b, 0, b.Length);
+				OnError += (s, code, fatal, remote) => Errors.Add(code);
+			}
+
+			public void SendHello()
+			{
+				TLS1Init();
+				TLS1SendClientHello(false);
+			}
+
+			public void Handshake(byte[] Body)
+			{
+				TLS1ParseOnRecordLayer(Body, SBSSLCommon.TSSL3ContentType.ctHandshake, 0, 0);
+			}
+
+			public byte[] OpenTls13(byte[] Body, out SBSSLCommon.TSSL3ContentType Type)
+			{
+				Type = SBSSLCommon.TSSL3ContentType.ctApplicationData;
+				return TLS13OpenRecord(Body, ref Type, 0);
+			}
+
+			public short NegotiatedVersion => FVersion;
+			public SBSSLClient.TSSL3CipherSuite Suite => FTLS1CurrentCipherSuite;
+			public byte[] ServerPoint => FECKey;
+			public SBSSLClient.TSSL3State State => FTLS1State;
+			public SBSSLCommon.TElServerSSLExtensions Peer => FPeerExtensions;
+
+			public void PrepareKeyExchange(byte[] ClientRandom, byte[] ServerRandom, SBX509.TElX509Certificate Cert)
+			{
+				TLS1Init();
+				FVersion = SBSSLConstants.__Global.sbTLS12;
+				FTLS1ClientRandom = ClientRandom;
+				FTLS1ServerRandom = ServerRandom;
+				FTLS1CurrentCipherSuite.KeyExchangeAlgorithm = SBSSLCommon.TSBKeyExchangeAlgorithm.kaECDHE_RSA;
+				FChain = new SBX509.TElX509CertificateChain(null);
+				FChain.Add(Cert, true);
+			}
+
+			public void KeyExchange(byte[] Body)
+			{
+				TLS1ParseServerKeyExchange(Body);
+			}
+		}
+
+		private static X509Certificate2 MakeServerCert()
+		{
+			using (RSA key = RSA.Create(2048))
+			{
+				var req = new CertificateRequest("CN=localhost", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+				using (X509Certificate2 c = req.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30)))
+					return X509CertificateLoader.LoadPkcs12(c.Export(X509ContentType.Pfx), null);
+			}
+		}
+
+		// Records (type, body) the server sends after the client's hello, ChangeCipherSpec left out, until Done holds.
+		private static List<(byte Type, byte[] Body)> ExchangeHello(byte[] Hello, SslProtocols Protocol, Func<List<(byte Type, byte[] Body)>, bool> Done)
+		{
+			X509Certificate2 cert = MakeServerCert();
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			var records = new List<(byte Type, byte[] Body)>();
+			try
+			{
+				Task server = Task.Run(async () =>
+				{
+					using (TcpClient conn = await listener.AcceptTcpClientAsync())
+					using (SslStream ssl = new SslStream(conn.GetStream()))
+					{
+						try
+						{
+							await ssl.AuthenticateAsServerAsync(new SslServerAuthenticationOptions
+							{
+								ServerCertificate = cert,
+								EnabledSslProtocols = Protocol,
+							});
+						}
+						catch (Exception)
+						{
+							// the client stops after reading the server's first flight
+						}
+					}
+				});
+				using (TcpClient client = new TcpClient())
+				{
+					client.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+					NetworkStream s = client.GetStream();
+					s.ReadTimeout = 10000;
+					s.Write(Hello, 0, Hello.Length);
+					byte[] buf = new byte[0];
+					while (!Done(records))
+					{
+						byte[] chunk = new byte[16384];
+						int n = s.Read(chunk, 0, chunk.Length);
+						if (n <= 0)
+							break;
+						int old = buf.Length;
+						Array.Resize(ref buf, old + n);
+						Array.Copy(chunk, 0, buf, old, n);
+						while (buf.Length >= 5 && buf.Length >= 5 + ((buf[3] << 8) | buf[4]) && !Done(records))
+						{
+							int len = (buf[3] << 8) | buf[4];
+							byte[] body = new byte[len];
+							Array.Copy(buf, 5, body, 0, len);
+							if (buf[0] != 20)
+								records.Add((buf[0], body));
+							buf = buf.AsSpan(5 + len).ToArray();
+						}
+					}
+				}
+				server.Wait(10000);
+			}
+			finally
+			{
+				listener.Stop();
+				cert.Dispose();
+			}
+			return records;
+		}
+
+		// The extensions of a ClientHello record: type -> data.
+		private static Dictionary<int, byte[]> ReadClientHello(byte[] rec, out List<int> suites, out byte[] sessionId)
+		{
+			Assert.Equal(22, rec[0]);
+			Assert.Equal(1, rec[5]);
+			int hsLen = (rec[6] << 16) | (rec[7] << 8) | rec[8];
+			Assert.Equal(rec.Length - 9, hsLen);
+			int i = 9;
+			Assert.Equal(3, rec[i]);
+			Assert.Equal(3, rec[i + 1]);
+			i += 2 + 32;
+			sessionId = rec.AsSpan(i + 1, rec[i]).ToArray();
+			i += 1 + rec[i];
+			int sl = (rec[i] << 8) | rec[i + 1];
+			suites = new List<int>();
+			for (int k = 0; k < sl; k += 2)
+				suites.Add((rec[i + 2 + k] << 8) | rec[i + 3 + k]);
+			i += 2 + sl;
+			Assert.Equal(new byte[] { 1, 0 }, rec.AsSpan(i, 2).ToArray());
+			i += 2;
+			int el = (rec[i] << 8) | rec[i + 1];
+			i += 2;
+			Assert.Equal(rec.Length, i + el);
+			var exts = new Dictionary<int, byte[]>();
+			while (i < rec.Length)
+			{
+				int t = (rec[i] << 8) | rec[i + 1], l = (rec[i + 2] << 8) | rec[i + 3];
+				exts.Add(t, rec.AsSpan(i + 4, l).ToArray());
+				i += 4 + l;
+			}
+			return exts;
+		}
+
+		// The handshake messages of handshake records (a message may span records).
+		private static List<byte[]> SplitMessages(List<(byte Type, byte[] Body)> recs)
+		{
+			var data = new List<byte>();
+			foreach (var r in recs)
+				if (r.Type == 22)
+					data.AddRange(r.Body);
+			var msgs = new List<byte[]>();
+			for (int i = 0; i + 4 <= data.Count;)
+			{
+				int len = (data[i + 1] << 16) | (data[i + 2] << 8) | data[i + 3];
+				if (i + 4 + len > data.Count)
+					break;
+				msgs.Add(data.GetRange(i, 4 + len).ToArray());
+				i += 4 + len;
+			}
+			return msgs;
+		}
+
+		[Fact]
+		public void OpeningAConnectionStopsAtTheLicenceCheck()
+		{
+			var client = new SBSSLClient.TElSSLClient();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => client.Open());
+		}
+
+		[Fact]
+		public void ClientHelloCarriesTheTls13ExtensionsAndKeyShares()
+		{
+			var probe = new Probe(48, "example.test");
+			probe.SendHello();
+			byte[] rec = probe.Sent.ToArray();
+			var exts = ReadClientHello(rec, out List<int> suites, out byte[] sid);
+			Assert.Equal(32, sid.Length);
+			Assert.Contains(0x1301, suites);
+			Assert.Contains(0xC02F, suites);
+			Assert.DoesNotContain(0x0004, suites); // RC4 needs TLS 1.0/1.1, not enabled here
+			// server_name: list, host_name(0), "example.test"
+			byte[] host = System.Text.Encoding.ASCII.GetBytes("example.test");
+			Assert.Equal(host, exts[0].AsSpan(5).ToArray());
+			Assert.Equal(0, exts[0][2]);
+			// supported_versions: 1.3 then 1.2
+			Assert.Equal(new byte[] { 4, 3, 4, 3, 3 }, exts[43]);
+			// key_share: x25519 (32 bytes) and secp256r1 (uncompressed point, 65 bytes)
+			byte[] ks = exts[51];
+			Assert.Equal(ks.Length - 2, (ks[0] << 8) | ks[1]);
+			Assert.Equal(29, (ks[2] << 8) | ks[3]);
+			Assert.Equal(32, (ks[4] << 8) | ks[5]);
+			Assert.Equal(23, (ks[38] << 8) | ks[39]);
+			Assert.Equal(65, (ks[40] << 8) | ks[41]);
+			Assert.Equal(4, ks[42]);
+			// supported_groups lead with x25519, secp256r1; signature_algorithms offer RSA-PSS
+			Assert.Equal(new byte[] { 0, 29, 0, 23 }, exts[10].AsSpan(2, 4).ToArray());
+			Assert.Equal(new byte[] { 8, 4 }, exts[13].AsSpan(2, 2).ToArray());
+			Assert.Equal(new byte[] { 0 }, exts[0xFF01]);
+		}
+
+		[Fact]
+		public void Tls13ServerHelloFromSslStreamGivesKeysThatOpenItsNextRecord()
+		{
+			var probe = new Probe(48, "localhost");
+			probe.SendHello();
+			var recs = ExchangeHello(probe.Sent.ToArray(), SslProtocols.Tls13, r => r.Count >= 2);
+			Assert.Equal(2, recs.Count);
+			Assert.Equal(22, recs[0].Type);
+			Assert.Equal(2, recs[0].Body[0]);
+			probe.Handshake(recs[0].Body);
+			Assert.Empty(probe.Errors);
+			Assert.Equal(SBSSLConstants.__Global.sbTLS13, probe.NegotiatedVersion);
+			Assert.Equal(0x13, probe.Suite.First);
+			// the server's EncryptedExtensions come protected by its handshake traffic key
+			Assert.Equal(23, recs[1].Type);
+			byte[] inner = probe.OpenTls13(recs[1].Body, out SBSSLCommon.TSSL3ContentType type);
+			Assert.NotNull(inner);
+			Assert.Equal(SBSSLCommon.TSSL3ContentType.ctHandshake, type);
+			Assert.Equal(8, inner[0]);
+			// a flipped bit fails the AEAD tag
+			byte[] bad = (byte[])recs[1].Body.Clone();
+			bad[3] ^= 1;
+			Assert.Null(probe.OpenTls13(bad, out _));
+		}
+
+		[Fact]
+		public void Tls12ServerFlightFromSslStreamParsesAndItsKeyExchangeSignatureVerifies()
+		{
+			var probe = new Probe(16, "localhost");
+			probe.AutoValidateCertificates = false;
+			probe.OnCertificateValidate += (object s, SBX509.TElX509Certificate c, ref SBX509.TSBCertificateValidity v, ref int r) => { v = SBX509.TSBCertificateValidity.cvOk; r = 0; };
+			probe.SendHello();
+			var recs = ExchangeHello(probe.Sent.ToArray(), SslProtocols.Tls12, r => SplitMessages(r).Exists(m => m[0] == 14));
+			// ServerHello, Certificate and ServerKeyExchange; ServerHelloDone (it would start the client's flight) is left out
+			var msgs = SplitMessages(recs);
+			Assert.Equal(new byte[] { 2, 11, 12, 14 }, msgs.ConvertAll(m => m[0]).ToArray());
+			probe.Handshake(msgs[0]);
+			Assert.Equal(SBSSLConstants.__Global.sbTLS12, probe.NegotiatedVersion);
+			Assert.Equal(SBSSLCommon.TSBKeyExchangeAlgorithm.kaECDHE_RSA, probe.Suite.KeyExchangeAlgorithm);
+			Assert.True(probe.Peer.RenegotiationInfo.Enabled);
+			probe.Handshake(msgs[1]);
+			Assert.Equal(SBSSLClient.TSSL3State.st3CertificateReceived, probe.State);
+			probe.Handshake(msgs[2]);
+			Assert.Empty(probe.Errors);
+			Assert.Equal(SBSSLClient.TSSL3State.st3ServerKeyExchangeReceived, probe.State);
+			Assert.True(probe.ServerPoint.Length == 32 || probe.ServerPoint[0] == 4);
+		}
+
+		[Fact]
+		public void HandMadeServerKeyExchangeIsCheckedAgainstTheCertificateKey()
+		{
+			using (RSA key = RSA.Create(2048))
+			{
+				var req = new CertificateRequest("CN=ske", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+				using (X509Certificate2 c = req.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1)))
+				{
+					byte[] cr = new byte[32], sr = new byte[32];
+					RandomNumberGenerator.Fill(cr);
+					RandomNumberGenerator.Fill(sr);
+					using (ECDiffieHellman ecdh = ECDiffieHellman.Create(ECCurve.NamedCurves.nistP256))
+					{
+						ECParameters p = ecdh.ExportParameters(false);
+						var prm = new List<byte> { 3, 0, 23, 65, 4 };
+						prm.AddRange(p.Q.X);
+						prm.AddRange(p.Q.Y);
+						byte[] signed = new byte[64 + prm.Count];
+						cr.CopyTo(signed, 0);
+						sr.CopyTo(signed, 32);
+						prm.CopyTo(signed, 64);
+						byte[] sig = key.SignData(signed, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+						var ske = new List<byte>(prm) { 4, 1, (byte)(sig.Length >> 8), (byte)sig.Length };
+						ske.AddRange(sig);
+
+						foreach (bool tamper in new[] { false, true })
+						{
+							var cert = new SBX509.TElX509Certificate(null);
+							cert.LoadFromBuffer(c.RawData);
+							var probe = new Probe(16, "");
+							probe.PrepareKeyExchange(cr, sr, cert);
+							byte[] body = ske.ToArray();
+							if (tamper)
+								body[10] ^= 0x40;
+							probe.KeyExchange(body);
+							if (tamper)
+							{
+								Assert.NotEmpty(probe.Errors);
+								Assert.True(probe.ServerPoint == null || probe.ServerPoint.Length == 0);
+							}
+							else
+							{
+								Assert.Empty(probe.Errors);
+								Assert.Equal(prm.GetRange(4, 65).ToArray(), probe.ServerPoint);
+							}
+						}
+					}
+				}
+			}
+		}
+	}
+}
