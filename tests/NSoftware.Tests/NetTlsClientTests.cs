@@ -71,6 +71,15 @@ namespace NSoftware.Tests
 			{
 				TLS1ParseServerKeyExchange(Body);
 			}
+
+			public byte[] SendKeyExchange()
+			{
+				Sent.SetLength(0);
+				TLS1SendClientKeyExchange();
+				return Sent.ToArray();
+			}
+
+			public byte[] EcPremaster => FTLS1ECPreMasterSecret;
 		}
 
 		private static X509Certificate2 MakeServerCert()
@@ -330,6 +339,12 @@ namespace NSoftware.Tests
 							{
 								Assert.Empty(probe.Errors);
 								Assert.Equal(prm.GetRange(4, 65).ToArray(), probe.ServerPoint);
+								// ClientKeyExchange (RFC 8422 5.7): the client's point; both sides reach the same premaster secret
+								byte[] cke = probe.SendKeyExchange();
+								Assert.Equal(new byte[] { 22, 16, 65, 4 }, new[] { cke[0], cke[5], cke[9], cke[10] });
+								var clientPub = new ECParameters { Curve = ECCurve.NamedCurves.nistP256, Q = new ECPoint { X = cke.AsSpan(11, 32).ToArray(), Y = cke.AsSpan(43, 32).ToArray() } };
+								using (ECDiffieHellman peer = ECDiffieHellman.Create(clientPub))
+									Assert.Equal(ecdh.DeriveRawSecretAgreement(peer.PublicKey), probe.EcPremaster);
 							}
 						}
 					}

@@ -388,19 +388,15 @@ namespace SBSSLClient
 			byte[] Shared;
 			try
 			{
-				if (Remote.NamedGroup >= 256 && Remote.NamedGroup <= 260)
-					Shared = TLS13CalculateSharedFFDHESecret(Local, Remote);
-				else
+				bool Ffdhe = Remote.NamedGroup >= 256 && Remote.NamedGroup <= 260;
+				if ((Remote.NamedGroup == 29 && Remote.Share.Length != 32) || (Remote.NamedGroup == 30 && Remote.Share.Length != 56)
+					|| (!Ffdhe && Remote.NamedGroup != 29 && Remote.NamedGroup != 30 && (Remote.Share.Length == 0 || Remote.Share[0] != 4)))
 				{
-					if ((Remote.NamedGroup == 29 && Remote.Share.Length != 32) || (Remote.NamedGroup == 30 && Remote.Share.Length != 56)
-						|| (Remote.NamedGroup != 29 && Remote.NamedGroup != 30 && (Remote.Share.Length == 0 || Remote.Share[0] != 4)))
-					{
-						TLS1Fail(TSBAlertDescription.adIllegalParameter);
-						return;
-					}
-					Remote.FShare = Remote.Share;
-					Shared = TLS13CalculateSharedECDHESecret(Local, Remote);
+					TLS1Fail(TSBAlertDescription.adIllegalParameter);
+					return;
 				}
+				Remote.FShare = Remote.Share;
+				Shared = TLS1SharedSecret(Local, Remote);
 			}
 			catch (Exception E)
 			{
@@ -572,9 +568,33 @@ namespace SBSSLClient
 				TLS1Fail(SBSSLCommon.__Global.GetAlertDescriptionFromValidityReason(Reason));
 				return false;
 			}
-			FKeyAvailable = false;
-			GetKeyFromCertificate(First, false);
+			TLS1TakeServerKey(FChain[0]);
 			return !FNegotiationFailed && !FSessionClosed;
+		}
+
+		/// <summary>
+		/// The server certificate's key goes into the key slot of its kind (RSA, EC, DSA, DH), chosen
+		/// by the key material's class.
+		/// </summary>
+		protected internal void TLS1TakeServerKey(TElX509Certificate Cert)
+		{
+			TElPublicKeyMaterial Key = Cert.KeyMaterial;
+			FCertHashAlgorithm = SBConstants.__Global.GetHashAlgorithmBySigAlgorithm(Cert.SignatureAlgorithm);
+			FKeyAvailable = false;
+			if (Key is TElRSAKeyMaterial)
+			{
+				FRSAParams.Assign(Key);
+				FKeyAvailable = true;
+			}
+			else if (Key is TElECKeyMaterial)
+			{
+				FECParams.Assign(Key);
+				FKeyAvailable = true;
+			}
+			else if (Key is TElDSAKeyMaterial)
+				FDSSParams.Assign(Key);
+			else if (Key is TElDHKeyMaterial)
+				FDHParams.Assign(Key);
 		}
 
 		/// <summary>The TLS 1.0-1.2 Certificate message (RFC 5246 7.4.2).</summary>
@@ -998,7 +1018,7 @@ namespace SBSSLClient
 						Remote.NamedGroup = FECCurve;
 						Remote.Share = FECKey;
 						Remote.FShare = FECKey;
-						Shared = TLS13CalculateSharedECDHESecret(Local, Remote);
+						Shared = TLS1SharedSecret(Local, Remote);
 						Remote.Free();
 					}
 					catch (Exception E)

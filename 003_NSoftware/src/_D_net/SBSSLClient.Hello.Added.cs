@@ -86,7 +86,7 @@ namespace SBSSLClient
 
 		/// <summary>
 		/// A TLS 1.3 key share of the group (RFC 8446 4.2.8): x25519 and x448 are made here (random scalar
-		/// times the base point 9 or 5, RFC 7748 6), the NIST curves by the engine's EC generator.
+		/// times the base point 9 or 5, RFC 7748 6), the NIST curves by .NET's ECDiffieHellman, the NIST curves by the engine's EC generator.
 		/// Returns the index in the key-share list.
 		/// </summary>
 		protected internal int TLS13GenerateKeyShare(int Group)
@@ -119,7 +119,63 @@ namespace SBSSLClient
 				Info.PublicValue = Pub;
 				return FKeyShareInfos.Add(Info);
 			}
+			System.Security.Cryptography.ECCurve Curve;
+			if (TLS1NistCurve(Group, out Curve))
+			{
+				using (System.Security.Cryptography.ECDiffieHellman Ecdh = System.Security.Cryptography.ECDiffieHellman.Create(Curve))
+				{
+					System.Security.Cryptography.ECParameters P = Ecdh.ExportParameters(true);
+					TElSSLKeyShareInfo Info = new TElSSLKeyShareInfo();
+					Info.KexAlgorithm = Group;
+					Info.PrivateValue = P.D;
+					Info.PublicValue = SBUtils.__Global.SBConcatArrays(new byte[] { 4 }, SBUtils.__Global.SBConcatArrays(P.Q.X, P.Q.Y));
+					return FKeyShareInfos.Add(Info);
+				}
+			}
 			return GenerateECDHEKeyShare(Group);
+		}
+
+		/// <summary>The .NET curve of the NIST groups secp256r1 (23), secp384r1 (24) and secp521r1 (25).</summary>
+		protected internal static bool TLS1NistCurve(int Group, out System.Security.Cryptography.ECCurve Curve)
+		{
+			switch (Group)
+			{
+				case 23: Curve = System.Security.Cryptography.ECCurve.NamedCurves.nistP256; return true;
+				case 24: Curve = System.Security.Cryptography.ECCurve.NamedCurves.nistP384; return true;
+				case 25: Curve = System.Security.Cryptography.ECCurve.NamedCurves.nistP521; return true;
+				default: Curve = default(System.Security.Cryptography.ECCurve); return false;
+			}
+		}
+
+		/// <summary>
+		/// The (EC)DH shared secret of our share and the peer's: for the NIST groups the x coordinate
+		/// of the shared point, computed by .NET's ECDiffieHellman (the peer point must be an
+		/// uncompressed point on the curve); the other groups through the engine (x25519/x448 by
+		/// SBEdMath, FFDHE).
+		/// </summary>
+		protected internal byte[] TLS1SharedSecret(TElSSLKeyShareInfo Local, TElSSLKeyShare Remote)
+		{
+			System.Security.Cryptography.ECCurve Curve;
+			if (!TLS1NistCurve(Local.KexAlgorithm, out Curve))
+			{
+				if (Local.KexAlgorithm >= 256 && Local.KexAlgorithm <= 260)
+					return TLS13CalculateSharedFFDHESecret(Local, Remote);
+				return TLS13CalculateSharedECDHESecret(Local, Remote);
+			}
+			byte[] Point = Remote.Share;
+			int Half = (Local.PublicValue.Length - 1) / 2;
+			if (Point == null || Point.Length != 1 + 2 * Half || Point[0] != 4)
+				throw new EElSSLError(SBSSLCommon.__Global.ConvertAlertDescriptionToErrorCode(TSBAlertDescription.adIllegalParameter), "Invalid key share");
+			System.Security.Cryptography.ECParameters Own = new System.Security.Cryptography.ECParameters();
+			Own.Curve = Curve;
+			Own.D = Local.PrivateValue;
+			Own.Q = new System.Security.Cryptography.ECPoint { X = SBUtils.__Global.CloneArray(Local.PublicValue, 1, Half), Y = SBUtils.__Global.CloneArray(Local.PublicValue, 1 + Half, Half) };
+			System.Security.Cryptography.ECParameters Peer = new System.Security.Cryptography.ECParameters();
+			Peer.Curve = Curve;
+			Peer.Q = new System.Security.Cryptography.ECPoint { X = SBUtils.__Global.CloneArray(Point, 1, Half), Y = SBUtils.__Global.CloneArray(Point, 1 + Half, Half) };
+			using (System.Security.Cryptography.ECDiffieHellman Mine = System.Security.Cryptography.ECDiffieHellman.Create(Own))
+			using (System.Security.Cryptography.ECDiffieHellman Theirs = System.Security.Cryptography.ECDiffieHellman.Create(Peer))
+				return Mine.DeriveRawSecretAgreement(Theirs.PublicKey);
 		}
 
 		/// <summary>
