@@ -172,6 +172,13 @@ namespace SBSSLClient
 				if (ExtLen != Len - i - 2) { TLS1Fail(TSBAlertDescription.adDecodeError); return; }
 				Exts = SBUtils.__Global.CloneArray(Body, i + 2, ExtLen);
 			}
+			// an SSL 3.0 answer to a hello that also offered SSL 3.0 goes to the SSL 3.0 parser (RFC 6101 E)
+			if (Major == 3 && Minor == 0 && VersionEnabled(SBSSLConstants.__Global.sbSSL3) && !FUseDTLS)
+			{
+				FSSL3ClientRandom = FTLS1ClientRandom;
+				SSL3ParseServerHello(Body);
+				return;
+			}
 			bool Retry = SBUtils.__Global.CompareMem(Random, 0, TLS13HelloRetryRandom, 0, 32);
 			int Selected = (Major << 8) | Minor;
 			FPeerExtensions.Clear();

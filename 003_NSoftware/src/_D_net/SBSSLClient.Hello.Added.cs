@@ -232,8 +232,8 @@ namespace SBSSLClient
 					List = SBUtils.__Global.SBConcatArrays(List, TLS1Vector(FExtensions.AppLayerProtocolNegotiation.ProtocolList[i], 1));
 				Res = SBUtils.__Global.SBConcatArrays(Res, TLS1MakeExtension(16, TLS1Vector(List, 2)));
 			}
-			// extended_master_secret (RFC 7627)
-			if (FUseExtendedMasterSecret || FExtensions.ExtendedMasterSecret.Enabled)
+			// extended_master_secret (RFC 7627): offered when UseExtendedMasterSecret is set, the switch the key derivation reads
+			if (FUseExtendedMasterSecret)
 				Res = SBUtils.__Global.SBConcatArrays(Res, TLS1MakeExtension(23, null));
 			// renegotiation_info (RFC 5746 3.5): empty on the first handshake, else the last client verify data
 			byte[] Reneg = (FRenegotiating && FLastClientVerify != null) ? FLastClientVerify : SBUtils.__Global.EmptyArray();
@@ -356,7 +356,7 @@ namespace SBSSLClient
 		/// <summary>
 		/// The hello of a client that takes SSL 3.0 or TLS 1.0: the SSL 3.0 hello sent with the
 		/// highest TLS version enabled and the TLS suites ahead of the SSL 3.0 ones, so a TLS
-		/// server can pick TLS (the same random serves both).
+		/// server can pick TLS (the same random serves both; no extensions).
 		/// </summary>
 		protected internal void SSL3TLS1SendClientHello()
 		{
@@ -378,6 +378,10 @@ namespace SBSSLClient
 			SBUtils.__Global.SBMove(Body, 0, FOutBuffer, 9, Body.Length);
 			SSL3SendOnHandshakeLayer(TSSL3HandshakeType.htClientHello, FOutBuffer, 9, Body.Length);
 			FSSL3State = TSSL3State.st3ClientHelloSent;
+			// the TLS record and handshake layers read the answer; a 3.0 ServerHello is handed to the SSL 3.0 parser
+			FVersion = (short)(Minor == 3 ? SBSSLConstants.__Global.sbTLS12 : Minor == 2 ? SBSSLConstants.__Global.sbTLS11 : SBSSLConstants.__Global.sbTLS1);
+			FSSLVersion = new TSSLVersion { Major = 3, Minor = Minor };
+			FTLS1State = TSSL3State.st3ClientHelloSent;
 		}
 
 		/// <summary>
