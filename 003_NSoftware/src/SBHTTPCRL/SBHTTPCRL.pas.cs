@@ -185,7 +185,7 @@ namespace SBHTTPCRL
 		{
 			TElCustomCRLRetriever result = null;
 			result = new TElHTTPCRLRetriever();
-			(((result) as TElHTTPCRLRetriever).FValidator = ((Validator) as TElX509CertificateValidator));
+			((result) as TElHTTPCRLRetriever).FValidator = ((Validator) as TElX509CertificateValidator);
 			return result;
 		}
 	} // class TElHTTPCRLRetrieverFactory

@@ -39,6 +39,7 @@ using System.Runtime.CompilerServices;
 using SBTSPBase;
 using SBStrUtils;
 using SBInetUtil;
+using static SBHTTPTSPClient.__Global;
 
 namespace SBHTTPTSPClient
 {
