@@ -1,6 +1,6 @@
 namespace SBSSLConstants
 {
-    public class __Global
+    public partial class __Global
     {
 
         public const TSBCertificateTypeExtension cteAuto = TSBCertificateTypeExtension.cteAuto;

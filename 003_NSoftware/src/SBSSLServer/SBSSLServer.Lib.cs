@@ -262,9 +262,9 @@ namespace SBSSLServer
 						// The RSA key comes from one of three places: the key storage for raw
 						// public keys, a certificate-type handler for other non-X.509 types, or
 						// the X.509 certificate storage.
-						if (FSelectedServerCertificateType != SBSSLCommon.TSBCertificateType.ctX509Certificate)
+						if (FSelectedServerCertificateType != SBSSLConstants.TElSSLCertificateType.ctX509)
 						{
-							if (FSelectedServerCertificateType == SBSSLCommon.TSBCertificateType.ctRawPublicKey)
+							if (FSelectedServerCertificateType == SBSSLConstants.TElSSLCertificateType.ctRawKey)
 							{
 								// The value passed in is the capacity available for the signature,
 								// and the signer replaces it with the actual length. The signature
@@ -388,7 +388,7 @@ namespace SBSSLServer
 						FOutBuffer[Ptr+1] = (byte)((Sizes[2] & 255));
 						SBUtils.__Global.SBMove(OutSignature, 0, FOutBuffer, Ptr+2, Sizes[2]);
 					}
-					else if (((int)FTLS1SecureParams.CipherSuite.SignatureAlgorithm) == ((int)SBSSLCommon.TSBSignatureAlgorithm.saECC))
+					else if (((int)FTLS1SecureParams.CipherSuite.SignatureAlgorithm) == ((int)SBSSLCommon.TSBSignatureAlgorithm.saECDSA))
 					{
 						// The ECDSA hash is SHA-1 unless TLS 1.2 is in use and the peer lists
 						// signature algorithms. In that case the first entry with signature code 3
@@ -608,9 +608,9 @@ namespace SBSSLServer
 									SBUtils.__Global.FreeAndNil(ref Obj);
 								}
 							}
-							if (FSelectedServerCertificateType != SBSSLCommon.TSBCertificateType.ctX509Certificate)
+							if (FSelectedServerCertificateType != SBSSLConstants.TElSSLCertificateType.ctX509)
 							{
-								if (FSelectedServerCertificateType == SBSSLCommon.TSBCertificateType.ctRawPublicKey)
+								if (FSelectedServerCertificateType == SBSSLConstants.TElSSLCertificateType.ctRawKey)
 								{
 									SigLen = FKeyStorage[FCertificateIndex].Bits+16;
 									Result = SignRSAKey(FKeyStorage[FCertificateIndex], Tmp2, 0, ByteArrayLen( Tmp2), ref FOutBuffer, Ptr+2, ref SigLen);
@@ -813,9 +813,9 @@ namespace SBSSLServer
 							FOutBuffer[Ptr+1] = (byte)(1);
 							Ptr += 2;
 						}
-						if (FSelectedServerCertificateType != SBSSLCommon.TSBCertificateType.ctX509Certificate)
+						if (FSelectedServerCertificateType != SBSSLConstants.TElSSLCertificateType.ctX509)
 						{
-							if (FSelectedServerCertificateType == SBSSLCommon.TSBCertificateType.ctRawPublicKey)
+							if (FSelectedServerCertificateType == SBSSLConstants.TElSSLCertificateType.ctRawKey)
 							{
 								SigLen = FKeyStorage[FCertificateIndex].Bits+16;
 								Result = SignRSAKey(FKeyStorage[FCertificateIndex], Tmp2, 0, ByteArrayLen( Tmp2), ref FOutBuffer, Ptr+2, ref SigLen);

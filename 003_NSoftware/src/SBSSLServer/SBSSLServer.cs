@@ -318,12 +318,12 @@ namespace SBSSLServer
 			
 			for (I = 1; I <= 30; I++)
 			{
-				Self.FExtensions.SignatureAlgorithms.Alg[I]= true;
+				Self.FExtensions.SignatureAlgorithms.EnableAllSupported(false);
 			}
 			
 			for (J = 0; J <= 2; J++)
 			{
-				Self.FExtensions.ECPoints.set_Type(((SBPointFormats.TSBPointFormatType)(J)), true);
+				Self.FExtensions.ECPoints.SetPointType((byte)J, true);
 			}
 			
 			FECCurveType = 3;
@@ -366,7 +366,7 @@ namespace SBSSLServer
 				return typeof(TElSSLServer);
 			}
 			
-			public object @new(SBBaseClasses.Component Owner)
+			public virtual object @new(SBBaseClasses.Component Owner)
 			{
 				return new TElSSLServer(Owner);
 			}

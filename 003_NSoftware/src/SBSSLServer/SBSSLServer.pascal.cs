@@ -25,7 +25,7 @@ public partial class TElSSLServer : TElSSLClass
 			if (Enabled && FVersion == 32)
 			{
 				// A key update is only valid once the handshake has completed.
-				if (FServerState != TSBServerState.ssConnected)
+				if (FServerState != TSBServerState.ssApplicationDataTransfer)
 					throw new SBSSLCommon.EElSecureServerError("Invalid protocol state");
 				TLS13SendKeyUpdateRequest(true);
 				TLS13UpdateOutboundKeys();

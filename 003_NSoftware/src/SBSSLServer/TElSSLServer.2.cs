@@ -347,7 +347,7 @@ namespace SBSSLServer
 			MD5.Update(B);
 			SHA.Update(B);
 
-			if (FSSL3SecureParams.CipherSuite.KeyExchangeAlgorithm != SBSSLCommon.TSBKeyExchangeAlgorithm.keaNone) {
+			if (FSSL3SecureParams.CipherSuite.KeyExchangeAlgorithm != SBSSLCommon.TSBKeyExchangeAlgorithm.kaNULL) {
 				MD5.Update(FSSL3SecureParams.MasterSecret, 0, 48);
 				SHA.Update(FSSL3SecureParams.MasterSecret, 0, 48);
 			};
@@ -368,7 +368,7 @@ namespace SBSSLServer
 			MD5.Reset();
 			SHA.Reset();
 
-			if (FSSL3SecureParams.CipherSuite.KeyExchangeAlgorithm != SBSSLCommon.TSBKeyExchangeAlgorithm.keaNone) {
+			if (FSSL3SecureParams.CipherSuite.KeyExchangeAlgorithm != SBSSLCommon.TSBKeyExchangeAlgorithm.kaNULL) {
 				MD5.Update(FSSL3SecureParams.MasterSecret, 0, 48);
 				SHA.Update(FSSL3SecureParams.MasterSecret, 0, 48);
 			}

@@ -30,7 +30,7 @@ namespace SBSSLServer
 		{
 			if ((SBDumper.__Global.Dumper != null) && (((long) SBDumper.__Global.Dumper.Level) != (long) SBDumper.TSBDumperDetailLevel.ddlNone))
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-					(long) InternalObjectID, "SSLServer", "SBSSLServer", "TElSSLServer", "TLS1SendServerHelloDone",
+					InternalObjectID, "SSLServer", "SBSSLServer", "TElSSLServer", "TLS1SendServerHelloDone",
 					"Start");
 			TLS1SendOnHandshakeLayer(14, EmptyArray(), 0, 0);
 		}
@@ -39,7 +39,7 @@ namespace SBSSLServer
 		{
 			if ((SBDumper.__Global.Dumper != null) && (((long) SBDumper.__Global.Dumper.Level) != (long) SBDumper.TSBDumperDetailLevel.ddlNone))
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-					(long) InternalObjectID, "SSLServer", "SBSSLServer", "TElSSLServer", "TLS1SendServerChangeCipherSpec",
+					InternalObjectID, "SSLServer", "SBSSLServer", "TElSSLServer", "TLS1SendServerChangeCipherSpec",
 					"Start");
 			if (!FUseDTLS)
 			{
@@ -90,7 +90,7 @@ namespace SBSSLServer
 		{
 			if ((SBDumper.__Global.Dumper != null) && (((long) SBDumper.__Global.Dumper.Level) != (long) SBDumper.TSBDumperDetailLevel.ddlNone))
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-					(long) InternalObjectID, "SSLServer", "SBSSLServer", "TElSSLServer", "TLS1SendServerFinished",
+					InternalObjectID, "SSLServer", "SBSSLServer", "TElSSLServer", "TLS1SendServerFinished",
 					"Start");
 			byte[] Finished = TLS1CalculateFinishedDigest(TSBEndPoint.epServer);
 			FLastServerVerify = CloneArray(Finished);
@@ -109,7 +109,7 @@ namespace SBSSLServer
             {
 				// Mutual authentication is enforced here, after Finished is sent, so a client with
 				// no certificate gets a handshake-failure alert.
-				if (ClientAuthentication && (AuthenticationLevel == TSBAuthenticationLevel.alMutualAuthRequired) &&
+				if (ClientAuthentication && (AuthenticationLevel == TSBAuthenticationLevel.alRequireCert) &&
 				    (!FClientCertReceived))
 				{
 					DoError(SBSSLCommon.__Global.ConvertAlertDescriptionToErrorCode(TSBAlertDescription.adHandshakeFailure), true, false);
@@ -130,7 +130,7 @@ namespace SBSSLServer
 				}
 
 				if (FSessionPool != null)
-					FSessionPool.Add(this, TSBSessionSide.ssServer, FTLS1SecureParams.MasterSecret,
+					FSessionPool.Add(this, SBSessionPool.__Global.SB_SP_VERSION_SSL3, FTLS1SecureParams.MasterSecret,
 						FTLS1SecureParams.SessionID,
 						FClientCertReceived, UserData, Cache);
 				short SSLProtocol;
@@ -163,7 +163,7 @@ namespace SBSSLServer
 		{
 			if ((SBDumper.__Global.Dumper != null) && (((long) SBDumper.__Global.Dumper.Level) != (long) SBDumper.TSBDumperDetailLevel.ddlNone))
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-					(long) InternalObjectID, "SSLServer", "SBSSLServer", "TElSSLServer", "TLS1SendServerHelloRequest",
+					InternalObjectID, "SSLServer", "SBSSLServer", "TElSSLServer", "TLS1SendServerHelloRequest",
 					"Start");
 			TLS1SendOnHandshakeLayer(0, EmptyArray(), 0, 0);
 		}
@@ -172,7 +172,7 @@ namespace SBSSLServer
 		{
 			if ((SBDumper.__Global.Dumper != null) && (((long) SBDumper.__Global.Dumper.Level) != (long) SBDumper.TSBDumperDetailLevel.ddlNone))
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-					(long) InternalObjectID, "SSLServer", "SBSSLServer", "TElSSLServer", "TLS1SendServerAlert",
+					InternalObjectID, "SSLServer", "SBSSLServer", "TElSSLServer", "TLS1SendServerAlert",
 					@"Input: " + SBStrUtils.__Global.IntToStr(AlertLevel) + @", " +
 					SBStrUtils.__Global.IntToStr(AlertDescription));
 			byte[] Alert = null;
@@ -185,7 +185,7 @@ namespace SBSSLServer
 			if ((FVersion == 32)
 				? (!((FServerState == TSBServerState.ssBeforeNegotiation) ||
 				     (FServerState == TSBServerState.ssClientHelloReceived)))
-				: ((FServerState == TSBServerState.ssFinishedSent) || FSecureHandshake))
+				: ((FServerState == TSBServerState.ssApplicationDataTransfer) || FSecureHandshake))
 			{
 				if (FVersion == 32)
 					TLS13SendEncrypted(21, Alert, 0, 2);
@@ -418,8 +418,8 @@ namespace SBSSLServer
 				// 20 = 36 bytes); TLS 1.2 uses the suite's PRF hash.
 				if (FVersion != 16)
 				{
-					TElHashFunction hash1 = new TElHashFunction(28930, null),
-						hash2 = new TElHashFunction(28929, null);
+					TElHashFunction hash1 = new TElHashFunction(28930, (SBCryptoProv.TElCustomCryptoProvider)null),
+						hash2 = new TElHashFunction(28929, (SBCryptoProv.TElCustomCryptoProvider)null);
 					byte[] md5Out, sha1Out;
 					object Obj;
 					try
@@ -448,7 +448,7 @@ namespace SBSSLServer
 				else
 				{
 					TElHashFunction hash =
-						new TElHashFunction(FTLS1SecureParams.CipherSuite.PRFHashAlgorithm, null);
+						new TElHashFunction(FTLS1SecureParams.CipherSuite.PRFHashAlgorithm, (SBCryptoProv.TElCustomCryptoProvider)null);
 					object Obj;
 					try
 					{
@@ -493,7 +493,7 @@ namespace SBSSLServer
 
 			if ((SBDumper.__Global.Dumper != null) && (((long) SBDumper.__Global.Dumper.Level) != (long) SBDumper.TSBDumperDetailLevel.ddlNone))
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-					(long) InternalObjectID, "SSLServer", "SBSSLServer", "TElSSLServer", "TLS1InitializeKeys",
+					InternalObjectID, "SSLServer", "SBSSLServer", "TElSSLServer", "TLS1InitializeKeys",
 					"Start");
 			// A suite not matched below keeps the default value; if the factory then returns no
 			// instance, the connection is closed with an illegal-parameter alert.
@@ -654,7 +654,7 @@ namespace SBSSLServer
 			byte[] Ext1 = null;
 			if ((SBDumper.__Global.Dumper != null) && (((long) SBDumper.__Global.Dumper.Level) != (long) SBDumper.TSBDumperDetailLevel.ddlNone))
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug,
-					(long) InternalObjectID, "SSLServer", "SBSSLServer", "TElSSLServer", "TLS13SendServerHello",
+					InternalObjectID, "SSLServer", "SBSSLServer", "TElSSLServer", "TLS13SendServerHello",
 					"Start");
 			FOutBuffer[0] = 3;
 			FOutBuffer[1] = 3;

@@ -558,8 +558,8 @@ namespace SBSSLServer // SBSSLServer
                 int last = FExtensions.OtherCount - 1;
                 for (i = 0; i <= last; i++)
                 {
-                    if (((FExtensions[i].Enabled) && (FExtensions[i].TLS13Disposition == Disp))) {
-                        AppendExtension(ref ctx, EncodeExtension(ref ctx, FExtensions[i]));
+                    if (((FExtensions.GetOtherExtension(i).Enabled) && (FExtensions.GetOtherExtension(i).TLS13Disposition == Disp))) {
+                        AppendExtension(ref ctx, EncodeExtension(ref ctx, FExtensions.GetOtherExtension(i)));
                     }
 
                 }
@@ -613,7 +613,7 @@ namespace SBSSLServer // SBSSLServer
                 }
 
                 if (FSessionPool != null) {
-                    uint TicketAgeAdd = SBRandom.__Global.SBRndGenerate(0);
+                    uint TicketAgeAdd = SBRandom.__Global.SBRndGenerate((uint)0);
                     // TLS1.3 session
                     FSessionPool.AddTLS13Session(this, FSessionTicketLifetime, TicketAgeAdd, TicketNonce, ATicket, ResumeMaster, HashSize, FTLS1SecureParams.CipherSuite.Index, Name, SessionContext, SessionContextPresent);
                     TLS13SendNewSessionTicket(FSessionTicketLifetime, TicketAgeAdd, TicketNonce, ATicket);

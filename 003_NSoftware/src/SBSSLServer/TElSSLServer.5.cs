@@ -42,7 +42,7 @@ namespace SBSSLServer
 			
 			for (i = 0; i <= ServerName.Count - 1; i++)
 			{
-				if (ServerName[i].NameType != TSBSSLNameType._sntDNS) continue;
+				if (ServerName[i].NameType != TSBSSLServerNameType.ntHostName) continue;
 				if (string.IsNullOrEmpty(StringTrim(ServerName[i].Name))) continue;
 
 				// Each requested name is tried in two forms, the ASCII form from ToASCII and the
@@ -129,7 +129,7 @@ namespace SBSSLServer
 			if (KA == TSBKeyExchangeAlgorithm.kaDHanon || KA == TSBKeyExchangeAlgorithm.kaNULL
 				|| KA == TSBKeyExchangeAlgorithm.kaPSK || KA == TSBKeyExchangeAlgorithm.kaECDH_anon
 				|| KA == TSBKeyExchangeAlgorithm.kaDHEPSK || KA == TSBKeyExchangeAlgorithm.kaECDHE_PSK ||
-			    (KA == TSBKeyExchangeAlgorithm.kaSRP && SA == TSBSignatureAlgorithm.saNULL))
+			    (KA == TSBKeyExchangeAlgorithm.kaSRP && SA == TSBSignatureAlgorithm.saNull))
 			{
 				result = true;
 				FCertificateIndex = - 1;
@@ -304,7 +304,7 @@ namespace SBSSLServer
 			if (KA == TSBKeyExchangeAlgorithm.kaDHanon || KA == TSBKeyExchangeAlgorithm.kaNULL
 				|| KA == TSBKeyExchangeAlgorithm.kaPSK || KA == TSBKeyExchangeAlgorithm.kaECDH_anon
 				|| KA == TSBKeyExchangeAlgorithm.kaDHEPSK || KA == TSBKeyExchangeAlgorithm.kaECDHE_PSK
-				|| (KA == TSBKeyExchangeAlgorithm.kaSRP && SA == TSBSignatureAlgorithm.saNULL))
+				|| (KA == TSBKeyExchangeAlgorithm.kaSRP && SA == TSBSignatureAlgorithm.saNull))
 			{
 				result = true;
 				FCertificateIndex = - 1;

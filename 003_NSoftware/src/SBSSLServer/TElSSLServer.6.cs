@@ -595,7 +595,7 @@ namespace SBSSLServer
             // gim runs before the base configuration and gin after it, and gin only for the TLS
             // 1.3-ready preset.
             base.Configure(Configuration);
-            if (Configuration == TSBSSLPredefinedConfiguration.spcTLS13Ready)
+            if (Configuration == TSBSSLPredefinedConfiguration.spcHighlySecure)
             {
                 gin();
             }
@@ -991,7 +991,7 @@ namespace SBSSLServer
                     // The chain itself is validated first. Only if it is valid is its last
                     // certificate checked against the client certificate storage.
                     Validity = FChain.Validate(ref Reason, SBUtils.__Global.DateTimeFromOADate(0));
-                    if (Validity == TSBCertificateValidity.cvOK)
+                    if (Validity == TSBCertificateValidity.cvOk)
                     {
                         Validity = FClientCertStorage.Validate(FChain[FChain.Count - 1], ref Reason, SBUtils.__Global.DateTimeFromOADate(0));
                     }

@@ -71,7 +71,7 @@ namespace SBSSLServer
             // For a NULL cipher the plaintext and the MAC go straight to the record layer. Any
             // other cipher encrypts into FOutBuffer first, so FOutBuffer must not hold pending
             // data when this is called.
-            if (encryptAlgorithm != SBSSLCommon.TSBEncryptAlgorithm.SB_SSL_ENC_NULL)
+            if (encryptAlgorithm != SBSSLCommon.TSBEncryptAlgorithm.eaNULL)
             {
                 instance.SSL3Encrypt(Buffer, StartIndex, Size, MAC, 0, MACLength, ref FOutBuffer, 0, ref DestSize);
                 instance.SSL3SendOnRecordLayer((int)ContentType, FOutBuffer, 0, DestSize);
@@ -165,8 +165,8 @@ namespace SBSSLServer
             instance.SSL3SendOnHandshakeLayer(2, FOutBuffer, 0, 38 + SessionIDLength);
 
             // Shared DH and RSA material is set up only for suites whose key exchange needs it.
-            if (FSSL3SecureParams.CipherSuite.KeyExchangeAlgorithm == SBSSLCommon.TSBKeyExchangeAlgorithm.SB_SSL_KE_DH ||
-                FSSL3SecureParams.CipherSuite.KeyExchangeAlgorithm == SBSSLCommon.TSBKeyExchangeAlgorithm.SB_SSL_KE_RSA)
+            if (FSSL3SecureParams.CipherSuite.KeyExchangeAlgorithm == SBSSLCommon.TSBKeyExchangeAlgorithm.kaDH ||
+                FSSL3SecureParams.CipherSuite.KeyExchangeAlgorithm == SBSSLCommon.TSBKeyExchangeAlgorithm.kaRSA)
             {
                 SBSSLServer.__Global.PrepareSSLServerEnvironment();
             }
@@ -336,10 +336,10 @@ namespace SBSSLServer
 
                 // The RSA signature covers MD5 followed by SHA-1 over client random, server random
                 // and the params: 16 + 20 = 36 bytes.
-                if (FSSL3SecureParams.CipherSuite.SignatureAlgorithm == SBSSLCommon.TSBSignatureAlgorithm.SB_SSL_SA_RSA)
+                if (FSSL3SecureParams.CipherSuite.SignatureAlgorithm == SBSSLCommon.TSBSignatureAlgorithm.saRSA)
                 {
                     SBUtils.__Global.SetLength(ref SEParams, 16 + 20);
-                    MD5 = new TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_MD5, null);
+                    MD5 = new TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_MD5, (SBCryptoProv.TElCustomCryptoProvider)null);
                     try
                     {
                         MD5.Update(FSSL3SecureParams.ClientRandom, 0, 32);
@@ -356,7 +356,7 @@ namespace SBSSLServer
                         MD5 = (TElHashFunction)Temp3;
                     }
 
-                    SHA = new TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_SHA1, null);
+                    SHA = new TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_SHA1, (SBCryptoProv.TElCustomCryptoProvider)null);
                     try
                     {
                         SHA.Update(FSSL3SecureParams.ClientRandom, 0, 32);
@@ -387,7 +387,7 @@ namespace SBSSLServer
                        )
                     {
                         FError = true;
-                        instance.SSL3SendServerAlert((int)TSBAlertLevel.alAlert, (int)TSBAlertDescription.adInternalError);
+                        instance.SSL3SendServerAlert(2, SBSSLCommon.__Global.ConvertAlertDescriptionToSSLError(TSBAlertDescription.adInternalError));
 
                         instance.DoError(73735, true, false);
 
@@ -398,9 +398,9 @@ namespace SBSSLServer
                     FOutBuffer[KeySizeP + KeySizeG + KeySizeY + 6] = (byte)((ki_size_request >> 8) & 255);
                     FOutBuffer[KeySizeP + KeySizeG + KeySizeY + 7] = (byte)(ki_size_request & 255);
                 }
-                else if (FSSL3SecureParams.CipherSuite.SignatureAlgorithm == SBSSLCommon.TSBSignatureAlgorithm.SB_SSL_SA_DSS)
+                else if (FSSL3SecureParams.CipherSuite.SignatureAlgorithm == SBSSLCommon.TSBSignatureAlgorithm.saDSA)
                 {
-                    SHA = new TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_SHA1, null);
+                    SHA = new TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_SHA1, (SBCryptoProv.TElCustomCryptoProvider)null);
                     try
                     {
                         SHA.Update(FSSL3SecureParams.ClientRandom, 0, 32);
@@ -457,7 +457,7 @@ namespace SBSSLServer
                         if (SBBaseClasses.__Global.DefaultExceptionHandler(E, instance.InternalObjectID))
                             throw;
                         FError = true;
-                        instance.SSL3SendServerAlert((int)TSBAlertLevel.alAlert, (int)TSBAlertDescription.adInternalError);
+                        instance.SSL3SendServerAlert(2, SBSSLCommon.__Global.ConvertAlertDescriptionToSSLError(TSBAlertDescription.adInternalError));
 
                         instance.DoError(73735, true, false);
 
@@ -578,7 +578,7 @@ namespace SBSSLServer
             {
                 // When a client certificate was required and none arrived, the handshake fails at
                 // this point and the session is not stored.
-                if (instance.ClientAuthentication && AuthenticationLevel == TSBAuthenticationLevel.calRequireCert && !FClientCertReceived)
+                if (instance.ClientAuthentication && AuthenticationLevel == TSBAuthenticationLevel.alRequireCert && !FClientCertReceived)
                 {
                     instance.DoError(SBSSLCommon.__Global.ConvertAlertDescriptionToErrorCode(SBSSLCommon.TSBAlertDescription.adHandshakeFailure), true, false);
                     instance.DoCloseConnection(SBUtils.TSBCloseReason.crError);
@@ -599,7 +599,7 @@ namespace SBSSLServer
 
                 if (FSessionPool != null)
                 {
-                    FSessionPool.Add(this, (int)SBSSLCommon.TSBSecureVersion.ssSSL3, FSSL3SecureParams.MasterSecret,
+                    FSessionPool.Add(this, SBSessionPool.__Global.SB_SP_VERSION_SSL3, FSSL3SecureParams.MasterSecret,
                         FSSL3SecureParams.SessionID, FClientCertReceived, SessionParam, UseSpecfiedSessionID);
                 }
 
@@ -636,13 +636,13 @@ namespace SBSSLServer
 
             // Once the connection is up, or during renegotiation, alerts are sent encrypted.
             // Before that they go out as plain records.
-            if (FServerState == TSBServerState.ssConnected || FSecureHandshake)
+            if (FServerState == TSBServerState.ssApplicationDataTransfer || FSecureHandshake)
             {
-                instance.SSL3SendEncrypted((byte)TSBContentType.SB_CT_ALERT, Alert, 0, 2);
+                instance.SSL3SendEncrypted(21, Alert, 0, 2);
             }
             else
             {
-                instance.SSL3SendOnRecordLayer((byte)TSBContentType.SB_CT_ALERT, Alert, 0, 2);
+                instance.SSL3SendOnRecordLayer(21, Alert, 0, 2);
             }
 
             SBUtils.__Global.ReleaseArray(ref Alert);
@@ -666,8 +666,8 @@ namespace SBSSLServer
                 return;
             }
 
-            var MD5 = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_MD5, null);
-            var SHA = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_SHA1, null);
+            var MD5 = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_MD5, (SBCryptoProv.TElCustomCryptoProvider)null);
+            var SHA = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_SHA1, (SBCryptoProv.TElCustomCryptoProvider)null);
             try
             {
                 SHA.Update(SBSSLCommon.__Global.SingleKeys3[0], 0, 1);
@@ -735,7 +735,7 @@ namespace SBSSLServer
         /// </summary>
         protected internal  void SSL3CalculateSingleKeyBlock(byte[] Prefix, ref byte[] P)
         {
-            var Digest = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_SHA1, null);
+            var Digest = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_SHA1, (SBCryptoProv.TElCustomCryptoProvider)null);
             byte[] Tmp;
             object tempObject;
             try
@@ -753,7 +753,7 @@ namespace SBSSLServer
                 Digest = (SBHashFunction.TElHashFunction)tempObject;
             }
 
-            Digest = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_MD5, null);
+            Digest = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_MD5, (SBCryptoProv.TElCustomCryptoProvider)null);
             try
             {
                 Digest.Update(FSSL3SecureParams.MasterSecret, 0, 48);
