@@ -237,7 +237,22 @@ namespace SBSSLServer
 			FTLS1SecureParams.ClientWriteIV = SBUtils.__Global.CloneArray(Block, Pos, IVLen); Pos += IVLen;
 			FTLS1SecureParams.ServerWriteIV = SBUtils.__Global.CloneArray(Block, Pos, IVLen);
 			SBUtils.__Global.ReleaseArray(ref Block);
-			TLS1InitializeKeys();
+			if (!Suite.AEADCipher)
+			{
+				TLS1InitializeKeys();
+				return;
+			}
+			// AEAD ciphers are keyed per record with their nonce (TLS1ProtectRecord / TLS1OpenRecord)
+			if (FUseDTLS)
+			{
+				ResetPrevCryptos();
+				SaveCryptos();
+			}
+			else
+				ResetCryptos();
+			FInputCrypto = CreateRecordCrypto(Suite, FTLS1SecureParams.ClientWriteKey, null, false, out FInputKeyMaterial);
+			FOutputCrypto = CreateRecordCrypto(Suite, FTLS1SecureParams.ServerWriteKey, null, true, out FOutputKeyMaterial);
+			FTLS1SecureParams.PrevCipherSuite = Suite;
 		}
 
 		/// <summary>
@@ -288,7 +303,7 @@ namespace SBSSLServer
 			}
 		}
 
-		/// <summary>The cipher object of one record direction (the algorithm ids TLS1InitializeKeys uses).</summary>
+		/// <summary>The AEAD cipher object of one record direction (the algorithm ids TLS1InitializeKeys uses).</summary>
 		private static TElSymmetricCrypto CreateRecordCrypto(TSSLCipherSuite Suite, byte[] Key, byte[] IV, bool Encrypt, out TElSymmetricKeyMaterial KeyMaterial)
 		{
 			int Alg, Mac = SBConstants.__Global.SB_ALGORITHM_UNKNOWN;
@@ -297,12 +312,14 @@ namespace SBSSLServer
 			{
 				case TSBEncryptAlgorithm.eaAES128GCM: Alg = SBConstants.__Global.SB_ALGORITHM_CNT_AES128; Mode = TSBSymmetricCryptoMode.cmGCM; break;
 				case TSBEncryptAlgorithm.eaAES256GCM: Alg = SBConstants.__Global.SB_ALGORITHM_CNT_AES256; Mode = TSBSymmetricCryptoMode.cmGCM; break;
+				case TSBEncryptAlgorithm.eaCamellia128GCM:
+				case TSBEncryptAlgorithm.eaCamellia256GCM: Alg = SBConstants.__Global.SB_ALGORITHM_CNT_CAMELLIA; Mode = TSBSymmetricCryptoMode.cmGCM; break;
 				case TSBEncryptAlgorithm.eaAES128CCM:
 				case TSBEncryptAlgorithm.eaAES128CCM8: Alg = SBConstants.__Global.SB_ALGORITHM_CNT_AES128; Mode = TSBSymmetricCryptoMode.cmCCM; break;
 				case TSBEncryptAlgorithm.eaChaCha20Poly1305:
 					Alg = SBConstants.__Global.SB_ALGORITHM_CNT_CHACHA20; Mac = SBConstants.__Global.SB_ALGORITHM_MAC_POLY1305;
 					Mode = TSBSymmetricCryptoMode.cmAEADChaCha20Poly1305; break;
-				default: throw new EElSSLServerError("Unsupported TLS 1.3 cipher");
+				default: throw new EElSSLServerError("Not an AEAD cipher");
 			}
 			TElSymmetricCryptoFactory Factory = new TElSymmetricCryptoFactory();
 			TElSymmetricCrypto Crypto;
@@ -611,7 +628,7 @@ namespace SBSSLServer
 				SBUtils.__Global.SetLength(ref Res, ResLen);
 				return Res;
 			}
-			catch (EElSymmetricCryptoError)
+			catch (SBBaseClasses.ESecureBlackboxError)
 			{
 				return null;
 			}
