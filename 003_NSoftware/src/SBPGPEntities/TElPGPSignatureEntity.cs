@@ -12,7 +12,7 @@ namespace SBPGPEntities
 	///   Represents a PGP signature entity.
 	/// </summary>
 	
-	public class TElPGPSignatureEntity : SBPGPEntities.TElPGPEntity
+	public partial class TElPGPSignatureEntity : SBPGPEntities.TElPGPEntity
 	{
 
     protected internal byte FVersion;

@@ -239,7 +239,7 @@ namespace SBPGPKeys
 						else
 						{
 							I = Self.AddSignature(FLastSignature);
-							FLastTrust = Self[I].FTrust;
+							FLastTrust = Self.GetSignatures(I).FTrust;
 						}
 					}
 
@@ -731,11 +731,11 @@ namespace SBPGPKeys
 						stop++;
 						do
 						{
-							if (Self[I] != null)
+							if (Self.GetSignatures(I) != null)
 							{
-								Self[I].FSignature.FOnWrite = FOnWrite;
-								Self[I].FSignature.Save(null, null);
-								T = Self[I].FTrust;
+								Self.GetSignatures(I).FSignature.FOnWrite = FOnWrite;
+								Self.GetSignatures(I).FSignature.Save(null, null);
+								T = Self.GetSignatures(I).FTrust;
 								if (TrustIncluded)
 								{
 									T.FTrust.FOnWrite = FOnWrite;
@@ -824,11 +824,11 @@ namespace SBPGPKeys
 										stop1++;
 										do
 										{
-											if (Self.get_UserAttrs(I)[J] != null)
+											if (Self.get_UserAttrs(I).GetSignatures(J) != null)
 											{
-												Self.get_UserAttrs(I)[J].FSignature.FOnWrite = FOnWrite;
-												Self.get_UserAttrs(I)[J].FSignature.Save(null, null);
-												T = Self.get_UserAttrs(I)[J].FTrust;
+												Self.get_UserAttrs(I).GetSignatures(J).FSignature.FOnWrite = FOnWrite;
+												Self.get_UserAttrs(I).GetSignatures(J).FSignature.Save(null, null);
+												T = Self.get_UserAttrs(I).GetSignatures(J).FTrust;
 												if (TrustIncluded)
 												{
 													T.FTrust.FOnWrite = FOnWrite;
@@ -1087,15 +1087,15 @@ namespace SBPGPKeys
 				stop++;
 				do
 				{
-					if ((UIDTrustByte == 0) || (SBPGPUtils.__Global.CompareKeyID(Self[I].SignerKeyID(), Self.KeyID())))
+					if ((UIDTrustByte == 0) || (SBPGPUtils.__Global.CompareKeyID(Self.GetSignatures(I).SignerKeyID(), Self.KeyID())))
 					{
-						if (Self[I].Revocation && (!(UIDTrustByte == 0)))
+						if (Self.GetSignatures(I).Revocation && (!(UIDTrustByte == 0)))
 						{
-							Self[I].Trust.Flags = 0x22;
+							Self.GetSignatures(I).Trust.Flags = 0x22;
 						}
 						else
 						{
-							Self[I].Trust.Flags = UIDTrustByte;
+							Self.GetSignatures(I).Trust.Flags = UIDTrustByte;
 						}
 					}
 
@@ -1156,15 +1156,15 @@ namespace SBPGPKeys
 						stop1++;
 						do
 						{
-							if ((UIDTrustByte == 0) || (SBPGPUtils.__Global.CompareKeyID(Self.get_UserAttrs(I)[J].SignerKeyID(), Self.KeyID())))
+							if ((UIDTrustByte == 0) || (SBPGPUtils.__Global.CompareKeyID(Self.get_UserAttrs(I).GetSignatures(J).SignerKeyID(), Self.KeyID())))
 							{
-								if (Self.get_UserAttrs(I)[J].Revocation && (!(UIDTrustByte == 0)))
+								if (Self.get_UserAttrs(I).GetSignatures(J).Revocation && (!(UIDTrustByte == 0)))
 								{
-									Self.get_UserAttrs(I)[J].Trust.Flags = 0x22;
+									Self.get_UserAttrs(I).GetSignatures(J).Trust.Flags = 0x22;
 								}
 								else
 								{
-									Self.get_UserAttrs(I)[J].Trust.Flags = UIDTrustByte;
+									Self.get_UserAttrs(I).GetSignatures(J).Trust.Flags = UIDTrustByte;
 								}
 							}
 
@@ -1197,9 +1197,9 @@ namespace SBPGPKeys
 				stop++;
 				do
 				{
-					if (Self[I].GetExtensionCount(ExtType) > 0)
+					if (Self.GetSignatures(I).GetExtensionCount(ExtType) > 0)
 					{
-						Result = Self[I].GetExtensionByType(ExtType, 0);
+						Result = Self.GetSignatures(I).GetExtensionByType(ExtType, 0);
 						return Result;
 					}
 
@@ -1253,9 +1253,9 @@ namespace SBPGPKeys
 						stop1++;
 						do
 						{
-							if (Self.get_UserAttrs(I)[J].GetExtensionCount(ExtType) > 0)
+							if (Self.get_UserAttrs(I).GetSignatures(J).GetExtensionCount(ExtType) > 0)
 							{
-								Result = Self.get_UserAttrs(I)[J].GetExtensionByType(ExtType, 0);
+								Result = Self.get_UserAttrs(I).GetSignatures(J).GetExtensionByType(ExtType, 0);
 								return Result;
 							}
 
@@ -1333,7 +1333,7 @@ namespace SBPGPKeys
 				stop++;
 				do
 				{
-					if (Self[I].IsKeyRevocation())
+					if (Self.GetSignatures(I).IsKeyRevocation())
 					{
 						Result = true;
 						break;
@@ -1602,7 +1602,7 @@ namespace SBPGPKeys
 				stop++;
 				do
 				{
-					Self.AddSignature((Source as TElPGPPublicKey)[I]);
+					Self.AddSignature((Source as TElPGPPublicKey).GetSignatures(I));
 					I++;
 				}
 				while (I != stop);

@@ -656,13 +656,13 @@ namespace SBPGPKeys
 						int s;
 						for (s = 0; s <= PublicKey.SignatureCount - 1; s++)
 						{
-							if (PublicKey[s] != null)
+							if (PublicKey.GetSignatures(s) != null)
 							{
-								PublicKey[s].FSignature.FOnWrite = FOnWrite;
-								PublicKey[s].FSignature.Save(null, null);
+								PublicKey.GetSignatures(s).FSignature.FOnWrite = FOnWrite;
+								PublicKey.GetSignatures(s).FSignature.Save(null, null);
 								if (SaveTrust)
 								{
-									TElPGPTrust trustTempVar2 = PublicKey[s].FTrust;
+									TElPGPTrust trustTempVar2 = PublicKey.GetSignatures(s).FTrust;
 									trustTempVar2.FTrust.FOnWrite = FOnWrite;
 									trustTempVar2.FTrust.Save(null, null);
 								}
@@ -720,13 +720,13 @@ namespace SBPGPKeys
 							{
 								for (s = 0; s <= PublicKey.get_UserAttrs(i).SignatureCount - 1; s++)
 								{
-									if (PublicKey.get_UserAttrs(i)[s] != null)
+									if (PublicKey.get_UserAttrs(i).GetSignatures(s) != null)
 									{
-										PublicKey.get_UserAttrs(i)[s].FSignature.FOnWrite = FOnWrite;
-										PublicKey.get_UserAttrs(i)[s].FSignature.Save(null, null);
+										PublicKey.get_UserAttrs(i).GetSignatures(s).FSignature.FOnWrite = FOnWrite;
+										PublicKey.get_UserAttrs(i).GetSignatures(s).FSignature.Save(null, null);
 										if (SaveTrust)
 										{
-											TElPGPTrust trustTempVar6 = PublicKey.get_UserAttrs(i)[s].FTrust;
+											TElPGPTrust trustTempVar6 = PublicKey.get_UserAttrs(i).GetSignatures(s).FTrust;
 											trustTempVar6.FTrust.FOnWrite = FOnWrite;
 											trustTempVar6.FTrust.Save(null, null);
 										}

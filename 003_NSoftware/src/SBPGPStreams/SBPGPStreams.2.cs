@@ -835,16 +835,9 @@ namespace SBPGPStreams
             {
                 FCRC = CRC24(Buffer, Index, Size, FCRC);
                 t = 0;
-                // The first call with t = 0 only asks for the needed output size; the second call
-                // does the encoding.
                 B64Encode(ref FContext, Buffer, Index, Size, ref buff, 0, ref t);
                 if (t > 0) /* there is some data encoded */
                 {
-                    SetLength(ref buff /* out */, t);
-                    if (!B64Encode(ref FContext, Buffer, Index, Size, ref buff, 0, ref t))
-                    {
-                        throw new EElPGPException("Internal exception {0}");
-                    }
                     self.WriteToOutput(buff, 0, t);
                 }
             }
@@ -867,16 +860,10 @@ namespace SBPGPStreams
                 {
                     int i = 0;
 
-                    // The same size-query then encode pattern flushes any partial group held by
-                    // the encoder.
+                    // Flushes any partial group held by the encoder.
                     B64FinalizeEncoding(ref FContext, ref outp, 0, ref i);
                     if (i > 0) /* we've got some encoded data here */
                     {
-                        SetLength(ref outp /* out */, i);
-                        if (!B64FinalizeEncoding(ref FContext, ref outp, 0, ref i))
-                        {
-                            throw new EElPGPException("Internal exception {0}");
-                        }
                         self.WriteToOutput(outp, 0, i);
                     }
 
@@ -891,10 +878,7 @@ namespace SBPGPStreams
                     // The encoder is reset with no line breaks so the checksum line is not split.
                     B64InitializeEncoding(ref FContext, 0, TSBEOLMarker.emNone, false);
 
-                    if (!B64Encode(ref FContext, crc4Buff, 0, 3, ref outp, 0, ref i))
-                    {
-                        throw new EElPGPException("Internal exception {0}");
-                    }
+                    B64Encode(ref FContext, crc4Buff, 0, 3, ref outp, 0, ref i);
 
                     self.WriteToOutput(EqualCharByteArray, 0, ConstLength(EqualCharByteArray));
                     self.WriteToOutput(outp, 0, 4);

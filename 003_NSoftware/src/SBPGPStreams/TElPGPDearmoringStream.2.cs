@@ -149,7 +149,7 @@ namespace SBPGPStreams
                 if (Index < 0)
                     throw new EElPGPDearmoringStreamException("Invalid header line");
                 // Setting header
-                FHeader = StringOfBytes(SBCopy(s, 0, Index - 1));
+                FHeader = StringOfBytes(SBCopy(s, 0, Index));
                 // Deleting the header from the line
                 s = SBCopy(s, Index + 5, ((s == null) ? 0 : s.Length));
                 // Making sure the header has a proper beginning

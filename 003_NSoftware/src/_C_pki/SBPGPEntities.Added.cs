@@ -170,7 +170,15 @@ namespace SBPGPEntities
 			FReadUserData = AReadUserData;
 			FWriteUserData = AWriteUserData;
 			FLoading = false;
-			BeforeSave();
+			// WriteFlags bit 2 with bit 1: the form a signature hashes (RFC 4880, 5.2.4): a key packet
+			// as its public part behind 0x99 and a 2-octet length, a user ID / attribute behind 0xB4 /
+			// 0xD1 and a 4-octet length; bit 1 alone: the body without a header.
+			bool HashForm = (FWriteFlags & 1) != 0;
+			bool HashPrefix = HashForm && ((FWriteFlags & 2) != 0);
+			if (HashPrefix && (this is TElPGPPublicKeyEntity))
+				(this as TElPGPPublicKeyEntity).SavePublicKeyFields();
+			else
+				BeforeSave();
 			byte[] Body = new byte[0];
 			byte[] Chunk = new byte[__Global.SB_PGP_BLOCK_SIZE];
 			bool Last = false;
@@ -181,8 +189,17 @@ namespace SBPGPEntities
 				SBUtils.__Global.SetLength(ref Body, Old + Size);
 				SBUtils.__Global.SBMove(Chunk, 0, Body, Old, Size);
 			}
-			byte[] Hdr = MakePacketHeader(FPacketType, Body.Length, FOldPacket && (FPacketType < 16));
-			DoWrite(Hdr, 0, Hdr.Length);
+			byte[] Hdr;
+			if (!HashForm)
+				Hdr = MakePacketHeader(FPacketType, Body.Length, FOldPacket && (FPacketType < 16));
+			else if (!HashPrefix)
+				Hdr = new byte[0];
+			else if ((FPacketType == 13) || (FPacketType == 17))
+				Hdr = new byte[] { (byte)(FPacketType == 13 ? 0xB4 : 0xD1), (byte)(Body.Length >> 24), (byte)(Body.Length >> 16), (byte)(Body.Length >> 8), (byte)Body.Length };
+			else
+				Hdr = new byte[] { 0x99, (byte)(Body.Length >> 8), (byte)Body.Length };
+			if (Hdr.Length > 0)
+				DoWrite(Hdr, 0, Hdr.Length);
 			if (Body.Length > 0)
 				DoWrite(Body, 0, Body.Length);
 			FLoadState = TSBPGPLoadState.lsFinished;
@@ -452,5 +469,185 @@ namespace SBPGPEntities
 	public partial class TElPGPEntity
 	{
 		internal const int MaxSkipChunk = 65536;
+	}
+}
+
+namespace SBPGPEntities
+{
+	// Signature packet body (RFC 4880, 5.2.2 version 3, 5.2.3 version 4): the inverse of BeforeSave.
+	public partial class TElPGPSignatureEntity
+	{
+		internal static TElPGPSignatureSubpacket CreateSubpacket(byte SubpacketType)
+		{
+			switch (SubpacketType)
+			{
+				case 2: return new TElPGPCreationTimeSignatureSubpacket();
+				case 3: return new TElPGPExpirationTimeSignatureSubpacket();
+				case 4: return new TElPGPExportableCertificationSignatureSubpacket();
+				case 5: return new TElPGPTrustSignatureSubpacket();
+				case 6: return new TElPGPRegularExpressionSignatureSubpacket();
+				case 7: return new TElPGPRevocableSignatureSubpacket();
+				case 9: return new TElPGPKeyExpirationTimeSignatureSubpacket();
+				case 11: return new TElPGPPreferredSymmetricAlgorithmsSignatureSubpacket();
+				case 12: return new TElPGPRevocationKeySignatureSubpacket();
+				case 16: return new TElPGPIssuerKeyIDSignatureSubpacket();
+				case 20: return new TElPGPNotationDataSignatureSubpacket();
+				case 21: return new TElPGPPreferredHashAlgorithmsSignatureSubpacket();
+				case 22: return new TElPGPPreferredCompressionAlgorithmsSignatureSubpacket();
+				case 23: return new TElPGPKeyServerPreferencesSignatureSubpacket();
+				case 24: return new TElPGPPreferredKeyServerSignatureSubpacket();
+				case 25: return new TElPGPPrimaryUserIDSignatureSubpacket();
+				case 26: return new TElPGPPolicyURLSignatureSubpacket();
+				case 27: return new TElPGPKeyFlagsSignatureSubpacket();
+				case 28: return new TElPGPSignersUserIDSignatureSubpacket();
+				case 29: return new TElPGPReasonForRevocationSignatureSubpacket();
+				case 30: return new TElPGPFeaturesSignatureSubpacket();
+				case 31: return new TElPGPTargetSignatureSubpacket();
+				case 32: return new TElPGPEmbeddedSignatureSignatureSubpacket();
+				case 33: return new TElPGPIssuerFPRSignatureSubpacket();
+				case 100: return new TElPGPX509SignatureSubpacket();
+				default: return new TElPGPUnknownSignatureSubpacket(SubpacketType);
+			}
+		}
+
+		private void LoadSubpackets(int Pos, int Size, bool Hashed)
+		{
+			int End = Pos + Size;
+			while (Pos < End)
+			{
+				int Len, LenType;
+				byte O1 = FBuffer[Pos];
+				if (O1 < 192)
+				{
+					Len = O1; LenType = 1; Pos += 1;
+				}
+				else if (O1 < 255)
+				{
+					if (Pos + 1 >= End)
+						throw new EElPGPInvalidSignatureSubpacketsException("Invalid signature subpackets");
+					Len = ((O1 - 192) << 8) + FBuffer[Pos + 1] + 192; LenType = 2; Pos += 2;
+				}
+				else
+				{
+					if (Pos + 4 >= End)
+						throw new EElPGPInvalidSignatureSubpacketsException("Invalid signature subpackets");
+					Len = (FBuffer[Pos + 1] << 24) | (FBuffer[Pos + 2] << 16) | (FBuffer[Pos + 3] << 8) | FBuffer[Pos + 4];
+					LenType = 3; Pos += 5;
+				}
+				if ((Len < 1) || (Pos + Len > End))
+					throw new EElPGPInvalidSignatureSubpacketsException("Invalid signature subpackets");
+				byte Type = FBuffer[Pos];
+				byte[] Body = new byte[Len - 1];
+				SBUtils.__Global.SBMove(FBuffer, Pos + 1, Body, 0, Len - 1);
+				TElPGPSignatureSubpacket SP = CreateSubpacket((byte)(Type & 0x7F));
+				SP.FHashed = Hashed;
+				SP.FCritical = (Type & 0x80) != 0;
+				SP.FLengthType = LenType;
+				SP.LoadFromBuffer(Body, Body.Length);
+				FSubpackets.Add(SP);
+				Pos += Len;
+			}
+		}
+
+		private int LoadSignatureMPIs(int Pos, int Size, int Count)
+		{
+			for (int i = 0; i < Count; i++)
+			{
+				int Len = SBPGPUtils.__Global.MPIntSize(FBuffer, Pos, Size);
+				if ((Len < 2) || (Len > Size))
+					throw new EElPGPInvalidPacketException("Invalid PGP packet");
+				byte[] M = new byte[Len];
+				SBUtils.__Global.SBMove(FBuffer, Pos, M, 0, Len);
+				if (i == 0)
+					FSignatureMaterial.Value0 = M;
+				else
+					FSignatureMaterial.Value1 = M;
+				Pos += Len;
+				Size -= Len;
+			}
+			return Pos;
+		}
+
+		protected internal override void BodyLoaded()
+		{
+			int Size = FBuffer == null ? 0 : FBuffer.Length;
+			if (Size < 1)
+				throw new EElPGPInvalidPacketException("Invalid PGP packet");
+			FSubpackets.Clear();
+			FSignatureMaterial.Value0 = null;
+			FSignatureMaterial.Value1 = null;
+			FVersion = FBuffer[0];
+			if ((FVersion == 2) || (FVersion == 3))
+			{
+				if ((Size < 19) || (FBuffer[1] != 5))
+					throw new EElPGPInvalidPacketException("Invalid PGP packet");
+				FSignatureClass = FBuffer[2];
+				uint T = ((uint)FBuffer[3] << 24) | ((uint)FBuffer[4] << 16) | ((uint)FBuffer[5] << 8) | FBuffer[6];
+				FCreationTime = new DateTime(1970, 1, 1).AddSeconds(T);
+				FKeyID = new byte[8];
+				SBUtils.__Global.SBMove(FBuffer, 7, FKeyID, 0, 8);
+				FPublicKeyAlgorithm = FBuffer[15];
+				FHashAlgorithm = FBuffer[16];
+				FLeftBits = (ushort)((FBuffer[17] << 8) | FBuffer[18]);
+				LoadSignatureMPIs(19, Size - 19, ((FPublicKeyAlgorithm == 1) || (FPublicKeyAlgorithm == 3)) ? 1 : 2);
+			}
+			else if (FVersion == 4)
+			{
+				if (Size < 6)
+					throw new EElPGPInvalidPacketException("Invalid PGP packet");
+				FSignatureClass = FBuffer[1];
+				FPublicKeyAlgorithm = FBuffer[2];
+				FHashAlgorithm = FBuffer[3];
+				int HLen = (FBuffer[4] << 8) | FBuffer[5];
+				if (6 + HLen + 2 > Size)
+					throw new EElPGPInvalidPacketException("Invalid PGP packet");
+				FHashedSubpacketsData = new byte[HLen];
+				SBUtils.__Global.SBMove(FBuffer, 6, FHashedSubpacketsData, 0, HLen);
+				LoadSubpackets(6, HLen, true);
+				int Pos = 6 + HLen;
+				int ULen = (FBuffer[Pos] << 8) | FBuffer[Pos + 1];
+				Pos += 2;
+				if (Pos + ULen + 2 > Size)
+					throw new EElPGPInvalidPacketException("Invalid PGP packet");
+				LoadSubpackets(Pos, ULen, false);
+				Pos += ULen;
+				FLeftBits = (ushort)((FBuffer[Pos] << 8) | FBuffer[Pos + 1]);
+				Pos += 2;
+				LoadSignatureMPIs(Pos, Size - Pos, ((FPublicKeyAlgorithm == 1) || (FPublicKeyAlgorithm == 3) || (FPublicKeyAlgorithm == 100)) ? 1 : 2);
+			}
+			else
+				throw new EElPGPInvalidPacketException("Unknown PGP signature version");
+		}
+
+		/// <summary>
+		/// The octets a signature adds to its hash after the signed data (RFC 4880, 5.2.3/5.2.4):
+		/// class and creation time for version 3; the hashed part and the 0x04 0xFF length trailer
+		/// for version 4.
+		/// </summary>
+		internal byte[] GetHashTrailer()
+		{
+			if ((FVersion == 2) || (FVersion == 3))
+			{
+				uint T = SBPGPUtils.__Global.DateTimeToTimestamp(FCreationTime);
+				return new byte[] { FSignatureClass, (byte)(T >> 24), (byte)(T >> 16), (byte)(T >> 8), (byte)T };
+			}
+			if (FVersion != 4)
+				throw new EElPGPInvalidPacketException("Unknown PGP signature version");
+			if (FHashedSubpacketsData == null)
+			{
+				uint OldFlags = FWriteFlags;
+				FWriteFlags = 9;
+				try { BeforeSave(); } finally { FWriteFlags = OldFlags; }
+			}
+			int HLen = FHashedSubpacketsData.Length;
+			int Len = 6 + HLen;
+			byte[] Res = new byte[Len + 6];
+			Res[0] = 4; Res[1] = FSignatureClass; Res[2] = (byte)FPublicKeyAlgorithm; Res[3] = (byte)FHashAlgorithm;
+			Res[4] = (byte)(HLen >> 8); Res[5] = (byte)HLen;
+			SBUtils.__Global.SBMove(FHashedSubpacketsData, 0, Res, 6, HLen);
+			Res[Len] = 4; Res[Len + 1] = 0xFF;
+			Res[Len + 2] = (byte)(Len >> 24); Res[Len + 3] = (byte)(Len >> 16); Res[Len + 4] = (byte)(Len >> 8); Res[Len + 5] = (byte)Len;
+			return Res;
+		}
 	}
 }

@@ -16,3 +16,12 @@ namespace SBPGPKeys
 		internal bool FWorked;
 	}
 }
+
+namespace SBPGPKeys
+{
+	public partial class TElPGPKeyring
+	{
+		// Cleared by the constructor; read nowhere in the unit.
+		internal bool reset;
+	}
+}

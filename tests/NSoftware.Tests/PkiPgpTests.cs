@@ -1,0 +1,178 @@
+// Chunk C's OpenPGP keys and streams of the 003 build.
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using SBPGPConstants;
+using SBPGPExceptions;
+using SBPGPKeys;
+using Xunit;
+
+namespace NSoftware.Tests
+{
+    /// <summary>
+    /// ASCII armour with its CRC-24, OpenPGP CFB, secret keys protected by S2K, and signatures and
+    /// session keys made and checked with a generated key; keyring load/save and key generation of
+    /// the primary key stop at the licence check.
+    /// </summary>
+    public class PkiPgpTests
+    {
+        static byte[] Armour(byte[] data)
+        {
+            var armour = new SBPGPStreams.TElPGPArmoringStream { Boundary = "PGP MESSAGE" };
+            var output = new MemoryStream();
+            armour.ProcessStream(new MemoryStream(data), output);
+            return output.ToArray();
+        }
+
+        static byte[] Dearmour(byte[] text)
+        {
+            var dearmour = new SBPGPStreams.TElPGPDearmoringStream();
+            var output = new MemoryStream();
+            dearmour.ProcessStream(new MemoryStream(text), output);
+            Assert.Equal("PGP MESSAGE", dearmour.Boundary);
+            return output.ToArray();
+        }
+
+        [Fact]
+        public void PgpArmourRoundTripsAndRefusesABadChecksum()
+        {
+            // CRC-24 check value of RFC 4880, 6.1 over "123456789".
+            byte[] digits = Encoding.ASCII.GetBytes("123456789");
+            Assert.Equal(0x21CF02u, SBPGPUtils.__Global.CRC24(digits, 0, digits.Length, 0xB704CE));
+
+            byte[] data = new byte[200];
+            for (int i = 0; i < data.Length; i++) data[i] = (byte)(i * 7 + 3);
+            string text = Encoding.ASCII.GetString(Armour(data));
+            Assert.StartsWith("-----BEGIN PGP MESSAGE-----\r\n", text);
+            Assert.EndsWith("\r\n-----END PGP MESSAGE-----", text);
+            uint crc = SBPGPUtils.__Global.CRC24(data, 0, data.Length, 0xB704CE);
+            string crcLine = "=" + Convert.ToBase64String(new[] { (byte)(crc >> 16), (byte)(crc >> 8), (byte)crc });
+            Assert.Contains("\r\n" + crcLine + "\r\n", text);
+            Assert.Equal(data, Dearmour(Encoding.ASCII.GetBytes(text)));
+
+            // A changed checksum, or a changed body under the right checksum, is refused.
+            char c = crcLine[1] == 'A' ? 'B' : 'A';
+            string badCrc = text.Replace(crcLine, "=" + c + crcLine.Substring(2));
+            Assert.Throws<EElPGPInvalidCRCException>(() => Dearmour(Encoding.ASCII.GetBytes(badCrc)));
+            int body = text.IndexOf("\r\n\r\n", StringComparison.Ordinal) + 4;
+            char[] chars = text.ToCharArray();
+            chars[body + 5] = chars[body + 5] == 'A' ? 'B' : 'A';
+            Assert.Throws<EElPGPInvalidCRCException>(() => Dearmour(Encoding.ASCII.GetBytes(new string(chars))));
+        }
+
+        [Fact]
+        public void PgpCfbIsFullBlockCfb()
+        {
+            byte[] key = new byte[16], iv = new byte[16], data = new byte[48];
+            RandomNumberGenerator.Fill(key); RandomNumberGenerator.Fill(iv); RandomNumberGenerator.Fill(data);
+            using var aes = Aes.Create();
+            aes.Key = key;
+            byte[] expected = aes.EncryptCfb(data, iv, PaddingMode.None, 128);
+            Assert.Equal(expected, SBPGPUtils.__Global.CFBProcess(7, key, iv, data, true));
+            // Octet-wise: a length that is not a whole block comes back too.
+            byte[] odd = data[..37];
+            byte[] enc = SBPGPUtils.__Global.CFBProcess(7, key, iv, odd, true);
+            Assert.Equal(expected[..37], enc);
+            Assert.Equal(odd, SBPGPUtils.__Global.CFBProcess(7, key, iv, enc, false));
+        }
+
+        static SBHashFunction.TElHashFunction Hash(int pgpAlgorithm, byte[] data)
+        {
+            SBHashFunction.TElHashFunction hf = null;
+            SBPGPMD.__Global.MDInitialize(ref hf, pgpAlgorithm);
+            hf.Update(data, 0, data.Length);
+            return hf;
+        }
+
+        [Fact]
+        public void PgpSecretKeyIsProtectedByS2KAndSignsAndDecrypts()
+        {
+            var key = new TElPGPSecretSubkey();
+            key.Generate("correct horse", 1024, 1, false, 0);
+            Assert.Equal(TSBPGPProtectionType.ptHigh, key.Protection);
+            Assert.Equal(7, key.EncryptionAlgorithm);
+
+            // Each passphrase change opens the encrypted secret MPIs of the packet again.
+            byte[] data = Encoding.UTF8.GetBytes("A message to sign.");
+            key.Passphrase = "wrong";
+            Assert.False(key.PassphraseValid());
+            Assert.Throws<EElPGPInvalidPassphraseException>(() => key.Sign(Hash(8, data), new TElPGPSignature { HashAlgorithm = 8 }, 0));
+            key.Passphrase = "correct horse";
+            Assert.True(key.PassphraseValid());
+
+            // Version 4 signature: written, read back as a packet, verified; other data fails.
+            var sig = new TElPGPSignature { HashAlgorithm = 8 };
+            key.Sign(Hash(8, data), sig, 0);
+            var packet = new MemoryStream();
+            sig.SaveToStream(packet);
+            var read = new TElPGPSignature();
+            read.LoadFromStream(new MemoryStream(packet.ToArray()));
+            Assert.Equal(key.KeyID(), read.SignerKeyID());
+            Assert.True(key.PublicKey.Verify(Hash(8, data), read));
+            Assert.False(key.PublicKey.Verify(Hash(8, Encoding.UTF8.GetBytes("Another message.")), read));
+
+            // Version 3 signature checked by .NET: PKCS#1 v1.5 over the data, class and time.
+            var when = new DateTime(2024, 5, 1, 12, 0, 0, DateTimeKind.Utc);
+            var sig3 = new TElPGPSignature { HashAlgorithm = 8, Version = 3, CreationTime = when };
+            key.Sign(Hash(8, data), sig3, 0);
+            packet = new MemoryStream();
+            sig3.SaveToStream(packet);
+            byte[] p = packet.ToArray();
+            int bodyAt = (p[0] & 0x40) != 0 ? (p[1] < 192 ? 2 : 3) : 2;
+            byte[] value = p[(bodyAt + 21)..];
+            var km = (SBPublicKeyCrypto.TElRSAKeyMaterial)key.ExportKeyMaterial(true);
+            using var rsa = RSA.Create();
+            rsa.ImportParameters(new RSAParameters { Modulus = km.PublicModulus, Exponent = km.PublicExponent });
+            uint t = (uint)(when - DateTime.UnixEpoch).TotalSeconds;
+            byte[] signedPart = new byte[data.Length + 5];
+            data.CopyTo(signedPart, 0);
+            signedPart[data.Length] = 0x00;
+            signedPart[data.Length + 1] = (byte)(t >> 24); signedPart[data.Length + 2] = (byte)(t >> 16);
+            signedPart[data.Length + 3] = (byte)(t >> 8); signedPart[data.Length + 4] = (byte)t;
+            byte[] sigValue = new byte[128];
+            value.CopyTo(sigValue, 128 - value.Length);
+            Assert.True(rsa.VerifyData(signedPart, sigValue, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+
+            // Session key block to the public part and back with the secret part.
+            byte[] block = new byte[19];
+            RandomNumberGenerator.Fill(block);
+            block[0] = 9;
+            Assert.Equal(block, key.Decrypt(key.PublicKey.Encrypt(block)));
+
+            // Re-protected under another passphrase and cipher: only the new one opens it.
+            key.ChangeProtection("battery staple", TSBPGPProtectionType.ptNormal, 9, 8);
+            Assert.Equal(TSBPGPProtectionType.ptNormal, key.Protection);
+            key.Passphrase = "correct horse";
+            Assert.False(key.PassphraseValid());
+            key.Passphrase = "battery staple";
+            Assert.True(key.PassphraseValid());
+            var sig2 = new TElPGPSignature { HashAlgorithm = 10 };
+            key.Sign(Hash(10, data), sig2, 1);
+            Assert.True(key.PublicKey.Verify(Hash(10, data), sig2));
+        }
+
+        [Fact]
+        public void PgpDsaSignatureVerifies()
+        {
+            var key = new TElPGPSecretSubkey();
+            key.Generate("", 1024, 17, false, 0);
+            Assert.Equal(TSBPGPProtectionType.ptNone, key.Protection);
+            byte[] data = Encoding.UTF8.GetBytes("DSA signed");
+            var sig = new TElPGPSignature { HashAlgorithm = 2 };
+            key.Sign(Hash(2, data), sig, 0);
+            Assert.True(key.PublicKey.Verify(Hash(2, data), sig));
+            Assert.False(key.PublicKey.Verify(Hash(2, Encoding.UTF8.GetBytes("DSA signeD")), sig));
+        }
+
+        [Fact]
+        public void PgpKeyringAndPrimaryKeyGenerationStopAtTheLicenceCheck()
+        {
+            var keyring = new TElPGPKeyring();
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => keyring.Save(new MemoryStream(), new MemoryStream()));
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => keyring.Load(new MemoryStream(), new MemoryStream()));
+            var secret = new TElPGPSecretKey();
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => secret.Generate("pw", 1024, 1, "Alice <alice@example.test>"));
+        }
+    }
+}
