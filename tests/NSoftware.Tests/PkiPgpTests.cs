@@ -165,6 +165,88 @@ namespace NSoftware.Tests
             Assert.False(key.PublicKey.Verify(Hash(2, Encoding.UTF8.GetBytes("DSA signeD")), sig));
         }
 
+        static byte[] Packet(byte tag, byte[] body)
+        {
+            // New-format header with a 1- or 2-octet length (RFC 4880, 4.2.2).
+            var ms = new MemoryStream();
+            ms.WriteByte((byte)(0xC0 | tag));
+            if (body.Length < 192) ms.WriteByte((byte)body.Length);
+            else { ms.WriteByte((byte)(((body.Length - 192) >> 8) + 192)); ms.WriteByte((byte)(body.Length - 192)); }
+            ms.Write(body);
+            return ms.ToArray();
+        }
+
+        static byte[] PassphraseMessage(string passphrase, byte[] literal, bool tamper)
+        {
+            // Iterated and salted S2K (SHA-1, count 0x60 = 65536 octets) gives the AES-128 session key.
+            byte[] salt = new byte[8];
+            RandomNumberGenerator.Fill(salt);
+            byte[] sp = new byte[8 + passphrase.Length];
+            salt.CopyTo(sp, 0);
+            Encoding.UTF8.GetBytes(passphrase).CopyTo(sp, 8);
+            var stuffed = new MemoryStream();
+            for (int n = 65536; n > 0; n -= sp.Length) stuffed.Write(sp, 0, Math.Min(n, sp.Length));
+            byte[] key = SHA1.HashData(stuffed.ToArray())[..16];
+            var skesk = new MemoryStream();
+            skesk.Write(new byte[] { 4, 7, 3, 2 });
+            skesk.Write(salt);
+            skesk.WriteByte(0x60);
+
+            // Integrity-protected data (tag 18): random prefix with its last two octets repeated, the
+            // literal packet, then the MDC packet over all of it; AES-CFB from a zero IV.
+            byte[] prefix = new byte[18];
+            RandomNumberGenerator.Fill(prefix.AsSpan(0, 16));
+            prefix[16] = prefix[14]; prefix[17] = prefix[15];
+            var plain = new MemoryStream();
+            plain.Write(prefix);
+            plain.Write(literal);
+            plain.Write(new byte[] { 0xD3, 0x14 });
+            byte[] mdc = SHA1.HashData(plain.ToArray());
+            if (tamper) mdc[0] ^= 1;
+            plain.Write(mdc);
+            byte[] data = plain.ToArray();
+            Array.Resize(ref data, (data.Length + 15) / 16 * 16);
+            using var aes = Aes.Create();
+            aes.Key = key;
+            byte[] enc = aes.EncryptCfb(data, new byte[16], PaddingMode.None, 128)[..(int)plain.Length];
+            var seipd = new MemoryStream();
+            seipd.WriteByte(1);
+            seipd.Write(enc);
+            var msg = new MemoryStream();
+            msg.Write(Packet(3, skesk.ToArray()));
+            msg.Write(Packet(18, seipd.ToArray()));
+            return msg.ToArray();
+        }
+
+        [Fact]
+        public void PgpDecryptingStreamOpensAPassphraseMessage()
+        {
+            byte[] literal = Packet(11, Encoding.ASCII.GetBytes("b\0\0\0\0\0Secret text for the reader."));
+            var asked = new System.Collections.Generic.List<string>();
+            byte[] Run(byte[] message, params string[] answers)
+            {
+                asked.Clear();
+                var dec = new SBPGPStreams.TElPGPDecryptingStream();
+                dec.OnPassphrase += (object sender, ref string pass, ref bool cancel) =>
+                {
+                    if (asked.Count == answers.Length) { cancel = true; return; }
+                    pass = answers[asked.Count];
+                    asked.Add(pass);
+                };
+                var output = new MemoryStream();
+                dec.ProcessStream(new MemoryStream(message), output);
+                Assert.Equal(7, dec.Algorithm);
+                Assert.Equal(TSBPGPProtectionType.ptHigh, dec.Protection);
+                return output.ToArray();
+            }
+
+            // A wrong passphrase fails the quick check and is asked again.
+            Assert.Equal(literal, Run(PassphraseMessage("open sesame", literal, false), "wrong", "open sesame"));
+            Assert.Equal(2, asked.Count);
+            Assert.Throws<EElPGPDecryptionStreamException>(() => Run(PassphraseMessage("open sesame", literal, false), "wrong"));
+            Assert.Throws<EElPGPIntegrityViolationException>(() => Run(PassphraseMessage("open sesame", literal, true), "open sesame"));
+        }
+
         [Fact]
         public void PgpKeyringAndPrimaryKeyGenerationStopAtTheLicenceCheck()
         {

@@ -198,3 +198,149 @@ namespace SBPGPStreams
 		}
 	}
 }
+
+namespace SBPGPStreams
+{
+	using SBPGPEntities;
+	using SBPGPKeys;
+
+	// Session key choice of the decrypting stream (RFC 4880, 5.1 and 5.3): public-key packets first,
+	// with the keyring's secret keys (passphrases asked through OnKeyPassphrase), then passphrase
+	// packets (OnPassphrase); a candidate is taken once the quick check of the encrypted data's prefix
+	// agrees.
+	public partial class TElPGPDecryptingStream
+	{
+		protected internal SBLists.TSBDisposableObjectList FPKESKEntities;
+		protected internal SBLists.TSBDisposableObjectList FSKESKEntities;
+
+		private bool KeyOpened(TElPGPCustomSecretKey Key)
+		{
+			if (Key.PassphraseValid())
+				return true;
+			if (FOnKeyPassphrase == null)
+				return false;
+			while (true)
+			{
+				string Pass = "";
+				bool Cancel = false;
+				FOnKeyPassphrase(this, Key, ref Pass, ref Cancel);
+				if (Cancel)
+					return false;
+				Key.Passphrase = Pass;
+				if (Key.PassphraseValid())
+					return true;
+			}
+		}
+
+		private bool TrySessionKeyBlock(byte[] Block)
+		{
+			// Algorithm octet, key, 2-octet sum of the key octets.
+			int Len = Block == null ? 0 : Block.Length;
+			if (Len < 4)
+				return false;
+			int Alg = Block[0];
+			int KeyLen = SBPGPUtils.__Global.SKGetKeySize(Alg);
+			if ((KeyLen == 0) || (KeyLen != Len - 3))
+				return false;
+			int Sum = 0;
+			for (int i = 1; i <= KeyLen; i++)
+				Sum += Block[i];
+			if ((((Sum >> 8) & 0xFF) != Block[Len - 2]) || ((Sum & 0xFF) != Block[Len - 1]))
+				return false;
+			return TryKey(Alg, SBUtils.__Global.CloneArray(Block, 1, KeyLen));
+		}
+
+		private bool TryKey(int Alg, byte[] Key)
+		{
+			if (!SetupDecryption(Alg, Key))
+				return false;
+			FAlgorithm = Alg;
+			if (FOnDecryptionStart != null)
+				FOnDecryptionStart(this);
+			return true;
+		}
+
+		private bool TryPublicKeyPacket(TElPGPPublicKeyEncryptedSessionKeyEntity Pkesk)
+		{
+			if (FKeyring == null)
+				return false;
+			bool AnyKey = IsZeroKeyID(Pkesk.KeyID);
+			for (int i = 0; i < FKeyring.SecretCount; i++)
+			{
+				TElPGPSecretKey Primary = FKeyring.get_SecretKeys(i);
+				for (int j = -1; j < Primary.SubkeyCount; j++)
+				{
+					TElPGPCustomSecretKey Key = j < 0 ? (TElPGPCustomSecretKey)Primary : Primary[j];
+					if ((Key == null) || (Key.PublicKeyAlgorithm != Pkesk.PublicKeyAlgorithm))
+						continue;
+					if (!AnyKey && !SBPGPUtils.__Global.CompareKeyID(Key.KeyID(), Pkesk.KeyID))
+						continue;
+					if (!KeyOpened(Key))
+						continue;
+					byte[] Block;
+					try
+					{
+						Block = Key.Decrypt(Pkesk.EncryptedKey);
+					}
+					catch (SBPGPExceptions.EElPGPException)
+					{
+						continue;
+					}
+					if (TrySessionKeyBlock(Block))
+						return true;
+				}
+			}
+			return false;
+		}
+
+		private bool TryPassphrasePacket(TElPGPSymmetricKeyEncryptedSessionKeyEntity Skesk)
+		{
+			if (FOnPassphrase == null)
+				return false;
+			int SkAlg = Skesk.SymmetricAlgorithm;
+			int KeyLen = SBPGPUtils.__Global.SKGetKeySize(SkAlg);
+			if (KeyLen == 0)
+				return false;
+			while (true)
+			{
+				string Pass = "";
+				bool Cancel = false;
+				FOnPassphrase(this, ref Pass, ref Cancel);
+				if (Cancel)
+					return false;
+				byte[] Derived = Skesk.S2K.GetSymmetricKey(Pass, KeyLen);
+				bool Ok;
+				int EncLen = Skesk.EncryptedKey == null ? 0 : Skesk.EncryptedKey.Length;
+				if (EncLen == 0)
+					Ok = TryKey(SkAlg, Derived);
+				else
+				{
+					byte[] Dec = DecryptSessionKey(SkAlg, Skesk.EncryptedKey, Derived);
+					Ok = (Dec != null) && (Dec.Length > 1) && (SBPGPUtils.__Global.SKGetKeySize(Dec[0]) == Dec.Length - 1)
+						&& TryKey(Dec[0], SBUtils.__Global.CloneArray(Dec, 1, Dec.Length - 1));
+				}
+				if (Ok)
+				{
+					switch (Skesk.S2K.S2KType)
+					{
+						case 0: FProtection = SBPGPConstants.TSBPGPProtectionType.ptLow; break;
+						case 1: FProtection = SBPGPConstants.TSBPGPProtectionType.ptNormal; break;
+						default: FProtection = SBPGPConstants.TSBPGPProtectionType.ptHigh; break;
+					}
+					return true;
+				}
+			}
+		}
+
+		protected internal bool SelectSessionKey()
+		{
+			for (int i = 0; i < FPKESKEntities.Count; i++)
+				if (TryPublicKeyPacket(FPKESKEntities[i] as TElPGPPublicKeyEncryptedSessionKeyEntity))
+					return true;
+			for (int i = 0; i < FSKESKEntities.Count; i++)
+				if (TryPassphrasePacket(FSKESKEntities[i] as TElPGPSymmetricKeyEncryptedSessionKeyEntity))
+					return true;
+			return false;
+		}
+	}
+}
