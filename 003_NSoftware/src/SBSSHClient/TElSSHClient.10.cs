@@ -789,7 +789,7 @@ namespace SBSSHClient
         {
             byte[] result = default; byte[] T0 = default;
             SBUtils.__Global.SetLength(ref result, 0);
-            TElHashFunction hash = new TElHashFunction(FSSH2Params.HashAlgorithm, null, FCryptoProviderManager, null);
+            TElHashFunction hash = new TElHashFunction(FSSH2Params.HashAlgorithm, (SBCryptoProv.TElCPParameters)null, FCryptoProviderManager, null);
             try
             {
                 hash.Update(K, 0, K != null ? K.Length : 0);
@@ -815,7 +815,7 @@ namespace SBSSHClient
             while ((result != null ? result.Length : 0) < Needed)
             {
                 byte[] T = default, V1 = default;
-                hash = new TElHashFunction(FSSH2Params.HashAlgorithm, null, FCryptoProviderManager, null);
+                hash = new TElHashFunction(FSSH2Params.HashAlgorithm, (SBCryptoProv.TElCPParameters)null, FCryptoProviderManager, null);
                 try
                 {
                     hash.Update(K, 0, K != null ? K.Length : 0);

@@ -31,7 +31,7 @@ namespace SBSSHClient
 		protected internal byte[] SSH2ComputeMAC(byte[] Chunk1, int Size1, byte[] Chunk2, int Size2, int SeqNo, int MacAlg, byte[] MacKey)
 		{
 			byte[] result = null;
-			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != default(SBDumper.TSBDumperLevel))
+			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != default(SBDumper.TSBDumperDetailLevel))
 			{
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, this.InternalObjectID, "SSH", "SBSSHClient", nameof(TElSSHClient), "SSH2ComputeMAC", "(2)");
 			}
@@ -131,7 +131,7 @@ namespace SBSSHClient
 				result = false;
 				return result;
 			}
-			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != default(SBDumper.TSBDumperLevel))
+			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != default(SBDumper.TSBDumperDetailLevel))
 			{
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "SSH", "SBSSHClient", nameof(TElSSHClient), "SSH2ValidateMAC", "");
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace, InternalObjectID, "SSH", "SBSSHClient", nameof(TElSSHClient), "SSH2ValidateMAC", "Chunk1: ");
@@ -381,7 +381,7 @@ namespace SBSSHClient
 								}
 								catch (Exception e)
 								{
-									if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != default(SBDumper.TSBDumperLevel))
+									if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != default(SBDumper.TSBDumperDetailLevel))
 										SBDumper.__Global.Dumper.WriteException(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "SSHClient", "SBSSHClient", nameof(TElSSHClient), "SSH2DecryptPacket", e);
 									// An authentication or decryption failure is reported through
 									// the result, not thrown.
@@ -451,7 +451,7 @@ namespace SBSSHClient
 			{
 				// Any other exception turns into a false result, so callers see a single failure
 				// signal.
-				if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != default(SBDumper.TSBDumperLevel))
+				if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != default(SBDumper.TSBDumperDetailLevel))
 					SBDumper.__Global.Dumper.WriteException(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "SSHClient", "SBSSHClient", nameof(TElSSHClient), "SSH2DecryptPacket: general exception", e);
 				result = false;
 			}

@@ -1,5 +1,6 @@
 using System;
 using SBConstants;
+using SBSSHKeyStorage;
 using SBPublicKeyCrypto;
 using SBSSHCommon;
 using SBSSHConstants;
@@ -24,7 +25,7 @@ namespace SBSSHClient
 
 			try
 			{
-				PublicKeyCrypto = new TElDSAPublicKeyCrypto(FCryptoProviderManager);
+				PublicKeyCrypto = new TElDSAPublicKeyCrypto(FCryptoProviderManager, null);
 
 				Size = 0;
 				// EncodeSignature is called twice. The first call, with Size at zero, only reports
@@ -33,7 +34,7 @@ namespace SBSSHClient
 				PublicKeyCrypto.EncodeSignature(R, 0, (R != null) ? R.Length : 0, S, 0, (S != null) ? S.Length : 0, ref SigBuf, 0, ref Size);
 				SBUtils.__Global.SetLength(ref SigBuf, Size);
 				PublicKeyCrypto.EncodeSignature(R, 0, (R != null) ? R.Length : 0, S, 0, (S != null) ? S.Length : 0, ref SigBuf, 0, ref Size);
-				KeyMaterial = new TElDSAKeyMaterial(FCryptoProviderManager);
+				KeyMaterial = new TElDSAKeyMaterial(FCryptoProviderManager, null);
 
 				KeyMaterial.ImportPublicKey(P, 0, (P != null) ? P.Length : 0, Q, 0, (Q != null) ? Q.Length : 0, G, 0, (G != null) ? G.Length : 0, Y, 0, (Y != null) ? Y.Length : 0);
 				PublicKeyCrypto.KeyMaterial = KeyMaterial;
@@ -77,7 +78,7 @@ namespace SBSSHClient
 
 			try
 			{
-				PublicKeyCrypto = new TElECDSAPublicKeyCrypto(FCryptoProviderManager);
+				PublicKeyCrypto = new TElECDSAPublicKeyCrypto(FCryptoProviderManager, null);
 
 				Size = 0;
 				PublicKeyCrypto.EncodeSignature(R, 0, (R != null) ? R.Length : 0, S, 0, (S != null) ? S.Length : 0, ref SigBuf, 0, ref Size);
@@ -106,7 +107,7 @@ namespace SBSSHClient
 						break;
 				}
 
-				KeyMaterial = new TElECKeyMaterial(FCryptoProviderManager);
+				KeyMaterial = new TElECKeyMaterial(FCryptoProviderManager, null);
 				try
 				{
 					// An index outside the conversion table throws here. That exception is logged
@@ -158,7 +159,7 @@ namespace SBSSHClient
 
 			try
 			{
-				PublicKeyCrypto = new TElEdDSAPublicKeyCrypto(FCryptoProviderManager);
+				PublicKeyCrypto = new TElEdDSAPublicKeyCrypto(FCryptoProviderManager, null);
 				PublicKeyCrypto.HashAlgorithm = 28934;
 
 				KeyMaterial = new TElEdDSAKeyMaterial();
@@ -247,7 +248,7 @@ namespace SBSSHClient
 				{
 					try
 					{
-						RSAPubKeyCrypto = new TElRSAPublicKeyCrypto(FCryptoProviderManager);
+						RSAPubKeyCrypto = new TElRSAPublicKeyCrypto(FCryptoProviderManager, null);
 						try
 						{
 							if (FKeyStorage[KeyIndex].KeyFormat == TSBSSHKeyFormat.kfX509)
@@ -372,7 +373,7 @@ namespace SBSSHClient
 								KeyID = SBSSHConstants.__Global.SSH_RSA_ID;
 							}
 						}
-						else if (CertAuthMode == TSBSSHCertAuthMode.caAuthNew)
+						else if (CertAuthMode == TSBSSHCertAuthMode.camStandard)
 						{
 							KeyID = SBSSHConstants.__Global.SSH_RSA_ID;
 						}
@@ -408,7 +409,7 @@ namespace SBSSHClient
 					//DSA
 					try
 					{
-						DSAPubKeyCrypto = new TElDSAPublicKeyCrypto(FCryptoProviderManager);
+						DSAPubKeyCrypto = new TElDSAPublicKeyCrypto(FCryptoProviderManager, null);
 						if (FKeyStorage[KeyIndex].KeyFormat == TSBSSHKeyFormat.kfX509)
 						{
 							KeyMaterial = FKeyStorage[KeyIndex].Certificate.KeyMaterial;
@@ -487,7 +488,7 @@ namespace SBSSHClient
 						{
 							KeyID = SBSSHConstants.__Global.SSH_DSS_ID;
 						}
-						else if (CertAuthMode == TSBSSHCertAuthMode.caAuthNew)
+						else if (CertAuthMode == TSBSSHCertAuthMode.camStandard)
 						{
 							KeyID = SBSSHConstants.__Global.SSH_DSS_ID;
 						}
@@ -514,7 +515,7 @@ namespace SBSSHClient
 
 					try
 					{
-						ECDSAPubKeyCrypto = new TElECDSAPublicKeyCrypto(FCryptoProviderManager);
+						ECDSAPubKeyCrypto = new TElECDSAPublicKeyCrypto(FCryptoProviderManager, null);
 						if (FKeyStorage[KeyIndex].KeyFormat == TSBSSHKeyFormat.kfX509)
 						{
 							KeyMaterial = FKeyStorage[KeyIndex].Certificate.KeyMaterial;

@@ -678,7 +678,7 @@ public partial class TElSSHClient : SBSSHCommon.TElSSHClass
 			FServerCloseReason = "";
 			FLastError = 0;
 			FSSH1State = SBSSHCommon.TSSH1State.stNotEncrypted;
-			FSSH2State = SBSSHCommon.TSSH1State.stNotEncrypted;
+			FSSH2State = SBSSHCommon.TSBSSHState.ssNotEncrypted;
 			FLastChannelIndex = 0;
 			ClearChannels();
 			FSSH1ClientLastMessage = -1;

@@ -12,7 +12,7 @@ using Android.Widget;
 
 
 using SBUtils;
-using SBUtils.Unit;
+using static SBUtils.Unit;
 using SBConstants;
 using SBBaseClasses;
 using SBCryptoProv;
@@ -493,10 +493,10 @@ namespace SBSSHClient
             {
                 try
                 {
-                    publicKey = new TElRSAPublicKeyCrypto(FCryptoProviderManager);
+                    publicKey = new TElRSAPublicKeyCrypto(FCryptoProviderManager, null);
                     try
                     {
-                        key = new TElRSAKeyMaterial(FCryptoProviderManager);
+                        key = new TElRSAKeyMaterial(FCryptoProviderManager, null);
                         try
                         {
                             privateKey = FKeyStorage[FLastKeyIndex];

@@ -635,7 +635,7 @@ namespace SBSSHClient
 			    }
 			    // Decompression applies only once connected and after zlib has been set up, since
 			    // earlier packets are never compressed.
-			    if ((FSSH2Params.CompAlgorithmSC == 1 || FSSH2Params.CompAlgorithmSC == 2) && (FSSH2State == TSSH2State.stConnected) && (FSSH2ZlibInitialized))
+			    if ((FSSH2Params.CompAlgorithmSC == 1 || FSSH2Params.CompAlgorithmSC == 2) && (FSSH2State == TSBSSHState.ssEstablished) && (FSSH2ZlibInitialized))
 			    {
 				    try
 				    {

@@ -779,7 +779,7 @@ namespace SBSSHClient
 			{
 				// The predefined order tries keyboard-interactive first, then public key, password
 				// and hostbased. The reverse order tries keyboard-interactive last.
-				if (((this.FSSH2EnabledAuthTypes & 16) > 0) && ((this.FAuthenticationTypes & 16) > 0) && ((this.FAuthOrder == SBSSHCommon.TSBSSHAuthOrder.aoPredefined) && AuthTypes.IndexOf((string)SBSSHConstants.__Global.SSH_CONST_BUF_KEYBOARD_INTERACTIVE) >= 0))
+				if (((this.FSSH2EnabledAuthTypes & 16) > 0) && ((this.FAuthenticationTypes & 16) > 0) && ((this.FAuthOrder == SBSSHCommon.TSBSSHAuthOrder.aoDefault) && AuthTypes.IndexOf((string)SBSSHConstants.__Global.SSH_CONST_BUF_KEYBOARD_INTERACTIVE) >= 0))
 				{
 					SSH2EstablishAuthKeyboardInteractive();
 				}
@@ -814,7 +814,7 @@ namespace SBSSHClient
 							}
 							else
 							{
-								if (((this.FSSH2EnabledAuthTypes & 16) > 0) && ((this.FAuthenticationTypes & 16) > 0) && ((this.FAuthOrder == SBSSHCommon.TSBSSHAuthOrder.aoReversePredefined) && AuthTypes.IndexOf((string)SBSSHConstants.__Global.SSH_CONST_BUF_KEYBOARD_INTERACTIVE) >= 0))
+								if (((this.FSSH2EnabledAuthTypes & 16) > 0) && ((this.FAuthenticationTypes & 16) > 0) && ((this.FAuthOrder == SBSSHCommon.TSBSSHAuthOrder.aoKbdIntLast) && AuthTypes.IndexOf((string)SBSSHConstants.__Global.SSH_CONST_BUF_KEYBOARD_INTERACTIVE) >= 0))
 								{
 									SSH2EstablishAuthKeyboardInteractive();
 								}

@@ -56,7 +56,7 @@ public partial class TElSSHClient  : TElSSHClass
                             "TElSSHClient", "SSH2EstablishAuthPublicKey", "p.1");
                     }
                 }
-                else if ((FIsTectia && FCertAuthMode == TSBSSHCertAuthMode.amSSH2_Auto || FCertAuthMode == TSBSSHCertAuthMode.amSSH2_x509v3 || FIsOpenSSH && FCertAuthMode == TSBSSHCertAuthMode.amSSH2_Auto) && !FWrkArdCerts && KeyIndex == FKeyStorage.Count)
+                else if ((FIsTectia && FCertAuthMode == TSBSSHCertAuthMode.camAuto || FCertAuthMode == TSBSSHCertAuthMode.camTectia || FIsOpenSSH && FCertAuthMode == TSBSSHCertAuthMode.camAuto) && !FWrkArdCerts && KeyIndex == FKeyStorage.Count)
                 {
                     FWrkArdCerts = true;
                     KeyIndex = 0;
@@ -223,7 +223,7 @@ public partial class TElSSHClient  : TElSSHClass
                 {
                     // In extensions mode, only the raw certificate public key is sent, in the
                     // standard ssh-rsa or ssh-dss blob form, not the certificate itself.
-                    if (CertAuthMode == TSBSSHCertAuthMode.amSSH2_x509v3_Extensions)
+                    if (CertAuthMode == TSBSSHCertAuthMode.camRawPublicKey)
                     {
                         // RSA
                         if (key.Certificate.PublicKeyAlgorithm == 0)

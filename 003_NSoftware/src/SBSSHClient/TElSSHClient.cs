@@ -259,8 +259,8 @@ namespace SBSSHClient
 					ClearAlgorithms();
 					pr.set_PublicKeyAlgorithms(1, true);
 					pr.set_PublicKeyAlgorithms(0, true);
-					pr[15] = true;
-					pr[0] = true;
+					pr[(short)15] = true;
+					pr[(short)0] = true;
 					pr.set_KexAlgorithms(1, true);
 					pr.set_MacAlgorithms(0, true);
 					pr.set_MacAlgorithms(2, true);
@@ -271,17 +271,17 @@ namespace SBSSHClient
 
 			if (SBStrUtils.__Global.StringIndexOf(servsName, "SSH Secure Shell Windows NT Server") >= 0 || SBStrUtils.__Global.StringIndexOf(servsName, "OpenSSH_3.6.1p2") >= 0)
 			{
-				pr[7] = true;
-				pr[5] = true;
+				pr[(short)7] = true;
+				pr[(short)5] = true;
 			}
 
 			if (SBStrUtils.__Global.StringIndexOf(servsName, "mod_sftp/0.9.") >= 0)
 			{
 				if (SBStrUtils.__Global.StringIndexOf(servsName, "mod_sftp/0.9.7") >= 0)
 				{
-					pr[7] = true;
-					pr[16] = true;
-					pr[5] = true;
+					pr[(short)7] = true;
+					pr[(short)16] = true;
+					pr[(short)5] = true;
 					pr.set_KexAlgorithms(2, true);
 				}
 
@@ -306,10 +306,10 @@ namespace SBSSHClient
 				// kex methods and MACs.
 				if (versionNumber >= 8)
 				{
-					pr[7] = true;
-					pr[5] = true;
-					pr[16] = true;
-					pr[18] = true;
+					pr[(short)7] = true;
+					pr[(short)5] = true;
+					pr[(short)16] = true;
+					pr[(short)18] = true;
 					pr.set_KexAlgorithms(2, true);
 					if (versionNumber >= 9)
 					{
@@ -328,17 +328,17 @@ namespace SBSSHClient
 			// finished check.
 			if (SBStrUtils.__Global.StringIndexOf(servsName, "SecureLink SSH Server") >= 0)
 			{
-				pr[29] = false;
-				pr[30] = false;
+				pr[(short)29] = false;
+				pr[(short)30] = false;
 			}
 
 			if (SBStrUtils.__Global.StringIndexOf(servsName, "Integrated SSH Server") >= 0)
 			{
-				pr[29] = false;
-				pr[30] = false;
-				pr[2] = false;
-				pr[3] = false;
-				pr[4] = false;
+				pr[(short)29] = false;
+				pr[(short)30] = false;
+				pr[(short)2] = false;
+				pr[(short)3] = false;
+				pr[(short)4] = false;
 			}
 
 			if (finished)
@@ -351,7 +351,7 @@ namespace SBSSHClient
 				ClearAlgorithms();
 				pr.set_PublicKeyAlgorithms(1, true);
 				pr.set_PublicKeyAlgorithms(0, true);
-				pr[0] = true;
+				pr[(short)0] = true;
 				pr.set_KexAlgorithms(1, true);
 				pr.set_MacAlgorithms(0, true);
 				finished = true;
@@ -360,8 +360,8 @@ namespace SBSSHClient
 			if (SBStrUtils.__Global.StringIndexOf(servsName, "Tru64") >= 0)
 			{
 				ClearAlgorithms();
-				pr[15] = true;
-				pr[0] = true;
+				pr[(short)15] = true;
+				pr[(short)0] = true;
 				pr.set_KexAlgorithms(1, true);
 				pr.set_KexAlgorithms(0, true);
 				pr.set_MacAlgorithms(2, true);
@@ -381,8 +381,8 @@ namespace SBSSHClient
 				ClearAlgorithms();
 				pr.set_PublicKeyAlgorithms(1, true);
 				pr.set_PublicKeyAlgorithms(0, true);
-				pr[0] = true;
-				pr[15] = true;
+				pr[(short)0] = true;
+				pr[(short)15] = true;
 				pr.set_KexAlgorithms(1, true);
 				pr.set_KexAlgorithms(0, true);
 				pr.set_MacAlgorithms(0, true);

@@ -53,6 +53,7 @@ namespace SBSSHCommon
 			FChannels = new SBLists.ArrayList();
 			FSharedResource = new SBSharedResource.TElSharedResource();
 			FUseUTF8 = true;
+			InitTransport();
 		}
 
 		public override void Destroy()

@@ -104,7 +104,7 @@ namespace SBSSHConstants
 		public static readonly SBConstants.TByteArrayConst SSH_X509V3_SSH_RSA_ID = "x509v3-ssh-rsa";
 		public static readonly SBConstants.TByteArrayConst SSH_X509V3_SSH_DSS_ID = "x509v3-ssh-dss";
 		public static readonly SBConstants.TByteArrayConst SSH_X509V3_RSA2048_SHA2_ID = "x509v3-rsa2048-sha256";
-		public static readonly SBConstants.TByteArrayConst SSH_X509V3_ECDSA_SHA2_ID = "x509v3-ecdsa-sha2-";
+		public static readonly byte[] SSH_X509V3_ECDSA_SHA2_ID = System.Text.Encoding.ASCII.GetBytes("x509v3-ecdsa-sha2-");
 		public static readonly SBConstants.TByteArrayConst SSH_X509_SIGN_RSA_ID = "x509v3-sign-rsa";
 		public static readonly SBConstants.TByteArrayConst SSH_X509_SIGN_DSS_ID = "x509v3-sign-dss";
 		public static readonly SBConstants.TByteArrayConst SSH_IDENTIFIER = "SSH-";
