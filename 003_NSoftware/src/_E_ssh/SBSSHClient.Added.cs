@@ -161,7 +161,7 @@ namespace SBSSHClient
 		private int FBatchDepth;
 		private byte[] FBatchBuffer;
 		private int FBatchSize;
-		private int FPacketLength;
+		private int FPacketLength = -1;
 
 		// authentication state
 		protected internal int FSSH2LastKeyIndex;
@@ -517,15 +517,8 @@ namespace SBSSHClient
 			{
 				byte[] outBuf = new byte[len + 16];
 				bool ok;
-				if (Chacha)
-				{
-					// length first (sets the AAD), then body + tag
-					byte[] lenOut = new byte[4];
-					SSH2DecryptPacket(FInBuffer, 0, ref lenOut, 0, 4);
-					ok = SSH2DecryptPacket(SBUtils.__Global.CloneArray(FInBuffer, 4, len + 16), 0, ref outBuf, 0, len + 16);
-				}
-				else
-					ok = SSH2DecryptPacket(SBUtils.__Global.CloneArray(FInBuffer, 4, len + 16), 0, ref outBuf, 0, len + 16);
+				// chacha20-poly1305: the length step already set the AAD (the encrypted length)
+				ok = SSH2DecryptPacket(SBUtils.__Global.CloneArray(FInBuffer, 4, len + 16), 0, ref outBuf, 0, len + 16);
 				if (!ok)
 				{
 					DoError(105);

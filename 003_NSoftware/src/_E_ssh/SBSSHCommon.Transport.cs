@@ -327,8 +327,14 @@ namespace SBSSHCommon
 			TElSymmetricCrypto result = factory.CreateInstance(alg, mode);
 			if (result == null)
 				throw new EElSSHError("Unsupported cipher " + SBSSHConstants.__Global.SSH2CipherStrings[Algorithm]);
+			// SSH pads the packets itself: no cipher padding, so a CBC block is given out at once
+			result.Padding = TSBSymmetricCipherPadding.cpNone;
 			if (mode == TSBSymmetricCryptoMode.cmGCM)
+			{
+				// the nonce changes with every packet; a first one lets the key be set up now
 				result.TagSize = 16;
+				result.Nonce = new byte[12];
+			}
 			return result;
 		}
 

@@ -1,0 +1,253 @@
+using System;
+using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
+using Xunit;
+using SBSSHClient;
+using SBSSHCommon;
+using SBStringList;
+
+namespace NSoftware.Tests
+{
+	public class SshTransportTests
+	{
+		// The client's own transport members are protected internal: a subclass reaches them
+		// without passing the licence-gated Open.
+		sealed class Peer : TElSSHClient
+		{
+			public readonly Queue<byte> Incoming = new Queue<byte>();
+			public readonly List<byte[]> Sent = new List<byte[]>();
+			public readonly List<string> Debug = new List<string>();
+			public readonly List<int> Errors = new List<int>();
+
+			public Peer()
+			{
+				OnSend += (s, b) => Sent.Add(b);
+				OnReceive += Receive;
+				OnDebugData += (s, b) => Debug.Add(Encoding.UTF8.GetString(b));
+				OnError += (s, e) => Errors.Add(e);
+			}
+
+			void Receive(object Sender, ref byte[] Buffer, int MaxSize, out int Written)
+			{
+				Written = 0;
+				while (Written < MaxSize && Incoming.Count > 0)
+					Buffer[Written++] = Incoming.Dequeue();
+			}
+
+			static int Block(int cipher) => SBSSHConstants.__Global.SSH2CipherBlockSizes[cipher];
+
+			void Algorithms(int cipher, int mac)
+			{
+				FSSH2Params.EncryptionAlgorithmCS = FSSH2Params.EncryptionAlgorithmSC = cipher;
+				FEncryptionAlgorithmCS = FEncryptionAlgorithmSC = (short)cipher;
+				FSSH2Params.MacAlgorithmCS = FSSH2Params.MacAlgorithmSC = mac;
+				FMacAlgorithmCS = FMacAlgorithmSC = (short)mac;
+				FSSH2Params.HashAlgorithm = SBConstants.__Global.SB_ALGORITHM_DGST_SHA256;
+				FSSH2State = TSBSSHState.ssEstablished;
+			}
+
+			// the sending end: RFC 4253 7.2 keys of both directions
+			public void AsSender(int cipher, int mac, byte[] k, byte[] h)
+			{
+				Algorithms(cipher, mac);
+				FSSH2Params.SessionID = h;
+				SSH2GenerateKeys(k, h, h.Length);
+			}
+
+			// the receiving end takes the sender's client-to-server keys as its input keys
+			public void AsReceiver(int cipher, int mac, byte[] k, byte[] h)
+			{
+				AsSender(cipher, mac, k, h);
+				byte[] iv = SSH2ProduceKeyData(k, h, h.Length, new byte[] { (byte)'A' }, Block(cipher));
+				byte[] key = SSH2ProduceKeyData(k, h, h.Length, new byte[] { (byte)'C' }, SBSSHConstants.__Global.SSH2CipherKeyLengths[cipher]);
+				FSSH2Params.MacKeySC = SSH2ProduceKeyData(k, h, h.Length, new byte[] { (byte)'E' }, SBSSHConstants.__Global.SSH2MacKeySizes[mac]);
+				SSH2SetDecryptionKeys(key, iv);
+				FSSH2Params.EncSCBlockSize = Block(cipher);
+				FClientState = TSSHClientState.csIdentificationLineSent;
+				FVersion = 2;
+				bool lengthFirst = cipher >= 31 || mac == 19 || mac == 20;
+				FInBufferNeeded = lengthFirst ? 4 : Math.Max(8, Block(cipher));
+			}
+
+			public void SendDebug(string text)
+			{
+				byte[] msg = Encoding.UTF8.GetBytes(text);
+				int off = 5;
+				FOutBuffer[off++] = 4; // SSH_MSG_DEBUG
+				FOutBuffer[off++] = 1;
+				byte[] s = SBSSHUtils.__Global.WriteString(msg, false);
+				Array.Copy(s, 0, FOutBuffer, off, s.Length);
+				off += s.Length;
+				byte[] lang = SBSSHUtils.__Global.WriteString(new byte[0], false);
+				Array.Copy(lang, 0, FOutBuffer, off, lang.Length);
+				off += lang.Length;
+				SSH2SendOnTransportLayer(off - 5);
+			}
+
+			public void Pump()
+			{
+				int guard = 0;
+				while (Incoming.Count > 0 && guard++ < 10000)
+					DataAvailable();
+			}
+
+			public uint InSequence => FSSH2ServerSequenceNumber;
+
+			public void PrepareOffer() => ArrangeSymmetricCiphers();
+
+			public void Choose(TElStringList lines) => SSH2ChooseAlgorithms(lines);
+
+			public byte[] Derive(byte[] k, byte[] h, byte[] sessionId, char letter, int needed)
+			{
+				FSSH2Params.HashAlgorithm = SBConstants.__Global.SB_ALGORITHM_DGST_SHA256;
+				FSSH2Params.SessionID = sessionId;
+				return SSH2ProduceKeyData(k, h, h.Length, new byte[] { (byte)letter }, needed);
+			}
+		}
+
+		static byte[] Bytes(int n, int seed)
+		{
+			byte[] b = new byte[n];
+			new Random(seed).NextBytes(b);
+			return b;
+		}
+
+		[Fact]
+		public void OpenIsBehindTheLicenceCheck()
+		{
+			TElSSHClient client = new TElSSHClient();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => client.Open());
+		}
+
+		// aes128-ctr + hmac-sha2-256 (MAC over the plain packet), aes256-ctr + hmac-sha2-512-etm,
+		// aes128-cbc + hmac-sha1, aes256-gcm@openssh.com, AEAD_AES_128_GCM
+		[Theory]
+		[InlineData(5, 8)]
+		[InlineData(7, 20)]
+		[InlineData(2, 0)]
+		[InlineData(34, 17)]
+		[InlineData(31, 16)]
+		public void BinaryPacketsRoundTripWithPaddingAndMac(int cipher, int mac)
+		{
+			byte[] k = SBSSHUtils.__Global.WriteSSH2MPInt(Bytes(32, 1), 32);
+			byte[] h = Bytes(32, 2);
+			Peer a = new Peer();
+			Peer b = new Peer();
+			a.AsSender(cipher, mac, k, h);
+			b.AsReceiver(cipher, mac, k, h);
+
+			a.SendDebug("first packet");
+			a.SendDebug(new string('x', 300));
+			Assert.Equal(2, a.Sent.Count);
+			int block = Math.Max(8, SBSSHConstants.__Global.SSH2CipherBlockSizes[cipher]);
+			int tag = SBSSHConstants.__Global.SSH2MacDigestSizes[mac];
+			foreach (byte[] packet in a.Sent)
+			{
+				int body = packet.Length - tag;
+				// whole blocks; the length field is left out of the alignment for AEAD and EtM
+				Assert.Equal(0, (cipher >= 31 || mac >= 19 ? body - 4 : body) % block);
+				Assert.DoesNotContain("first packet", Encoding.ASCII.GetString(packet));
+			}
+			foreach (byte[] packet in a.Sent)
+				foreach (byte x in packet)
+					b.Incoming.Enqueue(x);
+			b.Pump();
+			Assert.Empty(b.Errors);
+			Assert.Equal(new[] { "first packet", new string('x', 300) }, b.Debug.ToArray());
+			Assert.Equal(2u, b.InSequence);
+		}
+
+		[Theory]
+		[InlineData(5, 8)]
+		[InlineData(7, 20)]
+		[InlineData(34, 17)]
+		public void AlteredPacketIsRejected(int cipher, int mac)
+		{
+			byte[] k = SBSSHUtils.__Global.WriteSSH2MPInt(Bytes(32, 3), 32);
+			byte[] h = Bytes(32, 4);
+			Peer a = new Peer();
+			Peer b = new Peer();
+			a.AsSender(cipher, mac, k, h);
+			b.AsReceiver(cipher, mac, k, h);
+			a.SendDebug("payload that gets altered");
+			byte[] packet = a.Sent[0];
+			packet[packet.Length - 20] ^= 0x01;
+			foreach (byte x in packet)
+				b.Incoming.Enqueue(x);
+			b.Pump();
+			Assert.Empty(b.Debug);
+			Assert.Contains(105, b.Errors);
+		}
+
+		static TElStringList KexLines(string kex, string hostKey, string cs, string sc, string macCs, string macSc)
+		{
+			TElStringList l = new TElStringList();
+			foreach (string s in new[] { kex, hostKey, cs, sc, macCs, macSc, "none,zlib", "none", "", "" })
+				l.Add(s);
+			return l;
+		}
+
+		[Fact]
+		public void KexInitNegotiationTakesTheFirstClientAlgorithmTheServerHas()
+		{
+			Peer c = new Peer();
+			c.PrepareOffer();
+			c.Choose(KexLines("diffie-hellman-group14-sha256,unknown-kex,curve25519-sha256",
+				"rsa-sha2-256,ssh-ed25519", "aes128-ctr,aes256-ctr", "aes128-ctr",
+				"hmac-sha1,hmac-sha2-256", "hmac-sha1"));
+			Assert.Empty(c.Errors);
+			Assert.Equal("curve25519-sha256", SBSSHConstants.__Global.SSH2KexStrings[c.KexAlgorithm]);
+			Assert.Equal("ssh-ed25519", SBSSHConstants.__Global.SSH2PublicStrings[c.PublicKeyAlgorithm]);
+			Assert.Equal("aes256-ctr", SBSSHConstants.__Global.SSH2CipherStrings[c.EncryptionAlgorithmClientToServer]);
+			Assert.Equal("aes128-ctr", SBSSHConstants.__Global.SSH2CipherStrings[c.EncryptionAlgorithmServerToClient]);
+			Assert.Equal("hmac-sha2-256", SBSSHConstants.__Global.SSH2MacStrings[c.MacAlgorithmClientToServer]);
+			Assert.Equal("hmac-sha1", SBSSHConstants.__Global.SSH2MacStrings[c.MacAlgorithmServerToClient]);
+			Assert.Equal("none", SBSSHConstants.__Global.SSH2CompStrings[c.CompressionAlgorithmClientToServer]);
+
+			// an AEAD cipher brings its own MAC; a disabled algorithm is never chosen
+			Peer d = new Peer();
+			d.set_KexAlgorithms(19, false);
+			d.PrepareOffer();
+			d.Choose(KexLines("curve25519-sha256,ecdh-sha2-nistp256", "ssh-ed25519",
+				"aes256-gcm@openssh.com", "aes256-gcm@openssh.com", "no-such-mac", "no-such-mac"));
+			Assert.Empty(d.Errors);
+			Assert.Equal("ecdh-sha2-nistp256", SBSSHConstants.__Global.SSH2KexStrings[d.KexAlgorithm]);
+			Assert.Equal("AEAD_AES_256_GCM", SBSSHConstants.__Global.SSH2MacStrings[d.MacAlgorithmClientToServer]);
+
+			// nothing in common: error 7 (unsupported algorithm)
+			Peer e = new Peer();
+			e.PrepareOffer();
+			e.Choose(KexLines("gss-unknown", "ssh-ed25519", "aes128-ctr", "aes128-ctr", "hmac-sha1", "hmac-sha1"));
+			Assert.Contains(7, e.Errors);
+		}
+
+		[Fact]
+		public void KeyDerivationFollowsRfc4253()
+		{
+			byte[] k = SBSSHUtils.__Global.WriteSSH2MPInt(Bytes(64, 5), 64);
+			byte[] h = Bytes(32, 6);
+			byte[] sid = Bytes(32, 7);
+			byte[] got = new Peer().Derive(k, h, sid, 'C', 80);
+
+			// K1 = HASH(K || H || "C" || session_id), K2 = HASH(K || H || K1), K3 = HASH(K || H || K1 || K2)
+			List<byte> expected = new List<byte>();
+			using (SHA256 sha = SHA256.Create())
+			{
+				List<byte> first = new List<byte>(k);
+				first.AddRange(h);
+				first.Add((byte)'C');
+				first.AddRange(sid);
+				expected.AddRange(sha.ComputeHash(first.ToArray()));
+				while (expected.Count < 80)
+				{
+					List<byte> next = new List<byte>(k);
+					next.AddRange(h);
+					next.AddRange(expected);
+					expected.AddRange(sha.ComputeHash(next.ToArray()));
+				}
+			}
+			Assert.Equal(expected.GetRange(0, 80).ToArray(), got);
+		}
+	}
+}
