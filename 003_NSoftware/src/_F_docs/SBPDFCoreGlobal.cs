@@ -173,7 +173,7 @@ namespace SBPDFCore
 		/// The value of entry Name (an indirect reference followed); Default when it is missing
 		/// or of another type, an error then when Required.
 		/// </summary>
-		public static int GetIntObjectFromDictionary(TElPDFDictionary Dict, string Name, int Default, bool Required)
+		public static int GetIntObjectFromDictionary(TElPDFDictionary Dict, string Name, int Default, bool Required = false)
 		{
 			TElPDFObject o = Dict == null ? null : Resolve(Dict.GetItemByName(Name));
 			if ((o is TElPDFReal) && !o.ftypeerr)
@@ -193,7 +193,7 @@ namespace SBPDFCore
 			return Default;
 		}
 
-		public static bool GetBooleanObjectFromDictionary(TElPDFDictionary Dict, string Name, bool Default, bool Required)
+		public static bool GetBooleanObjectFromDictionary(TElPDFDictionary Dict, string Name, bool Default, bool Required = false)
 		{
 			TElPDFObject o = Dict == null ? null : Resolve(Dict.GetItemByName(Name));
 			if (o is TElPDFBoolean)
@@ -203,7 +203,7 @@ namespace SBPDFCore
 			return Default;
 		}
 
-		public static string GetNameObjectFromDictionary(TElPDFDictionary Dict, string Name, string Default, bool Required)
+		public static string GetNameObjectFromDictionary(TElPDFDictionary Dict, string Name, string Default, bool Required = false)
 		{
 			TElPDFObject o = Dict == null ? null : Resolve(Dict.GetItemByName(Name));
 			if (o is TElPDFName)
@@ -220,7 +220,7 @@ namespace SBPDFCore
 		/// <summary>
 		/// The bytes of string entry Name; empty when missing (an error when Required).
 		/// </summary>
-		public static byte[] GetStringObjectFromDictionary(TElPDFDictionary Dict, string Name, bool Required)
+		public static byte[] GetStringObjectFromDictionary(TElPDFDictionary Dict, string Name, bool Required = false)
 		{
 			TElPDFObject o = Dict == null ? null : Resolve(Dict.GetItemByName(Name));
 			if (o is TElPDFString)
@@ -230,7 +230,7 @@ namespace SBPDFCore
 			return SBUtils.__Global.EmptyArray();
 		}
 
-		public static TElPDFArray GetArrayObjectFromDictionary(TElPDFDictionary Dict, string Name, bool Required)
+		public static TElPDFArray GetArrayObjectFromDictionary(TElPDFDictionary Dict, string Name, bool Required = false)
 		{
 			TElPDFObject o = Dict == null ? null : Resolve(Dict.GetItemByName(Name));
 			if (o is TElPDFArray)
@@ -240,7 +240,7 @@ namespace SBPDFCore
 			return null;
 		}
 
-		public static TElPDFDictionary GetDictionaryObjectFromDictionary(TElPDFDictionary Dict, string Name, bool Required)
+		public static TElPDFDictionary GetDictionaryObjectFromDictionary(TElPDFDictionary Dict, string Name, bool Required = false)
 		{
 			TElPDFObject o = Dict == null ? null : Resolve(Dict.GetItemByName(Name));
 			if (o is TElPDFDictionary)
@@ -250,16 +250,20 @@ namespace SBPDFCore
 			return null;
 		}
 
-		public static TElPDFName AddNameObjectToDictionary(TElPDFDictionary Dict, string Name, string Value)
+		public static TElPDFName AddNameObjectToDictionary(TElPDFDictionary Dict, string Name, string Value, bool RemoveExisting = false)
 		{
+			if (RemoveExisting)
+				Dict.RemoveItemByName(Name);
 			TElPDFName o = new TElPDFName(Dict.FFile);
 			o.Name = Value;
 			Dict.SetItemByName(Name, o);
 			return o;
 		}
 
-		public static TElPDFReal AddIntObjectToDictionary(TElPDFDictionary Dict, string Name, long Value)
+		public static TElPDFReal AddIntObjectToDictionary(TElPDFDictionary Dict, string Name, long Value, bool RemoveExisting = false)
 		{
+			if (RemoveExisting)
+				Dict.RemoveItemByName(Name);
 			TElPDFReal o = new TElPDFReal(Dict.FFile);
 			o.IntValue = Value;
 			Dict.SetItemByName(Name, o);
@@ -297,8 +301,10 @@ namespace SBPDFCore
 			return o;
 		}
 
-		public static TElPDFRef AddReferenceToDictionary(TElPDFDictionary Dict, string Name, TElPDFRef Value)
+		public static TElPDFRef AddReferenceToDictionary(TElPDFDictionary Dict, string Name, TElPDFRef Value, bool RemoveExisting = false)
 		{
+			if (RemoveExisting)
+				Dict.RemoveItemByName(Name);
 			Dict.SetItemByName(Name, Value);
 			return Value;
 		}

@@ -431,6 +431,45 @@ namespace SBPDFCore
 			Refresh();
 		}
 
+		public TElPDFObject GetItemByName(byte[] Name)
+		{
+			return GetItemByName(SBUtils.__Global.StringOfBytes(Name));
+		}
+
+		/// <summary>
+		/// Sets Name to a number; with ReplaceExisting an entry of that key goes first, so the
+		/// new one stands last (otherwise it takes the old entry's place).
+		/// </summary>
+		public TElPDFReal AddInt(string Name, long Value, bool ReplaceExisting = false)
+		{
+			if (ReplaceExisting)
+				RemoveItemByName(Name);
+			return __Global.AddIntObjectToDictionary(this, Name, Value);
+		}
+
+		public TElPDFBoolean AddBoolean(string Name, bool Value, bool ReplaceExisting = false)
+		{
+			if (ReplaceExisting)
+				RemoveItemByName(Name);
+			return __Global.AddBooleanObjectToDictionary(this, Name, Value);
+		}
+
+		/// <summary>
+		/// Sets Name to a text string (7.9.2.2: PDFDocEncoding or UTF-16BE).
+		/// </summary>
+		public TElPDFString AddString(string Name, string Value, TPDFStringEncoding Encoding, bool ReplaceExisting = false)
+		{
+			return __Global.AddStringObjectToDictionary(this, Name, __Global.EncodeTextString(Value), Encoding, ReplaceExisting);
+		}
+
+		/// <summary>
+		/// The value of the Index-th entry.
+		/// </summary>
+		public TElPDFObject this[int Index]
+		{
+			get { return FValues[Index]; }
+		}
+
 		public string get_Names(int Index)
 		{
 			return FKeys[Index];
