@@ -147,6 +147,19 @@ namespace NSoftware.Tests
             Assert.Equal(8, SBPDFCore.__Global.GetIntObjectFromDictionary(g.Trailer, "Size", 0, true));
             var stm2 = g.FindObj(7, 0).Obj.Obj as TElPDFStream;
             Assert.Equal("new data new data new data", Encoding.ASCII.GetString(stm2.DecompressedStream));
+            // a large stream not read yet, rewritten by an update, is copied from the file itself
+            var big = new byte[100000];
+            new Random(3).NextBytes(big);
+            var body = new MemoryStream();
+            body.Write(A("<< /Length " + big.Length + " >>\nstream\n"));
+            body.Write(big);
+            body.Write(A("\nendstream"));
+            var h = Open(BuildPdf(new List<byte[]> { A("<< /Type /Catalog >>"), body.ToArray() }, ""), out var hs);
+            h.FindObj(2, 0).Obj.XrefAdd();
+            h.Save();
+            var h2 = Open(hs.ToArray(), out _);
+            Assert.Equal(big, (h2.FindObj(2, 0).Obj.Obj as TElPDFStream).Stream);
+            Assert.True(h2.GetXRefEntry(2, 0).EntryType == TPDFXrefEntryType.etGeneric && hs.Length > 2 * big.Length);
             // untouched objects still come from the first revision
             Assert.Equal(Content, ((Dict(g, 3).GetItemByName("Contents") as TElPDFRef).Obj.Obj as TElPDFStream).DecompressedStream);
         }

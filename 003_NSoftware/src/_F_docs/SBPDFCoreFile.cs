@@ -717,15 +717,13 @@ namespace SBPDFCore
 
 		void SaveIncremental()
 		{
-			Stream s = fStream;
-			s.Seek(0, SeekOrigin.End);
-			if (s.Length > 0)
-			{
-				s.Seek(-1, SeekOrigin.End);
-				int last = s.ReadByte();
-				if (last != 10 && last != 13)
-					WriteStr(s, FNewLine);
-			}
+			// the update is put together apart (stream data not read yet is copied from the file
+			// itself) and then appended; positions are those it takes in the file
+			fStream.Seek(-1, SeekOrigin.End);
+			int last = fStream.ReadByte();
+			TElPDFOffsetStream s = new TElPDFOffsetStream(fStream.Length);
+			if (last != 10 && last != 13)
+				WriteStr(s, FNewLine);
 			SortedDictionary<int, string> lines = new SortedDictionary<int, string>();
 			int maxObj = GetLastObjectNum();
 			for (int i = 0; i < FModified.Count; i++)
@@ -754,7 +752,10 @@ namespace SBPDFCore
 			pv.IntValue = prev;
 			fTrailer.SetItemByName("Prev", pv);
 			ResetModified();
-			s.Flush();
+			fStream.Seek(0, SeekOrigin.End);
+			s.Inner.Position = 0;
+			s.Inner.CopyTo(fStream);
+			fStream.Flush();
 		}
 
 		void SaveWhole()
@@ -989,5 +990,42 @@ namespace SBPDFCore
 			add { FOnProgress += value; }
 			remove { FOnProgress -= value; }
 		}
+	}
+
+	/// <summary>
+	/// A memory stream that reports its positions shifted by Base: the bytes of an update
+	/// written before they are appended at offset Base of the file.
+	/// </summary>
+	internal class TElPDFOffsetStream : Stream
+	{
+		internal readonly MemoryStream Inner = new MemoryStream();
+		readonly long FBase;
+
+		internal TElPDFOffsetStream(long Base)
+		{
+			FBase = Base;
+		}
+
+		public override bool CanRead { get { return false; } }
+		public override bool CanSeek { get { return true; } }
+		public override bool CanWrite { get { return true; } }
+		public override long Length { get { return FBase + Inner.Length; } }
+		public override long Position
+		{
+			get { return FBase + Inner.Position; }
+			set { Inner.Position = value - FBase; }
+		}
+		public override void Flush() { }
+		public override int Read(byte[] buffer, int offset, int count) { throw new NotSupportedException(); }
+		public override long Seek(long offset, SeekOrigin origin)
+		{
+			if (origin == SeekOrigin.Begin)
+				Position = offset;
+			else
+				Inner.Seek(offset, origin);
+			return Position;
+		}
+		public override void SetLength(long value) { Inner.SetLength(value - FBase); }
+		public override void Write(byte[] buffer, int offset, int count) { Inner.Write(buffer, offset, count); }
 	}
 }
