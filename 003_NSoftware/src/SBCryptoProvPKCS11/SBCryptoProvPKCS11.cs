@@ -6,7 +6,6 @@ using SBCryptoProv;
 using SBPKCS11;
 using SBPKCS11Base;
 using SBUtils;
-using TimeSpan = SBUtils.TimeSpan;
 using SBStrUtils;
 
 using SBCryptoProvUtils;

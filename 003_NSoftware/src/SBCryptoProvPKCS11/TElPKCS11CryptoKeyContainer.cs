@@ -4,7 +4,7 @@ using SBPKCS11Base;
 
 namespace SBCryptoProvPKCS11
 {
-    internal class TElPKCS11CryptoKeyContainer : TElCustomCryptoKeyContainer
+    internal partial class TElPKCS11CryptoKeyContainer : TElCustomCryptoKeyContainer
     {
         protected internal bool FOpened;
         protected internal bool FReadOnly;

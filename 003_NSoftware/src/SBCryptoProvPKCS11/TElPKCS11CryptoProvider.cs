@@ -543,7 +543,7 @@ namespace SBCryptoProvPKCS11
 							text = "";
 							pinLength = 0;
 						}
-						int loginResult = (int)SBPKCS11Base.__Global.PKCS11ProxyManager.C_Login(this.FModule.HLib, sessionByHandle.Handle, 2u, text, (uint)pinLength);
+						int loginResult = (int)SBPKCS11Base.__Global.PKCS11ProxyManager.C_Login(this.FModule.HLib, sessionByHandle.Handle, 2, text, (uint)pinLength);
 						// Result 145 from C_Login is accepted as success. Every other non-zero
 						// result is raised through PKCS11CheckError.
 						if (loginResult != 0)

@@ -31,7 +31,7 @@ using SBNSNamespaceDesc;
 
 namespace SBPKCS11Base
 {
-	public class __Global
+	public partial class __Global
 	{
 		public const TElPKCS11CertificateType pctX509 = TElPKCS11CertificateType.pctX509;
 		public const TElPKCS11CertificateType pctWTLS = TElPKCS11CertificateType.pctWTLS;
@@ -596,7 +596,7 @@ namespace SBPKCS11Base
 						RDN = new TElRelativeDistinguishedName();
 						try
 						{
-							RDN.LoadFromTag(Root.GetField(0), false);
+							RDN.LoadFromTag((TElASN1ConstrainedTag)Root.GetField(0), false);
 							// Each field is looked up by its own identifier; the UTF-8 bytes are
 							// decoded into the output string.
 							MethodName = SBStrUtils.__Global.UTF8ToStr(RDN.GetFirstValueByOID(SB_OID_PKCS11_LASTERRORMTD));

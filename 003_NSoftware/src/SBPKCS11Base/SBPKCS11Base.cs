@@ -8,7 +8,7 @@ using SBASN1Tree;
 using SBPKCS11Common;
 namespace SBPKCS11Base
 {
-	public class TElPKCS11SlotInfo : TSBDisposableBase
+	public partial class TElPKCS11SlotInfo : TSBDisposableBase
 	{
 		protected internal uint FSlotID;
 

@@ -21,7 +21,7 @@ namespace SBPKCS11Base {
     /// the existing module and raises its UseCount; each LoadModule needs one matching
     /// UnloadModule. FRes guards FList for writers.
     /// </summary>
-    public class TElPKCS11ModuleList : TSBDisposableBase {
+    public partial class TElPKCS11ModuleList : TSBDisposableBase {
 
         internal ArrayList FList;
         internal TElSharedResource FRes;

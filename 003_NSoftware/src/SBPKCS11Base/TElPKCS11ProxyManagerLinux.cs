@@ -61,7 +61,7 @@ namespace SBPKCS11Base
    [DllImport("SecureBlackbox_PKCS11Proxy.so", EntryPoint="C_OpenSession", CallingConvention=CallingConvention.Cdecl)]
    public static extern uint MC_OpenSession(long ExtHandle, uint slotID, uint flags, IntPtr CallbackData, IntPtr NotifyProc, ref uint SessionHandle);
    [DllImport("SecureBlackbox_PKCS11Proxy.so", EntryPoint="C_OpenSession", CallingConvention=CallingConvention.Cdecl)]
-   public static extern uint MC_OpenSession(long ExtHandle, uint slotID, uint flags, IntPtr CallbackData, SBPKCS11Common.TPKCS11NotifyCallback NotifyProc, ref uint SessionHandle);
+   public static extern uint MC_OpenSession(long ExtHandle, uint slotID, uint flags, IntPtr CallbackData, TPKCS11NotifyCallback NotifyProc, ref uint SessionHandle);
 
    [DllImport("SecureBlackbox_PKCS11Proxy.so", EntryPoint="C_GetSessionInfo", CallingConvention=CallingConvention.Cdecl)]
    public static extern uint MC_GetSessionInfo(long ExtHandle, uint hSession, IntPtr pInfo);
@@ -354,7 +354,7 @@ namespace SBPKCS11Base
       uint result = MC_OpenSession(ExtHandle, slotID, flags, CallbackData, NotifyProc, ref SessionHandle);
       return result;
    }
-   override public uint C_OpenSession(long ExtHandle, uint slotID, uint flags, IntPtr CallbackData, SBPKCS11Common.TPKCS11NotifyCallback NotifyProc, ref uint SessionHandle)
+   override public uint C_OpenSession(long ExtHandle, uint slotID, uint flags, IntPtr CallbackData, TPKCS11NotifyCallback NotifyProc, ref uint SessionHandle)
    {
       uint result = MC_OpenSession(ExtHandle, slotID, flags, CallbackData, NotifyProc, ref SessionHandle);
       return result;

@@ -11,7 +11,7 @@ namespace SBPKCS11Base
     /// Helpers that read and write single object attributes through the proxy manager, laying out
     /// each attribute for the module's own alignment and integer sizes.
     /// </summary>
-    internal class TElPKCS11Utils
+    internal partial class TElPKCS11Utils
     {
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace SBPKCS11Base
     /// </summary>
     public enum TSBPKCS11SlotEventMonitoringMode { semNoMonitoring, semStandard, semSynchronous,
         semAdvanced = semSynchronous, semStandardEx = semSynchronous }
-    public enum TSBPKCS11TextEncodingMode { temStandard, temANSI, temSmart }
+    public enum TSBPKCS11TextEncodingMode { temStandard, temANSI, temSmart, temUTF8 }
     /// <summary>
     /// ptmEnforceSingleThreaded forbids multithreaded use, while ptmTrySingleThreaded only prefers
     /// it.

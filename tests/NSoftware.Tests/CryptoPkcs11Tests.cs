@@ -1,0 +1,55 @@
+using System;
+using Xunit;
+using SBPKCS11Base;
+using SBPKCS11Manager;
+
+// Chunk B, PKCS#11 (issue #9, sbb4): the function-name table behind the units' error messages
+// (PKCS#11 v2.40 function list order, CKR names), the token manager's own checks, and the licence
+// gate of the PKCS#11 certificate storage. The token calls themselves go through the library's native
+// PKCS#11 proxy, which is not on this machine, so no module is opened here.
+public class CryptoPkcs11Tests
+{
+	[Fact]
+	public void FunctionCodesOfTheUnitsIndexTheStandardsFunctionList()
+	{
+		// The units pass these codes to PKCS11CheckError together with the call they make.
+		string[] names = SBPKCS11Common.__Global.PKCS11_FuncNames;
+		Assert.Equal(68, names.Length);
+		Assert.Equal("C_Initialize", names[0]);
+		Assert.Equal("C_GetSlotList", names[4]);
+		Assert.Equal("C_InitToken", names[9]);
+		Assert.Equal("C_CreateObject", names[20]);
+		Assert.Equal("C_GetAttributeValue", names[24]);
+		Assert.Equal("C_EncryptInit", names[29]);
+		Assert.Equal("C_DecryptFinal", names[36]);
+		Assert.Equal("C_SignInit", names[42]);
+		Assert.Equal("C_VerifyInit", names[48]);
+		Assert.Equal("C_GenerateKeyPair", names[59]);
+		Assert.Equal("C_GenerateRandom", names[64]);
+		Assert.Equal("C_WaitForSlotEvent", names[67]);
+
+		SBPKCS11Base.__Global.PKCS11CheckError(0, 24, CKR.CKR_OK);
+		EElPKCS11Error e = Assert.Throws<EElPKCS11Error>(() => SBPKCS11Base.__Global.PKCS11CheckError(0, 24, CKR.CKR_ATTRIBUTE_TYPE_INVALID));
+		Assert.Equal(0x12, e.ErrorCode);
+	}
+
+	[Fact]
+	public void ManagerRefusesSessionWorkBeforeAModuleIsOpened()
+	{
+		TElPKCS11Manager m = new TElPKCS11Manager();
+		Assert.Equal("PKCS#11 storage is not opened", Assert.Throws<EPKCS11ManagerError>(() => m.OpenSession(0, true)).Message);
+		Assert.Throws<EPKCS11ManagerError>(() => m.Login(1, "1234"));
+		Assert.Throws<EPKCS11ManagerError>(() => m.RefreshObjects());
+		Assert.Equal(0, m.ObjectCount);
+		Assert.Throws<EPKCS11ManagerError>(() => m.get_Objects(0));
+		m.Close();
+	}
+
+	[Fact]
+	public void CertStorageOpenIsBehindTheLicenceCheck()
+	{
+		SBPKCS11CertStorage.TElPKCS11CertStorage stg = new SBPKCS11CertStorage.TElPKCS11CertStorage();
+		stg.DLLName = "/usr/lib/softhsm/libsofthsm2.so";
+		Assert.Throws<SBBaseClasses.EElLicenseError>(() => stg.Open());
+	}
+}
