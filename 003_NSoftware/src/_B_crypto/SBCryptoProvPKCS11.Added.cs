@@ -576,7 +576,9 @@ namespace SBCryptoProvPKCS11
 				Attrs.Add(C.CKA_ENCRYPT, true);
 				Attrs.Add(C.CKA_VERIFY, true);
 				DropObject();
+				// A public-only key: the object is both the key and its public part.
 				FPubHandle = CreateObject(Attrs);
+				FHandle = FPubHandle;
 				TakeOwnership(Params);
 			}
 			finally

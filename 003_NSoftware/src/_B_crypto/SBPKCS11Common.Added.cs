@@ -104,6 +104,7 @@ namespace SBPKCS11Common
 
 		// return values (CKR_*)
 		public const uint CKR_OK = 0x00000000;
+		public const uint CKR_CANCEL = 0x00000001;
 		public const uint CKR_ARGUMENTS_BAD = 0x00000007;
 		public const uint CKR_ATTRIBUTE_SENSITIVE = 0x00000011;
 		public const uint CKR_ATTRIBUTE_TYPE_INVALID = 0x00000012;

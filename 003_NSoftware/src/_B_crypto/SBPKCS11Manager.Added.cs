@@ -160,7 +160,7 @@ namespace SBPKCS11Manager
 			bool Abort = false;
 			if (FOnNotification != null)
 				FOnNotification(this, FSession, aEvent, ref Abort);
-			return Abort ? 0x00000001u : SBPKCS11Common.__Global.CKR_OK;
+			return Abort ? SBPKCS11Common.__Global.CKR_CANCEL : SBPKCS11Common.__Global.CKR_OK;
 		}
 
 		public int ObjectCount
