@@ -46,6 +46,29 @@ public class CryptoPkcs11Tests
 	}
 
 	[Fact]
+	public void TokenKeyKeepsItsHandleAndPropertiesAndNeedsAModuleToGenerate()
+	{
+		SBCryptoProvPKCS11.TElPKCS11CryptoProvider prov = new SBCryptoProvPKCS11.TElPKCS11CryptoProvider();
+		(prov.Options as SBCryptoProvPKCS11.TElPKCS11CryptoProviderOptions).IgnoreReportedSupportedAlgorithms = true;
+		SBCryptoProv.TElCustomCryptoKey key = prov.CreateKey(SBConstants.__Global.SB_ALGORITHM_PK_RSA, 0, null);
+		Assert.False(key.IsValid);
+		Assert.Equal("", key.KeyHandle);
+
+		byte[] label = System.Text.Encoding.ASCII.GetBytes("signing key");
+		key.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_PKCS11_LABEL, label);
+		key.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_PKCS11_LABEL, label);
+		Assert.Equal(label, key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_PKCS11_LABEL, null));
+		key.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_PKCS11_KEY_HANDLE, SBCryptoProvUtils.__Global.GetBufferFromInt64(0x2A));
+		Assert.True(key.IsValid);
+		Assert.Equal("42", key.KeyHandle);
+		Assert.Equal(0x2A, SBCryptoProvUtils.__Global.GetInt64PropFromBuffer(key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_PKCS11_KEY_HANDLE, null), 0));
+
+		SBCryptoProv.TElCustomCryptoKey fresh = prov.CreateKey(SBConstants.__Global.SB_ALGORITHM_PK_RSA, 0, null);
+		SBBaseClasses.ESecureBlackboxError e = Assert.ThrowsAny<SBBaseClasses.ESecureBlackboxError>(() => fresh.Generate(2048, null, null, null));
+		Assert.Equal(88105, e.ErrorCode);
+	}
+
+	[Fact]
 	public void CertStorageOpenIsBehindTheLicenceCheck()
 	{
 		SBPKCS11CertStorage.TElPKCS11CertStorage stg = new SBPKCS11CertStorage.TElPKCS11CertStorage();
