@@ -116,6 +116,68 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void CertificateObjectLoadsAndAnswersFields()
+		{
+			// a CA certificate with SKI, CRL distribution points and an OCSP location, made by System.Security.Cryptography
+			using var rsa = System.Security.Cryptography.RSA.Create(2048);
+			var req = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=Glue Test CA, O=Example",
+				rsa, System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1);
+			req.CertificateExtensions.Add(new System.Security.Cryptography.X509Certificates.X509BasicConstraintsExtension(true, false, 0, true));
+			var ski = new System.Security.Cryptography.X509Certificates.X509SubjectKeyIdentifierExtension(req.PublicKey, false);
+			req.CertificateExtensions.Add(ski);
+			req.CertificateExtensions.Add(System.Security.Cryptography.X509Certificates.CertificateRevocationListBuilder.BuildCrlDistributionPointExtension(
+				new[] { "http://crl.example/a.crl", "http://crl.example/b.crl" }));
+			req.CertificateExtensions.Add(new System.Security.Cryptography.X509Certificates.X509AuthorityInformationAccessExtension(
+				new[] { "http://ocsp.example" }, new[] { "http://ca.example/ca.cer" }));
+			var from = new DateTimeOffset(2024, 1, 2, 3, 4, 5, TimeSpan.Zero);
+			using var made = req.CreateSelfSigned(from, from.AddYears(2));
+			byte[] der = made.RawData;
+
+			var cert = new sbx200w(der, 0, der.Length);
+			Assert.Equal(der, cert.GetBytes());
+			Assert.Contains("Glue Test CA", cert.SubjectRDN);
+			Assert.Equal(cert.SubjectRDN, cert.IssuerRDN);
+			Assert.True(cert.GetSelfSigned());
+			Assert.True(cert.GetCA());
+			Assert.Equal(made.SerialNumberBytes.ToArray(), cert.SerialNumber);
+			Assert.Equal(Convert.FromHexString(ski.SubjectKeyIdentifier), cert.SubjectKeyID);
+			Assert.Equal(made.GetCertHash(), cert.GetFingerprint());
+			Assert.Equal(2048, cert.KeyBits);
+			Assert.Equal("http://crl.example/a.crl|http://crl.example/b.crl", cert.GetCRLDistributionPoints());
+			Assert.Equal("http://ocsp.example", cert.GetOCSPLocations());
+			Assert.Equal(from.UtcDateTime, sbx200jo.w(cert.GetValidFrom()));
+			Assert.False(cert.GetPrivateKeyExists());
+			Assert.Equal(new byte[0], cert.GetCAKeyID());
+
+			// with its key from a password-protected PKCS#12; the copy keeps key and fields
+			byte[] pfx = made.Export(System.Security.Cryptography.X509Certificates.X509ContentType.Pfx, "pw");
+			var withKey = new sbx200w(pfx, 0, pfx.Length, "pw");
+			Assert.True(withKey.GetPrivateKeyExists());
+			var copy = (sbx200w)withKey.ex();
+			Assert.NotSame(withKey.NativeCertificate, copy.NativeCertificate);
+			Assert.True(copy.GetPrivateKeyExists());
+			Assert.Equal(der, copy.GetBytes());
+
+			// extension setters: "|" lists in, the same lists out; empty drops the extension
+			var fresh = new sbx200w();
+			fresh.SetPolicyIDs("1.2.3.4|2.5.29.32.0");
+			fresh.SetCRLDistributionPoints("http://x/1.crl|http://x/2.crl");
+			fresh.SetOCSPLocations("http://o1|http://o2");
+			fresh.SetCA(true);
+			Assert.Equal("1.2.3.4|2.5.29.32.0", fresh.GetPolicyIDs());
+			Assert.Equal("http://x/1.crl|http://x/2.crl", fresh.GetCRLDistributionPoints());
+			Assert.Equal("http://o1|http://o2", fresh.GetOCSPLocations());
+			Assert.True(fresh.GetCA());
+			fresh.SetPolicyIDs("");
+			fresh.SetCA(false);
+			Assert.Equal("", fresh.GetPolicyIDs());
+			Assert.False(fresh.GetCA());
+
+			// a PKCS#12 the password doesn't open raises the core exception with the loader's code
+			Assert.NotEqual(0, Assert.Throws<CoreException>(() => new sbx200w(pfx, 0, pfx.Length, "wrong")).a());
+		}
+
+		[Fact]
 		public void ComponentLicenceCheckRefusesWithoutKey()
 		{
 			nsoftware.SecureBlackbox.sbx200f.a();
