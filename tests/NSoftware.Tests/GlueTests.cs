@@ -178,6 +178,60 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void TimestampOptionsAndNameTables()
+		{
+			// options of a virtual time-stamp address: query pairs, names ignoring case, URL-decoded values, defaults
+			var options = new sbx200sg();
+			options.a("virtual://tsa/x?ReqPolicy=1.2.3.4&halg=SHA%2D256;includecerts=true#frag");
+			Assert.Equal("1.2.3.4", options.a("reqpolicy", ""));
+			Assert.Equal("SHA-256", options.a("halg", ""));
+			Assert.Equal("true", options.a("includecerts", ""));
+			Assert.Equal("none", options.a("hashonly", "none"));
+			options.a("virtual://tsa");
+			Assert.Equal("", options.a("halg", ""));
+
+			// name tables: every curve has the library's code (the NIST names share the SEC curves'), the algorithm
+			// names with a library code have distinct codes
+			Assert.Equal(sbx200sh.c.Length, sbx200sh.b.Length);
+			Assert.DoesNotContain(25088, sbx200sh.b);
+			Assert.Equal(sbx200sh.b[Array.IndexOf(sbx200sh.c, "SECP256R1")], sbx200sh.b[Array.IndexOf(sbx200sh.c, "NISTP256")]);
+			Assert.Equal(82, sbx200sh.f.Length);
+			var known = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(sbx200sh.e, x => x != SBConstants.__Global.SB_CERT_ALGORITHM_ID_UNKNOWN));
+			Assert.Equal(known.Length, System.Linq.Enumerable.Count(System.Linq.Enumerable.Distinct(known)));
+			Assert.Equal(SBConstants.__Global.SB_ALGORITHM_PKA_RSA_SHA256, sbx200sh.e[Array.IndexOf(sbx200sh.f, "sha256WithRSAEncryption")]);
+		}
+
+		[Fact]
+		public void FileTimestampClientHandsRequestToHandler()
+		{
+			byte[] hash = System.Security.Cryptography.SHA256.HashData(new byte[] { 1, 2, 3 });
+			var client = new SBTSPClient.TElFileTSPClient();
+			client.HashAlgorithm = SBConstants.__Global.SB_ALGORITHM_DGST_SHA256;
+			int server = 0, failure = 0;
+			byte[] reply = null;
+			// no handler: not configured
+			Assert.Equal(83971, client.Timestamp(hash, ref server, ref failure, ref reply));
+
+			byte[] seen = null;
+			client.OnTimestampNeeded += (object sender, System.IO.Stream request, System.IO.Stream response, ref bool ok) =>
+			{
+				seen = new byte[request.Length];
+				request.Read(seen, 0, seen.Length);
+				ok = false;
+			};
+			// hash only: the handler gets the hash itself; a handler that fails ends the request
+			client.HashOnlyNeeded = true;
+			Assert.Equal(83970, client.Timestamp(hash, ref server, ref failure, ref reply));
+			Assert.Equal(hash, seen);
+			// otherwise an RFC 3161 request (a DER SEQUENCE holding the hash)
+			client.HashOnlyNeeded = false;
+			client.RequestFormat = 1;
+			Assert.Equal(83970, client.Timestamp(hash, ref server, ref failure, ref reply));
+			Assert.Equal(0x30, seen[0]);
+			Assert.True(seen.Length > hash.Length);
+		}
+
+		[Fact]
 		public void ComponentLicenceCheckRefusesWithoutKey()
 		{
 			nsoftware.SecureBlackbox.sbx200f.a();
