@@ -1,7 +1,7 @@
 using System;
 
 [sbx200jd("ConnectionInfo", 2352, "")]
-public class ConnectionInfo : sbx200hl
+public partial class ConnectionInfo : sbx200hl
 {
 	public sbx200mk onRefreshBytesSent;
 	public sbx200mk onRefreshBytesReceived;

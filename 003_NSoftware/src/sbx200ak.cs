@@ -519,7 +519,7 @@ public class ASiCSignatureList : sbx200jp, System.Collections.IList
 
 // -------------------------------------------------------------------------------------------------
 [sbx200jd("TimestampInfo", 1798, "")]
-public class TimestampInfo : sbx200hl
+public partial class TimestampInfo : sbx200hl
 {
     /// <summary>
     /// A null source resets this object instead of copying from it.

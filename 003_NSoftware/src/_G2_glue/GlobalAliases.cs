@@ -21,3 +21,4 @@ global using sbx200hn = SBSSHKeyUtils.sbx200hn;
 global using sbx200ho = SBSSHKeyUtils.sbx200ho;
 global using sbx200hp = SBSSHKeyUtils.sbx200hp;
 global using CertificateImpl = global::sbx200w;
+global using sbx200br = global::ConnectionInfo;
