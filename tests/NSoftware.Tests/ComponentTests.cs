@@ -116,5 +116,32 @@ namespace NSoftware.Tests
 			var e = Assert.Throws<SecureBlackboxException>(() => js.ProtectedHeader = "not json");
 			Assert.Equal(1048580, e.Code);
 		}
+	
+		[Fact]
+		public void MailAttachmentKeepsItsPropertiesInTheGlueAttachment()
+		{
+			var a = new MailAttachment("application");
+			Assert.Equal("application", a.ContentType);
+			a.ContentSubtype = "pdf";
+			a.Data = new byte[] { 1, 2, 3 };
+			a.CreationDate = "2024-02-29T10:20:30";
+			Assert.StartsWith("2024-02-29T10:20:30", a.CreationDate);
+			Assert.Equal("", a.ReadDate); // the empty date reads as ""
+
+			var b = (MailAttachment)a.Clone();
+			b.ContentSubtype = "zip";
+			b.Data[0] = 9;
+			Assert.Equal("pdf", a.ContentSubtype);
+			Assert.Equal(1, a.Data[0]);
+
+			// the list keeps copies of the glue objects (sbx200cr) and hands out wrappers over the stored ones
+			var list = new MailAttachmentList();
+			list.Add(a);
+			list.Add(b);
+			Assert.Equal(new[] { "pdf", "zip" }, list.Cast<MailAttachment>().Select(x => x.ContentSubtype));
+			list[0].Filename = "doc.pdf";
+			Assert.Equal("doc.pdf", list[0].Filename);
+			Assert.Equal("", a.Filename);
+		}
 	}
 }

@@ -16,5 +16,10 @@ namespace nsoftware.SecureBlackbox
 		{
 			return core.ex();
 		}
+
+		public static sbx200hl CloneObject(this sbx200hl core)
+		{
+			return core.ex();
+		}
 	}
 }

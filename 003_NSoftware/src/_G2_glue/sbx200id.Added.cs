@@ -6,7 +6,7 @@ using System;
 /// attachment (made with inline = true) is an embedded part of the HTML body, referred to by its ID.
 /// Dates read and write as ISO 8601 text (empty for the empty date) through the *Date properties.
 /// </summary>
-public class sbx200id : sbx200hl
+public partial class sbx200id : sbx200hl
 {
 	bool inline;
 	byte[] data;
