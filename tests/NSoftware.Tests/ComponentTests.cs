@@ -143,5 +143,121 @@ namespace NSoftware.Tests
 			Assert.Equal("doc.pdf", list[0].Filename);
 			Assert.Equal("", a.Filename);
 		}
+	
+		sealed class StorageOwner : ICertificatestorageEventSink
+		{
+			public string Password = "";
+			public bool Cancel;
+			public System.Collections.Generic.List<string> Asked = new System.Collections.Generic.List<string>();
+			public void FireSupercoreIntercept(int opId, string id, object obj) { }
+			public void FireError(int errorCode, string description) { }
+			public void FireNotification(string eventID, string eventParam) { }
+			public void FirePasswordNeeded(string neededFor, string[] password, bool[] cancel)
+			{
+				Asked.Add(neededFor);
+				password[0] = Password;
+				cancel[0] = Cancel;
+			}
+		}
+
+		static (byte[] caDer, byte[] leafDer, byte[] leafPfx, string leafSha1) MakeChain()
+		{
+			using var caKey = System.Security.Cryptography.RSA.Create(2048);
+			var caReq = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=Store Test CA, O=Example", caKey,
+				System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1);
+			caReq.CertificateExtensions.Add(new System.Security.Cryptography.X509Certificates.X509BasicConstraintsExtension(true, false, 0, true));
+			var from = DateTimeOffset.UtcNow.AddDays(-1);
+			using var ca = caReq.CreateSelfSigned(from, from.AddYears(2));
+			using var leafKey = System.Security.Cryptography.RSA.Create(2048);
+			var leafReq = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=Alice, O=Example", leafKey,
+				System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1);
+			using var leafPub = leafReq.Create(ca, from, from.AddYears(1), new byte[] { 1, 2, 3, 4 });
+			using var leaf = System.Security.Cryptography.X509Certificates.RSACertificateExtensions.CopyWithPrivateKey(leafPub, leafKey);
+			return (ca.RawData, leaf.RawData, leaf.Export(System.Security.Cryptography.X509Certificates.X509ContentType.Pfx, "pw"), leaf.Thumbprint);
+		}
+
+		[Fact]
+		public void CertificateStorageCoreAddsSelectsChainsAndSavesFiles()
+		{
+			var (caDer, leafDer, leafPfx, leafSha1) = MakeChain();
+			var owner = new StorageOwner();
+			using var core = new CertificatestorageCore(owner, null);
+			Assert.Throws<sbx200n>(() => core.Add(caDer)); // not opened yet
+			core.CreateNew("memory", "");
+			Assert.Equal(1048579, Assert.Throws<sbx200n>(() => core.Open("")).a()); // already open
+
+			core.Add(caDer);
+			core.Add(leafDer);
+			Assert.Equal(2, core.GetCertificates().Count);
+			Assert.Equal(new[] { "/O=Example/CN=Store Test CA", "/O=Example/CN=Alice" }, core.GetCertificates().Cast<sbx200w>().Select(c => c.GetSubjectRDN()));
+
+			// criteria: a common name, a DN (in any order), a fingerprint; "|" any of them, "&" all
+			core.Select("subject:Alice", false, 0);
+			Assert.Single(core.GetSelectedCertificates());
+			core.Select("issuer:/CN=Store Test CA/O=Example", false, 0);
+			Assert.Equal(2, core.GetSelectedCertificates().Count);
+			core.Select("issuer:/CN=Store Test CA/O=Example", false, 1);
+			Assert.Single(core.GetSelectedCertificates());
+			core.Select("fingerprint:" + leafSha1, false, 0);
+			Assert.Single(core.GetSelectedCertificates());
+			core.Select("subject:Bob|fingerprint:" + leafSha1, false, 0);
+			Assert.Single(core.GetSelectedCertificates());
+			core.Select("subject:Bob&fingerprint:" + leafSha1, false, 0);
+			Assert.Empty(core.GetSelectedCertificates());
+			core.Select("*", true, 0);
+			Assert.Empty(core.GetSelectedCertificates()); // no private keys yet
+			Assert.Throws<sbx200n>(() => core.Select("subject:A|subject:B&subject:C", false, 0));
+
+			// the chain the storage builds for the leaf: leaf, then its CA
+			core.SelectChain(1);
+			Assert.Equal(2, core.GetSelectedCertificates().Count);
+
+			// a PKCS#12 asks for its password; a cancel ends the call
+			owner.Cancel = true;
+			Assert.Equal(1048582, Assert.Throws<sbx200n>(() => core.Add(leafPfx)).a());
+			owner.Cancel = false;
+			owner.Password = "pw";
+			core.Add(leafPfx);
+			Assert.Equal(3, core.GetCertificates().Count);
+			core.Select("*", true, 0);
+			Assert.Single(core.GetSelectedCertificates());
+
+			core.Remove(1);
+			Assert.Equal(2, core.GetCertificates().Count);
+			Assert.Throws<sbx200n>(() => core.Remove(5));
+
+			// pinned certificate: a copy, added on demand
+			core.SetPinnedCert(core.GetCertificates()[0]);
+			core.Clear();
+			Assert.Empty(core.GetCertificates());
+			core.AddPinned();
+			Assert.Single(core.GetCertificates());
+			core.Close(false);
+			Assert.False(core.GetOpened());
+
+			// a new file storage is written as PKCS#12 with the password asked for, and reads back
+			string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sbg1c-store-" + Guid.NewGuid().ToString("N") + ".pfx");
+			try
+			{
+				core.CreateNew("file", path);
+				core.Add(caDer);
+				core.Add(leafDer);
+				owner.Asked.Clear();
+				core.Close(true);
+				Assert.Equal(new[] { "Write password for PFX file" }, owner.Asked);
+				core.Open(path);
+				Assert.Equal("file", core.GetStorageLocation());
+				Assert.Equal(2, core.GetCertificates().Count);
+				core.Close(false);
+				owner.Password = "wrong";
+				Assert.Throws<sbx200n>(() => core.Open("file://" + path));
+				Assert.False(core.GetOpened());
+			}
+			finally
+			{
+				System.IO.File.Delete(path);
+			}
+			Assert.Equal(28311561, Assert.Throws<sbx200n>(() => core.Open("nowhere://x")).a());
+		}
 	}
 }

@@ -54,4 +54,45 @@ namespace nsoftware.SecureBlackbox
 			return sbx200d.a();
 		}
 	}
+
+	// The same roles under the names the Certificatestorage component gives them.
+
+	/// <summary>Component licence check (sbx200c).</summary>
+	public static class ProductLicensing
+	{
+		public static void CheckKey(int productCode, Type componentType, string runtimeKey)
+		{
+			sbx200c.a(productCode, componentType, runtimeKey);
+		}
+
+		public static string GetRuntimeKey(int productCode, Type componentType, ref int flags)
+		{
+			return sbx200c.a(productCode, componentType, ref flags);
+		}
+	}
+
+	/// <summary>Runtime set-up of the components (sbx200f).</summary>
+	public static class RuntimeLicenseStore
+	{
+		/// <summary>Prepares the core before a component is made (the runtime key itself stays with the library).</summary>
+		public static void Reset()
+		{
+			sbx200f.a();
+		}
+
+		public static void SetKey(string runtimeKey)
+		{
+			sbx200f.a(runtimeKey);
+		}
+	}
+
+	/// <summary>Where the component runs (sbx200r).</summary>
+	public static class LicenseMode
+	{
+		/// <summary>True only where the check is not asked for (design time, sbx200r); never here, so the check stays.</summary>
+		public static bool IsRoyaltyFree()
+		{
+			return sbx200r.d();
+		}
+	}
 }
