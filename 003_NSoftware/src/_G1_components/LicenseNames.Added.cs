@@ -53,6 +53,30 @@ namespace nsoftware.SecureBlackbox
 		{
 			return sbx200d.a();
 		}
+
+		public static string GetNodeID()
+		{
+			return sbx200d.a();
+		}
+	}
+
+	/// <summary>The node identifier of this machine (sbx200d) under the other name the component files give it.</summary>
+	public static class NodeIdentity
+	{
+		public static string Get()
+		{
+			return sbx200d.a();
+		}
+
+		public static string GetNodeId()
+		{
+			return sbx200d.a();
+		}
+
+		public static string GetNodeID()
+		{
+			return sbx200d.a();
+		}
 	}
 
 	// The same roles under the names the Certificatestorage component gives them.
