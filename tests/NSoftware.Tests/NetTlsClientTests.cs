@@ -80,6 +80,22 @@ namespace NSoftware.Tests
 			}
 
 			public byte[] EcPremaster => FTLS1ECPreMasterSecret;
+
+			// TLS 1.3 with TLS_AES_128_GCM_SHA256, the transcript so far, a client certificate and the server's schemes.
+			public bool SendCertificateVerify(byte[] Transcript, SBX509.TElX509Certificate Cert, int[] Schemes)
+			{
+				TLS1Init();
+				FVersion = SBSSLConstants.__Global.sbTLS13;
+				for (int i = 0; i < SBSSLClient.__Global.TLS1Suites.Length; i++)
+					if (SBSSLClient.__Global.TLS1SuitesFirsts[i] == 0x13 && SBSSLClient.__Global.TLS1SuitesSeconds[i] == 0x01)
+						FTLS1CurrentCipherSuite = TLS1SuiteFromTable(i);
+				FByteHandshakeBufferIndex = 0;
+				SSL3AddToHash(Transcript, 0, Transcript.Length);
+				FClientCertificates.Add(Cert, true);
+				FTLS13RequestSigSchemes = Schemes;
+				Sent.SetLength(0);
+				return TLS13SendClientCertificateVerify();
+			}
 		}
 
 		private static X509Certificate2 MakeServerCert()
@@ -348,6 +364,24 @@ namespace NSoftware.Tests
 							}
 						}
 					}
+				}
+			}
+		}
+			[Fact]
+		public void Tls13ClientCertificateVerifyNeedsASchemeThatFitsTheKey()
+		{
+			using (RSA key = RSA.Create(2048))
+			{
+				var req = new CertificateRequest("CN=client", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+				using (X509Certificate2 c = req.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1)))
+				{
+					var cert = new SBX509.TElX509Certificate(null);
+					cert.LoadFromBuffer(c.RawData);
+					Assert.Equal(0, cert.LoadKeyFromBufferPKCS8(key.ExportPkcs8PrivateKey(), ""));
+					var probe = new Probe(32, "");
+					// the server lists only ECDSA and PKCS#1 v1.5 (not allowed in TLS 1.3): nothing is sent
+					Assert.False(probe.SendCertificateVerify(new byte[40], cert, new[] { 0x0403, 0x0401 }));
+					Assert.Equal(0, probe.Sent.Length);
 				}
 			}
 		}

@@ -28,6 +28,8 @@ namespace SBSSLClient
 		protected internal bool FTLS13HelloRetried;
 		protected internal bool FTLS13ClientKeysActive;
 		protected internal int FServerSigScheme;
+		/// <summary>The signature schemes of a TLS 1.3 CertificateRequest (the client's CertificateVerify picks one).</summary>
+		protected internal int[] FTLS13RequestSigSchemes;
 
 		/// <summary>Ends the handshake: sends a fatal alert, reports the error and closes.</summary>
 		protected internal void TLS1Fail(TSBAlertDescription Alert)
@@ -491,6 +493,7 @@ namespace SBSSLClient
 			}
 			int CtxLen = Body[0];
 			FTLS13CertReqCtx = SBUtils.__Global.CloneArray(Body, 1, CtxLen);
+			FTLS13RequestSigSchemes = new int[0];
 			int i = 1 + CtxLen;
 			int ExtLen = (Body[i] << 8) | Body[i + 1];
 			i += 2;
@@ -507,6 +510,13 @@ namespace SBSSLClient
 				i += 4;
 				if (L > End - i) { TLS1Fail(TSBAlertDescription.adDecodeError); return; }
 				if (T == 47 && !ProcessAcceptableCAs(Body, i, L)) { TLS1Fail(TSBAlertDescription.adDecodeError); return; }
+				if (T == 13)
+				{
+					if (L < 2 || ((Body[i] << 8) | Body[i + 1]) != L - 2 || (L & 1) != 0) { TLS1Fail(TSBAlertDescription.adDecodeError); return; }
+					FTLS13RequestSigSchemes = new int[(L - 2) / 2];
+					for (int k = 0; k < FTLS13RequestSigSchemes.Length; k++)
+						FTLS13RequestSigSchemes[k] = (Body[i + 2 + 2 * k] << 8) | Body[i + 3 + 2 * k];
+				}
 				i += L;
 			}
 			FCertificateRequestReceived = true;
@@ -1143,6 +1153,81 @@ namespace SBSSLClient
 			FTLS1ServerSeqNum = 0;
 		}
 
+		/// <summary>
+		/// The client's TLS 1.3 CertificateVerify (RFC 8446 4.4.3): a scheme the CertificateRequest
+		/// lists that fits the certificate's key (RSA-PSS for RSA, for EC the ECDSA scheme of
+		/// the key's curve), signed over 64 spaces, the client context string, a zero byte and the
+		/// transcript hash up to the client's Certificate. False when no scheme fits or signing
+		/// fails.
+		/// </summary>
+		protected internal bool TLS13SendClientCertificateVerify()
+		{
+			TElX509Certificate Cert = FClientCertificates[0];
+			TElPublicKeyMaterial Key = Cert.KeyMaterial;
+			int Scheme = -1;
+			int EcScheme = 0;
+			if (Key is TElECKeyMaterial)
+			{
+				int TlsCurve = SBSSLCommon.__Global.GetTlsCurveByCurve(((TElECKeyMaterial)Key).Curve);
+				EcScheme = TlsCurve == 23 ? 0x0403 : TlsCurve == 24 ? 0x0503 : TlsCurve == 25 ? 0x0603 : -1;
+			}
+			int[] Allowed = (FTLS13RequestSigSchemes != null && FTLS13RequestSigSchemes.Length > 0) ? FTLS13RequestSigSchemes : TLS1OfferedSigSchemes();
+			foreach (int Sc in Allowed)
+			{
+				if ((Key is TElRSAKeyMaterial && Sc >= 0x0804 && Sc <= 0x0806) || (Key is TElECKeyMaterial && Sc == EcScheme))
+				{
+					Scheme = Sc;
+					break;
+				}
+			}
+			if (Scheme < 0 || !Cert.PrivateKeyExists)
+				return false;
+			int HashAlg = ((Scheme >> 8) == 4 || Scheme == 0x0804) ? SBConstants.__Global.SB_ALGORITHM_DGST_SHA256
+				: ((Scheme >> 8) == 5 || Scheme == 0x0805) ? SBConstants.__Global.SB_ALGORITHM_DGST_SHA384 : SBConstants.__Global.SB_ALGORITHM_DGST_SHA512;
+			byte[] Content = new byte[64];
+			for (int i = 0; i < 64; i++)
+				Content[i] = 0x20;
+			Content = SBUtils.__Global.SBConcatArrays(Content, SBStrUtils.__Global.StrToUTF8("TLS 1.3, client CertificateVerify"));
+			Content = SBUtils.__Global.SBConcatArrays(Content, new byte[] { 0 });
+			Content = SBUtils.__Global.SBConcatArrays(Content, SBHashFunction.TElHashFunction.Hash(TLS13HashAlgorithm(), FByteHandshakeBuffer, 0, FByteHandshakeBufferIndex));
+			TElPublicKeyCrypto Crypto;
+			if (Key is TElRSAKeyMaterial)
+			{
+				TElRSAPublicKeyCrypto Rsa = new TElRSAPublicKeyCrypto((SBCryptoProv.TElCustomCryptoProvider)null);
+				Rsa.CryptoType = TSBRSAPublicKeyCryptoType.rsapktPSS;
+				Rsa.SaltSize = SBHashFunction.TElHashFunction.GetDigestSizeBits(HashAlg, (SBCryptoProv.TElCustomCryptoProvider)null) >> 3;
+				Crypto = Rsa;
+			}
+			else
+				Crypto = new TElECDSAPublicKeyCrypto((SBCryptoProv.TElCustomCryptoProvider)null);
+			byte[] Sig = null;
+			int SigLen = 0;
+			try
+			{
+				Crypto.KeyMaterial = Key;
+				Crypto.HashAlgorithm = HashAlg;
+				Crypto.InputIsHash = false;
+				Crypto.SignDetached(Content, 0, Content.Length, ref Sig, 0, ref SigLen);
+				SBUtils.__Global.SetLength(ref Sig, SigLen);
+				Crypto.SignDetached(Content, 0, Content.Length, ref Sig, 0, ref SigLen);
+				SBUtils.__Global.SetLength(ref Sig, SigLen);
+			}
+			catch (Exception E)
+			{
+				if (SBBaseClasses.__Global.DefaultExceptionHandler(E, InternalObjectID))
+					throw;
+				return false;
+			}
+			finally
+			{
+				Crypto.Free();
+			}
+			byte[] Body = SBUtils.__Global.SBConcatArrays(new byte[] { (byte)(Scheme >> 8), (byte)Scheme }, TLS1Vector(Sig, 2));
+			TLS1EnsureTranscriptRoom(Body.Length + 12);
+			TLS1SendOnHandshakeLayer(TSSL3HandshakeType.htCertificateVerify, Body, 0, Body.Length);
+			return true;
+		}
+
 		/// <summary>finished_key = HKDF-Expand-Label(BaseKey, "finished", "", Hash.length); verify data = HMAC(finished_key, transcript hash).</summary>
 		protected internal byte[] TLS13FinishedData(byte[] BaseKey, byte[] TranscriptHash)
 		{
@@ -1155,8 +1240,8 @@ namespace SBSSLClient
 		/// The server's TLS 1.3 Finished (RFC 8446 4.4.4): checked against the server handshake
 		/// secret; then the master secret and the application traffic secrets over the
 		/// transcript up to it, the client's flight under the client handshake keys (Certificate
-		/// when asked — sent empty: no client CertificateVerify is written for TLS 1.3 —,
-		/// Finished), and both directions move to the application keys.
+		/// and CertificateVerify when asked — the chain the certificate events give, empty when
+		/// none —, Finished), and both directions move to the application keys.
 		/// </summary>
 		protected internal void TLS13ParseServerFinished(byte[] Body, byte[] Msg)
 		{
@@ -1186,8 +1271,13 @@ namespace SBSSLClient
 			TLS13DeriveApplyClientEncryptionKeys(H, FTLS13ClientHandshakeSecret);
 			if (FCertificateRequestReceived)
 			{
-				FClientCertificates.Clear();
+				RequestCertificateChain();
 				TLS1SendClientCertificate();
+				if (FClientCertificates.Count > 0 && !TLS13SendClientCertificateVerify())
+				{
+					TLS1Fail(TSBAlertDescription.adHandshakeFailure);
+					return;
+				}
 			}
 			byte[] ClientTh = SBHashFunction.TElHashFunction.Hash(H, FByteHandshakeBuffer, 0, FByteHandshakeBufferIndex);
 			byte[] Verify = TLS13FinishedData(FTLS13ClientHandshakeSecret, ClientTh);
