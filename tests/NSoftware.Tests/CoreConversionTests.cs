@@ -21,6 +21,13 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void ErrorMessagesFillBothPlaceholderFormsAndKeepOtherBraces()
+		{
+			Assert.Equal("Unsupported algorithm (X)", new SBBaseClasses.ESecureBlackboxError(1, "Unsupported algorithm ({0})", "X").Message);
+			Assert.Equal("error 7 in {a}", new SBBaseClasses.ESecureBlackboxError(1, "error %d in {a}", 7).Message);
+		}
+
+		[Fact]
 		public void AlgorithmsMapToTheirOidsAndBack()
 		{
 			byte[] oid = SBConstants.__Global.GetOIDByAlgorithm(SBConstants.__Global.SB_ALGORITHM_DGST_SHA256);

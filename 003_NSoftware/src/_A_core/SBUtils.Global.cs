@@ -834,10 +834,10 @@ namespace SBUtils
 			throw new SBBaseClasses.ESecureBlackboxError(Message);
 		}
 
-		/// <summary>Turns Delphi-style "%s"/"%d" placeholders into .NET "{0}", "{1}" ones, escaping braces.</summary>
+		/// <summary>Turns Delphi-style "%s"/"%d" placeholders into .NET "{0}", "{1}" ones, escaping braces that are not .NET placeholders.</summary>
 		public static string UnifyFormatString(string Format)
 		{
-			Format = EscapeForFormatString(Format);
+			Format = System.Text.RegularExpressions.Regex.Replace(Format ?? "", @"\{\d+(?:[,:][^{}]*)?\}|[{}]", m => m.Length > 1 ? m.Value : m.Value + m.Value);
 			StringBuilder sb = new StringBuilder();
 			int n = 0;
 			for (int i = 0; i < Format.Length; i++)
