@@ -79,7 +79,7 @@ namespace SBSSLClient
 				byte[] Msg = SBUtils.__Global.SBConcatArrays(new byte[] { Type, (byte)(Len >> 16), (byte)(Len >> 8), (byte)Len }, Body);
 				Index += Hdr + Len;
 				bool PostHandshake = FTLS1State == TSSL3State.st3EncryptedDataTransfer;
-				if (Type != 0 && Type != 20 && Type != 24 && !PostHandshake)
+				if (Type != 0 && Type != 3 && Type != 20 && Type != 24 && !PostHandshake)
 				{
 					TLS1EnsureTranscriptRoom(Msg.Length);
 					SSL3AddToHash(Msg, 0, Msg.Length);
@@ -102,6 +102,10 @@ namespace SBSSLClient
 				case 2:
 					if (FTLS1State != TSSL3State.st3ClientHelloSent) { TLS1Fail(TSBAlertDescription.adUnexpectedMessage); return; }
 					TLS1ParseServerHello(Body);
+					break;
+				case 3:
+					if (!FUseDTLS || FTLS1State != TSSL3State.st3ClientHelloSent || FDTLSHelloVerifyRequestReceived) { TLS1Fail(TSBAlertDescription.adUnexpectedMessage); return; }
+					DTLSParseHelloVerifyRequest(Body);
 					break;
 				case 11:
 					if (FTLS1State != TSSL3State.st3ServerHelloReceived) { TLS1Fail(TSBAlertDescription.adUnexpectedMessage); return; }
@@ -127,6 +131,26 @@ namespace SBSSLClient
 					TLS1Fail(TSBAlertDescription.adUnexpectedMessage);
 					break;
 			}
+		}
+
+		/// <summary>
+		/// A DTLS HelloVerifyRequest (RFC 6347 4.2.1): server_version and a cookie of at most 255
+		/// bytes; the ClientHello goes out again with the cookie, and neither the first ClientHello
+		/// nor the HelloVerifyRequest stays in the transcript.
+		/// </summary>
+		protected internal void DTLSParseHelloVerifyRequest(byte[] Body)
+		{
+			if (Body.Length < 3 || Body[2] != Body.Length - 3)
+			{
+				TLS1Fail(TSBAlertDescription.adDecodeError);
+				return;
+			}
+			FDTLSHelloVerifyRequestReceived = true;
+			FDTLSCookie = SBUtils.__Global.CloneArray(Body, 3, Body.Length - 3);
+			FByteHandshakeBufferIndex = 0;
+			DTLSInitFlight();
+			TLS1SendClientHello(true);
+			DTLSFlushFlight();
 		}
 
 		/// <summary>A HelloRequest (RFC 5246 7.4.1.1): renegotiate when allowed, else a no_renegotiation warning.</summary>

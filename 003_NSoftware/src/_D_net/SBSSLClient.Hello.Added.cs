@@ -280,7 +280,8 @@ namespace SBSSLClient
 		/// <summary>
 		/// Sends the TLS ClientHello (RFC 5246 7.4.1.2; RFC 8446 4.1.2 with legacy_version 3.3,
 		/// a 32-byte legacy session id and the TLS 1.3 extensions). Retry answers a
-		/// HelloRetryRequest: the same random, only the requested key share.
+		/// HelloRetryRequest (the same random, only the requested key share) or a DTLS
+		/// HelloVerifyRequest (the same random, with the cookie).
 		/// </summary>
 		protected internal void TLS1SendClientHello(bool Retry)
 		{
