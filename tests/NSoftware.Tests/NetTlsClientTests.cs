@@ -80,6 +80,7 @@ namespace NSoftware.Tests
 			}
 
 			public byte[] EcPremaster => FTLS1ECPreMasterSecret;
+			public byte[] Transcript => SBUtils.__Global.CloneArray(FByteHandshakeBuffer, 0, FByteHandshakeBufferIndex);
 
 			// TLS 1.3 with TLS_AES_128_GCM_SHA256, the transcript so far, a client certificate and the server's schemes.
 			public bool SendCertificateVerify(byte[] Transcript, SBX509.TElX509Certificate Cert, int[] Schemes)
@@ -384,6 +385,45 @@ namespace NSoftware.Tests
 					Assert.Equal(0, probe.Sent.Length);
 				}
 			}
+		}
+			[Fact]
+		public void HelloRetryRequestBringsASecondClientHelloWithTheAskedShare()
+		{
+			var probe = new Probe(48, "example.test");
+			probe.SendHello();
+			byte[] ch1 = probe.Sent.ToArray();
+			ReadClientHello(ch1, out _, out byte[] sid);
+			probe.Sent.SetLength(0);
+			// HelloRetryRequest (RFC 8446 4.1.4): the special random, TLS_AES_128_GCM_SHA256, supported_versions 1.3, key_share secp384r1
+			// (offered in supported_groups; asking for secp256r1, already shared, would be illegal)
+			var hrr = new List<byte> { 2, 0, 0, 0, 3, 3 };
+			hrr.AddRange(new byte[] {
+				0xCF, 0x21, 0xAD, 0x74, 0xE5, 0x9A, 0x61, 0x11, 0xBE, 0x1D, 0x8C, 0x02, 0x1E, 0x65, 0xB8, 0x91,
+				0xC2, 0xA2, 0x11, 0x16, 0x7A, 0xBB, 0x8C, 0x5E, 0x07, 0x9E, 0x09, 0xE2, 0xC8, 0xA8, 0x33, 0x9C });
+			hrr.Add((byte)sid.Length);
+			hrr.AddRange(sid);
+			hrr.AddRange(new byte[] { 0x13, 0x01, 0, 0, 12, 0, 43, 0, 2, 3, 4, 0, 51, 0, 2, 0, 24 });
+			int len = hrr.Count - 4;
+			hrr[2] = (byte)(len >> 8);
+			hrr[3] = (byte)len;
+			probe.Handshake(hrr.ToArray());
+			Assert.Empty(probe.Errors);
+			byte[] ch2 = probe.Sent.ToArray();
+			var exts = ReadClientHello(ch2, out _, out byte[] sid2);
+			Assert.Equal(sid, sid2);
+			Assert.Equal(ch1.AsSpan(11, 32).ToArray(), ch2.AsSpan(11, 32).ToArray()); // same random
+			byte[] ks = exts[51];
+			Assert.Equal(2 + 4 + 97, ks.Length);
+			Assert.Equal(24, (ks[2] << 8) | ks[3]);
+			// transcript: message_hash(ClientHello1), the HelloRetryRequest, ClientHello2
+			byte[] t = probe.Transcript;
+			Assert.Equal(new byte[] { 254, 0, 0, 32 }, t.AsSpan(0, 4).ToArray());
+			Assert.Equal(SHA256.HashData(ch1.AsSpan(5)), t.AsSpan(4, 32).ToArray());
+			Assert.Equal(hrr.ToArray(), t.AsSpan(36, hrr.Count).ToArray());
+			Assert.Equal(ch2.AsSpan(5).ToArray(), t.AsSpan(36 + hrr.Count).ToArray());
+			// a second HelloRetryRequest is refused
+			probe.Handshake(hrr.ToArray());
+			Assert.NotEmpty(probe.Errors);
 		}
 	}
 }
