@@ -36,4 +36,24 @@ public class CryptoProviderTests
 		data[0] ^= 1;
 		Assert.Equal(SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrInvalidSignature, crypto.VerifyDetached(data, 0, data.Length, sig, 0, size));
 	}
+
+	[Fact]
+	public void RsaPssWithTheMgf1OfItsHashSignsAndVerifies()
+	{
+		SBPublicKeyCrypto.TElRSAKeyMaterial km = new SBPublicKeyCrypto.TElRSAKeyMaterial();
+		km.Generate(1024);
+		SBPublicKeyCrypto.TElRSAPublicKeyCrypto crypto = new SBPublicKeyCrypto.TElRSAPublicKeyCrypto((SBCryptoProv.TElCustomCryptoProvider)null);
+		crypto.KeyMaterial = km;
+		crypto.CryptoType = SBPublicKeyCrypto.TSBRSAPublicKeyCryptoType.rsapktPSS;
+		crypto.HashAlgorithm = SBConstants.__Global.SB_ALGORITHM_DGST_SHA256;
+		crypto.MGFAlgorithm = SBConstants.__Global.MGF1AlgorithmByHash(SBConstants.__Global.SB_ALGORITHM_DGST_SHA256);
+		crypto.SaltSize = 32;
+		byte[] data = Encoding.ASCII.GetBytes("server key exchange");
+		byte[] sig = null;
+		int size = 0;
+		crypto.SignDetached(data, 0, data.Length, ref sig, 0, ref size);
+		sig = new byte[size];
+		crypto.SignDetached(data, 0, data.Length, ref sig, 0, ref size);
+		Assert.Equal(SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrSuccess, crypto.VerifyDetached(data, 0, data.Length, sig, 0, size));
+	}
 }

@@ -30,6 +30,8 @@ namespace SBConstants
 
 		public static byte[] GetOIDByAlgorithm(int Algorithm)
 		{
+			// MGF1 with a named hash has the one MGF1 OID (the hash goes in its parameters)
+			if (HashAlgorithmByMGF1(Algorithm) != SB_ALGORITHM_UNKNOWN) Algorithm = SB_ALGORITHM_MGF1;
 			foreach (object[] r in AlgOIDs)
 				if (AlgOf(r) == Algorithm) return OidOf(r);
 			return new byte[0];
