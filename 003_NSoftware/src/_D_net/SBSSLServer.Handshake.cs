@@ -328,9 +328,18 @@ namespace SBSSLServer
 			TLS1SendServerCertificate();
 			if (FTLS1SecureParams.CipherSuite.KeyExchangeAlgorithm != TSBKeyExchangeAlgorithm.kaRSA)
 			{
-				FTLS1ECDHEShare = SBSSLCommon.__Global.SSLEnvironment().KeyShareProvider.GetNextKeyShare(FKeyExchangeGroup);
+				// an ephemeral key on the group (ServerKeyExchange sends its public point); the
+				// shared secret is taken with the engine's ECDH of key shares
 				FECParams.Curve = SBSSLCommon.__Global.GetCurveByTlsCurve(FKeyExchangeGroup);
-				FECParams.LoadSecret(FTLS1ECDHEShare.PrivateValue, 0, FTLS1ECDHEShare.PrivateValue.Length);
+				FECParams.Generate();
+				byte[] Priv = null;
+				int PrivLen = 0;
+				FECParams.SaveSecret(ref Priv, 0, ref PrivLen);
+				Priv = new byte[PrivLen];
+				FECParams.SaveSecret(ref Priv, 0, ref PrivLen);
+				FTLS1ECDHEShare = new TElSSLKeyShareInfo();
+				FTLS1ECDHEShare.KexAlgorithm = FKeyExchangeGroup;
+				FTLS1ECDHEShare.PrivateValue = SBUtils.__Global.CloneArray(Priv, 0, PrivLen);
 				FECCurveType = 3;
 				TLS1SendServerKeyExchange();
 				if (FError)
@@ -421,9 +430,8 @@ namespace SBSSLServer
 				SBRandom.__Global.SBRndGenerate(Fallback, 2, 46);
 				Fallback[0] = (byte)(FClientMaxVersionWord() >> 8);
 				Fallback[1] = (byte)FClientMaxVersionWord();
-				PreMaster = (Ok && OutLen == 48) ? SBUtils.__Global.CloneArray(Out, 0, 48) : Fallback;
-				PreMaster[0] = Fallback[0];
-				PreMaster[1] = Fallback[1];
+				// a wrong length or version gives the random premaster: the Finished then fails
+				PreMaster = (Ok && OutLen == 48 && Out[0] == Fallback[0] && Out[1] == Fallback[1]) ? SBUtils.__Global.CloneArray(Out, 0, 48) : Fallback;
 			}
 			else
 			{

@@ -176,14 +176,14 @@ namespace SBSSLServer
 			if (Suite.AEADCipher)
 			{
 				int Explicit;
-				byte[] Nonce = TLS1AEADNonce(Suite, FTLS1SecureParams.ClientWriteIV, SeqBytes, out Explicit);
-				if (Len < Explicit + AEADTagSize(Suite))
+				byte[] Nonce = TLS1AEADNonce(Suite.EncryptAlgorithm, FTLS1SecureParams.ClientWriteIV, SeqBytes, out Explicit);
+				if (Len < Explicit + TLS1AEADTagSize(Suite.EncryptAlgorithm))
 					return null;
 				if (Explicit > 0)
 					SBUtils.__Global.SBMove(Body, 0, Nonce, 4, Explicit);
-				int PlainLen = Len - Explicit - AEADTagSize(Suite);
+				int PlainLen = Len - Explicit - TLS1AEADTagSize(Suite.EncryptAlgorithm);
 				byte[] Aad = SBUtils.__Global.SBConcatArrays(SeqBytes, new byte[] { ContentType, Major, Minor, (byte)(PlainLen >> 8), (byte)PlainLen });
-				return AEADOpen(FInputCrypto, Suite, Nonce, Aad, Body, Explicit, Len - Explicit);
+				return TLS1AEADOpen(FInputCrypto, Suite.EncryptAlgorithm, Nonce, Aad, Body, Explicit, Len - Explicit);
 			}
 			byte[] Plain = Body;
 			int BlockSize = Suite.BlockSize;

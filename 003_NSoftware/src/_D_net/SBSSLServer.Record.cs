@@ -114,16 +114,16 @@ namespace SBSSLServer
 
 		protected internal void ResetCryptos()
 		{
-			FreeCrypto(ref FInputCrypto, ref FInputKeyMaterial);
-			FreeCrypto(ref FOutputCrypto, ref FOutputKeyMaterial);
+			FreeRecordCrypto(ref FInputCrypto, ref FInputKeyMaterial);
+			FreeRecordCrypto(ref FOutputCrypto, ref FOutputKeyMaterial);
 			FTLS1OutputActive = false;
 			FTLS1InputActive = false;
 		}
 
 		protected internal void ResetPrevCryptos()
 		{
-			FreeCrypto(ref FPrevInputCrypto, ref FPrevInputKeyMaterial);
-			FreeCrypto(ref FPrevOutputCrypto, ref FPrevOutputKeyMaterial);
+			FreeRecordCrypto(ref FPrevInputCrypto, ref FPrevInputKeyMaterial);
+			FreeRecordCrypto(ref FPrevOutputCrypto, ref FPrevOutputKeyMaterial);
 		}
 
 		/// <summary>DTLS keeps the ciphers of the previous epoch for records still in flight.</summary>
@@ -137,16 +137,6 @@ namespace SBSSLServer
 			FOutputCrypto = null;
 			FInputKeyMaterial = null;
 			FOutputKeyMaterial = null;
-		}
-
-		private static void FreeCrypto(ref TElSymmetricCrypto Crypto, ref TElSymmetricKeyMaterial Key)
-		{
-			object o = Crypto;
-			SBUtils.__Global.FreeAndNil(ref o);
-			Crypto = null;
-			o = Key;
-			SBUtils.__Global.FreeAndNil(ref o);
-			Key = null;
 		}
 
 		/// <summary>Drops the deflate contexts of record compression.</summary>
@@ -195,20 +185,12 @@ namespace SBSSLServer
 			Result.RealHashSize = (byte)__Global.TLS1SuitesRealHashSizes[Num];
 			Result.KeySize = (byte)__Global.TLS1SuitesKeySizes[Num];
 			Result.IVSize = (byte)__Global.TLS1SuitesIVSizes[Num];
-			Result.AEADCipher = IsAEAD(Result.EncryptAlgorithm);
+			Result.AEADCipher = TLS1IsAEADCipher(Result.EncryptAlgorithm);
 			Result.BlockSize = (byte)((Result.AEADCipher || Result.IVSize == 0) ? 0 : Result.IVSize);
 			// RFC 5246 5 / RFC 5289 3.2: SHA-384 suites use it for the PRF, the rest SHA-256
 			Result.PRFHashAlgorithm = (Result.DigestAlgorithm == TSBDigestAlgorithm.daSHA384)
 				? SBConstants.__Global.SB_ALGORITHM_DGST_SHA384 : SBConstants.__Global.SB_ALGORITHM_DGST_SHA256;
 			return Result;
-		}
-
-		protected internal static bool IsAEAD(TSBEncryptAlgorithm Alg)
-		{
-			return Alg == TSBEncryptAlgorithm.eaAES128GCM || Alg == TSBEncryptAlgorithm.eaAES256GCM
-				|| Alg == TSBEncryptAlgorithm.eaCamellia128GCM || Alg == TSBEncryptAlgorithm.eaCamellia256GCM
-				|| Alg == TSBEncryptAlgorithm.eaAES128CCM || Alg == TSBEncryptAlgorithm.eaAES128CCM8
-				|| Alg == TSBEncryptAlgorithm.eaChaCha20Poly1305;
 		}
 
 		protected internal override int GetTLS1PRFHashAlgorithm()
@@ -250,8 +232,8 @@ namespace SBSSLServer
 			}
 			else
 				ResetCryptos();
-			FInputCrypto = CreateRecordCrypto(Suite, FTLS1SecureParams.ClientWriteKey, null, false, out FInputKeyMaterial);
-			FOutputCrypto = CreateRecordCrypto(Suite, FTLS1SecureParams.ServerWriteKey, null, true, out FOutputKeyMaterial);
+			FInputCrypto = CreateRecordCrypto(Suite, FTLS1SecureParams.ClientWriteKey, null, out FInputKeyMaterial);
+			FOutputCrypto = CreateRecordCrypto(Suite, FTLS1SecureParams.ServerWriteKey, null, out FOutputKeyMaterial);
 			FTLS1SecureParams.PrevCipherSuite = Suite;
 		}
 
@@ -283,28 +265,29 @@ namespace SBSSLServer
 		/// </summary>
 		protected internal void TLS13DeriveApplyEncryptionKeys(int HashAlg, byte[] ClientSecret, byte[] ServerSecret, bool Inbound, bool Outbound)
 		{
-			TSSLCipherSuite Suite = FTLS1SecureParams.CipherSuite;
-			byte[] Empty = SBUtils.__Global.EmptyArray();
 			if (Inbound)
 			{
-				FTLS1SecureParams.ClientWriteKey = HKDFExpandLabel(HashAlg, ClientSecret, SBStrUtils.__Global.StrToUTF8("key"), Empty, Suite.KeySize);
-				FTLS1SecureParams.ClientWriteIV = HKDFExpandLabel(HashAlg, ClientSecret, SBStrUtils.__Global.StrToUTF8("iv"), Empty, Suite.IVSize);
-				FreeCrypto(ref FInputCrypto, ref FInputKeyMaterial);
-				FInputCrypto = CreateRecordCrypto(Suite, FTLS1SecureParams.ClientWriteKey, null, false, out FInputKeyMaterial);
+				TLS13InstallDirection(HashAlg, ClientSecret, out FTLS1SecureParams.ClientWriteKey, out FTLS1SecureParams.ClientWriteIV, ref FInputCrypto, ref FInputKeyMaterial);
 				FClientSeqNum = 0;
 			}
 			if (Outbound)
 			{
-				FTLS1SecureParams.ServerWriteKey = HKDFExpandLabel(HashAlg, ServerSecret, SBStrUtils.__Global.StrToUTF8("key"), Empty, Suite.KeySize);
-				FTLS1SecureParams.ServerWriteIV = HKDFExpandLabel(HashAlg, ServerSecret, SBStrUtils.__Global.StrToUTF8("iv"), Empty, Suite.IVSize);
-				FreeCrypto(ref FOutputCrypto, ref FOutputKeyMaterial);
-				FOutputCrypto = CreateRecordCrypto(Suite, FTLS1SecureParams.ServerWriteKey, null, true, out FOutputKeyMaterial);
+				TLS13InstallDirection(HashAlg, ServerSecret, out FTLS1SecureParams.ServerWriteKey, out FTLS1SecureParams.ServerWriteIV, ref FOutputCrypto, ref FOutputKeyMaterial);
 				FServerSeqNum = 0;
 			}
 		}
 
+		private void TLS13InstallDirection(int HashAlg, byte[] Secret, out byte[] Key, out byte[] IV, ref TElSymmetricCrypto Crypto, ref TElSymmetricKeyMaterial KeyMaterial)
+		{
+			TSSLCipherSuite Suite = FTLS1SecureParams.CipherSuite;
+			Key = HKDFExpandLabel(HashAlg, Secret, SBStrUtils.__Global.StrToUTF8("key"), SBUtils.__Global.EmptyArray(), Suite.KeySize);
+			IV = HKDFExpandLabel(HashAlg, Secret, SBStrUtils.__Global.StrToUTF8("iv"), SBUtils.__Global.EmptyArray(), Suite.IVSize);
+			FreeRecordCrypto(ref Crypto, ref KeyMaterial);
+			Crypto = CreateRecordCrypto(Suite, Key, null, out KeyMaterial);
+		}
+
 		/// <summary>The AEAD cipher object of one record direction (the algorithm ids TLS1InitializeKeys uses).</summary>
-		private static TElSymmetricCrypto CreateRecordCrypto(TSSLCipherSuite Suite, byte[] Key, byte[] IV, bool Encrypt, out TElSymmetricKeyMaterial KeyMaterial)
+		private static TElSymmetricCrypto CreateRecordCrypto(TSSLCipherSuite Suite, byte[] Key, byte[] IV, out TElSymmetricKeyMaterial KeyMaterial)
 		{
 			int Alg, Mac = SBConstants.__Global.SB_ALGORITHM_UNKNOWN;
 			TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault;
@@ -481,56 +464,6 @@ namespace SBSSLServer
 				TLS1SendOnRecordLayer(22, Msg, 0, Msg.Length, FTLS1ServerEpoch);
 		}
 
-		/// <summary>
-		/// HMAC(MAC_write_key, seq_num | type | version | length | fragment) (RFC 5246 6.2.3.1).
-		/// </summary>
-		protected internal static byte[] TLS1RecordMAC(byte[] MACKey, TSBDigestAlgorithm Digest, byte[] SeqBytes, byte ContentType,
-			byte Major, byte Minor, byte[] Buffer, int StartIndex, int Len)
-		{
-			int MacAlg = SBConstants.__Global.GetHMACAlgorithmByHashAlgorithm(SBSSLCommon.__Global.ConvertSSLDigestAlgorithm(Digest));
-			TElHMACKeyMaterial Km = new TElHMACKeyMaterial((SBCryptoProv.TElCustomCryptoProvider)null);
-			TElHashFunction Func = null;
-			try
-			{
-				Km.Key = MACKey;
-				Func = new TElHashFunction(MacAlg, Km);
-				Func.Update(SeqBytes, 0, 8);
-				Func.Update(new byte[] { ContentType, Major, Minor, (byte)(Len >> 8), (byte)Len }, 0, 5);
-				Func.Update(Buffer, StartIndex, Len);
-				return Func.Finish();
-			}
-			finally
-			{
-				object o = Func; SBUtils.__Global.FreeAndNil(ref o);
-				o = Km; SBUtils.__Global.FreeAndNil(ref o);
-			}
-		}
-
-		/// <summary>The 12-byte AEAD nonce of a TLS 1.2 record and how many explicit nonce bytes precede the ciphertext.</summary>
-		private static byte[] TLS1AEADNonce(TSSLCipherSuite Suite, byte[] WriteIV, byte[] SeqBytes, out int ExplicitLen)
-		{
-			byte[] Nonce = new byte[12];
-			if (Suite.EncryptAlgorithm == TSBEncryptAlgorithm.eaChaCha20Poly1305)
-			{
-				SBUtils.__Global.SBMove(WriteIV, 0, Nonce, 0, 12);
-				for (int j = 0; j < 8; j++)
-					Nonce[4 + j] ^= SeqBytes[j];
-				ExplicitLen = 0;
-			}
-			else
-			{
-				SBUtils.__Global.SBMove(WriteIV, 0, Nonce, 0, 4);
-				SBUtils.__Global.SBMove(SeqBytes, 0, Nonce, 4, 8);
-				ExplicitLen = 8;
-			}
-			return Nonce;
-		}
-
-		private static int AEADTagSize(TSSLCipherSuite Suite)
-		{
-			return (Suite.EncryptAlgorithm == TSBEncryptAlgorithm.eaAES128CCM8) ? 8 : 16;
-		}
-
 		/// <summary>Protects one TLS 1.0-1.2 record body (RFC 5246 6.2.3) under the output cipher.</summary>
 		protected internal byte[] TLS1ProtectRecord(int ContentType, byte[] Buffer, int StartIndex, int Len, long SeqNum, int Epoch, TElSymmetricCrypto Enc)
 		{
@@ -542,23 +475,15 @@ namespace SBSSLServer
 			{
 				byte[] Aad = SBUtils.__Global.SBConcatArrays(SeqBytes, new byte[] { (byte)ContentType, Major, Minor, (byte)(Len >> 8), (byte)Len });
 				int Explicit;
-				byte[] Nonce = TLS1AEADNonce(Suite, FTLS1SecureParams.ServerWriteIV, SeqBytes, out Explicit);
-				byte[] Sealed = AEADSeal(Enc, Suite, Nonce, Aad, Buffer, StartIndex, Len);
+				byte[] Nonce = TLS1AEADNonce(Suite.EncryptAlgorithm, FTLS1SecureParams.ServerWriteIV, SeqBytes, out Explicit);
+				byte[] Sealed = TLS1AEADSeal(Enc, Suite.EncryptAlgorithm, Nonce, Aad, Buffer, StartIndex, Len);
 				return SBUtils.__Global.SBConcatArrays(SBUtils.__Global.CloneArray(SeqBytes, 0, Explicit), Sealed);
 			}
 			byte[] Mac = (Suite.HashSize > 0)
 				? TLS1RecordMAC(FTLS1SecureParams.ServerWriteMACSecret, Suite.DigestAlgorithm, SeqBytes, (byte)ContentType, Major, Minor, Buffer, StartIndex, Len)
 				: SBUtils.__Global.EmptyArray();
 			int BlockSize = Suite.BlockSize;
-			int IVLen = (BlockSize > 0 && FVersion != SBSSLConstants.__Global.sbTLS1) ? BlockSize : 0;
-			int PadLen = (BlockSize > 0) ? BlockSize - ((Len + Mac.Length + 1) % BlockSize) : -1;
-			byte[] Plain = new byte[IVLen + Len + Mac.Length + PadLen + 1];
-			if (IVLen > 0)
-				SBRandom.__Global.SBRndGenerate(Plain, 0, IVLen);
-			SBUtils.__Global.SBMove(Buffer, StartIndex, Plain, IVLen, Len);
-			SBUtils.__Global.SBMove(Mac, 0, Plain, IVLen + Len, Mac.Length);
-			for (int j = IVLen + Len + Mac.Length; j < Plain.Length; j++)
-				Plain[j] = (byte)PadLen;
+			byte[] Plain = TLS1MACThenPad(Buffer, StartIndex, Len, Mac, BlockSize, (BlockSize > 0 && FVersion != SBSSLConstants.__Global.sbTLS1) ? BlockSize : 0);
 			if (Suite.EncryptAlgorithm == TSBEncryptAlgorithm.eaNULL || Enc == null)
 				return Plain;
 			byte[] Result = new byte[Plain.Length + 16];
@@ -566,72 +491,6 @@ namespace SBSSLServer
 			Enc.EncryptUpdate(Plain, 0, Plain.Length, ref Result, 0, ref OutLen);
 			SBUtils.__Global.SetLength(ref Result, OutLen);
 			return Result;
-		}
-
-		/// <summary>AEAD encryption: ciphertext followed by the tag.</summary>
-		private static byte[] AEADSeal(TElSymmetricCrypto Enc, TSSLCipherSuite Suite, byte[] Nonce, byte[] Aad, byte[] Buffer, int StartIndex, int Len)
-		{
-			Enc.TagSize = AEADTagSize(Suite);
-			Enc.Nonce = Nonce;
-			if (Enc.Mode == TSBSymmetricCryptoMode.cmAEADChaCha20Poly1305)
-			{
-				TElAEADChaCha20Poly1305SymmetricCrypto Cc = (TElAEADChaCha20Poly1305SymmetricCrypto)Enc;
-				Cc.AAD = Aad;
-				Cc.Poly1305Mode = SBPoly1305.TSBPoly1305Mode.pmDefault;
-				byte[] Out = new byte[Len + 16];
-				int OutLen = Len;
-				Enc.EncryptUpdate(Buffer ?? new byte[0], StartIndex, Len, ref Out, 0, ref OutLen);
-				SBUtils.__Global.SBMove(Cc.Tag, 0, Out, OutLen, 16);
-				SBUtils.__Global.SetLength(ref Out, OutLen + 16);
-				return Out;
-			}
-			byte[] Res = null;
-			int ResLen = 0;
-			Enc.EncryptAEAD(Aad, 0, Aad.Length, Buffer, StartIndex, Len, ref Res, 0, ref ResLen);
-			Res = new byte[ResLen];
-			Enc.EncryptAEAD(Aad, 0, Aad.Length, Buffer, StartIndex, Len, ref Res, 0, ref ResLen);
-			SBUtils.__Global.SetLength(ref Res, ResLen);
-			return Res;
-		}
-
-		/// <summary>AEAD decryption; null when the tag does not verify.</summary>
-		private static byte[] AEADOpen(TElSymmetricCrypto Dec, TSSLCipherSuite Suite, byte[] Nonce, byte[] Aad, byte[] Buffer, int StartIndex, int Len)
-		{
-			int Tag = AEADTagSize(Suite);
-			if (Len < Tag)
-				return null;
-			Dec.TagSize = Tag;
-			Dec.Nonce = Nonce;
-			try
-			{
-				if (Dec.Mode == TSBSymmetricCryptoMode.cmAEADChaCha20Poly1305)
-				{
-					TElAEADChaCha20Poly1305SymmetricCrypto Cc = (TElAEADChaCha20Poly1305SymmetricCrypto)Dec;
-					Cc.AAD = Aad;
-					Cc.Tag = SBUtils.__Global.CloneArray(Buffer, StartIndex + Len - Tag, Tag);
-					Cc.Poly1305Mode = SBPoly1305.TSBPoly1305Mode.pmDefault;
-					byte[] Out = new byte[Len];
-					int OutLen = Len - Tag;
-					Dec.DecryptUpdate(Buffer, StartIndex, Len - Tag, ref Out, 0, ref OutLen);
-					if (OutLen < 0)
-						return null;
-					SBUtils.__Global.SetLength(ref Out, OutLen);
-					return Out;
-				}
-				byte[] Res = null;
-				int ResLen = 0;
-				Dec.DecryptAEAD(Aad, 0, Aad.Length, Buffer, StartIndex, Len, ref Res, 0, ref ResLen);
-				Res = new byte[Math.Max(ResLen, 1)];
-				Dec.DecryptAEAD(Aad, 0, Aad.Length, Buffer, StartIndex, Len, ref Res, 0, ref ResLen);
-				if (ResLen < 0)
-					return null;
-				SBUtils.__Global.SetLength(ref Res, ResLen);
-				return Res;
-			}
-			catch (SBBaseClasses.ESecureBlackboxError)
-			{
-				return null;
-			}
 		}
 
 		/// <summary>Sends Len bytes as protected TLS 1.0-1.2 / DTLS records, fragmented by FMaxFragmentLength.</summary>
