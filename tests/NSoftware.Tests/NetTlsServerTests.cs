@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
 using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading.Tasks;
 using Xunit;
@@ -78,6 +79,13 @@ namespace NSoftware.Tests
 			}
 
 			public static int FindSuite(int Code) { return TLS1FindSuite(Code); }
+
+			public static bool Verify(byte[] CertDer, int Scheme, byte[] Data, byte[] Sig)
+			{
+				SBX509.TElX509Certificate C = new SBX509.TElX509Certificate(null);
+				C.LoadFromBuffer(CertDer);
+				return TLS13VerifySignature(C, Scheme, Data, Sig, 0, Sig.Length);
+			}
 		}
 
 		private sealed class Hello
@@ -271,6 +279,23 @@ namespace NSoftware.Tests
 			Assert.True(P.Tls13Open(Concat(Hdr, Ct, Tag), out Type, out Plain));
 			Assert.Equal(22, Type);
 			Assert.Equal(Bytes(10, 3), Plain);
+		}
+
+		[Fact]
+		public void Tls13CertificateVerifySignaturesOfDotNetKeysAreChecked()
+		{
+			byte[] Content = Bytes(130, 40);
+			using (RSA Rsa = RSA.Create(2048))
+			{
+				X509Certificate2 C = new CertificateRequest("CN=client rsa", Rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+					.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
+				byte[] Sig = Rsa.SignData(Content, HashAlgorithmName.SHA256, RSASignaturePadding.Pss);
+				Assert.True(Probe.Verify(C.RawData, 0x0804, Content, Sig));
+				Sig[7] ^= 1;
+				Assert.False(Probe.Verify(C.RawData, 0x0804, Content, Sig));
+				// PKCS#1 v1.5 schemes are refused in a TLS 1.3 CertificateVerify
+				Assert.False(Probe.Verify(C.RawData, 0x0401, Content, Rsa.SignData(Content, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)));
+			}
 		}
 
 		[Fact]

@@ -73,6 +73,18 @@ namespace SBSSLServer
 							TLS1ParseClientFinished(Msg, Body);
 						}
 						return;
+					case 11:
+						if (FVersion != SBSSLConstants.__Global.sbTLS13 || FServerState != TSBServerState.ssServerHelloDoneSent || !FCertReqSent
+							|| FCertReqResult != TSBSSLCertReqResult.crrCertNotReceived)
+							break;
+						AddToHandshakeBuffer(Msg, 0, Msg.Length);
+						TLS13ParseClientCertificate(Body);
+						return;
+					case 15:
+						if (FVersion != SBSSLConstants.__Global.sbTLS13 || FCertReqResult != TSBSSLCertReqResult.crrCertReceived)
+							break;
+						TLS13ParseClientCertificateVerify(Msg, Body);
+						return;
 					case 24:
 						if (FVersion != SBSSLConstants.__Global.sbTLS13 || FServerState != TSBServerState.ssApplicationDataTransfer || Body.Length != 1)
 							break;
@@ -600,6 +612,12 @@ namespace SBSSLServer
 		/// <summary>The client's TLS 1.3 Finished: checked, then its application keys, the resumption secret and the open event.</summary>
 		protected internal void TLS13ParseClientFinished(byte[] Msg, byte[] Body)
 		{
+			if (FCertReqSent && FAuthenticationLevel == TSBAuthenticationLevel.alRequireCert && FCertReqResult != TSBSSLCertReqResult.crrCertAndVerifyReceived)
+			{
+				// certificate_required (RFC 8446 4.4.2.4)
+				SSLSendAlertAndClose(2, 116, true, false, true);
+				return;
+			}
 			int Hash = TLS13HashAlgorithm();
 			byte[] Expected = TLS13FinishedData(Hash, FTLS13ClientHandshakeSecret, FHandshakeBuffer);
 			if (!SBUtils.__Global.CompareContent(Expected, Body))
@@ -616,6 +634,113 @@ namespace SBSSLServer
 				__Global.TLS1Suites[FTLS1SecureParams.CipherSuite.Index], FLastChain, FClientCerts, GetSessionID(), false, SBSSLCommon.__Global.GetCurveByTlsCurve(FKeyExchangeGroup));
 			DoOpenConnection();
 			TLS13RegisterNewSession();
+		}
+
+		/// <summary>
+		/// The client's TLS 1.3 Certificate (RFC 8446 4.4.2): request context, then the certificate
+		/// entries; the end-entity certificate goes to OnCertificateValidate, which must accept it.
+		/// </summary>
+		protected internal void TLS13ParseClientCertificate(byte[] Body)
+		{
+			int Pos = 1 + Body[0];
+			int End = Pos + 3 + ((Body[Pos] << 16) | (Body[Pos + 1] << 8) | Body[Pos + 2]);
+			if (End != Body.Length)
+				throw new ArgumentException("certificate list");
+			Pos += 3;
+			FClientCerts.Clear();
+			while (Pos < End)
+			{
+				int L = (Body[Pos] << 16) | (Body[Pos + 1] << 8) | Body[Pos + 2];
+				TElX509Certificate Cert = new TElX509Certificate(null);
+				Cert.LoadFromBuffer(Body, Pos + 3, L);
+				FClientCerts.Add(Cert, false);
+				Pos += 3 + L;
+				Pos += 2 + ReadUInt16(Body, Pos);
+			}
+			if (FClientCerts.Count == 0)
+			{
+				FCertReqResult = TSBSSLCertReqResult.crrEmptyCertReceived;
+				return;
+			}
+			TSBCertificateValidity Validity = TSBCertificateValidity.cvInvalid;
+			int Reason = 0;
+			if (FOnCertificateValidate != null)
+				FOnCertificateValidate(this, FClientCerts[0], ref Validity, ref Reason);
+			if (Validity != TSBCertificateValidity.cvOk)
+			{
+				FatalAlert(TSBAlertDescription.adBadCertificate);
+				return;
+			}
+			FClientCertReceived = true;
+			FCertReqResult = TSBSSLCertReqResult.crrCertReceived;
+		}
+
+		/// <summary>
+		/// The client's TLS 1.3 CertificateVerify (RFC 8446 4.4.3): its signature over 64 spaces,
+		/// "TLS 1.3, client CertificateVerify", 0 and the transcript hash, by the certificate's key.
+		/// </summary>
+		protected internal void TLS13ParseClientCertificateVerify(byte[] Msg, byte[] Body)
+		{
+			int Scheme = ReadUInt16(Body, 0);
+			int SigLen = ReadUInt16(Body, 2);
+			if (4 + SigLen != Body.Length)
+				throw new ArgumentException("signature");
+			byte[] Content = new byte[64];
+			for (int i = 0; i < 64; i++)
+				Content[i] = 0x20;
+			Content = SBUtils.__Global.SBConcatArrays(Content, SBStrUtils.__Global.StrToUTF8("TLS 1.3, client CertificateVerify"));
+			Content = SBUtils.__Global.SBConcatArrays(Content, new byte[] { 0 });
+			Content = SBUtils.__Global.SBConcatArrays(Content, SBHashFunction.TElHashFunction.Hash(TLS13HashAlgorithm(), FHandshakeBuffer, 0, FHandshakeBuffer.Length));
+			if (!TLS13VerifySignature(FClientCerts[0], Scheme, Content, Body, 4, SigLen))
+			{
+				FatalAlert(TSBAlertDescription.adDecryptError);
+				return;
+			}
+			AddToHandshakeBuffer(Msg, 0, Msg.Length);
+			FCertReqResult = TSBSSLCertReqResult.crrCertAndVerifyReceived;
+		}
+
+		/// <summary>Checks a TLS 1.3 signature (RSA-PSS, ECDSA or EdDSA scheme) with the certificate's public key.</summary>
+		protected internal static bool TLS13VerifySignature(TElX509Certificate Cert, int Scheme, byte[] Data, byte[] Sig, int SigIndex, int SigLen)
+		{
+			int Hash = ((Scheme & 0xFF) == 4 || (Scheme & 0xFF) == 9 || Scheme == 0x0403) ? SBConstants.__Global.SB_ALGORITHM_DGST_SHA256
+				: ((Scheme & 0xFF) == 5 || (Scheme & 0xFF) == 0x0A || Scheme == 0x0503) ? SBConstants.__Global.SB_ALGORITHM_DGST_SHA384
+				: SBConstants.__Global.SB_ALGORITHM_DGST_SHA512;
+			bool Pss = Scheme >= 0x0804 && Scheme <= 0x0806 || Scheme >= 0x0809 && Scheme <= 0x080B;
+			bool Ecdsa = Scheme == 0x0403 || Scheme == 0x0503 || Scheme == 0x0603;
+			TElPublicKeyCrypto Crypto;
+			if (Pss)
+				Crypto = new TElRSAPublicKeyCrypto((SBCryptoProv.TElCustomCryptoProvider)null);
+			else if (Ecdsa)
+				Crypto = new TElECDSAPublicKeyCrypto((SBCryptoProv.TElCustomCryptoProvider)null);
+			else if (Scheme == 0x0807 || Scheme == 0x0808)
+				Crypto = new TElEdDSAPublicKeyCrypto((SBCryptoProv.TElCustomCryptoProvider)null);
+			else
+				return false;
+			try
+			{
+				Crypto.KeyMaterial = Cert.KeyMaterial;
+				if (Pss)
+				{
+					TElRSAPublicKeyCrypto Rsa = (TElRSAPublicKeyCrypto)Crypto;
+					Rsa.CryptoType = TSBRSAPublicKeyCryptoType.rsapktPSS;
+					// MGF left unset: MGF1 with the signature's hash, as RFC 8446 4.2.3 wants
+					Rsa.SaltSize = SBUtils.__Global.GetDigestSizeBytes(Hash);
+					Rsa.HashAlgorithm = Hash;
+				}
+				else if (Ecdsa)
+					((TElECDSAPublicKeyCrypto)Crypto).HashAlgorithm = Hash;
+				Crypto.InputIsHash = false;
+				return Crypto.VerifyDetached(Data, 0, Data.Length, Sig, SigIndex, SigLen) == TSBPublicKeyVerificationResult.pkvrSuccess;
+			}
+			catch (SBBaseClasses.ESecureBlackboxError)
+			{
+				return false;
+			}
+			finally
+			{
+				object o = Crypto; SBUtils.__Global.FreeAndNil(ref o);
+			}
 		}
 
 		/// <summary>
