@@ -116,6 +116,122 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void CertificateObjectLoadsAndAnswersFields()
+		{
+			// a CA certificate with SKI, CRL distribution points and an OCSP location, made by System.Security.Cryptography
+			using var rsa = System.Security.Cryptography.RSA.Create(2048);
+			var req = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=Glue Test CA, O=Example",
+				rsa, System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1);
+			req.CertificateExtensions.Add(new System.Security.Cryptography.X509Certificates.X509BasicConstraintsExtension(true, false, 0, true));
+			var ski = new System.Security.Cryptography.X509Certificates.X509SubjectKeyIdentifierExtension(req.PublicKey, false);
+			req.CertificateExtensions.Add(ski);
+			req.CertificateExtensions.Add(System.Security.Cryptography.X509Certificates.CertificateRevocationListBuilder.BuildCrlDistributionPointExtension(
+				new[] { "http://crl.example/a.crl", "http://crl.example/b.crl" }));
+			req.CertificateExtensions.Add(new System.Security.Cryptography.X509Certificates.X509AuthorityInformationAccessExtension(
+				new[] { "http://ocsp.example" }, new[] { "http://ca.example/ca.cer" }));
+			var from = new DateTimeOffset(2024, 1, 2, 3, 4, 5, TimeSpan.Zero);
+			using var made = req.CreateSelfSigned(from, from.AddYears(2));
+			byte[] der = made.RawData;
+
+			var cert = new sbx200w(der, 0, der.Length);
+			Assert.Equal(der, cert.GetBytes());
+			Assert.Contains("Glue Test CA", cert.SubjectRDN);
+			Assert.Equal(cert.SubjectRDN, cert.IssuerRDN);
+			Assert.True(cert.GetSelfSigned());
+			Assert.True(cert.GetCA());
+			Assert.Equal(made.SerialNumberBytes.ToArray(), cert.SerialNumber);
+			Assert.Equal(Convert.FromHexString(ski.SubjectKeyIdentifier), cert.SubjectKeyID);
+			Assert.Equal(made.GetCertHash(), cert.GetFingerprint());
+			Assert.Equal(2048, cert.KeyBits);
+			Assert.Equal("http://crl.example/a.crl|http://crl.example/b.crl", cert.GetCRLDistributionPoints());
+			Assert.Equal("http://ocsp.example", cert.GetOCSPLocations());
+			Assert.Equal(from.UtcDateTime, sbx200jo.w(cert.GetValidFrom()));
+			Assert.False(cert.GetPrivateKeyExists());
+			Assert.Equal(new byte[0], cert.GetCAKeyID());
+
+			// with its key from a password-protected PKCS#12; the copy keeps key and fields
+			byte[] pfx = made.Export(System.Security.Cryptography.X509Certificates.X509ContentType.Pfx, "pw");
+			var withKey = new sbx200w(pfx, 0, pfx.Length, "pw");
+			Assert.True(withKey.GetPrivateKeyExists());
+			var copy = (sbx200w)withKey.ex();
+			Assert.NotSame(withKey.NativeCertificate, copy.NativeCertificate);
+			Assert.True(copy.GetPrivateKeyExists());
+			Assert.Equal(der, copy.GetBytes());
+
+			// extension setters: "|" lists in, the same lists out; empty drops the extension
+			var fresh = new sbx200w();
+			fresh.SetPolicyIDs("1.2.3.4|2.5.29.32.0");
+			fresh.SetCRLDistributionPoints("http://x/1.crl|http://x/2.crl");
+			fresh.SetOCSPLocations("http://o1|http://o2");
+			fresh.SetCA(true);
+			Assert.Equal("1.2.3.4|2.5.29.32.0", fresh.GetPolicyIDs());
+			Assert.Equal("http://x/1.crl|http://x/2.crl", fresh.GetCRLDistributionPoints());
+			Assert.Equal("http://o1|http://o2", fresh.GetOCSPLocations());
+			Assert.True(fresh.GetCA());
+			fresh.SetPolicyIDs("");
+			fresh.SetCA(false);
+			Assert.Equal("", fresh.GetPolicyIDs());
+			Assert.False(fresh.GetCA());
+
+			// a PKCS#12 the password doesn't open raises the core exception with the loader's code
+			Assert.NotEqual(0, Assert.Throws<CoreException>(() => new sbx200w(pfx, 0, pfx.Length, "wrong")).a());
+		}
+
+		[Fact]
+		public void TimestampOptionsAndNameTables()
+		{
+			// options of a virtual time-stamp address: query pairs, names ignoring case, URL-decoded values, defaults
+			var options = new sbx200sg();
+			options.a("virtual://tsa/x?ReqPolicy=1.2.3.4&halg=SHA%2D256;includecerts=true#frag");
+			Assert.Equal("1.2.3.4", options.a("reqpolicy", ""));
+			Assert.Equal("SHA-256", options.a("halg", ""));
+			Assert.Equal("true", options.a("includecerts", ""));
+			Assert.Equal("none", options.a("hashonly", "none"));
+			options.a("virtual://tsa");
+			Assert.Equal("", options.a("halg", ""));
+
+			// name tables: every curve has the library's code (the NIST names share the SEC curves'), the algorithm
+			// names with a library code have distinct codes
+			Assert.Equal(sbx200sh.c.Length, sbx200sh.b.Length);
+			Assert.DoesNotContain(25088, sbx200sh.b);
+			Assert.Equal(sbx200sh.b[Array.IndexOf(sbx200sh.c, "SECP256R1")], sbx200sh.b[Array.IndexOf(sbx200sh.c, "NISTP256")]);
+			Assert.Equal(82, sbx200sh.f.Length);
+			var known = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(sbx200sh.e, x => x != SBConstants.__Global.SB_CERT_ALGORITHM_ID_UNKNOWN));
+			Assert.Equal(known.Length, System.Linq.Enumerable.Count(System.Linq.Enumerable.Distinct(known)));
+			Assert.Equal(SBConstants.__Global.SB_ALGORITHM_PKA_RSA_SHA256, sbx200sh.e[Array.IndexOf(sbx200sh.f, "sha256WithRSAEncryption")]);
+		}
+
+		[Fact]
+		public void FileTimestampClientHandsRequestToHandler()
+		{
+			byte[] hash = System.Security.Cryptography.SHA256.HashData(new byte[] { 1, 2, 3 });
+			var client = new SBTSPClient.TElFileTSPClient();
+			client.HashAlgorithm = SBConstants.__Global.SB_ALGORITHM_DGST_SHA256;
+			int server = 0, failure = 0;
+			byte[] reply = null;
+			// no handler: not configured
+			Assert.Equal(83971, client.Timestamp(hash, ref server, ref failure, ref reply));
+
+			byte[] seen = null;
+			client.OnTimestampNeeded += (object sender, System.IO.Stream request, System.IO.Stream response, ref bool ok) =>
+			{
+				seen = new byte[request.Length];
+				request.Read(seen, 0, seen.Length);
+				ok = false;
+			};
+			// hash only: the handler gets the hash itself; a handler that fails ends the request
+			client.HashOnlyNeeded = true;
+			Assert.Equal(83970, client.Timestamp(hash, ref server, ref failure, ref reply));
+			Assert.Equal(hash, seen);
+			// otherwise an RFC 3161 request (a DER SEQUENCE holding the hash)
+			client.HashOnlyNeeded = false;
+			client.RequestFormat = 1;
+			Assert.Equal(83970, client.Timestamp(hash, ref server, ref failure, ref reply));
+			Assert.Equal(0x30, seen[0]);
+			Assert.True(seen.Length > hash.Length);
+		}
+
+		[Fact]
 		public void ComponentLicenceCheckRefusesWithoutKey()
 		{
 			nsoftware.SecureBlackbox.sbx200f.a();
