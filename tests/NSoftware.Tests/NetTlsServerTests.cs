@@ -80,6 +80,30 @@ namespace NSoftware.Tests
 
 			public static int FindSuite(int Code) { return TLS1FindSuite(Code); }
 
+			// ServerHello of TLS 1.2 for a client that sent renegotiation_info and EMS
+			public void SendTls12Hello(byte[] ServerRandom, byte[] SessionID)
+			{
+				FTLS1SecureParams.ServerRandom = ServerRandom;
+				FTLS1SecureParams.SessionID = SessionID;
+				TClientHelloInfo H = new TClientHelloInfo();
+				H.RenegotiationInfo = true;
+				H.ExtendedMasterSecret = true;
+				TLS1SendServerHello(H);
+			}
+
+			// ServerHello of TLS 1.3 with the key share a server makes for x25519
+			public byte[] SendTls13Hello(byte[] LegacySessionID)
+			{
+				FTLS1SecureParams.SessionID = LegacySessionID;
+				SBSSLCommon.TElSSLKeyShareInfo Local = SBSSLCommon.__Global.SSLEnvironment().KeyShareProvider.GetNextKeyShare(29);
+				FExtensions.SupportedVersions.Enabled = true;
+				FExtensions.KeyShare.Share.NamedGroup = 29;
+				FExtensions.KeyShare.Share.Share = Local.PublicValue;
+				FExtensions.KeyShare.Enabled = true;
+				TLS13SendServerHello();
+				return Local.PublicValue;
+			}
+
 			public static bool Verify(byte[] CertDer, int Scheme, byte[] Data, byte[] Sig)
 			{
 				SBX509.TElX509Certificate C = new SBX509.TElX509Certificate(null);
@@ -296,6 +320,57 @@ namespace NSoftware.Tests
 				// PKCS#1 v1.5 schemes are refused in a TLS 1.3 CertificateVerify
 				Assert.False(Probe.Verify(C.RawData, 0x0401, Content, Rsa.SignData(Content, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)));
 			}
+		}
+
+		// The extensions of a ServerHello body (after version, random, session id, suite, compression).
+		private static System.Collections.Generic.Dictionary<int, byte[]> HelloExtensions(byte[] Rec, out byte[] Random, out byte[] Sid, out int Suite)
+		{
+			Assert.Equal(22, Rec[0]);
+			Assert.Equal(2, Rec[5]); // server_hello
+			int Len = (Rec[6] << 16) | (Rec[7] << 8) | Rec[8];
+			Assert.Equal(Rec.Length - 9, Len);
+			Assert.Equal(new byte[] { 3, 3 }, Rec.AsSpan(9, 2).ToArray());
+			Random = Rec.AsSpan(11, 32).ToArray();
+			int P = 43;
+			Sid = Rec.AsSpan(P + 1, Rec[P]).ToArray();
+			P += 1 + Rec[P];
+			Suite = (Rec[P] << 8) | Rec[P + 1];
+			Assert.Equal(0, Rec[P + 2]);
+			P += 3;
+			int End = P + 2 + ((Rec[P] << 8) | Rec[P + 1]);
+			Assert.Equal(Rec.Length, End);
+			var Ext = new System.Collections.Generic.Dictionary<int, byte[]>();
+			for (P += 2; P < End; )
+			{
+				int L = (Rec[P + 2] << 8) | Rec[P + 3];
+				Ext.Add((Rec[P] << 8) | Rec[P + 1], Rec.AsSpan(P + 4, L).ToArray());
+				P += 4 + L;
+			}
+			return Ext;
+		}
+
+		[Fact]
+		public void ServerHellosCarryTheChosenSuiteAndExtensions()
+		{
+			Probe P = new Probe(16, 0xC02F, null, null, null);
+			P.SendTls12Hello(Bytes(32, 50), Bytes(32, 60));
+			byte[] Random, Sid;
+			int Suite;
+			var Ext = HelloExtensions(P.Sent[0], out Random, out Sid, out Suite);
+			Assert.Equal(Bytes(32, 50), Random);
+			Assert.Equal(Bytes(32, 60), Sid);
+			Assert.Equal(0xC02F, Suite);
+			Assert.Equal(new byte[] { 0 }, Ext[0xFF01]);      // empty renegotiated_connection
+			Assert.Empty(Ext[23]);                             // extended_master_secret
+			Assert.Equal(new byte[] { 1, 0 }, Ext[11]);        // ec_point_formats: uncompressed
+
+			Probe Q = new Probe(32, 0x1302, null, null, null);
+			byte[] Pub = Q.SendTls13Hello(Bytes(32, 70));
+			Ext = HelloExtensions(Q.Sent[0], out Random, out Sid, out Suite);
+			Assert.Equal(Bytes(32, 70), Sid);
+			Assert.Equal(0x1302, Suite);
+			Assert.Equal(new byte[] { 3, 4 }, Ext[43]);        // supported_versions: TLS 1.3
+			Assert.Equal(Concat(new byte[] { 0, 29, 0, 32 }, Pub), Ext[51]);
 		}
 
 		[Fact]

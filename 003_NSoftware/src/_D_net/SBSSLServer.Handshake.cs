@@ -310,7 +310,8 @@ namespace SBSSLServer
 				if (N < 0 || IsTLS13Suite(N) || !SuiteEnabled(N))
 					continue;
 				TSSLCipherSuite S = TLS1GetCipherSuite(N);
-				if (S.AEADCipher && FVersion != 16 || S.PRFHashAlgorithm == SBConstants.__Global.SB_ALGORITHM_DGST_SHA384 && FVersion != 16 && S.DigestAlgorithm == TSBDigestAlgorithm.daSHA384)
+				// AEAD and SHA-256/384 suites are TLS 1.2 only (RFC 5246 A.5, RFC 5288/5289)
+				if (FVersion != 16 && (S.AEADCipher || S.DigestAlgorithm == TSBDigestAlgorithm.daSHA256 || S.DigestAlgorithm == TSBDigestAlgorithm.daSHA384))
 					continue;
 				if (S.KeyExchangeAlgorithm != TSBKeyExchangeAlgorithm.kaRSA && S.KeyExchangeAlgorithm != TSBKeyExchangeAlgorithm.kaECDHE_RSA
 					&& S.KeyExchangeAlgorithm != TSBKeyExchangeAlgorithm.kaECDHE_ECDSA)
