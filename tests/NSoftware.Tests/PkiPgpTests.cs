@@ -248,13 +248,63 @@ namespace NSoftware.Tests
         }
 
         [Fact]
-        public void PgpKeyringAndPrimaryKeyGenerationStopAtTheLicenceCheck()
+        public void PgpProcessingUnitsUnwrapArmourThenLiteralData()
+        {
+            // As the reader chains them: the first unit dearmours, the second takes the literal packet.
+            byte[] text = Encoding.ASCII.GetBytes("Literal body through two processing units.");
+            byte[] body = new byte[6 + text.Length];
+            body[0] = (byte)'b';
+            text.CopyTo(body, 6);
+            byte[] armoured = Armour(Packet(11, body));
+            var first = new SBPGP.TElPGPProcessingUnit();
+            var second = new SBPGP.TElPGPProcessingUnit();
+            first.OnNewStream += (object sender, SBPGPStreams.TElPGPStream stream, ref bool atomic) => { };
+            second.OnNewStream += (object sender, SBPGPStreams.TElPGPStream stream, ref bool atomic) => { };
+            for (int i = 0; i < armoured.Length; i += 50)
+                first.Write(armoured, i, Math.Min(50, armoured.Length - i));
+            first.NFinalize();
+            byte[] buf = new byte[65536];
+            int n = first.Read(ref buf, buf.Length);
+            Assert.Equal(Packet(11, body), buf[..n]);
+            second.Write(buf, 0, n);
+            second.NFinalize();
+            n = second.Read(ref buf, buf.Length);
+            Assert.Equal(text, buf[..n]);
+        }
+
+        [Fact]
+        public void TarEntriesOfTheWriterReadBackWithDotNet()
+        {
+            var tar = new MemoryStream();
+            var writer = new SBTar.TElTarWriterLow(tar);
+            byte[] a = Encoding.ASCII.GetBytes("first file"), b = new byte[700];
+            RandomNumberGenerator.Fill(b);
+            var when = new DateTime(2024, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+            writer.AddFile(new MemoryStream(a), "a.txt", when, 0);
+            writer.AddFile(new MemoryStream(b), "dir/b.bin", when, 0);
+            writer.Flush();
+            tar.Position = 0;
+            var reader = new System.Formats.Tar.TarReader(tar);
+            var e1 = reader.GetNextEntry();
+            Assert.Equal("a.txt", e1.Name);
+            Assert.Equal(when, e1.ModificationTime.UtcDateTime);
+            Assert.Equal(a, new BinaryReader(e1.DataStream).ReadBytes(100));
+            var e2 = reader.GetNextEntry();
+            Assert.Equal("dir/b.bin", e2.Name);
+            Assert.Equal(b, new BinaryReader(e2.DataStream).ReadBytes(1000));
+            Assert.Null(reader.GetNextEntry());
+        }
+
+        [Fact]
+        public void PgpKeyringKeyGenerationReaderAndWriterStopAtTheLicenceCheck()
         {
             var keyring = new TElPGPKeyring();
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => keyring.Save(new MemoryStream(), new MemoryStream()));
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => keyring.Load(new MemoryStream(), new MemoryStream()));
             var secret = new TElPGPSecretKey();
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => secret.Generate("pw", 1024, 1, "Alice <alice@example.test>"));
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => new SBPGP.TElPGPWriter().Encrypt(new MemoryStream(new byte[10]), new MemoryStream()));
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => new SBPGP.TElPGPReader().DecryptAndVerify(new MemoryStream(new byte[10])));
         }
     }
 }

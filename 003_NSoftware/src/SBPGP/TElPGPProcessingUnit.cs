@@ -306,7 +306,7 @@ namespace SBPGP
                         break;
                     }
 
-                case TSBPGPProcessingUnitState.usSignaturePackets:
+                case TSBPGPProcessingUnitState.usPostSignaturePackets:
                     {
                         if (!(Sender is SBPGPStreams.TElPGPEntityStream))
                         {
@@ -476,7 +476,7 @@ namespace SBPGP
             int i;
             int prevSpoolSize;
 
-            if ((FInputSpoolLen > 0) && (FState == TSBPGPProcessingUnitState.usSignaturePackets))
+            if ((FInputSpoolLen > 0) && (FState == TSBPGPProcessingUnitState.usPostSignaturePackets))
             {
                 unparsed = new System.IO.MemoryStream();
                 unparsed.Write(FInputSpool, 0, FInputSpoolLen);

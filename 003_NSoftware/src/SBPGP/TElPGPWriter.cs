@@ -1229,7 +1229,7 @@ namespace SBPGP
 			{
 				if (!Detached)
 				{
-					if (FSignBufferingMethod == TSBPGPSignBufferingMethod.sbmTempStream)
+					if (FSignBufferingMethod == TSBPGPSignBufferingMethod.sbmTemporaryStream)
 					{
 						TempStream = CreateTemporaryStream();
 						// In temp-stream mode the replay starts where this run's copy began in the
@@ -1403,7 +1403,7 @@ namespace SBPGP
 			}
 			try
 			{
-				if (FSignBufferingMethod == TSBPGPSignBufferingMethod.sbmTempStream)
+				if (FSignBufferingMethod == TSBPGPSignBufferingMethod.sbmTemporaryStream)
 				{
 					TempStream = CreateTemporaryStream();
 					PrvStreamPos = TempStream.Position;

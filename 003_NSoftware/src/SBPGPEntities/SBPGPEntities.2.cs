@@ -413,7 +413,7 @@ namespace SBPGPEntities
 	}
 
 
-	public class TElPGPLiteral : TElPGPStreamingEntity
+	public partial class TElPGPLiteral : TElPGPStreamingEntity
 	{
 		protected internal string FFilename;
 		protected internal DateTime FTimestamp;

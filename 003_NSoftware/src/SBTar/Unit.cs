@@ -9,7 +9,7 @@ namespace SBTar
 	using SBBaseClasses;
 
 	[PopulateAsyncMethods(true)]
-	public class TElTarWriterLow : TSBDisposableBase
+	public partial class TElTarWriterLow : TSBDisposableBase
 	{
 		protected Stream FTarStream;
 

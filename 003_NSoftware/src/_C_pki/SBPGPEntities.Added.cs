@@ -651,3 +651,30 @@ namespace SBPGPEntities
 		}
 	}
 }
+
+namespace SBPGPEntities
+{
+	// Literal data header (RFC 4880, 5.9): format octet, name length and name, 4-octet date; the
+	// rest of the body is the data, passed on once the header is whole.
+	public partial class TElPGPLiteral
+	{
+		protected internal override bool LoadHeader()
+		{
+			int Len = FBuffer == null ? 0 : FBuffer.Length;
+			if (Len < 2)
+				return false;
+			int NLen = FBuffer[1];
+			if (Len < 6 + NLen)
+				return false;
+			FTextMode = (FBuffer[0] == (byte)'t') || (FBuffer[0] == (byte)'u');
+			FFilename = System.Text.Encoding.UTF8.GetString(FBuffer, 2, NLen);
+			uint T = ((uint)FBuffer[2 + NLen] << 24) | ((uint)FBuffer[3 + NLen] << 16) | ((uint)FBuffer[4 + NLen] << 8) | FBuffer[5 + NLen];
+			FTimestamp = new DateTime(1970, 1, 1).AddSeconds(T);
+			if (FOnHeaderProcessed != null)
+				FOnHeaderProcessed(this);
+			DoWrite(FWriteUserData, FBuffer, 6 + NLen, Len - 6 - NLen);
+			SBUtils.__Global.SetLength(ref FBuffer, 0);
+			return true;
+		}
+	}
+}
