@@ -210,7 +210,7 @@ namespace SBPGPSFX
     /// The fixed-layout form that has BaseOfData and 32-bit ImageBase and size fields. The data
     /// directories start at offset 96, and 16 entries of 8 bytes give 96 + 128 = 224.
     /// </summary>
-    internal struct TImageOptionalHeader
+    internal partial struct TImageOptionalHeader
     {
         /// <summary>
         /// Must equal 96 + 16 * TImageDataDirectory.Size. TImageNtHeaders.Size and the Save buffer
@@ -416,7 +416,7 @@ namespace SBPGPSFX
 
             try
             {
-                __Global.SetLength(ref B, Size);
+                SBUtils.__Global.SetLength(ref B, Size);
                 // ReadBytes is not checked. Parsing always runs over the full 248-byte buffer,
                 // which SetLength sized beforehand.
                 int ReadBytes = Stream.Read(B, 0, Size);
@@ -451,7 +451,7 @@ namespace SBPGPSFX
                 Stream.Write(B, 0, B.Length);
                 // Resizes the signature's byte array into the 20 + 224 = 244-byte block that both
                 // header Save calls fill.
-                __Global.SetLength(ref B, TImageFileHeader.Size + TImageOptionalHeader.Size);
+                SBUtils.__Global.SetLength(ref B, TImageFileHeader.Size + TImageOptionalHeader.Size);
                 FileHeader.Save(B, 0);
                 // The optional header goes at offset 20 within this block, which is offset 24 in
                 // the stream. This matches where Load reads it.

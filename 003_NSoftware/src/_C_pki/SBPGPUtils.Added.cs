@@ -275,3 +275,20 @@ namespace SBPGPUtils
 		}
 	}
 }
+
+namespace SBPGPConstants
+{
+	/// <summary>
+	/// Names the enumeration a class of int constants stands for (PGPConstants.cs).
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
+	public sealed class EnumTypeNameAttribute : Attribute
+	{
+		public EnumTypeNameAttribute(string Name)
+		{
+			this.Name = Name;
+		}
+
+		public string Name { get; }
+	}
+}
