@@ -1,6 +1,7 @@
 // Chunk C's OpenPGP keys and streams of the 003 build.
 using System;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using SBPGPConstants;
@@ -106,8 +107,9 @@ namespace NSoftware.Tests
             key.Sign(Hash(8, data), sig, 0);
             var packet = new MemoryStream();
             sig.SaveToStream(packet);
+            byte[] packet4 = packet.ToArray();
             var read = new TElPGPSignature();
-            read.LoadFromStream(new MemoryStream(packet.ToArray()));
+            read.LoadFromStream(new MemoryStream(packet4));
             Assert.Equal(key.KeyID(), read.SignerKeyID());
             Assert.True(key.PublicKey.Verify(Hash(8, data), read));
             Assert.False(key.PublicKey.Verify(Hash(8, Encoding.UTF8.GetBytes("Another message.")), read));
@@ -133,6 +135,36 @@ namespace NSoftware.Tests
             byte[] sigValue = new byte[128];
             value.CopyTo(sigValue, 128 - value.Length);
             Assert.True(rsa.VerifyData(signedPart, sigValue, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+
+            // Fingerprint (RFC 4880, 12.2): SHA-1 over 0x99, the 2-octet length and the public key body.
+            byte[] Mpi(byte[] v)
+            {
+                int z = 0;
+                while (z < v.Length - 1 && v[z] == 0) z++;
+                v = v[z..];
+                int bits = (v.Length - 1) * 8;
+                for (int b = v[0]; b != 0; b >>= 1) bits++;
+                return new[] { (byte)(bits >> 8), (byte)bits }.Concat(v).ToArray();
+            }
+            uint kt = (uint)(key.Timestamp - DateTime.UnixEpoch).TotalSeconds;
+            byte[] keyBody = new byte[] { 4, (byte)(kt >> 24), (byte)(kt >> 16), (byte)(kt >> 8), (byte)kt, 1 }
+                .Concat(Mpi(km.PublicModulus)).Concat(Mpi(km.PublicExponent)).ToArray();
+            byte[] fpInput = new byte[] { 0x99, (byte)(keyBody.Length >> 8), (byte)keyBody.Length }.Concat(keyBody).ToArray();
+            Assert.Equal(SHA1.HashData(fpInput), key.KeyFP());
+            Assert.Equal(SHA1.HashData(fpInput)[12..], key.KeyID());
+
+            // The version 4 signature read above, checked by .NET: data, hashed part, 0x04 0xFF trailer.
+            uint ct = (uint)(read.CreationTime - DateTime.UnixEpoch).TotalSeconds;
+            byte[] hashedPart = { 4, 0, 1, 8, 0, 6, 5, 2, (byte)(ct >> 24), (byte)(ct >> 16), (byte)(ct >> 8), (byte)ct };
+            byte[] v4Signed = data.Concat(hashedPart).Concat(new byte[] { 4, 0xFF, 0, 0, 0, 12 }).ToArray();
+            byte[] v4Value = new byte[128];
+            // The MPI is the packet's tail: find it from its stated bit length.
+            for (int at = packet4.Length - 130; at < packet4.Length - 2; at++)
+            {
+                int len = ((packet4[at] << 8 | packet4[at + 1]) + 7) / 8;
+                if (at + 2 + len == packet4.Length) { packet4[(at + 2)..].CopyTo(v4Value, 128 - len); break; }
+            }
+            Assert.True(rsa.VerifyData(v4Signed, v4Value, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
 
             // Session key block to the public part and back with the secret part.
             byte[] block = new byte[19];

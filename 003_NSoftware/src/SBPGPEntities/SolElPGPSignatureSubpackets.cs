@@ -9,7 +9,7 @@ namespace SBPGPEntities
 	/// Notation data subpacket: a human-readable flag plus a UTF-8 name and value, each limited to
 	/// 65535 bytes when written.
 	/// </summary>
-	public class TElPGPNotationDataSignatureSubpacket : TElPGPSignatureSubpacket
+	public partial class TElPGPNotationDataSignatureSubpacket : TElPGPSignatureSubpacket
 	{
 		internal string FName;
 		internal string FValue;

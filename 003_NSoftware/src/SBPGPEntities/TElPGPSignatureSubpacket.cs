@@ -110,7 +110,7 @@ namespace SBPGPEntities
 		}
 	}
 
-	public class TElPGPCreationTimeSignatureSubpacket : TElPGPSignatureSubpacket
+	public partial class TElPGPCreationTimeSignatureSubpacket : TElPGPSignatureSubpacket
 	{
 		
 		internal DateTime FCreationTime;
@@ -244,7 +244,7 @@ namespace SBPGPEntities
 		}
 	}
 
-	public class TElPGPExpirationTimeSignatureSubpacket : TElPGPSignatureSubpacket
+	public partial class TElPGPExpirationTimeSignatureSubpacket : TElPGPSignatureSubpacket
 	{
 		
 		internal int FExpirationTime;
@@ -593,7 +593,7 @@ namespace SBPGPEntities
 	}
 
 	
-	public class TElPGPKeyExpirationTimeSignatureSubpacket : TElPGPSignatureSubpacket
+	public partial class TElPGPKeyExpirationTimeSignatureSubpacket : TElPGPSignatureSubpacket
 	{
 		
 		internal int FExpires;

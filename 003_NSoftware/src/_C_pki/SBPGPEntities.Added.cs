@@ -678,3 +678,58 @@ namespace SBPGPEntities
 		}
 	}
 }
+
+namespace SBPGPEntities
+{
+	// Subpacket bodies read back (RFC 4880, 5.2.3.4 creation time, 5.2.3.10 signature expiration,
+	// 5.2.3.6 key expiration, 5.2.3.16 notation data): the inverse of each SaveToBuffer.
+	internal static class SubpacketBody
+	{
+		internal static uint BigEndian32(byte[] Buffer, int Size)
+		{
+			if ((Buffer == null) || (Size < 4))
+				throw new EElPGPInvalidSignatureSubpacketException("Invalid signature subpacket");
+			return ((uint)Buffer[0] << 24) | ((uint)Buffer[1] << 16) | ((uint)Buffer[2] << 8) | Buffer[3];
+		}
+	}
+
+	public partial class TElPGPCreationTimeSignatureSubpacket
+	{
+		protected internal override void LoadFromBuffer(byte[] Buffer, int Size)
+		{
+			FCreationTime = new DateTime(1970, 1, 1).AddSeconds(SubpacketBody.BigEndian32(Buffer, Size));
+		}
+	}
+
+	public partial class TElPGPExpirationTimeSignatureSubpacket
+	{
+		protected internal override void LoadFromBuffer(byte[] Buffer, int Size)
+		{
+			FExpirationTime = (int)SubpacketBody.BigEndian32(Buffer, Size);
+		}
+	}
+
+	public partial class TElPGPKeyExpirationTimeSignatureSubpacket
+	{
+		protected internal override void LoadFromBuffer(byte[] Buffer, int Size)
+		{
+			FExpires = (int)SubpacketBody.BigEndian32(Buffer, Size);
+		}
+	}
+
+	public partial class TElPGPNotationDataSignatureSubpacket
+	{
+		protected internal override void LoadFromBuffer(byte[] Buffer, int Size)
+		{
+			if ((Buffer == null) || (Size < 8))
+				throw new EElPGPInvalidSignatureSubpacketException("Invalid signature subpacket");
+			int NLen = (Buffer[4] << 8) | Buffer[5];
+			int VLen = (Buffer[6] << 8) | Buffer[7];
+			if (8 + NLen + VLen > Size)
+				throw new EElPGPInvalidSignatureSubpacketException("Invalid signature subpacket");
+			FHumanReadable = (Buffer[0] & 0x80) != 0;
+			FName = System.Text.Encoding.UTF8.GetString(Buffer, 8, NLen);
+			FValue = System.Text.Encoding.UTF8.GetString(Buffer, 8 + NLen, VLen);
+		}
+	}
+}
