@@ -1,6 +1,7 @@
 // Chunk C's OpenPGP keys and streams of the 003 build.
 using System;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using SBPGPConstants;
@@ -106,8 +107,9 @@ namespace NSoftware.Tests
             key.Sign(Hash(8, data), sig, 0);
             var packet = new MemoryStream();
             sig.SaveToStream(packet);
+            byte[] packet4 = packet.ToArray();
             var read = new TElPGPSignature();
-            read.LoadFromStream(new MemoryStream(packet.ToArray()));
+            read.LoadFromStream(new MemoryStream(packet4));
             Assert.Equal(key.KeyID(), read.SignerKeyID());
             Assert.True(key.PublicKey.Verify(Hash(8, data), read));
             Assert.False(key.PublicKey.Verify(Hash(8, Encoding.UTF8.GetBytes("Another message.")), read));
@@ -133,6 +135,36 @@ namespace NSoftware.Tests
             byte[] sigValue = new byte[128];
             value.CopyTo(sigValue, 128 - value.Length);
             Assert.True(rsa.VerifyData(signedPart, sigValue, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+
+            // Fingerprint (RFC 4880, 12.2): SHA-1 over 0x99, the 2-octet length and the public key body.
+            byte[] Mpi(byte[] v)
+            {
+                int z = 0;
+                while (z < v.Length - 1 && v[z] == 0) z++;
+                v = v[z..];
+                int bits = (v.Length - 1) * 8;
+                for (int b = v[0]; b != 0; b >>= 1) bits++;
+                return new[] { (byte)(bits >> 8), (byte)bits }.Concat(v).ToArray();
+            }
+            uint kt = (uint)(key.Timestamp - DateTime.UnixEpoch).TotalSeconds;
+            byte[] keyBody = new byte[] { 4, (byte)(kt >> 24), (byte)(kt >> 16), (byte)(kt >> 8), (byte)kt, 1 }
+                .Concat(Mpi(km.PublicModulus)).Concat(Mpi(km.PublicExponent)).ToArray();
+            byte[] fpInput = new byte[] { 0x99, (byte)(keyBody.Length >> 8), (byte)keyBody.Length }.Concat(keyBody).ToArray();
+            Assert.Equal(SHA1.HashData(fpInput), key.KeyFP());
+            Assert.Equal(SHA1.HashData(fpInput)[12..], key.KeyID());
+
+            // The version 4 signature read above, checked by .NET: data, hashed part, 0x04 0xFF trailer.
+            uint ct = (uint)(read.CreationTime - DateTime.UnixEpoch).TotalSeconds;
+            byte[] hashedPart = { 4, 0, 1, 8, 0, 6, 5, 2, (byte)(ct >> 24), (byte)(ct >> 16), (byte)(ct >> 8), (byte)ct };
+            byte[] v4Signed = data.Concat(hashedPart).Concat(new byte[] { 4, 0xFF, 0, 0, 0, 12 }).ToArray();
+            byte[] v4Value = new byte[128];
+            // The MPI is the packet's tail: find it from its stated bit length.
+            for (int at = packet4.Length - 130; at < packet4.Length - 2; at++)
+            {
+                int len = ((packet4[at] << 8 | packet4[at + 1]) + 7) / 8;
+                if (at + 2 + len == packet4.Length) { packet4[(at + 2)..].CopyTo(v4Value, 128 - len); break; }
+            }
+            Assert.True(rsa.VerifyData(v4Signed, v4Value, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
 
             // Session key block to the public part and back with the secret part.
             byte[] block = new byte[19];
@@ -248,13 +280,63 @@ namespace NSoftware.Tests
         }
 
         [Fact]
-        public void PgpKeyringAndPrimaryKeyGenerationStopAtTheLicenceCheck()
+        public void PgpProcessingUnitsUnwrapArmourThenLiteralData()
+        {
+            // As the reader chains them: the first unit dearmours, the second takes the literal packet.
+            byte[] text = Encoding.ASCII.GetBytes("Literal body through two processing units.");
+            byte[] body = new byte[6 + text.Length];
+            body[0] = (byte)'b';
+            text.CopyTo(body, 6);
+            byte[] armoured = Armour(Packet(11, body));
+            var first = new SBPGP.TElPGPProcessingUnit();
+            var second = new SBPGP.TElPGPProcessingUnit();
+            first.OnNewStream += (object sender, SBPGPStreams.TElPGPStream stream, ref bool atomic) => { };
+            second.OnNewStream += (object sender, SBPGPStreams.TElPGPStream stream, ref bool atomic) => { };
+            for (int i = 0; i < armoured.Length; i += 50)
+                first.Write(armoured, i, Math.Min(50, armoured.Length - i));
+            first.NFinalize();
+            byte[] buf = new byte[65536];
+            int n = first.Read(ref buf, buf.Length);
+            Assert.Equal(Packet(11, body), buf[..n]);
+            second.Write(buf, 0, n);
+            second.NFinalize();
+            n = second.Read(ref buf, buf.Length);
+            Assert.Equal(text, buf[..n]);
+        }
+
+        [Fact]
+        public void TarEntriesOfTheWriterReadBackWithDotNet()
+        {
+            var tar = new MemoryStream();
+            var writer = new SBTar.TElTarWriterLow(tar);
+            byte[] a = Encoding.ASCII.GetBytes("first file"), b = new byte[700];
+            RandomNumberGenerator.Fill(b);
+            var when = new DateTime(2024, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+            writer.AddFile(new MemoryStream(a), "a.txt", when, 0);
+            writer.AddFile(new MemoryStream(b), "dir/b.bin", when, 0);
+            writer.Flush();
+            tar.Position = 0;
+            var reader = new System.Formats.Tar.TarReader(tar);
+            var e1 = reader.GetNextEntry();
+            Assert.Equal("a.txt", e1.Name);
+            Assert.Equal(when, e1.ModificationTime.UtcDateTime);
+            Assert.Equal(a, new BinaryReader(e1.DataStream).ReadBytes(100));
+            var e2 = reader.GetNextEntry();
+            Assert.Equal("dir/b.bin", e2.Name);
+            Assert.Equal(b, new BinaryReader(e2.DataStream).ReadBytes(1000));
+            Assert.Null(reader.GetNextEntry());
+        }
+
+        [Fact]
+        public void PgpKeyringKeyGenerationReaderAndWriterStopAtTheLicenceCheck()
         {
             var keyring = new TElPGPKeyring();
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => keyring.Save(new MemoryStream(), new MemoryStream()));
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => keyring.Load(new MemoryStream(), new MemoryStream()));
             var secret = new TElPGPSecretKey();
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => secret.Generate("pw", 1024, 1, "Alice <alice@example.test>"));
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => new SBPGP.TElPGPWriter().Encrypt(new MemoryStream(new byte[10]), new MemoryStream()));
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => new SBPGP.TElPGPReader().DecryptAndVerify(new MemoryStream(new byte[10])));
         }
     }
 }
