@@ -247,6 +247,13 @@ namespace SBSSHClient
 				Tunnel.DoError(Error, Data);
 		}
 
+		/// <summary>Close the connection when its last channel closes.</summary>
+		public bool CloseIfNoActiveTunnels
+		{
+			get { return FCloseIfNoActiveTunnels; }
+			set { FCloseIfNoActiveTunnels = value; }
+		}
+
 		protected internal TElSSHTunnelList GetTunnelList()
 		{
 			return FTunnelList;

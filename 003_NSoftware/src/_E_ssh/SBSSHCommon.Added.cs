@@ -4,23 +4,14 @@ using SBBaseClasses;
 
 namespace SBSSHCommon
 {
-	public partial class __Global
+	/// <summary>
+	/// The unit reaches SBUtils' SetLength/ReleaseArray/ReleaseString through its uses clause and
+	/// the files call them on the unit itself (__Global.ReleaseString): the unit's globals derive
+	/// from SBUtils' so both spellings reach one method (files with both units in using static
+	/// see no second copy).
+	/// </summary>
+	public partial class __Global : SBUtils.__Global
 	{
-		// The unit reaches these through its uses clause; the files call them on the unit itself.
-		public static void SetLength(ref byte[] A, int Size)
-		{
-			SBUtils.__Global.SetLength(ref A, Size);
-		}
-
-		public static void ReleaseArray(ref byte[] A)
-		{
-			SBUtils.__Global.ReleaseArray(ref A);
-		}
-
-		public static void ReleaseString(ref string S)
-		{
-			SBUtils.__Global.ReleaseString(ref S);
-		}
 	}
 
 	/// <summary>
