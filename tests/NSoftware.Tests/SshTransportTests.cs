@@ -94,6 +94,19 @@ namespace NSoftware.Tests
 
 			public uint InSequence => FSSH2ServerSequenceNumber;
 
+			public void Versions(string client, string server)
+			{
+				FHandshakeParams.ClientVersionString = Encoding.ASCII.GetBytes(client);
+				FHandshakeParams.ServerVersionString = Encoding.ASCII.GetBytes(server);
+				FClientState = TSSHClientState.csIdentificationLineSent;
+			}
+
+			public void KexInit(byte[] payload) => SSH2ParseKexInit(payload, payload.Length);
+
+			public void KexEcdhReply(byte[] payload) => SSH2ParseKexECDHReply(payload, payload.Length);
+
+			public SBSSHKeyStorage.TElSSHKey HostKey => FServerKey;
+
 			public void PrepareOffer() => ArrangeSymmetricCiphers();
 
 			public void Choose(TElStringList lines) => SSH2ChooseAlgorithms(lines);
@@ -220,6 +233,92 @@ namespace NSoftware.Tests
 			e.PrepareOffer();
 			e.Choose(KexLines("gss-unknown", "ssh-ed25519", "aes128-ctr", "aes128-ctr", "hmac-sha1", "hmac-sha1"));
 			Assert.Contains(7, e.Errors);
+		}
+
+		static byte[] Cat(params byte[][] parts)
+		{
+			List<byte> r = new List<byte>();
+			foreach (byte[] p in parts)
+				r.AddRange(p);
+			return r.ToArray();
+		}
+
+		static byte[] Str(byte[] s) => SBSSHUtils.__Global.WriteString(s, false);
+
+		static byte[] Str(string s) => Str(Encoding.ASCII.GetBytes(s));
+
+		static byte[] Mp(byte[] v) => SBSSHUtils.__Global.WriteSSH2MPInt(v, v.Length);
+
+		// the payload of an unencrypted packet (RFC 4253 6)
+		static byte[] Payload(byte[] packet)
+		{
+			int len = (packet[0] << 24) | (packet[1] << 16) | (packet[2] << 8) | packet[3];
+			byte[] r = new byte[len - packet[4] - 1];
+			Array.Copy(packet, 5, r, 0, r.Length);
+			return r;
+		}
+
+		static byte[] ReadStr(byte[] b, ref int pos)
+		{
+			int len = (b[pos] << 24) | (b[pos + 1] << 16) | (b[pos + 2] << 8) | b[pos + 3];
+			byte[] r = new byte[len];
+			Array.Copy(b, pos + 4, r, 0, len);
+			pos += 4 + len;
+			return r;
+		}
+
+		// ecdh-sha2-nistp256 with an ecdsa-sha2-nistp256 host key: the server side is played with
+		// .NET; the client must accept the signature over its own exchange hash and send NEWKEYS
+		[Fact]
+		public void EcdhKeyExchangeVerifiesTheServerSignatureOverTheExchangeHash()
+		{
+			Peer c = new Peer();
+			c.Versions("SSH-2.0-TestClient", "SSH-2.0-TestServer");
+			byte[] serverKexInit = Cat(new byte[] { 20 }, new byte[16], Str("ecdh-sha2-nistp256"), Str("ecdsa-sha2-nistp256"),
+				Str("aes128-ctr"), Str("aes128-ctr"), Str("hmac-sha2-256"), Str("hmac-sha2-256"), Str("none"), Str("none"),
+				Str(""), Str(""), new byte[] { 0, 0, 0, 0, 0 });
+			c.KexInit(serverKexInit);
+			Assert.Empty(c.Errors);
+			Assert.Equal(2, c.Sent.Count);
+			byte[] clientKexInit = Payload(c.Sent[0]);
+			Assert.Equal(20, clientKexInit[0]);
+			byte[] init = Payload(c.Sent[1]);
+			Assert.Equal(30, init[0]);
+			int pos = 1;
+			byte[] qc = ReadStr(init, ref pos);
+			Assert.Equal(65, qc.Length);
+
+			using (ECDsa host = ECDsa.Create(ECCurve.NamedCurves.nistP256))
+			using (ECDiffieHellman eph = ECDiffieHellman.Create(ECCurve.NamedCurves.nistP256))
+			{
+				ECParameters hp = host.ExportParameters(false);
+				byte[] ks = Cat(Str("ecdsa-sha2-nistp256"), Str("nistp256"), Str(Cat(new byte[] { 4 }, hp.Q.X, hp.Q.Y)));
+				ECParameters ep = eph.ExportParameters(false);
+				byte[] qs = Cat(new byte[] { 4 }, ep.Q.X, ep.Q.Y);
+				ECParameters peer = new ECParameters { Curve = ECCurve.NamedCurves.nistP256, Q = new ECPoint { X = qc[1..33], Y = qc[33..65] } };
+				byte[] k;
+				using (ECDiffieHellman clientPub = ECDiffieHellman.Create(peer))
+					k = eph.DeriveRawSecretAgreement(clientPub.PublicKey);
+				byte[] h = SHA256.HashData(Cat(Str("SSH-2.0-TestClient"), Str("SSH-2.0-TestServer"), Str(clientKexInit), Str(serverKexInit),
+					Str(ks), Str(qc), Str(qs), Mp(k)));
+				// RFC 5656 3.1.2: ECDSA over H with the curve's hash
+				byte[] sig = host.SignData(h, HashAlgorithmName.SHA256);
+				byte[] sigBlob = Cat(Str("ecdsa-sha2-nistp256"), Str(Cat(Mp(sig[0..32]), Mp(sig[32..64]))));
+				c.KexEcdhReply(Cat(new byte[] { 31 }, Str(ks), Str(qs), Str(sigBlob)));
+				Assert.Empty(c.Errors);
+				Assert.Equal(3, c.Sent.Count);
+				Assert.Equal(new byte[] { 21 }, Payload(c.Sent[2]));
+
+				// a signature over anything else is refused
+				Peer d = new Peer();
+				d.Versions("SSH-2.0-TestClient", "SSH-2.0-TestServer");
+				d.KexInit(serverKexInit);
+				byte[] other = host.SignData(Encoding.ASCII.GetBytes("not the exchange hash"), HashAlgorithmName.SHA256);
+				byte[] badSig = Cat(Str("ecdsa-sha2-nistp256"), Str(Cat(Mp(other[0..32]), Mp(other[32..64]))));
+				d.KexEcdhReply(Cat(new byte[] { 31 }, Str(ks), Str(qs), Str(badSig)));
+				Assert.NotEmpty(d.Errors);
+				Assert.DoesNotContain(d.Sent, x => Payload(x)[0] == 21);
+			}
 		}
 
 		[Fact]
