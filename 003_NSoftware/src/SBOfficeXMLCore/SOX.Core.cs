@@ -673,19 +673,6 @@ namespace SBOfficeXMLCore
         }
 
         /// <summary>
-        /// The flag is set before registering, so a call made while registration runs returns at
-        /// once. A registration that throws is not retried by later calls.
-        /// </summary>
-        public static void Initialize()
-        {
-            if (!Initialized)
-            {
-                Initialized = true;
-                InternalInitialize();
-            }
-        }
-
-        /// <summary>
         /// Takes a full code point, so surrogate pairs must be combined before the call. Excludes
         /// surrogates, 0xE000 to 0xF8FF, 0xFDD0 to 0xFDEF and 0xFFF0 to 0xFFFF. It also excludes
         /// the last two points of each higher plane, 0xE0000 to 0xE0FFF, and everything from
@@ -751,14 +738,6 @@ namespace SBOfficeXMLCore
             if ((value?.Length ?? 0) == 0)
                 value = Element[LocalName];
             return value;
-        }
-
-        /// <summary>
-        /// Registers one relationship transform instance; Initialize makes sure this runs once.
-        /// </summary>
-        internal static void InternalInitialize()
-        {
-            SBXMLTransform.__Global.RegisterTransform(new TElOfficeOpenXMLRelationshipTransform());
         }
     }
 }
