@@ -244,6 +244,23 @@ namespace NSoftware.Tests
         }
 
         [Fact]
+        public void OfficeDocumentOpenIsBehindTheLicence()
+        {
+            // an Open XML package (a ZIP with [Content_Types].xml) reaches the ZIP reader, which is gated
+            var zip = new MemoryStream();
+            using (var a = new ZipArchive(zip, ZipArchiveMode.Create, true))
+            {
+                using (var w = new StreamWriter(a.CreateEntry("[Content_Types].xml").Open()))
+                {
+                    w.Write("<Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"/>");
+                }
+            }
+            zip.Position = 0;
+            var doc = new SBOffice.TElOfficeDocument();
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => doc.Open(zip, false, true));
+        }
+
+        [Fact]
         public void TextStringsAndDatesRoundTrip()
         {
             Assert.Equal(new byte[] { 0x80, 0x41, 0xA0 }, SBPDFCore.__Global.EncodeTextString("\u2022A\u20ac"));
