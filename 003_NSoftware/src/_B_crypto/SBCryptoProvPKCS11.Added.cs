@@ -296,6 +296,58 @@ namespace SBCryptoProvPKCS11
 			return Handle;
 		}
 
+		/// <summary>
+		/// r||s for the token from a DER DSA/ECDSA signature, each half as long as the group order
+		/// (DSA: CKA_SUBPRIME; EC: the field size of CKA_EC_POINT); null when the encoding is bad.
+		/// </summary>
+		protected internal byte[] RawSignatureFromDER(byte[] Signature)
+		{
+			byte[] R = new byte[Signature.Length], S = new byte[Signature.Length];
+			int RSize = R.Length, SSize = S.Length;
+			if (!SBUtils.__Global.DecodeDSASignature(Signature, ref R, ref RSize, ref S, ref SSize))
+				return null;
+			int Half;
+			if (ReadULong(FHandle, C.CKA_KEY_TYPE, uint.MaxValue) == C.CKK_DSA)
+				Half = (BitCount(ReadBuffer(PublicSource(), C.CKA_SUBPRIME)) + 7) / 8;
+			else
+				Half = (GetBits() + 7) / 8;
+			byte[] Rt = SBUtils.__Global.CloneArray(R, 0, RSize), St = SBUtils.__Global.CloneArray(S, 0, SSize);
+			Rt = TrimLeadingZeros(Rt);
+			St = TrimLeadingZeros(St);
+			if (Half <= 0)
+				Half = Math.Max(Rt.Length, St.Length);
+			if (Rt.Length > Half || St.Length > Half)
+				return null;
+			byte[] Raw = new byte[Half * 2];
+			SBUtils.__Global.SBMove(Rt, 0, Raw, Half - Rt.Length, Rt.Length);
+			SBUtils.__Global.SBMove(St, 0, Raw, Half * 2 - St.Length, St.Length);
+			return Raw;
+		}
+
+		/// <summary>
+		/// The largest signature the key gives: RSA the modulus length; DSA/ECDSA in DER two
+		/// order-sized integers plus 16 bytes of headers (what EncodeDSASignature asks for). 0: unknown.
+		/// </summary>
+		protected internal int SignatureSizeEstimate(bool DER)
+		{
+			if (!DER)
+				return IsRSA(FAlgorithm) ? (GetBits() + 7) / 8 : 0;
+			int Half;
+			if (ReadULong(FHandle, C.CKA_KEY_TYPE, uint.MaxValue) == C.CKK_DSA)
+				Half = (BitCount(ReadBuffer(PublicSource(), C.CKA_SUBPRIME)) + 7) / 8;
+			else
+				Half = (GetBits() + 7) / 8;
+			return Half > 0 ? Half * 2 + 16 : 0;
+		}
+
+		protected internal static byte[] TrimLeadingZeros(byte[] Value)
+		{
+			int i = 0;
+			while (i < Value.Length - 1 && Value[i] == 0)
+				i++;
+			return SBUtils.__Global.CloneArray(Value, i, Value.Length - i);
+		}
+
 		protected internal static bool IsRSA(int Algorithm)
 		{
 			return Algorithm == SBConstants.__Global.SB_ALGORITHM_PK_RSA;
@@ -798,7 +850,8 @@ namespace SBCryptoProvPKCS11
 		{
 			if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_PKCS11_KEY_HANDLE))
 			{
-				DropObject();
+				if (FDisposeTokenObject)
+					DropObject();
 				FHandle = (uint)SBCryptoProvUtils.__Global.GetInt64PropFromBuffer(Value, 0);
 			}
 			else if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_PKCS11_PUBKEY_HANDLE))
@@ -990,11 +1043,19 @@ namespace SBCryptoProvPKCS11
 
 	public partial class TElPKCS11CryptoProvider
 	{
+		/// <summary>DSA and ECDSA: the token's raw r||s goes out, and comes in, as the DER SEQUENCE of two INTEGERs.</summary>
+		private static bool IsDERSignatureAlgorithm(int Algorithm)
+		{
+			return Algorithm == SBConstants.__Global.SB_ALGORITHM_PK_DSA || Algorithm == SBConstants.__Global.SB_ALGORITHM_PK_EC
+				|| Algorithm == SBConstants.__Global.SB_ALGORITHM_PK_ECDSA;
+		}
+
 		/// <summary>
 		/// Signs Size bytes (a hash, DigestInfo-prefixed for RSA where the context asks) with the
 		/// token mechanism the algorithm table gives for the key's algorithm (C_SignInit + C_Sign on
-		/// the key's session); PSS goes to SignPKIPSS. With OutBuffer null or OutSize short only the
-		/// size is reported and false returned.
+		/// the key's session; DSA/ECDSA signatures DER-encoded); PSS goes to SignPKIPSS. With
+		/// OutBuffer null or OutSize short only the size is reported (for DSA/ECDSA the largest
+		/// the encoding can take) and false returned.
 		/// </summary>
 		private bool SignPKI(TElCustomCryptoContext Context, byte[] Buffer, int StartIndex, int Size, ref byte[] OutBuffer, int OutStartIndex, ref int OutSize)
 		{
@@ -1008,8 +1069,20 @@ namespace SBCryptoProvPKCS11
 			int Index = SBPKCS11Base.__Global.PKCS11AlgorithmConverter().Find(Ctx.Algorithm, 0, 4, false);
 			if (Index < 0 || Key == null)
 				throw new EElPKCS11CryptoProviderError(88081, Ctx.Algorithm, "Unsupported algorithm ({0})", Ctx.Algorithm);
+			bool DER = IsDERSignatureAlgorithm(Ctx.Algorithm);
+			if (OutBuffer == null)
+			{
+				// A size query is answered from the key, without a token signature.
+				int Estimate = Key.SignatureSizeEstimate(DER);
+				if (Estimate > 0)
+				{
+					OutSize = Estimate;
+					return false;
+				}
+			}
 			SB_CK_MECHANISM Mech = new SB_CK_MECHANISM(FModule.PlatformAlignment, FModule.PlatformPointerSize, FModule.PlatformLongIntSize, FModule.AnsiCPaddingMode);
-			byte[] Source = SBUtils.__Global.CloneArray(Buffer, StartIndex, Size);
+			byte[] Source = Size > 0 ? SBUtils.__Global.CloneArray(Buffer, StartIndex, Size) : new byte[1];
+			byte[] Raw;
 			try
 			{
 				Mech.mechanism = SBPKCS11Base.__Global.PKCS11AlgorithmConverter()[Index].Mechanism;
@@ -1021,55 +1094,26 @@ namespace SBCryptoProvPKCS11
 				{
 					SBPKCS11Base.__Global.PKCS11CheckError(FModule.HLib, 42, SBPKCS11Base.__Global.PKCS11ProxyManager.C_SignInit(FModule.HLib, Key.FSessionHandle, MechPtr, Key.FHandle));
 					OptionallyAuthenticateOperation(Key.FHandle);
-					uint SigLen = 0;
 					GCHandle SrcPin = GCHandle.Alloc(Source, GCHandleType.Pinned);
 					try
 					{
 						IntPtr SrcPtr = Marshal.UnsafeAddrOfPinnedArrayElement(Source, 0);
-						bool SizeOnly = OutBuffer == null;
-						uint Res;
-						if (!SizeOnly)
+						// The length query (null signature buffer) keeps the operation active; the
+						// second call signs and ends it.
+						uint SigLen = 0;
+						SBPKCS11Base.__Global.PKCS11CheckError(FModule.HLib, 43, SBPKCS11Base.__Global.PKCS11ProxyManager.C_Sign(FModule.HLib, Key.FSessionHandle, SrcPtr, (uint)Size, IntPtr.Zero, ref SigLen));
+						Raw = new byte[Math.Max((int)SigLen, 1)];
+						GCHandle RawPin = GCHandle.Alloc(Raw, GCHandleType.Pinned);
+						try
 						{
-							SigLen = (uint)Math.Max(OutSize, 0);
-							GCHandle OutPin = GCHandle.Alloc(OutBuffer, GCHandleType.Pinned);
-							try
-							{
-								Res = SBPKCS11Base.__Global.PKCS11ProxyManager.C_Sign(FModule.HLib, Key.FSessionHandle, SrcPtr, (uint)Source.Length,
-									Marshal.UnsafeAddrOfPinnedArrayElement(OutBuffer, OutStartIndex), ref SigLen);
-							}
-							finally
-							{
-								OutPin.Free();
-							}
+							SBPKCS11Base.__Global.PKCS11CheckError(FModule.HLib, 43, SBPKCS11Base.__Global.PKCS11ProxyManager.C_Sign(FModule.HLib, Key.FSessionHandle, SrcPtr, (uint)Size,
+								Marshal.UnsafeAddrOfPinnedArrayElement(Raw, 0), ref SigLen));
 						}
-						else
-							Res = SBPKCS11Base.__Global.PKCS11ProxyManager.C_Sign(FModule.HLib, Key.FSessionHandle, SrcPtr, (uint)Source.Length, IntPtr.Zero, ref SigLen);
-						if (Res == C.CKR_BUFFER_TOO_SMALL || SizeOnly)
+						finally
 						{
-							// A size query leaves the operation active on the token; a second
-							// C_Sign with a null buffer ends nothing, so the query is finished by
-							// signing into a scratch buffer of the reported length.
-							if (Res == C.CKR_OK || Res == C.CKR_BUFFER_TOO_SMALL)
-							{
-								byte[] Scratch = new byte[Math.Max((int)SigLen, 1)];
-								GCHandle ScratchPin = GCHandle.Alloc(Scratch, GCHandleType.Pinned);
-								try
-								{
-									SBPKCS11Base.__Global.PKCS11ProxyManager.C_Sign(FModule.HLib, Key.FSessionHandle, SrcPtr, (uint)Source.Length,
-										Marshal.UnsafeAddrOfPinnedArrayElement(Scratch, 0), ref SigLen);
-								}
-								finally
-								{
-									ScratchPin.Free();
-								}
-							}
-							SBPKCS11Base.__Global.PKCS11CheckError(FModule.HLib, 43, Res == C.CKR_BUFFER_TOO_SMALL ? C.CKR_OK : Res);
-							OutSize = (int)SigLen;
-							return false;
+							RawPin.Free();
 						}
-						SBPKCS11Base.__Global.PKCS11CheckError(FModule.HLib, 43, Res);
-						OutSize = (int)SigLen;
-						return true;
+						Raw = SBUtils.__Global.CloneArray(Raw, 0, (int)SigLen);
 					}
 					finally
 					{
@@ -1086,6 +1130,29 @@ namespace SBCryptoProvPKCS11
 				object o = Mech;
 				SBUtils.__Global.FreeAndNil(ref o);
 			}
+			byte[] Sig = Raw;
+			int Needed = Raw.Length;
+			if (DER)
+			{
+				int Half = Raw.Length / 2;
+				byte[] R = SBUtils.__Global.CloneArray(Raw, 0, Half), S = SBUtils.__Global.CloneArray(Raw, Half, Raw.Length - Half);
+				int DerSize = 0;
+				Sig = null;
+				SBUtils.__Global.EncodeDSASignature(R, S, ref Sig, ref DerSize);
+				Needed = DerSize;
+				Sig = new byte[DerSize];
+				if (!SBUtils.__Global.EncodeDSASignature(R, S, ref Sig, ref DerSize))
+					throw new EElPKCS11CryptoProviderError(88094, "Signing failed");
+				Sig = SBUtils.__Global.CloneArray(Sig, 0, DerSize);
+			}
+			if (OutBuffer == null || OutSize < Needed || OutBuffer.Length - OutStartIndex < Sig.Length)
+			{
+				OutSize = Needed;
+				return false;
+			}
+			SBUtils.__Global.SBMove(Sig, 0, OutBuffer, OutStartIndex, Sig.Length);
+			OutSize = Sig.Length;
+			return true;
 		}
 
 		/// <summary>
@@ -1118,6 +1185,12 @@ namespace SBCryptoProvPKCS11
 			if (Index < 0 || Key == null)
 				throw new EElPKCS11CryptoProviderError(88081, Ctx.Algorithm, "Unsupported algorithm ({0})", Ctx.Algorithm);
 			byte[] Signature = Ctx.FSignature ?? SBUtils.__Global.EmptyArray();
+			if (IsDERSignatureAlgorithm(Ctx.Algorithm))
+			{
+				Signature = Key.RawSignatureFromDER(Signature);
+				if (Signature == null)
+					return SBCryptoProv.__Global.SB_VR_INVALID_SIGNATURE;
+			}
 			SB_CK_MECHANISM Mech = new SB_CK_MECHANISM(FModule.PlatformAlignment, FModule.PlatformPointerSize, FModule.PlatformLongIntSize, FModule.AnsiCPaddingMode);
 			try
 			{
