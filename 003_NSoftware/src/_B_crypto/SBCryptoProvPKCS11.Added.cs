@@ -348,6 +348,45 @@ namespace SBCryptoProvPKCS11
 			return SBUtils.__Global.CloneArray(Value, i, Value.Length - i);
 		}
 
+		protected internal static bool IsEC(int Algorithm)
+		{
+			return Algorithm == SBConstants.__Global.SB_ALGORITHM_PK_EC || Algorithm == SBConstants.__Global.SB_ALGORITHM_PK_ECDSA
+				|| Algorithm == SBConstants.__Global.SB_ALGORITHM_PK_ECDH;
+		}
+
+		/// <summary>DER header (tag, length) and content.</summary>
+		protected internal static byte[] DERWrap(byte Tag, byte[] Content)
+		{
+			int Len = Content == null ? 0 : Content.Length;
+			byte[] Hdr;
+			if (Len < 0x80)
+				Hdr = new byte[] { Tag, (byte)Len };
+			else if (Len < 0x100)
+				Hdr = new byte[] { Tag, 0x81, (byte)Len };
+			else
+				Hdr = new byte[] { Tag, 0x82, (byte)(Len >> 8), (byte)Len };
+			byte[] Result = new byte[Hdr.Length + Len];
+			SBUtils.__Global.SBMove(Hdr, 0, Result, 0, Hdr.Length);
+			if (Len > 0)
+				SBUtils.__Global.SBMove(Content, 0, Result, Hdr.Length, Len);
+			return Result;
+		}
+
+		/// <summary>The curve OID (content octets, as SB_KEYPROP_EC_CURVE holds it) of CKA_EC_PARAMS; empty if not a named curve.</summary>
+		protected internal byte[] CurveOID()
+		{
+			byte[] Params = ReadBuffer(FHandle != 0 ? FHandle : FPubHandle, C.CKA_EC_PARAMS);
+			if (Params == null || Params.Length < 2 || Params[0] != 0x06 || Params[1] != Params.Length - 2)
+				return SBUtils.__Global.EmptyArray();
+			return SBUtils.__Global.CloneArray(Params, 2, Params.Length - 2);
+		}
+
+		/// <summary>The public point (04 || X || Y) of an EC key.</summary>
+		protected internal byte[] ECPoint()
+		{
+			return UnwrapOctetString(ReadBuffer(PublicSourceForPoint(), C.CKA_EC_POINT));
+		}
+
 		protected internal static bool IsRSA(int Algorithm)
 		{
 			return Algorithm == SBConstants.__Global.SB_ALGORITHM_PK_RSA;
@@ -402,7 +441,11 @@ namespace SBCryptoProvPKCS11
 					return BitCount(ReadBuffer(Src, C.CKA_PRIME));
 				case C.CKK_EC:
 					{
-						byte[] Point = UnwrapOctetString(ReadBuffer(PublicSourceForPoint(), C.CKA_EC_POINT));
+						byte[] Curve = CurveOID();
+						int KnownBits = Curve.Length > 0 ? __Global.PKCS11ECParamsDirectory().GetKeyBits(Curve) : 0;
+						if (KnownBits > 0)
+							return KnownBits;
+						byte[] Point = ECPoint();
 						return Point.Length > 1 ? (Point.Length - 1) / 2 * 8 : 0;
 					}
 				default:
@@ -519,7 +562,7 @@ namespace SBCryptoProvPKCS11
 			TElPKCS11Module Module = GetModule();
 			GetSession();
 			int Index = SBPKCS11Base.__Global.PKCS11AlgorithmConverter().Find(FAlgorithm, 0, 8, false);
-			if (Index < 0 || (SBConstants.__Global.IsPublicKeyAlgorithm(FAlgorithm) && !IsRSA(FAlgorithm)))
+			if (Index < 0 || (SBConstants.__Global.IsPublicKeyAlgorithm(FAlgorithm) && !IsRSA(FAlgorithm) && !IsEC(FAlgorithm)))
 				throw new EElPKCS11CryptoProviderError(88081, FAlgorithm, "Unsupported algorithm ({0})", FAlgorithm);
 			TElPKCS11AlgorithmInfo Info = SBPKCS11Base.__Global.PKCS11AlgorithmConverter()[Index];
 			DropObject();
@@ -533,17 +576,29 @@ namespace SBCryptoProvPKCS11
 				Mech.ulParameterLen = 0;
 				IntPtr MechPtr = Mech.GetPointer();
 				uint hPub = 0, hPriv = 0;
-				if (IsRSA(FAlgorithm))
+				if (IsRSA(FAlgorithm) || IsEC(FAlgorithm))
 				{
 					AddCommonAttributes(PubAttrs, Params, false);
-					PubAttrs.Add(C.CKA_MODULUS_BITS, (uint)Bits);
-					PubAttrs.Add(C.CKA_PUBLIC_EXPONENT, new byte[] { 0x01, 0x00, 0x01 });
-					PubAttrs.Add(C.CKA_ENCRYPT, true);
-					PubAttrs.Add(C.CKA_VERIFY, true);
 					AddCommonAttributes(PrivAttrs, Params, true);
 					PrivAttrs.Add(C.CKA_SENSITIVE, GetFlag(Params, SBCryptoProv.__Global.SB_KEYPROP_PKCS11_SENSITIVE, true));
-					PrivAttrs.Add(C.CKA_DECRYPT, true);
+					PubAttrs.Add(C.CKA_VERIFY, true);
 					PrivAttrs.Add(C.CKA_SIGN, true);
+					if (IsRSA(FAlgorithm))
+					{
+						PubAttrs.Add(C.CKA_MODULUS_BITS, (uint)Bits);
+						PubAttrs.Add(C.CKA_PUBLIC_EXPONENT, new byte[] { 0x01, 0x00, 0x01 });
+						PubAttrs.Add(C.CKA_ENCRYPT, true);
+						PrivAttrs.Add(C.CKA_DECRYPT, true);
+					}
+					else
+					{
+						// The curve is named by SB_KEYPROP_EC_CURVE (its OID); Bits is not used.
+						byte[] Curve = GetProp(Params, SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE, null);
+						if (Curve.Length == 0)
+							throw new EElPKCS11CryptoProviderError(88081, FAlgorithm, "Unsupported algorithm ({0})", FAlgorithm);
+						PubAttrs.Add(C.CKA_EC_PARAMS, DERWrap(0x06, Curve));
+						PrivAttrs.Add(C.CKA_DERIVE, FAlgorithm == SBConstants.__Global.SB_ALGORITHM_PK_ECDH);
+					}
 					int PubSize = 0, PrivSize = 0;
 					PubAttrs.Serialize(IntPtr.Zero, ref PubSize);
 					PrivAttrs.Serialize(IntPtr.Zero, ref PrivSize);
@@ -605,6 +660,11 @@ namespace SBCryptoProvPKCS11
 		/// <summary>Creates a public key object from an RSA public key blob (the built-in keys' format).</summary>
 		public override void ImportPublic(byte[] Buffer, int StartIndex, int Size, TElCPParameters Params = null)
 		{
+			if (IsEC(FAlgorithm) && !SBCryptoProvUtils.__Global.GetBoolParameter(Params, SBCryptoProv.__Global.SB_KEYPROP_STD_FORMAT, false))
+			{
+				ImportECPublic(SBUtils.__Global.CloneArray(Buffer, StartIndex, Size), Params);
+				return;
+			}
 			if (!IsRSA(FAlgorithm))
 				throw new EElPKCS11CryptoProviderError(88081, FAlgorithm, "Unsupported algorithm ({0})", FAlgorithm);
 			byte[] Blob = SBUtils.__Global.CloneArray(Buffer, StartIndex, Size);
@@ -629,6 +689,32 @@ namespace SBCryptoProvPKCS11
 				Attrs.Add(C.CKA_VERIFY, true);
 				DropObject();
 				// A public-only key: the object is both the key and its public part.
+				FPubHandle = CreateObject(Attrs);
+				FHandle = FPubHandle;
+				TakeOwnership(Params);
+			}
+			finally
+			{
+				FreeAttrs(ref Attrs);
+			}
+		}
+
+		/// <summary>An EC public key object from the plain point (04 || X || Y) on the curve SB_KEYPROP_EC_CURVE names.</summary>
+		protected internal void ImportECPublic(byte[] Point, TElCPParameters Params)
+		{
+			byte[] Curve = GetProp(Params, SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE, null);
+			if (Curve.Length == 0 || Point == null || Point.Length < 3)
+				throw new EElPKCS11CryptoProviderError(88070, "Invalid key material");
+			TElPKCS11AttributeList Attrs = NewAttrs(GetModule());
+			try
+			{
+				Attrs.Add(C.CKA_CLASS, C.CKO_PUBLIC_KEY);
+				Attrs.Add(C.CKA_KEY_TYPE, C.CKK_EC);
+				AddCommonAttributes(Attrs, Params, false);
+				Attrs.Add(C.CKA_EC_PARAMS, DERWrap(0x06, Curve));
+				Attrs.Add(C.CKA_EC_POINT, DERWrap(0x04, Point));
+				Attrs.Add(C.CKA_VERIFY, true);
+				DropObject();
 				FPubHandle = CreateObject(Attrs);
 				FHandle = FPubHandle;
 				TakeOwnership(Params);
@@ -744,6 +830,11 @@ namespace SBCryptoProvPKCS11
 		{
 			if (FHandle == 0 && FPubHandle == 0)
 				throw new EElPKCS11CryptoProviderError(88120, "Object has not been initialized");
+			if (IsEC(FAlgorithm) && !SBCryptoProvUtils.__Global.GetBoolParameter(Params, SBCryptoProv.__Global.SB_KEYPROP_STD_FORMAT, false))
+			{
+				PutOut(ECPoint(), ref Buffer, StartIndex, ref Size);
+				return;
+			}
 			if (!IsRSA(FAlgorithm))
 				throw new EElPKCS11CryptoProviderError(88081, FAlgorithm, "Unsupported algorithm ({0})", FAlgorithm);
 			uint Src = PublicSource();
@@ -841,6 +932,24 @@ namespace SBCryptoProvPKCS11
 				return ReadBuffer(PublicSource(), C.CKA_MODULUS);
 			if ((FHandle != 0 || FPubHandle != 0) && IsRSA(FAlgorithm) && SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_RSA_E))
 				return ReadBuffer(PublicSource(), C.CKA_PUBLIC_EXPONENT);
+			if ((FHandle != 0 || FPubHandle != 0) && IsEC(FAlgorithm))
+			{
+				if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE))
+					return CurveOID();
+				if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_EC_FIELD_BITS))
+					return SBCryptoProvUtils.__Global.GetBufferFromInteger(GetBits());
+				if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_EC_Q))
+					return ECPoint();
+				bool QX = SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_EC_QX);
+				if (QX || SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_EC_QY))
+				{
+					byte[] Q = ECPoint();
+					if (Q.Length < 3 || Q[0] != 0x04)
+						return Default;
+					int Half = (Q.Length - 1) / 2;
+					return SBUtils.__Global.CloneArray(Q, QX ? 1 : 1 + Half, Half);
+				}
+			}
 			byte[] Value = FProps.GetFirstValueByOID(PropID);
 			return (Value != null && Value.Length > 0) ? Value : Default;
 		}
