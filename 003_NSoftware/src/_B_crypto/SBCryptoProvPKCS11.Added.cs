@@ -677,26 +677,11 @@ namespace SBCryptoProvPKCS11
 			E = new byte[LE];
 			if (!SBRSA.__Global.DecodePublicKey(Blob, ref M, ref LM, ref E, ref LE, ref AddData, false))
 				throw new EElPKCS11CryptoProviderError(88070, "Invalid key material");
-			TElPKCS11AttributeList Attrs = NewAttrs(GetModule());
-			try
-			{
-				Attrs.Add(C.CKA_CLASS, C.CKO_PUBLIC_KEY);
-				Attrs.Add(C.CKA_KEY_TYPE, C.CKK_RSA);
-				AddCommonAttributes(Attrs, Params, false);
-				Attrs.Add(C.CKA_MODULUS, SBUtils.__Global.CloneArray(M, 0, LM));
-				Attrs.Add(C.CKA_PUBLIC_EXPONENT, SBUtils.__Global.CloneArray(E, 0, LE));
-				Attrs.Add(C.CKA_ENCRYPT, true);
-				Attrs.Add(C.CKA_VERIFY, true);
-				DropObject();
-				// A public-only key: the object is both the key and its public part.
-				FPubHandle = CreateObject(Attrs);
-				FHandle = FPubHandle;
-				TakeOwnership(Params);
-			}
-			finally
-			{
-				FreeAttrs(ref Attrs);
-			}
+			DropObject();
+			// A public-only key: the object is both the key and its public part.
+			FPubHandle = CreateRSAPublicObject(M, LM, E, LE, Params);
+			FHandle = FPubHandle;
+			TakeOwnership(Params);
 		}
 
 		/// <summary>An EC public key object from the plain point (04 || X || Y) on the curve SB_KEYPROP_EC_CURVE names.</summary>
@@ -783,31 +768,44 @@ namespace SBCryptoProvPKCS11
 					if (LU > 0) Attrs.Add(C.CKA_COEFFICIENT, SBUtils.__Global.CloneArray(U, 0, LU));
 				}
 				DropObject();
-				FHandle = CreateObject(Attrs);
-				TakeOwnership(Params);
-				if (GetFlag(Params, SBCryptoProv.__Global.SB_KEYPROP_PKCS11_CREATE_PUBLIC, false))
+				bool CreatePublic = GetFlag(Params, SBCryptoProv.__Global.SB_KEYPROP_PKCS11_CREATE_PUBLIC, false);
+				// Some tokens want the public object first (SB_KEYPROP_PKCS11_PUBLIC_KEY_FIRST).
+				if (CreatePublic && GetFlag(Params, SBCryptoProv.__Global.SB_KEYPROP_PKCS11_PUBLIC_KEY_FIRST, false))
 				{
-					TElPKCS11AttributeList PubAttrs = NewAttrs(GetModule());
-					try
-					{
-						PubAttrs.Add(C.CKA_CLASS, C.CKO_PUBLIC_KEY);
-						PubAttrs.Add(C.CKA_KEY_TYPE, C.CKK_RSA);
-						AddCommonAttributes(PubAttrs, Params, false);
-						PubAttrs.Add(C.CKA_MODULUS, SBUtils.__Global.CloneArray(M, 0, LM));
-						PubAttrs.Add(C.CKA_PUBLIC_EXPONENT, SBUtils.__Global.CloneArray(E, 0, LE));
-						PubAttrs.Add(C.CKA_VERIFY, true);
-						PubAttrs.Add(C.CKA_ENCRYPT, true);
-						FPubHandle = CreateObject(PubAttrs);
-					}
-					finally
-					{
-						FreeAttrs(ref PubAttrs);
-					}
+					FPubHandle = CreateRSAPublicObject(M, LM, E, LE, Params);
+					FHandle = CreateObject(Attrs);
 				}
+				else
+				{
+					FHandle = CreateObject(Attrs);
+					if (CreatePublic)
+						FPubHandle = CreateRSAPublicObject(M, LM, E, LE, Params);
+				}
+				TakeOwnership(Params);
 			}
 			finally
 			{
 				FreeAttrs(ref Attrs);
+			}
+		}
+
+		protected internal uint CreateRSAPublicObject(byte[] M, int LM, byte[] E, int LE, TElCPParameters Params)
+		{
+			TElPKCS11AttributeList PubAttrs = NewAttrs(GetModule());
+			try
+			{
+				PubAttrs.Add(C.CKA_CLASS, C.CKO_PUBLIC_KEY);
+				PubAttrs.Add(C.CKA_KEY_TYPE, C.CKK_RSA);
+				AddCommonAttributes(PubAttrs, Params, false);
+				PubAttrs.Add(C.CKA_MODULUS, SBUtils.__Global.CloneArray(M, 0, LM));
+				PubAttrs.Add(C.CKA_PUBLIC_EXPONENT, SBUtils.__Global.CloneArray(E, 0, LE));
+				PubAttrs.Add(C.CKA_VERIFY, true);
+				PubAttrs.Add(C.CKA_ENCRYPT, true);
+				return CreateObject(PubAttrs);
+			}
+			finally
+			{
+				FreeAttrs(ref PubAttrs);
 			}
 		}
 
@@ -842,9 +840,9 @@ namespace SBCryptoProvPKCS11
 			byte[] E = ReadBuffer(Src, C.CKA_PUBLIC_EXPONENT);
 			byte[] Blob = null;
 			int BlobSize = 0;
-			SBRSA.__Global.EncodePublicKey(M, E, SBUtils.__Global.EmptyArray(), ref Blob, ref BlobSize, false);
+			SBRSA.__Global.EncodePublicKey(M, E, (byte[])SBConstants.__Global.SB_OID_RSAENCRYPTION, ref Blob, ref BlobSize, false);
 			Blob = new byte[BlobSize];
-			if (!SBRSA.__Global.EncodePublicKey(M, E, SBUtils.__Global.EmptyArray(), ref Blob, ref BlobSize, false))
+			if (!SBRSA.__Global.EncodePublicKey(M, E, (byte[])SBConstants.__Global.SB_OID_RSAENCRYPTION, ref Blob, ref BlobSize, false))
 				throw new EElPKCS11CryptoProviderError(88070, "Invalid key material");
 			PutOut(SBUtils.__Global.CloneArray(Blob, 0, BlobSize), ref Buffer, StartIndex, ref Size);
 		}
