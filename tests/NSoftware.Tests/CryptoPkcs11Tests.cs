@@ -31,6 +31,11 @@ public class CryptoPkcs11Tests
 		SBPKCS11Base.__Global.PKCS11CheckError(0, 24, CKR.CKR_OK);
 		EElPKCS11Error e = Assert.Throws<EElPKCS11Error>(() => SBPKCS11Base.__Global.PKCS11CheckError(0, 24, CKR.CKR_ATTRIBUTE_TYPE_INVALID));
 		Assert.Equal(0x12, e.ErrorCode);
+		Assert.Equal("PKCS#11 error CKR_ATTRIBUTE_TYPE_INVALID in function C_GetAttributeValue", e.Message);
+		e = Assert.Throws<EElPKCS11Error>(() => SBPKCS11Base.__Global.PKCS11CheckError(0, 59, CKR.CKR_USER_NOT_LOGGED_IN));
+		Assert.Equal("PKCS#11 error CKR_USER_NOT_LOGGED_IN in function C_GenerateKeyPair", e.Message);
+		e = Assert.Throws<EElPKCS11Error>(() => SBPKCS11Base.__Global.PKCS11CheckError(0, 68, CKR.CKR_SIGNATURE_INVALID));
+		Assert.Equal("PKCS#11 error CKR_SIGNATURE_INVALID in function UNKNOWN", e.Message);
 	}
 
 	[Fact]
