@@ -22,3 +22,5 @@ global using sbx200ho = SBSSHKeyUtils.sbx200ho;
 global using sbx200hp = SBSSHKeyUtils.sbx200hp;
 global using CertificateImpl = global::sbx200w;
 global using sbx200br = global::ConnectionInfo;
+// The G1 wrappers name the glue connection summary ConnectionInfoCore (new ConnectionInfo(core) of the wrapper).
+global using ConnectionInfoCore = global::ConnectionInfo;

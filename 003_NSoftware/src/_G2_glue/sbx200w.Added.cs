@@ -149,6 +149,18 @@ public partial class sbx200w : sbx200hl
 		}
 	}
 
+	/// <summary>Takes a copy of a native certificate, private key included (CertificateImpl's name for a(cert)).</summary>
+	public void LoadFromNative(SBX509.TElX509Certificate A_0)
+	{
+		a(A_0, true);
+	}
+
+	/// <summary>Copies another certificate object (CertificateImpl's name for j()).</summary>
+	public void AssignFrom(sbx200w A_0)
+	{
+		j(A_0);
+	}
+
 	/// <summary>The encoded (DER) certificate.</summary>
 	public byte[] GetBytes()
 	{
