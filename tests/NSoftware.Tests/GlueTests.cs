@@ -199,6 +199,15 @@ namespace NSoftware.Tests
 			var known = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(sbx200sh.e, x => x != SBConstants.__Global.SB_CERT_ALGORITHM_ID_UNKNOWN));
 			Assert.Equal(known.Length, System.Linq.Enumerable.Count(System.Linq.Enumerable.Distinct(known)));
 			Assert.Equal(SBConstants.__Global.SB_ALGORITHM_PKA_RSA_SHA256, sbx200sh.e[Array.IndexOf(sbx200sh.f, "sha256WithRSAEncryption")]);
+
+			// archive encryption names <-> ZIP strong-encryption IDs, WinZip AES key sizes
+			Assert.Equal(0x6610u, sbx200kf.a("aes256"));
+			Assert.Equal(0x6603u, sbx200kf.a("3DES"));
+			Assert.Equal(0xFFFFu, sbx200kf.a("Serpent"));
+			Assert.Equal("3DES", sbx200kf.b(0x6609u));
+			Assert.Equal("", sbx200kf.b(0x1234u));
+			Assert.Equal(256u, sbx200kf.a(sbx200kf.a("AES256")));
+			Assert.Equal(192u, sbx200kf.a(sbx200kf.a("AES192")));
 		}
 
 		[Fact]

@@ -20,6 +20,7 @@ global using sbx200jnAttribute = nsoftware.async.ZalreNo.sbx200jn;
 global using sbx200hn = SBSSHKeyUtils.sbx200hn;
 global using sbx200ho = SBSSHKeyUtils.sbx200ho;
 global using sbx200hp = SBSSHKeyUtils.sbx200hp;
+global using sbx200hq = SBSSHKeyUtils.sbx200hq;
 global using CertificateImpl = global::sbx200w;
 global using sbx200br = global::ConnectionInfo;
 // The G1 wrappers name the glue connection summary ConnectionInfoCore (new ConnectionInfo(core) of the wrapper).
