@@ -259,5 +259,29 @@ namespace NSoftware.Tests
 			}
 			Assert.Equal(28311561, Assert.Throws<sbx200n>(() => core.Open("nowhere://x")).a());
 		}
+	
+		public static TheoryData<string, Action> ComponentLicenceChecks => new TheoryData<string, Action>
+		{
+			// the names the component files give the check: each stands on the library's licence
+			{ "LicenseValidator.Check", () => LicenseValidator.Check(262, typeof(Rnd), null) },
+			{ "LicenseChecker.Check", () => LicenseChecker.Check(262, typeof(Rnd), "not-a-key") },
+			{ "LicenseChecker.Validate", () => LicenseChecker.Validate(262, typeof(Rnd), null) },
+			{ "ComponentLicensing.Validate", () => ComponentLicensing.Validate(262, typeof(Rnd), null) },
+			{ "ProductLicensing.CheckKey", () => ProductLicensing.CheckKey(262, typeof(Rnd), null) },
+			{ "RuntimeLicenseStore.Set", () => RuntimeLicenseStore.Set(262, typeof(Rnd), null) },
+			{ "LicenseChecker.GetRuntimeKey", () => { int f = 0; LicenseChecker.GetRuntimeKey(262, typeof(Rnd), ref f); } },
+			{ "RuntimeLicenseStore.Get", () => { int f = 0; RuntimeLicenseStore.Get(262, typeof(Rnd), ref f); } },
+		};
+
+		[Theory]
+		[MemberData(nameof(ComponentLicenceChecks))]
+		public void EveryNameOfTheComponentCheckRefusesWithoutLicence(string name, Action check)
+		{
+			Assert.NotNull(name);
+			Assert.Throws<SBBaseClasses.EElLicenseError>(check);
+			// and none of the flags that would let a component skip its check is set
+			Assert.False(LicenseEnvironment.IsPreLicensed() || LicenseEnvironment.IsCheckSkipped() || LicenseMode.IsRoyaltyFree()
+				|| LicenseStatus.IsInitialized() || SecureBlackboxRuntime.RuntimeLicenseOk() || RuntimeLicenseInfo.IsRuntimeLicenseValid());
+		}
 	}
 }

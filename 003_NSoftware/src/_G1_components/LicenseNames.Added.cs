@@ -20,6 +20,21 @@ namespace nsoftware.SecureBlackbox
 		{
 			return sbx200c.a(productCode, componentType, ref flags);
 		}
+
+		public static void Check(int productCode, Type componentType, string runtimeKey)
+		{
+			sbx200c.a(productCode, componentType, runtimeKey);
+		}
+
+		public static string GetRuntimeLicense(int productCode, Type componentType, ref int flags)
+		{
+			return sbx200c.a(productCode, componentType, ref flags);
+		}
+
+		public static string Retrieve(int productCode, Type componentType, ref int flags)
+		{
+			return sbx200c.a(productCode, componentType, ref flags);
+		}
 	}
 
 	/// <summary>Runtime set-up of the components (sbx200f).</summary>
@@ -44,6 +59,16 @@ namespace nsoftware.SecureBlackbox
 		{
 			return sbx200r.d();
 		}
+
+		// the same flag under the other names the component files give it: each lets a component skip its check,
+		// which never happens here
+		public static bool IsCheckSkipped() { return sbx200r.d(); }
+		public static bool IsExempt() { return sbx200r.d(); }
+		public static bool IsLicenseBypassed() { return sbx200r.d(); }
+		public static bool IsLicensed() { return sbx200r.d(); }
+		public static bool IsPreLicensed() { return sbx200r.d(); }
+		public static bool IsUnrestricted() { return sbx200r.d(); }
+		public static bool d() { return sbx200r.d(); }
 	}
 
 	/// <summary>The node identifier of this machine (sbx200d), the components' "NodeID" setting.</summary>
@@ -55,6 +80,11 @@ namespace nsoftware.SecureBlackbox
 		}
 
 		public static string GetNodeID()
+		{
+			return sbx200d.a();
+		}
+
+		public static string a()
 		{
 			return sbx200d.a();
 		}
@@ -108,6 +138,28 @@ namespace nsoftware.SecureBlackbox
 		{
 			sbx200f.a(runtimeKey);
 		}
+
+		public static void Initialize()
+		{
+			sbx200f.a();
+		}
+
+		/// <summary>Hands a runtime key to the library's licence processing (sbx200f).</summary>
+		public static void Set(string runtimeKey)
+		{
+			sbx200f.a(runtimeKey);
+		}
+
+		/// <summary>The component licence check (sbx200c), under the name one component gives it.</summary>
+		public static void Set(int productCode, Type componentType, string runtimeKey)
+		{
+			sbx200c.a(productCode, componentType, runtimeKey);
+		}
+
+		public static string Get(int productCode, Type componentType, ref int flags)
+		{
+			return sbx200c.a(productCode, componentType, ref flags);
+		}
 	}
 
 	/// <summary>Where the component runs (sbx200r).</summary>
@@ -118,5 +170,96 @@ namespace nsoftware.SecureBlackbox
 		{
 			return sbx200r.d();
 		}
+	}
+
+	// The remaining names the component files give the roles: the check (sbx200c), the runtime set-up and key
+	// (sbx200f), the flag that would let a component skip its check (sbx200r, never set here).
+
+	public static class LicenseChecker
+	{
+		public static void Check(int productCode, Type componentType, string runtimeKey) { sbx200c.a(productCode, componentType, runtimeKey); }
+		public static void Validate(int productCode, Type componentType, string runtimeKey) { sbx200c.a(productCode, componentType, runtimeKey); }
+		public static string GetRuntimeKey(int productCode, Type componentType, ref int flags) { return sbx200c.a(productCode, componentType, ref flags); }
+	}
+
+	public static class ComponentLicensing
+	{
+		public static void Validate(int productCode, Type componentType, string runtimeKey) { sbx200c.a(productCode, componentType, runtimeKey); }
+		public static string GetRuntimeKey(int productCode, Type componentType, ref int flags) { return sbx200c.a(productCode, componentType, ref flags); }
+	}
+
+	public static class RuntimeKeyStore
+	{
+		public static void Initialize() { sbx200f.a(); }
+		public static void SetKey(string runtimeKey) { sbx200f.a(runtimeKey); }
+	}
+
+	public static class RuntimeLicensing
+	{
+		public static void Initialize() { sbx200f.a(); }
+		public static void SetRuntimeKey(string runtimeKey) { sbx200f.a(runtimeKey); }
+	}
+
+	public static class RuntimeSetup
+	{
+		public static void Initialize() { sbx200f.a(); }
+		public static void a() { sbx200f.a(); }
+		public static void a(string runtimeKey) { sbx200f.a(runtimeKey); }
+		public static void SetLicenseKey(string runtimeKey) { sbx200f.a(runtimeKey); }
+	}
+
+	public static class LicenseRegistry
+	{
+		public static void Initialize() { sbx200f.a(); }
+		public static void Register(string runtimeKey) { sbx200f.a(runtimeKey); }
+	}
+
+	public static class LicenseState
+	{
+		public static void Initialize() { sbx200f.a(); }
+		public static void SetRuntimeLicense(string runtimeKey) { sbx200f.a(runtimeKey); }
+	}
+
+	public static class SBRuntimeValidator
+	{
+		public static void Initialize() { sbx200f.a(); }
+		public static void ValidateRuntimeLicenseKey(string runtimeKey) { sbx200f.a(runtimeKey); }
+	}
+
+	/// <summary>Check(): the runtime set-up; Check(key): hands the key to the library (sbx200f).</summary>
+	public static class LicenseGuard
+	{
+		public static void Check() { sbx200f.a(); }
+		public static void Check(string runtimeKey) { sbx200f.a(runtimeKey); }
+	}
+
+	public static class LicenseStatus
+	{
+		public static bool IsInitialized() { return sbx200r.d(); }
+	}
+
+	public static class SecureBlackboxRuntime
+	{
+		public static bool RuntimeLicenseOk() { return sbx200r.d(); }
+	}
+
+	public static class RuntimeLicenseInfo
+	{
+		public static bool IsRuntimeLicenseValid() { return sbx200r.d(); }
+	}
+
+	public static class SBRuntimeState
+	{
+		public static bool IsRuntimeValidationAlreadyPassed() { return sbx200r.d(); }
+	}
+
+	public static class RuntimeInfo
+	{
+		public static bool IsTrialCodeBase() { return sbx200r.d(); }
+	}
+
+	public static class LicenseContextInfo
+	{
+		public static bool IsPreLicensed() { return sbx200r.d(); }
 	}
 }
