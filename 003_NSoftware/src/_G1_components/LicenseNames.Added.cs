@@ -200,14 +200,6 @@ namespace nsoftware.SecureBlackbox
 		public static void SetRuntimeKey(string runtimeKey) { sbx200f.a(runtimeKey); }
 	}
 
-	public static class RuntimeSetup
-	{
-		public static void Initialize() { sbx200f.a(); }
-		public static void a() { sbx200f.a(); }
-		public static void a(string runtimeKey) { sbx200f.a(runtimeKey); }
-		public static void SetLicenseKey(string runtimeKey) { sbx200f.a(runtimeKey); }
-	}
-
 	public static class LicenseRegistry
 	{
 		public static void Initialize() { sbx200f.a(); }
