@@ -13,7 +13,7 @@ namespace nsoftware.SecureBlackbox
 	/// (FirePasswordNeeded). Errors are raised as the core exception (sbx200n), which the component turns into its
 	/// own. System, PKCS#11, KMIP, Apple and Key Vault locations are not supported here.
 	/// </summary>
-	public class CertificatestorageCore : ComponentCore
+	public class CertificatestorageCore : sbx200t
 	{
 		const int ErrorInvalidParameter = 1048577;
 		const int ErrorNoPinnedCert = 1048578;

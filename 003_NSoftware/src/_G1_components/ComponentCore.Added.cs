@@ -2,52 +2,45 @@
 // takes) and the certificate list core (sbx200u, which the CertificateList wrapper takes).
 global using CoreCertificate = global::sbx200w;
 global using CoreCertificateList = global::sbx200u;
+// The core base as the component files name it (Messagesigner.cs aliases ComponentCore to sbx200t itself).
+global using ComponentCore = global::sbx200t;
 
 using System;
 
 namespace nsoftware.SecureBlackbox
 {
 	/// <summary>
-	/// The base of the component cores the G1 files name ComponentCore: the core base sbx200t (settings, charset,
-	/// sync root, the error an event handler raised) with the accessors the components call through this name.
+	/// The accessors the component files call on their core through the name ComponentCore (the core base sbx200t,
+	/// as Messagesigner.cs names it): sync root, charset, configuration settings, and the error an event handler of the
+	/// component raised.
 	/// </summary>
-	public abstract class ComponentCore : sbx200t
+	public static class ComponentCoreAccess
 	{
-		protected ComponentCore(object owner, object syncObj) : base(owner, syncObj)
+		public static object GetSyncRoot(this sbx200t core)
 		{
+			return core.ft();
 		}
 
-		public object GetSyncRoot()
+		public static void SetSyncRoot(this sbx200t core, object value)
 		{
-			return ft();
+			core.h(value);
 		}
 
-		public void SetSyncRoot(object value)
+		public static string GetCharset(this sbx200t core)
 		{
-			h(value);
-		}
-
-		public string GetCharset()
-		{
-			return ar();
+			return core.ar();
 		}
 
 		/// <summary>Reads ("Name") or sets ("Name=Value") a configuration setting of the core.</summary>
-		public virtual string Config(string configurationString)
+		public static string Config(this sbx200t core, string configurationString)
 		{
-			return ce(configurationString);
+			return core.ce(configurationString);
 		}
 
 		/// <summary>Takes the error an event handler of the component raised (kept as the core's reported error).</summary>
-		public void SetPendingException(sbx200n error)
+		public static void SetPendingException(this sbx200t core, sbx200n error)
 		{
-			a(error);
-		}
-
-		/// <summary>The error an event handler raised, as reported to the core (null when none).</summary>
-		public Exception GetPendingException()
-		{
-			return fu();
+			core.a(error);
 		}
 	}
 
