@@ -1222,8 +1222,8 @@ namespace SBSSLClient
 
 		/// <summary>
 		/// The server's Certificate message (RFC 6101 5.6.2): a 24-bit-length list of 24-bit-length
-		/// DER certificates, the server's own first. Its key is taken (and the certificate
-		/// validated); an empty or cut list is a bad_certificate.
+		/// DER certificates, the server's own first. The chain is validated and its first key
+		/// taken (TLS1LoadServerChain); an empty or cut list is a bad_certificate.
 		/// </summary>
 		protected internal void SSL3ParseCertificate(byte[] Body)
 		{
@@ -1237,8 +1237,9 @@ namespace SBSSLClient
 				DoCloseConnection(SBUtils.TSBCloseReason.crError);
 				return;
 			}
-			FSSL3State = TSSL3State.st3CertificateReceived;
-			GetKeyFromCertificate(SBUtils.__Global.CloneArray(Body, 6, CertLen), true);
+			// the chain is read, validated and its key taken as for TLS (same message layout)
+			if (TLS1LoadServerChain(Body, 0, false))
+				FSSL3State = TSSL3State.st3CertificateReceived;
 		}
 
 		/// <summary>
