@@ -110,6 +110,13 @@ namespace NSoftware.Tests
 				C.LoadFromBuffer(CertDer);
 				return TLS13VerifySignature(C, Scheme, Data, Sig, 0, Sig.Length);
 			}
+
+			public static bool VerifyTls12(byte[] CertDer, int Scheme, byte[] Data, byte[] Sig)
+			{
+				SBX509.TElX509Certificate C = new SBX509.TElX509Certificate(null);
+				C.LoadFromBuffer(CertDer);
+				return VerifySignatureScheme(C, Scheme, Data, Sig, 0, Sig.Length, true);
+			}
 		}
 
 		private sealed class Hello
@@ -306,7 +313,7 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
-		public void Tls13CertificateVerifySignaturesOfDotNetKeysAreChecked()
+		public void CertificateVerifySignaturesOfDotNetKeysAreChecked()
 		{
 			byte[] Content = Bytes(130, 40);
 			using (RSA Rsa = RSA.Create(2048))
@@ -317,8 +324,11 @@ namespace NSoftware.Tests
 				Assert.True(Probe.Verify(C.RawData, 0x0804, Content, Sig));
 				Sig[7] ^= 1;
 				Assert.False(Probe.Verify(C.RawData, 0x0804, Content, Sig));
-				// PKCS#1 v1.5 schemes are refused in a TLS 1.3 CertificateVerify
-				Assert.False(Probe.Verify(C.RawData, 0x0401, Content, Rsa.SignData(Content, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)));
+				// PKCS#1 v1.5 schemes are refused in a TLS 1.3 CertificateVerify, taken in TLS 1.2
+				byte[] V15 = Rsa.SignData(Content, HashAlgorithmName.SHA384, RSASignaturePadding.Pkcs1);
+				Assert.False(Probe.Verify(C.RawData, 0x0501, Content, V15));
+				Assert.True(Probe.VerifyTls12(C.RawData, 0x0501, Content, V15));
+				Assert.False(Probe.VerifyTls12(C.RawData, 0x0401, Content, V15));
 			}
 		}
 

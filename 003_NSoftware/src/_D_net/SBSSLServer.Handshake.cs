@@ -55,6 +55,8 @@ namespace SBSSLServer
 					case 16:
 						if (FVersion == SBSSLConstants.__Global.sbTLS13 || FServerState != TSBServerState.ssServerHelloDoneSent)
 							break;
+						if (FCertReqSent && FCertReqResult == TSBSSLCertReqResult.crrCertNotReceived)
+							break;
 						AddToHandshakeBuffer(Msg, 0, Msg.Length);
 						FHandshakeBufferToSecret = SBUtils.__Global.CloneArray(FHandshakeBuffer);
 						TLS1ParseClientKeyExchange(Body);
@@ -74,6 +76,13 @@ namespace SBSSLServer
 						}
 						return;
 					case 11:
+						if (FVersion != SBSSLConstants.__Global.sbTLS13 && FServerState == TSBServerState.ssServerHelloDoneSent && FCertReqSent
+							&& FCertReqResult == TSBSSLCertReqResult.crrCertNotReceived)
+						{
+							AddToHandshakeBuffer(Msg, 0, Msg.Length);
+							TLS1ParseClientCertificate(Body);
+							return;
+						}
 						if (FVersion != SBSSLConstants.__Global.sbTLS13 || FServerState != TSBServerState.ssServerHelloDoneSent || !FCertReqSent
 							|| FCertReqResult != TSBSSLCertReqResult.crrCertNotReceived)
 							break;
@@ -81,9 +90,14 @@ namespace SBSSLServer
 						TLS13ParseClientCertificate(Body);
 						return;
 					case 15:
-						if (FVersion != SBSSLConstants.__Global.sbTLS13 || FCertReqResult != TSBSSLCertReqResult.crrCertReceived)
+						if (FCertReqResult != TSBSSLCertReqResult.crrCertReceived)
 							break;
-						TLS13ParseClientCertificateVerify(Msg, Body);
+						if (FVersion == SBSSLConstants.__Global.sbTLS13)
+							TLS13ParseClientCertificateVerify(Msg, Body);
+						else if (FVersion == SBSSLConstants.__Global.sbTLS12 && FServerState == TSBServerState.ssClientKeyExchangeReceived)
+							TLS1ParseClientCertificateVerify(Msg, Body);
+						else
+							break;
 						return;
 					case 24:
 						if (FVersion != SBSSLConstants.__Global.sbTLS13 || FServerState != TSBServerState.ssApplicationDataTransfer || Body.Length != 1)
@@ -358,6 +372,8 @@ namespace SBSSLServer
 				if (FError)
 					return;
 			}
+			if (FClientAuthentication && FVersion == SBSSLConstants.__Global.sbTLS12)
+				TLS1SendCertificateRequest();
 			TLS1SendServerHelloDone();
 			FServerState = TSBServerState.ssServerHelloDoneSent;
 		}
@@ -476,6 +492,12 @@ namespace SBSSLServer
 		/// <summary>The client's Finished: verify_data checked, then our ChangeCipherSpec and Finished.</summary>
 		protected internal void TLS1ParseClientFinished(byte[] Msg, byte[] Body)
 		{
+			if (FCertReqResult == TSBSSLCertReqResult.crrCertReceived)
+			{
+				// a client certificate without its CertificateVerify (RFC 5246 7.4.8)
+				FatalAlert(TSBAlertDescription.adHandshakeFailure);
+				return;
+			}
 			byte[] Expected = TLS1CalculateFinishedDigest(TSBEndPoint.epClient);
 			if (Body.Length != 12 || !SBUtils.__Global.CompareContent(Expected, Body))
 			{
@@ -704,13 +726,24 @@ namespace SBSSLServer
 		/// <summary>Checks a TLS 1.3 signature (RSA-PSS, ECDSA or EdDSA scheme) with the certificate's public key.</summary>
 		protected internal static bool TLS13VerifySignature(TElX509Certificate Cert, int Scheme, byte[] Data, byte[] Sig, int SigIndex, int SigLen)
 		{
-			int Hash = ((Scheme & 0xFF) == 4 || (Scheme & 0xFF) == 9 || Scheme == 0x0403) ? SBConstants.__Global.SB_ALGORITHM_DGST_SHA256
-				: ((Scheme & 0xFF) == 5 || (Scheme & 0xFF) == 0x0A || Scheme == 0x0503) ? SBConstants.__Global.SB_ALGORITHM_DGST_SHA384
-				: SBConstants.__Global.SB_ALGORITHM_DGST_SHA512;
+			return VerifySignatureScheme(Cert, Scheme, Data, Sig, SigIndex, SigLen, false);
+		}
+
+		/// <summary>
+		/// Checks a signature of a SignatureScheme (RFC 8446 4.2.3; TLS 1.2 hash/signature pairs have
+		/// the same codes): RSA-PSS, ECDSA, EdDSA and, when Pkcs1 is allowed (TLS 1.2), RSA PKCS#1 v1.5.
+		/// </summary>
+		protected internal static bool VerifySignatureScheme(TElX509Certificate Cert, int Scheme, byte[] Data, byte[] Sig, int SigIndex, int SigLen, bool Pkcs1)
+		{
+			// 0x08xx: the low byte names the hash (RSA-PSS); otherwise the high byte (RFC 5246 7.4.1.4.1)
+			int H = ((Scheme >> 8) == 8) ? ((Scheme & 0xF) == 4 || (Scheme & 0xF) == 9 ? 4 : (Scheme & 0xF) == 5 || (Scheme & 0xF) == 0xA ? 5 : 6) : (Scheme >> 8);
+			int Hash = (H == 2) ? SBConstants.__Global.SB_ALGORITHM_DGST_SHA1 : (H == 4) ? SBConstants.__Global.SB_ALGORITHM_DGST_SHA256
+				: (H == 5) ? SBConstants.__Global.SB_ALGORITHM_DGST_SHA384 : SBConstants.__Global.SB_ALGORITHM_DGST_SHA512;
 			bool Pss = Scheme >= 0x0804 && Scheme <= 0x0806 || Scheme >= 0x0809 && Scheme <= 0x080B;
+			bool V15 = Pkcs1 && (Scheme == 0x0401 || Scheme == 0x0501 || Scheme == 0x0601);
 			bool Ecdsa = Scheme == 0x0403 || Scheme == 0x0503 || Scheme == 0x0603;
 			TElPublicKeyCrypto Crypto;
-			if (Pss)
+			if (Pss || V15)
 				Crypto = new TElRSAPublicKeyCrypto((SBCryptoProv.TElCustomCryptoProvider)null);
 			else if (Ecdsa)
 				Crypto = new TElECDSAPublicKeyCrypto((SBCryptoProv.TElCustomCryptoProvider)null);
@@ -729,6 +762,13 @@ namespace SBSSLServer
 					Rsa.SaltSize = SBUtils.__Global.GetDigestSizeBytes(Hash);
 					Rsa.HashAlgorithm = Hash;
 				}
+				else if (V15)
+				{
+					TElRSAPublicKeyCrypto Rsa = (TElRSAPublicKeyCrypto)Crypto;
+					Rsa.CryptoType = TSBRSAPublicKeyCryptoType.rsapktPKCS1;
+					Rsa.UseAlgorithmPrefix = true;
+					Rsa.HashAlgorithm = Hash;
+				}
 				else if (Ecdsa)
 					((TElECDSAPublicKeyCrypto)Crypto).HashAlgorithm = Hash;
 				Crypto.InputIsHash = false;
@@ -742,6 +782,75 @@ namespace SBSSLServer
 			{
 				object o = Crypto; SBUtils.__Global.FreeAndNil(ref o);
 			}
+		}
+
+		/// <summary>
+		/// CertificateRequest of TLS 1.2 (RFC 5246 7.4.4): rsa_sign and ecdsa_sign, the signature
+		/// schemes the server checks, and the names of the acceptable issuers (SaveCANames).
+		/// </summary>
+		protected internal void TLS1SendCertificateRequest()
+		{
+			int[] Schemes = { 0x0804, 0x0805, 0x0806, 0x0401, 0x0501, 0x0601, 0x0403, 0x0503, 0x0603 };
+			byte[] Msg = new byte[4 + 2 + 2 * Schemes.Length + 16384];
+			Msg[0] = 2;
+			Msg[1] = 1;  // rsa_sign
+			Msg[2] = 64; // ecdsa_sign
+			Msg[3] = 0;
+			Msg[4] = (byte)(2 * Schemes.Length);
+			int Pos = 5;
+			foreach (int S in Schemes)
+			{
+				Msg[Pos++] = (byte)(S >> 8);
+				Msg[Pos++] = (byte)S;
+			}
+			int Size = 16000;
+			SaveCANames(ref Msg, Pos, ref Size);
+			FCertReqSent = true;
+			TLS1SendOnHandshakeLayer(13, Msg, 0, Pos + Size);
+		}
+
+		/// <summary>The client's TLS 1.0-1.2 Certificate (RFC 5246 7.4.6); an empty one is allowed when only requested.</summary>
+		protected internal void TLS1ParseClientCertificate(byte[] Body)
+		{
+			// the TLS 1.3 parser reads the same list after a request context
+			TLS13ParseClientCertificate(SBUtils.__Global.SBConcatArrays(new byte[] { 0 }, TLS1AddEntryExtensions(Body)));
+		}
+
+		/// <summary>A TLS 1.2 certificate list with an empty extensions block after each entry (the TLS 1.3 layout).</summary>
+		private static byte[] TLS1AddEntryExtensions(byte[] Body)
+		{
+			int End = 3 + ((Body[0] << 16) | (Body[1] << 8) | Body[2]);
+			if (End != Body.Length)
+				throw new ArgumentException("certificate list");
+			byte[] Out = new byte[3];
+			for (int Pos = 3; Pos < End; )
+			{
+				int L = (Body[Pos] << 16) | (Body[Pos + 1] << 8) | Body[Pos + 2];
+				Out = SBUtils.__Global.SBConcatArrays(Out, SBUtils.__Global.CloneArray(Body, Pos, 3 + L));
+				Out = SBUtils.__Global.SBConcatArrays(Out, new byte[] { 0, 0 });
+				Pos += 3 + L;
+			}
+			int Total = Out.Length - 3;
+			Out[0] = (byte)(Total >> 16);
+			Out[1] = (byte)(Total >> 8);
+			Out[2] = (byte)Total;
+			return Out;
+		}
+
+		/// <summary>The client's TLS 1.2 CertificateVerify (RFC 5246 7.4.8): a signature over all handshake messages so far.</summary>
+		protected internal void TLS1ParseClientCertificateVerify(byte[] Msg, byte[] Body)
+		{
+			int Scheme = ReadUInt16(Body, 0);
+			int SigLen = ReadUInt16(Body, 2);
+			if (4 + SigLen != Body.Length)
+				throw new ArgumentException("signature");
+			if (!VerifySignatureScheme(FClientCerts[0], Scheme, FHandshakeBuffer, Body, 4, SigLen, true))
+			{
+				FatalAlert(TSBAlertDescription.adDecryptError);
+				return;
+			}
+			AddToHandshakeBuffer(Msg, 0, Msg.Length);
+			FCertReqResult = TSBSSLCertReqResult.crrCertAndVerifyReceived;
 		}
 
 		/// <summary>
