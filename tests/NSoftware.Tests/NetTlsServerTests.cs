@@ -111,6 +111,17 @@ namespace NSoftware.Tests
 				return TLS13VerifySignature(C, Scheme, Data, Sig, 0, Sig.Length);
 			}
 
+			public byte[] SignTls13(byte[] CertDer, byte[] RsaKey, byte[] Data)
+			{
+				SBX509.TElX509Certificate C = new SBX509.TElX509Certificate(null);
+				C.LoadFromBuffer(CertDer);
+				C.LoadKeyFromBuffer(RsaKey);
+				SBSSLServer.CertificateVerifyContext Ctx = new SBSSLServer.CertificateVerifyContext();
+				Ctx.Server = this;
+				Ctx.Cert = C;
+				return SignCertificateVerifyData(ref Ctx, Data, 29697, SBConstants.__Global.SB_ALGORITHM_DGST_SHA256, 0, false);
+			}
+
 			public static bool VerifyTls12(byte[] CertDer, int Scheme, byte[] Data, byte[] Sig)
 			{
 				SBX509.TElX509Certificate C = new SBX509.TElX509Certificate(null);
@@ -324,6 +335,9 @@ namespace NSoftware.Tests
 				Assert.True(Probe.Verify(C.RawData, 0x0804, Content, Sig));
 				Sig[7] ^= 1;
 				Assert.False(Probe.Verify(C.RawData, 0x0804, Content, Sig));
+				// the server's own RSA-PSS CertificateVerify signature, checked by .NET
+				byte[] Own = new Probe(32, 0x1301, null, null, null).SignTls13(C.RawData, Rsa.ExportRSAPrivateKey(), Content);
+				Assert.True(Rsa.VerifyData(Content, Own, HashAlgorithmName.SHA256, RSASignaturePadding.Pss));
 				// PKCS#1 v1.5 schemes are refused in a TLS 1.3 CertificateVerify, taken in TLS 1.2
 				byte[] V15 = Rsa.SignData(Content, HashAlgorithmName.SHA384, RSASignaturePadding.Pkcs1);
 				Assert.False(Probe.Verify(C.RawData, 0x0501, Content, V15));
