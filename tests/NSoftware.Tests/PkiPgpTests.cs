@@ -166,6 +166,11 @@ namespace NSoftware.Tests
             }
             Assert.True(rsa.VerifyData(v4Signed, v4Value, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
 
+            // The secret key material the TLS and signing callers take: the same RSA key, with the secret part.
+            var secretKm = (SBPublicKeyCrypto.TElRSAKeyMaterial)key.ExportKeyMaterial(false);
+            Assert.True(secretKm.SecretKey);
+            Assert.Equal(km.PublicModulus, secretKm.PublicModulus);
+
             // Session key block to the public part and back with the secret part.
             byte[] block = new byte[19];
             RandomNumberGenerator.Fill(block);
@@ -195,6 +200,7 @@ namespace NSoftware.Tests
             key.Sign(Hash(2, data), sig, 0);
             Assert.True(key.PublicKey.Verify(Hash(2, data), sig));
             Assert.False(key.PublicKey.Verify(Hash(2, Encoding.UTF8.GetBytes("DSA signeD")), sig));
+            Assert.True(key.ExportKeyMaterial(false).SecretKey);
         }
 
         static byte[] Packet(byte tag, byte[] body)
