@@ -1032,7 +1032,7 @@ namespace SBPGPKeys
 							SBUtils.__Global.SetLength(ref Secret, DSize + QLen);
 							SBUtils.__Global.SBMove(Buff2, 0, Secret, DSize, QLen);
 							DSize += QLen;
-							Buff2 = SBPGPUtils.__Global.WriteMPInt(q);
+							Buff2 = SBPGPUtils.__Global.WriteMPInt(RSAInverseU(p, q));
 							QInvLen = (Buff2 != null ? Buff2.Length : 0);
 							SBUtils.__Global.SetLength(ref Secret, DSize + QInvLen);
 							SBUtils.__Global.SBMove(Buff2, 0, Secret, DSize, QInvLen);

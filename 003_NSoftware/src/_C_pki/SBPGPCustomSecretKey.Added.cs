@@ -784,6 +784,13 @@ namespace SBPGPKeys
 
 		#region numbers
 
+		/// <summary>The RSA secret value u of RFC 4880, 5.5.3: p^-1 mod q.</summary>
+		internal static byte[] RSAInverseU(byte[] P, byte[] Q)
+		{
+			BigInteger Qv = Unsigned(Q);
+			return Bytes(BigInteger.ModPow(Unsigned(P), Qv - 2, Qv));
+		}
+
 		internal static BigInteger Unsigned(byte[] Value)
 		{
 			return new BigInteger(Value ?? new byte[0], true, true);
