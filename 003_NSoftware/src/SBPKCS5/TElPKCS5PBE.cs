@@ -22,7 +22,7 @@ namespace SBPKCS5
 	/// used. Both Encrypt and Decrypt report the needed output size when the buffer is missing or
 	/// too small.
 	/// </summary>
-	public class TElPKCS5PBE : TSBDisposableBase
+	public partial class TElPKCS5PBE : TSBDisposableBase
 	{
 		const string OidPBES2 = "1.2.840.113549.1.5.13";
 		const string OidPBKDF2 = "1.2.840.113549.1.5.12";

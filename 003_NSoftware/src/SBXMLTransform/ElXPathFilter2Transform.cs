@@ -11,7 +11,6 @@ namespace SBXMLTransform
     using SBXMLUtils;
     using SBStrUtils;
 
-    using static SBUtils.__Global;
     using static SBStrUtils.__Global;
     using static SBXMLUtils.__Global;
     using static SBXMLDefs.__Global;
@@ -515,9 +514,9 @@ namespace SBXMLTransform
             }
             finally
             {
-                ReleaseString(ref Filter);
-                ReleaseString(ref URI);
-                ReleaseString(ref Prefix);
+                SBUtils.__Global.ReleaseString(ref Filter);
+                SBUtils.__Global.ReleaseString(ref URI);
+                SBUtils.__Global.ReleaseString(ref Prefix);
             }
         }
         public override TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document, TElXMLCustomFormatter Formatter)
@@ -567,8 +566,8 @@ namespace SBXMLTransform
             }
             finally
             {
-                ReleaseString(ref Filter);
-                ReleaseString(ref Prefix);
+                SBUtils.__Global.ReleaseString(ref Filter);
+                SBUtils.__Global.ReleaseString(ref Prefix);
             }
             return result;
         }
@@ -1067,7 +1066,7 @@ namespace SBXMLTransform
         public override void Destroy()
         {
             FNamespaceMap = FreeAndNil(ref FNamespaceMap);
-            ReleaseString(ref FXPath);
+            SBUtils.__Global.ReleaseString(ref FXPath);
             FXMLElement = null;
             base.Destroy();
         }
