@@ -296,6 +296,97 @@ namespace SBCryptoProvPKCS11
 			return Handle;
 		}
 
+		/// <summary>
+		/// r||s for the token from a DER DSA/ECDSA signature, each half as long as the group order
+		/// (DSA: CKA_SUBPRIME; EC: the field size of CKA_EC_POINT); null when the encoding is bad.
+		/// </summary>
+		protected internal byte[] RawSignatureFromDER(byte[] Signature)
+		{
+			byte[] R = new byte[Signature.Length], S = new byte[Signature.Length];
+			int RSize = R.Length, SSize = S.Length;
+			if (!SBUtils.__Global.DecodeDSASignature(Signature, ref R, ref RSize, ref S, ref SSize))
+				return null;
+			int Half;
+			if (ReadULong(FHandle, C.CKA_KEY_TYPE, uint.MaxValue) == C.CKK_DSA)
+				Half = (BitCount(ReadBuffer(PublicSource(), C.CKA_SUBPRIME)) + 7) / 8;
+			else
+				Half = (GetBits() + 7) / 8;
+			byte[] Rt = SBUtils.__Global.CloneArray(R, 0, RSize), St = SBUtils.__Global.CloneArray(S, 0, SSize);
+			Rt = TrimLeadingZeros(Rt);
+			St = TrimLeadingZeros(St);
+			if (Half <= 0)
+				Half = Math.Max(Rt.Length, St.Length);
+			if (Rt.Length > Half || St.Length > Half)
+				return null;
+			byte[] Raw = new byte[Half * 2];
+			SBUtils.__Global.SBMove(Rt, 0, Raw, Half - Rt.Length, Rt.Length);
+			SBUtils.__Global.SBMove(St, 0, Raw, Half * 2 - St.Length, St.Length);
+			return Raw;
+		}
+
+		/// <summary>
+		/// The largest signature the key gives: RSA the modulus length; DSA/ECDSA in DER two
+		/// order-sized integers plus 16 bytes of headers (what EncodeDSASignature asks for). 0: unknown.
+		/// </summary>
+		protected internal int SignatureSizeEstimate(bool DER)
+		{
+			if (!DER)
+				return IsRSA(FAlgorithm) ? (GetBits() + 7) / 8 : 0;
+			int Half;
+			if (ReadULong(FHandle, C.CKA_KEY_TYPE, uint.MaxValue) == C.CKK_DSA)
+				Half = (BitCount(ReadBuffer(PublicSource(), C.CKA_SUBPRIME)) + 7) / 8;
+			else
+				Half = (GetBits() + 7) / 8;
+			return Half > 0 ? Half * 2 + 16 : 0;
+		}
+
+		protected internal static byte[] TrimLeadingZeros(byte[] Value)
+		{
+			int i = 0;
+			while (i < Value.Length - 1 && Value[i] == 0)
+				i++;
+			return SBUtils.__Global.CloneArray(Value, i, Value.Length - i);
+		}
+
+		protected internal static bool IsEC(int Algorithm)
+		{
+			return Algorithm == SBConstants.__Global.SB_ALGORITHM_PK_EC || Algorithm == SBConstants.__Global.SB_ALGORITHM_PK_ECDSA
+				|| Algorithm == SBConstants.__Global.SB_ALGORITHM_PK_ECDH;
+		}
+
+		/// <summary>DER header (tag, length) and content.</summary>
+		protected internal static byte[] DERWrap(byte Tag, byte[] Content)
+		{
+			int Len = Content == null ? 0 : Content.Length;
+			byte[] Hdr;
+			if (Len < 0x80)
+				Hdr = new byte[] { Tag, (byte)Len };
+			else if (Len < 0x100)
+				Hdr = new byte[] { Tag, 0x81, (byte)Len };
+			else
+				Hdr = new byte[] { Tag, 0x82, (byte)(Len >> 8), (byte)Len };
+			byte[] Result = new byte[Hdr.Length + Len];
+			SBUtils.__Global.SBMove(Hdr, 0, Result, 0, Hdr.Length);
+			if (Len > 0)
+				SBUtils.__Global.SBMove(Content, 0, Result, Hdr.Length, Len);
+			return Result;
+		}
+
+		/// <summary>The curve OID (content octets, as SB_KEYPROP_EC_CURVE holds it) of CKA_EC_PARAMS; empty if not a named curve.</summary>
+		protected internal byte[] CurveOID()
+		{
+			byte[] Params = ReadBuffer(FHandle != 0 ? FHandle : FPubHandle, C.CKA_EC_PARAMS);
+			if (Params == null || Params.Length < 2 || Params[0] != 0x06 || Params[1] != Params.Length - 2)
+				return SBUtils.__Global.EmptyArray();
+			return SBUtils.__Global.CloneArray(Params, 2, Params.Length - 2);
+		}
+
+		/// <summary>The public point (04 || X || Y) of an EC key.</summary>
+		protected internal byte[] ECPoint()
+		{
+			return UnwrapOctetString(ReadBuffer(PublicSourceForPoint(), C.CKA_EC_POINT));
+		}
+
 		protected internal static bool IsRSA(int Algorithm)
 		{
 			return Algorithm == SBConstants.__Global.SB_ALGORITHM_PK_RSA;
@@ -350,7 +441,11 @@ namespace SBCryptoProvPKCS11
 					return BitCount(ReadBuffer(Src, C.CKA_PRIME));
 				case C.CKK_EC:
 					{
-						byte[] Point = UnwrapOctetString(ReadBuffer(PublicSourceForPoint(), C.CKA_EC_POINT));
+						byte[] Curve = CurveOID();
+						int KnownBits = Curve.Length > 0 ? __Global.PKCS11ECParamsDirectory().GetKeyBits(Curve) : 0;
+						if (KnownBits > 0)
+							return KnownBits;
+						byte[] Point = ECPoint();
 						return Point.Length > 1 ? (Point.Length - 1) / 2 * 8 : 0;
 					}
 				default:
@@ -467,7 +562,7 @@ namespace SBCryptoProvPKCS11
 			TElPKCS11Module Module = GetModule();
 			GetSession();
 			int Index = SBPKCS11Base.__Global.PKCS11AlgorithmConverter().Find(FAlgorithm, 0, 8, false);
-			if (Index < 0 || (SBConstants.__Global.IsPublicKeyAlgorithm(FAlgorithm) && !IsRSA(FAlgorithm)))
+			if (Index < 0 || (SBConstants.__Global.IsPublicKeyAlgorithm(FAlgorithm) && !IsRSA(FAlgorithm) && !IsEC(FAlgorithm)))
 				throw new EElPKCS11CryptoProviderError(88081, FAlgorithm, "Unsupported algorithm ({0})", FAlgorithm);
 			TElPKCS11AlgorithmInfo Info = SBPKCS11Base.__Global.PKCS11AlgorithmConverter()[Index];
 			DropObject();
@@ -481,17 +576,29 @@ namespace SBCryptoProvPKCS11
 				Mech.ulParameterLen = 0;
 				IntPtr MechPtr = Mech.GetPointer();
 				uint hPub = 0, hPriv = 0;
-				if (IsRSA(FAlgorithm))
+				if (IsRSA(FAlgorithm) || IsEC(FAlgorithm))
 				{
 					AddCommonAttributes(PubAttrs, Params, false);
-					PubAttrs.Add(C.CKA_MODULUS_BITS, (uint)Bits);
-					PubAttrs.Add(C.CKA_PUBLIC_EXPONENT, new byte[] { 0x01, 0x00, 0x01 });
-					PubAttrs.Add(C.CKA_ENCRYPT, true);
-					PubAttrs.Add(C.CKA_VERIFY, true);
 					AddCommonAttributes(PrivAttrs, Params, true);
 					PrivAttrs.Add(C.CKA_SENSITIVE, GetFlag(Params, SBCryptoProv.__Global.SB_KEYPROP_PKCS11_SENSITIVE, true));
-					PrivAttrs.Add(C.CKA_DECRYPT, true);
+					PubAttrs.Add(C.CKA_VERIFY, true);
 					PrivAttrs.Add(C.CKA_SIGN, true);
+					if (IsRSA(FAlgorithm))
+					{
+						PubAttrs.Add(C.CKA_MODULUS_BITS, (uint)Bits);
+						PubAttrs.Add(C.CKA_PUBLIC_EXPONENT, new byte[] { 0x01, 0x00, 0x01 });
+						PubAttrs.Add(C.CKA_ENCRYPT, true);
+						PrivAttrs.Add(C.CKA_DECRYPT, true);
+					}
+					else
+					{
+						// The curve is named by SB_KEYPROP_EC_CURVE (its OID); Bits is not used.
+						byte[] Curve = GetProp(Params, SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE, null);
+						if (Curve.Length == 0)
+							throw new EElPKCS11CryptoProviderError(88081, FAlgorithm, "Unsupported algorithm ({0})", FAlgorithm);
+						PubAttrs.Add(C.CKA_EC_PARAMS, DERWrap(0x06, Curve));
+						PrivAttrs.Add(C.CKA_DERIVE, FAlgorithm == SBConstants.__Global.SB_ALGORITHM_PK_ECDH);
+					}
 					int PubSize = 0, PrivSize = 0;
 					PubAttrs.Serialize(IntPtr.Zero, ref PubSize);
 					PrivAttrs.Serialize(IntPtr.Zero, ref PrivSize);
@@ -553,6 +660,11 @@ namespace SBCryptoProvPKCS11
 		/// <summary>Creates a public key object from an RSA public key blob (the built-in keys' format).</summary>
 		public override void ImportPublic(byte[] Buffer, int StartIndex, int Size, TElCPParameters Params = null)
 		{
+			if (IsEC(FAlgorithm) && !SBCryptoProvUtils.__Global.GetBoolParameter(Params, SBCryptoProv.__Global.SB_KEYPROP_STD_FORMAT, false))
+			{
+				ImportECPublic(SBUtils.__Global.CloneArray(Buffer, StartIndex, Size), Params);
+				return;
+			}
 			if (!IsRSA(FAlgorithm))
 				throw new EElPKCS11CryptoProviderError(88081, FAlgorithm, "Unsupported algorithm ({0})", FAlgorithm);
 			byte[] Blob = SBUtils.__Global.CloneArray(Buffer, StartIndex, Size);
@@ -565,18 +677,29 @@ namespace SBCryptoProvPKCS11
 			E = new byte[LE];
 			if (!SBRSA.__Global.DecodePublicKey(Blob, ref M, ref LM, ref E, ref LE, ref AddData, false))
 				throw new EElPKCS11CryptoProviderError(88070, "Invalid key material");
+			DropObject();
+			// A public-only key: the object is both the key and its public part.
+			FPubHandle = CreateRSAPublicObject(M, LM, E, LE, Params);
+			FHandle = FPubHandle;
+			TakeOwnership(Params);
+		}
+
+		/// <summary>An EC public key object from the plain point (04 || X || Y) on the curve SB_KEYPROP_EC_CURVE names.</summary>
+		protected internal void ImportECPublic(byte[] Point, TElCPParameters Params)
+		{
+			byte[] Curve = GetProp(Params, SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE, null);
+			if (Curve.Length == 0 || Point == null || Point.Length < 3)
+				throw new EElPKCS11CryptoProviderError(88070, "Invalid key material");
 			TElPKCS11AttributeList Attrs = NewAttrs(GetModule());
 			try
 			{
 				Attrs.Add(C.CKA_CLASS, C.CKO_PUBLIC_KEY);
-				Attrs.Add(C.CKA_KEY_TYPE, C.CKK_RSA);
+				Attrs.Add(C.CKA_KEY_TYPE, C.CKK_EC);
 				AddCommonAttributes(Attrs, Params, false);
-				Attrs.Add(C.CKA_MODULUS, SBUtils.__Global.CloneArray(M, 0, LM));
-				Attrs.Add(C.CKA_PUBLIC_EXPONENT, SBUtils.__Global.CloneArray(E, 0, LE));
-				Attrs.Add(C.CKA_ENCRYPT, true);
+				Attrs.Add(C.CKA_EC_PARAMS, DERWrap(0x06, Curve));
+				Attrs.Add(C.CKA_EC_POINT, DERWrap(0x04, Point));
 				Attrs.Add(C.CKA_VERIFY, true);
 				DropObject();
-				// A public-only key: the object is both the key and its public part.
 				FPubHandle = CreateObject(Attrs);
 				FHandle = FPubHandle;
 				TakeOwnership(Params);
@@ -645,31 +768,44 @@ namespace SBCryptoProvPKCS11
 					if (LU > 0) Attrs.Add(C.CKA_COEFFICIENT, SBUtils.__Global.CloneArray(U, 0, LU));
 				}
 				DropObject();
-				FHandle = CreateObject(Attrs);
-				TakeOwnership(Params);
-				if (GetFlag(Params, SBCryptoProv.__Global.SB_KEYPROP_PKCS11_CREATE_PUBLIC, false))
+				bool CreatePublic = GetFlag(Params, SBCryptoProv.__Global.SB_KEYPROP_PKCS11_CREATE_PUBLIC, false);
+				// Some tokens want the public object first (SB_KEYPROP_PKCS11_PUBLIC_KEY_FIRST).
+				if (CreatePublic && GetFlag(Params, SBCryptoProv.__Global.SB_KEYPROP_PKCS11_PUBLIC_KEY_FIRST, false))
 				{
-					TElPKCS11AttributeList PubAttrs = NewAttrs(GetModule());
-					try
-					{
-						PubAttrs.Add(C.CKA_CLASS, C.CKO_PUBLIC_KEY);
-						PubAttrs.Add(C.CKA_KEY_TYPE, C.CKK_RSA);
-						AddCommonAttributes(PubAttrs, Params, false);
-						PubAttrs.Add(C.CKA_MODULUS, SBUtils.__Global.CloneArray(M, 0, LM));
-						PubAttrs.Add(C.CKA_PUBLIC_EXPONENT, SBUtils.__Global.CloneArray(E, 0, LE));
-						PubAttrs.Add(C.CKA_VERIFY, true);
-						PubAttrs.Add(C.CKA_ENCRYPT, true);
-						FPubHandle = CreateObject(PubAttrs);
-					}
-					finally
-					{
-						FreeAttrs(ref PubAttrs);
-					}
+					FPubHandle = CreateRSAPublicObject(M, LM, E, LE, Params);
+					FHandle = CreateObject(Attrs);
 				}
+				else
+				{
+					FHandle = CreateObject(Attrs);
+					if (CreatePublic)
+						FPubHandle = CreateRSAPublicObject(M, LM, E, LE, Params);
+				}
+				TakeOwnership(Params);
 			}
 			finally
 			{
 				FreeAttrs(ref Attrs);
+			}
+		}
+
+		protected internal uint CreateRSAPublicObject(byte[] M, int LM, byte[] E, int LE, TElCPParameters Params)
+		{
+			TElPKCS11AttributeList PubAttrs = NewAttrs(GetModule());
+			try
+			{
+				PubAttrs.Add(C.CKA_CLASS, C.CKO_PUBLIC_KEY);
+				PubAttrs.Add(C.CKA_KEY_TYPE, C.CKK_RSA);
+				AddCommonAttributes(PubAttrs, Params, false);
+				PubAttrs.Add(C.CKA_MODULUS, SBUtils.__Global.CloneArray(M, 0, LM));
+				PubAttrs.Add(C.CKA_PUBLIC_EXPONENT, SBUtils.__Global.CloneArray(E, 0, LE));
+				PubAttrs.Add(C.CKA_VERIFY, true);
+				PubAttrs.Add(C.CKA_ENCRYPT, true);
+				return CreateObject(PubAttrs);
+			}
+			finally
+			{
+				FreeAttrs(ref PubAttrs);
 			}
 		}
 
@@ -692,6 +828,11 @@ namespace SBCryptoProvPKCS11
 		{
 			if (FHandle == 0 && FPubHandle == 0)
 				throw new EElPKCS11CryptoProviderError(88120, "Object has not been initialized");
+			if (IsEC(FAlgorithm) && !SBCryptoProvUtils.__Global.GetBoolParameter(Params, SBCryptoProv.__Global.SB_KEYPROP_STD_FORMAT, false))
+			{
+				PutOut(ECPoint(), ref Buffer, StartIndex, ref Size);
+				return;
+			}
 			if (!IsRSA(FAlgorithm))
 				throw new EElPKCS11CryptoProviderError(88081, FAlgorithm, "Unsupported algorithm ({0})", FAlgorithm);
 			uint Src = PublicSource();
@@ -699,9 +840,9 @@ namespace SBCryptoProvPKCS11
 			byte[] E = ReadBuffer(Src, C.CKA_PUBLIC_EXPONENT);
 			byte[] Blob = null;
 			int BlobSize = 0;
-			SBRSA.__Global.EncodePublicKey(M, E, SBUtils.__Global.EmptyArray(), ref Blob, ref BlobSize, false);
+			SBRSA.__Global.EncodePublicKey(M, E, (byte[])SBConstants.__Global.SB_OID_RSAENCRYPTION, ref Blob, ref BlobSize, false);
 			Blob = new byte[BlobSize];
-			if (!SBRSA.__Global.EncodePublicKey(M, E, SBUtils.__Global.EmptyArray(), ref Blob, ref BlobSize, false))
+			if (!SBRSA.__Global.EncodePublicKey(M, E, (byte[])SBConstants.__Global.SB_OID_RSAENCRYPTION, ref Blob, ref BlobSize, false))
 				throw new EElPKCS11CryptoProviderError(88070, "Invalid key material");
 			PutOut(SBUtils.__Global.CloneArray(Blob, 0, BlobSize), ref Buffer, StartIndex, ref Size);
 		}
@@ -789,6 +930,24 @@ namespace SBCryptoProvPKCS11
 				return ReadBuffer(PublicSource(), C.CKA_MODULUS);
 			if ((FHandle != 0 || FPubHandle != 0) && IsRSA(FAlgorithm) && SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_RSA_E))
 				return ReadBuffer(PublicSource(), C.CKA_PUBLIC_EXPONENT);
+			if ((FHandle != 0 || FPubHandle != 0) && IsEC(FAlgorithm))
+			{
+				if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE))
+					return CurveOID();
+				if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_EC_FIELD_BITS))
+					return SBCryptoProvUtils.__Global.GetBufferFromInteger(GetBits());
+				if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_EC_Q))
+					return ECPoint();
+				bool QX = SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_EC_QX);
+				if (QX || SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_EC_QY))
+				{
+					byte[] Q = ECPoint();
+					if (Q.Length < 3 || Q[0] != 0x04)
+						return Default;
+					int Half = (Q.Length - 1) / 2;
+					return SBUtils.__Global.CloneArray(Q, QX ? 1 : 1 + Half, Half);
+				}
+			}
 			byte[] Value = FProps.GetFirstValueByOID(PropID);
 			return (Value != null && Value.Length > 0) ? Value : Default;
 		}
@@ -798,7 +957,8 @@ namespace SBCryptoProvPKCS11
 		{
 			if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_PKCS11_KEY_HANDLE))
 			{
-				DropObject();
+				if (FDisposeTokenObject)
+					DropObject();
 				FHandle = (uint)SBCryptoProvUtils.__Global.GetInt64PropFromBuffer(Value, 0);
 			}
 			else if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_PKCS11_PUBKEY_HANDLE))
@@ -990,11 +1150,19 @@ namespace SBCryptoProvPKCS11
 
 	public partial class TElPKCS11CryptoProvider
 	{
+		/// <summary>DSA and ECDSA: the token's raw r||s goes out, and comes in, as the DER SEQUENCE of two INTEGERs.</summary>
+		private static bool IsDERSignatureAlgorithm(int Algorithm)
+		{
+			return Algorithm == SBConstants.__Global.SB_ALGORITHM_PK_DSA || Algorithm == SBConstants.__Global.SB_ALGORITHM_PK_EC
+				|| Algorithm == SBConstants.__Global.SB_ALGORITHM_PK_ECDSA;
+		}
+
 		/// <summary>
 		/// Signs Size bytes (a hash, DigestInfo-prefixed for RSA where the context asks) with the
 		/// token mechanism the algorithm table gives for the key's algorithm (C_SignInit + C_Sign on
-		/// the key's session); PSS goes to SignPKIPSS. With OutBuffer null or OutSize short only the
-		/// size is reported and false returned.
+		/// the key's session; DSA/ECDSA signatures DER-encoded); PSS goes to SignPKIPSS. With
+		/// OutBuffer null or OutSize short only the size is reported (for DSA/ECDSA the largest
+		/// the encoding can take) and false returned.
 		/// </summary>
 		private bool SignPKI(TElCustomCryptoContext Context, byte[] Buffer, int StartIndex, int Size, ref byte[] OutBuffer, int OutStartIndex, ref int OutSize)
 		{
@@ -1008,8 +1176,20 @@ namespace SBCryptoProvPKCS11
 			int Index = SBPKCS11Base.__Global.PKCS11AlgorithmConverter().Find(Ctx.Algorithm, 0, 4, false);
 			if (Index < 0 || Key == null)
 				throw new EElPKCS11CryptoProviderError(88081, Ctx.Algorithm, "Unsupported algorithm ({0})", Ctx.Algorithm);
+			bool DER = IsDERSignatureAlgorithm(Ctx.Algorithm);
+			if (OutBuffer == null)
+			{
+				// A size query is answered from the key, without a token signature.
+				int Estimate = Key.SignatureSizeEstimate(DER);
+				if (Estimate > 0)
+				{
+					OutSize = Estimate;
+					return false;
+				}
+			}
 			SB_CK_MECHANISM Mech = new SB_CK_MECHANISM(FModule.PlatformAlignment, FModule.PlatformPointerSize, FModule.PlatformLongIntSize, FModule.AnsiCPaddingMode);
-			byte[] Source = SBUtils.__Global.CloneArray(Buffer, StartIndex, Size);
+			byte[] Source = Size > 0 ? SBUtils.__Global.CloneArray(Buffer, StartIndex, Size) : new byte[1];
+			byte[] Raw;
 			try
 			{
 				Mech.mechanism = SBPKCS11Base.__Global.PKCS11AlgorithmConverter()[Index].Mechanism;
@@ -1021,55 +1201,26 @@ namespace SBCryptoProvPKCS11
 				{
 					SBPKCS11Base.__Global.PKCS11CheckError(FModule.HLib, 42, SBPKCS11Base.__Global.PKCS11ProxyManager.C_SignInit(FModule.HLib, Key.FSessionHandle, MechPtr, Key.FHandle));
 					OptionallyAuthenticateOperation(Key.FHandle);
-					uint SigLen = 0;
 					GCHandle SrcPin = GCHandle.Alloc(Source, GCHandleType.Pinned);
 					try
 					{
 						IntPtr SrcPtr = Marshal.UnsafeAddrOfPinnedArrayElement(Source, 0);
-						bool SizeOnly = OutBuffer == null;
-						uint Res;
-						if (!SizeOnly)
+						// The length query (null signature buffer) keeps the operation active; the
+						// second call signs and ends it.
+						uint SigLen = 0;
+						SBPKCS11Base.__Global.PKCS11CheckError(FModule.HLib, 43, SBPKCS11Base.__Global.PKCS11ProxyManager.C_Sign(FModule.HLib, Key.FSessionHandle, SrcPtr, (uint)Size, IntPtr.Zero, ref SigLen));
+						Raw = new byte[Math.Max((int)SigLen, 1)];
+						GCHandle RawPin = GCHandle.Alloc(Raw, GCHandleType.Pinned);
+						try
 						{
-							SigLen = (uint)Math.Max(OutSize, 0);
-							GCHandle OutPin = GCHandle.Alloc(OutBuffer, GCHandleType.Pinned);
-							try
-							{
-								Res = SBPKCS11Base.__Global.PKCS11ProxyManager.C_Sign(FModule.HLib, Key.FSessionHandle, SrcPtr, (uint)Source.Length,
-									Marshal.UnsafeAddrOfPinnedArrayElement(OutBuffer, OutStartIndex), ref SigLen);
-							}
-							finally
-							{
-								OutPin.Free();
-							}
+							SBPKCS11Base.__Global.PKCS11CheckError(FModule.HLib, 43, SBPKCS11Base.__Global.PKCS11ProxyManager.C_Sign(FModule.HLib, Key.FSessionHandle, SrcPtr, (uint)Size,
+								Marshal.UnsafeAddrOfPinnedArrayElement(Raw, 0), ref SigLen));
 						}
-						else
-							Res = SBPKCS11Base.__Global.PKCS11ProxyManager.C_Sign(FModule.HLib, Key.FSessionHandle, SrcPtr, (uint)Source.Length, IntPtr.Zero, ref SigLen);
-						if (Res == C.CKR_BUFFER_TOO_SMALL || SizeOnly)
+						finally
 						{
-							// A size query leaves the operation active on the token; a second
-							// C_Sign with a null buffer ends nothing, so the query is finished by
-							// signing into a scratch buffer of the reported length.
-							if (Res == C.CKR_OK || Res == C.CKR_BUFFER_TOO_SMALL)
-							{
-								byte[] Scratch = new byte[Math.Max((int)SigLen, 1)];
-								GCHandle ScratchPin = GCHandle.Alloc(Scratch, GCHandleType.Pinned);
-								try
-								{
-									SBPKCS11Base.__Global.PKCS11ProxyManager.C_Sign(FModule.HLib, Key.FSessionHandle, SrcPtr, (uint)Source.Length,
-										Marshal.UnsafeAddrOfPinnedArrayElement(Scratch, 0), ref SigLen);
-								}
-								finally
-								{
-									ScratchPin.Free();
-								}
-							}
-							SBPKCS11Base.__Global.PKCS11CheckError(FModule.HLib, 43, Res == C.CKR_BUFFER_TOO_SMALL ? C.CKR_OK : Res);
-							OutSize = (int)SigLen;
-							return false;
+							RawPin.Free();
 						}
-						SBPKCS11Base.__Global.PKCS11CheckError(FModule.HLib, 43, Res);
-						OutSize = (int)SigLen;
-						return true;
+						Raw = SBUtils.__Global.CloneArray(Raw, 0, (int)SigLen);
 					}
 					finally
 					{
@@ -1086,6 +1237,29 @@ namespace SBCryptoProvPKCS11
 				object o = Mech;
 				SBUtils.__Global.FreeAndNil(ref o);
 			}
+			byte[] Sig = Raw;
+			int Needed = Raw.Length;
+			if (DER)
+			{
+				int Half = Raw.Length / 2;
+				byte[] R = SBUtils.__Global.CloneArray(Raw, 0, Half), S = SBUtils.__Global.CloneArray(Raw, Half, Raw.Length - Half);
+				int DerSize = 0;
+				Sig = null;
+				SBUtils.__Global.EncodeDSASignature(R, S, ref Sig, ref DerSize);
+				Needed = DerSize;
+				Sig = new byte[DerSize];
+				if (!SBUtils.__Global.EncodeDSASignature(R, S, ref Sig, ref DerSize))
+					throw new EElPKCS11CryptoProviderError(88094, "Signing failed");
+				Sig = SBUtils.__Global.CloneArray(Sig, 0, DerSize);
+			}
+			if (OutBuffer == null || OutSize < Needed || OutBuffer.Length - OutStartIndex < Sig.Length)
+			{
+				OutSize = Needed;
+				return false;
+			}
+			SBUtils.__Global.SBMove(Sig, 0, OutBuffer, OutStartIndex, Sig.Length);
+			OutSize = Sig.Length;
+			return true;
 		}
 
 		/// <summary>
@@ -1118,6 +1292,12 @@ namespace SBCryptoProvPKCS11
 			if (Index < 0 || Key == null)
 				throw new EElPKCS11CryptoProviderError(88081, Ctx.Algorithm, "Unsupported algorithm ({0})", Ctx.Algorithm);
 			byte[] Signature = Ctx.FSignature ?? SBUtils.__Global.EmptyArray();
+			if (IsDERSignatureAlgorithm(Ctx.Algorithm))
+			{
+				Signature = Key.RawSignatureFromDER(Signature);
+				if (Signature == null)
+					return SBCryptoProv.__Global.SB_VR_INVALID_SIGNATURE;
+			}
 			SB_CK_MECHANISM Mech = new SB_CK_MECHANISM(FModule.PlatformAlignment, FModule.PlatformPointerSize, FModule.PlatformLongIntSize, FModule.AnsiCPaddingMode);
 			try
 			{
