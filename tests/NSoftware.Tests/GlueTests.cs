@@ -84,7 +84,7 @@ namespace NSoftware.Tests
 		public void TypedListsHoldCopies()
 		{
 			// the attachment list of the mail model: items are stored as copies made through i()/j()
-			var list = new SecureBlackbox.sbx200cr();
+			var list = new global::SecureBlackbox.sbx200cr();
 			var original = new sbx200id(true) { ID = "logo", Data = new byte[] { 1, 2, 3 } };
 			original.CreationDate = "2024-05-06T07:08:09Z";
 			list.Add(original);
@@ -102,7 +102,7 @@ namespace NSoftware.Tests
 			list.Count = 3;
 			Assert.Equal(-1, list[2].Size);
 			Assert.False(list[2].e());
-			var copy = (SecureBlackbox.sbx200cr)list.k();
+			var copy = (global::SecureBlackbox.sbx200cr)list.k();
 			Assert.Equal(3, copy.Count);
 			Assert.NotSame(list[0], copy[0]);
 			Assert.Equal("logo", copy[0].ID);
@@ -110,7 +110,7 @@ namespace NSoftware.Tests
 			// an item that is not a glue object cannot be copied; Assign of another class raises; the base class has
 			// no create-new of its own
 			list.d(new object());
-			Assert.Throws<CoreException>(() => new SecureBlackbox.sbx200cr().c(list));
+			Assert.Throws<CoreException>(() => new global::SecureBlackbox.sbx200cr().c(list));
 			Assert.Throws<CoreException>(() => new sbx200id().j(new sbx200hl()));
 			Assert.Throws<CoreException>(() => new sbx200hl().ex());
 		}
@@ -148,6 +148,10 @@ namespace NSoftware.Tests
 			Assert.Equal(from.UtcDateTime, sbx200jo.w(cert.GetValidFrom()));
 			Assert.False(cert.GetPrivateKeyExists());
 			Assert.Equal(new byte[0], cert.GetCAKeyID());
+			// names through the algorithm table
+			Assert.Equal("rsaEncryption", cert.KeyAlgorithm);
+			Assert.Equal("sha256WithRSAEncryption", cert.GetSigAlgorithm());
+			Assert.Equal("Glue Test CA", cert.GetSubject());
 
 			// with its key from a password-protected PKCS#12; the copy keeps key and fields
 			byte[] pfx = made.Export(System.Security.Cryptography.X509Certificates.X509ContentType.Pfx, "pw");
