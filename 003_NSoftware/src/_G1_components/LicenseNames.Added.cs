@@ -68,7 +68,6 @@ namespace nsoftware.SecureBlackbox
 		public static bool IsLicensed() { return sbx200r.d(); }
 		public static bool IsPreLicensed() { return sbx200r.d(); }
 		public static bool IsUnrestricted() { return sbx200r.d(); }
-		public static bool d() { return sbx200r.d(); }
 	}
 
 	/// <summary>The node identifier of this machine (sbx200d), the components' "NodeID" setting.</summary>
