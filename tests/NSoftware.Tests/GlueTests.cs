@@ -161,6 +161,8 @@ namespace NSoftware.Tests
 			Assert.NotSame(withKey.NativeCertificate, copy.NativeCertificate);
 			Assert.True(copy.GetPrivateKeyExists());
 			Assert.Equal(der, copy.GetBytes());
+			copy.j(copy);
+			Assert.Equal(der, copy.GetBytes());
 
 			// extension setters: "|" lists in, the same lists out; empty drops the extension
 			var fresh = new sbx200w();

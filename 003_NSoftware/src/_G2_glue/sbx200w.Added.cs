@@ -121,6 +121,11 @@ public partial class sbx200w : sbx200hl
 	/// </summary>
 	public void a(SBX509.TElX509Certificate A_0, bool A_1)
 	{
+		if (A_0 != null && A_0 == akr)
+		{
+			// A copy of its own certificate: releasing the old one first would lose the source.
+			return;
+		}
 		object native = akr;
 		sbx200jo.a(ref native);
 		akr = new SBX509Ex.TElX509CertificateEx(null);
