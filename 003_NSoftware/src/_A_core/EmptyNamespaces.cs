@@ -3438,7 +3438,6 @@ namespace csVISCII { }
 namespace nsoftware.IPWorks { }
 namespace nsoftware.IPWorks.Nssb { }
 namespace nsoftware.IPWorksSSL { }
-namespace nsoftware.SBUtils { }
 namespace nsoftware.SecureBlackbox { }
 namespace nsoftware.SecureBlackbox.Async { }
 namespace nsoftware.SecureBlackbox.Base { }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using nsoftware.SBUtils;
+using SBUtils;
 
 namespace nsoftware.SecureBlackbox {
 	/// <summary>
