@@ -157,5 +157,68 @@ namespace NSoftware.Tests
             var req = new SBPKCS10.TElCertificateRequest();
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => req.LoadFromBuffer(csr));
         }
-    }
+    
+        private static SBX509.TElX509Certificate Load(byte[] der)
+        {
+            var cert = new SBX509.TElX509Certificate();
+            cert.LoadFromBuffer(der);
+            return cert;
+        }
+
+        [Fact]
+        public void ValidateWithCAChecksRsaPssAndEcdsaChains()
+        {
+            var from = new DateTimeOffset(2024, 1, 1, 0, 0, 0, TimeSpan.Zero);
+            var to = new DateTimeOffset(2034, 1, 1, 0, 0, 0, TimeSpan.Zero);
+            using var caRsa = RSA.Create(2048);
+            using var otherRsa = RSA.Create(2048);
+            using var caEc = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+            using var leafKey = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+            var caReq = new CertificateRequest("CN=Test RSA CA", caRsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            caReq.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
+            using var caCert = caReq.CreateSelfSigned(from, to);
+            var otherReq = new CertificateRequest("CN=Test RSA CA", otherRsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            using var otherCert = otherReq.CreateSelfSigned(from, to);
+            var ecReq = new CertificateRequest("CN=Test EC CA", caEc, HashAlgorithmName.SHA256);
+            ecReq.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
+            using var ecCaCert = ecReq.CreateSelfSigned(from, to);
+            var leafReq = new CertificateRequest("CN=leaf.example.org", leafKey, HashAlgorithmName.SHA256);
+            byte[] serial = { 1, 2, 3, 4 };
+            // Leaves signed by the RSA CA (PKCS#1 v1.5 and PSS) and by the P-256 CA.
+            using var leafPkcs1 = leafReq.Create(caCert.SubjectName, X509SignatureGenerator.CreateForRSA(caRsa, RSASignaturePadding.Pkcs1), from, to, serial);
+            using var leafPss = leafReq.Create(caCert.SubjectName, X509SignatureGenerator.CreateForRSA(caRsa, RSASignaturePadding.Pss), from, to, serial);
+            using var leafEc = leafReq.Create(ecCaCert, from, to, serial);
+
+            var ca = Load(caCert.RawData);
+            var ecCa = Load(ecCaCert.RawData);
+            var other = Load(otherCert.RawData);
+            Assert.True(Load(leafPkcs1.RawData).ValidateWithCA(ca));
+            Assert.True(Load(leafPss.RawData).ValidateWithCA(ca));
+            Assert.True(Load(leafEc.RawData).ValidateWithCA(ecCa));
+            Assert.True(ca.ValidateWithCA(ca));
+            Assert.True(ecCa.ValidateWithCA(ecCa));
+            // Wrong CA: other key, other key type.
+            Assert.False(Load(leafPkcs1.RawData).ValidateWithCA(other));
+            Assert.False(Load(leafPss.RawData).ValidateWithCA(other));
+            Assert.False(Load(leafEc.RawData).ValidateWithCA(ca));
+            Assert.False(Load(leafPkcs1.RawData).ValidateWithCA(ecCa));
+            // Tampered: one octet of the signed part (the subject's CN) changed.
+            foreach (var der in new[] { leafPkcs1.RawData, leafPss.RawData, leafEc.RawData })
+            {
+                var bad = (byte[])der.Clone();
+                int at = IndexOf(bad, System.Text.Encoding.ASCII.GetBytes("leaf.example"));
+                bad[at] ^= 0x01;
+                Assert.False(Load(bad).ValidateWithCA(der == leafEc.RawData ? ecCa : ca));
+            }
+            // Validate() (self-signed check) is behind the licence.
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => ca.Validate());
+        }
+
+        private static int IndexOf(byte[] data, byte[] part)
+        {
+            for (int i = 0; i + part.Length <= data.Length; i++)
+                if (data.AsSpan(i, part.Length).SequenceEqual(part)) return i;
+            return -1;
+        }
+}
 }

@@ -768,12 +768,13 @@ namespace SBPublicKeyCrypto {
 			Self.Reset();
 			FHashFuncOID = SBUtils.__Global.EmptyArray();
 			FOID = SBUtils.__Global.EmptyArray();
+			int NAlg = SBConstants.__Global.NormalizeAlgorithmConstant( Alg );
 			if ( Alg == 0 || Alg == 1 || Alg == 2 || Alg == 3 ||
 				Alg == 7 || Alg == 8 || Alg == 9 || Alg == 10 ||
 				Alg == 48 || Alg == 49 || Alg == 50 || Alg == 51 ||
 				Alg == 62 || Alg == 63 || Alg == 64 || Alg == 65 ||
 				Alg == 66 || Alg == 67 || Alg == 68 || Alg == 69 ||
-				Alg == 13 || Alg == 33 ) {
+				Alg == 13 || Alg == 33 || NAlg == 29697 || ( SBConstants.__Global.GetKeyAlgorithmBySigAlgorithm( NAlg ) == 29697 && NAlg != 29973 ) ) {
 				FSupportsSigning = true;
 				FSupportsEncryption = true;
 				FOID = SBConstants.__Global.GetOIDByPKAlgorithm( Alg );
@@ -781,13 +782,13 @@ namespace SBPublicKeyCrypto {
 					FOID = SBConstants.__Global.GetOIDBySigAlgorithm( Alg );
 				FCryptoType = TSBRSAPublicKeyCryptoType.rsapktPKCS1;
 			}
-			else if ( Alg == 11 ) {
+			else if ( Alg == 11 || NAlg == 29709 || NAlg == 29973 ) {
 				FSupportsSigning = true;
 				FSupportsEncryption = false;
 				FOID = SBConstants.__Global.SB_OID_RSAPSS;
 				FCryptoType = TSBRSAPublicKeyCryptoType.rsapktPSS;
 			}
-			else if ( Alg == 12 ) {
+			else if ( Alg == 12 || NAlg == 29708 ) {
 				FSupportsSigning = false;
 				FSupportsEncryption = true;
 				FOID = SBConstants.__Global.SB_OID_RSAOAEP;
@@ -797,7 +798,7 @@ namespace SBPublicKeyCrypto {
 			if ( SBUtils.__Global.CompareContent( FOID, SBUtils.__Global.EmptyArray() ) )
 				throw new EElPublicKeyCryptoError( string.Format("Unsupported algorithm: {0}", Alg) );
 			
-			FHashAlg = SBConstants.__Global.GetHashAlgorithmBySigAlgorithm( Alg );
+			FHashAlg = SBConstants.__Global.GetHashAlgorithmBySigAlgorithm( NAlg );
 		}
 		///  <summary>
 		///    Creates an instance.

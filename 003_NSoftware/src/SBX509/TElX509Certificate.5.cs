@@ -202,33 +202,33 @@ namespace SBX509
 				
 				// The signature type must match the certificate's own public key type. A mismatch
 				// or an unknown pair returns false instead of throwing.
-				if ((Self.SignatureAlgorithmIdentifier is SBAlgorithmIdentifier.TElRSAPSSAlgorithmIdentifier && (Self.PublicKeyAlgorithm == 0 || Self.PublicKeyAlgorithm == 11)))
+				if ((Self.SignatureAlgorithmIdentifier is SBAlgorithmIdentifier.TElRSAPSSAlgorithmIdentifier && (__Global.CertAlgorithmId(Self.PublicKeyAlgorithm) == 0 || __Global.CertAlgorithmId(Self.PublicKeyAlgorithm) == 11)))
 				{
 					VerifyCrypto = new SBPublicKeyCrypto.TElRSAPublicKeyCrypto(Self.SignatureAlgorithm, Self.FCryptoProviderManager, Self.FCryptoProvider);
 					(VerifyCrypto as SBPublicKeyCrypto.TElRSAPublicKeyCrypto).UseAlgorithmPrefix = true;
 				}
 				else
 				{
-					if ((Self.SignatureAlgorithmIdentifier is SBAlgorithmIdentifier.TElRSAAlgorithmIdentifier && Self.PublicKeyAlgorithm == 0))
+					if ((Self.SignatureAlgorithmIdentifier is SBAlgorithmIdentifier.TElRSAAlgorithmIdentifier && __Global.CertAlgorithmId(Self.PublicKeyAlgorithm) == 0))
 					{
 						VerifyCrypto = new SBPublicKeyCrypto.TElRSAPublicKeyCrypto(Self.SignatureAlgorithm, Self.FCryptoProviderManager, Self.FCryptoProvider);
 						(VerifyCrypto as SBPublicKeyCrypto.TElRSAPublicKeyCrypto).UseAlgorithmPrefix = true;
 					}
 					else
 					{
-						if ((Self.SignatureAlgorithmIdentifier is SBAlgorithmIdentifier.TElDSAAlgorithmIdentifier && Self.PublicKeyAlgorithm == 4))
+						if ((Self.SignatureAlgorithmIdentifier is SBAlgorithmIdentifier.TElDSAAlgorithmIdentifier && __Global.CertAlgorithmId(Self.PublicKeyAlgorithm) == 4))
 						{
 							VerifyCrypto = new SBPublicKeyCrypto.TElDSAPublicKeyCrypto(Self.SignatureAlgorithm, Self.FCryptoProviderManager, Self.FCryptoProvider);
 						}
 						else
 						{
-							if ((Self.PublicKeyAlgorithm == 21 && Self.SignatureAlgorithmIdentifier is SBAlgorithmIdentifier.TElECDSAAlgorithmIdentifier))
+							if ((__Global.CertAlgorithmId(Self.PublicKeyAlgorithm) == 21 && Self.SignatureAlgorithmIdentifier is SBAlgorithmIdentifier.TElECDSAAlgorithmIdentifier))
 							{
 								VerifyCrypto = new SBPublicKeyCrypto.TElECDSAPublicKeyCrypto(Self.SignatureAlgorithm, Self.FCryptoProviderManager, Self.FCryptoProvider);
 							}
 							else
 							{
-								if ((__Global.IsEDDSAPublicKeyAlgorithm(Self.PublicKeyAlgorithm) && Self.SignatureAlgorithmIdentifier is SBAlgorithmIdentifier.TElEdDSAAlgorithmIdentifier))
+								if ((__Global.IsEDDSAPublicKeyAlgorithm(__Global.CertAlgorithmId(Self.PublicKeyAlgorithm)) && Self.SignatureAlgorithmIdentifier is SBAlgorithmIdentifier.TElEdDSAAlgorithmIdentifier))
 								{
 									// The EdDSA variant is copied from the subject public key onto
 									// the signature identifier before verifying, so both use the
@@ -238,13 +238,13 @@ namespace SBX509
 								}
 								else
 								{
-									if ((Self.PublicKeyAlgorithm == 23 && Self.SignatureAlgorithm == 25))
+									if ((__Global.CertAlgorithmId(Self.PublicKeyAlgorithm) == 23 && __Global.CertAlgorithmId(Self.SignatureAlgorithm) == 25))
 									{
 										VerifyCrypto = new SBPublicKeyCrypto.TElGOST94PublicKeyCrypto(Self.SignatureAlgorithm, Self.FCryptoProviderManager, Self.FCryptoProvider);
 									}
 									else
 									{
-										if ((Self.PublicKeyAlgorithm == 24 && Self.SignatureAlgorithm == 26))
+										if ((__Global.CertAlgorithmId(Self.PublicKeyAlgorithm) == 24 && __Global.CertAlgorithmId(Self.SignatureAlgorithm) == 26))
 										{
 											VerifyCrypto = new SBPublicKeyCrypto.TElGOST2001PublicKeyCrypto(Self.SignatureAlgorithm, Self.FCryptoProviderManager, Self.FCryptoProvider);
 										}
@@ -305,7 +305,7 @@ namespace SBX509
 				// public key type must fit it; otherwise false is returned.
 				if (FSignatureAlgorithm is SBAlgorithmIdentifier.TElRSAAlgorithmIdentifier)
 				{
-					if (CACertificate.PublicKeyAlgorithm != 0)
+					if (__Global.CertAlgorithmId(CACertificate.PublicKeyAlgorithm) != 0)
 					{
 						return Result;
 					}
@@ -316,7 +316,7 @@ namespace SBX509
 				{
 					if (FSignatureAlgorithm is SBAlgorithmIdentifier.TElRSAPSSAlgorithmIdentifier)
 					{
-						if (!(CACertificate.PublicKeyAlgorithm == 0 || CACertificate.PublicKeyAlgorithm == 11))
+						if (!(__Global.CertAlgorithmId(CACertificate.PublicKeyAlgorithm) == 0 || __Global.CertAlgorithmId(CACertificate.PublicKeyAlgorithm) == 11))
 						{
 							return Result;
 						}
@@ -325,7 +325,7 @@ namespace SBX509
 					}
 					else
 					{
-						if ((FSignatureAlgorithm.Algorithm == 5 || FSignatureAlgorithm.Algorithm == 34 || FSignatureAlgorithm.Algorithm == 35))
+						if ((__Global.CertAlgorithmId(FSignatureAlgorithm.Algorithm) == 5 || __Global.CertAlgorithmId(FSignatureAlgorithm.Algorithm) == 34 || __Global.CertAlgorithmId(FSignatureAlgorithm.Algorithm) == 35))
 						{
 							if (!(CACertificate.PublicKeyAlgorithmIdentifier is SBAlgorithmIdentifier.TElDSAAlgorithmIdentifier))
 							{
@@ -338,7 +338,7 @@ namespace SBX509
 						{
 							if (FSignatureAlgorithm is SBAlgorithmIdentifier.TElECDSAAlgorithmIdentifier)
 							{
-								if (CACertificate.PublicKeyAlgorithm != 21)
+								if (__Global.CertAlgorithmId(CACertificate.PublicKeyAlgorithm) != 21)
 								{
 									return Result;
 								}
@@ -349,7 +349,7 @@ namespace SBX509
 							{
 								if (FSignatureAlgorithm is SBAlgorithmIdentifier.TElEdDSAAlgorithmIdentifier)
 								{
-									if (!__Global.IsEDDSAPublicKeyAlgorithm(CACertificate.PublicKeyAlgorithm))
+									if (!__Global.IsEDDSAPublicKeyAlgorithm(__Global.CertAlgorithmId(CACertificate.PublicKeyAlgorithm)))
 									{
 										return Result;
 									}
@@ -358,9 +358,9 @@ namespace SBX509
 								}
 								else
 								{
-									if (FSignatureAlgorithm.Algorithm == 25)
+									if (__Global.CertAlgorithmId(FSignatureAlgorithm.Algorithm) == 25)
 									{
-										if (CACertificate.PublicKeyAlgorithm != 23)
+										if (__Global.CertAlgorithmId(CACertificate.PublicKeyAlgorithm) != 23)
 										{
 											return Result;
 										}
@@ -369,9 +369,9 @@ namespace SBX509
 									}
 									else
 									{
-										if (FSignatureAlgorithm.Algorithm == 26)
+										if (__Global.CertAlgorithmId(FSignatureAlgorithm.Algorithm) == 26)
 										{
-											if (CACertificate.PublicKeyAlgorithm != 24)
+											if (__Global.CertAlgorithmId(CACertificate.PublicKeyAlgorithm) != 24)
 											{
 												return Result;
 											}

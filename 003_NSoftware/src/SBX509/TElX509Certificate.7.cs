@@ -426,10 +426,10 @@ namespace SBX509
 						// just been checked to be zero, so only whole-byte key material is kept.
 						ff = SBUtils.__Global.CloneArray(ff, 1, ((ff == null) ? 0 : ff.Length) - 1);
 
-						// For algorithm 21 and EdDSA identifiers, the key bytes after the
+						// For EC (certificate id 21) and EdDSA identifiers, the key bytes after the
 						// unused-bits byte are stored as they are, without trying to parse them as
 						// ASN.1.
-						if (FtbsCertificate.FSubjectPublicKeyInfo.PublicKeyAlgorithm == 21
+						if (__Global.CertAlgorithmId(FtbsCertificate.FSubjectPublicKeyInfo.PublicKeyAlgorithm) == 21
 							|| 
 							FtbsCertificate.FSubjectPublicKeyInfo.FAlgorithm is SBAlgorithmIdentifier.TElEdDSAAlgorithmIdentifier)
 						{
