@@ -236,14 +236,14 @@ namespace SBSSLClient
                 // EC signature algorithms, or an EC public key, put the key in the EC slot.
                 // SavePublic is called twice: first with a zero size to learn the needed length,
                 // then to fill the buffer that was sized to that length.
-                if (certificate.SignatureAlgorithm == 15
-                        || certificate.SignatureAlgorithm == 16
-                        || certificate.SignatureAlgorithm == 17
-                        || certificate.SignatureAlgorithm == 18
-                        || certificate.SignatureAlgorithm == 17
-                        || certificate.SignatureAlgorithm == 19
-                        || certificate.SignatureAlgorithm == 20
-                        || certificate.PublicKeyAlgorithm == 21)
+                if (SBX509.__Global.CertAlgorithmId(certificate.SignatureAlgorithm) == 15
+                        || SBX509.__Global.CertAlgorithmId(certificate.SignatureAlgorithm) == 16
+                        || SBX509.__Global.CertAlgorithmId(certificate.SignatureAlgorithm) == 17
+                        || SBX509.__Global.CertAlgorithmId(certificate.SignatureAlgorithm) == 18
+                        || SBX509.__Global.CertAlgorithmId(certificate.SignatureAlgorithm) == 17
+                        || SBX509.__Global.CertAlgorithmId(certificate.SignatureAlgorithm) == 19
+                        || SBX509.__Global.CertAlgorithmId(certificate.SignatureAlgorithm) == 20
+                        || SBX509.__Global.CertAlgorithmId(certificate.PublicKeyAlgorithm) == 21)
                 {
                     FECParams.Assign(certificate.KeyMaterial);
                     keySize = 0;
@@ -253,10 +253,10 @@ namespace SBSSLClient
                     FECCurve = FECParams.Curve;
                     FKeyAvailable = true;
                 }
-                else if (certificate.SignatureAlgorithm == 1
-                                       || certificate.SignatureAlgorithm == 2
-                                       || certificate.SignatureAlgorithm == 3
-                                       || certificate.PublicKeyAlgorithm == 0)
+                else if (SBX509.__Global.CertAlgorithmId(certificate.SignatureAlgorithm) == 1
+                                       || SBX509.__Global.CertAlgorithmId(certificate.SignatureAlgorithm) == 2
+                                       || SBX509.__Global.CertAlgorithmId(certificate.SignatureAlgorithm) == 3
+                                       || SBX509.__Global.CertAlgorithmId(certificate.PublicKeyAlgorithm) == 0)
                 {
                     // The RSA key is taken only if no key is already available, so a key set
                     // earlier, including an EC key from this method, is not overwritten.
@@ -266,11 +266,11 @@ namespace SBSSLClient
                         FKeyAvailable = true;
                     }
                 }
-                else if (certificate.PublicKeyAlgorithm == 4)
+                else if (SBX509.__Global.CertAlgorithmId(certificate.PublicKeyAlgorithm) == 4)
                 {
                     FDSSParams.Assign(certificate.KeyMaterial);
                 }
-                else if (certificate.PublicKeyAlgorithm == 6)
+                else if (SBX509.__Global.CertAlgorithmId(certificate.PublicKeyAlgorithm) == 6)
                 {
                     FDHParams.Assign(certificate.KeyMaterial);
                 }

@@ -100,7 +100,7 @@ namespace SBMessages
 						sd.Certificates.Add(cert, false);
 					if (!cert.PrivateKeyExists)
 						continue;
-					if (cert.PublicKeyAlgorithm != SBConstants.__Global.SB_CERT_ALGORITHM_ID_RSA_ENCRYPTION)
+					if (SBX509.__Global.CertAlgorithmId(cert.PublicKeyAlgorithm) != SBConstants.__Global.SB_CERT_ALGORITHM_ID_RSA_ENCRYPTION)
 						return ERROR_UNSUPPORTED_ALGORITHM;
 					TElPKCS7Signer signer = sd.GetSigner(sd.AddSigner());
 					signer.Version = 1;
