@@ -122,6 +122,17 @@ namespace NSoftware.Tests
 				return SignCertificateVerifyData(ref Ctx, Data, 29697, SBConstants.__Global.SB_ALGORITHM_DGST_SHA256, 0, false);
 			}
 
+			public bool HasCertificateFor(byte[] CertDer, byte[] RsaKey, SBSSLCommon.TSBKeyExchangeAlgorithm KA, SBSSLCommon.TSBSignatureAlgorithm SA)
+			{
+				SBX509.TElX509Certificate C = new SBX509.TElX509Certificate(null);
+				C.LoadFromBuffer(CertDer);
+				C.LoadKeyFromBuffer(RsaKey);
+				SBCustomCertStorage.TElMemoryCertStorage S = new SBCustomCertStorage.TElMemoryCertStorage();
+				S.Add(C, true);
+				CertStorage = S;
+				return CheckForCertificatePresense(KA, SA, null);
+			}
+
 			public static bool VerifyTls12(byte[] CertDer, int Scheme, byte[] Data, byte[] Sig)
 			{
 				SBX509.TElX509Certificate C = new SBX509.TElX509Certificate(null);
@@ -343,6 +354,10 @@ namespace NSoftware.Tests
 				Assert.False(Probe.Verify(C.RawData, 0x0501, Content, V15));
 				Assert.True(Probe.VerifyTls12(C.RawData, 0x0501, Content, V15));
 				Assert.False(Probe.VerifyTls12(C.RawData, 0x0401, Content, V15));
+				// the RSA certificate is chosen for ECDHE_RSA suites, not for ECDHE_ECDSA ones
+				Probe Q = new Probe(32, 0x1301, null, null, null);
+				Assert.True(Q.HasCertificateFor(C.RawData, Rsa.ExportRSAPrivateKey(), SBSSLCommon.TSBKeyExchangeAlgorithm.kaECDHE_RSA, SBSSLCommon.TSBSignatureAlgorithm.saRSA));
+				Assert.False(Q.HasCertificateFor(C.RawData, Rsa.ExportRSAPrivateKey(), SBSSLCommon.TSBKeyExchangeAlgorithm.kaECDHE_ECDSA, SBSSLCommon.TSBSignatureAlgorithm.saECDSA));
 			}
 		}
 

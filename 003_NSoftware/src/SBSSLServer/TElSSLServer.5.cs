@@ -155,14 +155,14 @@ namespace SBSSLServer
 
 				// The EC branches additionally depend on gil or gik accepting the certificate, so
 				// an EC certificate with a suitable algorithm can still be rejected.
-				result = (X509.PublicKeyAlgorithm == 0 && (KA == TSBKeyExchangeAlgorithm.kaRSA || KA == TSBKeyExchangeAlgorithm.kaRSAPSK || (SA == TSBSignatureAlgorithm.saRSA && (KA == TSBKeyExchangeAlgorithm.kaDHE || KA == TSBKeyExchangeAlgorithm.kaECDHE_RSA || KA == TSBKeyExchangeAlgorithm.kaSRP)))) ||
-				    (X509.PublicKeyAlgorithm == 4 && (SA == TSBSignatureAlgorithm.saDSA && !(KA == TSBKeyExchangeAlgorithm.kaDH))) ||
-				    (X509.PublicKeyAlgorithm == 6 && KA == TSBKeyExchangeAlgorithm.kaDH) ||
-				    (X509.PublicKeyAlgorithm == 21 &&
+				result = (SBX509.__Global.CertAlgorithmId(X509.PublicKeyAlgorithm) == 0 && (KA == TSBKeyExchangeAlgorithm.kaRSA || KA == TSBKeyExchangeAlgorithm.kaRSAPSK || (SA == TSBSignatureAlgorithm.saRSA && (KA == TSBKeyExchangeAlgorithm.kaDHE || KA == TSBKeyExchangeAlgorithm.kaECDHE_RSA || KA == TSBKeyExchangeAlgorithm.kaSRP)))) ||
+				    (SBX509.__Global.CertAlgorithmId(X509.PublicKeyAlgorithm) == 4 && (SA == TSBSignatureAlgorithm.saDSA && !(KA == TSBKeyExchangeAlgorithm.kaDH))) ||
+				    (SBX509.__Global.CertAlgorithmId(X509.PublicKeyAlgorithm) == 6 && KA == TSBKeyExchangeAlgorithm.kaDH) ||
+				    (SBX509.__Global.CertAlgorithmId(X509.PublicKeyAlgorithm) == 21 &&
 						(KA == TSBKeyExchangeAlgorithm.kaECDH_ECDSA || KA == TSBKeyExchangeAlgorithm.kaECDHE_ECDSA) &&
-						gil(X509)) || (X509.PublicKeyAlgorithm == 21 &&
+						gil(X509)) || (SBX509.__Global.CertAlgorithmId(X509.PublicKeyAlgorithm) == 21 &&
    					 (KA == TSBKeyExchangeAlgorithm.kaECDH_RSA)
-   					 && gik(X509)) || (X509.PublicKeyAlgorithm == 0 && KA == TSBKeyExchangeAlgorithm.kaECDHE_RSA
+   					 && gik(X509)) || (SBX509.__Global.CertAlgorithmId(X509.PublicKeyAlgorithm) == 0 && KA == TSBKeyExchangeAlgorithm.kaECDHE_RSA
 							 && gik(X509));
 
 				// SavedIndex stays -1 throughout, so in practice only certificates whose algorithm
@@ -176,19 +176,19 @@ namespace SBSSLServer
 				if (result || SavedIndex == i)
 				{
 					FCertificateIndex = i;
-					if (KA == TSBKeyExchangeAlgorithm.kaDH && X509.PublicKeyAlgorithm == 6)
+					if (KA == TSBKeyExchangeAlgorithm.kaDH && SBX509.__Global.CertAlgorithmId(X509.PublicKeyAlgorithm) == 6)
 					{
 						FDHParams.Assign(((TElKeyMaterial)X509.KeyMaterial));
 						if (result)
 						    return result;
 					}
-					else if (SA == TSBSignatureAlgorithm.saDSA && X509.PublicKeyAlgorithm == 4)
+					else if (SA == TSBSignatureAlgorithm.saDSA && SBX509.__Global.CertAlgorithmId(X509.PublicKeyAlgorithm) == 4)
 					{
 						FDSSParams.Assign(((TElKeyMaterial)X509.KeyMaterial));
 						if (result)
 						    return result;
 					}
-					else if (X509.PublicKeyAlgorithm == 21 && (KA == TSBKeyExchangeAlgorithm.kaECDH_ECDSA || KA == TSBKeyExchangeAlgorithm.kaECDHE_ECDSA || KA == TSBKeyExchangeAlgorithm.kaECDH_RSA || KA == TSBKeyExchangeAlgorithm.kaECDHE_RSA || KA == TSBKeyExchangeAlgorithm.kaECDH_anon))
+					else if (SBX509.__Global.CertAlgorithmId(X509.PublicKeyAlgorithm) == 21 && (KA == TSBKeyExchangeAlgorithm.kaECDH_ECDSA || KA == TSBKeyExchangeAlgorithm.kaECDHE_ECDSA || KA == TSBKeyExchangeAlgorithm.kaECDH_RSA || KA == TSBKeyExchangeAlgorithm.kaECDHE_RSA || KA == TSBKeyExchangeAlgorithm.kaECDH_anon))
 					{
 						FECParams.Assign(((TElKeyMaterial)X509.KeyMaterial));
 						if (result)
@@ -376,13 +376,13 @@ namespace SBSSLServer
 				    continue;
 
 				if(!(
-					(X509.PublicKeyAlgorithm == 0 && 
+					(SBX509.__Global.CertAlgorithmId(X509.PublicKeyAlgorithm) == 0 && 
 						(TLS13SigAlgorithm == 0x0201 || TLS13SigAlgorithm == 0x0401 
 						|| TLS13SigAlgorithm == 0x0501 || TLS13SigAlgorithm == 0x0601 
 						|| TLS13SigAlgorithm == 0x0804 || TLS13SigAlgorithm == 0x0805 
 						|| TLS13SigAlgorithm == 0x0806)
 					) || 
-					(X509.PublicKeyAlgorithm == 11 && (TLS13SigAlgorithm == 0x0809 || 
+					(SBX509.__Global.CertAlgorithmId(X509.PublicKeyAlgorithm) == 11 && (TLS13SigAlgorithm == 0x0809 || 
 					                                   TLS13SigAlgorithm == 0x0810 ||
 					                                   TLS13SigAlgorithm == 0x0811)
 					) ||
@@ -392,8 +392,8 @@ namespace SBSSLServer
 						(TLS13SigAlgorithm == 0x0603 && CompareContent((X509.PublicKeyAlgorithmIdentifier as TElECAlgorithmIdentifier).Curve, SB_OID_EC_SECP521R1))) 
 					) || 
 					(X509.PublicKeyAlgorithmIdentifier is TElEdDSAAlgorithmIdentifier && 
-						((TLS13SigAlgorithm == 0x0807 && X509.PublicKeyAlgorithm == 88) || 
-						(TLS13SigAlgorithm == 0x0808 && X509.PublicKeyAlgorithm == 89))
+						((TLS13SigAlgorithm == 0x0807 && SBX509.__Global.CertAlgorithmId(X509.PublicKeyAlgorithm) == 88) || 
+						(TLS13SigAlgorithm == 0x0808 && SBX509.__Global.CertAlgorithmId(X509.PublicKeyAlgorithm) == 89))
 					)
 				   ))
 					continue;
