@@ -6,7 +6,8 @@ using SBCryptoProv;
 using SBSymmetricCrypto;
 
 // Chunk B pieces written in issue #9: IDEA in the extended built-in provider, ECIES (TElECIESCrypto),
-// JSON Web Key / Encryption (TElJWKey, TElJWEncryption) under the JWS and JWE classes, RSA private key from N, E, D and signature from N, D, GCM and CCM in the built-in engine.
+// JSON Web Key / Encryption (TElJWKey, TElJWEncryption) under the JWS and JWE classes, RSA private key from N, E, D and signature from N, D, GCM and CCM in the built-in engine;
+// (sbb5) ECDH shared secrets through TElECDHPublicKeyCrypto, GCM with the nonce set after initialisation, the chacha20-poly1305 tag.
 public class CryptoMoreTests
 {
 	static byte[] Run(TElSymmetricCrypto c, byte[] data, bool encrypt)
@@ -265,6 +266,57 @@ public class CryptoMoreTests
 	}
 
 	[Fact]
+	public void AesGcmTakesTheNonceSetAfterInitializationAsTlsRecordsDo()
+	{
+		byte[] key = Convert.FromHexString("000102030405060708090A0B0C0D0E0F");
+		byte[] nonce = Convert.FromHexString("0F0E0D0C0B0A090807060504");
+		byte[] aad = Encoding.ASCII.GetBytes("17030300");
+		byte[] msg = Encoding.ASCII.GetBytes("a record whose nonce comes per record");
+		byte[] expectC = new byte[msg.Length], expectT = new byte[16];
+		using (System.Security.Cryptography.AesGcm net = new System.Security.Cryptography.AesGcm(key, 16))
+			net.Encrypt(nonce, msg, expectC, expectT, aad);
+		TElSymmetricKeyMaterial km = new TElSymmetricKeyMaterial();
+		km.Key = key;
+		TElAESSymmetricCrypto gcm = new TElAESSymmetricCrypto(28677, TSBSymmetricCryptoMode.cmGCM);
+		gcm.KeyMaterial = km;
+		gcm.Padding = TSBSymmetricCipherPadding.cpNone;
+
+		// Initialised with no nonce (keys installed first), then data before any nonce is refused.
+		gcm.InitializeEncryption();
+		byte[] o = new byte[64];
+		int n = 64;
+		Assert.ThrowsAny<Exception>(() => gcm.EncryptUpdate(aad, 0, aad.Length, ref o, 0, ref n));
+
+		// Initialised again, the nonce set before the first data: associated data, payload, tag as .NET gives them.
+		gcm.InitializeEncryption();
+		gcm.Nonce = nonce;
+		n = 64;
+		gcm.EncryptUpdate(aad, 0, aad.Length, ref o, 0, ref n);
+		gcm.AssociatedData = false;
+		n = 64;
+		gcm.EncryptUpdate(msg, 0, msg.Length, ref o, 0, ref n);
+		byte[] sealedBox = o[..n];
+		n = 64;
+		gcm.FinalizeEncryption(ref o, 0, ref n);
+		sealedBox = sealedBox.Concat(o[..n]).ToArray();
+		Assert.Equal(Convert.ToHexString(expectC) + Convert.ToHexString(expectT), Convert.ToHexString(sealedBox));
+
+		// Decryption the same way, with a stale nonce from the last record replaced before the data.
+		gcm.Nonce = new byte[12];
+		gcm.InitializeDecryption();
+		gcm.Nonce = nonce;
+		n = 64;
+		gcm.DecryptUpdate(aad, 0, aad.Length, ref o, 0, ref n);
+		gcm.AssociatedData = false;
+		n = 64;
+		gcm.DecryptUpdate(sealedBox, 0, sealedBox.Length, ref o, 0, ref n);
+		byte[] plain = o[..n];
+		n = 64;
+		gcm.FinalizeDecryption(ref o, 0, ref n);
+		Assert.Equal(msg, plain);
+	}
+
+	[Fact]
 	public void AesCcmAgreesWithDotNetForTlsAndRfc3610ShapesAndRejectsATamperedTag()
 	{
 		// (nonce length, tag length): TLS CCM_8 (12, 8), RFC 3610 packets (13, 8), a long nonce-less counter (7, 16).
@@ -289,6 +341,55 @@ public class CryptoMoreTests
 			Assert.Equal(msg, Aead(ccm, aad, sealedBox, false));
 			sealedBox[3] ^= 0x40;
 			Assert.ThrowsAny<Exception>(() => Aead(ccm, aad, sealedBox, false));
+		}
+	}
+
+	static byte[] PkRun(SBPublicKeyCrypto.TElPublicKeyCrypto c, byte[] data, bool encrypt)
+	{
+		byte[] outBuf = null;
+		int size = 0;
+		if (encrypt) c.Encrypt(data, 0, data.Length, ref outBuf, 0, ref size); else c.Decrypt(data, 0, data.Length, ref outBuf, 0, ref size);
+		outBuf = new byte[size];
+		if (encrypt) c.Encrypt(data, 0, data.Length, ref outBuf, 0, ref size); else c.Decrypt(data, 0, data.Length, ref outBuf, 0, ref size);
+		Array.Resize(ref outBuf, size);
+		return outBuf;
+	}
+
+	[Fact]
+	public void EcdhSharedSecretAgreesWithDotNetOnNistCurves()
+	{
+		// As TElSSLClass.TLS13CalculateSharedECDHESecret does it: the private value loaded as the secret, the peer's point decrypted.
+		var curves = new (int Curve, System.Security.Cryptography.ECCurve Net)[] { (25101, System.Security.Cryptography.ECCurve.NamedCurves.nistP256),
+			(25102, System.Security.Cryptography.ECCurve.NamedCurves.nistP384), (25103, System.Security.Cryptography.ECCurve.NamedCurves.nistP521) };
+		foreach (var c in curves)
+		{
+			// On P-521 keys are drawn until the secret starts with a zero byte (half of them do): it must keep its 66 bytes.
+			System.Security.Cryptography.ECDiffieHellman a, b;
+			do
+			{
+				a = System.Security.Cryptography.ECDiffieHellman.Create(c.Net);
+				b = System.Security.Cryptography.ECDiffieHellman.Create(c.Net);
+			} while (c.Curve == 25103 && a.DeriveRawSecretAgreement(b.PublicKey)[0] != 0);
+			System.Security.Cryptography.ECParameters bp = b.ExportParameters(false);
+			byte[] sec1 = a.ExportECPrivateKey();
+			SBPublicKeyCrypto.TElECKeyMaterial km = new SBPublicKeyCrypto.TElECKeyMaterial();
+			km.Curve = c.Curve;
+			km.LoadSecret(sec1, 0, sec1.Length); // ECPrivateKey, what SaveSecret gives the key shares
+			SBPublicKeyCrypto.TElECDHPublicKeyCrypto ecdh = new SBPublicKeyCrypto.TElECDHPublicKeyCrypto();
+			ecdh.KeyMaterial = km;
+			byte[] peer = new byte[] { 4 }.Concat(bp.Q.X).Concat(bp.Q.Y).ToArray();
+			Assert.Equal(a.DeriveRawSecretAgreement(b.PublicKey), PkRun(ecdh, peer, false));
+
+			// A generated key: its public point (encryption output) taken by .NET gives the same secret.
+			SBPublicKeyCrypto.TElECKeyMaterial gen = new SBPublicKeyCrypto.TElECKeyMaterial();
+			gen.Curve = c.Curve;
+			gen.Generate();
+			ecdh.KeyMaterial = gen;
+			byte[] own = PkRun(ecdh, new byte[0], true);
+			int n = (own.Length - 1) / 2;
+			using System.Security.Cryptography.ECDiffieHellman g = System.Security.Cryptography.ECDiffieHellman.Create(new System.Security.Cryptography.ECParameters { Curve = c.Net,
+				Q = new System.Security.Cryptography.ECPoint { X = own[1..(n + 1)], Y = own[(n + 1)..] } });
+			Assert.Equal(b.DeriveRawSecretAgreement(g.PublicKey), PkRun(ecdh, peer, false));
 		}
 	}
 }

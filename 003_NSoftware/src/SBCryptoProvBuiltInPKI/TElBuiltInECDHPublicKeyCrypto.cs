@@ -10,7 +10,7 @@ using SBECCommon;
 namespace SBCryptoProvBuiltInPKI
 {
 	/// <include file='CL.TElBuiltInECDHPublicKeyCrypto.xml' path='doc/type[@name="TElBuiltInECDHPublicKeyCrypto"]/*' />
-	public class TElBuiltInECDHPublicKeyCrypto : TElBuiltInPublicKeyCrypto
+	public partial class TElBuiltInECDHPublicKeyCrypto : TElBuiltInPublicKeyCrypto
 	{
 		protected internal byte[] FSpool;
 
@@ -249,6 +249,8 @@ namespace SBCryptoProvBuiltInPKI
 					BLen = (BLen + 7) >> 3;
 					// Only the last BLen bytes of the converted x-coordinate are emitted, so the
 					// shared secret always has the field's byte length however wide the buffer is.
+					// LIntToPointer drops leading zero bytes, so a short x-coordinate is zero-padded first.
+					if (resultLength < BLen) { byte[] pad = new byte[BLen]; SBUtils.__Global.SBMove(AResult, 0, pad, BLen - resultLength, resultLength); AResult = pad; resultLength = BLen; }
 					WriteToOutput(AResult, resultLength - BLen, BLen);
 				}
 				finally

@@ -543,7 +543,7 @@ namespace SBCryptoProvBuiltInSym
 		public byte[] Nonce
 		{
 			get { return FNonce; }
-			set { FNonce = value; }
+			set { FNonce = value; GcmApplyNonce(); }
 		}
 
 		public int KeySize

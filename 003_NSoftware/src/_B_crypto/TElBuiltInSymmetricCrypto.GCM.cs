@@ -101,17 +101,38 @@ namespace SBCryptoProvBuiltInSym
 				throw new EElSymmetricCryptoError(88071, "Invalid block size");
 			if (FTagSize < 4 || FTagSize > 16)
 				throw new EElSymmetricCryptoError(88070, "Invalid key material");
-			byte[] iv = FNonce;
-			if (iv == null || iv.Length == 0)
-				throw new EElSymmetricCryptoError(88070, "Invalid key material");
 			ExpandKeyForEncryption();
 			byte[] h = new byte[16];
 			ProcessBlock(h, 0, true);
 			FGcmHHi = ReadBE(h, 0);
 			FGcmHLo = ReadBE(h, 8);
-			FGcmXHi = FGcmXLo = 0;
 			FGcmPart = new byte[16];
 			FGcmPartSize = 0;
+			FKeyStream = new byte[16];
+			FKeyStreamPos = 16;
+			FGcmASize = FGcmCSize = 0;
+			FGcmHeld = new byte[FTagSize];
+			FGcmHeldSize = 0;
+			FAssociatedData = true;
+			FTail = new byte[16];
+			FTailSize = 0;
+			FOperation = Op;
+			// The nonce may come later (set per record, before the first data, as the TLS callers do).
+			FGcmJ0 = null;
+			GcmApplyNonce();
+		}
+
+		/// <summary>
+		/// J0 and the first counter from the current nonce; only before any data went in.
+		/// </summary>
+		protected internal void GcmApplyNonce()
+		{
+			byte[] iv = FNonce;
+			if (iv == null || iv.Length == 0 || FOperation == TSBBuiltInSymmetricCryptoOperation.coNone || !IsGcm())
+				return;
+			if (FGcmASize != 0 || FGcmCSize != 0 || FGcmPartSize != 0 || FGcmHeldSize != 0 || !FAssociatedData)
+				return;
+			FGcmXHi = FGcmXLo = 0;
 			FGcmJ0 = new byte[16];
 			if (iv.Length == 12)
 			{
@@ -132,15 +153,13 @@ namespace SBCryptoProvBuiltInSym
 			}
 			FVector = (byte[])FGcmJ0.Clone();
 			Inc32(FVector);
-			FKeyStream = new byte[16];
 			FKeyStreamPos = 16;
-			FGcmASize = FGcmCSize = 0;
-			FGcmHeld = new byte[FTagSize];
-			FGcmHeldSize = 0;
-			FAssociatedData = true;
-			FTail = new byte[16];
-			FTailSize = 0;
-			FOperation = Op;
+		}
+
+		void GcmCheckNonce()
+		{
+			if (FGcmJ0 == null)
+				throw new EElSymmetricCryptoError(88070, "Invalid key material");
 		}
 
 		void GcmCtr(byte[] Input, int Index, byte[] Output, int OutIndex, int Size)
@@ -169,6 +188,7 @@ namespace SBCryptoProvBuiltInSym
 
 		protected internal void GcmUpdate(byte[] InBuffer, int InIndex, int InSize, ref byte[] OutBuffer, int OutIndex, ref int OutSize, bool Encrypt)
 		{
+			GcmCheckNonce();
 			if (FAssociatedData)
 			{
 				GhashAbsorb(InBuffer, InIndex, InSize);
@@ -227,6 +247,7 @@ namespace SBCryptoProvBuiltInSym
 
 		protected internal void GcmFinal(ref byte[] OutBuffer, int OutIndex, ref int OutSize, bool Encrypt)
 		{
+			GcmCheckNonce();
 			if (Encrypt)
 			{
 				if (OutBuffer == null || OutSize == 0)
