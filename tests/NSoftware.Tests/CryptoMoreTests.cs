@@ -392,4 +392,42 @@ public class CryptoMoreTests
 			Assert.Equal(b.DeriveRawSecretAgreement(g.PublicKey), PkRun(ecdh, peer, false));
 		}
 	}
+
+	[Fact]
+	public void ChaCha20Poly1305GivesTheTagDotNetGivesAndChecksASetTag()
+	{
+		// The record calls of the TLS/SSH code: nonce, AAD and mode set on the initialised cipher, one update, then Tag.
+		byte[] key = Enumerable.Range(0x80, 32).Select(i => (byte)i).ToArray();
+		byte[] nonce = Convert.FromHexString("070000004041424344454647");
+		byte[] aad = Convert.FromHexString("50515253C0C1C2C3C4C5C6C7");
+		byte[] msg = Encoding.ASCII.GetBytes("Ladies and Gentlemen of the class of '99");
+		byte[] expectC = new byte[msg.Length], expectT = new byte[16];
+		using (System.Security.Cryptography.ChaCha20Poly1305 net = new System.Security.Cryptography.ChaCha20Poly1305(key))
+			net.Encrypt(nonce, msg, expectC, expectT, aad);
+		TElSymmetricKeyMaterial km = new TElSymmetricKeyMaterial();
+		km.Key = key;
+		TElAEADChaCha20Poly1305SymmetricCrypto cc = new TElAEADChaCha20Poly1305SymmetricCrypto(TSBSymmetricCryptoMode.cmAEADChaCha20Poly1305);
+		cc.KeyMaterial = km;
+		cc.InitializeEncryption();
+		cc.Nonce = nonce;
+		cc.AAD = aad;
+		cc.Poly1305Mode = SBPoly1305.TSBPoly1305Mode.pmDefault;
+		byte[] o = new byte[msg.Length];
+		int n = msg.Length;
+		cc.EncryptUpdate(msg, 0, msg.Length, ref o, 0, ref n);
+		Assert.Equal(expectC, o[..n]);
+		Assert.Equal(expectT, cc.Tag);
+
+		cc.InitializeDecryption();
+		cc.Nonce = nonce;
+		cc.AAD = aad;
+		cc.Tag = expectT;
+		n = expectC.Length;
+		cc.DecryptUpdate(expectC, 0, expectC.Length, ref o, 0, ref n);
+		Assert.Equal(msg, o[..n]);
+		expectT[0] ^= 1;
+		cc.Tag = expectT;
+		n = expectC.Length;
+		Assert.ThrowsAny<Exception>(() => cc.DecryptUpdate(expectC, 0, expectC.Length, ref o, 0, ref n));
+	}
 }

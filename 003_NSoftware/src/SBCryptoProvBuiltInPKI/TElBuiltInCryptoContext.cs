@@ -94,7 +94,16 @@ namespace SBCryptoProvBuiltInPKI
 				object fact = (FProvider is TElBuiltInCryptoProvider) ? ((TElBuiltInCryptoProvider)FProvider).CreateSymmetricCryptoFactory() : new TElBuiltInSymmetricCryptoFactory(HardwarePolicy());
 				try
 				{
-					FSymCrypto = ((TElBuiltInSymmetricCryptoFactory)fact).CreateInstance(Algorithm, ConvertMode(Mode));
+					// A MAC algorithm in the parameters (ChaCha20 + Poly1305) picks the AEAD class over the plain cipher.
+					int macAlg = SBConstants.__Global.SB_ALGORITHM_UNKNOWN;
+					if (Params != null)
+						for (int i = 0; i < Params.Count; i++)
+							if (SBUtils.__Global.CompareContent(Params.get_OIDs(i), SBCryptoProv.__Global.SB_CTXPROP_MACALGORITHM))
+								macAlg = SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(Params[i], macAlg);
+					if (macAlg != SBConstants.__Global.SB_ALGORITHM_UNKNOWN)
+						FSymCrypto = ((TElBuiltInSymmetricCryptoFactory)fact).CreateInstance(Algorithm, macAlg, ConvertMode(Mode));
+					if (FSymCrypto == null)
+						FSymCrypto = ((TElBuiltInSymmetricCryptoFactory)fact).CreateInstance(Algorithm, ConvertMode(Mode));
 				}
 				finally
 				{
@@ -232,6 +241,9 @@ namespace SBCryptoProvBuiltInPKI
 
 		public override byte[] GetContextProp(byte[] PropID, byte[] Default = null)
 		{
+			// The chacha20-poly1305 tag is the one the last encryption computed (or the one set to check).
+			if (FSymCrypto is TElBuiltInAEADChaCha20Poly1305SymmetricCrypto && SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_AEADCHACHA20POLY1305_TAG))
+				return ((TElBuiltInAEADChaCha20Poly1305SymmetricCrypto)FSymCrypto).GetTag();
 			if (FParams != null)
 				for (int i = 0; i < FParams.Count; i++)
 					if (SBUtils.__Global.CompareContent(FParams.get_OIDs(i), PropID))
@@ -261,6 +273,20 @@ namespace SBCryptoProvBuiltInPKI
 					FSymCrypto.AssociatedDataSize = SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(Value, 0);
 				else if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_CCM_PAYLOAD_SIZE))
 					FSymCrypto.PayloadSize = SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(Value, 0);
+				else if (FSymCrypto is TElBuiltInAEADChaCha20Poly1305SymmetricCrypto)
+				{
+					TElBuiltInAEADChaCha20Poly1305SymmetricCrypto cc = (TElBuiltInAEADChaCha20Poly1305SymmetricCrypto)FSymCrypto;
+					if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_AEADCHACHA20POLY1305_AAD))
+						cc.SetAAD(Value);
+					else if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_AEADCHACHA20POLY1305_TAG))
+						cc.SetTag(Value);
+					else if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_AEADCHACHA20POLY1305_POLY1305MODE))
+					{
+						// 1 OpenSSH, 2 SSL, else the RFC 8439 layout (the codes TElAEADChaCha20Poly1305SymmetricCrypto writes)
+						int m = SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(Value, 0);
+						cc.FPoly1305Mode = m == 1 ? SBPoly1305.TSBPoly1305Mode.pmOpenSSH : (m == 2 ? SBPoly1305.TSBPoly1305Mode.pmSSL : SBPoly1305.TSBPoly1305Mode.pmDefault);
+					}
+				}
 			}
 			else if (FPKICrypto != null)
 			{
