@@ -212,6 +212,13 @@ namespace NSoftware.Tests
             }
             // Validate() (self-signed check) is behind the licence.
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => ca.Validate());
+            // What a key can do and how it is saved follow the certificate's key algorithm.
+            Assert.True(ca.CanSign && ca.CanEncrypt);
+            Assert.True(ecCa.CanSign);
+            Assert.False(ecCa.CanEncrypt);
+            ca.LoadKeyFromBuffer(caRsa.ExportRSAPrivateKey());
+            Assert.True(ca.SaveKeyToBufferPEM(out byte[] pem, ""));
+            Assert.Contains("BEGIN RSA PRIVATE KEY", System.Text.Encoding.ASCII.GetString(pem));
         }
 
         private static int IndexOf(byte[] data, byte[] part)

@@ -332,19 +332,19 @@ namespace SBX509
 			// and Size is still set to the full need on return.
 			int EncodeSize = Size - genKeyOffset;
 			string keyKind;
-			if (FtbsCertificate.FSubjectPublicKeyInfo.PublicKeyAlgorithm == 0 || FtbsCertificate.FSubjectPublicKeyInfo.PublicKeyAlgorithm == 11 || FtbsCertificate.FSubjectPublicKeyInfo.PublicKeyAlgorithm == 12)
+			if (SBX509.__Global.CertAlgorithmId(FtbsCertificate.FSubjectPublicKeyInfo.PublicKeyAlgorithm) == 0 || SBX509.__Global.CertAlgorithmId(FtbsCertificate.FSubjectPublicKeyInfo.PublicKeyAlgorithm) == 11 || SBX509.__Global.CertAlgorithmId(FtbsCertificate.FSubjectPublicKeyInfo.PublicKeyAlgorithm) == 12)
 			{
 				keyKind = "RSA PRIVATE KEY";
 			}
-			else if (FtbsCertificate.FSubjectPublicKeyInfo.PublicKeyAlgorithm == 4)
+			else if (SBX509.__Global.CertAlgorithmId(FtbsCertificate.FSubjectPublicKeyInfo.PublicKeyAlgorithm) == 4)
 			{
 				keyKind = "DSA PRIVATE KEY";
 			}
-			else if (FtbsCertificate.FSubjectPublicKeyInfo.PublicKeyAlgorithm == 6)
+			else if (SBX509.__Global.CertAlgorithmId(FtbsCertificate.FSubjectPublicKeyInfo.PublicKeyAlgorithm) == 6)
 			{
 				keyKind = "DH PRIVATE KEY";
 			}
-			else if (FtbsCertificate.FSubjectPublicKeyInfo.PublicKeyAlgorithm == 21)
+			else if (SBX509.__Global.CertAlgorithmId(FtbsCertificate.FSubjectPublicKeyInfo.PublicKeyAlgorithm) == 21)
 			{
 				keyKind = "EC PRIVATE KEY";
 			}
@@ -523,11 +523,11 @@ namespace SBX509
 				else
 				{
 					OldSize = Size;
-					if (PublicKeyAlgorithm == 0)
+					if (SBX509.__Global.CertAlgorithmId(PublicKeyAlgorithm) == 0)
 					{
 						BufferHasEnoughSpace = SBMSKeyBlob.__Global.WriteMSKeyBlob(binKeyEntry, ref Buffer, ref Size, 1);
 					}
-					else if (PublicKeyAlgorithm == 4)
+					else if (SBX509.__Global.CertAlgorithmId(PublicKeyAlgorithm) == 4)
 					{
 						BufferHasEnoughSpace = SBMSKeyBlob.__Global.WriteMSKeyBlob(binKeyEntry, ref Buffer, ref Size, 2);
 					}
@@ -604,11 +604,11 @@ namespace SBX509
 			
 			SBUtils.__Global.SetLength(ref binKeyEntry, origKeyLen);
 			byte keyType = 0;
-			if (PublicKeyAlgorithm == 0)
+			if (SBX509.__Global.CertAlgorithmId(PublicKeyAlgorithm) == 0)
 			{
 				keyType = 1;
 			}
-			else if (PublicKeyAlgorithm == 4)
+			else if (SBX509.__Global.CertAlgorithmId(PublicKeyAlgorithm) == 4)
 			{
 				keyType = 2;
 			}

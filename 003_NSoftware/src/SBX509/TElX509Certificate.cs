@@ -447,7 +447,7 @@ namespace SBX509
 						FKeyMaterial.LoadParameters(FtbsCertificate.FSubjectPublicKeyInfo.PublicKeyAlgorithmIdentifier);
 						((TElECKeyMaterial)FKeyMaterial).LoadPublic(rsaData, 0, rsaData.Length);
 					}
-					else if (PublicKeyAlgorithm == 23)
+					else if (SBX509.__Global.CertAlgorithmId(PublicKeyAlgorithm) == 23)
 					{
 						FKeyMaterial = new TElGOST94KeyMaterial(FCryptoProviderManager, FCryptoProvider);
 						FKeyMaterial.LoadParameters(PublicKeyAlgorithmIdentifier);
@@ -470,7 +470,7 @@ namespace SBX509
 							tag = (TElASN1ConstrainedTag)freed;
 						}
 					}
-					else if (PublicKeyAlgorithm == 24)
+					else if (SBX509.__Global.CertAlgorithmId(PublicKeyAlgorithm) == 24)
 					{
 						FKeyMaterial = new TElGOST2001KeyMaterial(FCryptoProviderManager, FCryptoProvider);
 						FKeyMaterial.LoadParameters(PublicKeyAlgorithmIdentifier);
@@ -596,17 +596,17 @@ namespace SBX509
 			// Encryption and signing are decided purely from the numeric PublicKeyAlgorithm code.
 			// A code outside these lists reports false.
 			return
-				PublicKeyAlgorithm == 0 ||
-				PublicKeyAlgorithm == 12;
+				SBX509.__Global.CertAlgorithmId(PublicKeyAlgorithm) == 0 ||
+				SBX509.__Global.CertAlgorithmId(PublicKeyAlgorithm) == 12;
 		}
 
 		protected internal bool GetCanSign()
 		{
 			return
-				PublicKeyAlgorithm == 0 ||
-				PublicKeyAlgorithm == 4 ||
-				PublicKeyAlgorithm == 11 ||
-				PublicKeyAlgorithm == 21;
+				SBX509.__Global.CertAlgorithmId(PublicKeyAlgorithm) == 0 ||
+				SBX509.__Global.CertAlgorithmId(PublicKeyAlgorithm) == 4 ||
+				SBX509.__Global.CertAlgorithmId(PublicKeyAlgorithm) == 11 ||
+				SBX509.__Global.CertAlgorithmId(PublicKeyAlgorithm) == 21;
 		}
 
 		/// <summary>
