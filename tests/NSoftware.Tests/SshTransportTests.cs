@@ -134,13 +134,15 @@ namespace NSoftware.Tests
 		}
 
 		// aes128-ctr + hmac-sha2-256 (MAC over the plain packet), aes256-ctr + hmac-sha2-512-etm,
-		// aes128-cbc + hmac-sha1, aes256-gcm@openssh.com, AEAD_AES_128_GCM
+		// aes128-cbc + hmac-sha1, aes256-gcm@openssh.com, AEAD_AES_128_GCM, chacha20-poly1305 (35, 36)
 		[Theory]
 		[InlineData(5, 8)]
 		[InlineData(7, 20)]
 		[InlineData(2, 0)]
 		[InlineData(34, 17)]
 		[InlineData(31, 16)]
+		[InlineData(35, 18)]
+		[InlineData(36, 18)]
 		public void BinaryPacketsRoundTripWithPaddingAndMac(int cipher, int mac)
 		{
 			byte[] k = SBSSHUtils.__Global.WriteSSH2MPInt(Bytes(32, 1), 32);
@@ -175,6 +177,7 @@ namespace NSoftware.Tests
 		[InlineData(5, 8)]
 		[InlineData(7, 20)]
 		[InlineData(34, 17)]
+		[InlineData(35, 18)]
 		public void AlteredPacketIsRejected(int cipher, int mac)
 		{
 			byte[] k = SBSSHUtils.__Global.WriteSSH2MPInt(Bytes(32, 3), 32);
@@ -191,6 +194,31 @@ namespace NSoftware.Tests
 			b.Pump();
 			Assert.Empty(b.Debug);
 			Assert.Contains(105, b.Errors);
+		}
+
+		// "chacha20-poly1305" (35) is the RFC 8439 AEAD over the body with the encrypted length as
+		// AAD, main key K_2 (first 32 bytes), nonce = 32 zero bits + 64-bit sequence number
+		[Fact]
+		public void ChaChaPacketOpensWithTheRfc8439Aead()
+		{
+			byte[] k = SBSSHUtils.__Global.WriteSSH2MPInt(Bytes(32, 5), 32);
+			byte[] h = Bytes(32, 6);
+			Peer a = new Peer();
+			a.AsSender(35, 18, k, h);
+			a.SendDebug("one");
+			a.SendDebug("two");
+			byte[] key = a.Derive(k, h, h, 'C', 64);
+			using (ChaCha20Poly1305 aead = new ChaCha20Poly1305(key.AsSpan(0, 32)))
+				for (int seq = 0; seq < 2; seq++)
+				{
+					byte[] p = a.Sent[seq];
+					byte[] nonce = new byte[12];
+					nonce[11] = (byte)seq;
+					byte[] plain = new byte[p.Length - 20];
+					aead.Decrypt(nonce, p.AsSpan(4, plain.Length), p.AsSpan(p.Length - 16), plain, p.AsSpan(0, 4));
+					Assert.Equal(4, plain[1]); // SSH_MSG_DEBUG after padding_length
+					Assert.Equal(seq == 0 ? "one" : "two", Encoding.ASCII.GetString(plain, 7, 3));
+				}
 		}
 
 		static TElStringList KexLines(string kex, string hostKey, string cs, string sc, string macCs, string macSc)

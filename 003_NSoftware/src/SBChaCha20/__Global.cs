@@ -6,7 +6,7 @@ namespace SBChaCha20
     /// <summary>
     /// ChaCha20 (RFC 8439; a 12-byte nonce with a 32-bit counter, or an 8-byte nonce with a
     /// 64-bit one) and the ChaCha20-Poly1305 AEAD construction. The OpenSSH mode authenticates
-    /// only the ciphertext with the key from block 0 and starts the payload at block 1.
+    /// the AAD and the ciphertext, unpadded, with the key from block 0 and starts the payload at block 1.
     /// </summary>
     public class __Global
     {
@@ -81,9 +81,15 @@ namespace SBChaCha20
 
         static byte[] MacData(byte[] AAD, byte[] Cipher, TSBPoly1305Mode Mode)
         {
-            if (Mode == TSBPoly1305Mode.pmOpenSSH)
-                return Cipher;
             int alen = AAD != null ? AAD.Length : 0, clen = Cipher.Length;
+            if (Mode == TSBPoly1305Mode.pmOpenSSH)
+            {
+                // the tag covers the encrypted length (the AAD) and the ciphertext, unpadded
+                byte[] o = new byte[alen + clen];
+                if (alen > 0) Array.Copy(AAD, 0, o, 0, alen);
+                Array.Copy(Cipher, 0, o, alen, clen);
+                return o;
+            }
             int apad = (16 - alen % 16) % 16, cpad = (16 - clen % 16) % 16;
             byte[] m = new byte[alen + apad + clen + cpad + 16];
             if (alen > 0) Array.Copy(AAD, 0, m, 0, alen);

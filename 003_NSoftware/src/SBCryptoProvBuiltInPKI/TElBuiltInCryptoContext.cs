@@ -244,6 +244,9 @@ namespace SBCryptoProvBuiltInPKI
 			// The chacha20-poly1305 tag is the one the last encryption computed (or the one set to check).
 			if (FSymCrypto is TElBuiltInAEADChaCha20Poly1305SymmetricCrypto && SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_AEADCHACHA20POLY1305_TAG))
 				return ((TElBuiltInAEADChaCha20Poly1305SymmetricCrypto)FSymCrypto).GetTag();
+			// ... and its tag is always the 16 Poly1305 bytes
+			if (FSymCrypto is TElBuiltInAEADChaCha20Poly1305SymmetricCrypto && SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_AEAD_TAG_SIZE))
+				return SBCryptoProvUtils.__Global.GetBufferFromInteger(16);
 			if (FParams != null)
 				for (int i = 0; i < FParams.Count; i++)
 					if (SBUtils.__Global.CompareContent(FParams.get_OIDs(i), PropID))

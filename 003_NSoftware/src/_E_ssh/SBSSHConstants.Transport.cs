@@ -147,11 +147,10 @@ namespace SBSSHConstants
 			8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, -1
 		};
 
-		// default sets, most preferred first (entries not named are disabled by default); the
-		// chacha20-poly1305 ciphers stay off until the built-in provider gives out their tag
+		// default sets, most preferred first (entries not named are disabled by default)
 		public static readonly int[] SSH2DefaultKexOrder = new int[] { 19, 6, 7, 8, 24, 26, 25, 27, 28, 3, 2, 20, 0, 1, 5, 4 };
 		public static readonly int[] SSH2DefaultPublicKeyOrder = new int[] { 37, 8, 9, 10, 40, 39, 1, 38, 0, 23, 21, 22, 2, 3, 24, 25, 26 };
-		public static readonly int[] SSH2DefaultCipherOrder = new int[] { 7, 6, 5, 33, 34, 31, 32, 4, 3, 2, 10, 9, 8, 13, 1, 0, 16, 17, 18, 20, 21, 22 };
+		public static readonly int[] SSH2DefaultCipherOrder = new int[] { 7, 6, 5, 33, 34, 31, 32, 36, 35, 4, 3, 2, 10, 9, 8, 13, 1, 0, 16, 17, 18, 20, 21, 22 };
 		public static readonly int[] SSH2DefaultMacOrder = new int[] { 19, 20, 8, 9, 0, 16, 17, 18, 14, 15, 7, 1, 5, 6, 2, 3 };
 
 
