@@ -143,7 +143,7 @@ namespace SBAttrCertEx
 			// Maps PreferredHashAlgorithm to a signature algorithm for this key type. Values not
 			// listed fall back to the default branch, which gives the same result as the
 			// constructor's default preference.
-			if (FSignCert.PublicKeyAlgorithm == 0)
+			if (SBX509.__Global.CertAlgorithmId(FSignCert.PublicKeyAlgorithm) == 0)
 			{
 				switch (FPreferredHashAlg)
 				{
@@ -212,13 +212,13 @@ namespace SBAttrCertEx
 						break;
 				}
 			}
-			else if (FSignCert.PublicKeyAlgorithm == 11)
+			else if (SBX509.__Global.CertAlgorithmId(FSignCert.PublicKeyAlgorithm) == 11)
 			{
 				// For this key type the preferred hash is ignored and a fixed algorithm is always
 				// used.
 				Alg = 11;
 			}
-			else if (FSignCert.PublicKeyAlgorithm == 4)
+			else if (SBX509.__Global.CertAlgorithmId(FSignCert.PublicKeyAlgorithm) == 4)
 			{
 				switch (FPreferredHashAlg)
 				{
@@ -248,7 +248,7 @@ namespace SBAttrCertEx
 						break;
 				}
 			}
-			else if (FSignCert.PublicKeyAlgorithm == 21)
+			else if (SBX509.__Global.CertAlgorithmId(FSignCert.PublicKeyAlgorithm) == 21)
 			{
 				switch (FPreferredHashAlg)
 				{
@@ -311,11 +311,11 @@ namespace SBAttrCertEx
 						break;
 				}
 			}
-			else if (FSignCert.PublicKeyAlgorithm == 23)
+			else if (SBX509.__Global.CertAlgorithmId(FSignCert.PublicKeyAlgorithm) == 23)
 			{
 				Alg = 25;
 			}
-			else if (FSignCert.PublicKeyAlgorithm == 24)
+			else if (SBX509.__Global.CertAlgorithmId(FSignCert.PublicKeyAlgorithm) == 24)
 			{
 				Alg = 26;
 			}

@@ -157,7 +157,7 @@ namespace SBCRLEx
 
 				// Each key type maps the preferred hash to its own signature algorithm; a hash the
 				// key type has no entry for falls back to that type's default instead of failing.
-				if (Certificate.PublicKeyAlgorithm == 0)
+				if (SBX509.__Global.CertAlgorithmId(Certificate.PublicKeyAlgorithm) == 0)
 				{
 					switch (FPreferredHashAlg)
 					{
@@ -184,11 +184,11 @@ namespace SBCRLEx
 						default: SignAlg = 3; break;
 					}
 				}
-				else if (Certificate.PublicKeyAlgorithm == 11)
+				else if (SBX509.__Global.CertAlgorithmId(Certificate.PublicKeyAlgorithm) == 11)
 				{
 					SignAlg = 11;
 				}
-				else if (Certificate.PublicKeyAlgorithm == 4)
+				else if (SBX509.__Global.CertAlgorithmId(Certificate.PublicKeyAlgorithm) == 4)
 				{
 					switch (FPreferredHashAlg)
 					{
@@ -202,7 +202,7 @@ namespace SBCRLEx
 						default: SignAlg = 5; break;
 					}
 				}
-				else if (Certificate.PublicKeyAlgorithm == 21)
+				else if (SBX509.__Global.CertAlgorithmId(Certificate.PublicKeyAlgorithm) == 21)
 				{
 					switch (FPreferredHashAlg)
 					{
@@ -231,11 +231,11 @@ namespace SBCRLEx
 				{
 					SignAlg = 93;
 				}
-				else if (Certificate.PublicKeyAlgorithm == 23)
+				else if (SBX509.__Global.CertAlgorithmId(Certificate.PublicKeyAlgorithm) == 23)
 				{
 					SignAlg = 25;
 				}
-				else if (Certificate.PublicKeyAlgorithm == 24)
+				else if (SBX509.__Global.CertAlgorithmId(Certificate.PublicKeyAlgorithm) == 24)
 				{
 					SignAlg = 26;
 				}

@@ -483,11 +483,11 @@ namespace SBPKCS10
 			{
 				Result = new TElEdDSAKeyMaterial();
 			}
-			else if (KeyAlgorithm.Algorithm == 23)
+			else if (SBX509.__Global.CertAlgorithmId(KeyAlgorithm.Algorithm) == 23)
 			{
 				Result = new TElGOST94KeyMaterial();
 			}
-			else if (KeyAlgorithm.Algorithm == 24)
+			else if (SBX509.__Global.CertAlgorithmId(KeyAlgorithm.Algorithm) == 24)
 			{
 				Result = new TElGOST2001KeyMaterial();
 			}
@@ -1546,12 +1546,12 @@ namespace SBPKCS10
 				SBUtils.__Global.SetLength(ref Tmp, BlobSize);
 				Byte KeyMetaType;
 				// Only public key algorithms 0 and 4 can be written as PVK. Other types return
-				// 20484, which includes RSA keys that were loaded under another identifier value.
-				if (PublicKeyAlgorithm == 0)
+				// 20484.
+				if (SBX509.__Global.CertAlgorithmId(PublicKeyAlgorithm) == 0)
 				{
 					KeyMetaType = 1;
 				}
-				else if (PublicKeyAlgorithm == 4)
+				else if (SBX509.__Global.CertAlgorithmId(PublicKeyAlgorithm) == 4)
 				{
 					KeyMetaType = 2;
 				}
@@ -1863,7 +1863,7 @@ namespace SBPKCS10
 				{
 					// For ECDSA algorithm 16 the hash is taken from the key's recommended hash, so
 					// FKeyMaterial must be EC key material.
-					if (FSignatureAlgorithmIdentifier.Algorithm == 16)
+					if (SBX509.__Global.CertAlgorithmId(FSignatureAlgorithmIdentifier.Algorithm) == 16)
 					{
 						Alg = (FKeyMaterial as TElECKeyMaterial).RecommendedHashAlgorithm;
 					}

@@ -233,7 +233,7 @@ namespace SBSSHClient
 
 				// RSA key size check
 				if (FKeyStorage[KeyIndex].KeyFormat == TSBSSHKeyFormat.kfX509
-				    && FKeyStorage[KeyIndex].Certificate.PublicKeyAlgorithm == 0
+				    && SBX509.__Global.CertAlgorithmId(FKeyStorage[KeyIndex].Certificate.PublicKeyAlgorithm) == 0
 				    && FPublicKeyAlgorithm == 23
 				    && ((TElRSAKeyMaterial)FKeyStorage[KeyIndex].Certificate.KeyMaterial).Bits < 2048)
 				{
@@ -244,7 +244,7 @@ namespace SBSSHClient
 
 				if (FKeyStorage[KeyIndex].Algorithm == 0 ||
 					(FKeyStorage[KeyIndex].KeyFormat == TSBSSHKeyFormat.kfX509  &&
-					 FKeyStorage[KeyIndex].Certificate.PublicKeyAlgorithm == 0))
+					 SBX509.__Global.CertAlgorithmId(FKeyStorage[KeyIndex].Certificate.PublicKeyAlgorithm) == 0))
 				{
 					try
 					{
@@ -404,7 +404,7 @@ namespace SBSSHClient
 				}
 				else if (FKeyStorage[FSSH2LastKeyIndex - 1].Algorithm == 1
 				         || (FKeyStorage[KeyIndex].KeyFormat == TSBSSHKeyFormat.kfX509
-				             && FKeyStorage[KeyIndex].Certificate.PublicKeyAlgorithm == 4))
+				             && SBX509.__Global.CertAlgorithmId(FKeyStorage[KeyIndex].Certificate.PublicKeyAlgorithm) == 4))
 				{
 					//DSA
 					try

@@ -326,7 +326,7 @@ namespace SBSSHClient {
                 // Algorithms 21 and 23 share the RSA path. The certificate's public key algorithm
                 // must be 0, or the check fails without any crypto work.
                 if (FSSH2Params.ServerHostKeyAlgorithm == 21 || FSSH2Params.ServerHostKeyAlgorithm == 23) {
-                    if (Cert.PublicKeyAlgorithm != 0) {
+                    if (SBX509.__Global.CertAlgorithmId(Cert.PublicKeyAlgorithm) != 0) {
                         return ok;
                     }
                     // Algorithm 23 also rejects any certificate whose RSA public modulus is
@@ -353,7 +353,7 @@ namespace SBSSHClient {
                     }
                 } else if (FSSH2Params.ServerHostKeyAlgorithm == 22) {
                     // The DSA path accepts only certificates whose public key algorithm is 4.
-                    if (Cert.PublicKeyAlgorithm != 4) {
+                    if (SBX509.__Global.CertAlgorithmId(Cert.PublicKeyAlgorithm) != 4) {
                         return ok;
                     }
                     

@@ -226,7 +226,7 @@ public partial class TElSSHClient  : TElSSHClass
                     if (CertAuthMode == TSBSSHCertAuthMode.camRawPublicKey)
                     {
                         // RSA
-                        if (key.Certificate.PublicKeyAlgorithm == 0)
+                        if (SBX509.__Global.CertAlgorithmId(key.Certificate.PublicKeyAlgorithm) == 0)
                         {
                             algID = SBSSHConstants.__Global.SSH_RSA_ID;
                             int vExp2Len = 0, vMod2Len = 0;
@@ -249,7 +249,7 @@ public partial class TElSSHClient  : TElSSHClass
                             signAndSend = true;
                         }
                         // DSA
-                        else if (key.Certificate.PublicKeyAlgorithm == 4)
+                        else if (SBX509.__Global.CertAlgorithmId(key.Certificate.PublicKeyAlgorithm) == 4)
                         {
                             algID = SBSSHConstants.__Global.SSH_DSS_ID;
                             int pLen = 0, qLen = 0, gLen = 0, yLen = 0;
@@ -293,7 +293,7 @@ public partial class TElSSHClient  : TElSSHClass
                         // copied and the local buffer is kept.
                         key.Certificate.SaveToBuffer(out t2);
                         // RSA
-                        if (key.Certificate.PublicKeyAlgorithm == 0)
+                        if (SBX509.__Global.CertAlgorithmId(key.Certificate.PublicKeyAlgorithm) == 0)
                         {
                             if ((SBDumper.__Global.Dumper != null) && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
                             {
@@ -315,7 +315,7 @@ public partial class TElSSHClient  : TElSSHClass
                             signAndSend = true;
                         }
                         // DSA
-                        else if (key.Certificate.PublicKeyAlgorithm == 4)
+                        else if (SBX509.__Global.CertAlgorithmId(key.Certificate.PublicKeyAlgorithm) == 4)
                         {
                             if ((SBDumper.__Global.Dumper != null) && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
                             {

@@ -666,7 +666,7 @@ static int SelectSignatureScheme(ref SBSSLServer.TElSSLServer.TSignatureSchemeCo
     ECCurve = 0;
     // For public key algorithm 0, PSS schemes are tried before PKCS#1 ones, each from the largest
     // hash down; if the client lists none, 1025 is used anyway.
-    if (a.Cert.PublicKeyAlgorithm == 0)
+    if (SBX509.__Global.CertAlgorithmId(a.Cert.PublicKeyAlgorithm) == 0)
     {
         if (PeerSupportsSignatureScheme(ref a, 2054))
         {
@@ -721,7 +721,7 @@ static int SelectSignatureScheme(ref SBSSLServer.TElSSLServer.TSignatureSchemeCo
         }
         a.Server.FTLS1SecureParams.CipherSuite.SignatureAlgorithm = SBSSLCommon.TSBSignatureAlgorithm.saRSA;
     }
-    else if (a.Cert.PublicKeyAlgorithm == 11)
+    else if (SBX509.__Global.CertAlgorithmId(a.Cert.PublicKeyAlgorithm) == 11)
     {
         if (PeerSupportsSignatureScheme(ref a, 2065))
         {
@@ -780,14 +780,14 @@ static int SelectSignatureScheme(ref SBSSLServer.TElSSLServer.TSignatureSchemeCo
     }
     else if (a.Cert.KeyMaterial is SBPublicKeyCrypto.TElEdDSAKeyMaterial)
     {
-        if (a.Cert.PublicKeyAlgorithm == 88)
+        if (SBX509.__Global.CertAlgorithmId(a.Cert.PublicKeyAlgorithm) == 88)
         {
             result = 2055;
             PKAlg = 29707;
             HashAlg = 28934;
             ECCurve = 25167;
         }
-        else if (a.Cert.PublicKeyAlgorithm == 89)
+        else if (SBX509.__Global.CertAlgorithmId(a.Cert.PublicKeyAlgorithm) == 89)
         {
             result = 2056;
             PKAlg = 29707;

@@ -630,12 +630,12 @@ namespace SBWinCertStorage
             {
                 // Algorithms 23 and 24 always use the matching GOST providers, whatever the
                 // Provider property says.
-                if (Cert.PublicKeyAlgorithm == 23)
+                if (SBX509.__Global.CertAlgorithmId(Cert.PublicKeyAlgorithm) == 23)
                 {
                     ProvName = "Crypto-Pro GOST R 34.10-94 Cryptographic Service Provider";
                     ProvType = 71;
                 }
-                else if (Cert.PublicKeyAlgorithm == 24)
+                else if (SBX509.__Global.CertAlgorithmId(Cert.PublicKeyAlgorithm) == 24)
                 {
                     ProvName = "Crypto-Pro GOST R 34.10-2001 Cryptographic Service Provider";
                     ProvType = 75;
@@ -697,7 +697,7 @@ namespace SBWinCertStorage
 
             // GOST keys go through a separate import path. A key derived from a hash is built, and
             // its algorithm parameter is set before the import.
-            if ((Cert.PublicKeyAlgorithm == 23) || (Cert.PublicKeyAlgorithm == 24))
+            if ((SBX509.__Global.CertAlgorithmId(Cert.PublicKeyAlgorithm) == 23) || (SBX509.__Global.CertAlgorithmId(Cert.PublicKeyAlgorithm) == 24))
             {
                 CryptCreateHash(Prov2, 32798, 0, 0, ref hHashKey);
                 RC2Key = BytesOfString("password");
@@ -967,7 +967,7 @@ namespace SBWinCertStorage
             PublicKeyBitLen = 0;
 
             // Check provider type must be RSA
-            if (Certificate.PublicKeyAlgorithm != 0)
+            if (SBX509.__Global.CertAlgorithmId(Certificate.PublicKeyAlgorithm) != 0)
                 throw new ESecureBlackboxError("Unsupported algorithm");
 
             PrivateKeyBitLen = 0;

@@ -87,8 +87,8 @@ namespace SBX509Ex
             GetKeyAndSignatureAlgorithm(Algorithm, FPreferredHashAlg, ref PublicKeyAlgorithm, ref SigAlgorithm);
             if ((FPreserveKeyMaterial && !FGeneratingFromRequest) && !(SBConstants.__Global.NormalizeAlgorithmConstant(PublicKeyAlgorithm) == SBConstants.__Global.NormalizeAlgorithmConstant(this.PublicKeyAlgorithm)))
             {
-                PublicKeyAlgorithm = this.PublicKeyAlgorithm;
-                SigAlgorithm = this.SignatureAlgorithm;
+                PublicKeyAlgorithm = SBX509.__Global.CertAlgorithmId(this.PublicKeyAlgorithm);
+                SigAlgorithm = SBX509.__Global.CertAlgorithmId(this.SignatureAlgorithm);
             }
             if (FCAAvailable)
             {
@@ -100,7 +100,7 @@ namespace SBX509Ex
                 {
                     CASignAlgorithm = FPreferredHashAlg;
                 }
-                GetKeyAndSignatureAlgorithm(FCACert.PublicKeyAlgorithm, CASignAlgorithm, ref CAKeyAlgorithm, ref SigAlgorithm);
+                GetKeyAndSignatureAlgorithm(SBX509.__Global.CertAlgorithmId(FCACert.PublicKeyAlgorithm), CASignAlgorithm, ref CAKeyAlgorithm, ref SigAlgorithm);
             }
             if (PublicKeyAlgorithm == 32767 || SigAlgorithm == 32767)
             {
@@ -189,7 +189,7 @@ namespace SBX509Ex
 		
 		protected internal SBAlgorithmIdentifier.TElAlgorithmIdentifier SelectSignatureAlgorithmIdentifier(SBAlgorithmIdentifier.TElAlgorithmIdentifier KeyAlgorithm, int PrefHashAlg)
 		{
-			int SigAlgorithm = SelectSignatureAlgorithm(KeyAlgorithm.Algorithm, PrefHashAlg);
+			int SigAlgorithm = SelectSignatureAlgorithm(SBX509.__Global.CertAlgorithmId(KeyAlgorithm.Algorithm), PrefHashAlg);
 			SBAlgorithmIdentifier.TElAlgorithmIdentifier Result = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateByAlgorithm(SigAlgorithm);
 			if (KeyAlgorithm is TElRSAPSSAlgorithmIdentifier || KeyAlgorithm is TElGOST3410AlgorithmIdentifier)
 			{
@@ -200,8 +200,8 @@ namespace SBX509Ex
 		
         protected internal bool AlgorithmsCorrespond(SBAlgorithmIdentifier.TElAlgorithmIdentifier KeyAlgorithm, SBAlgorithmIdentifier.TElAlgorithmIdentifier OperationAlgorithm)
         {
-            int KeyAlgID = KeyAlgorithm.Algorithm;
-            int OpAlgID = OperationAlgorithm.Algorithm;
+            int KeyAlgID = SBX509.__Global.CertAlgorithmId(KeyAlgorithm.Algorithm);
+            int OpAlgID = SBX509.__Global.CertAlgorithmId(OperationAlgorithm.Algorithm);
             bool Result;
             if (KeyAlgID == 0)
             {
@@ -663,7 +663,7 @@ namespace SBX509Ex
             }
             else if (FGenPublicKeyAlgorithm is TElGOST3410AlgorithmIdentifier)
             {
-                if (FGenPublicKeyAlgorithm.Algorithm == 23)
+                if (SBX509.__Global.CertAlgorithmId(FGenPublicKeyAlgorithm.Algorithm) == 23)
                 {
                     FGenKeyMaterial = new SBPublicKeyCrypto.TElGOST94KeyMaterial(FCryptoProvider);
                     FGenKeyMaterial.LoadParameters(FGenPublicKeyAlgorithm);
@@ -673,7 +673,7 @@ namespace SBX509Ex
                     }
                     FGenKeyMaterial.Generate(Bits);
                 }
-                else if (FGenPublicKeyAlgorithm.Algorithm == 24)
+                else if (SBX509.__Global.CertAlgorithmId(FGenPublicKeyAlgorithm.Algorithm) == 24)
                 {
                     FGenKeyMaterial = new SBPublicKeyCrypto.TElGOST2001KeyMaterial(FCryptoProvider);
                     FGenKeyMaterial.LoadParameters(FGenPublicKeyAlgorithm);
@@ -840,11 +840,11 @@ namespace SBX509Ex
             {
                 Signer = new TElECDSAPublicKeyCrypto(FGenSignatureAlgorithm.Algorithm);
             }
-            else if (FGenSignatureAlgorithm is TElGOST3411WithGOST3410AlgorithmIdentifier && FGenSignatureAlgorithm.Algorithm == 25)
+            else if (FGenSignatureAlgorithm is TElGOST3411WithGOST3410AlgorithmIdentifier && SBX509.__Global.CertAlgorithmId(FGenSignatureAlgorithm.Algorithm) == 25)
             {
                 Signer = new TElGOST94PublicKeyCrypto(FGenSignatureAlgorithm.Algorithm);
             }
-            else if (FGenSignatureAlgorithm is TElGOST3411WithGOST3410AlgorithmIdentifier && FGenSignatureAlgorithm.Algorithm == 26)
+            else if (FGenSignatureAlgorithm is TElGOST3411WithGOST3410AlgorithmIdentifier && SBX509.__Global.CertAlgorithmId(FGenSignatureAlgorithm.Algorithm) == 26)
             {
                 Signer = new TElGOST2001PublicKeyCrypto(FGenSignatureAlgorithm.Algorithm);
             }
@@ -980,11 +980,11 @@ namespace SBX509Ex
             {
                 Result = WriteEdDSAPublicKey();
             }
-            else if (FGenPublicKeyAlgorithm is TElGOST3410AlgorithmIdentifier && FGenPublicKeyAlgorithm.Algorithm == 23)
+            else if (FGenPublicKeyAlgorithm is TElGOST3410AlgorithmIdentifier && SBX509.__Global.CertAlgorithmId(FGenPublicKeyAlgorithm.Algorithm) == 23)
             {
                 Result = WriteGOST94PublicKey();
             }
-            else if (FGenPublicKeyAlgorithm is TElGOST3410AlgorithmIdentifier && FGenPublicKeyAlgorithm.Algorithm == 24)
+            else if (FGenPublicKeyAlgorithm is TElGOST3410AlgorithmIdentifier && SBX509.__Global.CertAlgorithmId(FGenPublicKeyAlgorithm.Algorithm) == 24)
             {
                 Result = WriteGOST2001PublicKey();
             }
