@@ -205,5 +205,35 @@ namespace NSoftware.Tests
             Assert.Equal(new byte[] { 10, 60, 13 }, tags);
             Assert.Equal("Alice", uid.Name);
         }
+
+        private sealed class CertificateEx : SBX509Ex.TElX509CertificateEx
+        {
+            public bool Correspond(SBAlgorithmIdentifier.TElAlgorithmIdentifier Key, SBAlgorithmIdentifier.TElAlgorithmIdentifier Operation)
+            {
+                return AlgorithmsCorrespond(Key, Operation);
+            }
+        }
+
+        [Fact]
+        public void CertificateGenerationMatchesTheCaKeyWithItsSignatureAlgorithm()
+        {
+            // The check Generate makes before signing with a CA key: it compares certificate ids, while loaded
+            // certificates carry SB_ALGORITHM_* numbers, so every CA key was refused ("Signature algorithm mismatch").
+            using var rsa = RSA.Create(2048);
+            using var ec = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+            var now = DateTimeOffset.UtcNow;
+            var rsaCert = new SBX509.TElX509Certificate();
+            rsaCert.LoadFromBuffer(new CertificateRequest("CN=rsa", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1).CreateSelfSigned(now, now.AddDays(1)).RawData);
+            var ecCert = new SBX509.TElX509Certificate();
+            ecCert.LoadFromBuffer(new CertificateRequest("CN=ec", ec, HashAlgorithmName.SHA256).CreateSelfSigned(now, now.AddDays(1)).RawData);
+            var gen = new CertificateEx();
+            Assert.True(gen.Correspond(rsaCert.PublicKeyAlgorithmIdentifier, rsaCert.SignatureAlgorithmIdentifier));
+            Assert.True(gen.Correspond(ecCert.PublicKeyAlgorithmIdentifier, ecCert.SignatureAlgorithmIdentifier));
+            Assert.False(gen.Correspond(rsaCert.PublicKeyAlgorithmIdentifier, ecCert.SignatureAlgorithmIdentifier));
+            Assert.False(gen.Correspond(ecCert.PublicKeyAlgorithmIdentifier, rsaCert.SignatureAlgorithmIdentifier));
+            // Generating itself (and CRL signing) stops at the licence check.
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => gen.Generate(rsaCert, 0, 32));
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => new SBCRLEx.TElCertificateRevocationListEx().SaveToBuffer(out byte[] _, rsaCert));
+        }
     }
 }
