@@ -243,48 +243,6 @@ namespace SBSSLClient
 			return Result;
 		}
 
-		protected internal static bool TLS1IsAEAD(TSBEncryptAlgorithm Alg)
-		{
-			return Alg == TSBEncryptAlgorithm.eaAES128GCM || Alg == TSBEncryptAlgorithm.eaAES256GCM
-				|| Alg == TSBEncryptAlgorithm.eaCamellia128GCM || Alg == TSBEncryptAlgorithm.eaCamellia256GCM
-				|| Alg == TSBEncryptAlgorithm.eaAES128CCM || Alg == TSBEncryptAlgorithm.eaAES128CCM8
-				|| Alg == TSBEncryptAlgorithm.eaChaCha20Poly1305;
-		}
-
-		/// <summary>
-		/// HMAC(MAC_write_key, seq_num | type | version | length | fragment) (RFC 5246 6.2.3.1) with
-		/// the suite's hash.
-		/// </summary>
-		protected internal byte[] TLS1CalculateMAC(byte[] MACKey, TSBDigestAlgorithm Digest, byte[] SeqBytes, byte ContentType,
-			byte[] Buffer, int StartIndex, int Len)
-		{
-			int MacAlg = SBConstants.__Global.GetHMACAlgorithmByHashAlgorithm(SBSSLCommon.__Global.ConvertSSLDigestAlgorithm(Digest));
-			TElHMACKeyMaterial km = new TElHMACKeyMaterial((SBCryptoProv.TElCustomCryptoProvider)null);
-			TElHashFunction func = null;
-			try
-			{
-				km.Key = MACKey;
-				func = new TElHashFunction(MacAlg, km);
-				byte[] Hdr = new byte[5];
-				Hdr[0] = ContentType;
-				Hdr[1] = FSSLVersion.Major;
-				Hdr[2] = FSSLVersion.Minor;
-				Hdr[3] = (byte)(Len >> 8);
-				Hdr[4] = (byte)Len;
-				func.Update(SeqBytes);
-				func.Update(Hdr);
-				func.Update(Buffer, StartIndex, Len);
-				return func.Finish();
-			}
-			finally
-			{
-				object o = func;
-				SBUtils.__Global.FreeAndNil(ref o);
-				o = km;
-				SBUtils.__Global.FreeAndNil(ref o);
-			}
-		}
-
 		/// <summary>
 		/// Protects one TLS 1.0-1.2 record and sends it: MAC-then-encrypt with block padding (TLS 1.1
 		/// and later put a random explicit IV block first) for block and stream ciphers, or AEAD
@@ -303,7 +261,7 @@ namespace SBSSLClient
 			byte Type = __Global.SSL3ContentTypes[(int)ContentType];
 			TSSL3CipherSuite Suite = FTLS1CurrentCipherSuite;
 			byte[] Record;
-			if (TLS1IsAEAD(Suite.EncryptAlgorithm))
+			if (TLS1IsAEADCipher(Suite.EncryptAlgorithm))
 			{
 				byte[] Aad = new byte[13];
 				SBUtils.__Global.SBMove(SeqBytes, 0, Aad, 0, 8);
@@ -312,22 +270,8 @@ namespace SBSSLClient
 				Aad[10] = FSSLVersion.Minor;
 				Aad[11] = (byte)(Len >> 8);
 				Aad[12] = (byte)Len;
-				byte[] Nonce;
 				int Explicit;
-				if (Suite.EncryptAlgorithm == TSBEncryptAlgorithm.eaChaCha20Poly1305)
-				{
-					Nonce = SBUtils.__Global.CloneArray(FTLS1ClientWriteIV, 0, 12);
-					for (int j = 0; j < 8; j++)
-						Nonce[4 + j] ^= SeqBytes[j];
-					Explicit = 0;
-				}
-				else
-				{
-					Nonce = new byte[12];
-					SBUtils.__Global.SBMove(FTLS1ClientWriteIV, 0, Nonce, 0, 4);
-					SBUtils.__Global.SBMove(SeqBytes, 0, Nonce, 4, 8);
-					Explicit = 8;
-				}
+				byte[] Nonce = TLS1AEADNonce(Suite.EncryptAlgorithm, FTLS1ClientWriteIV, SeqBytes, out Explicit);
 				byte[] Sealed = TLS1SealAEAD(Nonce, Aad, Buffer, StartIndex, Len);
 				Record = new byte[Explicit + Sealed.Length];
 				SBUtils.__Global.SBMove(SeqBytes, 0, Record, 0, Explicit);
@@ -336,19 +280,12 @@ namespace SBSSLClient
 			else
 			{
 				byte[] Mac = (Suite.HashSize > 0)
-					? TLS1CalculateMAC(FTLS1ClientWriteMACSecret, Suite.DigestAlgorithm, SeqBytes, Type, Buffer, StartIndex, Len)
+					? TLS1RecordMAC(FTLS1ClientWriteMACSecret, Suite.DigestAlgorithm, SeqBytes, Type, FSSLVersion.Major, FSSLVersion.Minor, Buffer, StartIndex, Len)
 					: SBUtils.__Global.EmptyArray();
 				bool Block = FOutputCrypto != null && !FOutputCrypto.IsStreamCipher;
 				int BlockSize = Block ? FOutputCrypto.BlockSize : 0;
 				int IVLen = (Block && FVersion != SBSSLConstants.__Global.sbTLS1) ? BlockSize : 0;
-				int PadLen = Block ? BlockSize - ((Len + Mac.Length + 1) % BlockSize) : -1;
-				byte[] Plain = new byte[IVLen + Len + Mac.Length + PadLen + 1];
-				if (IVLen > 0)
-					SBRandom.__Global.SBRndGenerate(Plain, 0, IVLen);
-				SBUtils.__Global.SBMove(Buffer, StartIndex, Plain, IVLen, Len);
-				SBUtils.__Global.SBMove(Mac, 0, Plain, IVLen + Len, Mac.Length);
-				for (int j = IVLen + Len + Mac.Length; j < Plain.Length; j++)
-					Plain[j] = (byte)PadLen;
+				byte[] Plain = TLS1MACThenPad(Buffer, StartIndex, Len, Mac, BlockSize, IVLen);
 				if (FOutputCrypto == null)
 					Record = Plain;
 				else
@@ -577,7 +514,7 @@ namespace SBSSLClient
 			}
 			else
 				FTLS1MasterSecret = TLS1PRF(TLS1GetPreMasterSecret(), SBSSLConstants.__Global.SB_SSL_MASTER_SECRET, ClientServer, 48);
-			bool Aead = TLS1IsAEAD(FTLS1CurrentCipherSuite.EncryptAlgorithm);
+			bool Aead = TLS1IsAEADCipher(FTLS1CurrentCipherSuite.EncryptAlgorithm);
 			int MacLen = Aead ? 0 : FTLS1CurrentCipherSuite.HashSize;
 			int KeyLen = FTLS1CurrentCipherSuite.KeySize;
 			int IVLen = (Aead || FVersion == SBSSLConstants.__Global.sbTLS1) ? FTLS1CurrentCipherSuite.IVSize : 0;
@@ -779,7 +716,7 @@ namespace SBSSLClient
 				for (int i = 0; i < __Global.TLS1Suites.Length; i++)
 				{
 					bool Tls13 = __Global.TLS1SuitesFirsts[i] == 0x13;
-					bool Tls12Only = !Tls13 && (TLS1IsAEAD(__Global.TLS1SuitesEncryptions[i])
+					bool Tls12Only = !Tls13 && (TLS1IsAEADCipher(__Global.TLS1SuitesEncryptions[i])
 						|| __Global.TLS1SuitesDigests[i] == TSBDigestAlgorithm.daSHA256 || __Global.TLS1SuitesDigests[i] == TSBDigestAlgorithm.daSHA384);
 					if (!GetCipherSuite(__Global.TLS1Suites[i]))
 						continue;
@@ -999,7 +936,7 @@ namespace SBSSLClient
 		protected internal void TLS1ParseOnChangeCipherSpecLayer()
 		{
 			FTLS1State = TSSL3State.st3ServerChangeCipherSpecReceived;
-			bool Aead = TLS1IsAEAD(FTLS1CurrentCipherSuite.EncryptAlgorithm);
+			bool Aead = TLS1IsAEADCipher(FTLS1CurrentCipherSuite.EncryptAlgorithm);
 			TLS1InstallInputCipher(FTLS1ServerWriteKey, (!Aead && FTLS1ServerWriteIV != null && FTLS1ServerWriteIV.Length > 0) ? FTLS1ServerWriteIV : null);
 			FTLS1ServerWriteMACSecret = SBUtils.__Global.CloneArray(FTLS1TempServerWriteMACSecret);
 			if (FUseDTLS)
@@ -1023,7 +960,7 @@ namespace SBSSLClient
 				SBUtils.__Global.FreeAndNil(ref o);
 				FInputCrypto = FOutputCrypto;
 				FInputKeyMaterial = FOutputKeyMaterial;
-				if (FInputCrypto != null && !TLS1IsAEAD(FTLS1CurrentCipherSuite.EncryptAlgorithm))
+				if (FInputCrypto != null && !TLS1IsAEADCipher(FTLS1CurrentCipherSuite.EncryptAlgorithm))
 					FInputCrypto.InitializeDecryption();
 			}
 			finally
@@ -1074,7 +1011,7 @@ namespace SBSSLClient
 			byte[] SeqBytes = TLS1SeqNumBytes(SeqNum, Epoch);
 			byte Type = __Global.SSL3ContentTypes[(int)ContentType];
 			int Len = (Body != null) ? Body.Length : 0;
-			if (TLS1IsAEAD(Suite.EncryptAlgorithm))
+			if (TLS1IsAEADCipher(Suite.EncryptAlgorithm))
 			{
 				int Explicit = (Suite.EncryptAlgorithm == TSBEncryptAlgorithm.eaChaCha20Poly1305) ? 0 : 8;
 				int TagLen = (Suite.EncryptAlgorithm == TSBEncryptAlgorithm.eaAES128CCM8) ? 8 : 16;
@@ -1130,7 +1067,7 @@ namespace SBSSLClient
 				return null;
 			if (MacLen > 0)
 			{
-				byte[] Mac = TLS1CalculateMAC(FTLS1ServerWriteMACSecret, Suite.DigestAlgorithm, SeqBytes, Type, Plain, Start, DataLen);
+				byte[] Mac = TLS1RecordMAC(FTLS1ServerWriteMACSecret, Suite.DigestAlgorithm, SeqBytes, Type, FSSLVersion.Major, FSSLVersion.Minor, Plain, Start, DataLen);
 				int Diff = 0;
 				for (int j = 0; j < MacLen; j++)
 					Diff |= Mac[j] ^ Plain[Start + DataLen + j];
