@@ -554,7 +554,7 @@ namespace SBSftp {
 			Comment = Self.DecodeString(Message);
 			SBUtils.__Global.ReleaseArray(ref Message);
 			if ((status == 13) && (FRemovalManager != null)) {
-				if ((StatusCode != 0) && (FOperationErrorHandling == TSftpOperationErrorHandling.enCommonFileFailureHandling)) {
+				if ((StatusCode != 0) && (FOperationErrorHandling == SBTypes.TSBOperationErrorHandling.oehStopOnFailure)) {
 					FRemovalManager.Terminate();
 					object __temp_object_25 = FRemovalManager;
 					SBUtils.__Global.FreeAndNil(ref __temp_object_25);

@@ -195,7 +195,7 @@ public partial class TElSftpClient  : SBBaseClasses.TSBControlBase {
                     SBUtils.__Global.ReleaseArray(ref Tmp3);
                 }
             }
-            else if (Control != TSBSftpRealpathControl.rcNone)
+            else if (Control != TSBSftpRealpathControl.rcNoCheck)
             {
                 Tmp = Req;
                 Req = SBUtils.__Global.SBConcatArrays(Tmp, SBSftpCommon.__Global.RealPathControlToByte(Control));

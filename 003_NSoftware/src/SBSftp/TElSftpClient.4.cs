@@ -104,7 +104,7 @@ namespace SBSftp
       // Fails early if a license key is set but does not include the required package.
       if (SBUtils.__Global.SwSLicenseKeySet() && (!SBUtils.__Global.SwSPackageIncluded(15)))
         throw new SBBaseClasses.EElLicenseError("Your SecureBlackbox license key doesn't enable the requested functionality. Please check if you have a license for the components that you are trying to use.");
-      if ((SBDumper.__Global.Dumper != null) && (SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlErrorsOnly))
+      if ((SBDumper.__Global.Dumper != null) && (SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlError))
         SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "SFTP", "SBSimpleSFTP", "TElSimpleSFTPClient", "Open", "Initiating SFTP communication");
       if (SynchronousMode)
       {
@@ -174,7 +174,7 @@ namespace SBSftp
       result = true;
       // CREAT combined with TRUNC makes an existing file empty instead of failing. The Access
       // argument is 0.
-      flags = SBSftpCommon.SBSftpConst.SSH_FXF_WRITE | SBSftpCommon.SBSftpConst.SSH_FXF_CREAT | SBSftpCommon.SBSftpConst.SSH_FXF_TRUNC;
+      flags = SBSftpCommon.__Global.SSH_FXF_WRITE | SBSftpCommon.__Global.SSH_FXF_CREAT | SBSftpCommon.__Global.SSH_FXF_TRUNC;
       SendOpenFile(EncodeString(Filename), flags, null, 0);
       // In asynchronous mode the method returns true right after sending. The outcome arrives
       // later through the reply handlers.

@@ -452,7 +452,7 @@ namespace SBSftp
             qlen = FPipelineLength;
         // With ehChargeOnFirstError, only one removal is outstanding at a time, so no further
         // requests are already on the wire when the first error arrives.
-        if (FOperationErrorHandling == SBTypes.TSBOperationErrorHandling.ehChargeOnFirstError)
+        if (FOperationErrorHandling == SBTypes.TSBOperationErrorHandling.oehStopOnFailure)
             qlen = 1;
         Result = new SBSftpCommon.TElSftpRemovalManager(Filenames, qlen);
         Result.OnRemovalRequest += HandleRemovalManagerRemovalRequest;
@@ -517,7 +517,7 @@ namespace SBSftp
                 // Errors and Filenames are parallel lists: entry i of each describes the same
                 // failed file. The error code is stored as the object attached to the error
                 // string.
-                if ((Errors.Count > 0) && (FOperationErrorHandling == SBTypes.TSBOperationErrorHandling.ehDefault))
+                if ((Errors.Count > 0) && (FOperationErrorHandling == SBTypes.TSBOperationErrorHandling.oehTryAllItems))
                 {
                     Msg = "Failed to remove files:\r\n";
                     Ec = 0;

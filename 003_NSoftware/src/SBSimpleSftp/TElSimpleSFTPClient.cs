@@ -1547,7 +1547,7 @@ namespace SBSimpleSftp
 					try
 					{
 						FSAdapter.GetEntryInformation(LocalFileName, LocalFileInfo);
-						if (LocalFileInfo.FileType == TSBFileType.ftFile)
+						if (LocalFileInfo.FileType == TSBFileType.sftFile)
 						{
 							ExistingLocalSize = LocalFileInfo.Size;
 							ExistingRemoteSize = GetFileSize(RemoteFileName);
@@ -1775,7 +1775,7 @@ namespace SBSimpleSftp
 				try
 				{
 					FSAdapter.GetEntryInformation(LocalFileName, LocalFileInfo);
-					if (LocalFileInfo.FileType == TSBFileType.ftFile)
+					if (LocalFileInfo.FileType == TSBFileType.sftFile)
 					{
 						ExistingLocalSize = LocalFileInfo.Size;
 						ExistingRemoteSize = GetFileSize(RemoteFileName);
@@ -2803,7 +2803,7 @@ namespace SBSimpleSftp
 				// collecting directories
 				for (i = 0; i < Entries.Count; i++)
 				{
-					if (Entries[i].FileType == TSBFileType.ftDirectory)
+					if (Entries[i].FileType == TSBFileType.sftDirectory)
 					{
 						Entry = Entries[i].FullName;
 						if (!SBStrUtils.__Global.StringEndsWith(Entry, new string(Context.FSAdapter.PathSeparator, 1))
@@ -2888,7 +2888,7 @@ namespace SBSimpleSftp
 				// uploading files
 				for (i = 0; i < Entries.Count; i++)
 				{
-					if (Entries[i].FileType == TSBFileType.ftDirectory)
+					if (Entries[i].FileType == TSBFileType.sftDirectory)
 						continue;
 
 					EntryName = Entries[i].FullName;
@@ -5118,7 +5118,7 @@ namespace SBSimpleSftp
 			string TmpFileName;
 
 			TmpFileName = Entry.FullName;
-			if (Entry.FileType == TSBFileType.ftDirectory
+			if (Entry.FileType == TSBFileType.sftDirectory
 				&& !SBStrUtils.__Global.StringEndsWith(Entry.FullName, new string(Context.FSAdapter.PathSeparator, 1))
 				&& !SBStrUtils.__Global.StringEndsWith(Entry.FullName, new string(Context.FSAdapter.PathSeparator2, 1)))
 				TmpFileName += new string(Context.FSAdapter.PathSeparator, 1);
