@@ -1,10 +1,17 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using Xunit;
 using SBSftp;
 using SBSftpCommon;
+using SBSocket;
+using SBSSHCommon;
+using SBSSHForwarding;
 
 namespace NSoftware.Tests
 {
@@ -68,6 +75,103 @@ namespace NSoftware.Tests
 		{
 			var c = new TElSftpClient();
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => c.Open());
+		}
+
+		sealed class DynamicConn : TElSSHForwardedConnection
+		{
+			public DynamicConn(TElSSHForwardingSession s, TElLocalPortForwardSSHTunnel t) : base(s)
+			{
+				FUseDynamicForwarding = true;
+				FDynForwardingTunnel = t;
+			}
+		}
+
+		sealed class FakeChannel : TElSSHTunnelConnection
+		{
+			public readonly MemoryStream Sent = new MemoryStream();
+			public void Push(string s) => DoData(Encoding.ASCII.GetBytes(s));
+			public override void SendData(byte[] b) => SendData(b, 0, b.Length);
+			public override void SendData(byte[] b, int o, int n) { lock (Sent) Sent.Write(b, o, n); }
+			public override void SendData(byte[] b1, int o1, int n1, byte[] b2, int o2, int n2) { SendData(b1, o1, n1); SendData(b2, o2, n2); }
+			public override void SendExtendedData(byte[] b) { }
+			public override void SendExtendedData(byte[] b, int o, int n) { }
+			public string Text { get { lock (Sent) return Encoding.ASCII.GetString(Sent.ToArray()); } }
+		}
+
+		// a TElSocket joined to a plain socket over 127.0.0.1
+		static (TElSocket, NetworkStream) SocketPair()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			var el = new TElSocket { Address = "127.0.0.1", Port = ((IPEndPoint)listener.LocalEndpoint).Port };
+			Assert.Equal(0, el.Connect(5000));
+			var peer = listener.AcceptTcpClient();
+			listener.Stop();
+			var stream = peer.GetStream();
+			stream.ReadTimeout = 5000;
+			return (el, stream);
+		}
+
+		static byte[] ReadN(Stream s, int n)
+		{
+			var b = new byte[n];
+			int got = 0;
+			while (got < n)
+			{
+				int r = s.Read(b, got, n - got);
+				if (r == 0)
+					break;
+				got += r;
+			}
+			return b.Take(got).ToArray();
+		}
+
+		[Fact]
+		public void Forwarding_PumpsSocketAndChannelAndFlushesOnChannelClose()
+		{
+			var session = new TElSSHLocalPortForwardingSession(new TElSSHLocalPortForwarding());
+			var (el, peer) = SocketPair();
+			var channel = new FakeChannel();
+			var conn = new TElSSHForwardedConnection(session) { Socket = el, Connection = channel };
+			conn.Resume();
+
+			peer.Write(Encoding.ASCII.GetBytes("hello"));
+			for (int i = 0; i < 200 && channel.Text != "hello"; i++)
+				Thread.Sleep(10);
+			Assert.Equal("hello", channel.Text);
+
+			channel.Push("world");
+			Assert.Equal("world", Encoding.ASCII.GetString(ReadN(peer, 5)));
+
+			channel.Push("bye");
+			conn.ConnClosed();
+			Assert.Equal("bye", Encoding.ASCII.GetString(ReadN(peer, 4))); // then end of stream
+		}
+
+		[Fact]
+		public void Forwarding_Socks5RequestOpensChannelToTheAskedDestination()
+		{
+			var owner = new TElSSHLocalPortForwarding();
+			string asked = null;
+			owner.OnConnectionSocksConnect += (object s, TElSSHForwardedConnection c, string host, int port, ref bool allow) => asked = host + ":" + port;
+			var session = new TElSSHLocalPortForwardingSession(owner);
+			// the tunnel is in no SSH session: its open fails (701) and the connection hears of it
+			var tunnel = new TElLocalPortForwardSSHTunnel();
+			var errors = new List<int>();
+			tunnel.OnError = (s, e, d) => { errors.Add(e); ((TElSSHForwardedConnection)d).ConnClosed(); };
+			var (el, peer) = SocketPair();
+			new DynamicConn(session, tunnel) { Socket = el }.Resume();
+
+			peer.Write(new byte[] { 5, 2, 2, 0 }); // offers user/password and none
+			Assert.Equal(new byte[] { 5, 0 }, ReadN(peer, 2));
+			var host = Encoding.ASCII.GetBytes("example.test");
+			peer.Write(new byte[] { 5, 1, 0, 3, (byte)host.Length }.Concat(host).Concat(new byte[] { 1, 0xBB }).ToArray());
+			Assert.Equal(new byte[] { 5, 5, 0, 1, 0, 0, 0, 0, 0, 0 }, ReadN(peer, 10)); // refused
+			Assert.Equal("example.test:443", asked);
+			Assert.Equal("example.test", tunnel.ToHost);
+			Assert.Equal(443, tunnel.ToPort);
+			Assert.Equal(new[] { 701 }, errors);
+			Assert.Empty(ReadN(peer, 1));
 		}
 	}
 }

@@ -510,9 +510,9 @@ namespace SBSSHForwarding
 			// be opened explicitly.
 			for (int i = 0; i <= FOwner.TunnelCount - 1; i++)
 			{
-				if (FOwner.Tunnels[i].AutoOpen)
+				if (FOwner.get_Tunnels(i).AutoOpen)
 				{
-					OpenTunnel(FOwner.Tunnels[i]);
+					OpenTunnel(FOwner.get_Tunnels(i));
 				}
 			}
 		}

@@ -1594,7 +1594,7 @@ namespace SBSSHForwarding
 			public override Type ActualType()
 			{ return typeof(TElSSHForwardingSession); }
 
-			public object @new(TElSSHCustomForwarding Owner)
+			public virtual object @new(TElSSHCustomForwarding Owner)
 			{ return new TElSSHForwardingSession(Owner); } // TElSSHForwardingSession.MetaClass.new
 
 			public override object @new(bool CreateSuspended)

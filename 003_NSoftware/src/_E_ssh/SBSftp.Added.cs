@@ -83,10 +83,10 @@ namespace SBSftp
 					return;
 				int size = (int)len;
 				byte[] packet = new byte[size];
-				Buffer.BlockCopy(FInBuffer, 4, packet, 0, size);
+				System.Buffer.BlockCopy(FInBuffer, 4, packet, 0, size);
 				int rest = FInBufferIndex - 4 - size;
 				if (rest > 0)
-					Buffer.BlockCopy(FInBuffer, 4 + size, FInBuffer, 0, rest);
+					System.Buffer.BlockCopy(FInBuffer, 4 + size, FInBuffer, 0, rest);
 				FInBufferIndex = rest;
 				ParseOnTransportLayer(packet, size);
 			}
