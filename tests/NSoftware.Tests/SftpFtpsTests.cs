@@ -173,5 +173,33 @@ namespace NSoftware.Tests
 			Assert.Equal(new[] { 701 }, errors);
 			Assert.Empty(ReadN(peer, 1));
 		}
+
+		sealed class PubKeyPeer : SBSSHPubKeyClient.TElSSHPublicKeyClient
+		{
+			public readonly List<string> Events = new List<string>();
+
+			public PubKeyPeer()
+			{
+				OnOpenConnection += s => Events.Add("open");
+				OnStatus += (s, status, descr, tag) => Events.Add("status " + status + " " + descr + "/" + tag);
+			}
+
+			public void Feed(byte[] data) => HandleTunnelConnectionData(null, data);
+		}
+
+		[Fact]
+		public void PublicKeyClient_FramesRfc4819MessagesAcrossChannelData()
+		{
+			var c = new PubKeyPeer();
+			byte[] version = U32(4 + 7 + 4).Concat(Str("version")).Concat(U32(2)).ToArray();
+			byte[] status = Str("status").Concat(U32(6)).Concat(Str("present")).Concat(Str("en")).ToArray();
+			byte[] all = version.Concat(U32((uint)status.Length)).Concat(status).ToArray();
+			c.Feed(all.Take(5).ToArray());
+			Assert.Empty(c.Events);
+			c.Feed(all.Skip(5).Take(version.Length).ToArray()); // rest of version, head of status
+			Assert.Equal(new[] { "open" }, c.Events);
+			c.Feed(all.Skip(5 + version.Length).ToArray());
+			Assert.Equal(new[] { "open", "status 6 present/en" }, c.Events);
+		}
 	}
 }

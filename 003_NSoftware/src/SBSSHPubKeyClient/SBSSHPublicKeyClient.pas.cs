@@ -1,17 +1,5 @@
 using System;
 namespace SBSSHPubKeyClient {
-using SBBaseClasses = SecureBlackbox.Base.SBBaseClasses;
-using SBTypes = SecureBlackbox.Base.SBTypes;
-using SBSSHCommon = SecureBlackbox.SSH.Common;
-using SBSSHPubKeyCommon = SecureBlackbox.SSH.PubKeyCommon;
-using SBUtils = SecureBlackbox.Base.SBUtils;
-using SBConstants = SecureBlackbox.Base.SBConstants;
-using SBErrorCodes = SecureBlackbox.Base.SBErrorCodes;
-using SBSSH = SecureBlackbox.SSH;
-using SBSSHConstants = SecureBlackbox.SSH.SBSSHConstants;
-using SBSSHKeyStorage = SecureBlackbox.SSH.KeyStorage;
-using SBSSHUtils = SecureBlackbox.SSH.SBSSHUtils;
-using SBStrUtils = SecureBlackbox.Base.SBStrUtils;
   public partial class TElSSHPublicKeyClient : SBBaseClasses.TSBControlBase {
     /// <summary>
     /// Outgoing buffer; only its first four bytes are used, to hold the big-endian length prefix.
