@@ -30,31 +30,10 @@ namespace SBSimpleFTPS
 	/// <summary>
 	/// Setting Handled skips the built-in parsing of this listing line.
 	/// </summary>
-	public delegate void TSBFTPSBeforeParseFileListEntry(System.Object Sender, String Entry, SBFTPCommon.TElFTPFileInfo FileInfo, ref Boolean Handled);
+	public delegate void TSBFTPSBeforeParseFileListEntry(System.Object Sender, String Entry, TElFTPFileInfo FileInfo, ref Boolean Handled);
 	/// <summary>
 	/// Success lets the handler override the outcome of parsing this entry.
 	/// </summary>
-	public delegate void TSBFTPSAfterParseFileListEntry(System.Object Sender, String Entry, SBFTPCommon.TElFTPFileInfo FileInfo, ref Boolean Success);
-	
-	/// <summary>
-	/// A chunk starts as prepared and ends as either succeeded or failed.
-	/// </summary>
-	public enum TSBFTPSTransferChunkState
-	{
-		tcsPrepared,
-		tcsActive,
-		tcsSucceeded,
-		tcsFailed
-	}
+	public delegate void TSBFTPSAfterParseFileListEntry(System.Object Sender, String Entry, TElFTPFileInfo FileInfo, ref Boolean Success);
 
-	/// <summary>
-	/// Same order as TSBSftpFileOperation, so the numeric values of the two enums match.
-	/// </summary>
-	public enum TSBFtpFileOperation
-	{
-		ffoDownloadFile,
-		ffoUploadFile,
-		ffoDeleteFile,
-		ffoMakeDir
-	}
 }
