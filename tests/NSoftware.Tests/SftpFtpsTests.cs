@@ -201,5 +201,61 @@ namespace NSoftware.Tests
 			c.Feed(all.Skip(5 + version.Length).ToArray());
 			Assert.Equal(new[] { "open", "status 6 present/en" }, c.Events);
 		}
+
+		static byte[] Wrap(byte[] body, SBDataStorageUtils.TSBProtectedObjectMetadataLocation loc, byte[] meta, string trailer = null, string tailMeta = null)
+		{
+			var up = new SBDataStorageUtils.TElProtectedObjectUploadStream(new MemoryStream(body), loc, 16, 1500, 32, meta, "meta-object");
+			if (trailer != null)
+				up.OnTrailerNeeded += (object sender, ref byte[] m) => m = Encoding.ASCII.GetBytes(trailer);
+			if (tailMeta != null)
+				up.OnMetadataNeeded += (object sender, ref byte[] m) => m = Encoding.ASCII.GetBytes(tailMeta);
+			var outp = new MemoryStream();
+			up.CopyTo(outp, 100);
+			return outp.ToArray();
+		}
+
+		static (SBDataStorageUtils.TElProtectedObjectReader, byte[]) Unwrap(byte[] wrapped, int chunk)
+		{
+			var dest = new MemoryStream();
+			var r = new SBDataStorageUtils.TElProtectedObjectReader(dest);
+			for (int i = 0; i < wrapped.Length; i += chunk)
+				r.Write(wrapped, i, Math.Min(chunk, wrapped.Length - i));
+			r.FlushCachedData();
+			return (r, dest.ToArray());
+		}
+
+		[Fact]
+		public void ProtectedObject_UploadLayoutReadsBackInAnyChunking()
+		{
+			var body = Enumerable.Range(0, 1000).Select(i => (byte)(i * 7)).ToArray();
+			var meta = Encoding.ASCII.GetBytes("front-metadata");
+
+			byte[] w = Wrap(body, SBDataStorageUtils.TSBProtectedObjectMetadataLocation.omlBeginning, meta, trailer: "trailer!");
+			Assert.Equal(38 + 18 + 1500 + 32, w.Length); // prefix grown to hold length + metadata
+			foreach (int chunk in new[] { 1, 7, 4096 })
+			{
+				var (r, got) = Unwrap(w, chunk);
+				Assert.Equal(body, got);
+				Assert.Equal(meta, r.Metadata);
+				Assert.Equal("trailer!", Encoding.ASCII.GetString(r.Trailer));
+				Assert.Equal(1000, r.ObjectSize);
+				Assert.Equal(1500, r.MaxObjectSize);
+			}
+
+			var (r2, got2) = Unwrap(Wrap(body, SBDataStorageUtils.TSBProtectedObjectMetadataLocation.omlEnd, null, tailMeta: "tail"), 13);
+			Assert.Equal(body, got2);
+			Assert.Equal("tail", Encoding.ASCII.GetString(r2.Metadata));
+			Assert.Equal(SBDataStorageUtils.TSBProtectedObjectMetadataLocation.omlEnd, r2.MetadataLocation);
+
+			var (r3, _) = Unwrap(Wrap(body, SBDataStorageUtils.TSBProtectedObjectMetadataLocation.omlExternalObject, null), 5);
+			Assert.Equal("meta-object", r3.ExternalMetadataObjectName);
+
+			// data without the header mark passes through, also when shorter than a header
+			Assert.Equal(body, Unwrap(body, 10).Item2);
+			Assert.Equal(body.Take(20).ToArray(), Unwrap(body.Take(20).ToArray(), 3).Item2);
+
+			Assert.Throws<SBDataStorageUtils.EElProtectedObjectUploadStreamError>(() =>
+				new SBDataStorageUtils.TElProtectedObjectUploadStream(new MemoryStream(body), SBDataStorageUtils.TSBProtectedObjectMetadataLocation.omlUnknown, 16, 1500, 32, null, ""));
+		}
 	}
 }

@@ -473,7 +473,7 @@ namespace SBDataStorage {
                         throw new EElDataStorageError("Bad security info");
                     }
                     else {
-                        SrcInfoTag = TElASN1CustomTag.op_Implicit(Secinfo.GetField(0));
+                        SrcInfoTag = ((TElASN1ConstrainedTag)Secinfo.GetField(0));
                         if (SrcInfoTag.Count < 5) {
                             throw new EElDataStorageError("Bad security info");
                         }
@@ -481,7 +481,7 @@ namespace SBDataStorage {
                             throw new EElDataStorageError("Bad security info");
                         }
                         else {
-                            FVersion = SBASN1Tree.__Global.ASN1ReadInteger(TElASN1CustomTag.op_Implicit(SrcInfoTag.GetField(0)));
+                            FVersion = SBASN1Tree.__Global.ASN1ReadInteger(((TElASN1SimpleTag)SrcInfoTag.GetField(0)));
                             switch (FVersion) {
                                 case 1:
                                 case 2:
@@ -492,7 +492,7 @@ namespace SBDataStorage {
                             if (!SrcInfoTag.GetField(1).CheckType(48, true)) {
                                 throw new EElDataStorageError("Bad security info");
                             }
-                            ProcessDataInfo(TElASN1CustomTag.op_Implicit(SrcInfoTag.GetField(1)));
+                            ProcessDataInfo(((TElASN1ConstrainedTag)SrcInfoTag.GetField(1)));
                             if (SBPKCS7Utils.__Global.ProcessAlgorithmIdentifier(SrcInfoTag.GetField(2), ref OID, ref Params, false) != 0) {
                                 throw new EElDataStorageError("Bad security info");
                             }
@@ -506,14 +506,14 @@ namespace SBDataStorage {
                                 throw new EElDataStorageError("Bad security info");
                             }
                             else {
-                                KeyInfoTag = TElASN1CustomTag.op_Implicit(SrcInfoTag.GetField(3));
+                                KeyInfoTag = ((TElASN1ConstrainedTag)SrcInfoTag.GetField(3));
                                 i = KeyInfoTag.Count - 1;
                                 int i_forvar = 0;
                                 if (i_forvar <= i) {
                                     i = i + 1;
                                     do {
                                         if (KeyInfoTag.GetField(i_forvar).CheckType(48, true)) {
-                                            ProcessKeyInfo(TElASN1CustomTag.op_Implicit(KeyInfoTag.GetField(i_forvar)));
+                                            ProcessKeyInfo(((TElASN1ConstrainedTag)KeyInfoTag.GetField(i_forvar)));
                                         }
                                         else {
                                             throw new EElDataStorageError("Bad security info");
@@ -525,7 +525,7 @@ namespace SBDataStorage {
                             if (!SrcInfoTag.GetField(4).CheckType(48, true)) {
                                 throw new EElDataStorageError("Bad security info");
                             }
-                            ProcessAuthInfo(TElASN1CustomTag.op_Implicit(SrcInfoTag.GetField(4)));
+                            ProcessAuthInfo(((TElASN1ConstrainedTag)SrcInfoTag.GetField(4)));
                         }
                     }
                 }
@@ -556,26 +556,26 @@ namespace SBDataStorage {
             byte[] Result = default(byte[]);
             try {
                 Secinfo.TagId = 48;
-                simpleTag_Injected = TElASN1CustomTag.op_Implicit(Secinfo.GetField(Secinfo.AddField(false)));
+                simpleTag_Injected = ((TElASN1SimpleTag)Secinfo.GetField(Secinfo.AddField(false)));
                 SBASN1Tree.__Global.ASN1WriteInteger(simpleTag_Injected, FVersion);
-                Tag = TElASN1CustomTag.op_Implicit(Secinfo.GetField(Secinfo.AddField(true)));
+                Tag = ((TElASN1ConstrainedTag)Secinfo.GetField(Secinfo.AddField(true)));
                 SaveDataInfo(Tag);
-                Tag = TElASN1CustomTag.op_Implicit(Secinfo.GetField(Secinfo.AddField(true)));
+                Tag = ((TElASN1ConstrainedTag)Secinfo.GetField(Secinfo.AddField(true)));
                 SBPKCS7Utils.__Global.SaveAlgorithmIdentifier(Tag, SBConstants.__Global.GetOIDByAlgorithm(FDataEncryptionAlgorithmInt), FDataEncryptionAlgorithmParams, 0, true);
-                Tag = TElASN1CustomTag.op_Implicit(Secinfo.GetField(Secinfo.AddField(true)));
+                Tag = ((TElASN1ConstrainedTag)Secinfo.GetField(Secinfo.AddField(true)));
                 Tag.TagId = 48;
                 int I_forvar = FKeyProtectionHandlers.Count - 1;
                 I = 0;
                 if (I <= I_forvar) {
                     I_forvar = I_forvar + 1;
                     do {
-                        TElASN1ConstrainedTag Tag2 = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+                        TElASN1ConstrainedTag Tag2 = ((TElASN1ConstrainedTag)Tag.GetField(Tag.AddField(true)));
                         SaveKeyInfo(FKeyProtectionHandlers[I] as TElDSCustomKeyProtectionHandler, Tag2);
                         I++;
                     }
                     while (I != I_forvar);
                 }
-                Tag = TElASN1CustomTag.op_Implicit(Secinfo.GetField(Secinfo.AddField(true)));
+                Tag = ((TElASN1ConstrainedTag)Secinfo.GetField(Secinfo.AddField(true)));
                 SaveAuthInfo(Tag);
                 Temp = 0;
                 // The first call only measures the needed size. The second writes into a buffer of
@@ -633,28 +633,28 @@ namespace SBDataStorage {
                 if (Trailer.Count != 1 || !Trailer.GetField(0).CheckType(48, true)) {
                     return;
                 }
-                Body = TElASN1CustomTag.op_Implicit(Trailer.GetField(0));
-                if (Body.Count != 2 || !Body.GetField(0).CheckType(2, false) || !SBUtils.__Global.CompareContent(TElASN1CustomTag.op_Implicit(Body.GetField(0)).Content, SBUtils.__Global.GetByteArrayFromByte((byte) 1)) ||
+                Body = ((TElASN1ConstrainedTag)Trailer.GetField(0));
+                if (Body.Count != 2 || !Body.GetField(0).CheckType(2, false) || !SBUtils.__Global.CompareContent(((TElASN1SimpleTag)Body.GetField(0)).Content, SBUtils.__Global.GetByteArrayFromByte((byte) 1)) ||
                     !Body.GetField(1).CheckType(48, true)) {
                     return;
                 }
-                Body = TElASN1CustomTag.op_Implicit(Body.GetField(1));
+                Body = ((TElASN1ConstrainedTag)Body.GetField(1));
                 if (Body.Count != 2 || !Body.GetField(0).CheckType(6, false) || !Body.GetField(1).CheckType(48, true)) {
                     return;
                 }
-                else if (SBUtils.__Global.CompareContent(TElASN1CustomTag.op_Implicit(Body.GetField(0)).Content, SBPKCS7.__Global.SB_OID_PKCS7_DATA)) {
-                    Properties = TElASN1CustomTag.op_Implicit(Body.GetField(1));
+                else if (SBUtils.__Global.CompareContent(((TElASN1SimpleTag)Body.GetField(0)).Content, SBPKCS7.__Global.SB_OID_PKCS7_DATA)) {
+                    Properties = ((TElASN1ConstrainedTag)Body.GetField(1));
                 }
-                else if (SBUtils.__Global.CompareContent(TElASN1CustomTag.op_Implicit(Body.GetField(0)).Content, SBPKCS7.__Global.SB_OID_PKCS7_SIGNED_DATA)) {
+                else if (SBUtils.__Global.CompareContent(((TElASN1SimpleTag)Body.GetField(0)).Content, SBPKCS7.__Global.SB_OID_PKCS7_SIGNED_DATA)) {
                     // Throws when verification fails and no handler chose to continue.
                     // FSignatureFound and the result are set either way.
-                    SigContent = VerifyAndExtractContent(TElASN1CustomTag.op_Implicit(Body.GetField(1)));
+                    SigContent = VerifyAndExtractContent(((TElASN1ConstrainedTag)Body.GetField(1)));
                     SignedData = new TElASN1ConstrainedTag();
                     if (!SignedData.LoadFromBuffer(SigContent, 0, SigContent != null ? SigContent.Length : 0) || SignedData.Count != 1 || !SignedData.GetField(0).CheckType(48, true)) {
                         return;
                     }
                     else {
-                        Properties = TElASN1CustomTag.op_Implicit(SignedData.GetField(0));
+                        Properties = ((TElASN1ConstrainedTag)SignedData.GetField(0));
                     }
                 }
                 else {
@@ -666,9 +666,9 @@ namespace SBDataStorage {
                     i_forvar = i_forvar + 1;
                     do {
                         if (Properties.GetField(J).CheckType(48, true)) {
-                            Property = TElASN1CustomTag.op_Implicit(Properties.GetField(J));
+                            Property = ((TElASN1ConstrainedTag)Properties.GetField(J));
                             if (Property.Count == 2 && Property.GetField(0).CheckType(6, false)) {
-                                if (SBUtils.__Global.CompareContent(TElASN1CustomTag.op_Implicit(Property.GetField(0)).Content, __Global.SB_OID_MIVAZO_TRAILER_PROPERTY_DATA_HASH)) {
+                                if (SBUtils.__Global.CompareContent(((TElASN1SimpleTag)Property.GetField(0)).Content, __Global.SB_OID_MIVAZO_TRAILER_PROPERTY_DATA_HASH)) {
                                     // The data digest is accepted only for basic auth and only
                                     // when it uses the configured digest algorithm. Any other
                                     // record is ignored and does not fail the load.
@@ -677,7 +677,7 @@ namespace SBDataStorage {
                                         FObjectIntegrityRecordAvailable = true;
                                     }
                                 }
-                                else if (SBUtils.__Global.CompareContent(TElASN1CustomTag.op_Implicit(Property.GetField(0)).Content, __Global.SB_OID_MIVAZO_TRAILER_PROPERTY_METADATA_HASH) && CheckAlgAndHashValue(Property.GetField(1), ref HashAlgOID, ref HashValue)) {
+                                else if (SBUtils.__Global.CompareContent(((TElASN1SimpleTag)Property.GetField(0)).Content, __Global.SB_OID_MIVAZO_TRAILER_PROPERTY_METADATA_HASH) && CheckAlgAndHashValue(Property.GetField(1), ref HashAlgOID, ref HashValue)) {
                                     SigCheckedDataHashAlg = SBConstants.__Global.GetAlgorithmByOID(HashAlgOID, false);
                                     SigCheckedDataLocalHash = SBUtils.__Global.CloneArray(HashValue);
                                     FMetadataIntegrityRecordAvailable = true;
@@ -746,12 +746,12 @@ namespace SBDataStorage {
             Trailer = new TElASN1ConstrainedTag();
             try {
                 Trailer.TagId = 48;
-                simpleTag_Injected = TElASN1CustomTag.op_Implicit(Trailer.GetField(Trailer.AddField(false)));
+                simpleTag_Injected = ((TElASN1SimpleTag)Trailer.GetField(Trailer.AddField(false)));
                 simpleTag_Injected.TagId = 2;
                 simpleTag_Injected.Content = SBUtils.__Global.GetByteArrayFromByte((byte) 1);
-                Tag = TElASN1CustomTag.op_Implicit(Trailer.GetField(Trailer.AddField(true)));
+                Tag = ((TElASN1ConstrainedTag)Trailer.GetField(Trailer.AddField(true)));
                 Tag.TagId = 48;
-                simpleTag_Injected = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+                simpleTag_Injected = ((TElASN1SimpleTag)Tag.GetField(Tag.AddField(false)));
                 simpleTag_Injected.TagId = 6;
                 if (UseSignature) {
                     simpleTag_Injected.Content = SBPKCS7.__Global.SB_OID_PKCS7_SIGNED_DATA;
@@ -763,7 +763,7 @@ namespace SBDataStorage {
                 if (UseSignature) {
                     Content = SignContent(Content);
                 }
-                simpleTag_Injected = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+                simpleTag_Injected = ((TElASN1SimpleTag)Tag.GetField(Tag.AddField(false)));
                 // Content is already full DER (signed or unsigned), so it is written as is,
                 // without another header.
                 simpleTag_Injected.WriteHeader = false;
@@ -817,13 +817,13 @@ namespace SBDataStorage {
             byte[] Result = default(byte[]);
             try {
                 AllKeys.TagId = 48;
-                simpleTag_Injected = TElASN1CustomTag.op_Implicit(AllKeys.GetField(AllKeys.AddField(false)));
+                simpleTag_Injected = ((TElASN1SimpleTag)AllKeys.GetField(AllKeys.AddField(false)));
                 simpleTag_Injected.TagId = 4;
                 simpleTag_Injected.Content = Key;
-                simpleTag_Injected = TElASN1CustomTag.op_Implicit(AllKeys.GetField(AllKeys.AddField(false)));
+                simpleTag_Injected = ((TElASN1SimpleTag)AllKeys.GetField(AllKeys.AddField(false)));
                 simpleTag_Injected.TagId = 4;
                 simpleTag_Injected.Content = IV;
-                simpleTag_Injected = TElASN1CustomTag.op_Implicit(AllKeys.GetField(AllKeys.AddField(false)));
+                simpleTag_Injected = ((TElASN1SimpleTag)AllKeys.GetField(AllKeys.AddField(false)));
                 simpleTag_Injected.TagId = 4;
                 simpleTag_Injected.Content = MACKey;
                 Temp = 0;
@@ -852,11 +852,11 @@ namespace SBDataStorage {
             try {
                 if (AllKeys.LoadFromBuffer(Value)) {
                     if (AllKeys.Count == 1 && AllKeys.GetField(0).CheckType(48, true)) {
-                        TElASN1ConstrainedTag KeyStruct = TElASN1CustomTag.op_Implicit(AllKeys.GetField(0));
+                        TElASN1ConstrainedTag KeyStruct = ((TElASN1ConstrainedTag)AllKeys.GetField(0));
                         if (KeyStruct.Count == 3 && KeyStruct.GetField(0).CheckType(4, false) && KeyStruct.GetField(1).CheckType(4, false) && KeyStruct.GetField(2).CheckType(4, false)) {
-                            FCachedEncryptionKey = TElASN1CustomTag.op_Implicit(KeyStruct.GetField(0)).Content;
-                            FCachedIV = TElASN1CustomTag.op_Implicit(KeyStruct.GetField(1)).Content;
-                            FCachedMACKey = TElASN1CustomTag.op_Implicit(KeyStruct.GetField(2)).Content;
+                            FCachedEncryptionKey = ((TElASN1SimpleTag)KeyStruct.GetField(0)).Content;
+                            FCachedIV = ((TElASN1SimpleTag)KeyStruct.GetField(1)).Content;
+                            FCachedMACKey = ((TElASN1SimpleTag)KeyStruct.GetField(2)).Content;
                         }
                         else {
                             throw new EElDataStorageSecurityHandlerError("Bad key material");
@@ -1076,13 +1076,13 @@ namespace SBDataStorage {
                             throw new EElDataStorageSecurityHandlerError("Failed to extract key material");
                         }
                         else {
-                            KDMain = TElASN1CustomTag.op_Implicit(KDTag.GetField(0));
+                            KDMain = ((TElASN1ConstrainedTag)KDTag.GetField(0));
                             if (KDMain.Count != 2 || !KDMain.GetField(0).CheckType(4, false) || !KDMain.GetField(1).CheckType(4, false)) {
                                 throw new EElDataStorageSecurityHandlerError("Failed to extract key material");
                             }
                             else {
-                                Key = TElASN1CustomTag.op_Implicit(KDMain.GetField(0)).Content;
-                                MACKey = TElASN1CustomTag.op_Implicit(KDMain.GetField(1)).Content ;
+                                Key = ((TElASN1SimpleTag)KDMain.GetField(0)).Content;
+                                MACKey = ((TElASN1SimpleTag)KDMain.GetField(1)).Content ;
                             }
                         }
                     }
@@ -1322,15 +1322,15 @@ namespace SBDataStorage {
                 if (Tag.Count != 2 || !Tag.GetField(0).CheckType(2, false) || !Tag.GetField(1).CheckType(48, true)) {
                     throw new EElDataStorageError("Bad security info");
                 }
-                FDataSize = SBASN1Tree.__Global.ASN1ReadInteger64(TElASN1CustomTag.op_Implicit(Tag.GetField(0)));
-                FDataProps.LoadFromTag(TElASN1CustomTag.op_Implicit(Tag.GetField(1)), false);
+                FDataSize = SBASN1Tree.__Global.ASN1ReadInteger64(((TElASN1SimpleTag)Tag.GetField(0)));
+                FDataProps.LoadFromTag(((TElASN1ConstrainedTag)Tag.GetField(1)), false);
             }
             else if (FVersion == 2) {
                 if (Tag.Count < 3 || !Tag.GetField(0).CheckType(2, false) || !Tag.GetField(1).CheckType(48, true)) {
                     throw new EElDataStorageError("Bad security info");
                 }
-                FDataSize = SBASN1Tree.__Global.ASN1ReadInteger64(TElASN1CustomTag.op_Implicit(Tag.GetField(0)));
-                FDataProps.LoadFromTag(TElASN1CustomTag.op_Implicit(Tag.GetField(1)), false);
+                FDataSize = SBASN1Tree.__Global.ASN1ReadInteger64(((TElASN1SimpleTag)Tag.GetField(0)));
+                FDataProps.LoadFromTag(((TElASN1ConstrainedTag)Tag.GetField(1)), false);
                 if (Tag.GetField(2).CheckType(48, true)) {
                     if (SBPKCS7Utils.__Global.ProcessAlgorithmIdentifier(Tag.GetField(2), ref OID, ref Params, false) == 0) {
                         ReleaseEncodingHandler();
@@ -1347,14 +1347,14 @@ namespace SBDataStorage {
                     throw new EElDataStorageError("Bad security info");
                 }
                 if (Tag.Count >= 4 && Tag.GetField(3).CheckType(48, true)) {
-                    TElASN1ConstrainedTag SafeTag = TElASN1CustomTag.op_Implicit(Tag.GetField(3));
+                    TElASN1ConstrainedTag SafeTag = ((TElASN1ConstrainedTag)Tag.GetField(3));
                     int i = 0;
                     if (i < SafeTag.Count && SafeTag.GetField(i).CheckType(128, false)) {
-                        FUnprotectedUserData = TElASN1CustomTag.op_Implicit(SafeTag.GetField(i)).Content;
+                        FUnprotectedUserData = ((TElASN1SimpleTag)SafeTag.GetField(i)).Content;
                         i ++;
                     }
                     if (i < SafeTag.Count && SafeTag.GetField(i).CheckType(129, false)) {
-                        FEncryptedProtectedUserData = TElASN1CustomTag.op_Implicit(SafeTag.GetField(i)).Content;
+                        FEncryptedProtectedUserData = ((TElASN1SimpleTag)SafeTag.GetField(i)).Content;
                     }
                 }
             }
@@ -1371,8 +1371,8 @@ namespace SBDataStorage {
             if (Tag.Count != 2 || !Tag.GetField(0).CheckType(6, false) || !Tag.GetField(1).CheckType(4, false)) {
                 throw new EElDataStorageError("Bad key info record");
             }
-            byte[] OID = TElASN1CustomTag.op_Implicit(Tag.GetField(0)).Content;
-            byte[] Serialized = TElASN1CustomTag.op_Implicit(Tag.GetField(1)).Content;
+            byte[] OID = ((TElASN1SimpleTag)Tag.GetField(0)).Content;
+            byte[] Serialized = ((TElASN1SimpleTag)Tag.GetField(1)).Content;
             try {
                 TElDSCustomKeyProtectionHandler H = __Global.KeyProtectionHandlersFactory().CreateInstance(OID);
                 try {
@@ -1407,8 +1407,8 @@ namespace SBDataStorage {
             if (Tag.Count != 2 || !Tag.GetField(0).CheckType(6, false) || !Tag.GetField(1).CheckType(4, false)) {
                 throw new EElAuthInfoError("Bad data authentication info");
             }
-            OID = TElASN1CustomTag.op_Implicit(Tag.GetField(0)).Content;
-            ValBytes = TElASN1CustomTag.op_Implicit(Tag.GetField(1)).Content;
+            OID = ((TElASN1SimpleTag)Tag.GetField(0)).Content;
+            ValBytes = ((TElASN1SimpleTag)Tag.GetField(1)).Content;
             try {
                 if (SBUtils.__Global.CompareContent(OID, __Global.SB_OID_MIVAZO_AUTHINFO_NONE)) {
                     FAuthInfoType = TSBDSDataAuthInfoType.aitNone;
@@ -1419,14 +1419,14 @@ namespace SBDataStorage {
                     try {
                         if (Temp.LoadFromBuffer(ValBytes, 0, ValBytes != null ? ValBytes.Length : 0)) {
                             if (Temp.Count == 1 && Temp.GetField(0).CheckType(48, true)) {
-                                Temp2 = TElASN1CustomTag.op_Implicit(Temp.GetField(0));
+                                Temp2 = ((TElASN1ConstrainedTag)Temp.GetField(0));
                                 if (Temp2.Count == 2 && Temp2.GetField(0).CheckType(48, true) && Temp2.GetField(1).CheckType(4, false)) {
                                     if (SBPKCS7Utils.__Global.ProcessAlgorithmIdentifier(Temp2.GetField(0), ref HashAlgID, ref HashAlgParams, false) != 0) {
                                         throw new EElAuthInfoError("Bad data authentication info");
                                     }
                                     FAuthDigestAlgOID = HashAlgID;
                                     FAuthDigestAlgParams = HashAlgParams;
-                                    FAuthDigestValue = TElASN1CustomTag.op_Implicit(Temp2.GetField(1)).Content;
+                                    FAuthDigestValue = ((TElASN1SimpleTag)Temp2.GetField(1)).Content;
                                     FAuthDigestAlgInt = SBConstants.__Global.GetAlgorithmByOID(HashAlgID, false);
                                 }
                                 else {
@@ -1453,7 +1453,7 @@ namespace SBDataStorage {
                     try {
                         if (Temp.LoadFromBuffer(ValBytes, 0, ValBytes != null ? ValBytes.Length : 0)) {
                             if (Temp.Count == 1 && Temp.GetField(0).CheckType(48, true)) {
-                                Temp2 = TElASN1CustomTag.op_Implicit(Temp.GetField(0));
+                                Temp2 = ((TElASN1ConstrainedTag)Temp.GetField(0));
                                 if (Temp2.Count < 4 || !Temp2.GetField(0).CheckType(48, true) || !Temp2.GetField(1).CheckType(2, false) || !Temp2.GetField(2).CheckType(2, false) || !Temp2.GetField(3).CheckType(10, false)) {
                                     throw new EElAuthInfoError("Bad data authentication info");
                                 }
@@ -1465,14 +1465,14 @@ namespace SBDataStorage {
                                 SBUtils.__Global.ReleaseArray(ref HashAlgID);
                                 FAuthDigestAlgParams = HashAlgParams;
                                 SBUtils.__Global.ReleaseArray(ref HashAlgParams);
-                                FAuthBlockSize = SBASN1Tree.__Global.ASN1ReadInteger64(TElASN1CustomTag.op_Implicit(Temp2.GetField(1)));
+                                FAuthBlockSize = SBASN1Tree.__Global.ASN1ReadInteger64(((TElASN1SimpleTag)Temp2.GetField(1)));
                                 // A block size of zero or less would break all offset arithmetic,
                                 // so it is rejected here.
                                 if (FAuthBlockSize <= 0) {
                                     throw new EElAuthInfoError("Bad data authentication info");
                                 }
-                                FAuthHashSize = SBASN1Tree.__Global.ASN1ReadInteger(TElASN1CustomTag.op_Implicit(Temp2.GetField(2)));
-                                int Num = SBASN1Tree.__Global.ASN1ReadInteger(TElASN1CustomTag.op_Implicit(Temp2.GetField(3)));
+                                FAuthHashSize = SBASN1Tree.__Global.ASN1ReadInteger(((TElASN1SimpleTag)Temp2.GetField(2)));
+                                int Num = SBASN1Tree.__Global.ASN1ReadInteger(((TElASN1SimpleTag)Temp2.GetField(3)));
                                 if (Num == __Global.SB_DIGEST_LOCATION_LOCAL) {
                                     FAuthDigestLocation = TSBDSDigestLocation.dlLocal;
                                 }
@@ -1489,7 +1489,7 @@ namespace SBDataStorage {
                                     if (Temp2.Count < 5 || !Temp2.GetField(4).CheckType(48, true)) {
                                         throw new EElAuthInfoError("Bad data authentication info");
                                     }
-                                    Temp2 = TElASN1CustomTag.op_Implicit(Temp2.GetField(4));
+                                    Temp2 = ((TElASN1ConstrainedTag)Temp2.GetField(4));
                                     long offset = 0;
                                     int i_forvar = Temp2.Count - 1;
                                     int i = 0;
@@ -1497,7 +1497,7 @@ namespace SBDataStorage {
                                         i_forvar = i_forvar + 1;
                                         do {
                                             if (Temp2.GetField(i).CheckType(4, false)) {
-                                                FAuthDigests.Add(new TElDSDataBlockHash(offset, TElASN1CustomTag.op_Implicit(Temp2.GetField(i)).Content));
+                                                FAuthDigests.Add(new TElDSDataBlockHash(offset, ((TElASN1SimpleTag)Temp2.GetField(i)).Content));
                                                 offset += FAuthBlockSize;
                                             }
                                             else {
@@ -1537,9 +1537,9 @@ namespace SBDataStorage {
             TElASN1SimpleTag simpleTag_Injected;
             TElASN1ConstrainedTag tmpTag;
             Tag.TagId = 48;
-            simpleTag_Injected = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+            simpleTag_Injected = ((TElASN1SimpleTag)Tag.GetField(Tag.AddField(false)));
             SBASN1Tree.__Global.ASN1WriteInteger64(simpleTag_Injected, FDataSize);
-            tmpTag = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+            tmpTag = ((TElASN1ConstrainedTag)Tag.GetField(Tag.AddField(true)));
             FDataProps.SaveToTag(tmpTag);
             if (FVersion >= 2) {
                 if (FEncodingHandler != null) {
@@ -1547,31 +1547,31 @@ namespace SBDataStorage {
                     byte[] Params;
                     OID = FEncodingHandler.GetOID();
                     Params = FEncodingHandler.InternalSave();
-                    tmpTag = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+                    tmpTag = ((TElASN1ConstrainedTag)Tag.GetField(Tag.AddField(true)));
                     SBPKCS7Utils.__Global.SaveAlgorithmIdentifier(tmpTag, OID, Params, 0, true);
                     SBUtils.__Global.ReleaseArray(ref OID);
                     SBUtils.__Global.ReleaseArray(ref Params);
                 }
                 else {
-                    simpleTag_Injected = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+                    simpleTag_Injected = ((TElASN1SimpleTag)Tag.GetField(Tag.AddField(false)));
                     simpleTag_Injected.TagId = 5;
                 }
                 if ((FEncryptedProtectedUserData != null ? FEncryptedProtectedUserData.Length : 0) > 0 || (FUnprotectedUserData != null ? FUnprotectedUserData.Length : 0) > 0) {
-                    tmpTag = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+                    tmpTag = ((TElASN1ConstrainedTag)Tag.GetField(Tag.AddField(true)));
                     tmpTag.TagId = 48;
                     if ((FUnprotectedUserData != null ? FUnprotectedUserData.Length : 0) > 0) {
-                        simpleTag_Injected = TElASN1CustomTag.op_Implicit(tmpTag.GetField(tmpTag.AddField(false)));
+                        simpleTag_Injected = ((TElASN1SimpleTag)tmpTag.GetField(tmpTag.AddField(false)));
                         simpleTag_Injected.TagId = 128;
                         simpleTag_Injected.Content = SBUtils.__Global.CloneArray(FUnprotectedUserData);
                     }
                     if ((FEncryptedProtectedUserData != null ? FEncryptedProtectedUserData.Length : 0) > 0) {
-                        simpleTag_Injected = TElASN1CustomTag.op_Implicit(tmpTag.GetField(tmpTag.AddField(false)));
+                        simpleTag_Injected = ((TElASN1SimpleTag)tmpTag.GetField(tmpTag.AddField(false)));
                         simpleTag_Injected.TagId = 129;
                         simpleTag_Injected.Content = SBUtils.__Global.CloneArray(FEncryptedProtectedUserData);
                     }
                 }
                 else {
-                    simpleTag_Injected = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+                    simpleTag_Injected = ((TElASN1SimpleTag)Tag.GetField(Tag.AddField(false)));
                     simpleTag_Injected.TagId = 5;
                 }
             }
@@ -1580,10 +1580,10 @@ namespace SBDataStorage {
         protected internal void SaveKeyInfo(TElDSCustomKeyProtectionHandler Handler, TElASN1ConstrainedTag Tag) {
             TElASN1SimpleTag simpleTag_Injected;
             Tag.TagId = 48;
-            simpleTag_Injected = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+            simpleTag_Injected = ((TElASN1SimpleTag)Tag.GetField(Tag.AddField(false)));
             simpleTag_Injected.TagId = 6;
             simpleTag_Injected.Content = Handler.GetOID();
-            simpleTag_Injected = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+            simpleTag_Injected = ((TElASN1SimpleTag)Tag.GetField(Tag.AddField(false)));
             simpleTag_Injected.TagId = 4;
             simpleTag_Injected.Content = Handler.Save();
         }
@@ -1601,9 +1601,9 @@ namespace SBDataStorage {
             int ErrorStrType;
             byte[] TempValue = null;
             Tag.TagId = 48;
-            OIDTag = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+            OIDTag = ((TElASN1SimpleTag)Tag.GetField(Tag.AddField(false)));
             OIDTag.TagId = 6;
-            ValueTag = TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+            ValueTag = ((TElASN1SimpleTag)Tag.GetField(Tag.AddField(false)));
             ValueTag.TagId = 4;
             if (FAuthInfoType == TSBDSDataAuthInfoType.aitNone) {
                 OIDTag.Content = __Global.SB_OID_MIVAZO_AUTHINFO_NONE;
@@ -1614,10 +1614,10 @@ namespace SBDataStorage {
                 Temp = new TElASN1ConstrainedTag();
                 try {
                     Temp.TagId = 48;
-                    Temp2 = TElASN1CustomTag.op_Implicit(Temp.GetField(Temp.AddField(true)));
+                    Temp2 = ((TElASN1ConstrainedTag)Temp.GetField(Temp.AddField(true)));
                     FAuthDigestAlgOID = SBConstants.__Global.GetOIDByAlgorithm(FAuthDigestAlgInt);
                     SBPKCS7Utils.__Global.SaveAlgorithmIdentifier(Temp2, FAuthDigestAlgOID, FAuthDigestAlgParams, 0, true);
-                    simpleTag_Injected = TElASN1CustomTag.op_Implicit(Temp.GetField(Temp.AddField(false)));
+                    simpleTag_Injected = ((TElASN1SimpleTag)Temp.GetField(Temp.AddField(false)));
                     simpleTag_Injected.TagId = 4;
                     simpleTag_Injected.Content = FAuthDigestValue;
                     int StreamSize = 0;
@@ -1639,14 +1639,14 @@ namespace SBDataStorage {
                 Temp = new TElASN1ConstrainedTag();
                 try {
                     Temp.TagId = 48;
-                    Temp2 = TElASN1CustomTag.op_Implicit(Temp.GetField(Temp.AddField(true)));
+                    Temp2 = ((TElASN1ConstrainedTag)Temp.GetField(Temp.AddField(true)));
                     FAuthDigestAlgOID = SBConstants.__Global.GetOIDByAlgorithm(FAuthDigestAlgInt);
                     SBPKCS7Utils.__Global.SaveAlgorithmIdentifier(Temp2, FAuthDigestAlgOID, FAuthDigestAlgParams, 0, true);
-                    simpleTag_Injected = TElASN1CustomTag.op_Implicit(Temp.GetField(Temp.AddField(false)));
+                    simpleTag_Injected = ((TElASN1SimpleTag)Temp.GetField(Temp.AddField(false)));
                     SBASN1Tree.__Global.ASN1WriteInteger64(simpleTag_Injected, FAuthBlockSize);
-                    simpleTag_Injected = TElASN1CustomTag.op_Implicit(Temp.GetField(Temp.AddField(false)));
+                    simpleTag_Injected = ((TElASN1SimpleTag)Temp.GetField(Temp.AddField(false)));
                     SBASN1Tree.__Global.ASN1WriteInteger(simpleTag_Injected, FAuthHashSize);
-                    simpleTag_Injected = TElASN1CustomTag.op_Implicit(Temp.GetField(Temp.AddField(false)));
+                    simpleTag_Injected = ((TElASN1SimpleTag)Temp.GetField(Temp.AddField(false)));
                     if (FAuthDigestLocation == TSBDSDigestLocation.dlLocal) {
                         ErrorStrType = __Global.SB_DIGEST_LOCATION_LOCAL;
                     }
@@ -1663,14 +1663,14 @@ namespace SBDataStorage {
                     // The location is written as an ENUMERATED.
                     simpleTag_Injected.TagId = 10;
                     if (FAuthDigestLocation == TSBDSDigestLocation.dlLocal) {
-                        Temp2 = TElASN1CustomTag.op_Implicit(Temp.GetField(Temp.AddField(true)));
+                        Temp2 = ((TElASN1ConstrainedTag)Temp.GetField(Temp.AddField(true)));
                         Temp2.TagId = 48;
                         int i_forvar = FAuthDigests.Count - 1;
                         int i = 0;
                         if (i <= i_forvar) {
                             i_forvar = i_forvar + 1;
                             do {
-                                simpleTag_Injected = TElASN1CustomTag.op_Implicit(Temp2.GetField(Temp2.AddField(false)));
+                                simpleTag_Injected = ((TElASN1SimpleTag)Temp2.GetField(Temp2.AddField(false)));
                                 simpleTag_Injected.TagId = 4;
                                 simpleTag_Injected.Content = (FAuthDigests[i] as TElDSDataBlockHash).Hash;
                                 i++;
@@ -2606,10 +2606,10 @@ namespace SBDataStorage {
             if (!Tag.CheckType(48, true)) {
                 return result;
             }
-            Tag2 = TElASN1CustomTag.op_Implicit(Tag);
+            Tag2 = ((TElASN1ConstrainedTag)Tag);
             if (Tag2.Count == 2 && Tag2.GetField(0).CheckType(48, true) && Tag2.GetField(1).CheckType(4, false)) {
                 result = SBPKCS7Utils.__Global.ProcessAlgorithmIdentifier(Tag2.GetField(0), ref AlgID, ref Junk, false) == 0;
-                HashValue = TElASN1CustomTag.op_Implicit(Tag2.GetField(1)).Content;
+                HashValue = ((TElASN1SimpleTag)Tag2.GetField(1)).Content;
             }
             return result;
         }
@@ -2680,12 +2680,12 @@ namespace SBDataStorage {
         private static void SaveUnsignedTrailerProperty(ref SizeHolder Sizes, TElASN1ConstrainedTag Parent, byte[] OID, byte[] Value) {
             TElASN1ConstrainedTag Property;
             TElASN1SimpleTag simpleTag_Injected;
-            Property = TElASN1CustomTag.op_Implicit(Parent.GetField(Parent.AddField(true)));
+            Property = ((TElASN1ConstrainedTag)Parent.GetField(Parent.AddField(true)));
             Property.TagId = 48;
-            simpleTag_Injected = TElASN1CustomTag.op_Implicit(Property.GetField(Property.AddField(false)));
+            simpleTag_Injected = ((TElASN1SimpleTag)Property.GetField(Property.AddField(false)));
             simpleTag_Injected.TagId = 6;
             simpleTag_Injected.Content = OID;
-            simpleTag_Injected = TElASN1CustomTag.op_Implicit(Property.GetField(Property.AddField(false)));
+            simpleTag_Injected = ((TElASN1SimpleTag)Property.GetField(Property.AddField(false)));
             // Value is already encoded, so it is written without a second header.
             simpleTag_Injected.WriteHeader = false;
             simpleTag_Injected.Content = Value;
@@ -2698,10 +2698,10 @@ namespace SBDataStorage {
             byte[] Result = default(byte[]);
             try {
                 AlgAndHashStruct.TagId = 48;
-                Tag = TElASN1CustomTag.op_Implicit(AlgAndHashStruct.GetField(AlgAndHashStruct.AddField(true)));
+                Tag = ((TElASN1ConstrainedTag)AlgAndHashStruct.GetField(AlgAndHashStruct.AddField(true)));
                 Tag.TagId = 48;
                 SBPKCS7Utils.__Global.SaveAlgorithmIdentifier(Tag, SBConstants.__Global.GetOIDByAlgorithm(DigestAlg), SBUtils.__Global.EmptyArray(), 0, true);
-                simpleTag_Injected = TElASN1CustomTag.op_Implicit(AlgAndHashStruct.GetField(AlgAndHashStruct.AddField(false)));
+                simpleTag_Injected = ((TElASN1SimpleTag)AlgAndHashStruct.GetField(AlgAndHashStruct.AddField(false)));
                 simpleTag_Injected.TagId = 4;
                 simpleTag_Injected.Content = SBUtils.__Global.CloneArray(HashValue);
                 Sizes.Size = 0;

@@ -24,6 +24,7 @@ namespace SBDataStorageUtils
 
 		omlBeginning		= 4,
 		omlEnd					= 5,
+		omlUnknown				= 6,
 
 	}
 
