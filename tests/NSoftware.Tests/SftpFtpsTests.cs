@@ -257,5 +257,42 @@ namespace NSoftware.Tests
 			Assert.Throws<SBDataStorageUtils.EElProtectedObjectUploadStreamError>(() =>
 				new SBDataStorageUtils.TElProtectedObjectUploadStream(new MemoryStream(body), SBDataStorageUtils.TSBProtectedObjectMetadataLocation.omlUnknown, 16, 1500, 32, null, ""));
 		}
+
+		[Fact]
+		public void ProtectedObject_InfoByBlockReadsAndDownloadStream()
+		{
+			var body = Enumerable.Range(0, 3000).Select(i => (byte)(i % 251)).ToArray();
+			var bigMeta = Enumerable.Range(0, 2500).Select(i => (byte)(i % 13)).ToArray(); // past one 2048-byte info block
+			foreach (var (wrapped, meta) in new[] {
+				(Wrap(body, SBDataStorageUtils.TSBProtectedObjectMetadataLocation.omlBeginning, bigMeta), bigMeta),
+				(Wrap(body, SBDataStorageUtils.TSBProtectedObjectMetadataLocation.omlEnd, null, tailMeta: "tail"), Encoding.ASCII.GetBytes("tail")) })
+			{
+				foreach (var strategy in new[] { SBDataStorageUtils.TSBProtectedObjectReadStrategy.orsMinimizeBlockReads, SBDataStorageUtils.TSBProtectedObjectReadStrategy.orsMinimizeTraffic })
+				{
+					var r = new SBDataStorageUtils.TElProtectedObjectReader();
+					long served = 0;
+					r.OnReadBlock += (object sender, long offset, byte[] buf, int start, int max, ref int read, ref bool last) =>
+					{
+						read = (int)Math.Min(max, wrapped.Length - offset);
+						System.Buffer.BlockCopy(wrapped, (int)offset, buf, start, read);
+						last = offset + read >= wrapped.Length;
+						served += read;
+					};
+					r.ReadObjectInfo(strategy);
+					Assert.Equal(meta, r.Metadata);
+					Assert.Equal(3000, r.ObjectSize);
+					Assert.True(served <= 2048 + 8 + meta.Length); // an info block, then only the length and the field
+				}
+
+				var ds = new SBDataStorageUtils.TElProtectedObjectDownloadStream(null, false);
+				var dest = new MemoryStream();
+				byte[] seen = null;
+				ds.OnOutputStreamNeeded += (object sender, ref Stream st) => st = dest;
+				ds.OnMetadataReceived += (sender, m) => seen = m;
+				new MemoryStream(wrapped).CopyTo(ds, 333);
+				Assert.Equal(body, dest.ToArray());
+				Assert.Equal(meta, seen);
+			}
+		}
 	}
 }

@@ -537,7 +537,7 @@ namespace SBDataStorage
 				}
 				else
 				{
-					if (message.ContentType == SBPKCS7.TSBPKCS7ContentType.ctCustom)
+					if (message.ContentType == SBPKCS7.TSBPKCS7ContentType.ctUnknown)
 					{
 						contentType = message.CustomContentType;
 					}
