@@ -230,13 +230,13 @@ namespace SBSSHServer
 				}
 
 				// If there is no SessionID, we should create it
-				if (FSSH2State != FState.ST_SECOND_HANDSHAKE_INITIATED)
+				if (FSSH2State != TSBSSHState.ssEstablished)
 					SBUtils.__Global.SetLength(ref FSSH2Params.SessionID, d);
 				// S is a separate copy of the exchange hash that is signed with the host key.
 				SBUtils.__Global.SetLength(ref S, d);
 				if (i == DigestSHA384)
 				{
-					if (FSSH2State != FState.ST_SECOND_HANDSHAKE_INITIATED)
+					if (FSSH2State != TSBSSHState.ssEstablished)
 						SBUtils.__Global.SBMove(SBUtils.__Global.DigestToByteArray384(DigestValue384), 0, FSSH2Params.SessionID, 0, d);
 					SBUtils.__Global.SBMove(SBUtils.__Global.DigestToByteArray384(DigestValue384), 0, S, 0, d);
 
@@ -246,7 +246,7 @@ namespace SBSSHServer
 				}
 				else if (i == DigestSHA512)
 				{
-					if (FSSH2State != FState.ST_SECOND_HANDSHAKE_INITIATED)
+					if (FSSH2State != TSBSSHState.ssEstablished)
 						SBUtils.__Global.SBMove(SBUtils.__Global.DigestToByteArray512(DigestValue512), 0, FSSH2Params.SessionID, 0, d);
 					SBUtils.__Global.SBMove(SBUtils.__Global.DigestToByteArray512(DigestValue512), 0, S, 0, d);
 
@@ -254,7 +254,7 @@ namespace SBSSHServer
 				}
 				else
 				{
-					if (FSSH2State != FState.ST_SECOND_HANDSHAKE_INITIATED)
+					if (FSSH2State != TSBSSHState.ssEstablished)
 						SBUtils.__Global.SBMove(SBUtils.__Global.DigestToByteArray256(DigestValue256), 0, FSSH2Params.SessionID, 0, d);
 					SBUtils.__Global.SBMove(SBUtils.__Global.DigestToByteArray256(DigestValue256), 0, S, 0, d);
 
@@ -441,10 +441,10 @@ namespace SBSSHServer
 				}
 
 				// If there is no SessionID, we should create it
-				if (FSSH2State != FState.ST_SECOND_HANDSHAKE_INITIATED)
+				if (FSSH2State != TSBSSHState.ssEstablished)
 					SBUtils.__Global.SetLength(ref FSSH2Params.SessionID, 32);
 				SBUtils.__Global.SetLength(ref S, 32);
-				if (FSSH2State != FState.ST_SECOND_HANDSHAKE_INITIATED)
+				if (FSSH2State != TSBSSHState.ssEstablished)
 					SBUtils.__Global.SBMove(SBUtils.__Global.DigestToByteArray256(DigestValue), 0, FSSH2Params.SessionID, 0, 32);
 				SBUtils.__Global.SBMove(SBUtils.__Global.DigestToByteArray256(DigestValue), 0, S, 0, 32);
 				// dtmpstr holds the mpint-encoded K at this point, combined with the 32-byte

@@ -38,7 +38,7 @@ namespace SBSSHServer
 				{
 					if (FEncryptionAlgorithmSC == 35 || FEncryptionAlgorithmSC == 36)
 					{
-						Nonce = GenerateCHACHA20EncryptionNonce();
+						Nonce = GetServerSequenceNonce();
 						
 						if (FOutputCrypto1 != null)
 						{
@@ -79,9 +79,9 @@ namespace SBSSHServer
 					else if (FEncryptionAlgorithmSC == 31 || FEncryptionAlgorithmSC == 32 || FEncryptionAlgorithmSC == 33 || FEncryptionAlgorithmSC == 34)
 					{
 						if (FEncryptionAlgorithmSC == 31 || FEncryptionAlgorithmSC == 32)
-							Nonce = GenerateGCMEncryptionNonce();
+							Nonce = NextServerCounterNonce();
 						else
-							Nonce = GenerateCCMEncryptionNonce();
+							Nonce = NextServerGcmNonce();
 
 						// The AAD is the length field itself, and it is not encrypted.
 						SBUtils.__Global.SwapUInt32((uint)(Size - 4), ref AAD);
@@ -168,7 +168,7 @@ namespace SBSSHServer
 				{
 					if (FEncryptionAlgorithmCS == 35 || FEncryptionAlgorithmCS == 36)
 					{
-						Nonce = GenerateCHACHA20DecryptionNonce();
+						Nonce = GetClientSequenceNonce();
 
 						// A 4-byte call decrypts only the length field. Its ciphertext is kept as
 						// the AAD for the body call that follows, so the two calls must come in
@@ -234,9 +234,9 @@ namespace SBSSHServer
 							return Result;
 
 						if (FEncryptionAlgorithmCS == 31 || FEncryptionAlgorithmCS == 32)
-							Nonce = GenerateGCMDecryptionNonce();
+							Nonce = NextClientCounterNonce();
 						else
-							Nonce = GenerateCCMDecryptionNonce();
+							Nonce = NextClientGcmNonce();
 
 						// The AAD is the ciphertext length without the tag. For Size = 48 and
 						// TagSize = 16 it is 32.

@@ -87,7 +87,7 @@ namespace SBSSHServer
 		protected internal bool FNegotiationInProgress = false;
 		protected internal bool FKexInitSent = false;
 		protected internal Object FPendingKeys = null;
-		protected internal TSBSSHBannerSendStage FBannerSendStage = TSBSSHBannerSendStage.ssAtStart;
+		protected internal TSBSSHBannerSendStage FBannerSendStage = TSBSSHBannerSendStage.bssBeforeAuth;
 		protected internal bool FObfuscationSeedReceived = false;
 		protected internal bool FObfuscationInitialized = false;
 		protected internal bool FObfuscationFailed = false;
@@ -129,7 +129,7 @@ namespace SBSSHServer
 				}
 				return;
 			}
-			if (FServerState == TSSHServerState.ssAtStart)
+			if (FServerState != TSSHServerState.ssIdentificationLineReceived)
 			{
 				Int32 tempForLimit1 = (Int32)(FInBufferIndex - 1);
 				for (i = 0; i <= tempForLimit1; i++)
@@ -222,7 +222,7 @@ namespace SBSSHServer
 					DeobfuscateInput(FInBuffer, FInBufferDeobfuscatedBytes, FInBufferIndex - FInBufferDeobfuscatedBytes);
 					FInBufferDeobfuscatedBytes = FInBufferIndex;
 				}
-				if (FSSH2State == TSpiSSH2TransportState.tsNormal)
+				if (FSSH2State == TSBSSHState.ssEstablished)
 				{
 					// For these MAC values the tag is checked before decryption. It covers
 					// FPreDecryptedBuf together with the ciphertext, and the tag is taken from the
@@ -311,7 +311,7 @@ namespace SBSSHServer
 				}
 				// For these cipher values the next read is a 4-byte length field. Otherwise a full
 				// cipher block is read, and at least 8 bytes.
-				if ((FSSH2State == TSpiSSH2TransportState.tsNormal) && (FSSH2Params.EncryptionAlgorithmCS == 31 || FSSH2Params.EncryptionAlgorithmCS == 32 || FSSH2Params.EncryptionAlgorithmCS == 33 || FSSH2Params.EncryptionAlgorithmCS == 34 || FSSH2Params.EncryptionAlgorithmCS == 35 || FSSH2Params.EncryptionAlgorithmCS == 36))
+				if ((FSSH2State == TSBSSHState.ssEstablished) && (FSSH2Params.EncryptionAlgorithmCS == 31 || FSSH2Params.EncryptionAlgorithmCS == 32 || FSSH2Params.EncryptionAlgorithmCS == 33 || FSSH2Params.EncryptionAlgorithmCS == 34 || FSSH2Params.EncryptionAlgorithmCS == 35 || FSSH2Params.EncryptionAlgorithmCS == 36))
 				{
 					FInBufferNeeded = 4;
 				}
@@ -441,7 +441,7 @@ namespace SBSSHServer
 			{
 				// Compression only happens after keys are in use and zlib is set up. It changes
 				// Size, and all padding math that follows uses the compressed size.
-				if (((FSSH2Params.CompAlgorithmCS == 1) || (FSSH2Params.CompAlgorithmCS == 2)) && (FSSH2State == TSpiSSH2TransportState.tsNormal) && FZlibInitialized)
+				if (((FSSH2Params.CompAlgorithmCS == 1) || (FSSH2Params.CompAlgorithmCS == 2)) && (FSSH2State == TSBSSHState.ssEstablished) && FZlibInitialized)
 				{
 					try
 					{
@@ -462,7 +462,7 @@ namespace SBSSHServer
 					Size = pSize;
 				}
 				blockSize = __Global.Max(8, FSSH2Params.EncCSBlockSize);
-				if ((FSSH2State == TSpiSSH2TransportState.tsNormal) && ((FEncryptionAlgorithmCS == 31) || (FEncryptionAlgorithmCS == 32) || (FEncryptionAlgorithmCS == 33) || (FEncryptionAlgorithmCS == 34) || (FEncryptionAlgorithmCS == 35) || (FEncryptionAlgorithmCS == 36) || (FMacAlgorithmCS == 19) || (FMacAlgorithmCS == 20)))
+				if ((FSSH2State == TSBSSHState.ssEstablished) && ((FEncryptionAlgorithmCS == 31) || (FEncryptionAlgorithmCS == 32) || (FEncryptionAlgorithmCS == 33) || (FEncryptionAlgorithmCS == 34) || (FEncryptionAlgorithmCS == 35) || (FEncryptionAlgorithmCS == 36) || (FMacAlgorithmCS == 19) || (FMacAlgorithmCS == 20)))
 				{
 					// For these ciphers or MACs the 4-byte length is not counted in alignment.
 					// Example: with a block of 16 and Size 20, the padding is 16-(21%16)=11.
@@ -485,7 +485,7 @@ namespace SBSSHServer
 				// Padding is zero before keys are in use. Once encryption is on, it is overwritten
 				// with random bytes below.
 				SBUtils.__Global.FillChar(FOutBuffer, PaddingSize, (byte)0, 5 + Size);
-				if (FSSH2State == TSpiSSH2TransportState.tsNormal)
+				if (FSSH2State == TSBSSHState.ssEstablished)
 				{
 					if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperLifetimeLevel.ldlNone)
 					{
@@ -503,7 +503,7 @@ namespace SBSSHServer
 				// in step with the peer.
 				FSSH2ServerSequenceNumber = FSSH2ServerSequenceNumber + 1;
 				// When the MAC value is 4, no tag is added.
-				if ((FSSH2State == TSpiSSH2TransportState.tsNormal) && (FSSH2Params.MacAlgorithmSC != 4))
+				if ((FSSH2State == TSBSSHState.ssEstablished) && (FSSH2Params.MacAlgorithmSC != 4))
 				{
 					SBUtils.__Global.SBMove(Mac, 0, FOutBuffer, 5 + Size + PaddingSize, ((Mac != null) ? Mac.Length : 0));
 					if (FObfuscatePackets)

@@ -56,8 +56,8 @@ namespace SBSSHServer
 			Len = 5;
 			// Payloads always start at offset 5 of FOutBuffer, and the length passed to
 			// SSH2SendOnTransportLayer is counted from there.
-			FOutBuffer[Len] = SBSSHConstants.SSH2_MSG_KEXINIT;
-			for (int i = 0, _end_ = SBSSHConstants.SSH2_SERVER_COOKIE_SIZE - 1; i <= _end_; i++) {
+			FOutBuffer[Len] = SBSSHConstants.__Global.SSH2_MSG_KEXINIT;
+			for (int i = 0, _end_ = SBSSHConstants.__Global.SSH2_SERVER_COOKIE_SIZE - 1; i <= _end_; i++) {
 				FServerCookie[i] = (byte)(SBRandom.__Global.SBRndGenerate(255u));
 				FOutBuffer[Len+i+1] = FServerCookie[i];
 			}
@@ -138,7 +138,7 @@ namespace SBSSHServer
 				if (self.KeyStorage == null || self.KexKeyStorage == null)
 				{
 					self.DoError(103);
-					self.CloseByError(SBSSHConstants.SSH2_DISCONNECT_KEY_EXCHANGE_FAILED, "Key exchange failed");
+					self.CloseByError(SBSSHConstants.__Global.SSH2_DISCONNECT_KEY_EXCHANGE_FAILED, "Key exchange failed");
 					return;
 				}
 				int Index;
@@ -152,7 +152,7 @@ namespace SBSSHServer
 						throw;
 					}
 					self.DoError(103);
-					self.CloseByError(SBSSHConstants.SSH2_DISCONNECT_KEY_EXCHANGE_FAILED, "Key exchange failed");
+					self.CloseByError(SBSSHConstants.__Global.SSH2_DISCONNECT_KEY_EXCHANGE_FAILED, "Key exchange failed");
 					return;
 				}
 				try {
@@ -174,7 +174,7 @@ namespace SBSSHServer
 					if (Index == -1)
 					{
 						self.DoError(103);
-						self.CloseByError(SBSSHConstants.SSH2_DISCONNECT_KEY_EXCHANGE_FAILED, "Key exchange failed");
+						self.CloseByError(SBSSHConstants.__Global.SSH2_DISCONNECT_KEY_EXCHANGE_FAILED, "Key exchange failed");
 						return;
 					}
 					FKexKeyIndex = Index;
@@ -200,7 +200,7 @@ namespace SBSSHServer
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace, self.InternalObjectID, "SSH", "SBSSHServer", "TElSSHServer", "SSH2SendNewKeys", "");
 			}
 			// Clearing these flags after NEWKEYS lets a later rekey send a fresh KEXINIT.
-			FOutBuffer[5] = SBSSHConstants.SSH2_MSG_NEWKEYS;
+			FOutBuffer[5] = SBSSHConstants.__Global.SSH2_MSG_NEWKEYS;
 			self.SSH2SendOnTransportLayer(1);
 			FKexInitSent = false;
 			FAfterSendKexInit = false;
@@ -235,7 +235,7 @@ namespace SBSSHServer
 
 			int tmpLen = blob != null ? blob.Length : 0;
 			
-			FOutBuffer[5] = SBSSHConstants.SSH2_MSG_EXT_INFO;
+			FOutBuffer[5] = SBSSHConstants.__Global.SSH2_MSG_EXT_INFO;
 			// number of extensions (4 bytes)
 			FOutBuffer[6] = 0; FOutBuffer[7] = 0; FOutBuffer[8] = 0; FOutBuffer[9] = 1;
 			SBUtils.__Global.SBMove(blob, 0, FOutBuffer, 10, tmpLen );
@@ -251,7 +251,7 @@ namespace SBSSHServer
 				self.DoDebug("Executing SSH2SendUserauthFailure", SBDumper.TSBDumperMessageType2.mtMarker);
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace, self.InternalObjectID, "SSH", "SBSSHServer", "TElSSHServer", "SSH2SendUserauthFailure", "");
 			}
-			FOutBuffer[5] = SBSSHConstants.SSH2_MSG_USERAUTH_FAILURE;
+			FOutBuffer[5] = SBSSHConstants.__Global.SSH2_MSG_USERAUTH_FAILURE;
 			byte[] tmp1;
 			byte[] b = SBSSHUtils.__Global.WriteString(AuthToCont, false);
 			byte[] c = SBSSHUtils.__Global.WriteBoolean(Partial);
@@ -285,10 +285,10 @@ namespace SBSSHServer
 			}
 			// The banner goes out before USERAUTH_SUCCESS, since a banner is only allowed before
 			// authentication completes.
-			if (FOnAuthBanner != null && FBannerSendStage == TSBSSHBannerSendStage.bsAfterAuth) {
+			if (FOnAuthBanner != null && FBannerSendStage == TSBSSHBannerSendStage.bssAfterSuccess) {
 				self.SSH2SendUserauthBanner();
 			}
-			FOutBuffer[5] = SBSSHConstants.SSH2_MSG_USERAUTH_SUCCESS;
+			FOutBuffer[5] = SBSSHConstants.__Global.SSH2_MSG_USERAUTH_SUCCESS;
 			FSSH2AuthenticationPassed = true;
 			self.FActive = true;
 			FActiveService = TSSHServerProtService.spsConn;
@@ -319,7 +319,7 @@ namespace SBSSHServer
 				FOnAuthBanner(this, FUserName, FSSH2LastUserauthMethod, ref Banner, ref Lang);
 			}
 			byte[] enc = self.EncodeString(Banner);
-			FOutBuffer[5] = SBSSHConstants.SSH2_MSG_USERAUTH_BANNER;
+			FOutBuffer[5] = SBSSHConstants.__Global.SSH2_MSG_USERAUTH_BANNER;
 			byte[] b = SBSSHUtils.__Global.WriteString(enc, false);
 			byte[] c = SBSSHUtils.__Global.WriteString(Lang, false);
 			byte[] tmp = SBUtils.__Global.SBConcatArrays(b, c);
@@ -341,7 +341,7 @@ namespace SBSSHServer
 			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperLevel.dlNone) {
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace, self.InternalObjectID, "SSH", "SBSSHServer", "TElSSHServer", "SSH2SendUserauthPkOk", "");
 			}
-			FOutBuffer[5] = SBSSHConstants.SSH2_MSG_USERAUTH_PK_OK;
+			FOutBuffer[5] = SBSSHConstants.__Global.SSH2_MSG_USERAUTH_PK_OK;
 			byte[] tmp;
 			byte[] b = SBSSHUtils.__Global.WriteString(FSSH2UserauthAlgName, false);
 			byte[] c = SBSSHUtils.__Global.WriteString(FSSH2UserauthKeyBlob, false);
@@ -362,7 +362,7 @@ namespace SBSSHServer
 			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperLevel.dlNone) {
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace, self.InternalObjectID, "SSH", "SBSSHServer", "TElSSHServer", "SSH2SendUserauthChangePwdReq", "");
 			}
-			FOutBuffer[5] = SBSSHConstants.SSH2_MSG_USERAUTH_PASSWD_CHANGEREQ;
+			FOutBuffer[5] = SBSSHConstants.__Global.SSH2_MSG_USERAUTH_PASSWD_CHANGEREQ;
 			byte[] tmp;
 			byte[] b = SBSSHUtils.__Global.WriteString(FChangePwdPrompt, false);
 			// An empty language tag: a string whose 32-bit length is zero.
@@ -381,7 +381,7 @@ namespace SBSSHServer
 			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperLevel.dlNone) {
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace, self.InternalObjectID, "SSH", "SBSSHServer", "TElSSHServer", "SSH2SendRequestSuccess", "");
 			}
-			FOutBuffer[5] = SBSSHConstants.SSH2_MSG_GLOBAL_REQUEST_SUCCESS;
+			FOutBuffer[5] = SBSSHConstants.__Global.SSH2_MSG_GLOBAL_REQUEST_SUCCESS;
 			// Data is copied as-is, so the caller must pass bytes already in wire format; null
 			// sends a bare success message.
 			int Len = Data != null ? Data.Length : 0;
@@ -394,13 +394,13 @@ namespace SBSSHServer
 			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperLevel.dlNone) {
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace, self.InternalObjectID, "SSH", "SBSSHServer", "TElSSHServer", "SSH2SendRequestFailure", "");
 			}
-			FOutBuffer[5] = SBSSHConstants.SSH2_MSG_GLOBAL_REQUEST_FAILURE;
+			FOutBuffer[5] = SBSSHConstants.__Global.SSH2_MSG_GLOBAL_REQUEST_FAILURE;
 			self.SSH2SendOnTransportLayer(1);
 		}
 
 		protected internal void SSH2SendUnimplemented(uint SeqNum) {
 			TElSSHServer self = this;
-			FOutBuffer[5] = SBSSHConstants.SSH2_MSG_UNIMPLEMENTED;
+			FOutBuffer[5] = SBSSHConstants.__Global.SSH2_MSG_UNIMPLEMENTED;
 			// The message body is just the 32-bit sequence number of the rejected packet.
 			byte[] tmp = SBUtils.__Global.GetBytes32(SeqNum);
 			int Len = tmp != null ? tmp.Length : 0;

@@ -19,7 +19,7 @@ namespace SBSSHServer
 		/// Inputs for building user-authentication signing data. Src is overwritten with the
 		/// assembled material on each computation, so it holds no caller data afterwards.
 		/// </summary>
-		private struct TUserAuthContext
+		private struct TUserauthSignatureContext
 		{
 			public byte[] Src;
 			public TElSSHServer Server;
@@ -457,12 +457,12 @@ namespace SBSSHServer
 			throw new EElSSHSilentException("Internally used and handled exception. Please ignore.");
 		}
 
-		private static void RaiseAlgorithmMismatch(ref TUserAuthContext Context)
+		private static void ReportUnsupportedKey(ref TUserauthSignatureContext Context)
 		{
 			throw new EElSSHError("Algorithm does not match key");
 		}
 
-		private static void RaiseInvalidSignature(ref TUserAuthContext Context)
+		private static void ReportInvalidSignature(ref TUserauthSignatureContext Context)
 		{
 			throw new EElSSHError("Invalid signature");
 		}
@@ -473,7 +473,7 @@ namespace SBSSHServer
 		/// method fields, each written as an SSH string. Field order must match the client byte for
 		/// byte, or every signature check fails.
 		/// </summary>
-		private static byte[] ComputeUserAuthHash(ref TUserAuthContext Context, int HashAlg, bool AddOAEPPrefix)
+		private static byte[] ComputeUserauthHash(ref TUserauthSignatureContext Context, int HashAlg, bool AddOAEPPrefix)
 		{
 			byte[] request = null;
 			byte[] part1 = null;
@@ -577,16 +577,16 @@ namespace SBSSHServer
 		/// <summary>
 		/// Overload that always uses SHA-1.
 		/// </summary>
-		private static byte[] ComputeUserAuthHash(ref TUserAuthContext Context, bool AddOAEPPrefix)
+		private static byte[] ComputeUserauthHash(ref TUserauthSignatureContext Context, bool AddOAEPPrefix)
 		{
-			byte[] result = TElSSHServer.ComputeUserAuthHash(ref Context, (Int32)SBConstants.__Global.SB_ALGORITHM_DGST_SHA1, AddOAEPPrefix);
+			byte[] result = TElSSHServer.ComputeUserauthHash(ref Context, (Int32)SBConstants.__Global.SB_ALGORITHM_DGST_SHA1, AddOAEPPrefix);
 			return result;
 		}
 
 		/// <summary>
-		/// Same material as ComputeUserAuthHash, but the hash is optional and no prefix is added.
+		/// Same material as ComputeUserauthHash, but the hash is optional and no prefix is added.
 		/// </summary>
-		private static byte[] ComputeUserAuthSigningData(ref TUserAuthContext Context, int HashAlg)
+		private static byte[] ComputeUserauthDigest(ref TUserauthSignatureContext Context, int HashAlg)
 		{
 			byte[] request = null;
 			byte[] part1 = null;

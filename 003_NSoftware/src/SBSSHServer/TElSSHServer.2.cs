@@ -168,12 +168,12 @@ namespace SBSSHServer
 				// The session identifier is written only while the state is not yet connected. On
 				// a rekey it keeps the first exchange's hash, and the derivation below keeps using
 				// it.
-				if ((int)FSSH2State != (int)TSSH2State.sh2sConnected)
+				if (FSSH2State != TSBSSHState.ssEstablished)
 				{
 					SBUtils.__Global.SetLength(ref FSSH2Params.SessionID, 64);
 				}
 				SBUtils.__Global.SetLength(ref SignedData, 64);
-				if ((int)FSSH2State != (int)TSSH2State.sh2sConnected)
+				if (FSSH2State != TSBSSHState.ssEstablished)
 				{
 					SBUtils.__Global.SBMove(SBUtils.__Global.DigestToByteArray512(ExchangeHashDigest), 0, FSSH2Params.SessionID, 0, 64);
 				}
@@ -411,11 +411,11 @@ namespace SBSSHServer
 					// The exchange hash is signed with the host key. The identifier is stored only
 					// on the first exchange, with a length that follows the hash size.
 					Sig = SSH2CalculateSignature(ExchangeHash, FAuthKeyIndex);
-					if ((int)FSSH2State != (int)TSSH2State.sh2sConnected)
+					if (FSSH2State != TSBSSHState.ssEstablished)
 					{
 						SBUtils.__Global.SetLength(ref FSSH2Params.SessionID, ExchangeHash != null ? ExchangeHash.Length : 0);
 					}
-					if ((int)FSSH2State != (int)TSSH2State.sh2sConnected)
+					if (FSSH2State != TSBSSHState.ssEstablished)
 					{
 						SBUtils.__Global.SBMove(ExchangeHash, 0, FSSH2Params.SessionID, 0, ExchangeHash != null ? ExchangeHash.Length : 0);
 					}

@@ -23,7 +23,7 @@ namespace SBSSHServer
 			// stKeyExchange means this was a re-exchange on a live connection, as opposed to the
 			// initial one. Only then can channels hold data that was held back during
 			// renegotiation.
-			if (FSSH2State == SBSSHCommon.TSSH1State.stKeyExchange)
+			if (FSSH2State == SBSSHCommon.TSBSSHState.ssEstablished)
 			{
 				Self.DoCiphersNegotiated();
 				{
@@ -50,7 +50,7 @@ namespace SBSSHServer
 			// The state becomes stEncrypted after the cached channel data is flushed. Send paths
 			// that check this state therefore see the renegotiation as still running during the
 			// flush.
-			FSSH2State = SBSSHCommon.TSSH1State.stEncrypted;
+			FSSH2State = SBSSHCommon.TSBSSHState.ssEstablished;
 			if (FObfuscatePackets)
 			{
 				Self.FinalizeObfuscation();
@@ -167,7 +167,7 @@ namespace SBSSHServer
 					Self.DoAuthFailed(FSSH2LastUserauthMethod);
 					// Method 0, which comes from an unrecognised method name, is the point where a
 					// banner is sent if banners are due after key exchange.
-					if ((FSSH2LastUserauthMethod == 0) && (FBannerSendStage == TSBSSHBannerSendStage.ssAfterKeysExchange) && (FOnAuthBanner != null))
+					if ((FSSH2LastUserauthMethod == 0) && (FBannerSendStage == TSBSSHBannerSendStage.bssBeforeAuth) && (FOnAuthBanner != null))
 					{
 						Self.SSH2SendUserauthBanner();
 					}

@@ -260,7 +260,7 @@ namespace SBSSHServer
 			string CacheKey = ""; bool Valid = false; bool ChainValid = false; SBCustomCertStorage.TElMemoryCertStorage PeerCertStorage = null; SBOCSPStorage.TElOCSPResponseStorage OCSPStorage = null; bool result = false;
 			// The cache key joins the user name and the key fingerprint, so the same key is
 			// accepted again for this user without another callback.
-			CacheKey = Username + SBUtils.__Global.DigestToStr128(hfp(KeyBlob), true);
+			CacheKey = Username + SBUtils.__Global.DigestToStr128(ComputeMD5Digest(KeyBlob), true);
 			Valid = false;
 			// ChainValid starts true, so keys that carry no certificates depend only on the host's
 			// decision.

@@ -93,7 +93,7 @@ namespace SBSSHServer {
                 // Certificate keys take the X.509 path only when the negotiated host-key algorithm
                 // is an X.509 one. Otherwise a certificate key is encoded by its plain Algorithm
                 // value, like any other key.
-                if ((key.KeyFormat == SBSSHKeyUtils.TSSHKeyFormat.kfCertificate) &&
+                if ((key.KeyFormat == SBSSHKeyStorage.TSBSSHKeyFormat.kfX509) &&
                     IsX509Algorithm(FSSH2Params.ServerHostKeyAlgorithm))
                 {
                     // These algorithms write a length-prefixed name and then the output of
@@ -407,7 +407,7 @@ namespace SBSSHServer {
                 SBUtils.__Global.SetLength(ref FClientSoftwareName, 0);
                 FClientCloseReason = "";
                 FLastError = 0;
-                FSSH2State = SBSSHCommon.TSSH1State.stNotEncrypted;
+                FSSH2State = SBSSHCommon.TSBSSHState.ssNotEncrypted;
                 FLastChannelIndex = 0;
                 ClearChannels();
                 FSSH2ServerSequenceNumber = 0;
@@ -560,7 +560,7 @@ namespace SBSSHServer {
                     }
                     // Once active, every read is analysed even if the frame is incomplete. Before
                     // that, analysis waits until the requested count is reached.
-                    if ((FInBufferNeeded <= 0) || (FServerState == TSSHServerState.ssActive))
+                    if ((FInBufferNeeded <= 0) || (FServerState != TSSHServerState.ssIdentificationLineReceived))
                     {
                         AnalyseBuffer();
                     }

@@ -571,7 +571,7 @@ namespace SBSSHServer
 					{
 						if (WantReply)
 						{
-							hfi();
+							RaiseSilentException();
 						}
 						Sig = SBSSHUtils.__Global.ReadBuffer(Buffer, 10 + ((RequestType != null) ? RequestType.Length : 0), Size);
 					}

@@ -145,7 +145,6 @@ namespace SBSSHClient
 		protected internal const int SSH_MSG_USERAUTH_REQUEST = SBSSHConstants.__Global.SSH_MSG_USERAUTH_REQUEST;
 
 		// transport state of this end
-		protected internal TSBSSHState FSSH2State;
 		protected internal bool FKexActive;
 		protected internal int FSSH2ClientLastMessage;
 		protected internal int[] FSortedKexAlgorithms;
@@ -1067,59 +1066,6 @@ namespace SBSSHClient
 			byte[][] head = HashHead(hostKey);
 			byte[] h = ComputeExchangeHash(head[0], head[1], head[2], head[3], head[4], Str(FECDHParams.Q), Str(qs), kmp);
 			FinishKeyExchange(hostKey, sig, kmp, h);
-		}
-
-		/// <summary>
-		/// ECDH over nistp256/384/521 (RFC 5656 4): the x coordinate of d*Q_S, by .NET's
-		/// ECDiffieHellman, which also checks that Q_S lies on the curve.
-		/// </summary>
-		private static byte[] NistEcdhSecret(int CurveID, byte[] D, byte[] QX, byte[] QY, byte[] Qs)
-		{
-			System.Security.Cryptography.ECCurve curve = CurveID == 0 ? System.Security.Cryptography.ECCurve.NamedCurves.nistP256
-				: CurveID == 1 ? System.Security.Cryptography.ECCurve.NamedCurves.nistP384 : System.Security.Cryptography.ECCurve.NamedCurves.nistP521;
-			int size = QX.Length;
-			if (Qs == null || Qs.Length != 1 + 2 * size || Qs[0] != 4)
-				throw new EElSSHError("Invalid ECDH point");
-			byte[] d = new byte[size];
-			int dl = Math.Min(size, D.Length);
-			Array.Copy(D, D.Length - dl, d, size - dl, dl);
-			System.Security.Cryptography.ECParameters own = new System.Security.Cryptography.ECParameters();
-			own.Curve = curve;
-			own.D = d;
-			own.Q = new System.Security.Cryptography.ECPoint { X = QX, Y = QY };
-			System.Security.Cryptography.ECParameters peer = new System.Security.Cryptography.ECParameters();
-			peer.Curve = curve;
-			peer.Q = new System.Security.Cryptography.ECPoint { X = SBUtils.__Global.CloneArray(Qs, 1, size), Y = SBUtils.__Global.CloneArray(Qs, 1 + size, size) };
-			using (System.Security.Cryptography.ECDiffieHellman mine = System.Security.Cryptography.ECDiffieHellman.Create(own))
-			using (System.Security.Cryptography.ECDiffieHellman theirs = System.Security.Cryptography.ECDiffieHellman.Create(peer))
-				return mine.DeriveRawSecretAgreement(theirs.PublicKey);
-		}
-
-		/// <summary>ECDH over the other curves through the library's ECDH (the key material's curve).</summary>
-		private byte[] LibraryEcdhSecret(byte[] Qs)
-		{
-			byte[] k = null;
-			SBPublicKeyCrypto.TElECKeyMaterial keyMat = new SBPublicKeyCrypto.TElECKeyMaterial();
-			SBPublicKeyCrypto.TElECDHPublicKeyCrypto crypto = new SBPublicKeyCrypto.TElECDHPublicKeyCrypto();
-			try
-			{
-				keyMat.Curve = SBSSHConstants.__Global.SSH2EllipticCurvesConversionTable[FECDHParams.CurveID];
-				keyMat.D = FECDHParams.D;
-				crypto.KeyMaterial = keyMat;
-				int len = 0;
-				crypto.Decrypt(Qs, 0, Qs.Length, ref k, 0, ref len);
-				SBUtils.__Global.SetLength(ref k, len);
-				crypto.Decrypt(Qs, 0, Qs.Length, ref k, 0, ref len);
-				SBUtils.__Global.SetLength(ref k, len);
-				return k;
-			}
-			finally
-			{
-				object o = crypto;
-				SBUtils.__Global.FreeAndNil(ref o);
-				o = keyMat;
-				SBUtils.__Global.FreeAndNil(ref o);
-			}
 		}
 
 		/// <summary>curve25519-sha256 reply (RFC 8731): Q_S 32 bytes, K the X25519 result as mpint.</summary>

@@ -64,6 +64,8 @@ namespace SBSSHCommon
 		protected internal byte[] FServerCookie;
 		protected internal int FLastError;
 		protected internal int FLastChannelIndex;
+		/// <summary>Whether the negotiated keys are in use (after NEWKEYS); stays so during a re-exchange.</summary>
+		protected internal TSBSSHState FSSH2State;
 
 		// key exchange
 		protected internal THandshakeParams FHandshakeParams;
@@ -393,6 +395,63 @@ namespace SBSSHCommon
 		protected internal string DecodeString(byte[] S)
 		{
 			return __Global.SSHDecodeString(S, FUseUTF8, FCustomEncoding, null);
+		}
+
+		#endregion
+
+		#region ECDH
+
+		/// <summary>
+		/// ECDH over nistp256/384/521 (RFC 5656 4): the x coordinate of d*Q_S, by .NET's
+		/// ECDiffieHellman, which also checks that Q_S lies on the curve.
+		/// </summary>
+		protected internal static byte[] NistEcdhSecret(int CurveID, byte[] D, byte[] QX, byte[] QY, byte[] Qs)
+		{
+			System.Security.Cryptography.ECCurve curve = CurveID == 0 ? System.Security.Cryptography.ECCurve.NamedCurves.nistP256
+				: CurveID == 1 ? System.Security.Cryptography.ECCurve.NamedCurves.nistP384 : System.Security.Cryptography.ECCurve.NamedCurves.nistP521;
+			int size = QX.Length;
+			if (Qs == null || Qs.Length != 1 + 2 * size || Qs[0] != 4)
+				throw new EElSSHError("Invalid ECDH point");
+			byte[] d = new byte[size];
+			int dl = Math.Min(size, D.Length);
+			Array.Copy(D, D.Length - dl, d, size - dl, dl);
+			System.Security.Cryptography.ECParameters own = new System.Security.Cryptography.ECParameters();
+			own.Curve = curve;
+			own.D = d;
+			own.Q = new System.Security.Cryptography.ECPoint { X = QX, Y = QY };
+			System.Security.Cryptography.ECParameters peer = new System.Security.Cryptography.ECParameters();
+			peer.Curve = curve;
+			peer.Q = new System.Security.Cryptography.ECPoint { X = SBUtils.__Global.CloneArray(Qs, 1, size), Y = SBUtils.__Global.CloneArray(Qs, 1 + size, size) };
+			using (System.Security.Cryptography.ECDiffieHellman mine = System.Security.Cryptography.ECDiffieHellman.Create(own))
+			using (System.Security.Cryptography.ECDiffieHellman theirs = System.Security.Cryptography.ECDiffieHellman.Create(peer))
+				return mine.DeriveRawSecretAgreement(theirs.PublicKey);
+		}
+
+		/// <summary>ECDH over the other curves through the library's ECDH (the key material's curve).</summary>
+		protected internal byte[] LibraryEcdhSecret(byte[] Qs)
+		{
+			byte[] k = null;
+			SBPublicKeyCrypto.TElECKeyMaterial keyMat = new SBPublicKeyCrypto.TElECKeyMaterial();
+			SBPublicKeyCrypto.TElECDHPublicKeyCrypto crypto = new SBPublicKeyCrypto.TElECDHPublicKeyCrypto();
+			try
+			{
+				keyMat.Curve = SBSSHConstants.__Global.SSH2EllipticCurvesConversionTable[FECDHParams.CurveID];
+				keyMat.D = FECDHParams.D;
+				crypto.KeyMaterial = keyMat;
+				int len = 0;
+				crypto.Decrypt(Qs, 0, Qs.Length, ref k, 0, ref len);
+				SBUtils.__Global.SetLength(ref k, len);
+				crypto.Decrypt(Qs, 0, Qs.Length, ref k, 0, ref len);
+				SBUtils.__Global.SetLength(ref k, len);
+				return k;
+			}
+			finally
+			{
+				object o = crypto;
+				SBUtils.__Global.FreeAndNil(ref o);
+				o = keyMat;
+				SBUtils.__Global.FreeAndNil(ref o);
+			}
 		}
 
 		#endregion

@@ -101,9 +101,9 @@ namespace SBSSHConstants
 		public static readonly byte[] SSH_ED448_ID = System.Text.Encoding.ASCII.GetBytes("ssh-ed448");
 		public static readonly SBConstants.TByteArrayConst SSH_RSA_SHA256_ID = "rsa-sha2-256";
 		public static readonly SBConstants.TByteArrayConst SSH_RSA_SHA512_ID = "rsa-sha2-512";
-		public static readonly SBConstants.TByteArrayConst SSH_X509V3_SSH_RSA_ID = "x509v3-ssh-rsa";
-		public static readonly SBConstants.TByteArrayConst SSH_X509V3_SSH_DSS_ID = "x509v3-ssh-dss";
-		public static readonly SBConstants.TByteArrayConst SSH_X509V3_RSA2048_SHA2_ID = "x509v3-rsa2048-sha256";
+		public static readonly byte[] SSH_X509V3_SSH_RSA_ID = System.Text.Encoding.ASCII.GetBytes("x509v3-ssh-rsa");
+		public static readonly byte[] SSH_X509V3_SSH_DSS_ID = System.Text.Encoding.ASCII.GetBytes("x509v3-ssh-dss");
+		public static readonly byte[] SSH_X509V3_RSA2048_SHA2_ID = System.Text.Encoding.ASCII.GetBytes("x509v3-rsa2048-sha256");
 		public static readonly byte[] SSH_X509V3_ECDSA_SHA2_ID = System.Text.Encoding.ASCII.GetBytes("x509v3-ecdsa-sha2-");
 		public static readonly SBConstants.TByteArrayConst SSH_X509_SIGN_RSA_ID = "x509v3-sign-rsa";
 		public static readonly SBConstants.TByteArrayConst SSH_X509_SIGN_DSS_ID = "x509v3-sign-dss";

@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using Xunit;
+using SBSSHKeyStorage;
+using SBSSHServer;
+
+namespace NSoftware.Tests
+{
+	public class SshServerTests
+	{
+		// The server's Open is not licence-gated, its Close is. A client is played here with .NET
+		// crypto; the server's packets are read off OnSend, the client's fed through OnReceive.
+		sealed class Session
+		{
+			public readonly TElSSHServer Server = new TElSSHServer();
+			public readonly Queue<byte> In = new Queue<byte>();
+			public readonly List<byte> Out = new List<byte>();
+			public readonly List<int> Errors = new List<int>();
+			public readonly RSA HostKey = RSA.Create(2048);
+			int outPos;
+
+			public Session()
+			{
+				string pem = HostKey.ExportRSAPrivateKeyPem();
+				TElSSHKey key = new TElSSHKey();
+				Assert.Equal(0, key.LoadPrivateKey(Encoding.ASCII.GetBytes(pem), pem.Length, ""));
+				TElSSHMemoryKeyStorage storage = new TElSSHMemoryKeyStorage(null);
+				storage.Add(key);
+				Server.KeyStorage = storage;
+				Server.KexKeyStorage = storage;
+				Server.OnSend += (s, b) => Out.AddRange(b);
+				Server.OnReceive += (object s, ref byte[] b, int max, out int n) => { n = 0; while (n < max && In.Count > 0) b[n++] = In.Dequeue(); };
+				Server.OnError += (s, e) => Errors.Add(e);
+			}
+
+			public void Feed(byte[] data)
+			{
+				foreach (byte b in data)
+					In.Enqueue(b);
+				for (int i = 0; i < 10000 && In.Count > 0; i++)
+					Server.DataAvailable();
+			}
+
+			public string ReadLine()
+			{
+				int lf = Out.IndexOf(10, outPos);
+				string line = Encoding.ASCII.GetString(Out.GetRange(outPos, lf - outPos).ToArray()).TrimEnd('\r');
+				outPos = lf + 1;
+				return line;
+			}
+
+			// one server packet: plain, or AES-CTR + HMAC-SHA-256 when Keys is given
+			public byte[] ReadPacket(Ctr Keys = null, byte[] MacKey = null, uint Seq = 0)
+			{
+				byte[] first = Out.GetRange(outPos, 16).ToArray();
+				byte[] head = Keys == null ? first : Keys.Transform(first);
+				int len = (int)Be32(head, 0);
+				byte[] rest = Out.GetRange(outPos + 16, len + 4 - 16).ToArray();
+				byte[] packet = head.Concat(Keys == null ? rest : Keys.Transform(rest)).ToArray();
+				outPos += len + 4;
+				if (Keys != null)
+				{
+					byte[] mac = Out.GetRange(outPos, 32).ToArray();
+					outPos += 32;
+					Assert.Equal(HMACSHA256.HashData(MacKey, U32(Seq).Concat(packet).ToArray()), mac);
+				}
+				return packet.Skip(5).Take(len - 1 - packet[4]).ToArray();
+			}
+
+			public bool HasOutput => outPos < Out.Count;
+		}
+
+		// AES-128-CTR (RFC 4344): the counter block is the IV, incremented big-endian per block
+		sealed class Ctr
+		{
+			readonly Aes aes = Aes.Create();
+			readonly byte[] counter;
+			byte[] stream = new byte[16];
+			int pos = 16;
+
+			public Ctr(byte[] Key, byte[] IV) { aes.Key = Key; counter = (byte[])IV.Clone(); }
+
+			public byte[] Transform(byte[] Data)
+			{
+				byte[] r = new byte[Data.Length];
+				for (int i = 0; i < Data.Length; i++)
+				{
+					if (pos == 16)
+					{
+						stream = aes.EncryptEcb(counter, PaddingMode.None);
+						for (int j = 15; j >= 0 && ++counter[j] == 0; j--) { }
+						pos = 0;
+					}
+					r[i] = (byte)(Data[i] ^ stream[pos++]);
+				}
+				return r;
+			}
+		}
+
+		static uint Be32(byte[] b, int o) => (uint)(b[o] << 24 | b[o + 1] << 16 | b[o + 2] << 8 | b[o + 3]);
+		static byte[] U32(uint v) => new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v };
+		static byte[] Str(byte[] s) => U32((uint)s.Length).Concat(s).ToArray();
+		static byte[] Str(string s) => Str(Encoding.ASCII.GetBytes(s));
+		static byte[] MPInt(byte[] mag)
+		{
+			mag = mag.SkipWhile(b => b == 0).ToArray();
+			return Str(mag.Length > 0 && mag[0] >= 0x80 ? new byte[] { 0 }.Concat(mag).ToArray() : mag);
+		}
+		static string[] Reader(byte[] p, ref int o) { int n = (int)Be32(p, o); string s = Encoding.ASCII.GetString(p, o + 4, n); o += 4 + n; return s.Split(','); }
+		static byte[] ReadStr(byte[] p, ref int o) { int n = (int)Be32(p, o); byte[] s = p.Skip(o + 4).Take(n).ToArray(); o += 4 + n; return s; }
+
+		// a client packet (block 16 with keys, else 8): length, padding length, payload, padding
+		static byte[] Packet(byte[] payload, int block = 8)
+		{
+			int pad = block - (payload.Length + 5) % block;
+			if (pad < 4)
+				pad += block;
+			return U32((uint)(payload.Length + pad + 1)).Concat(new[] { (byte)pad }).Concat(payload).Concat(new byte[pad]).ToArray();
+		}
+
+		// RFC 4253 7.2 with SHA-256: HASH(K || H || letter || session_id)
+		static byte[] Derive(byte[] k, byte[] h, char letter, int size) =>
+			SHA256.HashData(k.Concat(h).Concat(new[] { (byte)letter }).Concat(h).ToArray()).Take(size).ToArray();
+
+		[Fact]
+		public void Close_IsRefusedWithoutLicence()
+		{
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => new TElSSHServer().Close(false));
+		}
+
+		[Fact]
+		public void Session_NegotiatesEcdhSignsExchangeHashAndSwitchesToNegotiatedKeys()
+		{
+			Session s = new Session();
+			s.Server.Open();
+			string vs = s.ReadLine();
+			Assert.StartsWith("SSH-2.0-", vs);
+
+			const string vc = "SSH-2.0-TestClient_1.0";
+			byte[] ic = new byte[] { 20 }.Concat(new byte[16])
+				.Concat(Str("ecdh-sha2-nistp256")).Concat(Str("rsa-sha2-256"))
+				.Concat(Str("aes128-ctr")).Concat(Str("aes128-ctr")).Concat(Str("hmac-sha2-256")).Concat(Str("hmac-sha2-256"))
+				.Concat(Str("none")).Concat(Str("none")).Concat(Str("")).Concat(Str("")).Concat(new byte[5]).ToArray();
+			s.Feed(Encoding.ASCII.GetBytes(vc + "\r\n").Concat(Packet(ic)).ToArray());
+			byte[] isKex = s.ReadPacket();
+			Assert.Equal(20, isKex[0]);
+			int o = 17;
+			Assert.Contains("ecdh-sha2-nistp256", Reader(isKex, ref o));
+			Assert.Contains("rsa-sha2-256", Reader(isKex, ref o));
+
+			using ECDiffieHellman ecdh = ECDiffieHellman.Create(ECCurve.NamedCurves.nistP256);
+			ECParameters pub = ecdh.ExportParameters(false);
+			byte[] qc = new byte[] { 4 }.Concat(pub.Q.X).Concat(pub.Q.Y).ToArray();
+			s.Feed(Packet(new byte[] { 30 }.Concat(Str(qc)).ToArray()));
+			byte[] reply = s.ReadPacket();
+			Assert.Equal(31, reply[0]);
+			o = 1;
+			byte[] ks = ReadStr(reply, ref o), qs = ReadStr(reply, ref o), sig = ReadStr(reply, ref o);
+
+			// the host key blob is the server's RSA key, and its signature covers H (RFC 5656 4)
+			int ko = 0;
+			Assert.Equal("ssh-rsa", Encoding.ASCII.GetString(ReadStr(ks, ref ko)));
+			ReadStr(ks, ref ko);
+			Assert.Equal(s.HostKey.ExportParameters(false).Modulus, ReadStr(ks, ref ko).SkipWhile(b => b == 0).ToArray());
+			ECParameters peer = new ECParameters { Curve = ECCurve.NamedCurves.nistP256, Q = new ECPoint { X = qs.Skip(1).Take(32).ToArray(), Y = qs.Skip(33).ToArray() } };
+			using ECDiffieHellman server = ECDiffieHellman.Create(peer);
+			byte[] k = MPInt(ecdh.DeriveRawSecretAgreement(server.PublicKey));
+			byte[] h = SHA256.HashData(Str(vc).Concat(Str(vs)).Concat(Str(ic)).Concat(Str(isKex)).Concat(Str(ks))
+				.Concat(Str(qc)).Concat(Str(qs)).Concat(k).ToArray());
+			int so = 0;
+			Assert.Equal("rsa-sha2-256", Encoding.ASCII.GetString(ReadStr(sig, ref so)));
+			Assert.True(s.HostKey.VerifyData(h, ReadStr(sig, ref so), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+
+			// NEWKEYS both ways, then traffic under the RFC 4253 7.2 keys: CS 'A','C','E', SC 'B','D','F'
+			s.Feed(Packet(new byte[] { 21 }));
+			Assert.Equal(new byte[] { 21 }, s.ReadPacket());
+			Ctr cs = new Ctr(Derive(k, h, 'C', 16), Derive(k, h, 'A', 16));
+			byte[] csMac = Derive(k, h, 'E', 32);
+			Ctr sc = new Ctr(Derive(k, h, 'D', 16), Derive(k, h, 'B', 16));
+			byte[] scMac = Derive(k, h, 'F', 32);
+			byte[] request = Packet(new byte[] { 5 }.Concat(Str("ssh-userauth")).ToArray(), 16);
+			s.Feed(cs.Transform(request).Concat(HMACSHA256.HashData(csMac, U32(3).Concat(request).ToArray())).ToArray());
+			Assert.Equal(new byte[] { 6 }.Concat(Str("ssh-userauth")).ToArray(), s.ReadPacket(sc, scMac, 3));
+			Assert.Empty(s.Errors);
+
+			// a packet whose MAC does not match is refused (error 105) and the server disconnects
+			byte[] ignore = Packet(new byte[] { 2 }.Concat(Str("x")).ToArray(), 16);
+			byte[] badMac = HMACSHA256.HashData(csMac, U32(5).Concat(ignore).ToArray());
+			s.Feed(cs.Transform(ignore).Concat(badMac).ToArray());
+			Assert.Equal(new[] { 105 }, s.Errors);
+			Assert.Equal(1, s.ReadPacket(sc, scMac, 4)[0]);
+		}
+
+		[Fact]
+		public void Session_RefusesSsh1ClientsAndPacketsWithBadPadding()
+		{
+			Session old = new Session();
+			old.Server.Open();
+			old.ReadLine();
+			old.Feed(Encoding.ASCII.GetBytes("SSH-1.5-Old\r\n"));
+			Assert.Equal(2, old.Errors.First());
+
+			Session s = new Session();
+			s.Server.Open();
+			s.ReadLine();
+			byte[] p = Packet(new byte[] { 2, 0, 0, 0, 0 });
+			p[4] = 2; // fewer than 4 bytes of padding (RFC 4253 6)
+			s.Feed(Encoding.ASCII.GetBytes("SSH-2.0-x\r\n").Concat(p).ToArray());
+			Assert.Equal(20, s.ReadPacket()[0]);
+			Assert.Equal(new[] { 6 }, s.Errors);
+			Assert.Equal(1, s.ReadPacket()[0]);
+		}
+	}
+}
