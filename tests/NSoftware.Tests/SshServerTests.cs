@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Numerics;
 using System.Security.Cryptography;
 using System.Text;
 using Xunit;
@@ -140,10 +141,7 @@ namespace NSoftware.Tests
 			Assert.StartsWith("SSH-2.0-", vs);
 
 			const string vc = "SSH-2.0-TestClient_1.0";
-			byte[] ic = new byte[] { 20 }.Concat(new byte[16])
-				.Concat(Str("ecdh-sha2-nistp256")).Concat(Str("rsa-sha2-256"))
-				.Concat(Str("aes128-ctr")).Concat(Str("aes128-ctr")).Concat(Str("hmac-sha2-256")).Concat(Str("hmac-sha2-256"))
-				.Concat(Str("none")).Concat(Str("none")).Concat(Str("")).Concat(Str("")).Concat(new byte[5]).ToArray();
+			byte[] ic = KexInit("ecdh-sha2-nistp256");
 			s.Feed(Encoding.ASCII.GetBytes(vc + "\r\n").Concat(Packet(ic)).ToArray());
 			byte[] isKex = s.ReadPacket();
 			Assert.Equal(20, isKex[0]);
@@ -192,6 +190,64 @@ namespace NSoftware.Tests
 			s.Feed(cs.Transform(ignore).Concat(badMac).ToArray());
 			Assert.Equal(new[] { 105 }, s.Errors);
 			Assert.Equal(1, s.ReadPacket(sc, scMac, 4)[0]);
+		}
+
+		static byte[] KexInit(string kex) => new byte[] { 20 }.Concat(new byte[16])
+			.Concat(Str(kex)).Concat(Str("rsa-sha2-256"))
+			.Concat(Str("aes128-ctr")).Concat(Str("aes128-ctr")).Concat(Str("hmac-sha2-256")).Concat(Str("hmac-sha2-256"))
+			.Concat(Str("none")).Concat(Str("none")).Concat(Str("")).Concat(Str("")).Concat(new byte[5]).ToArray();
+
+		static BigInteger Big(byte[] mag) => new BigInteger(mag, isUnsigned: true, isBigEndian: true);
+		static byte[] MPInt(BigInteger v) => MPInt(v.ToByteArray(isUnsigned: true, isBigEndian: true));
+
+		// diffie-hellman-group14-sha256 (RFC 8268) and the SHA-256 group exchange (RFC 4419):
+		// the server's f and its host-key signature over H (which covers min, n, max, p, g with GEX)
+		[Theory]
+		[InlineData("diffie-hellman-group14-sha256")]
+		[InlineData("diffie-hellman-group-exchange-sha256")]
+		public void DhKex_ServerSignsExchangeHash(string kex)
+		{
+			Session s = new Session();
+			s.Server.Open();
+			string vs = s.ReadLine();
+			const string vc = "SSH-2.0-TestClient_1.0";
+			byte[] ic = KexInit(kex);
+			s.Feed(Encoding.ASCII.GetBytes(vc + "\r\n").Concat(Packet(ic)).ToArray());
+			byte[] isKex = s.ReadPacket();
+			bool gex = kex.Contains("exchange");
+			BigInteger p, g = 2;
+			byte[] gexPart = new byte[0];
+			if (gex)
+			{
+				byte[] range = U32(3072).Concat(U32(3072)).Concat(U32(8192)).ToArray();
+				s.Feed(Packet(new byte[] { 34 }.Concat(range).ToArray()));
+				byte[] group = s.ReadPacket();
+				Assert.Equal(31, group[0]);
+				int go = 1;
+				p = Big(ReadStr(group, ref go));
+				g = Big(ReadStr(group, ref go));
+				Assert.Equal(3072, (int)p.GetBitLength());
+				Assert.True(BigInteger.ModPow(2, p - 1, p).IsOne);
+				gexPart = range.Concat(MPInt(p)).Concat(MPInt(g)).ToArray();
+			}
+			else
+				p = Big(Enumerable.Range(0, 256).Select(i => Convert.ToByte(SBSSHConstants.__Global.SSH_MODULI[77].Substring(2 * i, 2), 16)).ToArray());
+			BigInteger x = Big(RandomNumberGenerator.GetBytes(32));
+			byte[] e = MPInt(BigInteger.ModPow(g, x, p));
+			s.Feed(Packet(new byte[] { (byte)(gex ? 32 : 30) }.Concat(e).ToArray()));
+			byte[] reply = s.ReadPacket();
+			Assert.Equal(gex ? 33 : 31, reply[0]);
+			int o = 1;
+			byte[] ks = ReadStr(reply, ref o), f = ReadStr(reply, ref o), sig = ReadStr(reply, ref o);
+			byte[] k = MPInt(BigInteger.ModPow(Big(f), x, p));
+			byte[] h = SHA256.HashData(Str(vc).Concat(Str(vs)).Concat(Str(ic)).Concat(Str(isKex)).Concat(Str(ks))
+				.Concat(gexPart).Concat(e).Concat(Str(f)).Concat(k).ToArray());
+			int so = 0;
+			ReadStr(sig, ref so);
+			Assert.True(s.HostKey.VerifyData(h, ReadStr(sig, ref so), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+			s.Feed(Packet(new byte[] { 21 }));
+			Assert.Equal(new byte[] { 21 }, s.ReadPacket());
+			Assert.Empty(s.Errors);
 		}
 
 		[Fact]

@@ -175,6 +175,13 @@ namespace SBSSHCommon
 			FMacAlgorithmPriorities = new int[FMACAlgorithms.Length];
 			FCompressionAlgorithmPriorities = new int[FCompressionAlgorithms.Length];
 			SetDefaultAlgorithms();
+			// the DH values exist from the start: group choice fills P and G in place
+			SBMath.__Global.LCreate(out FDHParams.P);
+			SBMath.__Global.LCreate(out FDHParams.G);
+			SBMath.__Global.LCreate(out FDHParams.Q);
+			SBMath.__Global.LCreate(out FDHParams.X);
+			SBMath.__Global.LCreate(out FDHParams.E);
+			SBMath.__Global.LCreate(out FDHParams.K);
 		}
 
 		/// <summary>

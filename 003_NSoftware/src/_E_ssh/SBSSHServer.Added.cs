@@ -596,7 +596,7 @@ namespace SBSSHServer
 					KexFailed();
 					return;
 				}
-				if (E == null || E.Length == 0 || (E[0] & 0x80) != 0)
+				if (E == null || E.Length == 0)
 				{
 					DoError(6);
 					CloseByError(SBSSHConstants.__Global.SSH2_DISCONNECT_PROTOCOL_ERROR, "Invalid DH value");
