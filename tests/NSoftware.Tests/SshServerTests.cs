@@ -133,7 +133,7 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
-		public void Session_NegotiatesEcdhSignsExchangeHashAndSwitchesToNegotiatedKeys()
+		public void Session_NegotiatesEcdhSwitchesKeysAndAcceptsSignedPublicKeyLogin()
 		{
 			Session s = new Session();
 			s.Server.Open();
@@ -179,17 +179,43 @@ namespace NSoftware.Tests
 			byte[] csMac = Derive(k, h, 'E', 32);
 			Ctr sc = new Ctr(Derive(k, h, 'D', 16), Derive(k, h, 'B', 16));
 			byte[] scMac = Derive(k, h, 'F', 32);
-			byte[] request = Packet(new byte[] { 5 }.Concat(Str("ssh-userauth")).ToArray(), 16);
-			s.Feed(cs.Transform(request).Concat(HMACSHA256.HashData(csMac, U32(3).Concat(request).ToArray())).ToArray());
+			uint seq = 3;
+			Action<byte[], bool> send = (payload, spoilMac) =>
+			{
+				byte[] packet = Packet(payload, 16);
+				byte[] mac = HMACSHA256.HashData(csMac, U32(spoilMac ? seq + 1 : seq).Concat(packet).ToArray());
+				seq++;
+				s.Feed(cs.Transform(packet).Concat(mac).ToArray());
+			};
+			send(new byte[] { 5 }.Concat(Str("ssh-userauth")).ToArray(), false);
 			Assert.Equal(new byte[] { 6 }.Concat(Str("ssh-userauth")).ToArray(), s.ReadPacket(sc, scMac, 3));
+
+			// "none" lists the enabled methods; then a publickey request signed with rsa-sha2-256
+			// over session id, 50, user, service, "publickey", TRUE, algorithm and key (RFC 4252 7)
+			byte[] user = Str("alice").Concat(Str("ssh-connection")).ToArray();
+			send(new byte[] { 50 }.Concat(user).Concat(Str("none")).ToArray(), false);
+			byte[] failure = s.ReadPacket(sc, scMac, 4);
+			int fo = 1;
+			Assert.Equal(51, failure[0]);
+			Assert.Equal(new[] { "publickey", "password", "hostbased", "keyboard-interactive" }, Reader(failure, ref fo));
+			using RSA userKey = RSA.Create(2048);
+			RSAParameters up = userKey.ExportParameters(false);
+			byte[] blob = Str("ssh-rsa").Concat(MPInt(up.Exponent)).Concat(MPInt(up.Modulus)).ToArray();
+			byte[] body = new byte[] { 50 }.Concat(user).Concat(Str("publickey")).Concat(new byte[] { 1 }).Concat(Str("rsa-sha2-256")).Concat(Str(blob)).ToArray();
+			byte[] signature = userKey.SignData(Str(h).Concat(body).ToArray(), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+			string seenUser = null;
+			s.Server.OnAuthAttempt += (object o2, string u, int type, ref bool accept) => accept = true;
+			s.Server.OnAuthPublicKey += (object o2, string u, TElSSHKey key, ref bool accept) => { seenUser = u; accept = key.Bits == 2048; };
+			send(body.Concat(Str(Str("rsa-sha2-256").Concat(Str(signature)).ToArray())).ToArray(), false);
+			Assert.Equal(new byte[] { 52 }, s.ReadPacket(sc, scMac, 5));
+			Assert.Equal("alice", seenUser);
 			Assert.Empty(s.Errors);
 
-			// a packet whose MAC does not match is refused (error 105) and the server disconnects
-			byte[] ignore = Packet(new byte[] { 2 }.Concat(Str("x")).ToArray(), 16);
-			byte[] badMac = HMACSHA256.HashData(csMac, U32(5).Concat(ignore).ToArray());
-			s.Feed(cs.Transform(ignore).Concat(badMac).ToArray());
+			// a packet whose MAC was made with another sequence number is refused (error 105) and the
+			// server disconnects
+			send(new byte[] { 2 }.Concat(Str("x")).ToArray(), true);
 			Assert.Equal(new[] { 105 }, s.Errors);
-			Assert.Equal(1, s.ReadPacket(sc, scMac, 4)[0]);
+			Assert.Equal(1, s.ReadPacket(sc, scMac, 6)[0]);
 		}
 
 		static byte[] KexInit(string kex) => new byte[] { 20 }.Concat(new byte[16])
