@@ -60,7 +60,7 @@ namespace SBCMC
 			
 			try
 			{
-				tmpTag.TagId = (int)SBASN1.__Global.SB_ASN1_SEQUENCE;
+				tmpTag.TagId = (int)SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 				// A null list is treated like an empty one and encodes as an empty SEQUENCE. Each
 				// value is encoded as an ASN.1 INTEGER.
 				for (I = 0; I <= ((FBodyPartList != null) ? ((System.Array)FBodyPartList).Length : 0) - 1; I++)
@@ -100,7 +100,7 @@ namespace SBCMC
 				
 				tmpTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpTag.GetField( 0 )));
                 
-				if (!tmpTag2.CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, true))
+				if (!tmpTag2.CheckType((int)SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true))
 				{
 					throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
 				}
@@ -113,7 +113,7 @@ namespace SBCMC
 					TElASN1SimpleTag tmpSimpleTag = ((SBASN1Tree.TElASN1SimpleTag)(tmpTag2.GetField( I )));
 					// Each element must be a primitive INTEGER. A constructed or differently typed
 					// element rejects the whole value.
-					if (!tmpSimpleTag.CheckType((int)SBASN1.__Global.SB_ASN1_INTEGER, false))
+					if (!tmpSimpleTag.CheckType((int)SBASN1Tree.__Global.SB_ASN1_INTEGER, false))
 					{
 						throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
 					}
@@ -216,7 +216,7 @@ namespace SBCMC
 			tmpTag = TElASN1ConstrainedTag.CreateInstance();
 			try
 			{
-				tmpTag.TagId = (int)SBASN1.__Global.SB_ASN1_SEQUENCE;
+				tmpTag.TagId = (int)SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 				// A null list encodes as an empty SEQUENCE, in the same way as the batch requests
 				// attribute.
 				for (I = 0; I <= ((FBodyPartList != null) ? ((System.Array)FBodyPartList).Length : 0) - 1; I++)
@@ -254,7 +254,7 @@ namespace SBCMC
 				
 				tmpTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpTag.GetField( 0 )));
                 
-                if (!tmpTag2.CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, true))
+                if (!tmpTag2.CheckType((int)SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true))
 				{
 					throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
 				}
@@ -264,7 +264,7 @@ namespace SBCMC
 				for (I = 0; I <= tmpTag2.Count - 1; I++)
 				{
 					TElASN1SimpleTag tmpSimpleTag = ((SBASN1Tree.TElASN1SimpleTag)(tmpTag2.GetField( I )));
-					if (!tmpSimpleTag.CheckType((int)SBASN1.__Global.SB_ASN1_INTEGER, false))
+					if (!tmpSimpleTag.CheckType((int)SBASN1Tree.__Global.SB_ASN1_INTEGER, false))
 					{
 						throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
 					}
@@ -408,7 +408,7 @@ namespace SBCMC
 			
 			try
             {
-				tmpTag.TagId = (int)SBASN1.__Global.SB_ASN1_SEQUENCE;
+				tmpTag.TagId = (int)SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
                 
 				tmpTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpTag.GetField(tmpTag.AddField(true))));
 				// The algorithm identifier is written first, then the hash list, then the
@@ -416,7 +416,7 @@ namespace SBCMC
 				FHashAlgorithm.SaveToTag(tmpTag2);
 
 				tmpTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpTag.GetField(tmpTag.AddField(true))));
-				tmpTag2.TagId = (int)SBASN1.__Global.SB_ASN1_SEQUENCE;
+				tmpTag2.TagId = (int)SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
                 
 				for (I = 0; I <= ((FCertHashes != null) ? ((System.Array)FCertHashes).Length : 0) - 1; I++)
 				{
@@ -463,9 +463,9 @@ namespace SBCMC
                 // Exactly three fields are required: the algorithm SEQUENCE, the hash SEQUENCE and
                 // the publication info. The third field is not type-checked here; that is left to
                 // PubInfo.LoadFromTag.
-                if ((!tmpSeqTag.CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, true)) || (tmpSeqTag.Count != 3) || 
-                    (!tmpSeqTag.GetField( 0 ).CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, true)) || 
-                    (!tmpSeqTag.GetField( 1 ).CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, true)))
+                if ((!tmpSeqTag.CheckType((int)SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)) || (tmpSeqTag.Count != 3) || 
+                    (!tmpSeqTag.GetField( 0 ).CheckType((int)SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)) || 
+                    (!tmpSeqTag.GetField( 1 ).CheckType((int)SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)))
 				{
 					throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
 				}
@@ -479,7 +479,7 @@ namespace SBCMC
 					tmpSimpleTag = ((SBASN1Tree.TElASN1SimpleTag)(tmpTag2.GetField( I )));
 					// Every hash must be a primitive OCTET STRING. Its content bytes are stored
 					// directly as the hash, so an empty sequence gives an empty array.
-					if (!tmpSimpleTag.CheckType((int)SBASN1.__Global.SB_ASN1_OCTETSTRING, false))
+					if (!tmpSimpleTag.CheckType((int)SBASN1Tree.__Global.SB_ASN1_OCTETSTRING, false))
 					{
 						throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
 					}
@@ -635,7 +635,7 @@ namespace SBCMC
 			
 			try
 			{
-				tmpTag.TagId = (int)SBASN1.__Global.SB_ASN1_SEQUENCE;
+				tmpTag.TagId = (int)SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
                 
 				// The field order here is fixed: path, references, replace flag, template.
 				// LoadFromBuffer checks them by position.
@@ -643,7 +643,7 @@ namespace SBCMC
 				FPKIDataReference.SaveToTag( (SBASN1Tree.TElASN1CustomTag)tmpTag2 );
 
 				tmpTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpTag.GetField(tmpTag.AddField(true))));
-				tmpTag2.TagId = (int)SBASN1.__Global.SB_ASN1_SEQUENCE;
+				tmpTag2.TagId = (int)SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
                 
 				for (I = 0; I <= ((FCertReferences != null) ? ((System.Array)FCertReferences).Length : 0) - 1; I++)
 				{
@@ -691,11 +691,11 @@ namespace SBCMC
                 // Exactly four fields are required, in this order: a constructed path, a SEQUENCE
                 // of INTEGER references, a BOOLEAN and a constructed template. This is the same
                 // order SaveToBuffer writes them in.
-                if ((!tmpSeqTag.CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, true)) || (tmpSeqTag.Count != 4) || 
-                    (!tmpSeqTag.GetField( 0 ).CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, true)) || 
-                    (!tmpSeqTag.GetField( 1 ).CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, true)) || 
-                    (!tmpSeqTag.GetField( 2 ).CheckType((int)SBASN1.__Global.SB_ASN1_BOOLEAN, false)) || 
-                    (!tmpSeqTag.GetField( 3 ).CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, true)))
+                if ((!tmpSeqTag.CheckType((int)SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)) || (tmpSeqTag.Count != 4) || 
+                    (!tmpSeqTag.GetField( 0 ).CheckType((int)SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)) || 
+                    (!tmpSeqTag.GetField( 1 ).CheckType((int)SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)) || 
+                    (!tmpSeqTag.GetField( 2 ).CheckType((int)SBASN1Tree.__Global.SB_ASN1_BOOLEAN, false)) || 
+                    (!tmpSeqTag.GetField( 3 ).CheckType((int)SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)))
 				{
 					throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
 				}
@@ -709,7 +709,7 @@ namespace SBCMC
 				for (I = 0; I <= tmpTag2.Count - 1; I++)
 				{
 					tmpSimpleTag = ((SBASN1Tree.TElASN1SimpleTag)(tmpTag2.GetField( I )));
-					if (!tmpSimpleTag.CheckType((int)SBASN1.__Global.SB_ASN1_INTEGER, false))
+					if (!tmpSimpleTag.CheckType((int)SBASN1Tree.__Global.SB_ASN1_INTEGER, false))
 					{
 						throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
 					}
@@ -870,12 +870,12 @@ namespace SBCMC
 			
 			try
 			{
-				tmpTag.TagId = (int)SBASN1.__Global.SB_ASN1_SEQUENCE;
+				tmpTag.TagId = (int)SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 				// The list sits inside its own SEQUENCE, which is the first field of the outer
 				// one. LoadFromBuffer reads it from that same position, field 0 of the outer
 				// sequence.
 				tmpTag2 = ((SBASN1Tree.TElASN1ConstrainedTag)(tmpTag.GetField(tmpTag.AddField(true))));
-				tmpTag2.TagId = (int)SBASN1.__Global.SB_ASN1_SEQUENCE;
+				tmpTag2.TagId = (int)SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 				
 				// Each entry goes into the inner sequence as either a bare INTEGER (an ID) or a
 				// nested SEQUENCE (a path), matching the two branches that LoadFromBuffer accepts.
@@ -934,7 +934,7 @@ namespace SBCMC
 
                 // Only field 0 of the outer sequence is checked and read. Any further fields are
                 // accepted but ignored.
-                if ((!tmpTag2.CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, true)) || (!tmpTag2.GetField( 0 ).CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, true)))
+                if ((!tmpTag2.CheckType((int)SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)) || (!tmpTag2.GetField( 0 ).CheckType((int)SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)))
 				{
 					throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
 				}
@@ -954,7 +954,7 @@ namespace SBCMC
 				{
 					// An INTEGER becomes a TElBodyPartID and a constructed SEQUENCE becomes a
 					// TElBodyPartPath. Any other tag type rejects the whole value.
-					if (tmpTag3.GetField( I ).CheckType((int)SBASN1.__Global.SB_ASN1_INTEGER, false))
+					if (tmpTag3.GetField( I ).CheckType((int)SBASN1Tree.__Global.SB_ASN1_INTEGER, false))
 					{
 						tmpSimpleTag = ((SBASN1Tree.TElASN1SimpleTag)(tmpTag3.GetField( I )));
 						Obj = new SBCMC.TElBodyPartID();
@@ -962,7 +962,7 @@ namespace SBCMC
 						FBodyList.Add(Obj);
 					}
 					else
-                        if (tmpTag3.GetField( I ).CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, true))
+                        if (tmpTag3.GetField( I ).CheckType((int)SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true))
                         {
                             Obj = new SBCMC.TElBodyPartPath();
                             ((TElBodyPartPath)Obj).LoadFromTag(((SBASN1Tree.TElASN1CustomTag)(tmpTag3.GetField( I ))));

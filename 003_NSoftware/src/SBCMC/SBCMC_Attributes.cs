@@ -79,7 +79,7 @@ namespace SBCMC
             int lTagId = 0;
             byte[] lValue = SBASN1Tree.__Global.ASN1ReadSimpleValue(SBStrUtils.__Global.SBCopy(Buffer, StartIndex, Size), ref lTagId);
 
-            if (lValue == null || ((System.Array)lValue).Length == 0 || lTagId != SBASN1.__Global.SB_ASN1_UTF8STRING)
+            if (lValue == null || ((System.Array)lValue).Length == 0 || lTagId != SBASN1Tree.__Global.SB_ASN1_UTF8STRING)
                 throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 
             // The decoded bytes are stored without validation as UTF-8 text; only the tag is
@@ -208,7 +208,7 @@ namespace SBCMC
             int lTagId = 0;
             byte[] lValue = SBASN1Tree.__Global.ASN1ReadSimpleValue(SBStrUtils.__Global.SBCopy(Buffer, StartIndex, Size), ref lTagId);
 
-            if (lValue == null || ((System.Array)lValue).Length == 0 || lTagId != SBASN1.__Global.SB_ASN1_OCTETSTRING)
+            if (lValue == null || ((System.Array)lValue).Length == 0 || lTagId != SBASN1Tree.__Global.SB_ASN1_OCTETSTRING)
                 throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 
             FIdentifyProof = lValue;
@@ -327,7 +327,7 @@ namespace SBCMC
         {
             int lTagId = 0;
             byte[] lValue = SBASN1Tree.__Global.ASN1ReadSimpleValue(SBStrUtils.__Global.SBCopy(Buffer, StartIndex, Size), ref lTagId);
-            if (lValue == null || ((System.Array)lValue).Length == 0 || lTagId != SBASN1.__Global.SB_ASN1_OCTETSTRING)
+            if (lValue == null || ((System.Array)lValue).Length == 0 || lTagId != SBASN1Tree.__Global.SB_ASN1_OCTETSTRING)
                 throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 
             FDataReturn = lValue;
@@ -443,7 +443,7 @@ namespace SBCMC
 				
 				TElASN1SimpleTag lField = (TElASN1SimpleTag)(lTag.GetField(0));
 
-				if (!lField.CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false))
+				if (!lField.CheckType(SBASN1Tree.__Global.SB_ASN1_INTEGER, false))
 					throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 				
 				FTransactionId = SBASN1Tree.__Global.ASN1ReadInteger(lField);
@@ -570,7 +570,7 @@ namespace SBCMC
         {
             int lTagId = 0;
             byte[] lValue = SBASN1Tree.__Global.ASN1ReadSimpleValue(SBStrUtils.__Global.SBCopy(Buffer, StartIndex, Size), ref lTagId);
-            if (lValue == null || ((System.Array)lValue).Length == 0 || lTagId != SBASN1.__Global.SB_ASN1_OCTETSTRING)
+            if (lValue == null || ((System.Array)lValue).Length == 0 || lTagId != SBASN1Tree.__Global.SB_ASN1_OCTETSTRING)
                 throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 
             FNonce = lValue;
@@ -689,7 +689,7 @@ namespace SBCMC
         {
             int lTagId = 0;
             byte[] lValue = SBASN1Tree.__Global.ASN1ReadSimpleValue(SBStrUtils.__Global.SBCopy(Buffer, StartIndex, Size), ref lTagId);
-            if (lValue == null || ((System.Array)lValue).Length == 0 || lTagId != SBASN1.__Global.SB_ASN1_OCTETSTRING)
+            if (lValue == null || ((System.Array)lValue).Length == 0 || lTagId != SBASN1Tree.__Global.SB_ASN1_OCTETSTRING)
                 throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 
             FNonce = lValue;
@@ -829,11 +829,11 @@ namespace SBCMC
 			TElASN1ConstrainedTag lSender = TElASN1ConstrainedTag.CreateInstance();
 			try 
 			{
-				lSender.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+				lSender.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 				TElASN1SimpleTag lField = (TElASN1SimpleTag)(lSender.GetField(lSender.AddField(false)));
 				SBASN1Tree.__Global.ASN1WriteInteger(lField, FPKIDataReference);
 				TElASN1ConstrainedTag lRefs = (TElASN1ConstrainedTag)(lSender.GetField(lSender.AddField(true)));
-				lRefs.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+				lRefs.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 				// A null array is treated as empty, which produces an empty SEQUENCE of
 				// references.
 				for (int i = 0; i <= ((FCertReferences == null) ? 0 : ((System.Array)FCertReferences).Length) - 1; i++)
@@ -879,11 +879,11 @@ namespace SBCMC
 					throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 
 				TempCTag = (TElASN1ConstrainedTag)(lSender.GetField(0));
-				if (!TempCTag.CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true) || TempCTag.Count != 3)
+				if (!TempCTag.CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true) || TempCTag.Count != 3)
 					throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 
 				TempITag = (TElASN1SimpleTag)(TempCTag.GetField(0));
-				if (!TempITag.CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false))
+				if (!TempITag.CheckType(SBASN1Tree.__Global.SB_ASN1_INTEGER, false))
 					throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 
 				FPKIDataReference = SBASN1Tree.__Global.ASN1ReadInteger(TempITag);
@@ -892,7 +892,7 @@ namespace SBCMC
 					throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 
 				TempCTag2 = (TElASN1ConstrainedTag)(TempCTag.GetField(1));
-				if (!TempCTag2.CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true))
+				if (!TempCTag2.CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true))
 					throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 
 				// The array is resized to the element count before filling. An empty SEQUENCE
@@ -902,7 +902,7 @@ namespace SBCMC
 				for (int i = 0; i <= TempCTag2.Count - 1; i++)
 				{
 					TempITag = (TElASN1SimpleTag)(TempCTag2.GetField(i));
-					if (!TempITag.CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false))
+					if (!TempITag.CheckType(SBASN1Tree.__Global.SB_ASN1_INTEGER, false))
 						throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 
 					FCertReferences[i] = SBASN1Tree.__Global.ASN1ReadInteger(TempITag);
@@ -912,7 +912,7 @@ namespace SBCMC
 					throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 
 				TempCTag2 = (TElASN1ConstrainedTag)(TempCTag.GetField(2));
-				if (!TempCTag2.CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true))
+				if (!TempCTag2.CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true))
 					throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 
 				
@@ -929,7 +929,7 @@ namespace SBCMC
 							throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 
 						TempCTag = (TElASN1ConstrainedTag)(TempCTag2.GetField(i));
-						if (!TempCTag.CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true))
+						if (!TempCTag.CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true))
 							throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 
 						byte[] OIDBytes;
@@ -937,7 +937,7 @@ namespace SBCMC
 							throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 
 						TempITag = (TElASN1SimpleTag)(TempCTag.GetField(0));
-						if (!TempITag.CheckType(SBASN1.__Global.SB_ASN1_OBJECT_IDENTIFIER, false))
+						if (!TempITag.CheckType(SBASN1Tree.__Global.SB_ASN1_OBJECT_IDENTIFIER, false))
 							throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 
 						OIDBytes = (byte[])(TempITag.Content);
@@ -951,7 +951,7 @@ namespace SBCMC
 								throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 
 							TempITag = (TElASN1SimpleTag)(TempCTag.GetField(k));
-							if (TempITag.CheckType(SBASN1.__Global.SB_ASN1_BOOLEAN, false))
+							if (TempITag.CheckType(SBASN1Tree.__Global.SB_ASN1_BOOLEAN, false))
 							{
 								B = SBASN1Tree.__Global.ASN1ReadBoolean(TempITag);
 								k = k + 1;
@@ -963,7 +963,7 @@ namespace SBCMC
 								throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 
 							TempITag = (TElASN1SimpleTag)(TempCTag.GetField(k));
-							if (!TempITag.CheckType(SBASN1.__Global.SB_ASN1_OCTETSTRING, false))
+							if (!TempITag.CheckType(SBASN1Tree.__Global.SB_ASN1_OCTETSTRING, false))
 								throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 
 							bValue = (TempITag.Content);

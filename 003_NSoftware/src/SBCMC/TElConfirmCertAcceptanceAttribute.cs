@@ -63,7 +63,7 @@ namespace SBCMC
 			SBASN1Tree.TElASN1SimpleTag Simple;
 			Tag = SBASN1Tree.TElASN1ConstrainedTag.CreateInstance();
 			try {
-				Tag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+				Tag.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 				Simple = (SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
 				// The GeneralName writes itself into a primitive field slot ahead of the serial
 				// INTEGER, matching the order LoadFromBuffer expects.
@@ -96,7 +96,7 @@ namespace SBCMC
 				Seq = (SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0));
 				// Only the serial field's type is checked here; the issuer field is validated by
 				// LoadFromTag below.
-				if (!(Seq.CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true)) || !(Seq.Count == 2) || !(Seq.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false))) {
+				if (!(Seq.CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)) || !(Seq.Count == 2) || !(Seq.GetField(1).CheckType(SBASN1Tree.__Global.SB_ASN1_INTEGER, false))) {
 					throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 				}
 				

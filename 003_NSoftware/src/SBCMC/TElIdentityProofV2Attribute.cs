@@ -123,7 +123,7 @@ namespace SBCMC
 			AttrTag = TElASN1ConstrainedTag.CreateInstance();
 			try
 			{
-				AttrTag.TagId = (byte)SBASN1.__Global.SB_ASN1_SEQUENCE;
+				AttrTag.TagId = (byte)SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 				SubTag = (TElASN1ConstrainedTag)(TElASN1CustomTag)(AttrTag.GetField(AttrTag.AddField(true)));
 				FHashAlgID.SaveToTag(SubTag);
 				SubTag = (TElASN1ConstrainedTag)(TElASN1CustomTag)(AttrTag.GetField(AttrTag.AddField(true)));
@@ -171,17 +171,17 @@ namespace SBCMC
 				if (sqTag.Count != 3)
 					b_2 = true;
 				else
-					b_2 = !sqTag.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true);
+					b_2 = !sqTag.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true);
 				bool b_3;
 				if (b_2)
 					b_3 = true;
 				else
-					b_3 = !sqTag.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true);
+					b_3 = !sqTag.GetField(1).CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true);
 				bool b_4;
 				if (b_3)
 					b_4 = true;
 				else
-					b_4 = !sqTag.GetField(2).CheckType(SBASN1.__Global.SB_ASN1_OCTSTRING, false);
+					b_4 = !sqTag.GetField(2).CheckType(SBASN1Tree.__Global.SB_ASN1_OCTSTRING, false);
 				if (b_4)
 					throw new EElCertificateRequestError("Control attribute values is corrupted");
 				AlgTag = (TElASN1ConstrainedTag)(TElASN1CustomTag)(sqTag.GetField(0));

@@ -84,7 +84,7 @@ namespace SBCMC
 			SBASN1Tree.TElASN1SimpleTag Simple;
 			Tag = SBASN1Tree.TElASN1ConstrainedTag.CreateInstance();
 			try {
-				Tag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+				Tag.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 				Seq = (SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true)));
 				// Both algorithm identifiers are written as constructed fields ahead of the octet
 				// string; LoadFromBuffer reads them back in this same order.
@@ -124,7 +124,7 @@ namespace SBCMC
 				Seq = (SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0));
 				// Requires exactly three fields: two constructed SEQUENCEs followed by a primitive
 				// OCTET STRING. Any other count or type is rejected before fields are assigned.
-				if ((Seq.Count != 3) || !(Seq.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true)) || !(Seq.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true)) || !(Seq.GetField(2).CheckType(SBASN1.__Global.SB_ASN1_OCTETSTRING, false))) {
+				if ((Seq.Count != 3) || !(Seq.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)) || !(Seq.GetField(1).CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)) || !(Seq.GetField(2).CheckType(SBASN1Tree.__Global.SB_ASN1_OCTETSTRING, false))) {
 					throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 				}
 				

@@ -90,8 +90,8 @@ namespace SBCMC
 			TElAttributeValue FTempValue;
 			byte[] Value = null;
 
-			if (!Tag.IsConstrained || Tag.Count != 3 || !Tag.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false) ||
-			     !Tag.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_OBJECT, false) || !Tag.GetField(2).CheckType(SBASN1.__Global.SB_ASN1_SET, true))
+			if (!Tag.IsConstrained || Tag.Count != 3 || !Tag.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_INTEGER, false) ||
+			     !Tag.GetField(1).CheckType(SBASN1Tree.__Global.SB_ASN1_OBJECT, false) || !Tag.GetField(2).CheckType(SBASN1Tree.__Global.SB_ASN1_SET, true))
 			{
 				throw new EElCertificateRequestError("Invalid full PKI request data");
 			}
@@ -132,7 +132,7 @@ namespace SBCMC
 		/// </summary>
 		protected internal void SaveToTag(SBASN1Tree.TElASN1ConstrainedTag Tag)
 		{
-			Tag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+			Tag.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 			TElASN1ConstrainedTag SeqTag;
 			TElASN1ConstrainedTag ValueTag;
 			TElASN1SimpleTag SimpleTag;
@@ -140,10 +140,10 @@ namespace SBCMC
 			SimpleTag = (TElASN1SimpleTag)(TElASN1CustomTag)(Tag.GetField(Tag.AddField(false)));
 			SBASN1Tree.__Global.ASN1WriteInteger(SimpleTag, (int)(FBodyPartId));
 			SimpleTag = (TElASN1SimpleTag)(TElASN1CustomTag)(Tag.GetField(Tag.AddField(false)));
-			SimpleTag.TagId = SBASN1.__Global.SB_ASN1_OBJECT;
+			SimpleTag.TagId = SBASN1Tree.__Global.SB_ASN1_OBJECT;
 			SimpleTag.Content = FAttrType;
 			SeqTag = (TElASN1ConstrainedTag)(TElASN1CustomTag)(Tag.GetField(Tag.AddField(true)));
-			SeqTag.TagId = SBASN1.__Global.SB_ASN1_SET;
+			SeqTag.TagId = SBASN1Tree.__Global.SB_ASN1_SET;
 			TElAttributeValue FTempVal;
 			for (int i = 0, loopTemp = FAttrValues.Count - 1; i <= loopTemp; i++)
 			{
@@ -245,8 +245,8 @@ namespace SBCMC
 			TElASN1ConstrainedTag SeqTag;
 			byte[] FBuffer = null;
 
-			if (!Tag.IsConstrained || Tag.Count != 2 || !Tag.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false) ||
-			      !Tag.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true))
+			if (!Tag.IsConstrained || Tag.Count != 2 || !Tag.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_INTEGER, false) ||
+			      !Tag.GetField(1).CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true))
 			{
 				throw new EElCertificateRequestError("Invalid full PKI request data");
 			}
@@ -386,8 +386,8 @@ namespace SBCMC
 		/// </summary>
 		protected internal void LoadFromTag(SBASN1Tree.TElASN1ConstrainedTag Tag)
 		{
-			if (!Tag.IsConstrained || Tag.Count != 3 || !Tag.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false) ||
-			     !Tag.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_OBJECT, false))
+			if (!Tag.IsConstrained || Tag.Count != 3 || !Tag.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_INTEGER, false) ||
+			     !Tag.GetField(1).CheckType(SBASN1Tree.__Global.SB_ASN1_OBJECT, false))
 			{
 				throw new EElCertificateRequestError("Invalid full PKI request data");
 			}
@@ -413,7 +413,7 @@ namespace SBCMC
 			SimpleTag = (TElASN1SimpleTag)(TElASN1CustomTag)(Tag.GetField(Tag.AddField(false)));
 			SBASN1Tree.__Global.ASN1WriteInteger(SimpleTag, (int)(FBodyPartId));
 			SimpleTag = (TElASN1SimpleTag)(TElASN1CustomTag)(Tag.GetField(Tag.AddField(false)));
-			SimpleTag.TagId = SBASN1.__Global.SB_ASN1_OBJECT;
+			SimpleTag.TagId = SBASN1Tree.__Global.SB_ASN1_OBJECT;
 			SimpleTag.Content = FMessageType;
 			SeqTag = (TElASN1ConstrainedTag)(TElASN1CustomTag)(Tag.GetField(Tag.AddField(true)));
 			SeqTag.WriteHeader = false;
@@ -639,7 +639,7 @@ namespace SBCMC
 			TElASN1ConstrainedTag SeqTag;
 			TElASN1CustomTag IntegerTag;
 
-			if (!Tag.IsConstrained || Tag.Count != 2 || !Tag.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_OBJECT, false) ||
+			if (!Tag.IsConstrained || Tag.Count != 2 || !Tag.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_OBJECT, false) ||
 			      !Tag.GetField(1).CheckType(0xA0, true))
 			{
 				throw new EElCertificateRequestError("Invalid full PKI request data");
@@ -666,12 +666,12 @@ namespace SBCMC
 
 		protected internal void SaveToTag(SBASN1Tree.TElASN1ConstrainedTag Tag)
 		{
-			Tag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+			Tag.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 			TElASN1SimpleTag SimpleTag;
 			TElASN1ConstrainedTag SeqTag;
 
 			SimpleTag = (TElASN1SimpleTag)(TElASN1CustomTag)(Tag.GetField(Tag.AddField(false)));
-			SimpleTag.TagId = SBASN1.__Global.SB_ASN1_OBJECT;
+			SimpleTag.TagId = SBASN1Tree.__Global.SB_ASN1_OBJECT;
 			SimpleTag.Content = FContentType;
 			SeqTag = (TElASN1ConstrainedTag)(TElASN1CustomTag)(Tag.GetField(Tag.AddField(true)));
 			SeqTag.TagId = 0xA0;

@@ -61,7 +61,7 @@ namespace SBCMS
 					Tag = TElASN1ConstrainedTag.CreateInstance();
 					try 
 					{
-						Tag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+						Tag.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 						
 						if (GetCRLCount() > 0) 
 						{
@@ -72,7 +72,7 @@ namespace SBCMS
 							Field.TagId = 0xa0;
 							
 							ItemsField = ((SBASN1Tree.TElASN1ConstrainedTag)(Field.GetField(Field.AddField(true))));
-							ItemsField.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+							ItemsField.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 							
 							for (i = 0; i < GetCRLCount(); i++) 
 							{
@@ -102,7 +102,7 @@ namespace SBCMS
 							Field.TagId = 0xa1;
 							
 							ItemsField = ((SBASN1Tree.TElASN1ConstrainedTag)(Field.GetField(Field.AddField(true))));
-							ItemsField.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+							ItemsField.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 							
 							for (i = 0; i < GetOCSPResponseCount(); i++) 
 							{
@@ -129,10 +129,10 @@ namespace SBCMS
 							Field.TagId = 0xa2;
 							
 							ItemsField = ((SBASN1Tree.TElASN1ConstrainedTag)(Field.GetField(Field.AddField(true))));
-							ItemsField.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+							ItemsField.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 							
 							FieldItem = ((SBASN1Tree.TElASN1SimpleTag)(ItemsField.GetField(ItemsField.AddField(false))));
-							FieldItem.TagId = SBASN1.__Global.SB_ASN1_OBJECT;
+							FieldItem.TagId = SBASN1Tree.__Global.SB_ASN1_OBJECT;
 							FieldItem.Content = FOtherRevType;
 							FieldItem = ((SBASN1Tree.TElASN1SimpleTag)(ItemsField.GetField(ItemsField.AddField(false))));
 							// The other values are taken to be complete encoded bytes, so no
@@ -201,7 +201,7 @@ namespace SBCMS
 				
 				// The buffer must hold exactly one top-level sequence. Anything else is rejected
 				// with the same error code as bytes that cannot be read at all.
-				if ((Tag.Count != 1) || !Tag.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true)) 
+				if ((Tag.Count != 1) || !Tag.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)) 
 				{
 					throw new EElCMSError(9219, "Invalid revocation values");
 				}
@@ -222,7 +222,7 @@ namespace SBCMS
 					Field = ((SBASN1Tree.TElASN1ConstrainedTag)(Values.GetField(Index)));
 					// A [0] field with the wrong shape is skipped without any error. Index still
 					// moves forward, so the next part is checked at the next position.
-					if ((Field.Count == 1) && Field.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true)) 
+					if ((Field.Count == 1) && Field.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)) 
 					{
 						Field = ((SBASN1Tree.TElASN1ConstrainedTag)(Field.GetField(0)));
 						for (Cnt = 0; Cnt <= Field.Count - 1; Cnt++) 
@@ -267,7 +267,7 @@ namespace SBCMS
 				if (Values.GetField(Index).CheckType(0xa1, true)) 
 				{
 					Field = ((SBASN1Tree.TElASN1ConstrainedTag)(Values.GetField(Index)));
-					if ((Field.Count == 1) && Field.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true)) 
+					if ((Field.Count == 1) && Field.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)) 
 					{
 						Field = ((SBASN1Tree.TElASN1ConstrainedTag)(Field.GetField(0)));
 						for (Cnt = 0; Cnt <= Field.Count - 1; Cnt++) 
@@ -303,13 +303,13 @@ namespace SBCMS
 				if (Values.GetField(Index).CheckType(0xa2, true)) 
 				{
 					Field = ((SBASN1Tree.TElASN1ConstrainedTag)(Values.GetField(Index)));
-					if ((Field.Count == 1) && Field.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true)) 
+					if ((Field.Count == 1) && Field.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)) 
 					{
 						Field = ((SBASN1Tree.TElASN1ConstrainedTag)(Field.GetField(0)));
 						// The other revocation data is taken only when it is exactly a pair: an
 						// object identifier followed by one value. Any other shape leaves both
 						// fields unset.
-						if ((Field.Count == 2) && Field.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_OBJECT, false)) 
+						if ((Field.Count == 2) && Field.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_OBJECT, false)) 
 						{
 							FOtherRevType = ((SBASN1Tree.TElASN1SimpleTag)(Field.GetField(0))).Content;
 							SavedLen = 0;
@@ -530,7 +530,7 @@ namespace SBCMS
 					throw new EElCMSError(9222, "Invalid signer identifier");
 				}
 				
-				if ((Tag.Count != 1) || !Tag.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true)) 
+				if ((Tag.Count != 1) || !Tag.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)) 
 				{
 					throw new EElCMSError(9222, "Invalid signer identifier");
 				}
@@ -548,7 +548,7 @@ namespace SBCMS
 				
 				if (FSignerIdentifierType == TSBCMSSignerIdentifierType.sitESSCertID) 
 				{
-					if (INTFld.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_OCTETSTRING, false)) 
+					if (INTFld.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_OCTETSTRING, false)) 
 					{
 						FHash.FHashValue = ((SBASN1Tree.TElASN1SimpleTag)(INTFld.GetField(0))).Content;
 					}
@@ -562,12 +562,12 @@ namespace SBCMS
 					FHash.FHashAlgorithm = 28929;
 					i++;
 				}
-				else if (FSignerIdentifierType == TSBCMSSignerIdentifierType.sitESSCertIDv2) 
+				else if (FSignerIdentifierType == TSBCMSSignerIdentifierType.sitESSCertIDV2) 
 				{
 					// In the v2 form the algorithm identifier comes first and the hash second, so
 					// two elements are used up. If only a bare octet string is present, the
 					// algorithm is taken to be 28932.
-					if (INTFld.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true)) 
+					if (INTFld.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)) 
 					{
 						int ErrorCode = SBPKCS7Utils.__Global.ProcessAlgorithmIdentifier(INTFld.GetField(0), ref HashAlgId, ref HashAlgParam, false);
 						try 
@@ -587,7 +587,7 @@ namespace SBCMS
 							}
 							FHash.FHashAlgorithmParams = SBUtils.__Global.CloneArray(HashAlgParam);
 							
-							if (INTFld.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_OCTETSTRING, false)) 
+							if (INTFld.GetField(1).CheckType(SBASN1Tree.__Global.SB_ASN1_OCTETSTRING, false)) 
 							{
 								FHash.FHashValue = ((SBASN1Tree.TElASN1SimpleTag)(INTFld.GetField(1))).Content;
 							}
@@ -603,7 +603,7 @@ namespace SBCMS
 							SBUtils.__Global.ReleaseArrays(ref HashAlgId, ref HashAlgParam);
 						}
 					}
-					else if (INTFld.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_OCTETSTRING, false)) 
+					else if (INTFld.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_OCTETSTRING, false)) 
 					{
 						FHash.FHashValue = ((SBASN1Tree.TElASN1SimpleTag)(INTFld.GetField(0))).Content;
 						FHash.FHashAlgorithm = 28932;
@@ -616,11 +616,11 @@ namespace SBCMS
 				}
 				else
 				{
-					if (INTFld.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true)) 
+					if (INTFld.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)) 
 					{
 						FHash.LoadFromTag(((SBASN1Tree.TElASN1CustomTag)(INTFld.GetField(0))));
 					}
-					else if (INTFld.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_OCTETSTRING, false)) 
+					else if (INTFld.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_OCTETSTRING, false)) 
 					{
 						FHash.FHashValue = ((SBASN1Tree.TElASN1SimpleTag)(INTFld.GetField(0))).Content;
 						FHash.FHashAlgorithm = 28929;
@@ -637,16 +637,16 @@ namespace SBCMS
 				// the hash. If that element has the wrong inner shape, it is silently ignored.
 				if (INTFld.Count == (i + 1)) 
 				{
-					if (!INTFld.GetField(i).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true)) 
+					if (!INTFld.GetField(i).CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true)) 
 					{
 						throw new EElCMSError(9222, "Invalid signer identifier");
 					}
 					
 					IssuerSerial = ((SBASN1Tree.TElASN1ConstrainedTag)(INTFld.GetField(i)));
-					if ((IssuerSerial.Count == 2) && IssuerSerial.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true) && IssuerSerial.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false)) 
+					if ((IssuerSerial.Count == 2) && IssuerSerial.GetField(0).CheckType(SBASN1Tree.__Global.SB_ASN1_SEQUENCE, true) && IssuerSerial.GetField(1).CheckType(SBASN1Tree.__Global.SB_ASN1_INTEGER, false)) 
 					{
 						Item = ((SBASN1Tree.TElASN1ConstrainedTag)(IssuerSerial.GetField(0)));
-						Field = ((SBASN1Tree.TElASN1ConstrainedTag)(IssuerSerial.GetField(1)));
+						Field = ((SBASN1Tree.TElASN1SimpleTag)(IssuerSerial.GetField(1)));
 						FIssuer.LoadFromTag(Item, false);
 						FSerialNumber = Field.Content;
 					}
@@ -670,7 +670,7 @@ namespace SBCMS
 			int Cnt = 0;
 			try 
 			{
-				Tag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+				Tag.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 				
 				if (FSignerIdentifierType == TSBCMSSignerIdentifierType.sitESSCertID) 
 				{
@@ -681,11 +681,11 @@ namespace SBCMS
 						throw new EElCMSError(9225, "Invalid hash value");
 					}
 					
-					Field = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(false))));
-					Field.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
+					Field = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
+					Field.TagId = SBASN1Tree.__Global.SB_ASN1_OCTETSTRING;
 					Field.Content = FHash.FHashValue;
 				}
-				else if (FSignerIdentifierType == TSBCMSSignerIdentifierType.sitESSCertIDv2) 
+				else if (FSignerIdentifierType == TSBCMSSignerIdentifierType.sitESSCertIDV2) 
 				{
 					// When the algorithm is 28932, the algorithm identifier is left out, which
 					// matches how Load fills in that code for a bare hash.
@@ -695,14 +695,14 @@ namespace SBCMS
 						SBPKCS7Utils.__Global.SaveAlgorithmIdentifier(Item, SBConstants.__Global.GetOIDByHashAlgorithm(FHash.FHashAlgorithm), FHash.FHashAlgorithmParams, 0, true);
 					}
 					
-					Field = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(false))));
-					Field.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
+					Field = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
+					Field.TagId = SBASN1Tree.__Global.SB_ASN1_OCTETSTRING;
 					Field.Content = FHash.FHashValue;
 				}
 				else
 				{
 					Item = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true)))); //Hash
-					Item.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+					Item.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 					FHash.SaveToTag(Item);
 				}
 				
@@ -711,11 +711,11 @@ namespace SBCMS
 				if (FIssuer.Count > 0) 
 				{
 					Item = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
-					Item.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+					Item.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 					INTFld = ((SBASN1Tree.TElASN1ConstrainedTag)(Item.GetField(Item.AddField(true)))); //Issuer
-					Field = ((SBASN1Tree.TElASN1ConstrainedTag)(Item.GetField(Item.AddField(false)))); //SerialNumber
+					Field = ((SBASN1Tree.TElASN1SimpleTag)(Item.GetField(Item.AddField(false)))); //SerialNumber
 					FIssuer.SaveToTag(INTFld);
-					Field.TagId = SBASN1.__Global.SB_ASN1_INTEGER;
+					Field.TagId = SBASN1Tree.__Global.SB_ASN1_INTEGER;
 					Field.Content = FSerialNumber;
 				}
 				

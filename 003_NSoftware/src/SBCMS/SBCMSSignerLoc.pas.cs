@@ -162,7 +162,7 @@ namespace SBCMS
 						|| (F.GetField(I).TagId == ((byte) 0x1E))     // bmpstring
 						))
 					{
-						FCountryName.Decode(((SBASN1Tree.TElASN1CustomTag)(F.GetField(I))));
+						FCountryName.Decode(((SBASN1Tree.TElASN1SimpleTag)(F.GetField(I))));
 						I++;
 					}
 				}
@@ -193,7 +193,7 @@ namespace SBCMS
 						|| (F.GetField(I).TagId == ((byte) 0x1E))     // bmpstring
 						))
 					{
-						FLocalityName.Decode(((SBASN1Tree.TElASN1CustomTag)(F.GetField(I))));
+						FLocalityName.Decode(((SBASN1Tree.TElASN1SimpleTag)(F.GetField(I))));
 						I++;
 					}
 				}

@@ -150,7 +150,7 @@ namespace SBCMS
 				stop++;
 				do
 				{
-					if (Seq.GetField(i).CheckType((int)(SBASN1.__Global.SB_ASN1_OCTETSTRING), false))
+					if (Seq.GetField(i).CheckType((int)(SBASN1Tree.__Global.SB_ASN1_OCTETSTRING), false))
 					{
 						Item = new SBCMS.TElCMSHash();
 						Item.FHashValue = SBUtils.__Global.CloneArray(((SBASN1Tree.TElASN1SimpleTag)Seq.GetField(i)).Content);
@@ -176,10 +176,10 @@ namespace SBCMS
 			Tag = new SBASN1Tree.TElASN1ConstrainedTag();
 			try
 			{
-				if (Tag.LoadFromBuffer(Buffer, StartIndex, Count) && (Tag.Count == 1) && (Tag.GetField(0).CheckType((int)(SBASN1.__Global.SB_ASN1_SEQUENCE), true)))
+				if (Tag.LoadFromBuffer(Buffer, StartIndex, Count) && (Tag.Count == 1) && (Tag.GetField(0).CheckType((int)(SBASN1Tree.__Global.SB_ASN1_SEQUENCE), true)))
 				{
 					Seq = (SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0));
-					if ((Seq.Count == 4) && (Seq.GetField(0).CheckType((int)(SBASN1.__Global.SB_ASN1_SEQUENCE), true)) && (Seq.GetField(1).CheckType((int)(SBASN1.__Global.SB_ASN1_SEQUENCE), true)) && (Seq.GetField(2).CheckType((int)(SBASN1.__Global.SB_ASN1_SEQUENCE), true)) && (Seq.GetField(3).CheckType((int)(SBASN1.__Global.SB_ASN1_SEQUENCE), true)))
+					if ((Seq.Count == 4) && (Seq.GetField(0).CheckType((int)(SBASN1Tree.__Global.SB_ASN1_SEQUENCE), true)) && (Seq.GetField(1).CheckType((int)(SBASN1Tree.__Global.SB_ASN1_SEQUENCE), true)) && (Seq.GetField(2).CheckType((int)(SBASN1Tree.__Global.SB_ASN1_SEQUENCE), true)) && (Seq.GetField(3).CheckType((int)(SBASN1Tree.__Global.SB_ASN1_SEQUENCE), true)))
 					{
 						First = 1;
 						if (SBPKCS7Utils.__Global.ProcessAlgorithmIdentifier(Seq.GetField(0), ref OID, ref Parameters, false) != 0)
@@ -188,7 +188,7 @@ namespace SBCMS
 						}
 						FHashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(OID);
 					}
-					else if ((Seq.Count == 3) && (Seq.GetField(0).CheckType((int)(SBASN1.__Global.SB_ASN1_SEQUENCE), true)) && (Seq.GetField(1).CheckType((int)(SBASN1.__Global.SB_ASN1_SEQUENCE), true)) && (Seq.GetField(2).CheckType((int)(SBASN1.__Global.SB_ASN1_SEQUENCE), true)))
+					else if ((Seq.Count == 3) && (Seq.GetField(0).CheckType((int)(SBASN1Tree.__Global.SB_ASN1_SEQUENCE), true)) && (Seq.GetField(1).CheckType((int)(SBASN1Tree.__Global.SB_ASN1_SEQUENCE), true)) && (Seq.GetField(2).CheckType((int)(SBASN1Tree.__Global.SB_ASN1_SEQUENCE), true)))
 					{
 						First = 0;
 						FHashAlgorithm = 28932;
@@ -344,7 +344,7 @@ namespace SBCMS
 			{
 				ResponseTag.TagId = 161;
 				OIDTag = (SBASN1Tree.TElASN1SimpleTag)(ResponseTag.GetField(ResponseTag.AddField(false)));
-				OIDTag.TagId = (int)(SBASN1.__Global.SB_ASN1_OBJECT);
+				OIDTag.TagId = (int)(SBASN1Tree.__Global.SB_ASN1_OBJECT);
 				OIDTag.Content = (byte[])(SBOCSPCommon.__Global.SB_OID_OCSP_RESPONSE);
 				SR = (SBASN1Tree.TElASN1SimpleTag)(ResponseTag.GetField(ResponseTag.AddField(false)));
 				// The response bytes are already encoded, so they are written as they are, with no

@@ -224,9 +224,9 @@ namespace SBCMS
 			Tag = SBASN1Tree.TElASN1ConstrainedTag.CreateInstance();
 			try
 			{
-				Tag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+				Tag.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 				SubTag = (SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
-				SubTag.TagId = (int)(SBASN1.__Global.SB_ASN1_OBJECT);
+				SubTag.TagId = (int)(SBASN1Tree.__Global.SB_ASN1_OBJECT);
 				SubTag.Content = OID;
 				ALength = 0;
 				// The first save, with a zero length, only reports the size needed; the buffer is
@@ -259,10 +259,10 @@ namespace SBCMS
 			Tag = SBASN1Tree.TElASN1ConstrainedTag.CreateInstance();
 			try
 			{
-				if (Tag.LoadFromBuffer(Value) && (Tag.Count == 1) && Tag.GetField(0).CheckType((int)(SBASN1.__Global.SB_ASN1_SEQUENCE), true))
+				if (Tag.LoadFromBuffer(Value) && (Tag.Count == 1) && Tag.GetField(0).CheckType((int)(SBASN1Tree.__Global.SB_ASN1_SEQUENCE), true))
 				{
 					SubTag = (SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0));
-					if ((SubTag.Count > 0) && (SubTag.GetField(0).CheckType((int)(SBASN1.__Global.SB_ASN1_OBJECT), false)))
+					if ((SubTag.Count > 0) && (SubTag.GetField(0).CheckType((int)(SBASN1Tree.__Global.SB_ASN1_OBJECT), false)))
 					{
 						result = ((SBASN1Tree.TElASN1SimpleTag)(SubTag.GetField(0))).Content;
 					}

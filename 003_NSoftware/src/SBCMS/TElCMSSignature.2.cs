@@ -6,9 +6,9 @@ namespace SBCMS
         protected internal void SignSubject(SBX509.TElX509Certificate Cert, bool Remote, TSBCMSRemoteSignCallback SignCallback, bool ExternalHashCalculation, object Param, bool AsyncOperation, SBDCSec.TElDCParameters DCPars, byte[] AdditionalData, ref SBDC.TElDCAsyncState State)
         {
             TElCMSSignature Self = this;
-            SignSubjectContext Ctx;
-            Ctx = default(SignSubjectContext);
-            Ctx.Owner = this;
+            abs Ctx;
+            Ctx = default(abs);
+            Ctx.fzv = this;
             Ctx.Cert = Cert;
             byte[] Digest = null;
             byte[] AsyncIDBytes = null;
@@ -92,7 +92,7 @@ namespace SBCMS
                     {
                         FPKCS7Signer.AuthenticatedAttributes[OffsetDigest] = SBConstants.__Global.SB_OID_MESSAGE_DIGEST;
                         FPKCS7Signer.AuthenticatedAttributes.get_Values(OffsetDigest).Clear();
-                        FPKCS7Signer.AuthenticatedAttributes.get_Values(OffsetDigest).Add(EncodeDigestValue(ref Ctx, Digest));
+                        FPKCS7Signer.AuthenticatedAttributes.get_Values(OffsetDigest).Add(WrapOctetString(ref Ctx, Digest));
                     }
                     else
                     {
@@ -110,13 +110,13 @@ namespace SBCMS
                             {
                                 FPKCS7Signer.AuthenticatedAttributes[J + 1] = FPKCS7Signer.AuthenticatedAttributes[J];
                                 FPKCS7Signer.AuthenticatedAttributes.get_Values(J + 1).Clear();
-                                FPKCS7Signer.AuthenticatedAttributes.get_Values(J + 1).AddRange(FPKCS7Signer.AuthenticatedAttributes.get_Values(J));
+                                FPKCS7Signer.AuthenticatedAttributes.get_Values(J + 1).Assign(FPKCS7Signer.AuthenticatedAttributes.get_Values(J));
                                 J--;
                             } while (J != ForJ);
                         }
                         FPKCS7Signer.AuthenticatedAttributes[OffsetSigningCertificate] = SBConstants.__Global.SB_OID_MESSAGE_DIGEST;
                         FPKCS7Signer.AuthenticatedAttributes.get_Values(OffsetSigningCertificate).Clear();
-                        FPKCS7Signer.AuthenticatedAttributes.get_Values(OffsetSigningCertificate).Add(EncodeDigestValue(ref Ctx, Digest));
+                        FPKCS7Signer.AuthenticatedAttributes.get_Values(OffsetSigningCertificate).Add(WrapOctetString(ref Ctx, Digest));
                     }
 
                     // The signature covers the encoded signed attributes, not the content. The
@@ -208,7 +208,7 @@ namespace SBCMS
                                         // actually written, which can be shorter than the size
                                         // estimate.
                                         SBUtils.__Global.SetLength(ref Ctx.EncDigest, j);
-                                        ApplySignature(ref Ctx);
+                                        ApplyDigestEncryption(ref Ctx);
                                     }
                                     finally
                                     {
@@ -248,7 +248,7 @@ namespace SBCMS
                         {
                             throw new EElCMSError(9266, "Remote signing failed");
                         }
-                        ApplySignature(ref Ctx);
+                        ApplyDigestEncryption(ref Ctx);
                     }
                     // Issuer and serial number are filled in only on the synchronous paths. The
                     // deferred path leaves them unchanged.
@@ -326,7 +326,7 @@ namespace SBCMS
                         }
                         else
                         {
-                            FPKCS7Signer.DigestEncryptionAlgorithm = GetDigestEncryptionAlgorithm(ref Ctx, Self.DigestAlgorithm);
+                            FPKCS7Signer.DigestEncryptionAlgorithm = GetRSASignatureAlgorithmOID(ref Ctx, Self.DigestAlgorithm);
                         }
                     }
                     finally
@@ -361,9 +361,9 @@ namespace SBCMS
         protected internal void AdjustAttributes()
         {
             TElCMSSignature Self = this;
-            AdjustAttributesContext Ctx;
-            Ctx = default(AdjustAttributesContext);
-            Ctx.Owner = this;
+            abt Ctx;
+            Ctx = default(abt);
+            Ctx.fzw = this;
             // clear any signed attributes
             FPKCS7Signer.AuthenticatedAttributes.Count = 0;
 
@@ -372,7 +372,7 @@ namespace SBCMS
             // it they come after. SignSubject uses the same bit to put messageDigest in the
             // signing-certificate slot.
             if (0 != (Self.SigningOptions & 64))
-                AddDefaultAttributes(ref Ctx);
+                AddContentTypeAttribute(ref Ctx);
             if (0 != (Self.SigningOptions & 2))
             {
                 // GeneralizedTime is used when bit 8 forces it or when the time falls outside the
@@ -384,7 +384,7 @@ namespace SBCMS
                 AddSignedAttribute(ref Ctx, SBConstants.__Global.SB_OID_SIGNING_TIME, Value);
             }
             if (0 == (Self.SigningOptions & 64))
-                AddDefaultAttributes(ref Ctx);
+                AddContentTypeAttribute(ref Ctx);
             if (FSigningCertificate.Included)
             {
                 Value = FSigningCertificate.GetValue();

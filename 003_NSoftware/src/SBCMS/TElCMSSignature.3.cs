@@ -524,7 +524,7 @@ namespace SBCMS
 			{
 				throw new EElCMSError(9249, "Private key not found");
 			}
-			if (FSubject is TElCMSSignature && (FSubject as TElCMSSignature).FState != TSBCMSSignatureState.cssInitial)
+			if (FSubject is TElCMSSignature && (FSubject as TElCMSSignature).FState != TSBCMSSignatureState.cssSigned)
 			{
 				throw new EElCMSError(9251, "No signed data found");
 			}
@@ -588,7 +588,7 @@ namespace SBCMS
 			int trailerField = 0;
 			TSBCMSSignatureValidity validity = TSBCMSSignatureValidity.csvGeneralFailure;
 			TElCMSSignature eLCMSSignature = this;
-			if (FState != TSBCMSSignatureState.cssInitial)
+			if (FState != TSBCMSSignatureState.cssSigned)
 			{
 				return validity;
 			}
@@ -650,7 +650,7 @@ namespace SBCMS
 					}
 					// If no message-digest attribute is found, attrDigest stays null, and the
 					// comparison decides whether the signature is rejected.
-					if (!CompareContent(ByteStringToByteArray(attrDigest), contentDigest))
+					if (!CompareContent(UnwrapOctetString(attrDigest), contentDigest))
 					{
 						validity = TSBCMSSignatureValidity.csvInvalid;
 						return validity;
@@ -682,10 +682,7 @@ namespace SBCMS
 						crypto = factory.CreateInstance(FPKCS7Signer.DigestEncryptionAlgorithm);
 						if (crypto == null)
 						{
-							throw new EElCMSError(9248, "Unsupported algorithm: {0}", new object[]
-							{
-								OIDToStr(FPKCS7Signer.DigestEncryptionAlgorithm)
-							});
+							throw new EElCMSError(9248, "Unsupported algorithm: {0}", OIDToStr(FPKCS7Signer.DigestEncryptionAlgorithm));
 						}
 					}
 					else
@@ -716,10 +713,7 @@ namespace SBCMS
 						crypto = factory.CreateInstance(algorithm);
 						if (crypto == null)
 						{
-							throw new EElCMSError(9248, "Unsupported algorithm: {0}", new object[]
-							{
-								algorithm
-							});
+							throw new EElCMSError(9248, "Unsupported algorithm: {0}", algorithm);
 						}
 					}
 					try

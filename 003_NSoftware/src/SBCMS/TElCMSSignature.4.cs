@@ -108,7 +108,7 @@ namespace SBCMS
 					Lookup.Options = 2;
 					if ((FSigningOptions & (int) TSBCMSSigningOption.cmsoIgnoreInvalidUnsignedAttributes) == (int) TSBCMSSigningOption.cmsoIgnoreInvalidUnsignedAttributes)
 						Lookup.Options = (short) (Lookup.Options | 4);
-					if ((int) FPKCS7Signer.Issuer.IssuerType == (int) TSBPKCS7IssuerType.citIssuerAndSN)
+					if ((int) FPKCS7Signer.Issuer.IssuerType == (int) TSBPKCS7IssuerType.itIssuerAndSerialNumber)
 					{
 						Lookup.Criteria = 1025;
 						Lookup.IssuerRDN.Assign(FPKCS7Signer.Issuer.Issuer);
@@ -144,7 +144,7 @@ namespace SBCMS
 					{
 						// A zero date means no specific validation time is passed.
 						FLastValidationResult = ValidateCertificate(Validator, 
-							Cert, true, -1, DateTimeFromOADate(0.0));
+							Cert, true, -1, DateTimeFromOADate(0.0), Options, CertNeededHandler, CertTrustHandler, CRLNeededHandler, OCSPResponseNeededHandler, ItemValidatedHandler);
 						Result = FLastValidationResult;
 					}
 				}
@@ -181,7 +181,7 @@ namespace SBCMS
 					{
 						T = get_Timestamps(I).Validate();
 						// The handler may change T before it is used.
-						OnItemValidatedProxy(this, TSBCMSItemType.citTimestamp, get_Timestamps(I), ref T);
+						HandleChildrenItemValidated(this, TSBCMSItemType.citTimestamp, get_Timestamps(I), ref T);
 						if (Result == TSBCMSAdvancedSignatureValidity.casvValid && !T)
 						{
 							FLastValidationResult = TSBCMSAdvancedSignatureValidity.casvBadTimestamp;
@@ -204,7 +204,7 @@ namespace SBCMS
 					for (I = 0; I <= ValidationTimestampCount - 1; I++)
 					{
 						T = get_ValidationTimestamps(I).Validate();
-						OnItemValidatedProxy(this, TSBCMSItemType.citTimestamp, get_ValidationTimestamps(I), ref T);
+						HandleChildrenItemValidated(this, TSBCMSItemType.citTimestamp, get_ValidationTimestamps(I), ref T);
 						if (Result == TSBCMSAdvancedSignatureValidity.casvValid && !T)
 						{
 							FLastValidationResult = TSBCMSAdvancedSignatureValidity.casvBadTimestamp;
@@ -346,7 +346,7 @@ namespace SBCMS
 			Func = new TElHashFunction(HashAlgorithm, (TElCustomCryptoProvider)null);
 			BuggyFunc = new TElHashFunction(HashAlgorithm, (TElCustomCryptoProvider)null);
 
-			if (TimestampType == TSBCMSTimestampType.cttSignatureTimestamp)
+			if (TimestampType == TSBCMSTimestampType.cvtESC)
 			{
 				PackedValue = FPKCS7Signer.EncryptedDigest;
 				Func.Update(PackedValue);
@@ -452,7 +452,7 @@ namespace SBCMS
 				HF = BuggyFunc;
 				BuggyFunc = tmpHF;
 			}
-			else if (TimestampType == TSBCMSTimestampType.cttContentTimestamp)
+			else if (TimestampType == TSBCMSTimestampType.cvtCertsAndCRLs)
 			{
 				if ((FSigningOptions & (int) TSBCMSSigningOption.cmsoAddCertsAndCRLsInFullFormat) == (int) TSBCMSSigningOption.cmsoAddCertsAndCRLsInFullFormat)
 				{
@@ -508,7 +508,7 @@ namespace SBCMS
 				HF = BuggyFunc;
 				BuggyFunc = tmpHF;
 			}
-			else if (TimestampType == TSBCMSTimestampType.cttAllDataTimestamp)
+			else if (TimestampType == TSBCMSTimestampType.cvtArchive)
 			{
 				Sig = FSubject;
 				// The loop walks up through nested countersignatures until it reaches the
@@ -573,7 +573,7 @@ namespace SBCMS
 
 				for (I = 0; I <= ValidationTimestampCount - 1; I++)
 				{
-					if (get_ValidationTimestamps(I).TimestampType == TSBCMSTimestampType.cttValidationDataTimestampV1)
+					if (get_ValidationTimestamps(I).TimestampType == TSBCMSTimestampType.cvtESC)
 					{
 						PackedValue = get_ValidationTimestamps(I).Save();
 						CalculateTimestampAttributeValue(Func, null, SB_OID_ESCTIMESTAMP, PackedValue, "", null, true);
@@ -583,7 +583,7 @@ namespace SBCMS
 
 				for (I = 0; I <= ValidationTimestampCount - 1; I++)
 				{
-					if (get_ValidationTimestamps(I).TimestampType == TSBCMSTimestampType.cttValidationDataTimestamp)
+					if (get_ValidationTimestamps(I).TimestampType == TSBCMSTimestampType.cvtCertsAndCRLs)
 					{
 						PackedValue = get_ValidationTimestamps(I).Save();
 						CalculateTimestampAttributeValue(Func, null, SB_OID_CERTCRLTIMESTAMP, PackedValue, "", null, true);
@@ -598,7 +598,7 @@ namespace SBCMS
 					// at entry 2. An Index of -1 covers them all.
 					if (Index != -1 && I >= Index)
 						 break;
-					if (get_ValidationTimestamps(I).TimestampType == TSBCMSTimestampType.cttArchiveValidationDataTimestamp)
+					if (get_ValidationTimestamps(I).TimestampType == TSBCMSTimestampType.cvtArchive)
 					{
 						PackedValue = get_ValidationTimestamps(I).Save();
 						CalculateTimestampAttributeValue(Func, null, SB_OID_ARCHIVETIMESTAMP, PackedValue, "", null, true);
@@ -606,7 +606,7 @@ namespace SBCMS
 					}
 				}
 			}
-			else if (TimestampType == TSBCMSTimestampType.cttArchiveTimestampV2)
+			else if (TimestampType == TSBCMSTimestampType.cvtArchive2)
 			{
 				SD = GetSignedData();
 				if (SD == null)
@@ -679,8 +679,8 @@ namespace SBCMS
 								int cnt = 0;
 								for (int k = 0; k <= ValidationTimestampCount - 1; k++)
 								{
-									if (get_ValidationTimestamps(k).TimestampType == TSBCMSTimestampType.cttArchiveValidationDataTimestampV2 ||
-										get_ValidationTimestamps(k).TimestampType == TSBCMSTimestampType.cttArchiveValidationDataTimestampV3)
+									if (get_ValidationTimestamps(k).TimestampType == TSBCMSTimestampType.cvtArchive2 ||
+										get_ValidationTimestamps(k).TimestampType == TSBCMSTimestampType.cvtArchive3)
 									{
 										if (cnt == J)
 										{
@@ -747,7 +747,7 @@ namespace SBCMS
 					TmpAttrs = (TElPKCS7Attributes)Obj;
 				}
 			}
-			else if (TimestampType == TSBCMSTimestampType.cttArchiveTimestampV3)
+			else if (TimestampType == TSBCMSTimestampType.cvtArchive3)
 			{
 	
 				SD = GetSignedData();

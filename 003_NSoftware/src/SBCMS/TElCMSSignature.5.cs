@@ -177,7 +177,7 @@ namespace SBCMS
 			if (State != TSBCMSSignatureState.cssSigned) {
 				throw new EElCMSError(9251, "No signed data found");
 			}
-			if (TimestampType == TSBCMSTimestampType.cvtUnknown) {
+			if (TimestampType == TSBCMSTimestampType.cvtGeneric) {
 				throw new EElCMSError(9228, "Invalid timestamp type");
 			}
 			// Once a signature holds a loaded (not newly added) archive V2 timestamp, only archive
@@ -205,7 +205,7 @@ namespace SBCMS
 					// Any existing timestamp-references or archive V2 timestamp means the
 					// signature already carries archive data, which PreSerialize is told about.
 					for (int i = 0; i < count; i++) {
-						if ((get_ValidationTimestamps(i).TimestampType == TSBCMSTimestampType.cvtTimestampRefs) || (get_ValidationTimestamps(i).TimestampType == TSBCMSTimestampType.cvtArchive2)) {
+						if ((get_ValidationTimestamps(i).TimestampType == TSBCMSTimestampType.cvtArchive) || (get_ValidationTimestamps(i).TimestampType == TSBCMSTimestampType.cvtArchive2)) {
 							noArchiveTimestamps = false;
 							break;
 						}

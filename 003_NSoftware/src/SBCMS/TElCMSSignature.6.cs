@@ -1036,7 +1036,7 @@ namespace SBCMS
 				}
 				else
 				{
-					PresentValue = WriteOID(SB_OID_PKCS7_DATA);
+					PresentValue = WriteOID(SBConstants.__Global.SB_OID_PKCS7_DATA);
 				}
 				AddSignedAttribute(ref Context, SB_OID_CONTENT_TYPE, PresentValue);
 			}

@@ -686,7 +686,7 @@ namespace SBCMS
                 {
                     Tag.Content = OID;
                 }
-                Tag.TagId = SBASN1.__Global.SB_ASN1_OBJECT;
+                Tag.TagId = SBASN1Tree.__Global.SB_ASN1_OBJECT;
                 int i = 0;
                 // The first save, with a null buffer, only reports the needed length in i. The
                 // second save writes the bytes into the buffer once it has that length. The same
@@ -711,7 +711,7 @@ namespace SBCMS
                 }
                 
 
-                Tag.TagId = SBASN1.__Global.SB_ASN1_SET;
+                Tag.TagId = SBASN1Tree.__Global.SB_ASN1_SET;
 
                 i = 0;
                 Tag.SaveToBuffer(ref B, ref i);
@@ -747,13 +747,13 @@ namespace SBCMS
 	        try
 	        {
 		        Tag = SBASN1Tree.TElASN1ConstrainedTag.CreateInstance();
-		        Tag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+		        Tag.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 		        SBASN1Tree.TElASN1SimpleTag t1 = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
-		        t1.TagId = SBASN1.__Global.SB_ASN1_OBJECT;
+		        t1.TagId = SBASN1Tree.__Global.SB_ASN1_OBJECT;
 		        t1.Content = OID;
 
 		        t1 = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
-		        t1.TagId = SBASN1.__Global.SB_ASN1_SET;
+		        t1.TagId = SBASN1Tree.__Global.SB_ASN1_SET;
 		        t1.Content = Value;
 		        int i = 0;
 		        Tag.SaveToBuffer(ref B, ref i);
@@ -810,14 +810,14 @@ namespace SBCMS
 	        {
 		        // Inner SEQUENCE
 		        MsgTag = SBASN1Tree.TElASN1ConstrainedTag.CreateInstance();
-		        MsgTag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+		        MsgTag.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 		        MsgTagInternalTag = ((SBASN1Tree.TElASN1ConstrainedTag)(MsgTag.GetField(MsgTag.AddField(true))));
 		        // algo id
 		        SBPKCS7Utils.__Global.SaveAlgorithmIdentifier(MsgTagInternalTag, SBConstants.__Global.GetOIDByAlgorithm(a.HashAlgorithm), 
 			        SBUtils.__Global.EmptyArray(), 0, true);
 		        // Certs
 		        MsgTagInternalCertsTag = ((SBASN1Tree.TElASN1ConstrainedTag)(MsgTag.GetField(MsgTag.AddField(true))));
-		        MsgTagInternalCertsTag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+		        MsgTagInternalCertsTag.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 		        stop = Msg.Certificates.Count - 1;
 		        i = 0;
 		        if (i <= stop)
@@ -834,7 +834,7 @@ namespace SBCMS
 				        CertHash = CalculateHash(ref a, Buffer, 0, Len, a.HashAlgorithm);
 				        SBUtils.__Global.ReleaseArray(ref Buffer);
 				        CertTag = ((SBASN1Tree.TElASN1SimpleTag)(MsgTagInternalCertsTag.GetField(MsgTagInternalCertsTag.AddField(false))));
-				        CertTag.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
+				        CertTag.TagId = SBASN1Tree.__Global.SB_ASN1_OCTETSTRING;
 				        CertTag.Content = CertHash;
 				        SBUtils.__Global.ReleaseArray(ref CertHash);
 				        i = i + 1;
@@ -844,7 +844,7 @@ namespace SBCMS
 		        // CRLs
 		        MsgTagInternalCRLsTag = ((SBASN1Tree.TElASN1ConstrainedTag)(MsgTag.GetField(MsgTag.AddField(true))));
 
-		        MsgTagInternalCRLsTag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+		        MsgTagInternalCRLsTag.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 		        stop = Msg.CRLs.Count - 1;
 		        i = 0;
 		        if (i <= stop)
@@ -861,7 +861,7 @@ namespace SBCMS
 				        CRLHash = CalculateHash(ref a, Buffer, 0, Len, a.HashAlgorithm);
 				        SBUtils.__Global.ReleaseArray(ref Buffer);
 				        CRLTag = ((SBASN1Tree.TElASN1SimpleTag)(MsgTagInternalCRLsTag.GetField(MsgTagInternalCRLsTag.AddField(false))));
-				        CRLTag.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
+				        CRLTag.TagId = SBASN1Tree.__Global.SB_ASN1_OCTETSTRING;
 				        CRLTag.Content = CRLHash;
 				        SBUtils.__Global.ReleaseArray(ref CRLHash);
 				        i = i + 1;
@@ -875,9 +875,9 @@ namespace SBCMS
 			        // Each OCSP response is wrapped in a [1] tag together with the OCSP response
 			        // OID before it is hashed. Its inner field has no header of its own, so the
 			        // saved response bytes appear unchanged.
-			        MsgTagInternalOCSPResTag.TagId = 1 | SBASN1.__Global.SB_ASN1_CONTEXT_SPECIFIC | SBASN1.__Global.SB_ASN1_CONSTRUCTED;
+			        MsgTagInternalOCSPResTag.TagId = 1 | SBASN1Tree.__Global.SB_ASN1_CONTEXT_SPECIFIC | SBASN1Tree.__Global.SB_ASN1_CONSTRUCTED;
 			        MsgTagInternalOCSPResTypeTag = ((SBASN1Tree.TElASN1SimpleTag)(MsgTagInternalOCSPResTag.GetField(MsgTagInternalOCSPResTag.AddField(false))));
-			        MsgTagInternalOCSPResTypeTag.TagId = SBASN1.__Global.SB_ASN1_OBJECT;
+			        MsgTagInternalOCSPResTypeTag.TagId = SBASN1Tree.__Global.SB_ASN1_OBJECT;
 			        MsgTagInternalOCSPResTypeTag.Content = SBOCSPCommon.__Global.SB_OID_OCSP_RESPONSE;
 			        MsgTagInternalOCSPResInternalTag = ((SBASN1Tree.TElASN1SimpleTag)(MsgTagInternalOCSPResTag.GetField(MsgTagInternalOCSPResTag.AddField(false))));
 			        MsgTagInternalOCSPResInternalTag.WriteHeader = false;
@@ -908,7 +908,7 @@ namespace SBCMS
 					        // This is why VerifyATSHashIndex checks both against a single
 					        // revocation-info list.
 					        CRLTag = ((SBASN1Tree.TElASN1SimpleTag)(MsgTagInternalCRLsTag.GetField(MsgTagInternalCRLsTag.AddField(false))));
-					        CRLTag.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
+					        CRLTag.TagId = SBASN1Tree.__Global.SB_ASN1_OCTETSTRING;
 					        CRLTag.Content = CRLHash;
 					        SBUtils.__Global.ReleaseArray(ref CRLHash);
 					        i = i + 1;
@@ -926,7 +926,7 @@ namespace SBCMS
 		        }
 		        MsgTagInternalAttrTag = ((SBASN1Tree.TElASN1ConstrainedTag)(MsgTag.GetField(MsgTag.AddField(true))));
 
-		        MsgTagInternalAttrTag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
+		        MsgTagInternalAttrTag.TagId = SBASN1Tree.__Global.SB_ASN1_SEQUENCE;
 		        a.TmpAttrs = new SBPKCS7Utils.TElPKCS7Attributes();
 		        try
 		        {
@@ -956,7 +956,7 @@ namespace SBCMS
 					        AttrHash = a.TmpAttrs.get_RawAttributeSequences(i);
 					        AttrHash = CalculateHash(ref a, AttrHash, 0, AttrHash != null ? AttrHash.Length : 0, a.HashAlgorithm);
 					        AttrDataTag = ((SBASN1Tree.TElASN1SimpleTag)(MsgTagInternalAttrTag.GetField(MsgTagInternalAttrTag.AddField(false))));
-					        AttrDataTag.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
+					        AttrDataTag.TagId = SBASN1Tree.__Global.SB_ASN1_OCTETSTRING;
 					        AttrDataTag.Content = AttrHash;
 					        SBUtils.__Global.ReleaseArray(ref AttrHash);
 					        i = i + 1;

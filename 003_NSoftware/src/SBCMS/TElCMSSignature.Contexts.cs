@@ -16,6 +16,7 @@ namespace SBCMS
 			public TSBCMSCRLNeededEvent CRLNeededHandler;
 			public TSBCMSOCSPResponseNeededEvent OCSPResponseNeededHandler;
 			public SBCertValidator.TElX509CertificateValidator Validator;
+			public TSBCMSItemValidatedEvent ItemValidatedHandler;
 		}
 
 		/// <summary>

@@ -684,7 +684,7 @@ namespace SBCMS
                                 // content.
                                 calcdigest = tempThis.CalculateDigest(alg, ((TElCMSSignature)FSubject).FPKCS7Signer.EncryptedDigest);
                                 break;
-                            case TSBCMSTimestampType.cvtSigAndRefsTimestamp:
+                            case TSBCMSTimestampType.cvtContent:
                                 {
                                     ao = FSubject;
                                     // The loop walks the FSubject chain of nested signatures up to
@@ -720,7 +720,7 @@ namespace SBCMS
                                         }
                                     switch (tempThis.TimestampType)
                                     {
-                                        case TSBCMSTimestampType.cvtSigTimestamp:
+                                        case TSBCMSTimestampType.cvtArchive3:
                                             // For a signature timestamp, the loop looks for an ATS
                                             // hash-index attribute among the first signer's custom
                                             // unsigned attributes. Its first value is passed on as

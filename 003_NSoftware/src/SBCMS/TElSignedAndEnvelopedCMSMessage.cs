@@ -30,7 +30,7 @@ using static SBCMS.__Global;
 namespace SBCMS
 {
 [PopulateAsyncMethods(true)]
-public class TElSignedAndEnvelopedCMSMessage : TElSignedCMSMessage
+public partial class TElSignedAndEnvelopedCMSMessage : TElSignedCMSMessage
 {
 	
 	protected internal TElCustomCryptoProviderManager FCryptoProviderManager;
@@ -142,7 +142,7 @@ public class TElSignedAndEnvelopedCMSMessage : TElSignedCMSMessage
 		base.Reset();
 		FMessage.ContentType = TSBPKCS7ContentType.ctSignedAndEnvelopedData;
 		FMessage.SignedAndEnvelopedData.Version = 1;
-		FMessage.SignedAndEnvelopedData.EncryptedContent.ContentType = SB_OID_PKCS7_DATA;
+		FMessage.SignedAndEnvelopedData.EncryptedContent.ContentType = SBConstants.__Global.SB_OID_PKCS7_DATA;
 	}
 
 	/// <summary>

@@ -337,14 +337,14 @@ namespace SBCMS
             // Context tag 1 carries the responder name and tag 2 the key hash. Any other tag, or
             // an unexpected inner count or type, is skipped, leaving the responder ID cleared by
             // the Clear call above.
-            if (TempTag.CheckType((int)(SB_ASN1_CONSTRAINED | 1), true))
+            if (TempTag.CheckType((int)(SB_ASN1_A0 | 1), true))
             {
                 if ((TempTag.Count == 1) && (TempTag.GetField(0).CheckType(SB_ASN1_SEQUENCE, true)))
                 {
                     FResponderID.Name.LoadFromTag((TElASN1ConstrainedTag)(TempTag.GetField(0)), false);
                 }
             }
-            else if (TempTag.CheckType((int)(SB_ASN1_CONSTRAINED | 2), true))
+            else if (TempTag.CheckType((int)(SB_ASN1_A0 | 2), true))
             {
                 if ((TempTag.Count == 1) && (TempTag.GetField(0).CheckType(SB_ASN1_OCTETSTRING, false)))
                 {
@@ -370,14 +370,14 @@ namespace SBCMS
             // form.
             if (Length(FResponderID.SHA1KeyHash) > 0)
             {
-                TempTag.TagId = (int)(SB_ASN1_CONSTRAINED | 2);
+                TempTag.TagId = (int)(SB_ASN1_A0 | 2);
                 TempSimpleTag = (TElASN1SimpleTag)(TempTag.GetField(TempTag.AddField(false)));
                 TempSimpleTag.TagId = (int)(SB_ASN1_OCTETSTRING);
                 TempSimpleTag.Content = CloneArray(FResponderID.SHA1KeyHash);
             }
             else
             {
-                TempTag.TagId = (int)(SB_ASN1_CONSTRAINED | 1);
+                TempTag.TagId = (int)(SB_ASN1_A0 | 1);
                 AuxTempTag = (TElASN1ConstrainedTag)(TempTag.GetField(TempTag.AddField(true)));
                 FResponderID.Name.SaveToTag(AuxTempTag);
             }
@@ -662,7 +662,7 @@ namespace SBCMS
                     Tag.TagId = (int)(SB_ASN1_SEQUENCE);
                     // The description is optional and is omitted when empty. The content type OID
                     // is always written, even if it is empty.
-                    if (Length(FContentDescription) > 0)
+                    if (SBStrUtils.__Global.Length(FContentDescription) > 0)
                     {
                         STag = (TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
                         STag.TagId = (int)(SB_ASN1_UTF8STRING);
