@@ -1242,7 +1242,7 @@ namespace SBCAdES
 			Lookup = new TElCertificateLookup(null);
 			try
 			{
-				if ((int)Sig.Signer.IssuerType == (int)TSBCMSSignerIdentifierType.sitIssuerSerial)
+				if ((int)Sig.Signer.IssuerType == (int)SBPKCS7Utils.TSBPKCS7IssuerType.itIssuerAndSerialNumber)
 				{
 					Lookup.Criteria = 1025;
 
@@ -1251,7 +1251,7 @@ namespace SBCAdES
 					Lookup.SerialNumber = SBUtils.__Global.CloneArray(Sig.Signer.SerialNumber);
 				}
 				
-				else if ((int)Sig.Signer.IssuerType == (int)TSBCMSSignerIdentifierType.sitSubjectKeyIdentifier)
+				else if ((int)Sig.Signer.IssuerType == (int)SBPKCS7Utils.TSBPKCS7IssuerType.itSubjectKeyIdentifier)
 				{
 					Lookup.Criteria = 128;
 
@@ -3044,7 +3044,7 @@ namespace SBCAdES
 
 			for (i = 0; i <= FSignature.TimestampCount - 1; i++)
 			{
-				if (FSignature.get_Timestamps(i).TimestampType == TSBCMSTimestampType.cvtSignature)
+				if (FSignature.get_Timestamps(i).TimestampType == TSBCMSTimestampType.cvtGeneric)
 				{
 					TSFound = true;
 					break;
@@ -3570,7 +3570,7 @@ namespace SBCAdES
 
 			for (i = 0; i <= FSignature.TimestampCount - 1; i++)
 			{
-				if (FSignature.get_Timestamps(i).TimestampType == TSBCMSTimestampType.cvtSignature)
+				if (FSignature.get_Timestamps(i).TimestampType == TSBCMSTimestampType.cvtGeneric)
 				{
 					TSFound = true;
 					break;

@@ -19,6 +19,7 @@ using SBCMS;
 using static SBUtils.__Global;
 
 using static SBASN1.__Global;
+using static SBASN1Tree.__Global;
 
 using static SBStreams.__Global;
 
