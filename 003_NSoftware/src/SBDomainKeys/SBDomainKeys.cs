@@ -20,7 +20,7 @@ using SBCryptoProv;
 
 namespace SBDomainKeys
 {
-	public class __Global
+	public partial class __Global
 	{
 		internal static string LowerCase(string S)
 		{

@@ -1023,16 +1023,16 @@ namespace SBMessages
         {
             bool retValue;
 
-            if ((Certificate.PublicKeyAlgorithm == SB_CERT_ALGORITHM_ID_RSAENCRYPTION && FUseOAEP) ||
-                (Certificate.PublicKeyAlgorithm == SB_CERT_ALGORITHM_ID_RSAOAEPENCRYPTION))
+            if ((SBX509.__Global.CertAlgorithmId(Certificate.PublicKeyAlgorithm) == SB_CERT_ALGORITHM_ID_RSAENCRYPTION && FUseOAEP) ||
+                (SBX509.__Global.CertAlgorithmId(Certificate.PublicKeyAlgorithm) == SB_CERT_ALGORITHM_ID_RSAOAEPENCRYPTION))
             {
                 retValue = EncryptRSAOAEP(Key, Certificate, HashAlg, ref EncryptedKey);
             }
-            else if (Certificate.PublicKeyAlgorithm == SB_CERT_ALGORITHM_ID_RSAENCRYPTION)
+            else if (SBX509.__Global.CertAlgorithmId(Certificate.PublicKeyAlgorithm) == SB_CERT_ALGORITHM_ID_RSAENCRYPTION)
             {
                 retValue = EncryptRSA(Key, Certificate, ref EncryptedKey);
             }
-            else if (Certificate.PublicKeyAlgorithm == SB_CERT_ALGORITHM_ID_GOST2001)
+            else if (SBX509.__Global.CertAlgorithmId(Certificate.PublicKeyAlgorithm) == SB_CERT_ALGORITHM_ID_GOST2001)
             {
                 retValue = EncryptGOST2001(Key, Certificate, ref EncryptedKey);
             }
@@ -1175,8 +1175,8 @@ namespace SBMessages
                     Recipient.Issuer.Issuer.set_Groups(i, Certificate.IssuerRDN.get_Groups(i));
                 }
             }
-            if ((Certificate.PublicKeyAlgorithm == SB_CERT_ALGORITHM_ID_RSAENCRYPTION && FUseOAEP) ||
-                (Certificate.PublicKeyAlgorithm == SB_CERT_ALGORITHM_ID_RSAOAEPENCRYPTION))
+            if ((SBX509.__Global.CertAlgorithmId(Certificate.PublicKeyAlgorithm) == SB_CERT_ALGORITHM_ID_RSAENCRYPTION && FUseOAEP) ||
+                (SBX509.__Global.CertAlgorithmId(Certificate.PublicKeyAlgorithm) == SB_CERT_ALGORITHM_ID_RSAOAEPENCRYPTION))
             {
                 alg = new TElRSAOAEPAlgorithmIdentifier();
                 try
@@ -1184,7 +1184,7 @@ namespace SBMessages
                     // For OAEP certificates with no explicit hash, the hash is derived from the
                     // key's MGF. For plain RSA with OAEP forced, the default is SHA-256. An
                     // explicit OAEPHashAlgorithm always wins.
-                    if (Certificate.PublicKeyAlgorithm == SB_CERT_ALGORITHM_ID_RSAOAEPENCRYPTION &&
+                    if (SBX509.__Global.CertAlgorithmId(Certificate.PublicKeyAlgorithm) == SB_CERT_ALGORITHM_ID_RSAOAEPENCRYPTION &&
                         OAEPHashAlgorithm == SB_ALGORITHM_CNT_RSAOAEPDEFAULT)
                     {
                         MDAlg = SBConstants.__Global.HashAlgorithmByMGF1((Certificate.KeyMaterial as TElRSAKeyMaterial).MGFAlgorithm);
@@ -1221,7 +1221,7 @@ namespace SBMessages
                 }
                 Recipient.EncryptedKey = AlignEncrypted(EncryptedKey, Certificate);
             }
-            else if (Certificate.PublicKeyAlgorithm == SB_CERT_ALGORITHM_ID_RSAENCRYPTION)
+            else if (SBX509.__Global.CertAlgorithmId(Certificate.PublicKeyAlgorithm) == SB_CERT_ALGORITHM_ID_RSAENCRYPTION)
             {
                 Recipient.KeyEncryptionAlgorithm = SBConstants.__Global.GetOIDByPKAlgorithm(SB_CERT_ALGORITHM_ID_RSAENCRYPTION);
                 Recipient.KeyEncryptionAlgorithmParams = SBUtils.__Global.EmptyArray();
@@ -1231,7 +1231,7 @@ namespace SBMessages
                 }
                 Recipient.EncryptedKey = AlignEncrypted(EncryptedKey, Certificate);
             }
-            else if (Certificate.PublicKeyAlgorithm == SB_CERT_ALGORITHM_ID_GOST2001)
+            else if (SBX509.__Global.CertAlgorithmId(Certificate.PublicKeyAlgorithm) == SB_CERT_ALGORITHM_ID_GOST2001)
             {
                 Recipient.KeyEncryptionAlgorithmIdentifier = new TElGOST3410AlgorithmIdentifier();
                 Recipient.KeyEncryptionAlgorithmIdentifier.Assign(Certificate.PublicKeyAlgorithmIdentifier);

@@ -6,7 +6,7 @@ namespace SBSMIMECAdES
 	{
 	}
 
-	public class __Global
+	public partial class __Global
 	{
 	}
 

@@ -68,7 +68,7 @@ public class TElMessagePartHandlerSMimeCAdES : SBSMIMECore.TElMessagePartHandler
           }
           try {
             FCAdESValidity = Processor.Validate();
-            if (FCAdESValidity == SBCAdES.TSBCAdESSignatureValidity.cavValid) {
+            if (FCAdESValidity == SBCAdES.TSBCAdESSignatureValidity.asvValid) {
               fDecoderSignIsCorrectly = SBSMIMECore.TElSMimeBoolState.smbsTrue;
             }
           }
@@ -95,7 +95,7 @@ public class TElMessagePartHandlerSMimeCAdES : SBSMIMECore.TElMessagePartHandler
         }
       }
       else {
-        if (Signature.Validate() == SBCMS.TSBCMSSignatureValidity.cmsvValid) {
+        if (Signature.Validate() == SBPKICommon.TSBCMSSignatureValidity.csvValid) {
           fDecoderSignIsCorrectly = SBSMIMECore.TElSMimeBoolState.smbsTrue;
         }
       }

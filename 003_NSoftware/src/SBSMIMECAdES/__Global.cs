@@ -4,7 +4,7 @@ using SBCustomCertStorage;
 
 namespace SBSMIMECAdES
 {
-	public class __Global
+	public partial class __Global
 	{
 		public const int SB_SMIME_ERROR_CADES_BASE = 82176;
 		public const int SB_SMIME_ERROR_NO_CADESREVOCATION_INFO = 82177;

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 using SBConstants;
 using SBPKCS7;
@@ -29,6 +30,20 @@ namespace SBMessages
 		private byte[] FContentType;
 		private TElPKCS7Attributes FAuthenticatedAttributes;
 		private TElPKCS7Attributes FUnauthenticatedAttributes;
+		private short FSigningOptions;
+		private int FDigestEncryptionAlgorithm;
+		private int FExtraSpace;
+		private bool FIncludeChain;
+		private int FMacAlgorithm;
+		private TElCustomCertStorage FRecipientCerts;
+		private TSBMessageSignatureType FSignatureType;
+		private SBTSPClient.TElCustomTSPClient FTSPClient;
+		private bool FUsePSS;
+		private bool FInputIsHash;
+
+		private const short SO_IGNORE_TIMESTAMP_FAILURE = 2;
+		private const short SO_FULL_TIMESTAMP = 32;
+		private const int ERROR_TIMESTAMP_FAILED = 8218; // the verifier's invalid-timestamp code
 
 		public TElMessageSigner(Component AOwner) : base(AOwner)
 		{
@@ -39,6 +54,8 @@ namespace SBMessages
 			FContentType = SBUtils.__Global.CloneArray((byte[])SBConstants.__Global.SB_OID_PKCS7_DATA);
 			FAuthenticatedAttributes = new TElPKCS7Attributes();
 			FUnauthenticatedAttributes = new TElPKCS7Attributes();
+			FDigestEncryptionAlgorithm = SBConstants.__Global.SB_ALGORITHM_UNKNOWN;
+			FSignatureType = TSBMessageSignatureType.mstPublicKey;
 		}
 
 		public TElMessageSigner() : this(null)
@@ -68,12 +85,15 @@ namespace SBMessages
 		/// Signs InBuffer. With OutSize smaller than the message, OutSize is set to the size needed and
 		/// ERROR_BUFFER_TOO_SMALL (8196) is returned; 0 on success. Detached leaves the content out.
 		/// </summary>
-		public int Sign(byte[] InBuffer, ref byte[] OutBuffer, ref int OutSize, bool Detached)
+		public virtual int Sign(byte[] InBuffer, ref byte[] OutBuffer, ref int OutSize, bool Detached = false)
 		{
 			SBUtils.__Global.CheckLicenseKey();
 			FErrorInfo = "";
 			if (FCertStorage == null)
 				return ERROR_NO_CERTIFICATE;
+			// AuthenticatedData (a MAC for RecipientCerts) is not written here.
+			if (FSignatureType != TSBMessageSignatureType.mstPublicKey)
+				return ERROR_UNSUPPORTED_ALGORITHM;
 			byte[] hashOID = SBConstants.__Global.GetOIDByHashAlgorithm(FHashAlgorithm);
 			if (hashOID == null || hashOID.Length == 0)
 				return ERROR_UNSUPPORTED_ALGORITHM;
@@ -86,9 +106,10 @@ namespace SBMessages
 				TElPKCS7SignedData sd = msg.SignedData;
 				sd.Version = 1;
 				sd.ContentType = SBUtils.__Global.CloneArray(FContentType);
-				if (!Detached)
+				// With InputIsHash the input is already the content digest and the content stays out.
+				if (!Detached && !FInputIsHash)
 					sd.SetContent(SBUtils.__Global.CloneArray(InBuffer));
-				byte[] digest = CalculateDigest(InBuffer, 0, inSize, FHashAlgorithm);
+				byte[] digest = FInputIsHash ? SBUtils.__Global.CloneArray(InBuffer) : CalculateDigest(InBuffer, 0, inSize, FHashAlgorithm);
 				if (digest == null || digest.Length == 0)
 					return ERROR_INTERNAL;
 				DateTime signingTime = FSigningTime == DateTime.MinValue ? DateTime.UtcNow : FSigningTime;
@@ -96,10 +117,10 @@ namespace SBMessages
 				for (int c = 0; c < FCertStorage.Count; c++)
 				{
 					TElX509Certificate cert = FCertStorage[c];
-					if (FIncludeCertificates)
-						sd.Certificates.Add(cert, false);
 					if (!cert.PrivateKeyExists)
 						continue;
+					if (FIncludeCertificates)
+						IncludeCertificate(sd, cert);
 					if (SBX509.__Global.CertAlgorithmId(cert.PublicKeyAlgorithm) != SBConstants.__Global.SB_CERT_ALGORITHM_ID_RSA_ENCRYPTION)
 						return ERROR_UNSUPPORTED_ALGORITHM;
 					TElPKCS7Signer signer = sd.GetSigner(sd.AddSigner());
@@ -108,11 +129,21 @@ namespace SBMessages
 					signer.Issuer.Issuer.Assign(cert.IssuerRDN);
 					signer.Issuer.SerialNumber = SBUtils.__Global.CloneArray(cert.SerialNumber);
 					signer.DigestAlgorithm = SBUtils.__Global.CloneArray(hashOID);
-					signer.DigestEncryptionAlgorithm = SBUtils.__Global.CloneArray((byte[])SBConstants.__Global.SB_OID_RSAENCRYPTION);
+					signer.DigestEncryptionAlgorithm = SignatureAlgorithmOID();
+					if (FUsePSS)
+					{
+						signer.DigestEncryptionAlgorithm = SBUtils.__Global.CloneArray((byte[])SBConstants.__Global.SB_OID_RSAPSS);
+						signer.DigestEncryptionAlgorithmParams = SBPublicKeyCrypto.TElRSAKeyMaterial.MetaClass.Instance.WritePSSParams(FHashAlgorithm, digest.Length, SBConstants.__Global.SB_ALGORITHM_MGF1, 1);
+					}
 					TElPKCS7Attributes auth = signer.AuthenticatedAttributes;
 					AddAttribute(auth, (byte[])SBConstants.__Global.SB_OID_CONTENT_TYPE, SBASN1.__Global.WriteOID(FContentType));
-					AddAttribute(auth, (byte[])SBConstants.__Global.SB_OID_SIGNING_TIME,
-						SBASN1.__Global.WriteUTCTime(SBUtils.__Global.DateTimeToUTCTime(signingTime)));
+					// RFC 5652 11.3: UTCTime for 1950-2049, GeneralizedTime otherwise or when asked for.
+					if ((FSigningOptions & SO_FULL_TIMESTAMP) == SO_FULL_TIMESTAMP || signingTime.Year < 1950 || signingTime.Year >= 2050)
+						AddAttribute(auth, (byte[])SBConstants.__Global.SB_OID_SIGNING_TIME,
+							SBASN1.__Global.WritePrimitive(SBASN1Tree.__Global.SB_ASN1_GENERALIZEDTIME, SBUtils.__Global.BytesOfString(SBUtils.__Global.DateTimeToGeneralizedTime(signingTime))));
+					else
+						AddAttribute(auth, (byte[])SBConstants.__Global.SB_OID_SIGNING_TIME,
+							SBASN1.__Global.WriteUTCTime(SBUtils.__Global.DateTimeToUTCTime(signingTime)));
 					AddAttribute(auth, (byte[])SBConstants.__Global.SB_OID_MESSAGE_DIGEST, SBASN1.__Global.WriteOctetString(digest));
 					for (int i = 0; i < FAuthenticatedAttributes.Count; i++)
 						for (int j = 0; j < FAuthenticatedAttributes.get_Values(i).Count; j++)
@@ -123,9 +154,15 @@ namespace SBMessages
 					byte[] attrs = signer.AuthenticatedAttributesPlain;
 					byte[] attrsDigest = CalculateDigest(attrs, 0, attrs != null ? attrs.Length : 0, FHashAlgorithm);
 					byte[] signature = null;
-					if (!SignRSA(cert, attrsDigest, hashOID, ref signature))
+					if (FUsePSS ? !SignRSAPSS(cert, attrsDigest, digest.Length, ref signature) : !SignRSA(cert, attrsDigest, hashOID, ref signature))
 						return ERROR_INTERNAL;
 					signer.EncryptedDigest = signature;
+					if (FTSPClient != null)
+					{
+						int err = TimestampSignature(signer);
+						if (err != 0 && (FSigningOptions & SO_IGNORE_TIMESTAMP_FAILURE) == 0)
+							return err;
+					}
 					signers++;
 				}
 				if (signers == 0)
@@ -138,7 +175,8 @@ namespace SBMessages
 					return ERROR_INTERNAL;
 				if (OutSize < size || OutBuffer == null || OutBuffer.Length < size)
 				{
-					OutSize = size;
+					// ExtraSpace is added to the size asked for (room for a later, larger signature).
+					OutSize = size + FExtraSpace;
 					return ERROR_BUFFER_TOO_SMALL;
 				}
 				Array.Copy(encoded, 0, OutBuffer, 0, size);
@@ -152,7 +190,199 @@ namespace SBMessages
 			}
 		}
 
-		/// <summary>Certificates to sign with (those with a private key) and to include.</summary>
+		private void IncludeCertificate(TElPKCS7SignedData sd, TElX509Certificate cert)
+		{
+			if (sd.Certificates.IndexOf(cert) < 0)
+				sd.Certificates.Add(cert, false);
+			if (!FIncludeChain)
+				return;
+			// The issuers of cert that CertStorage holds, up to a self-signed one.
+			TElX509Certificate current = cert;
+			for (int depth = 0; depth < 16 && !current.SelfSigned; depth++)
+			{
+				TElX509Certificate issuer = null;
+				for (int i = 0; i < FCertStorage.Count; i++)
+					if (FCertStorage[i] != current && SBRDN.__Global.CompareRDN(FCertStorage[i].SubjectRDN, current.IssuerRDN))
+					{
+						issuer = FCertStorage[i];
+						break;
+					}
+				if (issuer == null || sd.Certificates.IndexOf(issuer) >= 0)
+					break;
+				sd.Certificates.Add(issuer, false);
+				current = issuer;
+			}
+		}
+
+		/// <summary>rsaEncryption, or the OID of DigestEncryptionAlgorithm when that names an RSA signature algorithm.</summary>
+		private byte[] SignatureAlgorithmOID()
+		{
+			if (FDigestEncryptionAlgorithm != SBConstants.__Global.SB_ALGORITHM_UNKNOWN && FDigestEncryptionAlgorithm != SBConstants.__Global.SB_ALGORITHM_PK_RSA)
+			{
+				byte[] oid = SBConstants.__Global.GetOIDBySigAlgorithm(FDigestEncryptionAlgorithm);
+				if (oid != null && oid.Length > 0)
+					return oid;
+			}
+			return SBUtils.__Global.CloneArray((byte[])SBConstants.__Global.SB_OID_RSAENCRYPTION);
+		}
+
+		/// <summary>RSASSA-PSS (RFC 8017 8.1) over Digest: salt of the hash length, MGF1 with the same hash, trailer 1.</summary>
+		private bool SignRSAPSS(TElX509Certificate cert, byte[] Digest, int SaltSize, ref byte[] Signature)
+		{
+			SBPublicKeyCrypto.TElRSAPublicKeyCrypto crypto = new SBPublicKeyCrypto.TElRSAPublicKeyCrypto(FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider)null);
+			try
+			{
+				crypto.KeyMaterial = cert.KeyMaterial;
+				crypto.CryptoType = SBPublicKeyCrypto.TSBRSAPublicKeyCryptoType.rsapktPSS;
+				crypto.HashAlgorithm = FHashAlgorithm;
+				crypto.SaltSize = SaltSize;
+				crypto.MGFAlgorithm = SBConstants.__Global.SB_ALGORITHM_MGF1;
+				crypto.TrailerField = 1;
+				crypto.InputIsHash = true;
+				int size = 0;
+				crypto.SignDetached(Digest, 0, Digest.Length, ref Signature, 0, ref size);
+				SBUtils.__Global.SetLength(ref Signature, size);
+				crypto.SignDetached(Digest, 0, Digest.Length, ref Signature, 0, ref size);
+				SBUtils.__Global.SetLength(ref Signature, size);
+				return size > 0;
+			}
+			catch (Exception E)
+			{
+				if (SBBaseClasses.__Global.DefaultExceptionHandler(E, InternalObjectID))
+					throw;
+				return false;
+			}
+			finally
+			{
+				crypto.Free();
+			}
+		}
+
+		/// <summary>
+		/// RFC 3161 appendix A: a time-stamp token over the signature value, from TSPClient, added as
+		/// the unsigned attribute id-aa-timeStampToken. 0 on success.
+		/// </summary>
+		private int TimestampSignature(TElPKCS7Signer signer)
+		{
+			byte[] sig = signer.EncryptedDigest;
+			byte[] imprint = CalculateDigest(sig, 0, sig != null ? sig.Length : 0, FTSPClient.HashAlgorithm);
+			int serverResult = 0;
+			int failureInfo = 0;
+			byte[] reply = null;
+			int err = FTSPClient.Timestamp(imprint, ref serverResult, ref failureInfo, ref reply);
+			if (err != 0)
+				return err;
+			if (reply == null || reply.Length == 0)
+				return ERROR_TIMESTAMP_FAILED;
+			AddAttribute(signer.UnauthenticatedAttributes, (byte[])SBConstants.__Global.SB_OID_TIMESTAMP_TOKEN, reply);
+			signer.RecalculateAuthenticatedAttributes(true);
+			return 0;
+		}
+
+		/// <summary>Signs InCount octets of InStream (0: to its end) and writes the message to OutStream.</summary>
+		public virtual int Sign(Stream InStream, Stream OutStream, bool Detached = false, long InCount = 0)
+		{
+			MemoryStream data = new MemoryStream();
+			if (InCount == 0)
+				InStream.CopyTo(data);
+			else
+			{
+				byte[] chunk = new byte[65536];
+				long left = InCount;
+				while (left > 0)
+				{
+					int read = InStream.Read(chunk, 0, (int)Math.Min(chunk.Length, left));
+					if (read <= 0)
+						break;
+					data.Write(chunk, 0, read);
+					left -= read;
+				}
+			}
+			byte[] input = data.ToArray();
+			byte[] output = null;
+			int size = 0;
+			int err = Sign(input, ref output, ref size, Detached);
+			if (err == ERROR_BUFFER_TOO_SMALL)
+			{
+				output = new byte[size];
+				err = Sign(input, ref output, ref size, Detached);
+			}
+			if (err == 0)
+				OutStream.Write(output, 0, size);
+			return err;
+		}
+
+		/// <summary>Bit 2: a failed time-stamp request leaves the signature untimestamped; bit 32: signingTime as GeneralizedTime.</summary>
+		public short SigningOptions
+		{
+			get { return FSigningOptions; }
+			set { FSigningOptions = value; }
+		}
+
+		/// <summary>SB_ALGORITHM_* of the signature: unset or PK_RSA gives rsaEncryption, an RSA signature id its own OID.</summary>
+		public int DigestEncryptionAlgorithm
+		{
+			get { return FDigestEncryptionAlgorithm; }
+			set { FDigestEncryptionAlgorithm = value; }
+		}
+
+		/// <summary>Octets added to the size reported when the output buffer is too small.</summary>
+		public int ExtraSpace
+		{
+			get { return FExtraSpace; }
+			set { FExtraSpace = value; }
+		}
+
+		/// <summary>With IncludeCertificates: also the issuers of each signing certificate found in CertStorage.</summary>
+		public bool IncludeChain
+		{
+			get { return FIncludeChain; }
+			set { FIncludeChain = value; }
+		}
+
+		/// <summary>MAC algorithm of AuthenticatedData (SignatureType mstMAC, not written by Sign).</summary>
+		public int MacAlgorithm
+		{
+			get { return FMacAlgorithm; }
+			set { FMacAlgorithm = value; }
+		}
+
+		/// <summary>Recipients of AuthenticatedData (SignatureType mstMAC, not written by Sign).</summary>
+		public TElCustomCertStorage RecipientCerts
+		{
+			get { return FRecipientCerts; }
+			set { FRecipientCerts = value; }
+		}
+
+		/// <summary>mstPublicKey (SignedData); mstMAC is refused with 8200.</summary>
+		public TSBMessageSignatureType SignatureType
+		{
+			get { return FSignatureType; }
+			set { FSignatureType = value; }
+		}
+
+		/// <summary>When set, each signature gets a time-stamp token (RFC 3161) as an unsigned attribute.</summary>
+		public SBTSPClient.TElCustomTSPClient TSPClient
+		{
+			get { return FTSPClient; }
+			set { FTSPClient = value; }
+		}
+
+		/// <summary>RSASSA-PSS signatures instead of PKCS#1 v1.5.</summary>
+		public bool UsePSS
+		{
+			get { return FUsePSS; }
+			set { FUsePSS = value; }
+		}
+
+		/// <summary>The input is the content digest (of HashAlgorithm); the content is not included.</summary>
+		public bool InputIsHash
+		{
+			get { return FInputIsHash; }
+			set { FInputIsHash = value; }
+		}
+
+		/// <summary>Signing certificates (those with a private key); with IncludeCertificates they are included.</summary>
 		public TElCustomCertStorage CertStorage
 		{
 			get { return FCertStorage; }
