@@ -647,7 +647,7 @@ namespace SBPDF
 											// Keys are sorted with a binary comparison and
 											// duplicates are dropped, so the hash does not depend
 											// on key order in the file. The first entry kept wins.
-											LStringList.AddObject((Obj as SBPDFCore.TElPDFDictionary)[I], (Obj as SBPDFCore.TElPDFDictionary)[I]);
+											LStringList.AddObject((Obj as SBPDFCore.TElPDFDictionary).get_Names(I), (Obj as SBPDFCore.TElPDFDictionary)[I]);
 											I++;
 										} while (I != LLast);
 									}

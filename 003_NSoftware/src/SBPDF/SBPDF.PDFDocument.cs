@@ -180,11 +180,11 @@ namespace SBPDF
                     // written out and reloaded first, so that the signature covers them.
                     if ((FPDFFile.AssembleType == TPDFAssembleType.atAppendChanges) && AttachmentsChanged)
                     {
-                        SaveAndReload(true, DocUpdated);
+                        gwk(true, DocUpdated);
                     }
                     if ((FPDFFile.AssembleType == TPDFAssembleType.atAppendChanges) && FDocChangedBySecHandler)
                     {
-                        SaveAndReload(true, DocUpdated);
+                        gwk(true, DocUpdated);
                     }
                     FirstSignatureCalculated = (FSignatureEntries.Count > 0) && (FSignatureEntries[0] as TElPDFSignature).FCalculated;
                     // An incremental update is turned into a rebuild when the document is
@@ -205,7 +205,7 @@ namespace SBPDF
                         {
                             PDFFile.Trailer.Remove(LObj);
                         }
-                        SaveAndReload(true, DocUpdated);
+                        gwk(true, DocUpdated);
                     }
                     #endregion
 
@@ -314,7 +314,7 @@ namespace SBPDF
                                 // stream already holds the final output.
                                 if (I < (TheUpdatedSignatures.Count - 1))
                                 {
-                                    SaveAndReload(false, false);
+                                    gwk(false, false);
                                 }
                                 I++;
                             } while (I != TmpInt);
@@ -400,13 +400,6 @@ namespace SBPDF
     {
         get {
             return FDecrypted;
-        }
-    }
-
-    public bool Encrypted
-    {
-        get {
-            return GetEncrypted();
         }
     }
 
@@ -1161,7 +1154,7 @@ namespace SBPDF
     /// <summary>
     /// Only 3 and 2 are mapped: 3 stays 3 and 2 becomes 1. Every other value gives 0.
     /// </summary>
-    private static System.Int16 MapPermissionLevel(ref TElPDFDocument.TPermissionContext Context, int P)
+    private static System.Int16 MapPermissionLevel(ref TElPDFDocument.adz Context, int P)
     {
         System.Int16 result = 0;
         if (P == 3)

@@ -10,7 +10,7 @@ using SBWholeChain;
 using SBXMLTags;
 using SBX509;
 using SBX509Crt;
-using SBUtils.Unit;
+using static SBUtils.Unit;
 using SBTypes;
 using SBPKCS7;
 using SBArchiveUtils;
@@ -19,10 +19,7 @@ using SBCustomCertStorage;
 using SBPKCS12;
 using SBRevocationStorage;
 using SBPKCS11;
-using SBTypes.Helpers;
 using static SBPDF.TElPDFDocument;
-using static SBPDF.TElPDFStampProps;
-using static SBPDF.TElPDFIFont;
 namespace SBPDF
 {
     public partial class TElPDFDocument :
@@ -374,7 +371,7 @@ namespace SBPDF
 						W = SBStrUtils.__Global.StringSubstring(W, 2);
 					}
 					if ((W?.Length ?? 0) == 0)
-						DateCaption = gvu(ref a, T);
+						DateCaption = FormatSignatureDate(ref a, T);
 					else
 						DateCaption = T.ToString(W);
 					DateTransformation = __Global.FormatTransformationMatrix(TimestampFontSize, TimestampFontSize, FontSize - 10 * TimestampFontSize, FFontSize - TimestampFontSize - 1.1);
@@ -589,7 +586,7 @@ namespace SBPDF
 						}
 						else
 							{
-							if (Sig.WidgetProps.BackgroundPosition == TSBPDFPadlockPosition.pdbpCenter)
+							if (Sig.WidgetProps.BackgroundPosition == TSBPDFWidgetBackgroundPosition.pbpCenter)
 							{
 								BgX = (1.0 * Width - Sig.WidgetProps.StretchX) / 2.0;
 								BgY = (1.0 * Height - Sig.WidgetProps.StretchY) / 2.0;
@@ -636,7 +633,7 @@ namespace SBPDF
 						W = SBStrUtils.__Global.StringSubstring(W, 2);
 					}
 					if ((W?.Length ?? 0) == 0)
-						DateCaption = gvu(ref a, T);
+						DateCaption = FormatSignatureDate(ref a, T);
 					else
 						DateCaption = T.ToString(W);
 					DateTransformation = __Global.FormatTransformationMatrix(TimestampFontSize, TimestampFontSize, Width - Padding - ((DateCaption?.Length ?? 0) + 1) * TimestampFontSize / 2.0, FFontSize - TimestampFontSize - Scale * 1.1);

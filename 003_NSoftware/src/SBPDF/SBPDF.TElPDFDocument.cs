@@ -112,7 +112,7 @@ namespace SBPDF
 			// Collects all the strings and streams from the cross-references down the DocumentRoot.
 			
 			TElPDFDocument q = this;
-			EnumerationData data = new EnumerationData();
+			aea data = new aea();
 			data.IncludeStrings = IncludeStrings; data.IncludeStreams = IncludeStreams;
 			ArrayList Objects = new ArrayList();
 			ArrayList ActualObjects = new ArrayList();
@@ -120,7 +120,7 @@ namespace SBPDF
 			TElPDFRef XRef;
 			TElPDFXrefEntry xrefe;
 			int I;
-			data.Mark = q;
+			data.gwm = q;
 			try { 
 				// preparing initial list to scan: all the top-level entities
 				for (I = Start; I < q.DocumentRoot.Count; I ++) {
@@ -160,10 +160,10 @@ namespace SBPDF
 				}
 				// now scanning the preparing list
 				
-				ProcessObject(ref data, Objects, ActualObjects);
-				// In decryption mode, objects reachable from used cross-reference entries are
-				// taken back out of the result. After that the stream decrypt hook is cleared, so
-				// later reads return the raw data.
+				CollectOpaqueObjects(ref data, Objects, ActualObjects);
+				// In decryption mode, objects stored in object streams are taken back out of the
+				// result: their strings came in with the decrypted object stream. After that the
+				// stream decrypt hook is cleared, so later reads return the raw data.
 				if (DecryptionMode) {
 					for (I = 0; I <= q.DocumentRoot.Count - 1; I++) {
 						if (q.DocumentRoot[I] is TElPDFRef) {
@@ -171,10 +171,8 @@ namespace SBPDF
 							if (XRef.Obj != null) {
 								xrefe = q.PDFFile.GetXRefEntry(XRef.ObjNumber, XRef.GenNumber);
 								if (xrefe != null
-									&& (xrefe.EntryType == XrefEntryType.xrfUsedEntry)) {
-									// Free or missing cross-reference entries are skipped, so only
-									// objects of in-use entries are removed.
-									UnprocessObject(ref data, ActualObjects, XRef.Obj.Obj);
+									&& (xrefe.EntryType == TPDFXrefEntryType.etObjStream)) {
+									RemoveObjectTree(ref data, ActualObjects, XRef.Obj.Obj);
 								}
 							}
 						}
@@ -253,8 +251,8 @@ namespace SBPDF
 		protected internal void RemoveDeletedSignatures()
 		{
 			
-			EmbRSAD Data = new EmbRSAD();
-			Data.Owner = this;
+			aeb Data = new aeb();
+			Data.gwn = this;
 
 			// If no signatures were removed, nothing is changed and nothing is saved.
 			if (FRemovedSignatures.Count > 0) {
@@ -299,14 +297,14 @@ namespace SBPDF
 						// The fields are walked backwards so that removing an entry from the array
 						// does not shift the ones still to be visited.
 						for (int I = (int)(Fields as TElPDFArray).Count - 1; I >= 0; I --)
-							ProcessField(ref Data, (Fields as TElPDFArray)[I], Fields as TElPDFArray);
+							RemoveSignatureField(ref Data, (Fields as TElPDFArray)[I], Fields as TElPDFArray);
 
 						Data.Processed.Clear();
 
 						// ProcessDependance is repeated until a pass removes nothing more, because
 						// a removal can leave further objects without references.
 						for (int I = 0; I != Data.Removed.Count; I = Data.Removed.Count)
-							ProcessDependance(ref Data, FPDFFile.Trailer);
+							RemoveReferencesToRemoved(ref Data, FPDFFile.Trailer);
 					}
 					finally {
 						{

@@ -15,8 +15,8 @@ namespace SBPDF
 			SBPDFCore.TElPDFObject Fields = null;
 			SBPDFCore.TElPDFObject Root = null;
 
-			TSBPDFPCStrings PCStrings = default(TSBPDFPCStrings);
-			PCStrings.Owner = this;
+			aec PCStrings = default(aec);
+			PCStrings.gwo = this;
 
 			int r = 0;
 			int g = 0;
@@ -144,7 +144,7 @@ namespace SBPDF
 
 					
 					// Calculated fonts are prepared only when bit 1 of AssemblyOptions is set.
-					if ((AssemblyOptions & 1) == 1) PrepareCalculatedFonts(ref PCStrings, (SBPDFCore.TElPDFDictionary) PCStrings.AcroForm);
+					if ((AssemblyOptions & 1) == 1) gwe(ref PCStrings, (SBPDFCore.TElPDFDictionary) PCStrings.AcroForm);
 					
 				} else throw new EElPDFDocumentError(720970, "Invalid ROOT entry");
 
@@ -216,7 +216,7 @@ namespace SBPDF
 								// A reused field that lives in an indirect object is added to
 								// Fields only if it is not already listed. This avoids duplicate
 								// entries.
-								if ((Annot.Parent is SBPDFCore.TElPDFIndirect) && (!FieldExists(ref PCStrings, Fields, Annot))) {
+								if ((Annot.Parent is SBPDFCore.TElPDFIndirect) && (!gwg(ref PCStrings, Fields, Annot))) {
 									((SBPDFCore.TElPDFArray) Fields).Add(CreateReference(((SBPDFCore.TElPDFIndirect) Annot.Parent).ObjNumber, ((SBPDFCore.TElPDFIndirect) Annot.Parent).GenNumber));
 								}
 
@@ -238,7 +238,7 @@ namespace SBPDF
 								SBPDFCore.__Global.AddNameObjectToDictionary(Annot, "FT", "Sig");
 								if ((S == null) || (S.Length == 0))
 								{
-									S = GenerateFieldName(ref PCStrings);
+									S = CreateUniqueSignatureName(ref PCStrings);
 									Signature.FSignatureName = S;
 								}
 
@@ -259,7 +259,7 @@ namespace SBPDF
 								}
 								else if ((S == null) || (S.Length == 0))
 								{
-									S = GenerateFieldName(ref PCStrings);
+									S = CreateUniqueSignatureName(ref PCStrings);
 									Signature.FSignatureName = S;
 									SBPDFCore.__Global.AddStringObjectToDictionary(Annot, "T", SBPDFCore.__Global.EncodeTextString(S), SBPDFCore.TPDFStringEncoding.seBinary, true);
 								}
@@ -308,7 +308,7 @@ namespace SBPDF
 								fl = new SBPDFCore.TElPDFDictionary(FPDFFile);
 								__Global.AddFieldMDPActionToDictionary((SBPDFCore.TElPDFDictionary) fl, Signature.LockAction);
 								__Global.AddFieldMDPFieldsToDictionary(this, (SBPDFCore.TElPDFDictionary) fl, Signature.LockFields);
-								SBPDFCore.__Global.AddIntObjectToDictionary((SBPDFCore.TElPDFDictionary) fl, "P",  AllowedChangesToNum(ref PCStrings, Signature.LockAllowedChanges));
+								SBPDFCore.__Global.AddIntObjectToDictionary((SBPDFCore.TElPDFDictionary) fl, "P",  AllowedChangesToPermission(ref PCStrings, Signature.LockAllowedChanges));
 							}
 
 							if (fl != null)
@@ -337,9 +337,9 @@ namespace SBPDF
 								inner_iteration_bound = EmptySignatureFieldCount - 1;
 								i = 0;
 								if (i <= inner_iteration_bound) do {
-									if ((object) EmptySignatureFields[i].FAnnotObject == (object) Signature.FObject)
+									if ((object) get_EmptySignatureFields(i).FAnnotObject == (object) Signature.FObject)
 									{
-										Signature.Page = EmptySignatureFields[i].Page;
+										Signature.Page = get_EmptySignatureFields(i).Page;
 										break;
 									}
 
@@ -378,7 +378,7 @@ namespace SBPDF
 							// always for type 2. A multi-page type-1 widget skips this step.
 							if (!Signature.WidgetProps.ShowOnMoreThanOnePage() || Signature.SignatureType == 2)
 							{
-								PreParseParentPageTree(ref PCStrings, PCStrings.Page);
+								gwf(ref PCStrings, PCStrings.Page);
 							}
 
 							// A preserved field keeps its existing widget unless
@@ -440,13 +440,13 @@ namespace SBPDF
 											else throw new EElPDFSignatureError(721182, "Current signature settings will make existent MDP signature invalid in Adobe Acrobat 8 and lower. Please either disable compatibility mode (Adobe8Compatibility property) or make signature invisible.");
 										}
 										else {
-											SBPDFCore.__Global.AddIntObjectToDictionary(widget, "F", (int) AnnotationFlags(ref PCStrings, Signature.WidgetProps), true);
+											SBPDFCore.__Global.AddIntObjectToDictionary(widget, "F", (int) WidgetPropsToFlags(ref PCStrings, Signature.WidgetProps), true);
 										}
 									}
 								}
 								else if ((j == 0) || (!Signature.FPreserveFieldInfo))
 								{
-									SBPDFCore.__Global.AddIntObjectToDictionary(widget, "F", (int) AnnotationFlags(ref PCStrings, Signature.WidgetProps), true);
+									SBPDFCore.__Global.AddIntObjectToDictionary(widget, "F", (int) WidgetPropsToFlags(ref PCStrings, Signature.WidgetProps), true);
 								}
 
 
@@ -516,10 +516,10 @@ namespace SBPDF
 										inner_iteration_bound = EmptySignatureFieldCount - 1;
 										i = 0;
 										if (i <= inner_iteration_bound) do {
-											if ((object) EmptySignatureFields[i].FAnnotObject == (object) Signature.FObject)
+											if ((object) get_EmptySignatureFields(i).FAnnotObject == (object) Signature.FObject)
 											{
-												PCStrings.WidgetWidth = EmptySignatureFields[i].Width;
-												PCStrings.WidgetHeight = EmptySignatureFields[i].Height;
+												PCStrings.WidgetWidth = get_EmptySignatureFields(i).Width;
+												PCStrings.WidgetHeight = get_EmptySignatureFields(i).Height;
 												break;
 											}
 
@@ -725,7 +725,7 @@ namespace SBPDF
 									RX = LX + PCStrings.WidgetWidth;
 									RY = LY + PCStrings.WidgetHeight;
 									
-									InitializeAppearance(ref PCStrings, Signature, widget);
+									CreateSignatureWidgetAppearance(ref PCStrings, Signature, widget);
 
 									if (!Signature.FPreserveFieldInfo)
 									{
@@ -744,7 +744,7 @@ namespace SBPDF
 									}
 
 								} else {
-									InitializeInvisibleAppearance(ref PCStrings, widget);
+									ResetWidgetAppearance(ref PCStrings, widget);
 								}
 
 								// The widget is attached to the page when visible, or when bit 2
@@ -930,7 +930,7 @@ namespace SBPDF
 						if (!(Signature.FEmptyField)) {
 							SBPDFCore.TElPDFDictionary WaitForIt = new SBPDFCore.TElPDFDictionary(FPDFFile);
 							WaitForIt.Render = true;
-							InitSignatureInfo(ref PCStrings, Signature, WaitForIt);
+							FillSignatureDictionary(ref PCStrings, Signature, WaitForIt);
 							// One indirect signature dictionary is created, and every collected
 							// field points to it through V.
 							CreateIndirectObject(WaitForIt, ref r, ref g);

@@ -36,9 +36,9 @@ namespace SBPDF
             string type = default(string), filter = default(string), subFilter = default(string);
             byte[] name = default(byte[]), reason = default(byte[]), location = default(byte[]), contactInfo = default(byte[]), contents = default(byte[]), cert = default(byte[]);
             
-            var sigContext = new SignatureInfoContext();
+            var sigContext = new adz();
             sigContext.Dictionary = Dictionary;
-            sigContext.Owner = this;
+            sigContext.gwl = this;
             try 
             {
                 type = SBPDFCore.__Global.GetNameObjectFromDictionary(sigContext.Dictionary, "Type", "Sig");
@@ -68,12 +68,12 @@ namespace SBPDF
                 if ((obj is TElPDFRef) && ((obj as TElPDFRef).Obj != null))
                     obj = (obj as TElPDFRef).Obj.Obj;
                 if (obj is TElPDFArray)
-                    ExtractSignatureReferences(ref sigContext, obj as TElPDFArray, Entry);
+                    ReadSignatureReferences(ref sigContext, obj as TElPDFArray, Entry);
 
                 // The widget is looked up only when the caller did not pass one; it supplies page,
                 // appearance and rectangle.
                 if (SigWidget == null)
-                    SigWidget = FindSignatureWidget(ref sigContext);
+                    SigWidget = FindSignatureFieldInForm(ref sigContext);
                 
                 // Classification looks only at the first reference entry; with no references the
                 // signature is an ordinary document signature.
@@ -119,7 +119,7 @@ namespace SBPDF
                             if ((obj is TElPDFRef) && ((obj as TElPDFRef).Obj != null))
                                 obj = (obj as TElPDFRef).Obj.Obj;
                             if (obj is TElPDFDictionary)
-                                Entry.LockAllowedChanges = GetLockAllowedChanges(ref sigContext,
+                                Entry.LockAllowedChanges = MapPermissionLevel(ref sigContext,
                                     SBPDFCore.__Global.GetIntObjectFromDictionary(obj as
                                     TElPDFDictionary, "P", 3));
                         }

@@ -49,7 +49,7 @@ namespace SBPDF
                             Entry.FMDPHashAlgorithm = SigRef.DigestMethod;
                             if (SigRef.TransformMethod == 1)
                             {
-                                Entry.AllowedChanges = gvh(ref Ctx, SigRef.FP);
+                                Entry.AllowedChanges = MapPermissionLevel(ref Ctx, SigRef.FP);
                             }
                         }
                         else

@@ -33,7 +33,7 @@ namespace SBPDF
 	{
 #if !SB_PDF_EXCLUDE_SIGNATURE
 
-		private static void CreateSignatureWidgetAppearance(ref TWidgetUpdateProcessorState aState, TElPDFSignature Sig, TElPDFDictionary V)
+		private static void CreateSignatureWidgetAppearance(ref aec aState, TElPDFSignature Sig, TElPDFDictionary V)
 		{
 			TElPDFDictionary NormalAP, ResDict, Res2Dict;
 			TElPDFStream NormalApStream, n0, n1, n2, n3;
@@ -332,25 +332,25 @@ namespace SBPDF
 				)
 				{
 					aState.EncodingCount = 0;
-					GetSignatureInfoString(ref aState, Sig.WidgetProps.SignerCaption);
-					GetSignatureInfoString(ref aState, Sig.WidgetProps.AlgorithmCaption);
+					CollectEncodingChars(ref aState, Sig.WidgetProps.SignerCaption);
+					CollectEncodingChars(ref aState, Sig.WidgetProps.AlgorithmCaption);
 
 					if (!Sig.WidgetProps.AutoText)
 					{
-						GetSignatureInfoString(ref aState, Sig.WidgetProps.Header);
-						GetSignatureInfoString(ref aState, StringReplace(Sig.WidgetProps.SignerInfo, "\r\n", ""));
-						GetSignatureInfoString(ref aState, Sig.WidgetProps.AlgorithmInfo);
+						CollectEncodingChars(ref aState, Sig.WidgetProps.Header);
+						CollectEncodingChars(ref aState, StringReplace(Sig.WidgetProps.SignerInfo, "\r\n", ""));
+						CollectEncodingChars(ref aState, Sig.WidgetProps.AlgorithmInfo);
 					}
 					else if (Sig.Handler != null && Sig.Handler.GetSignatureInfo(ref Header, ref SignerInfo, ref AlgInfo))
 					{
-						GetSignatureInfoString(ref aState, Header);
-						GetSignatureInfoString(ref aState, StringReplace(SignerInfo, "\r\n", ""));
-						GetSignatureInfoString(ref aState, AlgInfo);
+						CollectEncodingChars(ref aState, Header);
+						CollectEncodingChars(ref aState, StringReplace(SignerInfo, "\r\n", ""));
+						CollectEncodingChars(ref aState, AlgInfo);
 					}
 
 					for (i = 0; i <= Sig.WidgetProps.CustomText.Count - 1; i++)
 					{
-						GetSignatureInfoString(ref aState, Sig.WidgetProps.CustomText[i].Text);
+						CollectEncodingChars(ref aState, Sig.WidgetProps.CustomText[i].Text);
 					}
 					
 					if (aState.EncodingCount > 0)
@@ -386,7 +386,7 @@ namespace SBPDF
 								if (SimpleFont.EncodingObject == null)
 								{
 									SimpleFont.EncodingObject = Enc;
-									AddFontEncodingDifferences(ref aState, Sig, SimpleFont);
+									gvx(ref aState, Sig, SimpleFont);
 								}
 							}
 						}
@@ -446,11 +446,11 @@ namespace SBPDF
 				AddNameObjectToArray(ProcSet, "Text");
 				ResDict.Add(BytesOfString("ProcSet"), ProcSet);
 
-				if (Sig.WidgetProps.FImageList.Count > 0 || Sig.WidgetProps.BackgroundStyle == TElPDFSigBackgroundStyle.bsImage)
+				if (Sig.WidgetProps.FImageList.Count > 0 || Sig.WidgetProps.BackgroundStyle == TSBPDFWidgetBackgroundStyle.pbsCustom)
 				{
 					TempFontDict = new TElPDFDictionary(aState.Document.FPDFFile);
 					
-					if (Sig.WidgetProps.BackgroundStyle == TElPDFSigBackgroundStyle.bsImage)
+					if (Sig.WidgetProps.BackgroundStyle == TSBPDFWidgetBackgroundStyle.pbsCustom)
 					{
 						Ref = Sig.WidgetProps.Background.AddToDocument(aState.Document);
 						AddReferenceToDictionary(TempFontDict, "SBBgImg", aState.Document.CreateReference(Ref.ObjNumber, Ref.GenNumber));
@@ -474,7 +474,7 @@ namespace SBPDF
 				{
 					if (Sig.WidgetProps.UseLegacyVisualStyle)
 					{
-						n2.Stream = BytesOfString(FormatLegacyWidgetAppearance(ref aState, Sig, "q\r\n" 
+						n2.Stream = BytesOfString(gvy(ref aState, Sig, "q\r\n" 
 							+ "{0:F} 0 0 {1:F} 1 1 cm\r\n" 
 							+ "{2}" 
 							+ "Q\r\n" 
@@ -500,7 +500,7 @@ namespace SBPDF
 					}
 					else
 					{
-						n2.Stream = BytesOfString(FormatWidgetAppearance(ref aState, Sig, "q\r\n" 
+						n2.Stream = BytesOfString(gvz(ref aState, Sig, "q\r\n" 
 							+ "{0:F} 0 0 {1:F} {2:F} {3:F} cm\r\n" 
 							+ "{4}" 
 							+ "Q\r\n" 
@@ -541,7 +541,7 @@ namespace SBPDF
 			}
 		}
 
-		private static TElPDFStream CreateStatusForm(ref TWidgetUpdateProcessorState aState)
+		private static TElPDFStream CreateStatusForm(ref aec aState)
         {
 			TElPDFDictionary ResDict;
 			TElPDFArray Matrix, BBox, ProcSet;
@@ -579,7 +579,7 @@ namespace SBPDF
 			return o;
 		}
 
-		private static void ResetWidgetAppearance(ref TWidgetUpdateProcessorState aState, TElPDFDictionary V)
+		private static void ResetWidgetAppearance(ref aec aState, TElPDFDictionary V)
         {
 			TElPDFDictionary NormalAP = new TElPDFDictionary(aState.Document.FPDFFile);
 			NormalAP.Render = true;
@@ -590,7 +590,7 @@ namespace SBPDF
 			V.Add(BytesOfString("AP"), NormalAP);
 		}
 
-		private static String CreateUniqueSignatureName(ref TWidgetUpdateProcessorState aState)
+		private static String CreateUniqueSignatureName(ref aec aState)
 		{
 			String Result = default;
 			String Name = default;

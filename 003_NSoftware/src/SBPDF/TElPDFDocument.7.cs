@@ -15,7 +15,7 @@ namespace SBPDF {
         /// State shared by gwe, gwf and gwg: the owning document, the AcroForm being filled and the
         /// page whose annotations are being worked on.
         /// </summary>
-        private struct aec {
+        private partial struct aec {
             public TElPDFDocument gwo;
             public int EncodingCount;
             public uint[] EncodingDiff;

@@ -23,7 +23,7 @@ using static SBStrUtils.StringExtension;
 using static SBUtils.Unit;
 namespace SBPDFSecurity
 {
-    public class __Global
+    public partial class __Global
     {
         public const TSBPDFPublicKeySignatureType pstX509RSASHA1 = TSBPDFPublicKeySignatureType.pstX509RSASHA1;
 
@@ -68,10 +68,6 @@ namespace SBPDFSecurity
         internal const string SFPDFSigningFailedCodeInfo = "Signing failed (error {0} {1})";
 
         internal const string SFPDFInvalidPKCS7Data = "Invalid PKCS#7 data (error {0})";
-        public static void Initialize()
-        {
-            InternalInitialize();
-        }
 
         #region Declaration section
 
@@ -121,12 +117,6 @@ namespace SBPDFSecurity
         #endregion
 
         #region Auxilliary routines
-
-        internal static void InternalInitialize()
-        {
-            RuntimeHelpers.RunClassConstructor(typeof(TElPDFPasswordSecurityHandler).TypeHandle);
-            RuntimeHelpers.RunClassConstructor(typeof(TElPDFPublicKeySecurityHandler).TypeHandle);
-        }
 
         internal static void InternalFinalize()
         {

@@ -1,0 +1,12 @@
+namespace SBPDF
+{
+    public partial class TElPDFDocument
+    {
+    public bool Encrypted
+    {
+        get {
+            return GetEncrypted();
+        }
+    }
+    }
+}
