@@ -12,7 +12,8 @@ namespace NSoftware.Tests
     /// Chunk F: the PDF document layer. Opening a document is licence-gated; the standard
     /// (password) security handler's key derivation and string/stream ciphers are not, and are
     /// checked on a file another PDF library encrypted (revision 6, AES-256) and by an
-    /// encrypt/decrypt round trip through the handler.
+    /// encrypt/decrypt round trip through the handler. Attached files go into and come out of the
+    /// embedded-files name tree.
     /// </summary>
     public class DocsPdfDocumentTests
     {
@@ -40,14 +41,36 @@ namespace NSoftware.Tests
             "NDMyMzczMjYyMzgzODYyMzQzNz4gPDM5MzczODM3MzIzNzMzMzUzODY1MzI2NDMzNjYzNTM1MzY2NDYxNjU2MjYzMzQzMjM3MzI2" +
             "MjM4Mzg2MjM0Mzc+IF0KL0VuY3J5cHQgNSAwIFIKPj4Kc3RhcnR4cmVmCjk3NgolJUVPRgo=";
 
+        // A one-page file without encryption (made by another PDF library).
+        private const string Plain =
+            "JVBERi0xLjMKJeLjz9MKMSAwIG9iago8PAovUHJvZHVjZXIgKHB5cGRmKQo+PgplbmRvYmoKMiAwIG9iago8PAovVHlwZSAvUGFnZXMK" +
+            "L0NvdW50IDEKL0tpZHMgWyA0IDAgUiBdCj4+CmVuZG9iagozIDAgb2JqCjw8Ci9UeXBlIC9DYXRhbG9nCi9QYWdlcyAyIDAgUgo+PgplbmRv" +
+            "YmoKNCAwIG9iago8PAovVHlwZSAvUGFnZQovUmVzb3VyY2VzIDw8Cj4+Ci9NZWRpYUJveCBbIDAuMCAwLjAgMTAwIDEwMCBdCi9QYXJlbnQg" +
+            "MiAwIFIKPj4KZW5kb2JqCnhyZWYKMCA1CjAwMDAwMDAwMDAgNjU1MzUgZiAKMDAwMDAwMDAxNSAwMDAwMCBuIAowMDAwMDAwMDU0IDAwMDAw" +
+            "IG4gCjAwMDAwMDAxMTMgMDAwMDAgbiAKMDAwMDAwMDE2MiAwMDAwMCBuIAp0cmFpbGVyCjw8Ci9TaXplIDUKL1Jvb3QgMyAwIFIKL0luZm8g" +
+            "MSAwIFIKPj4Kc3RhcnR4cmVmCjI1NgolJUVPRgo=";
+
         /// <summary>A document holding a parsed file, so that handlers can read its trailer (/ID).</summary>
         private sealed class FileDoc : TElPDFDocument
         {
             public FileDoc(byte[] pdf)
             {
-                FPDFFile.Stream = new MemoryStream(pdf);
+                var ms = new MemoryStream();
+                ms.Write(pdf, 0, pdf.Length);
+                ms.Position = 0;
+                FPDFFile.Stream = ms;
                 FPDFFile.Load();
+                FLastObjectNum = FPDFFile.GetLastObjectNum();
             }
+
+            public byte[] SaveAttachments()
+            {
+                RefreshAttachedFiles();
+                FPDFFile.Save();
+                return (FPDFFile.Stream as MemoryStream).ToArray();
+            }
+
+            public void ReadAttachments() => ExtractAttachedFilesInformation();
 
             public TElPDFFile File => FPDFFile;
 
@@ -153,6 +176,37 @@ namespace NSoftware.Tests
                 h2.Decrypt(title);
                 Assert.Equal("A longer title of 33 bytes here!!", Encoding.ASCII.GetString(title.BinaryValue));
             }
+        }
+
+        [Fact]
+        public void AttachedFilesAreWrittenIntoTheNameTreeAndReadBack()
+        {
+            var doc = new FileDoc(Convert.FromBase64String(Plain));
+            var data = new byte[3000];
+            new Random(5).NextBytes(data);
+            foreach (var name in new[] { "b.bin", "a.txt" })
+            {
+                var att = doc.get_AttachedFiles(doc.AddAttachedFile());
+                att.Filename = name;
+                att.Description = "file " + name;
+                att.Init(new MemoryStream(name == "a.txt" ? Encoding.ASCII.GetBytes("hello") : data));
+            }
+            var doc2 = new FileDoc(doc.SaveAttachments());
+            doc2.ReadAttachments();
+            Assert.Equal(2, doc2.AttachedFileCount);
+            // the name tree holds the files in name order
+            Assert.Equal("a.txt", doc2.get_AttachedFiles(0).Filename);
+            Assert.Equal("file b.bin", doc2.get_AttachedFiles(1).Description);
+            Assert.Equal(3000, doc2.get_AttachedFiles(1).Size);
+            var ms = new MemoryStream();
+            doc2.get_AttachedFiles(1).Save(ms);
+            Assert.Equal(data, ms.ToArray());
+
+            doc2.RemoveAttachedFile(0);
+            var doc3 = new FileDoc(doc2.SaveAttachments());
+            doc3.ReadAttachments();
+            Assert.Equal(1, doc3.AttachedFileCount);
+            Assert.Equal("b.bin", doc3.get_AttachedFiles(0).Filename);
         }
 
         private static int GetIntObjectFromDictionary(TElPDFDictionary d, string name) => SBPDFCore.__Global.GetIntObjectFromDictionary(d, name, 0, true);
