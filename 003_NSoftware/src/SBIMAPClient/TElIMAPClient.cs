@@ -1497,10 +1497,10 @@ namespace SBIMAPClient {
 			FFetchResponse = Response;
 			try {
 				string TmpS;
-				if (Operation == TSBIMAPStoreFlagsOperation.foAdd) {
+				if (Operation == TSBIMAPStoreFlagsOperation.imapAddFlags) {
 					TmpS = Command + "+";
 				}
-				else if (Operation == TSBIMAPStoreFlagsOperation.foSubtract) {
+				else if (Operation == TSBIMAPStoreFlagsOperation.imapRemoveFlags) {
 					TmpS = Command + "-";
 				}
 				else {
@@ -1982,7 +1982,7 @@ namespace SBIMAPClient {
 			FTagCounter = 1;
 			FLastTag = SBStrUtils.__Global.EmptyString;
 			Self.ClearCapabilities();
-			if (FAutoCAPA == TSBIMAPAutoCAPAMode.capaBeforeLogin || FAutoCAPA == TSBIMAPAutoCAPAMode.capaBoth) {
+			if (FAutoCAPA == TSBIMAPAutoCAPAMode.capaOnConnect || FAutoCAPA == TSBIMAPAutoCAPAMode.capaBoth) {
 				Self.InternalGetCapabilities();
 			}
 		}
@@ -2043,7 +2043,7 @@ namespace SBIMAPClient {
 				throw new EElIMAPError(92174, "Authorization failed. %sServer says: %s", "", FServerResponse);
 			}
 
-			if (FAutoCAPA == TSBIMAPAutoCAPAMode.capaAfterEnableSSL || FAutoCAPA == TSBIMAPAutoCAPAMode.capaBoth) {
+			if (FAutoCAPA == TSBIMAPAutoCAPAMode.capaOnLogin || FAutoCAPA == TSBIMAPAutoCAPAMode.capaBoth) {
 				Self.InternalGetCapabilities();
 			}
 		}

@@ -7,7 +7,7 @@ namespace SBLDAPSCore
 {
 
     #region Rubbish For C# Port
-    public class __Global
+    public partial class __Global
     {
         #region Constants
 

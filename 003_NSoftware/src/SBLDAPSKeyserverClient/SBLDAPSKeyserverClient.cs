@@ -344,9 +344,8 @@ TElLDAPPartialAttribute[] Result = null;
     if (Key.SignatureCount > 0) {
       Attr = new TElLDAPPartialAttribute("pgpSignerID", Operation);
     for (int i = 0; i <= Key.SignatureCount - 1; i++) {
-        // Key[i] is indexed up to SignatureCount here, but up to SubkeyCount in the subkey loops
-        // below.
-        KeyID = Key[i].SignerKeyID();
+        // The key's own signatures (Key[i] is the subkey indexer of a public key).
+        KeyID = ((TElPGPCustomPublicKey)Key)[i].SignerKeyID();
         Attr.Add(BytesOfString(KeyID2Str(KeyID, true)));
       }
       A.Add(Attr);
@@ -454,7 +453,6 @@ String FilterStr = null;
   // cannot change the structure of the filter.
   String FilterID = EscapeFilterValue(_ID);
   switch (IDType) {
-    case TSBSearchRequestType.srtUnknown : /* dummy */ break;
     case TSBSearchRequestType.srtEmail :
       // The e-mail term is a substring match, so it also finds user IDs such as "Name <addr>".
       FilterStr += "(pgpUserID=*" + FilterID + "*)";

@@ -1123,7 +1123,7 @@ namespace SBPOP3Client {
 				default:
 					break;
 			}
-			if (FAutoCAPA == TSBPOP3AutoCAPAMode.capaAfterAuthentication || FAutoCAPA == TSBPOP3AutoCAPAMode.capaBoth) {
+			if (FAutoCAPA == TSBPOP3AutoCAPAMode.capaOnLogin || FAutoCAPA == TSBPOP3AutoCAPAMode.capaBoth) {
 				InternalGetCapabilities(false);
 			}
 		}
@@ -1152,7 +1152,7 @@ namespace SBPOP3Client {
 				FExtAPOPSupported = true;
 			}
 			SBUtils.ReleaseString(ref Reason);
-			if (FAutoCAPA == TSBPOP3AutoCAPAMode.capaBeforeAuthentication || FAutoCAPA == TSBPOP3AutoCAPAMode.capaBoth) {
+			if (FAutoCAPA == TSBPOP3AutoCAPAMode.capaOnConnect || FAutoCAPA == TSBPOP3AutoCAPAMode.capaBoth) {
 				InternalGetCapabilities(false);
 			}
 		}

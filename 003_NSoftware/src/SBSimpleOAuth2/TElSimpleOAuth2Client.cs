@@ -628,7 +628,7 @@ namespace SBSimpleOAuth2
 				// Without AutoRefresh, an expired token raises an error instead of being returned.
 				if ((!SBUtils.__Global.IsEmptyDateTime(FExpiresAt)) && SBUtils.__Global.DateTimeCompare(FExpiresAt, SBUtils.__Global.DateTimeUtcNow()) < 0)
 				{
-					throw new EElSimpleOAuth2ClientError(2568, "Current access token has expired at {0} (UTC)", new object[]{(SBUtils.__Global.DateTimeToString(FExpiresAt))});
+					throw new EElSimpleOAuth2ClientError(2568, "Current access token has expired at {0} (UTC)", SBUtils.__Global.DateTimeToString(FExpiresAt));
 				}
 			}
 

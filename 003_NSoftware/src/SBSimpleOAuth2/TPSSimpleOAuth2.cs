@@ -4,7 +4,7 @@ using SBUtils;
 using SBHTTPConnectionClient;
 using SBHTTPCommon;
 using SBConstants;
-using TimeSpan = SBTimeValue.TimeSpan;
+using TimeSpan = System.TimeSpan;
 
 namespace SBSimpleOAuth2
 {

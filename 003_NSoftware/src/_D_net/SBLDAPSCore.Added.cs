@@ -184,3 +184,34 @@ namespace SBLDAPSCore
 		}
 	}
 }
+
+namespace SBLDAPSCore
+{
+	public partial class __Global
+	{
+		/// <summary>
+		/// Total length of the LDAPMessage whose SEQUENCE tag and length field are the first Size
+		/// bytes of Buf: header size plus the content length (short form, or 0x81..0x84 followed by
+		/// 1..4 big-endian length bytes). The indefinite form (0x80) is not allowed in LDAP.
+		/// </summary>
+		public static int GetMessageLen(ref byte[] Buf, int Size)
+		{
+			int LenSize = GetMessageLenSize(ref Buf, Size);
+			if (Buf[1] == 0x80 || Size < 1 + LenSize)
+				throw new EElLDAPSClientError(SB_LDAP_ERROR_WRONG_MESSAGE, SWrongMessageError);
+			long Len;
+			if (Buf[1] < 0x80)
+				Len = Buf[1];
+			else
+			{
+				Len = 0;
+				for (int i = 2; i <= LenSize; i++)
+					Len = (Len << 8) | Buf[i];
+			}
+			Len += 1 + LenSize;
+			if (Len > int.MaxValue)
+				throw new EElLDAPSClientError(SB_LDAP_ERROR_WRONG_MESSAGE, SWrongMessageError);
+			return (int)Len;
+		}
+	}
+}
