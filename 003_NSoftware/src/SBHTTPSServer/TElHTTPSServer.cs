@@ -412,7 +412,7 @@ namespace SBHTTPSServer
 			{
 				if (SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
 				{
-					SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlSensitive, self.InternalObjectID, "HTTPServer", "SBHTTPSServer", "TElHTTPSServer", "DoGetUserPassword", "Username: " + new String('*', Username == null ? 0 : Username.Length) + ", Password: " + new String('*', AuthInfo == null ? 0 : AuthInfo.Length));
+					SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace, self.InternalObjectID, "HTTPServer", "SBHTTPSServer", "TElHTTPSServer", "DoGetUserPassword", "Username: " + new String('*', Username == null ? 0 : Username.Length) + ", Password: " + new String('*', AuthInfo == null ? 0 : AuthInfo.Length));
 					SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, self.InternalObjectID, "HTTPServer", "SBHTTPSServer", "TElHTTPSServer", "DoGetUserPassword", "Accept: " + SBUtils.__Global.SBBoolToStr(Accept));
 				}
 			}
@@ -432,7 +432,7 @@ namespace SBHTTPSServer
 			{
 				if (SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
 				{
-					SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlSensitive, self.InternalObjectID, "HTTPServer", "SBHTTPSServer", "TElHTTPSServer", "DoVerifyUserAuthInfo", "Username: " + new String('*', Username == null ? 0 : Username.Length) + ", AuthInfo: " + new String('*', AuthInfo == null ? 0 : AuthInfo.Length));
+					SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace, self.InternalObjectID, "HTTPServer", "SBHTTPSServer", "TElHTTPSServer", "DoVerifyUserAuthInfo", "Username: " + new String('*', Username == null ? 0 : Username.Length) + ", AuthInfo: " + new String('*', AuthInfo == null ? 0 : AuthInfo.Length));
 					SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, self.InternalObjectID, "HTTPServer", "SBHTTPSServer", "TElHTTPSServer", "DoVerifyUserAuthInfo", "Accept: " + SBUtils.__Global.SBBoolToStr(Accept));
 				}
 			}
@@ -897,7 +897,7 @@ namespace SBHTTPSServer
 					result = 0;
 			}
 			else
-				if (FConnStage == TSBHTTPServerConnStage.csTransferEncodedBody)
+				if (FConnStage == TSBHTTPServerConnStage.csTunnel)
 				{
 					if ((Index > 0) || ((InBuffer == null ? 0 : InBuffer.Length) > (Index + Size)))
 					{
@@ -1016,7 +1016,7 @@ namespace SBHTTPSServer
 				if (SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone)
 				{
 					SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, self.InternalObjectID, "HTTPServer", "SBHTTPSServer", "TElHTTPSServer", "DoKeyNeeded", "Identity:");
-					SBDumper.__Global.Dumper.WriteBinary(SBDumper.TSBDumperDetailLevel.ddlSensitive, self.InternalObjectID, "HTTPServer", "SBHTTPSServer", "TElHTTPSServer", "DoKeyNeeded", Identity, 0, Identity == null ? 0 : Identity.Length);
+					SBDumper.__Global.Dumper.WriteBinary(SBDumper.TSBDumperDetailLevel.ddlTrace, self.InternalObjectID, "HTTPServer", "SBHTTPSServer", "TElHTTPSServer", "DoKeyNeeded", Identity, 0, Identity == null ? 0 : Identity.Length);
 				}
 			}
 

@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using Xunit;
+
+namespace NSoftware.Tests
+{
+	// Mail, LDAP and HTTP-server pieces: opening a connection is behind the licence check, so
+	// the reply/head parsing is driven directly through the library's classes.
+	public class NetMailTests
+	{
+		private sealed class Pop3Probe : SBPOP3Client.TElPOP3Client
+		{
+			public bool Reply(string Line, out string Reason) { return ParseReply(Line, out Reason); }
+		}
+
+		// Feeds received bytes to the HTTP server as its TLS layer would (OnData of the transport).
+		private sealed class HttpProbe : SBHTTPSServer.TElHTTPSServer
+		{
+			public void Receive(string Text) { IntDoData(this, Encoding.ASCII.GetBytes(Text)); }
+		}
+
+		[Fact]
+		public void Pop3OpenIsRefusedWithoutALicenceAndRepliesAreParsed()
+		{
+			Pop3Probe Client = new Pop3Probe();
+			Client.Address = "127.0.0.1";
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => Client.Open());
+
+			string Reason;
+			Assert.True(Client.Reply("+OK 2 320", out Reason));
+			Assert.Equal("2 320", Reason);
+			Assert.False(Client.Reply("-ERR no such message", out Reason));
+			Assert.Equal("no such message", Reason);
+			Assert.Throws<SBPOP3Client.EElPOP3Error>(() => Client.Reply("* OK IMAP", out Reason));
+		}
+
+		[Fact]
+		public void LdapMessageLengthTakesShortAndLongForms()
+		{
+			byte[] Short = new byte[] { 0x30, 0x0C, 0, 0, 0, 0 };
+			Assert.Equal(14, SBLDAPSCore.__Global.GetMessageLen(ref Short, 2));
+			byte[] Long = new byte[] { 0x30, 0x82, 0x01, 0x00, 0, 0 };
+			Assert.Equal(4 + 256, SBLDAPSCore.__Global.GetMessageLen(ref Long, 4));
+			byte[] Indefinite = new byte[] { 0x30, 0x80, 0, 0, 0, 0 };
+			Assert.Throws<SBLDAPSCore.EElLDAPSClientError>(() => SBLDAPSCore.__Global.GetMessageLen(ref Indefinite, 2));
+		}
+
+		[Fact]
+		public void HttpServerReadsRequestHeadsAndBodiesInPieces()
+		{
+			HttpProbe Server = new HttpProbe();
+			List<string> Heads = new List<string>();
+			StringBuilder Body = new StringBuilder();
+			int Bodies = 0;
+			Server.OnRequestHeadersReceived += (object s, SBHTTPSServer.TElHTTPServerRequestParams R, ref bool Accept) =>
+				Heads.Add(R.Method + " " + R.URL + " " + R.HTTPVersion + " host=" + R.Host + " len=" + R.ContentLength +
+					" chunked=" + R.Chunked + " keep=" + R.KeepAlive + " gzip=" + R.AcceptGZip + " cookies=" + R.Cookies.Count);
+			Server.OnData += (s, b) => Body.Append(Encoding.ASCII.GetString(b));
+			Server.OnRequestBodyReceived += (s, R) => Bodies++;
+
+			// the head arrives split inside a line, the body over two reads
+			Server.Receive("POST /upload?x=1 HTTP/1.1\r\nHost: a.example\r\nContent-Le");
+			Assert.Empty(Heads);
+			Server.Receive("ngth: 5\r\nAccept-Encoding: gzip, deflate\r\nCookie: a=b; c=d\r\n\r\nhel");
+			Assert.Equal(new[] { "hmPost /upload?x=1 hvHTTP11 host=a.example len=5 chunked=False keep=True gzip=True cookies=2" }, Heads);
+			Assert.Equal(0, Bodies);
+			// the rest of the body and a pipelined HTTP/1.0 GET (no body) in one read
+			Server.Receive("loGET / HTTP/1.0\r\nHost: b\r\n\r\n");
+			Assert.Equal(2, Bodies);
+			Assert.Equal("hmGet / hvHTTP10 host=b len=-1 chunked=False keep=False gzip=False cookies=0", Heads[1]);
+			// a chunked body is de-chunked
+			Server.Receive("PUT /f HTTP/1.1\r\nHost: c\r\nTransfer-Encoding: chunked\r\nConnection: close\r\n\r\n5\r\nworld\r\n0\r\n\r\n");
+			Assert.Equal("hmPut /f hvHTTP11 host=c len=-1 chunked=True keep=False gzip=False cookies=0", Heads[2]);
+			Assert.Equal(3, Bodies);
+			Assert.Equal("helloworld", Body.ToString());
+		}
+
+		[Fact]
+		public void HttpServerAnswersAMalformedHeadThroughTheLicensedResponsePath()
+		{
+			HttpProbe Server = new HttpProbe();
+			bool Seen = false;
+			Server.OnRequestHeadersReceived += (object s, SBHTTPSServer.TElHTTPServerRequestParams R, ref bool Accept) => Seen = true;
+			// 400 goes out through SendResponseHeaders, which is behind the licence check
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => Server.Receive("GET /only-two-parts\r\nHost: a\r\n\r\n"));
+			Assert.False(Seen);
+		}
+	}
+}
