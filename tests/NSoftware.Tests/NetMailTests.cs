@@ -20,6 +20,14 @@ namespace NSoftware.Tests
 			public void Receive(string Text) { IntDoData(this, Encoding.ASCII.GetBytes(Text)); }
 		}
 
+		// A connection of the simple HTTPS server fed as its socket would feed it.
+		private sealed class ConnectionProbe : SBHTTPSServer.TElSimpleHTTPSServerThread
+		{
+			protected override SBBaseClasses.TElTransportControlBase CreateTransport() { FHTTPS = new HttpProbe(); return FHTTPS; }
+			public void Start(SBHTTPSServer.TElSimpleHTTPSServer Server) { Owner = Server; Setup(); }
+			public void Receive(string Text) { ((HttpProbe)FHTTPS).Receive(Text); }
+		}
+
 		[Fact]
 		public void Pop3OpenIsRefusedWithoutALicenceAndRepliesAreParsed()
 		{
@@ -85,6 +93,37 @@ namespace NSoftware.Tests
 			// 400 goes out through SendResponseHeaders, which is behind the licence check
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => Server.Receive("GET /only-two-parts\r\nHost: a\r\n\r\n"));
 			Assert.False(Seen);
+		}
+
+		[Fact]
+		public void SimpleHttpsServerHandsAuthorizedRequestBodiesToOnRequest()
+		{
+			SBHTTPSServer.TElSimpleHTTPSServer Server = new SBHTTPSServer.TElSimpleHTTPSServer();
+			Server.AuthBasic = true;
+			SBHTTPSServer.TElHTTPSUser User = new SBHTTPSServer.TElHTTPSUser("alice");
+			User.SetPassword("secret");
+			Server.Users.AddUser(User);
+			List<string> Seen = new List<string>();
+			ConnectionProbe Conn = new ConnectionProbe();
+			Server.OnRequest += (object s, long Id, SBHTTPSServer.TElHTTPServerRequestParams R, SBHTTPSServer.TElHTTPServerResponseParams Resp, ref bool Handled) =>
+			{
+				Seen.Add(R.URL + " " + Conn.GetRequestString() + " " + Conn.Username + " " + Conn.GetRequestHeader("X-Tag"));
+				Conn.SetResponseString("ok", "");
+				Handled = true;
+			};
+			Conn.Start(Server);
+			string Auth = Convert.ToBase64String(Encoding.ASCII.GetBytes("alice:secret"));
+			// the answer goes out through the licence-gated response path
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() =>
+				Conn.Receive("POST /form HTTP/1.1\r\nHost: a\r\nX-Tag: t1\r\nAuthorization: Basic " + Auth + "\r\nContent-Length: 5\r\n\r\nhel" + "lo"));
+			Assert.Equal(new[] { "/form hello alice t1" }, Seen);
+
+			ConnectionProbe Other = new ConnectionProbe();
+			Other.Start(Server);
+			string Wrong = Convert.ToBase64String(Encoding.ASCII.GetBytes("alice:guess"));
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() =>
+				Other.Receive("GET / HTTP/1.1\r\nHost: a\r\nAuthorization: Basic " + Wrong + "\r\n\r\n"));
+			Assert.Single(Seen);
 		}
 	}
 }

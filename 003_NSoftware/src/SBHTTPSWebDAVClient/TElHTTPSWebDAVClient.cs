@@ -72,7 +72,7 @@ namespace SBHTTPSWebDAVClient
 		private static void FreeAndNil<T>(ref T Obj) where T : class
 		{
 			object tmp = Obj;
-			Unit.FreeAndNil(ref tmp);
+			SBUtils.__Global.FreeAndNil(ref tmp);
 			Obj = (T)tmp;
 		}
 
@@ -131,7 +131,7 @@ namespace SBHTTPSWebDAVClient
             {
                 // This allprop skeleton is sent as it is when Properties is empty. Properties must
                 // not be null here, because its Count is read without a check.
-                resStr = Unit.BytesOfString("<?xml version=\"1.0\" encoding=\"utf-8\" ?><A:propfind xmlns:A=\"DAV:\"><A:allprop/></A:propfind>");
+                resStr = SBUtils.__Global.BytesOfString("<?xml version=\"1.0\" encoding=\"utf-8\" ?><A:propfind xmlns:A=\"DAV:\"><A:allprop/></A:propfind>");
 
                 data.Write(resStr, 0, resStr is null ? 0 : (int)(@resStr.Length));
                 data.Position = 0;
@@ -188,7 +188,7 @@ namespace SBHTTPSWebDAVClient
             finally
             {
                 FreeAndNil(ref data);
-                Unit.ReleaseArray(ref resStr);
+                SBUtils.__Global.ReleaseArray(ref resStr);
             }
 
             if (DumperActive())
@@ -242,7 +242,7 @@ namespace SBHTTPSWebDAVClient
             {
                 // This asks only for property names, not values. The element is unprefixed because
                 // the default namespace is DAV:.
-                resStr = Unit.BytesOfString("<?xml version=\"1.0\" encoding=\"utf-8\" ?><propfind xmlns=\"DAV:\"><propname/></propfind>");
+                resStr = SBUtils.__Global.BytesOfString("<?xml version=\"1.0\" encoding=\"utf-8\" ?><propfind xmlns=\"DAV:\"><propname/></propfind>");
                 data.Write(resStr, 0, resStr is null ? 0 : (int)(@resStr.Length));
                 data.Position = 0;
                 
@@ -251,7 +251,7 @@ namespace SBHTTPSWebDAVClient
             finally
             {
                 FreeAndNil(ref data);
-                Unit.ReleaseArray(ref resStr);
+                SBUtils.__Global.ReleaseArray(ref resStr);
             }
         }
 
@@ -1081,7 +1081,7 @@ namespace SBHTTPSWebDAVClient
 		{
 			byte[] resStr = null;
 
-			Unit.SetLength(ref resStr, 0);
+			SBUtils.__Global.SetLength(ref resStr, 0);
 
 			// Only zero and infinity pass; any other depth throws before any header is changed, so
 			// the previous request's custom headers stay in place on that failure.
@@ -1110,7 +1110,7 @@ namespace SBHTTPSWebDAVClient
 					// The lockinfo skeleton is parsed back into a DOM so that the scope element
 					// and the owner content can be added under the parsed DAV: namespace, rather
 					// than by splicing strings.
-					resStr = Unit.BytesOfString("<?xml version=\"1.0\" encoding=\"utf-8\" ?>" + "<A:lockinfo xmlns:A='DAV:'>" + "<A:lockscope></A:lockscope>" + "<A:locktype><A:write/></A:locktype>" + "<A:owner></A:owner></A:lockinfo>");
+					resStr = SBUtils.__Global.BytesOfString("<?xml version=\"1.0\" encoding=\"utf-8\" ?>" + "<A:lockinfo xmlns:A='DAV:'>" + "<A:lockscope></A:lockscope>" + "<A:locktype><A:write/></A:locktype>" + "<A:owner></A:owner></A:lockinfo>");
 
 					data.Write(resStr, 0, resStr is null ? 0 : (int)(@resStr.Length));
 
@@ -1199,7 +1199,7 @@ namespace SBHTTPSWebDAVClient
 				finally
 				{
 					FreeAndNil(ref data);
-					Unit.ReleaseArray(ref resStr);
+					SBUtils.__Global.ReleaseArray(ref resStr);
 				}
 			}
         }

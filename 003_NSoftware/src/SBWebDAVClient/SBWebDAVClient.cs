@@ -128,7 +128,7 @@ namespace SBWebDAVClient
 		/// <summary>
 		/// True only for an HTTP status error whose supplementary code is 401.
 		/// </summary>
-		public static bool Unauthorized(EZalreNoError Err)
+		public static bool Unauthorized(SBBaseClasses.ESecureBlackboxError Err)
 		{
 			bool Result;
 			Result = (Err.ErrorCode == SB_WEBDAV_ERROR_HTTPS_STATUS) && (Err.SupplErrorCode == 401);

@@ -255,7 +255,7 @@ namespace SBWebDAVClient
             SBWebDAVCommon.TSBWebDAVDepth Depth;
             long Timeout;
             DateTime T;
-            if ((SBDumper.__Global.Dumper != null) && ((int)(SBDumper.__Global.Dumper.Level) != (int)(SBDumper.TSBDumperDetailLevel.ddlRelease)))
+            if ((SBDumper.__Global.Dumper != null) && ((int)(SBDumper.__Global.Dumper.Level) != (int)(SBDumper.TSBDumperDetailLevel.ddlNone)))
             {
                 SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace, "", "DAVClient", "SBWebDAVClient", "TElWebDAVStorageObject", "ReadFromXML", "Node: " + Node.OuterXML);
             }

@@ -605,7 +605,7 @@ namespace SBWebDAVCommon
 			// children are ignored. Null is returned when there is none.
 			for (CurrChild = Elem.FirstChild; CurrChild != null; CurrChild = CurrChild.NextSibling)
 			{
-				if (CurrChild.NodeType == SBXMLCore.__Global.ELEMENT_NODE)
+				if (CurrChild.NodeType == (int)SBXMLDefs.TXMLNodeType.xeElement)
 				{
 					Result = CurrChild as SBXMLCore.TElXMLDOMElement;
 					return Result;

@@ -336,7 +336,7 @@ namespace SBHTTPSServer
 			response.WebSocketResponse = true;
 			response.UseKeepAlive = true;
 			response.UseChunkedTransfer = false;
-			response.CustomHeaders.Add("Sec-WebSocket-Accept: " + SBWebSocketCommon.TElWebSocketBase.ComputeAcceptKey(null, TElHTTPUtils.GetHeaderByName(Req.CustomHeaders, "Sec-WebSocket-Key")));
+			response.CustomHeaders.Add("Sec-WebSocket-Accept: " + SBWebSocketCommon.TElWebSocketBase.CreateWebSocketAccept(TElHTTPUtils.GetHeaderByName(Req.CustomHeaders, "Sec-WebSocket-Key")));
 			SendResponseHeaders(Req, response);
 			FConnStage = TSBHTTPServerConnStage.csTunnel;
 			DoWebSocketConnectionEstablished();
