@@ -18,6 +18,7 @@ namespace NSoftware.Tests
 		private sealed class HttpProbe : SBHTTPSServer.TElHTTPSServer
 		{
 			public void Receive(string Text) { IntDoData(this, Encoding.ASCII.GetBytes(Text)); }
+			public void Receive(byte[] Data) { IntDoData(this, Data); }
 		}
 
 		// A connection of the simple HTTPS server fed as its socket would feed it.
@@ -82,6 +83,32 @@ namespace NSoftware.Tests
 			Assert.Equal("hmPut /f hvHTTP11 host=c len=-1 chunked=True keep=False gzip=False cookies=0", Heads[2]);
 			Assert.Equal(3, Bodies);
 			Assert.Equal("helloworld", Body.ToString());
+		}
+
+		[Fact]
+		public void HttpServerKeepsSessionsByCookieAndInflatesGzipBodies()
+		{
+			HttpProbe Server = new HttpProbe();
+			Server.SessionManager = new SBHTTPSServer.TElHTTPMemorySessionManager();
+			List<string> Created = new List<string>();
+			List<string> Updated = new List<string>();
+			StringBuilder Body = new StringBuilder();
+			Server.OnSessionCreate += (s, R, Session, Cookie) => Created.Add(Session.SessionID);
+			Server.OnSessionUpdate += (s, R, Session) => Updated.Add(Session.SessionID);
+			Server.OnData += (s, b) => Body.Append(Encoding.ASCII.GetString(b));
+			Server.Receive("GET / HTTP/1.1\r\nHost: a\r\n\r\n");
+			Assert.Single(Created);
+			Server.Receive("GET /next HTTP/1.1\r\nHost: a\r\nCookie: x=1; SECUREBLACKBOXSESSION=" + Created[0] + "\r\n\r\n");
+			Assert.Single(Created);
+			Assert.Equal(new[] { Created[0] }, Updated);
+
+			System.IO.MemoryStream Packed = new System.IO.MemoryStream();
+			using (System.IO.Compression.GZipStream Gz = new System.IO.Compression.GZipStream(Packed, System.IO.Compression.CompressionMode.Compress, true))
+				Gz.Write(Encoding.ASCII.GetBytes("compressed request body"), 0, 23);
+			byte[] Data = Packed.ToArray();
+			Server.Receive("POST /up HTTP/1.1\r\nHost: a\r\nContent-Encoding: gzip\r\nContent-Length: " + Data.Length + "\r\n\r\n");
+			Server.Receive(Data);
+			Assert.Equal("compressed request body", Body.ToString());
 		}
 
 		[Fact]

@@ -271,6 +271,8 @@ namespace SBHTTPSServer
 
 		protected internal void DoWebSocketEstablished(object Sender, SBWebSocketServer.TElWebSocketServer WSServer)
 		{
+			// from now on the connection carries WebSocket frames, which the WebSocket server reads
+			ResetRequest();
 			WSServer.OnBinaryData += (object S, byte[] Buffer, bool Last) =>
 			{
 				if (GetHTTPSOwner().FOnWebSocketBinaryData != null)
