@@ -247,6 +247,26 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void SshInfoAsksLiveConnectionAndKeepsVersionRule()
+		{
+			var info = new sbx200fy();
+			info.a(1);
+			info.OnChanged += (object o, ref long sent, ref long received, ref string reason) => { sent = 10; received = 5; reason = "closed"; };
+			Assert.Equal(10, info.TotalBytesSent);
+			Assert.Equal(5, info.TotalBytesReceived);
+			Assert.Equal("closed", info.CloseReason);
+			Assert.Equal(2, info.Version);
+			info.Version = 1;
+			var e = Assert.Throws<CoreException>(() => info.Version = 3);
+			Assert.Equal(1048580, e.a());
+			var copy = (sbx200fy)info.ex();
+			Assert.Equal(1, copy.Version);
+			Assert.Equal(info.EncryptionAlgorithmOutbound, copy.EncryptionAlgorithmOutbound);
+			Assert.NotEqual("", copy.EncryptionAlgorithmOutbound);
+			Assert.Equal(10, copy.TotalBytesSent);
+		}
+
+		[Fact]
 		public void ComponentLicenceCheckRefusesWithoutKey()
 		{
 			nsoftware.SecureBlackbox.sbx200f.a();

@@ -106,12 +106,40 @@ public interface sbx200ca {
 	void FireTLSShutdown(long connectionID);
 }
 
+/// <summary>Events of Dcauth the core raises.</summary>
+public interface sbx200bj {
+	void FireCustomParametersReceived(string value);
+	void FireError(int errorCode, string description);
+	void FireExternalSign(string operationId, string hashAlgorithm, string pars, string data, string[] signedData);
+	void FireKeySecretNeeded(string keyId, string[] keySecret);
+	void FireNotification(string eventID, string eventParam);
+	void FireParameterReceived(string name, string value);
+	void FirePasswordNeeded(string neededFor, string id, string[] password, bool[] cancel);
+	void FireSelectCert(string[] commonName, string[] keyID, string[] keyUsage, string[] fingerprint, string[] storeType);
+	void FireSignRequest(byte[] hash, string username, bool[] allow);
+	void FireSignRequestCompleted(byte[] hash, string username, byte[] signature);
+}
+
+/// <summary>Events of Messagedecryptor the core raises.</summary>
+public interface sbx200c2 {
+	void FireRecipientFound(string issuerRDN, byte[] serialNumber, byte[] subjectKeyID, bool certFound);
+}
+
+/// <summary>Events of Rnd (no member called yet by a core class in the files).</summary>
+public interface sbx200e4 {
+}
+
 /// <summary>Events of Kmipclient (no member called yet by a core class in the files).</summary>
 public interface sbx200ck {
 }
 
 /// <summary>Events of Kmipserver (no member called yet by a core class in the files).</summary>
 public interface sbx200cn {
+}
+
+/// <summary>Events of Messagetimestamper the core raises.</summary>
+public interface sbx200c8 {
+	void FireNotification(string eventID, string eventParam);
 }
 
 /// <summary>Events of Mailwriter (no member called yet by a core class in the files).</summary>

@@ -5,6 +5,7 @@ global using sbx200c = nsoftware.SecureBlackbox.sbx200c;
 global using sbx200f = nsoftware.SecureBlackbox.sbx200f;
 global using sbx200d = nsoftware.SecureBlackbox.sbx200d;
 global using sbx200p = nsoftware.SecureBlackbox.sbx200p;
+global using sbx200k9 = nsoftware.SecureBlackbox.sbx200k9;
 global using sbx200jcAttribute = nsoftware.async.ZalreNo.sbx200jc;
 global using sbx200jdAttribute = nsoftware.async.ZalreNo.sbx200jd;
 global using sbx200jeAttribute = nsoftware.async.ZalreNo.sbx200je;
