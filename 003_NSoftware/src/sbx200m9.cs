@@ -54,7 +54,7 @@ using System;
                     if (w == "all")
                     {
                         for (suite = 0; suite <= LastCipherSuite; ++suite)
-                            A_0[suite] = enable;
+                            ((SBSSLCommon.TElSSLClass)A_0)[suite] = enable;
                     }
 
                     // This loop runs even after "all". Suites enabled in list order get priorities
@@ -63,7 +63,7 @@ using System;
                     for (suite = 0; suite <= LastCipherSuite; ++suite)
                         if (SBStrUtils.__Global.StringEquals(w, SBSSLConstants.__Global.SSLCipherSuiteNames[suite], true))
                         {
-                            A_0[suite] = enable;
+                            ((SBSSLCommon.TElSSLClass)A_0)[suite] = enable;
 
                             if (enable)
                             {
@@ -280,17 +280,17 @@ using System;
                             // Any authentication value other than none or basic raises an error;
                             // by then the SOCKS server fields are already filled in.
                             if (A_2.Authentication == ProxyAuthNone)
-                                A_0.SocksAuthentication = SBSocket.TElSocksAuthentication.saNoAuthentication;
+                                A_0.SocksAuthentication = SBSocket.__Global.saNoAuthentication;
                             else
                             if (A_2.Authentication == ProxyAuthBasic)
-                                A_0.SocksAuthentication = SBSocket.TElSocksAuthentication.saUsercode;
+                                A_0.SocksAuthentication = SBSocket.__Global.saUsercode;
                             else
                                 sbx200jo.x("The specified authentication type is not supported by SOCKS");
 
                             if (A_2.ProxyType == ProxyTypeSocks4)
-                                A_0.SocksVersion = SBSocket.TElSocksVersion.elSocks4;
+                                A_0.SocksVersion = SBSocket.__Global.elSocks4;
                             else
-                                A_0.SocksVersion = SBSocket.TElSocksVersion.elSocks5;
+                                A_0.SocksVersion = SBSocket.__Global.elSocks5;
                             break;
 
                         case ProxyTypeWebTunnel:

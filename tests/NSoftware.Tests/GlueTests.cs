@@ -267,6 +267,21 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void FtpListEntryClampsCodesAndKeepsDateText()
+		{
+			var when = new DateTime(2024, 3, 5, 10, 20, 30);
+			var e = new sbx200bw("a.txt", "/d/a.txt", 12, 7, when, 2, "raw");
+			Assert.Equal(0, e.FileType);
+			Assert.Equal(2, e.EntryFormat);
+			Assert.Equal(when, sbx200jo.w(e.FileDate));
+			Assert.Equal(6, new sbx200bw("d", "/d", 0, 6, when, 4, "").FileType);
+			Assert.Equal(0, new sbx200bw("d", "/d", 0, 6, when, 4, "").EntryFormat);
+			var copy = (sbx200bw)e.ex();
+			Assert.Equal("/d/a.txt", copy.Path);
+			Assert.Equal(e.FileDate, copy.FileDate);
+		}
+
+		[Fact]
 		public void ComponentLicenceCheckRefusesWithoutKey()
 		{
 			nsoftware.SecureBlackbox.sbx200f.a();
