@@ -30,6 +30,15 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void CertificatestorageComponentOverItsCoreRefusesWithoutLicence()
+		{
+			using var storage = new Certificatestorage();
+			Assert.False(storage.Opened);
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => storage.CreateNew("memory://", ""));
+			Assert.False(storage.Opened);
+		}
+
+		[Fact]
 		public void HandlerErrorsOfEventsReachOnError()
 		{
 			using var rnd = new Rnd();

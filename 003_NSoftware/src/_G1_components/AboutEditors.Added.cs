@@ -4,3 +4,4 @@ global using AboutTypeEditorBase = nsoftware.SecureBlackbox.sbx200a;
 global using AboutTypeEditor = nsoftware.SecureBlackbox.sbx200a;
 global using SBAboutTypeEditor = nsoftware.SecureBlackbox.sbx200a;
 global using About = nsoftware.SecureBlackbox.sbx200a;
+global using SBTypeEditor = nsoftware.SecureBlackbox.sbx200a;

@@ -4,6 +4,10 @@ global using CoreCertificate = global::sbx200w;
 global using CoreCertificateList = global::sbx200u;
 // The core base as the component files name it (Messagesigner.cs aliases ComponentCore to sbx200t itself).
 global using ComponentCore = global::sbx200t;
+// Messagetimestamper's names for the core base (cast to it for the sync root and reported errors) and for the
+// supercore-interception side of the component.
+global using ISbxCore = global::sbx200t;
+global using ISbxComponent = nsoftware.SecureBlackbox.sbx200p;
 
 using System;
 
@@ -39,6 +43,12 @@ namespace nsoftware.SecureBlackbox
 
 		/// <summary>Takes the error an event handler of the component raised (kept as the core's reported error).</summary>
 		public static void SetPendingException(this sbx200t core, sbx200n error)
+		{
+			core.a(error);
+		}
+
+		/// <summary>The same under Messagetimestamper's name; an error of another type is kept wrapped in sbx200n.</summary>
+		public static void ReportError(this sbx200t core, Exception error)
 		{
 			core.a(error);
 		}

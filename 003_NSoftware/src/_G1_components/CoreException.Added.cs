@@ -10,6 +10,7 @@ global using SecureBlackboxInternalException = nsoftware.SecureBlackbox.sbx200n;
 global using SBInternalException = nsoftware.SecureBlackbox.sbx200n;
 global using SbbInternalException = nsoftware.SecureBlackbox.sbx200n;
 global using ComponentError = nsoftware.SecureBlackbox.sbx200n;
+global using SbxException = nsoftware.SecureBlackbox.sbx200n;
 
 namespace nsoftware.SecureBlackbox
 {
@@ -20,6 +21,11 @@ namespace nsoftware.SecureBlackbox
 	public partial class sbx200n
 	{
 		public int GetCode()
+		{
+			return a();
+		}
+
+		public int Code()
 		{
 			return a();
 		}
