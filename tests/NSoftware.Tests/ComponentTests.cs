@@ -39,6 +39,20 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void CertificateRequestWrapperClonesItsGlueRequest()
+		{
+			// loading a request is licence-gated in the PKCS#10 layer; the names and the copy are not
+			using var req = new CertificateRequest();
+			req.HashAlgorithm = "SHA256";
+			req.Curve = "SECP256R1";
+			var copy = (CertificateRequest)req.Clone();
+			copy.HashAlgorithm = "SHA512";
+			Assert.Equal("SHA512", copy.HashAlgorithm);
+			Assert.Equal("SHA256", req.HashAlgorithm);
+			Assert.Equal("SECP256R1", copy.Curve);
+		}
+
+		[Fact]
 		public void HandlerErrorsOfEventsReachOnError()
 		{
 			using var rnd = new Rnd();

@@ -1,6 +1,7 @@
 namespace nsoftware.SecureBlackbox {
 	using System;
 	using sbxcommon;
+	using SBException = nsoftware.SecureBlackbox.sbx200n;
 
 	/// <summary>
 	/// The CertificateRequest type represents an asymmetric key pair with some supporting properties.

@@ -84,7 +84,7 @@ namespace nsoftware.WinSSH
 	///   The CertificateRequest class represents a certificate request (PKCS#10), providing access to its encoding, key material, algorithms, subject and key usage.
 	/// </remarks>
 	[sbx200jd("CertificateRequest", 258, "")]
-	public class CertificateRequest : sbx200hl
+	public partial class CertificateRequest : sbx200hl
 	{
 		// internal native object
 		protected internal SBPKCS10.TElCertificateRequest nativeRequest;
