@@ -1,0 +1,118 @@
+// Item wrappers whose core is a glue object that is already built (the class carries the wrapper's name in the glue
+// attribute): the wrapper's XxxImpl/XxxCore/XxxObject is that object.
+global using ArchivedFileObject = global::SBSSHKeyUtils.sbx200hq;
+
+namespace nsoftware.SecureBlackbox
+{
+	/// <summary>
+	/// The GetXxx/SetXxx the ArchivedFile wrapper calls on its core, the glue's archived-file entry (sbx200hq, joined as
+	/// ArchivedFileObject): its own properties under the accessor names.
+	/// </summary>
+	internal static class ArchivedFileObjectNames
+	{
+		public static string GetPath(this sbx200hq entry)
+		{
+			return entry.Path;
+		}
+
+		public static string GetFolder(this sbx200hq entry)
+		{
+			return entry.Folder;
+		}
+
+		public static string GetFileName(this sbx200hq entry)
+		{
+			return entry.FileName;
+		}
+
+		public static void SetFileName(this sbx200hq entry, string value)
+		{
+			entry.FileName = value;
+		}
+
+		public static string GetMTime(this sbx200hq entry)
+		{
+			return entry.MTime;
+		}
+
+		public static void SetMTime(this sbx200hq entry, string value)
+		{
+			entry.MTime = value;
+		}
+
+		public static long GetSize(this sbx200hq entry)
+		{
+			return entry.Size;
+		}
+
+		public static long GetCompressedSize(this sbx200hq entry)
+		{
+			return entry.CompressedSize;
+		}
+
+		public static bool GetDirectory(this sbx200hq entry)
+		{
+			return entry.Directory;
+		}
+
+		public static bool GetNewFile(this sbx200hq entry)
+		{
+			return entry.NewFile;
+		}
+
+		public static int GetEncryptionType(this sbx200hq entry)
+		{
+			return entry.EncryptionType;
+		}
+
+		public static string GetEncryptionAlgorithm(this sbx200hq entry)
+		{
+			return entry.EncryptionAlgorithm;
+		}
+
+		public static int GetEncryptionKeyLength(this sbx200hq entry)
+		{
+			return entry.EncryptionKeyLength;
+		}
+
+		public static bool GetSigned(this sbx200hq entry)
+		{
+			return entry.Signed;
+		}
+
+		public static int GetSignatureCount(this sbx200hq entry)
+		{
+			return entry.SignatureCount;
+		}
+
+		public static string GetLocalPath(this sbx200hq entry)
+		{
+			return entry.LocalPath;
+		}
+
+		public static void SetLocalPath(this sbx200hq entry, string value)
+		{
+			entry.LocalPath = value;
+		}
+
+		public static int GetDataSource(this sbx200hq entry)
+		{
+			return entry.DataSource;
+		}
+
+		public static void SetDataSource(this sbx200hq entry, int value)
+		{
+			entry.DataSource = value;
+		}
+
+		public static int GetAction(this sbx200hq entry)
+		{
+			return entry.Action;
+		}
+
+		public static void SetAction(this sbx200hq entry, int value)
+		{
+			entry.Action = value;
+		}
+	}
+}
