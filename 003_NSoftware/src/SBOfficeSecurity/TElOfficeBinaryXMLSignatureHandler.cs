@@ -944,7 +944,7 @@ namespace SBOfficeSecurity
  			{
 				if (FCertificates.ChainCount > 0)
 				{
-					Cert = FCertificates[FCertificates.Chains[0]];
+					Cert = FCertificates[FCertificates.get_Chains(0)];
 					KeyData.Certificate = Cert;
 					result = this.InternalValidate();
 					if (result != TSBOfficeBinarySignatureValidationStatus.InvalidSignature)

@@ -38,21 +38,13 @@ using SBCert;
 using SBSHA3;
 using SBPGPUtils;
 using SBKeyedHashFunction;
-using TIntegerArray = SBCrypto.TIntegerArray;
 using TLongWordArray = SBSHA2.TLongWordArray;
-using TByteArray = SBUtils.TByteArray;
-using TCRLConstant = SBCRLStorageCommon.TCRLConstant;
 using SBOCSPClient;
 using SBTSPClient;
 using SBASN1Tree;
 using SBPublicKeyInfo;
-using TCRLIndices = SBCRLStorage.TCRLIndices;
 using TSHA2_32bitWords = SBSHA2.TSHA2_32bitWords;
 using TSHA2_64bitWords = SBSHA2.TSHA2_64bitWords;
-using TXMLAttribute = SBXMLCore.TXMLAttribute;
-using TXMLAttributesList = SBXMLCore.TXMLAttributesList;
-using TElXMLParserAttributes = SBXMLDefs.TElXMLParserAttributes;
-using TElXMLParserNamespaces = SBXMLDefs.TElXMLParserNamespaces;
 using SBStringList;
 using TSHA3_64bitWords = SBSHA3.TSHA3_64bitWords;
 using SBLists;
@@ -109,7 +101,7 @@ namespace SBXMLAdES
 					}
 					if (!found)
 					{
-						TElHashFunction hf = new TElHashFunction(FTSPClients[I].HashAlgorithm, null, FCryptoProviderManager, null);
+						TElHashFunction hf = new TElHashFunction(FTSPClients[I].HashAlgorithm, (TElCPParameters)null, FCryptoProviderManager, null);
 						FHashFuncs.Add(hf);
 					}
 				}
@@ -429,7 +421,7 @@ namespace SBXMLAdES
 				return;
 			}
 			FHashFuncs = new ArrayList();
-			FHashFuncs.Add(new TElHashFunction(hashAlg, null, FCryptoProviderManager, null));
+			FHashFuncs.Add(new TElHashFunction(hashAlg, (TElCPParameters)null, FCryptoProviderManager, null));
 		}
 
 		/// <summary>
@@ -475,7 +467,7 @@ namespace SBXMLAdES
 			{
 				return result;
 			}
-			MyHashFunc = new TElHashFunction(HashAlg, null, Manager, Prov);
+			MyHashFunc = new TElHashFunction(HashAlg, (TElCPParameters)null, Manager, Prov);
 			try
 			{
 				for (I = 0; I <= (FIncludes.Count) - 1; ++I)
@@ -612,7 +604,7 @@ namespace SBXMLAdES
 			}
 			try
 			{
-				HF = new TElHashFunction(TSPClient.HashAlgorithm, null, Manager, Prov);
+				HF = new TElHashFunction(TSPClient.HashAlgorithm, (TElCPParameters)null, Manager, Prov);
 				try
 				{
 					for (I = 0; I <= (FIncludes.Count) - 1; ++I)

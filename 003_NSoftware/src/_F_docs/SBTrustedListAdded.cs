@@ -18,5 +18,14 @@ namespace SBTrustedList
 				return GTSLManager;
 			}
 		}
+
+		/// <summary>
+		/// Appends the strings of Source (with their objects) to Dest; the manager collects
+		/// the logs of its items with it (the unit's callers name it on this unit).
+		/// </summary>
+		public static void CopyStringListTo(SBStringList.TElStringList Source, SBStringList.TElStringList Dest)
+		{
+			SBUtils.__Global.CopyStringListTo(Source, Dest);
+		}
 	}
 }
