@@ -294,5 +294,44 @@ namespace NSoftware.Tests
 				Assert.Equal(meta, seen);
 			}
 		}
+
+		sealed class DsHandler : SBDataStorage.TElDefaultDataStorageSecurityHandler
+		{
+			public byte[] WrapKey(byte[] k) => AddChecksumToKey(k);
+			public byte[] UnwrapKey(byte[] k) => ExtractKey(k);
+			public byte[] WrapUserData(byte[] v) => AddChecksumToProtUserData(v);
+			public byte[] UnwrapUserData(byte[] v) => CheckAndTrimChecksumFromProtUserData(v);
+		}
+
+		sealed class KeyHandler : SBDataStorage.TElDSEncryptedDataKeyProtectionHandler
+		{
+			public byte[] Raw(byte[] k, int alg) => GenerateRawEncryptionKey(k, alg);
+		}
+
+		[Fact]
+		public void DataStorage_KeyChecksumsAndWrappingKey()
+		{
+			var h = new DsHandler();
+			var key = Enumerable.Range(1, 40).Select(i => (byte)i).ToArray();
+			var wrapped = h.WrapKey(key);
+			Assert.Equal(key, h.UnwrapKey(wrapped));
+			wrapped[3] ^= 1; // a wrong unwrap
+			Assert.Throws<SBDataStorage.EElDataStorageSecurityHandlerError>(() => h.UnwrapKey(wrapped));
+			var ud = Encoding.ASCII.GetBytes("user data");
+			Assert.Equal(ud, h.UnwrapUserData(h.WrapUserData(ud)));
+			Assert.Throws<SBDataStorage.EElDataStorageSecurityHandlerError>(() => h.UnwrapUserData(ud));
+
+			var k = new KeyHandler();
+			var secret = Encoding.ASCII.GetBytes("secret");
+			Assert.Equal(32, k.Raw(secret, SBConstants.__Global.SB_ALGORITHM_CNT_AES256).Length);
+			Assert.Equal(24, k.Raw(secret, SBConstants.__Global.SB_ALGORITHM_CNT_3DES).Length);
+			Assert.Equal(k.Raw(secret, SBConstants.__Global.SB_ALGORITHM_CNT_AES256), k.Raw(secret, SBConstants.__Global.SB_ALGORITHM_CNT_AES256));
+			Assert.NotEqual(k.Raw(secret, SBConstants.__Global.SB_ALGORITHM_CNT_AES256), k.Raw(Encoding.ASCII.GetBytes("secreT"), SBConstants.__Global.SB_ALGORITHM_CNT_AES256));
+			Assert.Equal(System.Security.Cryptography.SHA256.HashData(new byte[] { 0, 0, 0, 1 }.Concat(secret).ToArray()), k.Raw(secret, SBConstants.__Global.SB_ALGORITHM_CNT_AES256));
+
+			// wrapping the storage key goes through the licence-gated message encryptor
+			k.EncryptionKey = secret;
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => k.SetKey(key));
+		}
 	}
 }

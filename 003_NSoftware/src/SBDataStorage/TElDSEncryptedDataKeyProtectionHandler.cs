@@ -20,7 +20,7 @@ namespace SBDataStorage {
 /// Holds the storage key wrapped as PKCS#7 encrypted data. The key is unwrapped on demand with each
 /// entry of GenericKeys and cached until ClearCache or a new SetKey.
 /// </summary>
-public class TElDSEncryptedDataKeyProtectionHandler : TElDSCustomKeyProtectionHandler {
+public partial class TElDSEncryptedDataKeyProtectionHandler : TElDSCustomKeyProtectionHandler {
 /// <summary>
 /// The property names are crossed over. BitsInKey reads and writes FBitsInKey, and Algorithm reads
 /// and writes FAlgorithm, whatever the field declared just before each one.

@@ -1959,9 +1959,9 @@ namespace SBDataStorage {
                     FOnSigningPrepared(this, Signer);
                 }
                 Result = 0;
-                Signer.Sign(Data, 0, Data != null ? Data.Length : 0, SigData, 0, ref Result, false);
+                Signer.Sign(Data, ref SigData, ref Result, false);
                 SBUtils.__Global.SetLength(ref SigData, Result);
-                Signer.Sign(Data, 0, Data != null ? Data.Length : 0, SigData, 0, ref Result, false);
+                Signer.Sign(Data, ref SigData, ref Result, false);
                 SBUtils.__Global.SetLength(ref SigData, Result);
             }
             finally {

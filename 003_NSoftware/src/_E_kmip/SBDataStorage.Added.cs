@@ -33,4 +33,44 @@ namespace SBDataStorage
 			return SBUtils.__Global.CloneArray(Value, 0, len - 4);
 		}
 	}
+
+	public partial class TElDSEncryptedDataKeyProtectionHandler
+	{
+		/// <summary>
+		/// The key that wraps the storage key: derived from a generic key (a secret of any length)
+		/// for the content algorithm Alg, as many octets as Alg takes (DES 8, 3DES 24, AES 16/24/32;
+		/// variable-length ciphers 16), by SHA-256 over a big-endian block counter and the secret
+		/// (counter 1, 2, ... concatenated, cut to length). The same secret and algorithm give the
+		/// same key, which is all SetKey and DecryptKey need: the result is used on both sides.
+		/// </summary>
+		protected byte[] GenerateRawEncryptionKey(byte[] Key, int Alg)
+		{
+			int len;
+			switch (Alg)
+			{
+				case SBConstants.__Global.SB_ALGORITHM_CNT_DES: len = 8; break;
+				case SBConstants.__Global.SB_ALGORITHM_CNT_3DES: len = 24; break;
+				case SBConstants.__Global.SB_ALGORITHM_CNT_AES128: len = 16; break;
+				case SBConstants.__Global.SB_ALGORITHM_CNT_AES192: len = 24; break;
+				case SBConstants.__Global.SB_ALGORITHM_CNT_AES256: len = 32; break;
+				default: len = 16; break;
+			}
+			byte[] secret = Key ?? new byte[0];
+			byte[] result = new byte[len];
+			byte[] input = new byte[4 + secret.Length];
+			System.Buffer.BlockCopy(secret, 0, input, 4, secret.Length);
+			for (int done = 0, counter = 1; done < len; counter++)
+			{
+				input[0] = (byte)(counter >> 24);
+				input[1] = (byte)(counter >> 16);
+				input[2] = (byte)(counter >> 8);
+				input[3] = (byte)counter;
+				byte[] block = System.Security.Cryptography.SHA256.HashData(input);
+				int n = Math.Min(block.Length, len - done);
+				System.Buffer.BlockCopy(block, 0, result, done, n);
+				done += n;
+			}
+			return result;
+		}
+	}
 }
