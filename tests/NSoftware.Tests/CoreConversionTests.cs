@@ -79,6 +79,21 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void ImapMailboxNamesUseModifiedUtf7ByName()
+		{
+			// RFC 3501 5.1.3 example; the IMAP client makes these two converters by name.
+			string name = "~peter/mail/\u53f0\u5317/\u65e5\u672c\u8a9e";
+			byte[] wire = Encoding.ASCII.GetBytes("~peter/mail/&U,BTFw-/&ZeVnLIqe-");
+			string s;
+			new SBChSConv.TPlConverter("imap4-utf-7", "utf-16").ConvertToUnicode(wire, out s, 0);
+			Assert.Equal(name, s);
+			byte[] d;
+			new SBChSConv.TPlConverter("utf-16", "imap4-utf-7").ConvertFromUnicode("a&b\u00e4", out d, 0);
+			new SBChSConv.TPlConverter("imap4-utf-7", "utf-16").ConvertToUnicode(d, out s, 0);
+			Assert.Equal("a&b\u00e4", s);
+		}
+
+		[Fact]
 		public void XmlReadsUtf8AndUtf16ThroughTheCharsetBufferDecoders()
 		{
 			var doc = new SBXMLCore.TElXMLDOMDocument();

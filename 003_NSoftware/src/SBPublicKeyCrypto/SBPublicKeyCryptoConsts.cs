@@ -20,5 +20,5 @@ namespace SBPublicKeyCrypto
     /// A handler sets Validate to decide whether the raw public key is accepted.
     /// </summary>
     public delegate void TSBRawPublicKeyValidateEvent(object Sender, TElPublicKeyMaterial PublicKey, ref bool Validate);
-    public enum TSBRemoteSignatureType { rstPKCS1, rstCMS }
+    public enum TSBRemoteSignatureType { rstPKCS1, rstCMS, smtExternalHash }
 }

@@ -50,6 +50,8 @@ namespace SBChSConv
 			SBChSConvCharsets.__Global.Initialize();
 			SBChSConvBase.__Global.RegisterCharset(TPlASCII.MetaClass.Instance);
 			SBChSConvBase.__Global.RegisterCharset(TPlISO_8859_1.MetaClass.Instance);
+			// IMAP's modified UTF-7 registers itself only in its class constructor, which no caller runs.
+			SBChSConvBase.__Global.RegisterCharset(TPlUTF7_IMAP.MetaClass.Instance);
 			// A snapshot: making an instance runs the class's registration, which adds to the list.
 			foreach (object o in SBChSConvBase.__Global.CharsetsList.ToArray())
 			{
@@ -82,6 +84,8 @@ namespace SBChSConv
 
 		protected virtual void internalSetSize(long NewSize)
 		{
+			// The data array is as long as the content: the subclasses' Data hands it out whole.
+			if (fData.Length != NewSize) Array.Resize(ref fData, (int)NewSize);
 			fSize = NewSize;
 			if (fPosition > fSize) fPosition = fSize;
 		}
@@ -124,17 +128,15 @@ namespace SBChSConv
 
 		public override void SetLength(long Value)
 		{
-			if (Value > fData.Length) Array.Resize(ref fData, (int)Value);
 			internalSetSize(Value);
 		}
 
 		public override void Write(byte[] Buffer, int Offset, int Count)
 		{
 			long end = fPosition + Count;
-			if (end > fData.Length) Array.Resize(ref fData, (int)Math.Max(end, fData.Length * 2L));
+			if (end > fSize) internalSetSize(end);
 			Array.Copy(Buffer, Offset, fData, fPosition, Count);
 			fPosition = end;
-			if (end > fSize) internalSetSize(end);
 		}
 	}
 

@@ -8,7 +8,7 @@ namespace SBConstants
 		// Ranges: 0x70xx symmetric ciphers, 0x71xx digests, 0x73xx MACs, 0x74xx public-key, 0x75xx signature algorithms (public
 		// key with digest), 0x76xx key derivation. The numbers the library's own files write (cipher and digest classes, digest sizes) are kept.
 		public const int SB_ALGORITHM_UNKNOWN = 32767;
-		public const int SB_ALGORITHM_SYMMETRIC_RC4 = 28706;
+		public const int SB_ALGORITHM_SYMMETRIC_RC4 = 28673;
 		public const int SB_ALGORITHM_DIGEST_SHA1 = 28929;
 		public const int SB_ALGORITHM_CNT_DES = 28674;
 		public const int SB_ALGORITHM_CNT_3DES = 28675;
@@ -30,7 +30,7 @@ namespace SBConstants
 		public const int SB_ALGORITHM_CNT_CAMELLIA256 = 28699;
 		public const int SB_ALGORITHM_CNT_SEED = 28704;
 		public const int SB_ALGORITHM_CNT_RABBIT = 28705;
-		public const int SB_ALGORITHM_CNT_RC4 = 28706;
+		public const int SB_ALGORITHM_CNT_RC4 = 28673;
 		public const int SB_ALGORITHM_CNT_GOST_28147_1989 = 28707;
 		public const int SB_ALGORITHM_CNT_CHACHA20 = 28708;
 		public const int SB_ALGORITHM_DGST_SHA1 = 28929;
