@@ -126,22 +126,16 @@ namespace NSoftware.Tests
 		static byte[] Derive(byte[] k, byte[] h, char letter, int size) =>
 			SHA256.HashData(k.Concat(h).Concat(new[] { (byte)letter }).Concat(h).ToArray()).Take(size).ToArray();
 
-		[Fact]
-		public void Close_IsRefusedWithoutLicence()
+		// version lines, KEXINITs, ecdh-sha2-nistp256 with the host key's signature over H checked,
+		// NEWKEYS both ways; gives K (as mpint) and H
+		static (byte[] k, byte[] h) EcdhHandshake(Session s, string Cipher)
 		{
-			Assert.Throws<SBBaseClasses.EElLicenseError>(() => new TElSSHServer().Close(false));
-		}
-
-		[Fact]
-		public void Session_NegotiatesEcdhSwitchesKeysAndAcceptsSignedPublicKeyLogin()
-		{
-			Session s = new Session();
 			s.Server.Open();
 			string vs = s.ReadLine();
 			Assert.StartsWith("SSH-2.0-", vs);
 
 			const string vc = "SSH-2.0-TestClient_1.0";
-			byte[] ic = KexInit("ecdh-sha2-nistp256");
+			byte[] ic = KexInit("ecdh-sha2-nistp256", Cipher);
 			s.Feed(Encoding.ASCII.GetBytes(vc + "\r\n").Concat(Packet(ic)).ToArray());
 			byte[] isKex = s.ReadPacket();
 			Assert.Equal(20, isKex[0]);
@@ -175,6 +169,20 @@ namespace NSoftware.Tests
 			// NEWKEYS both ways, then traffic under the RFC 4253 7.2 keys: CS 'A','C','E', SC 'B','D','F'
 			s.Feed(Packet(new byte[] { 21 }));
 			Assert.Equal(new byte[] { 21 }, s.ReadPacket());
+			return (k, h);
+		}
+
+		[Fact]
+		public void Close_IsRefusedWithoutLicence()
+		{
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => new TElSSHServer().Close(false));
+		}
+
+		[Fact]
+		public void Session_NegotiatesEcdhSwitchesKeysAndAcceptsSignedPublicKeyLogin()
+		{
+			Session s = new Session();
+			(byte[] k, byte[] h) = EcdhHandshake(s, "aes128-ctr");
 			Ctr cs = new Ctr(Derive(k, h, 'C', 16), Derive(k, h, 'A', 16));
 			byte[] csMac = Derive(k, h, 'E', 32);
 			Ctr sc = new Ctr(Derive(k, h, 'D', 16), Derive(k, h, 'B', 16));
@@ -218,9 +226,48 @@ namespace NSoftware.Tests
 			Assert.Equal(1, s.ReadPacket(sc, scMac, 6)[0]);
 		}
 
-		static byte[] KexInit(string kex) => new byte[] { 20 }.Concat(new byte[16])
+		// aes128-gcm@openssh.com (RFC 5647): the length is the AAD, the nonce is the IV whose last
+		// 8 bytes count the packets of each direction
+		[Fact]
+		public void Session_AesGcmPacketsAuthenticateLengthAndRefuseAlteredTags()
+		{
+			Session s = new Session();
+			(byte[] k, byte[] h) = EcdhHandshake(s, "aes128-gcm@openssh.com");
+			using AesGcm cs = new AesGcm(Derive(k, h, 'C', 16), 16), sc = new AesGcm(Derive(k, h, 'D', 16), 16);
+			byte[] csIv = Derive(k, h, 'A', 12), scIv = Derive(k, h, 'B', 12);
+			Func<byte[], ulong, byte[]> nonce = (iv, n) =>
+			{
+				byte[] r = (byte[])iv.Clone();
+				ulong c = ((ulong)Be32(iv, 4) << 32 | Be32(iv, 8)) + n;
+				U32((uint)(c >> 32)).Concat(U32((uint)c)).ToArray().CopyTo(r, 4);
+				return r;
+			};
+			Action<byte[], ulong, bool> send = (payload, n, spoil) =>
+			{
+				int pad = 16 - (payload.Length + 1) % 16;
+				if (pad < 4)
+					pad += 16;
+				byte[] plain = new[] { (byte)pad }.Concat(payload).Concat(new byte[pad]).ToArray();
+				byte[] len = U32((uint)plain.Length), ct = new byte[plain.Length], tag = new byte[16];
+				cs.Encrypt(nonce(csIv, n), plain, ct, tag, len);
+				tag[0] ^= (byte)(spoil ? 1 : 0);
+				s.Feed(len.Concat(ct).Concat(tag).ToArray());
+			};
+			send(new byte[] { 5 }.Concat(Str("ssh-userauth")).ToArray(), 0, false);
+			byte[] wire = s.Out.Skip(s.Out.Count - 52).ToArray();
+			int l = (int)Be32(wire, 0);
+			Assert.Equal(32, l);
+			byte[] reply = new byte[l];
+			sc.Decrypt(nonce(scIv, 0), wire.Skip(4).Take(l).ToArray(), wire.Skip(4 + l).ToArray(), reply, wire.Take(4).ToArray());
+			Assert.Equal(new byte[] { 6 }.Concat(Str("ssh-userauth")).ToArray(), reply.Skip(1).Take(l - 1 - reply[0]).ToArray());
+			Assert.Empty(s.Errors);
+			send(new byte[] { 2 }.Concat(Str("x")).ToArray(), 1, true);
+			Assert.Equal(new[] { 105 }, s.Errors);
+		}
+
+		static byte[] KexInit(string kex, string cipher = "aes128-ctr") => new byte[] { 20 }.Concat(new byte[16])
 			.Concat(Str(kex)).Concat(Str("rsa-sha2-256"))
-			.Concat(Str("aes128-ctr")).Concat(Str("aes128-ctr")).Concat(Str("hmac-sha2-256")).Concat(Str("hmac-sha2-256"))
+			.Concat(Str(cipher)).Concat(Str(cipher)).Concat(Str("hmac-sha2-256")).Concat(Str("hmac-sha2-256"))
 			.Concat(Str("none")).Concat(Str("none")).Concat(Str("")).Concat(Str("")).Concat(new byte[5]).ToArray();
 
 		static BigInteger Big(byte[] mag) => new BigInteger(mag, isUnsigned: true, isBigEndian: true);

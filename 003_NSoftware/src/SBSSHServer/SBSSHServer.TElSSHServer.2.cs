@@ -249,7 +249,9 @@ namespace SBSSHServer
 						FInputCrypto.DecryptAEAD(LenBuff1, 0, (LenBuff1 != null) ? (((System.Array)(LenBuff1)).Length) : (0), InBuffer, InIndex, Size, ref OutBuf, 0, ref OutSize);
 						SBUtils.__Global.SetLength(ref OutBuf, OutSize);
 
-						FInputCrypto.DecryptAEAD(LenBuff1, 0, (LenBuff1 != null) ? (((System.Array)(LenBuff1)).Length) : (0), InBuffer, InIndex, Size, ref OutBuf, 0, ref OutSize);
+						// The library reports a tag mismatch by an exception: it counts as a failed check.
+						try { FInputCrypto.DecryptAEAD(LenBuff1, 0, (LenBuff1 != null) ? (((System.Array)(LenBuff1)).Length) : (0), InBuffer, InIndex, Size, ref OutBuf, 0, ref OutSize); }
+						catch (Exception) { OutSize = -1; }
 
 						if (OutSize >= 0)
 						{

@@ -331,9 +331,7 @@ namespace SBSSHServer
 								return;
 							}
 							// Choosing MAC 16, 17 or 18 with an ordinary cipher overrides the
-							// cipher with the matching paired id. For client-to-server, 18 sets
-							// the cipher to 18, while the server-to-client branch further down
-							// uses 35.
+							// cipher with the matching paired id (18: chacha20-poly1305, 35).
 							if (found == 16)
 							{
 								FSSH2Params.EncryptionAlgorithmCS = 31;
@@ -346,8 +344,8 @@ namespace SBSSHServer
 							}
 							if (found == 18)
 							{
-								FSSH2Params.EncryptionAlgorithmCS = 18;
-								FEncryptionAlgorithmCS = 18;
+								FSSH2Params.EncryptionAlgorithmCS = 35;
+								FEncryptionAlgorithmCS = 35;
 							}
 						}
 					}
