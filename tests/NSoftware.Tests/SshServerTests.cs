@@ -323,6 +323,73 @@ namespace NSoftware.Tests
 			Assert.Empty(s.Errors);
 		}
 
+		// RC4 keyed as handshake obfuscation keys it: SHA-1 of seed, password and direction, hashed
+		// again 6000 times, 16 bytes; the first 1536 bytes of the stream dropped
+		sealed class Rc4
+		{
+			readonly byte[] S = Enumerable.Range(0, 256).Select(i => (byte)i).ToArray();
+			int i, j;
+
+			public Rc4(byte[] seed, string password, string direction)
+			{
+				byte[] h = SHA1.HashData(seed.Concat(Encoding.UTF8.GetBytes(password)).Concat(Encoding.ASCII.GetBytes(direction)).ToArray());
+				for (int n = 0; n < 6000; n++)
+					h = SHA1.HashData(h);
+				for (int a = 0, b = 0; a < 256; a++)
+				{
+					b = (b + S[a] + h[a % 16]) & 255;
+					(S[a], S[b]) = (S[b], S[a]);
+				}
+				Transform(new byte[1536]);
+			}
+
+			public byte[] Transform(byte[] data)
+			{
+				byte[] r = new byte[data.Length];
+				for (int n = 0; n < data.Length; n++)
+				{
+					i = (i + 1) & 255;
+					j = (j + S[i]) & 255;
+					(S[i], S[j]) = (S[j], S[i]);
+					r[n] = (byte)(data[n] ^ S[(S[i] + S[j]) & 255]);
+				}
+				return r;
+			}
+		}
+
+		// the client's seed message: seed, then under its stream the magic 0x0BF5CA7E, the junk
+		// length and the junk; the server answers with its version line under its own stream,
+		// and reads the client's line and packets under the client's stream
+		[Fact]
+		public void ObfuscatedHandshake_ReadsSeedAndObfuscatesBothDirections()
+		{
+			byte[] seed = RandomNumberGenerator.GetBytes(16);
+			Session s = new Session();
+			s.Server.ObfuscateHandshake = true;
+			s.Server.ObfuscationPassword = "pass";
+			s.Server.Open();
+			Assert.Empty(s.Out);
+			Rc4 cs = new Rc4(seed, "pass", "client_to_server");
+			s.Feed(seed.Concat(cs.Transform(U32(0x0BF5CA7E).Concat(U32(40)).Concat(new byte[40]).ToArray())).ToArray());
+			Rc4 sc = new Rc4(seed, "pass", "server_to_client");
+			byte[] line = sc.Transform(s.Out.ToArray());
+			Assert.StartsWith("SSH-2.0-", Encoding.ASCII.GetString(line));
+			Assert.Equal(10, line[line.Length - 1]);
+			int sent = s.Out.Count;
+			s.Feed(cs.Transform(Encoding.ASCII.GetBytes("SSH-2.0-x\r\n").Concat(Packet(KexInit("ecdh-sha2-nistp256"))).ToArray()));
+			byte[] kex = sc.Transform(s.Out.Skip(sent).ToArray());
+			Assert.Equal(20, kex[5]);
+			Assert.Empty(s.Errors);
+
+			// a seed under another password: the magic does not match, nothing is answered
+			Session other = new Session();
+			other.Server.ObfuscateHandshake = true;
+			other.Server.ObfuscationPassword = "other";
+			other.Server.Open();
+			other.Feed(seed.Concat(new Rc4(seed, "pass", "client_to_server").Transform(U32(0x0BF5CA7E).Concat(U32(0)).ToArray())).ToArray());
+			Assert.Empty(other.Out);
+		}
+
 		[Fact]
 		public void Session_RefusesSsh1ClientsAndPacketsWithBadPadding()
 		{

@@ -237,6 +237,8 @@ namespace SBSSHServer
 			if (rest > 0)
 				Array.Copy(FInBuffer, Count, FInBuffer, 0, rest);
 			FInBufferIndex = Math.Max(0, rest);
+			// handshake obfuscation counts the bytes already turned back from the buffer's start
+			FInBufferDeobfuscatedBytes = Math.Max(0, FInBufferDeobfuscatedBytes - Count);
 		}
 
 		/// <summary>
