@@ -14,13 +14,15 @@ namespace NSoftware.Tests
 	{
 		// The server's Open is not licence-gated, its Close is. A client is played here with .NET
 		// crypto; the server's packets are read off OnSend, the client's fed through OnReceive.
+		static readonly RSA SharedHostKey = RSA.Create(2048);
+
 		sealed class Session
 		{
 			public readonly TElSSHServer Server = new TElSSHServer();
 			public readonly Queue<byte> In = new Queue<byte>();
 			public readonly List<byte> Out = new List<byte>();
 			public readonly List<int> Errors = new List<int>();
-			public readonly RSA HostKey = RSA.Create(2048);
+			public readonly RSA HostKey = SharedHostKey;
 			int outPos;
 
 			public Session()
