@@ -125,21 +125,29 @@ namespace NSoftware.Tests
 		}
 
 		// RFC 4253 7.2 with SHA-256: HASH(K || H || letter || session_id)
-		static byte[] Derive(byte[] k, byte[] h, char letter, int size) =>
-			SHA256.HashData(k.Concat(h).Concat(new[] { (byte)letter }).Concat(h).ToArray()).Take(size).ToArray();
+		static byte[] Derive(byte[] k, byte[] h, char letter, int size, byte[] sessionId = null) =>
+			SHA256.HashData(k.Concat(h).Concat(new[] { (byte)letter }).Concat(sessionId ?? h).ToArray()).Take(size).ToArray();
 
-		// version lines, KEXINITs, ecdh-sha2-nistp256 with the host key's signature over H checked,
-		// NEWKEYS both ways; gives K (as mpint) and H
-		static (byte[] k, byte[] h) EcdhHandshake(Session s, string Cipher)
+		const string ClientVersion = "SSH-2.0-TestClient_1.0";
+
+		// version lines, then EcdhExchange over plain packets; gives K (as mpint), H and V_S
+		static (byte[] k, byte[] h, string vs) EcdhHandshake(Session s, string Cipher)
 		{
 			s.Server.Open();
 			string vs = s.ReadLine();
 			Assert.StartsWith("SSH-2.0-", vs);
+			s.Feed(Encoding.ASCII.GetBytes(ClientVersion + "\r\n"));
+			(byte[] k, byte[] h) = EcdhExchange(s, vs, Cipher, p => s.Feed(Packet(p)), () => s.ReadPacket());
+			return (k, h, vs);
+		}
 
-			const string vc = "SSH-2.0-TestClient_1.0";
+		// KEXINITs, ecdh-sha2-nistp256 with the host key's signature over H checked, NEWKEYS both
+		// ways (Send/Receive carry the payloads, under the keys in use)
+		static (byte[] k, byte[] h) EcdhExchange(Session s, string vs, string Cipher, Action<byte[]> Send, Func<byte[]> Receive)
+		{
 			byte[] ic = KexInit("ecdh-sha2-nistp256", Cipher);
-			s.Feed(Encoding.ASCII.GetBytes(vc + "\r\n").Concat(Packet(ic)).ToArray());
-			byte[] isKex = s.ReadPacket();
+			Send(ic);
+			byte[] isKex = Receive();
 			Assert.Equal(20, isKex[0]);
 			int o = 17;
 			Assert.Contains("ecdh-sha2-nistp256", Reader(isKex, ref o));
@@ -148,8 +156,8 @@ namespace NSoftware.Tests
 			using ECDiffieHellman ecdh = ECDiffieHellman.Create(ECCurve.NamedCurves.nistP256);
 			ECParameters pub = ecdh.ExportParameters(false);
 			byte[] qc = new byte[] { 4 }.Concat(pub.Q.X).Concat(pub.Q.Y).ToArray();
-			s.Feed(Packet(new byte[] { 30 }.Concat(Str(qc)).ToArray()));
-			byte[] reply = s.ReadPacket();
+			Send(new byte[] { 30 }.Concat(Str(qc)).ToArray());
+			byte[] reply = Receive();
 			Assert.Equal(31, reply[0]);
 			o = 1;
 			byte[] ks = ReadStr(reply, ref o), qs = ReadStr(reply, ref o), sig = ReadStr(reply, ref o);
@@ -162,15 +170,15 @@ namespace NSoftware.Tests
 			ECParameters peer = new ECParameters { Curve = ECCurve.NamedCurves.nistP256, Q = new ECPoint { X = qs.Skip(1).Take(32).ToArray(), Y = qs.Skip(33).ToArray() } };
 			using ECDiffieHellman server = ECDiffieHellman.Create(peer);
 			byte[] k = MPInt(ecdh.DeriveRawSecretAgreement(server.PublicKey));
-			byte[] h = SHA256.HashData(Str(vc).Concat(Str(vs)).Concat(Str(ic)).Concat(Str(isKex)).Concat(Str(ks))
+			byte[] h = SHA256.HashData(Str(ClientVersion).Concat(Str(vs)).Concat(Str(ic)).Concat(Str(isKex)).Concat(Str(ks))
 				.Concat(Str(qc)).Concat(Str(qs)).Concat(k).ToArray());
 			int so = 0;
 			Assert.Equal("rsa-sha2-256", Encoding.ASCII.GetString(ReadStr(sig, ref so)));
 			Assert.True(s.HostKey.VerifyData(h, ReadStr(sig, ref so), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
 
-			// NEWKEYS both ways, then traffic under the RFC 4253 7.2 keys: CS 'A','C','E', SC 'B','D','F'
-			s.Feed(Packet(new byte[] { 21 }));
-			Assert.Equal(new byte[] { 21 }, s.ReadPacket());
+			// NEWKEYS both ways; then traffic goes under the RFC 4253 7.2 keys: CS 'A','C','E', SC 'B','D','F'
+			Send(new byte[] { 21 });
+			Assert.Equal(new byte[] { 21 }, Receive());
 			return (k, h);
 		}
 
@@ -184,7 +192,7 @@ namespace NSoftware.Tests
 		public void Session_NegotiatesEcdhSwitchesKeysAndAcceptsSignedPublicKeyLogin()
 		{
 			Session s = new Session();
-			(byte[] k, byte[] h) = EcdhHandshake(s, "aes128-ctr");
+			(byte[] k, byte[] h, _) = EcdhHandshake(s, "aes128-ctr");
 			Ctr cs = new Ctr(Derive(k, h, 'C', 16), Derive(k, h, 'A', 16));
 			byte[] csMac = Derive(k, h, 'E', 32);
 			Ctr sc = new Ctr(Derive(k, h, 'D', 16), Derive(k, h, 'B', 16));
@@ -234,7 +242,7 @@ namespace NSoftware.Tests
 		public void Session_AesGcmPacketsAuthenticateLengthAndRefuseAlteredTags()
 		{
 			Session s = new Session();
-			(byte[] k, byte[] h) = EcdhHandshake(s, "aes128-gcm@openssh.com");
+			(byte[] k, byte[] h, _) = EcdhHandshake(s, "aes128-gcm@openssh.com");
 			using AesGcm cs = new AesGcm(Derive(k, h, 'C', 16), 16), sc = new AesGcm(Derive(k, h, 'D', 16), 16);
 			byte[] csIv = Derive(k, h, 'A', 12), scIv = Derive(k, h, 'B', 12);
 			Func<byte[], ulong, byte[]> nonce = (iv, n) =>
@@ -265,6 +273,31 @@ namespace NSoftware.Tests
 			Assert.Empty(s.Errors);
 			send(new byte[] { 2 }.Concat(Str("x")).ToArray(), 1, true);
 			Assert.Equal(new[] { 105 }, s.Errors);
+		}
+
+		// a second key exchange under the first keys (RFC 4253 9): the session id stays the
+		// first H, the new keys are derived from the new K and H with it
+		[Fact]
+		public void Rekey_KeepsSessionIdAndSwitchesToNewKeys()
+		{
+			Session s = new Session();
+			(byte[] k, byte[] h, string vs) = EcdhHandshake(s, "aes128-ctr");
+			Ctr cs = new Ctr(Derive(k, h, 'C', 16), Derive(k, h, 'A', 16)), sc = new Ctr(Derive(k, h, 'D', 16), Derive(k, h, 'B', 16));
+			byte[] csMac = Derive(k, h, 'E', 32), scMac = Derive(k, h, 'F', 32);
+			uint cseq = 3, sseq = 3;
+			Action<byte[]> send = p =>
+			{
+				byte[] packet = Packet(p, 16);
+				s.Feed(cs.Transform(packet).Concat(HMACSHA256.HashData(csMac, U32(cseq++).Concat(packet).ToArray())).ToArray());
+			};
+			(byte[] k2, byte[] h2) = EcdhExchange(s, vs, "aes128-ctr", send, () => s.ReadPacket(sc, scMac, sseq++));
+			cs = new Ctr(Derive(k2, h2, 'C', 16, h), Derive(k2, h2, 'A', 16, h));
+			sc = new Ctr(Derive(k2, h2, 'D', 16, h), Derive(k2, h2, 'B', 16, h));
+			csMac = Derive(k2, h2, 'E', 32, h);
+			scMac = Derive(k2, h2, 'F', 32, h);
+			send(new byte[] { 5 }.Concat(Str("ssh-userauth")).ToArray());
+			Assert.Equal(new byte[] { 6 }.Concat(Str("ssh-userauth")).ToArray(), s.ReadPacket(sc, scMac, sseq));
+			Assert.Empty(s.Errors);
 		}
 
 		static byte[] KexInit(string kex, string cipher = "aes128-ctr") => new byte[] { 20 }.Concat(new byte[16])
