@@ -88,5 +88,71 @@ namespace NSoftware.Tests
             der[at] ^= 1;
             Assert.Equal(SBPKICommon.TSBCMSSignatureValidity.csvInvalid, Reopen(der));
         }
+            private sealed class Encryptor : SBMessages.TElMessageEncryptor
+        {
+            public bool Recipient(SBPKCS7.TElPKCS7Recipient r, SBX509.TElX509Certificate cert, byte[] key) { return FillRecipient(r, cert, key); }
+            public byte[] Cipher(byte[] data, byte[] key, byte[] iv) { byte[] o = null; Assert.True(EncryptData(data, key, iv, ref o)); return o; }
+            public byte[] Params(int keyBytes, byte[] iv) { return AlgorithmParams(keyBytes, iv); }
+        }
+
+        [Fact]
+        public void EnvelopeKeyTransportAndContentCipherMatchDotNet()
+        {
+            using RSA key = RSA.Create(2048);
+            var req = new CertificateRequest("CN=recipient", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            using X509Certificate2 c = req.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
+            var cert = new SBX509.TElX509Certificate(null);
+            cert.LoadFromBuffer(c.RawData);
+            byte[] cek = RandomNumberGenerator.GetBytes(32);
+            byte[] iv = RandomNumberGenerator.GetBytes(16);
+
+            var enc = new Encryptor();
+            var r = new SBPKCS7.TElPKCS7Recipient();
+            Assert.True(enc.Recipient(r, cert, cek));
+            Assert.Equal(new byte[] { 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x01, 0x01 }, r.KeyEncryptionAlgorithm);
+            Assert.Equal(cek, key.Decrypt(r.EncryptedKey, RSAEncryptionPadding.Pkcs1));
+            enc.UseOAEP = true;
+            r = new SBPKCS7.TElPKCS7Recipient();
+            Assert.True(enc.Recipient(r, cert, cek));
+            Assert.Equal(new byte[] { 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x01, 0x07 }, r.KeyEncryptionAlgorithm);
+            Assert.Equal(cek, key.Decrypt(r.EncryptedKey, RSAEncryptionPadding.OaepSHA256));
+
+            byte[] data = Encoding.ASCII.GetBytes("enveloped content, two AES blocks and a bit");
+            enc.Algorithm = SBConstants.__Global.SB_ALGORITHM_CNT_AES256;
+            using (Aes aes = Aes.Create())
+            {
+                aes.Key = cek;
+                Assert.Equal(aes.EncryptCbc(data, iv, PaddingMode.PKCS7), enc.Cipher(data, cek, iv));
+            }
+            var p = new AsnReader(enc.Params(32, iv), AsnEncodingRules.DER);
+            Assert.Equal(iv, p.ReadOctetString());
+            enc.Algorithm = SBConstants.__Global.SB_ALGORITHM_CNT_RC2;
+            var rc2 = new AsnReader(enc.Params(16, new byte[8]), AsnEncodingRules.DER).ReadSequence();
+            Assert.Equal(58, (int)rc2.ReadInteger()); // RFC 8018 B.2.3: version 58 for 128 effective bits
+            Assert.Equal(new byte[8], rc2.ReadOctetString());
+
+            byte[] output = null;
+            int size = 0;
+            enc.CertStorage = new SBCustomCertStorage.TElMemoryCertStorage(null);
+            enc.CertStorage.Add(cert, true);
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => enc.Encrypt(data, ref output, ref size));
+            var tsp = new SBTSPServer.TElFileTSPServer();
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => tsp.LoadRequestFromStream(new MemoryStream(new byte[] { 0x30, 0x00 })));
+        }
+
+        [Fact]
+        public void RsaPublicKeyCheckAcceptsTheDigestInfoOfTheHash()
+        {
+            using RSA key = RSA.Create(2048);
+            RSAParameters pub = key.ExportParameters(false);
+            byte[] hash = SHA256.HashData(Encoding.ASCII.GetBytes("DKIM header block"));
+            byte[] sig = key.SignHash(hash, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            Assert.True(SBRSA.__Global.ValidateSignature(hash, pub.Modulus, pub.Exponent, sig));
+            byte[] other = (byte[])hash.Clone();
+            other[0] ^= 1;
+            Assert.False(SBRSA.__Global.ValidateSignature(other, pub.Modulus, pub.Exponent, sig));
+            sig[5] ^= 1;
+            Assert.False(SBRSA.__Global.ValidateSignature(hash, pub.Modulus, pub.Exponent, sig));
+        }
     }
 }

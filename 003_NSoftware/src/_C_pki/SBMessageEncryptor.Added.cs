@@ -93,7 +93,7 @@ namespace SBMessages
 		/// The content-encryption AlgorithmIdentifier parameters: the IV as an OCTET STRING, for RC2
 		/// the RFC 8018 B.2.3 SEQUENCE of version and IV, for RC4 NULL.
 		/// </summary>
-		private byte[] AlgorithmParams(int KeyBytes, byte[] IV)
+		protected byte[] AlgorithmParams(int KeyBytes, byte[] IV)
 		{
 			if (FAlgorithm == SBConstants.__Global.SB_ALGORITHM_CNT_RC4)
 				return new byte[] { 0x05, 0x00 };
@@ -137,7 +137,7 @@ namespace SBMessages
 			}
 		}
 
-		private bool EncryptData(byte[] Data, byte[] Key, byte[] IV, ref byte[] Encrypted)
+		protected bool EncryptData(byte[] Data, byte[] Key, byte[] IV, ref byte[] Encrypted)
 		{
 			TElSymmetricCryptoFactory Factory = new TElSymmetricCryptoFactory();
 			TElSymmetricCrypto Crypto;
