@@ -701,7 +701,7 @@ namespace SBCMC
 			// value again afterwards.
 			Tag.TagId = 166;
 			SBASN1Tree.TElASN1ConstrainedTag TAG;
-			TAG = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(true))));
+			TAG = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
 			// Throws if Algorithm was never assigned, because the constructor leaves it null.
 			FAlgorithm.SaveToTag(TAG);
 			SBASN1Tree.TElASN1SimpleTag __tmp0;
@@ -884,7 +884,7 @@ namespace SBCMC
 			SBASN1Tree.TElASN1ConstrainedTag TAG;
 			if (FValidity != null)
 			{
-				TAG = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(true))));
+				TAG = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
 				FValidity.SaveToTag(TAG);
 				// The tag is set after the inner SaveToTag because that call overwrites TagId with
 				// its own value (48 for validity); reversing the order would lose the context tag.
@@ -892,20 +892,20 @@ namespace SBCMC
 			}
 			if (FSubject != null)
 			{
-				TAG = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(true))));
+				TAG = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
 				FSubject.SaveToTag(TAG);
 				// Set after FSubject.SaveToTag for the same reason as the validity tag above.
 				TAG.TagId = 165;
 			}
 			// The public key field is always emitted, even when no algorithm has been set.
-			TAG = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(true))));
+			TAG = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
 			FSubjectPublicKeyInfo.SaveToTag(TAG);
 			TAG.TagId = 166;
 			SBX509Ext.TElExtensionWriter Writer = new SBX509Ext.TElExtensionWriter(FExtensions, false);
 			try
 			{
 				SBASN1Tree.TElASN1SimpleTag TAG2;
-				TAG2 = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(false))));
+				TAG2 = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false))));
 				TAG2.WriteHeader = false;
 				{
 					byte[] arr__ = Writer.WriteExtensions();

@@ -66,7 +66,7 @@ using SBSocket;
 
 namespace SBCMC
 {
-    public class __Global
+    public partial class __Global
     {
         public const TSBFullPKIFormat fpfBinary = TSBFullPKIFormat.fpfBinary;
         public const TSBFullPKIFormat fpfBase64 = TSBFullPKIFormat.fpfBase64;

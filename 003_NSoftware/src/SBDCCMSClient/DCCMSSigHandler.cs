@@ -102,7 +102,7 @@ namespace SBDCCMSClient
 				
 				// Signs only if the signature is still initialized, so an OnBeforeSign handler
 				// that has already signed it is not overridden.
-				if (cs.State == TSBCMSSignatureState.ssInitialized)
+				if (cs.State == TSBCMSSignatureState.cssUnsigned)
 				{
 					// The whole storage goes along so its certificates can be included with the
 					// signature.

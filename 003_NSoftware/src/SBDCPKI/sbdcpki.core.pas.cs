@@ -513,7 +513,7 @@ protected internal override bool IsOperationSupported(SBDC.TSBDCOperation Operat
 		SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCCMS", "TElDCCMSSignOperationHandler", "IsOperationSupported", "Operation: " + SBStrUtils.__Global.IntToStr((int)Operation));
 		SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCCMS", "TElDCCMSSignOperationHandler", "IsOperationSupported", "OperationID: " + OperationID);
 	}
-	result = Operation == SBDC.TSBDCOperation.opSign;
+	result = Operation == SBDC.TSBDCOperation.dcPKCS7Sign;
 	if (result)
 	{
 		if (OperationID != null && OperationID.Length > 0)
