@@ -154,5 +154,30 @@ namespace NSoftware.Tests
             sig[5] ^= 1;
             Assert.False(SBRSA.__Global.ValidateSignature(hash, pub.Modulus, pub.Exponent, sig));
         }
+            [Fact]
+        public void AuthenticodeChecksumAddsLittleEndianWordsAcrossOddChunks()
+        {
+            var c = new SBAuthenticode.TElAuthenticodeChecksum();
+            c.Update(new byte[] { 0x01, 0x02, 0x03 }, 0, 3);
+            Assert.Equal(0x0201u + 0x03u + 3u, c.Finish(3));
+
+            byte[] data = new byte[4099];
+            new Random(7).NextBytes(data);
+            uint sum = 0;
+            for (int i = 0; i < data.Length; i += 2)
+            {
+                sum += (uint)(data[i] | (i + 1 < data.Length ? data[i + 1] << 8 : 0));
+                sum = (sum & 0xffff) + (sum >> 16);
+            }
+            var whole = new SBAuthenticode.TElAuthenticodeChecksum();
+            whole.Update(data, 0, data.Length);
+            var parts = new SBAuthenticode.TElAuthenticodeChecksum();
+            parts.Update(data, 0, 3);
+            parts.Update(data, 3, 1000);
+            parts.Update(data, 1003, data.Length - 1003);
+            Assert.Equal(whole.Finish((uint)data.Length), parts.Finish((uint)data.Length));
+            uint expected = sum + (uint)data.Length;
+            Assert.Equal(expected, whole.Finish((uint)data.Length));
+        }
     }
 }

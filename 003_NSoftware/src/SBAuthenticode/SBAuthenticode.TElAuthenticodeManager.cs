@@ -19,7 +19,7 @@ namespace SBAuthenticode
 	/// A manager class allows to sign and verify Microsoft Authenticode signatures.
 	/// </summary>
 	[PopulateAsyncMethods(true)]
-	public class TElAuthenticodeManager : TSBControlBase
+	public partial class TElAuthenticodeManager : TSBControlBase
 	{
 		protected internal uint FActualChecksum;
         protected internal TElAuthenticodeChecksum FBaseChecksum;

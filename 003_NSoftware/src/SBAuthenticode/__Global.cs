@@ -9,7 +9,7 @@ using SBX509;
 
 namespace SBAuthenticode {
 	
-	public static class __Global {
+	public static partial class __Global {
 		
 		public const TSBAuthenticodeDigestAlgorithm acdUnknown = TSBAuthenticodeDigestAlgorithm.acdUnknown;
 		
