@@ -46,21 +46,21 @@ namespace SBDCPKCS7
 				var tempVar2 = tempVar + 1;
 				do
 				{
-					if (SBUtils.CompareContent(ParamID, a.InputPars.get_OIDs(I)))
+					if (SBUtils.__Global.CompareContent(ParamID, a.InputPars.get_OIDs(I)))
 					{
-						Result = SBUtils.CloneArray(a.InputPars[I]);
+						Result = SBUtils.__Global.CloneArray(a.InputPars[I]);
 						return Result;
 					}
 					I++;
 				} while (!(I == tempVar2));
 			}
-			Result = SBUtils.CloneArray(Def);
+			Result = SBUtils.__Global.CloneArray(Def);
 			return Result;
 		}
 
 		static bool GetBoolInputParam(SignContext a, byte[] ParamID, bool Def)
 		{
-			bool Result = SBDC.DCByteArrayToBool(GetInputParam(a, ParamID, SBUtils.EmptyArray()), Def);
+			bool Result = SBDC.__Global.DCByteArrayToBool(GetInputParam(a, ParamID, SBUtils.__Global.EmptyArray()), Def);
 			return Result;
 		}
 
@@ -69,7 +69,7 @@ namespace SBDCPKCS7
 		/// </summary>
 		static void LoadAttributesFromInputParam(SignContext a, byte[] ParamID, TElPKCS7Attributes Attrs)
 		{
-			byte[] Buf = GetInputParam(a, ParamID, SBUtils.EmptyArray());
+			byte[] Buf = GetInputParam(a, ParamID, SBUtils.__Global.EmptyArray());
 			if (Buf != null && Buf.Length > 0)
 			{
 				Attrs.LoadFromBuffer(Buf, 0, Buf.Length);
@@ -112,21 +112,21 @@ namespace SBDCPKCS7
 			TElDCPKCS7SignParameters SignPars = null;
 			
 			a.InputPars = InputPars;
-			SBUtils.CheckLicenseKey();
-			if (SBUtils.SwSLicenseKeySet() && ! SBUtils.SwSPackageIncluded(26))
+			SBUtils.__Global.CheckLicenseKey();
+			if (SBUtils.__Global.SwSLicenseKeySet() && ! SBUtils.__Global.SwSPackageIncluded(26))
 			{
 				throw new EElLicenseError("Your SecureBlackbox license key doesn't enable the requested functionality. Please check if you have a license for the components that you are trying to use.");
 			}
-			if (SBDumper.Dumper != null && SBDumper.Dumper.Level != TSBDumperDetailLevel.ddlNone)
+			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone)
 			{
-				SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "Sign", "Data:");
-				SBDumper.Dumper.WriteBinary(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "Sign", Data, 0, Data != null ? Data.Length : 0);
-				SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "Sign", "HashAlg:");
-				SBDumper.Dumper.WriteBinary(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "Sign", HashAlg, 0, HashAlg != null ? HashAlg.Length : 0);
-				SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "Sign", "RequestedCertificates: " + SBStrUtils.IntToStr((int)RequestedCertificates));
-				SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "Sign", "SigningCertInfo Count: " + SBStrUtils.IntToStr(SigningCertInfo.Count));
-				SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "Sign", "InputPars Count: " + SBStrUtils.IntToStr(a.InputPars.Count));
-				SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "Sign", "Keys Count: " + SBStrUtils.IntToStr(Keys.Count));
+				SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "Sign", "Data:");
+				SBDumper.__Global.Dumper.WriteBinary(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "Sign", Data, 0, Data != null ? Data.Length : 0);
+				SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "Sign", "HashAlg:");
+				SBDumper.__Global.Dumper.WriteBinary(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "Sign", HashAlg, 0, HashAlg != null ? HashAlg.Length : 0);
+				SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "Sign", "RequestedCertificates: " + SBStrUtils.__Global.IntToStr((int)RequestedCertificates));
+				SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "Sign", "SigningCertInfo Count: " + SBStrUtils.__Global.IntToStr(SigningCertInfo.Count));
+				SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "Sign", "InputPars Count: " + SBStrUtils.__Global.IntToStr(a.InputPars.Count));
+				SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "Sign", "Keys Count: " + SBStrUtils.__Global.IntToStr(Keys.Count));
 			}
 			if (FCertStorage == null)
 				throw new EElDCPKCS7SignOperationHandlerError(131078, "No signing certificate");
@@ -149,10 +149,10 @@ namespace SBDCPKCS7
 						a.Signer.InputIsHash = true;
 						a.Signer.SignatureType = TSBMessageSignatureType.mstPublicKey;
 						a.Signer.CertStorage = FCertStorage;
-						a.Signer.HashAlgorithm = SBConstants.GetHashAlgorithmByOID(HashAlg);
+						a.Signer.HashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(HashAlg);
 						SignPars.CustomSignedAttributes.Copy(a.Signer.AuthenticatedAttributes);
 						SignPars.CustomUnsignedAttributes.Copy(a.Signer.UnauthenticatedAttributes);
-						a.Signer.ContentType = SBUtils.CloneArray(SignPars.ContentType);
+						a.Signer.ContentType = SBUtils.__Global.CloneArray(SignPars.ContentType);
 						a.Signer.SigningTime = SignPars.SigningTime;
 						a.Signer.IncludeCertificates = SignPars.IncludeCertsToSgnData;
 						a.Signer.IncludeChain = SignPars.IncludeCertChain;
@@ -189,19 +189,19 @@ namespace SBDCPKCS7
 						// RespLen. The second call writes into a buffer of that size, and only its
 						// error code is checked.
 						a.Signer.Sign(Data, 0, Data != null ? Data.Length : 0, Result, 0, ref RespLen, true);
-						SBUtils.SetLength(ref Result, RespLen);
+						SBUtils.__Global.SetLength(ref Result, RespLen);
 						ErrorCode = a.Signer.Sign(Data, 0, Data != null ? Data.Length : 0, Result, 0, ref RespLen, true);
 						if (ErrorCode != 0)
 							throw new EElDCPKCS7SignOperationHandlerError(string.Format("Signing failed (error code: {0})", ErrorCode));
 						// The buffer is trimmed to the length actually written, which can be below
 						// the size estimate.
-						SBUtils.SetLength(ref Result, RespLen);
+						SBUtils.__Global.SetLength(ref Result, RespLen);
 					}
 					finally
 					{
 						{
 							object tempObj = a.Signer;
-							SBUtils.FreeAndNil(ref tempObj);
+							SBUtils.__Global.FreeAndNil(ref tempObj);
 							a.Signer = (TElMessageSigner)tempObj;
 						}
 					}
@@ -210,7 +210,7 @@ namespace SBDCPKCS7
 				{
 					{
 						object tempObj2 = SignPars;
-						SBUtils.FreeAndNil(ref tempObj2);
+						SBUtils.__Global.FreeAndNil(ref tempObj2);
 						SignPars = (TElDCPKCS7SignParameters)tempObj2;
 					}
 				}
@@ -218,7 +218,7 @@ namespace SBDCPKCS7
 				// CertsOut are still added after it.
 				if (RequestedCertificates != TSBDCRequestedCertificatesOption.rcoNone)
 				{
-					AddCertToRDN(Cert, Keys, SBDCPKIConstants.SB_OID_DC_SIGNING_CERTIFICATE);
+					AddCertToRDN(Cert, Keys, SBDCPKIConstants.__Global.SB_OID_DC_SIGNING_CERTIFICATE);
 				}
 				var tempVar = CertsOut.Count - 1;
 				I = 0;
@@ -227,7 +227,7 @@ namespace SBDCPKCS7
 					var tempVar2 = tempVar + 1;
 					do
 					{
-						AddCertToRDN(CertsOut[I], Keys, SBDCPKIConstants.SB_OID_DC_CERTIFICATE);
+						AddCertToRDN(CertsOut[I], Keys, SBDCPKIConstants.__Global.SB_OID_DC_CERTIFICATE);
 						I++;
 					} while (!(I == tempVar2));
 				}
@@ -236,14 +236,14 @@ namespace SBDCPKCS7
 			{
 				{
 					object tempObj3 = CertsOut;
-					SBUtils.FreeAndNil(ref tempObj3);
+					SBUtils.__Global.FreeAndNil(ref tempObj3);
 					CertsOut = (TElMemoryCertStorage)tempObj3;
 				}
 			}
-			if (SBDumper.Dumper != null && SBDumper.Dumper.Level != TSBDumperDetailLevel.ddlNone)
+			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone)
 			{
-				SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "Sign", "Result:");
-				SBDumper.Dumper.WriteBinary(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "Sign", Result, 0, Result != null ? Result.Length : 0);
+				SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "Sign", "Result:");
+				SBDumper.__Global.Dumper.WriteBinary(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "Sign", Result, 0, Result != null ? Result.Length : 0);
 			}
 			return Result;
 		}
@@ -256,12 +256,12 @@ namespace SBDCPKCS7
 		protected internal override bool IsOperationSupported(TSBDCOperation Operation, string OperationID)
 		{
 			bool Result = false;
-			if (SBDumper.Dumper != null && SBDumper.Dumper.Level != TSBDumperDetailLevel.ddlNone)
+			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone)
 			{
-				SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "IsOperationSupported", "Operation: " + SBStrUtils.IntToStr((int)Operation));
-				SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "IsOperationSupported", "OperationID: " + OperationID);
+				SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "IsOperationSupported", "Operation: " + SBStrUtils.__Global.IntToStr((int)Operation));
+				SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "IsOperationSupported", "OperationID: " + OperationID);
 			}
-			Result = Operation == TSBDCOperation.opSign;
+			Result = Operation == TSBDCOperation.dcPKCS7Sign;
 			if (Result)
 			{
 				if (OperationID != null && OperationID.Length > 0)
@@ -269,8 +269,8 @@ namespace SBDCPKCS7
 				else
 					Result = FAcceptedOperationIDs.Count == 0 ? true : FAcceptedOperationIDs.IndexOf(OperationID) >= 0;
 			}
-			if (SBDumper.Dumper != null && SBDumper.Dumper.Level != TSBDumperDetailLevel.ddlNone)
-				SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "IsOperationSupported", "Result: " + SBUtils.SBBoolToStr(Result));
+			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone)
+				SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "DC", "SBDCPKCS7", "TElDCPKCS7SignOperationHandler", "IsOperationSupported", "Result: " + SBUtils.__Global.SBBoolToStr(Result));
 			return Result;
 		}
 		

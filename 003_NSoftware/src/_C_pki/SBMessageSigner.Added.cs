@@ -279,6 +279,30 @@ namespace SBMessages
 			return 0;
 		}
 
+		/// <summary>Signs InSize octets of InBuffer from InStartIndex into OutBuffer at OutStartIndex (OutSize as in the array form).</summary>
+		public int Sign(byte[] InBuffer, int InStartIndex, int InSize, byte[] OutBuffer, int OutStartIndex, ref int OutSize, bool Detached)
+		{
+			byte[] input = SBUtils.__Global.CloneArray(InBuffer, InStartIndex, InSize);
+			byte[] output = null;
+			int size = 0;
+			int err = Sign(input, ref output, ref size, Detached);
+			if (err == ERROR_BUFFER_TOO_SMALL)
+			{
+				output = new byte[size];
+				err = Sign(input, ref output, ref size, Detached);
+			}
+			if (err != 0)
+				return err;
+			if (OutSize < size || OutBuffer == null || OutBuffer.Length - OutStartIndex < size)
+			{
+				OutSize = size + FExtraSpace;
+				return ERROR_BUFFER_TOO_SMALL;
+			}
+			Array.Copy(output, 0, OutBuffer, OutStartIndex, size);
+			OutSize = size;
+			return 0;
+		}
+
 		/// <summary>Signs InCount octets of InStream (0: to its end) and writes the message to OutStream.</summary>
 		public virtual int Sign(Stream InStream, Stream OutStream, bool Detached = false, long InCount = 0)
 		{
