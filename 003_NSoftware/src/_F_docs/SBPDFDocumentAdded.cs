@@ -33,6 +33,8 @@ namespace SBPDF
 
 		static __Global()
 		{
+			GlyphNamesStr = LatinGlyphNames;
+			GlyphNamesIdx = LatinGlyphNameRuns;
 			KnownSecurityHandlers = new ArrayList();
 			KnownSecurityHandlersSynchronizer = new TElSharedResource();
 			KnownEncodingHandlers = new ArrayList();

@@ -4,7 +4,8 @@ namespace SBPDF
 	// Unicode code point, in the layout GetFontGlyphWidth reads: the default width (0, the PDF
 	// MissingWidth default), then runs of [first code, last code, one width per code]. Taken from
 	// the fonts' published metrics (the AFM widths as the groff PostScript font descriptions
-	// carry them), glyph names mapped to Unicode by the Adobe Glyph List.
+	// carry them), glyph names mapped to Unicode by the Adobe Glyph List; and the names of those
+	// glyphs for the encoding differences of the widget fonts.
 	public partial class __Global
 	{
 		// HR: 231 glyphs
@@ -154,6 +155,42 @@ namespace SBPDF
 			500, 710, 711, 333, 333, 728, 733, 333, 333, 333, 333, 333, 333, 8211, 8212, 500, 1000, 8216, 8218, 333, 333,
 			333, 8220, 8222, 500, 500, 500, 8224, 8226, 500, 500, 350, 8230, 8230, 1000, 8240, 8240, 1000, 8249, 8250,
 			333, 333, 8260, 8260, 167, 8364, 8364, 500, 8482, 8482, 1000, 8722, 8722, 606, 64257, 64258, 556, 556
+		};
+		// Glyph names (Adobe Glyph List) of the characters the standard Latin text fonts have, for
+		// GetGlyphNameByUCS: GlyphNamesIdx holds (first code, count, code - index) per run of
+		// consecutive codes, GlyphNamesStr the names in code order.
+		private static readonly string[] LatinGlyphNames = new string[]
+		{
+			"space", "exclam", "quotedbl", "numbersign", "dollar", "percent", "ampersand", "quotesingle", "parenleft",
+			"parenright", "asterisk", "plus", "comma", "hyphen", "period", "slash", "zero", "one", "two", "three",
+			"four", "five", "six", "seven", "eight", "nine", "colon", "semicolon", "less", "equal", "greater",
+			"question", "at", "A", "B", "C", "D", "E", "F", "G", "H", "I", "J", "K", "L", "M", "N", "O", "P", "Q", "R",
+			"S", "T", "U", "V", "W", "X", "Y", "Z", "bracketleft", "backslash", "bracketright", "asciicircum",
+			"underscore", "grave", "a", "b", "c", "d", "e", "f", "g", "h", "i", "j", "k", "l", "m", "n", "o", "p", "q",
+			"r", "s", "t", "u", "v", "w", "x", "y", "z", "braceleft", "bar", "braceright", "asciitilde", "exclamdown",
+			"cent", "sterling", "currency", "yen", "brokenbar", "section", "dieresis", "copyright", "ordfeminine",
+			"guillemotleft", "logicalnot", "registered", "macron", "degree", "plusminus", "twosuperior", "threesuperior",
+			"acute", "mu", "paragraph", "periodcentered", "cedilla", "onesuperior", "ordmasculine", "guillemotright",
+			"onequarter", "onehalf", "threequarters", "questiondown", "Agrave", "Aacute", "Acircumflex", "Atilde",
+			"Adieresis", "Aring", "AE", "Ccedilla", "Egrave", "Eacute", "Ecircumflex", "Edieresis", "Igrave", "Iacute",
+			"Icircumflex", "Idieresis", "Eth", "Ntilde", "Ograve", "Oacute", "Ocircumflex", "Otilde", "Odieresis",
+			"multiply", "Oslash", "Ugrave", "Uacute", "Ucircumflex", "Udieresis", "Yacute", "Thorn", "germandbls",
+			"agrave", "aacute", "acircumflex", "atilde", "adieresis", "aring", "ae", "ccedilla", "egrave", "eacute",
+			"ecircumflex", "edieresis", "igrave", "iacute", "icircumflex", "idieresis", "eth", "ntilde", "ograve",
+			"oacute", "ocircumflex", "otilde", "odieresis", "divide", "oslash", "ugrave", "uacute", "ucircumflex",
+			"udieresis", "yacute", "thorn", "ydieresis", "dotlessi", "Lslash", "lslash", "OE", "oe", "Scaron", "scaron",
+			"Ydieresis", "Zcaron", "zcaron", "florin", "circumflex", "caron", "breve", "dotaccent", "ring", "ogonek",
+			"tilde", "hungarumlaut", "endash", "emdash", "quoteleft", "quoteright", "quotesinglbase", "quotedblleft",
+			"quotedblright", "quotedblbase", "dagger", "daggerdbl", "bullet", "ellipsis", "perthousand", "guilsinglleft",
+			"guilsinglright", "fraction", "Euro", "trademark", "minus", "fi", "fl"
+		};
+
+		private static readonly ushort[] LatinGlyphNameRuns = new ushort[]
+		{
+			32, 95, 32, 161, 12, 66, 174, 82, 67, 305, 1, 116, 321, 2, 131, 338, 2, 146, 352, 2, 158, 376, 1, 180, 381,
+			2, 184, 402, 1, 203, 710, 2, 510, 728, 6, 526, 8211, 2, 8003, 8216, 3, 8006, 8220, 3, 8007, 8224, 3, 8008,
+			8230, 1, 8011, 8240, 1, 8020, 8249, 2, 8028, 8260, 1, 8037, 8364, 1, 8140, 8482, 1, 8257, 8722, 1, 8496,
+			64257, 2, 64030
 		};
 	}
 }
