@@ -1923,15 +1923,15 @@ namespace SBPDFSecurity
 					"Please check if you have a license for the components that you are trying to use.");
 
 			bool result = false;
-			if (SBUtils.__Global.CompareContent(FSubfilter, "adbe.x509.rsa_sha1"))
+			if ((SBUtils.__Global.CompareStr(FSubfilter, "adbe.x509.rsa_sha1") == 0))
 			{
 				result = ValidateHashPKCS1(Hash, StartIndex, Count);
 			}
-			else if (SBUtils.__Global.CompareContent(FSubfilter, "adbe.pkcs7.detached"))
+			else if ((SBUtils.__Global.CompareStr(FSubfilter, "adbe.pkcs7.detached") == 0))
 			{
 				result = ValidateHashPKCS7Detached(Hash, StartIndex, Count, true);
 			}
-			else if (SBUtils.__Global.CompareContent(FSubfilter, "adbe.pkcs7.sha1"))
+			else if ((SBUtils.__Global.CompareStr(FSubfilter, "adbe.pkcs7.sha1") == 0))
 			{
 				result = ValidateHashPKCS7Detached(Hash, StartIndex, Count, false);
 			}
