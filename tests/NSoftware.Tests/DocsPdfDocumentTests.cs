@@ -141,6 +141,14 @@ namespace NSoftware.Tests
             Assert.False(bad.IsUserPasswordValid());
             Assert.False(bad.IsOwnerPasswordValid());
             Assert.Throws<EElPDFPasswordSecurityHandlerError>(() => bad.Key());
+
+            // a /Perms entry that is not one AES block fails the permissions check
+            var doc2 = new FileDoc(Convert.FromBase64String(b64));
+            (doc2.EncryptDict.GetItemByName("Perms") as TElPDFString).BinaryValue = new byte[8];
+            var h2 = new Handler();
+            doc2.LoadEncryption(h2);
+            h2.UserPassword = "user";
+            Assert.Throws<EElPDFPasswordSecurityHandlerError>(() => h2.Key());
         }
 
         [Fact]

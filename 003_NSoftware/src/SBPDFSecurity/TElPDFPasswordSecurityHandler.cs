@@ -1056,7 +1056,7 @@ namespace SBPDFSecurity
 		{
 			bool result;
 			
-			if ((FPermissionsEncrypted != null ? ((Array)FPermissionsEncrypted).Length : 0) != 16 && (FEncryptionKey != null ? ((Array)FEncryptionKey).Length : 0) != 32)
+			if ((FPermissionsEncrypted != null ? ((Array)FPermissionsEncrypted).Length : 0) != 16 || (FEncryptionKey != null ? ((Array)FEncryptionKey).Length : 0) != 32)
 			{
 				result = false;
 				return result;
