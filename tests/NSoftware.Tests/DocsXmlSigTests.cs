@@ -9,7 +9,7 @@ namespace NSoftware.Tests
     /// <summary>
     /// XML signature layer of chunk F: the enveloped reference digest (enveloped-signature and
     /// C14N transforms over a parsed document) and the licence gate of signing and verifying
-    /// (XML signer/verifier, Office Open XML signature handler).
+    /// (XML signer/verifier, Office Open XML signature handler, ASiC container).
     /// </summary>
     public class DocsXmlSigTests
     {
@@ -82,6 +82,10 @@ namespace NSoftware.Tests
             // Office document signatures sit behind their own package check.
             var office = new SBOfficeSecurity.TElOfficeOpenXMLSignatureHandler();
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => office.Validate());
+
+            // An ASiC container is a ZIP archive: making one stops at the archive's check.
+            var asic = new SBASiCContainer.TElASiCContainer();
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => asic.CreateContainer());
         }
     }
 }
