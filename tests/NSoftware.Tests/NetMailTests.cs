@@ -120,6 +120,17 @@ namespace NSoftware.Tests
 			// 400 goes out through SendResponseHeaders, which is behind the licence check
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => Server.Receive("GET /only-two-parts\r\nHost: a\r\n\r\n"));
 			Assert.False(Seen);
+
+			// with Basic authentication on, a request without credentials is answered 401 (through the
+			// same path) and never reaches the after-authorization stage
+			HttpProbe Guarded = new HttpProbe();
+			Guarded.AuthBasic = true;
+			bool Required = false, Authorized = false;
+			Guarded.OnRequestHeadersReceived += (object s, SBHTTPSServer.TElHTTPServerRequestParams R, ref bool Accept) => Required = R.RequireAuth;
+			Guarded.OnAfterAuthorization += (object s, SBHTTPSServer.TElHTTPServerRequestParams R, ref bool Accept) => Authorized = true;
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => Guarded.Receive("GET /private HTTP/1.1\r\nHost: a\r\n\r\n"));
+			Assert.True(Required);
+			Assert.False(Authorized);
 		}
 
 		[Fact]

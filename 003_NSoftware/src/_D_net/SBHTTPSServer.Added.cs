@@ -63,6 +63,8 @@ namespace SBHTTPSServer
 				return result;
 			}
 
+			// authorization is asked for when the server has a mechanism on; handlers may change it
+			req.RequireAuth = FAuthBasic || FAuthDigest || FAuthWebForm;
 			if (req.FMethod == TSBHTTPMethod.hmOptions && FAllowOptionsResponseWithoutAuth)
 				req.SkipAuth = true;
 

@@ -140,7 +140,6 @@ namespace SBHTTPSServer
 			FRequest = RequestInfo;
 			FUsername = "";
 			FRequestFilter = "";
-			RequestInfo.RequireAuth = owner.AuthBasic || owner.AuthDigest;
 			if (RequestInfo.Method == TSBHTTPMethod.hmCustom && !owner.AllowCustomRequests)
 			{
 				Accepted = false;
