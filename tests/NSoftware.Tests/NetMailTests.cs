@@ -112,6 +112,30 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void HttpServerWebFormLoginAuthenticatesTheSession()
+		{
+			HttpProbe Server = new HttpProbe();
+			Server.SessionManager = new SBHTTPSServer.TElHTTPMemorySessionManager();
+			Server.AuthWebForm = true;
+			Server.UseCSRFAttacksProtection = false;
+			string Cookie = null;
+			List<string> Passed = new List<string>();
+			Server.OnSessionCreate += (s, R, Session, C) => Cookie = Session.SessionID;
+			Server.OnVerifyUserAuthInfo += (object s, SBHTTPSServer.TElHTTPServerRequestParams R, SBHTTPSCommon.TSBHTTPAuthMechanism M, string User, string Pass, ref bool Accept) =>
+				Accept = User == "alice" && Pass == "pw";
+			Server.OnAfterAuthorization += (object s, SBHTTPSServer.TElHTTPServerRequestParams R, ref bool Accept) => Passed.Add(R.URL);
+			// the login form is posted to the login URL without being authorized first
+			string Form = "login=alice&password=pw";
+			Server.Receive("POST /sbb/login HTTP/1.1\r\nHost: a\r\nContent-Type: application/x-www-form-urlencoded\r\nContent-Length: " + Form.Length + "\r\n\r\n" + Form);
+			Assert.NotNull(Cookie);
+			Server.Receive("GET /private HTTP/1.1\r\nHost: a\r\nCookie: SECUREBLACKBOXSESSION=" + Cookie + "\r\n\r\n");
+			Assert.Equal(new[] { "/sbb/login", "/private" }, Passed);
+			// a new visitor gets the login page (through the licence-gated response path)
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => Server.Receive("GET /private HTTP/1.1\r\nHost: a\r\n\r\n"));
+			Assert.Equal(2, Passed.Count);
+		}
+
+		[Fact]
 		public void HttpServerAnswersAMalformedHeadThroughTheLicensedResponsePath()
 		{
 			HttpProbe Server = new HttpProbe();
