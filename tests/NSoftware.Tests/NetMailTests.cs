@@ -44,6 +44,32 @@ namespace NSoftware.Tests
 			Assert.Throws<SBPOP3Client.EElPOP3Error>(() => Client.Reply("* OK IMAP", out Reason));
 		}
 
+		// The SMTP client's send cache, sized so that nothing is flushed to the (closed) connection.
+		private sealed class SmtpProbe : SBSMTPClient.TElSMTPClient
+		{
+			public SmtpProbe() { FSendBuffer = new byte[256]; FSendBufferOffset = 0; FSendBufferLastBytes = 0x0D0A; }
+			public void Body(string Text) { byte[] B = Encoding.ASCII.GetBytes(Text); SendCached(B, 0, B.Length, true); }
+			public string Cached { get { return Encoding.ASCII.GetString(FSendBuffer, 0, FSendBufferOffset); } }
+			public int LastBytes { get { return FSendBufferLastBytes; } }
+		}
+
+		[Fact]
+		public void SmtpBodyDotsAreStuffedAcrossWritesAndOpenIsLicensed()
+		{
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => new SBSMTPClient.TElSMTPClient().Open());
+
+			SmtpProbe Smtp = new SmtpProbe();
+			// a dot opening the body, one after CR LF inside a write, one after a CR LF split over
+			// two writes (CR | LF.), and a dot inside a line, which stays single
+			Smtp.Body(".a\r\n.b\r\nc.d\r");
+			Assert.Equal(13, Smtp.LastBytes);
+			Smtp.Body("\n.e\r\n");
+			Assert.Equal("..a\r\n..b\r\nc.d\r\n..e\r\n", Smtp.Cached);
+			Assert.Equal(0x0D0A, Smtp.LastBytes);
+			Smtp.Body("f");
+			Assert.Equal(0, Smtp.LastBytes);
+		}
+
 		[Fact]
 		public void LdapMessageLengthTakesShortAndLongForms()
 		{
