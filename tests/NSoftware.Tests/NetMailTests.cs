@@ -162,6 +162,24 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void HttpServerHandsValidWebSocketUpgradesToAWebSocketServer()
+		{
+			HttpProbe Server = new HttpProbe();
+			int Handed = 0, Bodies = 0;
+			Server.OnBeforeWebSocketServerUsed += (s, Ws) => { if (Ws != null) Handed++; };
+			Server.OnRequestBodyReceived += (s, R) => Bodies++;
+			string Head = "GET /chat HTTP/1.1\r\nHost: a\r\nUpgrade: websocket\r\nConnection: Upgrade\r\nSec-WebSocket-Key: dGhlIHNhbXBsZSBub25jZQ==\r\n";
+			// an unsupported protocol version stays a plain GET
+			Server.Receive(Head + "Sec-WebSocket-Version: 8\r\n\r\n");
+			Assert.Equal(0, Handed);
+			Assert.Equal(1, Bodies);
+			// version 13: a WebSocket server takes the connection; the 101 answer is behind the licence
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => Server.Receive(Head + "Sec-WebSocket-Version: 13\r\n\r\n"));
+			Assert.Equal(1, Handed);
+			Assert.Equal(1, Bodies);
+		}
+
+		[Fact]
 		public void HttpServerAnswersAMalformedHeadThroughTheLicensedResponsePath()
 		{
 			HttpProbe Server = new HttpProbe();
