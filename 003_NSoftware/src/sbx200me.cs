@@ -1,9 +1,5 @@
 using System;
 
-internal class sbx200mg {
-  public static sbx200mf a = null;
-}
-
 public static class sbx200me {
   public const sbx200re eoa = sbx200re.a;
   public const sbx200re eob = sbx200re.b;
@@ -770,47 +766,5 @@ public static class sbx200me {
       Result += sbx200me.a(A_2);
 
     return Result;
-  }
-}
-
-public class sbx200mf {
-  private bool eoj;
-
-  private void b() {
-    this.eoj = true;
-  }
-
-  public sbx200mf() {
-    this.b();
-  }
-
-  /// <summary>
-  /// Lazily creates the shared instance under the global lock, with a second null check. It is
-  /// registered as a global object exactly once.
-  /// </summary>
-  public static sbx200mf a() {
-    if (sbx200mg.a == null) {
-      SBUtils.__Global.AcquireGlobalLock();
-      try {
-        if (sbx200mg.a == null) {
-          sbx200mg.a = new sbx200mf();
-          SBUtils.__Global.RegisterGlobalObject(sbx200mg.a);
-        }
-      }
-      finally {
-        SBUtils.__Global.ReleaseGlobalLock();
-      }
-    }
-
-    return sbx200mg.a;
-  }
-
-  public bool AutoRegisterRevocationRetrievers {
-    get {
-      return this.eoj;
-    }
-    set {
-      this.eoj = value;
-    }
   }
 }

@@ -282,6 +282,27 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void CryptoKeyNamesItsMaterialAndCopiesIt()
+		{
+			var key = new sbx200.sbx200bf();
+			key.a("Blowfish");
+			Assert.Equal("Blowfish", key.g());
+			var sym = new SBSymmetricCrypto.TElSymmetricKeyMaterial(28677, (SBCryptoProv.TElCustomCryptoProvider)null);
+			sym.Key = new byte[16];
+			key.a(sym);
+			key.ID = new byte[] { 9 };
+			Assert.Equal("AES128", key.g());
+			Assert.True(key.Symmetric);
+			Assert.Equal(new byte[16], key.Key);
+			Assert.Equal(0x2900001, Assert.Throws<CoreException>(() => { key.a("DES"); }).a());
+			Assert.Equal(0x100002, Assert.Throws<CoreException>(() => { key.d(new byte[] { 1 }); }).a());
+			var copy = (sbx200.sbx200bf)key.ex();
+			Assert.NotSame(key.NativeKey, copy.NativeKey);
+			Assert.Equal(new byte[] { 9 }, copy.ID);
+			Assert.Equal(key.Key, copy.Key);
+		}
+
+		[Fact]
 		public void ComponentLicenceCheckRefusesWithoutKey()
 		{
 			nsoftware.SecureBlackbox.sbx200f.a();

@@ -15,29 +15,29 @@ using SBX509;
 
 namespace SBStringNameValuePairList
 {
-	[SBX200JF.sbx200jf("CStringNameValuePairList","CStringNameValuePair")]
-	public class StringNameValuePairList : SBX200JP.sbx200jp, System.Collections.IList
+	[sbx200jf("CStringNameValuePairList","CStringNameValuePair")]
+	public class StringNameValuePairList : sbx200jp, System.Collections.IList
 	{
 		/// <summary>
 		/// Creates an empty list of the same type.
 		/// </summary>
-		public override SBX200JP.sbx200jp a()
+		public override sbx200jp a()
 		{
-			SBX200JP.sbx200jp result = new StringNameValuePairList() as SBX200JP.sbx200jp;
+			sbx200jp result = new StringNameValuePairList() as sbx200jp;
 			return result;
 		}
 
-		public override SBX200HL.sbx200hl b()
+		public override sbx200hl b()
 		{
-			SBX200HL.sbx200hl result = new SBX200H4.sbx200h4() as SBX200HL.sbx200hl;
+			sbx200hl result = new SBUserStorage.sbx200h4() as sbx200hl;
 			return result;
 		}
 
-		public SBX200H4.sbx200h4 GetPair(int index)
+		public SBUserStorage.sbx200h4 GetPair(int index)
 		{
 			StringNameValuePairList p = this;
 			// The cast throws if the stored item is not an sbx200h4.
-			SBX200H4.sbx200h4 result = (SBX200H4.sbx200h4) p.j(index); return result;
+			SBUserStorage.sbx200h4 result = (SBUserStorage.sbx200h4) p.j(index); return result;
 		}
 
 		public StringNameValuePairList() : base()
@@ -87,11 +87,11 @@ namespace SBStringNameValuePairList
 		public int Add(string name, string value)
 		{
 			StringNameValuePairList p = this;
-			int result = p.d(new SBX200H4.sbx200h4(name, value)); return result;
+			int result = p.d(new SBUserStorage.sbx200h4(name, value)); return result;
 		}
 
 		[System.Runtime.CompilerServices.IndexerName("Pairs")]
-		public SBX200H4.sbx200h4 this[int Index]
+		public SBUserStorage.sbx200h4 this[int Index]
 		{
 			get
 			{

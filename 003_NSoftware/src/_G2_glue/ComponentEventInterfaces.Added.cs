@@ -129,6 +129,10 @@ public interface sbx200c2 {
 public interface sbx200e4 {
 }
 
+/// <summary>Events of Hashfunction (no member called yet by a core class in the files).</summary>
+public interface sbx200bz {
+}
+
 /// <summary>Events of Kmipclient (no member called yet by a core class in the files).</summary>
 public interface sbx200ck {
 }
