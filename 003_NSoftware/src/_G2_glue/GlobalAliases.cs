@@ -26,3 +26,6 @@ global using CertificateImpl = global::sbx200w;
 global using sbx200br = global::ConnectionInfo;
 // The G1 wrappers name the glue connection summary ConnectionInfoCore (new ConnectionInfo(core) of the wrapper).
 global using ConnectionInfoCore = global::ConnectionInfo;
+// The WebDAV listing entry glue object (item of "WebDAVListEntryList", sbx200ja) is the readable SimpleWebDAVEntry
+// (same "WebDAVListEntry" 2050 attribute).
+global using sbx200g0 = SecureBlackbox.SimpleWebDAVEntry;
