@@ -13,15 +13,15 @@ namespace nsoftware.SecureBlackbox {
 			// do not reach the response. The start index and count still apply to the copy. A null
 			// array is passed through unchanged.
 			try { obj = new OCSPResponseObject(
-				bytes != null ? (byte[])bytes.Clone() : null, startIndex, count); } catch (nsoftware.SBException e) { throw new SecureBlackboxException(e); }
+				bytes != null ? (byte[])bytes.Clone() : null, startIndex, count); } catch (sbx200n e) { throw new SecureBlackboxException(e); }
 		}
 		/// <summary>Creates a new instance of OCSPResponse.</summary>
 		public OCSPResponse(string location) {
-			try { obj = new OCSPResponseObject(location); } catch (nsoftware.SBException e) { throw new SecureBlackboxException(e); }
+			try { obj = new OCSPResponseObject(location); } catch (sbx200n e) { throw new SecureBlackboxException(e); }
 		}
 		/// <summary>Creates a new instance of OCSPResponse.</summary>
 		public OCSPResponse(System.IO.Stream stream) {
-			try { obj = new OCSPResponseObject(stream); } catch (nsoftware.SBException e) { throw new SecureBlackboxException(e); }
+			try { obj = new OCSPResponseObject(stream); } catch (sbx200n e) { throw new SecureBlackboxException(e); }
 		}
 		/// <summary>Creates a new instance of OCSPResponse.</summary>
 		public OCSPResponse() {
@@ -38,32 +38,32 @@ namespace nsoftware.SecureBlackbox {
 		public byte[] Bytes {
 			// Library exceptions are rethrown as SecureBlackboxException, here and in every
 			// getter, so callers catch one public type.
-			get { try { return obj.GetBytes(); } catch (nsoftware.SBException e) { throw new SecureBlackboxException(e); } }
+			get { try { return obj.GetBytes(); } catch (sbx200n e) { throw new SecureBlackboxException(e); } }
 		}
 		/// <summary>Number of entries in the response.</summary>
 		[DefaultValue(0)]
 		public int EntryCount {
-			get { try { return obj.GetEntryCount(); } catch (nsoftware.SBException e) { throw new SecureBlackboxException(e); } }
+			get { try { return obj.GetEntryCount(); } catch (sbx200n e) { throw new SecureBlackboxException(e); } }
 		}
 		/// <summary>Certificate of request issuer (CA).</summary>
 		[DefaultValue("")]
 		public string Issuer {
-			get { try { return obj.GetIssuer(); } catch (nsoftware.SBException e) { throw new SecureBlackboxException(e); } }
+			get { try { return obj.GetIssuer(); } catch (sbx200n e) { throw new SecureBlackboxException(e); } }
 		}
 		/// <summary>Distinguished name of request issuer (CA).</summary>
 		[DefaultValue("")]
 		public string IssuerRDN {
-			get { try { return obj.GetIssuerRDN(); } catch (nsoftware.SBException e) { throw new SecureBlackboxException(e); } }
+			get { try { return obj.GetIssuerRDN(); } catch (sbx200n e) { throw new SecureBlackboxException(e); } }
 		}
 		/// <summary>Specifies the location (URL) of the request.</summary>
 		[DefaultValue("")]
 		public string Location {
-			get { try { return obj.GetLocation(); } catch (nsoftware.SBException e) { throw new SecureBlackboxException(e); } }
+			get { try { return obj.GetLocation(); } catch (sbx200n e) { throw new SecureBlackboxException(e); } }
 		}
 		/// <summary>Time when the response was produced.</summary>
 		[DefaultValue("")]
 		public string ProducedAt {
-			get { try { return obj.GetProducedAt(); } catch (nsoftware.SBException e) { throw new SecureBlackboxException(e); } }
+			get { try { return obj.GetProducedAt(); } catch (sbx200n e) { throw new SecureBlackboxException(e); } }
 		}
 
 		///<summary>Cleans up the class.</summary>
