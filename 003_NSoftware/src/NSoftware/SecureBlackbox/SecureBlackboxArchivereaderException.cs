@@ -14,7 +14,7 @@ namespace nsoftware.SecureBlackbox {
 		/// <summary>
 		/// Internal, so only library code can wrap an sbx200n.
 		/// </summary>
-		internal SecureBlackboxArchivereaderException(nsoftware.SecureBlackbox.Base.sbx200n e) : base(e) {}
+		internal SecureBlackboxArchivereaderException(sbx200n e) : base(e) {}
 		#endregion
 	}
 }

@@ -8,10 +8,10 @@ namespace nsoftware.SecureBlackbox {
         public SecureBlackboxSftpserverException(string msg) : base(msg) {}
         public SecureBlackboxSftpserverException(string msg, Exception e) : base (msg, e) {}
         /// <summary>
-        /// Only library code can build one from an SBException, keeping that type out of the public
+        /// Only library code can build one from a core exception (sbx200n), keeping that type out of the public
         /// surface.
         /// </summary>
-        internal SecureBlackboxSftpserverException(SBException e) : base(e) {}
+        internal SecureBlackboxSftpserverException(sbx200n e) : base(e) {}
     }
 
 }

@@ -24,10 +24,10 @@ namespace nsoftware.SecureBlackbox
         public SecureBlackboxTspserverException(string msg, Exception e) : base(msg, e) { }
 
         /// <summary>
-        /// Internal constructor that wraps an IPCException raised by the underlying
+        /// Internal constructor that wraps the core exception (sbx200n) raised by the underlying
         /// Secureblackbox200 layer; callers outside the assembly use the message-based constructors
         /// instead.
         /// </summary>
-        internal SecureBlackboxTspserverException(Secureblackbox200.IPCException e) : base(e) { }
+        internal SecureBlackboxTspserverException(sbx200n e) : base(e) { }
     }
 }

@@ -25,6 +25,6 @@ namespace nsoftware.SecureBlackbox {
         /// <summary>
         /// Creates a new SecureBlackboxWebsocketserverException from a SecureBlackboxException.
         /// </summary>
-        internal SecureBlackboxWebsocketserverException(sbx200.sbx200n sbe) : base(sbe) { }
+        internal SecureBlackboxWebsocketserverException(sbx200n sbe) : base(sbe) { }
     }
 }
