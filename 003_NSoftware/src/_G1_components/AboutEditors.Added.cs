@@ -5,3 +5,4 @@ global using AboutTypeEditor = nsoftware.SecureBlackbox.sbx200a;
 global using SBAboutTypeEditor = nsoftware.SecureBlackbox.sbx200a;
 global using About = nsoftware.SecureBlackbox.sbx200a;
 global using SBTypeEditor = nsoftware.SecureBlackbox.sbx200a;
+global using SnapDotNetAttribute = nsoftware.SecureBlackbox.sbx200a;

@@ -11,6 +11,7 @@ global using SBInternalException = nsoftware.SecureBlackbox.sbx200n;
 global using SbbInternalException = nsoftware.SecureBlackbox.sbx200n;
 global using ComponentError = nsoftware.SecureBlackbox.sbx200n;
 global using SbxException = nsoftware.SecureBlackbox.sbx200n;
+global using EngineException = nsoftware.SecureBlackbox.sbx200n;
 
 namespace nsoftware.SecureBlackbox
 {

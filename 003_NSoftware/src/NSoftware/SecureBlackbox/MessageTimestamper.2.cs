@@ -134,7 +134,7 @@ namespace nsoftware.SecureBlackbox {
 					{
 						MessagetimestamperErrorEventArgs errArgs = new MessagetimestamperErrorEventArgs();
 						errArgs._ErrorCode = err.Code();
-						errArgs._Description = err.Message();
+						errArgs._Description = err.Message;
 						this.OnError(this, errArgs);
 					}
 					((ISbxCore)obj).ReportError(err);
@@ -175,7 +175,7 @@ namespace nsoftware.SecureBlackbox {
 					{
 						MessagetimestamperErrorEventArgs errArgs = new MessagetimestamperErrorEventArgs();
 						errArgs._ErrorCode = err.Code();
-						errArgs._Description = err.Message();
+						errArgs._Description = err.Message;
 						this.OnError(this, errArgs);
 					}
 					((ISbxCore)obj).ReportError(err);
@@ -422,7 +422,7 @@ namespace nsoftware.SecureBlackbox {
 						MessagetimestamperAsyncCompletedEventArgs retArgs = new MessagetimestamperAsyncCompletedEventArgs();
 						if (asyncException != null) {
 							retArgs._ErrorCode = asyncException.Code();
-							retArgs._Description = asyncException.Message();
+							retArgs._Description = asyncException.Message;
 						}
 						this.TimestampCompleted(this, retArgs);
 					}

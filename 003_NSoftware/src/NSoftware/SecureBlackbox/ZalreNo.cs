@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using sbhelpers = nsoftware.SecureBlackbox.SBHelpers;
 
 namespace nsoftware.SecureBlackbox  {
 using SBLists;
