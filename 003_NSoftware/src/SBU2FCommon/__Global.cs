@@ -233,7 +233,7 @@ namespace SBU2FCommon
 			if (Count < 2)
 				Result = (ushort) U2F_SW_WRONG_DATA;
 			else
-				Result = SBUtils.__Global.GetWordBEFromByteArray(ResponseData, StartIndex + Count - 2);
+				Result = (ushort)SBUtils.__Global.GetWordBEFromByteArray(ResponseData, StartIndex + Count - 2);
 
 			return Result;
 		}
@@ -280,7 +280,7 @@ namespace SBU2FCommon
 			byte[] Result = default(byte[]);
 			SBUtils.__Global.SetLength(ref Result, 0x40);
 
-			Hash = new SBHashFunction.TElHashFunction((int) (int) SBConstants.Unassigned.SB_ALGORITHM_DGST_SHA256, null);
+			Hash = new SBHashFunction.TElHashFunction((int) (int) SBConstants.Unassigned.SB_ALGORITHM_DGST_SHA256, (SBCryptoProv.TElCustomCryptoProvider)null);
 	
 			try
 			{
@@ -380,7 +380,7 @@ namespace SBU2FCommon
 
 			SBUtils.__Global.SetLength(ref Result, U2F_EC_POINT_SIZE + ((KeyHandle != null) ? ((System.Array)KeyHandle).Length : 0));
 
-			SBHashFunction.TElHashFunction Hash = new SBHashFunction.TElHashFunction((int) (int) SBConstants.Unassigned.SB_ALGORITHM_DGST_SHA256, null);
+			SBHashFunction.TElHashFunction Hash = new SBHashFunction.TElHashFunction((int) (int) SBConstants.Unassigned.SB_ALGORITHM_DGST_SHA256, (SBCryptoProv.TElCustomCryptoProvider)null);
 			byte[] Tmp = default(byte[]);
 			try
 			{
@@ -1090,8 +1090,8 @@ namespace SBU2FCommon
 			if (!(AttestationCertificate.KeyMaterial is TElECKeyMaterial))
 				throw(new EElU2FError(SB_U2F_ERROR_INVALID_ATTESTATION_CERTIFICATE_TYPE, SU2FInvalidAttestationCertificateType));
 			
-			SBHashFunction.TElHashFunction MainHF = new SBHashFunction.TElHashFunction((int) (int) SBConstants.Unassigned.SB_ALGORITHM_DGST_SHA256, null);
-			HF = new SBHashFunction.TElHashFunction((int) (int) SBConstants.Unassigned.SB_ALGORITHM_DGST_SHA256, null);
+			SBHashFunction.TElHashFunction MainHF = new SBHashFunction.TElHashFunction((int) (int) SBConstants.Unassigned.SB_ALGORITHM_DGST_SHA256, (SBCryptoProv.TElCustomCryptoProvider)null);
+			HF = new SBHashFunction.TElHashFunction((int) (int) SBConstants.Unassigned.SB_ALGORITHM_DGST_SHA256, (SBCryptoProv.TElCustomCryptoProvider)null);
 			try
 			{
 				// The leading reserved zero byte comes first in the signed data.
@@ -1159,8 +1159,8 @@ namespace SBU2FCommon
 			if ((UserPublicKey != null ? ((System.Array)UserPublicKey).Length : 0) != U2F_EC_POINT_SIZE || UserPublicKey[0] != U2F_POINT_UNCOMPRESSED)
 				throw(new EElU2FError(SB_U2F_ERROR_INVALID_USER_PUBLIC_KEY, SU2FInvalidUserPublicKey));
 
-			SBHashFunction.TElHashFunction MainHF = new SBHashFunction.TElHashFunction((int) (int) SBConstants.Unassigned.SB_ALGORITHM_DGST_SHA256, null);
-			SBHashFunction.TElHashFunction HF = new SBHashFunction.TElHashFunction((int) (int) SBConstants.Unassigned.SB_ALGORITHM_DGST_SHA256, null);
+			SBHashFunction.TElHashFunction MainHF = new SBHashFunction.TElHashFunction((int) (int) SBConstants.Unassigned.SB_ALGORITHM_DGST_SHA256, (SBCryptoProv.TElCustomCryptoProvider)null);
+			SBHashFunction.TElHashFunction HF = new SBHashFunction.TElHashFunction((int) (int) SBConstants.Unassigned.SB_ALGORITHM_DGST_SHA256, (SBCryptoProv.TElCustomCryptoProvider)null);
 			byte[] TmpArrayA;
 			try
 			{
