@@ -201,5 +201,137 @@ namespace NSoftware.Tests
 			c.Feed(all.Skip(5 + version.Length).ToArray());
 			Assert.Equal(new[] { "open", "status 6 present/en" }, c.Events);
 		}
+
+		static byte[] Wrap(byte[] body, SBDataStorageUtils.TSBProtectedObjectMetadataLocation loc, byte[] meta, string trailer = null, string tailMeta = null)
+		{
+			var up = new SBDataStorageUtils.TElProtectedObjectUploadStream(new MemoryStream(body), loc, 16, 1500, 32, meta, "meta-object");
+			if (trailer != null)
+				up.OnTrailerNeeded += (object sender, ref byte[] m) => m = Encoding.ASCII.GetBytes(trailer);
+			if (tailMeta != null)
+				up.OnMetadataNeeded += (object sender, ref byte[] m) => m = Encoding.ASCII.GetBytes(tailMeta);
+			var outp = new MemoryStream();
+			up.CopyTo(outp, 100);
+			return outp.ToArray();
+		}
+
+		static (SBDataStorageUtils.TElProtectedObjectReader, byte[]) Unwrap(byte[] wrapped, int chunk)
+		{
+			var dest = new MemoryStream();
+			var r = new SBDataStorageUtils.TElProtectedObjectReader(dest);
+			for (int i = 0; i < wrapped.Length; i += chunk)
+				r.Write(wrapped, i, Math.Min(chunk, wrapped.Length - i));
+			r.FlushCachedData();
+			return (r, dest.ToArray());
+		}
+
+		[Fact]
+		public void ProtectedObject_UploadLayoutReadsBackInAnyChunking()
+		{
+			var body = Enumerable.Range(0, 1000).Select(i => (byte)(i * 7)).ToArray();
+			var meta = Encoding.ASCII.GetBytes("front-metadata");
+
+			byte[] w = Wrap(body, SBDataStorageUtils.TSBProtectedObjectMetadataLocation.omlBeginning, meta, trailer: "trailer!");
+			Assert.Equal(38 + 18 + 1500 + 32, w.Length); // prefix grown to hold length + metadata
+			foreach (int chunk in new[] { 1, 7, 4096 })
+			{
+				var (r, got) = Unwrap(w, chunk);
+				Assert.Equal(body, got);
+				Assert.Equal(meta, r.Metadata);
+				Assert.Equal("trailer!", Encoding.ASCII.GetString(r.Trailer));
+				Assert.Equal(1000, r.ObjectSize);
+				Assert.Equal(1500, r.MaxObjectSize);
+			}
+
+			var (r2, got2) = Unwrap(Wrap(body, SBDataStorageUtils.TSBProtectedObjectMetadataLocation.omlEnd, null, tailMeta: "tail"), 13);
+			Assert.Equal(body, got2);
+			Assert.Equal("tail", Encoding.ASCII.GetString(r2.Metadata));
+			Assert.Equal(SBDataStorageUtils.TSBProtectedObjectMetadataLocation.omlEnd, r2.MetadataLocation);
+
+			var (r3, _) = Unwrap(Wrap(body, SBDataStorageUtils.TSBProtectedObjectMetadataLocation.omlExternalObject, null), 5);
+			Assert.Equal("meta-object", r3.ExternalMetadataObjectName);
+
+			// data without the header mark passes through, also when shorter than a header
+			Assert.Equal(body, Unwrap(body, 10).Item2);
+			Assert.Equal(body.Take(20).ToArray(), Unwrap(body.Take(20).ToArray(), 3).Item2);
+
+			Assert.Throws<SBDataStorageUtils.EElProtectedObjectUploadStreamError>(() =>
+				new SBDataStorageUtils.TElProtectedObjectUploadStream(new MemoryStream(body), SBDataStorageUtils.TSBProtectedObjectMetadataLocation.omlUnknown, 16, 1500, 32, null, ""));
+		}
+
+		[Fact]
+		public void ProtectedObject_InfoByBlockReadsAndDownloadStream()
+		{
+			var body = Enumerable.Range(0, 3000).Select(i => (byte)(i % 251)).ToArray();
+			var bigMeta = Enumerable.Range(0, 2500).Select(i => (byte)(i % 13)).ToArray(); // past one 2048-byte info block
+			foreach (var (wrapped, meta) in new[] {
+				(Wrap(body, SBDataStorageUtils.TSBProtectedObjectMetadataLocation.omlBeginning, bigMeta), bigMeta),
+				(Wrap(body, SBDataStorageUtils.TSBProtectedObjectMetadataLocation.omlEnd, null, tailMeta: "tail"), Encoding.ASCII.GetBytes("tail")) })
+			{
+				foreach (var strategy in new[] { SBDataStorageUtils.TSBProtectedObjectReadStrategy.orsMinimizeBlockReads, SBDataStorageUtils.TSBProtectedObjectReadStrategy.orsMinimizeTraffic })
+				{
+					var r = new SBDataStorageUtils.TElProtectedObjectReader();
+					long served = 0;
+					r.OnReadBlock += (object sender, long offset, byte[] buf, int start, int max, ref int read, ref bool last) =>
+					{
+						read = (int)Math.Min(max, wrapped.Length - offset);
+						System.Buffer.BlockCopy(wrapped, (int)offset, buf, start, read);
+						last = offset + read >= wrapped.Length;
+						served += read;
+					};
+					r.ReadObjectInfo(strategy);
+					Assert.Equal(meta, r.Metadata);
+					Assert.Equal(3000, r.ObjectSize);
+					Assert.True(served <= 2048 + 8 + meta.Length); // an info block, then only the length and the field
+				}
+
+				var ds = new SBDataStorageUtils.TElProtectedObjectDownloadStream(null, false);
+				var dest = new MemoryStream();
+				byte[] seen = null;
+				ds.OnOutputStreamNeeded += (object sender, ref Stream st) => st = dest;
+				ds.OnMetadataReceived += (sender, m) => seen = m;
+				new MemoryStream(wrapped).CopyTo(ds, 333);
+				Assert.Equal(body, dest.ToArray());
+				Assert.Equal(meta, seen);
+			}
+		}
+
+		sealed class DsHandler : SBDataStorage.TElDefaultDataStorageSecurityHandler
+		{
+			public byte[] WrapKey(byte[] k) => AddChecksumToKey(k);
+			public byte[] UnwrapKey(byte[] k) => ExtractKey(k);
+			public byte[] WrapUserData(byte[] v) => AddChecksumToProtUserData(v);
+			public byte[] UnwrapUserData(byte[] v) => CheckAndTrimChecksumFromProtUserData(v);
+		}
+
+		sealed class KeyHandler : SBDataStorage.TElDSEncryptedDataKeyProtectionHandler
+		{
+			public byte[] Raw(byte[] k, int alg) => GenerateRawEncryptionKey(k, alg);
+		}
+
+		[Fact]
+		public void DataStorage_KeyChecksumsAndWrappingKey()
+		{
+			var h = new DsHandler();
+			var key = Enumerable.Range(1, 40).Select(i => (byte)i).ToArray();
+			var wrapped = h.WrapKey(key);
+			Assert.Equal(key, h.UnwrapKey(wrapped));
+			wrapped[3] ^= 1; // a wrong unwrap
+			Assert.Throws<SBDataStorage.EElDataStorageSecurityHandlerError>(() => h.UnwrapKey(wrapped));
+			var ud = Encoding.ASCII.GetBytes("user data");
+			Assert.Equal(ud, h.UnwrapUserData(h.WrapUserData(ud)));
+			Assert.Throws<SBDataStorage.EElDataStorageSecurityHandlerError>(() => h.UnwrapUserData(ud));
+
+			var k = new KeyHandler();
+			var secret = Encoding.ASCII.GetBytes("secret");
+			Assert.Equal(32, k.Raw(secret, SBConstants.__Global.SB_ALGORITHM_CNT_AES256).Length);
+			Assert.Equal(24, k.Raw(secret, SBConstants.__Global.SB_ALGORITHM_CNT_3DES).Length);
+			Assert.Equal(k.Raw(secret, SBConstants.__Global.SB_ALGORITHM_CNT_AES256), k.Raw(secret, SBConstants.__Global.SB_ALGORITHM_CNT_AES256));
+			Assert.NotEqual(k.Raw(secret, SBConstants.__Global.SB_ALGORITHM_CNT_AES256), k.Raw(Encoding.ASCII.GetBytes("secreT"), SBConstants.__Global.SB_ALGORITHM_CNT_AES256));
+			Assert.Equal(System.Security.Cryptography.SHA256.HashData(new byte[] { 0, 0, 0, 1 }.Concat(secret).ToArray()), k.Raw(secret, SBConstants.__Global.SB_ALGORITHM_CNT_AES256));
+
+			// wrapping the storage key goes through the licence-gated message encryptor
+			k.EncryptionKey = secret;
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => k.SetKey(key));
+		}
 	}
 }

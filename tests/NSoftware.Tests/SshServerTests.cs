@@ -14,13 +14,15 @@ namespace NSoftware.Tests
 	{
 		// The server's Open is not licence-gated, its Close is. A client is played here with .NET
 		// crypto; the server's packets are read off OnSend, the client's fed through OnReceive.
+		static readonly RSA SharedHostKey = RSA.Create(2048);
+
 		sealed class Session
 		{
 			public readonly TElSSHServer Server = new TElSSHServer();
 			public readonly Queue<byte> In = new Queue<byte>();
 			public readonly List<byte> Out = new List<byte>();
 			public readonly List<int> Errors = new List<int>();
-			public readonly RSA HostKey = RSA.Create(2048);
+			public readonly RSA HostKey = SharedHostKey;
 			int outPos;
 
 			public Session()
@@ -123,27 +125,29 @@ namespace NSoftware.Tests
 		}
 
 		// RFC 4253 7.2 with SHA-256: HASH(K || H || letter || session_id)
-		static byte[] Derive(byte[] k, byte[] h, char letter, int size) =>
-			SHA256.HashData(k.Concat(h).Concat(new[] { (byte)letter }).Concat(h).ToArray()).Take(size).ToArray();
+		static byte[] Derive(byte[] k, byte[] h, char letter, int size, byte[] sessionId = null) =>
+			SHA256.HashData(k.Concat(h).Concat(new[] { (byte)letter }).Concat(sessionId ?? h).ToArray()).Take(size).ToArray();
 
-		[Fact]
-		public void Close_IsRefusedWithoutLicence()
-		{
-			Assert.Throws<SBBaseClasses.EElLicenseError>(() => new TElSSHServer().Close(false));
-		}
+		const string ClientVersion = "SSH-2.0-TestClient_1.0";
 
-		[Fact]
-		public void Session_NegotiatesEcdhSwitchesKeysAndAcceptsSignedPublicKeyLogin()
+		// version lines, then EcdhExchange over plain packets; gives K (as mpint), H and V_S
+		static (byte[] k, byte[] h, string vs) EcdhHandshake(Session s, string Cipher)
 		{
-			Session s = new Session();
 			s.Server.Open();
 			string vs = s.ReadLine();
 			Assert.StartsWith("SSH-2.0-", vs);
+			s.Feed(Encoding.ASCII.GetBytes(ClientVersion + "\r\n"));
+			(byte[] k, byte[] h) = EcdhExchange(s, vs, Cipher, p => s.Feed(Packet(p)), () => s.ReadPacket());
+			return (k, h, vs);
+		}
 
-			const string vc = "SSH-2.0-TestClient_1.0";
-			byte[] ic = KexInit("ecdh-sha2-nistp256");
-			s.Feed(Encoding.ASCII.GetBytes(vc + "\r\n").Concat(Packet(ic)).ToArray());
-			byte[] isKex = s.ReadPacket();
+		// KEXINITs, ecdh-sha2-nistp256 with the host key's signature over H checked, NEWKEYS both
+		// ways (Send/Receive carry the payloads, under the keys in use)
+		static (byte[] k, byte[] h) EcdhExchange(Session s, string vs, string Cipher, Action<byte[]> Send, Func<byte[]> Receive)
+		{
+			byte[] ic = KexInit("ecdh-sha2-nistp256", Cipher);
+			Send(ic);
+			byte[] isKex = Receive();
 			Assert.Equal(20, isKex[0]);
 			int o = 17;
 			Assert.Contains("ecdh-sha2-nistp256", Reader(isKex, ref o));
@@ -152,8 +156,8 @@ namespace NSoftware.Tests
 			using ECDiffieHellman ecdh = ECDiffieHellman.Create(ECCurve.NamedCurves.nistP256);
 			ECParameters pub = ecdh.ExportParameters(false);
 			byte[] qc = new byte[] { 4 }.Concat(pub.Q.X).Concat(pub.Q.Y).ToArray();
-			s.Feed(Packet(new byte[] { 30 }.Concat(Str(qc)).ToArray()));
-			byte[] reply = s.ReadPacket();
+			Send(new byte[] { 30 }.Concat(Str(qc)).ToArray());
+			byte[] reply = Receive();
 			Assert.Equal(31, reply[0]);
 			o = 1;
 			byte[] ks = ReadStr(reply, ref o), qs = ReadStr(reply, ref o), sig = ReadStr(reply, ref o);
@@ -166,15 +170,29 @@ namespace NSoftware.Tests
 			ECParameters peer = new ECParameters { Curve = ECCurve.NamedCurves.nistP256, Q = new ECPoint { X = qs.Skip(1).Take(32).ToArray(), Y = qs.Skip(33).ToArray() } };
 			using ECDiffieHellman server = ECDiffieHellman.Create(peer);
 			byte[] k = MPInt(ecdh.DeriveRawSecretAgreement(server.PublicKey));
-			byte[] h = SHA256.HashData(Str(vc).Concat(Str(vs)).Concat(Str(ic)).Concat(Str(isKex)).Concat(Str(ks))
+			byte[] h = SHA256.HashData(Str(ClientVersion).Concat(Str(vs)).Concat(Str(ic)).Concat(Str(isKex)).Concat(Str(ks))
 				.Concat(Str(qc)).Concat(Str(qs)).Concat(k).ToArray());
 			int so = 0;
 			Assert.Equal("rsa-sha2-256", Encoding.ASCII.GetString(ReadStr(sig, ref so)));
 			Assert.True(s.HostKey.VerifyData(h, ReadStr(sig, ref so), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
 
-			// NEWKEYS both ways, then traffic under the RFC 4253 7.2 keys: CS 'A','C','E', SC 'B','D','F'
-			s.Feed(Packet(new byte[] { 21 }));
-			Assert.Equal(new byte[] { 21 }, s.ReadPacket());
+			// NEWKEYS both ways; then traffic goes under the RFC 4253 7.2 keys: CS 'A','C','E', SC 'B','D','F'
+			Send(new byte[] { 21 });
+			Assert.Equal(new byte[] { 21 }, Receive());
+			return (k, h);
+		}
+
+		[Fact]
+		public void Close_IsRefusedWithoutLicence()
+		{
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => new TElSSHServer().Close(false));
+		}
+
+		[Fact]
+		public void Session_NegotiatesEcdhSwitchesKeysAndAcceptsSignedPublicKeyLogin()
+		{
+			Session s = new Session();
+			(byte[] k, byte[] h, _) = EcdhHandshake(s, "aes128-ctr");
 			Ctr cs = new Ctr(Derive(k, h, 'C', 16), Derive(k, h, 'A', 16));
 			byte[] csMac = Derive(k, h, 'E', 32);
 			Ctr sc = new Ctr(Derive(k, h, 'D', 16), Derive(k, h, 'B', 16));
@@ -218,9 +236,73 @@ namespace NSoftware.Tests
 			Assert.Equal(1, s.ReadPacket(sc, scMac, 6)[0]);
 		}
 
-		static byte[] KexInit(string kex) => new byte[] { 20 }.Concat(new byte[16])
+		// aes128-gcm@openssh.com (RFC 5647): the length is the AAD, the nonce is the IV whose last
+		// 8 bytes count the packets of each direction
+		[Fact]
+		public void Session_AesGcmPacketsAuthenticateLengthAndRefuseAlteredTags()
+		{
+			Session s = new Session();
+			(byte[] k, byte[] h, _) = EcdhHandshake(s, "aes128-gcm@openssh.com");
+			using AesGcm cs = new AesGcm(Derive(k, h, 'C', 16), 16), sc = new AesGcm(Derive(k, h, 'D', 16), 16);
+			byte[] csIv = Derive(k, h, 'A', 12), scIv = Derive(k, h, 'B', 12);
+			Func<byte[], ulong, byte[]> nonce = (iv, n) =>
+			{
+				byte[] r = (byte[])iv.Clone();
+				ulong c = ((ulong)Be32(iv, 4) << 32 | Be32(iv, 8)) + n;
+				U32((uint)(c >> 32)).Concat(U32((uint)c)).ToArray().CopyTo(r, 4);
+				return r;
+			};
+			Action<byte[], ulong, bool> send = (payload, n, spoil) =>
+			{
+				int pad = 16 - (payload.Length + 1) % 16;
+				if (pad < 4)
+					pad += 16;
+				byte[] plain = new[] { (byte)pad }.Concat(payload).Concat(new byte[pad]).ToArray();
+				byte[] len = U32((uint)plain.Length), ct = new byte[plain.Length], tag = new byte[16];
+				cs.Encrypt(nonce(csIv, n), plain, ct, tag, len);
+				tag[0] ^= (byte)(spoil ? 1 : 0);
+				s.Feed(len.Concat(ct).Concat(tag).ToArray());
+			};
+			send(new byte[] { 5 }.Concat(Str("ssh-userauth")).ToArray(), 0, false);
+			byte[] wire = s.Out.Skip(s.Out.Count - 52).ToArray();
+			int l = (int)Be32(wire, 0);
+			Assert.Equal(32, l);
+			byte[] reply = new byte[l];
+			sc.Decrypt(nonce(scIv, 0), wire.Skip(4).Take(l).ToArray(), wire.Skip(4 + l).ToArray(), reply, wire.Take(4).ToArray());
+			Assert.Equal(new byte[] { 6 }.Concat(Str("ssh-userauth")).ToArray(), reply.Skip(1).Take(l - 1 - reply[0]).ToArray());
+			Assert.Empty(s.Errors);
+			send(new byte[] { 2 }.Concat(Str("x")).ToArray(), 1, true);
+			Assert.Equal(new[] { 105 }, s.Errors);
+		}
+
+		// a second key exchange under the first keys (RFC 4253 9): the session id stays the
+		// first H, the new keys are derived from the new K and H with it
+		[Fact]
+		public void Rekey_KeepsSessionIdAndSwitchesToNewKeys()
+		{
+			Session s = new Session();
+			(byte[] k, byte[] h, string vs) = EcdhHandshake(s, "aes128-ctr");
+			Ctr cs = new Ctr(Derive(k, h, 'C', 16), Derive(k, h, 'A', 16)), sc = new Ctr(Derive(k, h, 'D', 16), Derive(k, h, 'B', 16));
+			byte[] csMac = Derive(k, h, 'E', 32), scMac = Derive(k, h, 'F', 32);
+			uint cseq = 3, sseq = 3;
+			Action<byte[]> send = p =>
+			{
+				byte[] packet = Packet(p, 16);
+				s.Feed(cs.Transform(packet).Concat(HMACSHA256.HashData(csMac, U32(cseq++).Concat(packet).ToArray())).ToArray());
+			};
+			(byte[] k2, byte[] h2) = EcdhExchange(s, vs, "aes128-ctr", send, () => s.ReadPacket(sc, scMac, sseq++));
+			cs = new Ctr(Derive(k2, h2, 'C', 16, h), Derive(k2, h2, 'A', 16, h));
+			sc = new Ctr(Derive(k2, h2, 'D', 16, h), Derive(k2, h2, 'B', 16, h));
+			csMac = Derive(k2, h2, 'E', 32, h);
+			scMac = Derive(k2, h2, 'F', 32, h);
+			send(new byte[] { 5 }.Concat(Str("ssh-userauth")).ToArray());
+			Assert.Equal(new byte[] { 6 }.Concat(Str("ssh-userauth")).ToArray(), s.ReadPacket(sc, scMac, sseq));
+			Assert.Empty(s.Errors);
+		}
+
+		static byte[] KexInit(string kex, string cipher = "aes128-ctr") => new byte[] { 20 }.Concat(new byte[16])
 			.Concat(Str(kex)).Concat(Str("rsa-sha2-256"))
-			.Concat(Str("aes128-ctr")).Concat(Str("aes128-ctr")).Concat(Str("hmac-sha2-256")).Concat(Str("hmac-sha2-256"))
+			.Concat(Str(cipher)).Concat(Str(cipher)).Concat(Str("hmac-sha2-256")).Concat(Str("hmac-sha2-256"))
 			.Concat(Str("none")).Concat(Str("none")).Concat(Str("")).Concat(Str("")).Concat(new byte[5]).ToArray();
 
 		static BigInteger Big(byte[] mag) => new BigInteger(mag, isUnsigned: true, isBigEndian: true);
@@ -274,6 +356,73 @@ namespace NSoftware.Tests
 			s.Feed(Packet(new byte[] { 21 }));
 			Assert.Equal(new byte[] { 21 }, s.ReadPacket());
 			Assert.Empty(s.Errors);
+		}
+
+		// RC4 keyed as handshake obfuscation keys it: SHA-1 of seed, password and direction, hashed
+		// again 6000 times, 16 bytes; the first 1536 bytes of the stream dropped
+		sealed class Rc4
+		{
+			readonly byte[] S = Enumerable.Range(0, 256).Select(i => (byte)i).ToArray();
+			int i, j;
+
+			public Rc4(byte[] seed, string password, string direction)
+			{
+				byte[] h = SHA1.HashData(seed.Concat(Encoding.UTF8.GetBytes(password)).Concat(Encoding.ASCII.GetBytes(direction)).ToArray());
+				for (int n = 0; n < 6000; n++)
+					h = SHA1.HashData(h);
+				for (int a = 0, b = 0; a < 256; a++)
+				{
+					b = (b + S[a] + h[a % 16]) & 255;
+					(S[a], S[b]) = (S[b], S[a]);
+				}
+				Transform(new byte[1536]);
+			}
+
+			public byte[] Transform(byte[] data)
+			{
+				byte[] r = new byte[data.Length];
+				for (int n = 0; n < data.Length; n++)
+				{
+					i = (i + 1) & 255;
+					j = (j + S[i]) & 255;
+					(S[i], S[j]) = (S[j], S[i]);
+					r[n] = (byte)(data[n] ^ S[(S[i] + S[j]) & 255]);
+				}
+				return r;
+			}
+		}
+
+		// the client's seed message: seed, then under its stream the magic 0x0BF5CA7E, the junk
+		// length and the junk; the server answers with its version line under its own stream,
+		// and reads the client's line and packets under the client's stream
+		[Fact]
+		public void ObfuscatedHandshake_ReadsSeedAndObfuscatesBothDirections()
+		{
+			byte[] seed = RandomNumberGenerator.GetBytes(16);
+			Session s = new Session();
+			s.Server.ObfuscateHandshake = true;
+			s.Server.ObfuscationPassword = "pass";
+			s.Server.Open();
+			Assert.Empty(s.Out);
+			Rc4 cs = new Rc4(seed, "pass", "client_to_server");
+			s.Feed(seed.Concat(cs.Transform(U32(0x0BF5CA7E).Concat(U32(40)).Concat(new byte[40]).ToArray())).ToArray());
+			Rc4 sc = new Rc4(seed, "pass", "server_to_client");
+			byte[] line = sc.Transform(s.Out.ToArray());
+			Assert.StartsWith("SSH-2.0-", Encoding.ASCII.GetString(line));
+			Assert.Equal(10, line[line.Length - 1]);
+			int sent = s.Out.Count;
+			s.Feed(cs.Transform(Encoding.ASCII.GetBytes("SSH-2.0-x\r\n").Concat(Packet(KexInit("ecdh-sha2-nistp256"))).ToArray()));
+			byte[] kex = sc.Transform(s.Out.Skip(sent).ToArray());
+			Assert.Equal(20, kex[5]);
+			Assert.Empty(s.Errors);
+
+			// a seed under another password: the magic does not match, nothing is answered
+			Session other = new Session();
+			other.Server.ObfuscateHandshake = true;
+			other.Server.ObfuscationPassword = "other";
+			other.Server.Open();
+			other.Feed(seed.Concat(new Rc4(seed, "pass", "client_to_server").Transform(U32(0x0BF5CA7E).Concat(U32(0)).ToArray())).ToArray());
+			Assert.Empty(other.Out);
 		}
 
 		[Fact]
