@@ -11,7 +11,7 @@ namespace NSoftware.Tests
     /// <summary>
     /// Chunk F: the PDF document layer. Opening a document is licence-gated; the standard
     /// (password) security handler's key derivation and string/stream ciphers are not, and are
-    /// checked on a file another PDF library encrypted (revision 6, AES-256) and by an
+    /// checked on files another PDF library encrypted (revisions 2, 3, 4 and 6) and by an
     /// encrypt/decrypt round trip through the handler. Attached files go into and come out of the
     /// embedded-files name tree.
     /// </summary>
@@ -19,6 +19,54 @@ namespace NSoftware.Tests
     {
 
 
+
+        // RC4-40, user password "user", owner password "owner", Info /Title "Secret title 123"
+        private const string Rc4R2 =
+            "JVBERi0xLjMKJeLjz9MKMSAwIG9iago8PAovUHJvZHVjZXIgPDY1OGI1NzA4Y2E+Ci9UaXRsZSA8NDY5NzQ0MWVjOTM1NzY0Y2I3" +
+            "MjI3MjM4ZWEwYjRkZWQ+Cj4+CmVuZG9iagoyIDAgb2JqCjw8Ci9UeXBlIC9QYWdlcwovQ291bnQgMQovS2lkcyBbIDQgMCBSIF0K" +
+            "Pj4KZW5kb2JqCjMgMCBvYmoKPDwKL1R5cGUgL0NhdGFsb2cKL1BhZ2VzIDIgMCBSCj4+CmVuZG9iago0IDAgb2JqCjw8Ci9UeXBl" +
+            "IC9QYWdlCi9SZXNvdXJjZXMgPDwKPj4KL01lZGlhQm94IFsgMC4wIDAuMCAxMDAgMTAwIF0KL1BhcmVudCAyIDAgUgo+PgplbmRv" +
+            "YmoKNSAwIG9iago8PAovViAxCi9SIDIKL0xlbmd0aCA0MAovUCA0Mjk0OTYzMzkyCi9GaWx0ZXIgL1N0YW5kYXJkCi9PIDw5NGU4" +
+            "MDk0NDE5NjYyYTc3NDQ0MmZiMDcyZTNkOWYxOWU5ZDEzMGVjMDlhNGQwMDYxZTc4ZmU5MjBmN2FiNjJmPgovVSA8OGFjMzhiYTZh" +
+            "ODgwMDQ4MzAyNTA0ZjZlOGY1ZGY3YTMzYWQ1MmQzODE2M2NlMGEzZDNiYTBiM2JlOTZiYzc3Yz4KPj4KZW5kb2JqCnhyZWYKMCA2" +
+            "CjAwMDAwMDAwMDAgNjU1MzUgZiAKMDAwMDAwMDAxNSAwMDAwMCBuIAowMDAwMDAwMTAxIDAwMDAwIG4gCjAwMDAwMDAxNjAgMDAw" +
+            "MDAgbiAKMDAwMDAwMDIwOSAwMDAwMCBuIAowMDAwMDAwMzAzIDAwMDAwIG4gCnRyYWlsZXIKPDwKL1NpemUgNgovUm9vdCAzIDAg" +
+            "UgovSW5mbyAxIDAgUgovSUQgWyA8MzkzNzM4MzczMjM3MzMzNTM4NjUzMjY0MzM2NjM1MzUzNjY0NjE2NTYyNjMzNDMyMzczMjYy" +
+            "MzgzODYyMzQzNz4gPDM5MzczODM3MzIzNzMzMzUzODY1MzI2NDMzNjYzNTM1MzY2NDYxNjU2MjYzMzQzMjM3MzI2MjM4Mzg2MjM0" +
+            "Mzc+IF0KL0VuY3J5cHQgNSAwIFIKPj4Kc3RhcnR4cmVmCjUxNwolJUVPRgo=";
+
+        // RC4-128, user password "user", owner password "owner", Info /Title "Secret title 123"
+        private const string Rc4R3 =
+            "JVBERi0xLjMKJeLjz9MKMSAwIG9iago8PAovUHJvZHVjZXIgPGY2MjEyZTcwYTM+Ci9UaXRsZSA8ZDUzZDNkNjZhMDNhMzQ0ODRi" +
+            "ZGRjYjYxOGU1MTZmZTE+Cj4+CmVuZG9iagoyIDAgb2JqCjw8Ci9UeXBlIC9QYWdlcwovQ291bnQgMQovS2lkcyBbIDQgMCBSIF0K" +
+            "Pj4KZW5kb2JqCjMgMCBvYmoKPDwKL1R5cGUgL0NhdGFsb2cKL1BhZ2VzIDIgMCBSCj4+CmVuZG9iago0IDAgb2JqCjw8Ci9UeXBl" +
+            "IC9QYWdlCi9SZXNvdXJjZXMgPDwKPj4KL01lZGlhQm94IFsgMC4wIDAuMCAxMDAgMTAwIF0KL1BhcmVudCAyIDAgUgo+PgplbmRv" +
+            "YmoKNSAwIG9iago8PAovViAyCi9SIDMKL0xlbmd0aCAxMjgKL1AgNDI5NDk2MzM5MgovRmlsdGVyIC9TdGFuZGFyZAovTyA8MGJh" +
+            "MzgzNWY4OGY5MDM4OGU3NGU1NDU4NDEyNWNlMTQyYmUwZGUyNGM2YjBkMzc3NDZlMDc1Yjg5MTc1NjY3MT4KL1UgPDJjYTc2ZmEx" +
+            "YmU1MzBlNTVhZjNkMTE4Y2ViYWY0ZmM5MjhiZjRlNWU0ZTc1OGE0MTY0MDA0ZTU2ZmZmYTAxMDg+Cj4+CmVuZG9iagp4cmVmCjAg" +
+            "NgowMDAwMDAwMDAwIDY1NTM1IGYgCjAwMDAwMDAwMTUgMDAwMDAgbiAKMDAwMDAwMDEwMSAwMDAwMCBuIAowMDAwMDAwMTYwIDAw" +
+            "MDAwIG4gCjAwMDAwMDAyMDkgMDAwMDAgbiAKMDAwMDAwMDMwMyAwMDAwMCBuIAp0cmFpbGVyCjw8Ci9TaXplIDYKL1Jvb3QgMyAw" +
+            "IFIKL0luZm8gMSAwIFIKL0lEIFsgPDM5MzczODM3MzIzNzMzMzUzODY1MzI2NDMzNjYzNTM1MzY2NDYxNjU2MjYzMzQzMjM3MzI2" +
+            "MjM4Mzg2MjM0Mzc+IDwzOTM3MzgzNzMyMzczMzM1Mzg2NTMyNjQzMzY2MzUzNTM2NjQ2MTY1NjI2MzM0MzIzNzMyNjIzODM4NjIz" +
+            "NDM3PiBdCi9FbmNyeXB0IDUgMCBSCj4+CnN0YXJ0eHJlZgo1MTgKJSVFT0YK";
+
+        // AES-128, user password "user", owner password "owner", Info /Title "Secret title 123"
+        private const string AesR4 =
+            "JVBERi0xLjMKJeLjz9MKMSAwIG9iago8PAovUHJvZHVjZXIgPDBiNTY1NzUzNzU0MGVhYjY2ZjE4NTY0MzRlNDZmZTA3ZDM1YTJm" +
+            "Y2IwMzFhZTBiY2M4ZmNkODI0Nzk5MDdlNzQ+Ci9UaXRsZSA8YzRiOTg5OGEwNDU0NmI5ZGYyNWJiYjZkMmY2YWM4NGExNjExNTAw" +
+            "YTc1NjM5OTEwNDAxZGI2NmMxMzlhOTIxYjdlNjYwYWI5ZmRhZDExMTFmMzMxMTVmMTVkYWFiMDQ0Pgo+PgplbmRvYmoKMiAwIG9i" +
+            "ago8PAovVHlwZSAvUGFnZXMKL0NvdW50IDEKL0tpZHMgWyA0IDAgUiBdCj4+CmVuZG9iagozIDAgb2JqCjw8Ci9UeXBlIC9DYXRh" +
+            "bG9nCi9QYWdlcyAyIDAgUgo+PgplbmRvYmoKNCAwIG9iago8PAovVHlwZSAvUGFnZQovUmVzb3VyY2VzIDw8Cj4+Ci9NZWRpYUJv" +
+            "eCBbIDAuMCAwLjAgMTAwIDEwMCBdCi9QYXJlbnQgMiAwIFIKPj4KZW5kb2JqCjUgMCBvYmoKPDwKL1YgNAovUiA0Ci9MZW5ndGgg" +
+            "MTI4Ci9QIDQyOTQ5NjMzOTIKL0ZpbHRlciAvU3RhbmRhcmQKL08gPDBiYTM4MzVmODhmOTAzODhlNzRlNTQ1ODQxMjVjZTE0MmJl" +
+            "MGRlMjRjNmIwZDM3NzQ2ZTA3NWI4OTE3NTY2NzE+Ci9VIDwyY2E3NmZhMWJlNTMwZTU1YWYzZDExOGNlYmFmNGZjOTI4YmY0ZTVl" +
+            "NGU3NThhNDE2NDAwNGU1NmZmZmEwMTA4PgovQ0YgPDwKL1N0ZENGIDw8Ci9BdXRoRXZlbnQgL0RvY09wZW4KL0NGTSAvQUVTVjIK" +
+            "L0xlbmd0aCAxNgo+Pgo+PgovU3RtRiAvU3RkQ0YKL1N0ckYgL1N0ZENGCj4+CmVuZG9iagp4cmVmCjAgNgowMDAwMDAwMDAwIDY1" +
+            "NTM1IGYgCjAwMDAwMDAwMTUgMDAwMDAgbiAKMDAwMDAwMDIxOSAwMDAwMCBuIAowMDAwMDAwMjc4IDAwMDAwIG4gCjAwMDAwMDAz" +
+            "MjcgMDAwMDAgbiAKMDAwMDAwMDQyMSAwMDAwMCBuIAp0cmFpbGVyCjw8Ci9TaXplIDYKL1Jvb3QgMyAwIFIKL0luZm8gMSAwIFIK" +
+            "L0lEIFsgPDM5MzczODM3MzIzNzMzMzUzODY1MzI2NDMzNjYzNTM1MzY2NDYxNjU2MjYzMzQzMjM3MzI2MjM4Mzg2MjM0Mzc+IDwz" +
+            "OTM3MzgzNzMyMzczMzM1Mzg2NTMyNjQzMzY2MzUzNTM2NjQ2MTY1NjI2MzM0MzIzNzMyNjIzODM4NjIzNDM3PiBdCi9FbmNyeXB0" +
+            "IDUgMCBSCj4+CnN0YXJ0eHJlZgo3MjgKJSVFT0YK";
 
         // AES-256, user password "user", owner password "owner", Info /Title "Secret title 123"
         private const string AesR6 =
@@ -115,21 +163,27 @@ namespace NSoftware.Tests
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => doc.Open(new MemoryStream(Convert.FromBase64String(AesR6))));
         }
 
-        [Fact]
-        public void Revision6UserPasswordOpensAFileOfAnotherLibrary()
+        [Theory]
+        [InlineData(Rc4R2, 5)]
+        [InlineData(Rc4R3, 16)]
+        [InlineData(AesR4, 16)]
+        [InlineData(AesR6, 32)]
+        public void UserPasswordOpensFilesOfAnotherLibrary(string b64, int keyLength)
         {
-            var (doc, h) = Load(AesR6, "user", "");
+            var (doc, h) = Load(b64, "user", "");
             Assert.True(h.IsUserPasswordValid());
-            Assert.Equal(32, h.Key().Length);
+            Assert.Equal(keyLength, h.Key().Length);
             var title = doc.Title;
             h.Decrypt(title);
             Assert.Equal("Secret title 123", Encoding.ASCII.GetString(title.BinaryValue));
         }
 
-        [Fact]
-        public void Revision6OwnerPasswordOpensAndWrongPasswordsAreRefused()
+        [Theory]
+        [InlineData(Rc4R2)]
+        [InlineData(Rc4R3)]
+        [InlineData(AesR6)]
+        public void OwnerPasswordOpensAndWrongPasswordsAreRefused(string b64)
         {
-            string b64 = AesR6;
             var (doc, h) = Load(b64, "", "owner");
             Assert.False(h.IsUserPasswordValid());
             Assert.True(h.IsOwnerPasswordValid());
@@ -142,6 +196,8 @@ namespace NSoftware.Tests
             Assert.False(bad.IsOwnerPasswordValid());
             Assert.Throws<EElPDFPasswordSecurityHandlerError>(() => bad.Key());
 
+            if (b64 != AesR6)
+                return;
             // a /Perms entry that is not one AES block fails the permissions check
             var doc2 = new FileDoc(Convert.FromBase64String(b64));
             (doc2.EncryptDict.GetItemByName("Perms") as TElPDFString).BinaryValue = new byte[8];
@@ -151,17 +207,21 @@ namespace NSoftware.Tests
             Assert.Throws<EElPDFPasswordSecurityHandlerError>(() => h2.Key());
         }
 
-        [Fact]
-        public void Revision6EncryptedStringsAndNewPasswordEntriesReadBack()
+        [Theory]
+        [InlineData(28679, 6)] // AES-256
+        [InlineData(28677, 4)] // AES-128
+        [InlineData(28673, 3)] // RC4, 128-bit key
+        public void EncryptedStringsAndNewPasswordEntriesReadBack(int algorithm, int revision)
         {
             // A plain file: the sample's objects with its /Encrypt entry taken out.
             var doc = new FileDoc(Convert.FromBase64String(AesR6));
             doc.File.Trailer.Remove(doc.File.Trailer.GetItemByName("Encrypt"));
             var h = new Handler();
             h.Bind(doc);
-            h.StreamEncryptionAlgorithm = 28679; // AES-256
-            h.StringEncryptionAlgorithm = 28679;
-            h.RevisionNumber = 6;
+            h.StreamEncryptionAlgorithm = algorithm;
+            h.StringEncryptionAlgorithm = algorithm;
+            h.StreamEncryptionKeyBits = 128;
+            h.RevisionNumber = revision;
             h.UserPassword = "user";
             h.OwnerPassword = "owner";
             h.StartEncryption(doc.File);
@@ -172,7 +232,7 @@ namespace NSoftware.Tests
             Assert.NotEqual("A longer title of 33 bytes here!!", Encoding.ASCII.GetString(cipher));
             var dict = new TElPDFDictionary(doc.File);
             h.Save(dict);
-            Assert.Equal(6, GetIntObjectFromDictionary(dict, "R"));
+            Assert.Equal(revision, GetIntObjectFromDictionary(dict, "R"));
 
             foreach (var (user, owner) in new[] { ("user", ""), ("", "owner") })
             {
