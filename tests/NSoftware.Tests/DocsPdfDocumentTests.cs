@@ -11,7 +11,7 @@ namespace NSoftware.Tests
     /// <summary>
     /// Chunk F: the PDF document layer. Opening a document is licence-gated; the standard
     /// (password) security handler's key derivation and string/stream ciphers are not, and are
-    /// checked on files another PDF library encrypted (revisions 2, 3, 4 and 6) and by an
+    /// checked on files another PDF library encrypted (revisions 2, 3 with 128- and 40-bit keys, 4 and 6) and by an
     /// encrypt/decrypt round trip through the handler. Attached files go into and come out of the
     /// embedded-files name tree.
     /// </summary>
@@ -49,6 +49,21 @@ namespace NSoftware.Tests
             "IFIKL0luZm8gMSAwIFIKL0lEIFsgPDM5MzczODM3MzIzNzMzMzUzODY1MzI2NDMzNjYzNTM1MzY2NDYxNjU2MjYzMzQzMjM3MzI2" +
             "MjM4Mzg2MjM0Mzc+IDwzOTM3MzgzNzMyMzczMzM1Mzg2NTMyNjQzMzY2MzUzNTM2NjQ2MTY1NjI2MzM0MzIzNzMyNjIzODM4NjIz" +
             "NDM3PiBdCi9FbmNyeXB0IDUgMCBSCj4+CnN0YXJ0eHJlZgo1MTgKJSVFT0YK";
+
+        // RC4 with a 40-bit key under revision 3 (V 2, Length 40), same passwords and title
+        private const string Rc4R3Len40 =
+            "JVBERi0xLjMKJeLjz9MKMSAwIG9iago8PAovUHJvZHVjZXIgPGM5MDEyZjBmZWY+Ci9UaXRsZSA8ZWExZDNjMTllY2Y5NWM4MTg3" +
+            "ZWRlYzZjZGY2MzkwZTA+Cj4+CmVuZG9iagoyIDAgb2JqCjw8Ci9UeXBlIC9QYWdlcwovQ291bnQgMQovS2lkcyBbIDQgMCBSIF0K" +
+            "Pj4KZW5kb2JqCjMgMCBvYmoKPDwKL1R5cGUgL0NhdGFsb2cKL1BhZ2VzIDIgMCBSCj4+CmVuZG9iago0IDAgb2JqCjw8Ci9UeXBl" +
+            "IC9QYWdlCi9SZXNvdXJjZXMgPDwKPj4KL01lZGlhQm94IFsgMC4wIDAuMCAxMDAgMTAwIF0KL1BhcmVudCAyIDAgUgo+PgplbmRv" +
+            "YmoKNSAwIG9iago8PAovViAyCi9SIDMKL0xlbmd0aCA0MAovUCA0Mjk0OTYzMzkyCi9GaWx0ZXIgL1N0YW5kYXJkCi9PIDwzYzQ4" +
+            "MjE2MjAwOGZhZmNiMjI4YjdkYjNjNDNhMTA5MGJjNWI1NmU5YjE1NTZlODlmYzA2NTZmZDI5MWY0OTA4PgovVSA8MTEyNWMxYWJk" +
+            "MDBlMTBiNmM5MGFmNjA2YWI4NTBhNTIyOGJmNGU1ZTRlNzU4YTQxNjQwMDRlNTZmZmZhMDEwOD4KPj4KZW5kb2JqCnhyZWYKMCA2" +
+            "CjAwMDAwMDAwMDAgNjU1MzUgZiAKMDAwMDAwMDAxNSAwMDAwMCBuIAowMDAwMDAwMTAxIDAwMDAwIG4gCjAwMDAwMDAxNjAgMDAw" +
+            "MDAgbiAKMDAwMDAwMDIwOSAwMDAwMCBuIAowMDAwMDAwMzAzIDAwMDAwIG4gCnRyYWlsZXIKPDwKL1NpemUgNgovUm9vdCAzIDAg" +
+            "UgovSW5mbyAxIDAgUgovSUQgWyA8MzkzNzM4MzczMjM3MzMzNTM4NjUzMjY0MzM2NjM1MzUzNjY0NjE2NTYyNjMzNDMyMzczMjYy" +
+            "MzgzODYyMzQzNz4gPDM5MzczODM3MzIzNzMzMzUzODY1MzI2NDMzNjYzNTM1MzY2NDYxNjU2MjYzMzQzMjM3MzI2MjM4Mzg2MjM0" +
+            "Mzc+IF0KL0VuY3J5cHQgNSAwIFIKPj4Kc3RhcnR4cmVmCjUxNwolJUVPRgo=";
 
         // AES-128, user password "user", owner password "owner", Info /Title "Secret title 123"
         private const string AesR4 =
@@ -166,6 +181,7 @@ namespace NSoftware.Tests
         [Theory]
         [InlineData(Rc4R2, 5)]
         [InlineData(Rc4R3, 16)]
+        [InlineData(Rc4R3Len40, 5)]
         [InlineData(AesR4, 16)]
         [InlineData(AesR6, 32)]
         public void UserPasswordOpensFilesOfAnotherLibrary(string b64, int keyLength)
@@ -181,6 +197,7 @@ namespace NSoftware.Tests
         [Theory]
         [InlineData(Rc4R2)]
         [InlineData(Rc4R3)]
+        [InlineData(Rc4R3Len40)]
         [InlineData(AesR6)]
         public void OwnerPasswordOpensAndWrongPasswordsAreRefused(string b64)
         {

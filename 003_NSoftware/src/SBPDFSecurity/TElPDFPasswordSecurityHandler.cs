@@ -611,7 +611,7 @@ namespace SBPDFSecurity
 				EncryptionKey = HF.Finish();
 				if (FRevNumber >= 3)
 				{
-					int l = (int)(SBUtils.__Global.Min((FLength >> 3), 16));
+					int l = 16; // the owner key rehashes the whole MD5 digest (ISO 32000-1, algorithm 3 c)
 					for (int I = 0, stop = (50 - 1); I <= stop; I++)
 					{
 						HF.Reset();
@@ -657,19 +657,19 @@ namespace SBPDFSecurity
 						// Revision 3 and later add nineteen more RC4 passes over the previous
 						// output, with indexes 1 to 19. The first pass already used the unmodified
 						// key, so there are twenty passes in all. Each pass keys with every byte
-						// of the full MD5 result XORed with the pass index. Example: key byte 0x3A
+						// of the key (the first Length/8 bytes of the MD5 result) XORed with the pass index. Example: key byte 0x3A
 						// on pass 5 becomes 0x3F.
 						for (int I = 1, stop = (20 - 1); I <= stop; I++)
 						{
 							// The previous ciphertext becomes the next plaintext. Both arrays are
 							// 32 bytes long because AddPadding always returns 32 bytes.
 							SBUtils.__Global.SBMove(PaddedPassword, 0, UsePassword, 0, (PaddedPassword != null ? ((Array)PaddedPassword).Length : 0));
-							SBUtils.__Global.SetLength(ref ID_Data, EncryptionKey != null ? ((Array)EncryptionKey).Length : 0);
+							SBUtils.__Global.SetLength(ref ID_Data, MaskedKey != null ? ((Array)MaskedKey).Length : 0);
 							if (ID_Data != null)
 							{
 								for (OutCount = 0; OutCount < ID_Data.Length; OutCount++)
 								{
-									ID_Data[OutCount] = (byte)((uint)EncryptionKey[OutCount] ^ (byte)I);
+									ID_Data[OutCount] = (byte)((uint)MaskedKey[OutCount] ^ (byte)I);
 								}
 							}
 							KeyMaterial.Key = ID_Data;
@@ -1263,7 +1263,7 @@ namespace SBPDFSecurity
 				EncryptionKey = HF.Finish();
 				if (FRevNumber >= 3)
 				{
-					int l = (int)(SBUtils.__Global.Min((FLength >> 3), 16));
+					int l = 16; // the owner key rehashes the whole MD5 digest (ISO 32000-1, algorithm 3 c)
 					for (int I = 0, stop = (50 - 1); I <= stop; I++)
 					{
 						HF.Reset();
@@ -1317,12 +1317,12 @@ namespace SBPDFSecurity
 						// starts from it.
 						for (int I = 19; I >= 0; I -= 1)
 						{
-							SBUtils.__Global.SetLength(ref ID_Data, (EncryptionKey != null ? ((Array)EncryptionKey).Length : 0));
+							SBUtils.__Global.SetLength(ref ID_Data, (MaskedKey != null ? ((Array)MaskedKey).Length : 0));
 							if (ID_Data != null)
 							{
 								for (OutCount = 0; OutCount < ID_Data.Length; OutCount++)
 								{
-									ID_Data[OutCount] = (byte)((uint)EncryptionKey[OutCount] ^ (byte)I);
+									ID_Data[OutCount] = (byte)((uint)MaskedKey[OutCount] ^ (byte)I);
 								}
 							}
 							KeyMaterial.Key = ID_Data;
