@@ -44,6 +44,32 @@ namespace NSoftware.Tests
 			Assert.Throws<SBPOP3Client.EElPOP3Error>(() => Client.Reply("* OK IMAP", out Reason));
 		}
 
+		// The SMTP client's send cache, sized so that nothing is flushed to the (closed) connection.
+		private sealed class SmtpProbe : SBSMTPClient.TElSMTPClient
+		{
+			public SmtpProbe() { FSendBuffer = new byte[256]; FSendBufferOffset = 0; FSendBufferLastBytes = 0x0D0A; }
+			public void Body(string Text) { byte[] B = Encoding.ASCII.GetBytes(Text); SendCached(B, 0, B.Length, true); }
+			public string Cached { get { return Encoding.ASCII.GetString(FSendBuffer, 0, FSendBufferOffset); } }
+			public int LastBytes { get { return FSendBufferLastBytes; } }
+		}
+
+		[Fact]
+		public void SmtpBodyDotsAreStuffedAcrossWritesAndOpenIsLicensed()
+		{
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => new SBSMTPClient.TElSMTPClient().Open());
+
+			SmtpProbe Smtp = new SmtpProbe();
+			// a dot opening the body, one after CR LF inside a write, one after a CR LF split over
+			// two writes (CR | LF.), and a dot inside a line, which stays single
+			Smtp.Body(".a\r\n.b\r\nc.d\r");
+			Assert.Equal(13, Smtp.LastBytes);
+			Smtp.Body("\n.e\r\n");
+			Assert.Equal("..a\r\n..b\r\nc.d\r\n..e\r\n", Smtp.Cached);
+			Assert.Equal(0x0D0A, Smtp.LastBytes);
+			Smtp.Body("f");
+			Assert.Equal(0, Smtp.LastBytes);
+		}
+
 		[Fact]
 		public void LdapMessageLengthTakesShortAndLongForms()
 		{
@@ -112,6 +138,48 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void HttpServerWebFormLoginAuthenticatesTheSession()
+		{
+			HttpProbe Server = new HttpProbe();
+			Server.SessionManager = new SBHTTPSServer.TElHTTPMemorySessionManager();
+			Server.AuthWebForm = true;
+			Server.UseCSRFAttacksProtection = false;
+			string Cookie = null;
+			List<string> Passed = new List<string>();
+			Server.OnSessionCreate += (s, R, Session, C) => Cookie = Session.SessionID;
+			Server.OnVerifyUserAuthInfo += (object s, SBHTTPSServer.TElHTTPServerRequestParams R, SBHTTPSCommon.TSBHTTPAuthMechanism M, string User, string Pass, ref bool Accept) =>
+				Accept = User == "alice" && Pass == "pw";
+			Server.OnAfterAuthorization += (object s, SBHTTPSServer.TElHTTPServerRequestParams R, ref bool Accept) => Passed.Add(R.URL);
+			// the login form is posted to the login URL without being authorized first
+			string Form = "login=alice&password=pw";
+			Server.Receive("POST /sbb/login HTTP/1.1\r\nHost: a\r\nContent-Type: application/x-www-form-urlencoded\r\nContent-Length: " + Form.Length + "\r\n\r\n" + Form);
+			Assert.NotNull(Cookie);
+			Server.Receive("GET /private HTTP/1.1\r\nHost: a\r\nCookie: SECUREBLACKBOXSESSION=" + Cookie + "\r\n\r\n");
+			Assert.Equal(new[] { "/sbb/login", "/private" }, Passed);
+			// a new visitor gets the login page (through the licence-gated response path)
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => Server.Receive("GET /private HTTP/1.1\r\nHost: a\r\n\r\n"));
+			Assert.Equal(2, Passed.Count);
+		}
+
+		[Fact]
+		public void HttpServerHandsValidWebSocketUpgradesToAWebSocketServer()
+		{
+			HttpProbe Server = new HttpProbe();
+			int Handed = 0, Bodies = 0;
+			Server.OnBeforeWebSocketServerUsed += (s, Ws) => { if (Ws != null) Handed++; };
+			Server.OnRequestBodyReceived += (s, R) => Bodies++;
+			string Head = "GET /chat HTTP/1.1\r\nHost: a\r\nUpgrade: websocket\r\nConnection: Upgrade\r\nSec-WebSocket-Key: dGhlIHNhbXBsZSBub25jZQ==\r\n";
+			// an unsupported protocol version stays a plain GET
+			Server.Receive(Head + "Sec-WebSocket-Version: 8\r\n\r\n");
+			Assert.Equal(0, Handed);
+			Assert.Equal(1, Bodies);
+			// version 13: a WebSocket server takes the connection; the 101 answer is behind the licence
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => Server.Receive(Head + "Sec-WebSocket-Version: 13\r\n\r\n"));
+			Assert.Equal(1, Handed);
+			Assert.Equal(1, Bodies);
+		}
+
+		[Fact]
 		public void HttpServerAnswersAMalformedHeadThroughTheLicensedResponsePath()
 		{
 			HttpProbe Server = new HttpProbe();
@@ -120,6 +188,17 @@ namespace NSoftware.Tests
 			// 400 goes out through SendResponseHeaders, which is behind the licence check
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => Server.Receive("GET /only-two-parts\r\nHost: a\r\n\r\n"));
 			Assert.False(Seen);
+
+			// with Basic authentication on, a request without credentials is answered 401 (through the
+			// same path) and never reaches the after-authorization stage
+			HttpProbe Guarded = new HttpProbe();
+			Guarded.AuthBasic = true;
+			bool Required = false, Authorized = false;
+			Guarded.OnRequestHeadersReceived += (object s, SBHTTPSServer.TElHTTPServerRequestParams R, ref bool Accept) => Required = R.RequireAuth;
+			Guarded.OnAfterAuthorization += (object s, SBHTTPSServer.TElHTTPServerRequestParams R, ref bool Accept) => Authorized = true;
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => Guarded.Receive("GET /private HTTP/1.1\r\nHost: a\r\n\r\n"));
+			Assert.True(Required);
+			Assert.False(Authorized);
 		}
 
 		[Fact]
