@@ -57,6 +57,7 @@ namespace NSoftware.Tests
 		public void SmtpBodyDotsAreStuffedAcrossWritesAndOpenIsLicensed()
 		{
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => new SBSMTPClient.TElSMTPClient().Open());
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => new SBIMAPClient.TElIMAPClient().Open());
 
 			SmtpProbe Smtp = new SmtpProbe();
 			// a dot opening the body, one after CR LF inside a write, one after a CR LF split over
