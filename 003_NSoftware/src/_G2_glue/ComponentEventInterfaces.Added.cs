@@ -133,6 +133,10 @@ public interface sbx200e4 {
 public interface sbx200bz {
 }
 
+/// <summary>Events of Messagedecompressor (no member called yet by a core class in the files).</summary>
+public interface sbx200c0 {
+}
+
 /// <summary>Events of Kmipclient (no member called yet by a core class in the files).</summary>
 public interface sbx200ck {
 }
