@@ -1,6 +1,7 @@
 // Item wrappers whose core is a glue object that is already built (the class carries the wrapper's name in the glue
 // attribute): the wrapper's XxxImpl/XxxCore/XxxObject is that object.
 global using ArchivedFileObject = global::SBSSHKeyUtils.sbx200hq;
+global using SSHInfoImpl = global::sbx200fy;
 
 namespace nsoftware.SecureBlackbox
 {
@@ -113,6 +114,123 @@ namespace nsoftware.SecureBlackbox
 		public static void SetAction(this sbx200hq entry, int value)
 		{
 			entry.Action = value;
+		}
+	}
+}
+
+namespace nsoftware.SecureBlackbox
+{
+	/// <summary>The GetXxx the SSHInfo wrapper calls on its core, the glue's SSH connection info (sbx200fy): its own properties.</summary>
+	internal static class SSHInfoImplNames
+	{
+		public static string GetClientKeyAlgorithm(this sbx200fy info)
+		{
+			return info.ClientKeyAlgorithm;
+		}
+
+		public static int GetClientKeyBits(this sbx200fy info)
+		{
+			return info.ClientKeyBits;
+		}
+
+		public static string GetClientKeyFingerprint(this sbx200fy info)
+		{
+			return info.ClientKeyFingerprint;
+		}
+
+		public static string GetCloseReason(this sbx200fy info)
+		{
+			return info.CloseReason;
+		}
+
+		public static string GetCompressionAlgorithmInbound(this sbx200fy info)
+		{
+			return info.CompressionAlgorithmInbound;
+		}
+
+		public static string GetCompressionAlgorithmOutbound(this sbx200fy info)
+		{
+			return info.CompressionAlgorithmOutbound;
+		}
+
+		public static string GetEncryptionAlgorithmInbound(this sbx200fy info)
+		{
+			return info.EncryptionAlgorithmInbound;
+		}
+
+		public static string GetEncryptionAlgorithmOutbound(this sbx200fy info)
+		{
+			return info.EncryptionAlgorithmOutbound;
+		}
+
+		public static int GetInboundEncryptionKeyBits(this sbx200fy info)
+		{
+			return info.InboundEncryptionKeyBits;
+		}
+
+		public static string GetKexAlgorithm(this sbx200fy info)
+		{
+			return info.KexAlgorithm;
+		}
+
+		public static int GetKexBits(this sbx200fy info)
+		{
+			return info.KexBits;
+		}
+
+		public static string GetKexLines(this sbx200fy info)
+		{
+			return info.KexLines;
+		}
+
+		public static string GetMacAlgorithmInbound(this sbx200fy info)
+		{
+			return info.MacAlgorithmInbound;
+		}
+
+		public static string GetMacAlgorithmOutbound(this sbx200fy info)
+		{
+			return info.MacAlgorithmOutbound;
+		}
+
+		public static int GetOutboundEncryptionKeyBits(this sbx200fy info)
+		{
+			return info.OutboundEncryptionKeyBits;
+		}
+
+		public static string GetPublicKeyAlgorithm(this sbx200fy info)
+		{
+			return info.PublicKeyAlgorithm;
+		}
+
+		public static int GetServerKeyBits(this sbx200fy info)
+		{
+			return info.ServerKeyBits;
+		}
+
+		public static string GetServerKeyFingerprint(this sbx200fy info)
+		{
+			return info.ServerKeyFingerprint;
+		}
+
+		public static string GetServerSoftwareName(this sbx200fy info)
+		{
+			return info.ServerSoftwareName;
+		}
+
+		public static long GetTotalBytesReceived(this sbx200fy info)
+		{
+			return info.TotalBytesReceived;
+		}
+
+		public static long GetTotalBytesSent(this sbx200fy info)
+		{
+			return info.TotalBytesSent;
+		}
+
+		public static int GetVersion(this sbx200fy info)
+		{
+			return info.Version;
 		}
 	}
 }
