@@ -141,7 +141,7 @@ namespace SBLDAPCertRetriever
 								/* ignore exception */
 								continue;
 							}
-							if ((LResponse != null) && (LResponse.Count == 1) && (LResponse[0].Code == TSBResultCode.rcSuccess))
+							if ((LResponse != null) && (LResponse.Count == 1) && (LResponse[0].Code == 100))
 							{
 								try
 								{

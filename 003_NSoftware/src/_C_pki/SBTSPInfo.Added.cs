@@ -313,9 +313,12 @@ namespace SBTSPClient
 			return null;
 		}
 
-		public TElRelativeDistinguishedName GetSignerIssuerRDN()
+		/// <summary>
+		/// The issuer of the token signer as DN text (what the time-stamp events report).
+		/// </summary>
+		public string GetSignerIssuerRDN()
 		{
-			return FSignerID.Issuer;
+			return FSignerID.Issuer != null ? FSignerID.Issuer.SaveToDNString() : "";
 		}
 
 		public byte[] GetSignerSerialNumber()
