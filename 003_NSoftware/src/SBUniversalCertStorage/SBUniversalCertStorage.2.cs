@@ -134,19 +134,19 @@ namespace SBUniversalCertStorage
 											// returned without key material.
 											if (str_idx >= 0)
 											{
-													Crt.SetKeyMaterial(FOwner[str_idx] as SBPublicKeyCrypto.TElPublicKeyMaterial);
+													Crt.SetKeyMaterial(FOwner.GetKey(str_idx) as SBPublicKeyCrypto.TElPublicKeyMaterial);
 											}
 											else
 											{
 													if (pub_idx >= 0)
 													{
-															Crt.SetKeyMaterial(FOwner[pub_idx] as SBPublicKeyCrypto.TElPublicKeyMaterial);
+															Crt.SetKeyMaterial(FOwner.GetKey(pub_idx) as SBPublicKeyCrypto.TElPublicKeyMaterial);
 													}
 													else
 													{
 															if (any_idx >= 0)
 															{
-																	Crt.SetKeyMaterial(FOwner[any_idx] as SBPublicKeyCrypto.TElPublicKeyMaterial);
+																	Crt.SetKeyMaterial(FOwner.GetKey(any_idx) as SBPublicKeyCrypto.TElPublicKeyMaterial);
 															}
 													}
 											}

@@ -122,7 +122,7 @@ namespace SBUniversalCertStorageEx
 						{
 							Prms.Add(SBCryptoProv.__Global.SB_KEYPROP_ID, KeyID, 0);
 						}
-						CertTpl.SetKeyMaterial(this[k]);
+						CertTpl.SetKeyMaterial(GetKey(k) as SBPublicKeyCrypto.TElPublicKeyMaterial);
 						// Keeps the template holding the key material after generation, as the
 						// storage still owns that key.
 						CertTpl.PreserveKeyMaterial = true;
