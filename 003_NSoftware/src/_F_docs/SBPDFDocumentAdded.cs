@@ -68,6 +68,37 @@ namespace SBPDF
 			}
 		}
 
+		// Takes the handler of that class out of the registry; a class that is not registered is
+		// left as it is.
+		public static void UnregisterSecurityHandler(TElPDFSecurityHandler.MetaClass HandlerClass)
+		{
+			if (HandlerClass == null)
+			{
+				return;
+			}
+			KnownSecurityHandlersSynchronizer.WaitToWrite();
+			try
+			{
+				for (int i = KnownSecurityHandlers.Count - 1; i >= 0; i--)
+				{
+					if (((TElPDFSecurityHandler)KnownSecurityHandlers[i]).GetMetaClass().ActualType() == HandlerClass.ActualType())
+					{
+						KnownSecurityHandlers.RemoveAt(i);
+					}
+				}
+			}
+			finally
+			{
+				KnownSecurityHandlersSynchronizer.Done();
+			}
+		}
+
+		// Unit initialisation (the glue calls it before registering the handlers).
+		public static void Initialize()
+		{
+			InternalInitialize();
+		}
+
 		// The standard 14 font a /BaseFont name stands for (ISO 32000-1, 9.6.2.2); psfUnknown for
 		// any other font.
 		internal static TSBPDFStandardType1Font GetPDFStandardType1Font(string BaseFont)
