@@ -55,5 +55,12 @@ namespace NSoftware.Tests
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => signer.CompleteAsyncSign(data, 0, data.Length, ref output, 0, ref size, new TElDCAsyncState()));
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => signer.Timestamp(data, 0, data.Length, ref output, 0, ref size));
         }
+
+        [Fact]
+        public void ValidatingABinaryOfficeCryptoApiSignatureNeedsALicence()
+        {
+            var handler = new SBOfficeSecurity.TElOfficeBinaryCryptoAPISignatureHandler();
+            Assert.Throws<SBBaseClasses.EElLicenseError>(() => handler.Validate());
+        }
     }
 }
