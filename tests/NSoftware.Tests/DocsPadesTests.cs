@@ -62,5 +62,24 @@ namespace NSoftware.Tests
             var handler = new SBOfficeSecurity.TElOfficeBinaryCryptoAPISignatureHandler();
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => handler.Validate());
         }
+
+        [Fact]
+        public void SamlSpServerMetadataIsReadBackAsPeerMetadata()
+        {
+            var sp = new SBSAMLServiceProvider.TElSimpleSAMLSPServer();
+            sp.URL = "http://localhost:8080";
+            sp.AssertionConsumerService = "/sp/acs";
+            sp.AssertionConsumerServiceBindings = 16;
+            var ms = new System.IO.MemoryStream();
+            sp.SaveMetadata(ms);
+            ms.Position = 0;
+            var peer = new SBSAMLServiceProvider.TElSimpleSAMLSPServer();
+            peer.LoadIDPMetadata(ms);
+            var entity = Assert.IsType<SBXMLSAMLMetadata.TElSAMLEntityDescriptorElement>(peer.Metadata.RootElement);
+            Assert.Equal("http://localhost:8080/sp/metadata", entity.EntityID);
+            var descr = Assert.IsType<SBXMLSAMLMetadata.TElSAMLSPSSODescriptorElement>(Assert.Single(entity.Descriptors.ToArray()));
+            var acs = Assert.IsType<SBXMLSAMLMetadata.TElSAMLAssertionConsumerServiceElement>(Assert.Single(descr.AssertionConsumerServices.ToArray()));
+            Assert.Equal("http://localhost:8080/sp/acs", acs.Location);
+        }
     }
 }
