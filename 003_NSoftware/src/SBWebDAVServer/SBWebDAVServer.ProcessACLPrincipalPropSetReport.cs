@@ -229,7 +229,7 @@ namespace SBWebDAVServer
                             Node = SBXMLUtils.__Global.FindChildElementByLocalName(Base, "prop");
                             Node = Node.FirstChild;
                             while (Node != null) {
-                                if (Node.NodeType == SBXMLDefs.__Global.XML_ELEMENT_NODE) {
+                                if (Node.NodeType == (int)SBXMLDefs.TXMLNodeType.xeElement) {
                                     // Properties the server knows go into Properties; unknown
                                     // names are still carried as AdditionalProperties, so the
                                     // response can report them instead of dropping them.

@@ -230,7 +230,7 @@ namespace SBWebDAVServer
                         if (Node != null) {
                             Node = Node.FirstChild;
                             while (Node != null) {
-                                if (Node.NodeType == SBXMLDefs.__Global.XML_ELEMENT_NODE) {
+                                if (Node.NodeType == (int)SBXMLDefs.TXMLNodeType.xeElement) {
                                     ListedProp = Server.GetProperty(Node.NamespaceURI, Node.LocalName);
                                     if (ListedProp != null) {
                                         Properties.Add(ListedProp);

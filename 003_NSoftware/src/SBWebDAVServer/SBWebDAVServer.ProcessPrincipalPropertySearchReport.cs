@@ -255,7 +255,7 @@ namespace SBWebDAVServer
                             if (Node != null) {
                                 Node = Node.FirstChild;
                                 while (Node != null) {
-                                    if (Node.NodeType == SBXMLDefs.__Global.XML_ELEMENT_NODE) {
+                                    if (Node.NodeType == (int)SBXMLDefs.TXMLNodeType.xeElement) {
                                         Prop = Server.GetProperty(Node.NamespaceURI, Node.LocalName);
                                         if (Prop != null) {
                                             Properties.Add(Prop);

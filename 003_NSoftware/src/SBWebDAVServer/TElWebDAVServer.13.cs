@@ -32,7 +32,7 @@ namespace SBWebDAVServer
 			if (expand)
 			{
 				instanceCount = CalDAVOptions.MaxRecurrenceInstances;
-				calendar = hia(Doc, URL, Param, true, ref failed);
+				calendar = GetCalendarFromEvaluation(Doc, URL, Param, true, ref failed);
 				if (failed)
 					return response;
 			}
@@ -112,7 +112,7 @@ namespace SBWebDAVServer
 
 					if ( (dataIdx < 0) && (Param != null))
 					{
-						hia(Doc, URL, Param, false, ref failed);
+						GetCalendarFromEvaluation(Doc, URL, Param, false, ref failed);
 						if (failed)
 							break;
 					}

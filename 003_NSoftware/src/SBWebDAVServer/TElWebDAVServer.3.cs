@@ -901,7 +901,7 @@ public partial class TElWebDAVServer : SBBaseClasses.TElTransportControlBase
 
 		// A folder always gets DAV:collection. An address book flag takes precedence over a
 		// calendar flag, so a folder never gets both markers.
-		if (fileType == SBCustomFSAdapter.TSBFileType.ftFolder)
+		if (fileType == SBCustomFSAdapter.TSBFileType.sftDirectory)
 		{
 			child = document.CreateElementNS("DAV:", server.AppendPrefix("DAV:", "collection"));
 			Element.AppendChild(child);

@@ -515,7 +515,7 @@ namespace SBWebDAVServer
 					return;
 				}
 				// Non-regular items answer 204 with no body.
-				if (_self.ResourceType(getReqDestURL) != TSBFileType.ftRegularFile)
+				if (_self.ResourceType(getReqDestURL) != TSBFileType.sftFile)
 				{
 					_self.DoStatusCode(204);
 					_self.SendResponseHeaders(FCurrentRequest, FCurrentResponse);

@@ -155,7 +155,7 @@ namespace SBWebDAVServer
 				}
 				responseNode = responseDoc.CreateElementNS("urn:ietf:params:xml:ns:caldav", AppendPrefix("urn:ietf:params:xml:ns:caldav", "mkcalendar-response"));
 				responseDoc.AppendChild(responseNode);
-				node = SBXMLUtils.__Global.FindChildElementByLocalName((object)(rootNode as SBXMLCore.TElXMLDOMElement), "set");
+				node = SBXMLUtils.__Global.FindChildElementByLocalName(rootNode as SBXMLCore.TElXMLDOMElement, "set");
 				if (node == null)
 				{
 					DoStatusCode(400);
@@ -163,7 +163,7 @@ namespace SBWebDAVServer
 				}
 				if (node != null)
 				{
-					node = SBXMLUtils.__Global.FindChildElementByLocalName((object)(node as SBXMLCore.TElXMLDOMElement), "prop");
+					node = SBXMLUtils.__Global.FindChildElementByLocalName(node as SBXMLCore.TElXMLDOMElement, "prop");
 					// Assumes set contains a prop element; a set without prop leaves node null
 					// here.
 					node = node.FirstChild;
@@ -176,7 +176,7 @@ namespace SBWebDAVServer
 						if (((property != null) && SBStrUtils.__Global.StringEquals(property.NS, "DAV:")) && (SBStrUtils.__Global.StringEquals(property.Name, "getcontentlanguage") || SBStrUtils.__Global.StringEquals(property.Name, "getetag") || SBStrUtils.__Global.StringEquals(property.Name, "displayname") || SBStrUtils.__Global.StringEquals(property.Name, "resourcetype")))
 						{
 							properties.Add(property);
-							values.Add(((object)(node as SBXMLCore.TElXMLDOMElement)).InnerXML);
+							values.Add((node as SBXMLCore.TElXMLDOMElement).InnerXML);
 						}
 					}
 				}
@@ -376,7 +376,7 @@ namespace SBWebDAVServer
 			// Well-known URIs are only redirected when ACL support is on, because the home set
 			// comes from the principal backend; if neither address-book nor calendar applies, the
 			// request is still consumed without dispatch.
-			if (IsWellKnownURI(ref isAddressBook, ref isCalendar) && FUseWellKnownURIs && ACLOptions.UseACL)
+			if (IsWellKnownURL(ref isAddressBook, ref isCalendar) && FUseWellKnownURIs && ACLOptions.UseACL)
 			{
 				if (CardDAVOptions.UseCardDAV && isAddressBook)
 				{

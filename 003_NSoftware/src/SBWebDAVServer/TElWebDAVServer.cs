@@ -184,7 +184,7 @@ namespace SBWebDAVServer
 		/// </summary>
 		protected internal bool EvaluateIfHeader(TElWebDAVIfHeader Header)
 		{
-			EvaluateIfHeaderLocals Locals = default(EvaluateIfHeaderLocals);
+			IfHeaderContext Locals = default(IfHeaderContext);
 			Locals.Server = this;
 			Locals.Header = Header;
 			if ((SBDumper.__Global.Dumper != null) && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone && Locals.Header != null)

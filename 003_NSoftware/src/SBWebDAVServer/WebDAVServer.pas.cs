@@ -821,7 +821,7 @@ namespace SBWebDAVServer
 										}
 									}
 								}
-								response = CreatePropResponse(responseDoc, urls[i], privileges, props, null, true, false, request);
+								response = CreatePropFindResponse(responseDoc, urls[i], privileges, props, null, true, false, request);
 								if (response != null)
 								{
 									multistatus.AppendChild(response);
@@ -839,7 +839,7 @@ namespace SBWebDAVServer
 							try
 							{
 								BuildPropnameList(urls[i], props);
-								response = CreatePropResponse(responseDoc, urls[i], privileges, props, null, false, request != null && SBStrUtils.__Global.StringEndsWith(request.ReportName, "-multiget"), request);
+								response = CreatePropFindResponse(responseDoc, urls[i], privileges, props, null, false, request != null && SBStrUtils.__Global.StringEndsWith(request.ReportName, "-multiget"), request);
 								if (response != null)
 								{
 									multistatus.AppendChild(response);
@@ -878,7 +878,7 @@ namespace SBWebDAVServer
 										}
 									}
 								}
-								response = CreatePropResponse(responseDoc, urls[i], privileges, props, unknownProps, true, request != null && SBStrUtils.__Global.StringEndsWith(request.ReportName, "-multiget"), request);
+								response = CreatePropFindResponse(responseDoc, urls[i], privileges, props, unknownProps, true, request != null && SBStrUtils.__Global.StringEndsWith(request.ReportName, "-multiget"), request);
 								if (response != null)
 								{
 									multistatus.AppendChild(response);

@@ -182,7 +182,7 @@ namespace SBCustomFSAdapter
         public long Size { get { return FSize; } set { FSize = value; } }
     }
     
-    public class __Global
+    public partial class __Global
     {
         public const TSBFileShareMode ssmExclusive = TSBFileShareMode.ssmExclusive; 
 
