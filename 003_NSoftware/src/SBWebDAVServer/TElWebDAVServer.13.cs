@@ -241,13 +241,10 @@ namespace SBWebDAVServer
 			{
 				for (idx = 0; idx < List.Count; idx++)
 				{
-					if (!(List[idx] as TElWebDAVProperty).Read(URL, ref value))
-					{
-						failedIdx = idx;
-						break;
-					}
-					else
-						oldValues[idx] = value;
+					// A property without a value yet (a new dead property) has no old value; a
+					// rollback removes it again.
+					value = null;
+					oldValues[idx] = (List[idx] as TElWebDAVProperty).Read(URL, ref value) ? value : null;
 				}
 	
 				for (idx = 0; (failedIdx == -1) && (idx < newCount); idx++)
@@ -301,7 +298,7 @@ namespace SBWebDAVServer
 				else
 				{
 					for (idx = 0; idx < List.Count; idx++)
-						if (!(List[idx] as TElWebDAVProperty).Write(URL, oldValues[idx]))
+						if (!(oldValues[idx] == null ? (List[idx] as TElWebDAVProperty).Remove(URL) : (List[idx] as TElWebDAVProperty).Write(URL, oldValues[idx])))
 						{
 							failedIdx = idx;
 							break;

@@ -88,7 +88,10 @@ namespace SBWebDAVServer
 			FWebDAV.FOnVerifyUserAuthInfo = DoVerifyUser;
 			FWebDAV.FOnGetUserDigestAuthInfo = DoDigestInfo;
 			FWebDAV.FOnBeforeRequest = DoBeforeRequest;
-			FWebDAV.FOnQueryQuota = DoQueryQuota;
+			// The engine refuses uploads beyond the quota it is told; without the owner's handler
+			// there is no quota to ask for.
+			if (owner.FOnQueryQuota != null)
+				FWebDAV.FOnQueryQuota = DoQueryQuota;
 		}
 
 		protected internal void DoVerifyUser(object Sender, TElHTTPServerRequestParams ReqParams, TSBHTTPAuthMechanism AuthMechanism, string Username, string AuthInfo, ref bool Accept)

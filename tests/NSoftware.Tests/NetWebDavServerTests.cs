@@ -1,0 +1,282 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using Xunit;
+
+namespace NSoftware.Tests
+{
+	// The WebDAV server's request handlers. Its answers go out through the HTTP server, whose
+	// response headers are behind the licence check, so the requests are handed to the server the
+	// way an embedding HTTP server would hand them (ProcessHeaders/ProcessBody, which send no
+	// headers) and the status and body it prepared are read back.
+	public class NetWebDavServerTests : IDisposable
+	{
+		private sealed class DavProbe : SBWebDAVServer.TElWebDAVServer
+		{
+			public int Status { get { return FCurrentResponse.StatusCode; } }
+			public string Body { get { return Encoding.UTF8.GetString(FResponse.ToArray()); } }
+			public SBStringList.TElStringList Headers { get { return FCurrentResponse.CustomHeaders; } }
+
+			public void Setup() { SetupStandardProperties(); SetupStandardMimeTypes(); }
+			public bool FreeBusy(string P, ref DateTime S, ref DateTime E) { return ParseCalDAVFreeBusyPeriod(P, ref S, ref E); }
+
+			public int Run(string Method, string URL, string Body = null, params string[] Headers)
+			{
+				SBHTTPSServer.TElHTTPServerRequestParams R = new SBHTTPSServer.TElHTTPServerRequestParams();
+				switch (Method)
+				{
+					case "GET": R.Method = SBHTTPSCommon.TSBHTTPMethod.hmGet; break;
+					case "PUT": R.Method = SBHTTPSCommon.TSBHTTPMethod.hmPut; break;
+					case "DELETE": R.Method = SBHTTPSCommon.TSBHTTPMethod.hmDelete; break;
+					default: R.Method = SBHTTPSCommon.TSBHTTPMethod.hmCustom; R.CustomMethod = Method; break;
+				}
+				R.URL = URL;
+				byte[] Data = Body == null ? null : Encoding.UTF8.GetBytes(Body);
+				R.ContentLength = Data == null ? -1 : Data.Length;
+				foreach (string H in Headers)
+					R.CustomHeaders.Add(H);
+				bool Accepted = false;
+				ProcessHeaders(R, ref Accepted);
+				if (Data != null && Data.Length > 0)
+				{
+					SBHTTPSServer.TElHTTPServerResponseParams Resp = null;
+					ProcessBody(ref Resp, new MemoryStream(Data));
+				}
+				return FCurrentResponse.StatusCode;
+			}
+		}
+
+		// A connection of the simple WebDAV server whose WebDAV engine is a DavProbe.
+		private sealed class ConnectionProbe : SBWebDAVServer.TElSimpleWebDAVServerThread
+		{
+			protected override SBBaseClasses.TElTransportControlBase CreateTransport() { FWebDAV = new DavProbe(); return FWebDAV; }
+			public DavProbe Dav { get { return (DavProbe)FWebDAV; } }
+			public void Start(SBWebDAVServer.TElSimpleWebDAVServer Server) { Owner = Server; Setup(); }
+			public void OpenEngine() { Open(); }
+			public bool Login(string User, string Password)
+			{
+				bool Accept = false;
+				DoVerifyUser(this, null, SBHTTPSCommon.TSBHTTPAuthMechanism.hamBasic, User, Password, ref Accept);
+				return Accept;
+			}
+		}
+
+		private readonly string Root = Path.Combine(Path.GetTempPath(), "sbd6-dav-" + Guid.NewGuid().ToString("N"));
+		private readonly Dictionary<string, string> Tags = new Dictionary<string, string>();
+		private readonly DavProbe Dav = new DavProbe();
+
+		public NetWebDavServerTests()
+		{
+			Directory.CreateDirectory(Root);
+			SBDiskFSAdapter.TElDiskFileSystemAdapter Fs = new SBDiskFSAdapter.TElDiskFileSystemAdapter();
+			Fs.BasePath = Root;
+			Fs.OnWriteFileTag += (object s, string P, string T, string V, ref int Res) => { Tags[P + "|" + T] = V; Res = 0; };
+			Fs.OnReadFileTag += (object s, string P, string T, ref string V, ref int Res) => { Res = Tags.TryGetValue(P + "|" + T, out V) ? 0 : 1; };
+			Fs.OnDeleteFileTag += (object s, string P, string T, ref int Res) => { Tags.Remove(P + "|" + T); Res = 0; };
+			Dav.FileSystemAdapter = Fs;
+			Dav.GlobalLockList = new SBWebDAVServer.TElWebDAVMemoryLockList();
+			Dav.Setup();
+		}
+
+		public void Dispose()
+		{
+			try { Directory.Delete(Root, true); } catch (IOException) { }
+		}
+
+		private const string Ns = "xmlns:D=\"DAV:\" xmlns:Z=\"urn:z\"";
+
+		private static string LockInfo(string Scope)
+		{
+			return "<?xml version=\"1.0\"?><D:lockinfo " + Ns + "><D:lockscope><D:" + Scope + "/></D:lockscope><D:locktype><D:write/></D:locktype><D:owner><D:href>me</D:href></D:owner></D:lockinfo>";
+		}
+
+		private static string SetColor(string Color)
+		{
+			return "<?xml version=\"1.0\"?><D:propertyupdate " + Ns + "><D:set><D:prop><Z:color>" + Color + "</Z:color></D:prop></D:set></D:propertyupdate>";
+		}
+
+		private const string FindColor = "<?xml version=\"1.0\"?><D:propfind xmlns:D=\"DAV:\" xmlns:Z=\"urn:z\"><D:prop><Z:color/><D:getcontentlength/></D:prop></D:propfind>";
+
+		// The Lock-Token header of the last answer, without its angle brackets.
+		private string LastToken()
+		{
+			string H = Dav.Headers.Text;
+			int i = H.IndexOf("Lock-Token: <", StringComparison.Ordinal);
+			Assert.True(i >= 0, H);
+			i += "Lock-Token: <".Length;
+			return H.Substring(i, H.IndexOf('>', i) - i);
+		}
+
+		[Fact]
+		public void OpenIsLicensedAndMkcolPutGetPropfindServeTheFileSystem()
+		{
+			// Open sets up the standard properties, then the HTTP server's TLS layer refuses.
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => Dav.Open());
+			Assert.Equal(201, Dav.Run("MKCOL", "/docs"));
+			Assert.Equal(405, Dav.Run("MKCOL", "/docs"));
+			Assert.Equal(201, Dav.Run("PUT", "/docs/a.txt", "hello"));
+			Assert.Equal("hello", File.ReadAllText(Path.Combine(Root, "docs", "a.txt")));
+			Assert.Contains("ETag: \"", Dav.Headers.Text);
+			Assert.Equal(200, Dav.Run("GET", "/docs/a.txt"));
+			Assert.Equal(404, Dav.Run("GET", "/docs/none.txt"));
+			Assert.Equal(207, Dav.Run("PROPFIND", "/docs", null, "Depth: 1"));
+			Assert.Contains("<A:href>/docs/a.txt</A:href>", Dav.Body);
+			Assert.Contains("<A:getcontentlength>5</A:getcontentlength>", Dav.Body);
+			Assert.Contains("<A:resourcetype><A:collection/></A:resourcetype>", Dav.Body);
+			Assert.Equal(404, Dav.Run("PROPFIND", "/nothing", null, "Depth: 0"));
+		}
+
+		[Fact]
+		public void LocksConflictRefreshAndUnlock()
+		{
+			Assert.Equal(201, Dav.Run("MKCOL", "/docs"));
+			Assert.Equal(201, Dav.Run("PUT", "/docs/a.txt", "hello"));
+			// an exclusive depth-infinity lock on the collection
+			Assert.Equal(200, Dav.Run("LOCK", "/docs", LockInfo("exclusive"), "Timeout: Second-600"));
+			string Tok = LastToken();
+			Assert.StartsWith("opaquelocktoken:", Tok);
+			Assert.Contains("<D:depth>Infinity</D:depth>", Dav.Body);
+			Assert.Contains("<D:href>me</D:href>", Dav.Body);
+			// a member is covered by it: even a shared lock conflicts
+			Assert.Equal(423, Dav.Run("LOCK", "/docs/a.txt", LockInfo("shared")));
+			Assert.Contains("no-conflicting-lock", Dav.Body);
+			Assert.Equal(400, Dav.Run("LOCK", "/docs/a.txt", LockInfo("shared"), "Depth: 1"));
+			// refresh: an empty LOCK naming the token, with a new timeout; a wrong token is refused
+			Assert.Equal(200, Dav.Run("LOCK", "/docs", null, "If: (<" + Tok + ">)", "Timeout: Second-100"));
+			Assert.Contains("<D:timeout>Second-100</D:timeout>", Dav.Body);
+			Assert.Equal(412, Dav.Run("LOCK", "/docs", null, "If: (<opaquelocktoken:other>)"));
+			// unlocking needs a token of a lock that covers the URL
+			Assert.Equal(400, Dav.Run("UNLOCK", "/docs"));
+			Assert.Equal(409, Dav.Run("UNLOCK", "/elsewhere", null, "Lock-Token: <" + Tok + ">"));
+			Assert.Equal(204, Dav.Run("UNLOCK", "/docs", null, "Lock-Token: <" + Tok + ">"));
+			Assert.Equal(409, Dav.Run("UNLOCK", "/docs", null, "Lock-Token: <" + Tok + ">"));
+			// shared locks live side by side; a LOCK on an unmapped URL creates an empty resource
+			Assert.Equal(200, Dav.Run("LOCK", "/docs/a.txt", LockInfo("shared"), "Depth: 0"));
+			Assert.Equal(200, Dav.Run("LOCK", "/docs/a.txt", LockInfo("shared"), "Depth: 0"));
+			Assert.Equal(423, Dav.Run("LOCK", "/docs/a.txt", LockInfo("exclusive"), "Depth: 0"));
+			Assert.Equal(201, Dav.Run("LOCK", "/docs/new.txt", LockInfo("exclusive"), "Depth: 0"));
+			Assert.Equal(0, new FileInfo(Path.Combine(Root, "docs", "new.txt")).Length);
+			Assert.Equal(409, Dav.Run("LOCK", "/missing/new.txt", LockInfo("exclusive")));
+		}
+
+		[Fact]
+		public void IfHeaderListsGuardWritesToLockedResources()
+		{
+			Assert.Equal(201, Dav.Run("MKCOL", "/docs"));
+			Assert.Equal(201, Dav.Run("PUT", "/docs/a.txt", "hello"));
+			string ETag = Dav.Headers.Text.Split('"')[1];
+			Assert.Equal(200, Dav.Run("LOCK", "/docs/a.txt", LockInfo("exclusive"), "Depth: 0"));
+			string Tok = LastToken();
+			// without the token the write is refused with a 423 entry per lock
+			Assert.Equal(207, Dav.Run("PUT", "/docs/a.txt", "x"));
+			Assert.Contains("HTTP/1.1 423 Locked", Dav.Body);
+			// "Not" inverts a condition; a list holds only when all its conditions hold
+			Assert.Equal(412, Dav.Run("PUT", "/docs/a.txt", "x", "If: (Not <" + Tok + ">)"));
+			Assert.Equal(412, Dav.Run("PUT", "/docs/a.txt", "x", "If: (<" + Tok + "> [\"other-etag\"])"));
+			Assert.Equal(400, Dav.Run("PUT", "/docs/a.txt", "x", "If: (<" + Tok + ">"));
+			// a second list may hold where the first does not
+			Assert.Equal(201, Dav.Run("PUT", "/docs/a.txt", "locked write", "If: (<opaquelocktoken:no>) (<" + Tok + "> [\"" + ETag + "\"])"));
+			Assert.Equal("locked write", File.ReadAllText(Path.Combine(Root, "docs", "a.txt")));
+			// an entity tag alone, on an unlocked resource: the stored getetag must match
+			Assert.Equal(201, Dav.Run("PUT", "/docs/b.txt", "b"));
+			string ETagB = Dav.Headers.Text.Split('"')[1];
+			Assert.Equal(412, Dav.Run("PROPPATCH", "/docs/b.txt", SetColor("red"), "If: ([\"stale\"])"));
+			Assert.Equal(207, Dav.Run("PROPPATCH", "/docs/b.txt", SetColor("red"), "If: ([\"" + ETagB + "\"])"));
+			Assert.Contains("HTTP/1.1 200 OK", Dav.Body);
+		}
+
+		[Fact]
+		public void ProppatchCopyAndMoveCarryResourcesAndDeadProperties()
+		{
+			Assert.Equal(201, Dav.Run("MKCOL", "/docs"));
+			Assert.Equal(201, Dav.Run("PUT", "/docs/a.txt", "hello"));
+			// a new dead property is set, read back and replaced; protected properties refuse
+			Assert.Equal(207, Dav.Run("PROPPATCH", "/docs/a.txt", SetColor("red")));
+			Assert.Contains("HTTP/1.1 200 OK", Dav.Body);
+			Assert.Equal(207, Dav.Run("PROPPATCH", "/docs/a.txt", "<?xml version=\"1.0\"?><D:propertyupdate " + Ns +
+				"><D:set><D:prop><Z:color>blue</Z:color><D:getcontentlength>9</D:getcontentlength></D:prop></D:set></D:propertyupdate>"));
+			Assert.Contains("HTTP/1.1 403 Forbidden", Dav.Body);
+			Assert.Contains("HTTP/1.1 424 Failed Dependency", Dav.Body);
+			Assert.Equal(207, Dav.Run("PROPFIND", "/docs/a.txt", FindColor, "Depth: 0"));
+			Assert.Contains(">red</", Dav.Body);
+			Assert.Equal(400, Dav.Run("PROPPATCH", "/docs/a.txt", "<?xml version=\"1.0\"?><D:propfind xmlns:D=\"DAV:\"/>"));
+			// COPY of the collection: members and their properties
+			Assert.Equal(201, Dav.Run("COPY", "/docs", null, "Destination: http://127.0.0.1/copy", "Depth: infinity"));
+			Assert.Equal("hello", File.ReadAllText(Path.Combine(Root, "copy", "a.txt")));
+			Assert.Equal(207, Dav.Run("PROPFIND", "/copy/a.txt", FindColor, "Depth: 0"));
+			Assert.Contains(">red</", Dav.Body);
+			Assert.Equal(412, Dav.Run("COPY", "/docs", null, "Destination: /copy", "Overwrite: F"));
+			Assert.Equal(204, Dav.Run("COPY", "/docs/a.txt", null, "Destination: /copy/a.txt"));
+			Assert.Equal(409, Dav.Run("COPY", "/docs/a.txt", null, "Destination: /none/a.txt"));
+			Assert.Equal(403, Dav.Run("COPY", "/docs", null, "Destination: /docs/inner"));
+			Assert.Equal(400, Dav.Run("COPY", "/docs/a.txt"));
+			// MOVE: the source goes, its properties and locks with it; a locked source needs its token
+			Assert.Equal(201, Dav.Run("MOVE", "/copy/a.txt", null, "Destination: /copy/m.txt"));
+			Assert.False(File.Exists(Path.Combine(Root, "copy", "a.txt")));
+			Assert.Equal(207, Dav.Run("PROPFIND", "/copy/m.txt", FindColor, "Depth: 0"));
+			Assert.Contains(">red</", Dav.Body);
+			Assert.Equal(200, Dav.Run("LOCK", "/copy/m.txt", LockInfo("exclusive"), "Depth: 0"));
+			string Tok = LastToken();
+			Assert.Equal(207, Dav.Run("MOVE", "/copy/m.txt", null, "Destination: /copy/n.txt"));
+			Assert.Equal(201, Dav.Run("MOVE", "/copy", null, "Destination: /moved", "If: </copy/m.txt> (<" + Tok + ">)"));
+			Assert.False(Directory.Exists(Path.Combine(Root, "copy")));
+			Assert.True(File.Exists(Path.Combine(Root, "moved", "m.txt")));
+			Assert.Equal(0, Dav.GlobalLockList.Count);
+		}
+
+		[Fact]
+		public void ReportsAreDispatchedByTheirRootElement()
+		{
+			Assert.Equal(201, Dav.Run("MKCOL", "/docs"));
+			Assert.Equal(403, Dav.Run("REPORT", "/docs", "<?xml version=\"1.0\"?><D:expand-property xmlns:D=\"DAV:\"/>"));
+			Assert.Contains("supported-report", Dav.Body);
+			// principal reports only with access control on
+			Assert.Equal(403, Dav.Run("REPORT", "/docs", "<?xml version=\"1.0\"?><D:principal-match xmlns:D=\"DAV:\"><D:self/></D:principal-match>"));
+			Assert.Equal(404, Dav.Run("REPORT", "/none", "<?xml version=\"1.0\"?><D:expand-property xmlns:D=\"DAV:\"/>"));
+			DateTime S = default(DateTime), E = default(DateTime);
+			Assert.True(Dav.FreeBusy("19970308T160000Z/PT8H30M", ref S, ref E));
+			Assert.Equal(new DateTime(1997, 3, 8, 16, 0, 0), S);
+			Assert.Equal(new DateTime(1997, 3, 9, 0, 30, 0), E);
+			Assert.True(Dav.FreeBusy("19970308T160000Z/19970308T170000Z", ref S, ref E));
+			Assert.Equal(new DateTime(1997, 3, 8, 17, 0, 0), E);
+			Assert.False(Dav.FreeBusy("19970308T160000Z", ref S, ref E));
+			Assert.False(Dav.FreeBusy("19970308T160000Z/19970308T150000Z", ref S, ref E));
+		}
+
+		[Fact]
+		public void SimpleServerConnectionWorksOnTheOwnersRootsUsersAndLocks()
+		{
+			string Docs = Path.Combine(Root, "www"), Meta = Path.Combine(Root, "meta");
+			Directory.CreateDirectory(Docs);
+			Directory.CreateDirectory(Meta);
+			SBWebDAVServer.TElSimpleWebDAVServer Server = new SBWebDAVServer.TElSimpleWebDAVServer();
+			Server.DocumentRoot = Docs;
+			Server.MetadataRoot = Meta;
+			SBHTTPSServer.TElHTTPSUser User = new SBHTTPSServer.TElHTTPSUser("alice");
+			User.Password = "secret";
+			Server.Users.AddUser(User);
+			int Attempts = 0;
+			Server.OnAuthAttempt += (object s, long Id, string U, string P, ref bool Allow) => Attempts++;
+			ConnectionProbe Conn = new ConnectionProbe();
+			Conn.Start(Server);
+			// opening the connection's engine stops at the licence check
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => Conn.OpenEngine());
+			Assert.True(Conn.Login("alice", "secret"));
+			Assert.False(Conn.Login("alice", "wrong"));
+			Assert.Equal(2, Attempts);
+			// requests work on the owner's document root; dead properties go to its metadata store
+			Assert.Equal(201, Conn.Dav.Run("PUT", "/a.txt", "hello"));
+			Assert.Equal("hello", File.ReadAllText(Path.Combine(Docs, "a.txt")));
+			Assert.Equal(207, Conn.Dav.Run("PROPPATCH", "/a.txt", SetColor("green")));
+			Assert.Equal(207, Conn.Dav.Run("PROPFIND", "/a.txt", FindColor, "Depth: 0"));
+			Assert.Contains(">green</", Conn.Dav.Body);
+			// and on the owner's lock list, shared by all connections
+			Assert.Equal(200, Conn.Dav.Run("LOCK", "/a.txt", LockInfo("exclusive"), "Depth: 0"));
+			ConnectionProbe Other = new ConnectionProbe();
+			Other.Start(Server);
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => Other.OpenEngine());
+			Assert.Equal(423, Other.Dav.Run("LOCK", "/a.txt", LockInfo("exclusive"), "Depth: 0"));
+		}
+	}
+}
