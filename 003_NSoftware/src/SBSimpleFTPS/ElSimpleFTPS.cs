@@ -24,7 +24,7 @@ public enum TSBFtpFileOperation {
     };
 
 
-    public class EElFTPSError : ESecureBlackboxError {
+    public partial class EElFTPSError : ESecureBlackboxError {
         public EElFTPSError(string AMessage) : base(AMessage) {
         }
         

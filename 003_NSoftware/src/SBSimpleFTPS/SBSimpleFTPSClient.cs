@@ -295,7 +295,7 @@ namespace SBSimpleFTPS
         private bool FileOrDirNameFitsMask(SBCustomFSAdapter.TElCustomFileSystemAdapter FSAdapter, SBCustomFSAdapter.TElVFSEntryInformation Entry, String DirName)
         {
             String WithSepFullName = Entry.FullName;
-            if ((Entry.FileType == SBCustomFSAdapter.TElVFSFileType.vftDirectory) && 
+            if ((Entry.FileType == SBCustomFSAdapter.TSBFileType.sftDirectory) && 
                 !SBStrUtils.__Global.StringEndsWith(Entry.FullName, FSAdapter.PathSeparator.ToString()) && 
                 !SBStrUtils.__Global.StringEndsWith(Entry.FullName, FSAdapter.PathSeparator2.ToString()))
             {

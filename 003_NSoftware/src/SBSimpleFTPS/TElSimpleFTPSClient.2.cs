@@ -16,7 +16,7 @@ namespace SBSimpleFTPS
 			{
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "ReceiveEncBuffer", "AllowZero: " + SBUtils.__Global.SBBoolToStr(AllowZero));
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "ReceiveEncBuffer", "ARecvBuffer:");
-				SBDumper.__Global.Dumper.WriteBinary(SBDumper.TSBDumperDetailLevel.ddlVerbose, InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "ReceiveEncBuffer", ARecvBuffer, (int)(0), (ARecvBuffer != null) ? (ARecvBuffer.Length) : (0));
+				SBDumper.__Global.Dumper.WriteBinary(SBDumper.TSBDumperDetailLevel.ddlTrace, InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "ReceiveEncBuffer", ARecvBuffer, (int)(0), (ARecvBuffer != null) ? (ARecvBuffer.Length) : (0));
 			}
 
 			// Only waits when nothing is buffered yet. Leftover bytes from an earlier call are
@@ -101,9 +101,9 @@ namespace SBSimpleFTPS
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "ReceiveEncBuffer", "EODOccured: " + SBUtils.__Global.SBBoolToStr(AEODOccured));
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "ReceiveEncBuffer", "Received: " + SBStrUtils.__Global.IntToStr(Received));
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "ReceiveEncBuffer", "ARecvBuffer:");
-				SBDumper.__Global.Dumper.WriteBinary(SBDumper.TSBDumperDetailLevel.ddlVerbose, InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "ReceiveEncBuffer", ARecvBuffer, (int)(0), (ARecvBuffer != null) ? (ARecvBuffer.Length) : (0));
+				SBDumper.__Global.Dumper.WriteBinary(SBDumper.TSBDumperDetailLevel.ddlTrace, InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "ReceiveEncBuffer", ARecvBuffer, (int)(0), (ARecvBuffer != null) ? (ARecvBuffer.Length) : (0));
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "ReceiveEncBuffer", "Data:");
-				SBDumper.__Global.Dumper.WriteBinary(SBDumper.TSBDumperDetailLevel.ddlVerbose, InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "ReceiveEncBuffer", Data, (int)(0), (Data != null) ? (Data.Length) : (0));
+				SBDumper.__Global.Dumper.WriteBinary(SBDumper.TSBDumperDetailLevel.ddlTrace, InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "ReceiveEncBuffer", Data, (int)(0), (Data != null) ? (Data.Length) : (0));
 			}
 			return Result;
 		}
@@ -151,7 +151,7 @@ namespace SBSimpleFTPS
 					SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "ReceiveEnc", "Result: " + SBStrUtils.__Global.IntToStr(Result));
 					SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "ReceiveEnc", "Received: " + SBStrUtils.__Global.IntToStr(Received));
 					SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "ReceiveEnc", "Data:");
-					SBDumper.__Global.Dumper.WriteBinary(SBDumper.TSBDumperDetailLevel.ddlVerbose, InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "ReceiveEnc", Data, (int)(0), (Data != null) ? (Data.Length) : (0));
+					SBDumper.__Global.Dumper.WriteBinary(SBDumper.TSBDumperDetailLevel.ddlTrace, InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "ReceiveEnc", Data, (int)(0), (Data != null) ? (Data.Length) : (0));
 				}
 			}
 			return Result;

@@ -80,7 +80,7 @@ namespace SBSimpleFTPS
 						// Get the list of all directories
 						for (i = 0; i <= Files.Count - 1; i++)
 						{
-							if (Files[i].FileType == TElVFSEntryType.etDirectory)
+							if (Files[i].FileType == TSBFileType.sftDirectory)
 							{
 								LocalPath2 = Files[i].FullName;
 								// A trailing separator is added so the prefix test below matches
@@ -189,7 +189,7 @@ namespace SBSimpleFTPS
 						{
 							// Directories were handled in the loop above; this loop uploads only
 							// files.
-							if (Files[i].FileType == TElVFSEntryType.etDirectory)
+							if (Files[i].FileType == TSBFileType.sftDirectory)
 								continue;
 
 							LocalPath2 = Files[i].FullName;

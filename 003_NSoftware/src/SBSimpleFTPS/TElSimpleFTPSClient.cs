@@ -293,7 +293,7 @@ namespace SBSimpleFTPS
 			// channel.
 			for (I = 0;I <= 241;I++)
 			{
-				FDataClient[(short)I] = Self[(short)I];
+				((SBSSLCommon.TElSSLClass)FDataClient)[(short)I] = Self[(short)I];
 				FDataClient.set_CipherSuitePriorities((short)I, Self.get_CipherSuitePriorities((short)I));
 			}
 			for (I = 1;I <= 30;I++)
@@ -605,7 +605,7 @@ namespace SBSimpleFTPS
 				{
 					SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, Self.InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "SendViaProxy", "Data:"
 						);
-					SBDumper.__Global.Dumper.WriteBinary(SBDumper.TSBDumperDetailLevel.ddlVerbose, Self.InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "SendViaProxy", Data, 0, (((null != Data)) ? (Data.Length) : (0))
+					SBDumper.__Global.Dumper.WriteBinary(SBDumper.TSBDumperDetailLevel.ddlTrace, Self.InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "SendViaProxy", Data, 0, (((null != Data)) ? (Data.Length) : (0))
 						);
 				}
 			}
@@ -670,7 +670,7 @@ namespace SBSimpleFTPS
 				{
 					SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, Self.InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "SendEnc", "Data:"
 						);
-					SBDumper.__Global.Dumper.WriteBinary(SBDumper.TSBDumperDetailLevel.ddlVerbose, Self.InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "SendEnc", Data, 0, (((null != Data)) ? (Data.Length) : (0))
+					SBDumper.__Global.Dumper.WriteBinary(SBDumper.TSBDumperDetailLevel.ddlTrace, Self.InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "SendEnc", Data, 0, (((null != Data)) ? (Data.Length) : (0))
 						);
 				}
 			}
@@ -799,7 +799,7 @@ namespace SBSimpleFTPS
 						);
 					SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, Self.InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "ReceiveViaProxy", "Data:"
 						);
-					SBDumper.__Global.Dumper.WriteBinary(SBDumper.TSBDumperDetailLevel.ddlVerbose, Self.InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "ReceiveViaProxy", Data, 0, (((null != Data)) ? (Data.Length) : (0))
+					SBDumper.__Global.Dumper.WriteBinary(SBDumper.TSBDumperDetailLevel.ddlTrace, Self.InternalObjectID, "FTPSClient", "SBSimpleFTPS", "TElSimpleFTPSClient", "ReceiveViaProxy", Data, 0, (((null != Data)) ? (Data.Length) : (0))
 						);
 				}
 			}
