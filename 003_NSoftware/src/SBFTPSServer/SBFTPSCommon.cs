@@ -246,7 +246,7 @@ namespace SBFTPSServer
           result = SBFTPSCommon.__Global.UnixPermissionsToStringRwx((uint)FileInfo.UnixPermissions);
         else
         {
-          if (FileInfo.FileType == TElFTPSServerFileType.ftDirectory)
+          if (FileInfo.FileType == TSBFTPSServerFileType.fstDirectory)
             result = SBFTPSCommon.__Global.UnixPermissionsToStringRwx(1023u);
           else
             result = SBFTPSCommon.__Global.UnixPermissionsToStringRwx(511u);
@@ -305,21 +305,21 @@ namespace SBFTPSServer
       // type fact even when the flag is set.
       if (FileInfo.AttributeIncluded(4))
       {
-        if (FileInfo.FileType == TElFTPSServerFileType.ftDirectory)
+        if (FileInfo.FileType == TSBFTPSServerFileType.fstDirectory)
           result += "type=dir;";
         else
         {
-          if (FileInfo.FileType == TElFTPSServerFileType.ftFile)
+          if (FileInfo.FileType == TSBFTPSServerFileType.fstFile)
             result += "type=file;";
           else
           {
-            if (FileInfo.FileType == TElFTPSServerFileType.ftDrive)
+            if (FileInfo.FileType == TSBFTPSServerFileType.fstCurrentDirectory)
               result += "type=cdir;";
           }
         }
       }
       // The size fact is never written for directories, even when flag 1 is set.
-      if (FileInfo.AttributeIncluded(1) && (FileInfo.FileType != TElFTPSServerFileType.ftDirectory))
+      if (FileInfo.AttributeIncluded(1) && (FileInfo.FileType != TSBFTPSServerFileType.fstDirectory))
       {
         result = result + "size=" + SBStrUtils.__Global.IntToStr(FileInfo.Size) + ";";
       }

@@ -56,7 +56,7 @@ namespace SBFTPSServer {
 					SendCommandReply("STAT", Param, 450);
 					return;
 				}
-				if (((int) FTemporaryFileInfo.FileType) == ((int) SBMLSD.SBMLSD.ftDirectory)) {
+				if (((int) FTemporaryFileInfo.FileType) == ((int) TSBFTPSServerFileType.fstDirectory)) {
 					// Both list handlers are required for a directory. Without either, the reply
 					// is 450 instead of an empty listing.
 					if ((FOnFileListRequest is null || FOnFileListItemRequest is null)) {

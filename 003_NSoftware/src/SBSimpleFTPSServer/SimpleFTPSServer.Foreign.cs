@@ -1,4 +1,5 @@
-// TElSessionPool (unit SBSessionPool) moved unchanged out of SimpleFTPSServer.cs; the TLS server uses it.
+// TElSessionPool (unit SBSessionPool) and EElFTPSServerError (unit SBFTPSServer) moved unchanged out of
+// SimpleFTPSServer.cs; the TLS server uses the first, the FTPS server the second.
 using System;
 using System.Collections;
 
@@ -599,3 +600,86 @@ namespace SBSessionPool
         public static TSBSessionContext Value;
     }
 } /*namespace SBSessionPool*/
+
+namespace SBFTPSServer
+{
+    internal class EElFTPSServerError : SBBaseClasses.ESecureBlackboxError
+    {
+
+        public EElFTPSServerError(string AMessage) : base(AMessage)
+        {
+        }
+
+        public EElFTPSServerError(int AErrorCode, string AMessage) : base(AErrorCode, AMessage)
+        {
+        }
+
+        public EElFTPSServerError(int AErrorCode, int ASupplErrorCode, string AMessage) : base(AErrorCode, ASupplErrorCode, AMessage)
+        {
+        }
+
+        public EElFTPSServerError(int AErrorCode, string AMessage, Exception InnerException) : base(AErrorCode, AMessage, InnerException)
+        {
+        }
+
+        public EElFTPSServerError(int AErrorCode, string AMessage, bool AInsertErrorCodeToMessage) : base(AErrorCode, AMessage, AInsertErrorCodeToMessage)
+        {
+        }
+
+        public EElFTPSServerError(int AErrorCode, string AMessageFormat, string Param1) : base(AErrorCode, AMessageFormat, Param1)
+        {
+        }
+
+        public EElFTPSServerError(int AErrorCode, string AMessageFormat, int Param1) : base(AErrorCode, AMessageFormat, Param1)
+        {
+        }
+
+        public EElFTPSServerError(int AErrorCode, string AMessageFormat, string Param1, int Param2) : base(AErrorCode, AMessageFormat, Param1, Param2)
+        {
+        }
+
+        public EElFTPSServerError(int AErrorCode, string AMessageFormat, int Param1, string Param2) : base(AErrorCode, AMessageFormat, Param1, Param2)
+        {
+        }
+
+        public EElFTPSServerError(int AErrorCode, string AMessageFormat, int Param1, int Param2) : base(AErrorCode, AMessageFormat, Param1, Param2)
+        {
+        }
+
+        public EElFTPSServerError(int AErrorCode, string AMessageFormat, string Param1, string Param2) : base(AErrorCode, AMessageFormat, Param1, Param2)
+        {
+        }
+
+        public EElFTPSServerError(int AErrorCode, string AMessageFormat, string Param1, int Param2, int Param3) : base(AErrorCode, AMessageFormat, Param1, Param2, Param3)
+        {
+        }
+
+        public EElFTPSServerError(int AErrorCode, string AMessageFormat, int Param1, int Param2, int Param3) : base(AErrorCode, AMessageFormat, Param1, Param2, Param3)
+        {
+        }
+
+        public EElFTPSServerError(int AErrorCode, string AMessageFormat, int Param1, int Param2, int Param3, int Param4) : base(AErrorCode, AMessageFormat, Param1, Param2, Param3, Param4)
+        {
+        }
+
+        public EElFTPSServerError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, string Param1) : base(AErrorCode, ASupplErrorCode, AMessageFormat, Param1)
+        {
+        }
+
+        public EElFTPSServerError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, int Param1) : base(AErrorCode, ASupplErrorCode, AMessageFormat, Param1)
+        {
+        }
+
+        public EElFTPSServerError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, int Param1, int Param2) : base(AErrorCode, ASupplErrorCode, AMessageFormat, Param1, Param2)
+        {
+        }
+
+        public EElFTPSServerError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, int Param1, string Param2) : base(AErrorCode, ASupplErrorCode, AMessageFormat, Param1, Param2)
+        {
+        }
+
+        public EElFTPSServerError(int AErrorCode, int ASupplErrorCode, string AMessageFormat, string Param1, string Param2) : base(AErrorCode, ASupplErrorCode, AMessageFormat, Param1, Param2)
+        {
+        }
+    } /*class EElFTPSServerError*/
+} /*namespace SBFTPSServer*/

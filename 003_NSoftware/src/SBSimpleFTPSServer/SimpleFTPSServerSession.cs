@@ -1683,7 +1683,7 @@ namespace SBSimpleFTPSServer
 			if (FTPSAttributes.AttributeIncluded(4))
 			{
 				#pragma warning disable
-				if (VFSEntry.FileType == TSBVirtualFileType.vftDirectory)
+				if (VFSEntry.FileType == SBCustomFSAdapter.TSBFileType.sftDirectory)
 					FTPSAttributes.FileType = TSBFTPSServerFileType.fstDirectory;
 				else
 					FTPSAttributes.FileType = TSBFTPSServerFileType.fstFile;
@@ -3217,7 +3217,7 @@ namespace SBSimpleFTPSServer
 			{
 				TElVFSEntryInformation entry = List[I];
 				#pragma warning disable
-				if (entry.FileType == TSBVirtualFileType.vftDirectory)
+				if (entry.FileType == SBCustomFSAdapter.TSBFileType.sftDirectory)
 				#pragma warning restore
 					List.Remove(I);
 			}

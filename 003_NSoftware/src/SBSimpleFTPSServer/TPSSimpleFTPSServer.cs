@@ -15,10 +15,6 @@ namespace SBSimpleFTPSServer
 	public delegate void TSBSimpleFTPSServerCloseConnectionEvent(System.Object Sender, TElSimpleFTPSServerSessionThread Session);
 	public delegate void TSBSimpleFTPSServerGetServerObjectEvent(System.Object Sender, ref TElFTPSServer Server);
 	/// <summary>
-	/// Credentials arrive in plain strings, and the handler grants or refuses access through Allow.
-	/// </summary>
-	public delegate void TSBSimpleFTPSServerAuthAttemptEvent(System.Object Sender, String Username, String Password, ref Boolean Allow);
-	/// <summary>
 	/// Reject lets the handler drop the accepted socket before any session starts.
 	/// </summary>
 	public delegate void TSBSimpleFTPSListenerNewConnectionEvent(System.Object Sender, TElSocket Socket, ref Boolean Reject);
