@@ -14,7 +14,7 @@ namespace SBAzureFileServiceDataStorage
 	/// Holds the shares reported by the owning storage. Items are added only through AddShare, so
 	/// every entry is a TElAzureFileServiceDataStorageShare bound to FStorage.
 	/// </summary>
-	public class TElAzureFileServiceDataStorageShareList : TSBDisposableBase  
+	public partial class TElAzureFileServiceDataStorageShareList : TSBDisposableBase  
 	{
 		protected internal ArrayList FItems;
 		protected internal TElAzureFileServiceDataStorage FStorage;

@@ -21,17 +21,6 @@ using SBXMLParser;
 
 namespace SBAzureFileServiceDataStorage
 {
-/// <summary>
-/// Kind of entry a storage object stands for; otUnknown is the first member, so a
-/// default-initialised value of this type reads as unknown rather than as a folder or file.
-/// </summary>
-public enum TSBAzureFileServiceDataStorageObjectType
-{
-	otUnknown,
-	otFolder,
-	otFile
-}
-
 public partial class __Global
 {
     /// <summary>
@@ -144,7 +133,7 @@ public partial class __Global
     }
 
     /// <include file='AssemblyDoc.xml' path='doc/file/class[@name="EElAzureFileServiceServerError"]/*' />
-    public class EElAzureFileServiceServerError: SBBaseClasses.ESecureBlackboxError
+    public partial class EElAzureFileServiceServerError: SBBaseClasses.ESecureBlackboxError
     {
         /// <summary>
         /// Kept apart from the base error code so callers can branch on the numeric HTTP status

@@ -13,7 +13,7 @@ namespace SBAzureFileServiceDataStorage
 	/// Holds the list of signed identifiers for a share and converts them to and from the
 	/// SignedIdentifiers XML document.
 	/// </summary>
-	public  class TElAzureFileServiceAccessPolicy : SBBaseClasses.TSBDisposableBase
+	public partial class TElAzureFileServiceAccessPolicy : SBBaseClasses.TSBDisposableBase
 	{
 		protected SBLists.ArrayList FPolicies;
 		protected bool FUseURLEncoding;

@@ -7,7 +7,7 @@ namespace SBAzureFileServiceDataStorage
 	/// Tracks one paged listing: what to list, the access signature, and the continuation marker
 	/// between pages.
 	/// </summary>
-	public  class TElAzureFileServiceDataStorageListState : SBBaseClasses.TSBDisposableBase
+	public partial class TElAzureFileServiceDataStorageListState : SBBaseClasses.TSBDisposableBase
 	{
 		protected internal string FShareName;
 		protected internal string FDirPath;

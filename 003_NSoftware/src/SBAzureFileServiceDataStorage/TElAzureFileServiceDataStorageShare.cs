@@ -12,7 +12,7 @@ namespace SBAzureFileServiceDataStorage
 	/// Represents one file share and forwards every operation to the owning storage, always passing
 	/// its own FName as the share name.
 	/// </summary>
-	public  class TElAzureFileServiceDataStorageShare : SBBaseClasses.TSBDisposableBase
+	public partial class TElAzureFileServiceDataStorageShare : SBBaseClasses.TSBDisposableBase
 	{
 		protected internal string FName;
 		protected internal DateTime FLastModified;

@@ -1,0 +1,127 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using Xunit;
+using SBAzureFileServiceDataStorage;
+using SBDataStorageUtils;
+using SBHTTPSClient;
+
+namespace NSoftware.Tests
+{
+	public class CloudStorageTests
+	{
+		// The signing members are protected: a subclass reaches them without a request.
+		sealed class AzureFiles : TElAzureFileServiceDataStorage
+		{
+			public TElHTTPSClient Client => FHttpClient;
+
+			public void Prepare(string method, string share, string path) =>
+				PrepareHTTPRequest(method, share, path, null, "", "", 0, null, "", "", null);
+		}
+
+		static string Header(TElHTTPSClient c, string name)
+		{
+			for (int i = 0; i < c.RequestParameters.CustomHeaders.Count; i++)
+			{
+				string h = c.RequestParameters.CustomHeaders[i];
+				if (h.StartsWith(name + ":", StringComparison.OrdinalIgnoreCase))
+					return h.Substring(name.Length + 1).Trim();
+			}
+			return null;
+		}
+
+		[Fact]
+		public void AzureFileService_SharedKeySignatureMatchesIndependentHmac()
+		{
+			byte[] key = Enumerable.Range(1, 32).Select(i => (byte)i).ToArray();
+			var s = new AzureFiles { AccountName = "acct", AccountKey = Convert.ToBase64String(key), HTTPClient = new TElHTTPSClient() };
+			s.Prepare("GET", "share", "file.txt");
+
+			string date = Header(s.Client, "x-ms-date");
+			Assert.False(string.IsNullOrEmpty(date));
+			string toSign = "GET\n" + new string('\n', 11) +
+				"x-ms-date:" + date + "\nx-ms-version:2017-04-17\n" + "/acct/share/file.txt";
+			string expected;
+			using (var h = new HMACSHA256(key))
+				expected = Convert.ToBase64String(h.ComputeHash(Encoding.UTF8.GetBytes(toSign)));
+			Assert.Equal("SharedKey acct:" + expected, s.Client.RequestParameters.Authorization);
+		}
+
+		[Fact]
+		public void AzureFileService_ServerErrorReadsXmlBodyAndKeepsPosition()
+		{
+			var body = new MemoryStream(Encoding.UTF8.GetBytes(
+				"<?xml version=\"1.0\" encoding=\"utf-8\"?><Error><Code>ShareNotFound</Code><Message>The specified share does not exist.</Message></Error>"));
+			var e = new EElAzureFileServiceServerError(404, "Not Found", body);
+			Assert.Equal("ShareNotFound", e.ServerCode);
+			Assert.Equal("The specified share does not exist.", e.ServerMessage);
+			Assert.Contains("Error code: ShareNotFound", e.Message);
+			Assert.Equal(0, body.Position);
+
+			var junk = new EElAzureFileServiceServerError(500, "Server Error", new MemoryStream(Encoding.UTF8.GetBytes("not xml")));
+			Assert.Equal("", junk.ServerCode);
+			Assert.DoesNotContain("Error code", junk.Message);
+		}
+
+		[Fact]
+		public void ProxyStream_CountsAndWindows()
+		{
+			byte[] data = Enumerable.Range(0, 100).Select(i => (byte)i).ToArray();
+			var counted = new TElProxyStream(new MemoryStream(data));
+			long seen = 0;
+			counted.OnAfterRead += (s, n) => seen += n;
+			// chunks of 40 over the counting stream, as chunked uploads read them
+			long offset = 0;
+			var chunks = new System.Collections.Generic.List<byte[]>();
+			while (true)
+			{
+				var w = new TElProxyStream(counted, offset, 40, true);
+				var ms = new MemoryStream();
+				w.CopyTo(ms);
+				if (w.TotalRead == 0) break;
+				Assert.Equal(Math.Min(40, 100 - offset), w.Length);
+				chunks.Add(ms.ToArray());
+				offset += w.TotalRead;
+			}
+			Assert.Equal(new long[] { 40, 40, 20 }, chunks.Select(c => (long)c.Length));
+			Assert.Equal(data, chunks.SelectMany(c => c));
+			Assert.Equal(100, seen);
+			Assert.Throws<NotSupportedException>(() => new TElProxyStream(counted, 0, 10, true).Write(data, 0, 1));
+
+			var sink = new MemoryStream();
+			var down = new TElProxyStream(sink);
+			long written = 0;
+			down.OnAfterWrite += (s, n) => written += n;
+			down.Write(data, 0, 30);
+			Assert.Equal(30, written);
+			Assert.Equal(30, sink.Length);
+		}
+
+		[Fact]
+		public void AzureFileService_RequestIsLicenceGated()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			try
+			{
+				var client = new TElHTTPSClient
+				{
+					UseHTTPProxy = true,
+					HTTPProxyHost = "127.0.0.1",
+					HTTPProxyPort = ((IPEndPoint)listener.LocalEndpoint).Port
+				};
+				var s = new TElAzureFileServiceDataStorage { AccountName = "acct", AccountKey = Convert.ToBase64String(new byte[32]), HTTPClient = client, UseSSL = false };
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => s.ListShares());
+				Assert.False(listener.Pending());
+			}
+			finally
+			{
+				listener.Stop();
+			}
+		}
+	}
+}
