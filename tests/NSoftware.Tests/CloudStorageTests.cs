@@ -68,6 +68,24 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void GoogleDrive_ServerErrorReadsErrorObject()
+		{
+			var err = new SBJSON.TElJsonObject();
+			err.SetIntegerValue("code", 404);
+			err.SetStringValue("message", "File not found: abc.");
+			var item = new SBJSON.TElJsonObject();
+			item.SetStringValue("domain", "global");
+			item.SetStringValue("reason", "notFound");
+			var arr = new SBJSON.TElJsonArray();
+			arr.Append(item);
+			err.SetArray("errors", arr);
+			var e = new SBGoogleDriveDataStorage.EElGoogleDriveServerError(129072, 404, err);
+			Assert.Equal("notFound", e.Code);
+			Assert.Equal("File not found: abc.", e.Description);
+			Assert.Contains("File not found: abc.", e.Message);
+		}
+
+		[Fact]
 		public void ProxyStream_CountsAndWindows()
 		{
 			byte[] data = Enumerable.Range(0, 100).Select(i => (byte)i).ToArray();

@@ -19,20 +19,6 @@ using SBHTTPClient;
 
 namespace SBGoogleDriveDataStorage
 {
-	public enum TSBGoogleDriveRoot { gdrDrive, gdrAppFolder };
-
-	public enum TSBGoogleDriveMetadataLocation { gdmlColocatedObjects, gdmlMetadataSubdir, gdmlMetadataDir };
-
-	public enum TSBGoogleDrivePropertyVisibility { gdpvPrivate, gdpvPublic };
-
-	public enum TSBGoogleDriveUserRole { gdurReader, gdurWriter, gdurOwner, gdurOrganizer, gdurCommenter };
-
-	public enum TSBGoogleDrivePermissionScope { gdpsUser, gdpsGroup, gdpsDomain, gdpsAnyone };
-
-	public enum TSBGoogleDriveCommentStatus { gdcsOpen, gdcsResolved };
-
-	public enum TSBGoogleDriveReplyAction { gdraNoAction, gdraResolve, gdraReopen };
-
 	public class __Global
 	{
 		public const TSBGoogleDriveRoot gdrDrive = TSBGoogleDriveRoot.gdrDrive;

@@ -188,7 +188,7 @@ namespace SBGoogleDriveDataStorage
                 result.RedirectURL = "urn:ietf:wg:oauth:2.0:oob";
             else
                 result.RedirectURL = FRedirectURL;
-            if (FRoot == TSBGoogleDriveRoot.grAppData)
+            if (FRoot == TSBGoogleDriveRoot.gdrAppFolder)
                 result.Scope = "https://www.googleapis.com/auth/drive.appdata";
             else if (FReadOnly)
                 result.Scope = "https://www.googleapis.com/auth/drive.readonly";
