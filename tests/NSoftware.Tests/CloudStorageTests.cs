@@ -86,6 +86,22 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void Box_ServerErrorReadsErrorObject()
+		{
+			var err = new SBJSON.TElJsonObject();
+			err.SetStringValue("type", "error");
+			err.SetIntegerValue("status", 409);
+			err.SetStringValue("code", "item_name_in_use");
+			err.SetStringValue("message", "Item with the same name already exists");
+			err.SetStringValue("request_id", "abc123");
+			var e = new SBBoxDataStorage.EElBoxServerError(129072, 409, err);
+			Assert.Equal("item_name_in_use", e.Code);
+			Assert.Equal("Item with the same name already exists", e.Description);
+			Assert.Equal("abc123", e.RequestID);
+			Assert.Equal(409, e.Status);
+		}
+
+		[Fact]
 		public void ProxyStream_CountsAndWindows()
 		{
 			byte[] data = Enumerable.Range(0, 100).Select(i => (byte)i).ToArray();

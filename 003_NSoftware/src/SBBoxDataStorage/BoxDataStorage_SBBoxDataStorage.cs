@@ -1,17 +1,6 @@
 using System;
 namespace SBBoxDataStorage {
 
-using SBUtils = SecureBlackbox.Base.SBUtils;
-using SBUtilsCore = SecureBlackbox.Base.SBUtilsCore;
-using SBTypes = SecureBlackbox.Base.SBTypes;
-using SBBaseClasses = SecureBlackbox.Base.SBBaseClasses;
-using SBLists = SecureBlackbox.Base.SBLists;
-using SBStrUtils = SecureBlackbox.Base.SBStrUtils;
-using SBJSON = SecureBlackbox.JSON;
-using SBRandom = SecureBlackbox.Base.SBRandom;
-using SBDumper = SecureBlackbox.Base.SBDumper;
-using SBAbstractStorageProvider = SecureBlackbox.StorageCommon.SBAbstractStorageProvider;
-using SBCustomOAuthClient = SecureBlackbox.OAuthCommon.SBCustomOAuthClient;
 
 /// <summary>
 /// Holds the per-item permission flags read from the server's JSON. Every flag is false until Load

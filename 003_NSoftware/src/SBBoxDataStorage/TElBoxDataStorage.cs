@@ -36,12 +36,6 @@ namespace SBBoxDataStorage
 		protected internal bool FUseETags;
 		protected internal TElBoxUsers FUsers;
 
-		public TElHTTPSClient HTTPClient
-		{
-			get { return FHttpClient; }
-			set { SetHttpClient(value); }
-		}
-
 		/// <summary>
 		/// Ensures a transport is assigned. If the client has no output stream, our own
 		/// MemoryStream is attached, so the replies can be read back by ParseServerResponse. A
