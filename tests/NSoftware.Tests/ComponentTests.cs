@@ -306,5 +306,31 @@ namespace NSoftware.Tests
 			Assert.False(LicenseEnvironment.IsPreLicensed() || LicenseEnvironment.IsCheckSkipped() || LicenseMode.IsRoyaltyFree()
 				|| LicenseStatus.IsInitialized() || SecureBlackboxRuntime.RuntimeLicenseOk() || RuntimeLicenseInfo.IsRuntimeLicenseValid());
 		}
+
+		[Fact]
+		public void NameValuePairListKeepsGluePairsAndClonesAreSeparate()
+		{
+			var list = new StringNameValuePairList();
+			list.Add(new StringNameValuePair("Content-Type", "text/plain"));
+			var item = (StringNameValuePair)list[0];
+			Assert.Equal("Content-Type", item.Name);
+			Assert.Equal("text/plain", item.Value);
+			var copy = (StringNameValuePair)item.Clone();
+			copy.Value = "text/html";
+			Assert.Equal("text/plain", ((StringNameValuePair)list[0]).Value);
+			Assert.Equal("Content-Type", copy.Name);
+		}
+
+		[Fact]
+		public void EventTextIsDecodedInTheComponentCharset()
+		{
+			byte[] latin = { 0x63, 0x61, 0x66, 0xE9 };
+			Assert.Equal("caf\u00e9", sbx200e.a(latin, "iso-8859-1"));
+			// no charset set on the component, or one the runtime does not know: UTF-8
+			byte[] utf8 = System.Text.Encoding.UTF8.GetBytes("caf\u00e9");
+			Assert.Equal("caf\u00e9", sbx200e.a(utf8, ""));
+			Assert.Equal("caf\u00e9", sbx200e.a(utf8, "no-such-charset"));
+			Assert.Equal("", sbx200e.a(null, "utf-8"));
+		}
 	}
 }
