@@ -1,5 +1,5 @@
 [sbx200jd("PGPKey", 513, "")]
-public class PGPKey : sbx200hl
+public partial class PGPKey : sbx200hl
 {
     protected internal SBPGPKeys.TElPGPCustomSecretKey secretKey;
     protected internal SBPGPKeys.TElPGPCustomPublicKey publicKey;

@@ -303,6 +303,38 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void PgpSecretKeyS2KHashAndKeyManagerImportRules()
+		{
+			// the S2K hash: the next protection's hash while unprotected, then the one of the S2K in the packet
+			var key = new SBPGPKeys.TElPGPSecretSubkey();
+			key.Generate("", 1024, 1, false, 0);
+			Assert.Equal(SBPGPConstants.__Global.SB_PGP_ALGORITHM_MD_SHA1, key.HashAlgorithm);
+			key.HashAlgorithm = 10;
+			Assert.Equal(10, key.HashAlgorithm);
+			key.ChangePassphrase("pw", SBPGPConstants.TSBPGPProtectionType.ptHigh);
+			key.HashAlgorithm = 8;
+			Assert.Equal(10, key.HashAlgorithm);
+			key.ChangeProtection("pw2", SBPGPConstants.TSBPGPProtectionType.ptNormal, 9, 8);
+			Assert.Equal(8, key.HashAlgorithm);
+
+			// import from a file: no name is a parameter error; reading key data stops at the licence check, not
+			// taken for bad data
+			var manager = new sbx200ek(null, null);
+			Assert.Equal(0x100001, Assert.Throws<CoreException>(() => manager.e("")).a());
+			string path = System.IO.Path.GetTempFileName();
+			try
+			{
+				System.IO.File.WriteAllBytes(path, new byte[] { 1, 2, 3 });
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => manager.e(path));
+				Assert.Null(manager.Key);
+			}
+			finally
+			{
+				System.IO.File.Delete(path);
+			}
+		}
+
+		[Fact]
 		public void ComponentLicenceCheckRefusesWithoutKey()
 		{
 			nsoftware.SecureBlackbox.sbx200f.a();

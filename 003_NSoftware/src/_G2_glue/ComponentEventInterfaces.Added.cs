@@ -300,6 +300,10 @@ public interface sbx200eg {
 public interface sbx200ej {
 }
 
+/// <summary>Events of Pgpkeyring (no member called yet by a core class in the files).</summary>
+public interface sbx200em {
+}
+
 /// <summary>Events of Pgpreader the core raises.</summary>
 public interface sbx200ep {
 	void FireEncryptionInfo(string keyIDs, bool integrityProtected, bool passphraseUsed);

@@ -29,3 +29,6 @@ global using ConnectionInfoCore = global::ConnectionInfo;
 // The WebDAV listing entry glue object (item of "WebDAVListEntryList", sbx200ja) is the readable SimpleWebDAVEntry
 // (same "WebDAVListEntry" 2050 attribute).
 global using sbx200g0 = SecureBlackbox.SimpleWebDAVEntry;
+// The PGP key object (item of "PGPKeyList", sbx200eo) is the readable root PGPKey (same "PGPKey" 513 attribute); the
+// names its callers use stand in PGPKey.Names.Added.cs.
+global using sbx200el = global::PGPKey;
