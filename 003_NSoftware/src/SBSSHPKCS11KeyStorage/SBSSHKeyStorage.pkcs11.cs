@@ -1,11 +1,4 @@
 namespace SBSSHPKCS11KeyStorage {
-using SBConstants = SecureBlackbox.Base.SBConstants;
-using SBPKCS11Base = SecureBlackbox.PKCS11.Base;
-using SBSSHKeyStorage = SecureBlackbox.SSH.KeyStorage;
-using SBTypes = SecureBlackbox.Base.SBTypes;
-using SBUtils = SecureBlackbox.Base.SBUtils;
-using SBPublicKeyCrypto = SecureBlackbox.PKCS11.PublicKeyCrypto;
-using SBStrUtils = SecureBlackbox.Base.SBStrUtils;
   /// <summary>
   /// Consumer that ties a PKCS#11 session to its owning SSH key storage, forwarding rescans,
   /// notifications and session closing to FOwner; FOwner must be set before any of these calls.

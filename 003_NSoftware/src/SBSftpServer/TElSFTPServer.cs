@@ -488,7 +488,6 @@ namespace SBSftpServer
 					result = false;
 					return result;
 				}
-				PacketSize = SwapInt32(PacketSize);
 				if (PacketSize < 1 || PacketSize > 132072)
 				{
 					DoError(101, "Invalid packet size");

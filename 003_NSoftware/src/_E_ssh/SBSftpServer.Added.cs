@@ -3,6 +3,19 @@ namespace SBSftpServer
 	public partial class TElSFTPServer
 	{
 		/// <summary>
+		/// Reads one packet (uint32 length, then the packet) through OnReceive and handles it; the
+		/// caller calls it once a whole packet is at hand.
+		/// </summary>
+		public void DataAvailable()
+		{
+			byte[] buf = FInBuffer;
+			int size = 0;
+			if (GetDataPacket(ref buf, ref size))
+				DispatchDataPacket(size);
+		}
+
+
+		/// <summary>
 		/// The handle index a client sends back: the four big-endian bytes HandleToString made;
 		/// -1 for anything else, which IsValidHandle refuses.
 		/// </summary>

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using Xunit;
+using SBSSHKeyStorage;
+using SBSimpleSSHServer;
+using SBSimpleSFTPServer;
+
+namespace NSoftware.Tests
+{
+	public class KmipServerSshServerTests
+	{
+		static int FreePort()
+		{
+			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+			l.Start();
+			int port = ((IPEndPoint)l.LocalEndpoint).Port;
+			l.Stop();
+			return port;
+		}
+
+		static TElSimpleSFTPServer StartServer(List<TElSimpleSSHServerSessionThread> sessions, ManualResetEventSlim gone)
+		{
+			string pem = RSA.Create(2048).ExportRSAPrivateKeyPem();
+			TElSSHKey key = new TElSSHKey();
+			Assert.Equal(0, key.LoadPrivateKey(Encoding.ASCII.GetBytes(pem), pem.Length, ""));
+			TElSSHMemoryKeyStorage keys = new TElSSHMemoryKeyStorage(null);
+			keys.Add(key);
+			TElSimpleSFTPServer server = new TElSimpleSFTPServer(null);
+			server.Host = "127.0.0.1";
+			server.Port = FreePort();
+			server.KeyStorage = keys;
+			server.OnNewConnection += (s, t) => { lock (sessions) sessions.Add(t); };
+			server.OnDisconnect += s => gone.Set();
+			server.Open();
+			return server;
+		}
+
+		static string ReadLine(NetworkStream ns)
+		{
+			List<byte> line = new List<byte>();
+			int b;
+			while ((b = ns.ReadByte()) >= 0 && b != '\n')
+				line.Add((byte)b);
+			return Encoding.ASCII.GetString(line.ToArray()).TrimEnd('\r');
+		}
+
+		static byte[] ReadExactly(NetworkStream ns, int n)
+		{
+			byte[] buf = new byte[n];
+			for (int got = 0; got < n;)
+			{
+				int r = ns.Read(buf, got, n - got);
+				Assert.True(r > 0);
+				got += r;
+			}
+			return buf;
+		}
+
+		[Fact]
+		public void SimpleSftpServer_SessionOnLoopbackRunsTheSshServerAndEndsWithThePeer()
+		{
+			var sessions = new List<TElSimpleSSHServerSessionThread>();
+			var gone = new ManualResetEventSlim();
+			TElSimpleSFTPServer server = StartServer(sessions, gone);
+			try
+			{
+				using (TcpClient c = new TcpClient())
+				{
+					c.Connect(IPAddress.Loopback, server.Port);
+					c.ReceiveTimeout = 10000;
+					NetworkStream ns = c.GetStream();
+					Assert.StartsWith("SSH-2.0-", ReadLine(ns));
+					byte[] hello = Encoding.ASCII.GetBytes("SSH-2.0-LoopbackProbe_1.0\r\n");
+					ns.Write(hello, 0, hello.Length);
+
+					// the server's KEXINIT: plain binary packet, message 20, cookie, name-lists
+					byte[] head = ReadExactly(ns, 4);
+					int len = head[0] << 24 | head[1] << 16 | head[2] << 8 | head[3];
+					byte[] packet = ReadExactly(ns, len);
+					Assert.Equal(20, packet[1]);
+					int o = 2 + 16;
+					string[] lists = new string[2];
+					for (int i = 0; i < 2; i++)
+					{
+						int n = packet[o] << 24 | packet[o + 1] << 16 | packet[o + 2] << 8 | packet[o + 3];
+						lists[i] = Encoding.ASCII.GetString(packet, o + 4, n);
+						o += 4 + n;
+					}
+					Assert.Contains("ecdh-sha2-nistp256", lists[0].Split(','));
+					Assert.Contains("rsa-sha2-256", lists[1].Split(','));
+
+					// one session, listed under its id, reporting the client's address
+					TElSimpleSFTPServerSessionThread t = Assert.IsType<TElSimpleSFTPServerSessionThread>(Assert.Single(sessions));
+					Assert.Equal(SBSimpleSFTPServer.__Global.DefaultRemainingAuthTypes, t.RemainingAuthTypes);
+					Assert.True(t.SSHServer.AllowedSubsystems.IndexOf("sftp") >= 0);
+					var ids = new SBStringList.TElStringList();
+					server.ListClients(ids);
+					Assert.Equal(t.SessionId.ToString(), ids[0]);
+					var info = new TElSimpleSSHServerConnectionInfo();
+					server.GetConnectionInfo(t.SessionId, info);
+					Assert.Equal("127.0.0.1", info.Address);
+					Assert.Equal(((IPEndPoint)c.Client.LocalEndPoint).Port, info.Port);
+					Assert.ThrowsAny<Exception>(() => server.GetConnectionInfo(t.SessionId + 1, info));
+				}
+				// the peer went away: the session ends and leaves the list
+				Assert.True(gone.Wait(10000));
+				Assert.Equal(0, server.SessionCount);
+			}
+			finally
+			{
+				server.Close();
+			}
+			Assert.False(server.Active);
+		}
+
+		[Fact]
+		public void SimpleSftpServer_LibraryClientStopsAtTheLicenceCheck()
+		{
+			var sessions = new List<TElSimpleSSHServerSessionThread>();
+			TElSimpleSFTPServer server = StartServer(sessions, new ManualResetEventSlim());
+			try
+			{
+				var client = new SBSimpleSftp.TElSimpleSFTPClient();
+				client.Address = "127.0.0.1";
+				client.Port = server.Port;
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => client.Open());
+				Assert.Throws<SBBaseClasses.ESecureBlackboxError>(() => server.KeyStorage = null);
+			}
+			finally
+			{
+				server.Close();
+			}
+		}
+
+		[Fact]
+		public void SimpleSftpSession_PathsStayUnderTheRoot()
+		{
+			Assert.Equal("/", TElSimpleSFTPServerSessionThread.NormalizePath(""));
+			Assert.Equal("/a/c", TElSimpleSFTPServerSessionThread.NormalizePath("a/./b/../c/"));
+			Assert.Equal("/etc/passwd", TElSimpleSFTPServerSessionThread.NormalizePath("/../../etc/passwd"));
+			Assert.Equal("/x/y", TElSimpleSFTPServerSessionThread.NormalizePath("\\x\\y"));
+		}
+	}
+}
