@@ -10,6 +10,8 @@ using Xunit;
 using SBSSHKeyStorage;
 using SBSimpleSSHServer;
 using SBSimpleSFTPServer;
+using SBKMIPServerTransports;
+using C = SBKMIPConstants.__Global;
 
 namespace NSoftware.Tests
 {
@@ -145,6 +147,46 @@ namespace NSoftware.Tests
 			Assert.Equal("/a/c", TElSimpleSFTPServerSessionThread.NormalizePath("a/./b/../c/"));
 			Assert.Equal("/etc/passwd", TElSimpleSFTPServerSessionThread.NormalizePath("/../../etc/passwd"));
 			Assert.Equal("/x/y", TElSimpleSFTPServerSessionThread.NormalizePath("\\x\\y"));
+		}
+
+		// the HTTP server transport's server listens on loopback only
+		sealed class LoopbackKmipTransport : TElKMIPHTTPServerTransport
+		{
+			public LoopbackKmipTransport() { FServer.Host = "127.0.0.1"; }
+		}
+
+		[Fact]
+		public void KmipClientCreateToLoopbackServerStopsAtTheLicenceCheck()
+		{
+			var msg = new SBKMIPMessage.TElKMIPRequestMessage(1, 2);
+			var create = (SBKMIPOperations.TElKMIPCreateRequest)msg[msg.AddBatchItem(C.SB_KMIP_OPERATION_CREATE)];
+			create.ObjectType = C.SB_KMIP_OBJECT_TYPE_SYMMETRIC_KEY;
+			create.TemplateAttribute.AddCryptographicAlgorithm(3);
+			create.TemplateAttribute.AddCryptographicLength(256);
+			create.TemplateAttribute.AddCryptographicUsageMask(0x0C);
+			create.TemplateAttribute.AddName("key-1", C.SB_KMIP_NAME_TYPE_TEXT);
+			var node = new SBKMIPEncodingCommon.TElKMIPNode();
+			msg.SaveToNode(node);
+			byte[] bytes = null;
+			new SBKMIPMessageEncoding.TElKMIPTTLVEncoder().Encode(node, ref bytes);
+
+			int received = 0;
+			var server = new LoopbackKmipTransport();
+			server.OnRequestReceived += (id, request, response) => Interlocked.Increment(ref received);
+			int port = FreePort();
+			server.Start(port);
+			try
+			{
+				var client = new SBKMIPTransports.TElKMIPHTTPTransport();
+				client.Host = "127.0.0.1";
+				client.Port = port;
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => client.PerformRequest(new System.IO.MemoryStream(bytes)));
+				Assert.Equal(0, received);
+			}
+			finally
+			{
+				server.Stop();
+			}
 		}
 	}
 }
