@@ -188,5 +188,47 @@ namespace NSoftware.Tests
 				server.Stop();
 			}
 		}
+
+		// reaches the session's auth handlers the way its SSH server calls them
+		sealed class AuthProbe : TElSimpleSSHServerSessionThread
+		{
+			public AuthProbe(TElSimpleSSHServer owner) { FOwner = owner; }
+			public bool Password(string user, string password)
+			{
+				bool accept = false, change = false;
+				HandleAuthPassword(null, user, password, ref accept, ref change);
+				return accept;
+			}
+			public bool Key(string user, TElSSHKey key)
+			{
+				bool accept = false;
+				HandleAuthPublicKey(null, user, key, ref accept);
+				return accept;
+			}
+		}
+
+		[Fact]
+		public void SimpleSshSession_ChecksLoginsAgainstUsersThenTheHandler()
+		{
+			string pem = RSA.Create(2048).ExportRSAPrivateKeyPem();
+			TElSSHKey key = new TElSSHKey();
+			Assert.Equal(0, key.LoadPrivateKey(Encoding.ASCII.GetBytes(pem), pem.Length, ""));
+			var server = new TElSimpleSSHServer(null);
+			server.Users.AddSSHUser("alice", "secret", null);
+			server.Users.AddSSHUser("keyonly", "", key);
+			var probe = new AuthProbe(server);
+			Assert.True(probe.Password("alice", "secret"));
+			Assert.False(probe.Password("alice", "wrong"));
+			Assert.False(probe.Password("nobody", "secret"));
+			Assert.False(probe.Password("keyonly", ""));
+			Assert.True(probe.Key("keyonly", key));
+			Assert.False(probe.Key("alice", key));
+
+			object sender = null;
+			server.OnAuthPassword += (object s, string u, string p, ref bool accept, ref bool change) => { sender = s; accept = u == "bob"; };
+			Assert.True(probe.Password("bob", "any"));
+			Assert.False(probe.Password("alice", "secret"));
+			Assert.Same(probe, sender);
+		}
 	}
 }

@@ -497,12 +497,14 @@ namespace SBSimpleSSHServer
 		}
 
 		/// <summary>
-		/// A user of Users with this password is accepted; the handler has the last word.
+		/// A user of Users with this password is accepted (a user without a password never is);
+		/// the handler has the last word.
 		/// </summary>
 		protected internal virtual void HandleAuthPassword(object Sender, string Username, string Password, ref bool Accept, ref bool ForceChangePassword)
 		{
-			if (!Accept && FOwner.Users.FindSSHUser(Username) != null)
-				Accept = FOwner.Users.IsValidPassword(Username, Password);
+			TElSSHUser User = FOwner.Users.FindSSHUser(Username);
+			if (!Accept && User != null && !String.IsNullOrEmpty(User.Password))
+				Accept = User.IsValidPassword(Password);
 			if (FOwner.FOnAuthPassword != null)
 				FOwner.FOnAuthPassword(this, Username, Password, ref Accept, ref ForceChangePassword);
 		}
