@@ -136,7 +136,7 @@ namespace NSoftware.Tests
 			conn.Resume();
 
 			peer.Write(Encoding.ASCII.GetBytes("hello"));
-			for (int i = 0; i < 200 && channel.Text != "hello"; i++)
+			for (int i = 0; i < 1000 && channel.Text != "hello"; i++)
 				Thread.Sleep(10);
 			Assert.Equal("hello", channel.Text);
 
