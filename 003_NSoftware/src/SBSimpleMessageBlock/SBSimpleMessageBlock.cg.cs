@@ -8,7 +8,7 @@ using SBMailSender;
 using SBMessageContent;
 using SBStrUtils;
 using SBUtils;
-using SBUtils.Unit;
+using static SBUtils.Unit;
 
 #pragma warning disable 1591
 

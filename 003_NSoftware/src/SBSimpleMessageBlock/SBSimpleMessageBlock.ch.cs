@@ -13,7 +13,7 @@ using SBStreams;
 using SBStringList;
 using SBStrUtils;
 using SBUtils;
-using SBUtils.Unit;
+using static SBUtils.Unit;
 
 #pragma warning disable 1591
 

@@ -551,43 +551,6 @@ namespace SBUserStorage
 		}
 	}
 
-	[sbx200jf("CertificateRequestList", "CertificateRequest")]
-	public class sbx200hz : sbx200jp, System.Collections.IList
-	{
-		public override sbx200jp a()
-		{
-			sbx200jp list = new sbx200hz();
-			return list;
-		}
-
-		public override sbx200hl b()
-		{
-			sbx200hl item = new sbx200a4();
-			return item;
-		}
-
-		public sbx200hz()
-		{
-		}
-
-		public override void cj()
-		{
-			base.cj();
-		}
-
-		/// <summary>
-		/// Accepts only a source of the same list type and fails otherwise, before the base copy.
-		/// </summary>
-		public override void c(sbx200jp source)
-		{
-			if (!(source is sbx200hz))
-			{
-				sbx200jo.c();
-			}
-			base.c(source);
-		}
-	}
-
 	public class sbx200h0 : sbx200jp, System.Collections.IList
 	{
 		public override sbx200jp a()
@@ -614,74 +577,6 @@ namespace SBUserStorage
 		public override void c(sbx200jp source)
 		{
 			if (!(source is sbx200h0))
-			{
-				sbx200jo.c();
-			}
-			base.c(source);
-		}
-	}
-
-	[sbx200jf("ConnectionInfoList", "ConnectionInfo")]
-	public class sbx200h1 : sbx200jp, System.Collections.IList
-	{
-		public override sbx200jp a()
-		{
-			sbx200jp list = new sbx200h1();
-			return list;
-		}
-
-		public override sbx200hl b()
-		{
-			sbx200hl item = new sbx200br();
-			return item;
-		}
-
-		public sbx200h1()
-		{
-		}
-
-		public override void cj()
-		{
-			base.cj();
-		}
-
-		public override void c(sbx200jp source)
-		{
-			if (!(source is sbx200h1))
-			{
-				sbx200jo.c();
-			}
-			base.c(source);
-		}
-	}
-
-	[sbx200jf("FTPListEntryList", "FTPListEntry")]
-	public class sbx200h2 : sbx200jp, System.Collections.IList
-	{
-		public override sbx200jp a()
-		{
-			sbx200jp list = new sbx200h2();
-			return list;
-		}
-
-		public override sbx200hl b()
-		{
-			sbx200hl item = new sbx200bw();
-			return item;
-		}
-
-		public sbx200h2()
-		{
-		}
-
-		public override void cj()
-		{
-			base.cj();
-		}
-
-		public override void c(sbx200jp source)
-		{
-			if (!(source is sbx200h2))
 			{
 				sbx200jo.c();
 			}
@@ -740,74 +635,6 @@ namespace SBUserStorage
 				sbx200h3 self = this;
 				return self.a(index);
 			}
-		}
-	}
-
-	[sbx200jf("HTTPRequestParametersList", "HTTPRequestParameters")]
-	public class sbx200h5 : sbx200jp, System.Collections.IList
-	{
-		public override sbx200jp a()
-		{
-			sbx200jp list = new sbx200h5();
-			return list;
-		}
-
-		public override sbx200hl b()
-		{
-			sbx200hl item = new sbx200b7();
-			return item;
-		}
-
-		public sbx200h5()
-		{
-		}
-
-		public override void cj()
-		{
-			base.cj();
-		}
-
-		public override void c(sbx200jp source)
-		{
-			if (!(source is sbx200h5))
-			{
-				sbx200jo.c();
-			}
-			base.c(source);
-		}
-	}
-
-	[sbx200jf("HTTPResponseParametersList", "HTTPResponseParameters")]
-	public class sbx200h6 : sbx200jp, System.Collections.IList
-	{
-		public override sbx200jp a()
-		{
-			sbx200jp list = new sbx200h6();
-			return list;
-		}
-
-		public override sbx200hl b()
-		{
-			sbx200hl item = new sbx200b8();
-			return item;
-		}
-
-		public sbx200h6()
-		{
-		}
-
-		public override void cj()
-		{
-			base.cj();
-		}
-
-		public override void c(sbx200jp source)
-		{
-			if (!(source is sbx200h6))
-			{
-				sbx200jo.c();
-			}
-			base.c(source);
 		}
 	}
 

@@ -82,6 +82,18 @@ namespace SBMessages
 		}
 
 		/// <summary>
+		/// True when the caller's AuthenticatedAttributes already hold an attribute of this type; the
+		/// signer then writes the caller's value and none of its own (one messageDigest per signer).
+		/// </summary>
+		private bool CallerSetsAttribute(byte[] OID)
+		{
+			for (int i = 0; i < FAuthenticatedAttributes.Count; i++)
+				if (SBUtils.__Global.CompareContent(FAuthenticatedAttributes[i], OID))
+					return true;
+			return false;
+		}
+
+		/// <summary>
 		/// Signs InBuffer. With OutSize smaller than the message, OutSize is set to the size needed and
 		/// ERROR_BUFFER_TOO_SMALL (8196) is returned; 0 on success. Detached leaves the content out.
 		/// </summary>
@@ -136,15 +148,20 @@ namespace SBMessages
 						signer.DigestEncryptionAlgorithmParams = SBPublicKeyCrypto.TElRSAKeyMaterial.MetaClass.Instance.WritePSSParams(FHashAlgorithm, digest.Length, SBConstants.__Global.SB_ALGORITHM_MGF1, 1);
 					}
 					TElPKCS7Attributes auth = signer.AuthenticatedAttributes;
-					AddAttribute(auth, (byte[])SBConstants.__Global.SB_OID_CONTENT_TYPE, SBASN1.__Global.WriteOID(FContentType));
+					if (!CallerSetsAttribute((byte[])SBConstants.__Global.SB_OID_CONTENT_TYPE))
+						AddAttribute(auth, (byte[])SBConstants.__Global.SB_OID_CONTENT_TYPE, SBASN1.__Global.WriteOID(FContentType));
 					// RFC 5652 11.3: UTCTime for 1950-2049, GeneralizedTime otherwise or when asked for.
-					if ((FSigningOptions & SO_FULL_TIMESTAMP) == SO_FULL_TIMESTAMP || signingTime.Year < 1950 || signingTime.Year >= 2050)
-						AddAttribute(auth, (byte[])SBConstants.__Global.SB_OID_SIGNING_TIME,
-							SBASN1.__Global.WritePrimitive(SBASN1Tree.__Global.SB_ASN1_GENERALIZEDTIME, SBUtils.__Global.BytesOfString(SBUtils.__Global.DateTimeToGeneralizedTime(signingTime))));
-					else
-						AddAttribute(auth, (byte[])SBConstants.__Global.SB_OID_SIGNING_TIME,
-							SBASN1.__Global.WriteUTCTime(SBUtils.__Global.DateTimeToUTCTime(signingTime)));
-					AddAttribute(auth, (byte[])SBConstants.__Global.SB_OID_MESSAGE_DIGEST, SBASN1.__Global.WriteOctetString(digest));
+					if (!CallerSetsAttribute((byte[])SBConstants.__Global.SB_OID_SIGNING_TIME))
+					{
+						if ((FSigningOptions & SO_FULL_TIMESTAMP) == SO_FULL_TIMESTAMP || signingTime.Year < 1950 || signingTime.Year >= 2050)
+							AddAttribute(auth, (byte[])SBConstants.__Global.SB_OID_SIGNING_TIME,
+								SBASN1.__Global.WritePrimitive(SBASN1Tree.__Global.SB_ASN1_GENERALIZEDTIME, SBUtils.__Global.BytesOfString(SBUtils.__Global.DateTimeToGeneralizedTime(signingTime))));
+						else
+							AddAttribute(auth, (byte[])SBConstants.__Global.SB_OID_SIGNING_TIME,
+								SBASN1.__Global.WriteUTCTime(SBUtils.__Global.DateTimeToUTCTime(signingTime)));
+					}
+					if (!CallerSetsAttribute((byte[])SBConstants.__Global.SB_OID_MESSAGE_DIGEST))
+						AddAttribute(auth, (byte[])SBConstants.__Global.SB_OID_MESSAGE_DIGEST, SBASN1.__Global.WriteOctetString(digest));
 					for (int i = 0; i < FAuthenticatedAttributes.Count; i++)
 						for (int j = 0; j < FAuthenticatedAttributes.get_Values(i).Count; j++)
 							AddAttribute(auth, FAuthenticatedAttributes[i], FAuthenticatedAttributes.get_Values(i)[j]);
