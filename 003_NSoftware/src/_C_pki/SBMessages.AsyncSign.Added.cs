@@ -139,6 +139,10 @@ namespace SBMessages
 						byte[] attrs = signer.AuthenticatedAttributesPlain;
 						byte[] attrsDigest = CalculateDigest(attrs, 0, attrs != null ? attrs.Length : 0, FHashAlgorithm);
 						newState = SBDCDef.__Global.DefaultDCRequestFactory().CreatePKCS1SignRequest("MainOperation", attrsDigest, FHashAlgorithm, pars, true, customData, DCPars, ref transactionID);
+						// A zero value of the key's size stands in for the signature, so the pre-signature is
+						// as long as the finished one (callers reserve room from its size); 2048 bits when the
+						// key is not known yet.
+						signer.EncryptedDigest = new byte[cert != null && cert.GetPublicKeySize() > 0 ? (cert.GetPublicKeySize() + 7) >> 3 : 256];
 					}
 					finally
 					{
