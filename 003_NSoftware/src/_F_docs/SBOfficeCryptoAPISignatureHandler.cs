@@ -78,13 +78,14 @@ namespace SBOfficeSecurity
 			return DocumentFormat == TSBOfficeDocumentFormat.Binary && SigType == SBOfficeConstants.__Global.SB_OFFICE_BINARY_SIGNATURE_HANDLER_TYPE_CRYPTOAPI;
 		}
 
+		// Drops the signature state (and a certificate loaded from a document); a certificate, times
+		// and hash algorithm the caller set stay.
 		public override void Reset()
 		{
 			base.Reset();
-			ReleaseCertificate();
+			if (FOwnCertificate)
+				ReleaseCertificate();
 			FSignerCertificate = null;
-			FSignTime = DateTime.MinValue;
-			FExpireTime = DateTime.MinValue;
 			FSignature = null;
 			FHash = null;
 		}
