@@ -81,9 +81,30 @@ namespace SBMessages
 						pars.ContentType = SBUtils.__Global.CloneArray(FContentType);
 						pars.UseUndefSize = FUseUndefSize;
 						pars.UsePSS = FUsePSS;
-						FAuthenticatedAttributes.Copy(pars.CustomSignedAttributes);
+						// The service inserts contentType and messageDigest itself (the latter over Source); a
+						// messageDigest the caller set (a precomputed digest it signs) becomes the Source.
+						byte[] source = digest;
+						for (int i = 0; i < FAuthenticatedAttributes.Count; i++)
+						{
+							byte[] oid = FAuthenticatedAttributes[i];
+							if (SBUtils.__Global.CompareContent(oid, (byte[])SBConstants.__Global.SB_OID_MESSAGE_DIGEST))
+							{
+								if (FAuthenticatedAttributes.get_Values(i).Count > 0)
+								{
+									int tag;
+									byte[] given = SBASN1Tree.__Global.UnformatAttributeValue(FAuthenticatedAttributes.get_Values(i)[0], out tag);
+									if (given != null && given.Length > 0)
+										source = given;
+								}
+								continue;
+							}
+							if (SBUtils.__Global.CompareContent(oid, (byte[])SBConstants.__Global.SB_OID_CONTENT_TYPE))
+								continue;
+							for (int j = 0; j < FAuthenticatedAttributes.get_Values(i).Count; j++)
+								AddAttribute(pars.CustomSignedAttributes, oid, FAuthenticatedAttributes.get_Values(i)[j]);
+						}
 						FUnauthenticatedAttributes.Copy(pars.CustomUnsignedAttributes);
-						newState = SBDCDef.__Global.DefaultDCRequestFactory().CreatePKCS7SignRequest("MainOperation", digest, FHashAlgorithm, pars, customData, DCPars, ref transactionID);
+						newState = SBDCDef.__Global.DefaultDCRequestFactory().CreatePKCS7SignRequest("MainOperation", source, FHashAlgorithm, pars, customData, DCPars, ref transactionID);
 					}
 					finally
 					{
