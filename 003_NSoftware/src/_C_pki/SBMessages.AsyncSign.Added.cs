@@ -81,9 +81,30 @@ namespace SBMessages
 						pars.ContentType = SBUtils.__Global.CloneArray(FContentType);
 						pars.UseUndefSize = FUseUndefSize;
 						pars.UsePSS = FUsePSS;
-						FAuthenticatedAttributes.Copy(pars.CustomSignedAttributes);
+						// The service inserts contentType and messageDigest itself (the latter over Source); a
+						// messageDigest the caller set (a precomputed digest it signs) becomes the Source.
+						byte[] source = digest;
+						for (int i = 0; i < FAuthenticatedAttributes.Count; i++)
+						{
+							byte[] oid = FAuthenticatedAttributes[i];
+							if (SBUtils.__Global.CompareContent(oid, (byte[])SBConstants.__Global.SB_OID_MESSAGE_DIGEST))
+							{
+								if (FAuthenticatedAttributes.get_Values(i).Count > 0)
+								{
+									int tag;
+									byte[] given = SBASN1Tree.__Global.UnformatAttributeValue(FAuthenticatedAttributes.get_Values(i)[0], out tag);
+									if (given != null && given.Length > 0)
+										source = given;
+								}
+								continue;
+							}
+							if (SBUtils.__Global.CompareContent(oid, (byte[])SBConstants.__Global.SB_OID_CONTENT_TYPE))
+								continue;
+							for (int j = 0; j < FAuthenticatedAttributes.get_Values(i).Count; j++)
+								AddAttribute(pars.CustomSignedAttributes, oid, FAuthenticatedAttributes.get_Values(i)[j]);
+						}
 						FUnauthenticatedAttributes.Copy(pars.CustomUnsignedAttributes);
-						newState = SBDCDef.__Global.DefaultDCRequestFactory().CreatePKCS7SignRequest("MainOperation", digest, FHashAlgorithm, pars, customData, DCPars, ref transactionID);
+						newState = SBDCDef.__Global.DefaultDCRequestFactory().CreatePKCS7SignRequest("MainOperation", source, FHashAlgorithm, pars, customData, DCPars, ref transactionID);
 					}
 					finally
 					{
@@ -139,6 +160,10 @@ namespace SBMessages
 						byte[] attrs = signer.AuthenticatedAttributesPlain;
 						byte[] attrsDigest = CalculateDigest(attrs, 0, attrs != null ? attrs.Length : 0, FHashAlgorithm);
 						newState = SBDCDef.__Global.DefaultDCRequestFactory().CreatePKCS1SignRequest("MainOperation", attrsDigest, FHashAlgorithm, pars, true, customData, DCPars, ref transactionID);
+						// A zero value of the key's size stands in for the signature, so the pre-signature is
+						// as long as the finished one (callers reserve room from its size); 2048 bits when the
+						// key is not known yet.
+						signer.EncryptedDigest = new byte[cert != null && cert.GetPublicKeySize() > 0 ? (cert.GetPublicKeySize() + 7) >> 3 : 256];
 					}
 					finally
 					{
