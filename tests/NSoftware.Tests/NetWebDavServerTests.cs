@@ -245,6 +245,21 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void CardDavPutStoresTheCheckedCardWhole()
+		{
+			Dav.CardDAVOptions.UseCardDAV = true;
+			Dav.CardDAVOptions.AddressBookURLs.Add("/book/");
+			Assert.Equal(201, Dav.Run("MKCOL", "/book"));
+			string Card = "BEGIN:VCARD\r\nVERSION:3.0\r\nUID:u-1\r\nFN:Alice Example\r\nN:Example;Alice;;;\r\nEND:VCARD\r\n";
+			Assert.Equal(201, Dav.Run("PUT", "/book/alice.vcf", Card, "Content-Type: text/vcard"));
+			Assert.Equal(Card, File.ReadAllText(Path.Combine(Root, "book", "alice.vcf")));
+			Assert.Equal(415, Dav.Run("PUT", "/book/bob.txt", Card));
+			Dav.CardDAVOptions.MaxResourceSize = 10;
+			Assert.Equal(423, Dav.Run("PUT", "/book/carol.vcf", Card, "Content-Type: text/vcard"));
+			Assert.Contains("max-resource-size", Dav.Body);
+		}
+
+		[Fact]
 		public void SimpleServerConnectionWorksOnTheOwnersRootsUsersAndLocks()
 		{
 			string Docs = Path.Combine(Root, "www"), Meta = Path.Combine(Root, "meta");
