@@ -245,15 +245,25 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
-		public void CardDavPutStoresTheCheckedCardWhole()
+		public void CardDavPutStoresTheCheckedCardAndExtendedMkcolSetsProperties()
 		{
 			Dav.CardDAVOptions.UseCardDAV = true;
 			Dav.CardDAVOptions.AddressBookURLs.Add("/book/");
+			Dav.Setup(); // the CardDAV properties
 			Assert.Equal(201, Dav.Run("MKCOL", "/book"));
 			string Card = "BEGIN:VCARD\r\nVERSION:3.0\r\nUID:u-1\r\nFN:Alice Example\r\nN:Example;Alice;;;\r\nEND:VCARD\r\n";
 			Assert.Equal(201, Dav.Run("PUT", "/book/alice.vcf", Card, "Content-Type: text/vcard"));
 			Assert.Equal(Card, File.ReadAllText(Path.Combine(Root, "book", "alice.vcf")));
 			Assert.Equal(415, Dav.Run("PUT", "/book/bob.txt", Card));
+			// an extended MKCOL makes an address book and sets the properties it is given (200 each)
+			Dav.CardDAVOptions.AllowExtendedMkCol = true;
+			string Mk = "<?xml version=\"1.0\"?><D:mkcol xmlns:D=\"DAV:\" xmlns:C=\"urn:ietf:params:xml:ns:carddav\" xmlns:Z=\"urn:z\"><D:set><D:prop>" +
+				"<D:resourcetype><D:collection/><C:addressbook/></D:resourcetype><C:addressbook-description>Friends</C:addressbook-description></D:prop></D:set></D:mkcol>";
+			Assert.Equal(201, Dav.Run("MKCOL", "/book2", Mk));
+			Assert.Contains("addressbook-description", Dav.Body);
+			Assert.Contains("HTTP/1.1 200 OK", Dav.Body);
+			Assert.Equal(207, Dav.Run("PROPFIND", "/book2", "<?xml version=\"1.0\"?><D:propfind xmlns:D=\"DAV:\" xmlns:C=\"urn:ietf:params:xml:ns:carddav\"><D:prop><C:addressbook-description/></D:prop></D:propfind>", "Depth: 0"));
+			Assert.Contains(">Friends</", Dav.Body);
 			Dav.CardDAVOptions.MaxResourceSize = 10;
 			Assert.Equal(423, Dav.Run("PUT", "/book/carol.vcf", Card, "Content-Type: text/vcard"));
 			Assert.Contains("max-resource-size", Dav.Body);
