@@ -11,6 +11,7 @@ using SBSSLServer;
 using SBSSLCommon;
 using SBSocket;
 using SBPublicKeyCrypto;
+using SBX200B;
 
 namespace SBTLSServerHandle {
   public class sbx200cc: sbx200kg {
@@ -380,7 +381,7 @@ namespace SBTLSServerHandle {
         return;
       }
 
-      if(disposition == TSBSSLExtensionDisposition.edReceived) {
+      if(disposition == TSBSSLExtensionDisposition.tedClientHello) {
         // A "TLSHandshake" notification is sent for every received ClientHello extension set,
         // before the optional ServerName notification.
         self.d(self.a(sender), "TLSHandshake", "");
@@ -425,9 +426,9 @@ namespace SBTLSServerHandle {
           // Only RSA adds a Scheme part. The string grows with ';' separators, for example
           // "InputIsHash=0;Scheme=PKCS1". For other key types it holds InputIsHash only.
           if (crypto is TElRSAPublicKeyCrypto) {
-              if((crypto as TElRSAPublicKeyCrypto).CryptoType == TSBRSACryptoType.rcSSL3) {
+              if((crypto as TElRSAPublicKeyCrypto).CryptoType == TSBRSAPublicKeyCryptoType.rsapktSSL3) {
                 cryptoParams = cryptoParams +";Scheme=SSL3";
-              } else if((crypto as TElRSAPublicKeyCrypto).CryptoType == TSBRSACryptoType.rcPSS) {
+              } else if((crypto as TElRSAPublicKeyCrypto).CryptoType == TSBRSAPublicKeyCryptoType.rsapktPSS) {
                 cryptoParams = cryptoParams +";Scheme=PSS;SaltSize="+sbx200jo.a((crypto as TElRSAPublicKeyCrypto).SaltSize)+";TrailerField="+sbx200jo.a((crypto as TElRSAPublicKeyCrypto).TrailerField)+";MGFAlgorithm="+sbx200jo.a((crypto as TElRSAPublicKeyCrypto).MGFAlgorithm)+";StrLabel="+(crypto as TElRSAPublicKeyCrypto).StrLabel;
               } else {
 
