@@ -201,9 +201,12 @@ namespace NSoftware.Tests
 			Assert.Equal(207, Dav.Run("PROPFIND", "/docs/a.txt", FindColor, "Depth: 0"));
 			Assert.Contains(">red</", Dav.Body);
 			Assert.Equal(400, Dav.Run("PROPPATCH", "/docs/a.txt", "<?xml version=\"1.0\"?><D:propfind xmlns:D=\"DAV:\"/>"));
-			// COPY of the collection: members and their properties
+			// COPY of the collection: members and their properties, the collection's own too
+			Assert.Equal(207, Dav.Run("PROPPATCH", "/docs", SetColor("amber")));
 			Assert.Equal(201, Dav.Run("COPY", "/docs", null, "Destination: http://127.0.0.1/copy", "Depth: infinity"));
 			Assert.Equal("hello", File.ReadAllText(Path.Combine(Root, "copy", "a.txt")));
+			Assert.Equal(207, Dav.Run("PROPFIND", "/copy", FindColor, "Depth: 0"));
+			Assert.Contains(">amber</", Dav.Body);
 			Assert.Equal(207, Dav.Run("PROPFIND", "/copy/a.txt", FindColor, "Depth: 0"));
 			Assert.Contains(">red</", Dav.Body);
 			Assert.Equal(412, Dav.Run("COPY", "/docs", null, "Destination: /copy", "Overwrite: F"));

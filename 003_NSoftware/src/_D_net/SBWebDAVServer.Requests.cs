@@ -442,9 +442,14 @@ namespace SBWebDAVServer
 			return Urls;
 		}
 
-		// Copies (and on a move removes) the writable stored properties of one resource.
+		// Copies (and on a move removes) the writable stored properties of one resource. A collection
+		// keeps them under its URL without the closing slash (as MKCOL and PROPPATCH store them).
 		private void CopyResourceProperties(string SrcURL, string DestURL, bool MoveOp)
 		{
+			if (SrcURL.Length > 1 && SrcURL.EndsWith("/", StringComparison.Ordinal))
+				SrcURL = SrcURL.Substring(0, SrcURL.Length - 1);
+			if (DestURL.Length > 1 && DestURL.EndsWith("/", StringComparison.Ordinal))
+				DestURL = DestURL.Substring(0, DestURL.Length - 1);
 			for (int i = 0; i < PropertiesCount; i++)
 			{
 				TElWebDAVProperty P = GetPropertyByIndex(i);
