@@ -305,6 +305,29 @@ namespace NSoftware.Tests
 			Other.Start(Server);
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => Other.OpenEngine());
 			Assert.Equal(423, Other.Dav.Run("LOCK", "/a.txt", LockInfo("exclusive"), "Depth: 0"));
+			// listening on 127.0.0.1 needs two distinct roots; accepted sockets are offered to OnAccept
+			// (refused here: an accepted connection's engine would stop at the licence check on its
+			// worker thread)
+			Server.Host = "127.0.0.1";
+			Server.Port = 0;
+			Server.MetadataRoot = Docs;
+			Assert.Throws<SBWebDAVCommon.EElWebDAVServerError>(() => Server.Active = true);
+			Server.MetadataRoot = Meta;
+			System.Threading.ManualResetEvent Offered = new System.Threading.ManualResetEvent(false);
+			Server.OnAccept += delegate (object s, SBSocket.TElSocket Sock, ref bool Accept) { Accept = false; Offered.Set(); };
+			Server.Active = true;
+			try
+			{
+				using (System.Net.Sockets.TcpClient C = new System.Net.Sockets.TcpClient())
+				{
+					C.Connect(System.Net.IPAddress.Loopback, Server.BoundPort);
+					Assert.True(Offered.WaitOne(5000));
+				}
+			}
+			finally
+			{
+				Server.Active = false;
+			}
 		}
 	}
 }
