@@ -229,6 +229,34 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void AclBodyIsHandedToOnSetAclAndItsErrorAnswered()
+		{
+			Assert.Equal(201, Dav.Run("MKCOL", "/docs"));
+			string Acl = "<?xml version=\"1.0\"?><D:acl xmlns:D=\"DAV:\"><D:ace><D:principal><D:href>/p/alice</D:href></D:principal>" +
+				"<D:grant><D:privilege><D:write/></D:privilege></D:grant></D:ace><D:ace><D:principal><D:all/></D:principal>" +
+				"<D:deny><D:privilege><D:write/></D:privilege></D:deny></D:ace></D:acl>";
+			Assert.Equal(405, Dav.Run("ACL", "/docs", Acl));
+			Dav.ACLOptions.UseACL = true;
+			List<string> Seen = new List<string>();
+			SBWebDAVCommon.TSBWebDAVACLError Answer = SBWebDAVCommon.TSBWebDAVACLError.waeNone;
+			Dav.ACLOptions.OnSetACL += (object s, string U, SBWebDAVServer.TElWebDAVPrincipal P, SBLists.ArrayList L, ref SBWebDAVCommon.TSBWebDAVACLError Err, ref int Status) =>
+			{
+				foreach (object o in L)
+				{
+					SBWebDAVCommon.TElWebDAVACE Ace = (SBWebDAVCommon.TElWebDAVACE)o;
+					Seen.Add(U + " " + Ace.PrincipalType + " " + Ace.Value + (Ace.Grant != 0 ? " grant" : "") + (Ace.Deny != 0 ? " deny" : ""));
+				}
+				Err = Answer;
+			};
+			Assert.Equal(200, Dav.Run("ACL", "/docs", Acl));
+			Assert.Equal(new[] { "/docs wptHref /p/alice grant", "/docs wptAll  deny" }, Seen);
+			Answer = SBWebDAVCommon.TSBWebDAVACLError.waeDenyBeforeGrant;
+			Assert.Equal(403, Dav.Run("ACL", "/docs", Acl));
+			Assert.Contains("<D:deny-before-grant/>", Dav.Body);
+			Assert.Equal(400, Dav.Run("ACL", "/docs", "<?xml version=\"1.0\"?><D:propfind xmlns:D=\"DAV:\"/>"));
+		}
+
+		[Fact]
 		public void ReportsAreDispatchedByTheirRootElement()
 		{
 			Assert.Equal(201, Dav.Run("MKCOL", "/docs"));
