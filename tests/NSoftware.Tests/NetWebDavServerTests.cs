@@ -144,7 +144,8 @@ namespace NSoftware.Tests
 			Assert.Equal(400, Dav.Run("LOCK", "/docs/a.txt", LockInfo("shared"), "Depth: 1"));
 			// refresh: an empty LOCK naming the token, with a new timeout; a wrong token is refused
 			Assert.Equal(200, Dav.Run("LOCK", "/docs", null, "If: (<" + Tok + ">)", "Timeout: Second-100"));
-			Assert.Contains("<D:timeout>Second-100</D:timeout>", Dav.Body);
+			// (the remaining time is written, in whole seconds)
+			Assert.Matches("<D:timeout>Second-(99|100)</D:timeout>", Dav.Body);
 			Assert.Equal(412, Dav.Run("LOCK", "/docs", null, "If: (<opaquelocktoken:other>)"));
 			// unlocking needs a token of a lock that covers the URL
 			Assert.Equal(400, Dav.Run("UNLOCK", "/docs"));
