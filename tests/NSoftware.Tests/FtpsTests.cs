@@ -104,6 +104,7 @@ namespace NSoftware.Tests
 									Pasv.Stop();
 									Say("226 stored\r\n");
 									break;
+								case "ABOR": Say("225 abort ok\r\n"); break;
 								case "QUIT": Say("221 bye\r\n"); return;
 								default: Say("502 not implemented\r\n"); break;
 							}
@@ -187,6 +188,14 @@ namespace NSoftware.Tests
 				Client.DownloadStream("f.bin", Part, TSBFileTransferMode.ftmResume, -1);
 				Assert.Equal(Content, Part.ToArray());
 
+				// A cancelled download is aborted; the transfer's 226 and the ABOR reply are both read,
+				// so the next command gets its own reply.
+				SBTypes.TSBProgressEvent Stop = (object Sender, long Total, long Current, ref bool Cancel) => Cancel = Current > 0;
+				Client.OnProgress += Stop;
+				Client.DownloadStream("f.bin", new MemoryStream(), TSBFileTransferMode.ftmOverwrite, -1);
+				Client.OnProgress -= Stop;
+				Assert.Equal("/home/\"q\"", Client.GetCurrentDir());
+
 				byte[] Up = Encoding.ASCII.GetBytes("uploaded data");
 				Client.UploadStream(new MemoryStream(Up), "up.txt", TSBFileTransferMode.ftmOverwrite, -1);
 				Client.Rename("up.txt", "moved.txt");
@@ -196,7 +205,7 @@ namespace NSoftware.Tests
 				Assert.False(Server.Files.ContainsKey("up.txt"));
 				string[] Expected = { "USER u", "PASS secret", "FEAT", "OPTS UTF8 ON", "PWD", "SIZE f.bin", "SIZE none",
 					"TYPE I", "PASV", "RETR f.bin", "TYPE I", "PASV", "REST 1000", "RETR f.bin",
-					"TYPE I", "PASV", "STOR up.txt", "RNFR up.txt", "RNTO moved.txt", "QUIT" };
+					"TYPE I", "PASV", "RETR f.bin", "ABOR", "PWD", "TYPE I", "PASV", "STOR up.txt", "RNFR up.txt", "RNTO moved.txt", "QUIT" };
 				lock (Server.Commands)
 					Assert.Equal(Expected, Server.Commands.ToArray());
 				Assert.Equal("221 bye\r\n", Replies[Replies.Count - 1]);
@@ -322,6 +331,62 @@ namespace NSoftware.Tests
 			Assert.Equal("226 next", Encoding.ASCII.GetString(P.Pending));
 
 			Assert.Equal("a\r\nb\r\nc\r\n", Encoding.ASCII.GetString(ProbeClient.NetText("a\nb\r\nc\n")));
+		}
+
+		/// <summary>The server's PORT rule and data routing, reached through a subclass (no session is opened).</summary>
+		private sealed class ProbeServer : SBFTPSServer.TElFTPSServer
+		{
+			public string Port(string Param)
+			{
+				FAuthenticated = true;
+				FReplySent = false;
+				FReplySpool = null;
+				ProcessCommandPort(Param);
+				return Encoding.ASCII.GetString(FReplySpool ?? new byte[0]);
+			}
+			public int[] Receive(bool Encrypted, byte[] Incoming)
+			{
+				FDataChannelEncrypted = Encrypted;
+				FDataInSpoolLen = 0;
+				FDataInSSLSpoolLen = 0;
+				OnDataReceive += (object Sender, ref byte[] Buffer, int MaxSize, out int Written) =>
+				{
+					Array.Copy(Incoming, Buffer, Incoming.Length);
+					Written = Incoming.Length;
+				};
+				ReceiveData();
+				return new[] { FDataInSpoolLen, FDataInSSLSpoolLen };
+			}
+		}
+
+		[Fact]
+		public void Server_PortRuleAndDataRouting_OpenAndStartStopAtTheLicence()
+		{
+			ProbeServer S = new ProbeServer();
+			SBFTPSServer.TElFTPSServerMessageTable Table = new SBFTPSServer.TElFTPSServerMessageTable();
+			Table.SetDefaults();
+			S.MessageTable = Table;
+			string Addr = null;
+			int Port = 0;
+			bool Accept = true;
+			S.OnDataPortChange += (object Sender, string Address, int P, ref bool Success) => { Addr = Address; Port = P; Success = Accept; };
+			Assert.StartsWith("200 ", S.Port("127,0,0,1,4,1"));
+			Assert.Equal("127.0.0.1", Addr);
+			Assert.Equal(1025, Port);
+			Assert.StartsWith("501 ", S.Port("127,0,0,1,4"));
+			Assert.StartsWith("501 ", S.Port("127,0,0,256,4,1"));
+			Accept = false;
+			Assert.StartsWith("425 ", S.Port("10,0,0,2,0,21"));
+
+			Assert.Equal(new[] { 3, 0 }, new ProbeServer().Receive(false, new byte[] { 1, 2, 3 }));
+			Assert.Equal(new[] { 0, 2 }, new ProbeServer().Receive(true, new byte[] { 1, 2 }));
+
+			SBFTPSServer.TElFTPSServer Server = new SBFTPSServer.TElFTPSServer();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => Server.Open());
+			SBSimpleFTPSServer.TElSimpleFTPSServer Simple = new SBSimpleFTPSServer.TElSimpleFTPSServer();
+			Simple.Host = "127.0.0.1";
+			Simple.Port = 0;
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => Simple.Start());
 		}
 	}
 }

@@ -1162,6 +1162,21 @@ namespace SBSimpleFTPS
 			}
 		}
 
+		/// <summary>
+		/// Ends a transfer the client stopped (cancelled, or its byte range is complete): the data
+		/// connection is closed and ABOR sent; the transfer's own reply (426, or 226 when it had
+		/// completed) and the ABOR reply (225/226) both come (RFC 959 4.1.3), so both are read.
+		/// </summary>
+		protected internal void AbortTransfer()
+		{
+			CloseDataConnection();
+			FinishCompression();
+			SendCmd("ABOR", new short[0]);
+			short Code = GetReply(true, 0);
+			if (!CheckReply(Code, __Global.AborAccCodes))
+				throw new EElFTPSUnacceptedReplyError(Code, __Global.SUnacceptedReply, (int)Code);
+		}
+
 		protected internal void DoProgress(long Total, long Current, ref bool Cancel)
 		{
 			if (FOnProgress != null)

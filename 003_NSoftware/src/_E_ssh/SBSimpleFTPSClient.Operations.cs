@@ -518,15 +518,17 @@ namespace SBSimpleFTPS
 				FinishCompression();
 				throw;
 			}
+			FTransferCancelled = Cancel;
 			if (Cancel || Stopped)
 			{
-				Abort();
-				if (Cancel)
-					throw new EElFTPInternalMultipleFileOperationCancellationException(__Global.SMultiElementOperationCancelledIntl);
+				AbortTransfer();
 				return;
 			}
 			FinishTransfer();
 		}
+
+		// Set when the progress handler cancelled the last download; a multi-file download stops on it.
+		private bool FTransferCancelled;
 
 		public void DownloadStream(string RemoteFile, Stream LocalStream, TSBFileTransferMode TransferMode, long RestartAt)
 		{
@@ -716,7 +718,10 @@ namespace SBSimpleFTPS
 					string Msg = "";
 					try
 					{
+						FTransferCancelled = false;
 						DownloadFile(RemoteName, LocalName, TransferMode, -1);
+						if (FTransferCancelled)
+							return false;
 						if (FOpCriteriaNotMet)
 						{
 							Code = __Global.SB_FTPS_ERROR_OPERATION_CRITERIA_NOT_MET;
@@ -909,7 +914,7 @@ namespace SBSimpleFTPS
 			}
 			if (Cancel)
 			{
-				Abort();
+				AbortTransfer();
 				if (InMultipleOperation)
 					throw new EElFTPInternalMultipleFileOperationCancellationException(__Global.SMultiElementOperationCancelledIntl);
 				return;
