@@ -87,7 +87,15 @@ namespace NSoftware.Tests
 									{
 										byte[] Data = Verb == "RETR" ? Files[Arg] : Encoding.UTF8.GetBytes(Verb == "LIST" ? Listing : MlsdListing);
 										Say("150 opening data connection\r\n");
-										D.GetStream().Write(Data, (int)Rest, Data.Length - (int)Rest);
+										if (Arg == "slow.bin")
+										{
+											// Half, a pause longer than the client's keep-alive interval, the rest.
+											D.GetStream().Write(Data, 0, Data.Length / 2);
+											Thread.Sleep(1300);
+											D.GetStream().Write(Data, Data.Length / 2, Data.Length - Data.Length / 2);
+										}
+										else
+											D.GetStream().Write(Data, (int)Rest, Data.Length - (int)Rest);
 									}
 									Pasv.Stop();
 									Rest = 0;
@@ -105,6 +113,7 @@ namespace NSoftware.Tests
 									Say("226 stored\r\n");
 									break;
 								case "ABOR": Say("225 abort ok\r\n"); break;
+								case "NOOP": Say("200 noop ok\r\n"); break;
 								case "QUIT": Say("221 bye\r\n"); return;
 								default: Say("502 not implemented\r\n"); break;
 							}
@@ -209,6 +218,26 @@ namespace NSoftware.Tests
 				lock (Server.Commands)
 					Assert.Equal(Expected, Server.Commands.ToArray());
 				Assert.Equal("221 bye\r\n", Replies[Replies.Count - 1]);
+			}
+		}
+
+		[Fact]
+		public void KeepAlive_NoopDuringSlowTransferIsAnsweredInStep()
+		{
+			using (MiniFtpServer Server = new MiniFtpServer())
+			{
+				byte[] Content = Encoding.ASCII.GetBytes("0123456789abcdef");
+				Server.Files["slow.bin"] = Content;
+				TElSimpleFTPSClient Client = Connect(Server);
+				Client.TransferKeepAliveInterval = 1;
+				MemoryStream Got = new MemoryStream();
+				Client.DownloadStream("slow.bin", Got, TSBFileTransferMode.ftmOverwrite, -1);
+				Assert.Equal(Content, Got.ToArray());
+				// The NOOP's 200 came after the transfer's 226; PWD still gets its own 257.
+				Assert.Equal("/home/\"q\"", Client.GetCurrentDir());
+				Client.Close(false);
+				lock (Server.Commands)
+					Assert.Equal(new[] { "RETR slow.bin", "NOOP", "PWD", "QUIT" }, Server.Commands.GetRange(Server.Commands.Count - 4, 4).ToArray());
 			}
 		}
 

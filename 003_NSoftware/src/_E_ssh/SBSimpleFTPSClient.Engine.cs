@@ -1099,6 +1099,8 @@ namespace SBSimpleFTPS
 				throw;
 			}
 			FRecvBufferD = SBUtils.__Global.EmptyArray();
+			FPendingKeepAliveReplies = 0;
+			FLastKeepAliveTick = SBUtils.__Global.GetTickCount();
 			if (FOnDataChannelSetup != null)
 				FOnDataChannelSetup(this);
 		}
@@ -1108,9 +1110,53 @@ namespace SBSimpleFTPS
 		{
 			CloseDataConnection();
 			short Code = GetReply(true, 0);
+			// Replies to keep-alive NOOPs may come before or after the transfer's own reply.
+			while ((FPendingKeepAliveReplies > 0) && (Code == 200))
+			{
+				FPendingKeepAliveReplies--;
+				Code = GetReply(true, 0);
+			}
+			for (; FPendingKeepAliveReplies > 0; FPendingKeepAliveReplies--)
+				GetReply(true, 0);
 			if (!CheckReply(Code, __Global.TransAccCodes))
 				throw new EElFTPSUnacceptedReplyError(Code, __Global.SUnacceptedReply, (int)Code);
 			FinishCompression();
+		}
+
+		// Keep-alive state of the running transfer: when the last one went out, and how many NOOP
+		// replies are still to come.
+		private uint FLastKeepAliveTick;
+		private int FPendingKeepAliveReplies;
+
+		/// <summary>
+		/// During a long transfer, every TransferKeepAliveInterval seconds: a TLS heartbeat on the
+		/// control connection when foTLSLayerKeepAlives is set and it is encrypted, else a NOOP whose
+		/// reply is read with the transfer's final reply.
+		/// </summary>
+		protected internal void TransferKeepAlive()
+		{
+			if (FTransferKeepAliveInterval <= 0)
+				return;
+			uint Now = SBUtils.__Global.GetTickCount();
+			if (SBUtils.__Global.TickDiff(FLastKeepAliveTick, Now) < (uint)FTransferKeepAliveInterval * 1000u)
+				return;
+			FLastKeepAliveTick = Now;
+			if (((FOptions & __Global.foTLSLayerKeepAlives) != 0) && (FState == __Global.fsEncrypted))
+			{
+				FClient.SendKeepAlive();
+				return;
+			}
+			byte[] Line = ConvertToRemoteEncoding("NOOP");
+			if (FOnControlSend != null)
+				FOnControlSend(this, Line);
+			if (FOnControlSendAsString != null)
+				FOnControlSendAsString(this, "NOOP");
+			byte[] Buf = new byte[Line.Length + 2];
+			SBUtils.__Global.SBMove(Line, 0, Buf, 0, Line.Length);
+			Buf[Line.Length] = 13;
+			Buf[Line.Length + 1] = 10;
+			SendEnc(true, Buf);
+			FPendingKeepAliveReplies++;
 		}
 
 		private void FinishCompression()
@@ -1171,8 +1217,12 @@ namespace SBSimpleFTPS
 		{
 			CloseDataConnection();
 			FinishCompression();
+			int Pending = FPendingKeepAliveReplies;
+			FPendingKeepAliveReplies = 0;
 			SendCmd("ABOR", new short[0]);
 			short Code = GetReply(true, 0);
+			for (; Pending > 0; Pending--)
+				Code = GetReply(true, 0);
 			if (!CheckReply(Code, __Global.AborAccCodes))
 				throw new EElFTPSUnacceptedReplyError(Code, __Global.SUnacceptedReply, (int)Code);
 		}

@@ -486,6 +486,7 @@ namespace SBSimpleFTPS
 						DoProgress(Total, Done, ref Cancel);
 						if (Cancel)
 							break;
+						TransferKeepAlive();
 					}
 				}
 				else
@@ -504,6 +505,7 @@ namespace SBSimpleFTPS
 						DoProgress(Total, Done, ref Cancel);
 						if (Cancel)
 							break;
+						TransferKeepAlive();
 						if ((Total > 0) && (Done >= Total))
 						{
 							Stopped = true;
@@ -902,6 +904,7 @@ namespace SBSimpleFTPS
 					DoProgress(Total, Done, ref Cancel);
 					if (Cancel)
 						break;
+					TransferKeepAlive();
 				}
 				if (!Cancel)
 					SendData(SBUtils.__Global.EmptyArray(), true);
