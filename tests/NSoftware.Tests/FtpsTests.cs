@@ -28,6 +28,7 @@ namespace NSoftware.Tests
 			public string Listing = "";
 			public string MlsdListing = "";
 			public bool OfferTls;
+			public string ExtraFeatures = "";
 
 			public MiniFtpServer()
 			{
@@ -64,7 +65,7 @@ namespace NSoftware.Tests
 								case "AUTH": Say(OfferTls ? "234 go ahead\r\n" : "502 no\r\n"); break;
 								case "USER": Say("331 password please\r\n"); break;
 								case "PASS": Say(Arg == "secret" ? "230 logged in\r\n" : "530 wrong\r\n"); break;
-								case "FEAT": Say("211-Features:\r\n SIZE\r\n MLST type*;size*;modify*;\r\n UTF8\r\n REST STREAM\r\n211 End\r\n"); break;
+								case "FEAT": Say("211-Features:\r\n SIZE\r\n MLST type*;size*;modify*;\r\n UTF8\r\n REST STREAM\r\n" + ExtraFeatures + "211 End\r\n"); break;
 								case "OPTS": Say("200 ok\r\n"); break;
 								case "PWD": Say("257 \"/home/\"\"q\"\"\" is current\r\n"); break;
 								case "CWD": Say("250 ok\r\n"); break;
@@ -114,6 +115,8 @@ namespace NSoftware.Tests
 									break;
 								case "ABOR": Say("225 abort ok\r\n"); break;
 								case "NOOP": Say("200 noop ok\r\n"); break;
+								case "MDTM": Say("213 20200102030405\r\n"); break;
+								case "MFMT": Say("213 Modify=" + Arg.Split(' ')[0] + "; " + Arg.Substring(15) + "\r\n"); break;
 								case "QUIT": Say("221 bye\r\n"); return;
 								default: Say("502 not implemented\r\n"); break;
 							}
@@ -238,6 +241,43 @@ namespace NSoftware.Tests
 				Client.Close(false);
 				lock (Server.Commands)
 					Assert.Equal(new[] { "RETR slow.bin", "NOOP", "PWD", "QUIT" }, Server.Commands.GetRange(Server.Commands.Count - 4, 4).ToArray());
+			}
+		}
+
+		[Fact]
+		public void FileTimes_PreservedBothWaysThroughMdtmAndMfmt()
+		{
+			string Dir = Path.Combine(Path.GetTempPath(), "ftps-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Dir);
+			try
+			{
+				using (MiniFtpServer Server = new MiniFtpServer())
+				{
+					Server.ExtraFeatures = " MDTM\r\n MFMT\r\n";
+					Server.Files["r.bin"] = new byte[] { 1, 2, 3 };
+					TElSimpleFTPSClient Client = Connect(Server);
+					Client.PreserveExistingFileTimes = true;
+					string Local = Path.Combine(Dir, "r.bin");
+					Client.DownloadFile("r.bin", Local, TSBFileTransferMode.ftmOverwrite, -1);
+					Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Local));
+					Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc), File.GetLastWriteTimeUtc(Local));
+
+					string Up = Path.Combine(Dir, "u.bin");
+					File.WriteAllBytes(Up, new byte[] { 9 });
+					File.SetLastWriteTimeUtc(Up, new DateTime(2019, 5, 6, 7, 8, 9, DateTimeKind.Utc));
+					Client.UploadFile(Up, "u.bin", TSBFileTransferMode.ftmOverwrite, -1);
+					Client.Close(false);
+					Assert.Equal(new byte[] { 9 }, Server.Files["u.bin"]);
+					lock (Server.Commands)
+					{
+						Assert.Contains("MDTM r.bin", Server.Commands);
+						Assert.Contains("MFMT 20190506070809 u.bin", Server.Commands);
+					}
+				}
+			}
+			finally
+			{
+				Directory.Delete(Dir, true);
 			}
 		}
 

@@ -443,6 +443,7 @@ namespace SBSimpleFTPS
 		/// </summary>
 		public void Receive(string Filename, Stream Stream, long StartPos, long EndPos)
 		{
+			FTransferCancelled = false;
 			if (!FForceSingleConnection && (FConcurrentConnections > 1) && (FTransferType != __Global.ttASCII))
 			{
 				FTransferManager = new TElFTPSTransferManager(this, Filename, GetCurrentDir(), Stream, StartPos, EndPos);
@@ -632,6 +633,64 @@ namespace SBSimpleFTPS
 				if (!Ok && FDeleteFailedDownloads && (Start == 0))
 					FS.FileDelete(LocalFile);
 			}
+			if (FPreserveExistingFileTimes && FExtMDTMSupported && !FTransferCancelled)
+				CopyRemoteTimeToLocal(FS, RemoteFile, LocalFile);
+		}
+
+		/// <summary>
+		/// PreserveExistingFileTimes, download side: the local copy gets the remote file's
+		/// modification time (MDTM, RFC 3659 3: YYYYMMDDHHMMSS[.fff] in UTC).
+		/// </summary>
+		private void CopyRemoteTimeToLocal(TElCustomFileSystemAdapter FS, string RemoteFile, string LocalFile)
+		{
+			int Code;
+			try
+			{
+				Code = SendCmd("MDTM " + QuoteParams(RemoteFile), __Global.MDTMAccCodes);
+			}
+			catch (EElFTPSUnacceptedReplyError E)
+			{
+				throw new EElFTPSError(__Global.SB_FTPS_ERROR_TIMES_NOT_SET, __Global.SFailedToWriteFileAttributes, E.ErrorCode);
+			}
+			string Stamp = ((FLastGotString ?? "").Length > 4) ? FLastGotString.Substring(4).Trim() : "";
+			int Dot = Stamp.IndexOf('.');
+			if (Dot >= 0)
+				Stamp = Stamp.Substring(0, Dot);
+			DateTime Modified;
+			if (!DateTime.TryParseExact(Stamp, "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture,
+				System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AdjustToUniversal, out Modified))
+				throw new EElFTPSError(__Global.SB_FTPS_ERROR_TIMES_NOT_SET, __Global.SFailedToWriteFileAttributes, Code);
+			// Only the modification time (entry-information flag 2) is set.
+			TElVFSEntryInformation Info = new TElVFSEntryInformation();
+			int Err;
+			try
+			{
+				Info.DateModified = Modified;
+				Err = FS.SetEntryInformation(LocalFile, Info, 2);
+			}
+			finally
+			{
+				Info.Dispose();
+			}
+			if (Err != 0)
+				throw new EElFTPSError(__Global.SB_FTPS_ERROR_TIMES_NOT_SET, __Global.SFailedToWriteFileAttributes, Err);
+		}
+
+		/// <summary>PreserveExistingFileTimes, upload side: MFMT (draft-somers-ftp-mfxx) sets the local modification time on the server.</summary>
+		private void CopyLocalTimeToRemote(TElCustomFileSystemAdapter FS, string LocalFile, string RemoteFile)
+		{
+			DateTime Created = DateTime.MinValue, Modified = DateTime.MinValue, Accessed = DateTime.MinValue;
+			int Err = FS.FileGetTimes(LocalFile, ref Created, ref Modified, ref Accessed);
+			if (Err != 0)
+				throw new EElFTPSError(__Global.SB_FTPS_ERROR_TIMES_NOT_SET, __Global.SFailedToWriteFileAttributes, Err);
+			try
+			{
+				SendCmd("MFMT " + Modified.ToUniversalTime().ToString("yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture) + " " + QuoteParams(RemoteFile), __Global.MDTMAccCodes);
+			}
+			catch (EElFTPSUnacceptedReplyError E)
+			{
+				throw new EElFTPSError(__Global.SB_FTPS_ERROR_TIMES_NOT_SET, __Global.SFailedToWriteFileAttributes, E.ErrorCode);
+			}
 		}
 
 		private static long LocalFileSize(TElCustomFileSystemAdapter FS, string LocalFile)
@@ -810,12 +869,15 @@ namespace SBSimpleFTPS
 				SBCustomFSAdapter.__Global.RaiseVFSAdapterError(R, LocalFile);
 			try
 			{
+				FTransferCancelled = false;
 				InternalUploadStream(S, RemoteFile, TransferMode, RestartAt, InMultipleOperation);
 			}
 			finally
 			{
 				S.Dispose();
 			}
+			if (FPreserveExistingFileTimes && FExtMFMTSupported && !FOpCriteriaNotMet && !FTransferCancelled)
+				CopyLocalTimeToRemote(FS, LocalFile, RemoteFile);
 		}
 
 		public void UploadStream(Stream LocalStream, string RemoteFile, TSBFileTransferMode TransferMode, long RestartAt)
@@ -917,6 +979,7 @@ namespace SBSimpleFTPS
 			}
 			if (Cancel)
 			{
+				FTransferCancelled = true;
 				AbortTransfer();
 				if (InMultipleOperation)
 					throw new EElFTPInternalMultipleFileOperationCancellationException(__Global.SMultiElementOperationCancelledIntl);
