@@ -30,8 +30,9 @@ namespace NSoftware.Tests
 			public bool OfferTls;
 			public string ExtraFeatures = "";
 
-			public MiniFtpServer()
+			public MiniFtpServer(bool ManySessions = false)
 			{
+				this.ManySessions = ManySessions;
 				FListener = new TcpListener(IPAddress.Loopback, 0);
 				FListener.Start();
 				FThread = new Thread(Run) { IsBackground = true };
@@ -40,11 +41,40 @@ namespace NSoftware.Tests
 
 			public int Port { get { return ((IPEndPoint)FListener.LocalEndpoint).Port; } }
 
+			private readonly bool ManySessions;
+
 			private void Run()
+			{
+				if (ManySessions)
+				{
+					while (true)
+					{
+						TcpClient C;
+						try
+						{
+							C = FListener.AcceptTcpClient();
+						}
+						catch (Exception)
+						{
+							return;
+						}
+						new Thread(() => Serve(C)) { IsBackground = true }.Start();
+					}
+				}
+				try
+				{
+					Serve(FListener.AcceptTcpClient());
+				}
+				catch (Exception)
+				{
+				}
+			}
+
+			private void Serve(TcpClient Accepted)
 			{
 				try
 				{
-					using (TcpClient Ctl = FListener.AcceptTcpClient())
+					using (TcpClient Ctl = Accepted)
 					{
 						NetworkStream S = Ctl.GetStream();
 						StreamReader R = new StreamReader(S, Encoding.UTF8);
@@ -84,7 +114,9 @@ namespace NSoftware.Tests
 								case "RETR":
 								case "LIST":
 								case "MLSD":
+									bool Broken = false;
 									using (TcpClient D = Pasv.AcceptTcpClient())
+									try
 									{
 										byte[] Data = Verb == "RETR" ? Files[Arg] : Encoding.UTF8.GetBytes(Verb == "LIST" ? Listing : MlsdListing);
 										Say("150 opening data connection\r\n");
@@ -98,9 +130,14 @@ namespace NSoftware.Tests
 										else
 											D.GetStream().Write(Data, (int)Rest, Data.Length - (int)Rest);
 									}
+									catch (IOException)
+									{
+										// The client closed the data connection early (a range or a cancel).
+										Broken = true;
+									}
 									Pasv.Stop();
 									Rest = 0;
-									Say("226 transfer complete\r\n");
+									Say(Broken ? "426 transfer aborted\r\n" : "226 transfer complete\r\n");
 									break;
 								case "STOR":
 									using (TcpClient D = Pasv.AcceptTcpClient())
@@ -278,6 +315,34 @@ namespace NSoftware.Tests
 			finally
 			{
 				Directory.Delete(Dir, true);
+			}
+		}
+
+		[Fact]
+		public void ConcurrentDownload_RangesOverInnerClientsJoinIntoTheStream()
+		{
+			using (MiniFtpServer Server = new MiniFtpServer(true))
+			{
+				byte[] Content = new byte[3000000];
+				new Random(11).NextBytes(Content);
+				Server.Files["big.bin"] = Content;
+				TElSimpleFTPSClient Client = Connect(Server);
+				Client.ConcurrentConnections = 3;
+				Client.MinSizeForConcurrentDownload = 1000;
+				int Inner = 0;
+				Client.OnInnerClientLoggedIn += (s, c) => Interlocked.Increment(ref Inner);
+				MemoryStream Got = new MemoryStream();
+				Client.DownloadStream("big.bin", Got, TSBFileTransferMode.ftmOverwrite, -1);
+				Assert.Equal(Content.Length, (int)Got.Length);
+				Assert.True(Content.AsSpan().SequenceEqual(Got.ToArray()));
+				Assert.Equal(2, Inner);
+				Assert.Equal("/home/\"q\"", Client.GetCurrentDir());
+				Client.Close(false);
+				lock (Server.Commands)
+				{
+					Assert.Contains("REST 1000000", Server.Commands);
+					Assert.Contains("REST 2000000", Server.Commands);
+				}
 			}
 		}
 
