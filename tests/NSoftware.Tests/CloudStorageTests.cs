@@ -157,5 +157,28 @@ namespace NSoftware.Tests
 				listener.Stop();
 			}
 		}
+
+		[Fact]
+		public void OpenStackSwift_ServiceListIsLicenceGated()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			try
+			{
+				var s = new SBOpenStackSwiftDataStorage.TElOpenStackSwiftDataStorage
+				{
+					HTTPClient = new TElHTTPSClient(),
+					KeystoneURL = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port
+				};
+				var services = new SBOpenStackSwiftDataStorage.TElOpenStackSwiftDataStorageServiceList(s);
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => s.ListServices(services));
+				Assert.Equal(0, services.Count);
+				Assert.False(listener.Pending());
+			}
+			finally
+			{
+				listener.Stop();
+			}
+		}
 	}
 }

@@ -12,7 +12,7 @@ namespace SBOpenStackSwiftDataStorage
 	/// An account of the storage, holding the access token and its expiry time. It keeps the
 	/// storage reference but does not own it.
 	/// </summary>
-	public class TElOpenStackSwiftDataStorageAccount : TSBDisposableBase 
+	public partial class TElOpenStackSwiftDataStorageAccount : TSBDisposableBase 
 	{
 		protected internal string FId;
 

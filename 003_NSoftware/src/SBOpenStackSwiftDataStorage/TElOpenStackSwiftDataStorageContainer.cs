@@ -16,7 +16,7 @@ namespace SBOpenStackSwiftDataStorage
 	/// storage component it was created with. The storage, service and account references are held
 	/// but never disposed here.
 	/// </summary>
-	public class TElOpenStackSwiftDataStorageContainer : TSBDisposableBase 
+	public partial class TElOpenStackSwiftDataStorageContainer : TSBDisposableBase 
 	{
 		protected internal string FName;
 

@@ -9,7 +9,7 @@ namespace SBOpenStackSwiftDataStorage
 	/// Describes one service endpoint: its id, region and URL. It holds the storage reference but
 	/// does not own or free it.
 	/// </summary>
-	public class TElOpenStackSwiftDataStorageService : TSBDisposableBase 
+	public partial class TElOpenStackSwiftDataStorageService : TSBDisposableBase 
 	{
 		protected internal string FId;
 
