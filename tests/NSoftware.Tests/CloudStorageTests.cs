@@ -51,6 +51,48 @@ namespace NSoftware.Tests
 			Assert.Equal("SharedKey acct:" + expected, s.Client.RequestParameters.Authorization);
 		}
 
+		sealed class AzureBlobs : SBWinAzureDataStorage.TElWinAzureDataStorage
+		{
+			public TElHTTPSClient Client => FHTTPClient;
+
+			public void Prepare(string method, string container, string blob, SBStringList.TElStringList query, SBStringList.TElStringList headers) =>
+				PrepareHTTPRequest(method, FAccountName, container, blob, query, "", "", 0, headers, "", "", null);
+		}
+
+		static string Hmac(byte[] key, string text)
+		{
+			using (var h = new HMACSHA256(key))
+				return Convert.ToBase64String(h.ComputeHash(Encoding.UTF8.GetBytes(text)));
+		}
+
+		[Fact]
+		public void WinAzureBlob_SharedKeyAndSasMatchIndependentHmac()
+		{
+			byte[] key = Enumerable.Range(7, 32).Select(i => (byte)i).ToArray();
+			var s = new AzureBlobs { AccountName = "acct", AccountKey = Convert.ToBase64String(key), HTTPClient = new TElHTTPSClient() };
+			var query = new SBStringList.TElStringList();
+			query.Add("restype=container");
+			query.Add("comp=list");
+			var headers = new SBStringList.TElStringList();
+			headers.Add("x-ms-meta-Color:  red   blue");
+			s.Prepare("GET", "cont", "", query, headers);
+			string date = Header(s.Client, "x-ms-date");
+			string toSign = "GET\n" + new string('\n', 11) + "x-ms-date:" + date + "\nx-ms-meta-color:red blue\nx-ms-version:2012-02-12\n" +
+				"/acct/cont\ncomp:list\nrestype:container";
+			Assert.Equal("SharedKey acct:" + Hmac(key, toSign), s.Client.RequestParameters.Authorization);
+
+			var policy = new SBWinAzureDataStorage.TElWinAzureSingleAccessPolicy
+			{
+				StartTime = new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc),
+				ExpiryTime = new DateTime(2026, 1, 3, 3, 4, 5, DateTimeKind.Utc),
+				Permissions = "r"
+			};
+			var blob = new SBWinAzureDataStorage.TElWinAzureDataStorageObject(s, "cont", "dir/a.txt");
+			string sas = s.CreateSharedAccessSignature(blob, policy);
+			string sig = Hmac(key, "r\n2026-01-02T03:04:05Z\n2026-01-03T03:04:05Z\n/acct/cont/dir/a.txt\n\n2012-02-12");
+			Assert.Equal("sv=2012-02-12&st=2026-01-02T03%3A04%3A05Z&se=2026-01-03T03%3A04%3A05Z&sr=b&sp=r&sig=" + Uri.EscapeDataString(sig), sas);
+		}
+
 		[Fact]
 		public void AzureFileService_ServerErrorReadsXmlBodyAndKeepsPosition()
 		{

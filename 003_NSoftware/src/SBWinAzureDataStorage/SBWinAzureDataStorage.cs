@@ -830,7 +830,7 @@ namespace SBWinAzureDataStorage
 	/// Holds the common fields of a request: container, name, headers, and an optional shared
 	/// access signature.
 	/// </summary>
-	internal class TElWinAzureBaseParams
+	internal class TElWinAzureBaseParams : SBBaseClasses.TSBDisposableBase
 	{
 		protected String FContainerName;
 		protected String FName;

@@ -139,7 +139,7 @@ namespace SBWinAzureDataStorage
 		}
 	}
 
-	public class TElWinAzureDataStorageListState: TSBDisposableBase
+	public partial class TElWinAzureDataStorageListState: TSBDisposableBase
 	{
 		protected internal string FContainerName;
 
@@ -237,7 +237,7 @@ namespace SBWinAzureDataStorage
 		}
 	}
 
-	public class TElWinAzureAccessPolicy: TSBDisposableBase
+	public partial class TElWinAzureAccessPolicy: TSBDisposableBase
 	{
 		protected ArrayList FPolicies;
 

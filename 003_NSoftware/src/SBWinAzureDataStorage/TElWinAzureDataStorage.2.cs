@@ -176,33 +176,33 @@ namespace SBWinAzureDataStorage
 					// Source conditions use the x-ms-source-* headers and are checked against the
 					// source blob. The destination conditions below use the plain HTTP conditional
 					// headers and apply to the target.
-					if (TargetParams.Condition == SBDataStorage.TSBDataStorageObjectCondition.sboIfModifiedSince)
+					if (TargetParams.Condition == TSBWinAzureObjectAccessCondition.msoaIfModifiedSince)
 					{
 						Value = SBXMLUtils.__Global.DateTimeToXMLString(TargetParams.DateTime);
 						Headers.Add("x-ms-source-if-modified-since: " + Value);
 					}
-					else if (TargetParams.Condition == SBDataStorage.TSBDataStorageObjectCondition.sboIfUnmodifiedSince)
+					else if (TargetParams.Condition == TSBWinAzureObjectAccessCondition.msoaIfUnmodifiedSince)
 					{
 						Value = SBXMLUtils.__Global.DateTimeToXMLString(TargetParams.DateTime);
 						Headers.Add("x-ms-source-if-unmodified-since: " + Value);
 					}
-					else if (TargetParams.Condition == SBDataStorage.TSBDataStorageObjectCondition.sboIfMatch)
+					else if (TargetParams.Condition == TSBWinAzureObjectAccessCondition.msoaIfMatch)
 						Headers.Add("x-ms-source-if-match: " + TargetParams.ETag);
-					else if (TargetParams.Condition == SBDataStorage.TSBDataStorageObjectCondition.sboIfNoneMatch)
+					else if (TargetParams.Condition == TSBWinAzureObjectAccessCondition.msoaIfNoneMatch)
 						Headers.Add("x-ms-source-if-none-match: " + TargetParams.ETag);
-					if (TargetParams.DestCondition == SBDataStorage.TSBDataStorageObjectCondition.sboIfModifiedSince)
+					if (TargetParams.DestCondition == TSBWinAzureObjectAccessCondition.msoaIfModifiedSince)
 					{
 						Value = SBXMLUtils.__Global.DateTimeToXMLString(TargetParams.DestDateTime);
 						Headers.Add("If-Modified-Since: " + Value);
 					}
-					else if (TargetParams.DestCondition == SBDataStorage.TSBDataStorageObjectCondition.sboIfUnmodifiedSince)
+					else if (TargetParams.DestCondition == TSBWinAzureObjectAccessCondition.msoaIfUnmodifiedSince)
 					{
 						Value = SBXMLUtils.__Global.DateTimeToXMLString(TargetParams.DestDateTime);
 						Headers.Add("If-Unmodified-Since: " + Value);
 					}
-					else if (TargetParams.DestCondition == SBDataStorage.TSBDataStorageObjectCondition.sboIfMatch)
+					else if (TargetParams.DestCondition == TSBWinAzureObjectAccessCondition.msoaIfMatch)
 						Headers.Add("If-Match: " + TargetParams.DestETag);
-					else if (TargetParams.DestCondition == SBDataStorage.TSBDataStorageObjectCondition.sboIfNoneMatch)
+					else if (TargetParams.DestCondition == TSBWinAzureObjectAccessCondition.msoaIfNoneMatch)
 						Headers.Add("If-None-Match: " + TargetParams.DestETag);
 					// Caller-supplied headers are appended after all generated ones. They are not
 					// de-duplicated against them.

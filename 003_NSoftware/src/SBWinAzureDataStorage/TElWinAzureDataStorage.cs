@@ -491,21 +491,21 @@ namespace SBWinAzureDataStorage
                     // At most one condition is applied, since these branches are mutually
                     // exclusive. Dates are formatted by DateTimeToXMLString, not by the HTTP date
                     // formatter.
-                    if (Params != null && Params.Condition == TSBWinAzureObjectReadCondition.ocModifiedSince)
+                    if (Params != null && Params.Condition == TSBWinAzureObjectAccessCondition.msoaIfModifiedSince)
                     {
                         s = SBXMLUtils.__Global.DateTimeToXMLString(Params.DateTime);
                         AdditionalHeaders.Add("If-Modified-Since: " + s);
                     }
-                    else if (Params != null && Params.Condition == TSBWinAzureObjectReadCondition.ocUnmodifiedSince)
+                    else if (Params != null && Params.Condition == TSBWinAzureObjectAccessCondition.msoaIfUnmodifiedSince)
                     {
                         s = SBXMLUtils.__Global.DateTimeToXMLString(Params.DateTime);
                         AdditionalHeaders.Add("If-Unmodified-Since: " + s);
                     }
-                    else if (Params != null && Params.Condition == TSBWinAzureObjectReadCondition.ocMatchETag)
+                    else if (Params != null && Params.Condition == TSBWinAzureObjectAccessCondition.msoaIfMatch)
                     {
                         AdditionalHeaders.Add("If-Match: " + Params.ETag);
                     }
-                    else if (Params != null && Params.Condition == TSBWinAzureObjectReadCondition.ocNoneMatchETag)
+                    else if (Params != null && Params.Condition == TSBWinAzureObjectAccessCondition.msoaIfNoneMatch)
                     {
                         AdditionalHeaders.Add("If-None-Match: " + Params.ETag);
                     }

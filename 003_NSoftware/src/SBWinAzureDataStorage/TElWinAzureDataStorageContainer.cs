@@ -15,7 +15,7 @@ using SBDataStorage;
 namespace SBWinAzureDataStorage
 {
     [PopulateAsyncMethodsAttribute(true)]
-    public class TElWinAzureDataStorageContainer :  TSBDisposableBase {
+    public partial class TElWinAzureDataStorageContainer :  TSBDisposableBase {
       protected internal string FName;
       protected internal string FAddress;
       protected internal DateTime FLastModified;
