@@ -506,21 +506,12 @@ namespace SBWinAzureDataStorage
 		}
 
 		/// <summary>
-		/// The I-th candidate name for a copy of Name: Name itself for 0, else "base (I).ext".
+		/// The I-th candidate name for a copy of Name, by the rule the library's Dropbox storage
+		/// uses (GetCopyName): "name.copy" for 0, "name.copy.I" after.
 		/// </summary>
 		protected internal static string inx(string Name, int I)
 		{
-			if (I == 0)
-			{
-				return Name;
-			}
-			int Slash = Name.LastIndexOf('/');
-			int Dot = Name.LastIndexOf('.');
-			if (Dot <= Slash + 1)
-			{
-				return Name + " (" + I + ")";
-			}
-			return Name.Substring(0, Dot) + " (" + I + ")" + Name.Substring(Dot);
+			return I == 0 ? Name + ".copy" : Name + ".copy." + SBStrUtils.__Global.IntToStr(I);
 		}
 
 		public void ListContainers(string SharedAccessSignature, TElWinAzureDataStorageContainerList Containers, TElStringList Headers)
