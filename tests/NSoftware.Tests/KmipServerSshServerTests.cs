@@ -230,5 +230,32 @@ namespace NSoftware.Tests
 			Assert.False(probe.Password("alice", "secret"));
 			Assert.Same(probe, sender);
 		}
+
+		[Fact]
+		public void KmipAlgorithmMapsRoundTripAndPickTheKeyLengthVariant()
+		{
+			foreach (var (alg, bits) in new[] { (28674, 64), (28675, 192), (28677, 128), (28678, 192), (28679, 256), (28699, 256), (28694, 128), (28688, 128), (28691, 128), (28676, 128), (28673, 128) })
+			{
+				int len = bits;
+				Assert.Equal(alg, SBKMIPCommon.__Global.SymmetricKeyAlgorithmFromKMIP(SBKMIPCommon.__Global.KMIPSymmetricKeyAlgorithm(alg), ref len));
+			}
+			int zero = 0;
+			Assert.Equal(SBConstants.__Global.SB_ALGORITHM_CNT_AES256, SBKMIPCommon.__Global.SymmetricKeyAlgorithmFromKMIP(C.SB_KMIP_CRYPTOGRAPHIC_ALGORITHM_AES, ref zero));
+			Assert.Equal(256, zero);
+			int odd = 100;
+			Assert.Equal(SBConstants.__Global.SB_ALGORITHM_UNKNOWN, SBKMIPCommon.__Global.SymmetricKeyAlgorithmFromKMIP(C.SB_KMIP_CRYPTOGRAPHIC_ALGORITHM_AES, ref odd));
+			Assert.Equal(-1, SBKMIPCommon.__Global.KMIPSymmetricKeyAlgorithm(SBConstants.__Global.SB_ALGORITHM_PK_RSA));
+
+			foreach (int pk in new[] { 29697, 29698, 29701, 29703, 29704, 29705 })
+				Assert.Equal(pk, SBKMIPCommon.__Global.PublicKeyAlgorithmFromKMIP(SBKMIPCommon.__Global.KMIPPublicKeyAlgorithm(pk)));
+			Assert.Equal(C.SB_KMIP_CRYPTOGRAPHIC_ALGORITHM_RSA, SBKMIPCommon.__Global.KMIPPublicKeyAlgorithm(SBConstants.__Global.SB_ALGORITHM_PK_RSA));
+			Assert.Equal(SBConstants.__Global.SB_ALGORITHM_UNKNOWN, SBKMIPCommon.__Global.PublicKeyAlgorithmFromKMIP(C.SB_KMIP_CRYPTOGRAPHIC_ALGORITHM_AES));
+
+			foreach (int h in new[] { 28931, 28930, 28929, 28935, 28932, 28933, 28934, 28937 })
+				Assert.Equal(h, SBKMIPCommon.__Global.HashAlgorithmFromKMIP(SBKMIPCommon.__Global.KMIPHashAlgorithm(h)));
+			Assert.Equal(C.SB_KMIP_HASHING_ALGORITHM_SHA256, SBKMIPCommon.__Global.KMIPHashAlgorithm(SBConstants.__Global.SB_ALGORITHM_DGST_SHA256));
+			Assert.Equal(C.SB_KMIP_CRYPTOGRAPHIC_ALGORITHM_HMAC_SHA256, SBKMIPCommon.__Global.KMIPHMACAlgorithm(SBConstants.__Global.SB_ALGORITHM_MAC_HMACSHA256));
+			Assert.Equal(-1, SBKMIPCommon.__Global.KMIPHashAlgorithm(SBConstants.__Global.SB_ALGORITHM_DGST_SHA3_256));
+		}
 	}
 }
