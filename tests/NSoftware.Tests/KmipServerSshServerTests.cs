@@ -257,5 +257,93 @@ namespace NSoftware.Tests
 			Assert.Equal(C.SB_KMIP_CRYPTOGRAPHIC_ALGORITHM_HMAC_SHA256, SBKMIPCommon.__Global.KMIPHMACAlgorithm(SBConstants.__Global.SB_ALGORITHM_MAC_HMACSHA256));
 			Assert.Equal(-1, SBKMIPCommon.__Global.KMIPHashAlgorithm(SBConstants.__Global.SB_ALGORITHM_DGST_SHA3_256));
 		}
+
+		// calls the session's SFTP file handlers the way its SFTP server does
+		sealed class SftpProbe : TElSimpleSFTPServerSessionThread
+		{
+			public SftpProbe(TElSimpleSFTPServer owner) { FOwner = owner; FSFTPServer = owner; }
+			public object Open(string path, int modes, out int err)
+			{
+				object data = null; err = 0; string c = null;
+				DoSFTPOpenFile(null, path, modes, 0, 0, new SBSftpCommon.TElSftpFileAttributes(), ref data, ref err, ref c);
+				return data;
+			}
+			public int Write(object data, long offset, string text)
+			{
+				int err = 0; string c = null; byte[] b = Encoding.ASCII.GetBytes(text);
+				DoSFTPWrite(null, data, offset, b, 0, b.Length, ref err, ref c);
+				return err;
+			}
+			public string Read(object data, long offset, out int err)
+			{
+				byte[] b = new byte[64]; int n = 0; err = 0; string c = null;
+				DoSFTPRead(null, data, offset, ref b, 0, b.Length, ref n, ref err, ref c);
+				return Encoding.ASCII.GetString(b, 0, n);
+			}
+			public void Close(object data) { int err = 0; string c = null; DoSFTPCloseHandle(null, data, ref err, ref c); }
+			public List<string> List(string path, out int err)
+			{
+				var names = new List<string>(); object data = null; err = 0; string c = null;
+				var info = new SBSftpCommon.TElSftpFileInfo();
+				DoSFTPFindFirst(null, path, ref data, info, ref err, ref c);
+				while (err == 0)
+				{
+					names.Add(info.Name);
+					DoSFTPFindNext(null, data, info, ref err, ref c);
+				}
+				int e2 = 0;
+				DoSFTPFindClose(null, data, ref e2, ref c);
+				return names;
+			}
+			public int Remove(string path) { int err = 0; string c = null; DoSFTPRemove(null, path, ref err, ref c); return err; }
+		}
+
+		[Fact]
+		public void SimpleSftpSession_BuiltInFileHandlingUnderTheBaseDir()
+		{
+			string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sbe10-sftp-" + Guid.NewGuid().ToString("N"));
+			System.IO.Directory.CreateDirectory(root);
+			try
+			{
+				var server = new TElSimpleSFTPServer(null);
+				server.SFTPBaseDir = root;
+				server.FileSystemAdapter = new SBDiskFSAdapter.TElDiskFileSystemAdapter();
+				var p = new SftpProbe(server);
+				int err;
+
+				// write|create; ".." cannot leave the base dir
+				object h = p.Open("/../f.txt", 2 | 8, out err);
+				Assert.Equal(0, err);
+				Assert.Equal(0, p.Write(h, 0, "hello"));
+				Assert.Equal(0, p.Write(h, 5, "!"));
+				p.Close(h);
+				Assert.Equal("hello!", System.IO.File.ReadAllText(System.IO.Path.Combine(root, "f.txt")));
+
+				h = p.Open("/f.txt", 1, out err);
+				Assert.Equal("llo!", p.Read(h, 2, out err));
+				Assert.Equal(0, err);
+				p.Read(h, 6, out err);
+				Assert.Equal(1, err); // EOF
+				p.Close(h);
+				p.Open("/missing.txt", 1, out err);
+				Assert.Equal(2, err);
+				Assert.Equal(new List<string> { "f.txt" }, p.List("/", out err));
+				Assert.Equal(1, err);
+
+				server.ReadOnly = true;
+				p.Open("/g.txt", 2 | 8, out err);
+				Assert.Equal(3, err);
+				Assert.Equal(3, p.Remove("/f.txt"));
+				server.ReadOnly = false;
+				server.OnSFTPBeforeRemove += (object s, string path, ref int action) => action = path.EndsWith("keep") ? 3 : 1;
+				Assert.Equal(3, p.Remove("/keep"));
+				Assert.Equal(0, p.Remove("/f.txt"));
+				Assert.False(System.IO.File.Exists(System.IO.Path.Combine(root, "f.txt")));
+			}
+			finally
+			{
+				System.IO.Directory.Delete(root, true);
+			}
+		}
 	}
 }
