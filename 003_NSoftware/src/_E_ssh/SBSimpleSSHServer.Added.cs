@@ -37,6 +37,7 @@ namespace SBSimpleSSHServer
 		protected internal SBLists.ArrayList FSessions;
 		protected internal TElSharedResource FSessionsLock;
 		protected internal TElSimpleSSHServerListeningThread FListeningThread;
+		protected internal TElSocketSettings FSocketSettings;
 
 		protected internal TSBSimpleSSHServerBeforeNewConnectionEvent FOnBeforeNewConnection;
 		protected internal TSBSimpleSSHServerNewConnectionEvent FOnNewConnection;
@@ -67,6 +68,7 @@ namespace SBSimpleSSHServer
 			FSoftwareName = "";
 			FSessions = new SBLists.ArrayList();
 			FSessionsLock = new TElSharedResource();
+			FSocketSettings = new TElSocketSettings(null);
 		}
 
 		public TElSimpleSSHServer() : this(null)
@@ -138,6 +140,7 @@ namespace SBSimpleSSHServer
 				Socket.Close(true);
 				return;
 			}
+			Socket.ApplySettings(FSocketSettings);
 			TElSimpleSSHServerSessionThread Session = CreateSessionThread();
 			Session.Setup(this, Socket, System.Threading.Interlocked.Increment(ref FLastSessionId));
 			FSessionsLock.WaitToWrite();
@@ -254,7 +257,21 @@ namespace SBSimpleSSHServer
 			}
 		}
 
-		public bool Active { get { return FActive; } }
+		/// <summary>Setting it opens or closes the server.</summary>
+		public bool Active
+		{
+			get { return FActive; }
+			set
+			{
+				if (value)
+					Open();
+				else
+					Close();
+			}
+		}
+
+		/// <summary>Settings applied to every accepted socket.</summary>
+		public TElSocketSettings SocketSettings { get { return FSocketSettings; } }
 		public string Host { get { return FHost; } set { FHost = value; } }
 		public int Port { get { return FPort; } set { FPort = value; } }
 		public bool UseIPv6 { get { return FUseIPv6; } set { FUseIPv6 = value; } }
@@ -329,6 +346,7 @@ namespace SBSimpleSSHServer
 				FSocket = new TElSocket();
 				FSocket.ListenBinding.LocalIntfAddress = FOwner.Host;
 				FSocket.ListenBinding.Port = FOwner.Port;
+				FSocket.ListenBinding.DualStack = FOwner.SocketSettings.DualStack;
 				FSocket.UseIPv6 = FOwner.UseIPv6;
 				int Err = FSocket.Bind();
 				if (Err == 0)
