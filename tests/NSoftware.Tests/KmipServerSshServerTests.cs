@@ -133,6 +133,16 @@ namespace NSoftware.Tests
 				client.Port = server.Port;
 				Assert.Throws<SBBaseClasses.EElLicenseError>(() => client.Open());
 				Assert.Throws<SBBaseClasses.ESecureBlackboxError>(() => server.KeyStorage = null);
+
+				// closing the server ends a session that is still connected
+				using (TcpClient c = new TcpClient())
+				{
+					c.Connect(IPAddress.Loopback, server.Port);
+					c.ReceiveTimeout = 10000;
+					Assert.StartsWith("SSH-2.0-", ReadLine(c.GetStream()));
+					Assert.True(System.Threading.Tasks.Task.Run(() => server.Close()).Wait(15000));
+					Assert.Equal(0, server.SessionCount);
+				}
 			}
 			finally
 			{
