@@ -2,6 +2,11 @@
 // attribute): the wrapper's XxxImpl/XxxCore/XxxObject is that object.
 global using ArchivedFileObject = global::SBSSHKeyUtils.sbx200hq;
 global using SSHInfoImpl = global::sbx200fy;
+// The ArchivedFileList wrapper (in Archivewriter.cs): its core list is the glue's "ArchivedFileList" (sbx200v), whose items
+// are the archived-file entries above; its Clone fills the plain ObjectList of the wrapper lists.
+global using ArchivedFileCore = global::SBSSHKeyUtils.sbx200hq;
+global using ArchivedFileListCore = global::sbx200v;
+global using CoreObjectList = global::nsoftware.SecureBlackbox.ObjectList;
 
 namespace nsoftware.SecureBlackbox
 {

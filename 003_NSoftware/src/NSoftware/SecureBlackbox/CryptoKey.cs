@@ -3,7 +3,6 @@
 using System;
 using System.ComponentModel;
 
-using sbx200 = nsoftware.SecureBlackbox;
 
 #endregion
 
@@ -17,7 +16,7 @@ namespace nsoftware.SecureBlackbox {
 	/// using one or a multitude of keys, etc. This type can be used to manage
 	/// cryptographic keys for many most common algorithms.</p>
 	/// </summary>
-	public class CryptoKey : System.ICloneable, System.IDisposable, sbx200.sbx200hk {
+	public class CryptoKey : System.ICloneable, System.IDisposable, sbx200hk {
 		/// <summary>
 		/// Owned by this wrapper: Dispose disposes it and clears the field. The internal
 		/// constructor takes over the passed object without copying it.
@@ -45,7 +44,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					return obj.g();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -56,7 +55,7 @@ namespace nsoftware.SecureBlackbox {
 					// SecureBlackboxException.
 					obj.a(value);
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -71,7 +70,7 @@ namespace nsoftware.SecureBlackbox {
 					// wrapper.
 					return obj.j();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -84,7 +83,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					return obj.o();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -96,7 +95,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					return (byte[])obj.e();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -107,7 +106,7 @@ namespace nsoftware.SecureBlackbox {
 					// caller may reuse its buffer; null passes through uncloned.
 					obj.a((byte[])(value != null ? (byte[])value.Clone() : null));
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -119,7 +118,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					return (byte[])obj.r();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -128,7 +127,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					obj.c((byte[])(value != null ? (byte[])value.Clone() : null));
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -142,7 +141,7 @@ namespace nsoftware.SecureBlackbox {
 					// copying it here.
 					return (byte[])obj.p();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -154,7 +153,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					return (byte[])obj.s();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -163,7 +162,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					obj.d((byte[])(value != null ? (byte[])value.Clone() : null));
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -178,7 +177,7 @@ namespace nsoftware.SecureBlackbox {
 					// this wrapper does not keep them mutually exclusive.
 					return obj.m();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -191,7 +190,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					return obj.k();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -203,7 +202,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					return (byte[])obj.f();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -212,7 +211,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					obj.b((byte[])(value != null ? (byte[])value.Clone() : null));
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -225,7 +224,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					return obj.n();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -238,7 +237,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					return obj.h();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -274,8 +273,8 @@ namespace nsoftware.SecureBlackbox {
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public string[] GetDescriptiveProps() {
-			if (obj is sbx200.sbx200hk)
-				return ((sbx200.sbx200hk)obj).GetDescriptiveProps();
+			if (obj is sbx200hk)
+				return ((sbx200hk)obj).GetDescriptiveProps();
 			return new string[0];
 		}
 
@@ -286,8 +285,8 @@ namespace nsoftware.SecureBlackbox {
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public bool GetShouldSerialize() {
-			if (obj is sbx200.sbx200hk)
-				return ((sbx200.sbx200hk)obj).GetShouldSerialize();
+			if (obj is sbx200hk)
+				return ((sbx200hk)obj).GetShouldSerialize();
 			return false;
 		}
 	}
