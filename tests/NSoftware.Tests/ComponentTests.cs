@@ -332,5 +332,34 @@ namespace NSoftware.Tests
 			Assert.Equal("caf\u00e9", sbx200e.a(utf8, "no-such-charset"));
 			Assert.Equal("", sbx200e.a(null, "utf-8"));
 		}
+
+		[Fact]
+		public void DecompressorAndTimestamperJobsStopAtTheLicenceCheck()
+		{
+			using var decompressor = new Messagedecompressor();
+			decompressor.InputBytes = new byte[] { 0x30, 0x00 };
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => decompressor.Decompress());
+			using var timestamper = new Messagetimestamper();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => timestamper.Timestamp());
+		}
+
+		[Fact]
+		public void DecompressorCoreChecksItsInputsBeforeTheEngine()
+		{
+			using var core = new sbx200c1(null, new object());
+			// nothing given: the core's own parameter error
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.s()).a());
+			core.c(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sbg1e-no-such-file.p7z"));
+			Assert.Equal(28311553, Assert.Throws<sbx200n>(() => core.s()).a());
+			// a file and a stream at once are refused
+			core.a(new System.IO.MemoryStream());
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.s()).a());
+			// bytes alone reach the engine, which is licence-gated
+			core.c("");
+			core.a((System.IO.Stream)null);
+			core.a(new byte[] { 0x30, 0x00 });
+			Assert.Equal(2, core.p().Length);
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => core.s());
+		}
 	}
 }
