@@ -361,5 +361,29 @@ namespace NSoftware.Tests
 			Assert.Equal(2, core.p().Length);
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => core.s());
 		}
+
+		[Fact]
+		public void CrlWrapperReadsTheGlueCrlThroughItsList()
+		{
+			using var key = System.Security.Cryptography.ECDsa.Create(System.Security.Cryptography.ECCurve.NamedCurves.nistP256);
+			var req = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=G1 Test CA", key,
+				System.Security.Cryptography.HashAlgorithmName.SHA256);
+			req.CertificateExtensions.Add(new System.Security.Cryptography.X509Certificates.X509BasicConstraintsExtension(true, false, 0, true));
+			req.CertificateExtensions.Add(new System.Security.Cryptography.X509Certificates.X509SubjectKeyIdentifierExtension(req.PublicKey, false));
+			using var ca = req.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
+			var builder = new System.Security.Cryptography.X509Certificates.CertificateRevocationListBuilder();
+			builder.AddEntry(new byte[] { 0x01, 0x02 });
+			builder.AddEntry(new byte[] { 0x03 });
+			var next = new DateTimeOffset(2030, 1, 2, 3, 4, 5, TimeSpan.Zero);
+			byte[] der = builder.Build(ca, 7, next, System.Security.Cryptography.HashAlgorithmName.SHA256);
+
+			var list = new CRLList();
+			list.Add(new CRL(der, 0, der.Length));
+			var crl = (CRL)list[0];
+			Assert.Equal(2, crl.EntryCount);
+			Assert.Contains("G1 Test CA", crl.Issuer);
+			Assert.StartsWith("2030-01-02", crl.NextUpdate);
+			Assert.Equal(der, crl.Bytes);
+		}
 	}
 }

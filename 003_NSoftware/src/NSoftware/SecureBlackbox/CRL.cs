@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 
-using sbx200 = nsoftware.SecureBlackbox;
 #endregion
 
 namespace nsoftware.SecureBlackbox {
@@ -30,13 +29,13 @@ namespace nsoftware.SecureBlackbox {
 	/// protocol defines a simple mechanism for interactive request-response validation
 	/// of individual certificates.</p>
 	/// </summary>
-	public class CRL : System.ICloneable, System.IDisposable, sbx200.sbx200hk {
+	public class CRL : System.ICloneable, System.IDisposable, sbx200hk {
 		/// <summary>
 		/// Owned by this wrapper: Dispose disposes it and clears the field. After that, property
 		/// access and Clone throw NullReferenceException, while the two Get methods return empty
 		/// results.
 		/// </summary>
-		private sbx200.sbx200bb obj;
+		private sbx200bb obj;
 
 		public CRL(byte[] bytes, int startIndex, int count) {
 			try
@@ -44,9 +43,9 @@ namespace nsoftware.SecureBlackbox {
 				// The array is cloned before hand-off, so later changes to the caller's array do
 				// not reach the list. Null is passed on as null, and startIndex and count are not
 				// checked here.
-				obj = new sbx200.sbx200bb(bytes != null ? (byte[])bytes.Clone() : null, startIndex, count);
+				obj = new sbx200bb(bytes != null ? (byte[])bytes.Clone() : null, startIndex, count);
 			}
-			catch (sbx200.sbx200n e)
+			catch (sbx200n e)
 			{
 				// Only sbx200n is converted into SecureBlackboxException; any other exception type
 				// passes through unchanged.
@@ -57,9 +56,9 @@ namespace nsoftware.SecureBlackbox {
 		public CRL(string location) {
 			try
 			{
-				obj = new sbx200.sbx200bb(location);
+				obj = new sbx200bb(location);
 			}
-			catch (sbx200.sbx200n e)
+			catch (sbx200n e)
 			{
 				throw new SecureBlackboxException(e);
 			}
@@ -68,9 +67,9 @@ namespace nsoftware.SecureBlackbox {
 		public CRL(Stream stream) {
 			try
 			{
-				obj = new sbx200.sbx200bb(stream);
+				obj = new sbx200bb(stream);
 			}
-			catch (sbx200.sbx200n e)
+			catch (sbx200n e)
 			{
 				throw new SecureBlackboxException(e);
 			}
@@ -79,20 +78,20 @@ namespace nsoftware.SecureBlackbox {
 		public CRL() {
 			// There is no try/catch here, so an engine exception from this constructor reaches the
 			// caller as it is.
-			obj = new sbx200.sbx200bb();
+			obj = new sbx200bb();
 		}
 
 		/// <summary>
 		/// Takes over obj without copying it; disposing this wrapper disposes obj.
 		/// </summary>
-		internal CRL(sbx200.sbx200bb obj) {
+		internal CRL(sbx200bb obj) {
 			this.obj = obj;
 		}
 		
 		/// <summary>
 		/// Returns the live inner object, which is disposed when this wrapper is.
 		/// </summary>
-		internal sbx200.sbx200bb Unwrap() {
+		internal sbx200bb Unwrap() {
 			return obj;
 		}
 		
@@ -103,7 +102,7 @@ namespace nsoftware.SecureBlackbox {
 					// The array is returned as the engine gives it; no copy is made here.
 					return (byte[])obj.e();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -115,7 +114,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					return (byte[])obj.o();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -126,7 +125,7 @@ namespace nsoftware.SecureBlackbox {
 					// passes through.
 					obj.a((byte[])(value != null ? (byte[])value.Clone() : null));
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -139,7 +138,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					return obj.k();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -152,7 +151,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					return obj.g();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -165,7 +164,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					return obj.f();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -178,7 +177,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					return obj.c();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -191,7 +190,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					return obj.j();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -204,7 +203,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					return obj.n();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -216,7 +215,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					return (byte[])obj.m();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -229,7 +228,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					return obj.h();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -253,7 +252,7 @@ namespace nsoftware.SecureBlackbox {
 		/// <returns>A copy of the component object.</returns>
 		public object Clone() {
 			// The new wrapper owns the object returned by ex() and disposes it in its own Dispose.
-			return new CRL((sbx200.sbx200bb)obj.ex());
+			return new CRL((sbx200bb)obj.ex());
 		}
 		
 		/// <summary>
@@ -265,8 +264,8 @@ namespace nsoftware.SecureBlackbox {
 		public string[] GetDescriptiveProps() {
 			// After Dispose obj is null, so the type test fails and an empty array is returned
 			// instead of throwing.
-			if (obj is sbx200.sbx200hk)
-				return ((sbx200.sbx200hk)obj).GetDescriptiveProps();
+			if (obj is sbx200hk)
+				return ((sbx200hk)obj).GetDescriptiveProps();
 			return new string[0];
 		}
 
@@ -278,8 +277,8 @@ namespace nsoftware.SecureBlackbox {
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public bool GetShouldSerialize() {
 			// Likewise returns false after Dispose instead of throwing.
-			if (obj is sbx200.sbx200hk)
-				return ((sbx200.sbx200hk)obj).GetShouldSerialize();
+			if (obj is sbx200hk)
+				return ((sbx200hk)obj).GetShouldSerialize();
 			return false;
 		}
 	}
