@@ -4,7 +4,6 @@ using System;
 using System.ComponentModel;
 using System.Collections.Generic;
 
-using sbx200 = nsoftware.SecureBlackbox;
 
 #endregion
 
@@ -19,18 +18,18 @@ namespace nsoftware.SecureBlackbox {
 	/// 
 	/// @see nsoftware.SecureBlackbox.CRL
 	/// </summary>
-	public class CRLEntryInfo : System.ICloneable, System.IDisposable, sbx200.sbx200hk {
+	public class CRLEntryInfo : System.ICloneable, System.IDisposable, sbx200hk {
 		/// <summary>
 		/// Only the internal constructor exists, so instances come from library code wrapping an
 		/// existing entry. The wrapper owns obj, and Dispose disposes it.
 		/// </summary>
-		private sbx200.sbx200bc obj;
+		private sbx200bc obj;
 
-		internal CRLEntryInfo(sbx200.sbx200bc obj) {
+		internal CRLEntryInfo(sbx200bc obj) {
 			this.obj = obj;
 		}
 		
-		internal sbx200.sbx200bc Unwrap() {
+		internal sbx200bc Unwrap() {
 			return obj;
 		}
 		
@@ -43,7 +42,7 @@ namespace nsoftware.SecureBlackbox {
 					// CertStatuses comes back as an undefined enum value.
 					return (CertStatuses)(obj.c());
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -54,7 +53,7 @@ namespace nsoftware.SecureBlackbox {
 					// here.
 					obj.a((int)value);
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -67,7 +66,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					return obj.g();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -78,7 +77,7 @@ namespace nsoftware.SecureBlackbox {
 					// is done here.
 					obj.c(value);
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -91,7 +90,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					return obj.h();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -101,7 +100,7 @@ namespace nsoftware.SecureBlackbox {
 					// No range check is done here; the integer is passed through as given.
 					obj.b(value);
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -113,7 +112,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					return (byte[])obj.j();
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -124,7 +123,7 @@ namespace nsoftware.SecureBlackbox {
 					// passes through.
 					obj.a((byte[])(value != null ? (byte[])value.Clone() : null));
 				}
-				catch (sbx200.sbx200n e) {
+				catch (sbx200n e) {
 					throw new SecureBlackboxException(e);
 				}
 			}
@@ -148,7 +147,7 @@ namespace nsoftware.SecureBlackbox {
 		/// </summary>
 		/// <returns>A copy of the component object.</returns>
 		public object Clone() {
-			return new CRLEntryInfo((sbx200.sbx200bc)obj.ex());
+			return new CRLEntryInfo((sbx200bc)obj.ex());
 		}
 		
 		/// <summary>
@@ -158,8 +157,8 @@ namespace nsoftware.SecureBlackbox {
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public string[] GetDescriptiveProps() {
-			if (obj is sbx200.sbx200hk)
-				return ((sbx200.sbx200hk)obj).GetDescriptiveProps();
+			if (obj is sbx200hk)
+				return ((sbx200hk)obj).GetDescriptiveProps();
 			return new string[0];
 		}
 
@@ -170,8 +169,8 @@ namespace nsoftware.SecureBlackbox {
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public bool GetShouldSerialize() {
-			if (obj is sbx200.sbx200hk)
-				return ((sbx200.sbx200hk)obj).GetShouldSerialize();
+			if (obj is sbx200hk)
+				return ((sbx200hk)obj).GetShouldSerialize();
 			return false;
 		}
 	}
