@@ -335,6 +335,36 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void ServerTlsSettingsApplySuitesAndCurvesByName()
+		{
+			string[] suites = SBSSLConstants.__Global.SSLCipherSuiteNames;
+			string[] curves = SBSSLConstants.__Global.SSLEllipticCurvesNames;
+			var settings = new sbx200m2();
+			settings.Ciphersuites = "-all," + suites[20] + ";+" + suites[10].ToLowerInvariant();
+			settings.ECCurves = "-all;" + curves[2];
+
+			var server = new SBSSLServer.TElSSLServer();
+			settings.a(server);
+			var tls = (SBSSLCommon.TElSSLClass)server;
+			Assert.True(tls[(short)20] && tls[(short)10]);
+			Assert.False(tls[(short)5]);
+			// list order gives the priorities
+			Assert.Equal(10000, server.get_CipherSuitePriorities(20));
+			Assert.Equal(9999, server.get_CipherSuitePriorities(10));
+			Assert.True(server[3]);
+			Assert.False(server[4]);
+			Assert.Equal(settings.w(), server.Versions);
+
+			var simple = new SBSSLServer.TElSimpleSSLServer();
+			settings.a(simple);
+			Assert.True(simple[(short)10] && !simple[(short)5]);
+			Assert.True(simple.get_ECCurves(3) && !simple.get_ECCurves(4));
+
+			var copy = Assert.IsType<sbx200m2>(settings.ex());
+			Assert.Equal(settings.Ciphersuites, copy.Ciphersuites);
+		}
+
+		[Fact]
 		public void ComponentLicenceCheckRefusesWithoutKey()
 		{
 			nsoftware.SecureBlackbox.sbx200f.a();
