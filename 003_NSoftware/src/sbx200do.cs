@@ -152,7 +152,7 @@ public class sbx200do : sbx200kg {
 					if (handlerIndex <= count) {
 						count++;
 						do {
-							if (self.document.OpenXMLDocument[handlerIndex] == line.SignatureHandler) {
+							if (((SBOffice.TElOfficeOpenXMLPackage)self.document.OpenXMLDocument)[handlerIndex] == line.SignatureHandler) {
 								signatureIndex = handlerIndex;
 								break;
 							}
@@ -222,13 +222,13 @@ public class sbx200do : sbx200kg {
 			return ret;
 		}
 
-		if (self.document.DocumentFormat == SBOffice.TSBOfficeDocumentFormat.dfBinary) {
+		if (self.document.DocumentFormat == SBOfficeCommon.TSBOfficeDocumentFormat.dfBinary) {
 			ret = 1;
-		} else if (self.document.DocumentFormat == SBOffice.TSBOfficeDocumentFormat.dfOpenXML) {
+		} else if (self.document.DocumentFormat == SBOfficeCommon.TSBOfficeDocumentFormat.dfOpenXML) {
 			ret = 2;
-		} else if (self.document.DocumentFormat == SBOffice.TSBOfficeDocumentFormat.dfOpenXPS) {
+		} else if (self.document.DocumentFormat == SBOfficeCommon.TSBOfficeDocumentFormat.dfOpenXPS) {
 			ret = 3;
-		} else if (self.document.DocumentFormat == SBOffice.TSBOfficeDocumentFormat.dfOpenDocument) {
+		} else if (self.document.DocumentFormat == SBOfficeCommon.TSBOfficeDocumentFormat.dfOpenDocument) {
 			ret = 4;
 		} else {
 			ret = 0;

@@ -35,3 +35,8 @@ public delegate void sbx200ku(byte[] A_0, string[] A_1);
 
 /// <summary>OnStoreOCSPResponse of OfficeSigner (shape of sbx200k5).</summary>
 public delegate void sbx200kv(byte[] A_0, string[] A_1);
+
+/// <summary>OnDecryptionPasswordNeeded of the Office decryptor core (sbx200dn): the core asking, and the cancel cell
+/// (the form of its owner's FireDecryptionPasswordNeeded(cancelDecryption[]); the handler sets the password and clears
+/// the flag to go on).</summary>
+public delegate void sbx200p2(Object A_0, bool[] A_1);
