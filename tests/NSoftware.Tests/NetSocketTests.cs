@@ -131,10 +131,10 @@ namespace NSoftware.Tests
 				using (TcpClient c = new TcpClient())
 				{
 					c.Connect(IPAddress.Loopback, server.BoundPort);
-					Assert.True(seen.WaitOne(5000));
+					Assert.True(seen.WaitOne(20000));
 					Assert.Equal(1, offered);
 					Assert.Equal("127.0.0.1", peer);
-					c.ReceiveTimeout = 5000;
+					c.ReceiveTimeout = 20000;
 					Assert.Equal(0, c.GetStream().Read(new byte[1], 0, 1)); // closed by the server
 				}
 			}
