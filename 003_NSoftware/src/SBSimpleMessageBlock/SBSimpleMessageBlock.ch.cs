@@ -14,6 +14,8 @@ using SBStringList;
 using SBStrUtils;
 using SBUtils;
 using static SBUtils.Unit;
+using SecureBlackbox;
+using SBUserStorage;
 
 #pragma warning disable 1591
 

@@ -9,6 +9,8 @@ using SBMessageContent;
 using SBStrUtils;
 using SBUtils;
 using static SBUtils.Unit;
+using SecureBlackbox;
+using SBUserStorage;
 
 #pragma warning disable 1591
 

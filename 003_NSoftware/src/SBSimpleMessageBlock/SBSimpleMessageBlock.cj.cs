@@ -7,6 +7,8 @@ using SBMessageContent;
 using SBStrUtils;
 using SBUtils;
 using static SBUtils.Unit;
+using SecureBlackbox;
+using SBUserStorage;
 
 #pragma warning disable 1591
 

@@ -2,6 +2,9 @@ using System;
 using SBIMAPClient;
 using SBMIME;
 using SBUsers;
+using SecureBlackbox;
+using SBX200B;
+using SBSimpleMessageBlock;
 
 namespace SBUserStorage
 {
