@@ -332,5 +332,58 @@ namespace NSoftware.Tests
 			Assert.Equal("caf\u00e9", sbx200e.a(utf8, "no-such-charset"));
 			Assert.Equal("", sbx200e.a(null, "utf-8"));
 		}
+
+		[Fact]
+		public void DecompressorAndTimestamperJobsStopAtTheLicenceCheck()
+		{
+			using var decompressor = new Messagedecompressor();
+			decompressor.InputBytes = new byte[] { 0x30, 0x00 };
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => decompressor.Decompress());
+			using var timestamper = new Messagetimestamper();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => timestamper.Timestamp());
+		}
+
+		[Fact]
+		public void DecompressorCoreChecksItsInputsBeforeTheEngine()
+		{
+			using var core = new sbx200c1(null, new object());
+			// nothing given: the core's own parameter error
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.s()).a());
+			core.c(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sbg1e-no-such-file.p7z"));
+			Assert.Equal(28311553, Assert.Throws<sbx200n>(() => core.s()).a());
+			// a file and a stream at once are refused
+			core.a(new System.IO.MemoryStream());
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.s()).a());
+			// bytes alone reach the engine, which is licence-gated
+			core.c("");
+			core.a((System.IO.Stream)null);
+			core.a(new byte[] { 0x30, 0x00 });
+			Assert.Equal(2, core.p().Length);
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => core.s());
+		}
+
+		[Fact]
+		public void CrlWrapperReadsTheGlueCrlThroughItsList()
+		{
+			using var key = System.Security.Cryptography.ECDsa.Create(System.Security.Cryptography.ECCurve.NamedCurves.nistP256);
+			var req = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=G1 Test CA", key,
+				System.Security.Cryptography.HashAlgorithmName.SHA256);
+			req.CertificateExtensions.Add(new System.Security.Cryptography.X509Certificates.X509BasicConstraintsExtension(true, false, 0, true));
+			req.CertificateExtensions.Add(new System.Security.Cryptography.X509Certificates.X509SubjectKeyIdentifierExtension(req.PublicKey, false));
+			using var ca = req.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
+			var builder = new System.Security.Cryptography.X509Certificates.CertificateRevocationListBuilder();
+			builder.AddEntry(new byte[] { 0x01, 0x02 });
+			builder.AddEntry(new byte[] { 0x03 });
+			var next = new DateTimeOffset(2030, 1, 2, 3, 4, 5, TimeSpan.Zero);
+			byte[] der = builder.Build(ca, 7, next, System.Security.Cryptography.HashAlgorithmName.SHA256);
+
+			var list = new CRLList();
+			list.Add(new CRL(der, 0, der.Length));
+			var crl = (CRL)list[0];
+			Assert.Equal(2, crl.EntryCount);
+			Assert.Contains("G1 Test CA", crl.Issuer);
+			Assert.StartsWith("2030-01-02", crl.NextUpdate);
+			Assert.Equal(der, crl.Bytes);
+		}
 	}
 }

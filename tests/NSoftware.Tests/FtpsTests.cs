@@ -28,9 +28,11 @@ namespace NSoftware.Tests
 			public string Listing = "";
 			public string MlsdListing = "";
 			public bool OfferTls;
+			public string ExtraFeatures = "";
 
-			public MiniFtpServer()
+			public MiniFtpServer(bool ManySessions = false)
 			{
+				this.ManySessions = ManySessions;
 				FListener = new TcpListener(IPAddress.Loopback, 0);
 				FListener.Start();
 				FThread = new Thread(Run) { IsBackground = true };
@@ -39,11 +41,40 @@ namespace NSoftware.Tests
 
 			public int Port { get { return ((IPEndPoint)FListener.LocalEndpoint).Port; } }
 
+			private readonly bool ManySessions;
+
 			private void Run()
+			{
+				if (ManySessions)
+				{
+					while (true)
+					{
+						TcpClient C;
+						try
+						{
+							C = FListener.AcceptTcpClient();
+						}
+						catch (Exception)
+						{
+							return;
+						}
+						new Thread(() => Serve(C)) { IsBackground = true }.Start();
+					}
+				}
+				try
+				{
+					Serve(FListener.AcceptTcpClient());
+				}
+				catch (Exception)
+				{
+				}
+			}
+
+			private void Serve(TcpClient Accepted)
 			{
 				try
 				{
-					using (TcpClient Ctl = FListener.AcceptTcpClient())
+					using (TcpClient Ctl = Accepted)
 					{
 						NetworkStream S = Ctl.GetStream();
 						StreamReader R = new StreamReader(S, Encoding.UTF8);
@@ -64,7 +95,7 @@ namespace NSoftware.Tests
 								case "AUTH": Say(OfferTls ? "234 go ahead\r\n" : "502 no\r\n"); break;
 								case "USER": Say("331 password please\r\n"); break;
 								case "PASS": Say(Arg == "secret" ? "230 logged in\r\n" : "530 wrong\r\n"); break;
-								case "FEAT": Say("211-Features:\r\n SIZE\r\n MLST type*;size*;modify*;\r\n UTF8\r\n REST STREAM\r\n211 End\r\n"); break;
+								case "FEAT": Say("211-Features:\r\n SIZE\r\n MLST type*;size*;modify*;\r\n UTF8\r\n REST STREAM\r\n" + ExtraFeatures + "211 End\r\n"); break;
 								case "OPTS": Say("200 ok\r\n"); break;
 								case "PWD": Say("257 \"/home/\"\"q\"\"\" is current\r\n"); break;
 								case "CWD": Say("250 ok\r\n"); break;
@@ -83,15 +114,30 @@ namespace NSoftware.Tests
 								case "RETR":
 								case "LIST":
 								case "MLSD":
+									bool Broken = false;
 									using (TcpClient D = Pasv.AcceptTcpClient())
+									try
 									{
 										byte[] Data = Verb == "RETR" ? Files[Arg] : Encoding.UTF8.GetBytes(Verb == "LIST" ? Listing : MlsdListing);
 										Say("150 opening data connection\r\n");
-										D.GetStream().Write(Data, (int)Rest, Data.Length - (int)Rest);
+										if (Arg == "slow.bin")
+										{
+											// Half, a pause longer than the client's keep-alive interval, the rest.
+											D.GetStream().Write(Data, 0, Data.Length / 2);
+											Thread.Sleep(1300);
+											D.GetStream().Write(Data, Data.Length / 2, Data.Length - Data.Length / 2);
+										}
+										else
+											D.GetStream().Write(Data, (int)Rest, Data.Length - (int)Rest);
+									}
+									catch (IOException)
+									{
+										// The client closed the data connection early (a range or a cancel).
+										Broken = true;
 									}
 									Pasv.Stop();
 									Rest = 0;
-									Say("226 transfer complete\r\n");
+									Say(Broken ? "426 transfer aborted\r\n" : "226 transfer complete\r\n");
 									break;
 								case "STOR":
 									using (TcpClient D = Pasv.AcceptTcpClient())
@@ -104,6 +150,10 @@ namespace NSoftware.Tests
 									Pasv.Stop();
 									Say("226 stored\r\n");
 									break;
+								case "ABOR": Say("225 abort ok\r\n"); break;
+								case "NOOP": Say("200 noop ok\r\n"); break;
+								case "MDTM": Say("213 20200102030405\r\n"); break;
+								case "MFMT": Say("213 Modify=" + Arg.Split(' ')[0] + "; " + Arg.Substring(15) + "\r\n"); break;
 								case "QUIT": Say("221 bye\r\n"); return;
 								default: Say("502 not implemented\r\n"); break;
 							}
@@ -187,6 +237,14 @@ namespace NSoftware.Tests
 				Client.DownloadStream("f.bin", Part, TSBFileTransferMode.ftmResume, -1);
 				Assert.Equal(Content, Part.ToArray());
 
+				// A cancelled download is aborted; the transfer's 226 and the ABOR reply are both read,
+				// so the next command gets its own reply.
+				SBTypes.TSBProgressEvent Stop = (object Sender, long Total, long Current, ref bool Cancel) => Cancel = Current > 0;
+				Client.OnProgress += Stop;
+				Client.DownloadStream("f.bin", new MemoryStream(), TSBFileTransferMode.ftmOverwrite, -1);
+				Client.OnProgress -= Stop;
+				Assert.Equal("/home/\"q\"", Client.GetCurrentDir());
+
 				byte[] Up = Encoding.ASCII.GetBytes("uploaded data");
 				Client.UploadStream(new MemoryStream(Up), "up.txt", TSBFileTransferMode.ftmOverwrite, -1);
 				Client.Rename("up.txt", "moved.txt");
@@ -196,10 +254,95 @@ namespace NSoftware.Tests
 				Assert.False(Server.Files.ContainsKey("up.txt"));
 				string[] Expected = { "USER u", "PASS secret", "FEAT", "OPTS UTF8 ON", "PWD", "SIZE f.bin", "SIZE none",
 					"TYPE I", "PASV", "RETR f.bin", "TYPE I", "PASV", "REST 1000", "RETR f.bin",
-					"TYPE I", "PASV", "STOR up.txt", "RNFR up.txt", "RNTO moved.txt", "QUIT" };
+					"TYPE I", "PASV", "RETR f.bin", "ABOR", "PWD", "TYPE I", "PASV", "STOR up.txt", "RNFR up.txt", "RNTO moved.txt", "QUIT" };
 				lock (Server.Commands)
 					Assert.Equal(Expected, Server.Commands.ToArray());
 				Assert.Equal("221 bye\r\n", Replies[Replies.Count - 1]);
+			}
+		}
+
+		[Fact]
+		public void KeepAlive_NoopDuringSlowTransferIsAnsweredInStep()
+		{
+			using (MiniFtpServer Server = new MiniFtpServer())
+			{
+				byte[] Content = Encoding.ASCII.GetBytes("0123456789abcdef");
+				Server.Files["slow.bin"] = Content;
+				TElSimpleFTPSClient Client = Connect(Server);
+				Client.TransferKeepAliveInterval = 1;
+				MemoryStream Got = new MemoryStream();
+				Client.DownloadStream("slow.bin", Got, TSBFileTransferMode.ftmOverwrite, -1);
+				Assert.Equal(Content, Got.ToArray());
+				// The NOOP's 200 came after the transfer's 226; PWD still gets its own 257.
+				Assert.Equal("/home/\"q\"", Client.GetCurrentDir());
+				Client.Close(false);
+				lock (Server.Commands)
+					Assert.Equal(new[] { "RETR slow.bin", "NOOP", "PWD", "QUIT" }, Server.Commands.GetRange(Server.Commands.Count - 4, 4).ToArray());
+			}
+		}
+
+		[Fact]
+		public void FileTimes_PreservedBothWaysThroughMdtmAndMfmt()
+		{
+			string Dir = Path.Combine(Path.GetTempPath(), "ftps-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Dir);
+			try
+			{
+				using (MiniFtpServer Server = new MiniFtpServer())
+				{
+					Server.ExtraFeatures = " MDTM\r\n MFMT\r\n";
+					Server.Files["r.bin"] = new byte[] { 1, 2, 3 };
+					TElSimpleFTPSClient Client = Connect(Server);
+					Client.PreserveExistingFileTimes = true;
+					string Local = Path.Combine(Dir, "r.bin");
+					Client.DownloadFile("r.bin", Local, TSBFileTransferMode.ftmOverwrite, -1);
+					Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Local));
+					Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc), File.GetLastWriteTimeUtc(Local));
+
+					string Up = Path.Combine(Dir, "u.bin");
+					File.WriteAllBytes(Up, new byte[] { 9 });
+					File.SetLastWriteTimeUtc(Up, new DateTime(2019, 5, 6, 7, 8, 9, DateTimeKind.Utc));
+					Client.UploadFile(Up, "u.bin", TSBFileTransferMode.ftmOverwrite, -1);
+					Client.Close(false);
+					Assert.Equal(new byte[] { 9 }, Server.Files["u.bin"]);
+					lock (Server.Commands)
+					{
+						Assert.Contains("MDTM r.bin", Server.Commands);
+						Assert.Contains("MFMT 20190506070809 u.bin", Server.Commands);
+					}
+				}
+			}
+			finally
+			{
+				Directory.Delete(Dir, true);
+			}
+		}
+
+		[Fact]
+		public void ConcurrentDownload_RangesOverInnerClientsJoinIntoTheStream()
+		{
+			using (MiniFtpServer Server = new MiniFtpServer(true))
+			{
+				byte[] Content = new byte[3000000];
+				new Random(11).NextBytes(Content);
+				Server.Files["big.bin"] = Content;
+				TElSimpleFTPSClient Client = Connect(Server);
+				Client.ConcurrentConnections = 3;
+				Client.MinSizeForConcurrentDownload = 1000;
+				int Inner = 0;
+				Client.OnInnerClientLoggedIn += (s, c) => Interlocked.Increment(ref Inner);
+				MemoryStream Got = new MemoryStream();
+				Client.DownloadStream("big.bin", Got, TSBFileTransferMode.ftmOverwrite, -1);
+				Assert.Equal(Content.Length, (int)Got.Length);
+				Assert.True(Content.AsSpan().SequenceEqual(Got.ToArray()));
+				Assert.Equal(2, Inner);
+				Assert.Equal("/home/\"q\"", Client.GetCurrentDir());
+				Client.Close(false);
+				lock (Server.Commands)
+				{
+					Assert.Contains("REST 1000000", Server.Commands);
+					Assert.Contains("REST 2000000", Server.Commands);
+				}
 			}
 		}
 
@@ -322,6 +465,62 @@ namespace NSoftware.Tests
 			Assert.Equal("226 next", Encoding.ASCII.GetString(P.Pending));
 
 			Assert.Equal("a\r\nb\r\nc\r\n", Encoding.ASCII.GetString(ProbeClient.NetText("a\nb\r\nc\n")));
+		}
+
+		/// <summary>The server's PORT rule and data routing, reached through a subclass (no session is opened).</summary>
+		private sealed class ProbeServer : SBFTPSServer.TElFTPSServer
+		{
+			public string Port(string Param)
+			{
+				FAuthenticated = true;
+				FReplySent = false;
+				FReplySpool = null;
+				ProcessCommandPort(Param);
+				return Encoding.ASCII.GetString(FReplySpool ?? new byte[0]);
+			}
+			public int[] Receive(bool Encrypted, byte[] Incoming)
+			{
+				FDataChannelEncrypted = Encrypted;
+				FDataInSpoolLen = 0;
+				FDataInSSLSpoolLen = 0;
+				OnDataReceive += (object Sender, ref byte[] Buffer, int MaxSize, out int Written) =>
+				{
+					Array.Copy(Incoming, Buffer, Incoming.Length);
+					Written = Incoming.Length;
+				};
+				ReceiveData();
+				return new[] { FDataInSpoolLen, FDataInSSLSpoolLen };
+			}
+		}
+
+		[Fact]
+		public void Server_PortRuleAndDataRouting_OpenAndStartStopAtTheLicence()
+		{
+			ProbeServer S = new ProbeServer();
+			SBFTPSServer.TElFTPSServerMessageTable Table = new SBFTPSServer.TElFTPSServerMessageTable();
+			Table.SetDefaults();
+			S.MessageTable = Table;
+			string Addr = null;
+			int Port = 0;
+			bool Accept = true;
+			S.OnDataPortChange += (object Sender, string Address, int P, ref bool Success) => { Addr = Address; Port = P; Success = Accept; };
+			Assert.StartsWith("200 ", S.Port("127,0,0,1,4,1"));
+			Assert.Equal("127.0.0.1", Addr);
+			Assert.Equal(1025, Port);
+			Assert.StartsWith("501 ", S.Port("127,0,0,1,4"));
+			Assert.StartsWith("501 ", S.Port("127,0,0,256,4,1"));
+			Accept = false;
+			Assert.StartsWith("425 ", S.Port("10,0,0,2,0,21"));
+
+			Assert.Equal(new[] { 3, 0 }, new ProbeServer().Receive(false, new byte[] { 1, 2, 3 }));
+			Assert.Equal(new[] { 0, 2 }, new ProbeServer().Receive(true, new byte[] { 1, 2 }));
+
+			SBFTPSServer.TElFTPSServer Server = new SBFTPSServer.TElFTPSServer();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => Server.Open());
+			SBSimpleFTPSServer.TElSimpleFTPSServer Simple = new SBSimpleFTPSServer.TElSimpleFTPSServer();
+			Simple.Host = "127.0.0.1";
+			Simple.Port = 0;
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => Simple.Start());
 		}
 	}
 }
