@@ -385,5 +385,26 @@ namespace NSoftware.Tests
 			Assert.StartsWith("2030-01-02", crl.NextUpdate);
 			Assert.Equal(der, crl.Bytes);
 		}
+
+		[Fact]
+		public void PgpKeyWrapperSettingsReachTheGlueKeyAndItsCopy()
+		{
+			// the wrapper (the glue's own key object stands in the global namespace under the same name)
+			using var key = new nsoftware.SecureBlackbox.PGPKey();
+			key.BitsInKey = 3072;
+			key.PublicKeyAlgorithm = "RSA";
+			key.Expires = 30;
+			key.OldPacketFormat = true;
+			key.QBits = 256;
+			key.Protection = PGPProtectionTypes.pptHigh;
+			using var copy = (nsoftware.SecureBlackbox.PGPKey)key.Clone();
+			Assert.Equal(3072, copy.BitsInKey);
+			Assert.Equal("RSA", copy.PublicKeyAlgorithm);
+			Assert.Equal(30, copy.Expires);
+			Assert.True(copy.OldPacketFormat);
+			Assert.Equal(256, copy.QBits);
+			Assert.Equal(PGPProtectionTypes.pptHigh, copy.Protection);
+			Assert.False(copy.IsSecret);
+		}
 	}
 }
