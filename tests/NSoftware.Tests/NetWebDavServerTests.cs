@@ -144,7 +144,8 @@ namespace NSoftware.Tests
 			Assert.Equal(400, Dav.Run("LOCK", "/docs/a.txt", LockInfo("shared"), "Depth: 1"));
 			// refresh: an empty LOCK naming the token, with a new timeout; a wrong token is refused
 			Assert.Equal(200, Dav.Run("LOCK", "/docs", null, "If: (<" + Tok + ">)", "Timeout: Second-100"));
-			Assert.Contains("<D:timeout>Second-100</D:timeout>", Dav.Body);
+			// (the remaining time is written, in whole seconds)
+			Assert.Matches("<D:timeout>Second-(99|100)</D:timeout>", Dav.Body);
 			Assert.Equal(412, Dav.Run("LOCK", "/docs", null, "If: (<opaquelocktoken:other>)"));
 			// unlocking needs a token of a lock that covers the URL
 			Assert.Equal(400, Dav.Run("UNLOCK", "/docs"));
@@ -201,9 +202,12 @@ namespace NSoftware.Tests
 			Assert.Equal(207, Dav.Run("PROPFIND", "/docs/a.txt", FindColor, "Depth: 0"));
 			Assert.Contains(">red</", Dav.Body);
 			Assert.Equal(400, Dav.Run("PROPPATCH", "/docs/a.txt", "<?xml version=\"1.0\"?><D:propfind xmlns:D=\"DAV:\"/>"));
-			// COPY of the collection: members and their properties
+			// COPY of the collection: members and their properties, the collection's own too
+			Assert.Equal(207, Dav.Run("PROPPATCH", "/docs", SetColor("amber")));
 			Assert.Equal(201, Dav.Run("COPY", "/docs", null, "Destination: http://127.0.0.1/copy", "Depth: infinity"));
 			Assert.Equal("hello", File.ReadAllText(Path.Combine(Root, "copy", "a.txt")));
+			Assert.Equal(207, Dav.Run("PROPFIND", "/copy", FindColor, "Depth: 0"));
+			Assert.Contains(">amber</", Dav.Body);
 			Assert.Equal(207, Dav.Run("PROPFIND", "/copy/a.txt", FindColor, "Depth: 0"));
 			Assert.Contains(">red</", Dav.Body);
 			Assert.Equal(412, Dav.Run("COPY", "/docs", null, "Destination: /copy", "Overwrite: F"));
@@ -226,6 +230,34 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void AclBodyIsHandedToOnSetAclAndItsErrorAnswered()
+		{
+			Assert.Equal(201, Dav.Run("MKCOL", "/docs"));
+			string Acl = "<?xml version=\"1.0\"?><D:acl xmlns:D=\"DAV:\"><D:ace><D:principal><D:href>/p/alice</D:href></D:principal>" +
+				"<D:grant><D:privilege><D:write/></D:privilege></D:grant></D:ace><D:ace><D:principal><D:all/></D:principal>" +
+				"<D:deny><D:privilege><D:write/></D:privilege></D:deny></D:ace></D:acl>";
+			Assert.Equal(405, Dav.Run("ACL", "/docs", Acl));
+			Dav.ACLOptions.UseACL = true;
+			List<string> Seen = new List<string>();
+			SBWebDAVCommon.TSBWebDAVACLError Answer = SBWebDAVCommon.TSBWebDAVACLError.waeNone;
+			Dav.ACLOptions.OnSetACL += (object s, string U, SBWebDAVServer.TElWebDAVPrincipal P, SBLists.ArrayList L, ref SBWebDAVCommon.TSBWebDAVACLError Err, ref int Status) =>
+			{
+				foreach (object o in L)
+				{
+					SBWebDAVCommon.TElWebDAVACE Ace = (SBWebDAVCommon.TElWebDAVACE)o;
+					Seen.Add(U + " " + Ace.PrincipalType + " " + Ace.Value + (Ace.Grant != 0 ? " grant" : "") + (Ace.Deny != 0 ? " deny" : ""));
+				}
+				Err = Answer;
+			};
+			Assert.Equal(200, Dav.Run("ACL", "/docs", Acl));
+			Assert.Equal(new[] { "/docs wptHref /p/alice grant", "/docs wptAll  deny" }, Seen);
+			Answer = SBWebDAVCommon.TSBWebDAVACLError.waeDenyBeforeGrant;
+			Assert.Equal(403, Dav.Run("ACL", "/docs", Acl));
+			Assert.Contains("<D:deny-before-grant/>", Dav.Body);
+			Assert.Equal(400, Dav.Run("ACL", "/docs", "<?xml version=\"1.0\"?><D:propfind xmlns:D=\"DAV:\"/>"));
+		}
+
+		[Fact]
 		public void ReportsAreDispatchedByTheirRootElement()
 		{
 			Assert.Equal(201, Dav.Run("MKCOL", "/docs"));
@@ -242,6 +274,31 @@ namespace NSoftware.Tests
 			Assert.Equal(new DateTime(1997, 3, 8, 17, 0, 0), E);
 			Assert.False(Dav.FreeBusy("19970308T160000Z", ref S, ref E));
 			Assert.False(Dav.FreeBusy("19970308T160000Z/19970308T150000Z", ref S, ref E));
+		}
+
+		[Fact]
+		public void CardDavPutStoresTheCheckedCardAndExtendedMkcolSetsProperties()
+		{
+			Dav.CardDAVOptions.UseCardDAV = true;
+			Dav.CardDAVOptions.AddressBookURLs.Add("/book/");
+			Dav.Setup(); // the CardDAV properties
+			Assert.Equal(201, Dav.Run("MKCOL", "/book"));
+			string Card = "BEGIN:VCARD\r\nVERSION:3.0\r\nUID:u-1\r\nFN:Alice Example\r\nN:Example;Alice;;;\r\nEND:VCARD\r\n";
+			Assert.Equal(201, Dav.Run("PUT", "/book/alice.vcf", Card, "Content-Type: text/vcard"));
+			Assert.Equal(Card, File.ReadAllText(Path.Combine(Root, "book", "alice.vcf")));
+			Assert.Equal(415, Dav.Run("PUT", "/book/bob.txt", Card));
+			// an extended MKCOL makes an address book and sets the properties it is given (200 each)
+			Dav.CardDAVOptions.AllowExtendedMkCol = true;
+			string Mk = "<?xml version=\"1.0\"?><D:mkcol xmlns:D=\"DAV:\" xmlns:C=\"urn:ietf:params:xml:ns:carddav\" xmlns:Z=\"urn:z\"><D:set><D:prop>" +
+				"<D:resourcetype><D:collection/><C:addressbook/></D:resourcetype><C:addressbook-description>Friends</C:addressbook-description></D:prop></D:set></D:mkcol>";
+			Assert.Equal(201, Dav.Run("MKCOL", "/book2", Mk));
+			Assert.Contains("addressbook-description", Dav.Body);
+			Assert.Contains("HTTP/1.1 200 OK", Dav.Body);
+			Assert.Equal(207, Dav.Run("PROPFIND", "/book2", "<?xml version=\"1.0\"?><D:propfind xmlns:D=\"DAV:\" xmlns:C=\"urn:ietf:params:xml:ns:carddav\"><D:prop><C:addressbook-description/></D:prop></D:propfind>", "Depth: 0"));
+			Assert.Contains(">Friends</", Dav.Body);
+			Dav.CardDAVOptions.MaxResourceSize = 10;
+			Assert.Equal(423, Dav.Run("PUT", "/book/carol.vcf", Card, "Content-Type: text/vcard"));
+			Assert.Contains("max-resource-size", Dav.Body);
 		}
 
 		[Fact]
@@ -277,6 +334,29 @@ namespace NSoftware.Tests
 			Other.Start(Server);
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => Other.OpenEngine());
 			Assert.Equal(423, Other.Dav.Run("LOCK", "/a.txt", LockInfo("exclusive"), "Depth: 0"));
+			// listening on 127.0.0.1 needs two distinct roots; accepted sockets are offered to OnAccept
+			// (refused here: an accepted connection's engine would stop at the licence check on its
+			// worker thread)
+			Server.Host = "127.0.0.1";
+			Server.Port = 0;
+			Server.MetadataRoot = Docs;
+			Assert.Throws<SBWebDAVCommon.EElWebDAVServerError>(() => Server.Active = true);
+			Server.MetadataRoot = Meta;
+			System.Threading.ManualResetEvent Offered = new System.Threading.ManualResetEvent(false);
+			Server.OnAccept += delegate (object s, SBSocket.TElSocket Sock, ref bool Accept) { Accept = false; Offered.Set(); };
+			Server.Active = true;
+			try
+			{
+				using (System.Net.Sockets.TcpClient C = new System.Net.Sockets.TcpClient())
+				{
+					C.Connect(System.Net.IPAddress.Loopback, Server.BoundPort);
+					Assert.True(Offered.WaitOne(5000));
+				}
+			}
+			finally
+			{
+				Server.Active = false;
+			}
 		}
 	}
 }
