@@ -406,5 +406,17 @@ namespace NSoftware.Tests
 			Assert.Equal(PGPProtectionTypes.pptHigh, copy.Protection);
 			Assert.False(copy.IsSecret);
 		}
+
+		[Fact]
+		public void FtpListingListKeepsGlueEntries()
+		{
+			var list = new FTPListEntryList();
+			list.Add(new FTPListEntry { Name = "a.txt", Size = 42 });
+			var copy = (FTPListEntryList)list.Clone();
+			((FTPListEntry)list[0]).Size = 7;
+			Assert.Equal("a.txt", ((FTPListEntry)copy[0]).Name);
+			Assert.Equal(42, ((FTPListEntry)copy[0]).Size);
+			Assert.Equal(7, ((FTPListEntry)list[0]).Size);
+		}
 	}
 }
