@@ -418,5 +418,12 @@ namespace NSoftware.Tests
 			Assert.Equal(42, ((FTPListEntry)copy[0]).Size);
 			Assert.Equal(7, ((FTPListEntry)list[0]).Size);
 		}
+
+		[Fact]
+		public void CertificatemanagerGenerateStopsAtTheLicenceCheck()
+		{
+			using var manager = new Certificatemanager();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => manager.Generate(2048));
+		}
 	}
 }
