@@ -420,10 +420,14 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
-		public void CertificatemanagerGenerateStopsAtTheLicenceCheck()
+		public void KeyAndOfficeComponentJobsStopAtTheLicenceCheck()
 		{
 			using var manager = new Certificatemanager();
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => manager.Generate(2048));
+			using var keys = new Cryptokeymanager();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => keys.Generate("RSA", "", "", 2048));
+			using var decryptor = new Officedecryptor();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => decryptor.Decrypt());
 		}
 	}
 }
