@@ -418,5 +418,16 @@ namespace NSoftware.Tests
 			Assert.Equal(42, ((FTPListEntry)copy[0]).Size);
 			Assert.Equal(7, ((FTPListEntry)list[0]).Size);
 		}
+
+		[Fact]
+		public void KeyAndOfficeComponentJobsStopAtTheLicenceCheck()
+		{
+			using var manager = new Certificatemanager();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => manager.Generate(2048));
+			using var keys = new Cryptokeymanager();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => keys.Generate("RSA", "", "", 2048));
+			using var decryptor = new Officedecryptor();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => decryptor.Decrypt());
+		}
 	}
 }
