@@ -344,5 +344,33 @@ namespace NSoftware.Tests
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => new SBPGP.TElPGPWriter().Encrypt(new MemoryStream(new byte[10]), new MemoryStream()));
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => new SBPGP.TElPGPReader().DecryptAndVerify(new MemoryStream(new byte[10])));
         }
+
+        [Fact]
+        public void PgpMimeRecipientsWithoutKeyFailOrAreExcludedAndEncryptionStopsAtTheLicenceCheck()
+        {
+            // The RFC 3156 handler on a message's main part, assembled through the part (the whole
+            // message's AssembleMessage is itself behind the licence check).
+            var message = new SBMIME.TElMessage("test");
+            var part = new SBMIME.TElPlainTextPart(message, null);
+            part.SetText("hello");
+            message.SetMainPart(part, false);
+            message.From.AddAddress("", "alice@example.test");
+            message.To_.AddAddress("", "bob@example.test");
+            var handler = new SBPGPMIME.TElMessagePartHandlerPGPMime(null) { Encrypt = true, EncryptingKeys = new TElPGPKeyring() };
+            part.MessagePartHandler = handler;
+            Action assemble = () => part.Assemble(new MemoryStream(), "utf-8", SBMIME.TElHeaderEncoding.heAutoDetect, "quoted-printable", "base64", false);
+            // A To address without a key in EncryptingKeys fails the assembly ...
+            var e = Assert.Throws<SBPGPMIME.EElPGPMIMEException>(assemble);
+            Assert.Equal(SBPGPMIME.__Global.pmeRecipientKeyNotFound, e.ErrorCode);
+            // ... unless OnEncryptingKeyNotFound excludes it; with no recipient left it fails as such.
+            string missing = null;
+            handler.OnEncryptingKeyNotFound = (object s, SBMIME.TElMailAddress a, ref bool exclude) => { missing = a.Address; exclude = true; };
+            e = Assert.Throws<SBPGPMIME.EElPGPMIMEException>(assemble);
+            Assert.Equal(SBPGPMIME.__Global.pmeNoRecipients, e.ErrorCode);
+            Assert.Equal("bob@example.test", missing);
+            // Passphrase encryption needs no recipient key and reaches the OpenPGP writer's licence check.
+            handler.EncryptionType = SBPGP.TSBPGPEncryptionType.etPassphrase;
+            Assert.Throws<SBBaseClasses.EElLicenseError>(assemble);
+        }
     }
 }
