@@ -401,7 +401,7 @@ namespace SBBackBlazeDataStorage
 	/// Paging state for a file listing; FNextFileName and FNextFileId mark where the next page
 	/// starts.
 	/// </summary>
-	public class TElBackBlazeDataStorageListState : TSBDisposableBase
+	public partial class TElBackBlazeDataStorageListState : TSBDisposableBase
 	{
 		protected internal bool FIncludeVersions;
 
@@ -445,7 +445,7 @@ namespace SBBackBlazeDataStorage
 			return result;
 		}
 	}
-	public class TElBackBlazeDataStorageBucketList : TSBDisposableBase
+	public partial class TElBackBlazeDataStorageBucketList : TSBDisposableBase
 	{
 		protected internal SBLists.ArrayList FBuckets;
 
@@ -553,7 +553,7 @@ namespace SBBackBlazeDataStorage
 	/// Application key as read from JSON; all fields are read-only outside this assembly and set
 	/// only through LoadFromJSON or Assign.
 	/// </summary>
-	public class TElBackBlazeDataStorageKey : TSBDisposableBase
+	public partial class TElBackBlazeDataStorageKey : TSBDisposableBase
 	{
 		protected internal string FApplicationKeyId;
 

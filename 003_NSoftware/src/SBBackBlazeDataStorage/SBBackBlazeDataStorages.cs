@@ -7,7 +7,7 @@ using static SBStrUtils.__Global;
 
 namespace SBBackBlazeDataStorage
 {
-	public class TElBackBlazeDataStorageKeyList : TSBDisposableBase
+	public partial class TElBackBlazeDataStorageKeyList : TSBDisposableBase
 	{
 		protected internal SBLists.ArrayList FKeys;
 		protected internal  TElBackBlazeDataStorage FStorage;
@@ -106,7 +106,7 @@ namespace SBBackBlazeDataStorage
 			}
 		}
 	}
-	public class TElBackBlazeDataStorageKeyListState : TSBDisposableBase
+	public partial class TElBackBlazeDataStorageKeyListState : TSBDisposableBase
 	{
 		protected internal string FNextApplicationKeyId;
 		protected internal bool FExecuted;
