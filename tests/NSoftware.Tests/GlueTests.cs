@@ -375,5 +375,53 @@ namespace NSoftware.Tests
 			nsoftware.SecureBlackbox.sbx200f.a("00112233");
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => nsoftware.SecureBlackbox.sbx200c.a(274, typeof(GlueTests), "00112233"));
 		}
+
+		[Fact]
+		public void UserAccountListOwnsAccountsAndReportsChanges()
+		{
+			var list = new sbx200ap();
+			var log = new System.Collections.Generic.List<string>();
+			list.OnChanged += (sender, index, name, kind) => log.Add(kind + ":" + index + ":" + name);
+			list.UseChangedEvent = true;
+			list.UniqueUsernames = true;
+			list.Add(new SBUserStorage.sbx200hx("alice", "pw", 0, 0, "/", null));
+			list.Add(new SBUserStorage.sbx200hx("bob", "pw", 0, 0, "/", null));
+			// duplicate names (case-insensitive) are refused, the list stays as it was
+			Assert.Equal(1048580, Assert.Throws<CoreException>(() => list.Add(new SBUserStorage.sbx200hx("ALICE", "x", 0, 0, "/", null))).a());
+			Assert.Equal(2, list.Count);
+			Assert.Equal(1, list.a("BOB"));
+			Assert.Equal(-1, list.a("carol"));
+			// a held account reports its own changes through the list, and asks it before a rename
+			list.a(0).b("new");
+			list.CanChangeName = false;
+			Assert.Throws<CoreException>(() => list.a(1).a("robert"));
+			list.RemoveAt(1);
+			Assert.Equal(new[] { "1:0:", "1:1:", "3:-1:alice", "2:-1:bob" }, log.ToArray());
+			var copy = new sbx200ap();
+			copy.c(list);
+			var copyLog = new System.Collections.Generic.List<string>();
+			copy.OnChanged += (sender, index, name, kind) => copyLog.Add(kind + ":" + (sender is SBUserStorage.sbx200hx));
+			copy.UseChangedEvent = true;
+			copy.a(0).b("again");
+			Assert.Equal(new[] { "3:True" }, copyLog.ToArray());
+		}
+
+		[Fact]
+		public void NameValueListAndSingleAddressParser()
+		{
+			var pairs = new sbx200b6();
+			pairs.a("Content-Type", "text/plain");
+			pairs.a("X-Tag", "one");
+			pairs.a("x-tag", "two");
+			Assert.Equal("one", pairs.a("X-TAG"));
+			Assert.Equal("", pairs.a("Missing"));
+			Assert.Equal("text/plain", pairs.a(0).Value);
+
+			var parser = new sbx200pr();
+			Assert.True(parser.a("John Doe <john@example.com>"));
+			Assert.Equal("John Doe", parser.Alias);
+			Assert.Equal("john@example.com", parser.Address);
+			Assert.False(parser.a("a@example.com, b@example.com"));
+		}
 	}
 }

@@ -355,7 +355,8 @@ public interface sbx200fw {
 }
 
 /// <summary>Events of Webdavserver the core raises.</summary>
-public interface sbx200g1 {
+// The WebDAV server (a TLS server: its core keeps the subscriber as the TLS server handle's sbx200ca) raises the TLS server events too.
+public interface sbx200g1 : sbx200ca {
 	void FireAuthAttempt(long connectionID, String username, String password, Boolean[] allow);
 	void FireBeforeRequest(long connectionID, String HTTPMethod, String URL, Boolean[] accept);
 	void FireQueryQuota(long connectionID, String username, long[] available, long[] used);

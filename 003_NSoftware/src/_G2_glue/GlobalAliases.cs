@@ -32,3 +32,8 @@ global using sbx200g0 = SecureBlackbox.SimpleWebDAVEntry;
 // The PGP key object (item of "PGPKeyList", sbx200eo) is the readable root PGPKey (same "PGPKey" 513 attribute); the
 // names its callers use stand in PGPKey.Names.Added.cs.
 global using sbx200el = global::PGPKey;
+// The JSON web signature settings glue object (item of "JWSettingsList", SBUserStorage.sbx200h3) is the readable root
+// JWSettings (same "JWSettings" 5380 attribute).
+global using sbx200b1 = global::JWSettings;
+// D's TLS server handle, named unqualified by the glue's WebDAV server core (namespace SecureBlackbox).
+global using sbx200cc = global::SBTLSServerHandle.sbx200cc;
