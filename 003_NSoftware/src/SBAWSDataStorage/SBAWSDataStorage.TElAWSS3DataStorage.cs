@@ -358,12 +358,12 @@ namespace SBAWSDataStorage
 			// example "MyBucket" falls back to path-style.
 			switch (FBucketAccessType)
 			{
-				case TSBAWSS3BucketAccessType.awsbatVirtualHosted:
+				case TSBAWSS3BucketAccessType.awsbatVirtualHost:
 					{
 						virtualHostedAccess = true;
 						break;
 					}
-				case TSBAWSS3BucketAccessType.awsbatPath:
+				case TSBAWSS3BucketAccessType.awsbatVirtualPath:
 					{
 						virtualHostedAccess = false;
 						break;

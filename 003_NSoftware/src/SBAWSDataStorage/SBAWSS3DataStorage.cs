@@ -17,7 +17,7 @@ namespace SBAWSDataStorage
 	/// raises error 129043 until FStorage is set.
 	/// </summary>
 	[PopulateAsyncMethods(true)]
-	public class TElAWSS3DataStorageBucket : TSBDisposableBase
+	public partial class TElAWSS3DataStorageBucket : TSBDisposableBase
 	{
 		
 		protected internal string FName;
@@ -504,7 +504,7 @@ namespace SBAWSDataStorage
 	/// common prefixes, the headers and the marker of the last page. It is created by ListInit,
 	/// advanced by ListNext and released by ListFinal.
 	/// </summary>
-	public class TElAWSS3DataStorageListState : TSBDisposableBase
+	public partial class TElAWSS3DataStorageListState : TSBDisposableBase
 	{
 		
 		protected internal string FBucketName;
@@ -597,7 +597,7 @@ namespace SBAWSDataStorage
 	/// ACL policy: an owner (ID and display name) and an ordered list of grants that the policy
 	/// owns and disposes.
 	/// </summary>
-	public class TElAWSS3AccessControlPolicy : TSBDisposableBase
+	public partial class TElAWSS3AccessControlPolicy : TSBDisposableBase
 	{
 		
 		protected internal SBLists.ArrayList FGrants;

@@ -112,21 +112,21 @@ namespace SBAWSDataStorage
 
 				if (TypedData != null)
 				{
-					if ((Data as TElAWSS3ObjectCopyParams).Condition == TSBAWSS3CopyObjectCondition.awscpModifiedSince)
+					if ((Data as TElAWSS3ObjectCopyParams).Condition == TSBAWSS3ReadObjectCondition.awsrIfModifiedSince)
 					{
 						string S = SBXMLUtils.__Global.DateTimeToXMLString((Data as TElAWSS3ObjectCopyParams).DateTime);
 						Headers.Add("x-amz-copy-source-if-modified-since: " + S);
 					}
-					else if ((Data as TElAWSS3ObjectCopyParams).Condition == TSBAWSS3CopyObjectCondition.awscpNotModifiedSince)
+					else if ((Data as TElAWSS3ObjectCopyParams).Condition == TSBAWSS3ReadObjectCondition.awsrIfUnmodifiedSince)
 					{
 						string S = SBXMLUtils.__Global.DateTimeToXMLString((Data as TElAWSS3ObjectCopyParams).DateTime);
 						Headers.Add("x-amz-copy-source-if-unmodified-since: " + S);
 					}
-					else if ((Data as TElAWSS3ObjectCopyParams).Condition == TSBAWSS3CopyObjectCondition.awscpMatch)
+					else if ((Data as TElAWSS3ObjectCopyParams).Condition == TSBAWSS3ReadObjectCondition.awsrIfMatch)
 					{
 						Headers.Add("x-amz-copy-source-if-match: " + (Data as TElAWSS3ObjectCopyParams).ETag);
 					}
-					else if ((Data as TElAWSS3ObjectCopyParams).Condition == TSBAWSS3CopyObjectCondition.awscpNotMatch)
+					else if ((Data as TElAWSS3ObjectCopyParams).Condition == TSBAWSS3ReadObjectCondition.awsrIfNoneMatch)
 					{
 						Headers.Add("x-amz-copy-source-if-none-match: " + (Data as TElAWSS3ObjectCopyParams).ETag);
 					}

@@ -58,7 +58,7 @@ namespace SBAWSDataStorage
 
 			#region Dumping
 			var dumperParams = SBDumper.__Global.Dumper;
-			if (dumperParams != null && !(dumperParams.Level == TSBDumperDetailLevel.NoDump))
+			if (dumperParams != null && !(dumperParams.Level == TSBDumperDetailLevel.ddlNone))
 			{
 				if (Stream != null)
 				{
@@ -82,7 +82,7 @@ namespace SBAWSDataStorage
 			{
 				#region Dumping
 				var dumper = SBDumper.__Global.Dumper;
-				if (dumper != null && !(dumper.Level == TSBDumperDetailLevel.NoDump))
+				if (dumper != null && !(dumper.Level == TSBDumperDetailLevel.ddlNone))
 				{
 					SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBAWSDataStorage", "TElAWSS3DataStorage",
 						"DSRawWriteObject", "Key: " + dp.Key);
@@ -107,7 +107,7 @@ namespace SBAWSDataStorage
 
 				#region Dumping
 				var dumper1 = SBDumper.__Global.Dumper;
-				if (dumper1 != null && !(dumper1.Level == TSBDumperDetailLevel.NoDump))
+				if (dumper1 != null && !(dumper1.Level == TSBDumperDetailLevel.ddlNone))
 				{
 					SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBAWSDataStorage", "TElAWSS3DataStorage",
 						"DSRawWriteObject", "Key: " + (Obj as TElAWSS3DataStorageObject).Key);
@@ -307,7 +307,7 @@ namespace SBAWSDataStorage
 									TElHashFunction PieceHasher;
 									if (FUseVersion4Signatures)
 									{
-										PieceHasher = new TElHashFunction(FVersion4SignatureHashAlgorithm, null);
+										PieceHasher = new TElHashFunction(FVersion4SignatureHashAlgorithm, (SBCryptoProv.TElCustomCryptoProvider)null);
 									}
 									else
 									{
@@ -491,7 +491,7 @@ namespace SBAWSDataStorage
 		protected internal override void DSRawReadBlock(long Offset, long Size, Stream Stream, ref long Read, TElCustomDataStorageObject Obj, object Data, TSBDataStorageProgressFunc ProgressFunc)
 		{
 			#region Dumping
-			if (SBDumper.__Global.Dumper != null && !(SBDumper.__Global.Dumper.Level == TSBDumperDetailLevel.NoDump))
+			if (SBDumper.__Global.Dumper != null && !(SBDumper.__Global.Dumper.Level == TSBDumperDetailLevel.ddlNone))
 			{
 				SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBAWSDataStorage", "TElAWSS3DataStorage",
 					"DSRawReadBlock", "Offset: " + SBStrUtils.__Global.IntToStr(Offset));
@@ -514,7 +514,7 @@ namespace SBAWSDataStorage
 			if (rp != null)
 			{
 				#region Dumping
-				if (SBDumper.__Global.Dumper != null && !(SBDumper.__Global.Dumper.Level == TSBDumperDetailLevel.NoDump))
+				if (SBDumper.__Global.Dumper != null && !(SBDumper.__Global.Dumper.Level == TSBDumperDetailLevel.ddlNone))
 				{
 					SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBAWSDataStorage", "TElAWSS3DataStorage",
 						"DSRawReadBlock", "Key: " + rp.Key);
@@ -533,7 +533,7 @@ namespace SBAWSDataStorage
 
 				#region Dumping
 				var dumper1 = SBDumper.__Global.Dumper;
-				if (dumper1 != null && !(dumper1.Level == TSBDumperDetailLevel.NoDump))
+				if (dumper1 != null && !(dumper1.Level == TSBDumperDetailLevel.ddlNone))
 				{
 					SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBAWSDataStorage", "TElAWSS3DataStorage",
 						"DSRawReadBlock", "Key: " + (Obj as TElAWSS3DataStorageObject).Key);
@@ -575,23 +575,23 @@ namespace SBAWSDataStorage
 
 					// At most one precondition header is added. The conditions are mutually
 					// exclusive.
-					if ((rp != null && rp.Condition == TElAWSS3DataFetchCondition.dfcIfModifiedSince))
+					if ((rp != null && rp.Condition == TSBAWSS3ReadObjectCondition.awsrIfModifiedSince))
 					{
 						// The date is formatted by the XML date helper, as for both date
 						// conditions.
 						LastModified = SBXMLUtils.__Global.DateTimeToXMLString(rp.DateTime);
 						Headers.Add("If-Modified-Since: " + LastModified);
 					}
-					else if ((rp != null && rp.Condition == TElAWSS3DataFetchCondition.dfcIfUnmodifiedSince))
+					else if ((rp != null && rp.Condition == TSBAWSS3ReadObjectCondition.awsrIfUnmodifiedSince))
 					{
 						LastModified = SBXMLUtils.__Global.DateTimeToXMLString(rp.DateTime);
 						Headers.Add("If-Unmodified-Since: " + LastModified);
 					}
-					else if ((rp != null && rp.Condition == TElAWSS3DataFetchCondition.dfcIfMatch))
+					else if ((rp != null && rp.Condition == TSBAWSS3ReadObjectCondition.awsrIfMatch))
 					{
 						Headers.Add("If-Match: " + rp.ETag);
 					}
-					else if ((rp != null && rp.Condition == TElAWSS3DataFetchCondition.dfcIfNoneMatch))
+					else if ((rp != null && rp.Condition == TSBAWSS3ReadObjectCondition.awsrIfNoneMatch))
 					{
 						Headers.Add("If-None-Match: " + rp.ETag);
 					}
@@ -768,7 +768,7 @@ namespace SBAWSDataStorage
 			DSFinishOperation(TSBDataStorageOperation.dsoRead);
 
 			#region Dumping
-			if (SBDumper.__Global.Dumper != null && !(SBDumper.__Global.Dumper.Level == TSBDumperDetailLevel.NoDump))
+			if (SBDumper.__Global.Dumper != null && !(SBDumper.__Global.Dumper.Level == TSBDumperDetailLevel.ddlNone))
 			{
 				if (Stream != null)
 				{
