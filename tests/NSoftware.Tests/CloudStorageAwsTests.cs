@@ -26,6 +26,14 @@ namespace NSoftware.Tests
 				PrepareHTTPRequest(method, bucket, key, "", "", "", GetEmptyDataV4SigHash(), null, true, null);
 
 			public void Sign(TElStringList headers) => HandleHTTPClientPrepareHeadersForV4Signing(this, headers);
+
+			public string ParseList(string xml, SBDataStorage.TElDataStorageObjectList objects, TElStringList prefixes)
+			{
+				string marker = "old";
+				int count = 0;
+				ProcessObjectList("bkt", new System.IO.MemoryStream(Encoding.UTF8.GetBytes(xml)), objects, prefixes, ref marker, ref count);
+				return marker;
+			}
 		}
 
 		static byte[] Hmac(byte[] key, string text)
@@ -62,6 +70,25 @@ namespace NSoftware.Tests
 			k = Hmac(Hmac(Hmac(k, "us-east-1"), "s3"), "aws4_request");
 			Assert.Equal("Authorization: AWS4-HMAC-SHA256 Credential=AKIDEXAMPLE/" + scope +
 				", SignedHeaders=host;x-amz-content-sha256;x-amz-date, Signature=" + Hex(Hmac(k, toSign)), headers[headers.Count - 1]);
+		}
+
+		[Fact]
+		public void S3_ListResultPagesOnLastKeyUntilNotTruncated()
+		{
+			var s = new S3();
+			var objects = new SBDataStorage.TElDataStorageObjectList();
+			var prefixes = new TElStringList();
+			string page = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><ListBucketResult xmlns=\"http://s3.amazonaws.com/doc/2006-03-01/\">" +
+				"<Name>bkt</Name><IsTruncated>{0}</IsTruncated>" +
+				"<Contents><Key>a.txt</Key><LastModified>2026-01-02T03:04:05.000Z</LastModified><ETag>\"e1\"</ETag><Size>12</Size></Contents>" +
+				"<Contents><Key>b.txt</Key><Size>7</Size></Contents><CommonPrefixes><Prefix>dir/</Prefix></CommonPrefixes></ListBucketResult>";
+			Assert.Equal("b.txt", s.ParseList(string.Format(page, "true"), objects, prefixes));
+			var a = (TElAWSS3DataStorageObject)objects[0];
+			Assert.Equal(new[] { "a.txt", "b.txt" }, new[] { objects[0].Name, objects[1].Name });
+			Assert.Equal(12L, a.Size);
+			Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc), a.LastModified);
+			Assert.Equal("dir/", prefixes[0]);
+			Assert.Equal("", s.ParseList(string.Format(page, "false"), objects, prefixes));
 		}
 
 		[Fact]

@@ -101,8 +101,6 @@ namespace SBAWSDataStorage
 		/// FormattedKey is the already encoded key ("/a%20b") and Pars the query ("?acl", "?uploads", "?prefix=..").</summary>
 		protected internal void PrepareHTTPRequest(string Method, string BucketName, string FormattedKey, string Pars, string ContentType, string ContentMD5, byte[] PayloadHash, TElStringList Headers, bool UseV4, Stream OutputStream)
 		{
-			if (FHTTPClient == null)
-				throw new EElAWSS3DataStorageError(129025, "HTTP client not assigned");
 			FOutputStream.SetLength(0);
 			FOutputStream.Position = 0;
 			FAWSHeaders.Clear();
@@ -292,16 +290,16 @@ namespace SBAWSDataStorage
 		{
 			int len = BucketName == null ? 0 : BucketName.Length;
 			if (len < 3 || len > 255)
-				throw new EElAWSS3DataStorageError(129030, "Invalid bucket name");
+				throw new EElAWSS3DataStorageError(129030, "Bad parameters");
 			foreach (char c in BucketName)
 				if (!((c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || (c >= '0' && c <= '9') || c == '.' || c == '-' || c == '_'))
-					throw new EElAWSS3DataStorageError(129030, "Invalid bucket name");
+					throw new EElAWSS3DataStorageError(129030, "Bad parameters");
 		}
 
 		protected internal void ValidateKeyName(string Key)
 		{
 			if (string.IsNullOrEmpty(Key) || Encoding.UTF8.GetByteCount(Key) > 1024)
-				throw new EElAWSS3DataStorageError(129030, "Invalid key name");
+				throw new EElAWSS3DataStorageError(129030, "Bad parameters");
 		}
 
 		// "a.txt" -> "a.txt.copy", then "a.txt.copy.2", "a.txt.copy.3" ...
@@ -347,7 +345,7 @@ namespace SBAWSDataStorage
 			try
 			{
 				if (root == null)
-					throw new EElAWSS3DataStorageError(129032, "Invalid list response");
+					throw new EElAWSS3Error(129035, "Unexpected message");
 				for (TElXMLDOMNode n = root.FirstChild; n != null; n = n.NextSibling)
 				{
 					if (!(n is TElXMLDOMElement))
@@ -355,9 +353,7 @@ namespace SBAWSDataStorage
 					string name = n.LocalName;
 					if (name == "Contents")
 					{
-						TElAWSS3DataStorageObject o = new TElAWSS3DataStorageObject(this);
-						o.FBucketName = BucketName;
-						o.FKey = ChildText(n, "Key");
+						TElAWSS3DataStorageObject o = new TElAWSS3DataStorageObject(this, BucketName, ChildText(n, "Key"));
 						o.FLastModified = ParseTime(ChildText(n, "LastModified"));
 						o.FETag = ChildText(n, "ETag");
 						long size;
@@ -400,7 +396,7 @@ namespace SBAWSDataStorage
 			try
 			{
 				if (root == null)
-					throw new EElAWSS3DataStorageError(129032, "Invalid bucket list response");
+					throw new EElAWSS3Error(129035, "Unexpected message");
 				TElXMLDOMNode owner = root.FindNode("Owner");
 				List.FOwnerID = ChildText(owner, "ID");
 				List.FOwnerDisplayName = ChildText(owner, "DisplayName");
@@ -422,7 +418,7 @@ namespace SBAWSDataStorage
 		}
 
 		/// <summary>Body of a copy reply: CopyObjectResult is success; an Error element (a copy can fail
-		/// after the 200 status) gives its code, message and request id and the status 0.</summary>
+		/// after the 200 status) gives its code, message and request id and raises as RaiseServerError does.</summary>
 		protected internal void ProcessCopyResponse(Stream S, ref int StatusCode, ref string ErrorCode, ref string ErrorMessage, ref string RequestId)
 		{
 			if (S.Length == 0)
@@ -433,10 +429,10 @@ namespace SBAWSDataStorage
 			{
 				if (root != null && root.LocalName == "Error")
 				{
-					StatusCode = 0;
 					ErrorCode = ChildText(root, "Code");
 					ErrorMessage = ChildText(root, "Message");
 					RequestId = ChildText(root, "RequestId");
+					throw new EElAWSS3DataStorageError(129029, 200, string.Format("HTTP request failed with code {0} ({1})\r\nError code: {2}\r\nMessage: {3}", 200, FHTTPClient.ServerReasonPhrase ?? "", ErrorCode, ErrorMessage));
 				}
 			}
 			finally
@@ -468,7 +464,7 @@ namespace SBAWSDataStorage
 			{
 				string id = ChildText(root, "UploadId");
 				if (string.IsNullOrEmpty(id))
-					throw new EElAWSS3DataStorageError(129032, "No upload ID in the reply");
+					throw new EElAWSS3Error(129035, "Unexpected message");
 				return id;
 			}
 			finally
