@@ -302,10 +302,10 @@ namespace SBAWSDataStorage
 				throw new EElAWSS3DataStorageError(129030, "Bad parameters");
 		}
 
-		// "a.txt" -> "a.txt.copy", then "a.txt.copy.2", "a.txt.copy.3" ...
+		// N counts from 0: "a.txt" -> "a.txt.copy", then "a.txt.copy.2", "a.txt.copy.3" ...
 		protected internal string GenerateCopyKey(string Key, int N)
 		{
-			return N <= 1 ? Key + ".copy" : Key + ".copy." + N.ToString(CultureInfo.InvariantCulture);
+			return N <= 0 ? Key + ".copy" : Key + ".copy." + (N + 1).ToString(CultureInfo.InvariantCulture);
 		}
 
 		private static TElXMLDOMElement LoadRoot(Stream S, out TElXMLDOMDocument Doc)
