@@ -379,7 +379,8 @@ namespace SBUtils
 			}
 		}
 
-		/// <summary>Magnitude of A as big-endian bytes with leading zero bytes removed; Size gets the count.</summary>
+		/// <summary>Magnitude of A as big-endian bytes: right-aligned in the caller's Size bytes when it fits there,
+		/// else with leading zero bytes removed and Size set to the count.</summary>
 		public static void LIntToPointerTrunc(TLInt A, ref byte[] Buffer, ref int Size)
 		{
 			List<byte> r = new List<byte>();
@@ -392,6 +393,13 @@ namespace SBUtils
 			while (k < r.Count - 1 && r[k] == 0) k++;
 			if (r.Count == 0) { r.Add(0); }
 			int n = r.Count - k;
+			// a caller that sized the buffer to its field width gets the value right-aligned in it
+			if (Buffer != null && Size >= n && Buffer.Length >= Size)
+			{
+				Array.Clear(Buffer, 0, Size - n);
+				for (int i = 0; i < n; i++) Buffer[Size - n + i] = r[k + i];
+				return;
+			}
 			if (Buffer == null || Buffer.Length < n) Buffer = new byte[n];
 			for (int i = 0; i < n; i++) Buffer[i] = r[k + i];
 			Size = n;
