@@ -59,5 +59,53 @@ namespace NSoftware.Tests
 			Assert.Equal("alice", acc.Username);
 			Assert.Equal("alice", list[0].Username);
 		}
+
+		[Fact]
+		public void CompressorComponentsAndEngineRefuseWithoutLicence()
+		{
+			using var c = new Messagecompressor();
+			c.InputBytes = new byte[] { 1, 2, 3 };
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => c.Compress());
+			// the engine written under the glue keeps the library's check as its decompressor does
+			var engine = new SBMessages.TElMessageCompressor(null);
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => engine.Compress(new System.IO.MemoryStream(new byte[] { 1 }), new System.IO.MemoryStream()));
+			using var ring = new Pgpkeyring();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => ring.AddFromFile("none.asc"));
+		}
+
+		[Fact]
+		public void UserManagerCoreStoresAccountsInAPasswordProtectedUsersFile()
+		{
+			using var um = new Usermanager();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => um.Load("users.dat", "pw"));
+
+			var core = new sbx200gx(null, null);
+			core.f().Add(new SBUserStorage.sbx200hx("alice", "secret1", 0, 0, "/a", new byte[0]));
+			core.f().Add(new SBUserStorage.sbx200hx("bob", "secret2", 10, 20, "/b", new byte[0]));
+			var file = new System.IO.MemoryStream();
+			core.a(file, "pw");
+
+			var other = new sbx200gx(null, null);
+			file.Position = 0;
+			other.b(file, "pw");
+			Assert.Equal(2, other.f().Count);
+			Assert.Equal("bob", other.f().a(1).c());
+			Assert.Equal(core.f().a(1).e(), other.f().a(1).e());
+			Assert.Equal(20, other.f().a(1).h());
+
+			// one user's data blob onto another account
+			var one = new System.IO.MemoryStream();
+			other.a(0, one);
+			one.Position = 0;
+			other.b(1, one);
+			Assert.Equal("alice", other.f().a(1).c());
+			Assert.Equal(other.f().a(0).e(), other.f().a(1).e());
+
+			// an absent list (set to null) is refused before saving
+			other.a((sbx200ap)null);
+			Assert.Null(other.f());
+			var err = Assert.Throws<nsoftware.SecureBlackbox.sbx200n>(() => other.a(new System.IO.MemoryStream(), "pw"));
+			Assert.Equal(1048578, err.a());
+		}
 	}
 }
