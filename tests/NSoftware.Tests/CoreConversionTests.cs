@@ -53,6 +53,16 @@ namespace NSoftware.Tests
 			// wrapped lines: 64 characters, CRLF
 			string wrapped = SBEncoding.__Global.Base64EncodeArray(new byte[60], true);
 			Assert.Equal(64, wrapped.IndexOf("\r\n"));
+			// two-pass finalisation as its callers make it: a size query keeps the tail for the real call
+			SBEncoding.TSBBase64Context ctx = new SBEncoding.TSBBase64Context();
+			SBEncoding.__Global.B64InitializeEncoding(ref ctx, 0, SBTypes.TSBEOLMarker.emNone, false);
+			outSize = 0;
+			SBEncoding.__Global.B64Encode(ref ctx, data, 0, data.Length, ref outBuf, 0, ref outSize);
+			int tail = 0;
+			SBEncoding.__Global.B64FinalizeEncoding(ref ctx, ref outBuf, outSize, ref tail);
+			Assert.Equal(4, tail);
+			SBEncoding.__Global.B64FinalizeEncoding(ref ctx, ref outBuf, outSize, ref tail);
+			Assert.Equal(b64, Encoding.ASCII.GetString(outBuf, 0, outSize + tail));
 			Assert.Equal("00FF10", SBUtils.__Global.BinaryToString(new byte[] { 0x00, 0xFF, 0x10 }));
 			Assert.Equal("a%20b%2Fc%C3%A9", SBEncoding.__Global.URLEncode("a b/c\u00e9"));
 			Assert.Equal("a b/c\u00e9", SBEncoding.__Global.URLDecode("a+b%2Fc%C3%A9", true));

@@ -105,11 +105,19 @@ namespace SBEncoding
 		public static void B64FinalizeEncoding(ref TSBBase64Context Ctx, ref byte[] Out, int OutStart, ref int OutSize)
 		{
 			Ctx.Initialize();
+			TSBBase64Context Before = Ctx;
 			List<byte> o = new List<byte>();
 			if (Ctx.TailBytes > 0) EncodeGroup(ref Ctx, o, Ctx.Tail, Ctx.TailBytes);
-			Ctx.TailBytes = 0;
 			if (Ctx.TrailingEol)
 				for (int i = 0; i < Ctx.EOLSize; i++) o.Add(Ctx.EOL[i]);
+			// a given buffer with less room than the tail is a size query: the tail stays for the next call
+			if (Out != null && OutSize < o.Count)
+			{
+				Ctx = Before;
+				OutSize = o.Count;
+				return;
+			}
+			Ctx.TailBytes = 0;
 			Emit(o, ref Out, OutStart, ref OutSize);
 		}
 
