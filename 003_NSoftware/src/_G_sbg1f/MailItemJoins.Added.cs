@@ -3,8 +3,8 @@
 // under XxxImpl/XxxCore or unqualified.
 global using IMAPMailboxInfoImpl = global::SBUserStorage.sbx200h8;
 global using IMAPMailboxInfoCore = global::SBUserStorage.sbx200h8;
-global using IMAPMailboxInfoListCore = global::nsoftware.SecureBlackbox.IMAPMailboxInfoCoreList;
-global using CoreIMAPMailboxInfoList = global::nsoftware.SecureBlackbox.IMAPMailboxInfoCoreList;
+global using IMAPMailboxInfoListCore = global::SBSimpleMessageBlock.sbx200cg;
+global using CoreIMAPMailboxInfoList = global::SBSimpleMessageBlock.sbx200cg;
 global using IMAPMessageInfoImpl = global::SBUserStorage.sbx200ia;
 global using IMAPMessageInfoCore = global::SBUserStorage.sbx200ia;
 global using IMAPMessageInfoListCore = global::SBSimpleMessageBlock.sbx200ci;
@@ -123,29 +123,6 @@ namespace nsoftware.SecureBlackbox
 		public static string GetSubject(this SBSimpleMessageBlock.sbx200ch m) { return m.ab(); }
 		public static void SetSubject(this SBSimpleMessageBlock.sbx200ch m, string value) { m.q(value); }
 		public static sbx200hl CreateCopy(this SBSimpleMessageBlock.sbx200ch m) { return m.ex(); }
-	}
-
-	/// <summary>Glue list of IMAP mailbox infos (SBUserStorage.sbx200h8), made as the glue's other typed lists.</summary>
-	public class IMAPMailboxInfoCoreList : sbx200jp, System.Collections.IList
-	{
-		public override sbx200jp a()
-		{
-			return new IMAPMailboxInfoCoreList();
-		}
-
-		public override sbx200hl b()
-		{
-			return new SBUserStorage.sbx200h8();
-		}
-
-		public override void c(sbx200jp source)
-		{
-			if (!(source is IMAPMailboxInfoCoreList))
-			{
-				sbx200jo.c();
-			}
-			base.c(source);
-		}
 	}
 
 	/// <summary>Glue list of SMTP server infos (sbx200f8), made as the glue's other typed lists.</summary>
