@@ -516,7 +516,7 @@ namespace SBDropboxDataStorage
 				// between.
 				do
 				{
-					DstPath = _.GenerateCopyPath(SrcPath, I);
+					DstPath = GetCopyName(SrcPath, I);
 					if (!_.ObjectExists(DstPath))
 						Exists = true;
 					else
@@ -598,7 +598,7 @@ namespace SBDropboxDataStorage
 			{
 				// Identifiers that are not plain, or are empty, return true without touching
 				// SecMetadata, so the caller's value is left as it was.
-				if (((Data as TElDropboxBaseParams).IdentifierType == TSBDropboxDataStorageIdentifierType.dsitPlain) && (((Data as TElDropboxBaseParams).Identifier ?? "").Length > 0))
+				if (((Data as TElDropboxBaseParams).IdentifierType == TSBDropboxDataStorageIdentifierType.ditPath) && (((Data as TElDropboxBaseParams).Identifier ?? "").Length > 0))
 					Result = _.GetObjectMetadata((Data as TElDropboxBaseParams).Identifier, ref SecMetadata);
 				else
 					Result = true;

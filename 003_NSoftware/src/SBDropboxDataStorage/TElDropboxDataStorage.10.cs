@@ -13,15 +13,6 @@ namespace SBDropboxDataStorage
 {
 	public partial class TElDropboxDataStorage : TElCustomDataStorage
 	{
-		protected internal TSBDropboxMetadataLocation FMetadataLocation;
-		protected internal String FMetadataExtension;
-		protected internal String FMetadataDirName;
-		public long ChunkedUploadThreshold { get; set; }
-
-		public long ChunkedUploadChunkSize { get; set; }
-
-		public override bool Overwrite { get; set; }
-
 		/// <summary>
 		/// Stores or removes only the separate metadata file for an object; the object's data is
 		/// untouched. Requires non-embedded metadata mode and either a file object or write params

@@ -54,7 +54,7 @@ protected internal void UsersGetAccountBatch(TElStringList AccountIDs, SBLists.A
 	{
 		// The whole list goes in one request body as "account_ids". With three IDs the reply array
 		// is expected to carry three entries in the same order.
-		Request.SetArray("account_ids", AccountIDs);
+		Request.SetArray("account_ids", __Global.StringListToJsonArray(AccountIDs));
 
 		Response = PerformPost("https://api.dropboxapi.com/2/users/get_account_batch", Request, "application/json",
 			200, false);
@@ -513,7 +513,7 @@ protected internal TElDropboxDataStorageFileSystemObject FilesGetMetadata(string
 	TElJsonObject Request = new TElJsonObject();
 	try
 	{
-		if (IdentifierType == TSBDropboxDataStorageIdentifierType.idPath)
+		if (IdentifierType == TSBDropboxDataStorageIdentifierType.ditPath)
 		{
 			// A path must start with '/'. An empty or null path passes this check and is sent as
 			// given.
@@ -524,11 +524,11 @@ protected internal TElDropboxDataStorageFileSystemObject FilesGetMetadata(string
 
 			NewPath = Identifier;
 		}
-		else if (IdentifierType == TSBDropboxDataStorageIdentifierType.idObjectID)
+		else if (IdentifierType == TSBDropboxDataStorageIdentifierType.ditID)
 		{
 			NewPath = Identifier;
 		}
-		else if (IdentifierType == TSBDropboxDataStorageIdentifierType.idRevision)
+		else if (IdentifierType == TSBDropboxDataStorageIdentifierType.ditRevision)
 		{
 			// A revision may be given with or without the "rev:" prefix. Both "abc" and "rev:abc"
 			// are sent as "rev:abc", so the prefix is never doubled.

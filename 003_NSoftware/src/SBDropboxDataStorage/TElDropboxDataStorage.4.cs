@@ -18,14 +18,14 @@ namespace SBDropboxDataStorage {
     /// set, the session accepts no further appends.
     /// </summary>
     protected internal string FilesUploadSessionStart(bool Close, string ContentType, Stream Stream) {
-      if (SBDumper.Dumper != null && SBDumper.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionStart", "Close: " + SBUtils.SBBoolToStr(Close));
-		SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionStart", "ContentType: " + ContentType);
+      if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionStart", "Close: " + SBUtils.__Global.SBBoolToStr(Close));
+		SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionStart", "ContentType: " + ContentType);
         if(Stream != null) {
 		  // At trace level the whole upload stream is written to the log. This can read the stream
 		  // before it is posted, depending on how WriteBinary handles the stream position.
-		  SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionStart", "Stream:");
-		  SBDumper.Dumper.WriteBinary(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionStart", Stream);
+		  SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionStart", "Stream:");
+		  SBDumper.__Global.Dumper.WriteBinary(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionStart", Stream);
 		}
       }
       SBJSON.TElJsonObject Req = new SBJSON.TElJsonObject();
@@ -45,8 +45,8 @@ namespace SBDropboxDataStorage {
             if (!(resp is SBJSON.TElJsonObject))
               throw new EElDropboxDataStorageError(129060, "Invalid JSON response");
             string Result = (resp as SBJSON.TElJsonObject).GetStringValue("session_id", "");
-            if (SBDumper.Dumper != null && SBDumper.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
-              SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionStart", "Result: " + Result);
+            if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
+              SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionStart", "Result: " + Result);
             }
             return Result;
           } finally {
@@ -68,16 +68,16 @@ namespace SBDropboxDataStorage {
     /// </summary>
     protected internal void FilesUploadSessionAppendV2(string SessionID, long CurrOffset, bool Close, string ContentType,
         Stream Stream) {
-      if (SBDumper.Dumper != null && SBDumper.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionAppendV2", "SessionID: " +
+      if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionAppendV2", "SessionID: " +
 			SessionID);
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionAppendV2", "CurrOffset: " +
-			SBStrUtils.IntToStr(CurrOffset));
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionAppendV2", "Close: " + SBUtils.SBBoolToStr(Close));
-		SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionAppendV2", "ContentType: " + ContentType);
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionAppendV2", "CurrOffset: " +
+			SBStrUtils.__Global.IntToStr(CurrOffset));
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionAppendV2", "Close: " + SBUtils.__Global.SBBoolToStr(Close));
+		SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionAppendV2", "ContentType: " + ContentType);
         if(Stream != null) {
-		  SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionAppendV2", "Stream:");
-		  SBDumper.Dumper.WriteBinary(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionAppendV2", Stream);
+		  SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionAppendV2", "Stream:");
+		  SBDumper.__Global.Dumper.WriteBinary(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionAppendV2", Stream);
 		}
       }
       SBJSON.TElJsonObject Req = new SBJSON.TElJsonObject();
@@ -117,25 +117,25 @@ namespace SBDropboxDataStorage {
     protected internal TElDropboxDataStorageFileSystemObject FilesUploadSessionFinish(string SessionID, long CurrOffset, string Path,
         TSBDropboxDataStorageWriteMode WriteMode, string Rev, bool AutoRename, DateTime ClientModified,
 		bool Mute, string ContentType, Stream  Stream, TElDropboxDataStorageFileSystemObject OrigObject) {
-      if (SBDumper.Dumper != null && SBDumper.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "SessionID: " +
+      if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "SessionID: " +
 			SessionID);
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "CurrOffset: " +
-			SBStrUtils.IntToStr(CurrOffset));
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "Path: " +
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "CurrOffset: " +
+			SBStrUtils.__Global.IntToStr(CurrOffset));
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "Path: " +
 			Path);
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "WriteMode: " +
-			SBStrUtils.IntToStr((int)WriteMode));
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "Rev: " + Rev);
-		SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "AutoRename: " +
-			SBUtils.SBBoolToStr(AutoRename));
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "ClientModified: " +
-			SBUtils.DateTimeToString(ClientModified));
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "Mute: " + SBUtils.SBBoolToStr(Mute));
-		SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "ContentType: " + ContentType);
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "WriteMode: " +
+			SBStrUtils.__Global.IntToStr((int)WriteMode));
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "Rev: " + Rev);
+		SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "AutoRename: " +
+			SBUtils.__Global.SBBoolToStr(AutoRename));
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "ClientModified: " +
+			SBUtils.__Global.DateTimeToString(ClientModified));
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "Mute: " + SBUtils.__Global.SBBoolToStr(Mute));
+		SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "ContentType: " + ContentType);
         if(Stream != null) {
-		  SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "Stream:");
-		  SBDumper.Dumper.WriteBinary(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", Stream);
+		  SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "Stream:");
+		  SBDumper.__Global.Dumper.WriteBinary(TSBDumperDetailLevel.ddlTrace, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", Stream);
 		}
       }
       SBJSON.TElJsonObject Req = new SBJSON.TElJsonObject();
@@ -179,8 +179,8 @@ namespace SBDropboxDataStorage {
           job.SetBooleanValue("mute", Mute);
           // client_modified is sent only for a non-empty date, so an unset DateTime never reaches
           // the request as a real timestamp.
-          if(!SBUtils.IsEmptyDateTime(ClientModified)) {
-            job.SetStringValue("client_modified", SBUtils.DateTimeToISO8601Time(ClientModified, false));
+          if(!SBUtils.__Global.IsEmptyDateTime(ClientModified)) {
+            job.SetStringValue("client_modified", SBUtils.__Global.DateTimeToISO8601Time(ClientModified, false));
           }
           Req.SetObject("commit", job);
         } finally {
@@ -209,25 +209,25 @@ namespace SBDropboxDataStorage {
               // partly loaded.
               if(OrigObject == null) {
                 object Obj = Result;
-                SBUtils.FreeAndNil(ref Obj);
+                SBUtils.__Global.FreeAndNil(ref Obj);
                 Result = null;
               }
               // Outside LiberalMode a parse failure propagates to the caller. In LiberalMode it is
               // only logged, and the method returns OrigObject (possibly half loaded) or null when
               // the object was created here.
               if(!LiberalMode)  throw;
-              if (SBDumper.Dumper != null && SBDumper.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
-                SBDumper.Dumper.WriteException(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", E);
+              if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
+                SBDumper.__Global.Dumper.WriteException(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", E);
               }
             }
             // Result can be null here when a newly created object failed to load in LiberalMode,
             // so the logging of its fields is guarded.
-            if (SBDumper.Dumper != null && SBDumper.Dumper.Level != TSBDumperDetailLevel.ddlNone && Result != null) {
-              SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "Result Name: " + Result.Name);
-              SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "Result PathDisplay: " + 
+            if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone && Result != null) {
+              SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "Result Name: " + Result.Name);
+              SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "Result PathDisplay: " + 
                           Result.PathDisplay);
-              SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "Result SearchMatchType: " + 
-			                               SBStrUtils.IntToStr((int)Result.SearchMatchType));
+              SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesUploadSessionFinish", "Result SearchMatchType: " + 
+			                               SBStrUtils.__Global.IntToStr((int)Result.SearchMatchType));
             }
             return Result;
           } finally {
@@ -247,13 +247,13 @@ namespace SBDropboxDataStorage {
     /// metadata cannot be turned into an object.
     /// </summary>
     protected internal TElDropboxDataStorageFileSystemObject FilesCopy(string SourcePath, string DestPath, bool AllowSharedFolder, bool AutoRename) {
-      if (SBDumper.Dumper != null && SBDumper.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopy", "SourcePath: " + SourcePath);
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopy", "DestPath: " + DestPath);
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopy", "AllowSharedFolder: " +
-          SBUtils.SBBoolToStr(AllowSharedFolder));
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopy", "AutoRename: " +
-          SBUtils.SBBoolToStr(AutoRename));
+      if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopy", "SourcePath: " + SourcePath);
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopy", "DestPath: " + DestPath);
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopy", "AllowSharedFolder: " +
+          SBUtils.__Global.SBBoolToStr(AllowSharedFolder));
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopy", "AutoRename: " +
+          SBUtils.__Global.SBBoolToStr(AutoRename));
       }
       SBJSON.TElJsonObject Req;
       SBJSON.TElJsonEntity res;
@@ -274,8 +274,8 @@ namespace SBDropboxDataStorage {
               Result = CreateFileSystemObjectFromMetadataJSON(res);
             } catch(Exception E) {
               if(LiberalMode) {
-                if (SBDumper.Dumper != null && SBDumper.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
-                  SBDumper.Dumper.WriteException(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopy", E);
+                if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
+                  SBDumper.__Global.Dumper.WriteException(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopy", E);
                 }
                 Result = null;
               } else {
@@ -291,36 +291,36 @@ namespace SBDropboxDataStorage {
       } finally {
         Req = null;
       }
-      if (SBDumper.Dumper != null && SBDumper.Dumper.Level != TSBDumperDetailLevel.ddlNone && Result != null) {
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopy", "Result Name: " + Result.Name);
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopy", "Result PathDisplay: " + 
+      if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone && Result != null) {
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopy", "Result Name: " + Result.Name);
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopy", "Result PathDisplay: " + 
                     Result.PathDisplay);
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopy", "Result SearchMatchType: " + 
-                                     SBStrUtils.IntToStr((int)Result.SearchMatchType));
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopy", "Result SearchMatchType: " + 
+                                     SBStrUtils.__Global.IntToStr((int)Result.SearchMatchType));
       }
       return Result;
     }
     
     protected internal string FilesCopyBatch(SBStringList.TElStringList SourcePaths, SBStringList.TElStringList DestPaths, bool AllowSharedFolder, bool AutoRename) {
-      if (SBDumper.Dumper != null && SBDumper.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
+      if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
         if(SourcePaths != null) {
-          SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyBatch", "SourcePaths:");
+          SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyBatch", "SourcePaths:");
           // The bound 0 + (Count - 1) + 1 equals Count, so this visits indexes 0 to Count - 1.
           // With an empty list it does nothing.
           for(int I = 0; I < 0 + (SourcePaths.Count - 1) + 1; I++) {
-            SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyBatch", SourcePaths[I]);
+            SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyBatch", SourcePaths[I]);
           }
         }
         if(DestPaths != null) {
-          SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyBatch", "DestPaths:");
+          SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyBatch", "DestPaths:");
           for(int I = 0; I < 0 + (DestPaths.Count - 1) + 1; I++) {
-            SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyBatch", DestPaths[I]);
+            SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyBatch", DestPaths[I]);
           }
         }
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyBatch", "AllowSharedFolder: " +
-          SBUtils.SBBoolToStr(AllowSharedFolder));
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyBatch", "AutoRename: " +
-          SBUtils.SBBoolToStr(AutoRename));
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyBatch", "AllowSharedFolder: " +
+          SBUtils.__Global.SBBoolToStr(AllowSharedFolder));
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyBatch", "AutoRename: " +
+          SBUtils.__Global.SBBoolToStr(AutoRename));
       }
       // Sources and destinations are paired by index, so both lists must have the same count. This
       // check runs after the logging block, which tolerates null lists, but here a null list
@@ -353,18 +353,18 @@ namespace SBDropboxDataStorage {
           // means it is still running, and any other tag is rejected.
           string result_tag = (res as SBJSON.TElJsonObject).GetStringValue(".tag", "");
           string AsyncJobID;
-          if(SBStrUtils.StringEquals(result_tag, "complete")) {
+          if(SBStrUtils.__Global.StringEquals(result_tag, "complete")) {
             // An empty job ID signals to the caller that the batch finished synchronously and
             // there is nothing to poll.
             AsyncJobID = "";
-          } else if(SBStrUtils.StringEquals(result_tag, "async_job_id")) {
+          } else if(SBStrUtils.__Global.StringEquals(result_tag, "async_job_id")) {
             // If the reply is tagged async but lacks the ID field, this also yields an empty
             // string, which reads the same as a completed batch.
             AsyncJobID = (res as SBJSON.TElJsonObject).GetStringValue("async_job_id", "");
           } else
             throw new EElDropboxDataStorageError(129035, "Unexpected message");
-          if (SBDumper.Dumper != null && SBDumper.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
-            SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyBatch", "Result: " + AsyncJobID);
+          if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
+            SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyBatch", "Result: " + AsyncJobID);
           }
           return AsyncJobID;
         } finally {
@@ -381,8 +381,8 @@ namespace SBDropboxDataStorage {
     /// message", so callers must handle an exception rather than a false result for failed jobs.
     /// </summary>
     protected internal bool FilesCopyBatchCheck(string AsyncJobID) {
-      if (SBDumper.Dumper != null && SBDumper.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyBatchCheck", "AsyncJobID: " +
+      if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyBatchCheck", "AsyncJobID: " +
           AsyncJobID);
       }
       SBJSON.TElJsonObject Req;
@@ -398,9 +398,9 @@ namespace SBDropboxDataStorage {
           if(!(res is SBJSON.TElJsonObject))
             throw new EElDropboxDataStorageError(129060, "Invalid JSON response");
           result_tag = (res as SBJSON.TElJsonObject).GetStringValue(".tag", "");
-          if(SBStrUtils.StringEquals(result_tag, "complete")) {
+          if(SBStrUtils.__Global.StringEquals(result_tag, "complete")) {
             Result = true;
-          } else if(SBStrUtils.StringEquals(result_tag, "in_progress")) {
+          } else if(SBStrUtils.__Global.StringEquals(result_tag, "in_progress")) {
             Result = false;
           } else
             throw new EElDropboxDataStorageError(129035, "Unexpected message");
@@ -410,8 +410,8 @@ namespace SBDropboxDataStorage {
       } finally {
         Req = null;
       }
-      if (SBDumper.Dumper != null && SBDumper.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyBatchCheck", "Result: " + SBUtils.SBBoolToStr(Result));
+      if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyBatchCheck", "Result: " + SBUtils.__Global.SBBoolToStr(Result));
       }
       return Result;
     }
@@ -422,9 +422,9 @@ namespace SBDropboxDataStorage {
     /// outcome then depends on CreateFileSystemObjectFromMetadataJSON and on LiberalMode.
     /// </summary>
     protected internal TElDropboxDataStorageFileSystemObject FilesCopyReferenceSave(string CopyRef, string DestPath) {
-      if (SBDumper.Dumper != null && SBDumper.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyReferenceSave", "CopyRef: " + CopyRef);
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyReferenceSave", "DestPath: " + DestPath);
+      if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyReferenceSave", "CopyRef: " + CopyRef);
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyReferenceSave", "DestPath: " + DestPath);
       }
       SBJSON.TElJsonObject Req;
       SBJSON.TElJsonEntity res;
@@ -444,8 +444,8 @@ namespace SBDropboxDataStorage {
               Result = CreateFileSystemObjectFromMetadataJSON(metadata as SBJSON.TElJsonObject);
             } catch(Exception E) {
               if(LiberalMode) {
-                if (SBDumper.Dumper != null && SBDumper.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
-                  SBDumper.Dumper.WriteException(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyReferenceSave", E);
+                if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone) {
+                  SBDumper.__Global.Dumper.WriteException(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyReferenceSave", E);
                 }
                 Result = null;
               } else {
@@ -460,12 +460,12 @@ namespace SBDropboxDataStorage {
       } finally {
         Req = null;
       }
-      if (SBDumper.Dumper != null && SBDumper.Dumper.Level != TSBDumperDetailLevel.ddlNone && Result != null) {
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyReferenceSave", "Result Name: " + Result.Name);
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyReferenceSave", "Result PathDisplay: " + 
+      if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone && Result != null) {
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyReferenceSave", "Result Name: " + Result.Name);
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyReferenceSave", "Result PathDisplay: " + 
                     Result.PathDisplay);
-        SBDumper.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyReferenceSave", "Result SearchMatchType: " + 
-                                     SBStrUtils.IntToStr((int)Result.SearchMatchType));
+        SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "FilesCopyReferenceSave", "Result SearchMatchType: " + 
+                                     SBStrUtils.__Global.IntToStr((int)Result.SearchMatchType));
       }
       return Result;
     }

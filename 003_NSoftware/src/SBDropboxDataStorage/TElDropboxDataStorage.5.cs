@@ -112,7 +112,7 @@ namespace SBDropboxDataStorage
         string path = Identifier;
         // Revision identifiers are sent as "rev:<id>"; the prefix is added only when missing, so
         // passing either "abc" or "rev:abc" yields "rev:abc" and never "rev:rev:abc".
-        if ((IdentifierType == TSBDropboxDataStorageIdentifierType.idFromRevision) && (!SBStrUtils.__Global.StringStartsWith(path, "rev:")))
+        if ((IdentifierType == TSBDropboxDataStorageIdentifierType.ditRevision) && (!SBStrUtils.__Global.StringStartsWith(path, "rev:")))
           path = "rev:" + path;
 
         Req.SetStringValue("path", path);
@@ -292,7 +292,7 @@ namespace SBDropboxDataStorage
         string path = Identifier;
         // Same rule as in FilesGetPreview: the "rev:" prefix is added once for revision
         // identifiers and left alone when already present.
-        if ((IdentifierType == TSBDropboxDataStorageIdentifierType.idFromRevision) && (!SBStrUtils.__Global.StringStartsWith(path, "rev:")))
+        if ((IdentifierType == TSBDropboxDataStorageIdentifierType.ditRevision) && (!SBStrUtils.__Global.StringStartsWith(path, "rev:")))
           path = "rev:" + path;
 
         Req.SetStringValue("path", path);

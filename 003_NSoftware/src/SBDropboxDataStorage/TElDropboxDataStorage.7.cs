@@ -432,7 +432,7 @@ protected internal void SharingListSharedLinks(string Identifier,
 		// a cursor alone or have no fields at all.
 		if ((Identifier == null ? 0 : Identifier.Length) > 0) {
 			string xFullPath;
-			if (IdentifierType == TSBDropboxDataStorageIdentifierType.idtPath) {
+			if (IdentifierType == TSBDropboxDataStorageIdentifierType.ditPath) {
 				// Path identifiers must be absolute. For example, "/docs" passes and "docs"
 				// throws. The length test repeats the outer check and guards the index.
 				if ((Identifier != null ? Identifier.Length : 0) > 0 && 
@@ -441,10 +441,10 @@ protected internal void SharingListSharedLinks(string Identifier,
 						+" identifier");
 				xFullPath = Identifier;
 			} else 
-			if (IdentifierType == TSBDropboxDataStorageIdentifierType.idtDropboxID) 
+			if (IdentifierType == TSBDropboxDataStorageIdentifierType.ditID) 
 				xFullPath = Identifier;
 			else 
-			if (IdentifierType == TSBDropboxDataStorageIdentifierType.idtDropboxRevisionID) {
+			if (IdentifierType == TSBDropboxDataStorageIdentifierType.ditRevision) {
 				// The prefix is added only when it is missing. For example, both "abc" and
 				// "rev:abc" are sent as "rev:abc".
 				if (SBStrUtils.__Global.StringStartsWith(Identifier, "rev:")) 

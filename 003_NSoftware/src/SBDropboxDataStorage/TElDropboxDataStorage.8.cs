@@ -27,7 +27,7 @@ namespace SBDropboxDataStorage
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "SharingGetSharedLinkFile", "SubPath: " + SubPath);
 				// The password is logged only as asterisks of the same length, so "abc" is written
 				// as "***". A null password logs an empty mask.
-				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlSensitive, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "SharingGetSharedLinkFile", "Password: " + new string(Convert.ToChar(42), (int)((Password != null) ? Password.Length : 0)));
+				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "SharingGetSharedLinkFile", "Password: " + new string(Convert.ToChar(42), (int)((Password != null) ? Password.Length : 0)));
 				if (Stream != null)
 				{
 					SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace, InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "SharingGetSharedLinkFile", "Stream:");

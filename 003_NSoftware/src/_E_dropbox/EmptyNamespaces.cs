@@ -1,0 +1,2 @@
+// Namespaces the Dropbox storage files name in using directives and that no unit declares.
+namespace SBErrorCodes { }
