@@ -316,7 +316,7 @@ namespace SBKMIPBuiltInServer
 					try
 					{
 						RowIndex = FStorage.CreateKey(Algorithm, KeyLength, KeyID);
-						StorageKeyID = SBUtils.__Global.CloneArray(FStorage[RowIndex].KeyID);
+						StorageKeyID = SBUtils.__Global.CloneArray(((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[RowIndex].KeyID);
 					}
 					catch (Exception E)
 					{
@@ -336,8 +336,8 @@ namespace SBKMIPBuiltInServer
 				Self.CopyAttributes(RequestOperation.TemplateAttribute, CurrAttrs);
 				CurrAttrs.AddUniqueIdentifier(UniqueIdentifier);
 				CurrAttrs.AddObjectType(2);
-				CurrAttrs.AddCryptographicAlgorithm(SBKMIPCommon.__Global.KMIPSymmetricKeyAlgorithm((FStorage[RowIndex] as TElSymmetricKeyMaterial).Algorithm));
-				CurrAttrs.AddCryptographicLength((FStorage[RowIndex] as TElSymmetricKeyMaterial).Bits);
+				CurrAttrs.AddCryptographicAlgorithm(SBKMIPCommon.__Global.KMIPSymmetricKeyAlgorithm((((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[RowIndex] as TElSymmetricKeyMaterial).Algorithm));
+				CurrAttrs.AddCryptographicLength((((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[RowIndex] as TElSymmetricKeyMaterial).Bits);
 				CurrAttrs.AddInitialDate(CreationDate);
 				CurrAttrs.AddLastChangeDate(CreationDate);
 				CurrAttrs.AddOriginalCreationDate(CreationDate);
@@ -405,14 +405,14 @@ namespace SBKMIPBuiltInServer
 				Attr = CurrAttrs.GetItemByName("Cryptographic Parameters", 0);
 				if (Attr != null)
 				{
-					(Attr as TElKMIPCryptographicParametersAttribute).CryptographicAlgorithm = SBKMIPCommon.__Global.KMIPSymmetricKeyAlgorithm((FStorage[RowIndex] as TElSymmetricKeyMaterial).Algorithm);
+					(Attr as TElKMIPCryptographicParametersAttribute).CryptographicAlgorithm = SBKMIPCommon.__Global.KMIPSymmetricKeyAlgorithm((((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[RowIndex] as TElSymmetricKeyMaterial).Algorithm);
 				}
 				else
 				{
 					CP = new TElKMIPCryptographicParametersAttribute();
 					try
 					{
-						CP.CryptographicAlgorithm = SBKMIPCommon.__Global.KMIPSymmetricKeyAlgorithm((FStorage[RowIndex] as TElSymmetricKeyMaterial).Algorithm);
+						CP.CryptographicAlgorithm = SBKMIPCommon.__Global.KMIPSymmetricKeyAlgorithm((((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[RowIndex] as TElSymmetricKeyMaterial).Algorithm);
 						CurrAttrs.Add(CP);
 					}
 					finally

@@ -25,6 +25,7 @@ using static SBUtils.__Global;
 using static SBRandom.__Global;
 using static SBConstants.__Global;
 using static SBCryptoProv.__Global;
+using TSBKMIPObjectType = SBKMIPOperations.TSBKMIPObjectType;
 
 namespace SBKMIPBuiltInServer
 {
@@ -348,7 +349,7 @@ namespace SBKMIPBuiltInServer
 					// The existing key material is attached to the certificate, and the
 					// certificate is self-generated against the authority.
 					textCert.PreserveKeyMaterial = true;
-					textCert.SetKeyMaterial((object)FStorage[newIndex] as TElPublicKeyMaterial);
+					textCert.SetKeyMaterial((object)((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[newIndex] as TElPublicKeyMaterial);
 					DoBeforeGenerateCertificate(FConnectionId, textCert, null);
 					
 					try
@@ -407,8 +408,8 @@ namespace SBKMIPBuiltInServer
 					        {
 						        objectCount = FStorage.FindKey(subjectKeyIDLocal, i);
 						        i = objectCount + 1;
-					            if ((objectCount > -1) && ((object)FStorage[objectCount] is TElPublicKeyMaterial) &&
-						          ((object)FStorage[objectCount] as TElPublicKeyMaterial).PublicKey)
+					            if ((objectCount > -1) && ((object)((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[objectCount] is TElPublicKeyMaterial) &&
+						          ((object)((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[objectCount] as TElPublicKeyMaterial).PublicKey)
 							        newIndex = objectCount;
 					        } while (!((objectCount == -1) || (newIndex != -1)));  
 						}
@@ -438,11 +439,11 @@ namespace SBKMIPBuiltInServer
 				          FStorage[index].KeyMaterial.Algorithm));
 				        if (newIndex != -1)
 					        template2.AddCryptographicAlgorithm(
-					          KMIPPublicKeyAlgorithm(((object)FStorage[newIndex] as TElPublicKeyMaterial).Algorithm));
+					          KMIPPublicKeyAlgorithm(((object)((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[newIndex] as TElPublicKeyMaterial).Algorithm));
 					        
 				        template.AddCryptographicLength(FStorage[index].KeyMaterial.Bits);
 				        if (newIndex != -1)
-					        template2.AddCryptographicLength(((object)FStorage[newIndex] as TElPublicKeyMaterial).Bits);
+					        template2.AddCryptographicLength(((object)((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[newIndex] as TElPublicKeyMaterial).Bits);
 					        
 				        template.AddDigitalSignatureAlgorithm(
 				          KMIPSignatureAlgorithm(FStorage[index].SignatureAlgorithm), 0);
@@ -558,7 +559,7 @@ namespace SBKMIPBuiltInServer
 					        {
 						        attribute2 = template2.GetItemByName("Cryptographic Parameters", 0);
 						        ((TElKMIPCryptographicParametersAttribute)attribute2).CryptographicAlgorithm = 
-						          KMIPPublicKeyAlgorithm(((object)FStorage[newIndex] as TElPublicKeyMaterial).Algorithm);
+						          KMIPPublicKeyAlgorithm(((object)((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[newIndex] as TElPublicKeyMaterial).Algorithm);
 					        }
 				        }
 				        else

@@ -498,8 +498,8 @@ namespace SBKMIPBuiltInServer
 					// New key material is stored from the old entries: the private entry with
 					// true, the public with false; i and j are reused here as storage indexes, so
 					// the state values in them were already written by AddState.
-					i = this.FStorage.AddKey(this.FStorage[KeyAttributesStorageIndex], true);
-					j = this.FStorage.AddKey(this.FStorage[PublicKeyAttributesStorageIndex], false);
+					i = this.FStorage.AddKey(((SBUniversalKeyStorage.TElUniversalKeyStorage)this.FStorage)[KeyAttributesStorageIndex], true);
+					j = this.FStorage.AddKey(((SBUniversalKeyStorage.TElUniversalKeyStorage)this.FStorage)[PublicKeyAttributesStorageIndex], false);
 					// The public attributes are saved only if the private save succeeded; a
 					// failure leaves the old keys already changed by the Name move and the 262
 					// link.

@@ -298,7 +298,7 @@ namespace SBKMIPBuiltInServer
 							}
 							// The request must carry the same public key as the stored key.
 							// Otherwise this would be a re-key rather than a re-certify.
-							if (!FStorage[KeyInd].Equals(Req.KeyMaterial, true))
+							if (!((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[KeyInd].Equals(Req.KeyMaterial, true))
 							{
 								this.FailureResponse(RequestOperation.Operation, 0x07, "Invalid certificate request key", RequestOperation.UniqueID, null);
 								return;
@@ -335,7 +335,7 @@ namespace SBKMIPBuiltInServer
 					// PreserveKeyMaterial keeps the existing key pair when Generate runs, instead
 					// of creating a new one.
 					Cert.PreserveKeyMaterial = true;
-					Cert.SetKeyMaterial((object)FStorage[KeyInd] as TElPublicKeyMaterial);
+					Cert.SetKeyMaterial((object)((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[KeyInd] as TElPublicKeyMaterial);
 					this.DoBeforeGenerateCertificate(FConnectionId, Cert, null);
 					try
 					{

@@ -156,25 +156,25 @@ namespace SBKMIPBuiltInServer {
 						try {
 							switch (blockCipherMode) {
 								case 1:
-									crypto = factory.CreateInstance(FStorage[objectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCBC);
+									crypto = factory.CreateInstance(((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[objectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCBC);
 									break;
 								case 2:
-									crypto = factory.CreateInstance(FStorage[objectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmECB);
+									crypto = factory.CreateInstance(((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[objectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmECB);
 									break;
 								case 4:
-									crypto = factory.CreateInstance(FStorage[objectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCFB8);
+									crypto = factory.CreateInstance(((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[objectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCFB8);
 									break;
 								case 6:
-									crypto = factory.CreateInstance(FStorage[objectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCTR);
+									crypto = factory.CreateInstance(((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[objectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCTR);
 									break;
 								case 8:
-									crypto = factory.CreateInstance(FStorage[objectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM);
+									crypto = factory.CreateInstance(((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[objectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM);
 									break;
 								case 9:
-									crypto = factory.CreateInstance(FStorage[objectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmGCM);
+									crypto = factory.CreateInstance(((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[objectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmGCM);
 									break;
 								default:
-									crypto = factory.CreateInstance(FStorage[objectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault);
+									crypto = factory.CreateInstance(((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[objectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault);
 									break;
 							}
 							if ((crypto as SBSymmetricCrypto.TElSymmetricCrypto).Mode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM || (crypto as SBSymmetricCrypto.TElSymmetricCrypto).Mode == SBSymmetricCrypto.TSBSymmetricCryptoMode.cmGCM) {
@@ -189,7 +189,7 @@ namespace SBKMIPBuiltInServer {
 							}
 							else {
 								int keyLength = 0, blockLength = 0;
-								factory.GetDefaultKeyAndBlockLengths(FStorage[objectIndex].Algorithm, ref keyLength, ref blockLength);
+								factory.GetDefaultKeyAndBlockLengths(((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[objectIndex].Algorithm, ref keyLength, ref blockLength);
 								if (((RequestOperation.IVCounterNonce != null) ? RequestOperation.IVCounterNonce.Length : 0) > 0) {
 									iv = RequestOperation.IVCounterNonce;
 								}
@@ -257,12 +257,12 @@ namespace SBKMIPBuiltInServer {
 			try {
 				switch (objectType) {
 					case 2:
-						if (!((FStorage[objectIndex]) is SBSymmetricCrypto.TElSymmetricKeyMaterial)) {
+						if (!((((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[objectIndex]) is SBSymmetricCrypto.TElSymmetricKeyMaterial)) {
 							FailureResponse(RequestOperation.Operation, 10, "Object type does not match type of cryptographic object provided", RequestOperation.UniqueID, null);
 							return ;
 						}
 						try {
-							(crypto as SBSymmetricCrypto.TElSymmetricCrypto).KeyMaterial = (FStorage[objectIndex] as SBSymmetricCrypto.TElSymmetricKeyMaterial);
+							(crypto as SBSymmetricCrypto.TElSymmetricCrypto).KeyMaterial = (((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[objectIndex] as SBSymmetricCrypto.TElSymmetricKeyMaterial);
                             if (((iv != null) ? iv.Length : 0) > 0) {
 								(crypto as SBSymmetricCrypto.TElSymmetricCrypto).KeyMaterial.IV = iv;
 							}
@@ -321,12 +321,12 @@ namespace SBKMIPBuiltInServer {
 						}
 						break;
 					case 3:
-						if (!((FStorage[objectIndex]) is SBPublicKeyCrypto.TElPublicKeyMaterial)) {
+						if (!((((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[objectIndex]) is SBPublicKeyCrypto.TElPublicKeyMaterial)) {
 							FailureResponse(RequestOperation.Operation, 10, "Object type does not match type of cryptographic object provided", RequestOperation.UniqueID, null);
 							return ;
 						}
 						try {
-							(crypto as SBPublicKeyCrypto.TElRSAPublicKeyCrypto).KeyMaterial = (FStorage[objectIndex] as SBPublicKeyCrypto.TElPublicKeyMaterial);
+							(crypto as SBPublicKeyCrypto.TElRSAPublicKeyCrypto).KeyMaterial = (((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[objectIndex] as SBPublicKeyCrypto.TElPublicKeyMaterial);
 							if (RequestOperation.InitIndicator) {
 								FailureResponse(RequestOperation.Operation, 8, "Multi-part encryption with public key not supported", RequestOperation.UniqueID, null);
 								return ;

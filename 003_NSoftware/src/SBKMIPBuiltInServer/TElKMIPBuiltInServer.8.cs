@@ -211,27 +211,27 @@ namespace SBKMIPBuiltInServer
 								switch (lBlockCipherMode)
 								{
 									case 1:
-										lCrypt = lFactory.CreateInstance(FStorage[lObjectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCBC);
+										lCrypt = lFactory.CreateInstance(((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[lObjectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCBC);
 										break;
 									case 2:
-										lCrypt = lFactory.CreateInstance(FStorage[lObjectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmECB);
+										lCrypt = lFactory.CreateInstance(((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[lObjectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmECB);
 										break;
 									case 4:
-										lCrypt = lFactory.CreateInstance(FStorage[lObjectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCFB8);
+										lCrypt = lFactory.CreateInstance(((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[lObjectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCFB8);
 										break;
 									case 6:
-										lCrypt = lFactory.CreateInstance(FStorage[lObjectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCTR);
+										lCrypt = lFactory.CreateInstance(((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[lObjectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCTR);
 										break;
 									case 8:
-										lCrypt = lFactory.CreateInstance(FStorage[lObjectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM);
+										lCrypt = lFactory.CreateInstance(((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[lObjectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCCM);
 										break;
 									case 9:
-										lCrypt = lFactory.CreateInstance(FStorage[lObjectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmGCM);
+										lCrypt = lFactory.CreateInstance(((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[lObjectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmGCM);
 										break;
 									default:
 										// Any block cipher mode not listed, including -1 for not
 										// set, falls back to the algorithm's default mode.
-										lCrypt = lFactory.CreateInstance(FStorage[lObjectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault);
+										lCrypt = lFactory.CreateInstance(((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[lObjectIndex].Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault);
 										break;
 								}
 								
@@ -251,7 +251,7 @@ namespace SBKMIPBuiltInServer
 									int lKeyLength = 0;
 									int lBlockLength = 0;
 
-									lFactory.GetDefaultKeyAndBlockLengths(FStorage[lObjectIndex].Algorithm, ref lKeyLength, ref lBlockLength);
+									lFactory.GetDefaultKeyAndBlockLengths(((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[lObjectIndex].Algorithm, ref lKeyLength, ref lBlockLength);
 									if (((RequestOperation.IVCounterNonce != null) ? ((Array)(RequestOperation.IVCounterNonce)).Length : 0) > 0)
 										ResVal = RequestOperation.IVCounterNonce;
 									else
@@ -348,7 +348,7 @@ namespace SBKMIPBuiltInServer
 						{
 							// The stored object must really hold symmetric key material before it
 							// is cast. Otherwise the cast would throw.
-							if (!(FStorage[lObjectIndex] is SBSymmetricCrypto.TElSymmetricKeyMaterial))
+							if (!(((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[lObjectIndex] is SBSymmetricCrypto.TElSymmetricKeyMaterial))
 							{
 								FailureResponse(RequestOperation.Operation, 10, "Object type does not match type of cryptographic object provided", RequestOperation.UniqueID, null);
 								return;
@@ -356,7 +356,7 @@ namespace SBKMIPBuiltInServer
 							
 							try
 							{
-								((SBSymmetricCrypto.TElSymmetricCrypto)(lCrypt)).KeyMaterial = ((SBSymmetricCrypto.TElSymmetricKeyMaterial)(FStorage[lObjectIndex]));
+								((SBSymmetricCrypto.TElSymmetricCrypto)(lCrypt)).KeyMaterial = ((SBSymmetricCrypto.TElSymmetricKeyMaterial)(((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[lObjectIndex]));
 								// The IV is set only when one exists. In CCM and GCM, ResVal stays
 								// empty and the nonce is set on the cipher instead.
 								if (((ResVal != null) ? ((Array)(ResVal)).Length : 0) > 0)
@@ -448,7 +448,7 @@ namespace SBKMIPBuiltInServer
 						break;
 
 					case 4:
-						if (!(FStorage[lObjectIndex] is SBPublicKeyCrypto.TElPublicKeyMaterial))
+						if (!(((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[lObjectIndex] is SBPublicKeyCrypto.TElPublicKeyMaterial))
 						{
 							FailureResponse(RequestOperation.Operation, 10, "Object type does not match type of cryptographic object provided", RequestOperation.UniqueID, null);
 							return;
@@ -456,7 +456,7 @@ namespace SBKMIPBuiltInServer
 						
 						try
 						{
-							((SBPublicKeyCrypto.TElRSAPublicKeyCrypto)(lCrypt)).KeyMaterial = ((SBPublicKeyCrypto.TElPublicKeyMaterial)(FStorage[lObjectIndex]));
+							((SBPublicKeyCrypto.TElRSAPublicKeyCrypto)(lCrypt)).KeyMaterial = ((SBPublicKeyCrypto.TElPublicKeyMaterial)(((SBUniversalKeyStorage.TElUniversalKeyStorage)FStorage)[lObjectIndex]));
 							// Multi-part is refused here only after the key is set. A continued
 							// request never reaches this branch with an RSA object, because only
 							// symmetric ciphers are ever saved.

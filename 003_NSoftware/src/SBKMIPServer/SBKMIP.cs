@@ -13,7 +13,7 @@ namespace SBKMIPServer
 		}
 	}
 	
-	internal class TSBKMIPObjectState
+	internal partial class TSBKMIPObjectState
 	{
 		public static int Value;
 		

@@ -30,7 +30,7 @@ namespace SBKMIPServer
 	}
 
 	/// <summary>Result reasons (KMIP spec 9.1.3.2.29) the server answers with.</summary>
-	internal static class TSBKMIPResultReason
+	internal static partial class TSBKMIPResultReason
 	{
 		public const int srsInvalidMessage = SBKMIPConstants.__Global.SB_KMIP_RESULT_REASON_INVALID_MESSAGE;
 		public const int srsIncompatibleOperation = SBKMIPConstants.__Global.SB_KMIP_RESULT_REASON_OPERATION_NOT_SUPPORTED;

@@ -1,0 +1,163 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using Xunit;
+using SBKMIPAttributes;
+using SBKMIPBuiltInServer;
+using SBKMIPCommon;
+using SBKMIPEncodingCommon;
+using SBKMIPMessage;
+using SBKMIPMessageEncoding;
+using SBKMIPOperations;
+using C = SBKMIPConstants.__Global;
+
+namespace NSoftware.Tests
+{
+	// The built-in KMIP server's request processing (not licence-gated) driven with requests that went
+	// through TTLV, its responses read back through TTLV; the storage is a file in a temporary folder.
+	public class KmipBuiltInServerTests : IDisposable
+	{
+		private readonly string Dir = Path.Combine(Path.GetTempPath(), "kmipbis-" + Guid.NewGuid().ToString("N"));
+		private static readonly byte[] AesKey = new byte[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15 };
+
+		public KmipBuiltInServerTests() { Directory.CreateDirectory(Dir); }
+
+		public void Dispose() { try { Directory.Delete(Dir, true); } catch (IOException) { } }
+
+		private TElKMIPBuiltInServer NewServer()
+		{
+			TElKMIPBuiltInServer Server = new TElKMIPBuiltInServer();
+			Server.InitServer(1, Path.Combine(Dir, "store.bin"), 1, 2);
+			Server.OnAuthenticationValidate += (object s, long id, TElKMIPCredentialList a, ref bool v) => v = true;
+			return Server;
+		}
+
+		private static TElKMIPRequestMessage NewMessage()
+		{
+			TElKMIPRequestMessage Msg = new TElKMIPRequestMessage(1, 2);
+			Msg.BatchErrorContinuationOption = C.SB_KMIP_BATCH_ERROR_CONTINUATION_OPTION_STOP;
+			Msg.BatchOrderOption = true;
+			return Msg;
+		}
+
+		// Request -> TTLV -> request, processed, response -> TTLV -> response.
+		private static TElKMIPResponseMessage Exchange(TElKMIPBuiltInServer Server, TElKMIPRequestMessage Request)
+		{
+			TElKMIPNode Node = new TElKMIPNode();
+			Request.SaveToNode(Node);
+			byte[] Bytes = null;
+			new TElKMIPTTLVEncoder().Encode(Node, ref Bytes);
+			Node = new TElKMIPNode();
+			new TElKMIPTTLVEncoder().Decode(Bytes, Node);
+			TElKMIPRequestMessage Received = new TElKMIPRequestMessage();
+			Received.LoadFromNode(Node, true);
+
+			TElKMIPResponseMessage Response = new TElKMIPResponseMessage();
+			Server.Process(Received, ref Response);
+			Node = new TElKMIPNode();
+			Response.SaveToNode(Node);
+			Bytes = null;
+			new TElKMIPTTLVEncoder().Encode(Node, ref Bytes);
+			Node = new TElKMIPNode();
+			new TElKMIPTTLVEncoder().Decode(Bytes, Node);
+			TElKMIPResponseMessage Back = new TElKMIPResponseMessage();
+			Back.LoadFromNode(Node, true);
+			return Back;
+		}
+
+		private static void AddRegisterAes(TElKMIPRequestMessage Msg, int UsageMask, string Name)
+		{
+			TElKMIPRegisterRequest Reg = (TElKMIPRegisterRequest)Msg[Msg.AddBatchItem(C.SB_KMIP_OPERATION_REGISTER)];
+			Reg.ObjectType = C.SB_KMIP_OBJECT_TYPE_SYMMETRIC_KEY;
+			TElKMIPSymmetricKeyObject Key = new TElKMIPSymmetricKeyObject(C.SB_KMIP_KEY_FORMAT_TYPE_RAW);
+			Key.KeyBlock.KeyValue = new TElKMIPPlaintextKeyValue(AesKey);
+			Key.KeyBlock.CryptographicAlgorithm = C.SB_KMIP_CRYPTOGRAPHIC_ALGORITHM_AES;
+			Key.KeyBlock.CryptographicLength = 128;
+			Reg.RegisteredObject = Key;
+			Reg.TemplateAttribute.AddCryptographicUsageMask(UsageMask);
+			Reg.TemplateAttribute.AddName(Name, C.SB_KMIP_NAME_TYPE_TEXT);
+		}
+
+		[Fact]
+		public void RegisteredKeyIsKeptAndServedUntilRevokedAndDestroyed()
+		{
+			string ID;
+			TElKMIPBuiltInServer Server = NewServer();
+			TElKMIPRequestMessage Msg = NewMessage();
+			AddRegisterAes(Msg, 0x0C, "key-1");
+			Msg.AddBatchItem(C.SB_KMIP_OPERATION_GET); // no identifier: the one Register set
+			TElKMIPGetAttributesRequest GA = (TElKMIPGetAttributesRequest)Msg[Msg.AddBatchItem(C.SB_KMIP_OPERATION_GET_ATTRIBUTES)];
+			GA.AddAttributeName("State");
+			GA.AddAttributeName("Name");
+			TElKMIPResponseMessage Resp = Exchange(Server, Msg);
+
+			Assert.Equal(3, Resp.BatchCount);
+			for (int i = 0; i < 3; i++)
+				Assert.Equal(0, Resp[i].ResultStatus);
+			ID = ((TElKMIPRegisterResponse)Resp[0]).UniqueIdentifier;
+			TElKMIPGetResponse Get = (TElKMIPGetResponse)Resp[1];
+			Assert.Equal(ID, Get.UniqueIdentifier);
+			TElKMIPSymmetricKeyObject Got = Assert.IsType<TElKMIPSymmetricKeyObject>(Get.ReturnedObject);
+			Assert.Equal(AesKey, ((TElKMIPPlaintextKeyValue)Got.KeyBlock.KeyValue).KeyMaterial);
+			Assert.Equal(C.SB_KMIP_CRYPTOGRAPHIC_ALGORITHM_AES, Got.KeyBlock.CryptographicAlgorithm);
+			TElKMIPAttributesList Attrs = ((TElKMIPGetAttributesResponse)Resp[2]).Attributes;
+			Assert.Equal(2, Attrs.Count);
+			Assert.Equal(C.SB_KMIP_STATE_ACTIVE, ((TElKMIPStateAttribute)Attrs.GetItemByName("State")).Value);
+			Assert.Equal("key-1", ((TElKMIPNameAttribute)Attrs.GetItemByName("Name")).NameValue);
+
+			// A new server instance on the same file: the key was committed. Active keys are not
+			// destroyed; revoked (deactivated) ones are, and are then gone.
+			Server = NewServer();
+			Msg = NewMessage();
+			Msg.BatchErrorContinuationOption = C.SB_KMIP_BATCH_ERROR_CONTINUATION_OPTION_CONTINUE;
+			((TElKMIPDestroyRequest)Msg[Msg.AddBatchItem(C.SB_KMIP_OPERATION_DESTROY)]).UniqueIdentifier = ID;
+			TElKMIPRevokeRequest Revoke = (TElKMIPRevokeRequest)Msg[Msg.AddBatchItem(C.SB_KMIP_OPERATION_REVOKE)];
+			Revoke.UniqueIdentifier = ID;
+			Revoke.RevocationReason.ReasonCode = C.SB_KMIP_REVOCATION_REASON_CODE_SUPERSEDED;
+			((TElKMIPDestroyRequest)Msg[Msg.AddBatchItem(C.SB_KMIP_OPERATION_DESTROY)]).UniqueIdentifier = ID;
+			((TElKMIPGetRequest)Msg[Msg.AddBatchItem(C.SB_KMIP_OPERATION_GET)]).UniqueIdentifier = ID;
+			Resp = Exchange(Server, Msg);
+			Assert.Equal(4, Resp.BatchCount);
+			Assert.Equal(C.SB_KMIP_RESULT_STATUS_FAILED, Resp[0].ResultStatus);
+			Assert.Equal(C.SB_KMIP_RESULT_REASON_PERMISSION_DENIED, Resp[0].ResultReason);
+			Assert.Equal(0, Resp[1].ResultStatus);
+			Assert.Equal(0, Resp[2].ResultStatus);
+			Assert.Equal(C.SB_KMIP_RESULT_REASON_ITEM_NOT_FOUND, Resp[3].ResultReason);
+			Assert.Equal("Object not found", Resp[3].ResultMessage);
+		}
+
+		[Fact]
+		public void HashAndMacAreComputedWithTheStoredKeyAndPartsJoin()
+		{
+			TElKMIPBuiltInServer Server = NewServer();
+			TElKMIPRequestMessage Msg = NewMessage();
+			AddRegisterAes(Msg, C.SB_KMIP_CRYPTOGRAPHIC_USAGE_MASK_MAC_GENERATE, "mac-key");
+			TElKMIPMACRequest Mac = (TElKMIPMACRequest)Msg[Msg.AddBatchItem(C.SB_KMIP_OPERATION_MAC)];
+			Mac.CryptographicParameters = new TElKMIPCryptographicParameters();
+			Mac.CryptographicParameters.CryptographicAlgorithm = C.SB_KMIP_CRYPTOGRAPHIC_ALGORITHM_HMAC_SHA256;
+			Mac.Data = new byte[] { 1, 2, 3 };
+			TElKMIPHashRequest Hash = (TElKMIPHashRequest)Msg[Msg.AddBatchItem(C.SB_KMIP_OPERATION_HASH)];
+			Hash.CryptographicParameters.HashingAlgorithm = C.SB_KMIP_HASHING_ALGORITHM_SHA256;
+			Hash.Data = new byte[] { 0x61, 0x62 };
+			Hash.InitIndicator = true;
+			TElKMIPResponseMessage Resp = Exchange(Server, Msg);
+			Assert.Equal(3, Resp.BatchCount);
+			Assert.Equal(new HMACSHA256(AesKey).ComputeHash(new byte[] { 1, 2, 3 }), ((TElKMIPMACResponse)Resp[1]).MACData);
+			byte[] Correlation = ((TElKMIPHashResponse)Resp[2]).CorrelationValue;
+			Assert.NotEmpty(Correlation);
+
+			Msg = NewMessage();
+			Hash = (TElKMIPHashRequest)Msg[Msg.AddBatchItem(C.SB_KMIP_OPERATION_HASH)];
+			Hash.CorrelationValue = Correlation;
+			Hash.Data = new byte[] { 0x63 };
+			Hash.FinalIndicator = true;
+			Resp = Exchange(Server, Msg);
+			Assert.Equal(0, Resp[0].ResultStatus);
+			Assert.Equal(SHA256.HashData(new byte[] { 0x61, 0x62, 0x63 }), ((TElKMIPHashResponse)Resp[0]).Data);
+
+			// The operation ended with Final: its correlation value is no longer known.
+			Resp = Exchange(Server, Msg);
+			Assert.Equal(C.SB_KMIP_RESULT_REASON_ITEM_NOT_FOUND, Resp[0].ResultReason);
+		}
+	}
+}
