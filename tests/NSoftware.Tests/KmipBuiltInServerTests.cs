@@ -9,6 +9,8 @@ using SBKMIPEncodingCommon;
 using SBKMIPMessage;
 using SBKMIPMessageEncoding;
 using SBKMIPOperations;
+using SBKMIPServerTransports;
+using SBKMIPSimpleServer;
 using C = SBKMIPConstants.__Global;
 
 namespace NSoftware.Tests
@@ -158,6 +160,82 @@ namespace NSoftware.Tests
 			// The operation ended with Final: its correlation value is no longer known.
 			Resp = Exchange(Server, Msg);
 			Assert.Equal(C.SB_KMIP_RESULT_REASON_ITEM_NOT_FOUND, Resp[0].ResultReason);
+		}
+			// The simple server's HTTP transport, its HTTP server reachable for a connection fed by hand.
+		private sealed class TransportProbe : TElKMIPHTTPServerTransport
+		{
+			public SBHTTPSServer.TElSimpleHTTPSServer HttpServer { get { return FServer; } }
+			public TransportProbe()
+			{
+				FServer = new HttpServerProbe();
+				FServer.OnRequest += DoRequest;
+			}
+		}
+
+		// Lists a hand-fed connection under its thread id, as accepting a socket would.
+		private sealed class HttpServerProbe : SBHTTPSServer.TElSimpleHTTPSServer
+		{
+			public void Register(SBTCPServer.TElTCPServerClientThread Thread)
+			{
+				FConnections.Add(Thread);
+				FConnectionsMap.Add(Thread.ThreadId.ToString(), Thread);
+			}
+		}
+
+		private sealed class SimpleServerProbe : TElKMIPSimpleServer
+		{
+			public readonly TransportProbe Probe = new TransportProbe();
+			public SimpleServerProbe()
+			{
+				FTransport = Probe;
+				Probe.OnError += DoError;
+				Probe.OnRequestReceived += DoRequestReceived;
+			}
+		}
+
+		private sealed class HttpProbe : SBHTTPSServer.TElHTTPSServer
+		{
+			public void Receive(byte[] Data) { IntDoData(this, Data); }
+		}
+
+		// A connection of the simple HTTP server fed as its socket would feed it.
+		private sealed class ConnectionProbe : SBHTTPSServer.TElSimpleHTTPSServerThread
+		{
+			protected override SBBaseClasses.TElTransportControlBase CreateTransport() { FHTTPS = new HttpProbe(); return FHTTPS; }
+			public void Start(SBHTTPSServer.TElSimpleHTTPSServer Server) { Owner = Server; Setup(); }
+			public void Receive(byte[] Data) { ((HttpProbe)FHTTPS).Receive(Data); }
+		}
+
+		[Fact]
+		public void SimpleServerHandsPostedRequestsToTheBuiltInServerAndAnswersBehindTheLicence()
+		{
+			SimpleServerProbe Server = new SimpleServerProbe();
+			Assert.Throws<SBKMIPConstants.EElKMIPError>(() => Server.Start(0)); // not initialised: no listener made
+			Server.InitServer(Path.Combine(Dir, "simple.bin"), 1, 2);
+			int Seen = 0;
+			string Errors = "";
+			Server.OnError += (string M) => Errors += M + ";";
+			Server.OnAuthenticationValidate += (object s, long id, TElKMIPCredentialList a, ref bool v) => v = true;
+			Server.OnRequest += (object s, long id, int Operation, TElKMIPCredentialList a, ref bool Reject) => Seen = Operation;
+
+			TElKMIPRequestMessage Msg = NewMessage();
+			AddRegisterAes(Msg, 0x0C, "k");
+			TElKMIPNode Node = new TElKMIPNode();
+			Msg.SaveToNode(Node);
+			byte[] Body = null;
+			new TElKMIPTTLVEncoder().Encode(Node, ref Body);
+			byte[] Head = System.Text.Encoding.ASCII.GetBytes("POST /kmip HTTP/1.1\r\nHost: a\r\nContent-Type: application/octet-stream\r\nContent-Length: " + Body.Length + "\r\n\r\n");
+			byte[] Request = new byte[Head.Length + Body.Length];
+			Buffer.BlockCopy(Head, 0, Request, 0, Head.Length);
+			Buffer.BlockCopy(Body, 0, Request, Head.Length, Body.Length);
+
+			ConnectionProbe Conn = new ConnectionProbe();
+			Conn.Start(Server.Probe.HttpServer);
+			((HttpServerProbe)Server.Probe.HttpServer).Register(Conn);
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => Conn.Receive(Request));
+			Assert.Equal("", Errors);
+			Assert.Equal(C.SB_KMIP_OPERATION_REGISTER, Seen);
+			Assert.True(File.Exists(Path.Combine(Dir, "simple.bin")));
 		}
 	}
 }
