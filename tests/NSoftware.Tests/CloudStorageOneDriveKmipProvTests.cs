@@ -1,0 +1,90 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Xunit;
+using SBHTTPSClient;
+using SBJSON;
+using SBOneDriveDataStorage;
+
+namespace NSoftware.Tests
+{
+	public class CloudStorageOneDriveKmipProvTests
+	{
+		class OneDrive : TElOneDriveDataStorage
+		{
+			public static string Item(string drive, string reference) => ItemUrl(drive, reference);
+			public static string Child(string drive, string parent, string name) => ChildUrl(drive, parent, name);
+			public static string Move(string drive, string id, string name) => MoveBody(drive, id, name).Write();
+			public static void Check(int status, string body) => CheckReply(status, "Reason", body == null ? null : Encoding.UTF8.GetBytes(body));
+			public static long Next(string body, long def) => NextExpectedOffset((TElJsonObject)TElJsonEntity.Read(body), def);
+			public TElOneDriveDataStorageObject Parse(string body, string drive) => LoadDataObject((TElJsonObject)TElJsonEntity.Read(body), drive);
+		}
+
+		[Fact]
+		public void OneDrive_GraphRequestsAndReplies()
+		{
+			Assert.Equal("https://graph.microsoft.com/v1.0/me/drive/root", OneDrive.Item("", ""));
+			Assert.Equal("https://graph.microsoft.com/v1.0/drives/b%21x/items/01AB%2123", OneDrive.Item("b!x", "01AB!23"));
+			Assert.Equal("https://graph.microsoft.com/v1.0/drives/d1/root:/Docs/a%20b.txt", OneDrive.Item("d1", "/Docs/a b.txt"));
+			Assert.Equal("https://graph.microsoft.com/v1.0/drives/d1/items/F1:/r%26d.txt", OneDrive.Child("d1", "F1", "r&d.txt"));
+			var move = (TElJsonObject)TElJsonEntity.Read(OneDrive.Move("d2", "F9", ""));
+			Assert.Equal("F9", move.GetObject("parentReference").GetStringValue("id"));
+			Assert.Equal("d2", move.GetObject("parentReference").GetStringValue("driveId"));
+			Assert.False(move.ValueExists("name"));
+
+			OneDrive.Check(204, null);
+			var e = Assert.Throws<EElOneDriveServerError>(() => OneDrive.Check(404, "{\"error\":{\"code\":\"itemNotFound\",\"message\":\"The resource could not be found.\"}}"));
+			Assert.Equal(("itemNotFound", "The resource could not be found."), (e.Code, e.Description));
+			Assert.Contains("itemNotFound", e.Message);
+			Assert.Throws<EElOneDriveDataStorageError>(() => OneDrive.Check(502, "<html>bad gateway</html>"));
+
+			Assert.Equal(327680, OneDrive.Next("{\"expirationDateTime\":\"2030-01-01T00:00:00Z\",\"nextExpectedRanges\":[\"327680-\"]}", 0));
+			Assert.Equal(77, OneDrive.Next("{}", 77));
+
+			var s = new OneDrive();
+			var folder = Assert.IsType<TElOneDriveFolder>(s.Parse("{\"id\":\"F1\",\"name\":\"Docs\",\"folder\":{\"childCount\":3},\"parentReference\":{\"driveId\":\"d1\",\"id\":\"R\"},\"createdDateTime\":\"2024-05-01T10:20:30Z\"}", ""));
+			Assert.Equal(("F1", "Docs", 3, "d1", "R"), (folder.ID, folder.Name, folder.ChildCount, folder.DriveID, folder.ParentID));
+			Assert.Equal(new DateTime(2024, 5, 1, 10, 20, 30), folder.Created);
+			var file = Assert.IsType<TElOneDriveFile>(s.Parse("{\"id\":\"I2\",\"name\":\"a.txt\",\"size\":12,\"file\":{},\"webUrl\":\"https://x.example/a%20b\"}", "d1"));
+			Assert.Equal((12L, "https://x.example/a b", "d1"), (file.Size, file.WebURL, file.DriveID));
+		}
+
+		[Fact]
+		public void OneDrive_RequestIsLicenceGated()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			try
+			{
+				var client = new TElHTTPSClient
+				{
+					UseHTTPProxy = true,
+					HTTPProxyHost = "127.0.0.1",
+					HTTPProxyPort = ((IPEndPoint)listener.LocalEndpoint).Port
+				};
+				var s = new TElOneDriveDataStorage { HTTPClient = client, AccessToken = "token" };
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => s.FindDrive("d1"));
+				Assert.False(listener.Pending());
+			}
+			finally
+			{
+				listener.Stop();
+			}
+		}
+
+		[Fact]
+		public void Kmip_RecommendedCurveTable()
+		{
+			Assert.Equal(7, SBKMIPCommon.__Global.KMIPEllipticCurve(SBECCommon.__Global.GetCurveByOID(SBConstants.__Global.SB_OID_EC_PRIME256V1)));
+			Assert.Equal(10, SBKMIPCommon.__Global.KMIPEllipticCurve(SBECCommon.__Global.GetCurveByOID(SBConstants.__Global.SB_OID_EC_SECP384R1)));
+			Assert.Equal(3, SBKMIPCommon.__Global.KMIPEllipticCurve(SBECCommon.__Global.GetCurveByOID(SBConstants.__Global.SB_OID_EC_SECT163R2)));
+			Assert.Equal(25, SBKMIPCommon.__Global.KMIPEllipticCurve(SBECCommon.__Global.GetCurveByOID(SBConstants.__Global.SB_OID_EC_SECP256K1)));
+			Assert.Equal(68, SBKMIPCommon.__Global.KMIPEllipticCurve(SBECCommon.__Global.GetCurveByOID(SBConstants.__Global.SB_OID_EC_BRAINPOOLP512T1)));
+			Assert.Equal(-1, SBKMIPCommon.__Global.KMIPEllipticCurve(SBECCommon.__Global.GetCurveByOID(SBConstants.__Global.SB_OID_EC_C2ONB191V4)));
+			Assert.Equal(25088, SBKMIPCommon.__Global.EllipticCurveFromKMIP(69));
+			for (int k = 1; k <= 68; k++)
+				Assert.Equal(k, SBKMIPCommon.__Global.KMIPEllipticCurve(SBKMIPCommon.__Global.EllipticCurveFromKMIP(k)));
+		}
+	}
+}
