@@ -1,0 +1,274 @@
+using System;
+using System.IO;
+using SBSAMLIdentityProvider;
+using SBSAMLServiceProvider;
+using SBXMLCore;
+using SBXMLSAMLBind;
+using SBXMLSAMLCommon;
+using SBXMLSAMLCore;
+using SBXMLSAMLMetadata;
+using SBXMLSAMLProtocol;
+using Xunit;
+
+namespace NSoftware.Tests
+{
+	/// <summary>
+	/// The SAML identity provider engine (chunk F): an AuthnRequest as the service provider engine
+	/// builds it is answered by the IdP's message layer and the Response read back as the service
+	/// provider reads it; metadata both ways; refusals; and the gated parts (signing, encryption,
+	/// the session's HTTPS engine) ending in the licence error.
+	/// </summary>
+	public class DocsSamlIdpTests : IDisposable
+	{
+		private const string IdPURL = "http://127.0.0.1:8090";
+		private const string SPURL = "http://127.0.0.1:8080";
+		private readonly string MetaFile = Path.Combine(Path.GetTempPath(), "sbf8-sp-" + Guid.NewGuid().ToString("N") + ".xml");
+
+		public void Dispose()
+		{
+			if (File.Exists(MetaFile))
+				File.Delete(MetaFile);
+		}
+
+		private sealed class IdPThreadProbe : TElSimpleSAMLIdPServerSessionThread
+		{
+			public void Start(TElSimpleSAMLIdPServer Server) { Owner = Server; Setup(); }
+			public void OpenEngine() { Open(); }
+		}
+
+		/// <summary>
+		/// The service provider as the IdP knows it: read from the metadata the library's SP
+		/// server writes (POST assertion consumer service by default).
+		/// </summary>
+		private TElSAMLServiceProviderInfo ServiceProviderFromItsMetadata()
+		{
+			TElSimpleSAMLSPServer sp = new TElSimpleSAMLSPServer();
+			sp.URL = SPURL;
+			using (FileStream fs = File.Create(MetaFile))
+				sp.SaveMetadata(fs);
+			TElSAMLServiceProviderInfo info = new TElSAMLServiceProviderInfo();
+			info.LoadMetadata(MetaFile);
+			return info;
+		}
+
+		private static TElSAMLIdentityProvider NewIdP()
+		{
+			TElSAMLIdentityProvider idp = new TElSAMLIdentityProvider();
+			idp.URL = IdPURL;
+			idp.SignResponse = false;
+			TElSAMLIDPPasswordMemoryAuthSource users = new TElSAMLIDPPasswordMemoryAuthSource();
+			users.Add("alice", "secret");
+			idp.AuthSource = users;
+			return idp;
+		}
+
+		/// <summary>
+		/// An AuthnRequest built the way the SP engine's SendAuthnRequest builds it, sent in the
+		/// POST binding (the SP's auto-posting page) and read back from that form.
+		/// Until A's B64FinalizeEncoding keeps the encoder tail on the size query (asked of the
+		/// lead), the binding's base64 drops the last bytes of a message whose length is not a
+		/// multiple of 3; the requests are padded (ProviderName) and the IDs and URLs of the
+		/// responses give whole groups, so the round trips test the
+		/// IdP and not that fault. The redirect binding (deflated, length varies with the time)
+		/// is not used for that reason.
+		/// </summary>
+		private static string AuthnRequestThroughPost(string Issuer, string Destination, string Id)
+		{
+			TElSAMLAuthnRequestElement req = new TElSAMLAuthnRequestElement();
+			req.ID = Id;
+			req.IssueInstant = SBXMLSAMLCore.__Global.CurrentDateTime();
+			req.Destination = Destination;
+			req.AssertionConsumerServiceURL = SPURL + "/sp/AssertionConsumerService";
+			req.ProtocolBinding = TElSAMLBinding.BindingToStr(16);
+			req.Issuer = new TElSAMLIssuerElement();
+			req.Issuer.Value = Issuer;
+			req.NameIDPolicy = new TElSAMLNameIDPolicyElement();
+			req.NameIDPolicy.AllowCreate = true;
+			req.NameIDPolicy.UseAllowCreate = true;
+			req.NameIDPolicy.Format = "urn:oasis:names:tc:SAML:2.0:nameid-format:transient";
+			TElXMLDOMDocument doc = new TElXMLDOMDocument();
+			doc.AppendChild(req.SaveToXML(doc));
+			// a provider name of the length that makes whole base64 groups (see above)
+			for (int pad = 0; doc.DocumentElement.GetOuterXMLCanonical(1).Length % 3 != 0; pad++)
+			{
+				req.ProviderName = "SP" + new string('x', pad);
+				doc = new TElXMLDOMDocument();
+				doc.AppendChild(req.SaveToXML(doc));
+			}
+			TElSAMLPOSTBinding outgoing = new TElSAMLPOSTBinding();
+			outgoing.Mode = TSBSAMLPOSTBindingMode.spmServer;
+			outgoing.URL = Destination;
+			outgoing.RelayState = SPURL + "/protected/page";
+			string page = outgoing.SaveRequest(doc);
+			TElSAMLPOSTBinding incoming = new TElSAMLPOSTBinding();
+			string xml = incoming.LoadRequest(page);
+			Assert.Equal(SPURL + "/protected/page", incoming.RelayState);
+			Assert.EndsWith("</samlp:AuthnRequest>", xml);
+			return xml;
+		}
+
+		/// <summary>
+		/// The service provider's reading of a Response: the POST page through the binding, the
+		/// Response element with a signature handler attached, as TElSAMLServiceProvider.LoadResponse
+		/// does.
+		/// </summary>
+		private static TElSAMLResponseElement ReadAsServiceProvider(string Page, out string RelayState)
+		{
+			TElSAMLPOSTBinding post = new TElSAMLPOSTBinding();
+			string xml = post.LoadResponse(Page);
+			RelayState = post.RelayState;
+			Assert.EndsWith("</samlp:Response>", xml);
+			TElXMLDOMDocument doc = new TElXMLDOMDocument();
+			doc.LoadFromStream(new MemoryStream(SBStrUtils.__Global.StrToUTF8(xml)));
+			TElSAMLResponseElement resp = Assert.IsType<TElSAMLResponseElement>(TElSAMLResponseElement.GetInstance(doc));
+			resp.Handler = new TElSAMLSignatureHandler();
+			resp.LoadFromXML(doc.DocumentElement);
+			return resp;
+		}
+
+		[Fact]
+		public void AuthnRequestOfTheServiceProviderIsAnsweredWithAnAssertionItReads()
+		{
+			TElSAMLIdentityProvider idp = NewIdP();
+			TElSAMLServiceProviderInfo spInfo = ServiceProviderFromItsMetadata();
+			idp.AddServiceProvider(spInfo);
+			string xml = AuthnRequestThroughPost(SPURL + "/sp/metadata", IdPURL + idp.SingleSignOnService, "_req1");
+
+			TElSAMLServiceProviderInfo sp;
+			TElSAMLRequestAbstractType loaded = TElSAMLIdPMessages.LoadRequest(idp, xml, out sp);
+			TElSAMLAuthnRequestElement req = Assert.IsType<TElSAMLAuthnRequestElement>(loaded);
+			Assert.Same(spInfo, sp);
+			Assert.Equal("", TElSAMLIdPMessages.CheckRequest(idp, req, sp, IdPURL + idp.SingleSignOnService));
+			TElSAMLEndpoint acs = TElSAMLIdPMessages.ChooseAssertionConsumerService(idp, sp, req);
+			Assert.Equal(SPURL + "/sp/AssertionConsumerService", acs.Location);
+			Assert.Equal(16, acs.Binding);
+
+			// the user logged in through the auth source
+			Assert.True(idp.AuthSource.Check("alice", "secret"));
+			Assert.False(idp.AuthSource.Check("alice", "wrong"));
+			TElSAMLIDPSession session = new TElSAMLIDPSession();
+			session.Generate(600000);
+			session.Login = "alice";
+			TElSAMLResponseElement resp = TElSAMLIdPMessages.CreateAuthnResponse(idp, session, req, sp, acs.Location);
+			TElXMLDOMDocument doc = TElSAMLIdPMessages.SaveMessageToDocument(idp, resp);
+			string page = TElSAMLIdPMessages.SaveToBinding(idp, doc, acs.Binding, acs.Location, SPURL + "/protected/page", true);
+			Assert.Contains("action=\"" + acs.Location + "\"", page);
+
+			string relay;
+			TElSAMLResponseElement got = ReadAsServiceProvider(page, out relay);
+			Assert.Equal(SPURL + "/protected/page", relay);
+			Assert.Equal("2.0", got.Version);
+			Assert.Equal("_req1", got.InResponseTo);
+			Assert.Equal(acs.Location, got.Destination);
+			Assert.Equal(IdPURL + "/idp/metadata", got.Issuer.Value);
+			Assert.Equal(TElSAMLIdPMessages.SStatusSuccess, got.Status.StatusCode.Value);
+			Assert.Equal(1, got.AssertionCount);
+			TElSAMLAssertionElement a = Assert.IsType<TElSAMLAssertionElement>(got[0]);
+			TElSAMLNameIDElement name = Assert.IsType<TElSAMLNameIDElement>(a.Subject.ID);
+			Assert.Equal("urn:oasis:names:tc:SAML:2.0:nameid-format:transient", name.Format);
+			Assert.False(string.IsNullOrEmpty(name.Value));
+			Assert.Equal(name.Value, ((TElSAMLNameIDElement)session.NameID).Value);
+			Assert.Equal("urn:oasis:names:tc:SAML:2.0:cm:bearer", a.Subject[0]._Method);
+			Assert.Equal("_req1", a.Subject[0].SubjectConfirmationData.InResponseTo);
+			Assert.Equal(acs.Location, a.Subject[0].SubjectConfirmationData.Recipient);
+			TElSAMLAudienceRestrictionElement audience = Assert.IsType<TElSAMLAudienceRestrictionElement>(a.Conditions[0]);
+			Assert.Equal(SPURL + "/sp/metadata", audience[0].Value);
+			Assert.True(a.Conditions.NotBefore < a.Conditions.NotOnOrAfter);
+			TElSAMLAuthnStatementElement stmt = Assert.IsType<TElSAMLAuthnStatementElement>(a[0]);
+			Assert.Equal(session.SessionIndex, stmt.SessionIndex);
+			Assert.True(session.ServiceProviders.ContainsKey(stmt.SessionIndex));
+			Assert.Equal(TElSAMLIdPMessages.SAuthnContextPassword, stmt.AuthnContext.AuthnContextClassRef);
+		}
+
+		[Fact]
+		public void UnknownServiceProvidersAndBadRequestsAreRefused()
+		{
+			TElSAMLIdentityProvider idp = NewIdP();
+			TElSAMLServiceProviderInfo spInfo = ServiceProviderFromItsMetadata();
+			idp.AddServiceProvider(spInfo);
+			string sso = IdPURL + idp.SingleSignOnService;
+			TElSAMLServiceProviderInfo sp;
+
+			// an issuer the IdP does not know
+			TElSAMLRequestAbstractType req = TElSAMLIdPMessages.LoadRequest(idp, AuthnRequestThroughPost("urn:someone:else", sso, "_req2"), out sp);
+			Assert.Null(sp);
+			Assert.Equal(TElSAMLIdPMessages.SStatusRequestDenied, TElSAMLIdPMessages.CheckRequest(idp, req, sp, sso));
+			// a request meant for another destination
+			req = TElSAMLIdPMessages.LoadRequest(idp, AuthnRequestThroughPost(SPURL + "/sp/metadata", "http://127.0.0.1:9999/other", "_req3"), out sp);
+			Assert.NotNull(sp);
+			Assert.Equal(TElSAMLIdPMessages.SStatusRequestDenied, TElSAMLIdPMessages.CheckRequest(idp, req, sp, sso));
+			// an AuthnRequest whose assertion consumer URL the SP's metadata does not list
+			TElSAMLAuthnRequestElement areq = (TElSAMLAuthnRequestElement)req;
+			areq.AssertionConsumerServiceURL = "http://127.0.0.1:9999/steal";
+			Assert.Null(TElSAMLIdPMessages.ChooseAssertionConsumerService(idp, sp, areq));
+			// XML that is no SAML request
+			Assert.ThrowsAny<EElSAMLError>(() => TElSAMLIdPMessages.LoadRequest(idp, "<foo xmlns=\"urn:x\"/>", out sp));
+
+			// a failed login answers the SP with a status it reads back
+			TElXMLDOMDocument doc = null;
+			for (string id = "_req3"; (doc == null) || (doc.DocumentElement.GetOuterXMLCanonical(1).Length % 3 != 0); id += "x")
+			{
+				req.ID = id;
+				TElSAMLStatusResponseType fail = TElSAMLIdPMessages.CreateStatusResponse(idp, req, SPURL + "/sp/AssertionConsumerService",
+					TElSAMLIdPMessages.SStatusResponder, TElSAMLIdPMessages.SStatusAuthnFailed);
+				doc = TElSAMLIdPMessages.SaveMessageToDocument(idp, fail);
+			}
+			string page = TElSAMLIdPMessages.SaveToBinding(idp, doc, 16, SPURL + "/sp/AssertionConsumerService", "r1", true);
+			string relay;
+			TElSAMLResponseElement got = ReadAsServiceProvider(page, out relay);
+			Assert.Equal("r1", relay);
+			Assert.Equal(req.ID, got.InResponseTo);
+			Assert.Equal(TElSAMLIdPMessages.SStatusResponder, got.Status.StatusCode.Value);
+			Assert.Equal(TElSAMLIdPMessages.SStatusAuthnFailed, got.Status.StatusCode.SubValue);
+			Assert.Equal(0, got.AssertionCount);
+		}
+
+		[Fact]
+		public void IdPMetadataConfiguresTheServiceProviderEngine()
+		{
+			TElSimpleSAMLIdPServer server = new TElSimpleSAMLIdPServer();
+			server.URL = IdPURL;
+			MemoryStream ms = new MemoryStream();
+			server.SaveMetadata(ms);
+			ms.Position = 0;
+			TElSAMLMetadata meta = new TElSAMLMetadata(true);
+			meta.LoadFromStream(ms);
+			TElSAMLServiceProvider sp = new TElSAMLServiceProvider();
+			sp.Metadata = meta;
+			Assert.Equal(IdPURL + "/idp/metadata", sp.IDPEntityID);
+			// SingleSignOnServiceBindings 56: redirect, POST and artifact, all at the SSO path
+			Assert.Equal(3, sp.IDPSingleSignOnServiceCount);
+			Assert.Equal(IdPURL + "/idp/SingleSignOnService", sp[0].Location);
+			Assert.Equal(new short[] { 8, 16, 32 }, new short[] { sp[0].Binding, sp[1].Binding, sp[2].Binding });
+			Assert.Equal(IdPURL + "/idp/SingleLogoutService", sp.get_IDPSingleLogoutServices(0).Location);
+			Assert.Equal(IdPURL + "/idp/ArtifactResolutionService", sp.get_IDPArtifactResolutionServices(0).Location);
+		}
+
+		[Fact]
+		public void SigningEncryptionAndTheSessionEngineStopAtTheLicenceCheck()
+		{
+			TElSAMLIdentityProvider idp = NewIdP();
+			TElSAMLServiceProviderInfo spInfo = ServiceProviderFromItsMetadata();
+			idp.AddServiceProvider(spInfo);
+			TElSAMLServiceProviderInfo sp;
+			TElSAMLAuthnRequestElement req = (TElSAMLAuthnRequestElement)TElSAMLIdPMessages.LoadRequest(idp,
+				AuthnRequestThroughPost(SPURL + "/sp/metadata", IdPURL + idp.SingleSignOnService, "_req4"), out sp);
+			TElSAMLIDPSession session = new TElSAMLIDPSession();
+			session.Generate(600000);
+			session.Login = "alice";
+			idp.SignResponse = true;
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => TElSAMLIdPMessages.SaveMessageToDocument(idp,
+				TElSAMLIdPMessages.CreateAuthnResponse(idp, session, req, sp, SPURL + "/sp/AssertionConsumerService")));
+
+			// the session thread sets its engine up from the server, and opening it is gated
+			TElSimpleSAMLIdPServer server = new TElSimpleSAMLIdPServer();
+			server.URL = IdPURL;
+			server.SessionManager = new TElMemorySessionManager();
+			server.AuthSource = idp.AuthSource;
+			server.AddServiceProvider(spInfo);
+			IdPThreadProbe probe = new IdPThreadProbe();
+			probe.Start(server);
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => probe.OpenEngine());
+		}
+	}
+}
