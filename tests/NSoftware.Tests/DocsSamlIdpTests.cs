@@ -178,6 +178,13 @@ namespace NSoftware.Tests
 			Assert.Equal(session.SessionIndex, stmt.SessionIndex);
 			Assert.True(session.ServiceProviders.ContainsKey(stmt.SessionIndex));
 			Assert.Equal(TElSAMLIdPMessages.SAuthnContextPassword, stmt.AuthnContext.AuthnContextClassRef);
+
+			// a persistent NameID is made once per user and kept by the auth source; transient ones are new each time
+			string persistent = "urn:oasis:names:tc:SAML:2.0:nameid-format:persistent";
+			string p1 = TElSAMLIdPMessages.GetNameIDValue(idp, "alice", persistent);
+			Assert.Equal(p1, TElSAMLIdPMessages.GetNameIDValue(idp, "alice", persistent));
+			Assert.Equal(p1, idp.AuthSource.GetIdentifier("alice", persistent));
+			Assert.NotEqual(TElSAMLIdPMessages.GetNameIDValue(idp, "alice", name.Format), TElSAMLIdPMessages.GetNameIDValue(idp, "alice", name.Format));
 		}
 
 		[Fact]

@@ -393,7 +393,6 @@ namespace SBSAMLIdentityProvider
 				Session.LastSP = SP;
 				string sessionIndex = "_" + SBXMLSAMLCore.__Global.GenerateID();
 				Session.SessionIndex = sessionIndex;
-				Session.ServiceProviders.Remove(sessionIndex);
 				Session.AddServiceProvider(sessionIndex, SP);
 				authn.SessionIndex = sessionIndex;
 				authn.SessionNotOnOrAfter = Session.Expires;

@@ -45,7 +45,19 @@ namespace SBSAMLIdentityProvider
 		{
 			string s;
 			TSBSAMLDataType wanted = Response ? TSBSAMLDataType.sdtResponse : TSBSAMLDataType.sdtRequest;
-			TSBSAMLDataType t = TElSAMLRedirectBinding.Detect(FCurrentRequest.URL, out s);
+			TSBSAMLDataType t = TSBSAMLDataType.sdtNone;
+			if (SBStrUtils.__Global.StringIndexOf(FCurrentRequest.URL, '?') >= 0)
+			{
+				try
+				{
+					t = TElSAMLRedirectBinding.Detect(FCurrentRequest.URL, out s);
+				}
+				catch (Exception)
+				{
+					// not a redirect-binding query
+					t = TSBSAMLDataType.sdtNone;
+				}
+			}
 			if (t == wanted)
 				return SBXMLSAMLCore.__Global.csbtRedirect;
 			if (!Response && (t == TSBSAMLDataType.sdtArtifact))
@@ -647,25 +659,29 @@ namespace SBSAMLIdentityProvider
 				ChangeSessionStage(TSBSAMLIDPStage.idpsLogoutRequestRecv);
 				string code = TElSAMLIdPMessages.SStatusSuccess;
 				string sub = TElSAMLIdPMessages.CheckRequest(this, req, sp, FURL + FSLS);
+				// the sign-ons to end: (session, index); a null index ends the whole session
+				SBLists.ArrayList ends = new SBLists.ArrayList();
 				if (sub.Length > 0)
 					code = TElSAMLIdPMessages.SStatusRequester;
 				else if (lreq.SessionIndexes.Count == 0)
 				{
 					if (FCurrentSession.LoggedIn)
-						EndSession(FCurrentSession, null);
+					{
+						ends.Add(FCurrentSession);
+						ends.Add(null);
+					}
 				}
 				else
 				{
-					int found = 0;
 					for (int i = 0; i < lreq.SessionIndexes.Count; i++)
 					{
 						TElSAMLIDPSession s = FindSessionByIndex(lreq.SessionIndexes[i]);
 						if (s == null)
 							continue;
-						found++;
-						EndSession(s, lreq.SessionIndexes[i]);
+						ends.Add(s);
+						ends.Add(lreq.SessionIndexes[i]);
 					}
-					if (found < lreq.SessionIndexes.Count)
+					if (ends.Count / 2 < lreq.SessionIndexes.Count)
 					{
 						code = TElSAMLIdPMessages.SStatusResponder;
 						sub = TElSAMLIdPMessages.SStatusPartialLogout;
@@ -697,8 +713,11 @@ namespace SBSAMLIdentityProvider
 				{
 					FreeResponse(ref resp);
 				}
-				if (FCurrentSession != null)
-					ChangeSessionStage(TSBSAMLIDPStage.idpsLogoutResponseSent);
+				ChangeSessionStage(TSBSAMLIDPStage.idpsLogoutResponseSent);
+				// ended after the reply is set up, so the current session's removal (with its
+				// cookie expired) is not undone by the reply's status
+				for (int i = 0; i < ends.Count; i += 2)
+					EndSession(ends[i] as TElSAMLIDPSession, ends[i + 1] as string);
 			}
 			finally
 			{
@@ -797,13 +816,13 @@ namespace SBSAMLIdentityProvider
 				{
 					if ((resp is TElSAMLArtifactResponseElement) && !string.IsNullOrEmpty(FArtifact))
 					{
-						TElXMLDOMDocument doc = TElSAMLIdPMessages.SaveMessageToDocument(this, resp);
+						TElXMLDOMDocument doc = new TElXMLDOMDocument();
 						try
 						{
-							// the kept message goes into the document as the response's content;
-							// the response is saved again around it (and signed then)
-							doc.RemoveChild(doc.DocumentElement);
+							// the kept message is parsed into the reply's document as its content
 							(resp as TElSAMLArtifactResponseElement).Optional = SBXMLUtils.__Global.ParseElementFromXMLString(FArtifact, doc);
+							if (FOnResponsePrepared != null)
+								FOnResponsePrepared(this, resp);
 							doc.AppendChild(resp.SaveToXML(doc));
 							string s = TElSAMLIdPMessages.SaveToBinding(this, doc, SBXMLSAMLCore.__Global.csbtSOAP, null, null, true);
 							byte[] b = SBStrUtils.__Global.StrToUTF8(s);
