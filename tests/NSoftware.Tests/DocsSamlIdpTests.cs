@@ -64,15 +64,9 @@ namespace NSoftware.Tests
 
 		/// <summary>
 		/// An AuthnRequest built the way the SP engine's SendAuthnRequest builds it, sent in the
-		/// POST binding (the SP's auto-posting page) and read back from that form.
-		/// Until A's B64FinalizeEncoding keeps the encoder tail on the size query (asked of the
-		/// lead), the binding's base64 drops the last bytes of a message whose length is not a
-		/// multiple of 3; the requests are padded (ProviderName) and the IDs and URLs of the
-		/// responses give whole groups, so the round trips test the
-		/// IdP and not that fault. The redirect binding (deflated, length varies with the time)
-		/// is not used for that reason.
+		/// redirect binding (deflated into the URL) and read back as the IdP reads a redirect.
 		/// </summary>
-		private static string AuthnRequestThroughPost(string Issuer, string Destination, string Id)
+		private static string AuthnRequestThroughRedirect(string Issuer, string Destination, string Id)
 		{
 			TElSAMLAuthnRequestElement req = new TElSAMLAuthnRequestElement();
 			req.ID = Id;
@@ -88,35 +82,38 @@ namespace NSoftware.Tests
 			req.NameIDPolicy.Format = "urn:oasis:names:tc:SAML:2.0:nameid-format:transient";
 			TElXMLDOMDocument doc = new TElXMLDOMDocument();
 			doc.AppendChild(req.SaveToXML(doc));
-			// a provider name of the length that makes whole base64 groups (see above)
-			for (int pad = 0; doc.DocumentElement.GetOuterXMLCanonical(1).Length % 3 != 0; pad++)
-			{
-				req.ProviderName = "SP" + new string('x', pad);
-				doc = new TElXMLDOMDocument();
-				doc.AppendChild(req.SaveToXML(doc));
-			}
-			TElSAMLPOSTBinding outgoing = new TElSAMLPOSTBinding();
-			outgoing.Mode = TSBSAMLPOSTBindingMode.spmServer;
+			TElSAMLRedirectBinding outgoing = new TElSAMLRedirectBinding();
 			outgoing.URL = Destination;
 			outgoing.RelayState = SPURL + "/protected/page";
-			string page = outgoing.SaveRequest(doc);
-			TElSAMLPOSTBinding incoming = new TElSAMLPOSTBinding();
-			string xml = incoming.LoadRequest(page);
+			string url = outgoing.SaveRequest(doc);
+			Assert.StartsWith(Destination + "?SAMLRequest=", url);
+			TElSAMLRedirectBinding incoming = new TElSAMLRedirectBinding();
+			string xml = incoming.LoadRequest(url);
 			Assert.Equal(SPURL + "/protected/page", incoming.RelayState);
 			Assert.EndsWith("</samlp:AuthnRequest>", xml);
 			return xml;
 		}
 
 		/// <summary>
-		/// The service provider's reading of a Response: the POST page through the binding, the
-		/// Response element with a signature handler attached, as TElSAMLServiceProvider.LoadResponse
-		/// does.
+		/// The service provider's reading of a Response: the POST page (as the browser submits it)
+		/// or the redirect URL through the binding, the Response element with a signature handler
+		/// attached, as TElSAMLServiceProvider.LoadResponse does.
 		/// </summary>
-		private static TElSAMLResponseElement ReadAsServiceProvider(string Page, out string RelayState)
+		private static TElSAMLResponseElement ReadAsServiceProvider(string BindingOutput, short Binding, out string RelayState)
 		{
-			TElSAMLPOSTBinding post = new TElSAMLPOSTBinding();
-			string xml = post.LoadResponse(Page);
-			RelayState = post.RelayState;
+			string xml;
+			if (Binding == 16)
+			{
+				TElSAMLPOSTBinding post = new TElSAMLPOSTBinding();
+				xml = post.LoadResponse(BindingOutput);
+				RelayState = post.RelayState;
+			}
+			else
+			{
+				TElSAMLRedirectBinding redirect = new TElSAMLRedirectBinding();
+				xml = redirect.LoadResponse(BindingOutput);
+				RelayState = redirect.RelayState;
+			}
 			Assert.EndsWith("</samlp:Response>", xml);
 			TElXMLDOMDocument doc = new TElXMLDOMDocument();
 			doc.LoadFromStream(new MemoryStream(SBStrUtils.__Global.StrToUTF8(xml)));
@@ -132,7 +129,7 @@ namespace NSoftware.Tests
 			TElSAMLIdentityProvider idp = NewIdP();
 			TElSAMLServiceProviderInfo spInfo = ServiceProviderFromItsMetadata();
 			idp.AddServiceProvider(spInfo);
-			string xml = AuthnRequestThroughPost(SPURL + "/sp/metadata", IdPURL + idp.SingleSignOnService, "_req1");
+			string xml = AuthnRequestThroughRedirect(SPURL + "/sp/metadata", IdPURL + idp.SingleSignOnService, "_req1");
 
 			TElSAMLServiceProviderInfo sp;
 			TElSAMLRequestAbstractType loaded = TElSAMLIdPMessages.LoadRequest(idp, xml, out sp);
@@ -155,7 +152,7 @@ namespace NSoftware.Tests
 			Assert.Contains("action=\"" + acs.Location + "\"", page);
 
 			string relay;
-			TElSAMLResponseElement got = ReadAsServiceProvider(page, out relay);
+			TElSAMLResponseElement got = ReadAsServiceProvider(page, 16, out relay);
 			Assert.Equal(SPURL + "/protected/page", relay);
 			Assert.Equal("2.0", got.Version);
 			Assert.Equal("_req1", got.InResponseTo);
@@ -197,11 +194,11 @@ namespace NSoftware.Tests
 			TElSAMLServiceProviderInfo sp;
 
 			// an issuer the IdP does not know
-			TElSAMLRequestAbstractType req = TElSAMLIdPMessages.LoadRequest(idp, AuthnRequestThroughPost("urn:someone:else", sso, "_req2"), out sp);
+			TElSAMLRequestAbstractType req = TElSAMLIdPMessages.LoadRequest(idp, AuthnRequestThroughRedirect("urn:someone:else", sso, "_req2"), out sp);
 			Assert.Null(sp);
 			Assert.Equal(TElSAMLIdPMessages.SStatusRequestDenied, TElSAMLIdPMessages.CheckRequest(idp, req, sp, sso));
 			// a request meant for another destination
-			req = TElSAMLIdPMessages.LoadRequest(idp, AuthnRequestThroughPost(SPURL + "/sp/metadata", "http://127.0.0.1:9999/other", "_req3"), out sp);
+			req = TElSAMLIdPMessages.LoadRequest(idp, AuthnRequestThroughRedirect(SPURL + "/sp/metadata", "http://127.0.0.1:9999/other", "_req3"), out sp);
 			Assert.NotNull(sp);
 			Assert.Equal(TElSAMLIdPMessages.SStatusRequestDenied, TElSAMLIdPMessages.CheckRequest(idp, req, sp, sso));
 			// an AuthnRequest whose assertion consumer URL the SP's metadata does not list
@@ -211,20 +208,16 @@ namespace NSoftware.Tests
 			// XML that is no SAML request
 			Assert.ThrowsAny<EElSAMLError>(() => TElSAMLIdPMessages.LoadRequest(idp, "<foo xmlns=\"urn:x\"/>", out sp));
 
-			// a failed login answers the SP with a status it reads back
-			TElXMLDOMDocument doc = null;
-			for (string id = "_req3"; (doc == null) || (doc.DocumentElement.GetOuterXMLCanonical(1).Length % 3 != 0); id += "x")
-			{
-				req.ID = id;
-				TElSAMLStatusResponseType fail = TElSAMLIdPMessages.CreateStatusResponse(idp, req, SPURL + "/sp/AssertionConsumerService",
-					TElSAMLIdPMessages.SStatusResponder, TElSAMLIdPMessages.SStatusAuthnFailed);
-				doc = TElSAMLIdPMessages.SaveMessageToDocument(idp, fail);
-			}
-			string page = TElSAMLIdPMessages.SaveToBinding(idp, doc, 16, SPURL + "/sp/AssertionConsumerService", "r1", true);
+			// a failed login answers the SP with a status it reads back (redirect binding)
+			TElSAMLStatusResponseType fail = TElSAMLIdPMessages.CreateStatusResponse(idp, req, SPURL + "/sp/AssertionConsumerService",
+				TElSAMLIdPMessages.SStatusResponder, TElSAMLIdPMessages.SStatusAuthnFailed);
+			TElXMLDOMDocument doc = TElSAMLIdPMessages.SaveMessageToDocument(idp, fail);
+			string url = TElSAMLIdPMessages.SaveToBinding(idp, doc, 8, SPURL + "/sp/AssertionConsumerService", "r1", true);
+			Assert.StartsWith(SPURL + "/sp/AssertionConsumerService?SAMLResponse=", url);
 			string relay;
-			TElSAMLResponseElement got = ReadAsServiceProvider(page, out relay);
+			TElSAMLResponseElement got = ReadAsServiceProvider(url, 8, out relay);
 			Assert.Equal("r1", relay);
-			Assert.Equal(req.ID, got.InResponseTo);
+			Assert.Equal("_req3", got.InResponseTo);
 			Assert.Equal(TElSAMLIdPMessages.SStatusResponder, got.Status.StatusCode.Value);
 			Assert.Equal(TElSAMLIdPMessages.SStatusAuthnFailed, got.Status.StatusCode.SubValue);
 			Assert.Equal(0, got.AssertionCount);
@@ -259,7 +252,7 @@ namespace NSoftware.Tests
 			idp.AddServiceProvider(spInfo);
 			TElSAMLServiceProviderInfo sp;
 			TElSAMLAuthnRequestElement req = (TElSAMLAuthnRequestElement)TElSAMLIdPMessages.LoadRequest(idp,
-				AuthnRequestThroughPost(SPURL + "/sp/metadata", IdPURL + idp.SingleSignOnService, "_req4"), out sp);
+				AuthnRequestThroughRedirect(SPURL + "/sp/metadata", IdPURL + idp.SingleSignOnService, "_req4"), out sp);
 			TElSAMLIDPSession session = new TElSAMLIDPSession();
 			session.Generate(600000);
 			session.Login = "alice";
