@@ -8,7 +8,7 @@ namespace NSoftware.Tests
     /// <summary>
     /// The XML component layer of chunk F (SBXMLTools / SBXMLEX): the key-info list read from a KeyInfo the
     /// library parsed, the typed lists' copy rule (items copied by their class, a list of another class
-    /// refused), and the licence gate of the XML decryptor component.
+    /// refused), and the licence gate of the XML decryptor component; the PDF decryptor component's input check and licence gate.
     /// </summary>
     public class DocsXmlComponentTests
     {
@@ -64,6 +64,19 @@ namespace NSoftware.Tests
         public void XmlDecryptorComponentStopsAtTheLicenceCheck()
         {
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => new SBXMLTools.XMLDecryptor(null, null));
+        }
+
+        [Fact]
+        public void PdfDecryptorComponentChecksItsInputThenStopsAtTheLicenceCheck()
+        {
+            var decryptor = new SBDecryptor.TElPDFDecryptor(null, null);
+            var noInput = Assert.ThrowsAny<nsoftware.SecureBlackbox.sbx200n>(() => decryptor.Decrypt());
+            Assert.Equal(1048578, noInput.a());
+
+            decryptor.InputBytes = Encoding.ASCII.GetBytes("%PDF-1.4\n1 0 obj\n<< /Type /Catalog >>\nendobj\ntrailer\n<< /Root 1 0 R >>\n%%EOF\n");
+            var gated = Assert.ThrowsAny<nsoftware.SecureBlackbox.sbx200n>(() => decryptor.Decrypt());
+            Assert.IsType<SBBaseClasses.EElLicenseError>(gated.InnerException);
+            Assert.Empty(decryptor.OutputBytes);
         }
     }
 }

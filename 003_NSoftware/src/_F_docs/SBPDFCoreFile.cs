@@ -760,7 +760,23 @@ namespace SBPDFCore
 
 		void SaveWhole()
 		{
-			MemoryStream ms = new MemoryStream();
+			bool freeTemp;
+			Stream ms = CreateTemporaryStream(out freeTemp);
+			try
+			{
+				SaveWholeTo(ms);
+			}
+			finally
+			{
+				if (freeTemp)
+					ms.Dispose();
+			}
+		}
+
+		void SaveWholeTo(Stream ms)
+		{
+			ms.Position = 0;
+			ms.SetLength(0);
 			int v = FVersion <= 0 ? 170 : FVersion;
 			WriteStr(ms, "%PDF-" + (v / 100).ToString() + "." + ((v % 100) / 10).ToString() + FNewLine);
 			ms.Write(new byte[] { 37, 0xE2, 0xE3, 0xCF, 0xD3 }, 0, 5);
@@ -809,7 +825,11 @@ namespace SBPDFCore
 				st.svf = fStream;
 				st.FStreamOffset = st.FOffset + (st.FData == null ? 0 : st.FData.Length);
 			}
-			FBuf = ms.ToArray();
+			FBuf = new byte[ms.Length];
+			ms.Position = 0;
+			for (int got = 0, n; got < FBuf.Length; got += n)
+				if ((n = ms.Read(FBuf, got, FBuf.Length - got)) <= 0)
+					break;
 			FXRefs.Clear();
 			foreach (KeyValuePair<int, string> kv in lines)
 			{

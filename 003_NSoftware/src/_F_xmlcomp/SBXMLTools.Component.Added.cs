@@ -55,22 +55,24 @@ namespace SBXMLTools
 		void FireSaveExternalData(byte[] ExternalData);
 	}
 
-	/// <summary>An owner that receives a component's internal hooks (kind, hook name, object).</summary>
-	public interface IComponentHookHandler
-	{
-		void FireInternalEvent(int Kind, string Name, Object Obj);
-	}
-
 	/// <summary>The registry of the XML component classes: a class info per component type.</summary>
 	public static class ComponentRegistry
 	{
-		/// <summary>What the registry knows of a component class: its type and how to make one.</summary>
-		public abstract class ClassInfo
+		/// <summary>
+		/// What the registry knows of a component class: its type and how to make one (the glue's class info
+		/// sbx200t.lj: GetComponentType/CreateComponent/RegisterClass/UnregisterClass are its ce/cf/cg/ch).
+		/// </summary>
+		public abstract class ClassInfo : sbx200t.lj
 		{
 			public abstract Type GetComponentType();
 			public abstract Object CreateComponent(Object owner, Object context);
 			public abstract void RegisterClass();
 			public abstract void UnregisterClass();
+
+			public override Type ce() { return GetComponentType(); }
+			public override object cf(object A_0, object A_1) { return CreateComponent(A_0, A_1); }
+			public override void cg() { RegisterClass(); }
+			public override void ch() { UnregisterClass(); }
 		}
 
 		static readonly object sync = new object();
@@ -94,72 +96,76 @@ namespace SBXMLTools
 	}
 
 	/// <summary>
-	/// Base of the XML components (owner: the public wrapper; context: what the wrapper passes on): internal hooks
-	/// to the owner, the text form of the configuration settings, release through Destroy.
+	/// Base of the XML components: the glue's component core (sbx200t: owner and context, internal hooks to an
+	/// owner that intercepts them, configuration settings by name). DoInternalEvent, Get/SetConfigProperty,
+	/// GetClassInfo and Destroy are its a(int, string, object), cb/cc, cd and cj.
 	/// </summary>
-	public class SBXMLBase : sbx200s
+	public class SBXMLBase : sbx200t
 	{
-		protected Object owner;
-		protected Object context;
-
-		/// <summary>The class info of a component: also converts setting values to and from their text form.</summary>
+		/// <summary>The class info of a component; also converts setting values to and from their text form.</summary>
 		public abstract class ComponentClassInfo : ComponentRegistry.ClassInfo
 		{
 			public string FormatString(string value)
 			{
-				return value ?? "";
+				return a(value ?? "");
 			}
 
 			public string FormatBool(bool value)
 			{
-				return sbx200jo.a(value);
+				return a(value);
 			}
 
 			public string ParseString(string value)
 			{
-				return value ?? "";
+				return sbx200t.a((sbx200t.lj)this, value ?? "");
 			}
 
-			/// <summary>"true"/"false" (also "yes"/"no", "1"/"0"), any case; other text keeps the given default.</summary>
+			/// <summary>"true"/"false" (also "yes"/"no", "1"/"0"); other text keeps the given default.</summary>
 			public bool ParseBool(string value, bool defaultValue)
 			{
-				string s = sbx200jo.f(sbx200jo.v(value));
-				if (s == "true" || s == "yes" || s == "1")
-					return true;
-				if (s == "false" || s == "no" || s == "0")
-					return false;
-				return defaultValue;
+				return a(value, defaultValue);
 			}
 		}
 
-		public SBXMLBase(Object owner, Object context)
+		public SBXMLBase(Object owner, Object context) : base(owner, context)
 		{
-			this.owner = owner;
-			this.context = context;
 		}
 
 		/// <summary>Hands an internal hook (e.g. "XMLDecryptor.BeforeOpenDocument.XMLDocument") to the owner.</summary>
 		protected void DoInternalEvent(int kind, string name, Object obj)
 		{
-			if (owner is IComponentHookHandler)
-				((IComponentHookHandler)owner).FireInternalEvent(kind, name, obj);
+			a(kind, name, obj);
 		}
 
-		/// <summary>A configuration setting by name, as text; the base class knows none.</summary>
 		protected virtual string GetConfigProperty(string name)
 		{
-			CommonUtils.RaiseError(1048584, "Unsupported configuration setting: " + name);
-			return "";
+			return base.cb(name);
 		}
 
 		protected virtual void SetConfigProperty(string name, string value)
 		{
-			CommonUtils.RaiseError(1048584, "Unsupported configuration setting: " + name);
+			base.cc(name, value);
+		}
+
+		protected override string cb(string A_0)
+		{
+			return GetConfigProperty(A_0);
+		}
+
+		protected override void cc(string A_0, string A_1)
+		{
+			SetConfigProperty(A_0, A_1);
 		}
 
 		public virtual ComponentRegistry.ClassInfo GetClassInfo()
 		{
 			return null;
+		}
+
+		public override sbx200t.lj cd()
+		{
+			sbx200t.lj info = GetClassInfo();
+			return info != null ? info : base.cd();
 		}
 
 		/// <summary>Releases what the component owns.</summary>
