@@ -142,8 +142,8 @@ public class sbx200m6 : sbx200s{
         string[] profiles;
         int action;
         int upper;
-        // Extensions are only reported and negotiated when they were processed without error.
-        if (disposition == SBSSLCommon.TSBSSLExtensionDisposition.edOk) {
+        // Extensions are only reported and negotiated when they came with the peer's ClientHello.
+        if (disposition == SBSSLCommon.TSBSSLExtensionDisposition.tedClientHello) {
             // here we must get TLS extension data for DTLS connection and actually provided them to the application
             if (FServer.PeerExtensions.ServerName.Enabled) {
                 names = sbx200jo.i();
