@@ -44,7 +44,7 @@ public class sbx200gt : sbx200bq {
   }
 
   protected override void ah(Object sender, TSBSSLExtensionDisposition disposition) {
-    if ((disposition == TSBSSLExtensionDisposition.sslxdReceivedHello)) {
+    if ((disposition == TSBSSLExtensionDisposition.tedServerHello)) {
       // The hint is read only once the server hello has arrived, since PeerExtensions holds the
       // server's values only from then on.
       string l_Value = (tlsClient.PeerExtensions as TElServerSSLExtensions).PSKIdentityHint;

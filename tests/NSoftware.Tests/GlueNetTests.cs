@@ -133,5 +133,40 @@ namespace NSoftware.Tests
 			}
 			core.Dispose();
 		}
+
+		[Fact]
+		public void DtlsserverComponentRefusesStartWithoutLicenceOverItsCore()
+		{
+			using (var server = new nsoftware.SecureBlackbox.Dtlsserver())
+			{
+				server.Host = "127.0.0.1";
+				server.Port = 0;
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => server.Start());
+				Assert.False(server.Active);
+			}
+		}
+
+		[Fact]
+		public void TlsAndDtlsClientComponentsRefuseConnectWithoutLicence()
+		{
+			using (var tls = new nsoftware.SecureBlackbox.Tlsclient())
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => tls.Connect("127.0.0.1", 1));
+			using (var dtls = new nsoftware.SecureBlackbox.Dtlsclient())
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => dtls.Connect("127.0.0.1", 1));
+		}
+
+		[Fact]
+		public void DtlsClientSendsPlainDataAsItIsThroughTheSendHandler()
+		{
+			var client = new SBDTLSClient.TElDTLSClient();
+			Assert.True(client.UseDTLS);
+			Assert.False(client.AllowPlainData);
+			var sent = new List<byte[]>();
+			client.OnSend += (sender, buffer) => sent.Add(buffer);
+			client.SendPlainData(new byte[] { 9, 1, 2, 3, 9 }, 1, 3);
+			Assert.Single(sent);
+			Assert.Equal(new byte[] { 1, 2, 3 }, sent[0]);
+			Assert.Equal(3, client.TotalBytesSent);
+		}
 	}
 }

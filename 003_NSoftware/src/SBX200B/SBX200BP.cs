@@ -168,7 +168,7 @@ namespace SBX200B
 
 		protected override void ah(object sender, SBSSLCommon.TSBSSLExtensionDisposition Disposition)
 		{
-			if (Disposition == SBSSLCommon.TSBSSLExtensionDisposition.sslExtReceived)
+			if (Disposition == SBSSLCommon.TSBSSLExtensionDisposition.tedServerHello)
 			{
 				string psKIdentityHint = dtlsClient.PeerExtensions.PSKIdentityHint;
 				if (!sbx200jo.y(psKIdentityHint))
