@@ -164,7 +164,7 @@ namespace nsoftware.SecureBlackbox {
 			if (o is SignatureAttribute) {
 				return o;
 			} else {
-				return new SignatureAttribute( (nsoftware.SecureBlackbox.sbx200hy) o);
+				return new SignatureAttribute( (sbx200hy) o);
 			}
 		}
 
@@ -173,7 +173,7 @@ namespace nsoftware.SecureBlackbox {
 		/// object, and the inner list only ever stores the inner type.
 		/// </summary>
 		private static object Unwrap(object o) {
-			if(o is nsoftware.SecureBlackbox.sbx200hy) {
+			if(o is sbx200hy) {
 				return o;
 			} else {
 				return ((SignatureAttribute) o).Unwrap();

@@ -1,0 +1,19 @@
+// Joins of the document-side components (sbg1g): names the glue and the wrappers use for objects that stand elsewhere.
+// G1's certificate-validation helpers (nsoftware.SecureBlackbox), named unqualified by the root glue cores.
+global using sbx200k2 = global::nsoftware.SecureBlackbox.sbx200k2;
+global using sbx200kx = global::nsoftware.SecureBlackbox.sbx200kx;
+// Glue objects and lists of SBUserStorage (sbx200hx.cs) named unqualified: the signature attribute ("SignatureAttribute" 276)
+// and its list item, the JWS settings list ("JWSettingsList"), the user account.
+global using sbx200hy = global::SBUserStorage.sbx200hy;
+global using sbx200h3 = global::SBUserStorage.sbx200h3;
+global using sbx200hx = global::SBUserStorage.sbx200hx;
+global using SignatureAttributeImpl = global::SBUserStorage.sbx200hy;
+// The Office signed part glue object ("OfficeSignedPart" 4354), item of sbx200dz.
+global using sbx200ig = global::nsoftware.SecureBlackbox.GlueObjects.OfficeSignedPart;
+global using OfficeSignedPartImpl = global::nsoftware.SecureBlackbox.GlueObjects.OfficeSignedPart;
+// The Office signature glue object ("OfficeSignature" 4353, sbx200patch.cs).
+global using OfficeSignatureCore = global::sbx200dx;
+// The ASiC signature glue object and its list ("ASiCSignature" 8195, sbx200ak.cs).
+global using ASiCSignatureImpl = global::ASiCSignature;
+global using CoreASiCSignature = global::ASiCSignature;
+global using CoreASiCSignatureList = global::ASiCSignatureList;
