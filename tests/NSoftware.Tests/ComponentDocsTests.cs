@@ -31,5 +31,31 @@ namespace NSoftware.Tests
 			core.a("1970-01-01T00:00:59Z");
 			Assert.IsType<SBBaseClasses.EElLicenseError>(Assert.ThrowsAny<Exception>(() => core.a(30, "SHA256")).GetBaseException());
 		}
+
+		[Fact]
+		public void SamlSpServerKeepsBindingsAsLibraryBitsAndRefusesStartWithoutLicence()
+		{
+			using var sp = new Samlspserver();
+			// library defaults (redirect out, POST preferred in, ACS on artifact/POST/redirect) in the component's terms
+			Assert.Equal("+Artifact,+POST,+Redirect", sp.AssertionConsumerServiceBindings);
+			Assert.Equal(SamlspserverSPToIDPBindings.csbtRedirect, sp.SPToIDPBinding);
+			Assert.Equal(SamlspserverPreferredIDPToSPBindings.csbtPOST, sp.PreferredIDPToSPBinding);
+			// a set is built from none, item by item; "-" takes a binding out again
+			sp.AssertionConsumerServiceBindings = "+POST, redirect,-POST,+SOAP";
+			Assert.Equal("+Redirect,+SOAP", sp.AssertionConsumerServiceBindings);
+			sp.PreferredIDPToSPBinding = SamlspserverPreferredIDPToSPBindings.csbtArtifact;
+			Assert.Equal(SamlspserverPreferredIDPToSPBindings.csbtArtifact, sp.PreferredIDPToSPBinding);
+			Assert.Throws<SecureBlackboxSamlspserverException>(() => sp.SingleLogoutServiceBindings = "+Carrier");
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => sp.Start());
+		}
+
+		[Fact]
+		public void ArchiveReaderAndCadesSignerRefuseWithoutLicence()
+		{
+			using var reader = new Archivereader();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => reader.OpenBytes(1, new byte[] { 0x50, 0x4B, 5, 6 }));
+			using var signer = new Cadessigner();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => signer.Sign(0, false));
+		}
 	}
 }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// Value helpers of the SAML glue classes: multi-valued fields are kept as CRLF-terminated lines, and the SAML
 /// enumerations are kept as the component's integer constants (same order as the library's enumerations).
 /// </summary>
-public static class sbx200ss
+public static partial class sbx200ss
 {
 	/// <summary>The lines of a CRLF-separated list; empty lines (the one after the last CRLF) are dropped.</summary>
 	public static string[] b(string A_0)

@@ -17,3 +17,5 @@ global using OfficeSignatureCore = global::sbx200dx;
 global using ASiCSignatureImpl = global::ASiCSignature;
 global using CoreASiCSignature = global::ASiCSignature;
 global using CoreASiCSignatureList = global::ASiCSignatureList;
+// The CAdES signer core ("CAdESSigner" 281, G1's CAdESSigner.cs), which the Cadessigner component names sbx200ax.
+global using sbx200ax = global::nsoftware.SecureBlackbox.CAdESSigner;
