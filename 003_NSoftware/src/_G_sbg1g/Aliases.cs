@@ -3,10 +3,9 @@
 global using sbx200k2 = global::nsoftware.SecureBlackbox.sbx200k2;
 global using sbx200kx = global::nsoftware.SecureBlackbox.sbx200kx;
 // Glue objects and lists of SBUserStorage (sbx200hx.cs) named unqualified: the signature attribute ("SignatureAttribute" 276)
-// and its list item, the JWS settings list ("JWSettingsList"), the user account.
+// and its list item, the JWS settings list ("JWSettingsList"); the user account's alias stands in _G_sbg1f.
 global using sbx200hy = global::SBUserStorage.sbx200hy;
 global using sbx200h3 = global::SBUserStorage.sbx200h3;
-global using sbx200hx = global::SBUserStorage.sbx200hx;
 global using SignatureAttributeImpl = global::SBUserStorage.sbx200hy;
 // The Office signed part glue object ("OfficeSignedPart" 4354), item of sbx200dz.
 global using sbx200ig = global::nsoftware.SecureBlackbox.GlueObjects.OfficeSignedPart;
