@@ -671,13 +671,13 @@ public class sbx200cw : sbx200kg
 	{
 		string result;
 		if (SBStrUtils.__Global.StringEqualsIgnoreCase(name, "BitsInKey"))
-			result = global::na.a.a((long)securitySettings.BitsInKey);
+			result = na.a.a((long)securitySettings.BitsInKey);
 		else if (SBStrUtils.__Global.StringEqualsIgnoreCase(name, "IncludeSigningCertificate"))
-			result = global::na.a.a(includeSigningCertificate);
+			result = na.a.a(includeSigningCertificate);
 		else if (SBStrUtils.__Global.StringEqualsIgnoreCase(name, "TempPath"))
-			result = global::na.a.a(tempPath);
+			result = na.a.a(tempPath);
 		else if (SBStrUtils.__Global.StringEqualsIgnoreCase(name, "TestMode"))
-			result = global::na.a.a(testMode);
+			result = na.a.a(testMode);
 		else
 			result = base.cb(name);
 		return result;
@@ -686,13 +686,13 @@ public class sbx200cw : sbx200kg
 	{
 		// An unparsable value keeps the current setting, which is passed as the fallback.
 		if (SBStrUtils.__Global.StringEqualsIgnoreCase(name, "BitsInKey"))
-			securitySettings.BitsInKey = global::na.a.a(value, securitySettings.bya);
+			securitySettings.BitsInKey = na.a.a(value, securitySettings.BitsInKey);
 		else if (SBStrUtils.__Global.StringEqualsIgnoreCase(name, "IncludeSigningCertificate"))
-			includeSigningCertificate = global::na.a.a(value, includeSigningCertificate);
+			includeSigningCertificate = na.a.a(value, includeSigningCertificate);
 		else if (SBStrUtils.__Global.StringEqualsIgnoreCase(name, "TempPath"))
-			tempPath = global::na.a.b(value);
+			tempPath = na.a.b(value);
 		else if (SBStrUtils.__Global.StringEqualsIgnoreCase(name, "TestMode"))
-			testMode = global::na.a.a(value, testMode);
+			testMode = na.a.a(value, testMode);
 		else
 			base.cc(name, value);
 	}

@@ -63,7 +63,7 @@ public class sbx200f7 : sbx200bq
 	/// </summary>
 	protected void f()
 	{
-		if (base.bia.ProxyType == (int)sbx200ba.ProxyType.ptWebTunnel)
+		if (base.bia.ProxyType == (int)nsoftware.SecureBlackbox.ProxyTypes.cptWebTunnel)
 		{
 			base.bia.ResponseHeaders = this.q.WebTunnelResponseHeaders.Text;
 			base.bia.ResponseBody = this.q.WebTunnelResponseBody;
@@ -125,7 +125,7 @@ public class sbx200f7 : sbx200bq
 		this.djp = false;
 		this.djq = false;
 		this.q = new SBSMTPClient.TElSMTPClient();
-		((sbx200bq)this).b((SBSimpleSSL.TElCustomSimpleSSLClient)this.q);
+		base.b((SBSimpleSSL.TElCustomSimpleSSLClient)this.q);
 		this.q.OnError += new SBUtils.TSBErrorEvent(this.a);
 		this.q.OnProgress += new SBTypes.TSBProgressEvent(this.a);
 		this.q.OnReceived += new SBUtils.TSBReceivedTextDataEvent(this.a);
@@ -137,23 +137,23 @@ public class sbx200f7 : sbx200bq
 		((SBSimpleSSL.TElSimpleSSLClient)this.q).Port = port;
 		this.q.RemoveBCC = this.djx;
 		this.q.SendBufferSize = this.djy;
-		((sbx200bq)this).a((SBSimpleSSL.TElCustomSimpleSSLClient)this.q);
+		base.a((SBSimpleSSL.TElCustomSimpleSSLClient)this.q);
 		switch (base.bic.TLSMode)
 		{
 			// Plain and normal modes both leave the link unencrypted at connect time.
-			case (int)sbx200ba.TLSMode.tmNone:
-			case (int)sbx200ba.TLSMode.tmNormal:
+			case (int)nsoftware.SecureBlackbox.SSLModes.smDefault:
+			case (int)nsoftware.SecureBlackbox.SSLModes.smNoTLS:
 			{
 				this.q.UseSSL = false;
 				break;
 			}
-			case (int)sbx200ba.TLSMode.tmExplicit:
+			case (int)nsoftware.SecureBlackbox.SSLModes.smExplicitTLS:
 			{
 				this.q.UseSSL = true;
 				this.q.SSLMode = SBSSLCommon.TSBSSLMode.smExplicit;
 				break;
 			}
-			case (int)sbx200ba.TLSMode.tmImplicit:
+			case (int)nsoftware.SecureBlackbox.SSLModes.smImplicitTLS:
 			{
 				this.q.UseSSL = true;
 				this.q.SSLMode = SBSSLCommon.TSBSSLMode.smImplicit;

@@ -71,6 +71,10 @@ namespace NSoftware.Tests
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => engine.Compress(new System.IO.MemoryStream(new byte[] { 1 }), new System.IO.MemoryStream()));
 			using var ring = new Pgpkeyring();
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => ring.AddFromFile("none.asc"));
+			// the SMTP client component over its glue core: the check comes before any socket is opened
+			using var smtp = new Smtpclient();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => smtp.Connect("127.0.0.1", 25));
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => smtp.SendMessage());
 		}
 
 		[Fact]

@@ -35,7 +35,7 @@ namespace nsoftware.SecureBlackbox {
 		/// </summary>
 		public Smtpclient(IContainer container, string rtk) {
 			if (container != null) {
-				container.Add(this);
+				container.Add(this as IComponent);
 			}
 	
 

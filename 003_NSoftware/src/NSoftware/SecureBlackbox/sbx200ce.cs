@@ -768,7 +768,7 @@ namespace nsoftware.SecureBlackbox
 				return;
 			}
 
-			if (direction == TSBIMAPLogDirection.ldSent)
+			if (direction == TSBIMAPLogDirection.imapSent)
 			{
 				if (expectingCommand)
 				{
