@@ -161,7 +161,44 @@ namespace NSoftware.Tests
 			Resp = Exchange(Server, Msg);
 			Assert.Equal(C.SB_KMIP_RESULT_REASON_ITEM_NOT_FOUND, Resp[0].ResultReason);
 		}
-			// The simple server's HTTP transport, its HTTP server reachable for a connection fed by hand.
+			[Fact]
+		public void GeneratedKeyPairSignsAndTheLinkedPublicKeyVerifies()
+		{
+			TElKMIPBuiltInServer Server = NewServer();
+			TElKMIPRequestMessage Msg = NewMessage();
+			TElKMIPCreateKeyPairRequest Pair = (TElKMIPCreateKeyPairRequest)Msg[Msg.AddBatchItem(C.SB_KMIP_OPERATION_CREATE_KEYPAIR)];
+			Pair.CommonTemplateAttribute.AddCryptographicAlgorithm(C.SB_KMIP_CRYPTOGRAPHIC_ALGORITHM_RSA);
+			Pair.CommonTemplateAttribute.AddCryptographicLength(1024);
+			Pair.PrivateKeyTemplateAttribute.AddCryptographicUsageMask(C.SB_KMIP_CRYPTOGRAPHIC_USAGE_MASK_SIGN);
+			Pair.PublicKeyTemplateAttribute.AddCryptographicUsageMask(C.SB_KMIP_CRYPTOGRAPHIC_USAGE_MASK_VERIFY);
+			TElKMIPSignRequest Sign = (TElKMIPSignRequest)Msg[Msg.AddBatchItem(C.SB_KMIP_OPERATION_SIGN)]; // the private key's placeholder
+			Sign.Data = new byte[] { 1, 2, 3 };
+			TElKMIPResponseMessage Resp = Exchange(Server, Msg);
+			Assert.Equal(0, Resp[1].ResultStatus);
+			TElKMIPCreateKeyPairResponse Created = (TElKMIPCreateKeyPairResponse)Resp[0];
+			byte[] Signature = ((TElKMIPSignResponse)Resp[1]).SignatureData;
+			Assert.Equal(128, Signature.Length);
+
+			Msg = NewMessage();
+			Msg.BatchErrorContinuationOption = C.SB_KMIP_BATCH_ERROR_CONTINUATION_OPTION_CONTINUE;
+			foreach (byte Last in new byte[] { 3, 4 })
+			{
+				TElKMIPSignatureVerifyRequest Verify = (TElKMIPSignatureVerifyRequest)Msg[Msg.AddBatchItem(C.SB_KMIP_OPERATION_SIGNATURE_VERIFY)];
+				Verify.UniqueIdentifier = Created.PublicKeyUniqueIdentifier;
+				Verify.Data = new byte[] { 1, 2, Last };
+				Verify.SignatureData = Signature;
+			}
+			// The private key may not verify (its usage mask allows signing only).
+			TElKMIPSignatureVerifyRequest Wrong = (TElKMIPSignatureVerifyRequest)Msg[Msg.AddBatchItem(C.SB_KMIP_OPERATION_SIGNATURE_VERIFY)];
+			Wrong.UniqueIdentifier = Created.PrivateKeyUniqueIdentifier;
+			Wrong.Data = new byte[] { 1 };
+			Resp = Exchange(Server, Msg);
+			Assert.Equal(C.SB_KMIP_VALIDITY_INDICATOR_VALID, ((TElKMIPSignatureVerifyResponse)Resp[0]).ValidityIndicator);
+			Assert.Equal(C.SB_KMIP_VALIDITY_INDICATOR_INVALID, ((TElKMIPSignatureVerifyResponse)Resp[1]).ValidityIndicator);
+			Assert.Equal(C.SB_KMIP_RESULT_REASON_PERMISSION_DENIED, Resp[2].ResultReason);
+		}
+
+		// The simple server's HTTP transport, its HTTP server reachable for a connection fed by hand.
 		private sealed class TransportProbe : TElKMIPHTTPServerTransport
 		{
 			public SBHTTPSServer.TElSimpleHTTPSServer HttpServer { get { return FServer; } }
