@@ -78,7 +78,6 @@ namespace SBKMIPBuiltInServer
 			try
 			{
 				ReadAttributes(Kind, Index, Names, List);
-				FIDPlaceholder = ID;
 				GetAttributes(0, ID, List, RequestOperation.UniqueID, null, null);
 				Success = true;
 			}
