@@ -86,5 +86,42 @@ namespace NSoftware.Tests
 			for (int k = 1; k <= 68; k++)
 				Assert.Equal(k, SBKMIPCommon.__Global.KMIPEllipticCurve(SBKMIPCommon.__Global.EllipticCurveFromKMIP(k)));
 		}
+
+		[Fact]
+		public void KmipProvider_OptionsAndKeyIdentifiers()
+		{
+			var prov = new SBCryptoProvKMIP.TElKMIPCryptoProvider();
+			var opts = (SBCryptoProvKMIP.TElKMIPCryptoProviderOptions)prov.Options;
+			Assert.True(opts.UseForPublicKeyOperations);
+			opts.UseForPublicKeyOperations = false;
+			opts.UseForSymmetricKeyOperations = false;
+			// A family switched off is refused before the server is asked.
+			Assert.False(prov.IsAlgorithmSupported(SBConstants.__Global.SB_ALGORITHM_PK_RSA, 0));
+			Assert.False(prov.IsAlgorithmSupported(SBConstants.__Global.SB_ALGORITHM_CNT_AES128, 0));
+			var copy = new SBCryptoProvKMIP.TElKMIPCryptoProviderOptions();
+			copy.Assign(opts);
+			Assert.False(copy.UseForPublicKeyOperations);
+			Assert.True(copy.CreatePublicKeyObjects);
+
+			// The key (internal) keeps only server identifiers: the public one alone is a public key.
+			var keyType = typeof(SBCryptoProvKMIP.TElKMIPCryptoProvider).Assembly.GetType("SBCryptoProvKMIP.TElKMIPCryptoKey");
+			var key = (SBCryptoProv.TElCustomCryptoKey)Activator.CreateInstance(keyType, prov);
+			key.ChangeAlgorithm(SBConstants.__Global.SB_ALGORITHM_PK_ECDSA);
+			Assert.False(key.IsValid);
+			key.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_KMIP_PUBLIC_UNIQUEIDENIFIER, Encoding.ASCII.GetBytes("pub-1"));
+			key.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT, SBCryptoProvUtils.__Global.GetBufferFromInteger(25101));
+			Assert.Equal((true, false, "pub-1"), (key.IsPublic, key.IsSecret, key.KeyHandle));
+			var clone = key.Clone(null);
+			Assert.Equal(25101, SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(clone.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT, null), 0));
+			Assert.Equal("pub-1", Encoding.ASCII.GetString(clone.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_KMIP_PUBLIC_UNIQUEIDENIFIER, null)));
+			Assert.Empty(clone.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_KMIP_UNIQUEIDENIFIER, null));
+			var sym = (SBCryptoProv.TElCustomCryptoKey)Activator.CreateInstance(keyType, prov);
+			sym.ChangeAlgorithm(SBConstants.__Global.SB_ALGORITHM_CNT_AES128);
+			// Creating it goes to the server: the session's transport stops at the licence check, and the
+			// session reports that as its provider error; the key stays without an identifier.
+			var ex = Assert.Throws<SBCryptoProvKMIP.EElKMIPCryptoProviderError>(() => sym.Generate(128, null, null, null));
+			Assert.Contains("license", ex.Message);
+			Assert.False(sym.IsValid);
+		}
 	}
 }

@@ -11,7 +11,6 @@ using SBCryptoProvKMIP;
 using SBMemoryStream;
 using SBPublicKeyCrypto;
 using SBStrUtils;
-using static SBSettings.TSBSubjectStringValue;
 using SBSettings;
 using SBHTTPSCommon;
 using SBHTTPSClient;

@@ -60,31 +60,31 @@ namespace SBCryptoProvKMIP
         /// </summary>
         public bool IsKeyObject()
         {
-            bool result = (FObjectType == TSBKMIPCryptoObjectType.sctPrivateKey || FObjectType == TSBKMIPCryptoObjectType.sctPublicKey || FObjectType == TSBKMIPCryptoObjectType.sctSymmetricKey);
+            bool result = (FObjectType == TSBKMIPCryptoObjectType.cotPrivKey || FObjectType == TSBKMIPCryptoObjectType.cotPubKey || FObjectType == TSBKMIPCryptoObjectType.cotSymKey);
             return result;
         }
 
         public bool IsAsymmetricKeyObject()
         {
-            bool result = (FObjectType == TSBKMIPCryptoObjectType.sctPrivateKey || FObjectType == TSBKMIPCryptoObjectType.sctPublicKey);
+            bool result = (FObjectType == TSBKMIPCryptoObjectType.cotPrivKey || FObjectType == TSBKMIPCryptoObjectType.cotPubKey);
             return result;
         }
 
         public bool IsSymmetricKeyObject()
         {
-            bool result = (FObjectType == TSBKMIPCryptoObjectType.sctSymmetricKey);
+            bool result = (FObjectType == TSBKMIPCryptoObjectType.cotSymKey);
             return result;
         }
 
         public bool IsCertificateObject()
         {
-            bool result = (FObjectType == TSBKMIPCryptoObjectType.sctCertificate);
+            bool result = (FObjectType == TSBKMIPCryptoObjectType.cotCert);
             return result;
         }
 
         public bool IsDataObject()
         {
-            bool result = (FObjectType == TSBKMIPCryptoObjectType.sctData);
+            bool result = (FObjectType == TSBKMIPCryptoObjectType.cotData);
             return result;
         }
 

@@ -987,7 +987,7 @@ namespace SBCryptoProvKMIP
 						// Only symmetric-key contexts open a streaming session on the server.
 						// Data-operation contexts buffer their input in FSpool and send it all in
 						// one call from EncryptFinal.
-						if (context.FContextType == TSBKMIPCryptoContextType.cctSymmetricKeyOperation)
+						if (context.FContextType == TSBKMIPCryptoContextType.cctSymCrypto)
 						{
 							context.FCorrelationValue = SBUtils.__Global.CloneArray(FKMIPSession.EncryptInit(context.FActualUniqueIdentifier, context.Mode, context.Padding, context.FNonce, context.FTagSize ));
 						}
@@ -1034,7 +1034,7 @@ namespace SBCryptoProvKMIP
 					try
 					{
 						context = result as TElKMIPCryptoContext;
-						if (context.FContextType == TSBKMIPCryptoContextType.cctSymmetricKeyOperation)
+						if (context.FContextType == TSBKMIPCryptoContextType.cctSymCrypto)
 						{
 							context.FCorrelationValue = SBUtils.__Global.CloneArray(FKMIPSession.DecryptInit(context.FActualUniqueIdentifier, context.Mode, context.Padding, context.FNonce, context.FTagSize ));
 						}
@@ -1164,14 +1164,14 @@ namespace SBCryptoProvKMIP
 				// output here, and the input is not consumed.
 				if (OutBuffer != null)
 				{
-					if (context.FContextType == TSBKMIPCryptoContextType.cctSymmetricKeyOperation)
+					if (context.FContextType == TSBKMIPCryptoContextType.cctSymCrypto)
 					{
 						byte[] encoded;
 						encoded = SBUtils.__Global.CloneArray(InBuffer, InStartIndex, InSize);
 						FKMIPSession.EncryptUpdate(context.FActualUniqueIdentifier, encoded, context.FCorrelationValue );
 					}
 					else
-					if (context.FContextType == TSBKMIPCryptoContextType.cctDataOperation)
+					if (context.FContextType == TSBKMIPCryptoContextType.cctPKICrypto)
 					{
 						// The input is appended to the spool. For example, 10 spooled bytes plus
 						// an InSize of 6 grows the spool to 16 bytes starting at index 10.
@@ -1201,14 +1201,14 @@ namespace SBCryptoProvKMIP
 				context = Context as TElKMIPCryptoContext;
 				if (OutBuffer != null)
 				{
-					if (context.FContextType == TSBKMIPCryptoContextType.cctSymmetricKeyOperation)
+					if (context.FContextType == TSBKMIPCryptoContextType.cctSymCrypto)
 					{
 						byte[] decoded;
 						decoded = SBUtils.__Global.CloneArray(InBuffer, InStartIndex, InSize);
 						FKMIPSession.DecryptUpdate(context.FActualUniqueIdentifier, decoded, context.FCorrelationValue );
 					}
 					else
-					if (context.FContextType == TSBKMIPCryptoContextType.cctDataOperation)
+					if (context.FContextType == TSBKMIPCryptoContextType.cctPKICrypto)
 					{
 						dataLen = ((context.FSpool != null) ? context.FSpool.Length  : 0);
 						SBUtils.__Global.SetLength(ref context.FSpool, dataLen + InSize);
@@ -1235,7 +1235,7 @@ namespace SBCryptoProvKMIP
 				context = Context as TElKMIPCryptoContext;
 				// Other context types are silently ignored: the input is dropped and OutSize is
 				// left unchanged.
-				if ((Context as TElKMIPCryptoContext).FContextType == TSBKMIPCryptoContextType.cctDataOperation)
+				if ((Context as TElKMIPCryptoContext).FContextType == TSBKMIPCryptoContextType.cctPKICrypto)
 				{
 					if (OutBuffer != null)
 					{
@@ -1260,7 +1260,7 @@ namespace SBCryptoProvKMIP
 		{
 			if (Context is TElKMIPCryptoContext)
 			{
-				if ((Context as TElKMIPCryptoContext).FContextType == TSBKMIPCryptoContextType.cctDataOperation)
+				if ((Context as TElKMIPCryptoContext).FContextType == TSBKMIPCryptoContextType.cctPKICrypto)
 				{
 					if (OutBuffer != null)
 					{
@@ -1299,12 +1299,12 @@ namespace SBCryptoProvKMIP
 				// on each call.
 				if (((context.FData != null) ? context.FData.Length  : 0) == 0)
 				{
-					if (context.FContextType == TSBKMIPCryptoContextType.cctSymmetricKeyOperation)
+					if (context.FContextType == TSBKMIPCryptoContextType.cctSymCrypto)
 					{
 						context.FData = SBUtils.__Global.CloneArray(FKMIPSession.EncryptFinal(context.FActualUniqueIdentifier, context.FCorrelationValue ));
 					}
 					else
-					if (context.FContextType == TSBKMIPCryptoContextType.cctDataOperation)
+					if (context.FContextType == TSBKMIPCryptoContextType.cctPKICrypto)
 					{
 						context.FData = SBUtils.__Global.CloneArray(FKMIPSession.Encrypt(context.FActualUniqueIdentifier, context.FSpool ));
 					}
@@ -1343,12 +1343,12 @@ namespace SBCryptoProvKMIP
 				context = Context as TElKMIPCryptoContext;
 				if (((context.FData != null) ? context.FData.Length  : 0) == 0)
 				{
-					if (context.FContextType == TSBKMIPCryptoContextType.cctSymmetricKeyOperation)
+					if (context.FContextType == TSBKMIPCryptoContextType.cctSymCrypto)
 					{
 						context.FData = SBUtils.__Global.CloneArray(FKMIPSession.DecryptFinal(context.FActualUniqueIdentifier, context.FCorrelationValue ));
 					}
 					else
-					if (context.FContextType == TSBKMIPCryptoContextType.cctDataOperation)
+					if (context.FContextType == TSBKMIPCryptoContextType.cctPKICrypto)
 					{
 						context.FData = SBUtils.__Global.CloneArray(FKMIPSession.Decrypt(context.FActualUniqueIdentifier, context.FSpool ));
 					}
@@ -1378,7 +1378,7 @@ namespace SBCryptoProvKMIP
 		{
 			if (Context is TElKMIPCryptoContext)
 			{
-				if ((Context as TElKMIPCryptoContext).FContextType == TSBKMIPCryptoContextType.cctDataOperation)
+				if ((Context as TElKMIPCryptoContext).FContextType == TSBKMIPCryptoContextType.cctPKICrypto)
 				{
 					int size;
 					TElKMIPCryptoContext context;
@@ -1427,7 +1427,7 @@ namespace SBCryptoProvKMIP
 					result = context.FOperationResult;
 				}
 				else
-				if (context.FContextType == TSBKMIPCryptoContextType.cctDataOperation)
+				if (context.FContextType == TSBKMIPCryptoContextType.cctPKICrypto)
 				{
 					result = FKMIPSession.Verify(context.FActualUniqueIdentifier, context.Algorithm, context.FHashAlgorithm, context.FSpool, context.FSignature );
 					context.FOperationDone = true;

@@ -14,6 +14,7 @@ using SBKMIPMessageJSONEncoding;
 using SBKMIPEncodingCommon;
 using SBKMIPTransports;
 using SBKMIPConstants;
+using TSBKMIPObjectType = SBKMIPClient.TSBKMIPObjectType;
 using SBStrUtils;
 using SBUtils;
 using SBStringList;
@@ -377,7 +378,7 @@ namespace SBCryptoProvKMIP
 					SetLength(ref FSupportedObjects, Response.ObjectTypeCount);
 					for (var I = 0; I < Response.ObjectTypeCount; I++)
 					{
-						FSupportedObjects[I] = Response.ObjectTypes[I];
+						FSupportedObjects[I] = Response.get_ObjectTypes(I);
 					}
 				}
 				if (Response.OperationCount > 0)
@@ -385,7 +386,7 @@ namespace SBCryptoProvKMIP
 					SetLength(ref FSupportedOperations, Response.OperationCount);
 					for (var I = 0; I < Response.OperationCount; I++)
 					{
-						FSupportedOperations[I] = Response.Operations[I];
+						FSupportedOperations[I] = Response[I];
 					}
 				}
 			}
@@ -532,10 +533,10 @@ namespace SBCryptoProvKMIP
                 // reason, and 3 covers any other outcome.
                 switch (Response.ValidityIndicator)
                 {
-                    case SBKMIPConstants.SB_KMIP_VI_VALID:
+                    case SBKMIPConstants.__Global.SB_KMIP_VALIDITY_INDICATOR_VALID:
                         FVerifyResult = 0;
                         break;
-                    case SBKMIPConstants.SB_KMIP_VI_INVALID:
+                    case SBKMIPConstants.__Global.SB_KMIP_VALIDITY_INDICATOR_INVALID:
                         FVerifyResult = 1;
                         break;
                     default:
@@ -576,7 +577,7 @@ namespace SBCryptoProvKMIP
 				SetLength(ref FAttributeList, Response.AttributeNamesCount);
 				for (var I = 0; I < Response.AttributeNamesCount; I++)
 				{
-					FAttributeList[I] = Response.AttributeNames[I];
+					FAttributeList[I] = Response[I];
 				}
 			}
 			else
@@ -719,10 +720,10 @@ namespace SBCryptoProvKMIP
 				SetLength(ref FUniqueIdentifiers, Response.UniqueIdentifiersCount);
 				if (Response.UniqueIdentifiersCount > 0)
 				{
-					FUniqueIdentifier = Response.UniqueIdentifiers[0];
+					FUniqueIdentifier = Response[0];
 					for (var I = 0; I < Response.UniqueIdentifiersCount; I++)
 					{
-						FUniqueIdentifiers[I] = Response.UniqueIdentifiers[I];
+						FUniqueIdentifiers[I] = Response[I];
 					}
 				}
 				else

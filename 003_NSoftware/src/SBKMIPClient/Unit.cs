@@ -31,7 +31,7 @@ namespace SBKMIPClient
 		}
 	}
 	
-	internal class TSBKMIPKeyFormatType
+	internal partial class TSBKMIPKeyFormatType
 	{
 		public static int Value;
 		
@@ -58,7 +58,7 @@ namespace SBKMIPClient
 		}
 	}
 	
-	internal class TSBKMIPObjectType
+	internal partial class TSBKMIPObjectType
 	{
 		public static int Value;
 		
@@ -103,7 +103,7 @@ namespace SBKMIPClient
 		}
 	}
 	
-	internal class TSBKMIPQueryFunction
+	internal partial class TSBKMIPQueryFunction
 	{
 		public static int Value;
 		
