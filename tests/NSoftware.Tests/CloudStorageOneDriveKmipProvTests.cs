@@ -50,6 +50,35 @@ namespace NSoftware.Tests
 			Assert.Equal((12L, "https://x.example/a b", "d1"), (file.Size, file.WebURL, file.DriveID));
 		}
 
+		class LiveStorage : SBOneDriveDataStorageV1.TElOneDriveDataStorageV1
+		{
+			public void Raise(int status, string body) => RaiseServerError(status, body == null ? null : (TElJsonObject)TElJsonEntity.Read(body));
+		}
+
+		class Audio : SBOneDriveDataStorageV1.TElOneDriveAudio
+		{
+			public Audio(SBOneDriveDataStorageV1.TElOneDriveDataStorageV1 s) : base(s) { }
+			public void Parse(string body, bool update) => Load((TElJsonObject)TElJsonEntity.Read(body), update);
+		}
+
+		[Fact]
+		public void OneDriveV1_LiveRepliesAndErrors()
+		{
+			var s = new LiveStorage();
+			var e = Assert.Throws<SBOneDriveDataStorageV1.EElOneDriveServerError>(() => s.Raise(403, "{\"error\":{\"code\":\"request_token_missing\",\"message\":\"No token\"}}"));
+			Assert.Equal(("request_token_missing", "No token"), (e.Code, e.Description));
+			Assert.Throws<SBOneDriveDataStorageV1.EElOneDriveDataStorageError>(() => s.Raise(500, null));
+
+			var a = new Audio(s);
+			a.Parse("{\"id\":\"file.a1\",\"name\":\"song.mp3\",\"type\":\"audio\",\"size\":2048,\"album\":\"A\",\"duration\":180}", false);
+			a.Parse("{\"title\":\"T\"}", true);
+			Assert.Equal(("file.a1", "song.mp3", "audio", 2048L, "A", 180L, "T"), (a.ID, a.Name, a.ObjectType, a.Size, a.Album, a.Duration, a.Title));
+			var copy = (SBOneDriveDataStorageV1.TElOneDriveAudio)a.Clone();
+			Assert.Equal(("file.a1", "A"), (copy.ID, copy.Album));
+			a.Parse("{\"id\":\"file.a1\",\"name\":\"x\"}", false);
+			Assert.Equal(("", 0L), (a.Album, a.Size));
+		}
+
 		[Fact]
 		public void OneDrive_RequestIsLicenceGated()
 		{
