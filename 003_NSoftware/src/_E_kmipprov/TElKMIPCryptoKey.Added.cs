@@ -128,12 +128,7 @@ namespace SBCryptoProvKMIP
 		{
 			if (!IsSymmetric || !GetIsValid())
 				return SBUtils.__Global.EmptyArray();
-			byte[] Buf = null;
-			int Size = 0;
-			ExportSecret(ref Buf, 0, ref Size, null);
-			Buf = new byte[Size];
-			ExportSecret(ref Buf, 0, ref Size, null);
-			return Buf;
+			return ReadSecret();
 		}
 
 		protected internal override void SetValue(byte[] Value)
@@ -461,6 +456,11 @@ namespace SBCryptoProvKMIP
 		/// </summary>
 		public override void ExportSecret(ref byte[] Buffer, int StartIndex, ref int Size, TElCPParameters Params = null)
 		{
+			CopyOut(ReadSecret(), ref Buffer, StartIndex, ref Size);
+		}
+
+		private byte[] ReadSecret()
+		{
 			if (FUniqueIdentifier.Length == 0)
 				throw new EElKMIPCryptoProviderError(88070, "Invalid key material");
 			TElKMIPObject Obj = Session.ReadKey(FUniqueIdentifier, FAlgorithm, false);
@@ -480,7 +480,7 @@ namespace SBCryptoProvKMIP
 					throw new EElKMIPCryptoProviderError(88102, "Object is not a key");
 				Result = BlobOf(Priv.KeyBlock.KeyValue, true);
 			}
-			CopyOut(Result, ref Buffer, StartIndex, ref Size);
+			return Result;
 		}
 
 		public override void ExportPublic(ref byte[] Buffer, int StartIndex, ref int Size, TElCPParameters Params = null)
