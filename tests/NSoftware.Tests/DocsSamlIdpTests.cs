@@ -168,6 +168,7 @@ namespace NSoftware.Tests
 			Assert.Equal("urn:oasis:names:tc:SAML:2.0:cm:bearer", a.Subject[0]._Method);
 			Assert.Equal("_req1", a.Subject[0].SubjectConfirmationData.InResponseTo);
 			Assert.Equal(acs.Location, a.Subject[0].SubjectConfirmationData.Recipient);
+			Assert.Null(a.Subject[0].SubjectConfirmationData.XMLElement.Attributes.GetNamedItem("NotBefore"));
 			TElSAMLAudienceRestrictionElement audience = Assert.IsType<TElSAMLAudienceRestrictionElement>(a.Conditions[0]);
 			Assert.Equal(SPURL + "/sp/metadata", audience[0].Value);
 			Assert.True(a.Conditions.NotBefore < a.Conditions.NotOnOrAfter);
@@ -182,6 +183,26 @@ namespace NSoftware.Tests
 			Assert.Equal(p1, TElSAMLIdPMessages.GetNameIDValue(idp, "alice", persistent));
 			Assert.Equal(p1, idp.AuthSource.GetIdentifier("alice", persistent));
 			Assert.NotEqual(TElSAMLIdPMessages.GetNameIDValue(idp, "alice", name.Format), TElSAMLIdPMessages.GetNameIDValue(idp, "alice", name.Format));
+
+			// holder-of-key: the confirmation data names the user's certificate
+			using (System.Security.Cryptography.RSA rsa = System.Security.Cryptography.RSA.Create(2048))
+			{
+				System.Security.Cryptography.X509Certificates.CertificateRequest creq = new System.Security.Cryptography.X509Certificates.CertificateRequest(
+					"CN=alice", rsa, System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1);
+				byte[] der = creq.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1)).RawData;
+				SBX509.TElX509Certificate cert = new SBX509.TElX509Certificate();
+				cert.LoadFromBuffer(der);
+				session.Certificate = cert;
+				idp.SubjectConfirmationMethod = TElSAMLIdPMessages.SHolderOfKey;
+				resp = TElSAMLIdPMessages.CreateAuthnResponse(idp, session, req, sp, acs.Location);
+				page = TElSAMLIdPMessages.SaveToBinding(idp, TElSAMLIdPMessages.SaveMessageToDocument(idp, resp), 16, acs.Location, "", true);
+				TElSAMLSubjectConfirmationElement hok = ((TElSAMLAssertionElement)ReadAsServiceProvider(page, 16, out relay)[0]).Subject[0];
+				Assert.Equal(TElSAMLIdPMessages.SHolderOfKey, hok._Method);
+				Assert.Equal(1, hok.SubjectConfirmationData.ArbitraryElementCount);
+				TElXMLDOMElement keyInfo = hok.SubjectConfirmationData[0].XMLElement;
+				Assert.Equal("KeyInfo", keyInfo.LocalName);
+				Assert.Equal(Convert.ToBase64String(der), keyInfo.TextContent.Trim());
+			}
 		}
 
 		[Fact]

@@ -34,6 +34,7 @@ namespace SBSAMLIdentityProvider
 		public const string SStatusInvalidNameIDPolicy = "urn:oasis:names:tc:SAML:2.0:status:InvalidNameIDPolicy";
 		public const string SStatusUnknownPrincipal = "urn:oasis:names:tc:SAML:2.0:status:UnknownPrincipal";
 		public const string SStatusPartialLogout = "urn:oasis:names:tc:SAML:2.0:status:PartialLogout";
+		public const string SHolderOfKey = "urn:oasis:names:tc:SAML:2.0:cm:holder-of-key";
 		public const string SNameIDTransient = "urn:oasis:names:tc:SAML:2.0:nameid-format:transient";
 		public const string SNameIDUnspecified = "urn:oasis:names:tc:SAML:1.1:nameid-format:unspecified";
 		public const string SAuthnContextPasswordProtectedTransport = "urn:oasis:names:tc:SAML:2.0:ac:classes:PasswordProtectedTransport";
@@ -136,6 +137,15 @@ namespace SBSAMLIdentityProvider
 		/// </summary>
 		public static string CheckRequest(TElSAMLIdentityProvider IdP, TElSAMLRequestAbstractType Request, TElSAMLServiceProviderInfo SP, string Destination)
 		{
+			return CheckRequest(IdP, Request, SP, Destination, false);
+		}
+
+		/// <summary>
+		/// SignedByBinding: the request came signed in the binding itself (the redirect binding's
+		/// SigAlg/Signature query, verified with the SP's key).
+		/// </summary>
+		public static string CheckRequest(TElSAMLIdentityProvider IdP, TElSAMLRequestAbstractType Request, TElSAMLServiceProviderInfo SP, string Destination, bool SignedByBinding)
+		{
 			if (!SBStrUtils.__Global.StringEquals(Request.Version, "2.0"))
 				return SStatusVersionMismatch;
 			long diff = SBUtils.__Global.DateTimeToUnixTime(Request.IssueInstant) - SBUtils.__Global.DateTimeToUnixTime(SBXMLSAMLCore.__Global.CurrentDateTime());
@@ -145,7 +155,7 @@ namespace SBSAMLIdentityProvider
 				return SStatusRequestDenied;
 			if (SP == null)
 				return SStatusRequestDenied;
-			if (IdP.FWantAuthnRequestsSigned && (Request is TElSAMLAuthnRequestElement) && !Request.Signed)
+			if (IdP.FWantAuthnRequestsSigned && (Request is TElSAMLAuthnRequestElement) && !Request.Signed && !SignedByBinding)
 				return SStatusRequestDenied;
 			bool accept = true;
 			if (IdP.FOnRequestReceived != null)
@@ -375,9 +385,20 @@ namespace SBSAMLIdentityProvider
 				conf._Method = IdP.FSubjectConfirmationMethod;
 				conf.SubjectConfirmationData = new TElSAMLSubjectConfirmationDataElement();
 				conf.SubjectConfirmationData.Recipient = Destination;
+				// no NotBefore in Web SSO confirmation data (the element's default date is not
+				// its "unset" value and would be written as NotBefore="")
+				conf.SubjectConfirmationData.NotBefore = SBUtils.__Global.EmptyDateTime();
 				conf.SubjectConfirmationData.NotOnOrAfter = SBUtils.__Global.DateTimeAddMillis(now, IdP.FAssertionsTTL);
 				if (Request != null)
 					conf.SubjectConfirmationData.InResponseTo = Request.ID;
+				// holder-of-key: the key the subject proves is named by its certificate (the
+				// user's TLS client certificate, else ConfirmationCertificate)
+				TElX509Certificate hok = (Session.Certificate != null) ? Session.Certificate : IdP.FConfirmationCertificate;
+				if (SBStrUtils.__Global.StringEquals(IdP.FSubjectConfirmationMethod, SHolderOfKey) && (hok != null))
+				{
+					conf.SubjectConfirmationData.AType = "saml:KeyInfoConfirmationDataType";
+					conf.SubjectConfirmationData.AddArbitraryElement(new TElSAMLIdPKeyInfoElement(hok));
+				}
 
 				assertion.Conditions = new TElSAMLConditionsElement();
 				assertion.Conditions.NotBefore = SBUtils.__Global.DateTimeAddMillis(now, IdP.FNotBeforeTimeout);
@@ -491,6 +512,39 @@ namespace SBSAMLIdentityProvider
 				object tmp = bnd;
 				SBUtils.__Global.FreeAndNil(ref tmp);
 			}
+		}
+	}
+
+	/// <summary>
+	/// The ds:KeyInfo of a holder-of-key subject confirmation: the certificate (DER, base64) in
+	/// an X509Data.
+	/// </summary>
+	internal class TElSAMLIdPKeyInfoElement : SBXMLCore.TElXMLCustomElement
+	{
+		private byte[] FCertificate;
+
+		public TElSAMLIdPKeyInfoElement(TElX509Certificate Certificate) : base()
+		{
+			FCertificate = SBUtils.__Global.CloneArray(Certificate.CertificateBinary);
+		}
+
+		public override void LoadFromXML(TElXMLDOMElement Element)
+		{
+			throw new EElSAMLIDPError(__Global.SInternalError);
+		}
+
+		public override TElXMLDOMElement SaveToXML(TElXMLDOMDocument Document, TElXMLCustomFormatter Formatter)
+		{
+			const string ds = "http://www.w3.org/2000/09/xmldsig#";
+			TElXMLDOMElement keyInfo = SBXMLSAMLCore.__Global.CreateElementNS(Document, ds, "KeyInfo");
+			keyInfo.SetAttributeNS("", "xmlns:" + SBXMLSAMLCore.__Global.GetSAMLNSMap().FindPrefix(ds), ds);
+			TElXMLDOMElement data = SBXMLSAMLCore.__Global.CreateElementNS(Document, ds, "X509Data");
+			TElXMLDOMElement cert = SBXMLSAMLCore.__Global.CreateElementNS(Document, ds, "X509Certificate");
+			cert.TextContent = Convert.ToBase64String(FCertificate);
+			data.AppendChild(cert);
+			keyInfo.AppendChild(data);
+			FXMLElement = keyInfo;
+			return keyInfo;
 		}
 	}
 

@@ -118,6 +118,8 @@ namespace SBSAMLIdentityProvider
 		protected internal string LoadFromBinding(short Binding, bool Response, out string RelayState)
 		{
 			RelayState = SBStrUtils.__Global.EmptyString;
+			FBindingSigned = false;
+			FBindingSignatureVerified = false;
 			TSBSAMLBindingMode mode = Response ? TSBSAMLBindingMode.sbmIncomingResponse : TSBSAMLBindingMode.sbmIncomingRequest;
 			if (Binding == SBXMLSAMLCore.__Global.csbtArtifact)
 			{
@@ -175,7 +177,11 @@ namespace SBSAMLIdentityProvider
 					FOnBeforeBindingUse(this, bnd, mode);
 				string xml = Response ? bnd.LoadResponse(input) : bnd.LoadRequest(input);
 				if (bnd is TElSAMLRedirectBinding)
+				{
 					RelayState = (bnd as TElSAMLRedirectBinding).RelayState;
+					FBindingSigned = !string.IsNullOrEmpty((bnd as TElSAMLRedirectBinding).SignatureAlg);
+					FBindingSignatureVerified = FBindingSigned && (bnd as TElSAMLRedirectBinding).VerifySignatures;
+				}
 				else if (bnd is TElSAMLPOSTBinding)
 					RelayState = (bnd as TElSAMLPOSTBinding).RelayState;
 				return xml;
@@ -185,6 +191,35 @@ namespace SBSAMLIdentityProvider
 				object tmp = bnd;
 				SBUtils.__Global.FreeAndNil(ref tmp);
 			}
+		}
+
+		/// <summary>
+		/// A redirect-binding request signed in its query whose signature was not checked while
+		/// loading (the SP was not known yet) is loaded again with the SP's key; a wrong
+		/// signature raises EElSAMLError. True when the query signature is verified.
+		/// </summary>
+		protected internal bool VerifyRedirectSignature(TElSAMLServiceProviderInfo SP)
+		{
+			if (!FBindingSigned)
+				return false;
+			if (FBindingSignatureVerified)
+				return true;
+			if ((SP == null) || (SP.SigningCertificate == null))
+				return false;
+			TElSAMLRedirectBinding rb = new TElSAMLRedirectBinding();
+			try
+			{
+				rb.KeyMaterial = SP.SigningCertificate.KeyMaterial;
+				rb.VerifySignatures = true;
+				rb.LoadRequest(FCurrentRequest.URL);
+			}
+			finally
+			{
+				object tmp = rb;
+				SBUtils.__Global.FreeAndNil(ref tmp);
+			}
+			FBindingSignatureVerified = true;
+			return true;
 		}
 
 		/// <summary>
@@ -445,12 +480,24 @@ namespace SBSAMLIdentityProvider
 			string xml = LoadFromBinding(binding, false, out relayState);
 			TElSAMLServiceProviderInfo sp;
 			TElSAMLRequestAbstractType req;
+			bool signedByBinding;
 			try
 			{
 				req = TElSAMLIdPMessages.LoadRequest(this, xml, out sp);
 			}
+			catch (Exception e) when (!(e is SBBaseClasses.EElLicenseError))
+			{
+				// not a SAML request, or its signature is wrong
+				SetResponseStatus(400);
+				return;
+			}
+			try
+			{
+				signedByBinding = (binding == SBXMLSAMLCore.__Global.csbtRedirect) && VerifyRedirectSignature(sp);
+			}
 			catch (EElSAMLError)
 			{
+				FreeRequest(ref req);
 				SetResponseStatus(400);
 				return;
 			}
@@ -484,7 +531,7 @@ namespace SBSAMLIdentityProvider
 			FCurrentSession.NameIDPolicyFormat = SBStrUtils.__Global.EmptyString;
 			FCurrentSession.AuthnContextClassRef = SBStrUtils.__Global.EmptyString;
 			ChangeSessionStage(TSBSAMLIDPStage.idpsAuthnRequestRecv);
-			string sub = TElSAMLIdPMessages.CheckRequest(this, req, sp, FURL + FSSO);
+			string sub = TElSAMLIdPMessages.CheckRequest(this, req, sp, FURL + FSSO, signedByBinding);
 			if (sub.Length > 0)
 			{
 				SendStatusToSP(TElSAMLIdPMessages.SStatusRequester, sub);
@@ -638,7 +685,7 @@ namespace SBSAMLIdentityProvider
 			{
 				req = TElSAMLIdPMessages.LoadRequest(this, xml, out sp);
 			}
-			catch (EElSAMLError)
+			catch (Exception e) when (!(e is SBBaseClasses.EElLicenseError))
 			{
 				SetResponseStatus(400);
 				return;
@@ -773,7 +820,7 @@ namespace SBSAMLIdentityProvider
 			{
 				req = TElSAMLIdPMessages.LoadRequest(this, LoadFromBinding(SBXMLSAMLCore.__Global.csbtSOAP, false, out relayState), out sp);
 			}
-			catch (EElSAMLError)
+			catch (Exception e) when (!(e is SBBaseClasses.EElLicenseError))
 			{
 				SetResponseStatus(400);
 				return;
@@ -872,7 +919,7 @@ namespace SBSAMLIdentityProvider
 			{
 				req = TElSAMLIdPMessages.LoadRequest(this, LoadFromBinding(SBXMLSAMLCore.__Global.csbtSOAP, false, out relayState), out sp);
 			}
-			catch (EElSAMLError)
+			catch (Exception e) when (!(e is SBBaseClasses.EElLicenseError))
 			{
 				SetResponseStatus(400);
 				return;

@@ -79,6 +79,8 @@ namespace SBSAMLIdentityProvider
 		protected internal bool FAllowIDPSSO;
 		protected internal int FCompatibilityOptions;
 		protected internal string FArtifact;
+		protected internal bool FBindingSigned;
+		protected internal bool FBindingSignatureVerified;
 		protected internal TSBSendEvent FOnSend;
 		protected internal TSBReceiveEvent FOnReceive;
 		protected internal TSBOpenConnectionEvent FOnOpenConnection;
