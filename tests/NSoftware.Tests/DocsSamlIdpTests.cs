@@ -139,6 +139,10 @@ namespace NSoftware.Tests
 			TElSAMLEndpoint acs = TElSAMLIdPMessages.ChooseAssertionConsumerService(idp, sp, req);
 			Assert.Equal(SPURL + "/sp/AssertionConsumerService", acs.Location);
 			Assert.Equal(16, acs.Binding);
+			// without a URL the requested protocol binding picks the endpoint
+			req.AssertionConsumerServiceURL = "";
+			req.ProtocolBinding = TElSAMLBinding.BindingToStr(8);
+			Assert.Equal(8, TElSAMLIdPMessages.ChooseAssertionConsumerService(idp, sp, req).Binding);
 
 			// the user logged in through the auth source
 			Assert.True(idp.AuthSource.Check("alice", "secret"));

@@ -167,9 +167,9 @@ namespace SBSAMLIdentityProvider
 
 		/// <summary>
 		/// The assertion consumer service the Response goes to: the one the request names by
-		/// index, else by URL (with the requested protocol binding when given), else the SP's
-		/// default, else the one with the IdP's preferred response binding, else the first. Null
-		/// when the SP has none that fits.
+		/// index, else by URL (with the requested protocol binding when given), else the first
+		/// with the requested protocol binding, else the SP's default, else the one with the IdP's
+		/// preferred response binding, else the first. Null when the SP has none that fits.
 		/// </summary>
 		public static TElSAMLEndpoint ChooseAssertionConsumerService(TElSAMLIdentityProvider IdP, TElSAMLServiceProviderInfo SP, TElSAMLAuthnRequestElement Request)
 		{
@@ -201,6 +201,8 @@ namespace SBSAMLIdentityProvider
 				if (ep == null)
 					return null;
 			}
+			if ((ep == null) && (Request != null) && !string.IsNullOrEmpty(Request.ProtocolBinding))
+				ep = SP.FindAssertionConsumerServiceEP(TElSAMLBinding.StrToBinding(Request.ProtocolBinding));
 			if (ep == null)
 				ep = SP.FindDefaultAssertionConsumerServiceEP();
 			if (ep == null)
