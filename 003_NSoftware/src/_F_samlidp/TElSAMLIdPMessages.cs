@@ -488,6 +488,10 @@ namespace SBSAMLIdentityProvider
 				r.URL = Location;
 				if (!string.IsNullOrEmpty(RelayState))
 					r.RelayState = RelayState;
+				// a signed message travels signed in the query (the binding moves the XML
+				// signature there), with the IdP's signing key
+				if (IdP.FSigningCertificate != null)
+					r.KeyMaterial = IdP.FSigningCertificate.KeyMaterial;
 				bnd = r;
 			}
 			else if (Binding == SBXMLSAMLCore.__Global.csbtPOST)
