@@ -57,5 +57,28 @@ namespace NSoftware.Tests
 			using var signer = new Cadessigner();
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => signer.Sign(0, false));
 		}
+
+		[Fact]
+		public void PdfEncryptorCoreChecksItsInputBeforeTheGatedDocument()
+		{
+			using (var enc = new Pdfencryptor())
+			{
+				enc.InputBytes = Encoding.ASCII.GetBytes("%PDF-1.4\n");
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => enc.Encrypt());
+			}
+			using var core = new sbx200j7.sbx200ec(null, null);
+			// no input at all, then a file and a stream at once: refused by the PDF base before anything opens
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.y()).a());
+			core.s("/nonexistent/in.pdf");
+			core.c(new System.IO.MemoryStream());
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.y()).a());
+			// a named file that is not there
+			core.c((System.IO.Stream)null);
+			Assert.Equal(26214401, Assert.Throws<sbx200n>(() => core.y()).a());
+			// a valid input reaches the library's document, whose open is licence-gated
+			core.s("");
+			core.b(Encoding.ASCII.GetBytes("%PDF-1.4\n"));
+			Assert.IsType<SBBaseClasses.EElLicenseError>(Assert.ThrowsAny<Exception>(() => core.y()).GetBaseException());
+		}
 	}
 }

@@ -19,3 +19,9 @@ global using CoreASiCSignature = global::ASiCSignature;
 global using CoreASiCSignatureList = global::ASiCSignatureList;
 // The CAdES signer core ("CAdESSigner" 281, G1's CAdESSigner.cs), which the Cadessigner component names sbx200ax.
 global using sbx200ax = global::nsoftware.SecureBlackbox.CAdESSigner;
+// The Authenticode signature glue object and its list (Nsoftware.DNSSDK200), item of the signer/verifier cores.
+global using sbx200au = global::Nsoftware.DNSSDK200.AuthenticodeSignatureInfo;
+global using sbx200av = global::Nsoftware.DNSSDK200.AuthenticodeSignatureList;
+global using AuthenticodeSignatureCore = global::Nsoftware.DNSSDK200.AuthenticodeSignatureInfo;
+// The PDF encryptor core (namespace sbx200j7), named unqualified by the Pdfencryptor component.
+global using sbx200ec = global::sbx200j7.sbx200ec;

@@ -615,7 +615,7 @@ namespace sbx200j7 {
                 return new sbx200ec(owner, context);
             }
         }
-        public override sbx200j7.sbx200t.lj cd() {
+        public override sbx200t.lj cd() {
             return oa.a;
         }
 
