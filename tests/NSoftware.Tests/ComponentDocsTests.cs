@@ -80,5 +80,24 @@ namespace NSoftware.Tests
 			core.b(Encoding.ASCII.GetBytes("%PDF-1.4\n"));
 			Assert.IsType<SBBaseClasses.EElLicenseError>(Assert.ThrowsAny<Exception>(() => core.y()).GetBaseException());
 		}
+
+		[Fact]
+		public void XmlNamespaceListKeepsGlueEntriesAndClonesApart()
+		{
+			var list = new XMLNamespaceList();
+			list.Add(new XMLNamespace("ds", "http://www.w3.org/2000/09/xmldsig#"));
+			list.Add(new XMLNamespace("xades", "http://uri.etsi.org/01903/v1.3.2#"));
+			// the wrapper list stores the glue entries in the glue's typed list
+			var glue = Assert.IsType<sbx200ge>(typeof(XMLNamespaceList).GetMethod("GetUnderlyingObject",
+				System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(list, null));
+			Assert.Equal("xades", glue.a(1).Prefix);
+			Assert.Equal("http://www.w3.org/2000/09/xmldsig#", list[0].URI);
+			var copy = (XMLNamespaceList)list.Clone();
+			copy[0].Prefix = "dsig";
+			Assert.Equal("dsig", copy[0].Prefix);
+			Assert.Equal("ds", list[0].Prefix);
+			// a glue list of another kind is refused on assignment
+			Assert.ThrowsAny<Exception>(() => glue.c(new sbx200hh()));
+		}
 	}
 }

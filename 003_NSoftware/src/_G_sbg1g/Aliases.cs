@@ -25,3 +25,5 @@ global using sbx200av = global::Nsoftware.DNSSDK200.AuthenticodeSignatureList;
 global using AuthenticodeSignatureCore = global::Nsoftware.DNSSDK200.AuthenticodeSignatureInfo;
 // The PDF encryptor core (namespace sbx200j7), named unqualified by the Pdfencryptor component.
 global using sbx200ec = global::sbx200j7.sbx200ec;
+// The XML key-info glue item ("XMLKeyInfoItem" 1802, namespace nsoftware.async.ZalreNo), named unqualified by XMLKeyInfoItemList.
+global using sbx200jb = global::nsoftware.async.ZalreNo.sbx200jb;
