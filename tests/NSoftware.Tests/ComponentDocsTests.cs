@@ -9,12 +9,14 @@ namespace NSoftware.Tests
 	public class ComponentDocsTests
 	{
 		[Fact]
-		public void OtpclientRefusesWithoutLicence()
+		public void OtpClientAndServerRefuseWithoutLicence()
 		{
 			using var otp = new Otpclient();
 			otp.KeySecret = Encoding.ASCII.GetBytes("12345678901234567890");
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => otp.GenerateHOTPPassword(1));
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => otp.GenerateTOTPPassword(30, "SHA256"));
+			using var server = new Otpserver();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => server.IsTOTPPasswordValid(otp.KeySecret, 8, 30, "SHA1", "94287082"));
 		}
 
 		[Fact]
