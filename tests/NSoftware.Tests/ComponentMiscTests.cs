@@ -1,0 +1,54 @@
+using System;
+using nsoftware.SecureBlackbox;
+using Xunit;
+
+namespace NSoftware.Tests
+{
+	// G1 misc components (sbg1h): the qualified-info settings of the glue (sbx200lf over sbx200qn), the FTP listing struct.
+	public class ComponentMiscTests
+	{
+		[Fact]
+		public void QualifiedInfoSettingsFollowTheTrustedListRules()
+		{
+			var info = new sbx200lf();
+			// CustomTSLs: comma list, blanks dropped, read back joined
+			info.CustomTSLs = "https://a.example/tsl.xml, ,https://b.example/tsl.xml,";
+			Assert.Equal("https://a.example/tsl.xml,https://b.example/tsl.xml", info.CustomTSLs);
+			Assert.True(info.g());
+			info.CustomTSLs = "";
+			Assert.False(info.f());
+			info.UseDefaultTSLs = true;
+			Assert.True(info.f());
+
+			// names the qualified info answers, and their empty value before any status was looked up
+			Assert.True(sbx200qn.a("TSLTSPName"));
+			Assert.True(sbx200qn.a("QualifiedStatus"));
+			Assert.False(sbx200qn.a("CustomTSLs"));
+			Assert.Equal("", info.b("TSLTSPServiceStatus"));
+
+			// status URIs -> the components' sqs* codes
+			Assert.Equal(Constants.sqsGranted, sbx200qn.b("http://uri.etsi.org/TrstSvc/TrustedList/Svcstatus/granted"));
+			Assert.Equal(Constants.sqsAccredited, sbx200qn.b("http://uri.etsi.org/TrstSvc/TrustedList/Svcstatus/accredited"));
+			Assert.Equal(Constants.sqsNotInAccordance, sbx200qn.b("http://uri.etsi.org/TrstSvc/Svcstatus/notinaccord"));
+			Assert.Equal(Constants.sqsNone, sbx200qn.b(""));
+			Assert.Equal(Constants.sqsUnknown, sbx200qn.b("http://example.test/other"));
+		}
+
+		[Fact]
+		public void FtpListStructKeepsIsoDateAndClampsCodes()
+		{
+			var when = new DateTime(2026, 12, 13, 22, 5, 9, DateTimeKind.Utc);
+			var entry = new Nsoftware.NetStd.Spdnc.ListEntry("f.txt", "/d/f.txt", 12, 9, when, 2, "raw");
+			Assert.Equal(0, entry.FileType);
+			Assert.Equal(2, entry.EntryFormat);
+			Assert.Equal(new sbx200bw("f.txt", "/d/f.txt", 12, 1, when, 2, "raw").FileDate, entry.FileDate);
+			Assert.StartsWith("2026-12-13T22:05:09", entry.FileDate);
+			Assert.Equal("", new Nsoftware.NetStd.Spdnc.ListEntry("n", "p", 0, 1, SBUtils.__Global.EmptyDateTime(), 1, "").FileDate);
+
+			var copy = new Nsoftware.NetStd.Spdnc.ListEntry();
+			copy.Assign(entry);
+			Assert.Equal(entry.FileDate, copy.FileDate);
+			Assert.Equal("/d/f.txt", copy.Path);
+		}
+	}
+}
