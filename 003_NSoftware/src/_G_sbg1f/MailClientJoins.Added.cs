@@ -6,11 +6,10 @@ global using sbx200ci = global::SBSimpleMessageBlock.sbx200ci;
 global using sbx200cg = global::SBSimpleMessageBlock.sbx200cg;
 
 // The mail writer core (sbx200cw) and the mail client cores name the simple message block's address list, address,
-// attachment list (SecureBlackbox namespace) and the name/value pair unqualified.
+// attachment list (SecureBlackbox namespace) unqualified (sbx200h4, the name/value pair, is aliased by _G_sbg2h).
 global using sbx200cs = global::SecureBlackbox.sbx200cs;
 global using sbx200cu = global::SecureBlackbox.sbx200cu;
 global using sbx200cr = global::SecureBlackbox.sbx200cr;
-global using sbx200h4 = global::SBUserStorage.sbx200h4;
 
 /// <summary>
 /// The mail client cores' hand-over of a simple TLS client's connection state: after opening they load the client's TLS
