@@ -6,7 +6,7 @@ namespace nsoftware.SecureBlackbox
 	/// Holds the user-facing certificate, CRL and OCSP lists and their native copies, together with
 	/// the options that are copied into each certificate validator.
 	/// </summary>
-	public class sbx200kx : sbx200s
+	public partial class sbx200kx : sbx200s
 	{
 		protected sbx200u trustedCertificatesStorage;
 
