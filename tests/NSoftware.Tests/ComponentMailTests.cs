@@ -75,7 +75,9 @@ namespace NSoftware.Tests
 			using var smtp = new Smtpclient();
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => smtp.Connect("127.0.0.1", 25));
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => smtp.SendMessage());
-			// the OCSP manager over the glue's OCSP manager core
+			// the message verifier over its glue core (sbx200dd) and the OCSP manager over the glue's OCSP manager core
+			using var verifier = new Messageverifier();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => verifier.Verify());
 			using var ocsp = new Ocspmanager();
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => ocsp.LoadFromBytes(new byte[] { 0x30, 0x00 }));
 		}
