@@ -19,7 +19,7 @@ public class sbx200e3 : sbx200cb {
         base.a8();
     }
     protected override void a2(object sender, long connectionId, SBHTTPSServer.TElHTTPServerRequestParams request, SBHTTPSServer.TElHTTPServerResponseParams response, ref bool handled) {
-        if (bre != null && request.Method == SBHTTPSConstants.TSBHTTPMethod.hmCustom) {
+        if (bre != null && request.Method == SBHTTPSCommon.TSBHTTPMethod.hmCustom) {
             // The handled flag is passed to the event through a one-element box so the handler can
             // change it, then copied back into the ref parameter.
             bool[] handledBox = sbx200jo.b(handled);

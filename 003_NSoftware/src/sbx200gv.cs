@@ -308,7 +308,7 @@ public class sbx200gv : sbx200cb {
   }
 
   protected override void a2(Object sender, long connectionId, TElHTTPServerRequestParams request, TElHTTPServerResponseParams response, ref bool handled) {
-    if ((request.Method == THTTPMethod.hmPOST) && (SBStrUtils.__Global.StringEquals(request.URL, this.endpoint))) {
+    if ((request.Method == SBHTTPSCommon.TSBHTTPMethod.hmPost) && (SBStrUtils.__Global.StringEquals(request.URL, this.endpoint))) {
       handled = true;
       TElFileTSPServer l_Tsp = null;
       string l_ContentType = null;

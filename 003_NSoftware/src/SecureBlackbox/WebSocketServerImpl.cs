@@ -158,7 +158,7 @@ namespace SecureBlackbox
 			}
 			catch (System.Exception error)
 			{
-				SecureBlackbox.sbx200ki.a(error, "Failed to send data");
+				sbx200ki.a(error, "Failed to send data");
 			}
 		}
 		
@@ -172,7 +172,7 @@ namespace SecureBlackbox
 			}
 			catch (System.Exception error)
 			{
-				SecureBlackbox.sbx200ki.a(error, "Failed to send data");
+				sbx200ki.a(error, "Failed to send data");
 			}
 		}
 
@@ -191,7 +191,7 @@ namespace SecureBlackbox
 				// Failure is always raised as an error, so false is never actually seen by the
 				// caller.
 				result = false;
-				SecureBlackbox.sbx200ki.a(error, "Failed to send data");
+				sbx200ki.a(error, "Failed to send data");
 			}
 			return result;
 		}

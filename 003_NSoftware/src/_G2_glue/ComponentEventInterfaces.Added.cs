@@ -249,7 +249,7 @@ public interface sbx200e0 {
 }
 
 /// <summary>Events of Restserver the core raises.</summary>
-public interface sbx200e2 {
+public interface sbx200e2 : sbx200ca {
 	void FireCustomRequest(long connectionID, string URI, string HTTPMethod, bool[] handled);
 }
 
@@ -363,7 +363,7 @@ public interface sbx200g1 : sbx200ca {
 }
 
 /// <summary>Events of Websocketserver the core raises.</summary>
-public interface sbx200g5 {
+public interface sbx200g5 : sbx200ca {
 	void FireAuthAttempt(long connectionID, string username, string password, bool[] allow);
 	void FireBinaryData(long connectionID, byte[] buffer, bool last);
 	void FireGetRequest(long connectionID, string URI, bool[] handled);

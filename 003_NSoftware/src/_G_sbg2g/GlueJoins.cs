@@ -8,3 +8,7 @@ global using sbx200h0 = global::SBUserStorage.sbx200h0;
 global using sbx200bq = global::nsoftware.SecureBlackbox.sbx200bq;
 // The DTLS client core (SBX200B namespace), named unqualified by the Dtlsclient component.
 global using sbx200bp = global::SBX200B.sbx200bp;
+// The OCSP manager core and its entries list (SBX200t namespace), named unqualified by the OCSP server core (sbx200dl)
+// and the OCSP manager components.
+global using sbx200dh = global::SBX200t.sbx200dh;
+global using sbx200di = global::SBX200t.sbx200di;
