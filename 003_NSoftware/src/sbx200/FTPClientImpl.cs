@@ -1876,7 +1876,7 @@ public class FTPClientImpl : sbx200bq
             owner = (sbx200bu) ownerObject;
         }
         client = new TElSimpleFTPSClient();
-        ((sbx200bq) this).b(client);
+        base.b(client);
         client.OnSSLError += new TSBErrorEvent(this.HandleSSLError);
         client.OnProgress += new TSBProgressEvent(this.HandleProgress);
         client.OnControlSendAsString += new TSBFTPSTextDataAsStringEvent(this.HandleControlSend);
@@ -1947,7 +1947,7 @@ public class FTPClientImpl : sbx200bq
         {
             sbx200jo.b(1048579, "The component is already connected");
         }
-        ((sbx200bq) this).a(client);
+        base.a(client);
         ds();
         string message;
         int tlsMode = bic.TLSMode;
