@@ -50,6 +50,35 @@ namespace NSoftware.Tests
 			Assert.Equal((12L, "https://x.example/a b", "d1"), (file.Size, file.WebURL, file.DriveID));
 		}
 
+		class LiveStorage : SBOneDriveDataStorageV1.TElOneDriveDataStorageV1
+		{
+			public void Raise(int status, string body) => RaiseServerError(status, body == null ? null : (TElJsonObject)TElJsonEntity.Read(body));
+		}
+
+		class Audio : SBOneDriveDataStorageV1.TElOneDriveAudio
+		{
+			public Audio(SBOneDriveDataStorageV1.TElOneDriveDataStorageV1 s) : base(s) { }
+			public void Parse(string body, bool update) => Load((TElJsonObject)TElJsonEntity.Read(body), update);
+		}
+
+		[Fact]
+		public void OneDriveV1_LiveRepliesAndErrors()
+		{
+			var s = new LiveStorage();
+			var e = Assert.Throws<SBOneDriveDataStorageV1.EElOneDriveServerError>(() => s.Raise(403, "{\"error\":{\"code\":\"request_token_missing\",\"message\":\"No token\"}}"));
+			Assert.Equal(("request_token_missing", "No token"), (e.Code, e.Description));
+			Assert.Throws<SBOneDriveDataStorageV1.EElOneDriveDataStorageError>(() => s.Raise(500, null));
+
+			var a = new Audio(s);
+			a.Parse("{\"id\":\"file.a1\",\"name\":\"song.mp3\",\"type\":\"audio\",\"size\":2048,\"album\":\"A\",\"duration\":180}", false);
+			a.Parse("{\"title\":\"T\"}", true);
+			Assert.Equal(("file.a1", "song.mp3", "audio", 2048L, "A", 180L, "T"), (a.ID, a.Name, a.ObjectType, a.Size, a.Album, a.Duration, a.Title));
+			var copy = (SBOneDriveDataStorageV1.TElOneDriveAudio)a.Clone();
+			Assert.Equal(("file.a1", "A"), (copy.ID, copy.Album));
+			a.Parse("{\"id\":\"file.a1\",\"name\":\"x\"}", false);
+			Assert.Equal(("", 0L), (a.Album, a.Size));
+		}
+
 		[Fact]
 		public void OneDrive_RequestIsLicenceGated()
 		{
@@ -85,6 +114,43 @@ namespace NSoftware.Tests
 			Assert.Equal(25088, SBKMIPCommon.__Global.EllipticCurveFromKMIP(69));
 			for (int k = 1; k <= 68; k++)
 				Assert.Equal(k, SBKMIPCommon.__Global.KMIPEllipticCurve(SBKMIPCommon.__Global.EllipticCurveFromKMIP(k)));
+		}
+
+		[Fact]
+		public void KmipProvider_OptionsAndKeyIdentifiers()
+		{
+			var prov = new SBCryptoProvKMIP.TElKMIPCryptoProvider();
+			var opts = (SBCryptoProvKMIP.TElKMIPCryptoProviderOptions)prov.Options;
+			Assert.True(opts.UseForPublicKeyOperations);
+			opts.UseForPublicKeyOperations = false;
+			opts.UseForSymmetricKeyOperations = false;
+			// A family switched off is refused before the server is asked.
+			Assert.False(prov.IsAlgorithmSupported(SBConstants.__Global.SB_ALGORITHM_PK_RSA, 0));
+			Assert.False(prov.IsAlgorithmSupported(SBConstants.__Global.SB_ALGORITHM_CNT_AES128, 0));
+			var copy = new SBCryptoProvKMIP.TElKMIPCryptoProviderOptions();
+			copy.Assign(opts);
+			Assert.False(copy.UseForPublicKeyOperations);
+			Assert.True(copy.CreatePublicKeyObjects);
+
+			// The key (internal) keeps only server identifiers: the public one alone is a public key.
+			var keyType = typeof(SBCryptoProvKMIP.TElKMIPCryptoProvider).Assembly.GetType("SBCryptoProvKMIP.TElKMIPCryptoKey");
+			var key = (SBCryptoProv.TElCustomCryptoKey)Activator.CreateInstance(keyType, prov);
+			key.ChangeAlgorithm(SBConstants.__Global.SB_ALGORITHM_PK_ECDSA);
+			Assert.False(key.IsValid);
+			key.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_KMIP_PUBLIC_UNIQUEIDENIFIER, Encoding.ASCII.GetBytes("pub-1"));
+			key.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT, SBCryptoProvUtils.__Global.GetBufferFromInteger(25101));
+			Assert.Equal((true, false, "pub-1"), (key.IsPublic, key.IsSecret, key.KeyHandle));
+			var clone = key.Clone(null);
+			Assert.Equal(25101, SBCryptoProvUtils.__Global.GetIntegerPropFromBuffer(clone.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT, null), 0));
+			Assert.Equal("pub-1", Encoding.ASCII.GetString(clone.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_KMIP_PUBLIC_UNIQUEIDENIFIER, null)));
+			Assert.Empty(clone.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_KMIP_UNIQUEIDENIFIER, null));
+			var sym = (SBCryptoProv.TElCustomCryptoKey)Activator.CreateInstance(keyType, prov);
+			sym.ChangeAlgorithm(SBConstants.__Global.SB_ALGORITHM_CNT_AES128);
+			// Creating it goes to the server: the session's transport stops at the licence check, and the
+			// session reports that as its provider error; the key stays without an identifier.
+			var ex = Assert.Throws<SBCryptoProvKMIP.EElKMIPCryptoProviderError>(() => sym.Generate(128, null, null, null));
+			Assert.Contains("license", ex.Message);
+			Assert.False(sym.IsValid);
 		}
 	}
 }

@@ -9,12 +9,14 @@ namespace NSoftware.Tests
 	public class ComponentDocsTests
 	{
 		[Fact]
-		public void OtpclientRefusesWithoutLicence()
+		public void OtpClientAndServerRefuseWithoutLicence()
 		{
 			using var otp = new Otpclient();
 			otp.KeySecret = Encoding.ASCII.GetBytes("12345678901234567890");
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => otp.GenerateHOTPPassword(1));
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => otp.GenerateTOTPPassword(30, "SHA256"));
+			using var server = new Otpserver();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => server.IsTOTPPasswordValid(otp.KeySecret, 8, 30, "SHA1", "94287082"));
 		}
 
 		[Fact]
@@ -56,6 +58,48 @@ namespace NSoftware.Tests
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => reader.OpenBytes(1, new byte[] { 0x50, 0x4B, 5, 6 }));
 			using var signer = new Cadessigner();
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => signer.Sign(0, false));
+		}
+
+		[Fact]
+		public void PdfEncryptorCoreChecksItsInputBeforeTheGatedDocument()
+		{
+			using (var enc = new Pdfencryptor())
+			{
+				enc.InputBytes = Encoding.ASCII.GetBytes("%PDF-1.4\n");
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => enc.Encrypt());
+			}
+			using var core = new sbx200j7.sbx200ec(null, null);
+			// no input at all, then a file and a stream at once: refused by the PDF base before anything opens
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.y()).a());
+			core.s("/nonexistent/in.pdf");
+			core.c(new System.IO.MemoryStream());
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.y()).a());
+			// a named file that is not there
+			core.c((System.IO.Stream)null);
+			Assert.Equal(26214401, Assert.Throws<sbx200n>(() => core.y()).a());
+			// a valid input reaches the library's document, whose open is licence-gated
+			core.s("");
+			core.b(Encoding.ASCII.GetBytes("%PDF-1.4\n"));
+			Assert.IsType<SBBaseClasses.EElLicenseError>(Assert.ThrowsAny<Exception>(() => core.y()).GetBaseException());
+		}
+
+		[Fact]
+		public void XmlNamespaceListKeepsGlueEntriesAndClonesApart()
+		{
+			var list = new XMLNamespaceList();
+			list.Add(new XMLNamespace("ds", "http://www.w3.org/2000/09/xmldsig#"));
+			list.Add(new XMLNamespace("xades", "http://uri.etsi.org/01903/v1.3.2#"));
+			// the wrapper list stores the glue entries in the glue's typed list
+			var glue = Assert.IsType<sbx200ge>(typeof(XMLNamespaceList).GetMethod("GetUnderlyingObject",
+				System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(list, null));
+			Assert.Equal("xades", glue.a(1).Prefix);
+			Assert.Equal("http://www.w3.org/2000/09/xmldsig#", list[0].URI);
+			var copy = (XMLNamespaceList)list.Clone();
+			copy[0].Prefix = "dsig";
+			Assert.Equal("dsig", copy[0].Prefix);
+			Assert.Equal("ds", list[0].Prefix);
+			// a glue list of another kind is refused on assignment
+			Assert.ThrowsAny<Exception>(() => glue.c(new sbx200hh()));
 		}
 	}
 }
