@@ -71,6 +71,13 @@ namespace NSoftware.Tests
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => engine.Compress(new System.IO.MemoryStream(new byte[] { 1 }), new System.IO.MemoryStream()));
 			using var ring = new Pgpkeyring();
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => ring.AddFromFile("none.asc"));
+			// the SMTP client component over its glue core: the check comes before any socket is opened
+			using var smtp = new Smtpclient();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => smtp.Connect("127.0.0.1", 25));
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => smtp.SendMessage());
+			// the OCSP manager over the glue's OCSP manager core
+			using var ocsp = new Ocspmanager();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => ocsp.LoadFromBytes(new byte[] { 0x30, 0x00 }));
 		}
 
 		[Fact]
