@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-public class sbx200do : sbx200kg {
+public partial class sbx200do : sbx200kg {
 	protected SBOffice.TElOfficeDocument document;
 	protected Stream documentStream;
 	protected string inputFile;

@@ -101,5 +101,23 @@ namespace NSoftware.Tests
 			// a glue list of another kind is refused on assignment
 			Assert.ThrowsAny<Exception>(() => glue.c(new sbx200hh()));
 		}
+
+		[Fact]
+		public void OfficeEncryptorRefusesWithoutLicenceAndItsCoreChecksTargetsAndInput()
+		{
+			using (var enc = new Officeencryptor())
+			{
+				enc.InputBytes = new byte[] { 0xD0, 0xCF, 0x11, 0xE0 };
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => enc.Encrypt());
+			}
+			using var core = new nsoftware.SecureBlackbox.OfficeEncryptor.sbx200dq(null, null);
+			// the component's short names reach the core: an output file and an output stream at once are refused
+			core.a("out.docx");
+			core.a(new System.IO.MemoryStream());
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.ad()).a());
+			// no input: refused by the Office base before a document is made
+			core.a((System.IO.Stream)null);
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.ad()).a());
+		}
 	}
 }

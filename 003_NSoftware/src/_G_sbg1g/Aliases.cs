@@ -26,3 +26,5 @@ global using AuthenticodeSignatureCore = global::Nsoftware.DNSSDK200.Authenticod
 global using sbx200ec = global::sbx200j7.sbx200ec;
 // The XML key-info glue item ("XMLKeyInfoItem" 1802, namespace nsoftware.async.ZalreNo), named unqualified by XMLKeyInfoItemList.
 global using sbx200jb = global::nsoftware.async.ZalreNo.sbx200jb;
+// The Office encryptor core (namespace nsoftware.SecureBlackbox.OfficeEncryptor), named unqualified by the Officeencryptor component.
+global using sbx200dq = global::nsoftware.SecureBlackbox.OfficeEncryptor.sbx200dq;

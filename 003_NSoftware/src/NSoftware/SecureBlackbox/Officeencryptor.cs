@@ -167,7 +167,7 @@ public class Officeencryptor : IDisposable, sbx200dp, sbx200p {
 
   public Officeencryptor(System.ComponentModel.IContainer container, String rtk) {
     if (container != null)
-      container.Add(this);
+      container.Add(this as System.ComponentModel.IComponent);
 
     // Runs before obj exists, so it cannot depend on any property of this instance.
     sbx200f.a();

@@ -11,7 +11,7 @@ using nsoftware.SecureBlackbox.OfficeEncryptor;
 namespace nsoftware.SecureBlackbox.OfficeEncryptor {
 
 [sbx200jc( "OfficeEncryptor", 4357, "" )]
-public class sbx200dq : sbx200do {
+public partial class sbx200dq : sbx200do {
   protected sbx200dp ownerComponent;
   protected string outputFile;
   protected Stream outputStream;
