@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-public class AuthenticodeSignerImpl : sbx200kg {
+public partial class AuthenticodeSignerImpl : sbx200kg {
 	private const int StatementTypeIndividual = 1;
 	private const int StatementTypeCommercial = 2;
 	private const int TimestampTypeLegacy = 1;

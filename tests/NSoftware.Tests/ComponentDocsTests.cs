@@ -119,5 +119,21 @@ namespace NSoftware.Tests
 			core.a((System.IO.Stream)null);
 			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.ad()).a());
 		}
+
+		[Fact]
+		public void AuthenticodeSignerRefusesWithoutLicenceAndItsCoreAnswersTheComponentNames()
+		{
+			using (var signer = new Authenticodesigner())
+			{
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => signer.Sign());
+			}
+			using var core = new AuthenticodeSignerImpl(null, null);
+			// the component's names: h(string) is the signature URL (not the base's sync-root h(object)), h() signs
+			core.h("https://example.test/info");
+			Assert.Equal("https://example.test/info", core.ab());
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.h()).a());
+			core.e("/nonexistent/setup.exe");
+			Assert.Equal(28311553, Assert.Throws<sbx200n>(() => core.h()).a());
+		}
 	}
 }

@@ -28,3 +28,5 @@ global using sbx200ec = global::sbx200j7.sbx200ec;
 global using sbx200jb = global::nsoftware.async.ZalreNo.sbx200jb;
 // The Office encryptor core (namespace nsoftware.SecureBlackbox.OfficeEncryptor), named unqualified by the Officeencryptor component.
 global using sbx200dq = global::nsoftware.SecureBlackbox.OfficeEncryptor.sbx200dq;
+// The Authenticode signer core (root AuthenticodeSignerImpl.cs), which the Authenticodesigner component names sbx200ar.
+global using sbx200ar = global::AuthenticodeSignerImpl;
