@@ -30,3 +30,5 @@ global using sbx200jb = global::nsoftware.async.ZalreNo.sbx200jb;
 global using sbx200dq = global::nsoftware.SecureBlackbox.OfficeEncryptor.sbx200dq;
 // The Authenticode signer core (root AuthenticodeSignerImpl.cs), which the Authenticodesigner component names sbx200ar.
 global using sbx200ar = global::AuthenticodeSignerImpl;
+// The PDF permissions glue list ("PDFPermissionsList" of sbx200ea), named sbx200ih by the PDFPermissionsList wrapper.
+global using sbx200ih = global::nsoftware.SecureBlackbox.GlueObjects.PDFPermissionsList;

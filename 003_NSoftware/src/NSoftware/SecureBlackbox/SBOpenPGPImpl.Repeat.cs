@@ -7,7 +7,8 @@ using System;
 // Moved from SBOpenPGPImpl.cs (text unchanged): glue-side objects and lists declared under the names of the public
 // wrappers MailAttachment, OfficeSignedPart, PDFPermissionsList, PGPSignature, SAMLArtifactList, SAMLAssertionIDRequestList,
 // SAMLAuthnQueryList and SAMLAuthnRequestList, which the components construct from their own files.
-// (OfficeSignedPart moved on into SBOpenPGPImpl.OfficeSignedPart.Foreign.cs, where it builds as the glue's sbx200ig.)
+// (OfficeSignedPart and PDFPermissionsList moved on into SBOpenPGPImpl.OfficeSignedPart.Foreign.cs / .PDFPermissionsList.Foreign.cs,
+// where they build as the glue's sbx200ig / sbx200ih.)
 namespace nsoftware.SecureBlackbox
 {
 	public class MailAttachment : sbx200hl
@@ -411,44 +412,6 @@ namespace nsoftware.SecureBlackbox
 		}
 	}
 	
-	
-	[sbx200jf("PDFPermissionsList", "PDFPermissions")]
-	public class PDFPermissionsList : sbx200jp, System.Collections.IList
-	{
-		public override sbx200jp a()
-		{
-			sbx200jp list = new PDFPermissionsList();
-			return list;
-		}
-		
-		public override sbx200hl b()
-		{
-			sbx200hl item = new sbx200ea();
-			return item;
-		}
-
-        public PDFPermissionsList()
-		{
-		}
-		
-		public override void  cj()
-		{
-			base.cj();
-		}
-		
-		/// <summary>
-		/// Only another PDFPermissionsList may be copied in; another list type goes to sbx200jo.c()
-		/// before the base copy.
-		/// </summary>
-		public override void  c(sbx200jp source)
-		{
-			if (!(source is PDFPermissionsList))
-			{
-				sbx200jo.c();
-			}
-			base.c(source);
-		}
-	}
 	
 	[sbx200jd("PGPSignature", 518, "")]
 	public class PGPSignature : sbx200hl
