@@ -101,5 +101,39 @@ namespace NSoftware.Tests
 			// a glue list of another kind is refused on assignment
 			Assert.ThrowsAny<Exception>(() => glue.c(new sbx200hh()));
 		}
+
+		[Fact]
+		public void OfficeEncryptorRefusesWithoutLicenceAndItsCoreChecksTargetsAndInput()
+		{
+			using (var enc = new Officeencryptor())
+			{
+				enc.InputBytes = new byte[] { 0xD0, 0xCF, 0x11, 0xE0 };
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => enc.Encrypt());
+			}
+			using var core = new nsoftware.SecureBlackbox.OfficeEncryptor.sbx200dq(null, null);
+			// the component's short names reach the core: an output file and an output stream at once are refused
+			core.a("out.docx");
+			core.a(new System.IO.MemoryStream());
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.ad()).a());
+			// no input: refused by the Office base before a document is made
+			core.a((System.IO.Stream)null);
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.ad()).a());
+		}
+
+		[Fact]
+		public void AuthenticodeSignerRefusesWithoutLicenceAndItsCoreAnswersTheComponentNames()
+		{
+			using (var signer = new Authenticodesigner())
+			{
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => signer.Sign());
+			}
+			using var core = new AuthenticodeSignerImpl(null, null);
+			// the component's names: h(string) is the signature URL (not the base's sync-root h(object)), h() signs
+			core.h("https://example.test/info");
+			Assert.Equal("https://example.test/info", core.ab());
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.h()).a());
+			core.e("/nonexistent/setup.exe");
+			Assert.Equal(28311553, Assert.Throws<sbx200n>(() => core.h()).a());
+		}
 	}
 }
