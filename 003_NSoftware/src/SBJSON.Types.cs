@@ -4,7 +4,7 @@ using System;
 /// Holds the JWS header options; headers are stored parsed and returned as JSON text.
 /// </summary>
 [sbx200jd("JWSettings", 5380, "")]
-public class JWSettings : sbx200hl {
+public partial class JWSettings : sbx200hl {
 	protected internal string keyHeaderParams;
 	protected internal SBJSON.TElJsonEntity protectedHeader;
 	protected internal SBJSON.TElJsonEntity unprotectedHeader;

@@ -4,7 +4,8 @@ using Xunit;
 
 namespace NSoftware.Tests
 {
-	// G2 (sbg2h): the SAML ID object (sbx200s5) and its text parser (sbx200fa.ot), through the SAML items that use them.
+	// G2 (sbg2h): the SAML ID object (sbx200s5) and its text parser (sbx200fa.ot), through the SAML items that use them;
+	// the public-key crypto core's verification-result mapping (sbx200mw).
 	public class GlueRootTests
 	{
 		[Fact]
@@ -33,6 +34,21 @@ namespace NSoftware.Tests
 			var copy = (sbx200fj)back.ex();
 			back.NameID = "Value=carol";
 			Assert.Equal("Format=urn:f;NameQualifier=idp;Value=bob", copy.NameID);
+		}
+
+		[Fact]
+		public void VerificationOutcomesMapToSignatureValidationResults()
+		{
+			Assert.Equal(0, sbx200mw.a(SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrSuccess));
+			Assert.Equal(2, sbx200mw.a(SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrInvalidSignature));
+			Assert.Equal(3, sbx200mw.a(SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrKeyNotFound));
+			Assert.Equal(4, sbx200mw.a(SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrFailure));
+			// a JWS object that validated nothing reports unknown and hands out no headers
+			var details = new JWSettings();
+			int result = sbx200mw.a(new SBJWCrypto.TElJWSignature(), ref details.bor, ref details.bos);
+			Assert.Equal(1, result);
+			Assert.Null(details.bor);
+			Assert.Equal("", details.GetProtectedHeader());
 		}
 	}
 }
