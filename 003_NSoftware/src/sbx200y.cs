@@ -10,7 +10,7 @@ using System.IO;
 public class sbx200y : sbx200kg
 {
     protected sbx200j6 onPrepareFile;
-    protected sbx200j7 onBeforeCompressFile;
+    protected sbx200j7d onBeforeCompressFile;
     protected sbx200j8 onAfterCompressFile;
     protected sbx200kb onProgress;
     protected sbx200kc onRecipientFound;
@@ -1839,12 +1839,12 @@ public class sbx200y : sbx200kg
             int m;
             for (m = 0; m <= list.Count - 1; m++)
             {
-                if ((list[m].FileType == SBCustomFSAdapter.TElVFSEntryType.fetFile) ||
-                    ((list[m].FileType == SBCustomFSAdapter.TElVFSEntryType.fetDirectory) && !(archiveType == 2 || archiveType == 3)))
+                if ((list[m].FileType == SBCustomFSAdapter.TSBFileType.sftFile) ||
+                    ((list[m].FileType == SBCustomFSAdapter.TSBFileType.sftDirectory) && !(archiveType == 2 || archiveType == 3)))
                 {
                     // Folder entries are taken only when recursing. Otherwise only files directly
                     // in mainDir are added.
-                    if ((!recursive) && (list[m].FileType == SBCustomFSAdapter.TElVFSEntryType.fetDirectory))
+                    if ((!recursive) && (list[m].FileType == SBCustomFSAdapter.TSBFileType.sftDirectory))
                     {
                         continue;
                     }
@@ -1863,7 +1863,7 @@ public class sbx200y : sbx200kg
                         ent.DataSource = 0;
                         ent.Action = 0;
                         ent.ebw = true;
-                        if (list[m].FileType == SBCustomFSAdapter.TElVFSEntryType.fetDirectory)
+                        if (list[m].FileType == SBCustomFSAdapter.TSBFileType.sftDirectory)
                         {
                             ent.ebn = true;
                         }
@@ -2048,12 +2048,12 @@ public class sbx200y : sbx200kg
             int m;
             for (m = 0; m <= list.Count - 1; m++)
             {
-                if (!((list[m].FileType == SBCustomFSAdapter.TElVFSEntryType.fetFile) ||
-                ((list[m].FileType == SBCustomFSAdapter.TElVFSEntryType.fetDirectory))))
+                if (!((list[m].FileType == SBCustomFSAdapter.TSBFileType.sftFile) ||
+                ((list[m].FileType == SBCustomFSAdapter.TSBFileType.sftDirectory))))
                 {
                     continue;
                 }
-                if ((!recursive) && (list[m].FileType == SBCustomFSAdapter.TElVFSEntryType.fetDirectory))
+                if ((!recursive) && (list[m].FileType == SBCustomFSAdapter.TSBFileType.sftDirectory))
                 {
                     continue;
                 }
@@ -2500,15 +2500,15 @@ public class sbx200y : sbx200kg
     }
 
     [sbx200jj("BeforeCompressFile")]
-    public event sbx200j7 OnBeforeCompressFile
+    public event sbx200j7d OnBeforeCompressFile
     {
         add
         {
-            onBeforeCompressFile = (sbx200j7)System.Delegate.Combine(onBeforeCompressFile, (System.Delegate)value);
+            onBeforeCompressFile = (sbx200j7d)System.Delegate.Combine(onBeforeCompressFile, (System.Delegate)value);
         }
         remove
         {
-            onBeforeCompressFile = (sbx200j7)System.Delegate.Remove(onBeforeCompressFile, (System.Delegate)value);
+            onBeforeCompressFile = (sbx200j7d)System.Delegate.Remove(onBeforeCompressFile, (System.Delegate)value);
         }
     }
 
