@@ -50,5 +50,28 @@ namespace NSoftware.Tests
 			Assert.Equal(entry.FileDate, copy.FileDate);
 			Assert.Equal("/d/f.txt", copy.Path);
 		}
+	
+
+		[Fact]
+		public void XmlHelperCopiesReferencesAndMapsNames()
+		{
+			var library = new SBXMLSec.TElXMLReferenceList();
+			var r = new SBXMLSec.TElXMLReference();
+			r.URI = "#body";
+			library.Add(r);
+			var glue = new sbx200gd();
+			sbx200ky.a(library, glue, true);
+			Assert.Equal(1, glue.Count);
+			Assert.Equal("#body", glue[0].GetURI());
+			r.URI = "#changed";
+			Assert.Equal("#body", glue[0].GetURI());
+			Assert.ThrowsAny<Exception>(() => glue.c(new sbx200ge()));
+
+			// key-wrap names both ways; prefix "#default" is no prefix
+			Assert.Equal("AES256", sbx200ky.k(SBXMLSec.__Global.xwmAES256));
+			Assert.Equal(SBXMLSec.__Global.xwmCamellia192, sbx200ky.f("camellia192"));
+			Assert.Equal("", sbx200ky.a("#default"));
+			Assert.Equal("ds", sbx200ky.a("ds"));
+		}
 	}
 }

@@ -11,7 +11,7 @@ namespace SecureBlackbox
     /// nothing to report.
     /// </summary>
     [sbx200jd("XMLReference", 1793, "")]
-    public class sbx200i7 : sbx200hl
+    public partial class sbx200i7 : sbx200hl
     {
         /// <summary>
         /// Digest method used when no hash algorithm is given, both in the constructors and when

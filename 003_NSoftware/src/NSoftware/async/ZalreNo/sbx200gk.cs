@@ -9,7 +9,7 @@ using SBXMLSOAP;
 using SBXMLSOAPSecurity;
 
 namespace nsoftware.async.ZalreNo{
-[sbx200jc("SOAPBasicVerifier", 922, "")]
+[@sbx200jc("SOAPBasicVerifier", 922, "")]
 public class sbx200gk : sbx200kg
 {
  private const int ValidityValid = 0;
@@ -590,7 +590,7 @@ public class sbx200gk : sbx200kg
    base.cc(A_0,A_1);
   }
  }
- [sbx200ji()]
+ [@sbx200ji()]
  protected string KeyName { // KeyName property
   get {
    string result = d0(); 
@@ -598,7 +598,7 @@ public class sbx200gk : sbx200kg
   }
  }
  
- [sbx200ji()]
+ [@sbx200ji()]
  protected string SignatureID { // SignatureID property
   get {
    string result = d1(); 
@@ -606,7 +606,7 @@ public class sbx200gk : sbx200kg
   }
  }
  
- [sbx200ji()]
+ [@sbx200ji()]
  protected string InclusiveNamespacesPrefixList { // InclusiveNamespacesPrefixList property
   get {
    string result = dr(); 
@@ -614,7 +614,7 @@ public class sbx200gk : sbx200kg
   }
  }
  
- [sbx200ji()]
+ [@sbx200ji()]
  protected string TempPath { // TempPath property
   get {
    string result = d2(); 
@@ -678,7 +678,7 @@ public class sbx200gk : sbx200kg
  }
  #region Methods
  
- [sbx200jg("Verify")]
+ [@sbx200jg("Verify")]
  public void d7() { // Verify
   VerifyAll();
  }
@@ -748,7 +748,7 @@ public class sbx200gk : sbx200kg
   }
  }
  
- [sbx200jl("SOAPSignatureType")]
+ [@sbx200jl("SOAPSignatureType")]
  public int SignatureType { // SignatureType
   get {
    int result = dp(); 
@@ -756,7 +756,7 @@ public class sbx200gk : sbx200kg
   }
  }
  
- [sbx200jl("XMLCanonicalizationMethod")]
+ [@sbx200jl("XMLCanonicalizationMethod")]
  public int CanonicalizationMethod { // CanonicalizationMethod
   get {
    int result = dq(); 
@@ -785,7 +785,7 @@ public class sbx200gk : sbx200kg
   }
  }
  
- [sbx200jl("XMLSignatureValidity")]
+ [@sbx200jl("XMLSignatureValidity")]
  public int SignatureValidationResult { // SignatureValidationResult
   get {
    int result = dw(); 
@@ -815,7 +815,7 @@ public class sbx200gk : sbx200kg
  
  #region Events
  
- [sbx200jj("SignatureFound")]
+ [@sbx200jj("SignatureFound")]
  public event sbx200u5 OnSignatureFound {
   add {
    signatureFoundHandler = ((sbx200u5)(System.Delegate.Combine(signatureFoundHandler, value))); 
@@ -827,7 +827,7 @@ public class sbx200gk : sbx200kg
   
  }
  
- [sbx200jj("SignatureValidated")]
+ [@sbx200jj("SignatureValidated")]
  public event sbx200u6 OnSignatureValidated {
   add {
    signatureValidatedHandler = ((sbx200u6)(System.Delegate.Combine(signatureValidatedHandler, value))); 
@@ -839,7 +839,7 @@ public class sbx200gk : sbx200kg
   
  }
  
- [sbx200jj("ResolveReference")]
+ [@sbx200jj("ResolveReference")]
  public event sbx200u7 OnResolveReference {
   add {
    resolveReferenceHandler = ((sbx200u7)(System.Delegate.Combine(resolveReferenceHandler, value))); 
@@ -851,7 +851,7 @@ public class sbx200gk : sbx200kg
   
  }
  
- [sbx200jj("ReferenceValidated")]
+ [@sbx200jj("ReferenceValidated")]
  public event sbx200vb OnReferenceValidated {
   add {
    referenceValidatedHandler = ((sbx200vb)(System.Delegate.Combine(referenceValidatedHandler, value))); 
