@@ -1,0 +1,8 @@
+// Joins of the SAML item wrappers (sbg1i): the short names the wrappers give their glue objects, which stand in sbx200fi.cs.
+global using SAMLAuthzDecisionQueryCore = global::sbx200fi;
+global using SAMLLogoutRequestImpl = global::sbx200fj;
+global using SAMLManageNameIDRequestImpl = global::sbx200fk;
+global using SAMLNameIDMappingRequestImpl = global::sbx200fl;
+global using SAMLAssertionInfoImpl = global::sbx200fm;
+global using SAMLPOSTBindingImpl = global::sbx200fp;
+global using SAMLRedirectBindingImpl = global::sbx200fq;
