@@ -43,5 +43,15 @@ namespace NSoftware.Tests
 			copy.Reason = "other";
 			Assert.Equal(req.Reason, list[1].Reason);
 		}
+
+		[Fact]
+		public void IdpServerComponentRefusesWithoutLicence()
+		{
+			using (var idp = new Samlidpserver())
+			{
+				Assert.IsType<SBBaseClasses.EElLicenseError>(Assert.ThrowsAny<Exception>(
+					() => idp.SaveMetadataToStream(new System.IO.MemoryStream())).GetBaseException());
+			}
+		}
 	}
 }

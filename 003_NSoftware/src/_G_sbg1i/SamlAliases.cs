@@ -6,3 +6,6 @@ global using SAMLNameIDMappingRequestImpl = global::sbx200fl;
 global using SAMLAssertionInfoImpl = global::sbx200fm;
 global using SAMLPOSTBindingImpl = global::sbx200fp;
 global using SAMLRedirectBindingImpl = global::sbx200fq;
+global using SAMLResponseCore = global::sbx200fr;
+// The SAML IdP server component core (sbdependent200/sbx297.cs), named unqualified by the Samlidpserver component.
+global using sbx200e7 = global::sbdependent200.sbx200e7;

@@ -100,5 +100,21 @@ namespace nsoftware.SecureBlackbox
 		public static void SetSignatureAlgorithm(this sbx200fq o, string value) { o.SignatureAlgorithm = value; }
 		public static void SetURL(this sbx200fq o, string value) { o.URL = value; }
 		public static void SetVerifySignatures(this sbx200fq o, bool value) { o.VerifySignatures = value; }
+		// SAMLResponse -> sbx200fr.
+		public static sbx200fr CloneCore(this sbx200fr o) { return (sbx200fr)o.ex(); }
+		public static int GetResponseType(this sbx200fr o) { return o.ResponseType; }
+		public static void SetResponseType(this sbx200fr o, int value) { o.ResponseType = value; }
+		public static string GetNameID(this sbx200fr o) { return o.NameID; }
+		public static void SetNameID(this sbx200fr o, string value) { o.NameID = value; }
+		public static string GetStatusCodeSubValue(this sbx200fr o) { return o.StatusCodeSubValue; }
+		public static void SetStatusCodeSubValue(this sbx200fr o, string value) { o.StatusCodeSubValue = value; }
+		public static string GetOptionalElement(this sbx200fr o) { return o.OptionalElement; }
+		public static void SetOptionalElement(this sbx200fr o, string value) { o.OptionalElement = value; }
+		public static string GetStatusDetail(this sbx200fr o) { return o.StatusDetail; }
+		public static void SetStatusDetail(this sbx200fr o, string value) { o.StatusDetail = value; }
+		public static string GetStatusCodeValue(this sbx200fr o) { return o.StatusCodeValue; }
+		public static void SetStatusCodeValue(this sbx200fr o, string value) { o.StatusCodeValue = value; }
+		public static string GetStatusMessage(this sbx200fr o) { return o.StatusMessage; }
+		public static void SetStatusMessage(this sbx200fr o, string value) { o.StatusMessage = value; }
 	}
 }
