@@ -1,0 +1,11 @@
+// Joins of the SAML item wrappers (sbg1i): the short names the wrappers give their glue objects, which stand in sbx200fi.cs.
+global using SAMLAuthzDecisionQueryCore = global::sbx200fi;
+global using SAMLLogoutRequestImpl = global::sbx200fj;
+global using SAMLManageNameIDRequestImpl = global::sbx200fk;
+global using SAMLNameIDMappingRequestImpl = global::sbx200fl;
+global using SAMLAssertionInfoImpl = global::sbx200fm;
+global using SAMLPOSTBindingImpl = global::sbx200fp;
+global using SAMLRedirectBindingImpl = global::sbx200fq;
+global using SAMLResponseCore = global::sbx200fr;
+// The SAML IdP server component core (sbdependent200/sbx297.cs), named unqualified by the Samlidpserver component.
+global using sbx200e7 = global::sbdependent200.sbx200e7;
