@@ -5,7 +5,7 @@ using System;
 /// (nsoftware.SecureBlackbox.PGPValueConverter); each member hands on to the same conversion there (the overload
 /// picked by the argument's type, as the callers PGPKey.cs, sbx200eq.cs and SBOpenPGPImpl write them).
 /// </summary>
-public static class sbx200qx
+public static partial class sbx200qx
 {
 	/// <summary>Public-key algorithm code -> name.</summary>
 	public static string l(int A_0)

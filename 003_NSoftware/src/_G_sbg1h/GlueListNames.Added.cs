@@ -7,3 +7,5 @@ global using sbx200ht = global::SBSSHKeyUtils.sbx200ht;
 global using sbx200hu = global::SBSSHKeyUtils.sbx200hu;
 global using sbx200hv = global::SBSSHKeyUtils.sbx200hv;
 global using sbx200hw = global::SBSSHKeyUtils.sbx200hw;
+global using sbx200ii = global::nsoftware.SecureBlackbox.GlueObjects.PGPSignature;
+global using PGPSignatureImpl = global::nsoftware.SecureBlackbox.GlueObjects.PGPSignature;

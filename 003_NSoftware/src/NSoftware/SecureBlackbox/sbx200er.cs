@@ -1,31 +1,6 @@
 using System.Collections;
 using nsoftware.async;
 namespace nsoftware.SecureBlackbox {
-using sbx200as;
-using sbx200ak;
-using sbx200an;
-using sbx200ao;
-using sbx200am;
-using sbx200cc;
-using sbx200ck;
-using sbx200cj;
-using sbx200dg;
-using sbx200dj;
-using sbx200eu;
-using sbx200ew;
-using sbx200fs;
-using sbx200hl;
-using sbx200hs;
-using sbx200hk;
-using sbx200ib;
-using sbx200if;
-using sbx200ig;
-using sbx200ik;
-using sbx200jp;
-using sbx200jo;
-using sbx200kf;
-using sbx200kc;
-using sbx200me;
 
 [sbx200jf("PGPSignatureList", "PGPSignature")]
 public class sbx200er : sbx200jp, IList {
