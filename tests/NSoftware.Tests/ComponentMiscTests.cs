@@ -61,7 +61,7 @@ namespace NSoftware.Tests
 			library.Add(r);
 			var glue = new sbx200gd();
 			sbx200ky.a(library, glue, true);
-			Assert.Equal(1, glue.Count);
+			Assert.Single(glue);
 			Assert.Equal("#body", glue[0].GetURI());
 			r.URI = "#changed";
 			Assert.Equal("#body", glue[0].GetURI());
@@ -72,6 +72,19 @@ namespace NSoftware.Tests
 			Assert.Equal(SBXMLSec.__Global.xwmCamellia192, sbx200ky.f("camellia192"));
 			Assert.Equal("", sbx200ky.a("#default"));
 			Assert.Equal("ds", sbx200ky.a("ds"));
+		}
+	
+
+		[Fact]
+		public void PgpSignatureGlueTakesTheLibrarySignature()
+		{
+			var library = new SBPGPKeys.TElPGPSignature();
+			library.CertificationType = 2;
+			var glue = new nsoftware.SecureBlackbox.GlueObjects.PGPSignature();
+			glue.Assign(library);
+			Assert.Equal(2, glue.CertificationType);
+
+			Assert.ThrowsAny<Exception>(() => new sbx200er().c(new sbx200gd()));
 		}
 	}
 }
