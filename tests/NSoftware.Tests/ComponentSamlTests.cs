@@ -45,6 +45,33 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void AuthnQueryContextReachesTheProtocolElementAndBack()
+		{
+			var query = new SAMLAuthnQuery();
+			query.SessionIndex = "idx-7";
+			query.ContextClassRefs = "urn:oasis:names:tc:SAML:2.0:ac:classes:Password\r\nurn:oasis:names:tc:SAML:2.0:ac:classes:X509\r\n";
+			query.RefType = SAMLAuthnRefTypes.cacrtDecl;
+			query.Comparison = SAMLAuthnContextComparisons.cacctMaximum;
+			var core = Assert.IsType<nsoftware.async.ZalreNo.SAMLAuthnQueryInfo>(typeof(SAMLAuthnQuery).GetMethod("Unwrap",
+				System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(query, null));
+
+			var element = new SBXMLSAMLProtocol.TElSAMLAuthnQueryElement();
+			core.SaveToElement(element);
+			Assert.Equal("idx-7", element.SessionIndex);
+			Assert.Equal(2, element.RequestedAuthnContext.List.Count);
+			Assert.Equal("urn:oasis:names:tc:SAML:2.0:ac:classes:X509", element.RequestedAuthnContext.List[1]);
+			Assert.Equal((short)2, element.RequestedAuthnContext.RefType);
+			Assert.Equal((short)3, element.RequestedAuthnContext.Comparison);
+
+			var back = new nsoftware.async.ZalreNo.SAMLAuthnQueryInfo();
+			back.LoadFromElement(element);
+			Assert.Equal(query.ContextClassRefs, back.GetContextClassRefs());
+			Assert.Equal((int)SAMLAuthnRefTypes.cacrtDecl, back.GetRefType());
+			Assert.Equal((int)SAMLAuthnContextComparisons.cacctMaximum, back.GetComparison());
+			Assert.Equal("idx-7", back.GetSessionIndex());
+		}
+
+		[Fact]
 		public void IdpServerComponentRefusesWithoutLicence()
 		{
 			using (var idp = new Samlidpserver())

@@ -116,5 +116,12 @@ namespace nsoftware.SecureBlackbox
 		public static void SetStatusCodeValue(this sbx200fr o, string value) { o.StatusCodeValue = value; }
 		public static string GetStatusMessage(this sbx200fr o) { return o.StatusMessage; }
 		public static void SetStatusMessage(this sbx200fr o, string value) { o.StatusMessage = value; }
+		// SAMLArtifact, SAMLAssertionIDRequest, SAMLAuthnQuery, SAMLAuthnRequest -> the readable glue of SBSAML.cs.
+		public static global::nsoftware.async.ZalreNo.SAMLArtifactInfo CloneCore(this global::nsoftware.async.ZalreNo.SAMLArtifactInfo o) { return (global::nsoftware.async.ZalreNo.SAMLArtifactInfo)o.ex(); }
+		public static global::nsoftware.async.ZalreNo.SAMLAssertionIDRequestInfo CloneCore(this global::nsoftware.async.ZalreNo.SAMLAssertionIDRequestInfo o) { return (global::nsoftware.async.ZalreNo.SAMLAssertionIDRequestInfo)o.ex(); }
+		public static global::nsoftware.async.ZalreNo.SAMLAuthnQueryInfo CloneCore(this global::nsoftware.async.ZalreNo.SAMLAuthnQueryInfo o) { return (global::nsoftware.async.ZalreNo.SAMLAuthnQueryInfo)o.ex(); }
+		public static global::nsoftware.async.ZalreNo.SAMLAuthnRequestInfo CloneCore(this global::nsoftware.async.ZalreNo.SAMLAuthnRequestInfo o) { return (global::nsoftware.async.ZalreNo.SAMLAuthnRequestInfo)o.ex(); }
+		public static int GetArtifactTypeCode(this global::nsoftware.async.ZalreNo.SAMLArtifactInfo o) { return o.GetTypeCode(); }
+		public static void SetArtifactTypeCode(this global::nsoftware.async.ZalreNo.SAMLArtifactInfo o, int value) { o.SetTypeCode(value); }
 	}
 }
