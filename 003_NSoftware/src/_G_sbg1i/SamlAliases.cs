@@ -16,3 +16,8 @@ global using SAMLArtifactCore = global::nsoftware.async.ZalreNo.SAMLArtifactInfo
 global using SAMLAssertionIDRequestCore = global::nsoftware.async.ZalreNo.SAMLAssertionIDRequestInfo;
 global using SAMLAuthnQueryCore = global::nsoftware.async.ZalreNo.SAMLAuthnQueryInfo;
 global using SAMLAuthnRequestCore = global::nsoftware.async.ZalreNo.SAMLAuthnRequestInfo;
+// The same glue under the names the item lists give it.
+global using sbx200fb = global::nsoftware.async.ZalreNo.SAMLArtifactInfo;
+global using sbx200fc = global::nsoftware.async.ZalreNo.SAMLAssertionIDRequestInfo;
+global using sbx200fe = global::nsoftware.async.ZalreNo.SAMLAuthnQueryInfo;
+global using sbx200ff = global::nsoftware.async.ZalreNo.SAMLAuthnRequestInfo;
