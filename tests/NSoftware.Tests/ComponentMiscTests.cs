@@ -50,5 +50,41 @@ namespace NSoftware.Tests
 			Assert.Equal(entry.FileDate, copy.FileDate);
 			Assert.Equal("/d/f.txt", copy.Path);
 		}
+	
+
+		[Fact]
+		public void XmlHelperCopiesReferencesAndMapsNames()
+		{
+			var library = new SBXMLSec.TElXMLReferenceList();
+			var r = new SBXMLSec.TElXMLReference();
+			r.URI = "#body";
+			library.Add(r);
+			var glue = new sbx200gd();
+			sbx200ky.a(library, glue, true);
+			Assert.Single(glue);
+			Assert.Equal("#body", glue[0].GetURI());
+			r.URI = "#changed";
+			Assert.Equal("#body", glue[0].GetURI());
+			Assert.ThrowsAny<Exception>(() => glue.c(new sbx200ge()));
+
+			// key-wrap names both ways; prefix "#default" is no prefix
+			Assert.Equal("AES256", sbx200ky.k(SBXMLSec.__Global.xwmAES256));
+			Assert.Equal(SBXMLSec.__Global.xwmCamellia192, sbx200ky.f("camellia192"));
+			Assert.Equal("", sbx200ky.a("#default"));
+			Assert.Equal("ds", sbx200ky.a("ds"));
+		}
+	
+
+		[Fact]
+		public void PgpSignatureGlueTakesTheLibrarySignature()
+		{
+			var library = new SBPGPKeys.TElPGPSignature();
+			library.CertificationType = 2;
+			var glue = new nsoftware.SecureBlackbox.GlueObjects.PGPSignature();
+			glue.Assign(library);
+			Assert.Equal(2, glue.CertificationType);
+
+			Assert.ThrowsAny<Exception>(() => new sbx200er().c(new sbx200gd()));
+		}
 	}
 }
