@@ -153,7 +153,7 @@ public class sbx200b5 : sbx200bq
 	/// </summary>
 	protected override void ah(Object sender, SBSSLCommon.TSBSSLExtensionDisposition disposition)
 	{
-		if (disposition == SBSSLCommon.TSBSSLExtensionDisposition.srCurrent)
+		if (disposition == SBSSLCommon.TSBSSLExtensionDisposition.tedServerHello)
 		{
 			string hint = (this.bpj.PeerExtensions as SBSSLCommon.TElServerSSLExtensions).PSKIdentityHint;
 			if (!sbx200jo.y(hint))

@@ -162,7 +162,7 @@ namespace SecureBlackbox
 				worker = new sbx200we(wsClient, socket);
 				worker.Resume();
 			}
-			catch (SecureBlackbox.sbx200n)
+			catch (sbx200n)
 			{
 				client.InternalDisconnect();
 				throw ;
@@ -170,7 +170,7 @@ namespace SecureBlackbox
 			catch (System.Exception error)
 			{
 				client.InternalDisconnect();
-				SecureBlackbox.sbx200ki.a(error, "Connection failed");
+				sbx200ki.a(error, "Connection failed");
 			}
 		}
 		
@@ -195,7 +195,7 @@ namespace SecureBlackbox
 			}
 			catch (System.Exception error)
 			{
-				SecureBlackbox.sbx200ki.a(error, "Failed to send data");
+				sbx200ki.a(error, "Failed to send data");
 			}
 		}
 		
@@ -211,7 +211,7 @@ namespace SecureBlackbox
 			}
 			catch (System.Exception error)
 			{
-				SecureBlackbox.sbx200ki.a(error, "Failed to send data");
+				sbx200ki.a(error, "Failed to send data");
 			}
 		}
 		
@@ -232,7 +232,7 @@ namespace SecureBlackbox
 				// Failure is always raised as an error, so false is never actually seen by the
 				// caller.
 				result = false;
-				SecureBlackbox.sbx200ki.a(error, "Failed to send data");
+				sbx200ki.a(error, "Failed to send data");
 			}
 			return result;
 		}

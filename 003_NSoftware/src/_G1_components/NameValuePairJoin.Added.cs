@@ -4,6 +4,9 @@ global using StringNameValuePairImpl = global::SBUserStorage.sbx200h4;
 global using NameValuePairCore = global::SBUserStorage.sbx200h4;
 // The FTP listing entry wrapper's core: the glue's listing entry (carrying "FTPListEntry"), which has the GetXxx/SetXxx it calls.
 global using FTPListEntryImpl = global::sbx200bw;
+// The glue list under the StringNameValuePairList wrapper: G2's sbx200b6 (the glue's "StringNameValuePairList" of
+// sbx200h4 pairs; the HTTP client core hands its header lists to the wrapper as sbx200b6).
+global using NameValuePairCoreList = global::sbx200b6;
 
 namespace nsoftware.SecureBlackbox
 {
@@ -33,32 +36,6 @@ namespace nsoftware.SecureBlackbox
 		public static sbx200hl Duplicate(this SBUserStorage.sbx200h4 pair)
 		{
 			return pair.ex();
-		}
-	}
-
-	/// <summary>
-	/// The glue list under the StringNameValuePairList wrapper: a list of name/value pairs (SBUserStorage.sbx200h4) on the
-	/// glue list base, made as the glue's other typed lists (new list and new item of its own type, copy only from its kind).
-	/// </summary>
-	public class NameValuePairCoreList : sbx200jp, System.Collections.IList
-	{
-		public override sbx200jp a()
-		{
-			return new NameValuePairCoreList();
-		}
-
-		public override sbx200hl b()
-		{
-			return new SBUserStorage.sbx200h4();
-		}
-
-		public override void c(sbx200jp source)
-		{
-			if (!(source is NameValuePairCoreList))
-			{
-				sbx200jo.c();
-			}
-			base.c(source);
 		}
 	}
 }

@@ -36,8 +36,9 @@ public interface sbx200aw {
 	void FireTLSCertValidate(string serverHostname, string serverIP, bool[] accept);
 }
 
-/// <summary>Events of Restclient the core raises.</summary>
-public interface sbx200b2 {
+/// <summary>Events of Restclient the core raises (the HTTP client core keeps its owner as sbx200b3 and asks it for
+/// dynamic data as sbx200b2: Httpclient and Restclient implement both).</summary>
+public interface sbx200b2 : sbx200b3 {
 	void FireDynamicDataNeeded(int bytesNeeded);
 }
 

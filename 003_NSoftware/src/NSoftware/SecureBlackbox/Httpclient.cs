@@ -10,7 +10,7 @@ namespace nsoftware.SecureBlackbox{
 ///   The <b>Httpclient</b> class implements a subset of HTTP protocol making
 ///   possible transfer of web resources.
 /// </remarks>
-public class Httpclient : System.IDisposable, nsoftware.SecureBlackbox.sbx200b2, nsoftware.SecureBlackbox.sbx200b3, nsoftware.SecureBlackbox.sbx200p {
+public class Httpclient : System.IDisposable, sbx200b2, sbx200b3, nsoftware.SecureBlackbox.sbx200p {
 	private sbx200b4 obj;
 	private object syncObj;
 	private string rtk = null;
@@ -208,7 +208,7 @@ public class Httpclient : System.IDisposable, nsoftware.SecureBlackbox.sbx200b2,
 		// Reads and writes go to the underlying object, so the value set here is the same lock
 		// object that object uses internally.
 		get { return this.obj.ft(); }
-		set { ((nsoftware.SecureBlackbox.sbx200t)obj).h(value); }
+		set { ((sbx200t)obj).h(value); }
 	}
 	/// <summary>Allows to work with underlying SBB component.</summary>
 	[EditorBrowsable(EditorBrowsableState.Never)]

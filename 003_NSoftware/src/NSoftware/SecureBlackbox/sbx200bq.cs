@@ -480,7 +480,7 @@ namespace nsoftware.SecureBlackbox
         A_0.ClientCertStorage = bih;
       }
 
-      protected void b(SBHTTPSClient.TElHTTPSClient A_0)
+      protected internal void b(SBHTTPSClient.TElHTTPSClient A_0)
       {
          b((TElCustomSimpleSSLClient)A_0);
       }
