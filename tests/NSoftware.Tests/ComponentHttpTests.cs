@@ -13,6 +13,8 @@ namespace NSoftware.Tests
 				Assert.Throws<SBBaseClasses.EElLicenseError>(() => http.Get("http://127.0.0.1:1/"));
 			using (var rest = new Restclient())
 				Assert.Throws<SBBaseClasses.EElLicenseError>(() => rest.PostJSON("http://127.0.0.1:1/", "{}"));
+			using (var oauth = new Oauthclient())
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => oauth.Authorize());
 		}
 
 		[Fact]

@@ -3,7 +3,6 @@
 global using ImapClientCore = global::nsoftware.SecureBlackbox.sbx200ce;
 global using IImapClientCallbacks = global::sbx200cd;
 global using ICoreEventSink = global::nsoftware.SecureBlackbox.sbx200p;
-global using CoreComponent = global::sbx200t;
 global using TlsClientCore = global::nsoftware.SecureBlackbox.sbx200bq;
 global using CoreCRLList = global::NSoftware.SecureBlackbox.LightChange.sbx200ac;
 global using CoreOCSPResponseList = global::NSoftware.SecureBlackbox.LightChange.sbx200ad;
