@@ -38,12 +38,12 @@ namespace SBKMIPCommon
 
 		/// <summary>
 		/// The KMIP usage mask of a certificate's key usage (the reverse of SetCertificateKeyUsage); a
-		/// certificate without the extension allows every usage the mapping knows.
+		/// certificate without the extension, or no certificate, allows every usage the mapping knows.
 		/// </summary>
 		public static int GetCertificateKeyUsage(TElX509Certificate Cert)
 		{
-			bool Present = (Cert.Extensions.Included & KeyUsageIncluded) != 0;
-			SBX509Ext.TElKeyUsageExtension U = Cert.Extensions.KeyUsage;
+			bool Present = Cert != null && (Cert.Extensions.Included & KeyUsageIncluded) != 0;
+			SBX509Ext.TElKeyUsageExtension U = Present ? Cert.Extensions.KeyUsage : null;
 			int Result = 0;
 			if (!Present || U.DigitalSignature)
 				Result |= K.SB_KMIP_CRYPTOGRAPHIC_USAGE_MASK_SIGN | K.SB_KMIP_CRYPTOGRAPHIC_USAGE_MASK_VERIFY;
