@@ -15,6 +15,8 @@ namespace NSoftware.Tests
 				Assert.Throws<SBBaseClasses.EElLicenseError>(() => rest.PostJSON("http://127.0.0.1:1/", "{}"));
 			using (var oauth = new Oauthclient())
 				Assert.Throws<SBBaseClasses.EElLicenseError>(() => oauth.Authorize());
+			using (var dcauth = new Dcauth())
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => dcauth.ProcessRequest());
 		}
 
 		[Fact]
