@@ -172,8 +172,8 @@ public interface sbx200d4 {
 	void FireKeyNeeded(bool[] cancel);
 }
 
-/// <summary>Events of Pdfdecryptor (no member called yet by a core class in the files).</summary>
-public interface sbx200d6 {
+/// <summary>Events of Pdfdecryptor (members: _G_sbg1k/sbx200d6.Added.cs).</summary>
+public partial interface sbx200d6 {
 }
 
 /// <summary>Events of Messagetimestampverifier (no member called yet by a core class in the files).</summary>

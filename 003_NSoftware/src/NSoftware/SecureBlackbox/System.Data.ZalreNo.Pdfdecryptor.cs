@@ -572,7 +572,7 @@ namespace nsoftware.SecureBlackbox {
 			}
 			set {
 				try {
-					((sbx200d8)obj).b(value != null ? (byte[])value.Clone() : null);
+					((sbx200j7.sbx200d8)obj).b(value != null ? (byte[])value.Clone() : null);
 				} catch (sbx200n ex_a) { throw new SecureBlackboxPdfdecryptorException(ex_a);}
 			}
 		}
