@@ -1,5 +1,5 @@
 using System.Collections;
-namespace nsoftware.SecureBlackbox {
+namespace nsoftware.SecureBlackbox.GlueObjects {
 [sbx200jf("PDFSignatureList", "PDFSignature")]
 public class PDFSignatureList : sbx200jp, System.Collections.IList {
 public override sbx200jp   a()
