@@ -6,16 +6,15 @@ using System.ComponentModel;
 
 namespace nsoftware.SecureBlackbox {
 	using LicenseKeyChecker=nsoftware.SecureBlackbox.sbx200c;
-	using XmlverifierImpl=nsoftware.SecureBlackbox.sbx200he;
+	using XmlverifierImpl=global::sbx200he;
 	using NodeIdProvider=nsoftware.SecureBlackbox.sbx200d;
-	using LicenseEnvironment=nsoftware.SecureBlackbox.sbx200r;
 	using RuntimeKeyRegistry=nsoftware.SecureBlackbox.sbx200f;
-	using ComponentImplBase=nsoftware.SecureBlackbox.sbx200t;
+	using ComponentImplBase=global::sbx200t;
 	using InternalException=nsoftware.SecureBlackbox.sbx200n;
-	using CertificateListImpl=nsoftware.SecureBlackbox.sbx200u;
+	using CertificateListImpl=global::sbx200u;
 	using ReferenceListImpl=nsoftware.SecureBlackbox.sbx200gd;
-	using CertificateImpl=nsoftware.SecureBlackbox.sbx200w;
-	using NamespaceListImpl=nsoftware.SecureBlackbox.sbx200ge;
+	using CertificateImpl=global::sbx200w;
+	using NamespaceListImpl=global::sbx200ge;
 	using IComponentEventTarget=nsoftware.SecureBlackbox.sbx200hc;
 	using IComponentOwner=nsoftware.SecureBlackbox.sbx200p;
 
@@ -142,7 +141,7 @@ namespace nsoftware.SecureBlackbox {
 
 			// When this environment check passes, the license check is marked as done and no key
 			// is checked or stored. An rtk passed to the constructor is then ignored.
-			if (LicenseEnvironment.d()) {
+			if (LicenseEnvironment.IsDesignMode()) {
 				rtk_pass = true;
 				return;
 			}
