@@ -44,7 +44,7 @@ using SecureBlackbox.Base;
 namespace SecureBlackbox.MessageVerifier
 {
 	[sbx200jc("MessageTimestampVerifier", 288, "")]
-	public class MessageTimestampVerifierComponent : sbx200kg
+	public partial class MessageTimestampVerifierComponent : sbx200kg
 	{
 		protected sbx200da owner;
 		protected SBMessages.TElMessageTimestampVerifier verifier;
