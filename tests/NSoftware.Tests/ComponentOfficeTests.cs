@@ -44,5 +44,50 @@ namespace NSoftware.Tests
 			var engine = new SBMessages.TElMessageTimestampVerifier();
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => engine.Verify(new MemoryStream(new byte[] { 0x30, 0x00 }), new MemoryStream()));
 		}
+			[Fact]
+		public void OfficeQuickSignerRefusesWithoutLicenceAndItsCoreChecksItsSetup()
+		{
+			using (var signer = new Officequicksigner())
+			{
+				signer.InputBytes = new byte[] { 0x50, 0x4B, 0x03, 0x04 };
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => signer.Sign());
+			}
+			using var core = new sbx200ds(null, null);
+			// no input at all, then an output file and an output stream at once: refused before a document is made
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.dk()).a());
+			core.c(new byte[] { 1, 2, 3 });
+			core.ah("out.docx");
+			core.a(new MemoryStream());
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.dk()).a());
+			// signature types outside 0..5 fall back to 0; an empty hash name is SHA256, an unknown one is refused
+			core.n(9);
+			Assert.Equal(0, core.c3());
+			core.ai("");
+			Assert.Equal("SHA256", core.c4());
+			Assert.Equal(1048580, Assert.Throws<sbx200n>(() => core.ai("NoSuchHash")).a());
+			Assert.Equal("SHA256", core.c4());
+		}
+
+		[Fact]
+		public void OfficeWorkStreamGoesToFileStreamOrBytes()
+		{
+			var work = new MemoryStream(new byte[] { 5, 6, 7 });
+			work.Position = 2;
+			// no file, no stream: the content is handed back
+			Assert.Equal(new byte[] { 5, 6, 7 }, sbx200ki.a(work, "", null, ""));
+			var output = new MemoryStream();
+			Assert.Empty(sbx200ki.a(work, "", output, ""));
+			Assert.Equal(new byte[] { 5, 6, 7 }, output.ToArray());
+			string file = Path.Combine(Path.GetTempPath(), "sbg1m-" + Guid.NewGuid().ToString("N") + ".bin");
+			try
+			{
+				Assert.Empty(sbx200ki.a(work, file, output, ""));
+				Assert.Equal(new byte[] { 5, 6, 7 }, File.ReadAllBytes(file));
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
 	}
 }

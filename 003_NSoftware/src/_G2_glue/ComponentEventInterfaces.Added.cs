@@ -215,12 +215,12 @@ public interface sbx200dp {
 	void FireNotification(string eventID, string eventParam);
 }
 
-/// <summary>Events of Officesigner (no member called yet by a core class in the files).</summary>
-public interface sbx200dr {
+/// <summary>Events of Officequicksigner/Officesigner the quick-signer core raises (members in _G_sbg1m/OfficeEvents.Added.cs).</summary>
+public partial interface sbx200dr {
 }
 
 /// <summary>Events of Officesigner the core raises.</summary>
-public interface sbx200dt {
+public partial interface sbx200dt {
 	void FireStoreCRL(byte[] CRL, string[] URI);
 	void FireStoreCertificate(byte[] cert, string[] URI);
 	void FireStoreOCSPResponse(byte[] OCSPResponse, string[] URI);
