@@ -4,7 +4,6 @@ using System.IO;
 using SBSecureBlackboxTypes;
 using SBCustomCertStorage;
 
-#if !NETCOREAPP
 
 namespace SBSSHTypes
 {
@@ -2211,4 +2210,3 @@ namespace SBSSHTypes
 	}
 }
 
-#endif
