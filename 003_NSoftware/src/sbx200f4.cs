@@ -5,7 +5,7 @@ using SBSSHConstants;
 /// Holds the address, port and identifier of one secure-shell connection, plus negotiated algorithm
 /// details kept in a nested holder that this object creates and releases.
 /// </summary>
-public class sbx200f4 : sbx200hl
+public partial class sbx200f4 : sbx200hl
 {
     protected internal string djk;
 

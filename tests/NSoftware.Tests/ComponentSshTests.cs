@@ -57,5 +57,32 @@ namespace NSoftware.Tests
 			Assert.Equal(1048577, Assert.Throws<sbx200n>(() => core.a("GOST", "", "", 256)).a());
 			Assert.Equal(1048577, Assert.Throws<sbx200n>(() => core.a("EDDSA", "NISTP256", "", 0)).a());
 		}
+
+		[Fact]
+		public void SshSettingsGlueAppliesAlgorithmListsInOrderOntoAConnection()
+		{
+			var settings = new sbx200f1();
+			settings.SetVersions(7);
+			Assert.Equal(3, settings.GetVersions());
+			Assert.Equal(1048580, Assert.Throws<sbx200n>(() => settings.SetBaseConfiguration(4)).a());
+			settings.SetEncryptionAlgorithms("-all,aes256-ctr;+aes128-ctr;-aes128-ctr;aes192-ctr");
+			settings.SetSoftwareName("");
+			settings.SetCompressionLevel(3);
+			var copy = (sbx200f1)settings.Clone();
+
+			var client = new SBSSHClient.TElSSHClient();
+			string name = client.SoftwareName;
+			copy.a(client);
+			string[] ciphers = SBSSHConstants.__Global.SSH2CipherStrings;
+			int aes256 = Array.IndexOf(ciphers, "aes256-ctr"), aes128 = Array.IndexOf(ciphers, "aes128-ctr"), aes192 = Array.IndexOf(ciphers, "aes192-ctr");
+			for (int k = 0; k <= 36; k++)
+				Assert.Equal(k == aes256 || k == aes192, client.get_EncryptionAlgorithms(k));
+			// earlier names rank higher; a disabled name takes no priority
+			Assert.Equal(10000, client.get_EncryptionAlgorithmPriorities(aes256));
+			Assert.Equal(9999, client.get_EncryptionAlgorithmPriorities(aes128));
+			Assert.Equal(9998, client.get_EncryptionAlgorithmPriorities(aes192));
+			Assert.Equal(name, client.SoftwareName);
+			Assert.Equal(3, client.CompressionLevel);
+		}
 	}
 }
