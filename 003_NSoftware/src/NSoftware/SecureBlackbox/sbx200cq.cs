@@ -769,7 +769,7 @@ namespace nsoftware.SecureBlackbox
 					// A certificate matches either by issuer name plus serial number or by subject
 					// key ID, depending on how the signer identified itself. The first match is
 					// cloned into a new object, so the caller owns the result.
-					if ((issuer.IssuerType == SBPKCS7Utils.TSBIssuerType.itIssuerAndSN && SBRDN.__Global.CompareRDN(issuer.Issuer, cert.IssuerRDN) && SBUtils.__Global.CompareContent(issuer.SerialNumber, cert.SerialNumber)) || (issuer.IssuerType == SBPKCS7Utils.TSBIssuerType.itSubjectKeyID && SBUtils.__Global.CompareContent(issuer.SubjectKeyIdentifier, cert.Extensions.SubjectKeyIdentifier.KeyIdentifier)))
+					if ((issuer.IssuerType == SBPKCS7Utils.TSBPKCS7IssuerType.itIssuerAndSerialNumber && SBRDN.__Global.CompareRDN(issuer.Issuer, cert.IssuerRDN) && SBUtils.__Global.CompareContent(issuer.SerialNumber, cert.SerialNumber)) || (issuer.IssuerType == SBPKCS7Utils.TSBPKCS7IssuerType.itSubjectKeyIdentifier && SBUtils.__Global.CompareContent(issuer.SubjectKeyIdentifier, cert.Extensions.SubjectKeyIdentifier.KeyIdentifier)))
 					{
 						result = new sbx200w();
 						cert.Clone((SBX509.TElX509Certificate)result.NativeCertificate, false);
