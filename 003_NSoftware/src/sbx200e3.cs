@@ -1,6 +1,6 @@
 using System;
 
-public class sbx200e3 : sbx200cb {
+public partial class sbx200e3 : sbx200cb {
     protected override SBSSLServer.TElSimpleSSLServer an() {
         SBSSLServer.TElSimpleSSLServer server = base.an();
         // Without this flag the underlying server would not surface requests with non-standard

@@ -18,7 +18,7 @@ using System.IO;
 namespace SecureBlackbox
 {
 	// TWebDAVServer
-	public class WebDAVServerImpl: sbx200cc
+	public partial class WebDAVServerImpl: sbx200cc
 	{
 		/// <summary>
 		/// Typed reference to the server built in an(), so WebDAV-only members can be reached

@@ -7,7 +7,7 @@ using System;
 /// the listener exists) hooks to the listener's OnRequest/OnAuthAttempt. Unhandled requests keep the listener's own
 /// answer; authentication attempts keep the listener's verdict.
 /// </summary>
-public class sbx200cb : sbx200cc
+public partial class sbx200cb : sbx200cc
 {
 	protected SBHTTPSServer.TElSimpleHTTPSServer bqz;
 

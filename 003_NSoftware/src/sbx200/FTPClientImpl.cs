@@ -12,7 +12,7 @@ using SBX509;
 namespace sbx200
 {
 [sbx200jc("FTPClient", 1025, "")]
-public class FTPClientImpl : sbx200bq
+public partial class FTPClientImpl : sbx200bq
 {
     protected sbx200nf progressEvent;
     

@@ -3,29 +3,6 @@ using System.IO;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Threading.Tasks;
-using sbx200f = nsoftware.sbx200f;
-using sbx200n = nsoftware.sbx200n;
-using sbx200t = nsoftware.sbx200t;
-using sbx200r = nsoftware.sbx200r;
-using sbx200c = nsoftware.sbx200c;
-using sbx200d = nsoftware.sbx200d;
-using sbx200g6 = nsoftware.sbx200g6;
-using sbx200cc = nsoftware.sbx200cc;
-using sbx200o = nsoftware.sbx200o;
-using sbx200l = nsoftware.sbx200l;
-using sbx200p = nsoftware.sbx200p;
-using sbx200cb = nsoftware.sbx200cb;
-using sbx200ca = nsoftware.sbx200ca;
-using sbx200v = nsoftware.sbx200v;
-using sbx200g5 = nsoftware.sbx200g5;
-using sbx200b9 = nsoftware.sbx200b9;
-using sbx200x = nsoftware.sbx200x;
-using sbx200u = nsoftware.sbx200u;
-using sbx200ab = nsoftware.sbx200ab;
-using sbx200bn = nsoftware.sbx200bn;
-using sbx200af = nsoftware.sbx200af;
-using sbx200ag = nsoftware.sbx200ag;
-using sbx200ap = nsoftware.sbx200ap;
 namespace nsoftware.SecureBlackbox
 {
 	/// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using nsoftware.ZalreNo;
+using nsoftware.SecureBlackbox;
 
 namespace nsoftware.ZalreNo
 {
@@ -711,7 +712,7 @@ namespace nsoftware.ZalreNo
             }
         }
         
-        [System.ComponentModel.Browsable(false), System.ComponentModel.DefaultValue((nsoftware.ZalreNo.TlsserverErrorOrigins) nsoftware.ZalreNo.TlsserverErrorOrigins.eoLocal), System.ComponentModel.DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), System.ComponentModel.Description("Indicates the endpoint where the error originates from."), System.ComponentModel.Category("TLSServer")]
+        [System.ComponentModel.Browsable(false), System.ComponentModel.DefaultValue((TlsserverErrorOrigins) TlsserverErrorOrigins.eoLocal), System.ComponentModel.DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), System.ComponentModel.Description("Indicates the endpoint where the error originates from."), System.ComponentModel.Category("TLSServer")]
         public TlsserverErrorOrigins ErrorOrigin
         {
             get {
@@ -736,7 +737,7 @@ namespace nsoftware.ZalreNo
             }
         }
         
-        [System.ComponentModel.Browsable(false), System.ComponentModel.DefaultValue((nsoftware.ZalreNo.TlsserverErrorSeverities) nsoftware.ZalreNo.TlsserverErrorSeverities.esWarning), System.ComponentModel.DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), System.ComponentModel.Description("The severity of the error that happened."), System.ComponentModel.Category("TLSServer")]
+        [System.ComponentModel.Browsable(false), System.ComponentModel.DefaultValue((TlsserverErrorSeverities) TlsserverErrorSeverities.esWarning), System.ComponentModel.DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), System.ComponentModel.Description("The severity of the error that happened."), System.ComponentModel.Category("TLSServer")]
         public TlsserverErrorSeverities ErrorSeverity
         {
             get {
