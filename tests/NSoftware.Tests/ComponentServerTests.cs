@@ -46,6 +46,12 @@ namespace NSoftware.Tests
 				s.Host = "127.0.0.1"; s.Port = 0;
 				Assert.Throws<SBBaseClasses.EElLicenseError>(() => s.Start());
 			}
+			using (var s = new nsoftware.SecureBlackbox.Ftpserver())
+			{
+				s.Host = "127.0.0.1"; s.Port = 0;
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => s.Start());
+				Assert.False(s.Active);
+			}
 			using (var s = new nsoftware.ZalreNo.Tlsserver())
 			{
 				s.Host = "127.0.0.1"; s.Port = 0;
@@ -87,6 +93,37 @@ namespace NSoftware.Tests
 			core.a((sbx200ap)null);
 			Assert.Null(core.y());
 			Assert.Equal(0, core.ListenerUserCount);
+		}
+			[Fact]
+		public void FtpServerCoreMapsOperationResultsBothWays()
+		{
+			// library file-system codes <-> component operation status (ostOk 1 ... ostInvalidParameter 6)
+			Assert.Equal(1, sbx200ki.b(0));
+			Assert.Equal(2, sbx200ki.b(SBCustomFSAdapter.__Global.SB_VFS_ERROR_FILE_NOT_FOUND));
+			Assert.Equal(2, sbx200ki.b(SBCustomFSAdapter.__Global.SB_VFS_ERROR_PATH_NOT_FOUND));
+			Assert.Equal(4, sbx200ki.b(SBCustomFSAdapter.__Global.SB_VFS_ERROR_WRITE_PROTECT));
+			Assert.Equal(0, sbx200ki.a(1));
+			Assert.Equal(SBCustomFSAdapter.__Global.SB_VFS_ERROR_ACCESS_DENIED, sbx200ki.a(3));
+			for (int status = 1; status <= 6; status++)
+				Assert.Equal(status, sbx200ki.b(sbx200ki.a(status)));
+			// a code with no counterpart goes back as it came
+			Assert.Equal(SBCustomFSAdapter.__Global.SB_VFS_UNSPECIFIED_ERROR, sbx200ki.a(sbx200ki.b(SBCustomFSAdapter.__Global.SB_VFS_UNSPECIFIED_ERROR)));
+		}
+
+		[Fact]
+		public void FtpServerConnectionBuffersAreCopiesKeptPerConnection()
+		{
+			var buffers = new sbx200mh();
+			byte[] block = { 1, 2, 3, 4, 5 };
+			buffers.a(7, "", block, 1, 3);
+			buffers.a(8, "", block);
+			block[2] = 99;
+			Assert.Equal(new byte[] { 2, 3, 4 }, buffers.a(7, ""));
+			Assert.Equal(5, buffers.a(8, "").Length);
+			Assert.Null(buffers.a(7, "other"));
+			buffers.b(7, "");
+			Assert.Null(buffers.a(7, ""));
+			Assert.NotNull(buffers.a(8, ""));
 		}
 	}
 }

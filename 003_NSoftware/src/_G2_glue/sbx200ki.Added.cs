@@ -6,7 +6,7 @@ using System.IO;
 /// files (c), memory streams over byte arrays and back, and the wrappers that turn any failure into the core
 /// exception (sbx200n), keeping a library error's code.
 /// </summary>
-public static class sbx200ki
+public static partial class sbx200ki
 {
 	// ---- errors ----
 

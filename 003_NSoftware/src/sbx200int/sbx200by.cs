@@ -1822,7 +1822,7 @@ namespace sbx200int
 			{
 				// A code that does not parse as a number becomes -1 and is reported as an invalid
 				// command code.
-				be = sbx200jo.a(bb, -1);
+				be = sbx200jo.a(bb, -1L);
 
 				if (be == -1)
 				{
@@ -1878,7 +1878,7 @@ namespace sbx200int
 			}
 			else
 			{
-				int be = (int)(sbx200jo.a(bc, -1));
+				int be = (int)(sbx200jo.a(bc, -1L));
 
 				if (be == -1)
 				{
