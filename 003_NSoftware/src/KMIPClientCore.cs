@@ -2,7 +2,7 @@ using System;
 using System.IO;
 
 [sbx200jc("KMIPClient", 4866, "")]
-public class KMIPClientCore : sbx200kg
+public partial class KMIPClientCore : sbx200kg
 {
     [sbx200ji]
     protected int MajorProtocolVersion
@@ -535,19 +535,19 @@ public class KMIPClientCore : sbx200kg
                 // Every other key type, EC included, is sent raw as the saved secret.
                 if (certificate.KeyMaterial is SBPublicKeyCrypto.TElDSAKeyMaterial)
                 {
-                    (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.KeyFormatType = SBKMIPCommon.TSBKMIPKeyFormatType.kftTransparentDSAPrivateKey;
+                    (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.KeyFormatType = SBKMIPClient.TSBKMIPKeyFormatType.kftTransparentDSAPrivateKey;
                     (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.KeyValue = new SBKMIPCommon.TElKMIPTransparentDSAPrivateKeyValue((certificate.KeyMaterial as SBPublicKeyCrypto.TElDSAKeyMaterial).P, (certificate.KeyMaterial as SBPublicKeyCrypto.TElDSAKeyMaterial).Q, (certificate.KeyMaterial as SBPublicKeyCrypto.TElDSAKeyMaterial).G, (certificate.KeyMaterial as SBPublicKeyCrypto.TElDSAKeyMaterial).X);
                 }
                 else
                 {
                     if (certificate.KeyMaterial is SBPublicKeyCrypto.TElDHKeyMaterial)
                     {
-                        (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.KeyFormatType = SBKMIPCommon.TSBKMIPKeyFormatType.kftTransparentDHPrivateKey;
+                        (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.KeyFormatType = SBKMIPClient.TSBKMIPKeyFormatType.kftTransparentDHPrivateKey;
                         (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.KeyValue = new SBKMIPCommon.TElKMIPTransparentDHPrivateKeyValue((certificate.KeyMaterial as SBPublicKeyCrypto.TElDHKeyMaterial).P, (certificate.KeyMaterial as SBPublicKeyCrypto.TElDHKeyMaterial).G, (certificate.KeyMaterial as SBPublicKeyCrypto.TElDHKeyMaterial).X);
                     }
                     else
                     {
-                        (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.KeyFormatType = SBKMIPCommon.TSBKMIPKeyFormatType.kftRaw;
+                        (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.KeyFormatType = SBKMIPClient.TSBKMIPKeyFormatType.kftRaw;
                         (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.KeyValue = new SBKMIPCommon.TElKMIPPlaintextKeyValue(certificate.KeyMaterial.SaveSecret());
                     }
                 }
@@ -605,19 +605,19 @@ public class KMIPClientCore : sbx200kg
                 (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.CryptographicLength = certificate.KeyMaterial.Bits;
                 if (certificate.KeyMaterial is SBPublicKeyCrypto.TElDSAKeyMaterial)
                 {
-                    (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.KeyFormatType = SBKMIPCommon.TSBKMIPKeyFormatType.kftTransparentDSAPublicKey;
+                    (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.KeyFormatType = SBKMIPClient.TSBKMIPKeyFormatType.kftTransparentDSAPublicKey;
                     (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.KeyValue = new SBKMIPCommon.TElKMIPTransparentDSAPublicKeyValue((certificate.KeyMaterial as SBPublicKeyCrypto.TElDSAKeyMaterial).P, (certificate.KeyMaterial as SBPublicKeyCrypto.TElDSAKeyMaterial).Q, (certificate.KeyMaterial as SBPublicKeyCrypto.TElDSAKeyMaterial).G, (certificate.KeyMaterial as SBPublicKeyCrypto.TElDSAKeyMaterial).Y);
                 }
                 else
                 {
                     if (certificate.KeyMaterial is SBPublicKeyCrypto.TElDHKeyMaterial)
                     {
-                        (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.KeyFormatType = SBKMIPCommon.TSBKMIPKeyFormatType.kftTransparentDHPublicKey;
+                        (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.KeyFormatType = SBKMIPClient.TSBKMIPKeyFormatType.kftTransparentDHPublicKey;
                         (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.KeyValue = new SBKMIPCommon.TElKMIPTransparentDHPublicKeyValue((certificate.KeyMaterial as SBPublicKeyCrypto.TElDHKeyMaterial).P, (certificate.KeyMaterial as SBPublicKeyCrypto.TElDHKeyMaterial).G, (certificate.KeyMaterial as SBPublicKeyCrypto.TElDHKeyMaterial).Y);
                     }
                     else
                     {
-                        (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.KeyFormatType = SBKMIPCommon.TSBKMIPKeyFormatType.kftRaw;
+                        (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.KeyFormatType = SBKMIPClient.TSBKMIPKeyFormatType.kftRaw;
                         (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.KeyValue = new SBKMIPCommon.TElKMIPPlaintextKeyValue(certificate.KeyMaterial.SavePublic());
                     }
                 }
@@ -2309,7 +2309,7 @@ public class KMIPClientCore : sbx200kg
                 symmetricKey.Load(keyData, 0, keyData != null ? keyData.Length : 0);
                 objectType = 2;
                 kmipObject = new SBKMIPCommon.TElKMIPSymmetricKeyObject();
-                (kmipObject as SBKMIPCommon.TElKMIPSymmetricKeyObject).KeyBlock.KeyFormatType = SBKMIPCommon.TSBKMIPKeyFormatType.kftRaw;
+                (kmipObject as SBKMIPCommon.TElKMIPSymmetricKeyObject).KeyBlock.KeyFormatType = SBKMIPClient.TSBKMIPKeyFormatType.kftRaw;
                 (kmipObject as SBKMIPCommon.TElKMIPSymmetricKeyObject).KeyBlock.CryptographicAlgorithm = SBKMIPCommon.__Global.KMIPSymmetricKeyAlgorithm(symmetricKey.Algorithm);
                 (kmipObject as SBKMIPCommon.TElKMIPSymmetricKeyObject).KeyBlock.CryptographicLength = symmetricKey.Bits;
                 (kmipObject as SBKMIPCommon.TElKMIPSymmetricKeyObject).KeyBlock.KeyValue = new SBKMIPCommon.TElKMIPPlaintextKeyValue(symmetricKey.Key);
@@ -2337,7 +2337,7 @@ public class KMIPClientCore : sbx200kg
                     // RSA keys are sent as the original bytes in PKCS#1 format, not as the
                     // material re-exported.
                     kmipObject = new SBKMIPCommon.TElKMIPPrivateKeyObject();
-                    (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.KeyFormatType = SBKMIPCommon.TSBKMIPKeyFormatType.kftPKCS1;
+                    (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.KeyFormatType = SBKMIPClient.TSBKMIPKeyFormatType.kftPKCS1;
                     (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.CryptographicAlgorithm = SBKMIPCommon.__Global.KMIPPublicKeyAlgorithm(publicKey.Algorithm);
                     (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.CryptographicLength = publicKey.Bits;
                     (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.KeyValue = new SBKMIPCommon.TElKMIPPlaintextKeyValue(keyData);
@@ -2354,7 +2354,7 @@ public class KMIPClientCore : sbx200kg
                         publicKey.LoadPublic(keyData, 0, keyData != null ? keyData.Length : 0);
                         objectType = 3;
                         kmipObject = new SBKMIPCommon.TElKMIPPublicKeyObject();
-                        (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.KeyFormatType = SBKMIPCommon.TSBKMIPKeyFormatType.kftPKCS1;
+                        (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.KeyFormatType = SBKMIPClient.TSBKMIPKeyFormatType.kftPKCS1;
                         (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.CryptographicAlgorithm = SBKMIPCommon.__Global.KMIPPublicKeyAlgorithm(publicKey.Algorithm);
                         (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.CryptographicLength = publicKey.Bits;
                         (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.KeyValue = new SBKMIPCommon.TElKMIPPlaintextKeyValue(keyData);
@@ -2384,7 +2384,7 @@ public class KMIPClientCore : sbx200kg
                     publicKey.LoadSecret(keyData, 0, keyData != null ? keyData.Length : 0);
                     objectType = 4;
                     kmipObject = new SBKMIPCommon.TElKMIPPrivateKeyObject();
-                    (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.KeyFormatType = SBKMIPCommon.TSBKMIPKeyFormatType.kftTransparentDSAPrivateKey;
+                    (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.KeyFormatType = SBKMIPClient.TSBKMIPKeyFormatType.kftTransparentDSAPrivateKey;
                     (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.CryptographicAlgorithm = SBKMIPCommon.__Global.KMIPPublicKeyAlgorithm(publicKey.Algorithm);
                     (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.CryptographicLength = publicKey.Bits;
                     (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.KeyValue = new SBKMIPCommon.TElKMIPTransparentDSAPrivateKeyValue((publicKey as SBPublicKeyCrypto.TElDSAKeyMaterial).P, (publicKey as SBPublicKeyCrypto.TElDSAKeyMaterial).Q, (publicKey as SBPublicKeyCrypto.TElDSAKeyMaterial).G, (publicKey as SBPublicKeyCrypto.TElDSAKeyMaterial).X);
@@ -2401,7 +2401,7 @@ public class KMIPClientCore : sbx200kg
                         publicKey.LoadPublic(keyData, 0, keyData != null ? keyData.Length : 0);
                         objectType = 3;
                         kmipObject = new SBKMIPCommon.TElKMIPPublicKeyObject();
-                        (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.KeyFormatType = SBKMIPCommon.TSBKMIPKeyFormatType.kftTransparentDSAPublicKey;
+                        (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.KeyFormatType = SBKMIPClient.TSBKMIPKeyFormatType.kftTransparentDSAPublicKey;
                         (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.CryptographicAlgorithm = SBKMIPCommon.__Global.KMIPPublicKeyAlgorithm(publicKey.Algorithm);
                         (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.CryptographicLength = publicKey.Bits;
                         (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.KeyValue = new SBKMIPCommon.TElKMIPTransparentDSAPublicKeyValue((publicKey as SBPublicKeyCrypto.TElDSAKeyMaterial).P, (publicKey as SBPublicKeyCrypto.TElDSAKeyMaterial).Q, (publicKey as SBPublicKeyCrypto.TElDSAKeyMaterial).G, (publicKey as SBPublicKeyCrypto.TElDSAKeyMaterial).Y);
@@ -2439,7 +2439,7 @@ public class KMIPClientCore : sbx200kg
                     publicKey.LoadSecret(keyData, 0, keyData != null ? keyData.Length : 0);
                     objectType = 4;
                     kmipObject = new SBKMIPCommon.TElKMIPPrivateKeyObject();
-                    (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.KeyFormatType = SBKMIPCommon.TSBKMIPKeyFormatType.kftTransparentECPrivateKey;
+                    (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.KeyFormatType = SBKMIPClient.TSBKMIPKeyFormatType.kftTransparentECPrivateKey;
                     (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.CryptographicAlgorithm = SBKMIPCommon.__Global.KMIPPublicKeyAlgorithm(publicKey.Algorithm);
                     (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.CryptographicLength = publicKey.Bits;
                     (kmipObject as SBKMIPCommon.TElKMIPPrivateKeyObject).KeyBlock.KeyValue = new SBKMIPCommon.TElKMIPTransparentECPrivateKeyValue(SBKMIPCommon.__Global.KMIPEllipticCurve((publicKey as SBPublicKeyCrypto.TElECKeyMaterial).Curve), (publicKey as SBPublicKeyCrypto.TElECKeyMaterial).D);
@@ -2456,7 +2456,7 @@ public class KMIPClientCore : sbx200kg
                         publicKey.LoadPublic(keyData, 0, keyData != null ? keyData.Length : 0);
                         objectType = 3;
                         kmipObject = new SBKMIPCommon.TElKMIPPublicKeyObject();
-                        (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.KeyFormatType = SBKMIPCommon.TSBKMIPKeyFormatType.kftTransparentECPublicKey;
+                        (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.KeyFormatType = SBKMIPClient.TSBKMIPKeyFormatType.kftTransparentECPublicKey;
                         (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.CryptographicAlgorithm = SBKMIPCommon.__Global.KMIPPublicKeyAlgorithm(publicKey.Algorithm);
                         (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.CryptographicLength = publicKey.Bits;
                         (kmipObject as SBKMIPCommon.TElKMIPPublicKeyObject).KeyBlock.KeyValue = new SBKMIPCommon.TElKMIPTransparentECPublicKeyValue(SBKMIPCommon.__Global.KMIPEllipticCurve((publicKey as SBPublicKeyCrypto.TElECKeyMaterial).Curve), (publicKey as SBPublicKeyCrypto.TElECKeyMaterial).Q);

@@ -1,3 +1,4 @@
+using KMIPObject = SBUserStorage.sbx200ic;
 namespace SecureBlackbox
 {
 	[sbx200jf("KMIPObjectList", "KMIPObject")]
