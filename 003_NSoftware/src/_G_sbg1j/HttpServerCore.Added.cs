@@ -60,23 +60,17 @@ namespace nsoftware.SecureBlackbox
 	/// library's simple HTTPS server) under the GetXxx/SetXxx names the component calls. A complete request goes to
 	/// the component's event of its method (GET/POST/PUT/DELETE/HEAD/OPTIONS/TRACE, PATCH, any other as a custom
 	/// request); the handler answers it with the SetResponse* calls, and a request no handler took is left to the
-	/// listener (which serves GET/HEAD from the document root). Users of the list are the listener's users from the
-	/// next start on; an authentication attempt goes to the component with the listener's verdict.
+	/// listener (which serves GET/HEAD from the document root). The user accounts are the base's (the listener's
+	/// users); an authentication attempt goes to the component with the listener's verdict.
 	/// </summary>
 	public class HttpServerCore : sbx200cb, IHttpServerCore
 	{
-		protected sbx200ap FUsers;
-
 		public HttpServerCore(object owner, object options) : base(owner, options)
 		{
-			FUsers = new sbx200ap();
 		}
 
 		public override void cj()
 		{
-			object obj = FUsers;
-			sbx200jo.a(ref obj);
-			FUsers = (sbx200ap)obj;
 			base.cj();
 		}
 
@@ -167,18 +161,8 @@ namespace nsoftware.SecureBlackbox
 			}
 		}
 
-		/// <summary>Loads the user list into the listener (passwords under the current realm), then starts it.</summary>
 		public void Start()
 		{
-			bqz.Users.Clear();
-			bqz.Users.AuthRealm = bqz.AuthRealm;
-			for (int index = 0; index < FUsers.Count; index++)
-			{
-				SBUserStorage.sbx200hx account = (SBUserStorage.sbx200hx)FUsers.j(index);
-				SBHTTPSServer.TElHTTPSUser user = new SBHTTPSServer.TElHTTPSUser(account.c());
-				bqz.Users.AddUser(user);
-				user.SetPassword(account.e());
-			}
 			this.ap();
 		}
 
@@ -217,35 +201,21 @@ namespace nsoftware.SecureBlackbox
 		public sbx200ab GetExternalCrypto() { return this.bc(); }
 		public sbx200bn GetPinnedClient() { return this.a9(); }
 		public sbx200u GetPinnedClientChain() { return this.bb(); }
-		public sbx200ap GetUsers() { return FUsers; }
-
-		public void SetUsers(sbx200ap value)
-		{
-			if (value == FUsers)
-			{
-				return;
-			}
-			if (value == null)
-			{
-				FUsers.Clear();
-			}
-			else
-			{
-				FUsers.c((sbx200jp)value);
-			}
-		}
+		// the user accounts and the authentication settings are the HTTP server base's (kept on the listener)
+		public sbx200ap GetUsers() { return this.y(); }
+		public void SetUsers(sbx200ap value) { this.a(value); }
 
 		// ---- HTTP settings (the listener's own) ----
 		public bool GetAllowKeepAlive() { return bqz.AllowKeepAlive; }
 		public void SetAllowKeepAlive(bool value) { bqz.AllowKeepAlive = value; }
-		public bool GetAuthBasic() { return bqz.AuthBasic; }
-		public void SetAuthBasic(bool value) { bqz.AuthBasic = value; }
-		public bool GetAuthDigest() { return bqz.AuthDigest; }
-		public void SetAuthDigest(bool value) { bqz.AuthDigest = value; }
-		public int GetAuthDigestExpire() { return bqz.AuthDigestExpire; }
-		public void SetAuthDigestExpire(int value) { bqz.AuthDigestExpire = value; }
-		public string GetAuthRealm() { return bqz.AuthRealm; }
-		public void SetAuthRealm(string value) { bqz.AuthRealm = value; }
+		public bool GetAuthBasic() { return this.ad(); }
+		public void SetAuthBasic(bool value) { this.b(value); }
+		public bool GetAuthDigest() { return this.ae(); }
+		public void SetAuthDigest(bool value) { this.c(value); }
+		public int GetAuthDigestExpire() { return this.ah(); }
+		public void SetAuthDigestExpire(int value) { this.c(value); }
+		public string GetAuthRealm() { return this.ab(); }
+		public void SetAuthRealm(string value) { this.k(value); }
 		public int GetCompressionLevel() { return bqz.CompressionLevel; }
 		public void SetCompressionLevel(int value) { bqz.CompressionLevel = value; }
 		public string GetDocumentRoot() { return bqz.DocumentRoot; }
@@ -272,22 +242,10 @@ namespace nsoftware.SecureBlackbox
 		public string GetRequestString(long connectionId) { return bqz.GetRequestString(connectionId); }
 		public string GetRequestUsername(long connectionId) { return bqz.GetRequestUsername(connectionId); }
 
-		/// <summary>Copies the request body into the stream.</summary>
+		/// <summary>Copies the request body (or its selected part) into the stream.</summary>
 		public void GetRequestStream(long connectionId, Stream outputStream)
 		{
-			long position = 0;
-			long size = -1;
-			Stream body = bqz.GetRequestStream(connectionId, ref position, ref size);
-			if (body == null || outputStream == null)
-			{
-				return;
-			}
-			// the body (or the selected part of it: from position, size bytes; -1 up to the end)
-			if (size < 0)
-			{
-				size = body.Length - position;
-			}
-			SBStreams.__Global.CopyStream(body, outputStream, position, size, true);
+			HTTPServerCoreHelpers.a(bqz, connectionId, outputStream);
 		}
 
 		public void SetResponseBytes(long connectionId, byte[] bytes, string contentType) { bqz.SetResponseBytes(connectionId, bytes, contentType); }
