@@ -24,5 +24,26 @@ namespace NSoftware.Tests
 				Assert.Throws<SBBaseClasses.EElLicenseError>(() => dec.Decrypt());
 			}
 		}
+
+		[Fact]
+		public void PdfSignerRefusesWithoutLicence()
+		{
+			using var signer = new Pdfsigner();
+			signer.InputBytes = Encoding.ASCII.GetBytes("%PDF-1.4\n");
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => signer.Sign());
+		}
+
+		[Fact]
+		public void PdfSignerCoreKeepsOptionSetsAsSettingText()
+		{
+			using var core = new sbb.sbx200ee(null, null);
+			// defaults: PAdES options 33, signature options 0, no extension identifier
+			Assert.Equal("UseSigningCertificateV2,CompressDSS", core.ce("PAdESOptions"));
+			core.ce("PAdESOptions=CreateVRIDictionaries,CompressDSS");
+			Assert.Equal("CreateVRIDictionaries,CompressDSS", core.ce("PAdESOptions"));
+			core.ce("ExtensionIdentifierMode=ADBE");
+			Assert.Equal("ADBE", core.ce("ExtensionIdentifierMode"));
+			Assert.Equal(1048580, Assert.Throws<nsoftware.SecureBlackbox.sbx200n>(() => core.ce("ExtensionIdentifierMode=sideways")).a());
+		}
 	}
 }

@@ -35,7 +35,7 @@ namespace nsoftware.SecureBlackbox {
 
 		public Pdfsigner(IContainer container, string rtk) {
 			if (container != null) {
-				container.Add(this);
+				container.Add(this as IComponent);
 			}
 			sbx200f.a();
 
@@ -905,7 +905,7 @@ namespace nsoftware.SecureBlackbox {
 			}
 			set {
 				try {
-					((sbx200d8) this.obj).b((value == null) ? null : ((byte[])value.Clone()));
+					((sbx200j7.sbx200d8) this.obj).b((value == null) ? null : ((byte[])value.Clone()));
 				} catch (sbx200n e) {
 					throw new SecureBlackboxPdfsignerException(e);
 				}

@@ -1138,7 +1138,7 @@ using System.Web;
             // not affect the input. Null clears the input.
             set {
                 try {
-                    ((sbx200d8)obj).b((value == null ? null : (byte[])(value.Clone())));
+                    ((sbx200j7.sbx200d8)obj).b((value == null ? null : (byte[])(value.Clone())));
                 } catch (sbx200n ex) {
                     throw new SecureBlackboxPdfverifierException(ex);
                 }
