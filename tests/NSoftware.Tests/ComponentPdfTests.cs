@@ -45,5 +45,22 @@ namespace NSoftware.Tests
 			Assert.Equal("ADBE", core.ce("ExtensionIdentifierMode"));
 			Assert.Equal(1048580, Assert.Throws<nsoftware.SecureBlackbox.sbx200n>(() => core.ce("ExtensionIdentifierMode=sideways")).a());
 		}
+
+		[Fact]
+		public void SamlItemListsStoreGlueItemsAndCloneThemApart()
+		{
+			var entries = new SAMLIDPEntryList();
+			entries.Add(new SAMLIDPEntry { ProviderID = "https://idp.example/1", Name = "one" });
+			var copy = (SAMLIDPEntryList)entries.Clone();
+			copy[0].ProviderID = "https://idp.example/2";
+			Assert.Equal("https://idp.example/1", entries[0].ProviderID);
+			Assert.Equal("one", copy[0].Name);
+
+			var statements = new SAMLAssertionStatementList();
+			statements.Add(new SAMLAssertionStatement { StatementType = SAMLAssertionStatementTypes.csastAuthzDecision, AuthzDecision = SAMLDecisions.csadnDeny });
+			var s = (SAMLAssertionStatement)((SAMLAssertionStatementList)statements.Clone())[0];
+			Assert.Equal(SAMLAssertionStatementTypes.csastAuthzDecision, s.StatementType);
+			Assert.Equal(SAMLDecisions.csadnDeny, s.AuthzDecision);
+		}
 	}
 }

@@ -10,7 +10,7 @@ global using SAMLResponseCore = global::sbx200fr;
 // The SAML IdP server component core (sbdependent200/sbx297.cs), named unqualified by the Samlidpserver component.
 global using sbx200e7 = global::sbdependent200.sbx200e7;
 // The SAML attribute glue object (moved into SBOpenPGPImpl.SAML.Foreign.cs), named sbx200in by its lists and the reader core.
-global using sbx200in = global::nsoftware.SecureBlackbox.SAMLAttribute;
+global using sbx200in = global::nsoftware.SecureBlackbox.GlueObjects.SAMLAttribute;
 // The readable SAML item glue of async/ZalreNo/SBSAML.cs, under the short names its item wrappers give it.
 global using SAMLArtifactCore = global::nsoftware.async.ZalreNo.SAMLArtifactInfo;
 global using SAMLAssertionIDRequestCore = global::nsoftware.async.ZalreNo.SAMLAssertionIDRequestInfo;
