@@ -103,7 +103,7 @@ namespace SBTSPClient
 	/// A time-stamp token as a client reads it: ParseCMS verifies the CMS SignedData of the token
 	/// (through TElMessageVerifier) and reads its TSTInfo (RFC 3161 2.4.2).
 	/// </summary>
-	public class TElClientTSPInfo : SBTSPCommon.TElTSPInfo
+	public partial class TElClientTSPInfo : SBTSPCommon.TElTSPInfo
 	{
 		/// <summary>The signature of the token could not be verified (LastValidationResult).</summary>
 		public const int TSP_VALIDATION_SIGNER_UNVERIFIABLE = 81921;

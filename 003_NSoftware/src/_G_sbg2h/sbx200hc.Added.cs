@@ -5,7 +5,7 @@ global using sbx200hc = global::nsoftware.SecureBlackbox.sbx200hc;
 namespace nsoftware.SecureBlackbox
 {
 	/// <summary>Events of Xmlverifier the core raises (signatures as the component declares them).</summary>
-	public interface sbx200hc
+	public partial interface sbx200hc
 	{
 		void FireReferenceValidated(string ID, string URI, string refType, int referenceIndex, bool digestValid);
 		void FireResolveReference(string URI, int referenceIndex);
