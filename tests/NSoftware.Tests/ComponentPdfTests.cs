@@ -26,11 +26,14 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
-		public void PdfSignerRefusesWithoutLicence()
+		public void PdfSignerAndVerifierRefuseWithoutLicence()
 		{
 			using var signer = new Pdfsigner();
 			signer.InputBytes = Encoding.ASCII.GetBytes("%PDF-1.4\n");
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => signer.Sign());
+			using var verifier = new Pdfverifier();
+			verifier.InputBytes = Encoding.ASCII.GetBytes("%PDF-1.4\n");
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => verifier.Verify());
 		}
 
 		[Fact]

@@ -1,7 +1,7 @@
 // The PDF signer and verifier cores under the names their components give them (they stand in namespaces sbb and
 // SecureBlackbox.NetStd).
 global using sbx200ee = global::sbb.sbx200ee;
-// (with sbx200eh.cs:) global using sbx200eh = global::SecureBlackbox.NetStd.sbx200eh;
+global using sbx200eh = global::SecureBlackbox.NetStd.sbx200eh;
 
 // Events of the PDF verifier core (sbx200eh), shaped as its owner's Fire calls (sbx200eg) with the sender first; the
 // core keeps the handlers a subscriber adds.
