@@ -61,5 +61,35 @@ namespace NSoftware.Tests
 			using var verifier = new Xmlverifier();
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => verifier.Verify());
 		}
+			[Fact]
+		public void SoapSignerRefusesSignAndTimestampWithoutLicence()
+		{
+			using var signer = new Soapsigner();
+			signer.InputBytes = System.Text.Encoding.UTF8.GetBytes(SoapEnvelope);
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => signer.Sign());
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => signer.Timestamp(12));
+		}
+
+		[Fact]
+		public void SoapSignerCoreChecksInputAndSignatureIndexBeforeTimestamping()
+		{
+			var core = new sbx200gg(null, null);
+			// no input at all
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.g(12)).a());
+			// XAdES settings live in the XAdES settings object and answer through the core's names and its config
+			core.b(4);
+			core.c(3);
+			core.a(true);
+			Assert.Equal(4, core.f());
+			Assert.Equal(3, core.g());
+			Assert.True(core.e());
+			// a message with no signature: the signature index points at nothing
+			core.c(System.Text.Encoding.UTF8.GetBytes(SoapEnvelope));
+			core.a(0);
+			Assert.Equal("Failed to load signature data", Assert.Throws<sbx200n>(() => core.i(3)).Message);
+			core.cj();
+		}
+
+		const string SoapEnvelope = "<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Header/><soap:Body><m:Ping xmlns:m=\"urn:test\">1</m:Ping></soap:Body></soap:Envelope>";
 	}
 }

@@ -389,11 +389,11 @@ public interface sbx200gb {
 }
 
 /// <summary>Events of Soapsigner (no member called yet by a core class in the files).</summary>
-public interface sbx200gf {
+public partial interface sbx200gf {
 }
 
 /// <summary>Events of Soapverifier (no member called yet by a core class in the files).</summary>
-public interface sbx200gh {
+public partial interface sbx200gh {
 }
 
 /// <summary>Events of Soapverifier the core raises.</summary>
