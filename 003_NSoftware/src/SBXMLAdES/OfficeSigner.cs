@@ -11,7 +11,7 @@ using SBStorage;
 namespace SBXMLAdES
 {
 	[sbx200jc("OfficeSigner", 4355, "")]
-	public class OfficeSigner : sbx200ds
+	public partial class OfficeSigner : sbx200ds
 	{
 		protected sbx200kt storeCertificateHandler;
 		protected sbx200ku storeCRLHandler;

@@ -10,7 +10,7 @@ using System;
 namespace nsoftware.SecureBlackbox.GlueObjects
 {
 	[sbx200jd("OfficeSignedPart", 4354, "")]
-	public class OfficeSignedPart : sbx200hl
+	public partial class OfficeSignedPart : sbx200hl
 	{
 		/// <summary>
 		/// Each Assign overload starts from Reset, so fields the source type lacks keep their
