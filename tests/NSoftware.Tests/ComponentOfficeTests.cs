@@ -89,5 +89,66 @@ namespace NSoftware.Tests
 				File.Delete(file);
 			}
 		}
+			[Fact]
+		public void OfficeStatusesMapToTheComponentsResults()
+		{
+			// a good signature value counts as valid even when it leaves parts unsigned (the parts have results of their own)
+			Assert.Equal(0, sbx200p4.a(SBOfficeSecurity.TSBOfficeOpenXMLSignatureValidationStatus.ValidButNotParts));
+			Assert.Equal(2, sbx200p4.a(SBOfficeSecurity.TSBOfficeOpenXMLSignatureValidationStatus.InvalidReferenceDigest));
+			Assert.Equal(3, sbx200p4.a(SBOfficeSecurity.TSBOfficeBinarySignatureValidationStatus.NoCertificate));
+			Assert.Equal(1, sbx200p4.a(SBOfficeSecurity.TSBOpenOfficeSignatureValidationStatus.Unknown));
+			Assert.Equal(4, sbx200p4.a(SBOfficeSecurity.TSBOfficeOpenXMLPartValidationStatus.PartIsMissing));
+			Assert.Equal(2, sbx200p4.a(SBOfficeSecurity.TSBOpenOfficeEntryValidationStatus.InvalidDigest));
+			Assert.Equal(1, sbx200p4.a(SBOfficeSecurity.TSBOfficeBinaryEntryValidationStatus.EntryNotSigned));
+		}
+
+		[Fact]
+		public void AsicSignerRefusesWithoutLicenceAndItsCoreChecksItsSetup()
+		{
+			using (var signer = new Asicsigner())
+			{
+				signer.SourceBytes = new byte[] { 1, 2, 3 };
+				signer.SourceName = "a.txt";
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => signer.Sign());
+			}
+			using var core = new sbx200aa(null, null);
+			// levels 0..22 and the three signature types only
+			Assert.Equal(16777217, Assert.Throws<sbx200n>(() => core.b(23)).a());
+			Assert.Equal(16777219, Assert.Throws<sbx200n>(() => core.c(0)).a());
+			// source files: ',' separates too, read back with ';'
+			core.a("a.txt,b.txt;c.txt");
+			Assert.Equal("a.txt;b.txt;c.txt", core.g());
+			core.a("");
+			// XAdES takes no baseline level; a new container needs a source document
+			core.c(2);
+			core.b(9);
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.cb()).a());
+			core.c(3);
+			core.b(0);
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.cb()).a());
+		}
+
+		[Fact]
+		public void AsicVerifierOfficeSignerAndVerifierRefuseWithoutLicence()
+		{
+			using (var verifier = new Asicverifier())
+			{
+				verifier.InputBytes = new byte[] { 0x50, 0x4B, 0x03, 0x04 };
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => verifier.Verify());
+			}
+			using (var signer = new Officesigner())
+			{
+				signer.InputBytes = new byte[] { 0x50, 0x4B, 0x03, 0x04 };
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => signer.Sign());
+			}
+			using (var verifier = new Officeverifier())
+			{
+				verifier.InputBytes = new byte[] { 0x50, 0x4B, 0x03, 0x04 };
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => verifier.Verify());
+			}
+			// the verifier core refuses a missing input before opening anything
+			using var core = new sbx200ai(null, null);
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.ch()).a());
+		}
 	}
 }

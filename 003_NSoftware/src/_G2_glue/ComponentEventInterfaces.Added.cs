@@ -14,8 +14,8 @@ public interface sbx200a2 {
 public interface sbx200a9 {
 }
 
-/// <summary>Events of Asicverifier (no member called yet by a core class in the files).</summary>
-public interface sbx200ah {
+/// <summary>Events of Asicverifier the ASiC verifier core raises (members in _G_sbg1m/sbx200ai.Added.cs).</summary>
+public partial interface sbx200ah {
 }
 
 /// <summary>Events of Authenticator (no member called yet by a core class in the files).</summary>
