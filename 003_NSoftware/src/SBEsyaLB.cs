@@ -389,7 +389,7 @@ public class DNSMode
 
 
 // === file: SSHTerminalSettings.cs ===
-public class SSHTerminalSettings : sbx200s, sbx200vh
+public partial class SSHTerminalSettings : sbx200s, sbx200vh
 {
 	protected SBSimpleSSH.TElSimpleSSHClient FClient;
 	protected SBSSHTerm.TElTerminalInfo FTerminalInfo;
@@ -590,20 +590,6 @@ public class ExtendedErrorCodes
 	public const int ErrorCode1 = 34603009;
 	public const int ErrorCode2 = 34603010;
 	public const int ErrorCode3 = 34603011;
-}
-
-
-// === file: ProtocolCodes.cs ===
-public class ProtocolCodes
-{
-	public const int Code0 = 1536;
-	public const int Code1 = 1537;
-	public const int Code2 = 1538;
-	public const int Code3 = 1539;
-	public const int Code4 = 1540;
-	public const int Code5 = 1541;
-	public const int Code6 = 1542;
-	public const int Code7 = 1543;
 }
 
 

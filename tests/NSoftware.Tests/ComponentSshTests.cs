@@ -84,5 +84,46 @@ namespace NSoftware.Tests
 			Assert.Equal(name, client.SoftwareName);
 			Assert.Equal(3, client.CompressionLevel);
 		}
+
+		[Fact]
+		public void SshClientComponentRefusesWithoutLicence()
+		{
+			using (var client = new Sshclient())
+			{
+				Assert.IsType<SBBaseClasses.EElLicenseError>(Assert.ThrowsAny<Exception>(
+					() => client.Connect("127.0.0.1", 22)).GetBaseException());
+			}
+		}
+
+		[Fact]
+		public void SshTermGlueReadsAndWritesTheClientTerminalThroughTheSettingsInterface()
+		{
+			var ssh = new SBSimpleSSH.TElSimpleSSHClient();
+			ssh.TerminalInfo = new SBSSHTerm.TElTerminalInfo();
+			var term = new sbx200gn();
+			Assert.Equal(0, term.Cols);
+			term.Cols = 80;
+			Assert.Equal(0, term.Cols);
+
+			term.a(new SSHTerminalSettings(ssh));
+			term.Cols = 132;
+			term.Rows = 43;
+			term.Width = 640;
+			term.Protocol = "xterm";
+			term.RequestPty = true;
+			term.EOLChar = new byte[] { 13, 10 };
+			Assert.Equal(132, ssh.TerminalInfo.Cols);
+			Assert.Equal(43, ssh.TerminalInfo.Rows);
+			Assert.Equal(640, ssh.TerminalInfo.Width);
+			Assert.Equal("xterm", ssh.TerminalInfo.TerminalType);
+			Assert.True(ssh.RequestTerminal);
+			Assert.Equal(new byte[] { 13, 10 }, term.EOLChar);
+
+			// a copy views the same terminal; letting go leaves the defaults
+			var copy = (sbx200gn)term.ex();
+			Assert.Equal(132, copy.Cols);
+			term.o();
+			Assert.Equal("", term.Protocol);
+		}
 	}
 }

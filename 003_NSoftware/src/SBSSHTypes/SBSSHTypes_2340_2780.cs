@@ -1462,7 +1462,7 @@ namespace SBSSHTypes
 	}
 
 	[sbx200jd("SSHKey", 1537, "")]
-	public class SSHKey : sbx200hl
+	public partial class SSHKey : sbx200hl
 	{
 		protected internal SBSSHKeyStorage.TElSSHKey nativeKey;
 

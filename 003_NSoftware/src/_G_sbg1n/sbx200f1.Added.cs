@@ -237,6 +237,9 @@ public class sbx200f1 : sbx200hl
 	public void SetUseAuthAgent(bool A_0) { fUseAuthAgent = A_0; }
 	public bool UseAuthAgent { get { return fUseAuthAgent; } set { fUseAuthAgent = value; } }
 
+	/// <summary>TrustAllKeys under the name the SSH client core reads it (an unknown server key is then offered as accepted).</summary>
+	public bool af() { return fTrustAllKeys; }
+
 	public int BaseConfiguration { get { return GetBaseConfiguration(); } set { SetBaseConfiguration(value); } }
 	public int Versions { get { return GetVersions(); } set { SetVersions(value); } }
 

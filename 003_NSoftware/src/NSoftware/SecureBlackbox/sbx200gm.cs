@@ -7,7 +7,7 @@ namespace nsoftware.SecureBlackbox {
 	/// The SSHClient class.
 	/// </summary>
 	[sbx200jc("SSHClient", 1541, "")]
-	public class sbx200gm : sbx200kg {
+	public partial class sbx200gm : sbx200kg {
 		protected internal sbx200td FKnownKeyReceived;
 		protected internal sbx200te FUnknownKeyReceived;
 		protected internal sbx200tf FAuthFailed;
