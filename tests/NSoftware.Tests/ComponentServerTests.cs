@@ -1,0 +1,129 @@
+using System;
+using Xunit;
+
+namespace NSoftware.Tests
+{
+	// The server components and the FTP/WebDAV clients over their glue cores. Their operations are
+	// licence-gated (no key here), so the jobs are tried up to the gate; the ungated core logic the
+	// jobs rest on is tested through the cores themselves.
+	public class ComponentServerTests
+	{
+		// The REST server core with its listener's user list visible.
+		private sealed class RestCoreProbe : sbx200e3
+		{
+			public RestCoreProbe() : base(null, null) { }
+			public int ListenerUserCount { get { return bqz.Users.Count; } }
+			public bool ListenerHas(string name) { return bqz.Users.FindUser(name) != null; }
+		}
+
+		[Fact]
+		public void ServerComponentsRefuseStartWithoutLicence()
+		{
+			using (var s = new nsoftware.SecureBlackbox.Webdavserver())
+			{
+				s.Host = "127.0.0.1"; s.Port = 0;
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => s.Start());
+				Assert.False(s.Active);
+			}
+			using (var s = new nsoftware.SecureBlackbox.Restserver())
+			{
+				s.Host = "127.0.0.1"; s.Port = 0;
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => s.Start());
+				Assert.False(s.Active);
+			}
+			using (var s = new nsoftware.SecureBlackbox.Tspserver())
+			{
+				s.Host = "127.0.0.1"; s.Port = 0;
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => s.Start());
+			}
+			using (var s = new nsoftware.SecureBlackbox.Websocketserver())
+			{
+				s.Host = "127.0.0.1"; s.Port = 0;
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => s.Start());
+			}
+			using (var s = new nsoftware.SecureBlackbox.Ocspserver())
+			{
+				s.Host = "127.0.0.1"; s.Port = 0;
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => s.Start());
+			}
+			using (var s = new nsoftware.SecureBlackbox.Ftpserver())
+			{
+				s.Host = "127.0.0.1"; s.Port = 0;
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => s.Start());
+				Assert.False(s.Active);
+			}
+			using (var s = new nsoftware.ZalreNo.Tlsserver())
+			{
+				s.Host = "127.0.0.1"; s.Port = 0;
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => s.Start());
+			}
+		}
+
+		[Fact]
+		public void FtpclientRefusesConnectWithoutLicence()
+		{
+			using (var c = new nsoftware.SecureBlackbox.Ftpclient())
+			{
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => c.Connect("127.0.0.1", 1));
+				Assert.False(c.Connected);
+			}
+		}
+
+		[Fact]
+		public void HttpServerCoreKeepsTheListenersUsersInStepWithItsAccountList()
+		{
+			var core = new RestCoreProbe();
+			var given = new sbx200ap();
+			given.Add(new SBUserStorage.sbx200hx("alice", "a-pass", 0, 0, "", null));
+			given.Add(new SBUserStorage.sbx200hx("bob", "b-pass", 0, 0, "", null));
+			core.a(given);
+			Assert.Equal(2, core.ListenerUserCount);
+			Assert.NotSame(given, core.y());
+
+			// changes of the core's list reach the listener; the caller's list is a copy source only
+			sbx200ap own = core.y();
+			own.Add(new SBUserStorage.sbx200hx("carol", "c-pass", 0, 0, "", null));
+			Assert.True(core.ListenerHas("carol"));
+			own.RemoveAt(own.a("ALICE"));
+			Assert.Equal(2, core.ListenerUserCount);
+			Assert.False(core.ListenerHas("alice"));
+			given.Clear();
+			Assert.Equal(2, core.ListenerUserCount);
+
+			core.a((sbx200ap)null);
+			Assert.Null(core.y());
+			Assert.Equal(0, core.ListenerUserCount);
+		}
+			[Fact]
+		public void FtpServerCoreMapsOperationResultsBothWays()
+		{
+			// library file-system codes <-> component operation status (ostOk 1 ... ostInvalidParameter 6)
+			Assert.Equal(1, sbx200ki.b(0));
+			Assert.Equal(2, sbx200ki.b(SBCustomFSAdapter.__Global.SB_VFS_ERROR_FILE_NOT_FOUND));
+			Assert.Equal(2, sbx200ki.b(SBCustomFSAdapter.__Global.SB_VFS_ERROR_PATH_NOT_FOUND));
+			Assert.Equal(4, sbx200ki.b(SBCustomFSAdapter.__Global.SB_VFS_ERROR_WRITE_PROTECT));
+			Assert.Equal(0, sbx200ki.a(1));
+			Assert.Equal(SBCustomFSAdapter.__Global.SB_VFS_ERROR_ACCESS_DENIED, sbx200ki.a(3));
+			for (int status = 1; status <= 6; status++)
+				Assert.Equal(status, sbx200ki.b(sbx200ki.a(status)));
+			// a code with no counterpart goes back as it came
+			Assert.Equal(SBCustomFSAdapter.__Global.SB_VFS_UNSPECIFIED_ERROR, sbx200ki.a(sbx200ki.b(SBCustomFSAdapter.__Global.SB_VFS_UNSPECIFIED_ERROR)));
+		}
+
+		[Fact]
+		public void FtpServerConnectionBuffersAreCopiesKeptPerConnection()
+		{
+			var buffers = new sbx200mh();
+			byte[] block = { 1, 2, 3, 4, 5 };
+			buffers.a(7, "", block, 1, 3);
+			buffers.a(8, "", block);
+			block[2] = 99;
+			Assert.Equal(new byte[] { 2, 3, 4 }, buffers.a(7, ""));
+			Assert.Equal(5, buffers.a(8, "").Length);
+			Assert.Null(buffers.a(7, "other"));
+			buffers.b(7, "");
+			Assert.Null(buffers.a(7, ""));
+			Assert.NotNull(buffers.a(8, ""));
+		}
+	}
+}
