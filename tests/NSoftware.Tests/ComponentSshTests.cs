@@ -125,5 +125,26 @@ namespace NSoftware.Tests
 			term.o();
 			Assert.Equal("", term.Protocol);
 		}
+
+		[Fact]
+		public void KeyManagerCoreGeneratesRsaAndEd25519Keys()
+		{
+			var core = new sbx200gp(null, null);
+			core.a("RSA", "", "", 1024);
+			Assert.Equal("RSA", core.f().Algorithm);
+			Assert.Equal(1024, core.f().Bits);
+			byte[] priv = core.a(0, "");
+			var back = new sbx200gp(null, null);
+			back.a(priv, "");
+			Assert.True(back.f().IsPrivate);
+			Assert.Equal(core.f().RSAModulus, back.f().RSAModulus);
+
+			core.a("EDDSA", "CURVE25519", "", 0);
+			Assert.Equal("EDDSA", core.f().Algorithm);
+			byte[] edPublic = core.a(1, "");
+			Assert.StartsWith("ssh-ed25519 ", Encoding.ASCII.GetString(edPublic));
+			Assert.Equal(32, core.f().EdPublic.Length);
+			Assert.True(core.f().IsPrivate);
+		}
 	}
 }
