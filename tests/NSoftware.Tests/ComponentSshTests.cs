@@ -139,6 +139,9 @@ namespace NSoftware.Tests
 			Assert.True(back.f().IsPrivate);
 			Assert.Equal(core.f().RSAModulus, back.f().RSAModulus);
 
+			core.a("ECDSA", "", "", 384);
+			Assert.Equal("NISTP384", core.f().Curve);
+
 			core.a("EDDSA", "CURVE25519", "", 0);
 			Assert.Equal("EDDSA", core.f().Algorithm);
 			byte[] edPublic = core.a(1, "");

@@ -10,9 +10,22 @@ namespace SBSSHKeyStorage
 	/// </summary>
 	public partial class TElSSHKey
 	{
-		/// <summary>RSA (0), DSS (1) or ECDSA (2, curve chosen by the material from the bits) key of the given size.</summary>
+		/// <summary>RSA (0), DSS (1) or ECDSA (2: the NIST curve of that size, 256/384/521) key of the given size.</summary>
 		public void Generate(int Algorithm, int Bits)
 		{
+			if (Algorithm == 2)
+			{
+				// the EC material ignores the bit count; the SSH curves nistp256/384/521 are entries 0..2
+				if (Bits == 256)
+					GenerateEC(0);
+				else if (Bits == 384)
+					GenerateEC(1);
+				else if (Bits == 521)
+					GenerateEC(2);
+				else
+					throw new EElSSHKeyStorageError(SB_SSH_E_KEY_FORMAT_UNSUPPORTED, "Unsupported key size");
+				return;
+			}
 			SBPublicKeyCrypto.TElPublicKeyMaterial material;
 			switch (Algorithm)
 			{
@@ -21,9 +34,6 @@ namespace SBSSHKeyStorage
 					break;
 				case 1:
 					material = new SBPublicKeyCrypto.TElDSAKeyMaterial();
-					break;
-				case 2:
-					material = new SBPublicKeyCrypto.TElECKeyMaterial();
 					break;
 				default:
 					throw new EElSSHKeyStorageError(SB_SSH_E_KEY_FORMAT_UNSUPPORTED, "Unsupported key algorithm");
