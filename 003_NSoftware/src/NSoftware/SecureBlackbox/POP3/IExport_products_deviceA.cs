@@ -82,7 +82,7 @@ public class sbx200ev : sbx200bq {
 		csq.c();
 		csm.Clear();
 		csu = new SBPOP3Client.TElPOP3Client();
-		((sbx200bq)(self)).b((SBSimpleSSL.TElCustomSimpleSSLClient)(csu));
+		base.b((SBSimpleSSL.TElCustomSimpleSSLClient)(csu));
 		csu.OnError += new SBUtils.TSBErrorEvent(this.a);
 		csu.OnLog += new SBPOP3Client.TSBPOP3LogEvent(this.a);
 		csu.OnProgress += new SBTypes.TSBProgressEvent(this.a);
@@ -90,7 +90,7 @@ public class sbx200ev : sbx200bq {
 		csu.AutoCAPA = SBPOP3Client.TSBPOP3AutoCAPAMode.capaBoth;
 		csu.MaxLineLength = css;
 		csu.Port = port;
-		((sbx200bq)(self)).a((SBSimpleSSL.TElCustomSimpleSSLClient)(csu));
+		base.a((SBSimpleSSL.TElCustomSimpleSSLClient)(csu));
 		switch (bic.TLSMode) {
 			case 0:
 			// Modes 0 and 1 both give a plain connection. Mode 2 upgrades the plain connection to
