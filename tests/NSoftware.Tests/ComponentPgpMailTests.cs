@@ -16,6 +16,23 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void MessageComponentsOverTheirGlueCoresRefuseWithoutLicence()
+		{
+			// encryptor (core sbx200c5), decryptor (sbx200c3), signer (secureblackbox.sbx200c7): the check comes first
+			using var enc = new Messageencryptor();
+			enc.InputBytes = new byte[] { 1, 2, 3 };
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => enc.Encrypt());
+			using var dec = new Messagedecryptor();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => dec.Decrypt());
+			using var signer = new Messagesigner();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => signer.Sign());
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => signer.Countersign());
+			// the engine's countersigning itself starts at the licence check
+			var engine = new SBMessages.TElMessageSigner(null);
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => engine.Countersign(new System.IO.MemoryStream(new byte[] { 0x30, 0x00 }), new System.IO.MemoryStream()));
+		}
+
+		[Fact]
 		public void Pop3MessageListHandsOutTheGlueMessageInfosAndClonesThemApart()
 		{
 			// the POP3 core's list (sbx200ew) keeps the glue message infos (SBOpenPGPImpl.cs's MessageInfo, = sbx200ij)
