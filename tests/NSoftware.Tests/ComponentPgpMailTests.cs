@@ -9,10 +9,16 @@ namespace NSoftware.Tests
 	public class ComponentPgpMailTests
 	{
 		[Fact]
-		public void ImapclientOverTheImapCoreRefusesWithoutLicence()
+		public void MailClientsOverTheirCoresRefuseWithoutLicence()
 		{
 			using var imap = new Imapclient();
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => imap.Connect("127.0.0.1", 143));
+			// the POP3 component over its core (nsoftware.SecureBlackbox.POP3.sbx200ev); its server info before a connection
+			using var pop3 = new Pop3client();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => pop3.Connect("127.0.0.1", 110));
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => pop3.ListMessages());
+			Assert.False(pop3.ServerInfo.Available);
+			Assert.Equal(-1, pop3.ServerInfo.ExpirationPeriod);
 		}
 
 		[Fact]

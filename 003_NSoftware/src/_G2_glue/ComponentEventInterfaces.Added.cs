@@ -36,8 +36,9 @@ public interface sbx200aw {
 	void FireTLSCertValidate(string serverHostname, string serverIP, bool[] accept);
 }
 
-/// <summary>Events of Restclient the core raises.</summary>
-public interface sbx200b2 {
+/// <summary>Events of Restclient the core raises (the HTTP client core keeps its owner as sbx200b3 and asks it for
+/// dynamic data as sbx200b2: Httpclient and Restclient implement both).</summary>
+public interface sbx200b2 : sbx200b3 {
 	void FireDynamicDataNeeded(int bytesNeeded);
 }
 
@@ -172,8 +173,8 @@ public interface sbx200d4 {
 	void FireKeyNeeded(bool[] cancel);
 }
 
-/// <summary>Events of Pdfdecryptor (no member called yet by a core class in the files).</summary>
-public interface sbx200d6 {
+/// <summary>Events of Pdfdecryptor (members: _G_sbg1k/sbx200d6.Added.cs).</summary>
+public partial interface sbx200d6 {
 }
 
 /// <summary>Events of Messagetimestampverifier (no member called yet by a core class in the files).</summary>
@@ -215,12 +216,12 @@ public interface sbx200dp {
 	void FireNotification(string eventID, string eventParam);
 }
 
-/// <summary>Events of Officesigner (no member called yet by a core class in the files).</summary>
-public interface sbx200dr {
+/// <summary>Events of Officequicksigner/Officesigner the quick-signer core raises (members in _G_sbg1m/OfficeEvents.Added.cs).</summary>
+public partial interface sbx200dr {
 }
 
 /// <summary>Events of Officesigner the core raises.</summary>
-public interface sbx200dt {
+public partial interface sbx200dt {
 	void FireStoreCRL(byte[] CRL, string[] URI);
 	void FireStoreCertificate(byte[] cert, string[] URI);
 	void FireStoreOCSPResponse(byte[] OCSPResponse, string[] URI);
