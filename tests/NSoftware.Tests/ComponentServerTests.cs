@@ -60,13 +60,62 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
-		public void FtpclientRefusesConnectWithoutLicence()
+		public void FtpAndWebDavClientsRefuseConnectWithoutLicence()
 		{
 			using (var c = new nsoftware.SecureBlackbox.Ftpclient())
 			{
 				Assert.Throws<SBBaseClasses.EElLicenseError>(() => c.Connect("127.0.0.1", 1));
 				Assert.False(c.Connected);
 			}
+			using (var c = new nsoftware.SecureBlackbox.Webdavclient())
+			{
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => c.Connect("http://127.0.0.1:1/dav/"));
+				Assert.False(c.Connected);
+			}
+		}
+
+		[Fact]
+		public void WebDavClientCoreKeepsItsLocksAsXmlLines()
+		{
+			var core = new sbx200gz(null, null);
+			string shared = "<activelock><locktype><write/></locktype><lockscope><shared/></lockscope><depth>infinity</depth>"
+				+ "<owner><href>alice</href></owner><timeout>Infinite</timeout><locktoken><href>opaquelocktoken:a1</href></locktoken>"
+				+ "<lockroot><href>http://127.0.0.1/dav/a.txt</href></lockroot></activelock>";
+			string exclusive = shared.Replace("<shared/>", "<exclusive/>").Replace("a1", "b2").Replace("a.txt", "b.txt");
+			core.f(shared + "\r\n" + exclusive);
+			string[] held = core.s().Split(new[] { "\r\n" }, StringSplitOptions.None);
+			Assert.Equal(2, held.Length);
+			Assert.Contains("<shared/>", held[0]);
+			Assert.Contains("opaquelocktoken:a1", held[0]);
+			Assert.Contains("<owner><href>alice</href></owner>", held[0]);
+			Assert.Contains("<exclusive/>", held[1]);
+			Assert.Contains("http://127.0.0.1/dav/b.txt", held[1]);
+			core.f("");
+			Assert.Equal("", core.s());
+		}
+
+		[Fact]
+		public void WebDavListEntryCloneIsAnIndependentCopyOfEveryField()
+		{
+			var entry = new nsoftware.SecureBlackbox.WebDAVListEntry();
+			entry.ATime = "20240101000000Z"; entry.CTime = "20230101000000Z"; entry.MTime = "20240202000000Z";
+			entry.ContentType = "text/plain"; entry.Directory = false; entry.DisplayName = "a.txt"; entry.ETag = "\"e1\"";
+			entry.FullURL = "http://127.0.0.1/dav/a.txt"; entry.ParentURL = "http://127.0.0.1/dav/"; entry.Size = 12;
+			entry.SupportsExclusiveLock = true; entry.SupportsSharedLock = true; entry.URL = "/dav/a.txt";
+			var copy = (nsoftware.SecureBlackbox.WebDAVListEntry)entry.Clone();
+			entry.ParentURL = "changed"; entry.Size = 1; entry.SupportsSharedLock = false; entry.ATime = "";
+			Assert.Equal("20240101000000Z", copy.ATime);
+			Assert.Equal("20230101000000Z", copy.CTime);
+			Assert.Equal("20240202000000Z", copy.MTime);
+			Assert.Equal("text/plain", copy.ContentType);
+			Assert.Equal("a.txt", copy.DisplayName);
+			Assert.Equal("\"e1\"", copy.ETag);
+			Assert.Equal("http://127.0.0.1/dav/a.txt", copy.FullURL);
+			Assert.Equal("http://127.0.0.1/dav/", copy.ParentURL);
+			Assert.Equal(12, copy.Size);
+			Assert.True(copy.SupportsExclusiveLock);
+			Assert.True(copy.SupportsSharedLock);
+			Assert.Equal("/dav/a.txt", copy.URL);
 		}
 
 		[Fact]

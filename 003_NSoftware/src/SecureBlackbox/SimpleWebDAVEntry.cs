@@ -17,7 +17,7 @@ namespace SecureBlackbox
 {
 	// TSBSimpleWebDAVEntry
 	[sbx200jd("WebDAVListEntry", 2050, "")]
-	public class SimpleWebDAVEntry: sbx200hl
+	public partial class SimpleWebDAVEntry: sbx200hl
 	{
 		/// <summary>
 		/// Plain holder for one listing entry; every field is stored and returned as given, with no

@@ -456,7 +456,7 @@ public interface sbx200gw {
 }
 
 /// <summary>Events of Webdavclient (no member called yet by a core class in the files).</summary>
-public interface sbx200gy {
+public partial interface sbx200gy {
 }
 
 /// <summary>An object that lists its descriptive property names and says whether it should be serialized.</summary>
