@@ -63,5 +63,219 @@ namespace NSoftware.Tests
 			Assert.Equal(SBKMIPConstants.__Global.SB_KMIP_CRYPTOGRAPHIC_USAGE_MASK_SIGN | SBKMIPConstants.__Global.SB_KMIP_CRYPTOGRAPHIC_USAGE_MASK_VERIFY
 				| SBKMIPConstants.__Global.SB_KMIP_CRYPTOGRAPHIC_USAGE_MASK_WRAP_KEY | SBKMIPConstants.__Global.SB_KMIP_CRYPTOGRAPHIC_USAGE_MASK_UNWRAP_KEY, mask);
 		}
+
+		// The KMIP server core with its protected event entry points opened for the test (the simple server raises them).
+		class KmipServerCoreProbe : sbx200co
+		{
+			public KmipServerCoreProbe(object owner) : base(owner, null) { }
+			public bool Auth(string user, string password, bool serverVerdict)
+			{
+				var creds = new SBKMIPCommon.TElKMIPCredentialList();
+				int i = creds.Add((int)SBKMIPConstants.TKMIPCredentialType.ctUsernameAndPassword);
+				((SBKMIPCommon.TElKMIPPasswordCredential)creds[i]).Username = user;
+				((SBKMIPCommon.TElKMIPPasswordCredential)creds[i]).Password = password;
+				bool accepted = serverVerdict;
+				DoAuthAttempt(this, 7, creds, ref accepted);
+				return accepted;
+			}
+			public void BeforeKey(ref int algorithm, ref int length, ref int curve) { DoBeforeGenerateKey(this, 7, ref algorithm, ref length, ref curve); }
+			public void BeforeCert(SBX509Ex.TElX509CertificateEx cert) { DoBeforeGenerateCert(this, 9, cert, null); }
+		}
+
+		[Fact]
+		public void KmipserverRefusesStartWithoutLicence()
+		{
+			using var s = new Kmipserver();
+			s.StorageFileName = "kmip-unused.db";
+			s.Port = 15696;
+			Assert.Equal(15696, s.Port);
+			Assert.Equal("kmip-unused.db", s.StorageFileName);
+			Assert.False(s.Active);
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => s.Start());
+		}
+
+		[Fact]
+		public void KmipServerCoreDecidesAuthByItsUsersThenTheHandler()
+		{
+			using var s = new Kmipserver();
+			using var core = new KmipServerCoreProbe(s);
+			var users = new sbx200ap();
+			users.Add(new SBUserStorage.sbx200hx("Alice", "secret", 0, 0, "", null));
+			core.SetUsers(users);
+			string seen = null;
+			s.OnAuthAttempt += (o, e) => { seen = e.Username + "/" + e.Allow; if (e.Username == "mallory") e.Allow = true; };
+			Assert.True(core.Auth("alice", "secret", false));
+			Assert.Equal("alice/True", seen);
+			Assert.False(core.Auth("ALICE", "wrong", true));
+			// unknown user: the server's verdict reaches the handler, which may overrule it
+			Assert.False(core.Auth("bob", "x", false));
+			Assert.True(core.Auth("mallory", "x", false));
+			core.SetEncoderType(2);
+			Assert.Throws<sbx200n>(() => core.SetEncoderType(3));
+			Assert.Equal(2, core.GetEncoderType());
+			Assert.Throws<sbx200n>(() => core.Start()); // no storage file name
+		}
+
+		[Fact]
+		public void KmipServerCoreHandsKeyAndCertificateParametersToTheHandler()
+		{
+			using var s = new Kmipserver();
+			using var core = new KmipServerCoreProbe(s);
+			s.OnBeforeGenerateKey += (o, e) =>
+			{
+				Assert.Equal("RSA", e.KeyAlgorithm, true);
+				e.KeyLength = 3072;
+				e.DefaultECCurve = "SECP384R1";
+			};
+			int alg = SBConstants.__Global.SB_ALGORITHM_PK_RSA, len = 2048, curve = global::SecureBlackbox.sbx200kj.b("SECP256R1");
+			core.BeforeKey(ref alg, ref len, ref curve);
+			Assert.Equal(SBConstants.__Global.SB_ALGORITHM_PK_RSA, alg);
+			Assert.Equal(3072, len);
+			Assert.Equal(global::SecureBlackbox.sbx200kj.b("SECP384R1"), curve);
+			Assert.NotEqual(25088, curve);
+
+			// the handler edits the connection's certificate through Get/SetClientCert; the edits reach the issued one
+			s.OnBeforeGenerateCert += (o, e) =>
+			{
+				core.GetClientCert(e.ConnectionId);
+				var c = core.GetGeneratedCert();
+				c.SetSubjectRDN("/CN=Edited");
+				c.SetSerialNumber(new byte[] { 0x42 });
+				core.SetGeneratedCert(c);
+				core.SetClientCert(e.ConnectionId);
+			};
+			var cert = new SBX509Ex.TElX509CertificateEx(null);
+			cert.SubjectRDN.LoadFromDNString("/CN=Original", true);
+			core.BeforeCert(cert);
+			Assert.Contains("Edited", cert.SubjectRDN.SaveToDNString());
+			Assert.Equal(new byte[] { 0x42 }, cert.SerialNumber);
+			// the entry is gone after the event
+			core.GetClientCert(9);
+			Assert.Null(core.GetGeneratedCert());
+		}
+
+		[Fact]
+		public void AuthenticatorRefusesWithoutLicence()
+		{
+			using var a = new Authenticator();
+			a.DefaultAuthMethods = "password;otp-t";
+			Assert.Equal("password;otp-t", a.DefaultAuthMethods);
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => a.StartAuth("alice"));
+		}
+
+		[Fact]
+		public void AuthenticatorCoreRunsPasswordThenStartsTheOneTimePasswordStep()
+		{
+			using var a = new Authenticator();
+			using var core = new sbx200an(a, null);
+			byte[] key = System.Text.Encoding.ASCII.GetBytes("12345678901234567890");
+			var user = new SBUserStorage.sbx200hx("alice", "pw", 0, 0, "", null);
+			user.e(1);       // HOTP
+			user.c(key);     // shared secret
+			user.d(6);       // digits
+			user.c(5);       // counter
+			var users = new sbx200ap();
+			users.Add(user);
+			core.SetUsers(users);
+
+			Assert.Equal(0, core.StartAuth("alice"));
+			sbx200ao info = core.GetAuthInfo();
+			Assert.Equal("password", info.GetAuthMethod());
+			Assert.Equal("password;otp-h", info.GetRemainingMethods());
+			string state = info.GetState();
+			Assert.Equal(2, core.ContinueAuth(state, "wrong"));
+			Assert.Equal(0, core.ContinueAuth(state, "pw"));
+			Assert.Equal("otp-h", core.GetAuthInfo().GetAuthMethod());
+			state = core.GetAuthInfo().GetState();
+			// each answered step is logged, the failed one too; the one-time password goes to the library's HOTP server, which is licence-gated
+			var err = Assert.Throws<sbx200n>(() => core.ContinueAuth(state, "755224"));
+			Assert.IsType<SBBaseClasses.EElLicenseError>(err.InnerException);
+			Assert.Equal(";password;password", core.GetAuthInfo().GetCompletedMethods());
+			Assert.Throws<sbx200n>(() => core.ContinueAuth("", "x"));
+			Assert.Throws<sbx200n>(() => core.StartAuth(""));
+		}
+
+		[Fact]
+		public void AuthenticatorCoreAsksItsHandlersForUnknownUsersAndCustomMethods()
+		{
+			using var a = new Authenticator();
+			using var core = new sbx200an(a, null);
+			core.SetDefaultAuthMethods("password,pin");
+			a.OnCustomAuthStart += (o, e) => { e.AuthMethodPars = "enter pin"; e.AuthMethodData = "expect:1234"; };
+			a.OnAuthVerify += (o, e) =>
+			{
+				if (e.AuthMethod == "password") e.Valid = e.AuthToken == "secret";
+				else e.Valid = e.AuthMethodData == "expect:" + e.AuthToken;
+			};
+			Assert.Equal(0, core.StartAuth("bob"));
+			Assert.Equal(0, core.ContinueAuth(core.GetAuthInfo().GetState(), "secret"));
+			Assert.Equal("pin", core.GetAuthInfo().GetAuthMethod());
+			Assert.Equal("enter pin", core.GetAuthInfo().GetAuthMethodPars());
+			string state = core.GetAuthInfo().GetState();
+			Assert.Equal(2, core.ContinueAuth(state, "0000"));
+			Assert.Equal(1, core.ContinueAuth(state, "1234"));
+			// the log of the state records each method with its result
+			using var st = new AuthenticationState();
+			st.LoadFromString(core.GetAuthInfo().GetState());
+			Assert.Contains("pin", st.AuthLog);
+		}
+
+		[Fact]
+		public void CryptokeystorageRefusesWithoutLicence()
+		{
+			using var s = new Cryptokeystorage();
+			Assert.False(s.Opened);
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => s.CreateNew("memory", ""));
+		}
+
+		static string RsaJwk(int bits, string kid)
+		{
+			using var rsa = System.Security.Cryptography.RSA.Create(bits);
+			var p = rsa.ExportParameters(true);
+			static string B(byte[] b) => Convert.ToBase64String(b).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+			return "{\"kty\":\"RSA\",\"kid\":\"" + kid + "\",\"n\":\"" + B(p.Modulus) + "\",\"e\":\"" + B(p.Exponent) + "\",\"d\":\"" + B(p.D) + "\",\"p\":\"" + B(p.P)
+				+ "\",\"q\":\"" + B(p.Q) + "\",\"dp\":\"" + B(p.DP) + "\",\"dq\":\"" + B(p.DQ) + "\",\"qi\":\"" + B(p.InverseQ) + "\"}";
+		}
+
+		[Fact]
+		public void KeyStorageCoreKeepsKeysInAFileAndImportsJwkSets()
+		{
+			string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sbg1q-keys-" + Guid.NewGuid().ToString("N") + ".bin");
+			try
+			{
+				using (var core = new sbx200bh(null, null))
+				{
+					core.CreateNew("file", path);
+					Assert.True(core.t());
+					Assert.Equal("file", core.s());
+					Assert.Throws<sbx200n>(() => core.CreateNew("memory", ""));
+					string jwks = "{\"keys\":[" + RsaJwk(2048, "a") + "," + RsaJwk(1024, "b") + "]}";
+					core.a(System.Text.Encoding.UTF8.GetBytes(jwks), 4, "", "", "", 0);
+					// the storage keeps each key pair as a public and a private entry
+					Assert.Equal(4, core.u().Count);
+					Assert.Equal(1024, core.u().a(3).j());
+					core.Remove(0);
+					core.Remove(0);
+					Assert.Equal(2, core.u().Count);
+					core.Close(true);
+					Assert.False(core.t());
+					Assert.Equal(0, core.u().Count);
+					Assert.Throws<sbx200n>(() => core.Refresh());
+				}
+				using (var core = new sbx200bh(null, null))
+				{
+					core.Open("file://" + path);
+					Assert.Equal(2, core.u().Count);
+					Assert.Equal(1024, core.u().a(0).j());
+					Assert.Throws<sbx200n>(() => core.AddPinned());
+					core.Close(false);
+					Assert.Throws<sbx200n>(() => core.Open("pkcs11://token"));
+				}
+			}
+			finally
+			{
+				System.IO.File.Delete(path);
+			}
+		}
 	}
 }
