@@ -277,5 +277,70 @@ namespace NSoftware.Tests
 				System.IO.File.Delete(path);
 			}
 		}
+
+		[Fact]
+		public void SymmetriccryptoRefusesWithoutLicence()
+		{
+			using var c = new Symmetriccrypto();
+			Assert.Equal("AES256", c.EncryptionAlgorithm);
+			Assert.Equal(SymmetriccryptoPaddings.scpPKCS5, c.Padding);
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => c.Encrypt(new byte[] { 1, 2, 3 }));
+		}
+
+		static sbx200.sbx200bf AesKey(byte[] keyBytes, byte[] iv)
+		{
+			var material = new SBSymmetricCrypto.TElSymmetricKeyMaterial((SBCryptoProv.TElCustomCryptoProvider)null);
+			material.Key = keyBytes;
+			material.IV = iv;
+			var key = new sbx200.sbx200bf();
+			key.a(material);
+			return key;
+		}
+
+		[Fact]
+		public void SymmetricCryptoCoreRoundTripsThroughTheLibraryCiphers()
+		{
+			byte[] keyBytes = new byte[32];
+			for (int i = 0; i < keyBytes.Length; i++) keyBytes[i] = (byte)i;
+			byte[] iv = new byte[16];
+			iv[0] = 7;
+			byte[] plain = System.Text.Encoding.ASCII.GetBytes("attack at dawn, attack at dawn!!!");
+			using var core = new sbx200gr(null, null);
+			core.a(AesKey(keyBytes, iv));
+
+			// CBC with PKCS#5 padding: the same bytes as .NET's AES
+			core.a("AES256");
+			core.c(2);
+			byte[] cbc = core.c(plain);
+			using (var aes = System.Security.Cryptography.Aes.Create())
+			{
+				aes.Key = keyBytes;
+				Assert.Equal(aes.EncryptCbc(plain, iv), cbc);
+			}
+			Assert.Equal(plain, core.e(cbc));
+
+			// the mode may come with the algorithm name; it must agree with Mode when both are set
+			core.a("AES256-GCM");
+			Assert.Throws<sbx200n>(() => core.c(plain));
+			core.c(0);
+			core.b(new byte[12]);
+			core.a(new byte[] { 9, 9 });
+			byte[] gcm = core.c(plain);
+			Assert.Equal(plain.Length + 16, gcm.Length);
+			Assert.Equal(plain, core.e(gcm));
+			core.a(new byte[] { 9, 8 });
+			Assert.ThrowsAny<Exception>(() => core.e(gcm));
+
+			// piecewise CBC equals the whole-buffer result
+			core.a(SBUtils.__Global.EmptyArray());
+			core.a("AES256");
+			core.c(2);
+			core.ai();
+			var parts = new System.Collections.Generic.List<byte>();
+			parts.AddRange(core.d(plain[..10]));
+			parts.AddRange(core.d(plain[10..]));
+			parts.AddRange(core.aj());
+			Assert.Equal(cbc, parts.ToArray());
+		}
 	}
 }

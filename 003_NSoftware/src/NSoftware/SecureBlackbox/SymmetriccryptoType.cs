@@ -21,7 +21,7 @@ namespace nsoftware.SecureBlackbox {
         /// </summary>
         public Symmetriccrypto(System.ComponentModel.IContainer container, string rtk) {
             if (container != null)
-                container.Add(this);
+                container.Add(this as System.ComponentModel.IComponent);
             sbx200f.a();
             try {
                syncObj = new System.Object();
