@@ -103,7 +103,7 @@ namespace NSoftware.Tests
 				sink.RefusedPort = ((IPEndPoint)refused.Client.LocalEndPoint).Port;
 				int acceptedPort = ((IPEndPoint)accepted.Client.LocalEndPoint).Port;
 				var server = new IPEndPoint(IPAddress.Loopback, port);
-				sink.Want = 3;
+				sink.Want = 4;
 				refused.Send(new byte[] { 1 }, 1, server);
 				Thread.Sleep(100);
 				refused.Send(new byte[] { 2 }, 1, server);
