@@ -61,6 +61,46 @@ namespace NSoftware.Tests
 				Assert.Throws<SBBaseClasses.EElLicenseError>(() => oauth.Authorize());
 			using (var dcauth = new Dcauth())
 				Assert.Throws<SBBaseClasses.EElLicenseError>(() => dcauth.ProcessRequest());
+			using (var soap = new Soapclient())
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => soap.SendMessage("http://127.0.0.1:1/"));
+		}
+
+		[Fact]
+		public void SoapCorePreparesTheRequestAndReportsTheEnginesRefusal()
+		{
+			var soap = new global::SecureBlackbox.SOAPClient(null, null);
+			soap.SetInputBytes(System.Text.Encoding.UTF8.GetBytes("<m:Ping xmlns:m=\"urn:test\"/>"));
+			soap.SetSOAPAction("urn:test#Ping");
+			var error = Assert.Throws<sbx200n>(() => soap.SendMessage("http://127.0.0.1:1/"));
+			Assert.IsType<SBBaseClasses.EElLicenseError>(error.InnerException);
+			Assert.StartsWith("Failed to send the message", error.b());
+			// SOAP 1.2 (the default): the action goes with the content type; SOAP 1.1: text/xml (action in its own header)
+			Assert.Equal("application/soap+xml; charset=utf-8; action=\"urn:test#Ping\"", soap.RequestParameters.ContentType);
+			soap.SetSOAPVersion(1);
+			Assert.Throws<sbx200n>(() => soap.SendMessage("http://127.0.0.1:1/"));
+			Assert.Equal("text/xml; charset=utf-8", soap.RequestParameters.ContentType);
+		}
+
+		[Fact]
+		public void ReceivedBodyGoesToTheFileOrStreamElseIsReturned()
+		{
+			byte[] body = System.Text.Encoding.ASCII.GetBytes("response body");
+			var input = new System.IO.MemoryStream(body);
+			input.Position = 5;
+			Assert.Equal(body, global::SecureBlackbox.ComponentUtils.PrepareOutput(input, "", null, 4));
+			var output = new System.IO.MemoryStream();
+			Assert.Empty(global::SecureBlackbox.ComponentUtils.PrepareOutput(body, "", output, 4));
+			Assert.Equal(body, output.ToArray());
+			string file = System.IO.Path.GetTempFileName();
+			try
+			{
+				Assert.Empty(global::SecureBlackbox.ComponentUtils.PrepareOutput(input, file, output, 4));
+				Assert.Equal(body, System.IO.File.ReadAllBytes(file));
+			}
+			finally
+			{
+				System.IO.File.Delete(file);
+			}
 		}
 
 		[Fact]
