@@ -63,6 +63,8 @@ namespace NSoftware.Tests
 				Assert.Throws<SBBaseClasses.EElLicenseError>(() => dcauth.ProcessRequest());
 			using (var soap = new Soapclient())
 				Assert.Throws<SBBaseClasses.EElLicenseError>(() => soap.SendMessage("http://127.0.0.1:1/"));
+			using (var dcweb = new Dcauthwebserver())
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => dcweb.Start());
 		}
 
 		[Fact]
