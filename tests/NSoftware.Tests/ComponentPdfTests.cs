@@ -65,5 +65,21 @@ namespace NSoftware.Tests
 			Assert.Equal(SAMLAssertionStatementTypes.csastAuthzDecision, s.StatementType);
 			Assert.Equal(SAMLDecisions.csadnDeny, s.AuthzDecision);
 		}
+
+		[Fact]
+		public void SamlReaderRefusesWithoutLicenceAndItsCoreComparesIdTexts()
+		{
+			using (var reader = new Samlreader())
+			{
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => reader.Open("<samlp:LogoutRequest/>"));
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => reader.CompareIDs("Value=a", "Value=a"));
+			}
+			using var core = new nsoftware.IPWorksSSL.sbx200e9(null, null);
+			// key order and case do not matter; a segment without '=' is the value
+			Assert.True(core.b("Format=urn:f;Value=alice", "value=alice;format=urn:f"));
+			Assert.False(core.b("Format=urn:f;Value=alice", "Format=urn:f;Value=bob"));
+			Assert.Equal("urn:f", core.a("Value=alice;Format=urn:f", "Format"));
+			Assert.Equal(1048580, Assert.Throws<nsoftware.SecureBlackbox.sbx200n>(() => core.a("Value=alice", "Colour")).a());
+		}
 	}
 }

@@ -9,6 +9,11 @@ global using InternalSAMLIDPEntry = global::sbx200ir;
 global using InternalSAMLIDPEntryList = global::nsoftware.async.ZalreNo.SAMLIDPEntryList;
 global using SAMLSubjectConfirmationImpl = global::sbx200iy;
 global using SAMLSubjectConfirmationInternalList = global::sbx200fo;
+// The same glue lists under the names the SAML reader core (sbx200e9) gives them, and that core under its component's name.
+global using sbx200fd = global::nsoftware.async.ZalreNo.SAMLAttributeList;
+global using sbx200fg = global::nsoftware.async.ZalreNo.SAMLAssertionConditionsList;
+global using sbx200fh = global::nsoftware.async.ZalreNo.SAMLIDPEntryList;
+global using sbx200e9 = global::nsoftware.IPWorksSSL.sbx200e9;
 using System;
 
 namespace nsoftware.SecureBlackbox

@@ -9,7 +9,7 @@ using System;
 /// the ID as it is, any other text clears it first. G1's SBSAML.cs (NotYetBuilt) holds the same rule
 /// under the name SAMLNameIDConverter.
 /// </summary>
-public class sbx200fa : sbx200kg
+public partial class sbx200fa : sbx200kg
 {
 	public sbx200fa(object A_0, object A_1) : base(A_0, A_1)
 	{

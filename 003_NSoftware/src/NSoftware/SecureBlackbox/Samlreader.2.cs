@@ -53,7 +53,7 @@ namespace nsoftware.SecureBlackbox
 		public Samlreader(IContainer container, string rtk)
 		{
 			if (container != null)
-				container.Add(this);
+				container.Add(this as IComponent);
 			sbx200f.a();
 			// Failures of type sbx200n during setup are swallowed, so construction itself never
 			// fails for that reason. The component then continues with whatever state obj reached.
@@ -1983,7 +1983,7 @@ namespace nsoftware.SecureBlackbox
 		}
 		internal Object _obj;
 
-		internal System.Text.Encoding Charset;
+		internal string Charset;
 	}
 
 	public class SamlreaderErrorEventArgs : EventArgs
@@ -2019,7 +2019,7 @@ namespace nsoftware.SecureBlackbox
 		}
 		internal string _Description;
 
-		internal System.Text.Encoding Charset;
+		internal string Charset;
 	}
 
 	public class SamlreaderNotificationEventArgs : EventArgs
@@ -2055,7 +2055,7 @@ namespace nsoftware.SecureBlackbox
 		}
 		internal string _EventParam;
 
-		internal System.Text.Encoding Charset;
+		internal string Charset;
 	}
 
 	public class SamlreaderSignatureFoundEventArgs : EventArgs
@@ -2152,7 +2152,7 @@ namespace nsoftware.SecureBlackbox
 		/// </summary>
 		internal bool _ValidateChain = false;
 
-		internal System.Text.Encoding Charset;
+		internal string Charset;
 	}
 
 	public class SamlreaderSignatureValidatedEventArgs : EventArgs
@@ -2210,6 +2210,6 @@ namespace nsoftware.SecureBlackbox
 		}
 		internal int _ValidationResult = 0;
 
-		internal System.Text.Encoding Charset;
+		internal string Charset;
 	}
 }
