@@ -90,6 +90,31 @@ namespace NSoftware.Tests
 			core.cj();
 		}
 
+		[Fact]
+		public void SoapVerifierRefusesVerifyWithoutLicence()
+		{
+			using var verifier = new Soapverifier();
+			verifier.InputBytes = System.Text.Encoding.UTF8.GetBytes(SoapEnvelope);
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => verifier.Verify());
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => verifier.AddValidationDataRefs());
+		}
+
+		[Fact]
+		public void SoapVerifierCoreChecksOutputInputAndSignatureBeforeUpdating()
+		{
+			var core = new sbx200gj(null, null);
+			// output file and stream at once, then no input
+			core.d("out.xml");
+			core.a(new System.IO.MemoryStream());
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.a(12, "http://127.0.0.1:1/tsa")).a());
+			core.a((System.IO.Stream)null);
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.cg()).a());
+			// a message without signatures: nothing at SignatureIndex to update
+			core.a(System.Text.Encoding.UTF8.GetBytes(SoapEnvelope));
+			Assert.Equal("Failed to load signature data", Assert.Throws<sbx200n>(() => core.ch()).Message);
+			core.cj();
+		}
+
 		const string SoapEnvelope = "<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Header/><soap:Body><m:Ping xmlns:m=\"urn:test\">1</m:Ping></soap:Body></soap:Envelope>";
 	}
 }
