@@ -115,6 +115,18 @@ namespace NSoftware.Tests
 			core.cj();
 		}
 
+		[Fact]
+		public void XadesVerifierCoreChecksOutputAndInputBeforeUpdating()
+		{
+			var core = new sbx200hd(null, null);
+			core.d("out.xml");
+			core.a(new System.IO.MemoryStream());
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.a(12, "http://127.0.0.1:1/tsa")).a());
+			core.a((System.IO.Stream)null);
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.ch()).a());
+			core.cj();
+		}
+
 		const string SoapEnvelope = "<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Header/><soap:Body><m:Ping xmlns:m=\"urn:test\">1</m:Ping></soap:Body></soap:Envelope>";
 	}
 }
