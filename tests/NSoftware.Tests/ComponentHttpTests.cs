@@ -6,6 +6,50 @@ namespace NSoftware.Tests
 {
 	public class ComponentHttpTests
 	{
+		// Reaches the core's request handler as the listener does once a request is complete.
+		sealed class HttpServerCoreProbe : HttpServerCore
+		{
+			public HttpServerCoreProbe(object owner) : base(owner, null)
+			{
+			}
+
+			public bool Dispatch(SBHTTPSCommon.TSBHTTPMethod method, string customMethod, string url)
+			{
+				var request = new SBHTTPSServer.TElHTTPServerRequestParams();
+				request.Method = method;
+				request.CustomMethod = customMethod;
+				request.URL = url;
+				bool handled = false;
+				a2(this, 7, request, null, ref handled);
+				return handled;
+			}
+		}
+
+		[Fact]
+		public void HttpServerCoreHandsEachRequestToTheComponentEventOfItsMethod()
+		{
+			using (var server = new Httpserver())
+			{
+				string seen = null;
+				server.OnGetRequest += (s, e) => { seen = "GET " + e.URI + " " + e.ConnectionID; e.Handled = true; };
+				server.OnPostRequest += (s, e) => { seen = "POST " + e.URI; };
+				server.OnPatchRequest += (s, e) => { seen = "PATCH " + e.URI; e.Handled = true; };
+				server.OnCustomRequest += (s, e) => { seen = e.HTTPMethod + " " + e.URI; };
+				var core = new HttpServerCoreProbe(server);
+				Assert.True(core.Dispatch(SBHTTPSCommon.TSBHTTPMethod.hmGet, "", "/a"));
+				Assert.Equal("GET /a 7", seen);
+				// not handled: left to the listener
+				Assert.False(core.Dispatch(SBHTTPSCommon.TSBHTTPMethod.hmPost, "", "/p"));
+				Assert.Equal("POST /p", seen);
+				// PATCH comes as a custom method (any case); other methods go to the custom request event
+				Assert.True(core.Dispatch(SBHTTPSCommon.TSBHTTPMethod.hmCustom, "patch", "/b"));
+				Assert.Equal("PATCH /b", seen);
+				Assert.False(core.Dispatch(SBHTTPSCommon.TSBHTTPMethod.hmCustom, "PROPFIND", "/c"));
+				Assert.Equal("PROPFIND /c", seen);
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => server.Start());
+			}
+		}
+
 		[Fact]
 		public void HttpAndRestClientComponentsRefuseRequestsWithoutLicence()
 		{
@@ -13,6 +57,10 @@ namespace NSoftware.Tests
 				Assert.Throws<SBBaseClasses.EElLicenseError>(() => http.Get("http://127.0.0.1:1/"));
 			using (var rest = new Restclient())
 				Assert.Throws<SBBaseClasses.EElLicenseError>(() => rest.PostJSON("http://127.0.0.1:1/", "{}"));
+			using (var oauth = new Oauthclient())
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => oauth.Authorize());
+			using (var dcauth = new Dcauth())
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => dcauth.ProcessRequest());
 		}
 
 		[Fact]
