@@ -127,6 +127,27 @@ namespace NSoftware.Tests
 			core.cj();
 		}
 
+		[Fact]
+		public void XmlEncryptorKeepsItsSettingsInTheCoreAndRefusesEncryptWithoutLicence()
+		{
+			using var encryptor = new Xmlencryptor();
+			// the wrapper's defaults went through the core's names (algorithm names to codes and back)
+			Assert.Equal("AES256", encryptor.EncryptionMethod);
+			Assert.Equal("Camellia256", encryptor.KeyWrapMethod);
+			encryptor.EncryptionMethod = "3DES";
+			encryptor.KeyWrapMethod = "AES128";
+			encryptor.XMLNode = "/root";
+			encryptor.UseGCM = true;
+			encryptor.EncryptKey = true;
+			Assert.Equal("3DES", encryptor.EncryptionMethod);
+			Assert.Equal("AES128", encryptor.KeyWrapMethod);
+			Assert.Equal("/root", encryptor.XMLNode);
+			Assert.True(encryptor.UseGCM);
+			Assert.True(encryptor.EncryptKey);
+			encryptor.InputBytes = System.Text.Encoding.UTF8.GetBytes("<root><a>1</a></root>");
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => encryptor.Encrypt());
+		}
+
 		const string SoapEnvelope = "<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Header/><soap:Body><m:Ping xmlns:m=\"urn:test\">1</m:Ping></soap:Body></soap:Envelope>";
 	}
 }

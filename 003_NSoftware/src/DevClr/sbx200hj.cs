@@ -13,7 +13,7 @@ namespace DevClr
 	/// XMLEncryptor component
 	/// </summary>
 	[sbx200jc("XMLEncryptor", 1800, "")]
-	public class sbx200hj : sbx200kg
+	public partial class sbx200hj : sbx200kg
 	{
 		private const short MethodTripleDES = 0;
 		private const short MethodAES = 1;
