@@ -90,6 +90,64 @@ namespace NSoftware.Tests
 			core.cj();
 		}
 
+		[Fact]
+		public void SoapVerifierRefusesVerifyWithoutLicence()
+		{
+			using var verifier = new Soapverifier();
+			verifier.InputBytes = System.Text.Encoding.UTF8.GetBytes(SoapEnvelope);
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => verifier.Verify());
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => verifier.AddValidationDataRefs());
+		}
+
+		[Fact]
+		public void SoapVerifierCoreChecksOutputInputAndSignatureBeforeUpdating()
+		{
+			var core = new sbx200gj(null, null);
+			// output file and stream at once, then no input
+			core.d("out.xml");
+			core.a(new System.IO.MemoryStream());
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.a(12, "http://127.0.0.1:1/tsa")).a());
+			core.a((System.IO.Stream)null);
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.cg()).a());
+			// a message without signatures: nothing at SignatureIndex to update
+			core.a(System.Text.Encoding.UTF8.GetBytes(SoapEnvelope));
+			Assert.Equal("Failed to load signature data", Assert.Throws<sbx200n>(() => core.ch()).Message);
+			core.cj();
+		}
+
+		[Fact]
+		public void XadesVerifierCoreChecksOutputAndInputBeforeUpdating()
+		{
+			var core = new sbx200hd(null, null);
+			core.d("out.xml");
+			core.a(new System.IO.MemoryStream());
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.a(12, "http://127.0.0.1:1/tsa")).a());
+			core.a((System.IO.Stream)null);
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.ch()).a());
+			core.cj();
+		}
+
+		[Fact]
+		public void XmlEncryptorKeepsItsSettingsInTheCoreAndRefusesEncryptWithoutLicence()
+		{
+			using var encryptor = new Xmlencryptor();
+			// the wrapper's defaults went through the core's names (algorithm names to codes and back)
+			Assert.Equal("AES256", encryptor.EncryptionMethod);
+			Assert.Equal("Camellia256", encryptor.KeyWrapMethod);
+			encryptor.EncryptionMethod = "3DES";
+			encryptor.KeyWrapMethod = "AES128";
+			encryptor.XMLNode = "/root";
+			encryptor.UseGCM = true;
+			encryptor.EncryptKey = true;
+			Assert.Equal("3DES", encryptor.EncryptionMethod);
+			Assert.Equal("AES128", encryptor.KeyWrapMethod);
+			Assert.Equal("/root", encryptor.XMLNode);
+			Assert.True(encryptor.UseGCM);
+			Assert.True(encryptor.EncryptKey);
+			encryptor.InputBytes = System.Text.Encoding.UTF8.GetBytes("<root><a>1</a></root>");
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => encryptor.Encrypt());
+		}
+
 		const string SoapEnvelope = "<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Header/><soap:Body><m:Ping xmlns:m=\"urn:test\">1</m:Ping></soap:Body></soap:Envelope>";
 	}
 }
