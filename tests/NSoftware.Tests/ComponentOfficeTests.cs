@@ -78,6 +78,15 @@ namespace NSoftware.Tests
 			var output = new MemoryStream();
 			Assert.Empty(sbx200ki.a(work, "", output, ""));
 			Assert.Equal(new byte[] { 5, 6, 7 }, output.ToArray());
+			// a work stream made of input bytes takes the saved document: writable, growable, apart from the caller's array
+			byte[] input = new byte[] { 1, 2 };
+			Stream fromBytes = sbx200ki.b(input);
+			fromBytes.Position = 2;
+			fromBytes.Write(new byte[] { 3, 4 }, 0, 2);
+			fromBytes.Position = 0;
+			fromBytes.WriteByte(9);
+			Assert.Equal(new byte[] { 9, 2, 3, 4 }, sbx200ki.b(fromBytes));
+			Assert.Equal(new byte[] { 1, 2 }, input);
 			string file = Path.Combine(Path.GetTempPath(), "sbg1m-" + Guid.NewGuid().ToString("N") + ".bin");
 			try
 			{

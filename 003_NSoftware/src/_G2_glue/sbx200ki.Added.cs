@@ -53,10 +53,17 @@ public static partial class sbx200ki
 		return new FileStream(A_0, FileMode.Open, FileAccess.Read, FileShare.Read);
 	}
 
-	/// <summary>A read-only memory stream over the bytes (null reads as empty).</summary>
+	/// <summary>
+	/// A memory stream holding a copy of the bytes (null reads as empty), writable and growable: the Office cores open
+	/// a document on it as their work stream and save the document back into it.
+	/// </summary>
 	public static Stream b(byte[] A_0)
 	{
-		return new MemoryStream(A_0 ?? new byte[0], false);
+		MemoryStream result = new MemoryStream();
+		if (A_0 != null)
+			result.Write(A_0, 0, A_0.Length);
+		result.Position = 0;
+		return result;
 	}
 
 	/// <summary>A memory stream over the bytes (null reads as empty).</summary>
