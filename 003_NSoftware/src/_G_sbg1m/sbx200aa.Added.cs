@@ -560,11 +560,18 @@ public partial class sbx200aa : sbx200kg
 		settings.CertValidatorTuner.b(validator);
 	}
 
-	/// <summary>The CMS signing options set through Config: explicitly on ORed in, explicitly off cleared, others left.</summary>
+	/// <summary>
+	/// Just before a CAdES signature is made (after the processor set its default attributes and the current time): the
+	/// claimed signing time when one is set, and the CMS signing options set through Config (explicitly on ORed in,
+	/// explicitly off cleared, others left).
+	/// </summary>
 	protected void HandleBeforeSign(object sender, SBCMS.TElCMSSignature signature, SBX509.TElX509Certificate certificate, SBCustomCertStorage.TElCustomCertStorage chain)
 	{
 		if (signature == null)
 			return;
+		DateTime claimed = sbx200jo.w(settings.ClaimedSigningTime);
+		if (!SBUtils.__Global.IsEmptyDateTime(claimed))
+			signature.SigningTime = claimed;
 		for (int i = 0; i < CmsOptionNames.Length; i++)
 		{
 			int mask = 1 << i;
@@ -604,7 +611,6 @@ public partial class sbx200aa : sbx200kg
 		try
 		{
 			TuneProcessor(processor, asyncSign);
-			signature.SigningTime = sbx200jo.w(settings.ClaimedSigningTime);
 			SBTSPClient.TElCustomTSPClient tsp = null;
 			if (!sbx200jo.y(settings.TimestampServer))
 			{

@@ -377,7 +377,7 @@ public partial class sbx200ai : sbx200kg
 		for (int i = 0; i < signatures.Count; i++)
 		{
 			sbx200aj item = signatures[i];
-			if (extractionMode == ExtractSignedAndValid && (item.validationResult != 0 || item.chainValidationResult != 0))
+			if (extractionMode == ExtractSignedAndValid && item.validationResult != 0)
 				continue;
 			if (item.signedFiles.IndexOf(fileName) >= 0)
 				return true;
@@ -386,7 +386,7 @@ public partial class sbx200ai : sbx200kg
 	}
 
 	/// <summary>
-	/// The documents the mode selects go to OutputPath (the owner may rename or skip each through
+	/// The documents the mode selects (all; those a signature covers; those a valid signature covers) go to OutputPath (the owner may rename or skip each through
 	/// FileExtractionStart); without a path, into OutputStream or else OutputBytes.
 	/// </summary>
 	protected void ExtractEntries(SBASiCContainer.TElASiCContainer container, SBArcZip.TElZipArchiveDirectoryEntry folder, MemoryStream collected)
