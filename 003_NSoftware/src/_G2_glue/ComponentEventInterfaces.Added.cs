@@ -389,11 +389,11 @@ public interface sbx200gb {
 }
 
 /// <summary>Events of Soapsigner (no member called yet by a core class in the files).</summary>
-public interface sbx200gf {
+public partial interface sbx200gf {
 }
 
 /// <summary>Events of Soapverifier (no member called yet by a core class in the files).</summary>
-public interface sbx200gh {
+public partial interface sbx200gh {
 }
 
 /// <summary>Events of Soapverifier the core raises.</summary>
@@ -457,7 +457,7 @@ public interface sbx200gw {
 }
 
 /// <summary>Events of Webdavclient (no member called yet by a core class in the files).</summary>
-public interface sbx200gy {
+public partial interface sbx200gy {
 }
 
 /// <summary>An object that lists its descriptive property names and says whether it should be serialized.</summary>
