@@ -14,8 +14,8 @@ public interface sbx200a2 {
 public interface sbx200a9 {
 }
 
-/// <summary>Events of Asicverifier (no member called yet by a core class in the files).</summary>
-public interface sbx200ah {
+/// <summary>Events of Asicverifier the ASiC verifier core raises (members in _G_sbg1m/sbx200ai.Added.cs).</summary>
+public partial interface sbx200ah {
 }
 
 /// <summary>Events of Authenticator (no member called yet by a core class in the files).</summary>
@@ -389,11 +389,11 @@ public interface sbx200gb {
 }
 
 /// <summary>Events of Soapsigner (no member called yet by a core class in the files).</summary>
-public interface sbx200gf {
+public partial interface sbx200gf {
 }
 
 /// <summary>Events of Soapverifier (no member called yet by a core class in the files).</summary>
-public interface sbx200gh {
+public partial interface sbx200gh {
 }
 
 /// <summary>Events of Soapverifier the core raises.</summary>
@@ -457,7 +457,7 @@ public interface sbx200gw {
 }
 
 /// <summary>Events of Webdavclient (no member called yet by a core class in the files).</summary>
-public interface sbx200gy {
+public partial interface sbx200gy {
 }
 
 /// <summary>An object that lists its descriptive property names and says whether it should be serialized.</summary>

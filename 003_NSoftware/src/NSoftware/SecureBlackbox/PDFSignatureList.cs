@@ -1,7 +1,7 @@
 using System.Collections;
 namespace nsoftware.SecureBlackbox.GlueObjects {
 [sbx200jf("PDFSignatureList", "PDFSignature")]
-public class PDFSignatureList : sbx200jp, System.Collections.IList {
+public partial class PDFSignatureList : sbx200jp, System.Collections.IList {
 public override sbx200jp   a()
 {
 sbx200jp list = new PDFSignatureList();

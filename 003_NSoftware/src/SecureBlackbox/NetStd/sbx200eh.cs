@@ -1394,7 +1394,7 @@ namespace SecureBlackbox.NetStd
                                         {
                                             lookup.Criteria = 0;
                                             lookup.Options = 2;
-                                            if ((handler.get_CertIDs(0).IssuerType == SBCMS.TSBIssuerSerialType.sktSubjectKeyIdentifier))
+                                            if ((handler.get_CertIDs(0).IssuerType == SBPKCS7Utils.TSBPKCS7IssuerType.itSubjectKeyIdentifier))
                                             {
                                                 lookup.SubjectKeyIdentifier = handler.get_CertIDs(0).SubjectKeyIdentifier;
                                                 lookup.Criteria = 128;
