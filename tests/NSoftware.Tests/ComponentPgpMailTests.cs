@@ -39,6 +39,14 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void PgpreaderOverItsCoreRefusesWithoutLicence()
+		{
+			// the PGP reader component over G2's core secureblackbox.sbx200eq
+			using var reader = new Pgpreader();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => reader.DecryptAndVerify(new byte[] { 1, 2, 3 }, 0, 3));
+		}
+
+		[Fact]
 		public void Pop3MessageListHandsOutTheGlueMessageInfosAndClonesThemApart()
 		{
 			// the POP3 core's list (sbx200ew) keeps the glue message infos (SBOpenPGPImpl.cs's MessageInfo, = sbx200ij)

@@ -860,7 +860,7 @@ public class sbx200eq : sbx200kg
 	{
 		// Armored means any protection other than none, as reported by the reader after
 		// processing.
-		bool result = this.reader.Protection != TSBPGPProtection.ptNone;
+		bool result = this.reader.Protection != TSBPGPProtectionType.ptNone;
 		return result;
 	}
 	

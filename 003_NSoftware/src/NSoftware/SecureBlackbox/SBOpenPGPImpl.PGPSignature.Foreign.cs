@@ -10,7 +10,7 @@ using System;
 namespace nsoftware.SecureBlackbox.GlueObjects
 {
 	[sbx200jd("PGPSignature", 518, "")]
-	public class PGPSignature : sbx200hl
+	public partial class PGPSignature : sbx200hl
 	{
 		protected internal int signatureClass;
 		protected internal string signerKeyID;
