@@ -6,6 +6,50 @@ namespace NSoftware.Tests
 {
 	public class ComponentHttpTests
 	{
+		// Reaches the core's request handler as the listener does once a request is complete.
+		sealed class HttpServerCoreProbe : HttpServerCore
+		{
+			public HttpServerCoreProbe(object owner) : base(owner, null)
+			{
+			}
+
+			public bool Dispatch(SBHTTPSCommon.TSBHTTPMethod method, string customMethod, string url)
+			{
+				var request = new SBHTTPSServer.TElHTTPServerRequestParams();
+				request.Method = method;
+				request.CustomMethod = customMethod;
+				request.URL = url;
+				bool handled = false;
+				a2(this, 7, request, null, ref handled);
+				return handled;
+			}
+		}
+
+		[Fact]
+		public void HttpServerCoreHandsEachRequestToTheComponentEventOfItsMethod()
+		{
+			using (var server = new Httpserver())
+			{
+				string seen = null;
+				server.OnGetRequest += (s, e) => { seen = "GET " + e.URI + " " + e.ConnectionID; e.Handled = true; };
+				server.OnPostRequest += (s, e) => { seen = "POST " + e.URI; };
+				server.OnPatchRequest += (s, e) => { seen = "PATCH " + e.URI; e.Handled = true; };
+				server.OnCustomRequest += (s, e) => { seen = e.HTTPMethod + " " + e.URI; };
+				var core = new HttpServerCoreProbe(server);
+				Assert.True(core.Dispatch(SBHTTPSCommon.TSBHTTPMethod.hmGet, "", "/a"));
+				Assert.Equal("GET /a 7", seen);
+				// not handled: left to the listener
+				Assert.False(core.Dispatch(SBHTTPSCommon.TSBHTTPMethod.hmPost, "", "/p"));
+				Assert.Equal("POST /p", seen);
+				// PATCH comes as a custom method (any case); other methods go to the custom request event
+				Assert.True(core.Dispatch(SBHTTPSCommon.TSBHTTPMethod.hmCustom, "patch", "/b"));
+				Assert.Equal("PATCH /b", seen);
+				Assert.False(core.Dispatch(SBHTTPSCommon.TSBHTTPMethod.hmCustom, "PROPFIND", "/c"));
+				Assert.Equal("PROPFIND /c", seen);
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => server.Start());
+			}
+		}
+
 		[Fact]
 		public void HttpAndRestClientComponentsRefuseRequestsWithoutLicence()
 		{
@@ -13,6 +57,50 @@ namespace NSoftware.Tests
 				Assert.Throws<SBBaseClasses.EElLicenseError>(() => http.Get("http://127.0.0.1:1/"));
 			using (var rest = new Restclient())
 				Assert.Throws<SBBaseClasses.EElLicenseError>(() => rest.PostJSON("http://127.0.0.1:1/", "{}"));
+			using (var oauth = new Oauthclient())
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => oauth.Authorize());
+			using (var dcauth = new Dcauth())
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => dcauth.ProcessRequest());
+			using (var soap = new Soapclient())
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => soap.SendMessage("http://127.0.0.1:1/"));
+		}
+
+		[Fact]
+		public void SoapCorePreparesTheRequestAndReportsTheEnginesRefusal()
+		{
+			var soap = new global::SecureBlackbox.SOAPClient(null, null);
+			soap.SetInputBytes(System.Text.Encoding.UTF8.GetBytes("<m:Ping xmlns:m=\"urn:test\"/>"));
+			soap.SetSOAPAction("urn:test#Ping");
+			var error = Assert.Throws<sbx200n>(() => soap.SendMessage("http://127.0.0.1:1/"));
+			Assert.IsType<SBBaseClasses.EElLicenseError>(error.InnerException);
+			Assert.StartsWith("Failed to send the message", error.b());
+			// SOAP 1.2 (the default): the action goes with the content type; SOAP 1.1: text/xml (action in its own header)
+			Assert.Equal("application/soap+xml; charset=utf-8; action=\"urn:test#Ping\"", soap.RequestParameters.ContentType);
+			soap.SetSOAPVersion(1);
+			Assert.Throws<sbx200n>(() => soap.SendMessage("http://127.0.0.1:1/"));
+			Assert.Equal("text/xml; charset=utf-8", soap.RequestParameters.ContentType);
+		}
+
+		[Fact]
+		public void ReceivedBodyGoesToTheFileOrStreamElseIsReturned()
+		{
+			byte[] body = System.Text.Encoding.ASCII.GetBytes("response body");
+			var input = new System.IO.MemoryStream(body);
+			input.Position = 5;
+			Assert.Equal(body, global::SecureBlackbox.ComponentUtils.PrepareOutput(input, "", null, 4));
+			var output = new System.IO.MemoryStream();
+			Assert.Empty(global::SecureBlackbox.ComponentUtils.PrepareOutput(body, "", output, 4));
+			Assert.Equal(body, output.ToArray());
+			string file = System.IO.Path.GetTempFileName();
+			try
+			{
+				Assert.Empty(global::SecureBlackbox.ComponentUtils.PrepareOutput(input, file, output, 4));
+				Assert.Equal(body, System.IO.File.ReadAllBytes(file));
+			}
+			finally
+			{
+				System.IO.File.Delete(file);
+			}
 		}
 
 		[Fact]
