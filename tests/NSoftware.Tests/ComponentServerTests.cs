@@ -12,6 +12,17 @@ namespace NSoftware.Tests
 		private sealed class RestCoreProbe : sbx200e3
 		{
 			public RestCoreProbe() : base(null, null) { }
+			public RestCoreProbe(object owner) : base(owner, null) { }
+			public bool Request(SBHTTPSCommon.TSBHTTPMethod method, string customMethod, string url)
+			{
+				var request = new SBHTTPSServer.TElHTTPServerRequestParams();
+				request.Method = method;
+				request.CustomMethod = customMethod;
+				request.URL = url;
+				bool handled = false;
+				a2(this, 5, request, new SBHTTPSServer.TElHTTPServerResponseParams(), ref handled);
+				return handled;
+			}
 			public int ListenerUserCount { get { return bqz.Users.Count; } }
 			public bool ListenerHas(string name) { return bqz.Users.FindUser(name) != null; }
 		}
@@ -116,6 +127,26 @@ namespace NSoftware.Tests
 			Assert.True(copy.SupportsExclusiveLock);
 			Assert.True(copy.SupportsSharedLock);
 			Assert.Equal("/dav/a.txt", copy.URL);
+		}
+
+		[Fact]
+		public void RestServerCoreRaisesEachRequestByItsMethod()
+		{
+			using (var rest = new nsoftware.SecureBlackbox.Restserver())
+			{
+				var seen = new System.Collections.Generic.List<string>();
+				rest.OnGetRequest += (s, e) => { seen.Add("GET " + e.URI + " " + e.ConnectionID); e.Handled = true; };
+				rest.OnDeleteRequest += (s, e) => { seen.Add("DELETE " + e.URI); e.Handled = true; };
+				rest.OnPostRequest += (s, e) => { seen.Add("POST " + e.URI); };
+				rest.OnCustomRequest += (s, e) => { seen.Add(e.HTTPMethod + " " + e.URI); e.Handled = true; };
+				var core = new RestCoreProbe(rest);
+				Assert.True(core.Request(SBHTTPSCommon.TSBHTTPMethod.hmGet, "", "/items/1"));
+				Assert.True(core.Request(SBHTTPSCommon.TSBHTTPMethod.hmDelete, "", "/items/2"));
+				Assert.False(core.Request(SBHTTPSCommon.TSBHTTPMethod.hmPost, "", "/items"));
+				Assert.True(core.Request(SBHTTPSCommon.TSBHTTPMethod.hmCustom, "PURGE", "/cache"));
+				Assert.False(core.Request(SBHTTPSCommon.TSBHTTPMethod.hmConnect, "", "/x"));
+				Assert.Equal(new[] { "GET /items/1 5", "DELETE /items/2", "POST /items", "PURGE /cache" }, seen);
+			}
 		}
 
 		[Fact]

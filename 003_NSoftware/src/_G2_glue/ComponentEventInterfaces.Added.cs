@@ -57,8 +57,8 @@ public interface sbx200b3 {
 	void FireRedirection(string oldURL, string[] newURL, bool[] allowRedirection);
 }
 
-/// <summary>Events of Restserver (no member called yet by a core class in the files).</summary>
-public interface sbx200b9 {
+/// <summary>Events of Restserver (the HTTP server core base sbx200cb raises them; members in _G_sbg1p).</summary>
+public partial interface sbx200b9 {
 }
 
 /// <summary>Events of Cryptokeymanager the core raises.</summary>

@@ -4,8 +4,9 @@ using System;
 /// HTTP server core: the TLS server core (sbx200cc) whose listener is the library's simple HTTPS server (kept in
 /// <see cref="bqz"/>). The cores of the REST, TSP, OCSP and WebSocket servers derive from it: they may make their own
 /// listener in an() (setting bqz), and handle requests in a2 and authentication attempts in a1, which a8() (run once
-/// the listener exists) hooks to the listener's OnRequest/OnAuthAttempt. Unhandled requests keep the listener's own
-/// answer; authentication attempts keep the listener's verdict.
+/// the listener exists) hooks to the listener's OnRequest/OnAuthAttempt. Requests go by method to an owner with the
+/// HTTP server request events (sbx200b9); unhandled ones keep the listener's own answer; authentication attempts keep
+/// the listener's verdict.
 /// </summary>
 public partial class sbx200cb : sbx200cc
 {
@@ -36,9 +37,31 @@ public partial class sbx200cb : sbx200cc
 	{
 	}
 
-	/// <summary>A request: left to the listener's own handling unless a derived core handles it.</summary>
+	/// <summary>
+	/// A request: raised by its method to an owner with the HTTP server request events (sbx200b9: GET, POST, PUT,
+	/// DELETE, HEAD, OPTIONS, TRACE), whose handler answers it and sets handled; other requests, and all of them
+	/// without such an owner, are left to the listener's own handling.
+	/// </summary>
 	protected virtual void a2(object sender, long connectionId, SBHTTPSServer.TElHTTPServerRequestParams request, SBHTTPSServer.TElHTTPServerResponseParams response, ref bool handled)
 	{
+		sbx200b9 events = (object)bre as sbx200b9;
+		if (events == null)
+		{
+			return;
+		}
+		bool[] handledRef = sbx200jo.b(handled);
+		switch (request.Method)
+		{
+			case SBHTTPSCommon.TSBHTTPMethod.hmGet: events.FireGetRequest(connectionId, request.URL, handledRef); break;
+			case SBHTTPSCommon.TSBHTTPMethod.hmPost: events.FirePostRequest(connectionId, request.URL, handledRef); break;
+			case SBHTTPSCommon.TSBHTTPMethod.hmPut: events.FirePutRequest(connectionId, request.URL, handledRef); break;
+			case SBHTTPSCommon.TSBHTTPMethod.hmDelete: events.FireDeleteRequest(connectionId, request.URL, handledRef); break;
+			case SBHTTPSCommon.TSBHTTPMethod.hmHead: events.FireHeadRequest(connectionId, request.URL, handledRef); break;
+			case SBHTTPSCommon.TSBHTTPMethod.hmOptions: events.FireOptionsRequest(connectionId, request.URL, handledRef); break;
+			case SBHTTPSCommon.TSBHTTPMethod.hmTrace: events.FireTraceRequest(connectionId, request.URL, handledRef); break;
+			default: return;
+		}
+		handled = sbx200jo.a(handledRef);
 	}
 
 	/// <summary>Answers the connection's request with status 200 and the text as body of that content type.</summary>
