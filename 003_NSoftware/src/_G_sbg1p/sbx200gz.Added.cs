@@ -389,7 +389,7 @@ public class sbx200gz : sbx200bq
 
 	#region Operations
 
-	/// <summary>Connect: the base URL of the WebDAV folder (with its trailing slash); the first request opens the session.</summary>
+	/// <summary>Connect: sets the base URL of the WebDAV folder, which probes the server (OPTIONS) and so opens the session.</summary>
 	public void i(string url)
 	{
 		CheckURL(url, "The URL is empty");
