@@ -105,6 +105,45 @@ namespace NSoftware.Tests
 			Assert.Equal("", core.s());
 		}
 
+		// The WebDAV client core's property text of its PROPFIND/PROPPATCH custom requests.
+		private sealed class WebDavCoreProbe : sbx200gz
+		{
+			public WebDavCoreProbe() : base(null, null) { }
+			public static string[] Parse(string text, out string[] removed)
+			{
+				var set = new SBWebDAVCommon.TElWebDAVPropertyInfoList();
+				var remove = new SBWebDAVCommon.TElWebDAVPropertyInfoList();
+				ParseProperties(text, set, remove);
+				removed = new string[remove.Count];
+				for (int i = 0; i < remove.Count; i++) removed[i] = remove[i].NS + "|" + remove[i].Name;
+				var names = new string[set.Count];
+				for (int i = 0; i < set.Count; i++) names[i] = set[i].NS + "|" + set[i].Name + "|" + set[i].Value;
+				return names;
+			}
+			public static string Format(params SBWebDAVCommon.TElWebDAVPropertyInfo[] props)
+			{
+				var list = new SBWebDAVCommon.TElWebDAVPropertyInfoList();
+				foreach (var p in props) list.Add(p);
+				return FormatProperties(list);
+			}
+		}
+
+		[Fact]
+		public void WebDavClientCorePropertyTextParsesAndFormats()
+		{
+			string[] removed;
+			string[] set = WebDavCoreProbe.Parse("<ns>DAV:</ns><name>displayname</name><value>Report</value>\r\n"
+				+ "-<ns>urn:x</ns><name>old</name>\r\n<ns>urn:x</ns><name>color</name>", out removed);
+			Assert.Equal(new[] { "DAV:|displayname|Report", "urn:x|color|" }, set);
+			Assert.Equal(new[] { "urn:x|old" }, removed);
+			Assert.Throws<nsoftware.SecureBlackbox.sbx200n>(() => WebDavCoreProbe.Parse("<name>nameless-namespace</name>", out removed));
+
+			var prop = new SBWebDAVCommon.TElWebDAVPropertyInfo("DAV:", "getetag", "\"e1\"");
+			prop.Status = "HTTP/1.1 200 OK";
+			Assert.Equal("<ns>DAV:</ns><name>getetag</name><value>\"e1\"</value><status>HTTP/1.1 200 OK</status>\r\n",
+				WebDavCoreProbe.Format(prop));
+		}
+
 		[Fact]
 		public void WebDavListEntryCloneIsAnIndependentCopyOfEveryField()
 		{
