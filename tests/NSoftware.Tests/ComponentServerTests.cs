@@ -12,6 +12,17 @@ namespace NSoftware.Tests
 		private sealed class RestCoreProbe : sbx200e3
 		{
 			public RestCoreProbe() : base(null, null) { }
+			public RestCoreProbe(object owner) : base(owner, null) { }
+			public bool Request(SBHTTPSCommon.TSBHTTPMethod method, string customMethod, string url)
+			{
+				var request = new SBHTTPSServer.TElHTTPServerRequestParams();
+				request.Method = method;
+				request.CustomMethod = customMethod;
+				request.URL = url;
+				bool handled = false;
+				a2(this, 5, request, new SBHTTPSServer.TElHTTPServerResponseParams(), ref handled);
+				return handled;
+			}
 			public int ListenerUserCount { get { return bqz.Users.Count; } }
 			public bool ListenerHas(string name) { return bqz.Users.FindUser(name) != null; }
 		}
@@ -94,6 +105,45 @@ namespace NSoftware.Tests
 			Assert.Equal("", core.s());
 		}
 
+		// The WebDAV client core's property text of its PROPFIND/PROPPATCH custom requests.
+		private sealed class WebDavCoreProbe : sbx200gz
+		{
+			public WebDavCoreProbe() : base(null, null) { }
+			public static string[] Parse(string text, out string[] removed)
+			{
+				var set = new SBWebDAVCommon.TElWebDAVPropertyInfoList();
+				var remove = new SBWebDAVCommon.TElWebDAVPropertyInfoList();
+				ParseProperties(text, set, remove);
+				removed = new string[remove.Count];
+				for (int i = 0; i < remove.Count; i++) removed[i] = remove[i].NS + "|" + remove[i].Name;
+				var names = new string[set.Count];
+				for (int i = 0; i < set.Count; i++) names[i] = set[i].NS + "|" + set[i].Name + "|" + set[i].Value;
+				return names;
+			}
+			public static string Format(params SBWebDAVCommon.TElWebDAVPropertyInfo[] props)
+			{
+				var list = new SBWebDAVCommon.TElWebDAVPropertyInfoList();
+				foreach (var p in props) list.Add(p);
+				return FormatProperties(list);
+			}
+		}
+
+		[Fact]
+		public void WebDavClientCorePropertyTextParsesAndFormats()
+		{
+			string[] removed;
+			string[] set = WebDavCoreProbe.Parse("<ns>DAV:</ns><name>displayname</name><value>Report</value>\r\n"
+				+ "-<ns>urn:x</ns><name>old</name>\r\n<ns>urn:x</ns><name>color</name>", out removed);
+			Assert.Equal(new[] { "DAV:|displayname|Report", "urn:x|color|" }, set);
+			Assert.Equal(new[] { "urn:x|old" }, removed);
+			Assert.Throws<nsoftware.SecureBlackbox.sbx200n>(() => WebDavCoreProbe.Parse("<name>nameless-namespace</name>", out removed));
+
+			var prop = new SBWebDAVCommon.TElWebDAVPropertyInfo("DAV:", "getetag", "\"e1\"");
+			prop.Status = "HTTP/1.1 200 OK";
+			Assert.Equal("<ns>DAV:</ns><name>getetag</name><value>\"e1\"</value><status>HTTP/1.1 200 OK</status>\r\n",
+				WebDavCoreProbe.Format(prop));
+		}
+
 		[Fact]
 		public void WebDavListEntryCloneIsAnIndependentCopyOfEveryField()
 		{
@@ -116,6 +166,26 @@ namespace NSoftware.Tests
 			Assert.True(copy.SupportsExclusiveLock);
 			Assert.True(copy.SupportsSharedLock);
 			Assert.Equal("/dav/a.txt", copy.URL);
+		}
+
+		[Fact]
+		public void RestServerCoreRaisesEachRequestByItsMethod()
+		{
+			using (var rest = new nsoftware.SecureBlackbox.Restserver())
+			{
+				var seen = new System.Collections.Generic.List<string>();
+				rest.OnGetRequest += (s, e) => { seen.Add("GET " + e.URI + " " + e.ConnectionID); e.Handled = true; };
+				rest.OnDeleteRequest += (s, e) => { seen.Add("DELETE " + e.URI); e.Handled = true; };
+				rest.OnPostRequest += (s, e) => { seen.Add("POST " + e.URI); };
+				rest.OnCustomRequest += (s, e) => { seen.Add(e.HTTPMethod + " " + e.URI); e.Handled = true; };
+				var core = new RestCoreProbe(rest);
+				Assert.True(core.Request(SBHTTPSCommon.TSBHTTPMethod.hmGet, "", "/items/1"));
+				Assert.True(core.Request(SBHTTPSCommon.TSBHTTPMethod.hmDelete, "", "/items/2"));
+				Assert.False(core.Request(SBHTTPSCommon.TSBHTTPMethod.hmPost, "", "/items"));
+				Assert.True(core.Request(SBHTTPSCommon.TSBHTTPMethod.hmCustom, "PURGE", "/cache"));
+				Assert.False(core.Request(SBHTTPSCommon.TSBHTTPMethod.hmConnect, "", "/x"));
+				Assert.Equal(new[] { "GET /items/1 5", "DELETE /items/2", "POST /items", "PURGE /cache" }, seen);
+			}
 		}
 
 		[Fact]
