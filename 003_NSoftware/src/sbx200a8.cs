@@ -23,7 +23,7 @@ using SBTypes;
 /// are forwarded to the owner only when the owner object is an sbx200a7.
 /// </summary>
 [sbx200jc("CertificateValidator", 265, "")]
-public class sbx200a8 : sbx200kg
+public partial class sbx200a8 : sbx200kg
 {
 
   /// <summary>
@@ -87,7 +87,7 @@ public class sbx200a8 : sbx200kg
 
   protected sbx200ag tlsSettings;
 
-  protected sbx200lf qualifiedInfo;
+  protected nsoftware.SecureBlackbox.sbx200lf qualifiedInfo;
 
   protected sbx200rl crlNeededHandler;
 
@@ -279,7 +279,7 @@ public class sbx200a8 : sbx200kg
           {
             object released = (object) ocsp;
             global::sbx200jo.a(ref released);
-            ocsp = (global::sbx200dj) released;
+            ocsp = (sbx200dj) released;
             throw;
           }
           // The wrapper is added only after Assign succeeds, so UsedOCSPs never holds a partially
@@ -294,8 +294,8 @@ public class sbx200a8 : sbx200kg
     this.currentCACertificate = (sbx200w) null;
     this.interimResult = 3;
     this.interimDetails = 0;
-    this.state.ChainValidationResult = global::sbx200kj.a(validity);
-    this.state.ChainValidationDetails = global::sbx200kj.q(reasonHolder.Value);
+    this.state.ChainValidationResult = sbx200kj.a(validity);
+    this.state.ChainValidationDetails = sbx200kj.q(reasonHolder.Value);
     return this.state.ChainValidationResult;
   }
 
@@ -396,7 +396,7 @@ public class sbx200a8 : sbx200kg
     this.SetCurrentCertificates(cert, caCert);
     // The owner's CRLNeeded handler may add entries to KnownCRLs. The copy below runs after the
     // event so those additions reach this request.
-    this.owner.FireCRLNeeded(global::sbx200kj.b(cert), global::sbx200kj.b(caCert));
+    this.owner.FireCRLNeeded(sbx200kj.b(cert), sbx200kj.b(caCert));
     // A null or empty KnownCRLs leaves crls unchanged.
     if (this.state.KnownCRLs == null || this.state.KnownCRLs.Count <= 0)
       return;
@@ -430,7 +430,7 @@ public class sbx200a8 : sbx200kg
       countBefore = this.state.KnownCRLs.Count;
     else
       countBefore = 0;
-    this.owner.FireBeforeCRLDownload(global::sbx200kj.b(cert), global::sbx200kj.b(caCert), locationText);
+    this.owner.FireBeforeCRLDownload(sbx200kj.b(cert), sbx200kj.b(caCert), locationText);
     int countAfter;
     if (this.state.KnownCRLs != null)
       countAfter = this.state.KnownCRLs.Count;
@@ -467,7 +467,7 @@ public class sbx200a8 : sbx200kg
       countBefore = this.state.KnownCertificates.Count;
     else
       countBefore = 0;
-    this.owner.FireBeforeCACertificateDownload(global::sbx200kj.b(cert), locationText);
+    this.owner.FireBeforeCACertificateDownload(sbx200kj.b(cert), locationText);
     int countAfter;
     if (this.state.KnownCertificates != null)
       countAfter = this.state.KnownCertificates.Count;
@@ -502,7 +502,7 @@ public class sbx200a8 : sbx200kg
       countBefore = this.state.KnownOCSPs.Count;
     else
       countBefore = 0;
-    this.owner.FireBeforeOCSPDownload(global::sbx200kj.b(cert), global::sbx200kj.b(caCert), locationText);
+    this.owner.FireBeforeOCSPDownload(sbx200kj.b(cert), sbx200kj.b(caCert), locationText);
     int countAfter;
     if (this.state.KnownOCSPs != null)
       countAfter = this.state.KnownOCSPs.Count;
@@ -540,14 +540,14 @@ public class sbx200a8 : sbx200kg
     // terminated is set from doContinue before the event, so a handler's call to Terminate takes
     // effect when doContinue is written back.
     this.terminated = !doContinue;
-    this.interimResult = global::sbx200kj.a(validity);
-    this.interimDetails = global::sbx200kj.q(reason);
+    this.interimResult = sbx200kj.a(validity);
+    this.interimDetails = sbx200kj.q(reason);
     this.SetCurrentCertificates(cert, (TElX509Certificate) null);
     // The subject is passed as a DN string here, unlike the other events, which go through
     // sbx200kj.b. cert must not be null at this point.
     this.owner.FireAfterCertificateProcessing(cert.SubjectRDN.SaveToDNString(), this.interimResult, this.interimDetails);
-    validity = global::sbx200kj.r(this.interimResult);
-    reason = global::sbx200kj.p(this.interimDetails);
+    validity = sbx200kj.r(this.interimResult);
+    reason = sbx200kj.p(this.interimDetails);
     doContinue = !this.terminated;
   }
 
@@ -563,12 +563,12 @@ public class sbx200a8 : sbx200kg
     if (this.owner == null)
       return;
     this.terminated = !doContinue;
-    this.interimResult = global::sbx200kj.a(validity);
-    this.interimDetails = global::sbx200kj.q(reason);
+    this.interimResult = sbx200kj.a(validity);
+    this.interimDetails = sbx200kj.q(reason);
     this.SetCurrentCertificates(cert, caCert);
-    this.owner.FireAfterCertificateValidation(global::sbx200kj.b(cert), global::sbx200kj.b(caCert), this.interimResult, this.interimDetails);
-    validity = global::sbx200kj.r(this.interimResult);
-    reason = global::sbx200kj.p(this.interimDetails);
+    this.owner.FireAfterCertificateValidation(sbx200kj.b(cert), sbx200kj.b(caCert), this.interimResult, this.interimDetails);
+    validity = sbx200kj.r(this.interimResult);
+    reason = sbx200kj.p(this.interimDetails);
     doContinue = !this.terminated;
   }
 
@@ -586,7 +586,7 @@ public class sbx200a8 : sbx200kg
     this.SetCurrentCertificates(cert, (TElX509Certificate) null);
     // Runs before the search so an owner CACertificateNeeded handler can add the issuer to
     // KnownCertificates in time.
-    this.owner.FireCACertificateNeeded(global::sbx200kj.b(cert));
+    this.owner.FireCACertificateNeeded(sbx200kj.b(cert));
     if (this.state.KnownCertificates == null)
       return;
     int lastIndex = this.state.KnownCertificates.Count - 1;
@@ -618,7 +618,7 @@ public class sbx200a8 : sbx200kg
     if (this.owner == null)
       return;
     this.SetCurrentCertificates(cert, caCert);
-    this.owner.FireCRLDownloaded(global::sbx200kj.b(cert), global::sbx200kj.b(caCert), locationText);
+    this.owner.FireCRLDownloaded(sbx200kj.b(cert), sbx200kj.b(caCert), locationText);
   }
 
   protected void HandleCACertificateRetrieved(object sender, TElX509Certificate cert, TSBGeneralName location, string locationText, TElX509Certificate caCert)
@@ -629,7 +629,7 @@ public class sbx200a8 : sbx200kg
     if (this.owner == null)
       return;
     this.SetCurrentCertificates(cert, caCert);
-    this.owner.FireCACertificateDownloaded(global::sbx200kj.b(cert), locationText);
+    this.owner.FireCACertificateDownloaded(sbx200kj.b(cert), locationText);
   }
 
   protected void HandleBeforeCertificateProcessing(object sender, TElX509Certificate cert, TSBCertificateValidity validity, int reason)
@@ -639,7 +639,7 @@ public class sbx200a8 : sbx200kg
     if (this.owner == null)
       return;
     this.SetCurrentCertificates(cert, (TElX509Certificate) null);
-    this.owner.FireBeforeCertificateProcessing(global::sbx200kj.b(cert), global::sbx200kj.a(validity), global::sbx200kj.q(reason));
+    this.owner.FireBeforeCertificateProcessing(sbx200kj.b(cert), sbx200kj.a(validity), sbx200kj.q(reason));
   }
 
   protected void HandleBeforeCertificateValidation(object sender, TElX509Certificate cert, TElX509Certificate caCert)
@@ -650,7 +650,7 @@ public class sbx200a8 : sbx200kg
     if (this.owner == null)
       return;
     this.SetCurrentCertificates(cert, caCert);
-    this.owner.FireBeforeCertificateValidation(global::sbx200kj.b(cert), global::sbx200kj.b(caCert));
+    this.owner.FireBeforeCertificateValidation(sbx200kj.b(cert), sbx200kj.b(caCert));
   }
 
   /// <summary>
@@ -731,57 +731,57 @@ public class sbx200a8 : sbx200kg
   protected override string cb(string name)
   {
     if (SBStrUtils.__Global.StringEquals(name, "IgnoreSystemTrust", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a(this.IgnoreSystemTrust);
+      return ((sbx200kg.li) sbx200a8.md.a).a(this.IgnoreSystemTrust);
     if (SBStrUtils.__Global.StringEquals(name, "CheckStrongAlgorithmForTrusted", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a(this.CheckStrongAlgorithmForTrusted);
+      return ((sbx200kg.li) sbx200a8.md.a).a(this.CheckStrongAlgorithmForTrusted);
     if (SBStrUtils.__Global.StringEquals(name, "CheckValidityPeriodForTrusted", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a(this.CheckValidityPeriodForTrusted);
+      return ((sbx200kg.li) sbx200a8.md.a).a(this.CheckValidityPeriodForTrusted);
     if (SBStrUtils.__Global.StringEquals(name, "IgnoreCAKeyUsage", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a(this.IgnoreCAKeyUsage);
+      return ((sbx200kg.li) sbx200a8.md.a).a(this.IgnoreCAKeyUsage);
     if (SBStrUtils.__Global.StringEquals(name, "IgnoreRevocationKeyUsage", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a(this.IgnoreRevocationKeyUsage);
+      return ((sbx200kg.li) sbx200a8.md.a).a(this.IgnoreRevocationKeyUsage);
     if (SBStrUtils.__Global.StringEquals(name, "IgnoreSSLKeyUsage", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a(this.IgnoreSSLKeyUsage);
+      return ((sbx200kg.li) sbx200a8.md.a).a(this.IgnoreSSLKeyUsage);
     if (SBStrUtils.__Global.StringEquals(name, "IgnoreBadOCSPChains", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a(this.IgnoreBadOCSPChains);
+      return ((sbx200kg.li) sbx200a8.md.a).a(this.IgnoreBadOCSPChains);
     if (SBStrUtils.__Global.StringEquals(name, "IgnoreCRLIssuerKeyID", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a(this.IgnoreCRLIssuerKeyID);
+      return ((sbx200kg.li) sbx200a8.md.a).a(this.IgnoreCRLIssuerKeyID);
     if (SBStrUtils.__Global.StringEquals(name, "IgnoreCABasicConstraints", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a(this.IgnoreCABasicConstraints);
+      return ((sbx200kg.li) sbx200a8.md.a).a(this.IgnoreCABasicConstraints);
     if (SBStrUtils.__Global.StringEquals(name, "IgnoreCANameConstraints", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a(this.IgnoreCANameConstraints);
+      return ((sbx200kg.li) sbx200a8.md.a).a(this.IgnoreCANameConstraints);
     if (SBStrUtils.__Global.StringEquals(name, "ValidateInvalidCertificates", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a(this.ValidateInvalidCertificates);
+      return ((sbx200kg.li) sbx200a8.md.a).a(this.ValidateInvalidCertificates);
     if (SBStrUtils.__Global.StringEquals(name, "ForceCompleteChainValidationForTrusted", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a(this.ForceCompleteChainValidationForTrusted);
+      return ((sbx200kg.li) sbx200a8.md.a).a(this.ForceCompleteChainValidationForTrusted);
     if (SBStrUtils.__Global.StringEquals(name, "ForceRevocationCheckForRoot", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a(this.ForceRevocationCheckForRoot);
+      return ((sbx200kg.li) sbx200a8.md.a).a(this.ForceRevocationCheckForRoot);
     if (SBStrUtils.__Global.StringEquals(name, "RevocationMomentGracePeriod", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a((long) this.RevocationMomentGracePeriod);
+      return ((sbx200kg.li) sbx200a8.md.a).a((long) this.RevocationMomentGracePeriod);
     if (SBStrUtils.__Global.StringEquals(name, "ImplicitlyTrustSelfSignedCertificates", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a(this.ImplicitlyTrustSelfSignedCertificates);
+      return ((sbx200kg.li) sbx200a8.md.a).a(this.ImplicitlyTrustSelfSignedCertificates);
     if (SBStrUtils.__Global.StringEquals(name, "LookupCRLByNameIfDPNotPresent", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a(this.LookupCRLByNameIfDPNotPresent);
+      return ((sbx200kg.li) sbx200a8.md.a).a(this.LookupCRLByNameIfDPNotPresent);
     if (SBStrUtils.__Global.StringEquals(name, "SkipSubjectNameIfAltNameExists", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a(this.SkipSubjectNameIfAltNameExists);
+      return ((sbx200kg.li) sbx200a8.md.a).a(this.SkipSubjectNameIfAltNameExists);
     if (SBStrUtils.__Global.StringEquals(name, "WeakAlgorithmHandlingMode", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a((long) this.WeakAlgorithmHandlingMode);
+      return ((sbx200kg.li) sbx200a8.md.a).a((long) this.WeakAlgorithmHandlingMode);
     if (SBStrUtils.__Global.StringEquals(name, "CrossCertificationValidationStrategy", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a((long) this.CrossCertificationValidationStrategy);
+      return ((sbx200kg.li) sbx200a8.md.a).a((long) this.CrossCertificationValidationStrategy);
     if (SBStrUtils.__Global.StringEquals(name, "CacheValidityTime", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a((long) this.CacheValidityTime);
+      return ((sbx200kg.li) sbx200a8.md.a).a((long) this.CacheValidityTime);
     // The CustomTSLs check must stay before sbx200qn.a. Otherwise a name accepted by sbx200qn.a
     // would be answered by sbx200lf.b instead.
     if (SBStrUtils.__Global.StringEquals(name, "CustomTSLs", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a(this.qualifiedInfo.CustomTSLs);
+      return ((sbx200kg.li) sbx200a8.md.a).a(this.qualifiedInfo.CustomTSLs);
     // Names recognised by sbx200qn.a are read from the qualified-status helper. Unknown names fall
     // through to the base class.
     if (global::sbx200qn.a(name))
       return this.qualifiedInfo.b(name);
     if (SBStrUtils.__Global.StringEquals(name, "UseMicrosoftCTL", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a(this.UseMicrosoftCTL);
+      return ((sbx200kg.li) sbx200a8.md.a).a(this.UseMicrosoftCTL);
     if (SBStrUtils.__Global.StringEquals(name, "IgnoreOCSPNoCheckExtension", true))
-      return ((global::sbx200kg.li) sbx200a8.md.a).a(this.validator.IgnoreOCSPNoCheckExtension);
+      return ((sbx200kg.li) sbx200a8.md.a).a(this.validator.IgnoreOCSPNoCheckExtension);
     else
       return base.cb(name);
   }
@@ -793,51 +793,51 @@ public class sbx200a8 : sbx200kg
   protected override void cc(string name, string value)
   {
     if (SBStrUtils.__Global.StringEquals(name, "IgnoreSystemTrust", true))
-      this.IgnoreSystemTrust = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.IgnoreSystemTrust);
+      this.IgnoreSystemTrust = ((sbx200kg.li) sbx200a8.md.a).a(value, this.IgnoreSystemTrust);
     else if (SBStrUtils.__Global.StringEquals(name, "CheckStrongAlgorithmForTrusted", true))
-      this.CheckStrongAlgorithmForTrusted = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.CheckStrongAlgorithmForTrusted);
+      this.CheckStrongAlgorithmForTrusted = ((sbx200kg.li) sbx200a8.md.a).a(value, this.CheckStrongAlgorithmForTrusted);
     else if (SBStrUtils.__Global.StringEquals(name, "CheckValidityPeriodForTrusted", true))
-      this.CheckValidityPeriodForTrusted = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.CheckValidityPeriodForTrusted);
+      this.CheckValidityPeriodForTrusted = ((sbx200kg.li) sbx200a8.md.a).a(value, this.CheckValidityPeriodForTrusted);
     else if (SBStrUtils.__Global.StringEquals(name, "IgnoreCAKeyUsage", true))
-      this.IgnoreCAKeyUsage = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.IgnoreCAKeyUsage);
+      this.IgnoreCAKeyUsage = ((sbx200kg.li) sbx200a8.md.a).a(value, this.IgnoreCAKeyUsage);
     else if (SBStrUtils.__Global.StringEquals(name, "IgnoreRevocationKeyUsage", true))
-      this.IgnoreRevocationKeyUsage = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.IgnoreRevocationKeyUsage);
+      this.IgnoreRevocationKeyUsage = ((sbx200kg.li) sbx200a8.md.a).a(value, this.IgnoreRevocationKeyUsage);
     else if (SBStrUtils.__Global.StringEquals(name, "IgnoreSSLKeyUsage", true))
-      this.IgnoreSSLKeyUsage = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.IgnoreSSLKeyUsage);
+      this.IgnoreSSLKeyUsage = ((sbx200kg.li) sbx200a8.md.a).a(value, this.IgnoreSSLKeyUsage);
     else if (SBStrUtils.__Global.StringEquals(name, "IgnoreBadOCSPChains", true))
-      this.IgnoreBadOCSPChains = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.IgnoreBadOCSPChains);
+      this.IgnoreBadOCSPChains = ((sbx200kg.li) sbx200a8.md.a).a(value, this.IgnoreBadOCSPChains);
     else if (SBStrUtils.__Global.StringEquals(name, "IgnoreCRLIssuerKeyID", true))
-      this.IgnoreCRLIssuerKeyID = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.IgnoreCRLIssuerKeyID);
+      this.IgnoreCRLIssuerKeyID = ((sbx200kg.li) sbx200a8.md.a).a(value, this.IgnoreCRLIssuerKeyID);
     else if (SBStrUtils.__Global.StringEquals(name, "IgnoreCABasicConstraints", true))
-      this.IgnoreCABasicConstraints = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.IgnoreCABasicConstraints);
+      this.IgnoreCABasicConstraints = ((sbx200kg.li) sbx200a8.md.a).a(value, this.IgnoreCABasicConstraints);
     else if (SBStrUtils.__Global.StringEquals(name, "IgnoreCANameConstraints", true))
-      this.IgnoreCANameConstraints = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.IgnoreCANameConstraints);
+      this.IgnoreCANameConstraints = ((sbx200kg.li) sbx200a8.md.a).a(value, this.IgnoreCANameConstraints);
     else if (SBStrUtils.__Global.StringEquals(name, "ValidateInvalidCertificates", true))
-      this.ValidateInvalidCertificates = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.ValidateInvalidCertificates);
+      this.ValidateInvalidCertificates = ((sbx200kg.li) sbx200a8.md.a).a(value, this.ValidateInvalidCertificates);
     else if (SBStrUtils.__Global.StringEquals(name, "ForceCompleteChainValidationForTrusted", true))
-      this.ForceCompleteChainValidationForTrusted = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.ForceCompleteChainValidationForTrusted);
+      this.ForceCompleteChainValidationForTrusted = ((sbx200kg.li) sbx200a8.md.a).a(value, this.ForceCompleteChainValidationForTrusted);
     else if (SBStrUtils.__Global.StringEquals(name, "ForceRevocationCheckForRoot", true))
-      this.ForceRevocationCheckForRoot = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.ForceRevocationCheckForRoot);
+      this.ForceRevocationCheckForRoot = ((sbx200kg.li) sbx200a8.md.a).a(value, this.ForceRevocationCheckForRoot);
     else if (SBStrUtils.__Global.StringEquals(name, "RevocationMomentGracePeriod", true))
-      this.RevocationMomentGracePeriod = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.RevocationMomentGracePeriod);
+      this.RevocationMomentGracePeriod = ((sbx200kg.li) sbx200a8.md.a).a(value, this.RevocationMomentGracePeriod);
     else if (SBStrUtils.__Global.StringEquals(name, "ImplicitlyTrustSelfSignedCertificates", true))
-      this.ImplicitlyTrustSelfSignedCertificates = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.ImplicitlyTrustSelfSignedCertificates);
+      this.ImplicitlyTrustSelfSignedCertificates = ((sbx200kg.li) sbx200a8.md.a).a(value, this.ImplicitlyTrustSelfSignedCertificates);
     else if (SBStrUtils.__Global.StringEquals(name, "LookupCRLByNameIfDPNotPresent", true))
-      this.LookupCRLByNameIfDPNotPresent = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.LookupCRLByNameIfDPNotPresent);
+      this.LookupCRLByNameIfDPNotPresent = ((sbx200kg.li) sbx200a8.md.a).a(value, this.LookupCRLByNameIfDPNotPresent);
     else if (SBStrUtils.__Global.StringEquals(name, "SkipSubjectNameIfAltNameExists", true))
-      this.SkipSubjectNameIfAltNameExists = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.SkipSubjectNameIfAltNameExists);
+      this.SkipSubjectNameIfAltNameExists = ((sbx200kg.li) sbx200a8.md.a).a(value, this.SkipSubjectNameIfAltNameExists);
     else if (SBStrUtils.__Global.StringEquals(name, "WeakAlgorithmHandlingMode", true))
-      this.WeakAlgorithmHandlingMode = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.WeakAlgorithmHandlingMode);
+      this.WeakAlgorithmHandlingMode = ((sbx200kg.li) sbx200a8.md.a).a(value, this.WeakAlgorithmHandlingMode);
     else if (SBStrUtils.__Global.StringEquals(name, "CrossCertificationValidationStrategy", true))
-      this.CrossCertificationValidationStrategy = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.CrossCertificationValidationStrategy);
+      this.CrossCertificationValidationStrategy = ((sbx200kg.li) sbx200a8.md.a).a(value, this.CrossCertificationValidationStrategy);
     else if (SBStrUtils.__Global.StringEquals(name, "CacheValidityTime", true))
-      this.CacheValidityTime = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.CacheValidityTime);
+      this.CacheValidityTime = ((sbx200kg.li) sbx200a8.md.a).a(value, this.CacheValidityTime);
     else if (SBStrUtils.__Global.StringEquals(name, "CustomTSLs", true))
       this.qualifiedInfo.CustomTSLs = sbx200a8.md.a.b(value);
     else if (SBStrUtils.__Global.StringEquals(name, "UseMicrosoftCTL", true))
-      this.UseMicrosoftCTL = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.UseMicrosoftCTL);
+      this.UseMicrosoftCTL = ((sbx200kg.li) sbx200a8.md.a).a(value, this.UseMicrosoftCTL);
     else if (SBStrUtils.__Global.StringEquals(name, "IgnoreOCSPNoCheckExtension", true))
-      this.validator.IgnoreOCSPNoCheckExtension = ((global::sbx200kg.li) sbx200a8.md.a).a(value, this.validator.IgnoreOCSPNoCheckExtension);
+      this.validator.IgnoreOCSPNoCheckExtension = ((sbx200kg.li) sbx200a8.md.a).a(value, this.validator.IgnoreOCSPNoCheckExtension);
     else
       base.cc(name, value);
   }
@@ -1520,22 +1520,22 @@ public class sbx200a8 : sbx200kg
   /// </summary>
   public int ag()
   {
-    return global::sbx200kj.a(this.validator.WeakAlgorithmHandlingMode);
+    return sbx200kj.a(this.validator.WeakAlgorithmHandlingMode);
   }
 
   public void d(int value)
   {
-    this.validator.WeakAlgorithmHandlingMode = global::sbx200kj.g(value);
+    this.validator.WeakAlgorithmHandlingMode = sbx200kj.g(value);
   }
 
   public int ah()
   {
-    return global::sbx200kj.a(this.validator.CrossCertificationValidationStrategy);
+    return sbx200kj.a(this.validator.CrossCertificationValidationStrategy);
   }
 
   public void e(int value)
   {
-    this.validator.CrossCertificationValidationStrategy = global::sbx200kj.h(value);
+    this.validator.CrossCertificationValidationStrategy = sbx200kj.h(value);
   }
 
   public int ai()
@@ -1628,8 +1628,8 @@ public class sbx200a8 : sbx200kg
     this.tlsSettings = new sbx200ag();
     this.state = new sbx200rk();
     this.validationMoment = SBUtils.__Global.DateTimeUtcNow();
-    this.qualifiedInfo = new sbx200lf();
-    global::sbx200k8.a().j();
+    this.qualifiedInfo = new nsoftware.SecureBlackbox.sbx200lf();
+    sbx200k8.a().j();
   }
 
   /// <summary>
@@ -1679,7 +1679,7 @@ public class sbx200a8 : sbx200kg
     this.tlsSettings = (sbx200ag) obj;
     obj = (object) this.qualifiedInfo;
     global::sbx200jo.a(ref obj);
-    this.qualifiedInfo = (sbx200lf) obj;
+    this.qualifiedInfo = (nsoftware.SecureBlackbox.sbx200lf) obj;
     base.cj();
   }
 
@@ -1756,7 +1756,7 @@ public class sbx200a8 : sbx200kg
       this.a(0, "CertificateValidator.BeforeValidate.Validator", (object) this.validator);
       if (global::sbx200jo.e(this.validationMoment))
         this.validationMoment = SBUtils.__Global.DateTimeUtcNow();
-      this.validator.ValidateForSMIME(this.certificate.NativeCertificate, emailAddress, (string) null, true, this.validationMoment, ref validity, ref reason);
+      this.validator.ValidateForSMIME(this.certificate.NativeCertificate, emailAddress, (SBCustomCertStorage.TElCustomCertStorage) null, true, this.validationMoment, ref validity, ref reason);
       this.a(0, "CertificateValidator.AfterValidate.Validator", (object) this.validator);
     }
     finally
@@ -2299,7 +2299,7 @@ public class sbx200a8 : sbx200kg
   /// Singleton type descriptor. ce reports the component type, cf creates instances, and cg and ch
   /// pass this descriptor to the static b and a methods.
   /// </summary>
-  public class md : global::sbx200kg.li
+  public class md : sbx200kg.li
   {
     public static readonly sbx200a8.md a = new sbx200a8.md();
 

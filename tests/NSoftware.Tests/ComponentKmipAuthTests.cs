@@ -342,5 +342,44 @@ namespace NSoftware.Tests
 			parts.AddRange(core.aj());
 			Assert.Equal(cbc, parts.ToArray());
 		}
+
+		[Fact]
+		public void CertificatevalidatorRefusesWithoutLicence()
+		{
+			using var v = new Certificatevalidator();
+			v.OfflineMode = true;
+			Assert.True(v.OfflineMode);
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => v.Validate());
+		}
+
+		[Fact]
+		public void CertificateValidatorCoreRecordsTheVerdictOfAGatedRun()
+		{
+			using var caKey = System.Security.Cryptography.RSA.Create(2048);
+			var caReq = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=Test CA", caKey, System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1);
+			caReq.CertificateExtensions.Add(new System.Security.Cryptography.X509Certificates.X509BasicConstraintsExtension(true, false, 0, true));
+			caReq.CertificateExtensions.Add(new System.Security.Cryptography.X509Certificates.X509KeyUsageExtension(System.Security.Cryptography.X509Certificates.X509KeyUsageFlags.KeyCertSign, true));
+			using var ca = caReq.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
+			using var leafKey = System.Security.Cryptography.RSA.Create(2048);
+			var leafReq = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=leaf.example.test", leafKey, System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1);
+			using var leaf = leafReq.Create(ca, DateTimeOffset.UtcNow.AddHours(-1), DateTimeOffset.UtcNow.AddMonths(1), new byte[] { 1, 2, 3, 4 });
+			byte[] caDer = ca.RawData, leafDer = leaf.RawData;
+
+			using var core = new sbx200a8(null, null);
+			Assert.Throws<sbx200n>(() => core.DoValidate());
+			core.SetCertificate(new sbx200w(leafDer, 0, leafDer.Length));
+			var trusted = new sbx200u();
+			trusted.Add(new sbx200w(caDer, 0, caDer.Length));
+			core.SetTrustedCertificates(trusted);
+			core.SetRevocationCheck(0);
+			core.SetOfflineMode(true);
+			core.SetUseSystemCertificates(false);
+			Assert.Equal(0, core.GetRevocationCheck());
+			// the chain reaches the trusted CA, whose own check is licence-gated; what the run used (leaf and CA) is
+			// still copied into the core's state
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => core.DoValidate());
+			Assert.Equal(2, core.GetUsedCertificates().Count);
+			Assert.Single(core.GetTrustedCertificates());
+		}
 	}
 }
