@@ -377,7 +377,7 @@ public interface sbx200g7 {
 }
 
 /// <summary>Events of Xadessigner (no member called yet by a core class in the files).</summary>
-public interface sbx200g8 {
+public partial interface sbx200g8 {
 }
 
 /// <summary>Events of Soapsigner the core raises.</summary>

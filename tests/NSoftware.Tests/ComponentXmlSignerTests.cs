@@ -1,0 +1,52 @@
+using System;
+using System.IO;
+using nsoftware.SecureBlackbox;
+using Xunit;
+
+namespace NSoftware.Tests
+{
+	public class ComponentXmlSignerTests
+	{
+		[Fact]
+		public void XmlSignerRefusesSignWithoutLicence()
+		{
+			using var signer = new Xmlsigner();
+			signer.InputBytes = System.Text.Encoding.UTF8.GetBytes("<doc/>");
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => signer.Sign());
+		}
+
+		[Fact]
+		public void XmlSignerCoreChecksInputOutputTypeAndCertificateBeforeSigning()
+		{
+			var core = new sbx200ha(null, null);
+			// no input at all
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.ex()).a());
+			// input file and input stream both given
+			string missing = Path.Combine(Path.GetTempPath(), "sbg1s-" + Guid.NewGuid().ToString("N") + ".xml");
+			core.au(missing);
+			core.a(new MemoryStream(new byte[] { 60 }));
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.ex()).a());
+			// the input file does not exist
+			core.a((Stream)null);
+			Assert.Equal(33554433, Assert.Throws<sbx200n>(() => core.ex()).a());
+			// output file and output stream both given
+			core.au("");
+			core.d(System.Text.Encoding.UTF8.GetBytes("<doc/>"));
+			core.av(missing);
+			core.b(new MemoryStream());
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.ex()).a());
+			// no signature type
+			core.b((Stream)null);
+			core.l(0);
+			Assert.Equal("No signature type is specified", Assert.Throws<sbx200n>(() => core.ex()).Message);
+			// no signing certificate for a local signature
+			core.l(4);
+			Assert.Equal("No signing certificate is provided", Assert.Throws<sbx200n>(() => core.ex()).Message);
+			Assert.False(File.Exists(missing));
+			// config names keep their values in the core
+			core.ce("SignatureID=Sig1");
+			Assert.Equal("Sig1", core.ce("SignatureID"));
+			core.cj();
+		}
+	}
+}
