@@ -48,5 +48,31 @@ namespace NSoftware.Tests
 			Assert.Equal("Sig1", core.ce("SignatureID"));
 			core.cj();
 		}
+	
+		[Fact]
+		public void XadesSignerRefusesSignAndUpgradeWithoutLicence()
+		{
+			using var signer = new Xadessigner();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => signer.Sign());
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => signer.Upgrade(2));
+		}
+
+		[Fact]
+		public void XadesSignerCoreKeepsXadesSettingsAndChecksTheDocumentBeforeUpdating()
+		{
+			var core = new sbx200g9(null, null);
+			core.a(3);
+			core.b(2);
+			core.a(true);
+			Assert.Equal(3, core.g());
+			Assert.Equal(2, core.h());
+			Assert.True(core.f());
+			// no input at all
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.f(1)).a());
+			// a document without a signature
+			core.d(System.Text.Encoding.UTF8.GetBytes("<doc><a>1</a></doc>"));
+			Assert.Equal("Failed to load signature data", Assert.Throws<sbx200n>(() => core.g(2)).Message);
+			core.cj();
+		}
 	}
 }

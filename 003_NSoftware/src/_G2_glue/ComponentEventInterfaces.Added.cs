@@ -373,7 +373,7 @@ public interface sbx200g5 : sbx200ca {
 }
 
 /// <summary>Events of Xadessigner (no member called yet by a core class in the files).</summary>
-public interface sbx200g7 {
+public partial interface sbx200g7 {
 }
 
 /// <summary>Events of Xadessigner (no member called yet by a core class in the files).</summary>

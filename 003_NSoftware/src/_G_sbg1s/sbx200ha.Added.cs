@@ -180,6 +180,21 @@ public partial class sbx200ha : sbx200kg
 		}
 	}
 
+	/// <summary>The XAdES signer the XML signer takes (the XAdES core's), or null.</summary>
+	protected virtual SBXMLAdESIntf.TElXAdESSigner ba() { return null; }
+
+	/// <summary>Hook after the signer is set up (references, key, methods), before the signature is generated.</summary>
+	protected virtual void bc(SBXMLSig.TElXMLSigner signer) { }
+
+	/// <summary>Hook after the signature is generated, before it is saved.</summary>
+	protected virtual void bb(SBXMLSig.TElXMLSigner signer) { }
+
+	/// <summary>Hook after the signature is saved.</summary>
+	protected virtual void be(SBXMLSig.TElXMLSigner signer) { }
+
+	/// <summary>Hook at the end of every signing run.</summary>
+	protected virtual void bf() { }
+
 	/// <summary>Input and output checks shared by all signing calls.</summary>
 	protected void dc0()
 	{
@@ -270,6 +285,7 @@ public partial class sbx200ha : sbx200kg
 		dc1();
 		SBXMLSig.TElXMLSigner signer = new SBXMLSig.TElXMLSigner(null);
 		SBXMLSec.TElXMLKeyInfoX509Data keyData = null;
+		SBXMLAdESIntf.TElXAdESSigner xadesSigner = null;
 		dlx = signer;
 		dmm = new SBCustomCertStorage.TElMemoryCertStorage();
 		try
@@ -314,6 +330,10 @@ public partial class sbx200ha : sbx200kg
 				signer.RemoteSigningParams.ExternalHashCalculation = dnn.ExternalHashCalculation;
 				signer.OnRemoteSign += this.a;
 			}
+			xadesSigner = ba();
+			if (xadesSigner != null)
+				signer.XAdESProcessor = xadesSigner;
+			bc(signer);
 			a(0, "XMLSigner.BeforeSign.Signer", signer);
 			try
 			{
@@ -325,8 +345,14 @@ public partial class sbx200ha : sbx200kg
 					signer.GenerateSignature();
 					signer.Signature.SignaturePrefix = sbx200ky.a(dnk);
 					if (!sbx200jo.y(dnc))
+					{
 						signer.Signature.ID = dnc;
+						if (xadesSigner != null && xadesSigner.QualifyingProperties != null)
+							xadesSigner.QualifyingProperties.Target = "#" + dnc;
+					}
+					bb(signer);
 					signer.Save(ref node);
+					be(signer);
 				}
 				if (dmh == 1 && node is SBXMLCore.TElXMLDOMDocument && node != dlv)
 				{
@@ -343,9 +369,11 @@ public partial class sbx200ha : sbx200kg
 		{
 			object o = keyData; sbx200jo.a(ref o);
 			o = signer; sbx200jo.a(ref o);
+			o = xadesSigner; sbx200jo.a(ref o);
 			o = dmm; sbx200jo.a(ref o);
 			dmm = null;
 			dlx = null;
+			bf();
 		}
 		dc2();
 		return result;
