@@ -81,5 +81,25 @@ namespace NSoftware.Tests
 			Assert.Equal("urn:f", core.a("Value=alice;Format=urn:f", "Format"));
 			Assert.Equal(1048580, Assert.Throws<nsoftware.SecureBlackbox.sbx200n>(() => core.a("Value=alice", "Colour")).a());
 		}
+
+		[Fact]
+		public void PdfSignatureWrapperReachesTheGlueSlotsByTheirRules()
+		{
+			using var sig = new PDFSignature();
+			// the hash algorithm slot falls back to SHA256 when cleared; the filter slot keeps what it is given
+			sig.HashAlgorithm = "";
+			sig.FilterName = "Adobe.PPKLite";
+			Assert.Equal("SHA256", sig.HashAlgorithm);
+			Assert.Equal("Adobe.PPKLite", sig.FilterName);
+			// allowed changes keep only the two change bits
+			sig.AllowedChanges = (PDFSignatureAllowedChanges)7;
+			Assert.Equal(PDFSignatureAllowedChanges.psacAll, sig.AllowedChanges);
+			sig.Certification = true;
+			sig.Page = 2;
+			var copy = (PDFSignature)sig.Clone();
+			sig.Page = 5;
+			Assert.True(copy.Certification);
+			Assert.Equal(2, copy.Page);
+		}
 	}
 }
