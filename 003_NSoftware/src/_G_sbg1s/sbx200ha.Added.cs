@@ -379,7 +379,8 @@ public partial class sbx200ha : sbx200kg
 		return result;
 	}
 
-	/// <summary>Where the signature goes: a new document (detached), the XMLElement node or the document element.</summary>
+	/// <summary>Where the signature goes: a new document (detached), the XMLElement node or the document element (enveloped:
+	/// appended to it; enveloping: the engine wraps it in the signature's Object and puts the signature in its place).</summary>
 	protected SBXMLCore.TElXMLDOMNode dc3()
 	{
 		if (dmh == 1)
@@ -391,8 +392,6 @@ public partial class sbx200ha : sbx200kg
 				sbx200jo.b(1048580, "The XML element to place the signature into was not found");
 			return target;
 		}
-		if (dmh == 2)
-			return dlv;
 		return dlv.DocumentElement;
 	}
 
