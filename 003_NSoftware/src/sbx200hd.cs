@@ -7,7 +7,7 @@ using System.IO;
  * Represents an instrument for validation of XAdES signatures.
  */
 [sbx200jc("XAdESVerifier", 1797, "")]
-public class sbx200hd : sbx200he
+public partial class sbx200hd : sbx200he
 {
     #region Pseudo Constructors
     /// <summary>

@@ -10,7 +10,7 @@ namespace nsoftware.SecureBlackbox
 	/// the implementation raises the Fire* callbacks. Every public property forwards to the
 	/// implementation and converts SBInternalException into a public exception type.
 	/// </summary>
-	public class Xadesverifier :IDisposable, IXadesverifierEventSink, IXadesverifierHost, ISBComponent
+	public partial class Xadesverifier :IDisposable, IXadesverifierEventSink, IXadesverifierHost, ISBComponent
     {
         private XadesverifierImpl obj;
         
