@@ -56,7 +56,7 @@ namespace nsoftware.SecureBlackbox {
     /// if construction below fails.
     /// </summary>
     public Pgpkeymanager(System.ComponentModel.IContainer container, string rtk) {
-      if (container != null) container.Add(this);
+      if (container != null) container.Add(this as System.ComponentModel.IComponent);
       sbx200f.a();
       try {
         syncObj = new object();
