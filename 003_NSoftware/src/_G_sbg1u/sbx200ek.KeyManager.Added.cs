@@ -183,8 +183,8 @@ public partial class sbx200ek
 		NeedKey();
 		if (string.IsNullOrEmpty(A_0))
 			sbx200jo.b(ErrorInvalidParameter, "The filename is not set");
-		using (FileStream fs = new FileStream(A_0, FileMode.Create, FileAccess.Write))
-			a(fs);
+		// Written once the export is made, so a refused export leaves no file.
+		File.WriteAllBytes(A_0, m());
 	}
 
 	// ExportPublicToFile
@@ -193,8 +193,7 @@ public partial class sbx200ek
 		if (string.IsNullOrEmpty(A_0))
 			sbx200jo.b(ErrorInvalidParameter, "The filename is not set");
 		NeedKey();
-		using (FileStream fs = new FileStream(A_0, FileMode.Create, FileAccess.Write))
-			b(fs);
+		File.WriteAllBytes(A_0, n());
 	}
 
 	// Export
