@@ -301,7 +301,7 @@ public partial class sbx200ek
 	}
 
 	// RemoveSubkey
-	public new void a(int A_0)
+	public void a(int A_0)
 	{
 		NeedMainKey();
 		if (SecretMain() != null)
@@ -465,7 +465,7 @@ public partial class sbx200ek
 		sbx200jo.e();
 	}
 
-	public new void d(int A_0)
+	public void d(int A_0)
 	{
 		NeedMainKey();
 		sbx200jo.e();
