@@ -352,7 +352,7 @@ public interface sbx200fs {
 }
 
 /// <summary>Events of Sftpclient (no member called yet by a core class in the files).</summary>
-public interface sbx200fw {
+public partial interface sbx200fw {
 }
 
 /// <summary>Events of Webdavserver the core raises.</summary>
