@@ -40,6 +40,11 @@ namespace nsoftware.SecureBlackbox {
 			pg_sftp = new SBSimpleSftp.TElSimpleSFTPClient();
 			pg_sftp.KeyStorage = pg_fkeystore;
 			pg_sftp.OnProgress += pg_sftp_OnProgress;
+			pg_sftp.OnKeyValidate += pg_sftp_OnKeyValidate;
+			pg_sftp.OnAuthenticationFailed += pg_sftp_OnAuthenticationFailed;
+			pg_sftp.OnAuthenticationSuccess += pg_sftp_OnAuthenticationSuccess;
+			pg_sftp.OnBanner += pg_sftp_OnBanner;
+			pg_sftp.OnError += pg_sftp_OnError;
 			pg_connectinfo = new sbx200fy();
 			pg_extcryptoparams = new sbx200ab();
 			pg_proxy = new sbx200ae();
@@ -67,6 +72,46 @@ namespace nsoftware.SecureBlackbox {
 				bool[] cancel = new bool[] { Cancel };
 				pg_sys.FireProgress(Total, Current, cancel);
 				Cancel = cancel[0];
+			}
+		}
+
+		/// <summary>The server's key is kept (ServerKey, connection info); the trust decision is the simple client's own.</summary>
+		protected internal void pg_sftp_OnKeyValidate(object A_0, SBSSHKeyStorage.TElSSHKey A_1, ref bool A_2)
+		{
+			if (FServerKey == null) {
+				FServerKey = new sbx200f0();
+			}
+			FServerKey.a(A_1);
+			pg_connectinfo.ServerKeyFingerprint = A_1.FingerprintSHA256String;
+			pg_connectinfo.ServerKeyBits = A_1.Bits;
+		}
+
+		protected internal void pg_sftp_OnAuthenticationFailed(object A_0, int A_1)
+		{
+			if (pg_sys != null) {
+				pg_sys.FireAuthFailed(A_1);
+			}
+		}
+
+		protected internal void pg_sftp_OnAuthenticationSuccess(object A_0)
+		{
+			if (pg_sys != null) {
+				pg_sys.FireAuthSucceeded();
+			}
+		}
+
+		/// <summary>Errors of the connection raise Error; the failing call itself reports the failure.</summary>
+		protected internal void pg_sftp_OnError(object A_0, int A_1, bool A_2, bool A_3)
+		{
+			if (pg_sys != null) {
+				pg_sys.FireError(A_1, "");
+			}
+		}
+
+		protected internal void pg_sftp_OnBanner(object A_0, byte[] A_1, byte[] A_2)
+		{
+			if (pg_sys != null) {
+				pg_sys.FireBanner(A_1, A_2);
 			}
 		}
 
