@@ -52,6 +52,24 @@ namespace nsoftware.SecureBlackbox
 		{
 			core.a(error);
 		}
+
+		/// <summary>The same under Messageencryptor's name.</summary>
+		public static void ReportException(this sbx200t core, sbx200n error)
+		{
+			core.a(error);
+		}
+
+		/// <summary>The same under Oauthclient's name.</summary>
+		public static void ReportEventError(this sbx200t core, sbx200n error)
+		{
+			core.a(error);
+		}
+
+		/// <summary>The same under Xmldecryptor's and Xadesverifier's name.</summary>
+		public static void HandleEventException(this sbx200t core, sbx200n error)
+		{
+			core.a(error);
+		}
 	}
 
 	/// <summary>A component that takes the core's supercore interceptions (sbx200p under the component files' name).</summary>

@@ -31,13 +31,4 @@ namespace nsoftware.SecureBlackbox
 		public static global::ConnectionInfo GetConnectionInfo(this global::SecureBlackbox.sbx200df c) { return c.d3(); }
 		public static sbx200ab GetExternalCrypto(this global::SecureBlackbox.sbx200df c) { return c.d4(); }
 	}
-
-	/// <summary>The component's report of an exception thrown by its own event handler, handed to the core.</summary>
-	internal static class ComponentCoreEventErrors
-	{
-		public static void ReportEventError(this sbx200t core, sbx200n error)
-		{
-			core.a(error);
-		}
-	}
 }

@@ -20,18 +20,6 @@ public interface sbx200c4
 {
 }
 
-namespace nsoftware.SecureBlackbox
-{
-	/// <summary>Messageencryptor's name for handing the core the error one of its event handlers raised.</summary>
-	public static class ComponentCoreReportNames
-	{
-		public static void ReportException(this sbx200t core, sbx200n error)
-		{
-			core.a(error);
-		}
-	}
-}
-
 namespace nsoftware.SecureBlackbox.Sharp
 {
 	/// <summary>
