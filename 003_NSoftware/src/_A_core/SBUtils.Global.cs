@@ -953,6 +953,38 @@ namespace SBUtils
 		public SBEnumTypeAttribute(string Name) { this.Name = Name; }
 	}
 
+	/// <summary>Names a published component class, with its code and parent.</summary>
+	[AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
+	public class SBComponentAttribute : Attribute
+	{
+		public string Name;
+		public int ID;
+		public string Parent;
+		public SBComponentAttribute(string Name, int ID, string Parent) { this.Name = Name; this.ID = ID; this.Parent = Parent; }
+	}
+
+	/// <summary>Marks a property published as a configuration setting.</summary>
+	[AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
+	public class SBConfigPropertyAttribute : Attribute
+	{
+	}
+
+	/// <summary>Names the enumeration a published property takes its values from.</summary>
+	[AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
+	public class SBEnumPropertyAttribute : Attribute
+	{
+		public string Name;
+		public SBEnumPropertyAttribute(string Name) { this.Name = Name; }
+	}
+
+	/// <summary>Names a method that must be called for the marked member to work.</summary>
+	[AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
+	public class SBRequiredMethodAttribute : Attribute
+	{
+		public string Name;
+		public SBRequiredMethodAttribute(string Name) { this.Name = Name; }
+	}
+
 	/// <summary>Names the type group (name, id, parent) a class belongs to.</summary>
 	[AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
 	public class SBOwnTypeAttribute : Attribute
