@@ -80,5 +80,127 @@ namespace NSoftware.Tests
 					() => idp.SaveMetadataToStream(new System.IO.MemoryStream())).GetBaseException());
 			}
 		}
+	
+		// ---- Samlwriter (sbg1y): its core writes through the library's SAML engine; the SAML reader core reads it back ----
+
+		[Fact]
+		public void WriterComponentRefusesWithoutLicence()
+		{
+			using (var writer = new Samlwriter())
+			{
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => writer.CreateNew((int)SamlwriterOutputTypes.cstyResponse));
+			}
+		}
+
+		[Fact]
+		public void WriterCoreResponseWithAssertionsReadsBackThroughTheReaderCore()
+		{
+			using var writer = new SamlwriterCore(null, null);
+			writer.CreateNew((int)SamlwriterOutputTypes.cstyResponse);
+			writer.SetIssuer("Format=urn:oasis:names:tc:SAML:2.0:nameid-format:entity;Value=https://idp.example.test");
+			writer.SetInResponseTo("req-17");
+			writer.SetDestination("https://sp.example.test/acs");
+			writer.GetResponse().StatusCodeValue = "urn:oasis:names:tc:SAML:2.0:status:Success";
+
+			writer.GetAssertionInfo().AssertionType = 2;
+			writer.GetAssertionInfo().ConditionsNotBefore = "2026-12-14T03:00:00Z";
+			writer.GetAssertionInfo().ConditionsNotOnOrAfter = "2026-12-14T04:00:00Z";
+			writer.SetAssertionIssuer("Value=https://idp.example.test");
+			writer.SetAssertionSubjectID("Format=urn:oasis:names:tc:SAML:2.0:nameid-format:persistent;Value=alice");
+			writer.GetAssertionConditions().Add(new sbx200iq { ConditionType = 0, AudienceList = "https://sp.example.test\r\n" });
+			writer.GetAssertionStatements().Add(new sbx200ix { StatementType = 1 });
+			// one attribute names its statement, the other names none: both go into the attribute statement
+			writer.GetAssertionAttributes().Add(new nsoftware.SecureBlackbox.GlueObjects.SAMLAttribute { Name = "mail", Values = "ContentType=xs:string;Value=alice@example.test\r\n", StatementIndex = 0 });
+			writer.GetAssertionAttributes().Add(new nsoftware.SecureBlackbox.GlueObjects.SAMLAttribute { Name = "uid", Values = "ContentType=xs:string;Value=alice\r\n", StatementIndex = -1 });
+			Assert.Equal(0, writer.AddAssertion());
+			writer.ClearAssertion();
+			writer.GetAssertionInfo().AssertionType = 0;
+			writer.GetAssertionInfo().IDRef = "ref-2";
+			// a response holds no references; the assertion's advice does
+			Assert.Equal(1048580, Assert.Throws<sbx200n>(() => writer.AddAssertion()).a());
+			Assert.Equal(0, writer.AddAdviceAssertion(0));
+			Assert.Equal(1, writer.GetAssertionCount());
+
+			string xml = writer.Save();
+			Assert.StartsWith("<?xml", xml);
+			using var reader = new nsoftware.IPWorksSSL.sbx200e9(null, null);
+			reader.b(xml);
+			Assert.Equal((int)SamlwriterOutputTypes.cstyResponse, reader.a1());
+			Assert.Equal("Format=urn:oasis:names:tc:SAML:2.0:nameid-format:entity;Value=https://idp.example.test", reader.m());
+			Assert.Equal("req-17", reader.h());
+			Assert.Equal("https://sp.example.test/acs", reader.j());
+			Assert.Equal("urn:oasis:names:tc:SAML:2.0:status:Success", reader.al().StatusCodeValue);
+			Assert.Equal(1, reader.@as());
+			reader.b(0);
+			Assert.Equal(2, reader.ao().AssertionType);
+			Assert.Equal("Format=urn:oasis:names:tc:SAML:2.0:nameid-format:persistent;Value=alice", reader.r());
+			Assert.Equal(new DateTime(2026, 12, 14, 4, 0, 0), SBUtils.__Global.ISO8601TimeToDateTime(reader.ao().ConditionsNotOnOrAfter));
+			Assert.Equal("https://sp.example.test\r\n", reader.t()[0].AudienceList);
+			Assert.Single(reader.y());
+			Assert.Equal(1, reader.y().a(0).StatementType);
+			Assert.Equal(2, reader.au().Count);
+			Assert.Equal("mail", reader.au().GetAttribute(0).Name);
+			Assert.Equal(0, reader.au().GetAttribute(1).StatementIndex);
+			Assert.Equal("ContentType=xs:string;Value=alice\r\n", reader.au().GetAttribute(1).Values);
+			Assert.Equal(1, reader.ao().AdviceAssertionCount);
+			reader.a(0, 0);
+			Assert.Equal(0, reader.ao().AssertionType);
+			Assert.Equal("ref-2", reader.ao().IDRef);
+		}
+
+		[Fact]
+		public void WriterCoreRequestThroughRedirectBindingAndArtifactReadBack()
+		{
+			using var writer = new SamlwriterCore(null, null);
+			writer.CreateNew((int)SamlwriterOutputTypes.cstyLogoutRequest);
+			writer.SetIssuer("Value=https://sp.example.test");
+			writer.GetLogoutRequest().NameID = "Format=urn:oasis:names:tc:SAML:2.0:nameid-format:transient;Value=bob";
+			writer.GetLogoutRequest().SessionIndexes = "s-1\r\n";
+			writer.SetBinding((int)SamlwriterBindings.csbtRedirect);
+			writer.GetRedirectBinding().URL = "https://idp.example.test/slo";
+			writer.GetRedirectBinding().RelayState = "rs-9";
+			string url = writer.Save();
+			Assert.StartsWith("https://idp.example.test/slo?SAMLRequest=", url);
+
+			using var reader = new nsoftware.IPWorksSSL.sbx200e9(null, null);
+			reader.c(true);
+			reader.b(url);
+			Assert.Equal((int)SamlwriterOutputTypes.cstyLogoutRequest, reader.a1());
+			Assert.Equal((int)SamlwriterBindings.csbtRedirect, reader.af());
+			Assert.Equal("Format=urn:oasis:names:tc:SAML:2.0:nameid-format:transient;Value=bob", reader.aa().NameID);
+			Assert.Equal("s-1\r\n", reader.aa().SessionIndexes);
+			Assert.Equal(writer.GetID(), reader.ab());
+			Assert.Equal("rs-9", reader.az().RelayState);
+
+			// the artifact binding sends the Artifact item: its source ID is made from the URI, a message handle drawn
+			writer.SetBinding((int)SamlwriterBindings.csbtArtifact);
+			writer.GetArtifact().SetURI("https://idp.example.test");
+			writer.GetArtifact().SetEndpointIndex(3);
+			reader.b(writer.Save());
+			Assert.Equal((int)SamlwriterBindings.csbtRedirect, reader.af());
+			Assert.Equal(3, reader.aj().GetEndpointIndex());
+			Assert.Equal(System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes("https://idp.example.test")), reader.aj().GetSourceID());
+			Assert.Equal(writer.GetArtifact().GetMessageHandle(), reader.aj().GetMessageHandle());
+			Assert.Equal(20, reader.aj().GetMessageHandle().Length);
+		}
+
+		[Fact]
+		public void WriterCoreRefusesWhatItCannotWrite()
+		{
+			using var writer = new SamlwriterCore(null, null);
+			// nothing created yet
+			Assert.Equal(30408710, Assert.Throws<sbx200n>(() => writer.Save()).a());
+			writer.CreateNew((int)SamlwriterOutputTypes.cstyAuthnRequest);
+			// only a response and an authorization decision query carry assertions
+			Assert.Equal(1048580, Assert.Throws<sbx200n>(() => writer.AddAssertion()).a());
+			// signing without a certificate
+			writer.SetSign(true);
+			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => writer.Save()).a());
+			writer.SetSign(false);
+			// the engine has no PAOS binding; an unknown binding value is refused when set
+			writer.SetBinding((int)SamlwriterBindings.csbtPAOS);
+			Assert.Equal(30408706, Assert.Throws<sbx200n>(() => writer.Save()).a());
+			Assert.Equal(30408706, Assert.Throws<sbx200n>(() => writer.SetBinding(6)).a());
+		}
 	}
 }
