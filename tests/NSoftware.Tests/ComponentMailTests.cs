@@ -116,5 +116,70 @@ namespace NSoftware.Tests
 			var err = Assert.Throws<nsoftware.SecureBlackbox.sbx200n>(() => other.a(new System.IO.MemoryStream(), "pw"));
 			Assert.Equal(1048578, err.a());
 		}
+
+		// sbg1x: the Mailwriter component; its address wrappers stand on the glue's address (sbx200cu) and list (sbx200cs).
+		[Fact]
+		public void MailwriterTakesMessageAndAddressesThenRefusesToAttachOrSaveWithoutLicence()
+		{
+			using var w = new Mailwriter();
+			var from = new MailAddressList();
+			from.Add(new MailAddress("Alice", "alice@example.test"));
+			from.Add(new MailAddress("carol@example.test"));
+			w.From = from;
+			w.Sender = new MailAddress("Desk", "desk@example.test");
+			w.SendTo.Add(new MailAddress("bob@example.test"));
+			w.Cc.Add(new MailAddress("Dan", "dan@example.test"));
+			w.Bcc.Add(new MailAddress("eve@example.test"));
+			w.ReplyTo.Add(new MailAddress("list@example.test"));
+			w.Message.Subject = "Hello";
+			w.Message.PlainText = "Body";
+
+			// each header reached the glue message the core writes its header from
+			MailMessage m = w.Message;
+			Assert.Equal("\"Alice\" <alice@example.test>, carol@example.test", m.From);
+			Assert.Equal("\"Desk\" <desk@example.test>", m.Sender);
+			Assert.Equal("bob@example.test", m.SendTo);
+			Assert.Equal("\"Dan\" <dan@example.test>", m.Cc);
+			Assert.Equal("eve@example.test", m.Bcc);
+			Assert.Equal("list@example.test", m.ReplyTo);
+			Assert.Equal("Hello", m.Subject);
+
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => w.AttachBytes(new byte[] { 1, 2, 3 }));
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => w.SaveToBytes());
+		}
+
+		[Fact]
+		public void MailAddressWrappersStandOnTheMailwritersGlueAddresses()
+		{
+			using var w = new Mailwriter();
+			// the wrapper list over the core's own list: an added address stays live in it, group names reach the message
+			MailAddressList to = w.SendTo;
+			var bob = new MailAddress("bob@example.test");
+			to.Add(bob);
+			to.Insert(0, new MailAddress("Ann", "ann@example.test"));
+			bob.DisplayName = "Bob";
+			bob.GroupName = "team";
+			Assert.True(to.Contains(bob));
+			Assert.Equal("\"Ann\" <ann@example.test>, \"team\": \"Bob\" <bob@example.test>;", w.Message.SendTo);
+			to.Remove(bob);
+			Assert.Equal("\"Ann\" <ann@example.test>", w.Message.SendTo);
+
+			// message text parsed by the core is read through the wrappers
+			w.Message.From = "Carol <carol@example.test>";
+			w.Message.Sender = "desk@example.test";
+			Assert.Equal("Carol", w.From[0].DisplayName);
+			Assert.Equal("carol@example.test", w.From[0].Address);
+			Assert.Equal("desk@example.test", w.Sender.Address);
+
+			// assigning a list copies its addresses into the core's list; the glue address refuses an empty address
+			var cc = new MailAddressList();
+			var dan = new MailAddress("dan@example.test");
+			cc.Add(dan);
+			w.Cc = cc;
+			dan.Address = "other@example.test";
+			Assert.Equal("dan@example.test", w.Cc[0].Address);
+			var err = Assert.Throws<SecureBlackboxException>(() => dan.Address = " ");
+			Assert.Equal(1048577, err.Code);
+		}
 	}
 }

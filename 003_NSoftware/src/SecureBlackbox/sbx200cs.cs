@@ -35,6 +35,20 @@ namespace SecureBlackbox
 			base.cj();
 		}
 		/// <summary>
+		/// Through IList (the MailAddressList wrapper hands in the core its MailAddress holds) the list keeps that
+		/// address itself, so the wrapper's item stays live in the list; the typed Add/Insert keep copies.
+		/// </summary>
+		int IList.Add(object value)
+		{
+			return d(value);
+		}
+		void IList.Insert(int index, object value)
+		{
+			m(index, value);
+			akn.Insert(index, value);
+			n(index, akn[index]);
+		}
+		/// <summary>
 		/// Named Addresses so callers without C# indexers see that name.
 		/// </summary>
 		[System.Runtime.CompilerServices.IndexerName("Addresses")]

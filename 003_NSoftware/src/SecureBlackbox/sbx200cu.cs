@@ -4,7 +4,7 @@ namespace SecureBlackbox
 	/// One mail address entry holding address, display name and group, each trimmed and passed
 	/// through sbx200me before it is stored.
 	/// </summary>
-	public class sbx200cu : sbx200hl
+	public partial class sbx200cu : sbx200hl
 	{
 		protected internal string bxg;
 		protected internal string bxh;

@@ -1,76 +1,46 @@
-using System;
-using SBMIME;
+// The MailAddress wrapper's core is the glue's mail address (the one the mail writer core and the simple message block
+// hand out): one class under both names.
+global using MailAddressCore = global::SecureBlackbox.sbx200cu;
 
-namespace nsoftware.SecureBlackbox
+namespace SecureBlackbox
 {
-	/// <summary>
-	/// The core of the MailAddress wrapper: an e-mail address with its display name (the MIME layer's
-	/// TElMailAddress: Address and Alias) and the name of the address group it is listed under (RFC 5322 group
-	/// syntax, "Group: a@b, c@d;"; empty when the address stands alone).
-	/// </summary>
-	public class MailAddressCore : IDisposable
+	/// <summary>The MailAddress wrapper's names of the glue address's accessors and copy.</summary>
+	public partial class sbx200cu
 	{
-		TElMailAddress address;
-		string groupName = "";
-
-		public MailAddressCore(string address) : this("", address)
-		{
-		}
-
-		public MailAddressCore(string displayName, string address)
-		{
-			this.address = new TElMailAddress(displayName ?? "", address ?? "");
-		}
-
-		MailAddressCore(TElMailAddress address, string groupName)
-		{
-			this.address = address;
-			this.groupName = groupName;
-		}
-
 		public string GetAddress()
 		{
-			return address.Address;
+			return f();
 		}
 
 		public void SetAddress(string value)
 		{
-			address.Address = value ?? "";
+			a(value);
 		}
 
 		public string GetDisplayName()
 		{
-			return address.Alias;
+			return g();
 		}
 
 		public void SetDisplayName(string value)
 		{
-			address.Alias = value ?? "";
+			b(value);
 		}
 
 		public string GetGroupName()
 		{
-			return groupName;
+			return h();
 		}
 
 		public void SetGroupName(string value)
 		{
-			groupName = value ?? "";
+			c(value);
 		}
 
 		/// <summary>An independent copy (the wrapper's Clone).</summary>
 		public object Duplicate()
 		{
-			return new MailAddressCore(address.Clone(), groupName);
-		}
-
-		public void Dispose()
-		{
-			if (address != null)
-			{
-				address.Dispose();
-				address = null;
-			}
+			return ex();
 		}
 	}
 }

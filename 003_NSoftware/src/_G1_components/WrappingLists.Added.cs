@@ -6,6 +6,8 @@ global using WrapItemHandler = nsoftware.SecureBlackbox.WrapDelegate;
 global using WrapCallback = nsoftware.SecureBlackbox.WrapDelegate;
 global using WrapperCreateDelegate = nsoftware.SecureBlackbox.WrapDelegate;
 global using WrapperEnumerator = nsoftware.SecureBlackbox.WrappingEnumerator;
+// The core list of MailAddressList is the glue's address list (the mail writer core hands it out).
+global using MailAddressListCore = global::SecureBlackbox.sbx200cs;
 
 using System.Collections;
 
@@ -44,11 +46,6 @@ namespace nsoftware.SecureBlackbox
 
 	/// <summary>The plain list a wrapper list's Clone fills with copies of its items.</summary>
 	public class ObjectList : ArrayList
-	{
-	}
-
-	/// <summary>The core list of MailAddressList: the address cores in order.</summary>
-	public class MailAddressListCore : ArrayList
 	{
 	}
 }
