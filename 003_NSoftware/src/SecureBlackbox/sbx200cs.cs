@@ -7,7 +7,7 @@ namespace SecureBlackbox
 	/// Typed list of sbx200cu address entries; a() and b() give the base list its list and item
 	/// types.
 	/// </summary>
-	public class sbx200cs : sbx200jp, IList
+	public partial class sbx200cs : sbx200jp, IList
 	{
 		protected internal sbx200cu a(int index)
 		{
@@ -33,20 +33,6 @@ namespace SecureBlackbox
 		public override void cj()
 		{
 			base.cj();
-		}
-		/// <summary>
-		/// Through IList (the MailAddressList wrapper hands in the core its MailAddress holds) the list keeps that
-		/// address itself, so the wrapper's item stays live in the list; the typed Add/Insert keep copies.
-		/// </summary>
-		int IList.Add(object value)
-		{
-			return d(value);
-		}
-		void IList.Insert(int index, object value)
-		{
-			m(index, value);
-			akn.Insert(index, value);
-			n(index, akn[index]);
 		}
 		/// <summary>
 		/// Named Addresses so callers without C# indexers see that name.
