@@ -149,7 +149,7 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
-		public void WriterCoreRequestThroughRedirectBindingAndArtifactReadBack()
+		public void WriterCoreRequestsThroughRedirectAndPostBindingsAndArtifactReadBack()
 		{
 			using var writer = new SamlwriterCore(null, null);
 			writer.CreateNew((int)SamlwriterOutputTypes.cstyLogoutRequest);
@@ -171,6 +171,33 @@ namespace NSoftware.Tests
 			Assert.Equal("s-1\r\n", reader.aa().SessionIndexes);
 			Assert.Equal(writer.GetID(), reader.ab());
 			Assert.Equal("rs-9", reader.az().RelayState);
+
+			// an AuthnRequest through the POST binding: the condition entries and the scoping IdP list come along
+			writer.CreateNew((int)SamlwriterOutputTypes.cstyAuthnRequest);
+			writer.GetAuthnRequest().SetAssertionConsumerServiceURL("https://sp.example.test/acs");
+			writer.GetAuthnRequest().SetNameIDPolicyFormat("urn:oasis:names:tc:SAML:2.0:nameid-format:transient");
+			writer.GetAuthnRequestConditions().Add(new sbx200iq { ConditionType = 0, AudienceList = "https://idp.example.test\r\n" });
+			writer.GetAuthnRequestScopingIDPList().Add(new sbx200ir { ProviderID = "https://idp2.example.test", Name = "Second" });
+			writer.SetBinding((int)SamlwriterBindings.csbtPOST);
+			writer.GetPOSTBinding().URL = "https://idp.example.test/sso";
+			// client mode: the posted body (the message in it); server mode: the self-posting page
+			string body = writer.Save();
+			Assert.StartsWith("SAMLRequest=", body);
+			Assert.Equal(writer.GetPOSTBinding().Body, Uri.UnescapeDataString(body.Substring(12)));
+			reader.a0().Mode = 1; // a server reads the posted body
+			reader.b(body);
+			Assert.Equal(writer.GetID(), reader.ab());
+			reader.a0().Mode = 0; // a client reads the page
+			writer.GetPOSTBinding().Mode = 1;
+			string form = writer.Save();
+			Assert.Contains("action=\"https://idp.example.test/sso\"", form);
+			reader.b(form);
+			Assert.Equal((int)SamlwriterOutputTypes.cstyAuthnRequest, reader.a1());
+			Assert.Equal((int)SamlwriterBindings.csbtPOST, reader.af());
+			Assert.Equal("https://sp.example.test/acs", reader.am().GetAssertionConsumerServiceURL());
+			Assert.Equal("https://idp.example.test\r\n", reader.z()[0].AudienceList);
+			Assert.Equal("https://idp2.example.test", reader.aw()[0].ProviderID);
+			Assert.Equal("Second", reader.aw()[0].Name);
 
 			// the artifact binding sends the Artifact item: its source ID is made from the URI, a message handle drawn
 			writer.SetBinding((int)SamlwriterBindings.csbtArtifact);

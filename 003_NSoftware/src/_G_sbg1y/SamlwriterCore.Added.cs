@@ -19,7 +19,6 @@ namespace nsoftware.SecureBlackbox
 	/// </summary>
 	public class SamlwriterCore : sbx200fa
 	{
-		protected ISamlwriterHost ownerComponent;
 		protected int outputType;
 		protected int binding;
 		protected bool addXMLHeader;
@@ -64,7 +63,6 @@ namespace nsoftware.SecureBlackbox
 
 		public SamlwriterCore(object owner, object syncObj) : base(owner, syncObj)
 		{
-			ownerComponent = owner as ISamlwriterHost;
 			outputType = 0;
 			binding = 0;
 			addXMLHeader = true;
@@ -618,7 +616,16 @@ namespace nsoftware.SecureBlackbox
 						if (request.Scoping == null)
 						{
 							request.Scoping = new TElSAMLScopingElement();
-							request.Scoping.ProxyCount = authnRequest.GetScopingProxyCount();
+							// a negative proxy count is the item's "not set"
+							if (authnRequest.GetScopingProxyCount() >= 0)
+							{
+								request.Scoping.ProxyCount = authnRequest.GetScopingProxyCount();
+							}
+						}
+						if (request.Scoping.IDPList == null)
+						{
+							// a new Scoping element has no IDPList
+							request.Scoping.IDPList = new TElSAMLIDPListElement();
 							request.Scoping.IDPList.GetComplete = authnRequest.GetScopingIDPListGetComplete();
 						}
 						for (int index = 0; index < scopingIDPList.Count; index++)
@@ -791,6 +798,12 @@ namespace nsoftware.SecureBlackbox
 						post.FormTemplate = postBinding.FormTemplate;
 					}
 					post.Mode = sbx200ss.b(postBinding.Mode);
+					if (post.Mode == TSBSAMLPOSTBindingMode.spmClient)
+					{
+						// the client form posts the Body as it is: the message goes into it, encoded as the server
+						// form encodes it (canonical XML, Base64)
+						post.Body = SBEncoding.__Global.Base64EncodeArray(SBStrUtils.__Global.StrToUTF8(document.DocumentElement.GetOuterXMLCanonical(1)), false);
+					}
 					string result = isRequest ? post.SaveRequest(document) : post.SaveResponse(document);
 					postBinding.Body = post.Body;
 					return result;

@@ -11,13 +11,12 @@ using System;
 namespace nsoftware.SecureBlackbox
 {
 	/// <summary>
-	/// The Samlwriter component as its core's owner: the core hands it its supercore interceptions (sbx200p) and the
-	/// component's error and notification events.
+	/// The Samlwriter component as its core's owner: the core base hands it its supercore interceptions (sbx200p); the
+	/// writer core raises no event of its own (it validates nothing, unlike the reader core, whose owner sbx200e8 takes
+	/// the signature events).
 	/// </summary>
 	public interface ISamlwriterHost : sbx200p
 	{
-		void FireError(int errorCode, string description);
-		void FireNotification(string eventID, string eventParam);
 	}
 
 	/* The exception that is thrown when an error occurs. 
