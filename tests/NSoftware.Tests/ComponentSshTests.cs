@@ -31,6 +31,11 @@ namespace NSoftware.Tests
 			string pub = Encoding.ASCII.GetString(core.a(1, ""));
 			Assert.StartsWith("ecdsa-sha2-nistp256 ", pub);
 			byte[] priv = core.a(0, "secret");
+			// each key has its own full-size random scalar and the point of that scalar, not the curve's base point
+			Assert.True(Array.FindAll(key.ECCD, b => b != 0).Length > 16);
+			var other = new sbx200gp(null, null);
+			other.a("ECDSA", "NISTP256", "", 0);
+			Assert.NotEqual(pub, Encoding.ASCII.GetString(other.a(1, "")));
 
 			// the glue key's constructor loads through the same core; the password-protected private key comes back whole
 			var loaded = new SBSSHTypes.SSHKey(priv, 0, priv.Length, "secret");

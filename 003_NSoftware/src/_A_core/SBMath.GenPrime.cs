@@ -11,7 +11,6 @@ namespace SBMath
 		/// </summary>
 		public static void LGenPrime(TLInt P, int Digits, bool Strong, TSBMathProgressFunc ProgressFunc, object Data, bool RaiseOnCancel)
 		{
-			int Bits = Digits * 32;
 			TLInt C = new TLInt();
 			while (true)
 			{
@@ -20,8 +19,8 @@ namespace SBMath
 					if (RaiseOnCancel) throw new EElMathException("Operation cancelled");
 					return;
 				}
-				LGenerate(ref C, Strong ? Bits - 1 : Bits);
-				BigInteger v = Big(C) | BigInteger.One;
+				LGenerate(ref C, Digits);
+				BigInteger v = (Strong ? Big(C) >> 1 : Big(C)) | BigInteger.One;
 				if (Strong)
 				{
 					Set(ref C, v);

@@ -224,10 +224,10 @@ namespace SBMath
 			Set(ref Dest, Big(Source) << (32 * Digits));
 		}
 
-		/// <summary>Sets A to a random number of Bits bits (the top bit set).</summary>
-		public static void LGenerate(ref TLInt A, int Bits)
+		/// <summary>Sets A to a random number of Digits 32-bit digits (the top bit set), as its callers size it.</summary>
+		public static void LGenerate(ref TLInt A, int Digits)
 		{
-			if (Bits < 1) Bits = 1;
+			int Bits = Digits < 1 ? 32 : Digits * 32;
 			byte[] b = new byte[(Bits + 7) / 8 + 1];
 			SBRandom.__Global.SBRndGenerate(b, 0, b.Length - 1);
 			BigInteger v = new BigInteger(b);

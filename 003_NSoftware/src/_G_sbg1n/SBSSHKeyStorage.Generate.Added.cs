@@ -109,9 +109,9 @@ namespace SBSSHKeyStorage
 				SBPublicKeyCrypto.TElECKeyMaterial ec = (SBPublicKeyCrypto.TElECKeyMaterial)material;
 				secret = null;
 				int size = 0;
-				SBECDSA.__Global.EncodePrivateKey(ec.D, ec.X, ec.Y, ec.Curve, ref secret, ref size);
+				SBECDSA.__Global.EncodePrivateKey(ec.D, ec.QX, ec.QY, ec.Curve, ref secret, ref size);
 				SBUtils.__Global.SetLength(ref secret, size);
-				SBECDSA.__Global.EncodePrivateKey(ec.D, ec.X, ec.Y, ec.Curve, ref secret, ref size);
+				SBECDSA.__Global.EncodePrivateKey(ec.D, ec.QX, ec.QY, ec.Curve, ref secret, ref size);
 				SBUtils.__Global.SetLength(ref secret, size);
 			}
 			else
