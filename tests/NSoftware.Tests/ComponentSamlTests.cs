@@ -212,6 +212,32 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void WriterCoreSigningAndEncryptionStopAtTheEnginesLicenceCheck()
+		{
+			using var key = System.Security.Cryptography.RSA.Create(2048);
+			var req = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=IdP", key,
+				System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1);
+			using var x509 = req.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
+			var cert = new sbx200w();
+			Assert.Equal(0, cert.NativeCertificate.LoadFromBufferPFX(x509.Export(System.Security.Cryptography.X509Certificates.X509ContentType.Pfx, "pw"), "pw"));
+
+			using var writer = new SamlwriterCore(null, null);
+			writer.SetSigningCertificate(cert);
+			writer.SetEncryptionCertificate(cert);
+			// an encrypted assertion goes to the engine's XML encryptor
+			writer.CreateNew((int)SamlwriterOutputTypes.cstyResponse);
+			writer.GetAssertionInfo().AssertionType = 3;
+			writer.SetAssertionIssuer("Value=https://idp.example.test");
+			writer.AddAssertion();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => writer.Save());
+			// a signed message goes to the engine's XML signer
+			writer.CreateNew((int)SamlwriterOutputTypes.cstyLogoutRequest);
+			writer.GetLogoutRequest().NameID = "Value=bob";
+			writer.SetSign(true);
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => writer.Save());
+		}
+
+		[Fact]
 		public void WriterCoreRefusesWhatItCannotWrite()
 		{
 			using var writer = new SamlwriterCore(null, null);
