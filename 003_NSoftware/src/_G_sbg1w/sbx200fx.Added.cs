@@ -10,7 +10,8 @@ namespace nsoftware.SecureBlackbox {
 	/// <summary>
 	/// The SFTP client core of Sftpclient, over the library's simple SFTP client (SBSimpleSftp.TElSimpleSFTPClient), joined
 	/// as the SSH client core sbx200gm is: a sbx200kg with the owner/sync object, events raised through the owner's sbx200fw,
-	/// the glue objects (connection info, key, list entry, proxy, socket and SSH settings) held here.
+	/// the glue objects (connection info, key, list entry, proxy, socket and SSH settings) held here and, as sbx200gm does,
+	/// applied to the simple client on Connect; the server key is checked against TrustedKeysFile as sbx200gm checks it.
 	/// Remote paths that are not absolute are taken relative to the current directory (GetCurrentDir / ChangeDir).
 	/// File attributes as text: "Name=Value" pairs joined by ';' (Size, UID, GID, Permissions (octal), ATime, MTime (UTC,
 	/// yyyy-MM-ddTHH:mm:ssZ), Directory (read only)); only the attributes the server sent are written.
@@ -27,7 +28,7 @@ namespace nsoftware.SecureBlackbox {
 		protected internal sbx200f1 pg_sshset;
 		protected internal sbx200f0 FKey;
 		protected internal sbx200f0 FServerKey;
-		protected internal int FAuthAttempts;
+		protected internal bool FForceCompression;
 		protected internal int FMinVersion;
 		protected internal int FMaxVersion;
 		protected internal string FTrustedKeysFile;
@@ -45,6 +46,12 @@ namespace nsoftware.SecureBlackbox {
 			pg_sftp.OnAuthenticationSuccess += pg_sftp_OnAuthenticationSuccess;
 			pg_sftp.OnBanner += pg_sftp_OnBanner;
 			pg_sftp.OnError += pg_sftp_OnError;
+			pg_sftp.OnAuthenticationAttempt += pg_sftp_OnAuthenticationAttempt;
+			pg_sftp.OnPasswordChangeRequest += pg_sftp_OnPasswordChangeRequest;
+			pg_sftp.OnPrivateKeyNeeded += pg_sftp_OnPrivateKeyNeeded;
+			pg_sftp.OnCloseConnection += pg_sftp_OnCloseConnection;
+			pg_sftp.OnFileOperation += pg_sftp_OnFileOperation;
+			pg_sftp.OnFileOperationResult += pg_sftp_OnFileOperationResult;
 			pg_connectinfo = new sbx200fy();
 			pg_extcryptoparams = new sbx200ab();
 			pg_proxy = new sbx200ae();
@@ -75,15 +82,138 @@ namespace nsoftware.SecureBlackbox {
 			}
 		}
 
-		/// <summary>The server's key is kept (ServerKey, connection info); the trust decision is the simple client's own.</summary>
 		protected internal void pg_sftp_OnKeyValidate(object A_0, SBSSHKeyStorage.TElSSHKey A_1, ref bool A_2)
+		{
+			A_2 = ValidateServerKey(A_1);
+		}
+
+		/// <summary>
+		/// The server key check of the SSH client core (sbx200gm.pg_ssh_OnKeyValidate): the key is kept (ServerKey, connection
+		/// info); a key whose algorithm and SHA-1 fingerprint stand in TrustedKeysFile is accepted (KnownKeyReceived); any other
+		/// goes to UnknownKeyReceived, whose action (offered 1 when SSHSettings.TrustAllKeys, else 3) decides: 1 accepts for this
+		/// session, 2 also adds the key to TrustedKeysFile (when one is set), anything else rejects. No owner: rejected.
+		/// </summary>
+		public bool ValidateServerKey(SBSSHKeyStorage.TElSSHKey A_0)
 		{
 			if (FServerKey == null) {
 				FServerKey = new sbx200f0();
 			}
-			FServerKey.a(A_1);
-			pg_connectinfo.ServerKeyFingerprint = A_1.FingerprintSHA256String;
-			pg_connectinfo.ServerKeyBits = A_1.Bits;
+			FServerKey.a(A_0);
+			pg_connectinfo.ServerKeyFingerprint = A_0.FingerprintSHA256String;
+			pg_connectinfo.ServerKeyBits = A_0.Bits;
+			SBSSHKeyStorage.TElSSHMemoryKeyStorage store = new SBSSHKeyStorage.TElSSHMemoryKeyStorage((SBBaseClasses.Component) null);
+			try {
+				if (!string.IsNullOrEmpty(FTrustedKeysFile) && File.Exists(FTrustedKeysFile)) {
+					try {
+						store.LoadPublic(FTrustedKeysFile);
+					}
+					catch (Exception) {
+						sbx200jo.b(34603009, "Failed to load the trusted keys");
+					}
+				}
+				string algorithm = sbx200tl.c(A_0.Algorithm);
+				for (int i = 0; i < store.Count; i++) {
+					if (store[i].Algorithm == A_0.Algorithm && string.Equals(store[i].FingerprintSHA1String, A_0.FingerprintSHA1String)) {
+						if (pg_sys != null) {
+							pg_sys.FireKnownKeyReceived(algorithm, A_0.Bits, A_0.FingerprintSHA256String);
+						}
+						return true;
+					}
+				}
+				if (pg_sys == null) {
+					return false;
+				}
+				int[] action = sbx200jo.c(pg_sshset.af() ? 1 : 3);
+				pg_sys.FireUnknownKeyReceived(algorithm, A_0.Bits, A_0.FingerprintSHA256String, action);
+				switch (sbx200jo.a(action)) {
+					case 1:
+						return true;
+					case 2:
+						if (!string.IsNullOrEmpty(FTrustedKeysFile)) {
+							store.Add(A_0);
+							store[store.Count - 1].Comment = "";
+							store.SavePublic(FTrustedKeysFile);
+						}
+						return true;
+				}
+				return false;
+			}
+			finally {
+				store.Dispose();
+			}
+		}
+
+		/// <summary>As sbx200gm: the client key's details go to the connection info when it is tried (type 2).</summary>
+		protected internal void pg_sftp_OnAuthenticationAttempt(object A_0, int A_1, object A_2)
+		{
+			if (A_1 == 2 && FKey != null) {
+				pg_connectinfo.ClientKeyAlgorithm = FKey.Algorithm;
+				pg_connectinfo.ClientKeyFingerprint = FKey.FingerprintSHA256;
+				pg_connectinfo.ClientKeyBits = FKey.Bits;
+			}
+			if (pg_sys != null) {
+				pg_sys.FireAuthAttempt(A_1);
+			}
+		}
+
+		protected internal void pg_sftp_OnPasswordChangeRequest(object A_0, string A_1, ref string A_2, ref bool A_3)
+		{
+			if (pg_sys != null) {
+				string[] password = sbx200jo.p(A_2);
+				bool[] cancel = sbx200jo.b(A_3);
+				pg_sys.FirePasswordChangeRequest(A_1, password, cancel);
+				A_2 = sbx200jo.a(password);
+				A_3 = sbx200jo.a(cancel);
+			}
+		}
+
+		/// <summary>As sbx200gm: the key asked for is Key while the event runs; what the handler loads goes back to the engine.</summary>
+		protected internal void pg_sftp_OnPrivateKeyNeeded(object A_0, SBSSHKeyStorage.TElSSHKey A_1, ref bool A_2)
+		{
+			if (pg_sys != null) {
+				bool[] skip = sbx200jo.b(A_2);
+				if (FKey == null) {
+					FKey = new sbx200f0();
+				}
+				FKey.a(A_1);
+				pg_sys.FirePrivateKeyNeeded(skip);
+				FKey.NativeKey.Copy(ref A_1);
+				A_2 = sbx200jo.a(skip);
+			}
+		}
+
+		/// <summary>As sbx200gm: a close on error is Disconnect(0), a plain close Disconnect(1).</summary>
+		protected internal void pg_sftp_OnCloseConnection(object A_0, SBUtils.TSBCloseReason A_1)
+		{
+			if (pg_sys != null) {
+				if (A_1 == SBUtils.TSBCloseReason.crError) {
+					pg_sys.FireDisconnect(0);
+				}
+				else if (A_1 == SBUtils.TSBCloseReason.crClose) {
+					pg_sys.FireDisconnect(1);
+				}
+			}
+		}
+
+		/// <summary>Operation numbers are the engine's (download 0, upload 1, delete 2, make directory 3).</summary>
+		protected internal void pg_sftp_OnFileOperation(object A_0, TSBSftpFileOperation A_1, string A_2, string A_3, ref bool A_4, ref bool A_5)
+		{
+			if (pg_sys != null) {
+				bool[] skip = sbx200jo.b(A_4);
+				bool[] cancel = sbx200jo.b(A_5);
+				pg_sys.FireFileOperation((int) A_1, A_2, A_3, skip, cancel);
+				A_4 = sbx200jo.a(skip);
+				A_5 = sbx200jo.a(cancel);
+			}
+		}
+
+		protected internal void pg_sftp_OnFileOperationResult(object A_0, TSBSftpFileOperation A_1, string A_2, string A_3, int A_4, string A_5, ref bool A_6)
+		{
+			if (pg_sys != null) {
+				bool[] cancel = sbx200jo.b(A_6);
+				pg_sys.FireFileOperationResult((int) A_1, A_2, A_3, A_4, A_5, cancel);
+				A_6 = sbx200jo.a(cancel);
+			}
 		}
 
 		protected internal void pg_sftp_OnAuthenticationFailed(object A_0, int A_1)
@@ -149,15 +279,15 @@ namespace nsoftware.SecureBlackbox {
 		public sbx200f1 o() { return pg_sshset; }
 
 		// plain properties
-		public int z() { return FAuthAttempts; }
-		public void f(int A_0) { FAuthAttempts = A_0; }
+		public int z() { return pg_sftp.AuthAttempts; }
+		public void f(int A_0) { pg_sftp.AuthAttempts = A_0; }
 		public bool t() { return pg_sftp.AutoAdjustTransferBlock; }
 		public void a(bool A_0) { pg_sftp.AutoAdjustTransferBlock = A_0; }
 		public bool ac() { return pg_sftp.Active; }
 		public int w() { return pg_sftp.DownloadBlockSize; }
 		public void e(int A_0) { pg_sftp.DownloadBlockSize = A_0; }
-		public bool x() { return pg_sftp.ForceCompression; }
-		public void b(bool A_0) { pg_sftp.ForceCompression = A_0; }
+		public bool x() { return FForceCompression; }
+		public void b(bool A_0) { FForceCompression = A_0; }
 		public int s() { return FMaxVersion; }
 		public void b(int A_0) { FMaxVersion = A_0; }
 		public int r() { return FMinVersion; }
@@ -177,7 +307,8 @@ namespace nsoftware.SecureBlackbox {
 		public int aa() { return pg_sftp.Active ? pg_sftp.Version : 0; }
 
 		// operations
-		/// <summary>Connect: SFTP versions MinSFTPVersion..MaxSFTPVersion offered, the client key (if any) in the key storage.</summary>
+		/// <summary>Connect: SFTP versions MinSFTPVersion..MaxSFTPVersion offered, the client key (if any) in the key storage,
+		/// the settings applied (SetUpConnection); the configured client is handed to SupercoreIntercept before it opens.</summary>
 		public void a(string A_0, int A_1)
 		{
 			if (sbx200jo.y(A_0)) {
@@ -197,13 +328,66 @@ namespace nsoftware.SecureBlackbox {
 			}
 			pg_sftp.Address = A_0;
 			pg_sftp.Port = (A_1 == 0) ? 22 : A_1;
+			SetUpConnection();
+			a(0, "SFTPClient.BeforeOpen.SFTPClient", (object) pg_sftp);
 			try {
 				pg_sftp.Open();
 			}
 			catch (Exception E) {
 				sbx200ki.a(E, "Connection failed");
 			}
+			finally {
+				if (pg_proxy.ProxyType == 3) {
+					pg_proxy.ResponseHeaders = pg_sftp.WebTunnelResponseHeaders.Text;
+					pg_proxy.ResponseBody = pg_sftp.WebTunnelResponseBody;
+				}
+			}
 			FCurrentDir = pg_sftp.RequestAbsolutePath(".");
+		}
+
+		/// <summary>
+		/// The settings onto the simple client before it opens, as sbx200gm.pg_SetUpVals: SSH settings (algorithm lists, software
+		/// name, compression (forced when ForceCompression or SSHSettings.ForceCompression), window and packet sizes), public key
+		/// authentication only with a client key; proxy 1/2 SOCKS (2: SOCKS version 1; a username turns SOCKS authentication
+		/// on), 3 web tunnel, 4 (HTTP) refused, any other none; the socket settings.
+		/// </summary>
+		protected internal void SetUpConnection()
+		{
+			pg_sshset.a(pg_sftp.FClient);
+			pg_sftp.ForceCompression = FForceCompression || pg_sshset.ForceCompression;
+			pg_sftp.AutoAdjustCiphers = pg_sshset.AutoAdjustCiphers;
+			pg_sftp.DefaultWindowSize = pg_sshset.DefaultWindowSize;
+			pg_sftp.MinWindowSize = pg_sshset.MinWindowSize;
+			pg_sftp.MaxSSHPacketSize = pg_sshset.MaxSSHPacketSize;
+			pg_sftp.RequestPasswordChange = pg_sshset.RequestPasswordChange;
+			pg_sftp.AuthenticationTypes = (FKey != null) ? (pg_sftp.AuthenticationTypes | 2) : (pg_sftp.AuthenticationTypes & 65533);
+			int type = pg_proxy.ProxyType;
+			if (type == 4) {
+				sbx200jo.b(1048578, "Cannot use the HTTP proxy server");
+			}
+			bool socks = type == 1 || type == 2;
+			bool tunnel = type == 3;
+			pg_sftp.UseSocks = socks && pg_proxy.UseProxy;
+			pg_sftp.SocksServer = socks ? pg_proxy.Address : "";
+			pg_sftp.SocksPort = socks ? pg_proxy.Port : 0;
+			pg_sftp.SocksUserCode = socks ? pg_proxy.Username : "";
+			pg_sftp.SocksPassword = socks ? pg_proxy.Password : "";
+			pg_sftp.SocksAuthentication = (socks && !string.IsNullOrEmpty(pg_proxy.Username)) ? 1 : 0;
+			pg_sftp.SocksUseIPv6 = socks && pg_proxy.UseIPv6;
+			pg_sftp.SocksVersion = (type == 2) ? 1 : 0;
+			pg_sftp.UseWebTunneling = tunnel && pg_proxy.UseProxy;
+			pg_sftp.WebTunnelAddress = tunnel ? pg_proxy.Address : "";
+			pg_sftp.WebTunnelPort = tunnel ? pg_proxy.Port : 0;
+			pg_sftp.WebTunnelUserId = tunnel ? pg_proxy.Username : "";
+			pg_sftp.WebTunnelPassword = tunnel ? pg_proxy.Password : "";
+			pg_sftp.WebTunnelAuthentication = tunnel ? pg_proxy.AuthenticationValue : 0;
+			pg_sftp.WebTunnelRequestHeaders.Text = tunnel ? pg_proxy.RequestHeaders : "";
+			pg_sftp.LocalAddress = pg_socks.LocalAddress;
+			pg_sftp.LocalPort = pg_socks.LocalPort;
+			pg_sftp.SocketTimeout = pg_socks.Timeout;
+			pg_sftp.IncomingSpeedLimit = pg_socks.IncomingSpeedLimit;
+			pg_sftp.OutgoingSpeedLimit = pg_socks.OutgoingSpeedLimit;
+			pg_sftp.UseIPv6 = pg_socks.UseIPv6;
 		}
 
 		public void cs()
