@@ -52,6 +52,8 @@ namespace nsoftware.SecureBlackbox {
 			pg_sftp.OnCloseConnection += pg_sftp_OnCloseConnection;
 			pg_sftp.OnFileOperation += pg_sftp_OnFileOperation;
 			pg_sftp.OnFileOperationResult += pg_sftp_OnFileOperationResult;
+			pg_sftp.OnAuthenticationStart += pg_sftp_OnAuthenticationStart;
+			pg_sftp.OnKexInitReceived += pg_sftp_OnKexInitReceived;
 			pg_connectinfo = new sbx200fy();
 			pg_extcryptoparams = new sbx200ab();
 			pg_proxy = new sbx200ae();
@@ -180,6 +182,29 @@ namespace nsoftware.SecureBlackbox {
 				FKey.NativeKey.Copy(ref A_1);
 				A_2 = sbx200jo.a(skip);
 			}
+		}
+
+		/// <summary>As sbx200gm: the negotiated algorithms go to the connection info when authentication starts (after the key
+		/// exchange); key exchange bits are not derived (0).</summary>
+		protected internal void pg_sftp_OnAuthenticationStart(object A_0, int A_1)
+		{
+			pg_connectinfo.a(pg_sftp.EncryptionAlgorithmClientToServer);
+			pg_connectinfo.OutboundEncryptionKeyBits = SBSSHConstants.__Global.SSH2CipherKeyLengths[(int) (pg_sftp.EncryptionAlgorithmClientToServer)];
+			pg_connectinfo.b(pg_sftp.EncryptionAlgorithmServerToClient);
+			pg_connectinfo.InboundEncryptionKeyBits = SBSSHConstants.__Global.SSH2CipherKeyLengths[(int) (pg_sftp.EncryptionAlgorithmServerToClient)];
+			pg_connectinfo.c(pg_sftp.MacAlgorithmClientToServer);
+			pg_connectinfo.d(pg_sftp.MacAlgorithmServerToClient);
+			pg_connectinfo.e(pg_sftp.CompressionAlgorithmClientToServer);
+			pg_connectinfo.f(pg_sftp.CompressionAlgorithmServerToClient);
+			pg_connectinfo.g(pg_sftp.KexAlgorithm);
+			pg_connectinfo.KexBits = 0;
+			pg_connectinfo.h(pg_sftp.PublicKeyAlgorithm);
+		}
+
+		protected internal void pg_sftp_OnKexInitReceived(object A_0, SBStringList.TElStringList A_1)
+		{
+			pg_connectinfo.KexLines = A_1.Text;
+			pg_connectinfo.ServerSoftwareName = pg_sftp.ServerSoftwareName;
 		}
 
 		/// <summary>As sbx200gm: a close on error is Disconnect(0), a plain close Disconnect(1).</summary>
