@@ -7,7 +7,7 @@ namespace SecureBlackbox
 	/// Typed list of sbx200cu address entries; a() and b() give the base list its list and item
 	/// types.
 	/// </summary>
-	public class sbx200cs : sbx200jp, IList
+	public partial class sbx200cs : sbx200jp, IList
 	{
 		protected internal sbx200cu a(int index)
 		{
