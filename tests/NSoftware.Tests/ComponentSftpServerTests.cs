@@ -196,6 +196,7 @@ namespace NSoftware.Tests
 			finally
 			{
 				component.Stop();
+				component.Dispose();
 			}
 		}
 
