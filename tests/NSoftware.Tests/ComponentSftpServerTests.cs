@@ -184,7 +184,7 @@ namespace NSoftware.Tests
 				Assert.True(native.FindSSHUser("alice").IsValidPassword("pw-a"));
 				Assert.False(native.FindSSHUser("alice").IsValidPassword("pw-b"));
 
-				// with RefreshUsers the component's list changes reach the running server: add, rename, remove
+				// with RefreshUsers the component's list changes reach the running server: add, remove, a changed password
 				component.Config("RefreshUsers=true");
 				component.Users.Add(new SBUserStorage.sbx200hx("bob", "pw-b", 0, 0, "", null));
 				Assert.True(native.FindSSHUser("bob").IsValidPassword("pw-b"));
@@ -192,6 +192,8 @@ namespace NSoftware.Tests
 				component.Users.Remove(component.Users.GetUser(component.Users.IndexOfUser("alice")));
 				Assert.Null(native.FindSSHUser("alice"));
 				Assert.Equal(1, native.Count);
+				component.Users.GetUser(component.Users.IndexOfUser("Bob")).Password = "pw-new";
+				Assert.True(native.FindSSHUser("bob").IsValidPassword("pw-new"));
 			}
 			finally
 			{
