@@ -588,7 +588,7 @@ internal class PathDescendingComparer : IComparer {
 	}
 } // PathDescendingComparer
 
-public class StreamUtils {
+public partial class StreamUtils {
 	#region methods
 	public static Stream openRead(string path) {
 		Stream result = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);

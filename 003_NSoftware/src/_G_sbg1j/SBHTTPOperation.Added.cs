@@ -101,7 +101,7 @@ namespace SecureBlackbox
 	}
 
 	/// <summary>Stream and error helpers of the readable-named cores (on sbx200ki).</summary>
-	public static class ComponentUtils
+	public static partial class ComponentUtils
 	{
 		/// <summary>Opens an input file for reading.</summary>
 		public static Stream CreateFileStream(string fileName)

@@ -17,7 +17,7 @@ namespace nsoftware.SecureBlackbox
 	#else
 	/// <exclude/>
 	#endif
-	public class sbx200k8
+	public partial class sbx200k8
 	{
 		private bool registered;
 

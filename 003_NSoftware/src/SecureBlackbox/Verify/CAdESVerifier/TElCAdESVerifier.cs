@@ -224,7 +224,7 @@ namespace SecureBlackbox.Verify.CAdESVerifier
 										// only if it validates, has a signer and its first
 										// signature is csvValid. Invalid timestamps are still
 										// reported through the event below.
-										if (message[i].get_Timestamps(j).Validate() && (message[i].get_Timestamps(j).SignatureCount > 0) && (message[i].get_Timestamps(j)[0].LastValidationResult == TSBCMSSignatureValidity.csvValid))
+										if (message[i].get_Timestamps(j).Validate() && (message[i].get_Timestamps(j).SignatureCount > 0) && (message[i].get_Timestamps(j)[0].LastValidationResult == TSBCMSAdvancedSignatureValidity.casvValid))
 										{
 											// Keeps the earliest qualifying time. The empty
 											// sentinel means nothing has been found yet.
@@ -415,14 +415,14 @@ namespace SecureBlackbox.Verify.CAdESVerifier
 			int qualifierCount = signature.SignaturePolicy.QualifierCount;
 			for (int i = 0; i < qualifierCount; i++)
 			{
-				if (signature.SignaturePolicy[i].QualifierType == TSignaturePolicyQualifierType.spqOnlineURI)
+				if (signature.SignaturePolicy[i].QualifierType == TSBSigPolicyQualifierType.spqtURI)
 				{
 					// When several qualifiers of the same kind appear, the last one wins.
 					this.policyURI = signature.SignaturePolicy[i].URI;
 				}
 				else
 				{
-					if (signature.SignaturePolicy[i].QualifierType == TSignaturePolicyQualifierType.spqUserNotice)
+					if (signature.SignaturePolicy[i].QualifierType == TSBSigPolicyQualifierType.spqtUserNotice)
 					{
 						int noticeNumberCount = signature.SignaturePolicy[i].NoticeNumberCount;
 						// Math.Max keeps a negative count from throwing when the array is
@@ -632,7 +632,7 @@ namespace SecureBlackbox.Verify.CAdESVerifier
 		}
 		if (this.eventLogger != null)
 		{
-			this.eventLogger.FireCountersignatureValidated(countersignature.Signer.Issuer.SaveToDNString(), countersignature.Signer.SerialNumber, countersignature.Signer.SubjectKeyIdentifier, this.MapSignatureValidity(countersignature.LastValidationResult));
+			this.eventLogger.FireCountersignatureValidated(countersignature.Signer.Issuer.SaveToDNString(), countersignature.Signer.SerialNumber, countersignature.Signer.SubjectKeyIdentifier, this.MapAdvancedSignatureValidity(countersignature.LastValidationResult));
 		}
 	}
 
@@ -651,7 +651,7 @@ namespace SecureBlackbox.Verify.CAdESVerifier
 			this.timestamp.a(cmsTimestamp.Info);
 			this.timestamp.TimestampType = this.MapTimestampType(cmsTimestamp.TimestampType);
 			// Everything reported for the timestamp comes from its first signature only.
-			this.timestamp.ValidationResult = this.MapSignatureValidity(cmsTimestamp[0].LastValidationResult);
+			this.timestamp.ValidationResult = this.MapAdvancedSignatureValidity(cmsTimestamp[0].LastValidationResult);
 			this.timestamp.ChainValidationResult = ConversionUtils.CSVToCADESValidity(cmsTimestamp[0].LastValidatorValidity);
 			this.timestamp.ChainValidationDetails = ConversionUtils.CSVReasonToCADESCompatibilityError(cmsTimestamp[0].LastValidatorReason);
 			TElX509Certificate cert = this.FindCertificate(cmsTimestamp[0].Signer);
@@ -679,8 +679,8 @@ namespace SecureBlackbox.Verify.CAdESVerifier
 		for (int i = 0; i < count; i++)
 		{
 			TElX509Certificate cert = list.a(i).NativeCertificate;
-			if (((issuer.IssuerType == TPKCS7IDType.ikiIssuerAndSerial) && SBUtils.__Global.CompareContent(issuer.SerialNumber, cert.SerialNumber) && SBRDN.__Global.CompareRDN(issuer.Issuer, cert.IssuerRDN))
-				|| ((issuer.IssuerType == TPKCS7IDType.ikiSubjectKeyIdentifier) && ((2 & cert.Extensions.Included) == 2) && SBUtils.__Global.CompareContent(issuer.SubjectKeyIdentifier, cert.Extensions.SubjectKeyIdentifier.KeyIdentifier)))
+			if (((issuer.IssuerType == TSBPKCS7IssuerType.itIssuerAndSerialNumber) && SBUtils.__Global.CompareContent(issuer.SerialNumber, cert.SerialNumber) && SBRDN.__Global.CompareRDN(issuer.Issuer, cert.IssuerRDN))
+				|| ((issuer.IssuerType == TSBPKCS7IssuerType.itSubjectKeyIdentifier) && ((2 & cert.Extensions.Included) == 2) && SBUtils.__Global.CompareContent(issuer.SubjectKeyIdentifier, cert.Extensions.SubjectKeyIdentifier.KeyIdentifier)))
 			{
 				result = true;
 				break;
@@ -919,7 +919,7 @@ namespace SecureBlackbox.Verify.CAdESVerifier
 		TElCertificateLookup lookup = new TElCertificateLookup((SBBaseClasses.Component) null);
 		try
 		{
-			if (issuer.IssuerType == TPKCS7IDType.ikiIssuerAndSerial)
+			if (issuer.IssuerType == TSBPKCS7IssuerType.itIssuerAndSerialNumber)
 			{
 				lookup.SerialNumber = issuer.SerialNumber;
 				lookup.IssuerRDN.Assign(issuer.Issuer);
@@ -1376,7 +1376,7 @@ namespace SecureBlackbox.Verify.CAdESVerifier
 		// An empty list returns an empty string without trimming.
 		if (((result != null) ? result.Length : 0) > 0)
 		{
-			result = ComponentUtils.ExtractFrom(result, ComponentUtils.StringStartOffset(), ((result != null) ? result.Length : 0) - 1);
+			result = ComponentUtils.ExtractFrom(result, ComponentUtils.StringStartOffset() + 1, ((result != null) ? result.Length : 0) - 1);
 		}
 		return result;
 	}
@@ -1635,7 +1635,7 @@ namespace SecureBlackbox.Verify.CAdESVerifier
 		this.customString = "";
 		// TLS certificate prompts raised while fetching qualification data are forwarded to the
 		// logger.
-		this.awg.OnTLSCertValidate += new SBHTTPConnectionInfo.TSBTLSCertValidateEvent(this.HandleTLSCertValidate);
+		this.awg.OnTLSCertValidate += new sbx200k6(this.HandleTLSCertValidate);
 		this.runtimeOptions = new TElCAdESRuntimeOptions();
 		ComponentEnvironment.Instance().Initialize();
 	}
