@@ -49,10 +49,10 @@ namespace SecureBlackbox.Verify.CAdESVerifier
 		void FireTLSCertValidate(string ServerHostname, string CertificateInfo, bool[] Accept);
 	}
 
-	// The component's event types: the owner's Fire* parameters after the sender.
-	public delegate void TElSignatureFoundEventHandler(object Sender, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, bool CertFound, bool[] ValidateSignature, bool[] ValidateChain);
-	public delegate void TElSignatureValidatedEventHandler(object Sender, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, int ValidationResult);
-	public delegate void TElChainValidatedEventHandler(object Sender, string SubjectRDN, int ValidationResult, int ValidationDetails);
-	public delegate void TElCountersignatureValidatedEventHandler(object Sender, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, int ValidationResult);
-	public delegate void TElTimestampValidatedEventHandler(object Sender, string IssuerRDN, byte[] SerialNumber, byte[] SubjectKeyID, string Time, int ValidationResult, int ChainValidationResult, int ChainValidationDetails);
+	// The component's event types, on the G1 Cadesverifier event arguments (the same fields as the owner's Fire* parameters).
+	public delegate void TElSignatureFoundEventHandler(object sender, nsoftware.SecureBlackbox.CadesverifierSignatureFoundEventArgs e);
+	public delegate void TElSignatureValidatedEventHandler(object sender, nsoftware.SecureBlackbox.CadesverifierSignatureValidatedEventArgs e);
+	public delegate void TElChainValidatedEventHandler(object sender, nsoftware.SecureBlackbox.CadesverifierChainValidatedEventArgs e);
+	public delegate void TElCountersignatureValidatedEventHandler(object sender, nsoftware.SecureBlackbox.CadesverifierCountersignatureValidatedEventArgs e);
+	public delegate void TElTimestampValidatedEventHandler(object sender, nsoftware.SecureBlackbox.CadesverifierTimestampValidatedEventArgs e);
 }
