@@ -80,7 +80,7 @@ namespace nsoftware.SecureBlackbox
 				{
 					do
 					{
-						if (entries[index].FileType == SBCustomFSAdapter.TSBVFSEntryType.etFile)
+						if (entries[index].FileType == SBCustomFSAdapter.TSBFileType.sftFile)
 						{
 							files.Add(basePath + entries[index].FullName);
 						}

@@ -1,0 +1,111 @@
+using System;
+using System.IO;
+using nsoftware.SecureBlackbox;
+using Xunit;
+
+namespace NSoftware.Tests
+{
+	public class ComponentPgpWriterTests
+	{
+		/// <summary>The PGP writer core with its protected steps opened for the tests.</summary>
+		class OpenWriterCore : PgpwriterCore
+		{
+			public OpenWriterCore() : base(null, null) { }
+			public void Collect(string folder, SBStringList.TElStringList files) { CollectFolderFiles(folder, files); }
+		}
+
+		[Fact]
+		public void PgpwriterRefusesWithoutLicence()
+		{
+			using var writer = new Pgpwriter();
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => writer.Encrypt(new byte[] { 1, 2, 3 }, 0, 3));
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => writer.SignString("text", false));
+		}
+
+		[Fact]
+		public void CoreMapsOptionNamesAndConfigSettingsToTheEngine()
+		{
+			using var core = new PgpwriterCore(null, null);
+			core.set_CompressionAlgorithm("zlib");
+			Assert.Equal("Zlib", core.get_CompressionAlgorithm());
+			core.set_EncryptionAlgorithm("aes256");
+			Assert.Equal("AES256", core.get_EncryptionAlgorithm());
+			core.set_HashAlgorithm("");
+			Assert.Equal("Auto", core.get_HashAlgorithm());
+			core.set_Protection(2);
+			Assert.Equal(2, core.get_Protection());
+			core.set_Timestamp("2024-05-01T12:00:00Z");
+			Assert.Equal(new DateTime(2024, 5, 1, 12, 0, 0), SBUtils.__Global.ISO8601TimeToDateTime(core.get_Timestamp()));
+			core.set_Timestamp("");
+			Assert.Equal("", core.get_Timestamp());
+			// only the first passphrase of the engine is set and read
+			core.set_Passphrase("one");
+			core.set_Passphrase("two");
+			Assert.Equal("two", core.get_Passphrase());
+
+			// settings by name (names fold case; unknown ones go to the toolkit-wide settings)
+			Assert.Equal("", core.Config("useoldpackets=yes"));
+			Assert.Equal("True", core.Config("UseOldPackets"));
+			core.Config("PasswordAttempts=5");
+			Assert.Equal("5", core.Config("PasswordAttempts"));
+			core.Config("PasswordAttempts=many");
+			Assert.Equal("5", core.Config("PasswordAttempts"));
+			core.Config("SignBufferingMethod=0");
+			Assert.Equal("0", core.Config("SignBufferingMethod"));
+			core.Config("TempPath=/tmp/pgp");
+			Assert.Equal("/tmp/pgp", core.Config("TempPath"));
+		}
+
+		[Fact]
+		public void CoreCopiesTheKeyListsItIsGiven()
+		{
+			using var core = new PgpwriterCore(null, null);
+			var given = new SBUtils.sbx200eo();
+			given.Add(new global::PGPKey());
+			given.Add(new global::PGPKey());
+			core.set_EncryptingKeys(given);
+			var held = core.get_EncryptingKeys();
+			Assert.NotSame(given, held);
+			Assert.Equal(2, held.Count);
+			Assert.NotSame(given[0], held[0]);
+			given.Clear();
+			Assert.Equal(2, core.get_EncryptingKeys().Count);
+			// the list handed out goes back unchanged; null clears the keys
+			core.set_EncryptingKeys(held);
+			Assert.Same(held, core.get_EncryptingKeys());
+			Assert.Equal(2, held.Count);
+			core.set_SigningKeys(null);
+			Assert.Null(core.get_SigningKeys());
+		}
+
+		[Fact]
+		public void CoreCollectsTheFilesOfAFolderAndChecksItsArguments()
+		{
+			string root = Path.Combine(Path.GetTempPath(), "pgpw-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(root, "sub", "empty"));
+			File.WriteAllText(Path.Combine(root, "a.txt"), "a");
+			File.WriteAllText(Path.Combine(root, "sub", "b.txt"), "b");
+			try
+			{
+				using var core = new OpenWriterCore();
+				var files = new SBStringList.TElStringList();
+				core.Collect(root, files);
+				Assert.Equal(2, files.Count);
+				var found = new[] { files[0], files[1] };
+				Array.Sort(found, StringComparer.Ordinal);
+				Assert.Equal(Path.Combine(root, "a.txt"), found[0]);
+				Assert.Equal(Path.Combine(root, "sub", "b.txt"), found[1]);
+
+				// argument errors come before the engine (and its licence check)
+				Assert.Equal(27262977, Assert.Throws<sbx200n>(() => core.EncryptFolder(Path.Combine(root, "none"), Path.Combine(root, "out.pgp"))).a());
+				Assert.Equal(27262977, Assert.Throws<sbx200n>(() => core.SignFile(Path.Combine(root, "none.txt"), Path.Combine(root, "out.pgp"), false)).a());
+				Assert.Equal(1048577, Assert.Throws<sbx200n>(() => core.EncryptFile("", Path.Combine(root, "out.pgp"))).a());
+				Assert.Equal(1048577, Assert.Throws<sbx200n>(() => core.EncryptStream(null, new MemoryStream())).a());
+			}
+			finally
+			{
+				Directory.Delete(root, true);
+			}
+		}
+	}
+}
