@@ -10,8 +10,21 @@ namespace NSoftware.Tests
 		/// <summary>The PGP writer core with its protected steps opened for the tests.</summary>
 		class OpenWriterCore : PgpwriterCore
 		{
-			public OpenWriterCore() : base(null, null) { }
+			public OpenWriterCore(object owner = null) : base(owner, null) { }
 			public void Collect(string folder, SBStringList.TElStringList files) { CollectFolderFiles(folder, files); }
+			public SBPGP.TSBPGPEncryptionType Prepare() { PrepareWriter(); return writer.EncryptionType; }
+			public SBPGPKeys.TElPGPKeyring EncryptionKeyring { get { return encryptingKeyring; } }
+		}
+
+		static global::PGPKey NewPublicKey()
+		{
+			var secret = new SBPGPKeys.TElPGPSecretSubkey();
+			secret.Generate("", 1024, 1, false, 0);
+			var key = new SBPGPKeys.TElPGPPublicKey();
+			key.ImportKeyMaterial(secret.ExportKeyMaterial(true), DateTime.UtcNow, 4, 0);
+			var glueKey = new global::PGPKey();
+			glueKey.b(key);
+			return glueKey;
 		}
 
 		[Fact]
@@ -76,6 +89,31 @@ namespace NSoftware.Tests
 			Assert.Equal(2, held.Count);
 			core.set_SigningKeys(null);
 			Assert.Null(core.get_SigningKeys());
+		}
+
+		[Fact]
+		public void CoreTakesTheEnabledKeysAndPicksTheEncryptionType()
+		{
+			// the component as the core's owner takes the core's hook after each preparation
+			using var owner = new Pgpwriter();
+			string hook = null;
+			owner.OnSupercoreIntercept += (sender, e) => hook = e.Id + ":" + (e.Obj is SBPGP.TElPGPWriter);
+			using var core = new OpenWriterCore(owner);
+			Assert.Equal(SBPGP.TSBPGPEncryptionType.etPassphrase, core.Prepare());
+			Assert.Equal("PGPWriter.AfterPrepareWriter.PGPWriter:True", hook);
+			var keys = new SBUtils.sbx200eo();
+			keys.Add(NewPublicKey());
+			keys.Add(NewPublicKey());
+			core.set_EncryptingKeys(keys);
+			Assert.Equal(SBPGP.TSBPGPEncryptionType.etPublicKey, core.Prepare());
+			Assert.Equal(2, core.EncryptionKeyring.PublicCount);
+			// a disabled key stays out of the keyring; a passphrase as well as keys encrypts to both
+			core.get_EncryptingKeys()[1].NativePublicKey.Enabled = false;
+			core.set_Passphrase("pw");
+			Assert.Equal(SBPGP.TSBPGPEncryptionType.etBoth, core.Prepare());
+			Assert.Equal(1, core.EncryptionKeyring.PublicCount);
+			Assert.Equal(keys[0].KeyID, SBPGPUtils.__Global.KeyID2Str(core.EncryptionKeyring[0].KeyID(), true));
+			Assert.True(core.EncryptionKeyring[0].Enabled);
 		}
 
 		[Fact]
