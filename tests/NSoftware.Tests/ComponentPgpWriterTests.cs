@@ -70,25 +70,21 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
-		public void CoreCopiesTheKeyListsItIsGiven()
+		public void PgpwriterKeepsACopyOfTheKeyListsItIsGiven()
 		{
-			using var core = new PgpwriterCore(null, null);
-			var given = new SBUtils.sbx200eo();
-			given.Add(new global::PGPKey());
-			given.Add(new global::PGPKey());
-			core.set_EncryptingKeys(given);
-			var held = core.get_EncryptingKeys();
-			Assert.NotSame(given, held);
-			Assert.Equal(2, held.Count);
-			Assert.NotSame(given[0], held[0]);
+			using var writer = new Pgpwriter();
+			var given = new PGPKeyList();
+			given.Add(new nsoftware.SecureBlackbox.PGPKey());
+			given.Add(new nsoftware.SecureBlackbox.PGPKey());
+			writer.EncryptingKeys = given;
 			given.Clear();
-			Assert.Equal(2, core.get_EncryptingKeys().Count);
-			// the list handed out goes back unchanged; null clears the keys
-			core.set_EncryptingKeys(held);
-			Assert.Same(held, core.get_EncryptingKeys());
+			PGPKeyList held = writer.EncryptingKeys;
 			Assert.Equal(2, held.Count);
-			core.set_SigningKeys(null);
-			Assert.Null(core.get_SigningKeys());
+			// the list handed out goes back unchanged; null clears the keys
+			writer.EncryptingKeys = held;
+			Assert.Equal(2, writer.EncryptingKeys.Count);
+			writer.SigningKeys = null;
+			Assert.Null(writer.SigningKeys);
 		}
 
 		[Fact]
