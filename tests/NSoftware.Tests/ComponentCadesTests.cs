@@ -123,6 +123,9 @@ namespace NSoftware.Tests
 			// the notice numbers read back comma-separated, without a leading or trailing comma
 			v.ce("PolicyUNNumbers=1,2,30");
 			Assert.Equal("1,2,30", v.GetPolicyUNNumbers());
+			using var signer = new nsoftware.SecureBlackbox.CAdESSigner(null, null);
+			signer.d("1,2,30");
+			Assert.Equal("1,2,30", signer.f());
 		}
 	}
 }

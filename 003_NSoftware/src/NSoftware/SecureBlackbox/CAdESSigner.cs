@@ -834,7 +834,7 @@ public class CAdESSigner : sbx200ay
       result = result + "," + sbx200jo.a(policyUNNumbers[i]);
 
     if (!string.IsNullOrEmpty(result))
-      result = sbx200jo.a(result, sbx200jo.k(), result.Length - 1);
+      result = sbx200jo.a(result, sbx200jo.k() + 1, result.Length - 1);
     return result;
   }
 
