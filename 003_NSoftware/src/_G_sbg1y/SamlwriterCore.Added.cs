@@ -615,12 +615,8 @@ namespace nsoftware.SecureBlackbox
 					{
 						if (request.Scoping == null)
 						{
+							// the item made none: its proxy count is "not set" (negative) and it names no requester
 							request.Scoping = new TElSAMLScopingElement();
-							// a negative proxy count is the item's "not set"
-							if (authnRequest.GetScopingProxyCount() >= 0)
-							{
-								request.Scoping.ProxyCount = authnRequest.GetScopingProxyCount();
-							}
 						}
 						if (request.Scoping.IDPList == null)
 						{
