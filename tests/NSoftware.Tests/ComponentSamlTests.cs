@@ -175,7 +175,7 @@ namespace NSoftware.Tests
 			// an AuthnRequest through the POST binding: the condition entries and the scoping IdP list come along
 			writer.CreateNew((int)SamlwriterOutputTypes.cstyAuthnRequest);
 			writer.GetAuthnRequest().SetAssertionConsumerServiceURL("https://sp.example.test/acs");
-			writer.GetAuthnRequest().SetNameIDPolicyFormat("urn:oasis:names:tc:SAML:2.0:nameid-format:transient");
+			writer.GetAuthnRequest().SetScopingRequesterIDs("https://sp2.example.test\r\n");
 			writer.GetAuthnRequestConditions().Add(new sbx200iq { ConditionType = 0, AudienceList = "https://idp.example.test\r\n" });
 			writer.GetAuthnRequestScopingIDPList().Add(new sbx200ir { ProviderID = "https://idp2.example.test", Name = "Second" });
 			writer.SetBinding((int)SamlwriterBindings.csbtPOST);
@@ -198,6 +198,7 @@ namespace NSoftware.Tests
 			Assert.Equal("https://idp.example.test\r\n", reader.z()[0].AudienceList);
 			Assert.Equal("https://idp2.example.test", reader.aw()[0].ProviderID);
 			Assert.Equal("Second", reader.aw()[0].Name);
+			Assert.Equal("https://sp2.example.test\r\n", reader.am().GetScopingRequesterIDs());
 
 			// the artifact binding sends the Artifact item: its source ID is made from the URI, a message handle drawn
 			writer.SetBinding((int)SamlwriterBindings.csbtArtifact);

@@ -792,10 +792,12 @@ public class SAMLAuthnRequestInfo : sbx200hl	{
 		assertionConsumerServiceURL = element.AssertionConsumerServiceURL;
 		attributeConsumingServiceIndex = element.AttributeConsumingServiceIndex;
 		providerName = element.ProviderName;
+		if (element.NameIDPolicy != null) {
 		nameIDPolicyFormat = element.NameIDPolicy.Format;
 		nameIDPolicyAllowCreate = element.NameIDPolicy.AllowCreate;
 		nameIDPolicyUseAllowCreate = element.NameIDPolicy.UseAllowCreate;
 		nameIDPolicySPNameQualifier = element.NameIDPolicy.SPNameQualifier;
+		}
 		// Scoping and Conditions are read only when present. When they are absent, the matching
 		// fields keep their earlier values instead of being reset, so loading into a reused
 		// instance can carry over values from before.
@@ -873,7 +875,9 @@ public class SAMLAuthnRequestInfo : sbx200hl	{
 		// instance writes no Scoping element unless requester IDs are set.
 		if (scopingProxyCount >= 0 ? true : (values != null ? ((Array)values).Length : 0) > 0) {
 			element.Scoping = new SBXMLSAMLProtocol.TElSAMLScopingElement();
+			if (scopingProxyCount >= 0)
 			element.Scoping.ProxyCount = scopingProxyCount;
+			if (element.Scoping.IDPList != null)
 			element.Scoping.IDPList.GetComplete = scopingIDPListGetComplete;
 			if (values != null)
 			for (i = 0; i <= values.Length - 1; i++) {
