@@ -138,6 +138,7 @@ namespace NSoftware.Tests
 			Assert.Equal("https://sp.example.test\r\n", reader.t()[0].AudienceList);
 			Assert.Single(reader.y());
 			Assert.Equal(1, reader.y().a(0).StatementType);
+			Assert.Equal("mail\r\nuid\r\n", reader.y().a(0).Attributes);
 			Assert.Equal(2, reader.au().Count);
 			Assert.Equal("mail", reader.au().GetAttribute(0).Name);
 			Assert.Equal(0, reader.au().GetAttribute(1).StatementIndex);

@@ -220,7 +220,6 @@ namespace nsoftware.IPWorksSSL
           statementInfo = new sbx200ix();
           TElSAMLStatementAbstractType statement = assertion[statementIndex];
           statementInfo.a(statement, encryptionHandler);
-          pinnedStatements.Add(statementInfo);
           // Statement type 1 is the attribute-statement case, and only its attributes go into
           // PinnedAssertionAttributes; each one records the index of the statement it came from.
           if (statementInfo.StatementType == 1)
@@ -250,6 +249,7 @@ namespace nsoftware.IPWorksSSL
               }
             }
           }
+          pinnedStatements.Add(statementInfo);
         }
         finally
         {
