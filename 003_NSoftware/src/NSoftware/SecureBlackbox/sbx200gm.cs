@@ -1790,10 +1790,9 @@ namespace nsoftware.SecureBlackbox {
 				else
 				{
 					byte[] cref19 = new byte[0];
-					pg_ssh.ExecuteCommand(Command, ref cref19);
-					// In text mode, the output captured in cref19 is converted by sbx200jo.a
-					// before it is returned.
-					p = sbx200jo.a(cref19);
+					// In text mode, the command's output is converted by sbx200jo.a before it is
+					// returned; its stderr goes into cref19.
+					p = sbx200jo.a(pg_ssh.ExecuteCommand(Command, ref cref19));
 				}
 			}
 			catch (sbx200n) {
