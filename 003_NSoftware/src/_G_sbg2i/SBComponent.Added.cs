@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace SecureBlackbox
 {
@@ -92,11 +91,7 @@ namespace SecureBlackbox
 		}
 	}
 
-	/// <summary>
-	/// The registered component classes: one factory per component type (a later registration of the type replaces
-	/// the earlier one; unregistering takes out only the factory that is registered). Each is also handed to the
-	/// glue's class registration (sbx200t.b / sbx200t.a).
-	/// </summary>
+	/// <summary>The component classes' registration: the glue's class registration (sbx200t.b / sbx200t.a).</summary>
 	public static class SBComponentRegistry
 	{
 		/// <summary>A component class: its type, construction, registration; the glue's factory under these names.</summary>
@@ -135,25 +130,13 @@ namespace SecureBlackbox
 			}
 		}
 
-		private static readonly Dictionary<Type, ClassFactory> Factories = new Dictionary<Type, ClassFactory>();
-
 		public static void Register(ClassFactory AFactory)
 		{
-			lock (Factories)
-			{
-				Factories[AFactory.GetComponentType()] = AFactory;
-			}
 			sbx200t.b(AFactory);
 		}
 
 		public static void Unregister(ClassFactory AFactory)
 		{
-			lock (Factories)
-			{
-				ClassFactory Registered;
-				if (Factories.TryGetValue(AFactory.GetComponentType(), out Registered) && Registered == AFactory)
-					Factories.Remove(AFactory.GetComponentType());
-			}
 			sbx200t.a(AFactory);
 		}
 	}
