@@ -146,6 +146,20 @@ namespace Secure.Auth.Suite.Mac.Views
 
         #region ISharedActions
 
+        /// <summary>
+        /// The client the screens use. Until a sign-in in this run (e.g. after a restart) there is
+        /// none, so it is opened without signing in, as Device registration does.
+        /// </summary>
+        IrpClient ISharedActions.IrpClient
+        {
+            get
+            {
+                if (IrpClient == null)
+                    OpenIRPConnection(false);
+                return IrpClient;
+            }
+        }
+
         public void OpenIRPConnection(bool authenticate)
         {
             var credential = IrpClient?.Credential;
