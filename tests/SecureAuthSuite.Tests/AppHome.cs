@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -50,6 +51,27 @@ namespace SecureAuthSuite.Tests
         public string GetDbPassphrase()
         {
             return (string)typeof(AppDelegate).GetMethod("GetDbPassphrase", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(App, null);
+        }
+
+        /// <summary>
+        /// Runs the app as a program on this home (its database made with the passphrase that the
+        /// keychain holds), the typed commands on its input; returns what it printed.
+        /// </summary>
+        public string RunApp(params string[] commands)
+        {
+            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+            psi.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "SecureAuthSuite.dll"));
+            psi.Environment["HOME"] = Home;
+            using (var p = Process.Start(psi))
+            {
+                var output = p.StandardOutput.ReadToEndAsync();
+                var errors = p.StandardError.ReadToEndAsync();
+                p.StandardInput.WriteLine(string.Join("\n", commands));
+                p.StandardInput.Close();
+                if (!p.WaitForExit(60000))
+                    p.Kill(true);
+                return output.Result + errors.Result;
+            }
         }
 
         public void Dispose()

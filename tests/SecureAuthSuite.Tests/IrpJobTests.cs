@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Security.Authentication;
 using IrpServer;
@@ -10,6 +11,7 @@ using Secure.Auth.Suite.Common.Models.Data;
 using Secure.Auth.Suite.Common.Models.IRP;
 using Secure.Auth.Suite.Mac.Data;
 using Secure.Auth.Suite.Mac.Extensions;
+using Secure.Auth.Suite.Mac.Models;
 using Secure.Auth.Suite.Mac.Utilities;
 using Secure.Auth.Suite.Mac.Views;
 using Xunit;
@@ -96,6 +98,36 @@ namespace SecureAuthSuite.Tests
             Assert.Equal(DeviceStatus.APPROVED, client.GetNode(nodeId).Status.ToDbModel(DeviceStatus.PENDING));
             Assert.Equal("NotInstalled", client.GetCertificate(null, false).CertStatus);
 
+        }
+
+        [Fact]
+        public void DeviceDetailSync_FollowsTheNode_AndAfterARestartWithoutSignInDoesNotThrow()
+        {
+            var client = SignedInClient();
+            var parent = ParentViewController.NewInstance();
+            _ = parent.View;
+            parent.SignIn(client, "example.test", client.GetUser());
+            string info = null;
+            parent.SyncUserConfiguration(ref info);
+            client.RegisterNode();
+
+            Assert.Equal(DeviceStatus.PENDING, SyncDeviceDetail(parent));
+            server.Approve(SystemInformation.Instance.VendorDeviceId);
+            Assert.Equal(DeviceStatus.APPROVED, SyncDeviceDetail(parent));
+
+            // A new start: no one has signed in, the server refuses the node request.
+            parent = ParentViewController.NewInstance();
+            _ = parent.View;
+            Assert.Equal(DeviceStatus.APPROVED, SyncDeviceDetail(parent));
+        }
+
+        private static DeviceStatus SyncDeviceDetail(ParentViewController parent)
+        {
+            parent.Navigate(ViewState.DeviceDetail, null);
+            var detail = parent.ChildViewControllers.OfType<DeviceDetailController>().Single();
+            typeof(DeviceDetailController).GetMethod("SyncDeviceConfiguration", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(detail, null);
+            using (var dbCtx = new AppDbContext())
+                return dbCtx.Devices.Single(x => x.Product == Product.STRONG_DEVICE_AUTHENTICATION).Status;
         }
     }
 }
