@@ -27,11 +27,7 @@ namespace SecureAuthSuite.Tests
                 _ = parent.View;
                 Assert.IsType<AuthenticationController>(Shown(parent));
 
-                using (var dbCtx = new AppDbContext())
-                {
-                    dbCtx.Accounts.Add(new Account { UserId = "alice@example.test", Name = "alice", IsDefault = true });
-                    dbCtx.SaveChanges();
-                }
+                Save(new Account { UserId = "alice@example.test", Name = "alice", IsDefault = true });
                 parent = ParentViewController.NewInstance();
                 _ = parent.View;
                 Assert.Equal("alice@example.test", parent.SessionUser.UserId);
