@@ -48,7 +48,7 @@ namespace NSoftware.Tests
 			Assert.True(top.GetField(1).GetField(0).CheckType(0x05, false));
 
 			TElASN1ConstrainedTag bad = TElASN1ConstrainedTag.CreateInstance();
-			Assert.ThrowsAny<Exception>(() => bad.LoadFromBuffer(new byte[] { 0x30, 0x05, 0x02, 0x01 }));
+			Assert.False(bad.LoadFromBuffer(new byte[] { 0x30, 0x05, 0x02, 0x01 }));
 		}
 
 		[Fact]

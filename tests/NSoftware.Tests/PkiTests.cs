@@ -64,6 +64,27 @@ namespace NSoftware.Tests
         }
 
         [Fact]
+        public void AutoLoadReadsEachCertificateFormAndReportsOtherData()
+        {
+            RSA key;
+            using var made = MakeCertificate(out key);
+            byte[] pem = System.Text.Encoding.ASCII.GetBytes(made.ExportCertificatePem());
+            byte[] p7b = new X509Certificate2Collection(made).Export(X509ContentType.Pkcs7);
+            byte[] pfx = made.Export(X509ContentType.Pkcs12, "pa55word");
+            foreach (byte[] form in new[] { made.RawData, pem, p7b, pfx })
+            {
+                var cert = new SBX509.TElX509Certificate();
+                Assert.Equal(0, cert.LoadFromBufferAuto(form, 0, form.Length, "pa55word"));
+                Assert.Equal("Device One", cert.SubjectRDN.GetFirstStringValueByOID(SBConstants.__Global.SB_CERT_OID_COMMON_NAME));
+            }
+
+            byte[] text = System.Text.Encoding.ASCII.GetBytes("not a certificate\n");
+            Assert.Equal(SBX509.__Global.SB_X509_ERROR_UNRECOGNIZED_FORMAT, new SBX509.TElX509Certificate().LoadFromBufferAuto(text, 0, text.Length, ""));
+            Assert.True(SBBaseClasses.__Global.DefaultExceptionHandler(new SBBaseClasses.EElLicenseError("no key"), ""));
+            Assert.False(SBBaseClasses.__Global.DefaultExceptionHandler(new SBBaseClasses.EElCertificateError("bad"), ""));
+        }
+
+        [Fact]
         public void Pkcs12FromDotNetYieldsCertificateWithItsPrivateKey()
         {
             RSA key;

@@ -18,7 +18,7 @@ namespace SBX509
 
 		/// <summary>
 		/// Parses a DER certificate. Bytes after the certificate are dropped; data that is not a
-		/// certificate raises EElCertificateError.
+		/// certificate raises EElCertificateError and leaves CertificateSize 0.
 		/// </summary>
 		public void LoadFromBuffer(byte[] Buffer, int StartIndex, int Count)
 		{
@@ -28,7 +28,15 @@ namespace SBX509
 				RaiseInvalidCertificateException(SB_X509_ERROR_NO_CERTIFICATE);
 			FPData = SBUtils.__Global.CloneArray(Buffer, StartIndex, Count);
 			FAllSize = Count;
-			ReadCertificate();
+			try
+			{
+				ReadCertificate();
+			}
+			catch
+			{
+				FAllSize = 0;
+				throw;
+			}
 		}
 
 		public void LoadKeyFromBuffer(byte[] Buffer)

@@ -25,12 +25,12 @@ namespace SBBaseClasses
 		public abstract bool HandleException(Exception E);
 	}
 
-	/// <summary>The default: every exception is rethrown.</summary>
+	/// <summary>The default: only a non-catchable error (such as a licence error) is rethrown; the rest are swallowed.</summary>
 	public class TElStandardExceptionHandler : TElCustomExceptionHandler
 	{
 		public override bool HandleException(Exception E)
 		{
-			return true;
+			return E is EElNonCatchableError;
 		}
 	}
 
