@@ -364,12 +364,8 @@ namespace NSoftware.Tests
 			TElSSHKey k2 = new TElSSHKey();
 			Assert.Equal(0, k2.LoadPrivateKey(Ascii(enc), enc.Length, "pass phrase"));
 			Assert.Equal(Unsigned(Rsa.D), Unsigned(k2.RSAPrivateExponent));
-			// a wrong passphrase leaves undecodable data: an error code, or the library's exception
-			// when the default exception handler rethrows (its standard setting)
-			int r;
-			try { r = new TElSSHKey().LoadPrivateKey(Ascii(enc), enc.Length, "wrong"); }
-			catch (SBBaseClasses.ESecureBlackboxError) { r = -1; }
-			Assert.NotEqual(0, r);
+			// a wrong passphrase leaves undecodable data: an error code
+			Assert.NotEqual(0, new TElSSHKey().LoadPrivateKey(Ascii(enc), enc.Length, "wrong"));
 		}
 	
 		[Fact]

@@ -9,8 +9,8 @@ namespace nsoftware.SecureBlackbox
 	/// <summary>
 	/// The text form of an event argument's byte field (HashB, SignatureB, TextB ...) in the component's Charset: the core
 	/// hands its Charset setting to every event args object (sbx200t.ar(), "" unless set). "" or null reads the bytes as
-	/// UTF-8; a name the runtime does not know reads them as UTF-8 too (the library's DecodeStr falls back so only when its
-	/// exception handler swallows the error; the standard handler rethrows); null bytes give "".
+	/// UTF-8; a name the runtime does not know reads them as UTF-8 too, as the library's DecodeStr falls back when its
+	/// exception handler swallows the error; null bytes give "".
 	/// </summary>
 	internal static class CharsetText
 	{
