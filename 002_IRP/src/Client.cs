@@ -1169,11 +1169,11 @@ namespace IRP
             InitTcp();
             GetServerCapabilities();
 
-            // Once it was authenticated or forceConnect enabls, re-authenticate
-            if (forceConnect | autheniticated)
+            // Once it was authenticated or a credential is set, re-authenticate
+            if (Credential != null || autheniticated)
             {
                 // Authenticate reads Credential. A client that has only called TryConnect, and has
-                // no Credential set, fails here on its first forced reconnect.
+                // no Credential set, stays unauthenticated on a forced reconnect.
                 Authenticate();
             }
         }
