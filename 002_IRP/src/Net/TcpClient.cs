@@ -219,7 +219,7 @@ namespace IRP.Net
                 }
                 catch (Exception)
                 {
-                    _ownersocket.Close();
+                    _ownersocket?.Close();
                     _connected = false;
                     throw;
                 }
