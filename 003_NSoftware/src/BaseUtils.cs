@@ -894,7 +894,7 @@ public partial class BaseUtils
 	/// <returns>Stream opened for reading</returns>
 	public static System.IO.Stream OpenFileForReading(string path)
 	{
-		System.IO.Stream result = new System.IO.FileStream(path, System.IO.FileMode.Open);
+		System.IO.Stream result = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 		return result;
 	}
 
