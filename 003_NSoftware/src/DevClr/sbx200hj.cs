@@ -944,6 +944,7 @@ namespace DevClr
 			this.outputBytes = sbx200jo.h();
 			kekData = null;
 			certData = null;
+			short savedDataType = this.encryptedDataType;
 			// A fresh document is made for every call. The finally block releases it, so it does
 			// not live past this method.
 			this.document = new SBXMLCore.TElXMLDOMDocument();
@@ -1016,8 +1017,8 @@ namespace DevClr
 				{
 					// Only an EncryptedKey is produced here: the data type is forced to external
 					// with empty data, and the key element is inserted under
-					// EncryptedKeyXMLElement. This also changes the component's EncryptedDataType
-					// for later calls.
+					// EncryptedKeyXMLElement. The component's EncryptedDataType is restored
+					// afterwards.
 					if (this.encryptedKeyOnly)
 					{
 						// EncryptedKeyOnly has nothing to output unless the key is encrypted.
@@ -1169,6 +1170,7 @@ namespace DevClr
 				item = encryptor;
 				sbx200jo.a(ref item);
 				encryptor = (SBXMLEnc.TElXMLEncryptor)item;
+				this.encryptedDataType = savedDataType;
 				item = this.document;
 				sbx200jo.a(ref item);
 				this.document = (SBXMLCore.TElXMLDOMDocument)item;
