@@ -274,6 +274,24 @@ public partial class KMIPClientCore : sbx200kg
 
     protected sbx200ab externalCrypto;
 
+    private static byte[] AppendBytes(byte[] first, byte[] second)
+    {
+        int firstLength = first != null ? first.Length : 0;
+        int secondLength = second != null ? second.Length : 0;
+        byte[] result = new byte[firstLength + secondLength];
+        if (firstLength > 0)
+        {
+            Buffer.BlockCopy(first, 0, result, 0, firstLength);
+        }
+        
+        if (secondLength > 0)
+        {
+            Buffer.BlockCopy(second, 0, result, firstLength, secondLength);
+        }
+        
+        return result;
+    }
+
     private static void FreeObject<T>(ref T value) where T : class
     {
         object obj = value;
@@ -401,11 +419,10 @@ public partial class KMIPClientCore : sbx200kg
             // calls HandleGetResponse. The completion handlers therefore have already filled
             // objectIds, resultData or objectState when this call returns.
             int statusCode = transport.PerformRequest(requestStream);
-            // A non-200 HTTP status is recorded in errorMessage together with the bytes of the
-            // request that was sent, not the response.
+            // A non-200 HTTP status is recorded in errorMessage together with the status code.
             if (statusCode != 200)
             {
-                errorMessage = "Invalid request message (StatusCode: " + sbx200jo.a(statusCode) + "): " + SBUtils.__Global.StringOfBytes(SBStreams.__Global.StreamReadAll(requestStream));
+                errorMessage = "Invalid request message (StatusCode: " + sbx200jo.a(statusCode) + ")";
                 return;
             }
         }
@@ -1200,7 +1217,7 @@ public partial class KMIPClientCore : sbx200kg
         if (response.ResultStatus == SBKMIPCommon.TSBKMIPResultStatus.rsSuccess)
         {
             correlationValue = SBUtils.__Global.CloneArray(response.CorrelationValue);
-            resultData = SBUtils.__Global.CloneArray(response.Data);
+            resultData = AppendBytes(resultData, response.Data);
         }
         else
         {
@@ -1214,7 +1231,7 @@ public partial class KMIPClientCore : sbx200kg
         if (response.ResultStatus == SBKMIPCommon.TSBKMIPResultStatus.rsSuccess)
         {
             correlationValue = SBUtils.__Global.CloneArray(response.CorrelationValue);
-            resultData = SBUtils.__Global.CloneArray(response.Data);
+            resultData = AppendBytes(resultData, response.Data);
         }
         else
         {
