@@ -198,10 +198,12 @@ namespace nsoftware.IPWorksSSL
       pinnedAssertionInfo.Version = assertion.Version;
       pinnedAssertionInfo.ID = assertion.ID;
       pinnedAssertionInfo.IssueInstant = sbx200jo.d(assertion.IssueInstant);
-      // Conditions is read without a null check here, even though ReadConditions below accepts
-      // null.
-      pinnedAssertionInfo.ConditionsNotBefore = sbx200jo.d(assertion.Conditions.NotBefore);
-      pinnedAssertionInfo.ConditionsNotOnOrAfter = sbx200jo.d(assertion.Conditions.NotOnOrAfter);
+      // Conditions is optional, so the condition times are read only when it is present.
+      if (assertion.Conditions != null)
+      {
+        pinnedAssertionInfo.ConditionsNotBefore = sbx200jo.d(assertion.Conditions.NotBefore);
+        pinnedAssertionInfo.ConditionsNotOnOrAfter = sbx200jo.d(assertion.Conditions.NotOnOrAfter);
+      }
       pinnedIssuer.a((TElSAMLID)(assertion.Issuer), encryptionHandler);
       ReadSubject(assertion.Subject, pinnedSubjectID, pinnedSubjectConfirmations);
       ReadConditions(assertion.Conditions, pinnedConditions);
@@ -398,6 +400,7 @@ namespace nsoftware.IPWorksSSL
           inputType = 4;
           TElSAMLAttributeQueryElement query = element as TElSAMLAttributeQueryElement;
           ReadSubject(query.Subject, subjectID, subjectConfirmations);
+          attrQueryAttributes.Clear();
           int count = query.AttributeCount;
           for (int index = 0; index < count; index++)
           {
@@ -423,7 +426,10 @@ namespace nsoftware.IPWorksSSL
           authzDecisionQuery.a(query);
           // Evidence is read as the assertion list, so the pin methods then work on the evidence
           // assertions of an authorization query.
-          ReadAssertionList(query.Evidence);
+          if (query.Evidence != null)
+          {
+            ReadAssertionList(query.Evidence);
+          }
         }
         else if (element is TElSAMLAuthnRequestElement)
         {
@@ -1277,10 +1283,10 @@ namespace nsoftware.IPWorksSSL
             TElSAMLRedirectBinding redirect = new TElSAMLRedirectBinding();
             samlBinding = redirect;
             bindingCode = 8;
-            // Redirect signatures are verified only when both the option is on and a certificate
-            // is set; with no certificate they are silently not verified.
-            redirect.VerifySignatures = redirectBinding.VerifySignatures && redirectBindingCertificate != null;
-            if (redirect.VerifySignatures)
+            // Redirect signatures are verified when the option is on; with no certificate set, a
+            // signed message fails in the binding for lack of key material.
+            redirect.VerifySignatures = redirectBinding.VerifySignatures;
+            if (redirect.VerifySignatures && redirectBindingCertificate != null)
             {
               redirect.KeyMaterial = redirectBindingCertificate.NativeCertificate.KeyMaterial;
             }
