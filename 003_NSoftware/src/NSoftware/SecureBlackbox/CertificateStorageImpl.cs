@@ -263,7 +263,8 @@ namespace nsoftware.SecureBlackbox {
             LoginTypeFromString(user, true);
             FSlot = SlotAuto;
             bool bReadOnly = true;
-            FLogin = user;
+            if (!string.IsNullOrEmpty(user))
+                FLogin = user;
 
             string query = parameters;
             if (SBStrUtils.__Global.StringStartsWith(query, "?"))
@@ -1572,9 +1573,9 @@ namespace nsoftware.SecureBlackbox {
                 EngineUtils.RaiseError(28311561, "Unsupported storage location");
 
             FStorageLocation = sStgLoc;
-            // The full ID is stored, including the scheme. File and JKS saves, however, only take
-            // place with a location of "file" or "java", where FStorageID is the path given.
-            FStorageID = StorageID;
+            // The ID is stored without the scheme. File and JKS saves only take place with a
+            // location of "file" or "java", where FStorageID is the path given.
+            FStorageID = sStgID;
             UpdateCertsProperty();
         }
 
@@ -1761,20 +1762,20 @@ namespace nsoftware.SecureBlackbox {
                                     iFilter.AuthorityKeyIdentifier = SBEncoding.__Global.Base16DecodeString(propc);
                                     // Each clause adds its own bit to Criteria, so the lookup
                                     // knows which fields to compare.
-                                    iFilter.Criteria = iFilter.Criteria + 64;
+                                    iFilter.Criteria = iFilter.Criteria | 64;
                                 }
                                 else if (SBStrUtils.__Global.StringCompareIgnoreCase(propte, "subjectkeyid") == 0) {
                                     iFilter.SubjectKeyIdentifier = SBEncoding.__Global.Base16DecodeString(propc);
-                                    iFilter.Criteria = iFilter.Criteria + 128;
+                                    iFilter.Criteria = iFilter.Criteria | 128;
                                 }
                                 else if (SBStrUtils.__Global.StringCompareIgnoreCase(propte, "serialnumber") == 0) {
                                     iFilter.SerialNumber = SBEncoding.__Global.Base16DecodeString(propc);
-                                    iFilter.Criteria = iFilter.Criteria + 1024;
+                                    iFilter.Criteria = iFilter.Criteria | 1024;
                                 }
                                 else if (SBStrUtils.__Global.StringCompareIgnoreCase(propte, "keyusage") == 0) {
                                     int ii = SBStrUtils.__Global.StrToIntDef(propc, 0);
                                     iFilter.KeyUsage = Converters.IntToKeyUsage(ii);
-                                    iFilter.Criteria = iFilter.Criteria + 256;
+                                    iFilter.Criteria = iFilter.Criteria | 256;
                                 }
                                 else if (SBStrUtils.__Global.StringCompareIgnoreCase(propte, "fingerprint") == 0) {
                                     iFilter.CertificateHash = SBEncoding.__Global.Base16DecodeString(propc);
@@ -1799,11 +1800,11 @@ namespace nsoftware.SecureBlackbox {
                                             iFilter.CertificateHashAlgorithm = 32767;
                                             break;
                                     }
-                                    iFilter.Criteria = iFilter.Criteria + 4096;
+                                    iFilter.Criteria = iFilter.Criteria | 4096;
                                 }
                                 else if (SBStrUtils.__Global.StringCompareIgnoreCase(propte, "email") == 0) {
                                     iFilter.EmailAddresses.Add(propc);
-                                    iFilter.Criteria = iFilter.Criteria + 512;
+                                    iFilter.Criteria = iFilter.Criteria | 512;
                                 }
                                 else if (SBStrUtils.__Global.StringCompareIgnoreCase(propte, "subject") == 0) {
                                     // A value without '=' is taken as a common name. For example,
@@ -1813,14 +1814,14 @@ namespace nsoftware.SecureBlackbox {
                                         iFilter.SubjectRDN.Add((byte[])SBConstants.__Global.SB_CERT_OID_COMMON_NAME, SBStrUtils.__Global.StrToUTF8(propc), 0);
                                     else
                                         iFilter.SubjectRDN.LoadFromDNString(propc, true);
-                                    iFilter.Criteria = iFilter.Criteria + 2;
+                                    iFilter.Criteria = iFilter.Criteria | 2;
                                 }
                                 else if (SBStrUtils.__Global.StringCompareIgnoreCase(propte, "issuer") == 0) {
                                     if (SBStrUtils.__Global.StringIndexOf(propc, '=') < 0)
                                         iFilter.IssuerRDN.Add((byte[])SBConstants.__Global.SB_CERT_OID_COMMON_NAME, SBStrUtils.__Global.StrToUTF8(propc), 0);
                                     else
                                         iFilter.IssuerRDN.LoadFromDNString(propc, true);
-                                    iFilter.Criteria = iFilter.Criteria + 1;
+                                    iFilter.Criteria = iFilter.Criteria | 1;
                                 }
                             }
                         }
@@ -2024,9 +2025,12 @@ namespace nsoftware.SecureBlackbox {
             SBX509.TElX509Certificate vCert = new SBX509.TElX509Certificate((SBBaseClasses.TSBComponentBase)null);
             try {
                 Stream iStream1 = CertificateStream;
+                long iStartPos = (iStream1 != null && iStream1.CanSeek) ? iStream1.Position : 0;
                 int iRes = vCert.LoadFromStreamAuto(iStream1, "", 0);
                 if (iRes == 7426 || iRes == 7955) {
                     string sPass = GetPassword("Read password for certificate file");
+                    if (iStream1 != null && iStream1.CanSeek)
+                        iStream1.Position = iStartPos;
                     iRes = vCert.LoadFromStreamAuto(iStream1, sPass, 0);
                 }
                 if (iRes != 0)
