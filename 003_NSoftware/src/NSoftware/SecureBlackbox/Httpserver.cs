@@ -29,8 +29,10 @@ namespace nsoftware.SecureBlackbox {
         
             if (container != null) {
                 // Adding to the container happens before the core exists. Disposal through the
-                // container depends on this object being an IComponent.
-                container.Add(this as System.ComponentModel.IComponent);
+                // container goes through a holder component whose Disposed event disposes this object.
+                System.ComponentModel.Component holder = new System.ComponentModel.Component();
+                holder.Disposed += (sender, args) => Dispose();
+                container.Add(holder);
             }
 
             // The licence store is initialized before any check below reads it.
