@@ -180,7 +180,7 @@ namespace nsoftware.SecureBlackbox {
       // Clone.
       IList clone_list = new ArrayList();
       for (int i = 0; i < this.Count; i++) 
-        clone_list.Add(this[i].Clone());  
+        clone_list.Add(UnwrapHelper(this[i].Clone()));  
       return new KMIPObjectList(clone_list, readOnly);
     }
 
