@@ -17,19 +17,24 @@ namespace NSoftware.SecureBlackbox.LightChange {
             return result;
         }
         /// <summary>
-        /// Copies only the key ID, key secret, hash algorithm and method from another instance of
-        /// this kind; data, public key algorithm, external hash flag and mode keep their current
-        /// values. A source of any other kind goes to sbx200jo.c() before the casts.
+        /// Copies the base state and every field from another instance of this kind. A source of
+        /// any other kind goes to sbx200jo.c() before the casts.
         /// </summary>
         public override void j(sbx200hl rhs) {
             if (!(rhs is sbx200ab))
             {
                 sbx200jo.c();
             }
+            base.j(rhs);
             this.anm = ((sbx200ab)rhs).anm;
             this.ann = ((sbx200ab)rhs).ann;
             this.ano = ((sbx200ab)rhs).ano;
+            this.anp = ((sbx200ab)rhs).anp;
             this.anq = ((sbx200ab)rhs).anq;
+            this.anr = ((sbx200ab)rhs).anr;
+            this.ans = ((sbx200ab)rhs).ans;
+            this.ant = ((sbx200ab)rhs).ant;
+            this.anu = ((sbx200ab)rhs).anu;
         }
         public string c()
         {
