@@ -427,6 +427,8 @@ namespace nsoftware.SecureBlackbox {
 						this.TimestampCompleted(this, retArgs);
 					}
 				}
+				if (asyncException != null && this.TimestampCompleted == null)
+					throw new SecureBlackboxMessagetimestamperException(asyncException);
 			});
 		}
 		#pragma warning disable 0169
