@@ -482,7 +482,7 @@ public class Messagedecompressor : IDisposable, CoreOwner, CoreHost {
         return;
       } catch (CoreError ex) {
         exn = ex;
-        return;
+        throw new SecureBlackboxMessagedecompressorException(ex);
       } finally {
         asyncMethodName = "";
         if ((DecompressCompleted != null)) {
