@@ -659,7 +659,7 @@ namespace nsoftware.SecureBlackbox.NetStd {
                     result = "";
                 }
             }
-            else if (SBStrUtils.__Global.StringEqualsIgnoreCase(name, "PermConstraint")) {
+            else if (SBStrUtils.__Global.StringStartsWith(name, "PermConstraint", true)) {
                 present = sbx200me.c(512, this.certificate.akr.Extensions.Included);
                 if (SBStrUtils.__Global.StringEqualsIgnoreCase(suffix, "State")) {
                     if (!present) {
@@ -690,9 +690,8 @@ namespace nsoftware.SecureBlackbox.NetStd {
                             if ((index >= this.certificate.akr.Extensions.NameConstraints.PermittedCount)) {
                                 sbx200jo.b(1048577, "Property index out of bound");
                             }
-                            // Removes the 14-character "PermConstraint" prefix. Because name was
-                            // matched exactly at 617, the rest is always empty, so the "Name",
-                            // "Min" and "Max" tests only succeed for an empty remainder.
+                            // Removes the 14-character "PermConstraint" prefix. The rest selects
+                            // the "Name", "Min" or "Max" field.
                             name = SBStrUtils.__Global.StringSubstring(name, 14);
                             if (SBStrUtils.__Global.StringEqualsIgnoreCase(name, "Name")) {
                                 result = sbx200a3.ly.a.a(self.GeneralNameToString(this.certificate.akr.Extensions.NameConstraints[index].Base));
@@ -716,7 +715,7 @@ namespace nsoftware.SecureBlackbox.NetStd {
                     result = "";
                 }
             }
-            else if (SBStrUtils.__Global.StringEqualsIgnoreCase(name, "ExclConstraint")) {
+            else if (SBStrUtils.__Global.StringStartsWith(name, "ExclConstraint", true)) {
                 // Shares bit 512 and the Critical flag with PermConstraint. Changing the state of
                 // one therefore changes the state of the other.
                 present = sbx200me.c(512, this.certificate.akr.Extensions.Included);
@@ -857,7 +856,7 @@ namespace nsoftware.SecureBlackbox.NetStd {
                     result = "";
                 }
             }
-            else if (SBStrUtils.__Global.StringEqualsIgnoreCase(name, "AuthInfoAccess")) {
+            else if (SBStrUtils.__Global.StringStartsWith(name, "AuthInfoAccess", true)) {
                 present = sbx200me.c(8192, this.certificate.akr.Extensions.Included);
                 if (SBStrUtils.__Global.StringEqualsIgnoreCase(suffix, "State")) {
                     if (!present) {
@@ -931,25 +930,25 @@ namespace nsoftware.SecureBlackbox.NetStd {
                         // must keep the two tables in step.
                         flags = 0;
                         if (sbx200me.b(1, this.certificate.akr.Extensions.NetscapeCertType.CertType)) {
-                            flags = (flags | 0);
+                            flags = (flags | (1 << 0));
                         }
                         if (sbx200me.b(2, this.certificate.akr.Extensions.NetscapeCertType.CertType)) {
-                            flags = (flags | 1);
+                            flags = (flags | (1 << 1));
                         }
                         if (sbx200me.b(4, this.certificate.akr.Extensions.NetscapeCertType.CertType)) {
-                            flags = (flags | 2);
+                            flags = (flags | (1 << 2));
                         }
                         if (sbx200me.b(8, this.certificate.akr.Extensions.NetscapeCertType.CertType)) {
-                            flags = (flags | 3);
+                            flags = (flags | (1 << 3));
                         }
                         if (sbx200me.b(16, this.certificate.akr.Extensions.NetscapeCertType.CertType)) {
-                            flags = (flags | 4);
+                            flags = (flags | (1 << 4));
                         }
                         if (sbx200me.b(32, this.certificate.akr.Extensions.NetscapeCertType.CertType)) {
-                            flags = (flags | 5);
+                            flags = (flags | (1 << 5));
                         }
                         if (sbx200me.b(64, this.certificate.akr.Extensions.NetscapeCertType.CertType)) {
-                            flags = (flags | 6);
+                            flags = (flags | (1 << 6));
                         }
                         result = sbx200a3.ly.a.a((long)flags);
                     }
@@ -1899,7 +1898,7 @@ namespace nsoftware.SecureBlackbox.NetStd {
                                 || (this.certificate.akr.Extensions.BasicConstraints.PathLenConstraint > 0));
                 sbx200me.a(this.certificate.akr.Extensions, 256, present);
             }
-            else if (SBStrUtils.__Global.StringEqualsIgnoreCase(name, "PermConstraint")) {
+            else if (SBStrUtils.__Global.StringStartsWith(name, "PermConstraint", true)) {
                 if (SBStrUtils.__Global.StringEqualsIgnoreCase(suffix, "Value")) {
                     this.certificate.akr.Extensions.NameConstraints.Value = sbx200jo.e(value);
                 }
@@ -1967,7 +1966,7 @@ namespace nsoftware.SecureBlackbox.NetStd {
                                 || (this.certificate.akr.Extensions.NameConstraints.ExcludedCount > 0));
                 sbx200me.a(this.certificate.akr.Extensions, 512, present);
             }
-            else if (SBStrUtils.__Global.StringEqualsIgnoreCase(name, "ExclConstraint")) {
+            else if (SBStrUtils.__Global.StringStartsWith(name, "ExclConstraint", true)) {
                 if (SBStrUtils.__Global.StringEqualsIgnoreCase(suffix, "Value")) {
                     this.certificate.akr.Extensions.NameConstraints.Value = sbx200jo.e(value);
                 }
@@ -2120,7 +2119,7 @@ namespace nsoftware.SecureBlackbox.NetStd {
                                 || this.certificate.akr.Extensions.ExtendedKeyUsage.KeyPurposeKDC);
                 sbx200me.a(this.certificate.akr.Extensions, 2048, present);
             }
-            else if (SBStrUtils.__Global.StringEqualsIgnoreCase(name, "AuthInfoAccess")) {
+            else if (SBStrUtils.__Global.StringStartsWith(name, "AuthInfoAccess", true)) {
                 if (SBStrUtils.__Global.StringEqualsIgnoreCase(suffix, "Value")) {
                     this.certificate.akr.Extensions.AuthorityInformationAccess.Value = sbx200jo.e(value);
                 }
@@ -2212,25 +2211,25 @@ namespace nsoftware.SecureBlackbox.NetStd {
                         // Translates the public value into CertType bits with the mapping written
                         // here. The same mapping must be mirrored in GetExtension at 876.
                         certType = 0;
-                        if (((state & 0) != 0)) {
+                        if (((state & (1 << 0)) != 0)) {
                             certType = (certType | 1);
                         }
-                        if (((state & 1) != 0)) {
+                        if (((state & (1 << 1)) != 0)) {
                             certType = (certType | 2);
                         }
-                        if (((state & 2) != 0)) {
+                        if (((state & (1 << 2)) != 0)) {
                             certType = (certType | 4);
                         }
-                        if (((state & 3) != 0)) {
+                        if (((state & (1 << 3)) != 0)) {
                             certType = (certType | 8);
                         }
-                        if (((state & 4) != 0)) {
+                        if (((state & (1 << 4)) != 0)) {
                             certType = (certType | 16);
                         }
-                        if (((state & 5) != 0)) {
+                        if (((state & (1 << 5)) != 0)) {
                             certType = (certType | 32);
                         }
-                        if (((state & 6) != 0)) {
+                        if (((state & (1 << 6)) != 0)) {
                             certType = (certType | 64);
                         }
                         this.certificate.akr.Extensions.NetscapeCertType.CertType = certType;
