@@ -255,7 +255,7 @@ using System.Collections;
 			sbx200ho clone = new sbx200ho();
 			for (int i=0; i<Count; i++) {
 				// Clones each key so the copy shares no key objects with this list.
-				clone.Add(this[i].Clone());
+				clone.Add(UnwrapHelper(this[i].Clone()));
 			}
 			return new PGPKeyList((IList)clone, readOnly);
 		}
