@@ -339,6 +339,10 @@ public class sbx200ev : sbx200bq {
 			csu.Open();
 		}
 		catch (Exception ex) {
+			self.dr();
+			object disposable = csu;
+			sbx200jo.a(ref disposable);
+			csu = (SBPOP3Client.TElPOP3Client)disposable;
 			sbx200ki.a(ex);
 		}
 		self.f();
