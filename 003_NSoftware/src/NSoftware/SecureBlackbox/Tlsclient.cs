@@ -776,13 +776,16 @@ namespace nsoftware.SecureBlackbox {
 				if (this.ConnectCompleted != null) {
 					var ecArgs = new TlsclientAsyncCompletedEventArgs();
 					// Error details are filled only on failure. A success is signalled by leaving
-					// them unset. The exception is not rethrown, so the returned Task completes
-					// normally either way and callers must inspect the event arguments.
+					// them unset. With a handler subscribed the exception is not rethrown, so the
+					// returned Task completes normally either way and callers must inspect the
+					// event arguments.
 					if (ex != null) {
 					ecArgs._ErrorCode = ex.a();
 					ecArgs._Description = ex.b();
 					}
 					this.ConnectCompleted(this, ecArgs);
+				} else if (ex != null) {
+					throw new SecureBlackboxTlsclientException(ex);
 				}
 
 			}
