@@ -188,7 +188,7 @@ namespace nsoftware.SecureBlackbox {
     public Object Clone() {
       ObjectList o = new ObjectList();
       for(int i = 0; i < Count; i++)
-        o.Add(this[i].Clone());
+        o.Add(UnwrapHelper(null != this[i] ? this[i].Clone() : null));
       return new WebDAVListEntryList((IList) o, readOnly);
     }
   }
