@@ -236,7 +236,8 @@ namespace nsoftware.SecureBlackbox {
     public Object Clone() {
       sbx200ho list = new sbx200ho();
       for (int i = 0; i < Count; i++) {
-        list.Add(this[i].Clone());
+        XMLKeyInfoItem item = this[i];
+        list.Add(UnwrapHelper(item == null ? null : item.Clone()));
       }
       return new XMLKeyInfoItemList((IList) list, readOnly);
     }
