@@ -889,6 +889,7 @@ namespace nsoftware.SecureBlackbox {
 					obj.ProcessRequest();
 				} catch (CoreException e) {
 					asyncException = e;
+					throw new SecureBlackboxDcauthException(e);
 				} finally {
 					// The guard is cleared before ProcessRequestCompleted runs, so a completion
 					// handler may start another asynchronous call.
