@@ -1325,6 +1325,13 @@ namespace nsoftware.SecureBlackbox
 			}
 			catch (Exception ex)
 			{
+				try
+				{
+					CloseConnection(true);
+				}
+				catch (Exception)
+				{
+				}
 				sbx200ki.a(ex);
 			}
 			UpdateConnectionInfo();
