@@ -24,7 +24,6 @@ namespace nsoftware.SecureBlackbox
 			message.c();
 			securityInfo.c();
 			usedCertificates.Clear();
-			validationMoment = sbx200jo.g();
 			{
 				object __ref = signingCertificate;
 				sbx200jo.a(ref __ref);
@@ -289,8 +288,8 @@ namespace nsoftware.SecureBlackbox
 			message.References = mimeMessage.References;
 			message.ReturnPath = mimeMessage.ReturnPath;
 			message.Subject = mimeMessage.Subject;
-			// This assumes MainPart is not null.
-			int end = mimeMessage.MainPart.Header.FieldsCount - 1;
+			// Without a MainPart there are no further header fields to copy.
+			int end = mimeMessage.MainPart == null ? -1 : mimeMessage.MainPart.Header.FieldsCount - 1;
 			index = 0;
 			if (index <= end)
 			{
