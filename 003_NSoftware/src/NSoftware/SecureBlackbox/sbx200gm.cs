@@ -1278,7 +1278,7 @@ namespace nsoftware.SecureBlackbox {
 
 		public void SetUseUTF8(bool A_0)
 		{
-			pg_ssh.UseUTF8 = true;
+			pg_ssh.UseUTF8 = A_0;
 		}
 
 		public int GetAuthAttempts()
