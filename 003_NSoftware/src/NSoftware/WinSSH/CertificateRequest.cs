@@ -580,10 +580,8 @@ namespace nsoftware.WinSSH
 		/// </summary>
 		public string GetSubject()
 		{
-			// The converted subject value is discarded and the method always returns null; callers
-			// needing the subject text should use SubjectRDN.
-			sbx200kj.a(nativeRequest.Subject);
-			string result = null;
+			// The subject is converted from the native request's subject name.
+			string result = sbx200kj.a(nativeRequest.Subject);
 			return result;
 		}
 
