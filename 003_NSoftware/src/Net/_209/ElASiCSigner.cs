@@ -845,8 +845,8 @@ namespace Net._209
 
         /// <summary>
         /// Sends the hash to the owner's OnExternalSign handler for an XAdES signature and returns
-        /// the signature bytes. Any exception, like a missing owner, yields an empty array instead
-        /// of an error.
+        /// the signature bytes. A missing owner yields an empty array, and any exception is passed
+        /// on to the caller.
         /// </summary>
         protected byte[] SignExternal(SBXMLSig.TElXMLSigner Sender, byte[] hashValue)
         {
@@ -942,7 +942,7 @@ namespace Net._209
             }
             catch (Exception)
             {
-                return ComponentUtils.EmptyBytes();
+                throw;
             }
         }
 
@@ -1010,7 +1010,7 @@ namespace Net._209
             }
             catch (Exception)
             {
-                return ComponentUtils.EmptyBytes();
+                throw;
             }
         }
 
