@@ -1640,10 +1640,10 @@ public void cq()
 this.a(0, "OfficeVerifier.AfterOpenDocument.OfficeDocument", this.cez);
         this.allSignaturesValid = true;
         this.currentSignature = null;
-        // Only the signature list is cleared here. Signed parts are added to the existing list,
-        // and each part records the index of its signature so that ValidateAt can find its first
-        // part.
+        // The signature and signed part lists are cleared here. Each part records the index of its
+        // signature so that ValidateAt can find its first part.
         this.signatures.Clear();
+        this.signedParts.Clear();
         int last;
         last = this.cez.SignatureHandlerCount - 1;
         i = 0;
@@ -1845,9 +1845,9 @@ public void a(int timestampType, string timestampServer)
 {
     bool saved;
 saved = false;
-    this.PrepareUpdate();
     try
     {
+        this.PrepareUpdate();
         this.validator.a(timestampType, timestampServer);
         this.UpdateSignature();
         saved = true;
@@ -1869,9 +1869,9 @@ public void cr()
 {
     bool saved;
 saved = false;
-    this.PrepareUpdate();
     try
     {
+        this.PrepareUpdate();
         this.validator.cf();
         this.validator.y();
         this.UpdateSignature();
@@ -1892,9 +1892,9 @@ public void cs()
 {
     bool saved;
 saved = false;
-    this.PrepareUpdate();
     try
     {
+        this.PrepareUpdate();
         this.validator.cf();
         this.validator.z();
         this.UpdateSignature();
@@ -1915,9 +1915,9 @@ public void ct()
 {
     bool saved;
 saved = false;
-    this.PrepareUpdate();
     try
     {
+        this.PrepareUpdate();
         this.validator.cf();
         this.validator.aa();
         this.UpdateSignature();
