@@ -114,7 +114,7 @@ public partial class PGPKey : sbx200hl
                 }
                 else if ((key[index].IsKeyRevocation() || key[index].IsSubkeyRevocation()) && !revoked)
                 {
-                    revoked = key.RevocationVerify((SBPGPKeys.TElPGPCustomPublicKey)key, key[index]);
+                    revoked = key.Supkey.RevocationVerify((SBPGPKeys.TElPGPCustomPublicKey)key, key[index]);
                 }
             }
             if (hasBinding && validity == 4)
@@ -138,6 +138,11 @@ public partial class PGPKey : sbx200hl
             holder = publicKey;
             sbx200jo.a(ref holder);
             publicKey = (SBPGPKeys.TElPGPCustomPublicKey)holder;
+        }
+        else
+        {
+            secretKey = null;
+            publicKey = null;
         }
         holder = mainSecretKey;
         sbx200jo.a(ref holder);
