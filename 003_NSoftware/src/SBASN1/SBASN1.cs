@@ -167,16 +167,16 @@ namespace SBASN1 {
     /// </summary>
     public static byte[] WritePrimitiveListSeq(byte Tag, TElByteArrayList Strings) {
         int i;
-        ushort TotalLength = 0;
+        int TotalLength = 0;
         int ptr;
         byte[] Result = null, Temp = null;
 
         for (i = 0; i <= Strings.Count - 1; i++) {
-            TotalLength += (ushort)(((Strings[i] == null) ? 0 : ((byte[])Strings[i]).Length));
+            TotalLength += (((Strings[i] == null) ? 0 : ((byte[])Strings[i]).Length));
         }
 
         try {
-            Temp = WriteSize(TotalLength);
+            Temp = WriteSize((uint)TotalLength);
             SBUtils.__Global.SetLength(ref Result, 1 + (((Temp == null) ? 0 : Temp.Length)) + TotalLength);
             Result[0] = Tag;
             SBUtils.__Global.SBMove(Temp, 0, Result, 1, (((Temp == null) ? 0 : Temp.Length)));
@@ -201,17 +201,17 @@ namespace SBASN1 {
     /// </summary>
     public static byte[] WritePrimitiveArraySeq(byte Tag, byte[][] Strings) {
         int i;
-        ushort TotalLength = 0;
+        int TotalLength = 0;
         byte[] Result = null, Temp = null;
 
         if (Strings != null) {
             for (i = 0; i < Strings.Length; i++) {
-                TotalLength += (ushort)(((Strings[i] == null) ? 0 : ((byte[])Strings[i]).Length));
+                TotalLength += (((Strings[i] == null) ? 0 : ((byte[])Strings[i]).Length));
             }
         }
 
         try {
-            Temp = WriteSize(TotalLength);
+            Temp = WriteSize((uint)TotalLength);
             SBUtils.__Global.SetLength(ref Result, 1 + (((Temp == null) ? 0 : Temp.Length)) + TotalLength);
             Result[0] = Tag;
             SBUtils.__Global.SBMove(Temp, 0, Result, 1, (((Temp == null) ? 0 : Temp.Length)));
@@ -428,7 +428,8 @@ namespace SBASN1 {
 
     /// <summary>
     /// DER length octets. Values below 0x80 use the short form of one byte. Values up to 0xFF use
-    /// 0x81 followed by one byte, and anything larger uses 0x82 followed by two big-endian bytes.
+    /// 0x81 followed by one byte, and anything larger uses 0x80 plus the count of big-endian bytes
+    /// that follow (two, three or four).
     /// For example, 300 gives 82 01 2C.
     /// </summary>
     public static byte[] WriteSize(uint Size) {
@@ -443,10 +444,11 @@ namespace SBASN1 {
             Result[1] = (byte)Size;
         }
         else {
-            SBUtils.__Global.SetLength(ref Result, 3);
-            Result[0] = 0x82;
-            Result[1] = (byte)((int)Size >> 8);
-            Result[2] = (byte)(((int)Size) & 0xFF);
+            int n = (Size < 0x10000) ? 2 : ((Size < 0x1000000) ? 3 : 4);
+            SBUtils.__Global.SetLength(ref Result, n + 1);
+            Result[0] = (byte)(0x80 + n);
+            for (int k = 1; k <= n; k++)
+                Result[k] = (byte)((Size >> (8 * (n - k))) & 0xFF);
         }
 
         return Result;
