@@ -139,6 +139,8 @@ namespace SBASN1Tree
                     SBUtils.__Global.FreeAndNil(ref TempObj);
                     Element = (TElASN1TagPathElement)TempObj;
 
+                    throw;
+
                 }
 
             }
