@@ -202,6 +202,7 @@ namespace SBASN1Tree {
 					break;
 				case TSBASN1DataSourceType.dstStream:
 				case TSBASN1DataSourceType.dstReference:
+				case TSBASN1DataSourceType.dstVirtual:
 					Dest.FContentSize = FContentSize;
 					break;
 			}
