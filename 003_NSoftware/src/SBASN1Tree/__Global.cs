@@ -202,7 +202,7 @@ namespace SBASN1Tree
 				int offset, size;
 				int high = 0;
 				size = 8;
-				if (((Value >> 56) & 255) > 128)
+				if (((Value >> 56) & 255) >= 128)
 				{
 					size = 9;
 					high = 1;
