@@ -95,7 +95,8 @@ namespace SBASiCContainer {
     internal static System.IO.MemoryStream CreateMemoryStream(Byte[] Data)  {
       System.IO.MemoryStream Result = new System.IO.MemoryStream();
       
-      Result.Write(Data, 0, (Data != null) ? Data.Length : 0);
+      if (Data != null)
+        Result.Write(Data, 0, Data.Length);
       Result.Position = 0;
       return Result;
     }
