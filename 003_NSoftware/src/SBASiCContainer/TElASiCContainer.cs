@@ -259,15 +259,16 @@ namespace SBASiCContainer
                 }
                 else
                 {
-                    // Signatures and manifests are each scanned once in a single pass. A name
-                    // bumped after an earlier item is not rechecked against the items already
-                    // passed.
+                    // Signatures and manifests are each scanned in a pass. A bumped name is
+                    // rechecked from the start against all entries, signatures and manifests.
+                    bool bumped = false;
                     int k = ASiCSignatureCount - 1;
                     for (i = 0; i <= k; i++)
                         if (get_ASiCSignatures(i).FileName == result)
                         {
                             result = BaseName + SBStrUtils.__Global.IntToStr(j) + "." + Extension;
                             j++;
+                            bumped = true;
                         }
 
                     k = ManifestCount - 1;
@@ -276,8 +277,10 @@ namespace SBASiCContainer
                         {
                             result = BaseName + SBStrUtils.__Global.IntToStr(j) + "." + Extension;
                             j++;
+                            bumped = true;
                         }
-                    break;
+                    if (!bumped)
+                        break;
                 }
             }
             return result;
@@ -2022,6 +2025,7 @@ namespace SBASiCContainer
             base.Close();
             ClearASiCSignatures();
             ClearHashes();
+            ClearManifests();
         }
 
         /// <summary>
