@@ -79,9 +79,9 @@ namespace SBAWSDataStorage
 					// example "prefix=a&max-keys=10&" becomes "?prefix=a&max-keys=10".
 					resourceURL = "?" + SBStrUtils.__Global.StringSubstring(resourceURL, 0, ((resourceURL != null) ? resourceURL.Length : 0) - 1 - 0);
 				}
-				// The request is prepared and signed over the bucket root "/" with no query. The
-				// query string is added only to the URL that is actually fetched.
-				PrepareHTTPRequest("GET", BucketName, "/", "", "", "", GetEmptyDataV4SigHash(), Headers, FUseVersion4Signatures, null);
+				// The request is prepared and signed over the bucket root "/" with the same query
+				// string that is added to the URL that is actually fetched.
+				PrepareHTTPRequest("GET", BucketName, "/", resourceURL, "", "", GetEmptyDataV4SigHash(), Headers, FUseVersion4Signatures, null);
 				if (((resourceURL != null) ? resourceURL.Length : 0) > 0)
 				{
 					// ComposeResourceURL appends this as the key part, so the URL takes the form
@@ -115,6 +115,7 @@ namespace SBAWSDataStorage
 				}
 				// ProcessObjectList reads the reply, fills Objects and Prefixes, and sets marker
 				// to the continuation point. An empty marker means there are no more pages.
+				processedCount = 0;
 				ProcessObjectList(BucketName, FOutputStream, Objects, Prefixes, ref marker, ref processedCount);
 				if (!ListAll)
 				{
@@ -127,12 +128,12 @@ namespace SBAWSDataStorage
 				{
 					break;
 				}
-				// With a positive MaxKeys, lastCount starts equal to MaxKeys, so subtracting
-				// MaxKeys makes it zero and ListAll stops after the first page. With MaxKeys at
-				// zero or below, paging continues until the marker is empty.
+				// With a positive MaxKeys, lastCount starts equal to MaxKeys and is reduced by
+				// the number of keys on each page, so ListAll stops once MaxKeys are listed. With
+				// MaxKeys at zero or below, paging continues until the marker is empty.
 				if (MaxKeys > 0)
 				{
-					lastCount -= MaxKeys;
+					lastCount -= processedCount;
 					if (lastCount <= 0)
 					{
 						break;
