@@ -186,6 +186,7 @@ namespace SBAWSDataStorage
 			TElAWSS3AccessControlGrant __self = this;
 			string granteeType = null;
 			string val = null;
+			string rawType = null;
 			TElXMLDOMNode grantee, node;
 
 			if (CompareStr(Elem.LocalName, "Grant") != 0)
@@ -202,7 +203,10 @@ namespace SBAWSDataStorage
 				// It is compared in lower case, so "Group" and "group" match alike.
 				node = grantee.Attributes.GetNamedItemNS("http://www.w3.org/2001/XMLSchema-instance", "type");
 				if (node != null)
-					granteeType = LowerCase(node.NodeValue);
+				{
+					rawType = node.NodeValue;
+					granteeType = LowerCase(rawType);
+				}
 
 				node = grantee.FindNode("ID");
 				FUserID = __Global.GetNodeInnerXML(node);
@@ -236,6 +240,17 @@ namespace SBAWSDataStorage
 				FGranteeType = TSBAWSS3AccessControlGranteeType.acgtCanonicalUser;
 			else if (CompareStr(granteeType, "amazoncustomerbyemail") == 0)
 				FGranteeType = TSBAWSS3AccessControlGranteeType.acgtAmazonCustomerByEmail;
+			else
+			{
+				FCustomGrantee = "<Grant>";
+				if (grantee != null)
+				{
+					FCustomGrantee = FCustomGrantee + "<Grantee xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"";
+					if (rawType != null)
+						FCustomGrantee = FCustomGrantee + " xsi:type=\"" + rawType + "\"";
+					FCustomGrantee = FCustomGrantee + ">" + ((TElXMLDOMElement)grantee).InnerXML + "</Grantee>";
+				}
+			}
 
 			// Permission names are compared as given, with no lower-casing. "read" therefore falls
 			// through to acpUnknown and is kept as CustomPermission "read".
