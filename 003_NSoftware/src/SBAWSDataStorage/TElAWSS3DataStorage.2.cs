@@ -146,9 +146,9 @@ namespace SBAWSDataStorage
 				// Metadata headers are only built for REPLACE. Under COPY the server takes them
 				// from the source. In embedded mode the security metadata travels with the object
 				// itself.
-				if (!PreserveMetadata && !FEmbeddedMetadataMode)
+				if (!PreserveMetadata)
 				{
-					if (SecMetadata != null && SecMetadata.Length > 0)
+					if (!FEmbeddedMetadataMode && SecMetadata != null && SecMetadata.Length > 0)
 					{
 						string ID = FSecMetadataID;
 						// The value is Base64-encoded so binary data fits in a header.
