@@ -858,7 +858,7 @@ namespace SBAWSDataStorage
             TElCustomDataStorageObject result;
             object o;
 
-            Params = new TElAWSS3ObjectCopyParams(DestBucketName, DestKey, SourceBucketName, SourceKey, Condition, DateTime, ETag, "", null, Metadata);
+            Params = new TElAWSS3ObjectCopyParams(DestBucketName, DestKey, SourceBucketName, SourceKey, Condition, DateTime, ETag, "", Headers, Metadata);
             try
             {
                 // As in the overload above, but the caller's condition, date and ETag also apply
