@@ -283,6 +283,7 @@ namespace SBAWSDataStorage
 						// client wrote into FOutputStream.
 						UploadID = ProcessMultipartUploadInitiateResult(FOutputStream);
 
+						bool PartsStored = false;
 						var PartETags = new TElStringList();
 						try
 						{
@@ -395,13 +396,15 @@ namespace SBAWSDataStorage
 								FreeTarget = TMS;
 								SBUtils.__Global.FreeAndNil(ref FreeTarget);
 							}
+							PartsStored = true;
 
 						}
 						finally
 						{
-							// The completion request sits in a finally block, so it is sent even
-							// when a part upload threw, listing only the parts stored so far.
+							// The completion request sits in a finally block, but it is sent only
+							// when every part was stored.
 							string QueryURL = "";
+							if (PartsStored)
 							try
 							{
 								QueryURL = "<CompleteMultipartUpload>";
@@ -452,7 +455,7 @@ namespace SBAWSDataStorage
 
 							// A failed completion status is raised only after PartETags has been
 							// freed.
-							if (resp != 200)
+							if (PartsStored && (resp != 200))
 								RaiseServerError(resp);
 						}
 
@@ -721,7 +724,7 @@ namespace SBAWSDataStorage
 						RangeHeader = SBStrUtils.__Global.StringSubstring(HeaderValue, 0, Index);
 						var FirstByte = SBStrUtils.__Global.StrToInt64Def(RangeHeader, -1);
 						// Keeps the text after '-', so "149/1000" remains for the '/' split.
-						HeaderValue = SBStrUtils.__Global.StringSubstring(HeaderValue, Index + 1, ((HeaderValue != null) ? HeaderValue.Length : 0) - Index);
+						HeaderValue = SBStrUtils.__Global.StringSubstring(HeaderValue, Index + 1, ((HeaderValue != null) ? HeaderValue.Length : 0) - Index - 1);
 
 						Index = SBStrUtils.__Global.StringIndexOf(HeaderValue, '/');
 						RangeHeader = SBStrUtils.__Global.StringSubstring(HeaderValue, 0, Index);
