@@ -197,9 +197,10 @@ namespace SBAlgorithmIdentifier
         internal void SetHashAlgorithm(int Value)
         {
             FHashAlgorithm = Value;
-            // The recommended form keeps its OID, since its hash is not part of the OID, so only
-            // the stored value changes.
-            if (Algorithm == SBConstants.__Global.SB_ALGORITHM_PKA_ECDSA_RECOMMENDED)
+            // The recommended and specified forms keep their OID, since their hash is not part of
+            // the OID, so only the stored value changes.
+            if ((Algorithm == SBConstants.__Global.SB_ALGORITHM_PKA_ECDSA_RECOMMENDED) ||
+                SBUtils.__Global.CompareContent(FAlgorithmOID, SBConstants.__Global.SB_OID_ECDSA_SPECIFIED))
             {
                 return;
             }
