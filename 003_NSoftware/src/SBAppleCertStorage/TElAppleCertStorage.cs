@@ -101,7 +101,7 @@ namespace SBAppleCertStorage
 							hKeychain = IntPtr.Zero;
 							if(status != 0) throw new EElCertStorageError(16, status, "Failed to get list of keychains due to Apple Security Framework error: " + GetOSStatusString(status));
 							Marshal.Copy(pUnmanagedKeychainPath, keychainPath, 0, (int)pathLength);
-							path = UTF8ToStr(keychainPath);
+							path = UTF8ToStr(TrimTrailingZeros(keychainPath));
 							
 							Keychains.Add(path);
 						}
@@ -2301,7 +2301,8 @@ namespace SBAppleCertStorage
 								{
 									FKeychains.OnChange -= new TNotifyEvent(HandleKeychainsChange);
 									Marshal.Copy(pKeychainRef, rawKeychainPath, 0, (int)bufSize);
-									FKeychains.Add(UTF8ToStr(rawKeychainPath));
+									SetLength(ref rawKeychainPath, (int)bufSize);
+									FKeychains.Add(UTF8ToStr(TrimTrailingZeros(rawKeychainPath)));
 									FKeychains.OnChange += new TNotifyEvent(HandleKeychainsChange);
 								}
 
@@ -2346,7 +2347,6 @@ namespace SBAppleCertStorage
 							}
 							catch(EElCertStorageError)
 							{
-								FreeCF(pCertificateRef);
 								pCertificateRef = IntPtr.Zero;
 								FreeCF(pKeychainsArray);
 								pKeychainsArray = IntPtr.Zero;
