@@ -120,8 +120,8 @@ namespace SBAppleCertStorage
 					}
 					else if (isiOS)
 					{
-						// On iOS with FSetTrusted false nothing is evaluated, so FRes keeps its
-						// default and FResStr stays empty when the callback runs.
+						// On iOS with FSetTrusted false the trust is evaluated without copying
+						// or setting exceptions.
 						if (FSetTrusted)
 						{
 							exc = System.IntPtr.Zero;
@@ -152,6 +152,18 @@ namespace SBAppleCertStorage
 										ResToStr();
 									}
 								}
+							}
+						}
+						else
+						{
+							StatusCode = SBAppleCommon.__Global.SB_SecTrustEvaluate(FTrust, ref FRes);
+							if (StatusCode != 0)
+							{
+								FResStr = ("Failed to validate certificate due to Apple Security Framework error: " + SBStrUtils.__Global.IntToStr((int) StatusCode) + " " + SBAppleCommon.__Global.GetOSStatusString(StatusCode));
+							}
+							else
+							{
+								ResToStr();
 							}
 						}
 					}
