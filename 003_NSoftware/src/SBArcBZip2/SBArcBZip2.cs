@@ -814,6 +814,10 @@ namespace SBArcBZip2
 			{
 				FOwnCompressionStream = false;
 				FOnCompressionStreamNeeded(this, ref Stream);
+				if (Stream != null)
+				{
+					FFileSize = Stream.Length - Stream.Position;
+				}
 			}
 		}
 
