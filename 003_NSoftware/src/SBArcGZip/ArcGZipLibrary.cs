@@ -737,8 +737,11 @@ namespace SBArcGZip
 				else
 					Result = false;
 			}
-			FDiscardOutput = OldDiscard;
-			FCheckingArchive = false;
+			finally
+			{
+				FDiscardOutput = OldDiscard;
+				FCheckingArchive = false;
+			}
 			return Result;
 		}
 		
