@@ -80,6 +80,11 @@ namespace SBArcGZip
 			{
 				throw new EElGZipError("No input for compression");
 			}
+			if (FInputStream == null)
+			{
+				FFileSize = FCompressionStream.Length - FCompressionStream.Position;
+				FAttributes.FileSize = FFileSize;
+			}
 			Self.CreateCompressionProcessingUnits();
 			// Process header.
 			try
@@ -385,9 +390,14 @@ namespace SBArcGZip
 					// The file is copied into memory right away, so the source file is not held
 					// open during compression.
 					Result = Adapter.GetFileStream(FileName, FileModeRead, TSBFileShareMode.ssmDenyWrite, ref FStream);
-					FInputStream = new System.IO.MemoryStream();
-					SBStreams.__Global.CopyStream(FStream, FInputStream, 0, FStream.Length, true);
-					FInputStream.Position = 0;
+					if (Result != FileSystemOK)
+					{
+						SBCustomFSAdapter.__Global.RaiseVFSAdapterError(Result, FileName);
+					}
+					System.IO.Stream Copy = new System.IO.MemoryStream();
+					SBStreams.__Global.CopyStream(FStream, Copy, 0, FStream.Length, true);
+					Copy.Position = 0;
+					FInputStream = Copy;
 				}
 				finally
 				{
@@ -395,8 +405,7 @@ namespace SBArcGZip
 					SBUtils.__Global.FreeAndNil(ref Obj);
 					FStream = (System.IO.Stream)Obj;
 				}
-				// The result is checked only after the copy, so a failed GetFileStream may already
-				// have failed inside CopyStream.
+				// The result has already been checked before the copy.
 				if (Result != FileSystemOK)
 				{
 					SBCustomFSAdapter.__Global.RaiseVFSAdapterError(Result, FileName);
