@@ -998,7 +998,7 @@ namespace SBArcTar
             {
                 // The masks are cleared when the call ends, so they do not carry over to later Add
                 // calls.
-                if (SBStrUtils.__Global.IsFileMask(Path))
+                if (Mask)
                 {
                     FFileMask = "";
                     FDirectoryMask = "";
@@ -1180,7 +1180,7 @@ namespace SBArcTar
                 {
                     for (I = 0; I <= L.Count - 1; I++)
                     {
-                        Add(Parent, SBStrUtils.__Global.PathConcatenate(Path2, L[I].FullName), Mode, USTAR);
+                        Add(Parent, SBStrUtils.__Global.PathConcatenate(Path2, L[I].Name), Mode, USTAR);
                     }
                 }
                 finally
@@ -1323,8 +1323,18 @@ namespace SBArcTar
                 // A file opened here is owned and is closed by EndCompression.
                 FOwnOutputStream = true;
                 FCompressing = true;
-                InternalBeginCompression();
-                InternalUpdateCompression();
+                try
+                {
+                    InternalBeginCompression();
+                    InternalUpdateCompression();
+                }
+                catch
+                {
+                    FCompressing = false;
+                    FOutputStream.Close();
+                    FreeAndNil(ref FOutputStream);
+                    throw;
+                }
             }
         }
 
