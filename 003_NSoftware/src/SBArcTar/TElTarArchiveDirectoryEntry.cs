@@ -105,7 +105,7 @@ public class TElTarArchiveDirectoryEntry : TElArchiveDirectoryEntry
 			{
 				PaxRecord = (" path=" + self.FFileName + "\x0a");
 
-				Str_Length = PaxRecord != null?PaxRecord.Length:0;
+				Str_Length = SBStrUtils.__Global.StrToUTF8(PaxRecord).Length;
 
 				// The record starts with its own total length in decimal, so the length digits
 				// count themselves. A body under 98 characters needs two digits, giving length
@@ -116,7 +116,7 @@ public class TElTarArchiveDirectoryEntry : TElArchiveDirectoryEntry
 				 else
 					PaxRecord = SBStrUtils.__Global.IntToStr(Str_Length + 3) + PaxRecord;
 
-				Str_Length = PaxRecord != null?PaxRecord.Length:0;
+				Str_Length = SBStrUtils.__Global.StrToUTF8(PaxRecord).Length;
 
 				Count = Str_Length;
 
@@ -135,8 +135,6 @@ public class TElTarArchiveDirectoryEntry : TElArchiveDirectoryEntry
 				// to 512, a 600-byte record to 1024.
 				Count = (Count + 511) / 512 * 512;
 
-				// Count was taken from the character length, so a path with non-ASCII characters
-				// yields more UTF-8 bytes than the declared record size.
 				Buf = SBStrUtils.__Global.StrToUTF8(PaxRecord);
 
 				BytesLen = Buf != null?Buf.Length:0;
