@@ -540,6 +540,8 @@ namespace SBArcTar
 				readBytes = FWorkStream.Read(FBuffer, 0, readBytes);					
 			else
 				readBytes = Entry.FInputStream.Read(FBuffer, 0, readBytes);
+			if (readBytes == 0)
+				throw new SBTarUtils.EElTarError("Unexpected end of file data");
 
             try
             {
@@ -679,8 +681,8 @@ namespace SBArcTar
 								break;
 							}
 							
-							// Reading stops once FileSize bytes have been counted. A stream that
-							// keeps returning 0 bytes keeps this loop running.
+							// Reading stops once FileSize bytes have been counted. A read that
+							// returns 0 bytes raises an error in InternalUpdateExtraction.
 							while (FProcessed < Entry.FileSize)
 								InternalUpdateExtraction(Entry);
 								
@@ -1257,6 +1259,7 @@ namespace SBArcTar
 			}
 			finally
             {
+                Entry.ExtractionStream = null;
                 object o = S;
                 SBUtils.__Global.FreeAndNil(ref o);
                 S = (System.IO.MemoryStream) o;
