@@ -179,7 +179,7 @@ namespace SBArcTar
 		protected string FPrefix;
 
 		/// <summary>
-		/// Maps the stored type character to an enum value. Unknown characters, including '2', read
+		/// Maps the stored type character to an enum value. Unknown characters, including '1', read
 		/// as a regular file; the raw value stays available through FileTypeCode.
 		/// </summary>
 		protected TSBTarFileType GetFileType()
@@ -191,7 +191,7 @@ namespace SBArcTar
 				case '0':
 					result = TSBTarFileType.uftRegularFile;
 					break;
-				case '1':
+				case '2':
 					result = TSBTarFileType.uftSymbolicLink;
 					break;
 				case '3':
@@ -227,7 +227,7 @@ namespace SBArcTar
 					r = (char)48;
 					break;
 				case TSBTarFileType.uftSymbolicLink:
-					r = (char)49;
+					r = (char)50;
 					break;
 				case TSBTarFileType.uftCharacterSpecial:
 					r = (char)51;
