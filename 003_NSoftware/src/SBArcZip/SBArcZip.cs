@@ -502,8 +502,8 @@ namespace SBArcZip
 				else
 				{
 					// rely on the two high bytes of the CRC
-					Header[10] = (byte) (ProcessingEntry.CRC32 >> 24);
-					Header[11] = (byte) ((ProcessingEntry.CRC32 >> 16) & 0xFF);
+					Header[10] = (byte) ((ProcessingEntry.CRC32 >> 16) & 0xFF);
+					Header[11] = (byte) (ProcessingEntry.CRC32 >> 24);
 				}
 
 				SBZipUtils.__Global.ZipEncrypt(ref FCtx, Header, 0, 12, ref EncBuffer, 0);
