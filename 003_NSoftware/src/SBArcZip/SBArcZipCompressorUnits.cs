@@ -167,7 +167,16 @@ namespace SBArcZip
         public override void ProcessBlock(byte[] Buffer, int Index, ref int Size)
         {
             if (Size > 0)
-                SBLzma.__Global.Decompress(ref FLzmaCtx, Buffer, (uint)Size, new SBLzma.TSBLzmaOutputFunc(DecomprOutput));
+            {
+                if (Index > 0)
+                {
+                    byte[] TempBuf = SBStrUtils.__Global.Copy(Buffer, Index, Size);
+                    SBLzma.__Global.Decompress(ref FLzmaCtx, TempBuf, (uint)Size, new SBLzma.TSBLzmaOutputFunc(DecomprOutput));
+                    SBUtils.__Global.ReleaseArray(ref TempBuf);
+                }
+                else
+                    SBLzma.__Global.Decompress(ref FLzmaCtx, Buffer, (uint)Size, new SBLzma.TSBLzmaOutputFunc(DecomprOutput));
+            }
         }
 
         public override void FinalizeProcessing()
