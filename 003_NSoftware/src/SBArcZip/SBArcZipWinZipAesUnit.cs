@@ -148,7 +148,7 @@ namespace SBArcZip
             if (FPassword != null && FPassword.Length > 0)
             {
                 Passphrase = FPassword;
-                Cancel = true;
+                Cancel = false;
             }
             else if (FOnPasswordNeeded != null)
                 FOnPasswordNeeded(this, Param, ref Passphrase, ref Cancel);
