@@ -1650,9 +1650,7 @@ namespace SBArcZip
 		public bool  RemoveEntry(string APath)
 		{
 			object _this = this;
-			((TElZipArchiveDirectoryEntry) _this).RemoveEntry(APath, true);
-
-            bool Result = true;
+            bool Result = ((TElZipArchiveDirectoryEntry) _this).RemoveEntry(APath, true);
             return Result;
 		}
 		
