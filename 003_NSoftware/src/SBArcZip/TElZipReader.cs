@@ -404,8 +404,8 @@ namespace SBArcZip
 
             int hashIndex;
 
-            // The central directory chain is built from the zip64 end record. Here a compression
-            // method is required, and any other value, stored included, is rejected.
+            // The central directory chain is built from the zip64 end record. Stored (0) adds no
+            // unit here, and any other unknown value is rejected.
             ulong compressionMethod = FZipProcessor.Zip64EndOfCentralDir.CompressionMethod;
             if ((compressionMethod == 8) || (compressionMethod == 9))
             {
@@ -432,6 +432,7 @@ namespace SBArcZip
                 ((TElZipLzmaDecompressingUnit)FProcessingUnits[0]).ProcessingEntry = null;
             }
             else
+            if (compressionMethod != 0)
             {
                 throw new EElZipFatalError(124933, "Compression algorithm is not supported");
             }
@@ -714,6 +715,10 @@ namespace SBArcZip
             }
             
             read = this.FWorkStream.Read(FBuffer, 0, toRead);
+            if (read <= 0)
+            {
+                throw new EElZipFatalError(124934, "Invalid file data offset");
+            }
 
             try
             {
@@ -734,7 +739,7 @@ namespace SBArcZip
                 throw;
             }
             // The count advances by the bytes actually read. If the stream returns 0 before
-            // CompressedSize is reached, the loops calling this make no progress.
+            // CompressedSize is reached, an error is raised above.
             this.FProcessed += (uint)read;
             this.DoProgress(this.FProcessed, Entry.CompressedSize, ref cancel);
             if (cancel)
@@ -1118,9 +1123,9 @@ namespace SBArcZip
 
             entry = this.Directory.EntryWithPath(filename);
             // A new entry is added when no entry with this path exists, or when the existing one
-            // already took a header. This keeps duplicate names in the archive as separate entries
-            // instead of merging them.
-            if ((entry == null) || entry.CentralHeaderLoaded || entry.LocalHeaderLoaded)
+            // already took a central header. This keeps duplicate names in the archive as separate
+            // entries instead of merging them.
+            if ((entry == null) || entry.CentralHeaderLoaded)
             {
                 entry = this.Directory.AddNewEntry(filename);
             }
@@ -1224,7 +1229,7 @@ namespace SBArcZip
 
         protected internal void ZipFileData(object Sender, TElZipLocalFileHeader Header)
         {
-            this.FWorkStream.Seek((long)Header.CompressedSize, SeekOrigin.Begin);
+            this.FWorkStream.Seek((long)Header.CompressedSize, SeekOrigin.Current);
         }
 
         protected internal void ZipFileHeadersLoaded(object Sender)
@@ -2007,6 +2012,7 @@ namespace SBArcZip
             FWorkStream = Stream;
             FIsReadOnly = false;
             FOwnStream = false;
+            FFirstCentralHeaderLoaded = false;
             InternalOpen();
         }
 
@@ -2178,6 +2184,7 @@ namespace SBArcZip
             }
             finally
             {
+                Entry.ExtractionStream = null;
                 object Result1 = Result;
                 SBUtils.__Global.FreeAndNil(ref Result1);
                 Result = (MemoryStream)Result1;
