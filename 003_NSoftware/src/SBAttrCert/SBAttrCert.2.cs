@@ -213,8 +213,8 @@ namespace SBAttrCert
 		}
 
 		/// <summary>
-		/// The value is encoded and appended to FValues before the base class writes, because the
-		/// base class serialises FValues.
+		/// The value is encoded into FValues, replacing any earlier value, before the base class
+		/// writes, because the base class serialises FValues.
 		/// </summary>
 		public override void SaveToTag(TElASN1ConstrainedTag Tag)
 		{
@@ -224,6 +224,10 @@ namespace SBAttrCert
 			try
 			{
 				FValue.SaveToTag(tmpTag);
+				while (FValues.Count > 0)
+				{
+					FValues.Delete(0);
+				}
 				int l = 0;
 				tmpTag.SaveToBuffer(ref value_, 0, ref l);
 				SBUtils.__Global.SetLength(ref value_, l);
@@ -834,8 +838,10 @@ namespace SBAttrCert
 		{
 			Tag.TagId = 48;
 			TElASN1SimpleTag typeTag = (TElASN1SimpleTag)Tag.GetField(Tag.AddField(false));
+			typeTag.TagId = 128;
 			typeTag.Content = FType;
 			TElASN1SimpleTag valueTag = (TElASN1SimpleTag)Tag.GetField(Tag.AddField(false));
+			valueTag.TagId = 129;
 			valueTag.Content = FValue;
 			valueTag.WriteHeader = FSimpleValue;
 		}
