@@ -363,7 +363,7 @@ namespace SBAttrCert
 			int i;
 			TElASN1SimpleTag OIDTag;
 
-			if (!Tag.CheckType(SB_ASN1_SEQUENCE, true))
+			if (!Tag.CheckType(SB_ASN1_SEQUENCE, true) && !Tag.CheckType(SB_ASN1_A0, true) && !Tag.CheckType(SB_ASN1_A1, true))
 				throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
 			for (i = 0; i <= Tag.Count - 1; i++)
 			{
@@ -667,11 +667,13 @@ namespace SBAttrCert
 			{
 				ConstrainedTag = Tag.GetField(Tag.AddField(true)) as TElASN1ConstrainedTag;
 				FPermittedAttrs.SaveToTag(ConstrainedTag);
+				ConstrainedTag.TagId = SB_ASN1_A0;
 			}
 			if (FExcludedAttrs != null)
 			{
 				ConstrainedTag = Tag.GetField(Tag.AddField(true)) as TElASN1ConstrainedTag;
 				FExcludedAttrs.SaveToTag(ConstrainedTag);
+				ConstrainedTag.TagId = SB_ASN1_A1;
 			}
 			// The BOOLEAN is always written last, matching what LoadFromTag expects to find at the
 			// final position.
@@ -771,7 +773,7 @@ namespace SBAttrCert
 
 		public void LoadFromTag(TElASN1SimpleTag Tag)
 		{
-			if (!Tag.CheckType(SB_ASN1_BITSTRING, false))
+			if (!Tag.CheckType(SB_ASN1_BITSTRING, false) && !Tag.CheckType(SB_ASN1_A1_PRIMITIVE, false))
 				throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
 			FValue = ACReadBitString(Tag.Content);
 			// An empty bit string is rejected because GetBit would have no byte to read.
@@ -957,9 +959,11 @@ namespace SBAttrCert
 
 			Tag.TagId = SB_ASN1_SEQUENCE;
 			SimpleTag = Tag.GetField(Tag.AddField(false)) as TElASN1SimpleTag;
+			SimpleTag.TagId = SB_ASN1_A0_PRIMITIVE;
 			SimpleTag.Content = FPolicyID;
 			SimpleTag = Tag.GetField(Tag.AddField(false)) as TElASN1SimpleTag;
 			FClassList.SaveToTag(SimpleTag);
+			SimpleTag.TagId = SB_ASN1_A1_PRIMITIVE;
 			// The category SET is omitted when the list is empty, producing the two-field form.
 			if (FSecurityCategories.Count > 0)
 			{
