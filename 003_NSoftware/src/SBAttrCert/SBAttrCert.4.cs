@@ -170,6 +170,14 @@ public void LoadFromTag(TElASN1ConstrainedTag Tag) {
 
     cTag = (TElASN1ConstrainedTag)Tag.GetField(6);
 
+    for (i = 0; i < FAttributes.Count; i++)
+        ((FAttributes[i]) as TElACAttribute).Free();
+    FAttributes.Clear();
+    for (i = 0; i < FExtensions.Count; i++)
+        ((FExtensions[i]) as TElACExtension).Free();
+    FExtensions.Clear();
+    FIssuerUniqueID = EmptyArray();
+
 
     i = 0;
     cnt = cTag.Count - 1;
