@@ -89,6 +89,7 @@ namespace SBAttrCert
 			if ((temp != null ? temp.Length : 0) > 0)
 			{
 				ITag = (SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
+				ITag.TagId = 4;
 				ITag.Content = SBUtils.__Global.BytesOfString(FAuthInfo);
 			}
 		}
