@@ -135,10 +135,10 @@ namespace SBAttrCertEx
 			// The certificate is cloned, so the caller may free its own instance after assignment.
 			Cert.Clone(FSignCert, true);
 			// The issuer is replaced by exactly one directory name, copied from the signing
-			// certificate's IssuerRDN.
+			// certificate's SubjectRDN.
 			FCertInfo.Issuer.IssuerName.Clear();
 			i = FCertInfo.Issuer.IssuerName.Add();
-			FCertInfo.Issuer.IssuerName[i].DirectoryName.Assign(FSignCert.IssuerRDN);
+			FCertInfo.Issuer.IssuerName[i].DirectoryName.Assign(FSignCert.SubjectRDN);
 			FCertInfo.Issuer.IssuerName[i].NameType = TSBGeneralName.gnDirectoryName;
 			// Maps PreferredHashAlgorithm to a signature algorithm for this key type. Values not
 			// listed fall back to the default branch, which gives the same result as the
