@@ -164,7 +164,7 @@ namespace SBAuthDataStream
 						// Ceiling division gives one digest per started block. For example, 10000
 						// bytes with BlockSize 4096 gives c = 3, so Length is 10000 + 3 *
 						// FDigestSize.
-						int c = (int)((FTotalIn - 1) / BlockSize + 1);
+						int c = (int)((FTotalIn + BlockSize - 1) / BlockSize);
 						FTotalOut = FTotalIn + c * FDigestSize;
 					}
 					break;
