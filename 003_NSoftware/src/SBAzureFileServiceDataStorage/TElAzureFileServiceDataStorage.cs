@@ -655,6 +655,7 @@ namespace SBAzureFileServiceDataStorage
 								}
 							}
 							ChildNode = XNode.FindNode("Metadata");
+							Metadata.Clear();
 							MetaNodes = ChildNode.ChildNodes;
 							if (MetaNodes != null)
 							{
@@ -969,14 +970,14 @@ namespace SBAzureFileServiceDataStorage
 			if (ObjectType == TSBAzureFileServiceDataStorageObjectType.otUnknown ||
 				ObjectType == TSBAzureFileServiceDataStorageObjectType.otFile)
 			{
-				// The HEAD requests here are always signed with the account key: the SAS argument
-				// is not sent and is only handed on to ProcessObjectFromHeader.
+				// The HEAD requests here send the SAS argument when one is given, and it is also
+				// handed on to ProcessObjectFromHeader.
 				PrepareHTTPRequest("HEAD", ShareName, Path, null, SBStrUtils.__Global.EmptyString,
-					SBStrUtils.__Global.EmptyString, 0, null, SBStrUtils.__Global.EmptyString, SBStrUtils.__Global.EmptyString, null);
+					SBStrUtils.__Global.EmptyString, 0, null, SharedAccessSignature, SBStrUtils.__Global.EmptyString, null);
 				URL = this.GetHTTPPrefix();
 				try
 				{
-					Response = FHttpClient.Head(URL + GetResourceURL(true, ShareName, Path, null, SBStrUtils.__Global.EmptyString));
+					Response = FHttpClient.Head(URL + GetResourceURL(true, ShareName, Path, null, SharedAccessSignature));
 					if (Response == 200)
 					{
 						Result =
@@ -1002,11 +1003,11 @@ namespace SBAzureFileServiceDataStorage
 					Params.Add("restype=directory");
 					PrepareHTTPRequest("HEAD", ShareName, Path, Params, SBStrUtils.__Global.EmptyString,
 						SBStrUtils.__Global.EmptyString, 0, null,
-						SBStrUtils.__Global.EmptyString, SBStrUtils.__Global.EmptyString, null);
+						SharedAccessSignature, SBStrUtils.__Global.EmptyString, null);
 					URL = this.GetHTTPPrefix();
 					try
 					{
-						Response = FHttpClient.Head(URL + GetResourceURL(true, ShareName, Path, Params, SBStrUtils.__Global.EmptyString));
+						Response = FHttpClient.Head(URL + GetResourceURL(true, ShareName, Path, Params, SharedAccessSignature));
 						if (Response == 200)
 						{
 							Result = ProcessObjectFromHeader(TSBAzureFileServiceDataStorageObjectType.otFolder, ShareName, Path
@@ -1555,7 +1556,14 @@ namespace SBAzureFileServiceDataStorage
 				Params.Add("comp=range");
 				while (!LastBlock)
 				{
-					ReadCount = Stream.Read(Block, 0, 4 * 65536);
+					int ReadNow;
+					ReadCount = 0;
+					do
+					{
+						ReadNow = Stream.Read(Block, ReadCount, 4 * 65536 - ReadCount);
+						ReadCount = ReadCount + ReadNow;
+					}
+					while (ReadNow > 0 && ReadCount < 4 * 65536);
 					// A stream that is empty or already at its end sends no ranges, which leaves a
 					// file of the declared length with no data written.
 					if (ReadCount == 0)
@@ -1945,12 +1953,12 @@ namespace SBAzureFileServiceDataStorage
 				}
 				this.PrepareHTTPRequest("GET", SBStrUtils.__Global.EmptyString, SBStrUtils.__Global.EmptyString, Params, SBStrUtils.__Global.EmptyString,
 					SBStrUtils.__Global.EmptyString,
-					0, null, SBStrUtils.__Global.EmptyString, SBStrUtils.__Global.EmptyString, null);
+					0, null, SharedAccessSignature, SBStrUtils.__Global.EmptyString, null);
 				URL = this.GetHTTPPrefix();
 				try
 				{
 					Response = FHttpClient.Get(URL + this.GetResourceURL(true, SBStrUtils.__Global.EmptyString, SBStrUtils.__Global.EmptyString, Params,
-						SBStrUtils.__Global.EmptyString));
+						SharedAccessSignature));
 				}
 				finally
 				{
@@ -1991,7 +1999,7 @@ namespace SBAzureFileServiceDataStorage
 			List = new TElAzureFileServiceDataStorageShareList(this);
 			try
 			{
-				this.ListShares(List, Prefix);
+				this.ListShares(List, Prefix, SharedAccessSignature);
 				for (I = 0; I <= List.Count - 1; I++)
 				{
 					Shares.Add(List[I].Name);
@@ -2025,7 +2033,7 @@ namespace SBAzureFileServiceDataStorage
 			List = new TElAzureFileServiceDataStorageShareList(this);
 			try
 			{
-				this.ListShares(List, Prefix);
+				this.ListShares(List, Prefix, SharedAccessSignature);
 				SBUtils.__Global.SetLength(ref Result, List.Count);
 				for (I = 0; I <= List.Count - 1; I++)
 				{
