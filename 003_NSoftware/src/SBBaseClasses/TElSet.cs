@@ -451,6 +451,8 @@ namespace SBBaseClasses
         public static bool operator == (TElSet Left, TElSet Right)
         {
             bool R;
+            if (((object) Left == null) || ((object) Right == null))
+                return (object) Left == (object) Right;
             R = Left.Equals(Right);
             return R;
         }
@@ -463,6 +465,8 @@ namespace SBBaseClasses
         public static bool operator !=(TElSet Left, TElSet Right)
         {
             bool R;
+            if (((object) Left == null) || ((object) Right == null))
+                return (object) Left != (object) Right;
             R = !(Left.Equals(Right));
             return R;
         }
