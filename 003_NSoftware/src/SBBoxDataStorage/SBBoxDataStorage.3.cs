@@ -660,14 +660,15 @@ namespace SBBoxDataStorage
 		public void Refresh(bool RequestSpecialFields = false)
 		{
 			TElBoxUser Self = this;
+			string VID = FID;
 			Clear();
 			if (RequestSpecialFields)
 			{
-				Self.GetStorage().UserGet(FID, "name,login,created_at,modified_at,language,space_amount,space_used,max_upload_size,status,job_title,phone,address,avatar_url,role,tracking_codes,can_see_managed_users,is_sync_enabled,is_exempt_from_device_limits,is_exempt_from_login_verification,enterprise", this);
+				Self.GetStorage().UserGet(VID, "name,login,created_at,modified_at,language,space_amount,space_used,max_upload_size,status,job_title,phone,address,avatar_url,role,tracking_codes,can_see_managed_users,is_sync_enabled,is_exempt_from_device_limits,is_exempt_from_login_verification,enterprise", this);
 			}
 			else
 			{
-				Self.GetStorage().UserGet(FID, SBStrUtils.__Global.EmptyString, this);
+				Self.GetStorage().UserGet(VID, SBStrUtils.__Global.EmptyString, this);
 			}
 		}
 
