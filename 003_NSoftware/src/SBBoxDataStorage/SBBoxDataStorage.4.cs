@@ -372,8 +372,8 @@ namespace SBBoxDataStorage
 		public TElBoxUserEmailAlias Add(string Email)
 		{
 			TElBoxUserEmailAlias Result;
-			// Fetching first makes sure the list exists; the new alias is returned to the caller
-			// but is not added to this list, so it appears only after the next Refresh.
+			// Fetching first makes sure the list exists; the new alias is added to this list and
+			// returned to the caller.
 			if (FList == null)
 				this.Refresh();
 			TElJsonObject data = this.GetStorage().UserEmailAliasAdd(FOwner.ID, Email, SBStrUtils.__Global.EmptyString);
@@ -383,6 +383,7 @@ namespace SBBoxDataStorage
 				try
 				{
 					Result.Load(data, false);
+					FList.Add(Result);
 				}
 				catch
 				{
