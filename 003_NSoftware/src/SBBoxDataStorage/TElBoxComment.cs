@@ -42,7 +42,7 @@ namespace SBBoxDataStorage
 			{
 					FCreatedAt = SBUtils.__Global.DateTimeClone(Source.FCreatedAt);
 					// The author is cloned, not shared, so each comment frees its own copy.
-					FCreatedBy = Source.FCreatedBy.Clone();
+					FCreatedBy = Source.FCreatedBy != null ? Source.FCreatedBy.Clone() : null;
 					FID = Source.FID;
 					FIsReply = Source.FIsReply;
 					FMessage = Source.FMessage;
