@@ -37,9 +37,9 @@ namespace SBBoxDataStorage
 		protected internal TElBoxUsers FUsers;
 
 		/// <summary>
-		/// Ensures a transport is assigned. If the client has no output stream, our own
-		/// MemoryStream is attached, so the replies can be read back by ParseServerResponse. A
-		/// stream the caller set is left in place.
+		/// Ensures a transport is assigned. Our own MemoryStream is attached as the client's
+		/// output stream, so the replies can be read back by ParseServerResponse. A stream the
+		/// caller set is replaced.
 		/// </summary>
 		protected internal void CheckTransport()
 		{
@@ -49,7 +49,7 @@ namespace SBBoxDataStorage
 					);
 			}
 
-			if (FHttpClient.OutputStream == null)
+			if (FHttpClient.OutputStream != FHttpOutput || FHttpOutput == null)
 			{
 				if (FHttpOutput == null)
 				{
