@@ -45,6 +45,8 @@ namespace SBBoxDataStorage
 		protected internal override void Load(TElJsonObject Data, bool Update)
 		{
 			base.Load(Data, Update);
+			if (Data == null)
+				return;
 			FCreatedAt = __Global.ParseBoxDateTime(Data.GetStringValue("created_at", SBStrUtils.__Global.EmptyString), FCreatedAt);
 			FModifiedAt = __Global.ParseBoxDateTime(Data.GetStringValue("modified_at", SBStrUtils.__Global.EmptyString), FModifiedAt);
 		}
