@@ -8,7 +8,7 @@ namespace SBBzlib
 	/// <summary>
 	/// Inherits the conditional helpers from the bzip2 utilities unit and adds nothing of its own.
 	/// </summary>
-	public class Unit : __Global
+	public class Unit : SBBzip2Utils.__Global
 	{
 		public Unit() : base()
 		{
