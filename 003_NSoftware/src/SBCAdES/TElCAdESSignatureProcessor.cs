@@ -388,7 +388,7 @@ namespace SBCAdES
 			// timestamp. Rewriting that data would break the timestamp, so by default the call
 			// throws. When FSkipValidationTimestampedSignatures is set, the signature is still
 			// validated, and NeedCheckCert blocks value insertion further down.
-			if (Signature.CertificateRefs.Included || Signature.RevocationRefs.Included || Signature.CertificateValues.Count > 0 || (Signature.RevocationValues.Included && Signature.ValidationTimestampCount > 0))
+			if ((Signature.CertificateRefs.Included || Signature.RevocationRefs.Included || Signature.CertificateValues.Count > 0 || Signature.RevocationValues.Included) && Signature.ValidationTimestampCount > 0)
 			{
 				if (!(FSkipValidationTimestampedSignatures))
 				{
