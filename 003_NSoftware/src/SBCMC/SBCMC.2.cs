@@ -750,9 +750,9 @@ namespace SBCMC
 			tmpBuf = SBASN1.__Global.WriteOctetString(FRegInfo);
 			try
 			{
-				// When the buffer is too small, Size is set to the required length and false is
-				// returned, so the caller can resize and retry.
-				if (tmpBuf.Length > Size)
+				// When the buffer is too small from StartIndex on, Size is set to the required
+				// length and false is returned, so the caller can resize and retry.
+				if (tmpBuf.Length > Size || Buffer == null || Buffer.Length < StartIndex + tmpBuf.Length)
 				{
 					Size = tmpBuf.Length;
 					Result = false;
@@ -761,8 +761,8 @@ namespace SBCMC
 				{
 					Size = tmpBuf.Length;
 					Result = true;
-					// The bytes are copied to Buffer at index 0; StartIndex is not applied here.
-					SBUtils.__Global.SBMove(tmpBuf, 0, Buffer, 0, Size);
+					// The bytes are copied to Buffer starting at StartIndex.
+					SBUtils.__Global.SBMove(tmpBuf, 0, Buffer, StartIndex, Size);
 				}
 			}
 			finally
@@ -891,7 +891,7 @@ namespace SBCMC
 				{
 					Size = tmpBuf.Length;
 					Result = true;
-					SBUtils.__Global.SBMove(tmpBuf, 0, Buffer, 0, Size);
+					SBUtils.__Global.SBMove(tmpBuf, 0, Buffer, StartIndex, Size);
 				}
 			}
 			finally
@@ -1018,7 +1018,7 @@ namespace SBCMC
 				{
 					Size = tmpBuf.Length;
 					Result = true;
-					SBUtils.__Global.SBMove(tmpBuf, 0, Buffer, 0, Size);
+					SBUtils.__Global.SBMove(tmpBuf, 0, Buffer, StartIndex, Size);
 				}
 			}
 			finally
@@ -1147,7 +1147,7 @@ namespace SBCMC
 				{
 					Size = tmpBuf.Length;
 					Result = true;
-					SBUtils.__Global.SBMove(tmpBuf, 0, Buffer, 0, Size);
+					SBUtils.__Global.SBMove(tmpBuf, 0, Buffer, StartIndex, Size);
 				}
 			}
 			finally
