@@ -250,6 +250,7 @@ public class TElFullPKIRequest : TSBDisposableBase
               Request.Extensions.SubjectKeyIdentifier.KeyIdentifier = KeyID;
               ReleaseArray(ref KeyID);
             }
+            KeyID = Request.Extensions.SubjectKeyIdentifier.KeyIdentifier;
           }
           finally
           {
@@ -275,8 +276,8 @@ public class TElFullPKIRequest : TSBDisposableBase
           s = Msg.AddSignature();
           Msg[s].Sign(CertStorage.CertificateList[i] as SBX509.TElX509Certificate, null);
           // A main-request signer is named by subject key identifier, not issuer and serial,
-          // because the dummy certificate is known only through its key. KeyID was released above,
-          // so this holds only a value that may already be cleared.
+          // because the dummy certificate is known only through its key. KeyID holds the request's
+          // subject key identifier.
           if(FMainRequestIndex >= 0)
           {
             Msg[s].Signer.IssuerType = TSBPKCS7IssuerType.itSubjectKeyIdentifier;
