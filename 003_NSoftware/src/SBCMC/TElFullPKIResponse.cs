@@ -106,6 +106,7 @@ namespace SBCMC
 			FIssuedCertificates = new SBCustomCertStorage.TElMemoryCertStorage((SBBaseClasses.Component)null);
 			FStoreFormat = TSBFullPKIFormat.fpfBinary;
 			FControlAttributes = new SBLists.ArrayList();
+			FIssuerCRLs = new SBCRLStorage.TElMemoryCRLStorage();
 		}
 		
 		public override void Destroy()
@@ -139,6 +140,12 @@ namespace SBCMC
 				object __temp_object89 = FIssuedCertificates;
 				SBUtils.__Global.FreeAndNil(ref __temp_object89);
 				FIssuedCertificates = (SBCustomCertStorage.TElCustomCertStorage)__temp_object89;
+			}
+			
+			{
+				object __temp_object89a = FIssuerCRLs;
+				SBUtils.__Global.FreeAndNil(ref __temp_object89a);
+				FIssuerCRLs = (SBCRLStorage.TElMemoryCRLStorage)__temp_object89a;
 			}
 			
 			base.Destroy();
@@ -374,8 +381,7 @@ namespace SBCMC
 						}
 					}
 
-					// FIssuerCRLs is never created in the shown code, so it must be assigned
-					// before loading or this call fails.
+					// CRLs from a previous load are discarded before collecting the new ones.
 					FIssuerCRLs.Clear();
 					signedCMS.CRLs.ExportTo(FIssuerCRLs);
 					// The signed content, not the outer message, is what gets parsed as the PKI
@@ -401,13 +407,22 @@ namespace SBCMC
 			TElTaggedAttribute armor = default(TElTaggedAttribute);
 			TElControlAttribute cntrlAttr = default(TElControlAttribute);
 			FPKIResponse.LoadFromBuffer(buf, 0, ((buf != null) ? (((System.Array)buf).Length) : (0)));
+			while (FControlAttributes.Count > 0)
+			{
+				cntrlAttr = FControlAttributes[FControlAttributes.Count - 1] as SBCMC.TElControlAttribute;
+				FControlAttributes.RemoveAt(FControlAttributes.Count - 1);
+				object __temp_object86a = cntrlAttr;
+				SBUtils.__Global.FreeAndNil(ref __temp_object86a);
+				cntrlAttr = (TElControlAttribute)__temp_object86a;
+			}
 			// A control attribute object is rebuilt for each tagged attribute, keeping
 			// FControlAttributes in the same order as ControlSequence.
 			for (i = 0; i <= (FPKIResponse.ControlSequence.Count - 1); i++)
 			{
 				armor = FPKIResponse.ControlSequence[i] as SBCMC.TElTaggedAttribute;
 				cntrlAttr = (SBCMC.TElControlAttribute.MetaClass.Instance.CreateInstance(armor));
-				cntrlAttr.LoadFromTagged(armor);
+				if (cntrlAttr != null)
+					cntrlAttr.LoadFromTagged(armor);
 				FControlAttributes.Add(cntrlAttr);
 			}
 
