@@ -50,8 +50,8 @@ namespace SBCMC
 				} else {
 					Size = (TmpBuf == null) ? 0 : TmpBuf.Length;
 					result = true;
-					// The copy always lands at index 0 of Buffer; StartIndex is not used here.
-					SBUtils.__Global.SBMove(TmpBuf, 0, Buffer, 0, Size);
+					// The copy lands at StartIndex of Buffer.
+					SBUtils.__Global.SBMove(TmpBuf, 0, Buffer, StartIndex, Size);
 				}
 			} finally {
 				SBUtils.__Global.ReleaseArray(ref TmpBuf);
