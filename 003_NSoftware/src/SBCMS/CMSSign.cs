@@ -211,7 +211,7 @@ namespace SBCMS
 			// avoid re-serialising them.
 			if (FNew || !FMessage.SignedData.IsMultipart || FSerializeContentOnUpdate)
 			{
-				FMessage.SignedData.PreserveCachedContent = true;
+				FMessage.SignedData.PreserveCachedContent = false;
 				FMessage.SignedData.ClearContentParts();
 				// A detached message carries no content parts; the data travels separately.
 				if (!Self.Detached)
