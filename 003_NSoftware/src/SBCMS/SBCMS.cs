@@ -288,7 +288,7 @@ public partial class TElStringList : System.Collections.ArrayList
 		if (fSorted != bSorted)
 		{
 			if (bSorted && (Count > 0))
-				this.Sort((System.Collections.IComparer)this);
+				this.Sort();
 			fSorted = bSorted;
 		}
 	}
@@ -359,6 +359,7 @@ public partial class TElStringList : System.Collections.ArrayList
 		if (Source != null)
 		{
 			fSorted = false;
+			Clear();
 			for (i = 0; i <= Source.Count - 1; i++)
 				AddObject(Source[i], Source.get_Objects(i));
 		}
@@ -861,7 +862,7 @@ public partial class TElStringList : System.Collections.ArrayList
 	/// <returns>The index of the last occurence of the specified string in the list, or -1 if the string is not found.</returns>
 	public int LastIndexOf(string Value)
 	{
-		int result = LastIndexOf(Value, Count - 1, Count);
+		int result = LastIndexOf(Value, 0, Count);
 		return result;
 	}
 	
