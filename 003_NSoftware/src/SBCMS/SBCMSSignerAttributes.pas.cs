@@ -75,8 +75,8 @@ namespace SBCMS
 							subTag.TagId = ((byte) 48);
 							// With no attribute certificate type, certified attributes go under an
 							// implicit [0] with the stored bytes as content. Otherwise they go
-							// under [1] wrapping a SEQUENCE of two OID (tag 6) elements: the type,
-							// then the certified bytes.
+							// under [1] wrapping a SEQUENCE of the type as an OID (tag 6), then
+							// the stored certified bytes written as they are.
 							if ((FAttributeCertificateType != null ? FAttributeCertificateType.Length : 0) == 0) {
 								util = ((SBASN1Tree.TElASN1SimpleTag)(subTag.GetField(subTag.AddField(false))));
 								util.TagId = ((byte) 160);
@@ -93,7 +93,7 @@ namespace SBCMS
 								util.Content = FAttributeCertificateType;
 
 								util = ((SBASN1Tree.TElASN1SimpleTag)(subTag2.GetField(subTag2.AddField(false))));
-								util.TagId = ((byte) 6);
+								util.WriteHeader = false;
 								util.Content = FCertifiedAttributesBinary;
 							}
 						}
