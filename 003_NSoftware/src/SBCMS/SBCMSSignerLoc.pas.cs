@@ -130,7 +130,10 @@ namespace SBCMS
 					throw new EElCMSError(9238, "Invalid signer location");
 				// An empty SEQUENCE is accepted and leaves every field empty.
 				if (I >= F.Count)
+				{
+					FRecalculateValue = false;
 					return;
+				}
 				// id-at-countryName
 				if (F.GetField(I).CheckType(((byte) 160), true))
 				{
@@ -167,7 +170,10 @@ namespace SBCMS
 					}
 				}
 				if (I >= F.Count)
+				{
+					FRecalculateValue = false;
 					return;
+				}
 				// id-at-localityName
 				if (F.GetField(I).CheckType(((byte) 161), true))
 				{
@@ -198,7 +204,10 @@ namespace SBCMS
 					}
 				}
 				if (I >= F.Count)
+				{
+					FRecalculateValue = false;
 					return;
+				}
 				// id-aa_ets_postalAddress
 				if (F.GetField(I).CheckType(((byte) 162), true))
 				{
