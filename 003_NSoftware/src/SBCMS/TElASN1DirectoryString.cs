@@ -26,8 +26,8 @@ namespace SBCMS
 	
 	
 		/// <summary>
-		/// Writes FValue as one primitive element whose tag follows FEncoding. BMP and universal
-		/// strings both take UTF-16 little-endian bytes, and teletex and printable share the
+		/// Writes FValue as one primitive element whose tag follows FEncoding. BMP strings take
+		/// UTF-16 big-endian bytes and universal strings UTF-32 big-endian, and teletex and printable share the
 		/// byte-per-char conversion. An encoding not listed here leaves Result null.
 		/// </summary>
 		protected internal byte[] Encode()
@@ -42,13 +42,13 @@ namespace SBCMS
 					Result = SBASN1.__Global.WritePrimitive(BER_TYPE_PRINTABLE_STRING, SBUtils.__Global.BytesOfString(FValue));
 					break;
 				case TSBASN1DirectoryStringEncoding.dseUniversalString:
-					Result = SBASN1.__Global.WritePrimitive(BER_TYPE_UNIVERSAL_STRING, System.Text.Encoding.Unicode.GetBytes(FValue));
+					Result = SBASN1.__Global.WritePrimitive(BER_TYPE_UNIVERSAL_STRING, new System.Text.UTF32Encoding(true, false).GetBytes(FValue));
 					break;
 				case TSBASN1DirectoryStringEncoding.dseUTF8String:
 					Result = SBASN1.__Global.WritePrimitive(BER_TYPE_UTF8_STRING, SBStrUtils.__Global.StrToUTF8(FValue));
 					break;
 				case TSBASN1DirectoryStringEncoding.dseBMPString:
-					Result = SBASN1.__Global.WritePrimitive(BER_TYPE_BMP_STRING, System.Text.Encoding.Unicode.GetBytes(FValue));
+					Result = SBASN1.__Global.WritePrimitive(BER_TYPE_BMP_STRING, System.Text.Encoding.BigEndianUnicode.GetBytes(FValue));
 					break;
 			}
 			return Result;
@@ -67,8 +67,10 @@ namespace SBCMS
 				switch (tag) 
 				{
 					case BER_TYPE_BMP_STRING:
+						FValue = System.Text.Encoding.BigEndianUnicode.GetString(sdata, 0, sdata.Length);
+						break;
 					case BER_TYPE_UNIVERSAL_STRING:
-						FValue = System.Text.Encoding.Unicode.GetString(sdata, 0, sdata.Length);
+						FValue = new System.Text.UTF32Encoding(true, false).GetString(sdata, 0, sdata.Length);
 						break;
 					// Teletex, printable and any unrecognized tag all fall through to the
 					// byte-per-char conversion.
