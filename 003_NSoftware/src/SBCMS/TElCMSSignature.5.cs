@@ -111,6 +111,8 @@ namespace SBCMS
 			while (!(subject is TElSignedCMSMessage)) {
 				if (subject is TElCMSSignature) {
 					subject = ((subject as TElCMSSignature).FSubject);
+				} else {
+					subject = null;
 				}
 				if (subject == null) {
 					break;
