@@ -121,9 +121,11 @@ namespace SBCMS
                     }
                     // Signing time is used only when it is earlier than every timestamp and the
                     // ignore-signing-time option is off. With no timestamps and the option set,
-                    // the far-future start value stays as the check time.
+                    // the current time is used as the check time.
                     if ((a.Options & OptionIgnoreSigningTime) == 0 && a.Owner.SigningTime < dt)
                         dt = a.Owner.SigningTime;
+                    else if (a.Owner.TimestampCount == 0 && (a.Options & OptionIgnoreSigningTime) != 0)
+                        dt = DateTime.Now;
 
                     // For the signer's own chain, the revocation references are indexed per chain
                     // level, starting at 0 for the end-entity certificate.
@@ -371,10 +373,8 @@ namespace SBCMS
 
                     if (verificationResult)
                     {
-                        // Without the stop-on-first option, any self-signed root that validates is
-                        // accepted as trusted.
-                        if ((a.Options & OptionStopOnFirstVerifiedCertificate)
-                            == OptionStopOnFirstVerifiedCertificate)
+                        // A self-signed root that validates is accepted only when it is in the
+                        // trusted storage or accepted by the trust handler.
                         {
                             trusted = false;
                             if ((a.Owner.FInternalTrustedCertStorage != null) && 
@@ -385,8 +385,6 @@ namespace SBCMS
                             else if (a.CertTrustHandler != null)
                                 a.CertTrustHandler(a.Owner, cert, ref trusted);
                         }
-                        else
-                            trusted = true;
 
                         if (trusted)
                             result = TSBCMSAdvancedSignatureValidity.casvValid;
