@@ -62,6 +62,7 @@ namespace SBCMS
 			FSignaturePolicyStore.Clear();
 			FSignaturePolicyStore.Included = false;
 			Self.ClearValidationTimestamps();
+			FCustomUnsignedAttributes.Count = 0;
 			AttrIndex = 0;
 			AttrCount = FPKCS7Signer.UnauthenticatedAttributes.Count;
 			// Each unsigned attribute is tested against the known OIDs in turn; the first match
@@ -445,6 +446,7 @@ namespace SBCMS
 			FSignerLocation.Clear();
 			FSignerAttributes.Clear();
 			FMessageDigest = SBUtils.__Global.EmptyArray();
+			FCustomSignedAttributes.Count = 0;
 
 			Self.ClearContentTimestamps();
 
