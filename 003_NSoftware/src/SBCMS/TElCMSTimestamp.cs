@@ -688,13 +688,18 @@ namespace SBCMS
                                 {
                                     ao = FSubject;
                                     // The loop walks the FSubject chain of nested signatures up to
-                                    // the owning signed message. A null link means the chain has
-                                    // no message and raises error 9251.
+                                    // the owning signed message. A null link, or any link that is
+                                    // not a signature, means the chain has no message and raises
+                                    // error 9251.
                                     while (!(ao is TElSignedCMSMessage))
                                     {
                                         if (ao is TElCMSSignature)
                                         {
                                             ao = ((TElCMSSignature)ao).FSubject;
+                                        }
+                                        else
+                                        {
+                                            ao = null;
                                         }
                                         if (ao == null)
                                         {
