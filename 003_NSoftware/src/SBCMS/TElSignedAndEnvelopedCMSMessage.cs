@@ -101,7 +101,7 @@ public partial class TElSignedAndEnvelopedCMSMessage : TElSignedCMSMessage
 				}
 				else
 					skeyAvailable = true;
-			} while (!(skeyAvailable || (index >= FCertStorage.Count)));
+			} while (!(skeyAvailable || (index >= FRecipients.Count)));
 			if (!skeyAvailable)
 				throw new EElCMSError(9250, "No decryption key found");
 			try
@@ -272,8 +272,8 @@ public partial class TElSignedAndEnvelopedCMSMessage : TElSignedCMSMessage
 				CryptoInstance.KeyMaterial = Certificate.KeyMaterial;
 				encrypted = CloneArray(Recipient.EncryptedKey);
 				// The content encryption algorithm and its parameters are read from the
-				// EnvelopedData part of Msg, not from SignedAndEnvelopedData.
-				materialKey = CryptoInstance.DecryptKey(encrypted, 0, encrypted == null ? 0 : encrypted.Length, Msg.EnvelopedData.EncryptedContent.ContentEncryptionAlgorithm, Msg.EnvelopedData.EncryptedContent.ContentEncryptionAlgorithmParams);
+				// SignedAndEnvelopedData part of Msg.
+				materialKey = CryptoInstance.DecryptKey(encrypted, 0, encrypted == null ? 0 : encrypted.Length, Msg.SignedAndEnvelopedData.EncryptedContent.ContentEncryptionAlgorithm, Msg.SignedAndEnvelopedData.EncryptedContent.ContentEncryptionAlgorithmParams);
 				// A result that is key material but not symmetric is raised as an error, which the
 				// catch below turns into a false result.
 				if (!(materialKey is TElSymmetricKeyMaterial))
