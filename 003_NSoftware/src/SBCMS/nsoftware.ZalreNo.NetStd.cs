@@ -419,6 +419,7 @@ protected internal void UpdateOwner(object Subject, SBPKCS7.TElPKCS7Signer PKCS7
     FSignerAttributes.Clear();
     FSignaturePolicyStore.Clear();
     Self.ClearTimestamps();
+    Self.ClearContentTimestamps();
     Self.ClearValidationTimestamps();
     Self.ClearCountersignatures();
     FValCertificates.Clear();
