@@ -162,7 +162,7 @@ namespace SBCRL
                 index++;
             }
 
-            if (index >= Tag.Count)
+            if (index >= Tag.Count || result != 0)
             {
                 return result;
             }
@@ -176,14 +176,14 @@ namespace SBCRL
                     return 8709;
                 }
 
-                FExtensions.LoadFromTag((SBASN1Tree.TElASN1ConstrainedTag)Tag.GetField(index));
+                result = FExtensions.LoadFromTag((SBASN1Tree.TElASN1ConstrainedTag)Tag.GetField(index));
             }
             else
             {
                 return result;
             }
 
-            return 0;
+            return result;
         }
 
         protected internal int ParseRevokedCertificates(SBASN1Tree.TElASN1ConstrainedTag Tag)
