@@ -377,6 +377,8 @@ namespace SBCRL
                     var Wrapper = TempObj as TElASN1ConstrainedTag;
                     Wrapper.TagId = 0xA0;
                     Source.SaveToTag(Wrapper.GetField(Wrapper.AddField(true)) as TElASN1ConstrainedTag);
+                    ClearList();
+                    FIncluded = 0;
                     LoadFromTag(Wrapper);
                 } finally
                 {
