@@ -369,9 +369,8 @@ namespace SBCertValidator
 					signer = FindOCSPSigner(Response);
 					if (signer != null)
 					{
-						// Accepts a signer issued by the CA or by the CA's own issuer.
-						issuerMatch = (SBRDN.__Global.CompareRDN(signer.IssuerRDN, CACertificate.SubjectRDN)
-							|| SBRDN.__Global.CompareRDN(signer.IssuerRDN, CACertificate.IssuerRDN));
+						// Accepts a signer issued by the CA.
+						issuerMatch = SBRDN.__Global.CompareRDN(signer.IssuerRDN, CACertificate.SubjectRDN);
 						keyIdMatch = false;
 						sameKey = false;
 						if (!issuerMatch)
