@@ -114,7 +114,14 @@ namespace SBCertValidator
         return;
     }
   }
+  SBX509.TSBCertificateValidity PreValidity = Validity;
+  int PreReason = Reason;
   Validate(Certificate, AdditionalCertificates, CompleteChainValidation, ValidityMoment, ref Validity, ref Reason);
+  if (PreValidity != SBX509.TSBCertificateValidity.cvOk)
+  {
+    Validity = PreValidity;
+    Reason = Reason | PreReason;
+  }
 }
 
 		public void  ValidateForSSL(SBX509.TElX509Certificate Certificate, String  DomainName, String  IPAddress,
@@ -295,13 +302,16 @@ namespace SBCertValidator
         return;
     }
   }
+  if (Validity == SBX509.TSBCertificateValidity.cvOk)
   {
-    // Reached on every path that did not return, including after a failed name or usage check that
-    // the after-validation handler allowed to continue, so any earlier cvInvalid and reason bits
-    // are discarded before chain validation.
+    // Reached on every path that did not return; a failed name or usage check that the
+    // after-validation handler allowed to continue keeps its cvInvalid and reason bits, which are
+    // merged into the chain validation result below.
     Validity = SBX509.TSBCertificateValidity.cvOk;
     Reason = 0;
   }
+  SBX509.TSBCertificateValidity PreValidity = Validity;
+  int PreReason = Reason;
   // Internal calls keep the chain certificates and validation information already gathered by the
   // caller; an external call starts from empty.
   if (!InternalValidation)
@@ -314,6 +324,11 @@ namespace SBCertValidator
   // Start tick for the validation; MaxValidationTime is presumably measured from it.
   FValidationStart = SBUtils.__Global.GetTickCount();
   InternalValidate(Certificate, AdditionalCertificates, CompleteChainValidation, ValidityMoment, null, ref Validity, ref Reason);
+  if (PreValidity != SBX509.TSBCertificateValidity.cvOk)
+  {
+    Validity = PreValidity;
+    Reason = Reason | PreReason;
+  }
 }
 
 		public void  ValidateForTimestamping(SBX509.TElX509Certificate Certificate, SBCustomCertStorage.TElCustomCertStorage AdditionalCertificates,
@@ -341,7 +356,14 @@ namespace SBCertValidator
     if (!TriggerResult)
       return;
   }
+  SBX509.TSBCertificateValidity PreValidity = Validity;
+  int PreReason = Reason;
   Validate(Certificate, AdditionalCertificates, CompleteChainValidation, ValidityMoment, ref Validity, ref Reason);
+  if (PreValidity != SBX509.TSBCertificateValidity.cvOk)
+  {
+    Validity = PreValidity;
+    Reason = Reason | PreReason;
+  }
 }
 
 		public void  AddTrustedCertificates(SBCustomCertStorage.TElCustomCertStorage Storage)
