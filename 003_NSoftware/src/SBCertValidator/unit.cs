@@ -153,37 +153,37 @@ namespace SBCertValidator
 
 		public static TElX509CertificateValidator GetCertificateValidatorTpl()
 		{
-			if (G_CertValidatorTpl == null)
+			// The lock is always taken, so another thread waits until the template's system stores
+			// are loaded. Loading them calls back here on the same thread, which re-enters the lock
+			// and gets the template already assigned.
+			SBUtils.__Global.AcquireGlobalLock();
+			try
 			{
-				SBUtils.__Global.AcquireGlobalLock();
-				try
+				if (G_CertValidatorTpl == null)
 				{
-					if (G_CertValidatorTpl == null)
+					G_CertValidatorTpl = new TElX509CertificateValidator();
+					SBUtils.__Global.RegisterGlobalObject(G_CertValidatorTpl);
+					// Read only when the template is first created; changing the flag later
+					// has no effect on an existing template.
+					if (G_UseSharedSystemStorages)
 					{
-						G_CertValidatorTpl = new TElX509CertificateValidator();
-						SBUtils.__Global.RegisterGlobalObject(G_CertValidatorTpl);
-						// Read only when the template is first created; changing the flag later
-						// has no effect on an existing template.
-						if (G_UseSharedSystemStorages)
+						// Any failure while loading system stores is swallowed, so the
+						// template is still returned, possibly with some stores not loaded.
+						try
 						{
-							// Any failure while loading system stores is swallowed, so the
-							// template is still returned, possibly with some stores not loaded.
-							try
-							{
-                                G_CertValidatorTpl.InitializeWinStorages();
-                                G_CertValidatorTpl.InitializeAppleStorages();                              
-                                G_CertValidatorTpl.InitializeNetStandardStorages();                                
-							}
-							catch (Exception)
-							{
-							}
+                            G_CertValidatorTpl.InitializeWinStorages();
+                            G_CertValidatorTpl.InitializeAppleStorages();                              
+                            G_CertValidatorTpl.InitializeNetStandardStorages();                                
+						}
+						catch (Exception)
+						{
 						}
 					}
 				}
-				finally
-				{
-					SBUtils.__Global.ReleaseGlobalLock();
-				}
+			}
+			finally
+			{
+				SBUtils.__Global.ReleaseGlobalLock();
 			}
 			TElX509CertificateValidator Result = G_CertValidatorTpl;
 			return Result;
