@@ -30,7 +30,7 @@ namespace SBChSCJK
 		/// same length and order.
 		/// </summary>
 		internal static readonly int[] GB_18030_Bases = new int[] { 129, 48, 129, 48 };
-		internal static readonly int[] GB_18030_Ranges = new int[] { 99, 16, 126, 16 };
+		internal static readonly int[] GB_18030_Ranges = new int[] { 126, 10, 126, 10 };
 		/// <summary>
 		/// Left null here; both arrays are filled outside this class and must be populated before
 		/// any GB-18030 conversion reads them.
