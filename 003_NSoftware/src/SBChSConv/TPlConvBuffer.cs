@@ -70,9 +70,9 @@ namespace SBChSConv
 			    StrLen = 0;
 		    }
 		    Result = StrLen > 0;
-		    // The loop compares FSize with StrLen, not SPos + StrLen, so bytes are only pulled
-		    // until the buffer holds StrLen bytes in total.
-		    while (Result && FSize < StrLen)
+		    // The loop compares FSize with SPos + StrLen, so bytes are pulled until the buffer
+		    // holds StrLen bytes from the current position on.
+		    while (Result && FSize < SPos + StrLen)
 			    GetByte(Stream, ref Result);
 		    if (Result)
 		    {
