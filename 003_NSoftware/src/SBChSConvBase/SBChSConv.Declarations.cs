@@ -183,7 +183,7 @@ namespace SBChSConvBase
 				{
 					// ASCII members are skipped for codes above 127, so those go to a later member
 					// even when the ASCII member reports it can convert them.
-					if(Char > 127 && FCharsets[i] is TPlASCII)
+					if(Char > 127 && FCharsets[i].GetType() == typeof(TPlASCII))
 					{
 						++i;
 						continue;
