@@ -724,10 +724,12 @@ namespace SBChSConvBase
           if (Char > 0xFFFF)
           {
             // A supplementary code point needs two chars; if only one slot is left it is not
-            // split, and its source bytes stay counted in the result even though nothing was
-            // written.
+            // split, and its source bytes are taken back out of the result so nothing is lost.
             if (tmpDstCount + 2 > DstCount)
-            break;
+            {
+              Result = Result - Ret;
+              break;
+            }
             // Surrogate pair encoding: for 0x1F600, subtracting 0x10000 gives 0xF600, the high
             // unit is 0xD800 | (0xF600 >> 10) = 0xD83D and the low unit is 0xDC00 | (0xF600 &
             // 0x3FF) = 0xDE00.
@@ -740,7 +742,10 @@ namespace SBChSConvBase
           else
           {
             if (tmpDstCount + 1 > DstCount)
-            break;
+            {
+              Result = Result - Ret;
+              break;
+            }
             DstBuffer[DstOffset] = (char)(((ushort)(Char)));
             DstOffset = DstOffset + 1;
             tmpDstCount = tmpDstCount + 1;
