@@ -160,6 +160,12 @@ namespace SBCompoundFile
 				throw new EElCompoundFileError(734519, "Cannot change name for root entry");
 			if (FStorage.IsReadOnly)
 				throw new EElCompoundFileError(734465, "Cannot write data (storage is read-only)");
+			if (FParentStorageEntry != null)
+			{
+				TElCompoundFileCustomEntry Existing = FParentStorageEntry.FindEntryByName(Value);
+				if (Existing != null && Existing != this)
+					throw new EElCompoundFileError(734515, "A directory entry with this name already exists");
+			}
 			FName = Value;
 			// The name is copied into the fixed char buffer and the rest is zeroed. NameLength
 			// counts UTF-16 bytes plus the terminator, so "Data" gives 4*2+2 = 10.
