@@ -970,7 +970,7 @@ namespace SBCompoundFile
 			}
 			
 			// update header
-			if ((long)(FHeader.FATSectorsCount) != FFATStream.FSectorsCount) {
+			if (FFATStream != null && (long)(FHeader.FATSectorsCount) != FFATStream.FSectorsCount) {
 				FHeader.FATSectorsCount = (uint) FFATStream.FSectorsCount;
 				FHeaderChanged = true;
 			}
