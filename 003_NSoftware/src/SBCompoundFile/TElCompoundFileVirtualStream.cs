@@ -332,9 +332,9 @@ namespace SBCompoundFile
 			}
 			else
 			{
-				// With End, a positive Offset moves backwards from the end, unlike Stream's usual
+				// With End, a negative Offset moves backwards from the end, following Stream's usual
 				// convention.
-				FPosition = FSize - Offset;
+				FPosition = FSize + Offset;
 			}
 			// The position is always kept within 0 to the size, so a seek past the end does not
 			// extend the stream.
