@@ -32,7 +32,13 @@ namespace SBComprStream
 			// exception in a checked build.
 			BufferSize = 255 + unchecked((uint)Size);
 			SBUtils.__Global.SetLength(ref result, (int)BufferSize);
-			SBZlib.__Global.Compress(ref FZlibCtx, Buffer, (uint)Size, ref result, ref BufferSize);
+			byte[] Chunk = Buffer;
+			if (StartIndex != 0)
+			{
+				Chunk = new byte[Size];
+				Array.Copy(Buffer, StartIndex, Chunk, 0, Size);
+			}
+			SBZlib.__Global.Compress(ref FZlibCtx, Chunk, (uint)Size, ref result, ref BufferSize);
 			// Compress reports the bytes actually produced through BufferSize, and the array is
 			// trimmed to that count.
 			SBUtils.__Global.SetLength(ref result, (int)BufferSize);
