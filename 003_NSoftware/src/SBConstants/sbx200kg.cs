@@ -860,9 +860,8 @@ namespace SBConstants
 			}
 			else if (SBStrUtils.__Global.StringEquals(name, "LogFile", true))
 			{
-				// Unlike the other log keywords, this branch reads the dumper without a null
-				// check.
-				result = ((sbx200t.lj)li.a).a(SBDumper.__Global.Dumper.DumpFile);
+				// With no dumper, the log file name reads as empty.
+				result = ((sbx200t.lj)li.a).a(SBDumper.__Global.Dumper != null ? SBDumper.__Global.Dumper.DumpFile : "");
 			}
 			else if (SBStrUtils.__Global.StringEquals(name, "LogDestination", true))
 			{
@@ -983,7 +982,11 @@ namespace SBConstants
 			}
 			else if (SBStrUtils.__Global.StringEquals(name, "LogFile", true))
 			{
-				SBDumper.__Global.Dumper.DumpFile = li.a.b(value);
+				// Setting the log file with no dumper does nothing.
+				if (SBDumper.__Global.Dumper != null)
+				{
+					SBDumper.__Global.Dumper.DumpFile = li.a.b(value);
+				}
 			}
 			else if (SBStrUtils.__Global.StringEquals(name, "LogDestination", true))
 			{
