@@ -501,6 +501,11 @@ namespace SBCookieMgr
 					i += 10;
 					for (j = i; j <= (SourceCookie != null ? SourceCookie.Length : 0) - 1; j++)
 					{
+						if (SourceCookie[j] == ';')
+						{
+							break;
+						}
+
 						if (SourceCookie[j] == ',')
 						{
 							buf[j] = ' ';
