@@ -422,9 +422,9 @@ namespace SBCookieMgr {
             string s;
             System.Text.StringBuilder sb;
             string Result = "";
-            // Expired cookies are deleted below even though only the read lock is held, so this
-            // pass changes the domain lists.
-            FDomainLock.WaitToRead();
+            // Expired cookies are deleted below, so this pass changes the domain lists and takes
+            // the write lock.
+            FDomainLock.WaitToWrite();
             try {
                 Lst = new SBLists.ArrayList();
                 try {
@@ -530,8 +530,10 @@ namespace SBCookieMgr {
                     for (i = 0; i <= CookieList.Count - 1; i++) {
                         Cookie.ParseServerCookie(CookieList[i], ReceivedAt, ref httpOnlyPresent);
                         // Missing domain and path are filled in before validation, because
-                        // CookieMatches rejects cookies without them. HostOnly is not yet set at
-                        // this step; SetCookieDefaults then finds both attributes present.
+                        // CookieMatches rejects cookies without them. HostOnly is set at this
+                        // step, since SetCookieDefaults then finds both attributes present; the
+                        // scratch cookie is reused, so it is set for every entry.
+                        Cookie.FHostOnly = (Cookie.Included & SBCookieMgr.__Global.cpDomain) == 0;
                         if ((Cookie.Included & SBCookieMgr.__Global.cpDomain) == 0) {
                             Cookie.Domain = host;
                             Cookie.FIncluded = Cookie.Included | SBCookieMgr.__Global.cpDomain;
@@ -705,8 +707,8 @@ namespace SBCookieMgr {
             }
             i = SBStrUtils.__Global.StringIndexOf(SBStrUtils.__Global.StringToUpper(ConvDomain), SBStrUtils.__Global.StringToUpper(TempDomain));
             // Only the first occurrence is checked, so a host that contains the domain twice fails
-            // the suffix test.
-            if (i == ((ConvDomain == null ? 0 : ConvDomain.Length) - TempDomain.Length + 0))
+            // the suffix test. A host equal to the domain without its leading dot also matches.
+            if (((i >= 0) && (i == ((ConvDomain == null ? 0 : ConvDomain.Length) - TempDomain.Length + 0))) || (SBStrUtils.__Global.StringToLower("." + ConvDomain) == SBStrUtils.__Global.StringToLower(TempDomain)))
                 Result = true;
             ConvDomain = "";
             TempDomain = "";
