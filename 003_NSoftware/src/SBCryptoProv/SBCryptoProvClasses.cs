@@ -699,12 +699,12 @@ namespace SBCryptoProv
 			{
 				byte[] LTemp = null;
 				int LTempSize = 0;
+				// A null buffer only asks for the output size, so the data goes in with the second
+				// call, and the single VerifyFinal gets a non-null buffer.
 				VerifyUpdate(Context, InBuffer, InStartIndex, InSize, ref LTemp, 0, ref LTempSize, Params);
 				SetLength(ref LTemp, LTempSize);
 				VerifyUpdate(Context, InBuffer, InStartIndex, InSize, ref LTemp, 0, ref LTempSize, Params);
 				LTempSize = 0;
-				VerifyFinal(Context, ref LTemp, 0, ref LTempSize, Params);
-				SetLength(ref LTemp, LTempSize);
 				return VerifyFinal(Context, ref LTemp, 0, ref LTempSize, Params);
 			}
 			finally
