@@ -177,10 +177,13 @@ namespace SBCryptoProv
 			FLock.WaitToWrite();
 			try 
 			{
+				if ((FProviders[Index] as TElCustomCryptoProvider) == FDefaultProvider)
+				{
+					throw new EElCryptoProviderManagerError(88087, "Cannot unregister " +
+						"the default cryptographic provider");
+				}
 				(FProviders[Index] as TElCustomCryptoProvider).FCryptoProviderManager = null;
-				// Unlike the overload that takes a provider, this one does not check for the
-				// default, so removing the default's index leaves it as the default while it is no
-				// longer listed.
+				// Like the overload that takes a provider, this one refuses to remove the default.
 				FProviders.RemoveAt(Index);
 			}
 			finally 
@@ -241,15 +244,15 @@ namespace SBCryptoProv
 		/// </summary>
 		public void SetDefaultCryptoProviderType(TElCustomCryptoProvider.MetaClass Value)
 		{
-			// Checked before locking; it throws if no provider has been registered yet, since the
-			// default is then null.
-			if (FDefaultProvider.GetMetaClass() == Value)
-			{
-				return;
-			}
 			FLock.WaitToWrite();
 			try 
 			{
+				// Checked under the lock; skipped if no provider has been registered yet, since
+				// the default is then null.
+				if (FDefaultProvider != null && FDefaultProvider.GetMetaClass() == Value)
+				{
+					return;
+				}
 				bool found = false;
 				int i;
 				int stop = FProviders.Count - 1;
