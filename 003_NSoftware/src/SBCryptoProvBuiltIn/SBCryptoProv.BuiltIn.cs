@@ -195,8 +195,9 @@ namespace SBCryptoProvBuiltIn
 
         public void SaveS2KParams(SBASN1Tree.TElASN1ConstrainedTag Tag)
         {
-            // Always encodes as PBKDF2 parameters, whatever FS2KAlgorithm holds.
-            FS2KParams = SavePBKDF2Params();
+            // PBKDF2 parameters are re-encoded; for other algorithms the kept raw parameters are written.
+            if (SBUtils.__Global.CompareContent(FS2KAlgorithm, SBConstants.__Global.SB_OID_PBKDF2))
+                FS2KParams = SavePBKDF2Params();
             SBPKCS7Utils.__Global.SaveAlgorithmIdentifier(Tag, FS2KAlgorithm, FS2KParams, 0, true);
         }
 
