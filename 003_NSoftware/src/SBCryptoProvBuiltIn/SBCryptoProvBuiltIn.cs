@@ -532,8 +532,8 @@ namespace SBCryptoProvBuiltIn {
 		
 		/// <summary>
 		/// Reads the whole stream into a buffer sized from Data.Length, so the stream must report a
-		/// length and that length must fit in an int. A single Read call is used, so a partial read
-		/// leaves the rest of the buffer zero-filled.
+		/// length and that length must fit in an int. Read is repeated until the buffer is full or
+		/// the stream ends; bytes the stream does not supply stay zero.
 		/// </summary>
 		public override void PutData(System.IO.Stream Data)
 		{
@@ -541,7 +541,11 @@ namespace SBCryptoProvBuiltIn {
 			SBUtils.__Global.SetLength(ref Buf, (int)Data.Length);
 			try
 			{
-				Data.Read(Buf, 0, Buf != null ? ((Array)Buf).Length : 0);
+				int Len = Buf != null ? ((Array)Buf).Length : 0;
+				int Total = 0;
+				int N;
+				while (Total < Len && (N = Data.Read(Buf, Total, Len - Total)) > 0)
+					Total += N;
 				// The overload below copies the bytes, so releasing Buf afterwards does not touch
 				// the stored data.
 				PutData(Buf, 0, Buf != null ? ((Array)Buf).Length : 0);
