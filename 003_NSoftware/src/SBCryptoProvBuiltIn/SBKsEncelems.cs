@@ -148,6 +148,7 @@ public class TElBuiltInCryptoKeyContainerFileEncapsulatedElement: SBBaseClasses.
 				SBDumper.__Global.Dumper.WriteException(SBDumper.TSBDumperDetailLevel.ddlDebug, __self.InternalObjectID, "Base", "SBCryptoProvBuiltIn", "TElBuiltInCryptoKeyContainerFileEncapsulatedElement", "InternalUnprotect", E);
 			}
 			FreeAndNil(ref elem);
+			throw;
 		}
 	}
 
@@ -360,6 +361,7 @@ public class TElBuiltInCryptoKeyContainerFileEncapsulatedElement: SBBaseClasses.
 						SBDumper.__Global.Dumper.WriteException(SBDumper.TSBDumperDetailLevel.ddlDebug, __self.InternalObjectID, "Base", "SBCryptoProvBuiltIn", "TElBuiltInCryptoKeyContainerFileEncapsulatedElement", "LoadFromTag", E);
 					}
 					FreeAndNil(ref elem);
+					throw;
 				}
 			}
 			else
