@@ -1480,9 +1480,12 @@ namespace SBCryptoProvBuiltIn
 			SBUtils.__Global.SetLength(ref LObjData, (int)Count);
 			try
 			{
-				// A single Read call may return fewer bytes than requested. The buffer size is not
-				// adjusted for that.
-				Stream.Read(LObjData, 0, (LObjData == null ? 0 : LObjData.Length));
+				// Read is repeated until the buffer is full or the stream ends. The buffer is then
+				// trimmed to the bytes actually read.
+				int LRead = 0, LChunk;
+				while ((LRead < (LObjData == null ? 0 : LObjData.Length)) && ((LChunk = Stream.Read(LObjData, LRead, LObjData.Length - LRead)) > 0))
+					LRead += LChunk;
+				SBUtils.__Global.SetLength(ref LObjData, LRead);
 				result = AddObject(ObjectType, LObjData, 0, (LObjData == null ? 0 : LObjData.Length), Params);
 			}
 			finally
@@ -1766,16 +1769,15 @@ namespace SBCryptoProvBuiltIn
 			if (LIndex < 0)
 				throw new EElBuiltInCryptoKeyContainerFileError(88150, "Bad parameter");
 
-			// The ID is assigned before the adapter and file checks, so on failure the container
-			// is already reported as persistent under that ID.
+			// The ID is assigned only after the file is written, so on failure the container
+			// stays non-persistent.
 			LContainerID = SBStrUtils.__Global.UTF8ToStr(Params[LIndex]);
-			FContainerID = LContainerID;
 			
 			LFSAdapter = FContainerFile.CurrentFSAdapter();
 			if (LFSAdapter == null)
 				throw new EElBuiltInCryptoProviderError(88140, "No file system adapter attached");
 			
-			LResult = LFSAdapter.GetFileStream(FContainerID, 0x00000004, SBCustomFSAdapter.TSBFileShareMode.ssmExclusive, ref LStream);
+			LResult = LFSAdapter.GetFileStream(LContainerID, 0x00000004, SBCustomFSAdapter.TSBFileShareMode.ssmExclusive, ref LStream);
 			if (LResult != 0)
 				throw new EElBuiltInCryptoProviderError(88143, "Cannot access container file");
 			try
@@ -1788,6 +1790,7 @@ namespace SBCryptoProvBuiltIn
 				SBUtils.__Global.FreeAndNil(ref LObj);
 				LStream = LObj as Stream;
 			}
+			FContainerID = LContainerID;
 		}
 
 		public override byte[] GetContainerProp(byte[] PropID, byte[] Default = null)
