@@ -2020,14 +2020,13 @@ namespace SBCryptoProvBuiltIn
 			{
 				B = new byte[4];
 				FRandom.Generate(ref B, 4);
-				// The four random bytes are read as an unsigned value and then cast to int, so the
-				// result can be negative. A negative value stays negative after the modulo, and
-				// the range of the result is not limited to 0 to MaxValue-1.
+				// The four random bytes are read as an unsigned value. For a positive MaxValue the
+				// reduction is done on the unsigned value, so the result lies in 0 to MaxValue-1.
 				Result = (int) System.BitConverter.ToUInt32(B, 0);
 				// When MaxValue is 0, the full 32-bit value is returned without any reduction.
 				if (MaxValue != 0)
 				{
-					Result = Result % MaxValue;
+					Result = MaxValue > 0 ? (int) (System.BitConverter.ToUInt32(B, 0) % (uint) MaxValue) : Result % MaxValue;
 				}
 			}
 			finally
