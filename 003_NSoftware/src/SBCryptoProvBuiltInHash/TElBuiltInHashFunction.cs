@@ -366,8 +366,10 @@ public class TElBuiltInHashFunction : TSBDisposableBase {
           FCRC32 = 0;
           break;
       case 0x7316: 
+          FCtxNoHash = SBUtils.__Global.EmptyArray();
           break;
       case 0x71FE: 
+          FCtxNoHash = SBUtils.__Global.EmptyArray();
           break;
       default: 
           throw new EElHashFunctionUnsupportedError(88081, "Unsupported algorithm ({0})", self.Algorithm);
@@ -480,20 +482,14 @@ public class TElBuiltInHashFunction : TSBDisposableBase {
           FCRC32 = SBCRC.__Global.CRC32C(Buffer, StartIndex, Count, FCRC32);
           break;
       case 0x7316: 
-          chunk = SBUtils.__Global.CloneArray(Buffer, StartIndex, Count);
-          // Poly1305 is computed over this single chunk only; each Update call replaces the tag,
-          // so the whole message has to arrive in one call.
-          byte[] mac = SBPoly1305.__Global.GeneratePoly1305(FKeyMaterial.Value, chunk);
-          SBUtils.__Global.SetLength(ref FDigest, 16);
-          int i, oldLen;
-          for ( i = 0 ; i <= 15; i++ ) {
-            FDigest[i] = mac[i];
-          }
-          break;
+          // Poly1305 input is gathered like the pass-through data; the tag is computed over the
+          // whole message in FinalizeDigest.
+          int oldLen;
+          goto case 0x71FE;
       case 0x71FE: 
           oldLen = ((FCtxNoHash is object) ? FCtxNoHash.Length : 0);
-          // The pass-through buffer grows by Count on each call; nothing clears it on Reset, since
-          // InitializeDigest leaves it alone.
+          // The pass-through buffer grows by Count on each call; InitializeDigest empties it on
+          // Reset.
           SBUtils.__Global.SetLength(ref FCtxNoHash, oldLen + Count);
           SBUtils.__Global.SBMove(Buffer, 0+ StartIndex, FCtxNoHash, 0+ oldLen, Count);
           break;
@@ -779,10 +775,13 @@ public class TElBuiltInHashFunction : TSBDisposableBase {
           FDigest[2] = (byte)(FCRC32 >> 16);
           FDigest[3] = (byte)(FCRC32 >> 24);
           break;
-      // Poly1305 already stored its 16-byte tag in FDigest during UpdateDigest, so Finish has
-      // nothing to compute.
+      // Poly1305 computes its 16-byte tag here over all input gathered by UpdateDigest.
       case 0x7316: 
-          // do nothing
+          byte[] mac = SBPoly1305.__Global.GeneratePoly1305(FKeyMaterial.Value, FCtxNoHash);
+          SBUtils.__Global.SetLength(ref FDigest, 16);
+          for ( int i = 0 ; i <= 15; i++ ) {
+            FDigest[i] = mac[i];
+          }
           break;
       case 0x71FE: 
           // The pass-through algorithm returns the buffered input itself as the digest; Finish
@@ -933,6 +932,8 @@ public class TElBuiltInHashFunction : TSBDisposableBase {
     copy.FAlgorithm = FAlgorithm;
     copy.FUseHMAC = FUseHMAC;
     copy.FHMACBlockSize = FHMACBlockSize;
+    copy.FCRC32 = FCRC32;
+    copy.FShakeOutputLength = FShakeOutputLength;
     // Every context is re-initialised whatever the algorithm, so each one has its buffers
     // allocated before the raw field copies below write into them.
     SBMD.__Global.InitializeMD2(ref copy.FCtxMD2);
