@@ -540,10 +540,12 @@ namespace SBCryptoProvBuiltInPKI
 				Result = Result && (((FQ == null)?0:((System.Array) FQ).Length) == ((b == null)?0:((System.Array) b).Length)) && SBUtils.__Global.CompareMem(FQ, 0, b, 0, ((FQ == null)?0:((System.Array) FQ).Length));
 				b = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_A);
 				Result = Result && (((FA == null)?0:((System.Array) FA).Length) == ((b == null)?0:((System.Array) b).Length)) && SBUtils.__Global.CompareMem(FA, 0, b, 0, ((FA == null)?0:((System.Array) FA).Length));
-				b = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_X);
-				// X is part of equality here, so a public-only key is not equal to its full
-				// counterpart unless both have an empty X. Matches leaves X and Y out.
-				Result = Result && (((FX == null)?0:((System.Array) FX).Length) == ((b == null)?0:((System.Array) b).Length)) && SBUtils.__Global.CompareMem(FX, 0, b, 0, ((FX == null)?0:((System.Array) FX).Length));
+				// X is part of equality only when PublicOnly is false. Matches leaves X and Y out.
+				if (!PublicOnly)
+				{
+					b = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_X);
+					Result = Result && (((FX == null)?0:((System.Array) FX).Length) == ((b == null)?0:((System.Array) b).Length)) && SBUtils.__Global.CompareMem(FX, 0, b, 0, ((FX == null)?0:((System.Array) FX).Length));
+				}
 				b = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_Y);
 				Result = Result && (((FY == null)?0:((System.Array) FY).Length) == ((b == null)?0:((System.Array) b).Length)) && SBUtils.__Global.CompareMem(FY, 0, b, 0, ((FY == null)?0:((System.Array) FY).Length));
 				b = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_PARAMSET);
