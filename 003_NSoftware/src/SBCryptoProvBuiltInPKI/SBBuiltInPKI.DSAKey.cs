@@ -312,6 +312,7 @@ namespace SBCryptoProvBuiltInPKI
                         FQ = Q;
                         FG = G;
                         FY = Y;
+                        FPublicKey = true;
                     } else
 						throw new SBCryptoProvBuiltIn.EElBuiltInCryptoProviderError(88070, "Invalid public key");
                 }
@@ -334,6 +335,7 @@ namespace SBCryptoProvBuiltInPKI
                         if (Seq.Count == 1 && Seq.GetField(0).CheckType(0x2, false))
                         {
                             FY = ((SBASN1Tree.TElASN1SimpleTag)Seq.GetField(0)).Content;
+                            FPublicKey = true;
                             Correct = true;
                         }
                     }
@@ -646,19 +648,19 @@ namespace SBCryptoProvBuiltInPKI
 
                 SrcV = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_P, null);
                 if (Result)
-                    Result = SBUtils.__Global.CompareMem(FP, 0, SrcV, 1,  FP.Length);
+                    Result = SBUtils.__Global.CompareMem(FP, 0, SrcV, 0,  FP.Length);
 
                 SrcV = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_Q, null);
                 if (Result)
                     Result = FQ.Length == (SrcV != null ? SrcV.Length : 0);
                 if (Result)
-                    Result = SBUtils.__Global.CompareMem(FQ, 0, SrcV, 1,  FQ.Length);
+                    Result = SBUtils.__Global.CompareMem(FQ, 0, SrcV, 0,  FQ.Length);
                     
                 SrcV = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_G, null);
                 if (Result)
                     Result = FG.Length == (SrcV != null ? SrcV.Length : 0);
                 if (Result)
-                    Result = SBUtils.__Global.CompareMem(FG, 0, SrcV, 1,  FG.Length);
+                    Result = SBUtils.__Global.CompareMem(FG, 0, SrcV, 0,  FG.Length);
 
                 SrcV = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_X, null);
                 if (Result && !PublicOnly)
@@ -697,19 +699,19 @@ namespace SBCryptoProvBuiltInPKI
 
                 SrcV = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_P, null);
                 if (Result)
-                    Result = SBUtils.__Global.CompareMem(FP, 0, SrcV, 1,  FP.Length);
+                    Result = SBUtils.__Global.CompareMem(FP, 0, SrcV, 0,  FP.Length);
 
                 SrcV = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_Q, null);
                 if (Result)
                     Result = FQ.Length == (SrcV != null ? SrcV.Length : 0);
                 if (Result)
-                    Result = SBUtils.__Global.CompareMem(FQ, 0, SrcV, 1,  FQ.Length);
+                    Result = SBUtils.__Global.CompareMem(FQ, 0, SrcV, 0,  FQ.Length);
                     
                 SrcV = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_G, null);
                 if (Result)
                     Result = FG.Length == (SrcV != null ? SrcV.Length : 0);
                 if (Result)
-                    Result = SBUtils.__Global.CompareMem(FG, 0, SrcV, 1,  FG.Length);
+                    Result = SBUtils.__Global.CompareMem(FG, 0, SrcV, 0,  FG.Length);
             }
             finally
             {
