@@ -97,7 +97,7 @@ namespace SBCryptoProvBuiltInPKI
                             result = HashMD5;
                         else
                         {
-                            if (SBUtils.__Global.CompareContent(FOID, SBConstants.__Global.SB_OID_SHA1_RSAENCRYPTION) || SBUtils.__Global.CompareContent(FOID, SBConstants.__Global.SB_OID_SHA1_RSAENCRYPTION2))
+                            if (SBUtils.__Global.CompareContent(FOID, SBConstants.__Global.SB_OID_SHA1_RSAENCRYPTION) || SBUtils.__Global.CompareContent(FOID, SBConstants.__Global.SB_OID_SHA1_RSAENCRYPTION2) || SBUtils.__Global.CompareContent(FOID, SBConstants.__Global.SB_OID_SHA1_RSA))
                                 result = HashSHA1;
                             else
                             {
