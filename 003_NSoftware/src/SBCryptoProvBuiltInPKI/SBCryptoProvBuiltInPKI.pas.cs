@@ -405,6 +405,8 @@ namespace SBCryptoProvBuiltInPKI
 			TempKey.FTrailerField = FTrailerField;
 			TempKey.FPublicKey = FPublicKey;
 			TempKey.FSecretKey = FSecretKey;
+			TempKey.FKeyFormat = FKeyFormat;
+			TempKey.FRawPublicKey = FRawPublicKey;
 			TempKey.RecalculatePublicKeyBlob(false);
 			TempKey.InitAntiTimingParams();
 			// The validity cache is copied after the rebuild because the copy holds the same key
@@ -422,7 +424,7 @@ namespace SBCryptoProvBuiltInPKI
 			TempKey.FPublicKeyBlob = sbutils.CloneArray(FPublicKeyBlob);
 			TempKey.FM = sbutils.CloneArray(FM);
 			TempKey.FE = sbutils.CloneArray(FE);
-			TempKey.FD = sbutils.CloneArray(FD);
+			TempKey.FD = sbutils.EmptyArray();
 			TempKey.FPassphrase = FPassphrase;
 			TempKey.FPEMEncode = FPEMEncode;
 			TempKey.FStrLabel = sbutils.CloneArray(FStrLabel);
@@ -433,6 +435,8 @@ namespace SBCryptoProvBuiltInPKI
 			TempKey.FPublicKey = FPublicKey;
 			// The copy never reports a secret part, whatever this key holds.
 			TempKey.FSecretKey = false;
+			TempKey.FKeyFormat = FKeyFormat;
+			TempKey.FRawPublicKey = FRawPublicKey;
 			TempKey.RecalculatePublicKeyBlob(false);
 			TempKey.InitAntiTimingParams();
 			result = (sbcryptoprov.TElCustomCryptoKey)TempKey;
@@ -581,7 +585,7 @@ namespace SBCryptoProvBuiltInPKI
 		}
 
 		/// <summary>
-		/// Algorithm, MGF and key format must match, then M, E and D are compared byte for byte.
+		/// Algorithm, MGF and key format must match, then M, E and (unless PublicOnly) D are compared byte for byte.
 		/// Each step runs only while the result is still true. Prop is reused for each component
 		/// read from Source.
 		/// </summary>
@@ -607,9 +611,9 @@ namespace SBCryptoProvBuiltInPKI
 				if (result)
 					result = sbutils.CompareMem(FE, 0, Prop, 0, Length(FE));
 				Prop = Source.GetKeyProp((byte[])SB_KEYPROP_RSA_D);
-				if (result)
+				if (result && !PublicOnly)
 					result = Length(FD) == Length(Prop);
-				if (result)
+				if (result && !PublicOnly)
 					result = sbutils.CompareMem(FD, 0, Prop, 0, Length(FD));
 			}
 			finally
