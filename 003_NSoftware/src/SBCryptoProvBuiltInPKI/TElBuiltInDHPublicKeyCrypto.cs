@@ -411,8 +411,8 @@ namespace SBCryptoProvBuiltInPKI
 			long result = 0;
 			int R = 0;
 			// Output size is the key length in whole bytes, e.g. 2048 bits gives 256; any bits
-			// past a multiple of eight are dropped by the shift.
-			R = KeyMaterial.Bits >> 3;
+			// past a multiple of eight count as one more byte.
+			R = (KeyMaterial.Bits + 7) >> 3;
 			// DH has no signature form, so sign and verify are rejected before the key is checked.
 			if (Operation == TSBBuiltInPublicKeyOperation.pkoVerify || Operation == TSBBuiltInPublicKeyOperation.pkoSign)
 			{
