@@ -348,9 +348,9 @@ namespace SBCryptoProvBuiltInPKI
 				// Two keys with both halves empty compare equal.
 				Result = ((FPublicKeyBlob != null ? FPublicKeyBlob.Length : 0) == (AnotherKey != null ? AnotherKey.Length : 0)) && (SBUtils.__Global.CompareMem(FPublicKeyBlob, 0, AnotherKey, 0, (FPublicKeyBlob != null ? FPublicKeyBlob.Length : 0)));
 				AnotherKey = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY);
-				// PublicOnly is not consulted. Secret blobs are always compared too, so a
-				// public-only key never equals a full key with the same public part.
-				Result = Result && ((FSecretKeyBlob != null ? FSecretKeyBlob.Length : 0) == (AnotherKey != null ? AnotherKey.Length : 0)) && (SBUtils.__Global.CompareMem(FSecretKeyBlob, 0, AnotherKey, 0, (FSecretKeyBlob != null ? FSecretKeyBlob.Length : 0)));
+				// Secret blobs are compared only when PublicOnly is false, so with PublicOnly a
+				// public-only key equals a full key with the same public part.
+				Result = Result && (PublicOnly || (((FSecretKeyBlob != null ? FSecretKeyBlob.Length : 0) == (AnotherKey != null ? AnotherKey.Length : 0)) && (SBUtils.__Global.CompareMem(FSecretKeyBlob, 0, AnotherKey, 0, (FSecretKeyBlob != null ? FSecretKeyBlob.Length : 0)))));
 			}
 			finally
 			{
