@@ -772,7 +772,7 @@ namespace SBCryptoProvBuiltInPKI
             }
             else if (Operation == TSBBuiltInPublicKeyOperation.kokSign)
             {
-                Result = 32;
+                Result = 64;
             }
             else
             {
