@@ -297,15 +297,14 @@ namespace SBCryptoProvBuiltInPKI
 
             try
             {
+                // ClearPublic calls Reset, so this also drops D and restores the default parameter
+                // sets before the curve and parameter sets passed in Params are applied.
+                ClearPublic();
+
                 if (Params != null)
                     for (int i = 0, stop = Params.Count - 1; i <= stop; i++)
                         SetKeyProp
                                 (Params.get_OIDs(i), Params[i]);
-
-                // ClearPublic calls Reset, so this also drops D and restores the default parameter
-                // sets. The curve and parameter sets passed in Params are therefore lost, and only
-                // the standard form restores them, from the encoded data.
-                ClearPublic();
 
                 if (GetBoolParameter(Params, SB_KEYPROP_STD_FORMAT, false) == true)
                 {
@@ -340,11 +339,11 @@ namespace SBCryptoProvBuiltInPKI
                                     .CheckType(6, false))
                                     throw new EElBuiltInCryptoProviderError(88070, "Invalid key material");
 
-                                // The curve OID goes through LoadParamset only, so FParamSet keeps
-                                // the default or an earlier value. Export and Equals read
-                                // FParamSet and may disagree with the curve that was loaded here.
-                                LoadParamset(((TElASN1SimpleTag)(((TElASN1ConstrainedTag)(((TElASN1ConstrainedTag)ASubTag).GetField(1)))
-                                    .GetField(0))).Content);
+                                // The curve OID is stored in FParamSet and loaded into the domain
+                                // parameters, so export and Equals name the curve loaded here.
+                                FParamSet = ((TElASN1SimpleTag)(((TElASN1ConstrainedTag)(((TElASN1ConstrainedTag)ASubTag).GetField(1)))
+                                    .GetField(0))).Content;
+                                LoadParamset(FParamSet);
 
                                 FDigestParamSet = ((TElASN1SimpleTag)(((TElASN1ConstrainedTag)(((TElASN1ConstrainedTag)ASubTag).GetField(1)))
                                   .GetField(1))).Content;
@@ -431,7 +430,8 @@ namespace SBCryptoProvBuiltInPKI
                                     .CheckType(6, false))
                                     throw new EElBuiltInCryptoProviderError(88070, "Invalid key material");
 
-                                LoadParamset(((TElASN1SimpleTag)(((TElASN1ConstrainedTag)(((TElASN1ConstrainedTag)ASubTag).GetField(1))).GetField(0))).Content);
+                                FParamSet = ((TElASN1SimpleTag)(((TElASN1ConstrainedTag)(((TElASN1ConstrainedTag)ASubTag).GetField(1))).GetField(0))).Content;
+                                LoadParamset(FParamSet);
                                 FDigestParamSet = ((TElASN1SimpleTag)(((TElASN1ConstrainedTag)(((TElASN1ConstrainedTag)ASubTag).GetField(1))).GetField(1))).Content;
                                 FEncryptionParamSet = ((TElASN1SimpleTag)(((TElASN1ConstrainedTag)(((TElASN1ConstrainedTag)ASubTag).GetField(1))).GetField(2))).Content;
 
@@ -727,7 +727,7 @@ namespace SBCryptoProvBuiltInPKI
         }
 
         /// <summary>
-        /// PublicOnly and Params are ignored, so D is always compared. The other key is read
+        /// Params are ignored, and D is compared unless PublicOnly is set. The other key is read
         /// through GetKeyProp, so its coordinates must be in the same stored byte order as this
         /// key's.
         /// </summary>
@@ -747,7 +747,7 @@ namespace SBCryptoProvBuiltInPKI
                 Result = true;
 
                 ATmpArray0 = Source.GetKeyProp(SB_KEYPROP_EC_D);
-                Result = Result && (FD != null ? FD.Length : 0) == (ATmpArray0 != null ? ATmpArray0.Length : 0) && CompareMem(FD, 0, ATmpArray0, 0, (FD != null ? FD.Length : 0));
+                Result = Result && (PublicOnly || ((FD != null ? FD.Length : 0) == (ATmpArray0 != null ? ATmpArray0.Length : 0) && CompareMem(FD, 0, ATmpArray0, 0, (FD != null ? FD.Length : 0))));
 
                 ATmpArray0 = Source.GetKeyProp(SB_KEYPROP_EC_QX);
                 Result = Result && (FQX != null ? FQX.Length : 0) == (ATmpArray0 != null ? ATmpArray0.Length : 0) && CompareMem(FQX, 0, ATmpArray0, 0, (FQX != null ? FQX.Length : 0));
