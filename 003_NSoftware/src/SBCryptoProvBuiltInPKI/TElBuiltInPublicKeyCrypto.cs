@@ -677,10 +677,17 @@ namespace SBCryptoProvBuiltInPKI {
                 } 
                 
                 SBUtils.__Global.SetLength(ref SigBuf, SigCount);
-                // The number of bytes actually read is not checked. If the stream is short, the
-                // rest of SigBuf stays zero-filled and is still passed on as SigCount bytes.
-                SigStream.Read(SigBuf, 0, SigCount);
-                VerifyInit(true, SigBuf, 0, SigCount);
+                // Reads until SigCount bytes have arrived or the stream ends. Only the bytes
+                // actually read are passed on.
+                int SigRead = 0;
+                while (SigRead < SigCount) {
+                    n = SigStream.Read(SigBuf, SigRead, SigCount - SigRead);
+                    if (n <= 0) {
+                        break;
+                    }
+                    SigRead += n;
+                }
+                VerifyInit(true, SigBuf, 0, SigRead);
                 try {
                     // Same chunking as the other stream methods: up to 4096 bytes per read,
                     // stopping early when a read returns 0.
