@@ -648,9 +648,8 @@ namespace SBCryptoProvBuiltInPKI
 		}
 		
 		/// <summary>
-		/// The comparison stops at the first mismatch. The P comparison uses only this key's
-		/// length, so a Source P that begins with these bytes but is longer still counts as equal.
-		/// PublicOnly does not change what is compared: X is always included.
+		/// The comparison stops at the first mismatch. Each parameter must match in both length
+		/// and content. When PublicOnly is set, X is not compared.
 		/// </summary>
 		public override bool Equals(SBCryptoProv.TElCustomCryptoKey Source, bool PublicOnly, SBCryptoProv.TElCPParameters Params = null)
 		{
@@ -664,6 +663,8 @@ namespace SBCryptoProvBuiltInPKI
 					Result = true;
 					p = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_ELGAMAL_P, null);
 					if (Result)
+						Result = (FP != null ? FP.Length : 0) == (p != null ? p.Length : 0);
+					if (Result)
 						Result = SBUtils.__Global.CompareMem(FP, 0, p, 0, FP != null ? FP.Length : 0);
 					p = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_ELGAMAL_G, null);
 					if (Result)
@@ -671,9 +672,9 @@ namespace SBCryptoProvBuiltInPKI
 					if (Result)
 						Result = SBUtils.__Global.CompareMem(FG, 0, p, 0, FG != null ? FG.Length : 0);
 					p = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_ELGAMAL_X, null);
-					if (Result)
+					if (Result && !PublicOnly)
 						Result = (FX != null ? FX.Length : 0) == (p != null ? p.Length : 0);
-					if (Result)
+					if (Result && !PublicOnly)
 						Result = SBUtils.__Global.CompareMem(FX, 0, p, 0, FX != null ? FX.Length : 0);
 					p = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_ELGAMAL_Y, null);
 					if (Result)
@@ -709,6 +710,8 @@ namespace SBCryptoProvBuiltInPKI
 				{
 					Result = true;
 					p = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_ELGAMAL_P, null);
+					if (Result)
+						Result = (FP != null ? FP.Length : 0) == (p != null ? p.Length : 0);
 					if (Result)
 						Result = SBUtils.__Global.CompareMem(FP, 0, p, 0, FP != null ? FP.Length : 0);
 					p = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_ELGAMAL_G, null);
