@@ -231,7 +231,7 @@ internal class TElBuiltInSEEDSymmetricCrypto : TElBuiltInSymmetricCrypto
 }
 
 /// <summary>
-/// Rabbit engine with a 16-byte key and an optional 16-byte IV. It is driven through the 16-byte
+/// Rabbit engine with a 16-byte key and an optional 8-byte IV. It is driven through the 16-byte
 /// block interface, and its ExpandKey hooks are empty because the setup happens in SetKeyMaterial.
 /// </summary>
 internal class TElBuiltInRabbitSymmetricCrypto : TElBuiltInSymmetricCrypto
@@ -245,12 +245,12 @@ internal class TElBuiltInRabbitSymmetricCrypto : TElBuiltInSymmetricCrypto
 		}
 
 		
-		// The IV may be absent, or exactly 16 bytes long. Any other length, including 8, is
+		// The IV may be absent, or exactly 8 bytes long. Any other length, including 16, is
 		// rejected with the same error code that is used for a bad key.
 		switch ((Material.IV != null?((Array)Material.IV).Length : 0))
 		{
 			case 0 : 
-			case 16 : 
+			case 8 : 
 				break;
 			default : 
 				throw new EElSymmetricCryptoError(88070, "Invalid key material");
