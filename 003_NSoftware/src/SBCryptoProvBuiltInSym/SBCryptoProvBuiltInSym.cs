@@ -216,7 +216,7 @@ namespace SBCryptoProvBuiltInSym
 		}
 
 		public TElBuiltInTwofishSymmetricCrypto(Byte[] AlgOID, TSBBuiltInSymmetricCryptoMode Mode = TSBBuiltInSymmetricCryptoMode.cmDefault) : 
-				base(TSBBuiltInSymmetricCryptoMode.cmDefault)
+				base(AlgOID, Mode)
 		{
 			// Each Twofish OID allows only the default mode or CBC; any other mode throws 88076.
 			// Matching is by byte content, not by reference.
