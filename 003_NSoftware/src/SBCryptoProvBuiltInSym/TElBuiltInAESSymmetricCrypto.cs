@@ -4,8 +4,9 @@ using SBCryptoProv;
 namespace SBCryptoProvBuiltInSym
 {
 /// <summary>
-/// AES cipher for 16, 24 and 32-byte keys; the key size chosen at construction selects which of the
-/// three round-key arrays is filled and used, and the block is always 16 bytes.
+/// AES cipher for 16, 24 and 32-byte keys; the key size, chosen at construction and then set from the
+/// length of the key material, selects which of the three round-key arrays is filled and used, and
+/// the block is always 16 bytes.
 /// </summary>
 internal class TElBuiltInAESSymmetricCrypto : TElBuiltInSymmetricCrypto
 {
@@ -61,7 +62,8 @@ internal class TElBuiltInAESSymmetricCrypto : TElBuiltInSymmetricCrypto
                 throw new EElSymmetricCryptoError(88070, "Invalid key material");
         }
         // The key length is checked against the AES sizes, not against FKeySize, so a 32-byte key
-        // passes on an instance built for 16-byte keys.
+        // passes on an instance built for 16-byte keys and FKeySize follows the key.
+        FKeySize = keyLength;
         base.SetKeyMaterial(Material);
     }
 				
