@@ -291,7 +291,7 @@ internal class TElKMIPCryptoObject : TElCustomCryptoObject
 			{
 				TElKMIPKeyValue keyValue = null;
 				keyValue = ((TElKMIPSecretDataObject)KMIPObj).KeyBlock.KeyValue;
-				if (keyValue is TElKMIPBasePlaintextKeyValue)
+				if (keyValue is TElKMIPPlaintextKeyValue)
 				{
 					result = SBUtils.__Global.CloneArray(((TElKMIPPlaintextKeyValue)keyValue).KeyMaterial);
 				}
