@@ -305,6 +305,7 @@ namespace SBCryptoProvKMIP
 		public override void RemoveObject(string Handle, TElCPParameters Params = null)
 		{
 			this.CheckOpened();
+			this.CheckNotReadOnly();
 			TElCustomCryptoObject _obj = this.AcquireObject(Handle);
 			FCryptoProvider.DeleteObject(ref _obj);
 
@@ -313,6 +314,7 @@ namespace SBCryptoProvKMIP
 		public override void RemoveObject(TElCustomCryptoObject Obj, TElCPParameters Params = null)
 		{
 			this.CheckOpened();
+			this.CheckNotReadOnly();
 			FCryptoProvider.DeleteObject(ref Obj);
 
 		}
