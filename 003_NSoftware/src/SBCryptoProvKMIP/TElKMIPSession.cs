@@ -1815,6 +1815,7 @@ namespace SBCryptoProvKMIP
 				Parameters.HashingAlgorithm = SBKMIPCommon.__Global.KMIPHashAlgorithm(HashAlgorithm);
 				InitRequest();
 				FClient.SignatureVerify(UniqueIdentifier, Parameters, Data, SignatureData, null, false, false, null);
+				FVerifyResult = 3;
             	SendRequest();
             	return FVerifyResult;
 			}
