@@ -735,15 +735,24 @@ namespace SBCryptoProvKeyVault
 		}
 
 		/// <summary>
-		/// Reads Count bytes from the stream and passes them to the buffer overload. The Read
-		/// result is not checked, so a short read leaves the tail of the buffer zero-filled.
+		/// Reads Count bytes from the stream and passes them to the buffer overload. Read is
+		/// repeated until Count bytes arrive or the stream ends, and only the bytes read are passed.
 		/// </summary>
 		public override string AddObject(byte[] ObjectType, System.IO.Stream Stream, long Count, SBCryptoProv.TElCPParameters Params = null)
 		{
 			byte[] buffer = null;
 			SBUtils.Unit.SetLength(ref buffer, (int)Count);
-			Stream.Read(buffer, 0, (int)Count);
-			string result = AddObject(ObjectType, buffer, 0, (int)Count, Params);
+			int total = 0;
+			while (total < (int)Count)
+			{
+				int read = Stream.Read(buffer, total, (int)Count - total);
+				if (read <= 0)
+				{
+					break;
+				}
+				total += read;
+			}
+			string result = AddObject(ObjectType, buffer, 0, total, Params);
 			SBUtils.Unit.ReleaseArray(ref buffer);
 			return result;
 		}
