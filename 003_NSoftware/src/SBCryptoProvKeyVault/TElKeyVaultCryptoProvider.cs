@@ -1141,9 +1141,9 @@ namespace SBCryptoProvKeyVault
 		public override int ListKeyContainers(SBStringList.TElStringList IDList, int StartIndex, int MaxCount, SBCryptoProv.TElCPParameters Params = null)
 		{
 			int result;
-			// Only the first page can contain the single container. A MaxCount of 0 or -1 yields 0
-			// here.
-			if ((StartIndex == 0) && (MaxCount > 0))
+			// Only the first page can contain the single container. A MaxCount of 0 yields 0
+			// here, and -1 means no limit.
+			if ((StartIndex == 0) && ((MaxCount > 0) || (MaxCount == -1)))
 			{
 				result = 1;
 				if (IDList != null)
