@@ -206,7 +206,7 @@ namespace SBCryptoProvPKCS11
 				.FModule.AnsiCPaddingMode);
 			FHashContext = null;
 			((TElPKCS11CryptoProvider) FProvider).AcquireSession();
-			FSessionHandle = __self.GetSession().Handle;
+			FSessionHandle = ((TElPKCS11CryptoProvider) FProvider).FSessionHandle;
 			__self.PrepareOperation();
 		}
 
