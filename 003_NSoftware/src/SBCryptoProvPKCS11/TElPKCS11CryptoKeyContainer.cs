@@ -1068,10 +1068,13 @@ namespace SBCryptoProvPKCS11
 
             try
             {
-                // Only one `Read` call is made. The buffer is then stored at full length, whatever
-                // number of bytes the read returned.
-                Stream.Read(Data, 0, ((Data) != null ? ((System.Array)Data).Length : 0));
-                return AddObject(ObjectType, Data, 0, ((Data) != null ? ((System.Array)Data).Length : 0), Params);
+                // Reads until the buffer is full or the stream ends, and stores only the bytes
+                // actually read.
+                int Len = ((Data) != null ? ((System.Array)Data).Length : 0);
+                int Done = 0, Got;
+                while ((Done < Len) && ((Got = Stream.Read(Data, Done, Len - Done)) > 0))
+                    Done += Got;
+                return AddObject(ObjectType, Data, 0, Done, Params);
             }
             finally
             {
