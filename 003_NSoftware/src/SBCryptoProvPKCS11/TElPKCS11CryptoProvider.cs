@@ -1530,9 +1530,9 @@ namespace SBCryptoProvPKCS11
 				}
 				try
 				{
-					// This overload builds the context from Key, not from the public key it
-					// obtained, but still flags that public key for release.
-					result = new SBCryptoProvPKCS11.TElPKCS11CryptoContext(AlgOID, AlgParams, 0, Key, SBCryptoProvPKCS11.TSBPKCS11CryptoContextOperation.ccoVerifyDetached, this, Params);
+					// This overload builds the context from the public key it obtained, and flags
+					// that public key for release when it is a separate object.
+					result = new SBCryptoProvPKCS11.TElPKCS11CryptoContext(AlgOID, AlgParams, 0, tElCustomCryptoKey, SBCryptoProvPKCS11.TSBPKCS11CryptoContextOperation.ccoVerifyDetached, this, Params);
 					(result as SBCryptoProvPKCS11.TElPKCS11CryptoContext).FSignature = SBUtils.__Global.CloneArray(SigBuffer, SigStartIndex, SigSize);
 					if (tElCustomCryptoKey != Key)
 					{
@@ -1597,9 +1597,9 @@ namespace SBCryptoProvPKCS11
 						{
 							IntPtr inPtr = Marshal.UnsafeAddrOfPinnedArrayElement(InBuffer, InStartIndex);
 							IntPtr outPtr = Marshal.UnsafeAddrOfPinnedArrayElement(OutBuffer, OutStartIndex);
-							// outLength starts at 0, not at OutSize. The driver is told the output
-							// capacity is zero, which works only when the mechanism produces no
-							// output on update.
+							// outLength carries the caller's capacity into C_EncryptUpdate, and the
+							// driver overwrites it with the number of bytes written.
+							outLength = (uint)OutSize;
 							SBPKCS11Base.__Global.PKCS11CheckError(this.FModule.HLib, 31, SBPKCS11Base.__Global.PKCS11ProxyManager.C_EncryptUpdate(this.FModule.HLib, tElPKCS11CryptoContext.FSessionHandle, inPtr, (uint)InSize, outPtr, ref outLength));
 							OutSize = (int)outLength;
 						}
@@ -1679,6 +1679,9 @@ namespace SBCryptoProvPKCS11
 							{
 								IntPtr inPtr = Marshal.UnsafeAddrOfPinnedArrayElement(InBuffer, InStartIndex);
 								IntPtr outPtr = Marshal.UnsafeAddrOfPinnedArrayElement(OutBuffer, OutStartIndex);
+								// outLength carries the caller's capacity into C_DecryptUpdate, and
+								// the driver overwrites it with the number of bytes written.
+								outLength = (uint)OutSize;
 								SBPKCS11Base.__Global.PKCS11CheckError(this.FModule.HLib, 35, SBPKCS11Base.__Global.PKCS11ProxyManager.C_DecryptUpdate(this.FModule.HLib, tElPKCS11CryptoContext.FSessionHandle, inPtr, (uint)InSize, outPtr, ref outLength));
 								OutSize = (int)outLength;
 							}
