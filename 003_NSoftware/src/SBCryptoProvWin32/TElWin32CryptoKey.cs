@@ -233,7 +233,16 @@ namespace SBCryptoProvWin32
                     // This releases the caller's reference obtained above, which leaves any cached
                     // reference in place.
                     if (Prov != 0)
-                        SBWinCrypt.__Global.CryptReleaseContext(Prov, 0);
+                    {
+                        if (CNGKeyHandle != 0)
+                        {
+                            if (CNGKeyHandle != FCachedCNGKeyHandle)
+                                SBWinCrypt.__Global.NCryptFreeObject(CNGKeyHandle);
+                            __Global.CNGCryptoProviderHandleManager().FreeCNGStorageProvider(Prov);
+                        }
+                        else
+                            SBWinCrypt.__Global.CryptReleaseContext(Prov, 0);
+                    }
                 }
             }
 
@@ -2260,7 +2269,7 @@ namespace SBCryptoProvWin32
             }
 
             if (FCachedProv != 0) {
-                if (Temp.IsCNGKey()) {
+                if (CachedIsCNGKey()) {
                     Temp.FCachedProv = FCachedProv;
                     __Global.CNGCryptoProviderHandleManager().CNGStorageProviderAddRef(FCachedProv);
                 } else {
@@ -2712,8 +2721,8 @@ namespace SBCryptoProvWin32
             {
                 // The EC branch assigns Result from scratch, so the earlier true from the
                 // algorithm check does not carry into it.
-                Result = GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT, null) ==
-                    Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT, null);
+                Result = SBUtils.__Global.CompareContent(GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT, null),
+                    Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT, null));
 
                 Tmp = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_P, null);
                 Result = Result && ((FECDomainParameters.P?.Length ?? 0) ==
