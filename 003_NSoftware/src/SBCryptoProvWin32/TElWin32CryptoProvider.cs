@@ -1086,20 +1086,22 @@ namespace SBCryptoProvWin32
                         throw new EElWin32CryptoProviderError("Bad signature formatting");
                     }
                     // Leading zero bytes are trimmed, so the DER sign byte does not add to the
-                    // width of R or S. The two are then joined as R || S.
+                    // width of R or S. The two are then left-padded to the key width and joined
+                    // as R || S.
                     R = __Global.TrimParam(R);
                     S = __Global.TrimParam(S);
                     RLen = R == null ? 0 : R.Length;
                     SLen = S == null ? 0 : S.Length;
-                    SBUtils.__Global.SetLength(ref Data, RLen + SLen);
+                    LenI = Math.Max((WCtx.FKey.Bits + 7) >> 3, Math.Max(RLen, SLen));
+                    SBUtils.__Global.SetLength(ref Data, LenI + LenI);
                     SBUtils.__Global.FillChar(Data, Data == null ? 0 : Data.Length, 0, 0);
                     for (I = 0; I <= RLen - 1; I++)
                     {
-                        Data[I] = R[I];
+                        Data[LenI - RLen + I] = R[I];
                     }
                     for (I = 0; I <= SLen - 1; I++)
                     {
-                        Data[RLen + I] = S[I];
+                        Data[LenI + LenI - SLen + I] = S[I];
                     }
                 }
                 else
@@ -2057,16 +2059,16 @@ namespace SBCryptoProvWin32
             {
                 try
                 {
-                    // KeySpec is boxed by GCHandle.Alloc, so the native call writes into the box,
-                    // not into the local variable. KeySpec is therefore 0 after the call, or 3
-                    // when the call succeeds.
+                    // The native call writes into a pinned array, and KeySpec takes the value read
+                    // from it. KeySpec stays 0 when the call fails.
                     PropSize = 4;
                     KeySpec = 0;
-                    hSpec = System.Runtime.InteropServices.GCHandle.Alloc(KeySpec, System.Runtime.InteropServices.GCHandleType.Pinned);
+                    uint[] SpecBuf = new uint[1];
+                    hSpec = System.Runtime.InteropServices.GCHandle.Alloc(SpecBuf, System.Runtime.InteropServices.GCHandleType.Pinned);
                     RetVal = SBWinCrypt.__Global.CertGetCertificateContextProperty(CertCtx, 6, hSpec.AddrOfPinnedObject(), ref PropSize);
                     if (RetVal != 0)
                     {
-                        KeySpec = 3;
+                        KeySpec = SpecBuf[0];
                     }
                     hSpec.Free();
                     if (SBWinCrypt.__Global.CryptGetUserKey(Prov, KeySpec, ref PrivKey) != 0)
@@ -2592,6 +2594,7 @@ namespace SBCryptoProvWin32
             uint Len, OtherSpoolLen, ToProcess;
             int LastError;
             int PadOffset = 0;
+            int Carried;
             if (!(Context is TElWin32CryptoContext))
             {
                 throw new EElWin32CryptoProviderError(88074, "Invalid context");
@@ -2650,10 +2653,10 @@ namespace SBCryptoProvWin32
                             // the newly decrypted data.
                             PadOffset = Ctx.FSpool == null ? 0 : Ctx.FSpool.Length;
                             SBUtils.__Global.SBMove(Ctx.FSpool, 0, OutBuffer, OutStartIndex, PadOffset);
-                            SBUtils.__Global.SBMove(Ctx.FOtherSpool, 0, OutBuffer, OutStartIndex + PadOffset, (int)OtherSpoolLen);
+                            SBUtils.__Global.SBMove(Ctx.FOtherSpool, 0, OutBuffer, OutStartIndex + PadOffset, Math.Min((int)OtherSpoolLen, (int)ToProcess - Ctx.BlockSize));
                             // The last block of this chunk is left out of the main call and
                             // decrypted on its own below.
-                            SBUtils.__Global.SBMove(InBuffer, InStartIndex, OutBuffer, OutStartIndex + PadOffset + (int)OtherSpoolLen, (int)(ToProcess - OtherSpoolLen) - Ctx.BlockSize);
+                            SBUtils.__Global.SBMove(InBuffer, InStartIndex, OutBuffer, OutStartIndex + PadOffset + (int)OtherSpoolLen, Math.Max(0, (int)(ToProcess - OtherSpoolLen) - Ctx.BlockSize));
                             Len = (uint)((int)ToProcess - Ctx.BlockSize);
                         }
                         else
@@ -2672,7 +2675,12 @@ namespace SBCryptoProvWin32
                                 if (Ctx.Padding == 1)
                                 {
                                     SBUtils.__Global.SetLength(ref Ctx.FSpool, Ctx.BlockSize);
-                                    SBUtils.__Global.SBMove(InBuffer, InStartIndex + (int)ToProcess - (int)OtherSpoolLen - Ctx.BlockSize, Ctx.FSpool, 0, Ctx.BlockSize);
+                                    Carried = Math.Max(0, (int)OtherSpoolLen - ((int)ToProcess - Ctx.BlockSize));
+                                    if (Carried > 0)
+                                    {
+                                        SBUtils.__Global.SBMove(Ctx.FOtherSpool, (int)ToProcess - Ctx.BlockSize, Ctx.FSpool, 0, Carried);
+                                    }
+                                    SBUtils.__Global.SBMove(InBuffer, InStartIndex + (int)ToProcess - (int)OtherSpoolLen - Ctx.BlockSize + Carried, Ctx.FSpool, Carried, Ctx.BlockSize - Carried);
                                     Len = (uint)Ctx.BlockSize;
                                     hSpool = System.Runtime.InteropServices.GCHandle.Alloc(Ctx.FSpool, System.Runtime.InteropServices.GCHandleType.Pinned);
                                     try
