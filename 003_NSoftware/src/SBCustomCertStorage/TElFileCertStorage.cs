@@ -278,7 +278,7 @@ if (X509Certificate == null)
 			FRebuildChains = true;
 			// The clone is made outside the lock; only the list insertion is guarded.
 			TElX509Certificate Certificate = new TElX509Certificate((TSBComponentBase)null);
-			X509Certificate.Clone(Certificate, true);
+			X509Certificate.Clone(Certificate, CopyPrivateKey);
 			if (FCryptoProviderManager != null)
 				Certificate.CryptoProviderManager = FCryptoProviderManager;
 			
@@ -304,7 +304,8 @@ if (!(FLoaded))
 			}
 
 			// The index is checked under the read lock. The read lock is then released and the
-			// write lock taken, so the list is not locked between the two.
+			// write lock taken, so the list is not locked between the two and the index is
+			// checked again under the write lock.
 			FSharedResource.WaitToRead();
 			if (Index < FCertificateList.Count && Index >= 0)
 			{
@@ -312,9 +313,12 @@ if (!(FLoaded))
 FSharedResource.WaitToWrite();
 				try
 				{
+					if (Index < FCertificateList.Count && Index >= 0)
+					{
 var Certificate = FCertificateList[Index] as TElX509Certificate;
 FCertificateList.RemoveAt(Index);
 					FRebuildChains = true;
+					}
 				}
 finally	{ FSharedResource.Done(); }
 
@@ -419,9 +423,9 @@ try
 				if (SBBaseClasses.__Global.DefaultExceptionHandler(E, InternalObjectID))
 					throw;
 				
-				// After a handled load failure the storage is treated as loaded, so the save that
-				// follows overwrites the file with the current in-memory contents.
-				FLoaded = true;
+				// After a handled load failure nothing is saved, so the file is not overwritten
+				// with the current in-memory contents.
+				return;
 			}
 			
 			if (FLoaded)
