@@ -433,10 +433,8 @@ namespace SBCustomFSAdapter
         {
             TElCustomFileSystemAdapter self = this;
             
-            // This uses the same close-last loop as CloseAllFiles, and it depends on IsAccessible
-            // staying true.
-            while (FOpenedFiles.Count > 0)
-                self.FileClose(FOpenedFiles[FOpenedFiles.Count - 1]);
+            // CloseAllFiles empties the list even when IsAccessible is false.
+            self.CloseAllFiles();
             FOpenedFiles.Dispose();
             FFileListLocker.Dispose();
             base.Destroy();
@@ -501,11 +499,24 @@ namespace SBCustomFSAdapter
         public void CloseAllFiles()
         {
             TElCustomFileSystemAdapter self = this;
-            // Each pass closes the last entry, and FileClose removes it from the list, so the loop
-            // ends. If IsAccessible returns false, ReleaseHandle removes nothing and the loop
-            // never finishes.
+            // Each pass closes the last entry and then makes sure it is gone from the list, so the
+            // loop ends even when ReleaseHandle removes nothing.
             while (FOpenedFiles.Count > 0)
-                self.FileClose(FOpenedFiles[FOpenedFiles.Count - 1]);
+            {
+                object Handle = FOpenedFiles[FOpenedFiles.Count - 1];
+                self.FileClose(Handle);
+                FFileListLocker.WaitToWrite();
+                try
+                {
+                    int I = FOpenedFiles.IndexOf(Handle);
+                    if (I >= 0)
+                        FOpenedFiles.RemoveAt(I);
+                }
+                finally
+                {
+                    FFileListLocker.Done();
+                }
+            }
         }
         
         public virtual int FileGetTimes(string Path, ref DateTime CreationTime, ref DateTime ModificationTime, ref DateTime LastAccessTime)
