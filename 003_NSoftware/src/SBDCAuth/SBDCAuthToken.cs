@@ -59,7 +59,7 @@ namespace SBDCAuth
                   // A token whose type identifier differs byte for byte is rejected before any
                   // content is parsed, so LoadFromTag only sees content under an identifier it
                   // accepts.
-                  if (!(SBUtils.__Global.CompareContent(TElDCAuthToken.MetaClass.Instance.GetAuthTokenOID(), OID)))
+                  if (!(SBUtils.__Global.CompareContent(GetMetaClass().GetAuthTokenOID(), OID)))
                   {
                      throw new EElDCAuthTokenError(4358, "Invalid auth token");
                   }
@@ -100,7 +100,7 @@ namespace SBDCAuth
             TagInfo.TagId = 48;
             TElASN1SimpleTag Tag = (TElASN1SimpleTag)(TagInfo.GetField(TagInfo.AddField(false)));
             Tag.TagId = 6;
-            Tag.Content = TElDCAuthToken.MetaClass.Instance.GetAuthTokenOID();
+            Tag.Content = GetMetaClass().GetAuthTokenOID();
             // The content SEQUENCE is added after the OID so the field order matches the index
             // checks in LoadFromStream (OID at 0, content at 1).
             TElASN1ConstrainedTag ChildTag = (TElASN1ConstrainedTag)(TagInfo.GetField(TagInfo.AddField(true)));
@@ -108,6 +108,7 @@ namespace SBDCAuth
             // Subclasses fill the content SEQUENCE here; the base SaveToTag adds nothing, so a
             // base token serializes an empty inner SEQUENCE.
             SaveToTag(ChildTag);
+            TagInfo.SaveToStream(Stream);
          }
          finally
          {
