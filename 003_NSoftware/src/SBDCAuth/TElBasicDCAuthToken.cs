@@ -32,9 +32,10 @@ namespace SBDCAuth
       {
          TElASN1SimpleTag STag = (TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
          STag.TagId = 48;
-         // The TBS bytes become the content of a SEQUENCE tag, and the signature bytes become the
-         // content of an OCTET STRING (tag 4).
+         // The TBS bytes are already a whole encoded SEQUENCE and are written without a further
+         // header, and the signature bytes become the content of an OCTET STRING (tag 4).
          STag.Content = SBUtils.__Global.CloneArray(FTBS);
+         STag.WriteHeader = false;
          TElASN1ConstrainedTag CTag = (TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true)));
          CTag.TagId = 48;
          // Writes the hash AlgorithmIdentifier with empty parameters into its own constructed
