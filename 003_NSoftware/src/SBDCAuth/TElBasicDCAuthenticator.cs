@@ -128,6 +128,13 @@ namespace SBDCAuth
 						if (SBBaseClasses.__Global.DefaultExceptionHandler(E, InternalObjectID))
 							throw;
 					}
+
+					// a configured signing certificate takes precedence; the supplied one is then only stored
+					if (OwnCert && (FCertStorage != null) && (FSigningCertIndex >= 0) && (FSigningCertIndex < FCertStorage.Count))
+					{
+						FreeAndNil(ref CurrentCert);
+						OwnCert = false;
+					}
 				}
 
 				if ((CurrentCert == null) && (FCertStorage != null) && (FSigningCertIndex >= 0) && (FSigningCertIndex < FCertStorage.Count))
