@@ -172,7 +172,26 @@ public class TElDCJSONEncoding : TElDCEncoding {
         TElJsonObject jn = null;
         jn = new TElJsonObject();
         try {
-            jn.Text = SBUtils.__Global.StringOfBytes(SBStreams.__Global.StreamReadAll(Stream));
+            byte[] b = null;
+            if (Count > 0) {
+                b = new byte[Count];
+                int r = 0;
+                int n = 0;
+                while (r < Count) {
+                    n = Stream.Read(b, r, Count - r);
+                    if (n <= 0) {
+                        break;
+                    }
+                    r += n;
+                }
+                if (r < Count) {
+                    Array.Resize(ref b, r);
+                }
+            }
+            else {
+                b = SBStreams.__Global.StreamReadAll(Stream);
+            }
+            jn.Text = SBUtils.__Global.StringOfBytes(b);
             if ((jn.Count > 0) && ((jn.ValueAtIndex(0) as TElJsonObject) != null)) {
                 Root.Name = jn.NameAtIndex(0);
                 this.LoadNode(jn.ValueAtIndex(0) as TElJsonObject, Root);
