@@ -184,7 +184,7 @@ protected internal override byte[] Sign(byte[] Data, byte[] HashAlg, SBDC.TSBDCR
 						}
 						else
 						{
-							saltLen = (k.KeyMaterial as SBPublicKeyCrypto.TElRSAKeyMaterial).SaltSize;
+							saltLen = (cert.KeyMaterial as SBPublicKeyCrypto.TElRSAKeyMaterial).SaltSize;
 						}
 						// An MGF value of zero or 32767 is treated as unspecified and falls back
 						// to 513; any other positive value from the request is used as given.
