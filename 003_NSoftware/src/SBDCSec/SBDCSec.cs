@@ -88,7 +88,7 @@ namespace SBDCSec
                 Key = FKeySecret;
                 if (Key == null || Key.Length == 0)
                 {
-                    Key = "00000000-0000-0000-0000-000000000000";
+                    throw new EElDCSigningError("Empty PSK KeySecret is not allowed");
                 }
                 HMACMaterial.Key = SBUtils.__Global.BytesOfString(Key);
                 Algorithm = SBConstants.__Global.GetHMACAlgorithmByHashAlgorithm(Pars.SecurityParameters.HashAlgorithm);
