@@ -68,8 +68,8 @@ sz = SBUtils.__Global.GetLength(FEncryptedData);
 SBUtils.__Global.SetLength(ref buf, sz);
 for (int i = 0; i <= FGenericKeys.Count - 1; i++) {
 ek = GenerateRawEncryptionKey(FGenericKeys[i], FAlgorithm);
-// sz is an in/out length, so after a failed attempt it may hold a smaller value than the buffer
-// size for the next candidate.
+// sz is an in/out length, so it is set back to the buffer size before each candidate.
+sz = SBUtils.__Global.GetLength(FEncryptedData);
 res = dec.Decrypt(FEncryptedData, 0, SBUtils.__Global.GetLength(FEncryptedData), buf, 0, ref sz, ek);
 if (res == 0) {
 // Only the first sz bytes are the key, so the copy is trimmed to that length.
@@ -135,9 +135,9 @@ if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDump
 SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlTrace, InternalObjectID, "Cloud", "SBDataStorage", "TElDSEncryptedDataKeyProtectionHandler", "Load", "Buffer:");
 SBDumper.__Global.Dumper.WriteBinary(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "Cloud", "SBDataStorage", "TElDSEncryptedDataKeyProtectionHandler", "Load", Buffer, 0, (SBUtils.__Global.GetLength(Buffer)));
 }
-// Reset does not empty FCachedKey, so a key cached before this call survives the load of a new
-// blob.
+// Reset does not empty FCachedKey, so it is emptied here before the new blob is loaded.
 Reset();
+SBUtils.__Global.SetLength(ref FCachedKey, 0);
 FEncryptedData = SBUtils.__Global.CloneArray(Buffer);
 dec = new TElMessageDecryptor();
 try {
