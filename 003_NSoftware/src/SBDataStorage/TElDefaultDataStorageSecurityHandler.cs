@@ -1177,7 +1177,7 @@ namespace SBDataStorage {
             TElAuthenticatedDataReadStream authStream;
             TSBAuthenticatedDataDigestsLocation authLoc;
             Stream result;
-            if (FEncodingHandler != null) {
+            if (FEncodingHandler != null && FAuthInfoType != TSBDSDataAuthInfoType.aitExtended) {
                 destStream = FEncodingHandler.CreateDecodingStream(DestStream, false);
                 hashMode = true;
             }
@@ -2291,6 +2291,7 @@ namespace SBDataStorage {
             }
             FCachedEncryptionKey = SBUtils.__Global.EmptyArray();
             FCachedIV = SBUtils.__Global.EmptyArray();
+            FCachedMACKey = SBUtils.__Global.EmptyArray();
         }
 
         public override string GetDescription() {
