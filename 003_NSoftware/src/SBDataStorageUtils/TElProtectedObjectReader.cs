@@ -102,7 +102,8 @@ namespace SBDataStorageUtils
         /// <summary>
         /// Reads into Buffer from StartIndex and returns the number of bytes gathered. With ReadAll
         /// false it stops after the first handler call, even a short one. With ReadAll true it
-        /// keeps calling until MaxSize bytes are gathered or the handler sets Last.
+        /// keeps calling until MaxSize bytes are gathered, the handler sets Last or a call
+        /// returns no bytes.
         /// </summary>
         protected int ReadBlock(long Offset, ref byte[] Buffer, int StartIndex, int MaxSize, bool ReadAll)
         {
@@ -124,8 +125,9 @@ namespace SBDataStorageUtils
                     C = C + N;
                 }
 
-                // A short read ends the loop only when the caller did not ask for all of MaxSize.
-                if (ReadAll ? L : true)
+                // A short read ends the loop only when the caller did not ask for all of MaxSize,
+                // or when the call returned no bytes at all.
+                if ((N <= 0) || (ReadAll ? L : true))
                     break;
 
             }
@@ -354,9 +356,9 @@ namespace SBDataStorageUtils
         }
 
         /// <summary>
-        /// Feeds the whole range through ProcessChunk, one section at a time, and returns the
-        /// number of bytes consumed. FProcessed is updated after each step because state 4 depends
-        /// on it.
+        /// Feeds the range through ProcessChunk, one section at a time, until it is used up or the
+        /// object is finished, and returns the number of bytes consumed. FProcessed is updated
+        /// after each step because state 4 depends on it.
         /// </summary>
         public int Write(byte[] Buffer, int StartIndex, int Size)
         {
@@ -373,6 +375,8 @@ namespace SBDataStorageUtils
             {
                 N = 0;
                 J = ProcessChunk(Buffer, I, Size, ref N);
+                if ((J == 0) && (FSyncState == 6))
+                    break;
                 I = I + J;
                 Size = Size - J;
                 FProcessed = FProcessed + J;
