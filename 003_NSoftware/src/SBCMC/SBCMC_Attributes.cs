@@ -61,9 +61,8 @@ namespace SBCMC
 			}
 			Size = (int)((lBuffer == null) ? 0 : ((System.Array)lBuffer).Length);
 			
-			// Data is always copied to Buffer offset 0; StartIndex does not move the write
-			// position.
-			SBUtils.__Global.SBMove(lBuffer, 0, Buffer, 0, Size);
+			// Data is copied to Buffer starting at StartIndex.
+			SBUtils.__Global.SBMove(lBuffer, 0, Buffer, StartIndex, Size);
 			SBUtils.__Global.ReleaseArray(ref lBuffer);
 			
 			return true;
@@ -189,8 +188,8 @@ namespace SBCMC
 				}
 				Size = (int)((lBuffer == null) ? 0 : ((System.Array)lBuffer).Length);
 				
-				// The copy starts at Buffer offset 0 whatever StartIndex is.
-				SBUtils.__Global.SBMove(lBuffer, 0, Buffer, 0, Size);
+				// The copy starts at StartIndex of Buffer.
+				SBUtils.__Global.SBMove(lBuffer, 0, Buffer, StartIndex, Size);
 				return true;
 			}
 			finally 
@@ -311,7 +310,7 @@ namespace SBCMC
 				}
 				Size = (int)((lBuffer == null) ? 0 : ((System.Array)lBuffer).Length);
 				
-				SBUtils.__Global.SBMove(lBuffer, 0, Buffer, 0, Size);
+				SBUtils.__Global.SBMove(lBuffer, 0, Buffer, StartIndex, Size);
 				return true;
 			}
 			finally 
@@ -553,7 +552,7 @@ namespace SBCMC
 				}
 				Size = (int)((lBuffer == null) ? 0 : ((System.Array)lBuffer).Length);
 				
-				SBUtils.__Global.SBMove(lBuffer, 0, Buffer, 0, Size);
+				SBUtils.__Global.SBMove(lBuffer, 0, Buffer, StartIndex, Size);
 				return true;
 			}
 			finally 
@@ -673,7 +672,7 @@ namespace SBCMC
 				}
 				Size = (int)((lBuffer == null) ? 0 : ((System.Array)lBuffer).Length);
 				
-				SBUtils.__Global.SBMove(lBuffer, 0, Buffer, 0, Size);
+				SBUtils.__Global.SBMove(lBuffer, 0, Buffer, StartIndex, Size);
 				return true;
 			}
 			finally 
