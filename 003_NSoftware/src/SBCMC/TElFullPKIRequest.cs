@@ -473,9 +473,15 @@ public class TElFullPKIRequest : TSBDisposableBase
     }
     // The inner PKI data is parsed only after the signature check has passed.
     FPKIData.LoadFromBuffer(Data, 0, (Data != null) ? (Int32)Data.Length : 0);
-    // Control attributes are appended to FControlAttributes without clearing what is already
-    // there. Loading twice, or after AddControlAttribute, keeps the older entries, and the list
-    // can then fall out of step with ControlSequence.
+    // Control attribute objects from an earlier load are freed, so FControlAttributes is rebuilt
+    // in step with ControlSequence.
+    while (FControlAttributes.Count > 0)
+    {
+      CAttr = FControlAttributes[FControlAttributes.Count - 1] as TElControlAttribute;
+      FControlAttributes.RemoveAt(FControlAttributes.Count - 1);
+      Obj = CAttr;
+      FreeAndNil(ref Obj);
+    }
     for (i = 0; i <= FPKIData.ControlSequence.Count - 1; i++)
     {
       Attr = FPKIData.ControlSequence[i] as TElTaggedAttribute;
