@@ -517,6 +517,8 @@ namespace SBCMS
 				{
 					if (Sig is TElCMSSignature)
 						Sig = ((TElCMSSignature) Sig).FSubject;
+					else
+						Sig = null;
 					if (Sig == null)
 						break;
 				}
@@ -617,6 +619,8 @@ namespace SBCMS
 				{
 					if (Sig is TElCMSSignature)
 						Sig = ((TElCMSSignature) Sig).FSubject;
+					else
+						Sig = null;
 					if (Sig == null)
 						break;
 				}
@@ -760,6 +764,8 @@ namespace SBCMS
 				{
 					if (Sig is TElCMSSignature)
 						Sig = ((TElCMSSignature) Sig).FSubject;
+					else
+						Sig = null;
 					if (Sig == null)
 						break;
 				}
