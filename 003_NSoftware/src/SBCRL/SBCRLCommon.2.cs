@@ -445,6 +445,8 @@ namespace SBCRL
                 try
                 {
                     Source.SaveToTag(Tag);
+                    ClearList();
+                    FIncluded = 0;
                     LoadFromTag(Tag);
                 }
                 finally
