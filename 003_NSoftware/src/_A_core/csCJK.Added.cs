@@ -408,7 +408,7 @@ namespace SBChSCJK
 			for (int i = 0; i < FCount; i++)
 			{
 				if (!FCharsets[i].CanConvert(Char)) continue;
-				if (Char > 127 && FCharsets[i] is TPlASCII) continue;
+				if (Char > 127 && FCharsets[i].GetType() == typeof(TPlASCII)) continue;
 				int written = 0;
 				int g = GetCharsetGroup(i);
 				byte[] des = GetCharsetDesignationString(i);
