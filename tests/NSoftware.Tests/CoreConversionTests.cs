@@ -119,5 +119,34 @@ namespace NSoftware.Tests
 			doc = new SBXMLCore.TElXMLDOMDocument();
 			Assert.Throws<SBXMLDefs.EElXMLEncodingError>(() => doc.LoadFromStream(new System.IO.MemoryStream(bad)));
 		}
+
+		[Fact]
+		public void StringListSortsWithItsObjectsFindsTheLastMatchAndCopiesDeeply()
+		{
+			var list = new SBStringList.TElStringList();
+			list.AddObject("b", 1);
+			list.AddObject("a", 2);
+			list.AddObject("b", 3);
+			Assert.Equal(2, list.LastIndexOf("b"));
+			list.Sorted = true;
+			Assert.Equal(new[] { "a", "b", "b" }, new[] { list[0], list[1], list[2] });
+			Assert.Equal(2, list.get_Objects(0));
+			var copy = new SBStringList.TElStringList();
+			copy.AddObject("old", 0);
+			copy.AssignDeep(list);
+			Assert.Equal(3, copy.Count);
+			Assert.Equal("a", copy[0]);
+			Assert.Equal(2, copy.get_Objects(0));
+		}
+
+		[Fact]
+		public void ConvBufferMatchesAStringAfterBytesAlreadyRead()
+		{
+			var stream = new System.IO.MemoryStream(Encoding.ASCII.GetBytes("xab"));
+			var buffer = new SBChSConv.TPlConvBuffer();
+			bool exists = false;
+			Assert.Equal((byte)'x', buffer.GetByte(stream, ref exists));
+			Assert.True(buffer.CheckString(stream, Encoding.ASCII.GetBytes("ab")));
+		}
 	}
 }

@@ -235,5 +235,19 @@ namespace NSoftware.Tests
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => gen.Generate(rsaCert, 0, 32));
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => new SBCRLEx.TElCertificateRevocationListEx().SaveToBuffer(out byte[] _, rsaCert));
         }
+
+        [Fact]
+        public void CmcControlAttributesSaveAtTheGivenStartIndex()
+        {
+            byte[] buf = { 0xEE, 0xEE, 0xEE, 0xEE, 0xEE, 0xEE, 0xEE, 0xEE };
+            int size = 5;
+            var reg = new SBCMC.TElRegistrationInformationAttribute { RegInfo = new byte[] { 1, 2, 3 } };
+            Assert.True(reg.SaveToBuffer(ref buf, 3, ref size));
+            Assert.Equal(new byte[] { 0xEE, 0xEE, 0xEE, 0x04, 0x03, 1, 2, 3 }, buf);
+            size = 4;
+            var nonce = new SBCMC.TElSenderNonceAttribute { Nonce = new byte[] { 9, 9 } };
+            Assert.True(nonce.SaveToBuffer(ref buf, 1, ref size));
+            Assert.Equal(new byte[] { 0xEE, 0x04, 0x02, 9, 9, 1, 2, 3 }, buf);
+        }
     }
 }
