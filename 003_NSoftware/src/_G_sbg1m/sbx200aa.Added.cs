@@ -755,7 +755,7 @@ public partial class sbx200aa : sbx200kg
 
 	/// <summary>
 	/// The owner's ExternalSign event signs the value; the DC modes (3, 4) wrap it into a request and unwrap the
-	/// answer. No owner, or any failure, gives an empty signature.
+	/// answer. No owner gives an empty signature; a failure is passed on to the caller.
 	/// </summary>
 	protected byte[] ExternalSign(string algorithm, string pars, byte[] value)
 	{
@@ -773,7 +773,7 @@ public partial class sbx200aa : sbx200kg
 		}
 		catch (Exception)
 		{
-			return sbx200jo.h();
+			throw;
 		}
 	}
 
