@@ -12,7 +12,7 @@ namespace SBAWSDataStorage
 		/// <summary>
 		/// Copies SourceBucketName/SourceKey to DestBucketName/DestKey and returns the new object.
 		/// CopyParams is owned here and always freed in the finally block, even when the copy
-		/// raises. Headers is accepted but not passed on to either copy path.
+		/// raises. Headers are passed on to either copy path as extra request headers.
 		/// </summary>
 		public SBDataStorage.TElCustomDataStorageObject CopyObject(string SourceBucketName, string SourceKey, string DestBucketName, string DestKey,
 			TSBAWSS3ReadObjectCondition Condition, System.DateTime DateTime, string ETag, string StorageClass, bool PreserveMetadata, SBStringList.TElStringList Metadata, 
@@ -23,7 +23,7 @@ namespace SBAWSDataStorage
 			object FreeAndNilTmp0;
 			SBDataStorage.TElCustomDataStorageSecurityHandler Handler = default(SBDataStorage.TElCustomDataStorageSecurityHandler);
 			object FreeAndNilTmp1;
-			CopyParams = new TElAWSS3ObjectCopyParams(DestBucketName, DestKey, SourceBucketName, SourceKey, Condition, DateTime, ETag, StorageClass, null, Metadata);
+			CopyParams = new TElAWSS3ObjectCopyParams(DestBucketName, DestKey, SourceBucketName, SourceKey, Condition, DateTime, ETag, StorageClass, Headers, Metadata);
 			try
 			{
 				// With PreserveMetadata the raw copy is used with an empty data array, so no
