@@ -914,21 +914,22 @@ namespace SBArcBZip2
 				try
 				{
 					SBTmp = FSAdapter.GetFileStream(FileName, 1u, TSBFileShareMode.ssmDenyWrite, ref InputFileStream);
-					FinputStream = new System.IO.MemoryStream();
-					SBStreams.__Global.CopyStream(InputFileStream, FinputStream, 0, InputFileStream.Length, true);
-					FinputStream.Position = 0;
+					// The adapter error is raised before the copy; the finally block below still
+					// releases the temporary stream.
+					if (SBTmp != 0)
+					{
+						SBCustomFSAdapter.__Global.RaiseVFSAdapterError(SBTmp, FileName);
+					}
+					System.IO.Stream Copy = new System.IO.MemoryStream();
+					SBStreams.__Global.CopyStream(InputFileStream, Copy, 0, InputFileStream.Length, true);
+					Copy.Position = 0;
+					FinputStream = Copy;
 				}
 				finally
 				{
 					object o = InputFileStream;
 					SBUtils.__Global.FreeAndNil(ref o);
 					InputFileStream = (System.IO.Stream)o;
-				}
-				// The adapter error is raised only after the temporary stream is released in the
-				// finally block above.
-				if (SBTmp != 0)
-				{
-					SBCustomFSAdapter.__Global.RaiseVFSAdapterError(SBTmp, FileName);
 				}
 				FFileSize = FinputStream.Length;
 			}
