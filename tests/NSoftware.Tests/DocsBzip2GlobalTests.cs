@@ -39,5 +39,33 @@ namespace NSoftware.Tests
             SBBzip2.__Global.FinalizeDecompression(ref dctx, toPlain, null);
             Assert.Equal(data, plain.ToArray());
         }
+
+        // The writer's compression core is protected: a subclass reaches it without an archive.
+        private sealed class BZip2WriterProbe : SBArcBZip2.TElBZip2Writer
+        {
+            public byte[] PackFromEvent(byte[] data)
+            {
+                var outMs = new MemoryStream();
+                FOutputStream = outMs;
+                OnCompressionStreamNeeded += (object sender, ref Stream s) => s = new MemoryStream(data);
+                InternalCompress();
+                return outMs.ToArray();
+            }
+        }
+
+        [Fact]
+        public void WriterCompressesTheStreamGivenByTheEvent()
+        {
+            byte[] data = Encoding.ASCII.GetBytes(new StringBuilder().Insert(0, "bzip2 writer row\n", 2000).ToString());
+            byte[] p = new BZip2WriterProbe().PackFromEvent(data);
+
+            var plain = new MemoryStream();
+            SBBzip2.TSBBzip2OutputFunc toPlain = (buf, start, size, param) => { plain.Write(buf, start, size); return true; };
+            var dctx = new SBBzip2.TBzip2Context();
+            SBBzip2.__Global.InitializeDecompression(ref dctx);
+            SBBzip2.__Global.Decompress(ref dctx, p, 0, (uint)p.Length, toPlain, null);
+            SBBzip2.__Global.FinalizeDecompression(ref dctx, toPlain, null);
+            Assert.Equal(data, plain.ToArray());
+        }
     }
 }

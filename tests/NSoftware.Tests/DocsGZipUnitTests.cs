@@ -73,5 +73,30 @@ namespace NSoftware.Tests
             Assert.Equal(data, outMs.ToArray());
             Assert.Equal(Crc32(data), unit.CRC32);
         }
+
+        // The writer's compression core is protected: a subclass reaches it without an archive.
+        private sealed class GZipWriterProbe : SBArcGZip.TElGZipWriter
+        {
+            public byte[] PackFromEvent(byte[] data)
+            {
+                var outMs = new MemoryStream();
+                FOutputStream = outMs;
+                FAttributes = new SBArcGZip.TElGZipFileAttributes();
+                OnCompressionStreamNeeded += (object sender, ref Stream s) => s = new MemoryStream(data);
+                InternalCompress();
+                return outMs.ToArray();
+            }
+        }
+
+        [Fact]
+        public void WriterCompressesTheStreamGivenByTheEvent()
+        {
+            byte[] data = Sample();
+            byte[] packed = new GZipWriterProbe().PackFromEvent(data);
+            var back = new MemoryStream();
+            using (var g = new GZipStream(new MemoryStream(packed), CompressionMode.Decompress))
+                g.CopyTo(back);
+            Assert.Equal(data, back.ToArray());
+        }
     }
 }
