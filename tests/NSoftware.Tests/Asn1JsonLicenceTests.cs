@@ -52,6 +52,21 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void SequenceWriterTakesContentsOver64KiB()
+		{
+			byte[] item = SBASN1.__Global.WriteOctetString(new byte[40000]);
+			byte[] seq = SBASN1.__Global.WriteArraySequence(new byte[][] { item, item });
+			int body = 2 * item.Length;
+			Assert.Equal(new byte[] { 0x30, 0x83, 0x01, (byte)(body >> 8), (byte)body }, SBUtils.__Global.CloneArray(seq, 0, 5));
+			Assert.Equal(5 + body, seq.Length);
+
+			TElASN1ConstrainedTag root = TElASN1ConstrainedTag.CreateInstance();
+			Assert.True(root.LoadFromBuffer(seq));
+			Assert.Equal(2, root.GetField(0).Count);
+			Assert.Equal(40000, root.GetField(0).GetField(1).Content.Length);
+		}
+
+		[Fact]
 		public void JsonParsesAndSerializes()
 		{
 			SBJSON.TElJsonObject o = (SBJSON.TElJsonObject)SBJSON.TElJsonEntity.Read(" {\"email\":\"a\\\"b@x.org\", \"n\": -12, \"ok\": true, \"list\": [1, {\"k\": null}], \"u\":\"\\u00e9\"} ");
