@@ -92,6 +92,15 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void S3_GrantWithUnknownGranteeTypeSavesBackAsItWasRead()
+		{
+			string xml = "<Grant><Grantee xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:type=\"NewKind\"><ID>abc</ID></Grantee><Permission>READ</Permission></Grant>";
+			var grant = new TElAWSS3AccessControlGrant();
+			grant.LoadFromXML(xml);
+			Assert.Equal(xml, grant.SaveToXML());
+		}
+
+		[Fact]
 		public void S3_RequestIsLicenceGated()
 		{
 			var listener = new TcpListener(IPAddress.Loopback, 0);
