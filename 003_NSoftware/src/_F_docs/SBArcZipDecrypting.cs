@@ -22,7 +22,10 @@ namespace SBArcZip
 				// archives written with a data descriptor check against the time instead
 				return Plain[11] == (byte)(FProcessingEntry.Attributes.RawLastModTime >> 8);
 			}
-			return Plain[10] == (byte)(Crc >> 24) && Plain[11] == (byte)((Crc >> 16) & 0xFF);
+			// the high word of the CRC, low byte first; archives written earlier with the two
+			// bytes swapped are still accepted
+			return (Plain[10] == (byte)((Crc >> 16) & 0xFF) && Plain[11] == (byte)(Crc >> 24))
+				|| (Plain[10] == (byte)(Crc >> 24) && Plain[11] == (byte)((Crc >> 16) & 0xFF));
 		}
 
 		/// <summary>
