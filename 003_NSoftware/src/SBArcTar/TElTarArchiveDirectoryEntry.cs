@@ -816,10 +816,7 @@ public class TElTarArchiveDirectoryEntry : TElArchiveDirectoryEntry
 	{
 		TElTarArchiveDirectoryEntry self = this;
 
-		// The result of the path removal is ignored; this overload always returns true.
-		self.RemoveEntry(APath, true);
-
-		bool result = true;
+		bool result = self.RemoveEntry(APath, true);
 
 		return result;
 	}
@@ -843,7 +840,8 @@ public class TElTarArchiveDirectoryEntry : TElArchiveDirectoryEntry
 		{
 			Dir = self.EntryWithName(APath, CaseSensitive);
 
-			result = self.RemoveEntry(Dir);
+			if (Dir != null)
+				result = self.RemoveEntry(Dir);
 		}
 		else
 		{
