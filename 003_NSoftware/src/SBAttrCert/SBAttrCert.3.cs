@@ -385,6 +385,7 @@ namespace SBAttrCert
 			{
 				OIDTag = Tag.GetField(Tag.AddField(false)) as TElASN1SimpleTag;
 				// Each OID content is written back as a primitive field inside the SEQUENCE.
+				OIDTag.TagId = SB_ASN1_OBJECT;
 				OIDTag.Content = FOIDs[i];
 			}
 		}
