@@ -50,14 +50,14 @@ namespace SBGoogleDriveDataStorage
         protected internal TElGoogleDriveTeamDrives FTeamDrives;
         protected internal bool FUseTeamDrives;
         /// <summary>
-        /// Must run before each request. When the client has no output stream, a private
-        /// MemoryStream is attached so that response parsing always has a buffer to read.
+        /// Must run before each request. A private MemoryStream is attached as the client's output
+        /// stream, replacing any other, so that response parsing always has a buffer to read.
         /// </summary>
         protected internal void CheckTransport()
         {
             if (FHttpClient == null)
                 throw new EElGoogleDriveDataStorageError(129039, "The property TElGoogleDriveDataStorage.HTTPClient does not point to a transport component");
-            if (FHttpClient.OutputStream == null)
+            if (FHttpClient.OutputStream != FHttpOutput || FHttpOutput == null)
             {
                 if (FHttpOutput == null)
                     FHttpOutput = new MemoryStream();
