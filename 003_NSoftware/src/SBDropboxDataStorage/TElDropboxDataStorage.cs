@@ -88,10 +88,10 @@ namespace SBDropboxDataStorage
             {
                 throw new EElDropboxDataStorageError(129039, "TElDropboxDataStorage.HTTPClient property does not point to a transport component");
             }
-            // If the client has no output stream, the internal buffer is attached; if the buffer
-            // is already attached it is emptied so the next response is not appended to the
-            // previous one. A foreign stream set by the caller is left untouched.
-            if (FHttpClient.OutputStream == null)
+            // If the internal buffer is not the client's output stream, it is attached in place of
+            // any other; if it is already attached it is emptied so the next response is not
+            // appended to the previous one.
+            if (FHttpClient.OutputStream != FHttpOutput || FHttpOutput == null)
             {
                 if (FHttpOutput == null)
                 {
