@@ -108,8 +108,8 @@ namespace SBOpenStackSwiftDataStorage
 			}
 
 			// Responses must land somewhere ParseResponse can read. Our own buffer is created
-			// lazily and attached only when the client has no stream of its own.
-			if (FHttpClient.OutputStream == null)
+			// lazily and attached in place of any other stream the client has.
+			if (FHttpClient.OutputStream != FHttpOutput || FHttpOutput == null)
 			{
 				if (FHttpOutput == null)
 				{
