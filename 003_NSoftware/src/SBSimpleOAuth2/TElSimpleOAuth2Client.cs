@@ -485,9 +485,9 @@ namespace SBSimpleOAuth2
 				throw new EElSimpleOAuth2ClientError(2561, "Property TElSimpleOAuth2Client.HTTPClient does not point to a transport component");
 			}
 
-			// An output stream the caller already assigned is left in place. Only when none is set
-			// does this class attach its own MemoryStream, which it owns and later frees.
-			if (FHttpClient.OutputStream == null)
+			// This class attaches its own MemoryStream, which it owns and later frees, in place of
+			// any other output stream, since the response is read back from it.
+			if (FHttpClient.OutputStream != FHttpOutput || FHttpOutput == null)
 			{
 				if (FHttpOutput == null)
 				{
