@@ -127,5 +127,66 @@ namespace NSoftware.Tests
             Assert.Equal(1, back.OtherCount);
             Assert.Equal(new byte[] { 0x05, 0x00 }, back[0].Value);
         }
+
+        private static byte[] AttrCertDer(Action<SBASN1Tree.TElASN1ConstrainedTag> save)
+        {
+            var tag = SBASN1Tree.TElASN1ConstrainedTag.CreateInstance();
+            save(tag);
+            byte[] buf = null;
+            int len = 0;
+            tag.SaveToBuffer(ref buf, 0, ref len);
+            Array.Resize(ref buf, len);
+            tag.SaveToBuffer(ref buf, 0, ref len);
+            Array.Resize(ref buf, len);
+            return buf;
+        }
+
+        private static SBASN1Tree.TElASN1ConstrainedTag AttrCertTag(byte[] der)
+        {
+            var outer = SBASN1Tree.TElASN1ConstrainedTag.CreateInstance();
+            Assert.True(outer.LoadFromBuffer(der, 0, der.Length));
+            return (SBASN1Tree.TElASN1ConstrainedTag)outer.GetField(0);
+        }
+
+        [Fact]
+        public void AttributeCertificateClearanceAndAAControlsReadBack()
+        {
+            var clearance = new SBAttrCert.TElACClearance();
+            clearance.PolicyID = SBStrUtils.__Global.StrToOID("1.2.3.4");
+            clearance.ClassList.Secret = true;
+            var readClearance = new SBAttrCert.TElACClearance();
+            readClearance.LoadFromTag(AttrCertTag(AttrCertDer(clearance.SaveToTag)));
+            Assert.Equal(clearance.PolicyID, readClearance.PolicyID);
+            Assert.True(readClearance.ClassList.Secret);
+
+            // AAControls: the permitted attributes go in [0], each an OBJECT IDENTIFIER
+            var controls = new SBAttrCert.TElACAAControls();
+            controls.PermittedAttrs = new SBAttrCert.TElACAttrSpec();
+            controls.PermittedAttrs.OIDs.Add(SBStrUtils.__Global.StrToOID("2.5.4.72"));
+            byte[] der = AttrCertDer(controls.SaveToTag);
+            var permitted = new AsnReader(der, AsnEncodingRules.DER).ReadSequence().ReadSequence(new Asn1Tag(TagClass.ContextSpecific, 0, true));
+            Assert.Equal("2.5.4.72", permitted.ReadObjectIdentifier());
+            var readControls = new SBAttrCert.TElACAAControls();
+            readControls.LoadFromTag(AttrCertTag(der));
+            Assert.Equal(1, readControls.PermittedAttrs.OIDs.Count);
+            Assert.Null(readControls.ExcludedAttrs);
+        }
+
+        [Fact]
+        public void GroupAttributeSavedTwiceHoldsOneValue()
+        {
+            var group = new SBAttrCert.TElACGroupAttribute();
+            group.Value.Values.Add("admins");
+            AttrCertDer(group.SaveToTag);
+            byte[] der = AttrCertDer(group.SaveToTag);
+
+            var attr = new AsnReader(der, AsnEncodingRules.DER).ReadSequence();
+            attr.ReadEncodedValue();
+            var values = attr.ReadSetOf();
+            var syntax = values.ReadSequence().ReadSequence();
+            Assert.Equal("admins", syntax.ReadCharacterString(UniversalTagNumber.UTF8String));
+            Assert.False(syntax.HasData);
+            Assert.False(values.HasData);
+        }
     }
 }
