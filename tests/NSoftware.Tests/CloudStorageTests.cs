@@ -21,6 +21,9 @@ namespace NSoftware.Tests
 
 			public void Prepare(string method, string share, string path) =>
 				PrepareHTTPRequest(method, share, path, null, "", "", 0, null, "", "", null);
+
+			public void ReadShares(Stream body, TElAzureFileServiceDataStorageShareList list) =>
+				ProcessShareList(body, list);
 		}
 
 		static string Header(TElHTTPSClient c, string name)
@@ -221,6 +224,25 @@ namespace NSoftware.Tests
 			{
 				listener.Stop();
 			}
+		}
+
+		[Fact]
+		public void AzureFileService_ShareListGivesEachShareOnlyItsOwnMetadata()
+		{
+			var body = new MemoryStream(Encoding.UTF8.GetBytes(
+				"<?xml version=\"1.0\" encoding=\"utf-8\"?><EnumerationResults><Shares>" +
+				"<Share><Name>first</Name><Properties><Last-Modified>Mon, 01 Jan 2024 00:00:00 GMT</Last-Modified><Quota>5</Quota></Properties><Metadata><owner>alice</owner></Metadata></Share>" +
+				"<Share><Name>second</Name><Properties><Last-Modified>Tue, 02 Jan 2024 00:00:00 GMT</Last-Modified><Quota>7</Quota></Properties><Metadata><team>ops</team></Metadata></Share>" +
+				"</Shares></EnumerationResults>"));
+			var s = new AzureFiles();
+			var list = new TElAzureFileServiceDataStorageShareList(s);
+			s.ReadShares(body, list);
+			Assert.Equal(2, list.Count);
+			Assert.Equal(1, list[0].Metadata.Count);
+			Assert.Equal("alice", list[0].Metadata.ValueByName("owner"));
+			Assert.Equal(1, list[1].Metadata.Count);
+			Assert.Equal("team", list[1].Metadata[0]);
+			Assert.Equal("ops", list[1].Metadata.get_Values(0));
 		}
 	}
 }
