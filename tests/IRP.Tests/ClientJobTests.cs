@@ -300,6 +300,19 @@ namespace IRP.Tests
             client.Disconnect();
         }
 
+        [Fact]
+        public void TryConnect_ForcedReconnect_StaysUnauthenticated()
+        {
+            var client = Servers.NewClient(_servers.Full);
+            client.TryConnect();
+
+            var oidc = client.GetOidcParameters(forceConnect: true);
+
+            Assert.Equal(_servers.Full.Settings.OidcClientId, oidc.ClientId);
+            Assert.False(client.IsAuthenticated());
+            client.Disconnect();
+        }
+
         private static JsonElement Payload(string jwt)
         {
             var part = jwt.Split('.')[1].Replace('-', '+').Replace('_', '/');
