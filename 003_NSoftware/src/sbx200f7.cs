@@ -420,6 +420,10 @@ public class sbx200f7 : sbx200bq
 		}
 		catch (Exception ex)
 		{
+			this.dr();
+			object tempObj = this.q;
+			sbx200jo.a(ref tempObj);
+			this.q = (SBSMTPClient.TElSMTPClient)tempObj;
 			sbx200ki.a(ex);
 		}
 		this.f();
