@@ -65,7 +65,7 @@ namespace nsoftware.SecureBlackbox {
     /// The copy holds clones of every element in a new backing list and keeps the read-only flag,
     /// so edits to the copy never reach this list.
     /// </summary>
-    public object Clone() { sbx200ho res = new sbx200ho(); for (int i = 0; i < this.Count; i++) res.Add(this[i].Clone()); return new AuthenticodeSignatureList((IList)res, readOnly); }
+    public object Clone() { sbx200ho res = new sbx200ho(); for (int i = 0; i < this.Count; i++) res.Add(UnwrapHelper(this[i].Clone())); return new AuthenticodeSignatureList((IList)res, readOnly); }
   }
 
 }
