@@ -178,7 +178,7 @@ namespace nsoftware.SecureBlackbox {
     public Object Clone()  {
       sbx200ho res = new sbx200ho();
       for (int i = 0; i < Count; i++)
-        res.Add(this[i].Clone());
+        res.Add(UnwrapHelper(this[i].Clone()));
       return new CertificateList((IList)res, readOnly);
     }
   }
