@@ -37,7 +37,7 @@ public sealed class SAMLArtifactList : ICloneable, IList
 		sbx200ho newList = new sbx200ho();
 		int count = this.Count;
 		for (int i = 0; i < count; i++) {
-			newList.Add(this[i].Clone());
+			newList.Add(UnwrapHelper(this[i].Clone()));
 		}
 		// This constructor leaves the underlying-object reference null, so GetUnderlyingObject on
 		// a clone returns null.
