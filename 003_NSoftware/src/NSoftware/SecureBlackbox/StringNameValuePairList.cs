@@ -337,7 +337,7 @@ namespace nsoftware.SecureBlackbox
 
             for (int i = 0; i < Count; i++)
             {
-                local_list.Add(this[i].Clone());
+                local_list.Add(UnwrapHelper(this[i].Clone()));
             }
 
             return new StringNameValuePairList((IList)local_list, readOnly);
