@@ -308,7 +308,7 @@ namespace nsoftware.SecureBlackbox {
 			// this list's read-only setting.
 			sbx200ho l = new sbx200ho();
 			for(int i = 0; i < this.Count; ++i) {
-				l.Add(this[i].Clone());
+				l.Add(UnwrapHelper(this[i].Clone()));
 			}
 			return new SignatureAttributeList(l, this.readOnly);
 		}
