@@ -205,7 +205,7 @@ namespace nsoftware.SecureBlackbox {
             ObjectList newList = new ObjectList();
             for (int i = 0; i < Count; i++) {
                 // A null entry makes this call throw NullReferenceException.
-                newList.Add(this[i].Clone());
+                newList.Add(UnwrapHelper(this[i].Clone()));
             }
             return new MailAddressList((IList)newList, readOnly);
         }
