@@ -276,7 +276,7 @@ namespace nsoftware.SecureBlackbox {
 			// either.
 			ObjectList c = new ObjectList();
 			for (int i = 0; i < Count; i++) 
-				c.Add(this[i].Clone());
+				c.Add(UnwrapHelper(this[i].Clone()));
 			// Uses the IList constructor, leaving the clone without an underlying internal list
 			// object.
 			return new SAMLIDPEntryList((System.Collections.IList) c, this.readOnly);
