@@ -223,7 +223,7 @@ namespace nsoftware.SecureBlackbox {
 			ObjectList r = new ObjectList();
 			// A deep copy that keeps the read-only flag but has no implementation list, so
 			// GetUnderlyingObject returns null on it.
-			for(int i = 0; i <= Count - 1; i++) r.Add(this[i].Clone());
+			for(int i = 0; i <= Count - 1; i++) r.Add(UnwrapHelper(this[i].Clone()));
 			return new OCSPResponseList((IList)r, readOnly);		
 		}
 	}
