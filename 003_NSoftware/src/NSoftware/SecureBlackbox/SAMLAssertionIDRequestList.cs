@@ -35,7 +35,7 @@ public sealed class SAMLAssertionIDRequestList : ICloneable, IList
 		sbx200ho newList = new sbx200ho();
 		int count = this.Count;
 		for (int i = 0; i < count; i++) {
-			newList.Add(this[i].Clone());
+			newList.Add(UnwrapHelper(this[i].Clone()));
 		}
 		return new SAMLAssertionIDRequestList(newList, readOnly);
 	}
