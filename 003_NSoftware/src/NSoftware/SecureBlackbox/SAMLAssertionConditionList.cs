@@ -277,7 +277,7 @@ namespace nsoftware.SecureBlackbox {
 			// copy.
 			ObjectList c = new ObjectList();
 			for (int i = 0; i < Count; i++) 
-				c.Add(this[i].Clone());
+				c.Add(UnwrapHelper(this[i].Clone()));
 			// Built through the IList constructor, so the copy's GetUnderlyingObject returns null.
 			return new SAMLAssertionConditionList((System.Collections.IList) c, this.readOnly);
 		}
