@@ -215,7 +215,7 @@ public sealed class SSHKeyList : ICloneable, IList {
   {
     sbx200ho listCopy = new sbx200ho();
     for (int i = 0; i < Count; i++) {
-      listCopy.Add(this[i].Clone());
+      listCopy.Add(UnwrapHelper(this[i].Clone()));
     }
     return new SSHKeyList((IList)listCopy, readOnly);
   }
