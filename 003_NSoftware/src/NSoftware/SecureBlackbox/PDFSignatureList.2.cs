@@ -136,7 +136,7 @@ namespace nsoftware.SecureBlackbox {
       // read-only list is read-only too.
       sbx200ho coll = new sbx200ho();
       for (int i = 0; i < this.Count; i++) {
-        coll.Add(this[i].Clone());
+        coll.Add(UnwrapHelper(this[i].Clone()));
       }
       return new PDFSignatureList(coll, this.readOnly);
     }
