@@ -278,7 +278,7 @@ namespace nsoftware.SecureBlackbox {
 			// read-only list.
 			ObjectList c = new ObjectList();
 			for (int i = 0; i < Count; i++) 
-				c.Add(this[i].Clone());
+				c.Add(UnwrapHelper(this[i].Clone()));
 			// Uses the IList constructor, so the clone has no underlying internal list object.
 			return new SAMLAttributeList((System.Collections.IList) c, this.readOnly);
 		}
