@@ -220,14 +220,14 @@ namespace nsoftware.SecureBlackbox
 
 		/// <summary>
 		/// This is a deep copy: each item is cloned and the read-only flag is kept. The new list
-		/// holds wrappers in a plain list, so its GetUnderlyingObject returns null, and edits to it
+		/// holds the inner items in a plain list, so its GetUnderlyingObject returns null, and edits to it
 		/// never reach this list's inner object.
 		/// </summary>
 		public object Clone()
 		{
 			sbx200ho list =  new sbx200ho();
 			for (int i = 0; i < Count; i++)
-				list.Add(this[i].Clone());
+				list.Add(UnwrapHelper(this[i].Clone()));
 
 			return new ExternalCryptoList((IList)list, readOnly);
 		}
@@ -411,7 +411,7 @@ namespace nsoftware.SecureBlackbox
 		{
 			sbx200ho list =  new sbx200ho();
 			for (int i = 0; i < Count; i++)
-				list.Add(this[i].Clone());
+				list.Add(UnwrapHelper(this[i].Clone()));
 
 			return new ProxySettingsList((IList)list, readOnly);
 		}
@@ -591,7 +591,7 @@ namespace nsoftware.SecureBlackbox
 		{
 			sbx200ho list =  new sbx200ho();
 			for (int i = 0; i < Count; i++)
-				list.Add(this[i].Clone());
+				list.Add(UnwrapHelper(this[i].Clone()));
 
 			return new SocketSettingsList((IList)list, readOnly);
 		}
@@ -771,7 +771,7 @@ namespace nsoftware.SecureBlackbox
 		{
 			sbx200ho list =  new sbx200ho();
 			for (int i = 0; i < Count; i++)
-				list.Add(this[i].Clone());
+				list.Add(UnwrapHelper(this[i].Clone()));
 
 			return new TLSSettingsList((IList)list, readOnly);
 		}
@@ -951,7 +951,7 @@ namespace nsoftware.SecureBlackbox
 		{
 			sbx200ho list =  new sbx200ho();
 			for (int i = 0; i < Count; i++)
-				list.Add(this[i].Clone());
+				list.Add(UnwrapHelper(this[i].Clone()));
 
 			return new TimestampInfoList((IList)list, readOnly);
 		}
@@ -1131,7 +1131,7 @@ namespace nsoftware.SecureBlackbox
 		{
 			sbx200ho list =  new sbx200ho();
 			for (int i = 0; i < Count; i++)
-				list.Add(this[i].Clone());
+				list.Add(UnwrapHelper(this[i].Clone()));
 
 			return new AuthInfoList((IList)list, readOnly);
 		}
