@@ -190,7 +190,7 @@ namespace nsoftware.SecureBlackbox {
 		public object Clone() {
 			ObjectList list = new ObjectList();
 			for (int i = 0; i < Count; i++) {
-				list.Add(this[i].Clone());
+				list.Add(UnwrapHelper(this[i].Clone()));
 			}
 			return new SAMLSubjectConfirmationList((IList) list, readOnly);
 		}
