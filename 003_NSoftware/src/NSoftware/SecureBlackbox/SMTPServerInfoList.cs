@@ -187,7 +187,7 @@ namespace nsoftware.SecureBlackbox {
     public Object Clone() {
       ObjectList o = new ObjectList();
       for(int i = 0; i < Count; i++)
-        o.Add(this[i].Clone());
+        o.Add(UnwrapHelper(this[i].Clone()));
       return new SMTPServerInfoList((IList) o, readOnly);
     }
   }
