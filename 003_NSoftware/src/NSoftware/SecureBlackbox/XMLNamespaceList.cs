@@ -201,7 +201,7 @@ namespace nsoftware.SecureBlackbox {
             // Deep copy: every element is cloned, and the copy keeps the source's read-only flag.
             sbx200ho copy = new sbx200ho();
             for (int i = 0; i < Count; i++) {
-                copy.Add(this[i].Clone());
+                copy.Add(UnwrapHelper(this[i].Clone()));
             }
             return new XMLNamespaceList((IList) copy, readOnly);
         }
