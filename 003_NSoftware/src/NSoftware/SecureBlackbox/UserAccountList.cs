@@ -190,7 +190,7 @@ public sealed class UserAccountList : ICloneable, IList {
     // read-only flag.
     sbx200ho v = new sbx200ho();
     for (int i = 0; i < Count; i++)
-      v.Add(this[i].Clone());
+      v.Add(UnwrapHelper(this[i].Clone()));
     return new UserAccountList(v, readOnly);
   }
 }
