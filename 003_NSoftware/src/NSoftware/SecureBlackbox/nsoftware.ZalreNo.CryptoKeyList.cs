@@ -196,7 +196,7 @@ public sealed class CryptoKeyList : ICloneable, IList {
 		sbx200ho nl = new sbx200ho();
 
 		for(int i = 0; i < Count; i++)
-			nl.Add(this[i].Clone());
+			nl.Add(UnwrapHelper(this[i].Clone()));
 
 		return new CryptoKeyList((IList) nl, readOnly);
     }
