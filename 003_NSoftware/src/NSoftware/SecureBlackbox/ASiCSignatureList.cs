@@ -227,7 +227,7 @@ namespace nsoftware.SecureBlackbox
 		// Deep copy: each signature is cloned, and the copy keeps the read-only flag but not the
 		// core list.
 		for (int i = 0; i < Count; i++)
-			l.Add(this[i].Clone());
+			l.Add(UnwrapHelper(this[i].Clone()));
 		return new ASiCSignatureList((System.Collections.IList)l, readOnly);
             }
 	}
