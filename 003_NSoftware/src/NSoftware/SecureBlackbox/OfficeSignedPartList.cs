@@ -227,7 +227,7 @@ namespace nsoftware.SecureBlackbox {
 		public object Clone() {
 			sbx200ho lst = new sbx200ho();
 			for (int i = 0; i < this.Count; i++) {
-				lst.Add(this[i].Clone());		
+				lst.Add(UnwrapHelper(this[i].Clone()));		
 			}
 			return new OfficeSignedPartList((IList)lst, readOnly);
 		}
