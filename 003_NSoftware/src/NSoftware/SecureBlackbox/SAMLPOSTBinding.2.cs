@@ -249,7 +249,7 @@ public sealed class SAMLPOSTBindingList : ICloneable, IList  {
   public object Clone() {
     InternalObjectList _list = new InternalObjectList();
     for (int i = 0; i < this.Count; i++) {
-      _list.Add(this[i].Clone());
+      _list.Add(UnwrapHelper(this[i].Clone()));
     }
     return new SAMLPOSTBindingList((IList)_list, readOnly);
   }
@@ -456,7 +456,7 @@ public sealed class SAMLRedirectBindingList : ICloneable, IList  {
   public object Clone() {
     InternalObjectList _list = new InternalObjectList();
     for (int i = 0; i < this.Count; i++) {
-      _list.Add(this[i].Clone());
+      _list.Add(UnwrapHelper(this[i].Clone()));
     }
     return new SAMLRedirectBindingList((IList)_list, readOnly);
   }
@@ -662,7 +662,7 @@ public sealed class SAMLResponseList : ICloneable, IList  {
   public object Clone() {
     InternalObjectList _list = new InternalObjectList();
     for (int i = 0; i < this.Count; i++) {
-      _list.Add(this[i].Clone());
+      _list.Add(UnwrapHelper(this[i].Clone()));
     }
     return new SAMLResponseList((IList)_list, readOnly);
   }
@@ -868,7 +868,7 @@ public sealed class SSHInfoList : ICloneable, IList  {
   public object Clone() {
     InternalObjectList _list = new InternalObjectList();
     for (int i = 0; i < this.Count; i++) {
-      _list.Add(this[i].Clone());
+      _list.Add(UnwrapHelper(this[i].Clone()));
     }
     return new SSHInfoList((IList)_list, readOnly);
   }
@@ -1074,7 +1074,7 @@ public sealed class SFTPListEntryList : ICloneable, IList  {
   public object Clone() {
     InternalObjectList _list = new InternalObjectList();
     for (int i = 0; i < this.Count; i++) {
-      _list.Add(this[i].Clone());
+      _list.Add(UnwrapHelper(this[i].Clone()));
     }
     return new SFTPListEntryList((IList)_list, readOnly);
   }
@@ -1280,7 +1280,7 @@ public sealed class SSHSettingsList : ICloneable, IList  {
   public object Clone() {
     InternalObjectList _list = new InternalObjectList();
     for (int i = 0; i < this.Count; i++) {
-      _list.Add(this[i].Clone());
+      _list.Add(UnwrapHelper(this[i].Clone()));
     }
     return new SSHSettingsList((IList)_list, readOnly);
   }
@@ -1486,7 +1486,7 @@ public sealed class SSHClientEntryList : ICloneable, IList  {
   public object Clone() {
     InternalObjectList _list = new InternalObjectList();
     for (int i = 0; i < this.Count; i++) {
-      _list.Add(this[i].Clone());
+      _list.Add(UnwrapHelper(this[i].Clone()));
     }
     return new SSHClientEntryList((IList)_list, readOnly);
   }
