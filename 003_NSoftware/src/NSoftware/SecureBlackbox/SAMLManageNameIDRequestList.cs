@@ -172,7 +172,7 @@ namespace nsoftware.SecureBlackbox {
 		public object Clone() {
 			sbx200ho newList = new sbx200ho();
 			for (int i = 0; i < Count; i++) {
-				newList.Add(this[i].Clone());
+				newList.Add(UnwrapHelper(this[i].Clone()));
 			}
 			return new SAMLManageNameIDRequestList(newList, readOnly);
 		}
