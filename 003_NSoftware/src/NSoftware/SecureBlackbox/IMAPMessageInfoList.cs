@@ -200,7 +200,7 @@ namespace nsoftware.SecureBlackbox {
 			// The copy holds clones in a plain list and keeps the read-only setting.
 			InternalArrayList newlist = new InternalArrayList();
 			for (int i = 0; i < Count; i++)
-				newlist.Add(this[i].Clone());
+				newlist.Add(UnwrapHelper(this[i].Clone()));
 			return new IMAPMessageInfoList((System.Collections.IList)newlist, readOnly);
 		}
 	}
