@@ -200,7 +200,7 @@ namespace nsoftware.SecureBlackbox {
         public Object Clone() {
             sbx200ho items = new sbx200ho();
             for (int i = 0; i < Count; ++i) {
-                items.Add(this[i].Clone());
+                items.Add(UnwrapHelper(this[i].Clone()));
             }
             return new MailSecuritySettingsList((IList) items, readOnly);
         }
