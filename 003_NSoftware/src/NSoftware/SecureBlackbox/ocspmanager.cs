@@ -211,7 +211,7 @@ namespace nsoftware.SecureBlackbox {
             // list or its entries do not show in the other; the read-only flag is carried over.
             sbx200ho coll = new sbx200ho();
       	    for (int i=0; i < this.Count; i++) {
-      		    coll.Add(this[i].Clone());
+      		    coll.Add(UnwrapHelper(this[i].Clone()));
       	    }
       		  // This uses the constructor that leaves m_ListObj null, so GetUnderlyingObject on a
       		  // clone returns null.
