@@ -224,7 +224,7 @@ namespace nsoftware.SecureBlackbox {
 			ObjectList r = new ObjectList();
 			// Each item is cloned, but the copy keeps the source's read-only flag and has no
 			// implementation list.
-			for(int i = 0; i <= Count - 1; i++) r.Add(this[i].Clone());
+			for(int i = 0; i <= Count - 1; i++) r.Add(UnwrapHelper(this[i].Clone()));
 			return new CRLList((IList)r, readOnly);		
 		}
 	}
