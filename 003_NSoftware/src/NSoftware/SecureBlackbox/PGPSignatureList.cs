@@ -179,7 +179,7 @@ public sealed class PGPSignatureList : ICloneable, IList
   {
     sbx200ho c = new sbx200ho();
     for (int i = 0; i < this.Count; i++)
-      c.Add(this[i].Clone());
+      c.Add(UnwrapHelper(this[i].Clone()));
 
     return new PGPSignatureList((IList)c, readOnly);
   }
