@@ -186,7 +186,7 @@ namespace nsoftware.SecureBlackbox {
     public object Clone() {
       ObjectHolderList objHolder = new ObjectHolderList();
       for (int i = 0; i < Count; i++)
-        objHolder.Add(this[i].Clone());
+        objHolder.Add(UnwrapHelper(this[i].Clone()));
       return new POP3MessageInfoList((IList)objHolder, readOnly);
     }
   }
