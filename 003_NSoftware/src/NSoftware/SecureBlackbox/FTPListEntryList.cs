@@ -226,7 +226,7 @@ namespace nsoftware.SecureBlackbox
 	        sbx200ho coll = new sbx200ho();
 	        for (int i = 0; i < this.Count; i++)
 	        {
-	            coll.Add(this[i].Clone());
+	            coll.Add(UnwrapHelper(this[i].Clone()));
 	        }
 
 	        return new FTPListEntryList((IList)coll, readOnly);
