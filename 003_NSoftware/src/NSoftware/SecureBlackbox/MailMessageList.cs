@@ -244,7 +244,7 @@ namespace nsoftware.SecureBlackbox
 			{
 				// Each item is cloned, so the copy shares no elements with this list; it keeps the
 				// read-only flag.
-				list.Add(this[i].Clone());
+				list.Add(UnwrapHelper(this[i].Clone()));
 			}
 			return new MailMessageList(list, readOnly);
 		}
