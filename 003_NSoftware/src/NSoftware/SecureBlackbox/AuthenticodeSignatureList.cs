@@ -57,9 +57,9 @@ namespace nsoftware.SecureBlackbox {
     public void RemoveAt(int index) { if (readOnly) throw new NotSupportedException("Operation prohibited: list is read-only."); m_List.RemoveAt(index); }
     public AuthenticodeSignature this[int index] { get { return (AuthenticodeSignature)WrapHelper(m_List[index]); } set { if (readOnly) throw new NotSupportedException("Operation prohibited: list is read-only."); m_List[index] = UnwrapHelper(value); } }
     /// <summary>
-    /// Enumeration wraps each stored element through Wrap on the fly.
+    /// Enumeration wraps each stored element through WrapHelper on the fly.
     /// </summary>
-    IEnumerator IEnumerable.GetEnumerator() { return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(Wrap)); }
+    IEnumerator IEnumerable.GetEnumerator() { return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(WrapHelper)); }
 
     /// <summary>
     /// The copy holds clones of every element in a new backing list and keeps the read-only flag,
