@@ -23,7 +23,7 @@ public sealed class SAMLAuthzDecisionQueryList : ICloneable, IList
 	IEnumerator IEnumerable.GetEnumerator()
 	{
 		// Items are wrapped one at a time as the enumerator reaches them.
-		return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(Wrap));
+		return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(WrapHelper));
 	}
 
 	/// <summary>
