@@ -169,7 +169,7 @@ namespace nsoftware.SecureBlackbox {
     
     IEnumerator IEnumerable.GetEnumerator() {
       // Items are wrapped one by one as the enumeration advances, not copied up front.
-      return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(Wrap));
+      return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(WrapHelper));
     }
     
     /// <summary>
