@@ -23,9 +23,9 @@ public sealed class SAMLArtifactList : ICloneable, IList
 
 	IEnumerator IEnumerable.GetEnumerator()
 	{
-		// Enumeration converts each stored item with Wrap as it goes, so callers see only
+		// Enumeration converts each stored item with WrapHelper as it goes, so callers see only
 		// SAMLArtifact objects.
-		return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(Wrap));
+		return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(WrapHelper));
 	}
 
 	/// <summary>
