@@ -297,7 +297,7 @@ namespace nsoftware.SecureBlackbox {
 		{
 			// The enumerator wraps each item as it is read, so a foreach loop sees
 			// SignatureAttribute objects rather than inner ones.
-			return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(Wrap));
+			return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(WrapHelper));
 		}
 
 		/// <summary>
