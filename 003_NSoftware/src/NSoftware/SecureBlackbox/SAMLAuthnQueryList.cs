@@ -23,7 +23,7 @@ public sealed class SAMLAuthnQueryList : ICloneable, IList
 	IEnumerator IEnumerable.GetEnumerator()
 	{
 		// Enumeration wraps each internal item as it is reached.
-		return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(Wrap));
+		return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(WrapHelper));
 	}
 
 	/// <summary>
