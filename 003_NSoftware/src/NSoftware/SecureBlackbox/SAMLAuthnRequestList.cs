@@ -23,7 +23,7 @@ public sealed class SAMLAuthnRequestList : ICloneable, IList
 	IEnumerator IEnumerable.GetEnumerator()
 	{
 		// Each internal item is wrapped lazily during enumeration.
-		return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(Wrap));
+		return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(WrapHelper));
 	}
 
 	/// <summary>
