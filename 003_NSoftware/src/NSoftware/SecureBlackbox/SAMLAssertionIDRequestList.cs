@@ -23,7 +23,7 @@ public sealed class SAMLAssertionIDRequestList : ICloneable, IList
 	IEnumerator IEnumerable.GetEnumerator()
 	{
 		// Items are wrapped lazily during enumeration, so callers never see the internal type.
-		return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(Wrap));
+		return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(WrapHelper));
 	}
 
 	/// <summary>
