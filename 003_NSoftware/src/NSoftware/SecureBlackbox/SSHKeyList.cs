@@ -207,7 +207,7 @@ public sealed class SSHKeyList : ICloneable, IList {
   // This is sufficient for IEnumerable objects.
   System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() {
     // Wraps each item lazily as it is enumerated; items are not wrapped ahead of time.
-    return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(Wrap));
+    return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(WrapHelper));
   }
 
   // ICloneable
