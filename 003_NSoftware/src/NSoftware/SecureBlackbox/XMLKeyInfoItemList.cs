@@ -222,11 +222,10 @@ namespace nsoftware.SecureBlackbox {
 
 
     /// <summary>
-    /// Enumeration wraps each element lazily through Wrap, which has no null check, unlike the
-    /// indexers.
+    /// Enumeration wraps each element lazily through WrapHelper, like the indexers.
     /// </summary>
     IEnumerator IEnumerable.GetEnumerator() {
-      return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(Wrap));
+      return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(WrapHelper));
     }
 
 
