@@ -191,9 +191,8 @@ namespace nsoftware.SecureBlackbox {
         }
 
         IEnumerator IEnumerable.GetEnumerator() {
-            // Enumeration uses Wrap rather than WrapHelper, so a null entry is cast to sbx200i8
-            // and passed to the XMLNamespace constructor.
-            return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(Wrap));
+            // Enumeration uses WrapHelper, so a null entry comes back as null.
+            return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(WrapHelper));
         }
 
         public Object Clone()
