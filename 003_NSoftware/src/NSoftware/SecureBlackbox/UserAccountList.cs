@@ -179,9 +179,8 @@ public sealed class UserAccountList : ICloneable, IList {
   } }
 
   IEnumerator IEnumerable.GetEnumerator() {
-	  // Enumeration wraps items with Wrap, not WrapHelper, so a null entry hits the cast in Wrap
-	  // instead of coming back as null.
-	  return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(Wrap));
+	  // Enumeration wraps items with WrapHelper, so a null entry comes back as null.
+	  return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(WrapHelper));
   }
 
   ///<summary>Clone the UserAccountList and contained objects.</summary>
