@@ -184,9 +184,9 @@ public sealed class CryptoKeyList : ICloneable, IList {
 
     /* Returns an enumerator that can iterate through the collection */
     IEnumerator IEnumerable.GetEnumerator() {
-		// The enumerator wraps each element lazily with Wrap, so null elements are passed to Wrap
-		// without the null check.
-		return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(Wrap));
+		// The enumerator wraps each element lazily with WrapHelper, so null elements come back as
+		// null.
+		return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(WrapHelper));
     }
 
     /* Clones the list and its contents */
