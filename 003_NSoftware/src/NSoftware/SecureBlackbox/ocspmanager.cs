@@ -201,9 +201,9 @@ namespace nsoftware.SecureBlackbox {
       	}
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() {
-            // The enumerator wraps each raw element on the fly through Wrap, so foreach yields
+            // The enumerator wraps each raw element on the fly through WrapHelper, so foreach yields
             // CRLEntryInfo objects even though the inner list stores sbx200bc values.
-            return new sbx200hn(this.m_List.GetEnumerator(), new sbx200hm(Wrap));
+            return new sbx200hn(this.m_List.GetEnumerator(), new sbx200hm(WrapHelper));
         }
 
       	public object Clone() {
