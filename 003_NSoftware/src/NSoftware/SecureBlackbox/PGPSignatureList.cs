@@ -169,7 +169,7 @@ public sealed class PGPSignatureList : ICloneable, IList
   System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
   {
     // The enumerator wraps each element as it is read, so foreach yields PGPSignature objects.
-    return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(Wrap));
+    return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(WrapHelper));
   }
   /// <summary>
   /// A deep copy that keeps the read-only flag; the copy is backed by sbx200ho rather than
