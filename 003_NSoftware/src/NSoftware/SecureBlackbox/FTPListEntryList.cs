@@ -214,7 +214,7 @@ namespace nsoftware.SecureBlackbox
 
 		IEnumerator IEnumerable.GetEnumerator()
 		{
-			return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(Wrap));
+			return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(WrapHelper));
 		}
 
 	    /// <summary>
