@@ -232,9 +232,9 @@ namespace nsoftware.SecureBlackbox
 
 	        IEnumerator IEnumerable.GetEnumerator() 
 		{
-			// The enumerator applies Wrap without a null check, unlike the indexers, which go
-			// through WrapHelper.
-			return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(Wrap));
+			// The enumerator goes through WrapHelper, like the indexers, so a null entry comes back
+			// as null.
+			return new sbx200hn(m_List.GetEnumerator(), new sbx200hm(WrapHelper));
         	}
 
 		public object Clone() 
