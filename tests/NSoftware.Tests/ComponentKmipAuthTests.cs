@@ -381,5 +381,19 @@ namespace NSoftware.Tests
 			Assert.Equal(2, core.GetUsedCertificates().Count);
 			Assert.Single(core.GetTrustedCertificates());
 		}
+
+		[Fact]
+		public void KmipObjectListCloneFindsAndRemovesItsItems()
+		{
+			var list = new KMIPObjectList();
+			list.Add(new KMIPObject("id-1", 2, 0, 0, 0, "first"));
+			list.Add(new KMIPObject("id-2", 1, 0, 0, 0, "second"));
+			var copy = (KMIPObjectList)list.Clone();
+			Assert.Equal(1, copy.IndexOf(copy[1]));
+			Assert.True(copy.Contains(copy[0]));
+			copy.Remove(copy[0]);
+			Assert.Single(copy);
+			Assert.Equal("id-2", copy[0].UniqueIdentifier);
+		}
 	}
 }
