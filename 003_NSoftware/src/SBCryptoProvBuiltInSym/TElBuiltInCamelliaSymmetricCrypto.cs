@@ -25,7 +25,7 @@ namespace SBCryptoProvBuiltInSym
 		/// <summary>
 		/// The IV may be absent, empty or exactly one 16-byte block. The key must be 16, 24 or 32
 		/// bytes. This does not check that the key length matches the FKeySize chosen in the
-		/// constructor.
+		/// constructor; FKeySize follows the key, so the rounds match the expanded key.
 		/// </summary>
 		protected internal override void SetKeyMaterial(SBCryptoProv.TElCustomCryptoKey Material)
 		{
@@ -36,6 +36,7 @@ namespace SBCryptoProvBuiltInSym
 			if (!(Material.Value != null && (Material.Value.Length == 16 || Material.Value.Length == 24 || Material.Value.Length == 32)))
 				throw new EElSymmetricCryptoError(88070, "Invalid key material");
 		
+			FKeySize = Material.Value.Length;
 			base.SetKeyMaterial(Material);
 		}
 		
