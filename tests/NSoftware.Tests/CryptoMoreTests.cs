@@ -430,4 +430,34 @@ public class CryptoMoreTests
 		n = expectC.Length;
 		Assert.ThrowsAny<Exception>(() => cc.DecryptUpdate(expectC, 0, expectC.Length, ref o, 0, ref n));
 	}
+
+	[Fact]
+	public void AesAndCamelliaKeyedLongerThanTheirIdDefaultUseTheWholeKey()
+	{
+		// A 32-byte key on the AES-128 ID (28677) gives AES-256, as .NET does.
+		byte[] key = Convert.FromHexString("000102030405060708090A0B0C0D0E0F101112131415161718191A1B1C1D1E1F");
+		byte[] block = Convert.FromHexString("00112233445566778899AABBCCDDEEFF");
+		TElSymmetricKeyMaterial km = new TElSymmetricKeyMaterial();
+		km.Key = key;
+		km.IV = new byte[16];
+		TElAESSymmetricCrypto aes = new TElAESSymmetricCrypto(28677, TSBSymmetricCryptoMode.cmCBC);
+		aes.KeyMaterial = km;
+		aes.Padding = TSBSymmetricCipherPadding.cpNone;
+		byte[] expect;
+		using (System.Security.Cryptography.Aes net = System.Security.Cryptography.Aes.Create())
+		{
+			net.Key = key;
+			expect = net.EncryptEcb(block, System.Security.Cryptography.PaddingMode.None);
+		}
+		Assert.Equal(Convert.ToHexString(expect), Convert.ToHexString(Run(aes, block, true)));
+
+		// The generic Camellia ID (28690, as TLS uses it) with a 32-byte key: RFC 3713's 256-bit vector.
+		km.Key = Convert.FromHexString("0123456789ABCDEFFEDCBA987654321000112233445566778899AABBCCDDEEFF");
+		TElCamelliaSymmetricCrypto cam = new TElCamelliaSymmetricCrypto(28690, TSBSymmetricCryptoMode.cmCBC);
+		cam.KeyMaterial = km;
+		cam.Padding = TSBSymmetricCipherPadding.cpNone;
+		byte[] ct = Run(cam, Convert.FromHexString("0123456789ABCDEFFEDCBA9876543210"), true);
+		Assert.Equal("9ACC237DFF16D76C20EF7C919E3A7509", Convert.ToHexString(ct));
+		Assert.Equal("0123456789ABCDEFFEDCBA9876543210", Convert.ToHexString(Run(cam, ct, false)));
+	}
 }
