@@ -320,8 +320,8 @@ internal class TElKMIPCryptoObject : TElCustomCryptoObject
 	}
 	
 	/// <summary>
-	/// The whole stream is sized from Length, so the stream must support Length and its position is
-	/// expected to be at the start.
+	/// The buffer is sized from Length, so the stream must support Length. Read is repeated until
+	/// the buffer is full or the stream ends, and only the bytes read are written.
 	/// </summary>
 	public override void PutData(Stream Data)
 	{
@@ -329,8 +329,10 @@ internal class TElKMIPCryptoObject : TElCustomCryptoObject
 		SBUtils.__Global.SetLength(ref dataValue, (int)(Data.Length));
 		try
 		{
-			Data.Read(dataValue, 0, (dataValue != null ? dataValue.Length : 0));
-			PutData(dataValue, 0, (dataValue != null ? dataValue.Length : 0));
+			int len = dataValue != null ? dataValue.Length : 0, done = 0, got;
+			while ((done < len) && ((got = Data.Read(dataValue, done, len - done)) > 0))
+				done += got;
+			PutData(dataValue, 0, done);
 		} finally
 		{
 			SBUtils.__Global.ReleaseArray(ref dataValue);
