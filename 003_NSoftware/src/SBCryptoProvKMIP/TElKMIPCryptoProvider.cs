@@ -1658,8 +1658,9 @@ namespace SBCryptoProvKMIP
 		public override int ListKeyContainers(TElStringList IDList, int StartIndex, int MaxCount, TElCPParameters Params = null)
 		{
 			int result;
-			// Paging sees only index 0. Any other start index, or a MaxCount of 0, lists nothing.
-			if (StartIndex == 0 && MaxCount > 0)
+			// Paging sees only index 0. Any other start index, or a MaxCount of 0, lists nothing;
+			// a negative MaxCount means no limit.
+			if (StartIndex == 0 && MaxCount != 0)
 			{
 				result = 1;
 				if (IDList != null)
