@@ -2340,12 +2340,12 @@ namespace SBCryptoProvPKCS11
 
 		/// <summary>
 		/// The single container appears only on the first page, StartIndex 0 with room for at least
-		/// one entry.
+		/// one entry; a negative MaxCount means no limit.
 		/// </summary>
 		public override int ListKeyContainers(SBStringList.TElStringList IDList, int StartIndex, int MaxCount, SBCryptoProv.TElCPParameters Params = null)
 		{
 			int result;
-			if (StartIndex == 0 && MaxCount > 0)
+			if (StartIndex == 0 && MaxCount != 0)
 			{
 				result = 1;
 				if (IDList != null)
