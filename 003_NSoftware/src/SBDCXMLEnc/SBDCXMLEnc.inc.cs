@@ -89,7 +89,16 @@ public class TElDCXMLEncoding : TElDCEncoding
 		SBXMLCore.TElXMLDOMDocument Doc = new SBXMLCore.TElXMLDOMDocument();
 		try
 		{
-			// The stream is always read as UTF-8, and the Count argument is ignored.
+			// The stream is always read as UTF-8. A positive Count limits the read to that many
+			// bytes; otherwise the rest of the stream is read.
+			if (Count > 0)
+			{
+				byte[] Buf = new byte[Count];
+				int Done = 0, Got;
+				while ((Done < Count) && ((Got = Stream.Read(Buf, Done, Count - Done)) > 0))
+					Done += Got;
+				Stream = new System.IO.MemoryStream(Buf, 0, Done);
+			}
 			Doc.LoadFromStream(Stream, false, 4, "utf-8", false);
 			LoadNode(Doc, Doc.DocumentElement, Root);
 		}
