@@ -597,9 +597,10 @@ namespace SBDataStorage
 				SBDumper.__Global.Dumper.WriteBinary((SBDumper.TSBDumperDetailLevel)(6), this.InternalObjectID, "Cloud", "SBDataStorage", "TElDSEnvelopedDataKeyProtectionHandler", "Load", Buffer, 0, ((Buffer)==null)?0:(Buffer).Length);
 			}
 			// Reset runs before the new buffer is stored, so recipient IDs from an earlier Load do
-			// not pile up. Reset does not touch FCachedKey, so a key cached before Load stays
-			// until ClearCache is called.
+			// not pile up. Reset does not touch FCachedKey, so it is emptied here before the new
+			// blob is loaded.
 			this.Reset();
+			this.FCachedKey = SBUtils.__Global.EmptyArray();
 			// The raw buffer is kept even if parsing throws below, so Save returns whatever was
 			// last loaded.
 			this.FEnvelopedData = SBUtils.__Global.CloneArray(Buffer);
