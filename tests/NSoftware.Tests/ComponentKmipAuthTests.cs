@@ -395,5 +395,29 @@ namespace NSoftware.Tests
 			Assert.Single(copy);
 			Assert.Equal("id-2", copy[0].UniqueIdentifier);
 		}
+
+		// Compose and the fields are protected: a subclass reaches them.
+		class BasicDCToken : SBDCAuth.TElBasicDCAuthToken
+		{
+			public void Set(byte[] tbs, byte[] signature) { Compose(tbs, 28932, signature); }
+			public byte[] Tbs => FTBS;
+			public byte[] HashAlgorithm => FHashAlgorithm;
+		}
+
+		[Fact]
+		public void BasicDCAuthTokenReadsBackTheTbsItSaved()
+		{
+			// the TBS request is a whole SEQUENCE { INTEGER 0, OCTET STRING }, as the authenticator builds it
+			byte[] tbs = Convert.FromHexString("3009020100040401020304");
+			var saved = new BasicDCToken();
+			saved.Set(tbs, new byte[] { 5, 6, 7, 8 });
+			var ms = new System.IO.MemoryStream();
+			saved.SaveToStream(ms);
+			ms.Position = 0;
+			var loaded = new BasicDCToken();
+			loaded.LoadFromStream(ms);
+			Assert.Equal(tbs, loaded.Tbs);
+			Assert.Equal(saved.HashAlgorithm, loaded.HashAlgorithm);
+		}
 	}
 }
