@@ -460,4 +460,21 @@ public class CryptoMoreTests
 		Assert.Equal("9ACC237DFF16D76C20EF7C919E3A7509", Convert.ToHexString(ct));
 		Assert.Equal("0123456789ABCDEFFEDCBA9876543210", Convert.ToHexString(Run(cam, ct, false)));
 	}
+
+	[Fact]
+	public void RabbitTakesAnEightByteIvAndGivesTheRfc4503Keystream()
+	{
+		// RFC 4503 A.2: zero key, zero 64-bit IV; the first 16 keystream bytes, listed there in
+		// reverse byte order, are C6A7275EF85495D87CCD5D376705B7ED. Rabbit runs through the
+		// 16-byte block interface, so ECB over zeros gives the keystream.
+		TElSymmetricKeyMaterial km = new TElSymmetricKeyMaterial();
+		km.Key = new byte[16];
+		km.IV = new byte[8];
+		TElSymmetricCrypto rabbit = new TElSymmetricCrypto(28705, TSBSymmetricCryptoMode.cmECB);
+		rabbit.KeyMaterial = km;
+		rabbit.Padding = TSBSymmetricCipherPadding.cpNone;
+		byte[] ks = Run(rabbit, new byte[16], true);
+		Array.Reverse(ks);
+		Assert.Equal("C6A7275EF85495D87CCD5D376705B7ED", Convert.ToHexString(ks));
+	}
 }
