@@ -1337,9 +1337,9 @@ namespace SBCryptoProvBuiltInPKI
 		}
 		
 		/// <summary>
-		/// Domain parameters, d, QX and QY must all match by length and content, plus FQ in raw
-		/// mode. Source values come through GetKeyProp, so a missing part on both sides compares
-		/// equal.
+		/// Domain parameters, d (unless PublicOnly), QX and QY must all match by length and content,
+		/// plus FQ in raw mode. Source values come through GetKeyProp, so a missing part on both
+		/// sides compares equal.
 		/// </summary>
 		public override bool Equals(TElCustomCryptoKey Source, bool PublicOnly, TElCPParameters Params = null)
 		{
@@ -1367,7 +1367,7 @@ namespace SBCryptoProvBuiltInPKI
 				B = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Y, null);
 				result = ((result && (FDomainParameters.Y != null?FDomainParameters.Y.Length:0) == (B != null?B.Length:0)) && SBUtils.__Global.CompareMem(FDomainParameters.Y, 0, B, 0, (FDomainParameters.Y != null?FDomainParameters.Y.Length:0)));
 				B = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_D, null);
-				result = ((result && (FD != null?FD.Length:0) == (B != null?B.Length:0)) && SBUtils.__Global.CompareMem(FD, 0, B, 0, (FD != null?FD.Length:0)));
+				result = result && (PublicOnly || (((FD != null?FD.Length:0) == (B != null?B.Length:0)) && SBUtils.__Global.CompareMem(FD, 0, B, 0, (FD != null?FD.Length:0))));
 				B = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QX, null);
 				result = ((result && (FQX != null?FQX.Length:0) == (B != null?B.Length:0)) && SBUtils.__Global.CompareMem(FQX, 0, B, 0, (FQX != null?FQX.Length:0)));
 				B = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QY, null);
