@@ -532,10 +532,8 @@ namespace SBCryptoProvBuiltInPKI
 				if (key.Algorithm != Source.Algorithm)
 					return  Result;
 				Result = true;
-				// P is compared over this key's length only, with no length check, unlike the
-				// fields that follow.
 				b = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_P);
-				Result = Result && SBUtils.__Global.CompareMem(FP, 0, b, 0, ((FP == null)?0:((System.Array) FP).Length));
+				Result = Result && (((FP == null)?0:((System.Array) FP).Length) == ((b == null)?0:((System.Array) b).Length)) && SBUtils.__Global.CompareMem(FP, 0, b, 0, ((FP == null)?0:((System.Array) FP).Length));
 				b = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_Q);
 				Result = Result && (((FQ == null)?0:((System.Array) FQ).Length) == ((b == null)?0:((System.Array) b).Length)) && SBUtils.__Global.CompareMem(FQ, 0, b, 0, ((FQ == null)?0:((System.Array) FQ).Length));
 				b = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_A);
@@ -578,7 +576,7 @@ namespace SBCryptoProvBuiltInPKI
 					return  Result;
 				Result = true;
 				b = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_P);
-				Result = Result && SBUtils.__Global.CompareMem(FP, 0, b, 0, ((FP == null)?0:((System.Array) FP).Length));
+				Result = Result && (((FP == null)?0:((System.Array) FP).Length) == ((b == null)?0:((System.Array) b).Length)) && SBUtils.__Global.CompareMem(FP, 0, b, 0, ((FP == null)?0:((System.Array) FP).Length));
 				b = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_Q);
 				Result = Result && (((FQ == null)?0:((System.Array) FQ).Length) == ((b == null)?0:((System.Array) b).Length)) && SBUtils.__Global.CompareMem(FQ, 0, b, 0, ((FQ == null)?0:((System.Array) FQ).Length));
 				b = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_A);
