@@ -648,6 +648,8 @@ namespace SBCryptoProvBuiltInPKI
 
                 SrcV = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_P, null);
                 if (Result)
+                    Result = FP.Length == (SrcV != null ? SrcV.Length : 0);
+                if (Result)
                     Result = SBUtils.__Global.CompareMem(FP, 0, SrcV, 0,  FP.Length);
 
                 SrcV = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_Q, null);
@@ -698,6 +700,8 @@ namespace SBCryptoProvBuiltInPKI
                 Result = true;
 
                 SrcV = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DSA_P, null);
+                if (Result)
+                    Result = FP.Length == (SrcV != null ? SrcV.Length : 0);
                 if (Result)
                     Result = SBUtils.__Global.CompareMem(FP, 0, SrcV, 0,  FP.Length);
 
