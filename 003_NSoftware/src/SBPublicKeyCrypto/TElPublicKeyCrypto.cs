@@ -662,9 +662,12 @@ namespace SBPublicKeyCrypto
 				SigCount = (int)(SigStream.Length - SigStream.Position);
 			}
 			SBUtils.__Global.SetLength(ref Buffer, SigCount);
-			// The signature is decoded with SigCount as its length whatever Read returned.
-			SigStream.Read(Buffer, 0, SigCount);
-			DecodeInput(Buffer, 0, SigCount);
+			// The signature is read until SigCount bytes have arrived or the stream ends, and only
+			// the bytes read are decoded.
+			TmpSize = 0;
+			while ((TmpSize < SigCount) && ((FullRead = SigStream.Read(Buffer, TmpSize, SigCount - TmpSize)) > 0))
+				TmpSize += FullRead;
+			DecodeInput(Buffer, 0, TmpSize);
 			if (!FInputIsHash && FInputEncoding == TSBPublicKeyCryptoEncoding.pkeBase64)
 			{
 				SBEncoding.__Global.B64InitializeDecoding(ref FInB64Ctx);
