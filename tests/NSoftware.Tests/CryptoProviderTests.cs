@@ -56,4 +56,50 @@ public class CryptoProviderTests
 		crypto.SignDetached(data, 0, data.Length, ref sig, 0, ref size);
 		Assert.Equal(SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrSuccess, crypto.VerifyDetached(data, 0, data.Length, sig, 0, size));
 	}
+
+	[Fact]
+	public void Poly1305TagCoversTheWholeMessageFedInChunksAndAfterReset()
+	{
+		// RFC 8439 section 2.5.2.
+		SBHashFunction.TElHMACKeyMaterial key = new SBHashFunction.TElHMACKeyMaterial();
+		key.Key = Convert.FromHexString("85d6be7857556d337f4452fe42d506a80103808afb0db2fd4abff6af4149f51b");
+		byte[] msg = Encoding.ASCII.GetBytes("Cryptographic Forum Research Group");
+		SBHashFunction.TElHashFunction mac = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_MAC_POLY1305, key);
+		mac.Update(msg, 0, 10);
+		mac.Update(msg, 10, msg.Length - 10);
+		Assert.Equal("a8061dc1305136c6c22b8baf0c0127a9", Convert.ToHexString(mac.Finish()).ToLowerInvariant());
+		mac.Reset();
+		mac.Update(msg);
+		Assert.Equal("a8061dc1305136c6c22b8baf0c0127a9", Convert.ToHexString(mac.Finish()).ToLowerInvariant());
+	}
+
+	[Fact]
+	public void BuiltInProviderVerifiesADetachedRsaSignature()
+	{
+		SBCryptoProvBuiltIn.TElBuiltInCryptoProvider prov = new SBCryptoProvBuiltIn.TElBuiltInCryptoProvider();
+		SBCryptoProv.TElCustomCryptoKey key = prov.CreateKey(SBConstants.__Global.SB_ALGORITHM_PK_RSA, 0);
+		key.Generate(1024);
+		int alg = SBConstants.__Global.SB_ALGORITHM_PK_RSA;
+		byte[] data = Encoding.ASCII.GetBytes("certificate request body");
+		byte[] sig = null;
+		int size = 0;
+		prov.Sign(alg, key, true, data, 0, data.Length, ref sig, 0, ref size);
+		sig = new byte[size];
+		prov.Sign(alg, key, true, data, 0, data.Length, ref sig, 0, ref size);
+		Assert.Equal(SBCryptoProv.__Global.SB_VR_SUCCESS, prov.VerifyDetached(alg, key, data, 0, data.Length, sig, 0, size));
+		data[0] ^= 1;
+		Assert.Equal(SBCryptoProv.__Global.SB_VR_INVALID_SIGNATURE, prov.VerifyDetached(alg, key, data, 0, data.Length, sig, 0, size));
+	}
+
+	[Fact]
+	public void BuiltInRsaPublicCopyHoldsNoPrivateExponentAndEqualsTheKeyOnPublicParts()
+	{
+		SBCryptoProvBuiltIn.TElBuiltInCryptoProvider prov = new SBCryptoProvBuiltIn.TElBuiltInCryptoProvider();
+		SBCryptoProv.TElCustomCryptoKey key = prov.CreateKey(SBConstants.__Global.SB_ALGORITHM_PK_RSA, 0);
+		key.Generate(1024);
+		SBCryptoProv.TElCustomCryptoKey pub = key.ClonePublic();
+		Assert.Empty(pub.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_RSA_D, null));
+		Assert.True(key.Equals(pub, true));
+		Assert.False(key.Equals(pub, false));
+	}
 }
