@@ -149,5 +149,21 @@ namespace NSoftware.Tests
 			Assert.Equal("", jar.GetCookiesForURL("http://shop.example.org/other", false, out fmt));
 			Assert.Equal("", jar.GetCookiesForURL("http://example.com/app/cart", false, out fmt));
 		}
+
+		[Fact]
+		public void CookieWithoutDomainStaysOnItsHostAndDomainCookiesStayInTheirDomain()
+		{
+			SBCookieMgr.TElCookieManager jar = new SBCookieMgr.TElCookieManager();
+			SBStringList.TElStringList set = new SBStringList.TElStringList();
+			set.Add("sid=abc123");
+			set.Add("lang=en; Domain=example.org");
+			jar.SetCookiesForURL("http://shop.example.org/", set, DateTime.UtcNow, SBCookieMgr.__Global.cfUndefined);
+			int fmt;
+			string sub = jar.GetCookiesForURL("http://eu.shop.example.org/", false, out fmt);
+			Assert.Contains("lang=en", sub);
+			Assert.DoesNotContain("sid=", sub);
+			Assert.Contains("lang=en", jar.GetCookiesForURL("http://example.org/", false, out fmt));
+			Assert.Equal("", jar.GetCookiesForURL("http://www.test.io/", false, out fmt));
+		}
 	}
 }
