@@ -274,24 +274,6 @@ public partial class KMIPClientCore : sbx200kg
 
     protected sbx200ab externalCrypto;
 
-    private static byte[] AppendBytes(byte[] first, byte[] second)
-    {
-        int firstLength = first != null ? first.Length : 0;
-        int secondLength = second != null ? second.Length : 0;
-        byte[] result = new byte[firstLength + secondLength];
-        if (firstLength > 0)
-        {
-            Buffer.BlockCopy(first, 0, result, 0, firstLength);
-        }
-        
-        if (secondLength > 0)
-        {
-            Buffer.BlockCopy(second, 0, result, firstLength, secondLength);
-        }
-        
-        return result;
-    }
-
     private static void FreeObject<T>(ref T value) where T : class
     {
         object obj = value;
@@ -1217,7 +1199,7 @@ public partial class KMIPClientCore : sbx200kg
         if (response.ResultStatus == SBKMIPCommon.TSBKMIPResultStatus.rsSuccess)
         {
             correlationValue = SBUtils.__Global.CloneArray(response.CorrelationValue);
-            resultData = AppendBytes(resultData, response.Data);
+            resultData = SBUtils.__Global.SBConcatArrays(resultData, response.Data);
         }
         else
         {
@@ -1231,7 +1213,7 @@ public partial class KMIPClientCore : sbx200kg
         if (response.ResultStatus == SBKMIPCommon.TSBKMIPResultStatus.rsSuccess)
         {
             correlationValue = SBUtils.__Global.CloneArray(response.CorrelationValue);
-            resultData = AppendBytes(resultData, response.Data);
+            resultData = SBUtils.__Global.SBConcatArrays(resultData, response.Data);
         }
         else
         {
