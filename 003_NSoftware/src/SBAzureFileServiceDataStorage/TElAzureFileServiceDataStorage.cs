@@ -1556,14 +1556,7 @@ namespace SBAzureFileServiceDataStorage
 				Params.Add("comp=range");
 				while (!LastBlock)
 				{
-					int ReadNow;
-					ReadCount = 0;
-					do
-					{
-						ReadNow = Stream.Read(Block, ReadCount, 4 * 65536 - ReadCount);
-						ReadCount = ReadCount + ReadNow;
-					}
-					while (ReadNow > 0 && ReadCount < 4 * 65536);
+					ReadCount = SBStreams.__Global.StreamRead(Stream, ref Block, 0, 4 * 65536);
 					// A stream that is empty or already at its end sends no ranges, which leaves a
 					// file of the declared length with no data written.
 					if (ReadCount == 0)

@@ -541,11 +541,7 @@ namespace SBCryptoProvBuiltIn {
 			SBUtils.__Global.SetLength(ref Buf, (int)Data.Length);
 			try
 			{
-				int Len = Buf != null ? ((Array)Buf).Length : 0;
-				int Total = 0;
-				int N;
-				while (Total < Len && (N = Data.Read(Buf, Total, Len - Total)) > 0)
-					Total += N;
+				SBStreams.__Global.StreamRead(Data, ref Buf, 0, Buf != null ? ((Array)Buf).Length : 0);
 				// The overload below copies the bytes, so releasing Buf afterwards does not touch
 				// the stored data.
 				PutData(Buf, 0, Buf != null ? ((Array)Buf).Length : 0);

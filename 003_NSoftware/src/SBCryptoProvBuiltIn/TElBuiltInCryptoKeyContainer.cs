@@ -1482,10 +1482,7 @@ namespace SBCryptoProvBuiltIn
 			{
 				// Read is repeated until the buffer is full or the stream ends. The buffer is then
 				// trimmed to the bytes actually read.
-				int LRead = 0, LChunk;
-				while ((LRead < (LObjData == null ? 0 : LObjData.Length)) && ((LChunk = Stream.Read(LObjData, LRead, LObjData.Length - LRead)) > 0))
-					LRead += LChunk;
-				SBUtils.__Global.SetLength(ref LObjData, LRead);
+				SBUtils.__Global.SetLength(ref LObjData, SBStreams.__Global.StreamRead(Stream, ref LObjData, 0, (LObjData == null ? 0 : LObjData.Length)));
 				result = AddObject(ObjectType, LObjData, 0, (LObjData == null ? 0 : LObjData.Length), Params);
 			}
 			finally

@@ -679,14 +679,7 @@ namespace SBCryptoProvBuiltInPKI {
                 SBUtils.__Global.SetLength(ref SigBuf, SigCount);
                 // Reads until SigCount bytes have arrived or the stream ends. Only the bytes
                 // actually read are passed on.
-                int SigRead = 0;
-                while (SigRead < SigCount) {
-                    n = SigStream.Read(SigBuf, SigRead, SigCount - SigRead);
-                    if (n <= 0) {
-                        break;
-                    }
-                    SigRead += n;
-                }
+                int SigRead = SBStreams.__Global.StreamRead(SigStream, ref SigBuf, 0, SigCount);
                 VerifyInit(true, SigBuf, 0, SigRead);
                 try {
                     // Same chunking as the other stream methods: up to 4096 bytes per read,

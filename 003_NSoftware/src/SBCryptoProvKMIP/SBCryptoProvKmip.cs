@@ -329,10 +329,7 @@ internal class TElKMIPCryptoObject : TElCustomCryptoObject
 		SBUtils.__Global.SetLength(ref dataValue, (int)(Data.Length));
 		try
 		{
-			int len = dataValue != null ? dataValue.Length : 0, done = 0, got;
-			while ((done < len) && ((got = Data.Read(dataValue, done, len - done)) > 0))
-				done += got;
-			PutData(dataValue, 0, done);
+			PutData(dataValue, 0, SBStreams.__Global.StreamRead(Data, ref dataValue, 0, dataValue != null ? dataValue.Length : 0));
 		} finally
 		{
 			SBUtils.__Global.ReleaseArray(ref dataValue);

@@ -293,9 +293,7 @@ namespace SBCryptoProvKMIP
 			{
 				// Read is repeated until the buffer is full or the stream ends, and only the bytes
 				// read are stored.
-				int _len = _buf != null ? _buf.Length : 0, _done = 0, _got;
-				while ((_done < _len) && ((_got = Stream.Read(_buf, _done, _len - _done)) > 0))
-					_done += _got;
+				int _done = SBStreams.__Global.StreamRead(Stream, ref _buf, 0, _buf != null ? _buf.Length : 0);
 				TElKMIPCryptoKeyContainer tempVar = this;
 				return tempVar.AddObject(ObjectType, _buf, 0, _done, Params);
 			}

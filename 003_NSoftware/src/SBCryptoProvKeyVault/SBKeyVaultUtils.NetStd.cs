@@ -742,16 +742,7 @@ namespace SBCryptoProvKeyVault
 		{
 			byte[] buffer = null;
 			SBUtils.Unit.SetLength(ref buffer, (int)Count);
-			int total = 0;
-			while (total < (int)Count)
-			{
-				int read = Stream.Read(buffer, total, (int)Count - total);
-				if (read <= 0)
-				{
-					break;
-				}
-				total += read;
-			}
+			int total = SBStreams.__Global.StreamRead(Stream, ref buffer, 0, (int)Count);
 			string result = AddObject(ObjectType, buffer, 0, total, Params);
 			SBUtils.Unit.ReleaseArray(ref buffer);
 			return result;

@@ -376,10 +376,7 @@ internal class TElPKCS11CryptoObject : TElCustomCryptoObject
 			// Reads the whole stream from its current position using Data.Length. The cast to int
 			// limits this to 2 GB.
 			SBUtils.__Global.SetLength(ref Buf, (int)(Data.Length - Data.Position));
-			int total = 0, n;
-			while (total < (Buf == null ? 0 : Buf.Length) && (n = Data.Read(Buf, total, Buf.Length - total)) > 0)
-				total += n;
-			PutData(Buf, 0, total);
+			PutData(Buf, 0, SBStreams.__Global.StreamRead(Data, ref Buf, 0, Buf == null ? 0 : Buf.Length));
 		}
 		finally 
 		{

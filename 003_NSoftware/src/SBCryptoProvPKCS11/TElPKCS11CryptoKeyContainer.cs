@@ -1070,10 +1070,7 @@ namespace SBCryptoProvPKCS11
             {
                 // Reads until the buffer is full or the stream ends, and stores only the bytes
                 // actually read.
-                int Len = ((Data) != null ? ((System.Array)Data).Length : 0);
-                int Done = 0, Got;
-                while ((Done < Len) && ((Got = Stream.Read(Data, Done, Len - Done)) > 0))
-                    Done += Got;
+                int Done = SBStreams.__Global.StreamRead(Stream, ref Data, 0, ((Data) != null ? ((System.Array)Data).Length : 0));
                 return AddObject(ObjectType, Data, 0, Done, Params);
             }
             finally

@@ -175,15 +175,7 @@ public class TElDCJSONEncoding : TElDCEncoding {
             byte[] b = null;
             if (Count > 0) {
                 b = new byte[Count];
-                int r = 0;
-                int n = 0;
-                while (r < Count) {
-                    n = Stream.Read(b, r, Count - r);
-                    if (n <= 0) {
-                        break;
-                    }
-                    r += n;
-                }
+                int r = SBStreams.__Global.StreamRead(Stream, ref b, 0, Count);
                 if (r < Count) {
                     Array.Resize(ref b, r);
                 }

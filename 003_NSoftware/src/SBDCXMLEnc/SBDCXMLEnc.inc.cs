@@ -94,9 +94,7 @@ public class TElDCXMLEncoding : TElDCEncoding
 			if (Count > 0)
 			{
 				byte[] Buf = new byte[Count];
-				int Done = 0, Got;
-				while ((Done < Count) && ((Got = Stream.Read(Buf, Done, Count - Done)) > 0))
-					Done += Got;
+				int Done = SBStreams.__Global.StreamRead(Stream, ref Buf, 0, Count);
 				Stream = new System.IO.MemoryStream(Buf, 0, Done);
 			}
 			Doc.LoadFromStream(Stream, false, 4, "utf-8", false);

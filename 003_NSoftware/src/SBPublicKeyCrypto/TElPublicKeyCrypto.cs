@@ -664,9 +664,7 @@ namespace SBPublicKeyCrypto
 			SBUtils.__Global.SetLength(ref Buffer, SigCount);
 			// The signature is read until SigCount bytes have arrived or the stream ends, and only
 			// the bytes read are decoded.
-			TmpSize = 0;
-			while ((TmpSize < SigCount) && ((FullRead = SigStream.Read(Buffer, TmpSize, SigCount - TmpSize)) > 0))
-				TmpSize += FullRead;
+			TmpSize = SBStreams.__Global.StreamRead(SigStream, ref Buffer, 0, SigCount);
 			DecodeInput(Buffer, 0, TmpSize);
 			if (!FInputIsHash && FInputEncoding == TSBPublicKeyCryptoEncoding.pkeBase64)
 			{

@@ -52,8 +52,9 @@ namespace SBStreams
 			return m.ToArray();
 		}
 
-		/// <summary>Reads up to Count bytes into Buffer at Offset (growing Buffer when it is too short).</summary>
-		public static void StreamRead(Stream S, ref byte[] Buffer, int Offset, int Count)
+		/// <summary>Reads up to Count bytes into Buffer at Offset (growing Buffer when it is too short),
+		/// repeating Read until Count bytes arrive or the stream ends; returns the number read.</summary>
+		public static int StreamRead(Stream S, ref byte[] Buffer, int Offset, int Count)
 		{
 			if (Buffer == null || Buffer.Length < Offset + Count)
 				SBUtils.__Global.SetLength(ref Buffer, Offset + Count);
@@ -64,6 +65,7 @@ namespace SBStreams
 				if (r <= 0) break;
 				done += r;
 			}
+			return done;
 		}
 
 		public static void StreamWrite(Stream S, byte[] Buffer)
