@@ -154,7 +154,7 @@ namespace SBDataStorageUtils
             if ((MetadataLocation == TSBProtectedObjectMetadataLocation.omlEnd) && (SBUtils.__Global.GetLength(Metadata) > 0))
             {
                 CombinedCopyLength = SBUtils.__Global.GetLength(Metadata);
-                SBUtils.__Global.GetBytes32((uint)CombinedCopyLength, ref C, 0);
+                SBUtils.__Global.GetBytes32((uint)CombinedCopyLength, ref D, 0);
                 SBUtils.__Global.SBMove(Metadata, 0, D, 4, SBUtils.__Global.GetLength(Metadata));
             }
             FPostfix = D;
@@ -304,7 +304,17 @@ namespace SBDataStorageUtils
                         }
                     }
                     P = (int)SBUtils.__Global.Min((K + FDocLen) - FWritten, Count);
-                    FSourceStream.Read(Buffer, O, P);
+                    F = 0;
+                    while (F < P)
+                    {
+                        int R = FSourceStream.Read(Buffer, O + F, P - F);
+                        if (R <= 0)
+                        {
+                            break;
+                        }
+                        F = F + R;
+                    }
+                    P = F;
                     if ((P > 0) && (FOnObjectWrite != null))
                     {
                         FOnObjectWrite(this, Buffer, O, P);
