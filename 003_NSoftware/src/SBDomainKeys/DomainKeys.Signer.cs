@@ -202,24 +202,11 @@ namespace SBDomainKeys
                 while (i <= (BodyParts.Count - 1))
                 {
                     line = new StringBuilder(BodyParts[i]);
-                    // Runs once, at the first non-empty line. It adds an extra CRLF to the body
-                    // hash ahead of that line and counts it as 2 bytes toward the limit. If those
-                    // 2 bytes would pass the limit, nothing more of the body is hashed.
+                    // Runs once, at the first non-empty line, and only records that such a line
+                    // has been seen.
                     if ((line.Length > 0) && (!HashEmptyLines))
                     {
-                        if (!SBMath.__Global.LNull(FBodyHashLimit))
-                        {
-                            SBMath.__Global.LInit(ref realSize, "2");
-                            SBMath.__Global.LAdd(realSize, FBodyHashDone, ref realSize);
-                            if (SBMath.__Global.LGreater(realSize, FBodyHashLimit))
-                            {
-                                break;
-                            }
-                            SBMath.__Global.LInit(ref realSize, "2");
-                            SBMath.__Global.LAdd(realSize, FBodyHashDone, ref FBodyHashDone);
-                        }
                         HashEmptyLines = true;
-                        HashEmptyLine(true);
                     }
                     // Every line, empty ones included, is hashed with CRLF after the first
                     // non-empty line has been seen.
@@ -301,9 +288,9 @@ namespace SBDomainKeys
                 for (i = 1, j = 0; i < Result.Count; j++, i++)
                 {
                     // Joins continuation lines (starting with tab or space) onto the field line
-                    // above, putting back the CRLF that the split removed. The last line is never
-                    // merged, because i stops before Count - 1.
-                    while ((i < (Result.Count - 1)) && (!SBStrUtils.__Global.StringIsEmpty(Result[i])))
+                    // above, putting back the CRLF that the split removed. The last line is
+                    // merged as well.
+                    while ((i < Result.Count) && (!SBStrUtils.__Global.StringIsEmpty(Result[i])))
                     {
                         ch = Result[i][0];
                         if ((ch != '\t') && (ch != ' '))
@@ -335,7 +322,7 @@ namespace SBDomainKeys
                             else
                             {
                                 tempString = SBStrUtils.__Global.StringToLower(tempString1) +
-                                    __Global.RemoveWhiteSpaces(SBStrUtils.__Global.StringTrimStart(SBStrUtils.__Global.StringSubstring(tempString, tempString1.Length + 1, tempString.Length))) + "\r\n";
+                                    __Global.RemoveWhiteSpaces(SBStrUtils.__Global.StringTrimStart(SBStrUtils.__Global.StringSubstring(tempString, tempString1.Length, tempString.Length))) + "\r\n";
                             }
                             AddHash(SBUtils.__Global.BytesOfString(tempString), false);
                             Result.RemoveAt(i);
@@ -921,27 +908,28 @@ namespace SBDomainKeys
         /// </summary>
         public bool SetPrivateKey(byte[] Buffer)
         {
-            byte[] PrivateExponent = null;
             ClearPrivateKey();
-            // Size calculation.
+            // Size calculation. DecodePrivateKey gives the modulus, then the public exponent,
+            // then the private exponent.
             int ModulusSize, PrivateExponentSize, PublicExponentSize;
             ModulusSize = 0; PrivateExponentSize = 0; PublicExponentSize = 0;
             byte[] nilArray = SBUtils.__Global.EmptyArray();
             SBRSA.__Global.DecodePrivateKey(Buffer,
                 ref nilArray, ref ModulusSize,
-                ref nilArray, ref PrivateExponentSize,
-                ref nilArray, ref PublicExponentSize);
+                ref nilArray, ref PublicExponentSize,
+                ref nilArray, ref PrivateExponentSize);
             // A buffer that gives any zero size is rejected before allocating.
             if (ModulusSize <= 0 || PublicExponentSize <= 0 || PrivateExponentSize <= 0)
             {
                 return false;
             }
             FKeyModulus = new byte[ModulusSize];
-            FKeyExponent = new byte[PublicExponentSize];
+            FKeyExponent = new byte[PrivateExponentSize];
+            byte[] PublicExponent = new byte[PublicExponentSize];
             if (!SBRSA.__Global.DecodePrivateKey(Buffer,
                 ref FKeyModulus, ref ModulusSize,
-                ref PrivateExponent, ref PrivateExponentSize,
-                ref FKeyExponent, ref PublicExponentSize))
+                ref PublicExponent, ref PublicExponentSize,
+                ref FKeyExponent, ref PrivateExponentSize))
             {
                 ClearPrivateKey();
                 return false;
