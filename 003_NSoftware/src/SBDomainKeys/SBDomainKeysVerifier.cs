@@ -13,6 +13,7 @@ namespace SBDomainKeys
 		private TElDKSignature[] FSignatures;
 
 		private int FEmptyLines;
+		private int[] FSigEmptyLines;
 		private short FState;
 
 		private SBMIME.TElMessageHeader FParsedHeader;
@@ -122,9 +123,9 @@ namespace SBDomainKeys
 									// is then the lowercased name, the value with whitespace runs
 									// collapsed, and a CRLF.
 									ss = __Global.RemoveWhiteSpaces(SBStrUtils.__Global.StringSubstring(ss, ( fname_w_col!=null ? fname_w_col.Length : 0 ) +1));
-									// Indexing ss[0] assumes the value left after canonicalization
-									// is not empty.
-									if (ss[0] == ' ')
+									// A leading space left after canonicalization is dropped; an
+									// empty value is kept as is.
+									if (!SBStrUtils.__Global.StringIsEmpty(ss) && ss[0] == ' ')
 										ss = SBStrUtils.__Global.StringSubstring(ss, 1);
 
 									ss = SBStrUtils.__Global.StringTrim(SBStrUtils.__Global.StringToLower(fname_w_col)) + ss + "\r\n";
@@ -190,7 +191,7 @@ namespace SBDomainKeys
 					else
 					{
 						s = __Global.RemoveWhiteSpaces(SBStrUtils.__Global.StringSubstring(JoinedHeader[i], ( fname_w_col!=null ? fname_w_col.Length : 0 ) +1, ( JoinedHeader[i]!=null ? JoinedHeader[i].Length : 0 )));
-						if (s[0] == ' ')
+						if (!SBStrUtils.__Global.StringIsEmpty(s) && s[0] == ' ')
 							s = SBStrUtils.__Global.StringSubstring(s, 1, s.Length);
 
 						s = __Global.LowerCase(fname_w_col) + s;
@@ -430,6 +431,7 @@ namespace SBDomainKeys
 					i++;
 				} while (i != k);
 			}
+			FSigEmptyLines = new int[FSignatures.Length];
 			FState = TSBDomainKeysVerifierState.sdkvsafter_header;
 
 			result = 0;
@@ -496,11 +498,11 @@ namespace SBDomainKeys
 			{
 				if (SBStrUtils.__Global.StringIsEmpty(NormalizedLine))
 				{
-					FEmptyLines++;
+					FSigEmptyLines[SignatureIndex]++;
 				}
 				else
 				{
-					while (FEmptyLines > 0)
+					while (FSigEmptyLines[SignatureIndex] > 0)
 					{
 						// With a body length limit, an empty line is hashed only if its two bytes
 						// still fit under the limit; the count is cleared either way.
@@ -518,7 +520,7 @@ namespace SBDomainKeys
 						else
 							HashEmptyLine(FSignatures[SignatureIndex], true);
 						
-						FEmptyLines--;
+						FSigEmptyLines[SignatureIndex]--;
 					}
 					
 					// The names are swapped: SLSimple holds the whitespace-collapsed line used for
@@ -601,7 +603,7 @@ namespace SBDomainKeys
 			// Stays 7 if a read returns no data before the end of the stream.
 			result = 7;
 
-			FState = TSBDomainKeysVerifierState.sdkvsafter_init;
+			Reset();
 
 			POS = Stream.Position;
 			hdr = new SBStringList.TElStringList();
