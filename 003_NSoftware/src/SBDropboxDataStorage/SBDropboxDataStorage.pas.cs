@@ -560,6 +560,7 @@ namespace SBDropboxDataStorage
 				else
 					_.DSSetSecMetadata(SecMetadata, Result, null);
 			}
+			_.DSFinishOperation(TSBDataStorageOperation.dsoCopy);
 			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone && Result != null)
 			{
 				SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, _.InternalObjectID, "Cloud", "SBDropboxDataStorage", "TElDropboxDataStorage", "DSRawCopyObject", "Result Name: " + Result.Name);
