@@ -59,10 +59,10 @@ namespace SBDropboxDataStorage
 					SBUtils.__Global.FreeAndNil(ref StreamRef);
 					mstream = (MemoryStream)StreamRef;
 				}
-				if (Obj != null)
+				if (Obj is TElDropboxDataStorageFile)
 				{
-					// This cast assumes a non-null Obj is a file object, which the path selection
-					// above guarantees.
+					// Only a file object keeps a cached copy of the metadata; other objects, such
+					// as folders, have none to update.
 					SBUtils.__Global.ReleaseArray(ref (Obj as TElDropboxDataStorageFile).FSecMetadata);
 					(Obj as TElDropboxDataStorageFile).FSecMetadata = SBUtils.__Global.CloneArray(SecMetadata);
 				}
@@ -73,7 +73,7 @@ namespace SBDropboxDataStorage
 				Object EntryRef = Entry;
 				SBUtils.__Global.FreeAndNil(ref EntryRef);
 				Entry = (TElDropboxDataStorageFileSystemObject)EntryRef;
-				if (Obj != null)
+				if (Obj is TElDropboxDataStorageFile)
 				{
 					SBUtils.__Global.SetLength(ref (Obj as TElDropboxDataStorageFile).FSecMetadata, 0);
 				}
@@ -351,8 +351,8 @@ namespace SBDropboxDataStorage
 
 		/// <summary>
 		/// Maps an object path to its metadata file path. Examples with extension "md" and dir name
-		/// "meta": colocated "/a/b.txt" gives "/a/b.txt.md"; subdir gives "/a/metab.txt.md" because
-		/// the dir name is appended directly with no separator; metadata dir gives
+		/// "meta": colocated "/a/b.txt" gives "/a/b.txt.md"; subdir gives "/a/meta/b.txt.md";
+		/// metadata dir gives
 		/// "/meta/a/b.txt.md". Embedded mode yields an empty string.
 		/// </summary>
 		protected internal String ConstructMetadataPath(String Path)
@@ -389,7 +389,7 @@ namespace SBDropboxDataStorage
 					} break;
 					case TSBDropboxMetadataLocation.dmlMetadataSubdir:
 					{
-						Result = this.CanonicalizeFolderPath(SBStrUtils.__Global.SBExtractFilePath(Path)) + FMetadataDirName + SBStrUtils.__Global.SBExtractFileName(Path);
+						Result = this.CanonicalizeFolderPath(SBStrUtils.__Global.SBExtractFilePath(Path)) + FMetadataDirName + "/" + SBStrUtils.__Global.SBExtractFileName(Path);
 						if ((FMetadataExtension == null ? 0 : FMetadataExtension.Length) > 0)
 						{
 							Result = Result + "." + FMetadataExtension;
