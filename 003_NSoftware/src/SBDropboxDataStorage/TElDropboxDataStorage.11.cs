@@ -58,7 +58,7 @@ namespace SBDropboxDataStorage
 					// For the subdirectory and directory locations, the metadata entries come from
 					// MDObjList. The metadata folders that show up in ObjList are only hidden,
 					// never paired.
-					if (((Location == TSBDropboxMetadataLocation.dmlMetadataSubdir) || (Location == TSBDropboxMetadataLocation.dmlMetadataDir)) && this.FHideMetadataObjects)
+					if ((Location == TSBDropboxMetadataLocation.dmlMetadataSubdir) || (Location == TSBDropboxMetadataLocation.dmlMetadataDir))
 					{
 						if (this.FHideMetadataObjects)
 						{
