@@ -247,8 +247,8 @@ namespace SBDumper
 				}
 
 				// HasIncludeFilter only counts include rules reached before the loop stopped. If
-				// none was reached, the result becomes true.
-				if (!HasIncludeFilter)
+				// none was reached and no exclude rule matched, the result becomes true.
+				if (!HasIncludeFilter && Index >= FFilters.Count)
 				{
 					Result = true;
 				}
