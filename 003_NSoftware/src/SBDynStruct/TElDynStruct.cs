@@ -180,9 +180,9 @@ namespace SBDynStruct
 				try
 				{
 					Buf = SBUtils.__Global.ZeroArray(2);
-					// Unlike WriteInt and WriteInt64, a short is written high byte first.
-					Buf[0] = (byte)(Value >> 8);
-					Buf[1] = (byte)((int)Value & 255);
+					// Like WriteInt and WriteInt64, a short is written low byte first.
+					Buf[1] = (byte)((Value >> 8) & 255);
+					Buf[0] = (byte)((int)Value & 255);
 					WriteBuf(Buf);
 				}
 				finally
@@ -195,8 +195,8 @@ namespace SBDynStruct
 				try
 				{
 					Buf = SBUtils.__Global.ZeroArray(GetReadLen(2));
-					Buf[0] = (byte)(Value >> 8);
-					Buf[1] = (byte)((int)Value & 255);
+					Buf[1] = (byte)((Value >> 8) & 255);
+					Buf[0] = (byte)((int)Value & 255);
 					WriteBuf(Buf);
 				}
 				finally
@@ -337,7 +337,7 @@ namespace SBDynStruct
 			}
 			else
 			{
-				if (((Value != null) ? ((System.Array)Value).Length : 0) <= FMaxFieldLength)
+				if ((FAlignment != 1) && (((Value != null) ? ((System.Array)Value).Length : 0) <= FMaxFieldLength))
 				{
 					Arr = SBUtils.__Global.ZeroArray(FMaxFieldLength);
 				}
