@@ -1863,14 +1863,14 @@ namespace SBECCommon
 		}
 
 		/// <summary>
-		/// True when the buffer has at least one byte and that byte is 4 or 5. Null and empty
+		/// True when the buffer has at least one byte and that byte is 2 or 3. Null and empty
 		/// buffers give false. Only the first byte is examined; the rest is neither counted nor
 		/// checked.
 		/// </summary>
 		public static bool IsPointCompressed(byte[] Buffer)
 		{
 			int len = Buffer == null ? 0 : Buffer.Length;
-			bool result = len > 0 && (Buffer[0] == 4 || Buffer[0] == 5);
+			bool result = len > 0 && (Buffer[0] == 2 || Buffer[0] == 3);
 
 			return result;
 		}
