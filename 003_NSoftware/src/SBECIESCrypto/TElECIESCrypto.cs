@@ -649,7 +649,12 @@ namespace SBECIESCrypto {
 					}
 				}
 				// bufSize keeps the value from the last loop pass. With empty input it is still 0,
-				// which makes FinalizeEncryption answer a size query instead of writing output.
+				// so FinalizeEncryption is first asked for the size it needs.
+				if (bufSize == 0) {
+					outSize = 0;
+					FinalizeEncryption(ref outBuf, 0, ref outSize);
+					bufSize = outSize;
+				}
 				outSize = bufSize;
 				SBUtils.__Global.SetLength(ref outBuf, outSize);
 				FinalizeEncryption(ref outBuf, 0, ref outSize);
