@@ -197,7 +197,9 @@ namespace SBECMath {
 			if (F2mPIsZero(X, P)) {
 				SBMath.__Global.LCreate(out a);
 				try {
-					SBMath.__Global.LShlEx(ref a, (int) (SBMath.__Global.LBitCount(P) - 1));
+					// a starts as 1, so the shift gives the exponent 2^(m-1).
+					a.Digits[0] = 1;
+					SBMath.__Global.LShlEx(ref a, (int) (SBMath.__Global.LBitCount(P) - 2));
 					F2mPExp(B, a, P, ref Y, Field);
 					Result = true;
 				} finally {
