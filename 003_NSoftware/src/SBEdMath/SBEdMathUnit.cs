@@ -400,7 +400,6 @@ namespace SBEdMath
 			zs = new TSBFieldElement448[n << (t - 1)];
 			invzs = new TSBFieldElement448[n << (t - 1)];
 			multiples = new TSBGroupElement448_TwistedNiels[n << (t - 1)];
-			FTwistedNielsTable = multiples;
 
 			SBUtils.__Global.SetLength(ref FScalarAdjustments, 14 * 2); // 2 possibilities
 			// Builds the value 2^(N*T*S+1) - 1 across the words: every bit up to N*T*S is set by
@@ -555,6 +554,7 @@ namespace SBEdMath
 				}
 				while (i != TN);
 			}
+			FTwistedNielsTable = multiples;
 
 			// The result is all-ones when invzs[0] is nonzero, and 0 when the inversion produced
 			// zero.
@@ -576,13 +576,13 @@ namespace SBEdMath
 			FWnafBitsPre = tbits;
 			// The table has 2^tbits entries, and FWnafBitsPre records the size that
 			// SC448_RecodeWnaf must use as tableBits.
-			FWnaf = new TSBGroupElement448_TwistedNiels[1 << tbits];
+			TSBGroupElement448_TwistedNiels[] wnaf = new TSBGroupElement448_TwistedNiels[1 << tbits];
 			zs = new TSBFieldElement448[1 << tbits];
 			invzs = new TSBFieldElement448[1 << tbits];
 			__Global.GE448_TwistedExtensible_Copy(ref cur, FTwExtBasePoint);
 			__Global.GE448_TwistedExtensibleToTwistedPNiels(ref working, cur);
 			__Global.FE448_Copy(ref zs[0], working.Z);
-			__Global.GE448_TwistedNiels_Copy(ref FWnaf[0], working.N);
+			__Global.GE448_TwistedNiels_Copy(ref wnaf[0], working.N);
 
 			if (tbits > 0)
 			{
@@ -591,7 +591,7 @@ namespace SBEdMath
 				__Global.GE448_AddTwistedPNielsToTwistedExtensible(ref cur, working);
 				__Global.GE448_TwistedExtensibleToTwistedPNiels(ref working, cur);
 				__Global.FE448_Copy(ref zs[1], working.Z);
-				__Global.GE448_TwistedNiels_Copy(ref FWnaf[1], working.N);
+				__Global.GE448_TwistedNiels_Copy(ref wnaf[1], working.N);
 
 				buflen = (1 << tbits) - 1;
 				ii = 2;
@@ -603,7 +603,7 @@ namespace SBEdMath
 						__Global.GE448_AddTwistedPNielsToTwistedExtensible(ref cur, twice_working);
 						__Global.GE448_TwistedExtensibleToTwistedPNiels(ref working, cur);
 						__Global.FE448_Copy(ref zs[ii], working.Z);
-						__Global.GE448_TwistedNiels_Copy(ref FWnaf[ii], working.N);
+						__Global.GE448_TwistedNiels_Copy(ref wnaf[ii], working.N);
 						ii++;
 					}
 					while (ii != buflen);
@@ -618,19 +618,20 @@ namespace SBEdMath
 				buflen++;
 				do
 				{
-					__Global.FE448_Mul(ref output, FWnaf[ii].A, invzs[ii]);
+					__Global.FE448_Mul(ref output, wnaf[ii].A, invzs[ii]);
 					__Global.FE448_StrongReduce(ref output);
-					__Global.FE448_Copy(ref FWnaf[ii].A, output);
-					__Global.FE448_Mul(ref output, FWnaf[ii].B, invzs[ii]);
+					__Global.FE448_Copy(ref wnaf[ii].A, output);
+					__Global.FE448_Mul(ref output, wnaf[ii].B, invzs[ii]);
 					__Global.FE448_StrongReduce(ref output);
-					__Global.FE448_Copy(ref FWnaf[ii].B, output);
-					__Global.FE448_Mul(ref output, FWnaf[ii].C, invzs[ii]);
+					__Global.FE448_Copy(ref wnaf[ii].B, output);
+					__Global.FE448_Mul(ref output, wnaf[ii].C, invzs[ii]);
 					__Global.FE448_StrongReduce(ref output);
-					__Global.FE448_Copy(ref FWnaf[ii].C, output);
+					__Global.FE448_Copy(ref wnaf[ii].C, output);
 					ii++;
 				}
 				while (ii != buflen);
 			}
+			FWnaf = wnaf;
 			result = true;
 			return result;
 		}
@@ -646,9 +647,9 @@ namespace SBEdMath
 			}
 			__Global.GE448_Extensible_Copy(ref cur, FExtBasePoint);
 			// Entry i holds the base point doubled i times, for i from 0 to 447.
-			FDoubleExtensibleTable = new TSBGroupElement448_Extensible[448];
-			__Global.GE448_Extensible_Copy(ref FDoubleExtensibleTable[0], cur);
-			int arLastRIntoL = Length(FDoubleExtensibleTable) - 1;
+			TSBGroupElement448_Extensible[] doubles = new TSBGroupElement448_Extensible[448];
+			__Global.GE448_Extensible_Copy(ref doubles[0], cur);
+			int arLastRIntoL = Length(doubles) - 1;
 			i = 1;
 			if (i <= arLastRIntoL)
 			{
@@ -656,11 +657,12 @@ namespace SBEdMath
 				do
 				{
 					__Global.GE448_DoubleExtensible(ref cur);
-					__Global.GE448_Extensible_Copy(ref FDoubleExtensibleTable[i], cur);
+					__Global.GE448_Extensible_Copy(ref doubles[i], cur);
 					i++;
 				}
 				while (i != arLastRIntoL);
 			}
+			FDoubleExtensibleTable = doubles;
 		}
 
 		public TElFixedBaseTable448(TSBGroupElement448_Affine BasePoint)
