@@ -372,7 +372,7 @@ namespace SBEdMath
             FE448_Add(ref R.U, R.Y, R.Z);
             FE448_Add(ref R.Z, P.Z, P.X);
             FE448_Mul(ref R.Y, R.Z, P.Y);
-            FE448_Add(ref R.Z, P.Z, P.Y);
+            FE448_Sub(ref R.Z, P.Z, P.Y);
             FE448_Mul(ref R.X, R.Z, R.Y);
             FE448_Mul(ref R.T, R.X, R.U);
             FE448_Mul(ref R.Y, R.X, R.T);
@@ -823,18 +823,26 @@ namespace SBEdMath
         }
 
         /// <summary>
-        /// An idx at or past nin yields a zeroed point instead of reading beyond the table; the
-        /// index still selects an entry directly, so access timing can depend on idx.
+        /// An idx at or past nin yields a zeroed point instead of reading beyond the table; every
+        /// entry is read and conditionally swapped in, so access timing does not depend on idx.
         /// </summary>
         internal static void GE448_ConstantTimeLookupTwistedPNiels(ref TSBGroupElement448_TwistedProjectiveNiels OutP, TSBGroupElement448_TwistedProjectiveNiels[] InP, int nin, int idx)
         {
-            if (idx < nin)
+            TSBGroupElement448_TwistedProjectiveNiels tmp = new TSBGroupElement448_TwistedProjectiveNiels();
+            int i;
+            uint d;
+            uint swap;
+            GE448_TwistedProjectiveNiels_Zero(ref OutP);
+            for (i = 0; i < nin; i++)
             {
-                GE448_TwistedProjectiveNiels_Copy(ref OutP, InP[idx]);
-            }
-            else
-            {
-                GE448_TwistedProjectiveNiels_Zero(ref OutP);
+                GE448_TwistedProjectiveNiels_Copy(ref tmp, InP[i]);
+                d = (uint)(i ^ idx);
+                // FE448_CondSwap takes 0 or 1: 1 only for the entry at idx.
+                swap = ((d | (0u - d)) >> 31) ^ 1u;
+                FE448_CondSwap(ref OutP.N.A, ref tmp.N.A, swap);
+                FE448_CondSwap(ref OutP.N.B, ref tmp.N.B, swap);
+                FE448_CondSwap(ref OutP.N.C, ref tmp.N.C, swap);
+                FE448_CondSwap(ref OutP.Z, ref tmp.Z, swap);
             }
         }
     }
