@@ -502,9 +502,14 @@ public static bool GE448_Extensible_FromBytes(ref TSBGroupElement448_Extensible 
 	{FE448_Invert(ref h.U, h.U);}
 	FE448_Mul(ref h.Z, h.T, h.U);
 
-	// Isr(z)*z gives sqrt(z). A non-square z, meaning an invalid point, is not rejected here.
+	// Isr(z)*z gives sqrt(z). A non-square z, meaning an invalid point, is rejected here.
 	FE448_Isr(ref h.T, h.Z);
 	FE448_Mul(ref h.X, h.Z, h.T);
+	FE448_Sq(ref t, h.X);
+	if (FE448_Equal(t, h.Z) == 0)
+	{
+		return __result;
+	}
 
 	if (FE448_IsNegative(h.X) != (s[56] >> 7))
 	{
