@@ -157,7 +157,7 @@ namespace SBEncStream
 			FReleaseSourceStream = ReleaseSourceStream;
 		}
 		
-		public TElChunkedEncryptingStream(System.IO.Stream SourceStream, int Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode Mode, byte[] Key, byte[] IV, Int64 Count = 0, SBCryptoProv.TElCustomCryptoProviderManager Manager = null, bool ReleaseSourceStream = false) : this(SourceStream, Algorithm, Mode, Key, IV, 0, Count, Manager, false)
+		public TElChunkedEncryptingStream(System.IO.Stream SourceStream, int Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode Mode, byte[] Key, byte[] IV, Int64 Count = 0, SBCryptoProv.TElCustomCryptoProviderManager Manager = null, bool ReleaseSourceStream = false) : this(SourceStream, Algorithm, Mode, Key, IV, 0, Count, Manager, ReleaseSourceStream)
 		{
 		}
 		
@@ -628,7 +628,7 @@ namespace SBEncStream
 		/// <summary>
 		/// This overload forwards with Offset 0.
 		/// </summary>
-		public TElChunkedDecryptingStream(System.IO.Stream DestStream, int Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode Mode, byte[] Key, byte[] IV, Int64 Count = 0, SBCryptoProv.TElCustomCryptoProviderManager Manager = null, bool ReleaseDestStream = false) : this(DestStream, Algorithm, Mode, Key, IV, 0, Count, Manager, false)
+		public TElChunkedDecryptingStream(System.IO.Stream DestStream, int Algorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode Mode, byte[] Key, byte[] IV, Int64 Count = 0, SBCryptoProv.TElCustomCryptoProviderManager Manager = null, bool ReleaseDestStream = false) : this(DestStream, Algorithm, Mode, Key, IV, 0, Count, Manager, ReleaseDestStream)
 		{
 		}
 		
