@@ -560,7 +560,7 @@ namespace SBExprEval
         /// Operands marks unary (1) or binary (2) operators, and the last entry (opNone) has 0 so
         /// GetOperator never matches it.
         /// </summary>
-        internal static readonly sbyte[] Precedences = new sbyte[]{3, 3, 3, 3, 3, 3, 0, 6, 5, 0, 2, 2, 1, 1, 1, 1, (sbyte) (-1)};
+        internal static readonly sbyte[] Precedences = new sbyte[]{3, 3, 3, 3, 3, 3, 0, 5, 6, 0, 2, 2, 1, 1, 1, 1, (sbyte) (-1)};
         internal static readonly byte[] Operands = new byte[]{2, 2, 2, 2, 2, 2, 1, 2, 2, 1, 2, 2, 2, 2, 2, 2, 0};
 		
 		public const string SUnexpectedEndOfExpression = "Unexpected end of expression";
