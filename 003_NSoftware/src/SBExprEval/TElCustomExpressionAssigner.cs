@@ -73,6 +73,8 @@ public class TElCustomExpressionAssigner : TElExpressionEvaluator
     protected internal override void SetExpression(string Value)
     {
         FExpression = Value;
+        FRoot = null;
+        FVariable = null;
     }
 
     protected internal override void Prepare()
