@@ -78,7 +78,7 @@ namespace SBFTPSCommon
                 }
                 /// <summary>
                 /// Produces four bytes, one per three-bit group, from the highest to the lowest.
-                /// Each byte holds the raw value 0 to 7.
+                /// Each byte holds the printable digit '0' to '7'.
                 /// </summary>
                 public static string UnixPermissionsToStringOct(uint Permissions)
                 {
@@ -86,10 +86,10 @@ namespace SBFTPSCommon
                         byte[] x;
                         x = null;
                         SBUtils.__Global.SetLength(ref x, 4);
-                        x[0] = (byte)((Permissions >> 9) & 7);
-                        x[1] = (byte)((Permissions >> 6) & 7);
-                        x[2] = (byte)((Permissions >> 3) & 7);
-                        x[3] = (byte)((Permissions) & 7);
+                        x[0] = (byte)('0' + ((Permissions >> 9) & 7));
+                        x[1] = (byte)('0' + ((Permissions >> 6) & 7));
+                        x[2] = (byte)('0' + ((Permissions >> 3) & 7));
+                        x[3] = (byte)('0' + ((Permissions) & 7));
                         result = SBUtils.__Global.StringOfBytes(x);
                         return result;
                 }
