@@ -670,6 +670,7 @@ namespace SBFTPSServer
         self.SendCommandReply("USER", Param, 534);
         return;
       }
+      FAuthenticated = false;
       bool hasaccount = false;
       bool passwordrequired = true;
       if (FOnUsernameReceived != null)
