@@ -151,7 +151,7 @@ namespace SBFTPSServer
 				if (!FClearingControlChannel)
 					FControlChannelClosed = true;
 			}
-			else if (Sender == FDataSSLServer && FDataOutSSLSpoolLen > 0)
+			else if (Sender == FDataSSLServer)
 			{
 				if ((SBDumper.__Global.Dumper != null) && (SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone))
 					SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, FTPC.InternalObjectID, "FTPSServer", "SBFTPSServer", "TElFTPSServer", "HandleSSLServerCloseConnection", "SSL connection for Data closed");
