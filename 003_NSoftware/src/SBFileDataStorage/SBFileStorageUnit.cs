@@ -87,10 +87,12 @@ namespace SBFileDataStorage
 			// 129030.
 			if (!(Source is TElFileDataStorageObject)) throw new EElFileDataStorageError(129030, __Global.SBadParameters);
 			base.Assign(Source);
-			// Only the size and name are copied. The modification time and the tag keep their
-			// current values, so a Clone starts with the default time and no tag.
+			// The size, name, modification time and tag are copied, so a Clone describes the
+			// same stored object.
 			FSize = (Source as TElFileDataStorageObject).FSize;
 			FName = (Source as TElFileDataStorageObject).FName;
+			FModificationTime = (Source as TElFileDataStorageObject).FModificationTime;
+			FETag = (Source as TElFileDataStorageObject).FETag == null ? null : (byte[])(Source as TElFileDataStorageObject).FETag.Clone();
 		}
 
 		public override TElCustomDataStorageObject Clone()
