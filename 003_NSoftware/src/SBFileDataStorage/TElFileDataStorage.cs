@@ -183,7 +183,7 @@ namespace SBFileDataStorage
                     {
                         ((TElFileDataStorageObject) Obj).FETag = ETag;
                     }
-                    if (!SBUtils.__Global.CompareContent((Data as TElFileDataStorageParams).ETag, ETag))
+                    if ((Data as TElFileDataStorageParams).ETag != null && ((System.Array) (Data as TElFileDataStorageParams).ETag).Length > 0 && !SBUtils.__Global.CompareContent((Data as TElFileDataStorageParams).ETag, ETag))
                     {
                         throw new EElPreconditionFailedFileDataStorageError("Precondition failed", ETag);
                     }
@@ -508,7 +508,7 @@ namespace SBFileDataStorage
                 {
                     ((TElFileDataStorageObject) Obj).FETag = ETag;
                 }
-                if (!SBUtils.__Global.CompareContent((Data as TElFileDataStorageParams).ETag, ETag))
+                if ((Data as TElFileDataStorageParams).ETag != null && ((System.Array) (Data as TElFileDataStorageParams).ETag).Length > 0 && !SBUtils.__Global.CompareContent((Data as TElFileDataStorageParams).ETag, ETag))
                 {
                     throw new EElPreconditionFailedFileDataStorageError("Precondition failed", ETag);
                 }
