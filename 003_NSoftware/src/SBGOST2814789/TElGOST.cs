@@ -250,9 +250,8 @@ namespace SBGOST2814789
 			int Out_Len;
 			while (num2 < Count)
 			{
-				// The return value of Read is ignored, so a short read still processes the full
-				// chunk length.
-				Source.Read(array, 0, num);
+				// Reads are repeated until the full chunk length has been filled.
+				ReadChunk(Source, array, num);
 				if (IsEncrypt)
 				{
 					Encrypt_Block(array, 0, num, ref array2, out Out_Len, 0);
@@ -467,7 +466,7 @@ namespace SBGOST2814789
 			uint num2 = 0u;
 			while (num2 < Count)
 			{
-				Source.Read(array, 0, (int)num);
+				ReadChunk(Source, array, (int)num);
 				MAC_Block(array, 0, (int)num);
 				num2 += num;
 				if (num2 + 16384 > Count)
@@ -547,6 +546,20 @@ namespace SBGOST2814789
 		private static void RoundN2(ref MacState state, int Idx)
 		{
 			state.N2 = state.N2 ^ state.Cipher.F(state.N1 + state.Cipher.fKey[Idx]);
+		}
+
+		private static void ReadChunk(Stream Source, byte[] Buffer, int Count)
+		{
+			int num = 0;
+			while (num < Count)
+			{
+				int num2 = Source.Read(Buffer, num, Count - num);
+				if (num2 <= 0)
+				{
+					break;
+				}
+				num += num2;
+			}
 		}
 
 		public class MetaClass : TElGOSTBase.MetaClass
