@@ -570,11 +570,26 @@ namespace SBGOST341001
 				SBECCommon.__Global.BufferToFieldElement( Qy, ref publicY, modulus);
 				// The private key is multiplied by the UKM and the product is reduced modulo n.
 				// That reduced value is then applied to the other party's public point. An empty
-				// or zero UKM gives a zero scalar.
+				// or zero UKM is treated as 1.
+				if (SBMath.__Global.LNull( ukmValue))
+				{
+					SBMath.__Global.LInc( ref ukmValue);
+				}
 				SBMath.__Global.LMult( ukmValue, privateKey, ref product);
 				SBMath.__Global.LModEx( product, order, ref scalar);
-				// The other party's point is taken as given. No check is made that it lies on the
-				// curve defined by A and B.
+				// The other party's point must lie on the curve defined by A and B.
+				SBMath.__Global.LMult( publicY, publicY, ref product);
+				SBMath.__Global.LModEx( product, modulus, ref sharedY);
+				SBMath.__Global.LMult( publicX, publicX, ref product);
+				SBMath.__Global.LModEx( product, modulus, ref sharedX);
+				SBMath.__Global.LAdd( sharedX, curveA, ref product);
+				SBMath.__Global.LMult( product, publicX, ref sharedX);
+				SBMath.__Global.LAdd( sharedX, curveB, ref product);
+				SBMath.__Global.LModEx( product, modulus, ref sharedX);
+				if (!SBMath.__Global.LEqual( sharedX, sharedY))
+				{
+					throw new SBECMath.EElECError(SInvalidECParameter);
+				}
 				SBECMath.__Global.ECPFpExpJA( publicX, publicY, modulus, curveA, scalar, ref sharedX, ref sharedY, Fld);
 				SBUtils.__Global.LIntToPointerTrunc( sharedX, ref R, ref RSize);
 				SBUtils.__Global.LIntToPointerTrunc( sharedY, ref S, ref SSize);
