@@ -620,6 +620,7 @@ namespace SBGOST341094 {
 			try {
 				p2 = hwi(ref temp, Bits);
 				SBMath.__Global.LInit(ref p1, "2");
+				SBMath.__Global.LInit(ref dv1, "1");
 				SBMath.__Global.LInit(ref sq1, SBUtils.__Global.IntToHex((int)c, 8));
 				if (Bits == 16) {
 					SBMath.__Global.LInit(ref dv0, SBUtils.__Global.IntToHex(19381, 4));
