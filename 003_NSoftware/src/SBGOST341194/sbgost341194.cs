@@ -262,9 +262,13 @@ public class TElGOSTMD : SBGOSTCommon.TElGOSTBase
         uint TotalRead = 0;
         while (TotalRead < Count)
         {
-            Source.Read(Buf, 0, (int)(ChunkSize));
-            this.Update(Buf, 0, ChunkSize);
-            TotalRead += ChunkSize;
+            int BytesRead = Source.Read(Buf, 0, (int)(ChunkSize));
+            if (BytesRead <= 0)
+            {
+                break;
+            }
+            this.Update(Buf, 0, (uint)(BytesRead));
+            TotalRead += (uint)(BytesRead);
             if (TotalRead + 16384 > Count)
             {
                 ChunkSize = Count - TotalRead;
