@@ -789,7 +789,22 @@ public TElGoogleDriveProperties Properties
     public bool CopyRequiresWriterPermission
     {
         get { return FCopyRequiresWriterPermission; }
-        set { FCopyRequiresWriterPermission = value; }
+        set
+        {
+            if (FCopyRequiresWriterPermission != value)
+            {
+                TElJsonObject req = new TElJsonObject();
+                try
+                {
+                    req.SetBooleanValue("copyRequiresWriterPermission", value);
+                    GetStorage().FilePatch(FID, SBStrUtils.__Global.EmptyString, SBStrUtils.__Global.EmptyString, false, req, SBStrUtils.__Global.EmptyString, this);
+                }
+                finally
+                {
+                    FreeAndNil(ref req);
+                }
+            }
+        }
     }
 
     public bool Shared
@@ -805,7 +820,22 @@ public DateTime SharedWithMeDate
     public bool Starred
     {
         get { return FStarred; }
-        set { FStarred = value; }
+        set
+        {
+            if (FStarred != value)
+            {
+                TElJsonObject req = new TElJsonObject();
+                try
+                {
+                    req.SetBooleanValue("starred", value);
+                    GetStorage().FilePatch(FID, SBStrUtils.__Global.EmptyString, SBStrUtils.__Global.EmptyString, false, req, SBStrUtils.__Global.EmptyString, this);
+                }
+                finally
+                {
+                    FreeAndNil(ref req);
+                }
+            }
+        }
     }
 
     public string ThumbnailLink
