@@ -181,6 +181,8 @@ namespace SBGoogleDriveDataStorage
 			string PageToken = SBStrUtils.__Global.EmptyString;
 			// Pages are followed until the response carries no nextPageToken, so all pages are
 			// loaded. Each Load appends to the same list instead of replacing it.
+			try
+			{
 			do
 			{
 				// A page size of 0 is passed, and only kind, nextPageToken and replies are
@@ -198,6 +200,12 @@ namespace SBGoogleDriveDataStorage
 				}
 			}
 			while (!SBStrUtils.__Global.StringIsEmpty(PageToken));
+			}
+			catch
+			{
+				Clear();
+				throw;
+			}
 		}
 		public int Count
 		{
