@@ -398,9 +398,8 @@ namespace SBGoogleDriveDataStorage
 		internal static TSBGoogleDriveUserRole StrToUserRoleDef(string S, TSBGoogleDriveUserRole Default)
 		{
 			TSBGoogleDriveUserRole Result;
-			// Only reader, writer and owner are recognised here; organizer and commenter strings
-			// fall back to Default even though UserRoleToStr can produce them, so a round trip of
-			// those two roles does not preserve the role.
+			// Every role string that UserRoleToStr can produce is recognised here; any other
+			// value falls back to Default.
 			if (SBStrUtils.__Global.StringEquals(S, CReader, true))
 			{
 				Result = TSBGoogleDriveUserRole.gdurReader;
@@ -412,6 +411,14 @@ namespace SBGoogleDriveDataStorage
 			else if (SBStrUtils.__Global.StringEquals(S, COwner, true))
 			{
 				Result = TSBGoogleDriveUserRole.gdurOwner;
+			}
+			else if (SBStrUtils.__Global.StringEquals(S, COrganizer, true))
+			{
+				Result = TSBGoogleDriveUserRole.gdurOrganizer;
+			}
+			else if (SBStrUtils.__Global.StringEquals(S, CCommenter, true))
+			{
+				Result = TSBGoogleDriveUserRole.gdurCommenter;
 			}
 			else
 			{
