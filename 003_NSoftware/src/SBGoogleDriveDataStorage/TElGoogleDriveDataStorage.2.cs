@@ -159,9 +159,9 @@ namespace SBGoogleDriveDataStorage
 
 			var Result = this.PerformGet(Url, false, out TElJsonObject Response);
 
-			// A server error is raised only when a reply body came back. A non-200 status with no
-			// body passes through silently.
-			if (Result != 200 && Response is object)
+			// A server error is raised for any non-200 status, whether or not the reply body
+			// parsed.
+			if (Result != 200)
 			{
 				this.RaiseServerError(Result, ref Response);
 			}
