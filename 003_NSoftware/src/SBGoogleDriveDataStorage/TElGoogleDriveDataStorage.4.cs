@@ -285,14 +285,14 @@ namespace SBGoogleDriveDataStorage
 			if (Stream != null)
 			{
 				long num2 = Stream.Position;
-				// The stream is moved to the offset the server already has. Count is shifted by
-				// the same distance. For example, server offset 300, stream position 100 and Count
-				// 1000 give Count 1200.
+				// The stream is moved to the offset the server already has. Count is reduced by
+				// the distance skipped. For example, server offset 300, stream position 100 and
+				// Count 1000 give Count 800.
 				if (num4 != 0L && num2 != num4)
 				{
 					if (Count != 0L)
 					{
-						Count += num4 - num2;
+						Count -= num4 - num2;
 					}
 					SBStreams.__Global.SetStreamPosition(Stream, num4);
 					num2 = Stream.Position;
