@@ -278,6 +278,7 @@ namespace SBHTTPSClient
                             {
                                 EffReconnect = true;
                                 AThis.ResetConnectionPartial();
+                                FDoReconnect = true;
                                 continue;
                             }
                             break;
@@ -1442,11 +1443,11 @@ namespace SBHTTPSClient
                                             ToSendLen = (tmp4 != null ? tmp4.Length : 0);
                                         }
 
-                                        // The last buffer, when no streams remain and the dynamic
+                                        // The last buffer, when no streams remain and any dynamic
                                         // source has ended, is framed with the terminating
                                         // zero-size chunk. Every other buffer gets plain chunk
                                         // framing.
-                                        SendBuf = ((FDataStreams.Count == 0) && DynDataEnded) ? FReqChunkedProcessor.EncodeLastData(SendBuf, 0, ToSendLen) : FReqChunkedProcessor.EncodeData(SendBuf, 0, ToSendLen);
+                                        SendBuf = ((FDataStreams.Count == 0) && (DynDataEnded || !FReadUsingEvent)) ? FReqChunkedProcessor.EncodeLastData(SendBuf, 0, ToSendLen) : FReqChunkedProcessor.EncodeData(SendBuf, 0, ToSendLen);
                                         var tmp5 = SendBuf;
                                         ToSendLen = (tmp5 != null ? tmp5.Length : 0);
                                     }
