@@ -524,6 +524,7 @@ namespace SBHTTPSCommon
                 // Compressed bytes go after any header already placed in Result on this call.
                 SBUtils.__Global.SetLength(ref Result, (int)(Pos + TempLos));
                 SBUtils.__Global.SBMove(CompBuf, 0, Result, (int)Pos, (int)TempLos);
+                FFirstCall = false;
             }
             SBUtils.__Global.ReleaseArrays(ref CurData, ref CompBuf);
             if ((SBDumper.__Global.Dumper != null) && (SBDumper.__Global.Dumper.Level != 0))
