@@ -106,9 +106,9 @@ namespace SBHTTPSCommon
 			    FAcceptLanguage = (Source as TElHTTPCustomRequestParams).FAcceptLanguage;
 			    FAuthorization = (Source as TElHTTPCustomRequestParams).FAuthorization;
 			    FConnection = (Source as TElHTTPCustomRequestParams).FConnection;
-			    // This copies the reference to the source's ranges object, not its contents, so
-			    // after Assign both instances refer to the same object.
-			    FAcceptRanges = (Source as TElHTTPCustomRequestParams).FAcceptRanges;
+			    // This copies the contents of the source's ranges object into this instance's own
+			    // ranges object, so each instance keeps its own object.
+			    FAcceptRanges.Assign((Source as TElHTTPCustomRequestParams).FAcceptRanges);
 			    FHost = (Source as TElHTTPCustomRequestParams).FHost;
 			    FFrom = (Source as TElHTTPCustomRequestParams).FFrom;
 			    FIfMatch = (Source as TElHTTPCustomRequestParams).FIfMatch;
