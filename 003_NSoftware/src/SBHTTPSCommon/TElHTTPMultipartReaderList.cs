@@ -108,7 +108,7 @@ namespace SBHTTPSCommon
 					// Nested parts are read from the stream itself; the reader is moved back to
 					// where this part's content begins.
 					Stream.Position = l.ContentStartPos;
-					l.InternalParseStream(Stream, l.FBoundary);
+					l.InternalParseStream(Stream, "--" + l.FBoundary);
 				}
 				catch (Exception)
 				{
