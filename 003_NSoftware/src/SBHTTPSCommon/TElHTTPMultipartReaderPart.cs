@@ -316,7 +316,7 @@ namespace SBHTTPSCommon
 		ReadHeaderFromStream(Stream);
 		ProcessHeader();
 		FContentSize = FindNextBoundary(Stream, Boundary) - FContentStartPos - FHeaderDelimLen;
-		SBStreams.__Global.StreamSetPosition(Stream, FContentStartPos + FContentSize + ((Boundary != null) ? (Boundary.Length) : 0));
+		SBStreams.__Global.StreamSetPosition(Stream, FContentStartPos + FContentSize + FHeaderDelimLen + ((Boundary != null) ? (Boundary.Length) : 0));
 	}
 
 
