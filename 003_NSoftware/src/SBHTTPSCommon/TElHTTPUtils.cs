@@ -478,9 +478,9 @@ namespace SBHTTPSCommon
             // e.g. 01:00 +0200 becomes 23:00 on the previous day.
             DateTime dateTime = new DateTime((int)(year), (int)(month), (int)(day));
             dateTime = dateTime.Add(time);
-            // The weekday is compared on the result after the offset is applied; weekDay 0 means
-            // no weekday was recognized and skips this check.
-            pos = (int)(dateTime.DayOfWeek);
+            // The weekday is compared on the stated date before the offset is applied; weekDay 0
+            // means no weekday was recognized and skips this check.
+            pos = (int)(new DateTime((int)(year), (int)(month), (int)(day)).DayOfWeek);
             if (pos == 0)
             {
                 pos = (int)(7);
