@@ -531,18 +531,20 @@ public class TElHTTPOAuth2MemoryApplicationStorage : TElHTTPOAuth2CustomApplicat
 	/// </summary>
 	public override void Lock()
 	{
-		if (!(FLocked))
+		if (!(FLocked && FLockOwner == System.Threading.Thread.CurrentThread.ManagedThreadId))
 		{
 			FMtx.WaitToWrite();
 			FLocked = true;
+			FLockOwner = System.Threading.Thread.CurrentThread.ManagedThreadId;
 		}
 	}
 
 	public override void Unlock()
 	{
-		if (FLocked)
+		if (FLocked && FLockOwner == System.Threading.Thread.CurrentThread.ManagedThreadId)
 		{
 			FLocked = false;
+			FLockOwner = 0;
 			FMtx.Done();
 		}
 	}
@@ -666,6 +668,7 @@ public class TElHTTPOAuth2MemoryApplicationStorage : TElHTTPOAuth2CustomApplicat
 	}
 	protected internal TElSharedResource FMtx;
 	protected internal ArrayList FInfos;
+	private int FLockOwner;
 } // TElHTTPOAuth2MemoryApplicationStorage
 
 /// <summary>
@@ -809,10 +812,11 @@ public class TElHTTPMemorySessionManager : TElHTTPCustomSessionManager
 	/// </summary>
 	public override void Lock()
 	{
-		if (!(FLocked))
+		if (!(FLocked && FLockOwner == System.Threading.Thread.CurrentThread.ManagedThreadId))
 		{
 			FMtx.WaitToWrite();
 			FLocked = true;
+			FLockOwner = System.Threading.Thread.CurrentThread.ManagedThreadId;
 		}
 	}
 
@@ -822,9 +826,10 @@ public class TElHTTPMemorySessionManager : TElHTTPCustomSessionManager
 	/// </summary>
 	public override void Unlock()
 	{
-		if (FLocked)
+		if (FLocked && FLockOwner == System.Threading.Thread.CurrentThread.ManagedThreadId)
 		{
 			FLocked = false;
+			FLockOwner = 0;
 			FMtx.Done();
 		}
 	}
@@ -1060,5 +1065,6 @@ public class TElHTTPMemorySessionManager : TElHTTPCustomSessionManager
 	}
 	protected internal TElSharedResource FMtx;
 	protected internal ArrayList FSessions;
+	private int FLockOwner;
 } // TElHTTPMemorySessionManager
 } // namespace SBHTTPSServer
