@@ -180,11 +180,10 @@ namespace SBHTTPSServer
             // or a non-null session's flag is enough, so a session alone can satisfy
             // authentication without FAuthenticated being set.
             result = ((RequireAuth && FAuthenticated) || (RequireAuth && FSession != null && FSession.Authenticated)) || (!RequireAuth);
-            // The OAuth2 check runs only after the basic check passed, and it reads FSession
-            // without a null test, so RequireOAuth2 set with no session attached raises a
-            // NullReferenceException here.
+            // The OAuth2 check runs only after the basic check passed, and a request with
+            // RequireOAuth2 set and no session attached is reported as not authenticated.
             if (result && FRequireOAuth2)
-                result = result && FSession.OAuth2Authenticated;
+                result = result && FSession != null && FSession.OAuth2Authenticated;
             return result;
         }
 
