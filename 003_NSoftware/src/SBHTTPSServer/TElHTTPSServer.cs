@@ -384,7 +384,6 @@ namespace SBHTTPSServer
 
 			SBUtils.__Global.ReleaseString(ref authStr);
 			SBUtils.__Global.ReleaseString(ref decStr);
-			SBUtils.__Global.ReleaseString(ref ClientID);
 			SBUtils.__Global.ReleaseString(ref clientSecret);
 
 			if (SBDumper.__Global.Dumper != null)
@@ -2848,7 +2847,7 @@ namespace SBHTTPSServer
 			}
 
 			pageText = SBStrUtils.__Global.StringReplace(FConfirmPageTemplate, "%APPNAME%", AppName);
-			pageText = SBStrUtils.__Global.StringReplace(pageText, "%SCOPE%", Scope);
+			pageText = SBStrUtils.__Global.StringReplace(pageText, "%SCOPE%", System.Net.WebUtility.HtmlEncode(Scope));
 			pageText = SBStrUtils.__Global.StringReplace(pageText, "%DENY_URL%", FAuthDenyURL + FCurrentSession.ConfirmPostfix);
 			pageText = SBStrUtils.__Global.StringReplace(pageText, "%ALLOW_URL%", FAuthAllowURL + FCurrentSession.ConfirmPostfix);
 
@@ -3442,7 +3441,7 @@ namespace SBHTTPSServer
 					SBDumper.__Global.Dumper.WriteBinary(SBDumper.TSBDumperDetailLevel.ddlTrace, self.InternalObjectID, "HTTPServer", "SBHTTPSServer", "TElHTTPSServer", "SendResponseHeaders", header, 0, header == null ? 0 : header.Length);
 				}
 			}
-			if ((ResponseParameters.FPreferGzip) && (ResponseParameters.FGZipped))
+			if (ResponseParameters.FGZipped && ResponseParameters.FDeflated ? ResponseParameters.FPreferGzip : ResponseParameters.FGZipped)
 			{
 				FRespCompressedProcessor.Gzipped = true;
 			}
@@ -3525,8 +3524,11 @@ namespace SBHTTPSServer
 
 				if (FCurrentResponseParams.FRealCompressed)
 				{
+					// The flush's closing bytes go out as a chunk of their own and the
+					// terminating chunk follows them; an empty flush already sent it.
+					long chunkedBefore = FRespChunkedProcessor.BytesEncoded;
 					self.SendContentEncodedData(dummyBuffer, 0, 0);
-					if ((FCurrentResponseParams.FRealChunked) && (FCurrentResponseParams.FPreferGzip) && (FCurrentResponseParams.FGZipped))
+					if ((FCurrentResponseParams.FRealChunked) && (FRespChunkedProcessor.BytesEncoded != chunkedBefore))
 					{
 						self.SendTransferEncodedData(dummyBuffer, 0, 0);
 					}
