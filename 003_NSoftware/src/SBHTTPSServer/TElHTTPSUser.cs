@@ -40,12 +40,16 @@ namespace SBHTTPSServer
 		public override void Assign(TElCustomUser User)
 		{
 			FPassword = User.Password;
-			// A source of another user type leaves the existing hash untouched while the password
-			// is replaced.
+			// A source of another user type has its hash derived here from the copied password.
 			if (User is TElHTTPSUser)
 				FPasswordHA1 = (User as TElHTTPSUser).PasswordHA1;
 			else if (User is TElUniversalUser)
 				FPasswordHA1 = (User as TElUniversalUser).PasswordHA1;
+			else
+			{
+				string ownerRealm = (Owner is TElHTTPSUsers) ? (Owner as TElHTTPSUsers).AuthRealm : "";
+				FPasswordHA1 = TElDigestAuth.CalcHA1(Name, ownerRealm, FPassword);
+			}
 		}
 
 		public override void GetData(ref byte[] Buffer, ref int Size)
@@ -54,9 +58,9 @@ namespace SBHTTPSServer
 				EstimateStringSize(FPassword) +
 				EstimateStringSize(FSalt) +
 				EstimateStringSize(FPasswordHA1);
-			// Writes only when the buffer is strictly larger than the estimate; otherwise Size
+			// Writes only when the buffer is at least as large as the estimate; otherwise Size
 			// returns the required length and nothing is written.
-			if (Size < (Buffer == null ? 0 : Buffer.Length))
+			if (Size <= (Buffer == null ? 0 : Buffer.Length))
 			{
 				int offs = 0;
 				WriteStr(ref Buffer, ref offs, FName);
