@@ -422,6 +422,7 @@ namespace SBHTTPSServer
 				{
 					T.FContentStream.SetLength(0L);
 					T.FContentStream.Write(P, 0, P.Length);
+					T.FContentStream.Position = 0L;
 					Result = T.FContentStream;
 				}
 			}
