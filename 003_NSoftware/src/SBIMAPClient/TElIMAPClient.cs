@@ -821,9 +821,6 @@ namespace SBIMAPClient {
 			FLoginDisabled = FCapabilities.IndexOf("LOGINDISABLED") >= 0;
 			FSASL_IR = FCapabilities.IndexOf("SASL-IR") >= 0;
 			Self.UpdateSASLPriorities();
-			if (FLoginDisabled && FState == TSBIMAPState.imapNotAuthenticated) {
-				FState = TSBIMAPState.imapAuthenticated;
-			}
 		}
 
 		protected internal void ParseListItem(SBIMAPUtils.TElIMAPParser Parser) {
@@ -1421,6 +1418,7 @@ namespace SBIMAPClient {
 			}
 
 			if (ChangeSelected) {
+				FMailBox = MailBox;
 				FState = TSBIMAPState.imapSelected;
 			}
 
