@@ -644,10 +644,10 @@ public class TElIMAPTimeoutThread : SBThreading.TElThread
 					break;
 				}
 				
-				// Only a signalled Stop leads to TryIdle. Start is then set again in finally, so a
-				// new round begins even if TryIdle throws. When the wait times out, the thread
+				// Only an elapsed timeout leads to TryIdle. Start is then set again in finally, so a
+				// new round begins even if TryIdle throws. When Stop is signalled, the thread
 				// returns to waiting for Start.
-				if (SignalOccured)
+				if (!SignalOccured)
 				{
 					try
 					{
