@@ -289,8 +289,10 @@ namespace SBIMAPUtils
 				FCurPos = FCurPos + 1;
 				if (C == '"')
 				{
-					SkipUntilClosingQuote(C);
-					Quoted = true;
+					if (SkipUntilClosingQuote(C))
+						Quoted = true;
+					else
+						SkipUntilSpace();
 				}
 				else if (C == '(')
 				{
