@@ -42,8 +42,8 @@ namespace SBJKS
 
 		internal static int MilliSecondOfTheDay(DateTime ADate)
 		{
-			// Only the millisecond component within the current second, range 0 to 999.
-			int result = ADate.Millisecond;
+			// Milliseconds elapsed since midnight, range 0 to 86399999.
+			int result = (int)ADate.TimeOfDay.TotalMilliseconds;
 			return result;
 		}
 
