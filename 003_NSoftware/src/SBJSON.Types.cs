@@ -22,8 +22,7 @@ public partial class JWSettings : sbx200hl {
 		unprotectedHeader = (SBJSON.TElJsonEntity)released;
 	}
 	/// <summary>
-	/// Only ProtectedHeader and UnprotectedHeader are copied; KeyHeaderParams and
-	/// UnprotectedHeaderParams keep their current values.
+	/// Copies ProtectedHeader, UnprotectedHeader, KeyHeaderParams and UnprotectedHeaderParams.
 	/// </summary>
 	public override void j(sbx200hl source) {
 		if (!(source is JWSettings)) {
@@ -32,6 +31,8 @@ public partial class JWSettings : sbx200hl {
 		ReleaseHeaders();
 		SetProtectedHeader((source as JWSettings).ProtectedHeader);
 		SetUnprotectedHeader((source as JWSettings).UnprotectedHeader);
+		SetKeyHeaderParams((source as JWSettings).KeyHeaderParams);
+		SetUnprotectedHeaderParams((source as JWSettings).UnprotectedHeaderParams);
 	}
 	public override sbx200hl i() {
 		return new JWSettings();
