@@ -30,8 +30,9 @@ namespace SBJWCrypto
 		// constructors
 		public TElJWKeySet(TElJWCryptoBase Crypto)
 		{
-			// The Crypto argument is not stored, so FCrypto remains null for keys created by the
+			// The Crypto argument is stored and passed to keys created by the
 			// loaders.
+			FCrypto = Crypto;
 			FKeys = new TElStringList();
 		}
 
