@@ -786,6 +786,8 @@ namespace SBJWCrypto
 						FDetachedContent = true;
 						FEncodedPayload = __Global.Base64UrlEncodeBytes(FData);
 					}
+					else
+						FDetachedContent = false;
 
 					lK = Key;
 					lKeyNum = 0;
