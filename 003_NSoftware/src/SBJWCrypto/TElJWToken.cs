@@ -104,7 +104,9 @@ namespace SBJWCrypto
 				Section = FClaims;
 				Another_section = FHeader;
 			}
-			result = SBUtils.__Global.UTCTimeToLocalTime(Section.GetNumericDateValue(ValueName, SBUtils.__Global.EmptyDateTime()));
+			result = Section.GetNumericDateValue(ValueName, SBUtils.__Global.EmptyDateTime());
+			if (!SBUtils.__Global.IsEmptyDateTime(result))
+				result = SBUtils.__Global.UTCTimeToLocalTime(result);
 			Another_section.DeleteValue(ValueName);
 			return result;
 		}
