@@ -419,7 +419,7 @@ namespace SBKMIPAttributes
 			{
 				result = new TElKMIPCompromiseOccurrenceDateAttribute();
 			}
-			else if (StringEquals(AName, "Compromise  Date", true))
+			else if (StringEquals(AName, "Compromise Date", true))
 			{
 				result = new TElKMIPCompromiseDateAttribute();
 			}
