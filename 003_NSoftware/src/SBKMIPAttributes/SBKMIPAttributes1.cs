@@ -1509,9 +1509,9 @@ namespace SBKMIPAttributes
 		///
 		public TElKMIPCompromiseDateAttribute()
 		{
-			// The stored name contains two spaces. Anything that matches attributes by FName must
+			// The stored name is the standard attribute name. Anything that matches attributes by FName must
 			// use it exactly as written.
-			FName = "Compromise  Date";
+			FName = "Compromise Date";
 			FReadOnly = true;
 		}
 
