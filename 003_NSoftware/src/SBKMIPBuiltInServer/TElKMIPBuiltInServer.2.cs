@@ -399,7 +399,7 @@ namespace SBKMIPBuiltInServer
 				N = (TElStringList)Tmp;
 			}
 			if (I > -1)
-				result = AttributeFromByteArray("Cryptographic Parameters", GetAttributeValue(ObjectKind, Index, Name, I));
+				result = AttributeFromByteArray(Name, GetAttributeValue(ObjectKind, Index, Name, I), I);
 			else
 				result = null;
 			if (Dumper != null && (int)(Dumper.Level) > (int)(TSBDumperLevel.dlOff))
@@ -584,9 +584,8 @@ namespace SBKMIPBuiltInServer
 				if (R > -1)
 				{
 					N.RemoveAt(R);
-					// N[0] is read after RemoveAt, so this assumes at least one name is left once
-					// the entry is removed.
-					V = N[0];
+					// When no name is left after RemoveAt, an empty list is stored.
+					V = N.Count > 0 ? N[0] : "";
 					{
 						var stop = N.Count - 1;
 						J = 1;
