@@ -441,6 +441,8 @@ namespace SBKMIPBuiltInServer
 							catch (Exception E)
 							{
 								lE = E;
+								if ((lSavedEncryptIndex != -1) && (RequestOperation.InitIndicator || RequestOperation.FinalIndicator))
+									FSavingEncryptList.Remove(lSavedEncryptIndex);
 								FailureResponse(RequestOperation.Operation, 10, lE.Message, RequestOperation.UniqueID, null);
 								return;
 							}
