@@ -87,6 +87,8 @@ namespace SBKMIPBuiltInServer
             object OldCertificate = FCACertificate;
             FreeAndNil(ref OldCertificate);
             FCACertificate = (TElX509CertificateEx)OldCertificate;
+            if (Value == null)
+                return;
             FCACertificate = new TElX509CertificateEx(null);
             Value.Clone(FCACertificate, true);
         }
