@@ -570,10 +570,10 @@ public override void SaveToNode(TElKMIPNode ANode)
 		// Null and empty arrays are both left out of the node, so after a reload an absent field
 		// reads back as an empty array.
 		if (((FAttestationMeasurement != null) ? FAttestationMeasurement.Length : 0) > 0) {
-		ANode[Index__1].AddChildNode(new TElKMIPNode(SB_KMIP_TAG_ATTESTATION_MEASUREMENT, SB_KMIP_TTYPE_TEXT_STRING, FAttestationMeasurement));
+		ANode[Index__1].AddChildNode(new TElKMIPNode(SB_KMIP_TAG_ATTESTATION_MEASUREMENT, SB_KMIP_TTYPE_BYTE_STRING, FAttestationMeasurement));
 	}
 		if (((FAttestationAssertion != null) ? FAttestationAssertion.Length : 0) > 0) {
-		ANode[Index__1].AddChildNode(new TElKMIPNode(SB_KMIP_TAG_ATTESTATION_ASSERTION, SB_KMIP_TTYPE_TEXT_STRING, FAttestationAssertion));
+		ANode[Index__1].AddChildNode(new TElKMIPNode(SB_KMIP_TAG_ATTESTATION_ASSERTION, SB_KMIP_TTYPE_BYTE_STRING, FAttestationAssertion));
 	}
 }
 
