@@ -402,6 +402,7 @@ public  TElKMIPValidationInformation() : base()
 public  TElKMIPValidationInformation(int ValidationAuthorityType, int ValidationVersionMajor, int ValidationType, int ValidationLevel) : base()
 {
 	FValidationProfiles = new TElStringList();
+	Clear();
 	SetValidationAuthorityType(ValidationAuthorityType);
 	SetValidationVersionMajor(ValidationVersionMajor);
 	SetValidationType(ValidationType);
