@@ -272,7 +272,7 @@ namespace SBKMIPEncodingCommon
 		public Int64 GetValueAsInt64()
 		{
 			// The same rule applies here: text that does not parse gives 0.
-			Int64 Result = StrToIntDef(FValue, 0);
+			Int64 Result = StrToInt64Def(FValue, 0);
 			return Result;
 		}
 
