@@ -136,9 +136,8 @@ namespace SBKMIPMessage
     {
       FProtocolVersion.Major = ProtocolVersionMajor;
       FProtocolVersion.Minor = ProtocolVersionMinor;
-      // This assigns the field directly instead of calling SetTimeStamp, so FIsSetTimeStamp is
-      // left unset here as well.
-      FTimeStamp = TimeStamp;
+      // This goes through SetTimeStamp, so FIsSetTimeStamp is set for the given timestamp.
+      SetTimeStamp(TimeStamp);
     }
 
     public override void Destroy()
