@@ -210,12 +210,11 @@ namespace SBKMIPMessageJSONEncoding {
 
 		/// <summary>
 		/// Accepts either "0x" followed by exactly 16 hex digits (8 bytes) or decimal text. Any
-		/// other byte count, or text that does not parse, throws EElKMIPError. The result is
-		/// truncated to int.
+		/// other byte count, or text that does not parse, throws EElKMIPError.
 		/// </summary>
-		protected internal int GetInt64Value(string Value)
+		protected internal long GetInt64Value(string Value)
 		{
-			int result = 0;
+			long result = 0;
 			string S = Value;
 			if (SBStrUtils.__Global.StringIndexOf(S, "0x") == 0)
 			{
@@ -230,7 +229,7 @@ namespace SBKMIPMessageJSONEncoding {
 				SBUtils.__Global.SetLength(ref res, count);
 				if (count == 8)
 				{
-					result = (int)SBUtils.__Global.GetInt64BEFromByteArray(res, 0);
+					result = SBUtils.__Global.GetInt64BEFromByteArray(res, 0);
 				}
 				else
 				{
@@ -241,7 +240,7 @@ namespace SBKMIPMessageJSONEncoding {
 			{
 				try
 				{
-					result = SBStrUtils.__Global.StrToInt(S);
+					result = SBStrUtils.__Global.StrToInt64(S);
 				}
 				catch ( Exception )
 				{
