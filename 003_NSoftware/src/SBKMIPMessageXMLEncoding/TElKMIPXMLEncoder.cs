@@ -243,7 +243,7 @@ namespace SBKMIPMessageXMLEncoding
             // An enumeration or mask value can only be decoded against the tag named by the
             // sibling attribute name, so an empty lookup result for such a value is rejected as a
             // malformed message.
-            if (((Values != null) ? Values.Length : 0) == 0 && (AParentNode[AttributeNodeIndex].IsMask || AParentNode[NameIndex].TagType == (int)TSBKMIPTypes.ktEnumeration))
+            if (((Values != null) ? Values.Length : 0) == 0 && (AParentNode[AttributeNodeIndex].IsMask || AParentNode[AttributeNodeIndex].TagType == (int)TSBKMIPTypes.ktEnumeration))
             {
                 throw new SBKMIPConstants.EElKMIPError("Invalid XML Message");
             }
@@ -257,7 +257,7 @@ namespace SBKMIPMessageXMLEncoding
                 {
                     AParentNode[AttributeNodeIndex].ValueAsInteger = SBKMIPEncodingCommon.__Global.GetMaskValue(Values, ((AParentXMLNode.ChildNodes[ValueIndex] as TElXMLDOMElement))["value"], " ");
                 }
-                else if (AParentNode[NameIndex].TagType == (int)TSBKMIPTypes.ktEnumeration)
+                else if (AParentNode[AttributeNodeIndex].TagType == (int)TSBKMIPTypes.ktEnumeration)
                 {
                     AParentNode[AttributeNodeIndex].ValueAsInteger = SBKMIPEncodingCommon.__Global.GetEnumValue(Values, ((AParentXMLNode.ChildNodes[ValueIndex] as TElXMLDOMElement))["value"], FEnumerationLiberalMode, true);
                 }
