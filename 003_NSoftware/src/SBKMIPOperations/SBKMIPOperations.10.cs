@@ -139,7 +139,7 @@ namespace SBKMIPOperations
 								{
 									object ParamsObj = FCryptographicParameters;
 									SBUtils.__Global.FreeAndNil(ref ParamsObj);
-									FCryptographicParameters = (SBKMIPAttributes.TElKMIPCryptographicParameters)(ParamsObj);
+									FCryptographicParameters = new SBKMIPAttributes.TElKMIPCryptographicParameters();
 									SBKMIPCommon.__Global.ParsingError(5, "Invalid Cryptographic Parameters", LiberalMode, ref FLoadResult, ref FLoadErrorMessage);
 								}
 							}
