@@ -343,9 +343,15 @@ namespace SBKMIPOperations
             }
 
             base.Assign(Source);
-            // Only the object type, secret data type and template attribute are copied here; the
-            // unique identifier list of this item is left as it was.
+            // The object type, secret data type, unique identifier list and template attribute are
+            // copied here.
             FObjectType = ((TElKMIPJoinSplitKeyRequest)(Source)).ObjectType;
+            FUniqueIdentifiers.Clear();
+            for (int i = 0; i < ((TElKMIPJoinSplitKeyRequest)(Source)).UniqueIdentifiersCount; i++)
+            {
+                FUniqueIdentifiers.Add(((TElKMIPJoinSplitKeyRequest)(Source))[i]);
+            }
+
             FSecretDataType = ((TElKMIPJoinSplitKeyRequest)(Source)).SecretDataType;
             FTemplateAttribute.Assign(((TElKMIPJoinSplitKeyRequest)(Source)).TemplateAttribute);
         }
