@@ -495,8 +495,8 @@ namespace SBKMIPOperations
 			if ((!(Source is TElKMIPQueryRequest)))
 				throw new SBKMIPConstants.EElKMIPError("Invalid type cast");
 			base.Assign(Source);
-			// Query Functions are appended to the current list, not replacing it, so assigning
-			// into a non-empty request accumulates entries.
+			// The current Query Functions are replaced by those of the source.
+			Self.ClearQueryFunctions();
 			LastIndex = ((TElKMIPQueryRequest)Source).QueryFunctionCount - 1;
             for (I = 0; I <= LastIndex; I++)
             {
