@@ -50,15 +50,16 @@ namespace SBKMIPOperations
 
 		public override bool IsSet()
 		{
-			// Unlike the other replies, the identifier is required whatever the result status is.
-			bool Result = base.IsSet() && FUniqueIdentifier != "";
+			// A failed status needs only the base fields; otherwise the identifier must be
+			// non-empty.
+			bool Result = base.IsSet() && (FResultStatus != (int)(SB_KMIP_RESULT_STATUS_OPERATION_FAILED) ? FUniqueIdentifier != "" : true);
 			return Result;
 		}
 
 		public override void SaveToNode(TElKMIPNode ANode)
 		{
-			// Saving requires IsSet, so a register reply with an empty identifier throws here even
-			// when its status is a failure.
+			// Saving requires IsSet, so a non-failed register reply with an empty identifier
+			// throws here.
 			if (!IsSet())
 				throw new EElKMIPError("Invalid Batch Item");
 			base.SaveToNode(ANode);
