@@ -310,7 +310,7 @@ public class TElKMIPQueryResponse : TElKMIPResponseBatchItem
 					{
 						FApplicationNamespaces.Add(withBlock.ValueAsString);
 					}
-					else if (SBUtils.__Global.CompareContent(withBlock.TagName, SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_CERTIFICATE))
+					else if (SBUtils.__Global.CompareContent(withBlock.TagName, SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_EXTENSION_INFORMATION))
 					{
 						try
 						{
