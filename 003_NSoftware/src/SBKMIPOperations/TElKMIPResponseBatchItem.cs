@@ -284,7 +284,7 @@ namespace SBKMIPOperations
                 ref FLoadResult, ref FLoadErrorMessage);
 		
  
-        if ((FOperation != SB_KMIP_OPS_NONE) && (TempOperation != FOperation))
+        if ((FOperation != SB_KMIP_OPS_NONE) && (TempOperation != -1) && (TempOperation != FOperation))
 			SBKMIPCommon.Unit.ParsingError(SB_KMIP_LOAD_RESULT_INVALID_MESSAGE,
                 "Wrong Operation", LiberalMode, 
                 ref FLoadResult, ref FLoadErrorMessage);
