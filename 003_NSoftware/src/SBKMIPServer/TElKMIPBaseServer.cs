@@ -335,12 +335,15 @@ namespace SBKMIPServer
                   if (SBDumper.__Global.Dumper != null && (SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperLevel.dlNone))
                     SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "KMIPServer", "SBKMIPServer", "TElKMIPBaseServer", "Process", "Calling DoRequest");
 
-                  // A rejection adds a PermissionDenied failure but leaves success unchanged. So
-                  // with Stop or Undo, a rejected item does not end the batch.
+                  // A rejection adds a PermissionDenied failure and counts as a failure. So
+                  // with Stop or Undo, a rejected item ends the batch.
                   bool rejected = false;
                   DoRequest(Request[i].Operation, Request.Authentications, ref rejected);
                   if (rejected)
+                  {
                     FailureResponse(Request[i].Operation, ResultReasonPermissionDenied, "Rejected by user", null, null);
+                    success = false;
+                  }
                   else if (Request[i] is SBKMIPOperations.TElKMIPCreateRequest)
                     DoCreateObject(Request[i] as SBKMIPOperations.TElKMIPCreateRequest, ref success);
                   else if (Request[i] is SBKMIPOperations.TElKMIPCreateKeyPairRequest)
