@@ -11,7 +11,7 @@ namespace SBKMIPServerTransports
     public class TKMIPResponseData : TSBDisposableBase
     {
         protected internal MemoryStream FResponseStream;
-        protected internal Boolean FCompleted;
+        protected internal volatile Boolean FCompleted;
         protected internal string FContentType;
 
         public TKMIPResponseData()
@@ -55,14 +55,14 @@ namespace SBKMIPServerTransports
                 Dumper.WriteBinary(SBDumper.TSBDumperDetailLevel.ddlTrace, InternalObjectID, "KMIPServer", "SBKMIPServerTransports",
                                    "TKMIPResponseData", "Submit", Response);
             }
-            // Completed is set before the copy, so a reader polling it from another thread can see
-            // true while the buffer is still being filled.
-            FCompleted = true;
+            // Completed is set after the copy, so a reader polling it from another thread sees
+            // true only once the buffer is filled.
             FContentType = AContentType;
             // The copy starts at offset zero of the source and covers its whole Length.
             SBStreams.__Global.CopyStream(Response, FResponseStream, 0L, Response.Length, true);
             // Rewinding lets the transport read the stored bytes from the start.
             FResponseStream.Position = 0L;
+            FCompleted = true;
         }
 
         public Boolean Completed
@@ -137,8 +137,12 @@ namespace SBKMIPServerTransports
                             Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "KMIPServer", "SBKMIPServerTransports",
                                                "TKMIPHTTPServerTransportThread", "ProcessRequest", "Calling DoRequestReceived");
                         }
-                        // If no OnRequestReceived handler is attached, nothing ever submits, so
-                        // the wait below never ends.
+                        // If no OnRequestReceived handler is attached, nothing would ever submit,
+                        // so the request is treated as a processing failure.
+                        if (FOnRequestReceived == null)
+                        {
+                            throw new Exception("No request handler is attached");
+                        }
                         DoRequestReceived(ConnectionId, FServer.GetRequestStream(ConnectionId), ResponseData);
                         // Busy-waits on the calling thread until the handler calls Submit, which
                         // lets a handler finish the response later or from another thread.
