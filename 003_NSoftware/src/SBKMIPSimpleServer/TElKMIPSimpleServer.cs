@@ -567,11 +567,19 @@ namespace SBKMIPSimpleServer
         }
 
         /// <summary>
-        /// The user-set Encoder is not freed here, because the caller owns it. Only the default
-        /// encoder and the cloned CA certificate belong to this component.
+        /// The user-set Encoder is not freed here, because the caller owns it. Only the transport,
+        /// the default encoder and the cloned CA certificate belong to this component.
         /// </summary>
         public override void Destroy()
         {
+            if (FTransport != null)
+            {
+                if (FTransport.Active)
+                    FTransport.Stop();
+                Object tempObject2 = (Object)FTransport;
+                SBUtils.__Global.FreeAndNil(ref tempObject2);
+                FTransport = (TElKMIPHTTPServerTransport)tempObject2;
+            }
             Object tempObject0 = (Object)FCACertificate;
             SBUtils.__Global.FreeAndNil(ref tempObject0);
             FCACertificate = (TElX509CertificateEx)tempObject0;
