@@ -540,6 +540,7 @@ namespace SBLDAPSClient
 				// A different operator wraps everything built so far as one operand. For example,
 				// "(&(a=1)(b=2)" becomes "(|(&(a=1)(b=2))" before the new condition is appended.
 				FFilter = "(" + GetOperatorString(LogicalOperator) + FFilter + ")";
+				FLastOperator = LogicalOperator;
 			}
 			// Every value except the one for leAny passes through escaping, so a user value cannot
 			// inject wildcards or parentheses.
