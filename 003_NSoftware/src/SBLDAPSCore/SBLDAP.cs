@@ -457,7 +457,7 @@ namespace SBLDAPSCore
                             break;
                     }
                 }
-                else if (s[Index] == ')')
+                else
                     Index = Index + 1;
             }
 
