@@ -156,7 +156,7 @@ namespace SBLzmaCommon
 		/// </summary>
 		public static void MatchFinder_Normalize3(uint subValue, uint[] items, int itemsPos, uint numItems)
 		{
-			for (uint i = (uint)itemsPos; i != numItems; i++)
+			for (uint i = (uint)itemsPos; i != (uint)itemsPos + numItems; i++)
 			{
 				uint value = items[i];
 				if (value <= subValue)
@@ -967,6 +967,10 @@ namespace SBLzmaCommon
 		internal static int Semaphore_Create(ref TElSemaphore p, uint initCount, uint maxCount)
 		{
 			p = new TElSemaphore();
+			if (initCount != 0u)
+			{
+				p.Release((int)initCount);
+			}
 			return HandleToWRes(p);
 		}
 
@@ -1552,6 +1556,10 @@ namespace SBLzmaCommon
 			p.btBufPos = p.btBufPos + 1u;
 			p.btNumAvailBytes = p.hashBuf[p.btBuf + p.btBufPos];
 			p.btBufPos = p.btBufPos + 1u;
+			if (p.lzPos >= kMtMaxValForNormalize - (uint)kMtBtBlockSize)
+			{
+				MatchFinderMt_Normalize(p);
+			}
 		}
 
 		internal static int MatchFinderMt_GetPointerToCurrentPos(object p)
@@ -1717,8 +1725,11 @@ namespace SBLzmaCommon
 			do
 			{
 				Mt2Skip_SkipHeader(ref state, 2u);
-				Mt2Skip_HashCalc(ref state);
-				state.hash[state.h2] = state.p.lzPos;
+				if (state.hash != null)
+				{
+					Mt2Skip_HashCalc(ref state);
+					state.hash[state.h2] = state.p.lzPos;
+				}
 				Mt2Skip_SkipFooter(ref state);
 			} while (state.num != 0u);
 		}
@@ -1732,9 +1743,12 @@ namespace SBLzmaCommon
 			do
 			{
 				Mt3Skip_SkipHeader(ref state, 3u);
-				Mt3Skip_HashCalc(ref state);
-				state.hash[kFix3HashSize + state.h3] = state.p.lzPos;
-				state.hash[state.h2] = state.p.lzPos;
+				if (state.hash != null)
+				{
+					Mt3Skip_HashCalc(ref state);
+					state.hash[kFix3HashSize + state.h3] = state.p.lzPos;
+					state.hash[state.h2] = state.p.lzPos;
+				}
 				Mt3Skip_SkipFooter(ref state);
 			} while (state.num != 0u);
 		}
@@ -2247,6 +2261,7 @@ namespace SBLzmaCommon
 		private static void Mt2Skip_SkipHeader(ref Mt2SkipState state, uint n)
 		{
 			Mt2Skip_SkipHeaderBase(ref state);
+			state.hash = null;
 			if (state.p.btNumAvailBytes >= n)
 			{
 				state.cur = (int)state.p.pointerToCurPos;
@@ -2291,6 +2306,7 @@ namespace SBLzmaCommon
 		private static void Mt3Skip_SkipHeader(ref Mt3SkipState state, uint n)
 		{
 			Mt3Skip_SkipHeaderBase(ref state);
+			state.hash = null;
 			if (state.p.btNumAvailBytes >= n)
 			{
 				state.cur = (int)state.p.pointerToCurPos;
