@@ -290,7 +290,8 @@ namespace SBMIME
 						{
 							wsParseStr = wsParseStr + new string(Context.Source[Offset-1], 1);
 						}
-						prevChar = Context.Source[Offset - 1];
+						if (Offset != 0)
+							prevChar = Context.Source[Offset - 1];
 					}
 					// At the end, leftover text is added to the last entry's alias; with no entry,
 					// it becomes a raw-mode entry that is written back quoted and not split.
@@ -877,7 +878,7 @@ namespace SBMIME
 					Charset, Converter, Encoding, AllowLongHeaderLines);
 					if (Result == 0)
 						Result = ByteBufferLength;
-					if (i < fAddresses.Count-1)
+					if (i < fAddresses.Count-1 || fGroups.Count > 0)
 					{
 						byteBuf = sResult;
 						sResult = SBStrUtils.__Global.SBConcatAnsiStrings(byteBuf, (byte)',');
@@ -938,10 +939,8 @@ namespace SBMIME
 					byteBuf = sResult;
 					sResult = SBStrUtils.__Global.SBConcatAnsiStrings(byteBuf, (byte)';');
 					SBUtils.__Global.ReleaseString(ref byteBuf);
-					// Puts a comma after a group even when it is the last one, as long as plain
-					// addresses exist. Because plain addresses are written first, this leaves a
-					// trailing comma.
-					if (i < fGroups.Count-1 || fAddresses.Count>0)
+					// Puts a comma after every group except the last one.
+					if (i < fGroups.Count-1)
 					{
 						byteBuf = sResult;
 						sResult = SBStrUtils.__Global.SBConcatAnsiStrings(byteBuf, (byte)',');
