@@ -1731,9 +1731,9 @@ namespace SBMIME
 			result = null;
 
 			mp = __self.MainPart;
-			// This overload does not check MainPart for null, unlike the string and byte array
-			// overloads.
-			if (mp.IsMultipart())
+			// Without a main part, this overload creates a multipart container, as the string
+			// and byte array overloads do.
+			if (mp != null && mp.IsMultipart())
 			{
 				MPList = (TElMultiPartList)(mp);
 				cnt = MPList.GetPartsCount();
@@ -1754,23 +1754,29 @@ namespace SBMIME
 				// the attachment is then added by the recursive call, which takes the multipart
 				// branch.
 				mpl1 = new TElMultiPartList(this, null);
-				mpl1.AddPart(mp, false, -1);
+				if (mp != null)
+					mpl1.AddPart(mp, false, -1);
 
 				fMainPart = mpl1;
 
-				// The headers are swapped so the message-level fields (From, Subject, Date and so
-				// on) move to the new container and the old part keeps only the fresh part header.
-				t = mp.fHeader;
-				mp.fHeader = mpl1.fHeader;
-				mpl1.fHeader = t;
+				if (mp == null)
+					__self.InitDefaultFields("");
+				else
+				{
+					// The headers are swapped so the message-level fields (From, Subject, Date and so
+					// on) move to the new container and the old part keeps only the fresh part header.
+					t = mp.fHeader;
+					mp.fHeader = mpl1.fHeader;
+					mpl1.fHeader = t;
 
-				// After the header swap, each header holds the other's Content-Type. Swapping the
-				// two Content-Type fields back gives the container its multipart type and leaves
-				// the old body part with its own type.
-				a = mpl1.fHeader.GetField("Content-Type", 0);
-				b = mp.fHeader.GetField("Content-Type", 0);
-				mpl1.fHeader.SetField(b);
-				mp.fHeader.SetField(a);
+					// After the header swap, each header holds the other's Content-Type. Swapping the
+					// two Content-Type fields back gives the container its multipart type and leaves
+					// the old body part with its own type.
+					a = mpl1.fHeader.GetField("Content-Type", 0);
+					b = mp.fHeader.GetField("Content-Type", 0);
+					mpl1.fHeader.SetField(b);
+					mp.fHeader.SetField(a);
+				}
 
 				// The recursion ends after one level, because fMainPart is now a multipart list.
 				result = __self.AttachData(ContentType, FileName, Stream, DataSize, bMakeCopy);
