@@ -303,8 +303,8 @@ namespace SBMIME
 			                                {
 			                                    if (IsParam)
 			                                    {
-			                                        Param.Name = "";
 			                                        Param.Value = Param.Value + Buffer;
+			                                        Buffer = "";
 			                                    }
 			                                    IsParam = true;
 			                                    break;
@@ -632,7 +632,7 @@ namespace SBMIME
 				int i, ps, cnt, j;
 				TElFieldParam tmpParam;
 				string Name, Val, Tmp_param;
-				Boolean IsFound;
+				Boolean IsFound, IsRemoved;
 
 				string DefaultLangCode = SBStrUtils.__Global.EmptyString;
 				string[] Arr = { };
@@ -650,6 +650,7 @@ namespace SBMIME
 					Name = tmpParam.Name;
 
 					Val = SBStrUtils.__Global.EmptyString;
+					IsRemoved = false;
 					// A name without '*' is only charset-converted and stays in place.
 					ps = SBStrUtils.__Global.StringIndexOf(Name, '*');
 
@@ -688,6 +689,7 @@ namespace SBMIME
 							}
 
 							fParams.RemoveAt(i);
+							IsRemoved = true;
 							tmpParam.Dispose();
 						}
 						else
@@ -758,6 +760,8 @@ namespace SBMIME
 					                            }
 
 					                            fParams.RemoveAt(j);
+					                            if (j == i)
+					                                IsRemoved = true;
 					                            tmpParam.Dispose();
 
 					                            IsFound = true;
@@ -802,7 +806,8 @@ namespace SBMIME
 
 			                fParams.Add(tmpParam);
 			            }
-			            i++;
+			            if (!IsRemoved)
+			                i++;
 			        }
 			    }
 			}
