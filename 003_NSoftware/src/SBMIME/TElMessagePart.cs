@@ -795,7 +795,7 @@ namespace SBMIME
 							}
 							// A result above 1 from the final handler call counts as an error and
 							// stops Destination from being written.
-							isError = Result > 1;
+							isError = isError || (Result > 1);
 						}
 					}
 				}
@@ -1669,7 +1669,9 @@ namespace SBMIME
 						SBStreams.__Global.StreamWrite(InpStream, FData);
 					}
 					string wTmp = "";
-					Result = GetConvertedData(fHeader, InpStream, fStreamPosBegin, fBodyLen, TempStream, ref wTmp, ref _wsTmpData, false, false, FDataSize >= 0 ? fDelayedData : true);
+					bool WasDelayed = fDelayedData;
+					Result = GetConvertedData(fHeader, InpStream, fStreamPosBegin, fBodyLen, TempStream, ref wTmp, ref _wsTmpData, false, false, false);
+					fDelayedData = WasDelayed;
 					SBUtils.__Global.ReleaseString(ref _wsTmpData);
 					FDataSize = (int) TempStream.Size; // to avoid addition conversion in future
 					Size = FDataSize;
@@ -1731,13 +1733,13 @@ namespace SBMIME
 					Size = 0;
 					Result = GetData(ref BufferPtr, ref Size);
 					
-					if ((Result == 0) && (((FData == null) ? 0 : FData.Length) > 0))
+					if ((Result == 0) && (((BufferPtr == null) ? 0 : BufferPtr.Length) > 0))
 					{
 						Size = (int) Stream.Position;
-						Stream.Write(FData, 0, FData.Length);
+						Stream.Write(BufferPtr, 0, BufferPtr.Length);
 						Size = (int) (Stream.Position - Size);
 						// A short write is reported as result 1.
-						if (((FData == null) ? 0 : FData.Length) != Size)
+						if (((BufferPtr == null) ? 0 : BufferPtr.Length) != Size)
 							Result = 1;
 					}
 				}
@@ -2650,7 +2652,7 @@ namespace SBMIME
 								
 								try
 								{
-									a.sEncoding = SBStrUtils.__Global.StringToLower(SBMIMEEnc.TElMimeEncodingStream.MetaClass.Instance.GetEncodingName());
+									a.sEncoding = SBStrUtils.__Global.StringToLower(((SBMIMEEnc.TElMimeEncodingStream.MetaClass) a.smMimeEnc.GetMetaClass()).GetEncodingName());
 									if (!SBStrUtils.__Global.StringEquals(a.sEncoding, a.Part.GetContentTransferEncoding(), true))
 									{
 										a.Part.SetContentTransferEncoding(a.sEncoding, false);
