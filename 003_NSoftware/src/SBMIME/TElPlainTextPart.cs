@@ -32,7 +32,7 @@ namespace SBMIME
         }
 
         public override void Assign(TElMessagePart Source) {
-            if ((Source != null) && Source.IsMultipart()) {
+            if ((Source != null) && (Source is TElPlainTextPart)) {
                 Clear();
                 CopyParam((Source as TElPlainTextPart));
             }
@@ -276,10 +276,12 @@ namespace SBMIME
                 fDataStream = Stream;
                 FDataSize = DataSize;
             }
-            else if ((Stream.Length > 0) && (FDataSize > 0)) {
+            else if ((Stream.Length > 0) && (DataSize > 0)) {
+                if (DataSize > Stream.Length - Stream.Position)
+                    DataSize = (int) (Stream.Length - Stream.Position);
                 SBUtils.__Global.SetLength(ref this.FData, DataSize);
                 FDataSize = (int) Stream.Position;
-                Stream.Write(this.FData, 0, DataSize);
+                Stream.Read(this.FData, 0, DataSize);
                 FDataSize = (int) (Stream.Position - FDataSize);
             }
         }
