@@ -503,7 +503,7 @@ namespace SBMIME
 					while (Len != StopIdx);
 				}
 			}
-			if (ParenthesesStack == 0 && Str[(Str == null) ? 0 : Str.Length - 1] == '>') result = true;
+			if (ParenthesesStack == 0 && Len == ((Str == null) ? 0 : Str.Length) - 1 && Str[(Str == null) ? 0 : Str.Length - 1] == '>') result = true;
 			return result;
 		}
 
@@ -835,7 +835,7 @@ namespace SBMIME
 		internal static bool IsCRLF(string Str, int LOffset, int ROffset)
 		{
 			bool result;
-			// LOffset is treated as 1-based: Str[LOffset - 1] must be CR and Str[LOffset + 1] must
+			// LOffset is treated as 1-based: Str[LOffset - 1] must be CR and Str[LOffset] must
 			// be LF. A backslash just before the position cancels the match.
 			if (ROffset - LOffset < 1 || ((Str == null) ? 0 : Str.Length) - LOffset < 1)
 			{
@@ -847,7 +847,7 @@ namespace SBMIME
 			}
 			else
 			{
-				result = Str[LOffset - 1] == '\x000D' && Str[LOffset + 1] == '\x000A';
+				result = Str[LOffset - 1] == '\x000D' && Str[LOffset] == '\x000A';
 			}
 			return result;
 		}
@@ -882,7 +882,7 @@ namespace SBMIME
 				Count = Cnt;
 			}
 			// *now Count <= Cnt*
-			SBUtils.__Global.SetLength(ref RStr, Cnt);
+			SBUtils.__Global.SetLength(ref RStr, Count);
 			if (Cnt == 0) return RStr;
 			Cnt = 0;
 			Res = 0;
