@@ -43,13 +43,13 @@ public static void EncodeQuotedPrintableBodyForHeader(byte[] Source, ref int Off
             Dest[0+Dest_Len] = 61;
             Dest[0+Dest_Len+1] = hex[0];
             Dest[0+Dest_Len+2] = hex[1];
-            len++;
+            len += 3;
         }
         // Offset is a ref parameter, so the caller can resume from the first byte not yet consumed
         // when the Max limit cuts encoding short.
         Offset++;
-        // len counts source bytes, not output bytes, and an "=XX" triple adds only one to it. With
-        // Max 10, the loop stops after 8 source bytes whatever their output width.
+        // len counts output bytes, so an "=XX" triple adds three to it. The loop stops once one
+        // more escaped byte could push the output past Max.
         if (len + 3 > Max)
             break;
     }
@@ -73,7 +73,7 @@ public static void EncodeQuotedPrintableBodyForHeader(string Source, ref int Off
             hex = ToHex2S((byte) ch);
             stringBuilder.Append('=');
             stringBuilder.Append(hex);
-            len++;
+            len += 3;
         }
         Offset++;
         if (len + 3 > Max)
@@ -167,7 +167,7 @@ public static byte[] ToBase64(byte[] InpStr, int SplitOnLen) {
     SBUtils.__Global.SetLength(ref RetVal, 0);
     for (int stop_0 = (int)cnt, b = 1; b <= stop_0; b++) {
         Dest = RetVal;
-        Temp = SBStrUtils.__Global.Copy(OutStr, b * SplitOnLen, SplitOnLen);
+        Temp = SBStrUtils.__Global.Copy(OutStr, (b - 1) * SplitOnLen, SplitOnLen);
         RetVal = SBStrUtils.__Global.SBConcatAnsiStrings(new byte[][]{Dest, Temp, SBConstants.__Global.CRLFByteArray});
         SBUtils.__Global.ReleaseString(ref Dest);
         SBUtils.__Global.ReleaseString(ref Temp);
