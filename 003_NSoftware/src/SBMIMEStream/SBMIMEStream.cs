@@ -167,10 +167,8 @@ namespace SBMIMEStream
                 else
                 {
                     Pos += i;
-                    // No CR was found in this chunk, so j is set to 0 and nothing is added to
-                    // TotalRead for this chunk. Only the prefix before a CR, or a truncated
-                    // length, is ever counted.
-                    j = 0;
+                    // No CR was found in this chunk, so the whole chunk is counted in TotalRead.
+                    j = i;
                 }
         // When the line exceeds MaxLineLength and bReadLongLine is false, the method returns false
         // and the source position is left wherever the reads stopped, not restored to StartPos.
@@ -874,7 +872,7 @@ namespace SBMIMEStream
 
         /// <summary>
         /// Data is appended at the current position, and the position is put back afterwards. The
-        /// capacity is first set to the total source length, or to Count, to avoid regrowth.
+        /// capacity is first raised to hold the source length, or Count, past the position, to avoid regrowth.
         /// </summary>
         public long LoadFromStream(Stream Stream, long Count = -1)
         {
@@ -889,7 +887,8 @@ namespace SBMIMEStream
             {
                 result = Count;
             }
-            Capacity = result;
+            if (Capacity < fPosition + result)
+                Capacity = fPosition + result;
             {
                 long tempP = fPosition;
                 try
