@@ -191,11 +191,11 @@ namespace SBMIMEStream
 			result = 0;
 			SrcSize = SrcStream.Length;
 			SrcPos = SrcStream.Position;
-			// The buffer is sized to the bytes left in the source, or 32768 when the source
-			// reports no usable length. Example: size 1000, position 200 gives 800.
+			// The buffer is sized to the bytes left in the source, at most 32768, or 32768 when
+			// the source reports no usable length. Example: size 1000, position 200 gives 800.
 			if (SrcSize > 0) {
 				QueryCount = SrcSize - SrcPos;
-				if (QueryCount <= 0)
+				if (QueryCount <= 0 || QueryCount > 32768)
 					QueryCount = 32768;
 			}
 			else
@@ -269,7 +269,7 @@ namespace SBMIMEStream
 			SrcPos = _.Position;
 			if (SrcSize > 0) {
 				QueryCount = SrcSize - SrcPos;
-				if (QueryCount <= 0)
+				if (QueryCount <= 0 || QueryCount > 32768)
 					QueryCount = 32768;
 			}
 			else
