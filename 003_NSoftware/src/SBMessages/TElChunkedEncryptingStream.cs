@@ -427,7 +427,8 @@ namespace SBMessages
 			while (WriteCount > 0 || (FSpoolSize == 0 && !FFinalized))
 			{
 				// To encrypt more, read from the wrapped source stream.
-				Read = FSourceStream.Read(Temp, 0, GetLength(Temp));
+				readSize = (int) Min(GetLength(Temp), FTotalIn - FRead);
+				Read = FSourceStream.Read(Temp, 0, readSize);
 				FRead += Read;
 				stop = false;
 				if (FOnProgress != null)
