@@ -118,6 +118,7 @@ namespace SBMessages
 			try
 			{
 				SInData.Write(InBuffer, 0, InBuffer != null ? InBuffer.Length : 0);
+				SInData.Position = 0;
 				Result = Timestamp(SInData, SOutData, 0);
 				if (Result == 0)
 				{
