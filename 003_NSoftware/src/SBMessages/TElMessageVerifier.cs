@@ -594,9 +594,11 @@ namespace SBMessages
                         if (SBBaseClasses.__Global.DefaultExceptionHandler(E, this.InternalObjectID))
                             throw;
 
-                        // A hash or read failure for one signer is recorded but the loop goes on;
-                        // a later signer that passes overwrites this outcome with success.
+                        // A hash or read failure for one signer ends the check with this error;
+                        // later signers are not examined.
                         outcome = ERROR_UNSUPPORTED_ALGORITHM;
+
+                        return outcome;
                     }
                 }
             }
