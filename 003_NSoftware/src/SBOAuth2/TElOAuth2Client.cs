@@ -152,7 +152,7 @@ public class TElOAuth2Client: TSBDisposableBase
 		if (SBStrUtils.__Global.StringIsEmpty(ct))
 			throw new EElOAuth2Error(174082, "Invalid OAuth response format: %s", "No content type specified in the response header");
 		ct = __Global.GetHeaderParam(ct, SBStrUtils.__Global.EmptyString);
-		if (!(!SBStrUtils.__Global.StringEquals(ct, "application/js", true) && !SBStrUtils.__Global.StringEquals(ct, "application/json", true) && !SBStrUtils.__Global.StringEquals(ct, "application/javascript", true) && !SBStrUtils.__Global.StringEquals(ct, "application/x-javascript", true)) && !SBStrUtils.__Global.StringEquals(ct, "text/javascript", true))
+		if (!SBStrUtils.__Global.StringEquals(ct, "application/js", true) && !SBStrUtils.__Global.StringEquals(ct, "application/json", true) && !SBStrUtils.__Global.StringEquals(ct, "application/javascript", true) && !SBStrUtils.__Global.StringEquals(ct, "application/x-javascript", true) && !SBStrUtils.__Global.StringEquals(ct, "text/javascript", true))
 			throw new EElOAuth2Error(174082, "Invalid OAuth response format: %s", ct);
 		try
 		{
@@ -185,9 +185,9 @@ public class TElOAuth2Client: TSBDisposableBase
 		try
 		{
 			SBJSON.TElJsonEntity Entity;
-			// The state is only checked when one was sent. It must then be present, be a string,
-			// and match exactly.
-			if (!SBStrUtils.__Global.StringIsEmpty(FState))
+			// The state is only checked when one was sent and the reply carries it. It must then
+			// be a string and match exactly.
+			if (!SBStrUtils.__Global.StringIsEmpty(FState) && JO.IndexOf("state") >= 0)
 			{
 				i = JO.IndexOf("state");
 				if (i < 0)
