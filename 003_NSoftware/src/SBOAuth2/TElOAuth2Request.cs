@@ -408,6 +408,7 @@ namespace SBOAuth2
 				{
 					break;
 				}
+				P++;
 			}
 			// P now points at the first character of the value. An empty value such as "code=&x=1"
 			// yields an empty string.
@@ -505,7 +506,7 @@ namespace SBOAuth2
 				}
 				else
 				{
-					Result = SBStrUtils.__Global.StringSubstring(Value, 0, P - 1 - 1);
+					Result = SBStrUtils.__Global.StringSubstring(Value, 0, P);
 				}
 				return Result;
 			}
@@ -533,6 +534,7 @@ namespace SBOAuth2
 				{
 					break;
 				}
+				P++;
 			}
 			P += LParamName.Length;
 			I = SBStrUtils.__Global.StringIndexOf(LSource, ';', P);
