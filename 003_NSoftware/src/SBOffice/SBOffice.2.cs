@@ -99,7 +99,7 @@ namespace SBOffice {
 			TElZipArchiveDirectoryEntry dirEnt = FPackage.ZipReader.Directory.EntryWithPath("META-INF");
 			// A package without a META-INF directory has no signatures, so there is nothing more
 			// to load.
-			if (!dirEnt.IsDirectory)
+			if (dirEnt == null || !dirEnt.IsDirectory)
 				return;
 
 			System.IO.Stream strm;
