@@ -494,7 +494,7 @@ namespace SBOffice
 			            this.FOpenXMLDocument.Open(Package);
 			        }
 			    }
-			    else if (ZipReader.Directory.EntryWithPath("/META-INF/manifest.xml") != null)
+			    else if (ZipReader.Directory.EntryWithPath("META-INF/manifest.xml") != null)
 			    {
 			        this.FOpenDocument = new TElOpenOfficeDocument();
 			        this.FOpenDocument.OnCreateTemporaryStream += this.HandleCreateTemporaryStream;
