@@ -1333,6 +1333,7 @@ namespace SBOffice
 	            RecordHeader.RecordLength = 32;
 	            RecordHeader.SaveToStream(Dest);
 	            UserEditAtom.OffsetPersistDirectory = (UInt32)Offset;
+	            UserEditAtom.OffsetLastEdit = 0;
 	            UserEditAtom.SaveToStream(Dest, true);
 	        }
 	        finally
