@@ -393,17 +393,18 @@ namespace SBOfficeBinaryCore
 			{
 				AEntry = FEntries[i] as TElOfficePowerPointPersistDirectoryEntry;
 				// The new id sits just before this entry. Its offsets shift up by one slot and the
-				// new offset goes first, but PersistId is left unchanged here.
+				// new offset goes first, and PersistId moves down to the new id.
 				if (AEntry.PersistId == (PersistId + 1))
 				{
 					NewOffsets = AEntry.PersistOffsets;
 					OldLength = (NewOffsets != null?((System.Array)NewOffsets).Length : 0);
 					SBUtils.__Global.SetLength(ref NewOffsets, OldLength + 1);
-					// The count passed here is in bytes, OldLength * 4, because each element is a
-					// 4-byte uint.
-					SBUtils.__Global.SBMove((System.Array)(NewOffsets), (int)(0), (System.Array)(NewOffsets), 1, OldLength * sizeof(uint));
+					// The offsets and count passed here are in bytes, because each element is a
+					// 4-byte uint: the move is one slot, sizeof(uint) bytes, up.
+					SBUtils.__Global.SBMove((System.Array)(NewOffsets), (int)(0), (System.Array)(NewOffsets), sizeof(uint), OldLength * sizeof(uint));
 					NewOffsets[0] = Offset;
 					AEntry.PersistOffsets = NewOffsets;
+					AEntry.PersistId = PersistId;
 					return;
 				}
 				// The new id sits just after this entry's last id. Example: PersistId 5 with three
