@@ -301,12 +301,6 @@ public abstract partial class TElOfficeBinaryObject : SBBaseClasses.TSBDisposabl
 			return Result;
 		}
 
-		if (Length == 4)
-		{
-			Result = "";
-			return Result;
-		}
-
 		if ((Length < 0) || (Stream.CanSeek && (long)Length > Stream.Length - Stream.Position))
 		{
 			throw new SBOfficeCommon.EElOfficeReadError(733954, "Failed to read value");
