@@ -516,7 +516,7 @@ namespace SBOfficePackage {
 					// blocks "/a/b/c.xml", and "/a/b/c.xml" is blocked by an existing "/a/b".
 					// "/a/bc" is not blocked by "/a/b", because the slash is appended before
 					// comparing.
-					if (((NewLength == ExistingLength) && (SBOfficeXMLCore.__Global.ComparePartURI(Path, result.URI) == 0))
+					if (((NewLength == ExistingLength) && (SBOfficeXMLCore.__Global.ComparePartURI(PartURI, result.URI) == 0))
                         || ((NewLength < ExistingLength) && (SBOfficeXMLCore.__Global.ComparePartURI(Path, SBStrUtils.__Global.StringSubstring(result.URI,
                                     0, Path.Length)) == 0))
                         || ((NewLength > ExistingLength) && (SBOfficeXMLCore.__Global.ComparePartURI(result.URI + "/", SBStrUtils.__Global.StringSubstring(PartURI, 0, ExistingLength + 1)) == 0)))
