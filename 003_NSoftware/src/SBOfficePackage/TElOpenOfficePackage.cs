@@ -314,6 +314,7 @@ namespace SBOfficePackage
 					try
 					{
 						Stream.Write(StreamData, 0, StreamData != null ? StreamData.Length : 0);
+						Stream.SetLength(Stream.Position);
 					}
 					finally
 					{
