@@ -261,13 +261,13 @@ public partial class TElOfficeOpenXMLPasswordKeyEncryptor :
     
     void SetSaltSize(int Value) {
         if ((FSaltValue != null ? FSaltValue.Length : 0) != 0) throw new EElOfficeSecurityError(733463, "Cannot modify encryption handler properties (document already encrypted)"); 
-        if (FSaltSize < 1 || FSaltSize > 65536) throw new EElOfficeSecurityError(733451, "Invalid salt size"); 
+        if (Value < 1 || Value > 65536) throw new EElOfficeSecurityError(733451, "Invalid salt size"); 
         FSaltSize = Value;
     }
     
     void SetSpinCount(int Value) {
         if ((FSaltValue != null ? FSaltValue.Length : 0) != 0) throw new EElOfficeSecurityError(733463, "Cannot modify encryption handler properties (document already encrypted)"); 
-        if (FSpinCount < 0 || FSpinCount > 10000000) throw new EElOfficeSecurityError(733454, "Invalid spin count"); 
+        if (Value < 0 || Value > 10000000) throw new EElOfficeSecurityError(733454, "Invalid spin count"); 
         FSpinCount = Value;
     }
     
