@@ -224,7 +224,8 @@ namespace SBOfficeSecurity
 				SetLength(ref tmpBytes, FKeyLength >> 3);
 				result = tmpBytes;
 			}
-			FEncryptionKey = result;
+			if (Block == FBlock)
+				FEncryptionKey = result;
 			ReleaseArray(ref tmpStr);
 			return result;
 		}
@@ -250,9 +251,9 @@ namespace SBOfficeSecurity
 		{
 			if ((FSalt == null ? 0 : FSalt.Length) != 0)
 				throw new EElOfficeSecurityError(cSB_ERR_NON_EMPTY_ENCRYPTION_PRORERTIES, "Cannot modify encryption handler properties (document already encrypted)");
-			if (((FKeyLength & 7) != 0))
+			if (((Value & 7) != 0))
 				throw new EElOfficeSecurityError(cSB_ERR_INVALID_KEY_LENGTH_SPECIFIED, "Invalid key length");
-			if ((FKeyLength < 40 || FKeyLength > 128))
+			if ((Value < 40 || Value > 128))
 				throw new EElOfficeSecurityError(cSB_ERR_INVALID_KEY_LENGTH_SPECIFIED, "Invalid key length");
 			FKeyLength = Value;
 		}
@@ -546,7 +547,7 @@ namespace SBOfficeSecurity
 			if ((FSalt == null ? 0 : FSalt.Length) == 0)
 			{
 				GenerateEncryptionInfo();
-				// GenerateEncryptionInfo leaves a block-0 key cached. Clearing it and the digest
+				// GenerateEncryptionInfo may leave a block-0 key cached. Clearing it and the digest
 				// makes the first data block derive its key for the current FBlock.
 				FEncryptionKey = null;
 				SetLength(ref FEncryptionKeyIntermediateDigest, 0);
