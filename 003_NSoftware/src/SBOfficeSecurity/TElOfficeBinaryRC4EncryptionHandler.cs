@@ -71,7 +71,8 @@ public class TElOfficeBinaryRC4EncryptionHandler : SBOffice.TElOfficeBinaryCusto
 		}
 	}
 	/// <summary>
-	/// Derives the 16-byte RC4 key for one block and caches it in FEncryptionKey, reusing the cache
+	/// Derives the 16-byte RC4 key for one block and, when Block is the current block FBlock,
+	/// caches it in FEncryptionKey, reusing the cache
 	/// only while FBlock still equals Block. Callers that move to another block must clear the
 	/// cache first, as ResetBlock and the block loops do.
 	/// </summary>
@@ -118,7 +119,8 @@ public class TElOfficeBinaryRC4EncryptionHandler : SBOffice.TElOfficeBinaryCusto
 			result = digest;
 			// Caches a copy, while result is returned to the caller, so a caller that releases its
 			// key leaves the cache intact.
-			FEncryptionKey = SBUtils.__Global.CloneArray(result);
+			if (FBlock == Block)
+				FEncryptionKey = SBUtils.__Global.CloneArray(result);
 		}
 		finally {
 			SBUtils.__Global.ReleaseArray(ref pwd);
