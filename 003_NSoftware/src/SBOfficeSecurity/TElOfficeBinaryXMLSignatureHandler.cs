@@ -99,6 +99,7 @@ namespace SBOfficeSecurity
 		protected SBDC.TElDCAsyncState EndAsyncOperation()
 		{
 			SBDC.TElDCAsyncState result;
+			FAsyncMode = false;
 			FAsyncPars = null;
 			result = FAsyncState;
 			return result;
