@@ -126,6 +126,7 @@ public abstract class TElOfficeOpenXMLBaseSignatureHandler : SBOffice.TElOfficeO
     /// Returns the state made during signing, or null if signing failed before the async request.
     /// </summary>
     protected SBDC.TElDCAsyncState EndAsyncOperation() {
+        FAsyncMode = false;
         FAsyncPars = null;
         SBDC.TElDCAsyncState Result = FAsyncState;
         return Result;
