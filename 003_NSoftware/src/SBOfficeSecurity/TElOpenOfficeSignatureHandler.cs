@@ -57,6 +57,7 @@ namespace SBOfficeSecurity
 
 		private TElDCAsyncState EndAsyncOperation()
 		{
+			FAsyncMode = false;
 			FAsyncPars = null;
 			TElDCAsyncState Result = FAsyncState;
 			return Result;
@@ -873,7 +874,7 @@ namespace SBOfficeSecurity
 
 		/// <summary>
 		/// Each InitiateAsyncSign overload runs the matching Sign in async mode and returns the
-		/// pending state. Pars is cleared afterwards, but the async mode flag stays on until Reset.
+		/// pending state. Pars is cleared and the async mode flag is turned off afterwards.
 		/// </summary>
 		public TElDCAsyncState InitiateAsyncSign()
 		{
