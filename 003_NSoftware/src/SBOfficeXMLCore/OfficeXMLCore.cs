@@ -81,14 +81,14 @@ namespace SBOfficeXMLCore
         }
 
 		/// <summary>
-		/// Counts as empty when either the language or the value is empty, not only when both are.
+		/// Counts as empty only when both the language and the value are empty.
 		/// </summary>
 		public bool IsEmpty()
 		{
 			bool result = false;
 			string t_language = FLanguage;
 			string t_value = FValue;
-			result = ((t_language != null) ? t_language.Length : 0) == 0 || ((t_value != null) ? t_value.Length : 0) == 0;
+			result = ((t_language != null) ? t_language.Length : 0) == 0 && ((t_value != null) ? t_value.Length : 0) == 0;
 			return result;
 		}
 
