@@ -59,7 +59,7 @@ namespace SBOfficeXMLCore
         public const string ooxmlWordprocessingMLTemplateContentType = "application/vnd.openxmlformats-officedocument.wordprocessingml.template.main+xml";
         public const string ooxmlWordTemplateMacroEnabledContentType = "application/vnd.ms-word.template.macroEnabledTemplate.main+xml";
         public const string ooxmlSpreadsheetMLContentType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet.main+xml";
-        public const string ooxmlSpreadsheetMLWorksheetContentType = "application/vnd.openxmlformatsofficedocument.spreadsheetml.worksheet+xml";
+        public const string ooxmlSpreadsheetMLWorksheetContentType = "application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml";
         public const string ooxmlExcelMacroEnabledContentType = "application/vnd.ms-excel.sheet.macroEnabled.main+xml";
         public const string ooxmlSpreadsheetMLTemplateContentType = "application/vnd.openxmlformats-officedocument.spreadsheetml.template.main+xml";
         public const string ooxmlExcelTemplateMacroEnabledContentType = "application/vnd.ms-excel.template.macroEnabled.main+xml";
@@ -108,7 +108,7 @@ namespace SBOfficeXMLCore
         public const string odfOpenDocumentTextWebMimeType = "application/vnd.oasis.opendocument.text-web";
         public const string odfOpenDocumentSpreadsheetMimeType = "application/vnd.oasis.opendocument.spreadsheet";
         public const string odfOpenDocumentSpreadsheetTemplateMimeType = "application/vnd.oasis.opendocument.spreadsheet-template";
-        public const string odfOpenDocumentDrawingMimeType = "application.vnd.oasis.opendocument.graphics";
+        public const string odfOpenDocumentDrawingMimeType = "application/vnd.oasis.opendocument.graphics";
         public const string odfOpenDocumentDrawingTemplateMimeType = "application/vnd.oasis.opendocument.graphic-template";
         public const string odfOpenDocumentPresentationMimeType = "application/vnd.oasis.opendocument.presentation";
         public const string odfOpenDocumentPresentationTemplateMimeType = "application/vnd.oasis.opendocument.presentation-template";
