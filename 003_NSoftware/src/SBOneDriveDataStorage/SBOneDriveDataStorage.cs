@@ -100,7 +100,7 @@ internal const string OneDriveItemByPathName = "/root:{0}";
 internal const string OneDriveItemById = "/items/{0}";
 internal const string OneDriveChildrenPath = "/children";
 internal const string OneDriveDefaultTargetPath = "/drive/root:{0}";
-internal const string OneDriveDriveTargetPath = "/drives/{0}/root:{0}";
+internal const string OneDriveDriveTargetPath = "/drives/{0}/root:{1}";
 /// <summary>
 /// Together these form a query that returns only folders, meaning items whose folder facet is not
 /// null.
