@@ -230,7 +230,7 @@ namespace SBOneDriveDataStorage
 		protected internal bool IsRetainedlFolder(TElOneDriveFolder Folder)
 		{
 			bool result = default(bool);
-			result = Folder != null && (Folder == FRoot || Folder == FAppRoot || Folder == FCameraRoll || Folder == FDocuments || Folder == FMusic);
+			result = Folder != null && (Folder == FRoot || Folder == FAppRoot || Folder == FCameraRoll || Folder == FDocuments || Folder == FMusic || Folder == FPhotos);
 			return result;
 		}
 
