@@ -1307,7 +1307,7 @@ namespace SBOpenStackSwiftDataStorage
 			var sRange = default(string);
 			try
 			{
-				headers.Add("X-Auth-Token: " + FAuthorizationToken);
+				headers.Add("X-Auth-Token: " + Container.GetAccount().AuthorizationToken);
 				// A byte range is requested only when an offset or a size is given; -1 in both
 				// means the whole object. Offset 100 with Size 50 sends "bytes=100-149", Offset -1
 				// with Size 50 sends "bytes=0-49", and Offset 100 with Size -1 sends the
@@ -2166,14 +2166,19 @@ namespace SBOpenStackSwiftDataStorage
 
 			try
 			{
-				if (!(Listing is TElJsonArray))
+				if ((Listing != null) && !(Listing is TElJsonArray))
 				{
 					throw new EElOpenStackSwiftDataStorageError(0x1F824, "Invalid JSON response");
 				}
 
-				if (Containers != null)
+				if ((Containers != null) && (Listing != null))
 				{
 					Containers.LoadFromJSON(Listing as TElJsonArray, Service, Account);
+				}
+				else if (Containers != null)
+				{
+					// An empty answer (204) lists no containers.
+					Containers.Clear();
 				}
 			}
 			finally
