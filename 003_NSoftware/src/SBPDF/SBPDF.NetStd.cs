@@ -1009,7 +1009,11 @@ namespace SBPDF
 						(LItem as SBPDFCore.TElPDFReal).IntValue =  0;
 					}
 					else
-					(LItem as SBPDFCore.TElPDFReal).IntValue =  (LItem as SBPDFCore.TElPDFReal).IntValue & 4294967294;
+					{
+						SBPDFCore.TElPDFReal LMasked = new SBPDFCore.TElPDFReal(FDocument.FPDFFile);
+						LMasked.IntValue =  (LItem as SBPDFCore.TElPDFReal).IntValue & 4294967294;
+						LItem =  LMasked;
+					}
 					__self.HashObject(LFieldHash, LItem, Stack, false);
 					LItem =  Field.GetItemByName("F");
 					// Only the low seven annotation flag bits are hashed, so higher flag bits can
@@ -1020,7 +1024,11 @@ namespace SBPDF
 						(LItem as SBPDFCore.TElPDFReal).IntValue =  0;
 					}
 					else
-					(LItem as SBPDFCore.TElPDFReal).IntValue =  (LItem as SBPDFCore.TElPDFReal).IntValue & 127;
+					{
+						SBPDFCore.TElPDFReal LMasked = new SBPDFCore.TElPDFReal(FDocument.FPDFFile);
+						LMasked.IntValue =  (LItem as SBPDFCore.TElPDFReal).IntValue & 127;
+						LItem =  LMasked;
+					}
 					__self.HashObject(LFieldHash, LItem, Stack, false);
 					LItem =  Field.GetItemByName("Lock");
 					if (((LItem is SBPDFCore.TElPDFRef)) && ((LItem as SBPDFCore.TElPDFRef).Obj != null))
