@@ -1039,12 +1039,13 @@ namespace SBPDF
                 }
                 Sig = Handler.CompleteAsyncSign(RawSig, AsyncState);
                 SigAsStr = SBUtils.__Global.BinaryToString(Sig);
-                // The result may be shorter than the placeholder; only its own bytes are written,
-                // and the rest of the placeholder stays as it was.
+                // The result may be shorter than the placeholder; it is padded with zeros so
+                // that it fills the whole placeholder.
                 if (((SigAsStr != null) ? SigAsStr.Length : 0) > SignatureSize)
                 {
                     throw new EElPDFError(721176, "No enough space for signature");
                 }
+                SigAsStr = (SigAsStr ?? "").PadRight(SignatureSize, '0');
                 Sig = SBUtils.__Global.BytesOfString(SigAsStr);
                 Stream.Position = SigIndex + 1;
                 Stream.Write(Sig, 0, ((Sig != null) ? Sig.Length : 0));
