@@ -69,6 +69,7 @@ namespace SBPDF
 							} while (I != Diff + 1);
 						}
 					}
+					Result = Result.Replace("\\", "\\\\");
 					Result = Result.Replace("(", "\\(");
 					Result = Result.Replace(")", "\\)");
 					Result = "(" + Result + ")";
@@ -84,6 +85,7 @@ namespace SBPDF
 					{
 						Result = Str;
 					}
+					Result = Result.Replace("\\", "\\\\");
 					Result = Result.Replace("(", "\\(");
 					Result = Result.Replace(")", "\\)");
 					Result = "(" + Result + ")";
@@ -596,8 +598,8 @@ namespace SBPDF
 								BgX = Sig.WidgetProps.BackgroundOffsetX;
 								BgY = Sig.WidgetProps.BackgroundOffsetY;
 							}
-							StretchX = Sig.WidgetProps.StretchX / Sig.WidgetProps.Background.Width;
-							StretchY = Sig.WidgetProps.StretchY / Sig.WidgetProps.Background.Height;
+							StretchX = Sig.WidgetProps.Background.Width > 0 ? 1.0 * Sig.WidgetProps.StretchX / Sig.WidgetProps.Background.Width : 1;
+							StretchY = Sig.WidgetProps.Background.Height > 0 ? 1.0 * Sig.WidgetProps.StretchY / Sig.WidgetProps.Background.Height : 1;
 						}
 						break;
 					}
