@@ -586,8 +586,9 @@ public class TElPDFSigQBuildData : TElPDFBuildData
 	{
 		base.LoadFromDict(Dict);
 		SBPDFCore.TElPDFObject t;
-		// Runs after base.LoadFromDict and reads Dict without a null check, although the base
-		// returns early on a null Dict.
+		// Runs after base.LoadFromDict and, like the base, returns early on a null Dict.
+		if (Dict == null)
+			return;
 		t = Dict.GetItemByName("Preview");
 		if (t is SBPDFCore.TElPDFBoolean)
 		{
