@@ -645,10 +645,9 @@ namespace SBPDF
 				SBPDFCore.__Global.AddIntObjectToDictionary(Result, "FontWeight", FFontWeight);
 			}
 			SBPDFCore.__Global.AddIntObjectToDictionary(Result, "Flags", FFlags);
-			// The box is written only when X1 differs from Y1 or X2 differs from Y2. The default
-			// all-zero box is left out. A box such as 10,10,20,20 is also left out, because it
-			// compares equal under this test.
-			if ((FFontBBoxX1 != FFontBBoxY1) || (FFontBBoxX2 != FFontBBoxY2)) {
+			// The box is written only when at least one coordinate is not 0. The default
+			// all-zero box is left out.
+			if ((FFontBBoxX1 != 0) || (FFontBBoxY1 != 0) || (FFontBBoxX2 != 0) || (FFontBBoxY2 != 0)) {
 				SBPDFCore.__Global.AddRectangleObjectToDictionary(Result, "FontBBox", FFontBBoxX1, FFontBBoxY1, FFontBBoxX2, FFontBBoxY2);
 			}
 			SBPDFCore.__Global.AddRealObjectToDictionary(Result, "ItalicAngle", FItalicAngle);
