@@ -255,7 +255,11 @@ namespace SBPDF
 									{
 										SBPDFCore.__Global.AddStringObjectToDictionary(Annot, "T", SBPDFCore.__Global.EncodeTextString(S), SBPDFCore.TPDFStringEncoding.seBinary, true);
 									}
-									else S = FieldName;
+									else
+									{
+										S = FieldName;
+										Signature.FSignatureName = S;
+									}
 								}
 								else if ((S == null) || (S.Length == 0))
 								{
