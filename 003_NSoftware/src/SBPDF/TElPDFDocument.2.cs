@@ -384,14 +384,14 @@ namespace SBPDF
                     TElPDFArray mediaBox = null;
                     TElPDFArray cropBox = null;
                     int rotate = 0;
+                    bool rotateSet = false;
 
                     info.FUserUnit = SBPDFCore.__Global.GetRealObjectFromDictionary(info.FPageObj, "UserUnit", 1);
 
                     // Walks up through Parent links until a node supplies MediaBox, since page
                     // boxes are inheritable; the walk stops at the first MediaBox or at a node
-                    // whose Type is neither "Page" nor "Pages". CropBox and Rotate are read from
-                    // that same node, so values set only on a nearer node than the MediaBox source
-                    // are overwritten.
+                    // whose Type is neither "Page" nor "Pages". CropBox and Rotate are taken from
+                    // the nearest node that supplies them.
                     while (obj != null) 
                     {
                         if (obj is TElPDFDictionary) 
@@ -400,10 +400,15 @@ namespace SBPDF
                                 "Type", "");
                             mediaBox = SBPDFCore.__Global.GetArrayObjectFromDictionary(obj as TElPDFDictionary,
                                 "MediaBox");
-                            cropBox = SBPDFCore.__Global.GetArrayObjectFromDictionary(obj as TElPDFDictionary,
-                                "CropBox");
-                            rotate = SBPDFCore.__Global.GetIntObjectFromDictionary(obj as TElPDFDictionary,
-                                "Rotate", 0);
+                            if (cropBox == null)
+                                cropBox = SBPDFCore.__Global.GetArrayObjectFromDictionary(obj as TElPDFDictionary,
+                                    "CropBox");
+                            if (!rotateSet && ((obj as TElPDFDictionary).GetItemByName("Rotate") != null))
+                            {
+                                rotate = SBPDFCore.__Global.GetIntObjectFromDictionary(obj as TElPDFDictionary,
+                                    "Rotate", 0);
+                                rotateSet = true;
+                            }
                             if (mediaBox != null)
                                 break;
 
@@ -486,7 +491,8 @@ namespace SBPDF
             FPDFFile.FOnDecryptStream = null;
             FPDFFile.OnDecryptStream += DecryptCallback;
             // Full mode decrypts strings and streams now; other modes decrypt only strings now and
-            // leave streams to the file's stream callback, which is attached a second time here.
+            // leave streams to the file's stream callback. The enumeration in decryption mode
+            // detaches that callback, so it is attached again here, once.
             if (FDecryptionMode == DecryptionModeFull)
                 EnumerateStringsAndStreams(DecryptCallback, true, true, 0, false, null, true);
             else 
@@ -605,7 +611,7 @@ namespace SBPDF
                             // are applied in list order.
                             SetLength(ref  contents, poutl);
                             SBMove(dest, 0, contents, 0, poutl);
-                            int offset = 0;
+                            int offset = poutl;
 
                             poutl = 0;
                             decodedParams = EmptyArray();
@@ -614,8 +620,8 @@ namespace SBPDF
                             if (!handler.EndDecode(ref  dest, 0, ref  poutl))
                                 throw new EElPDFDocumentError(720897, "Internal error {0}", "ElPDFDocument.DecodeFilterStack.2");
 
-                            // Offset is zero, so bytes flushed by EndDecode replace the decoded
-                            // block rather than being appended to it.
+                            // Offset is the decoded length, so bytes flushed by EndDecode are
+                            // appended to the decoded block.
                             SetLength(ref  contents, (offset + poutl));
                             SBMove(dest, 0, contents, offset, poutl);
                         }
