@@ -100,7 +100,7 @@ namespace SBPDF
 		protected internal SBLists.ArrayList ExpandKids(SBPDFCore.TElPDFObject RootObj)
 		{
 			SBPDFCore.TElPDFObject Obj;
-			int i, j;
+			int i, j, k;
 
 			if ((RootObj is TElPDFRef) && (((TElPDFRef)(RootObj)).Obj != null))
 				RootObj = ((TElPDFRef)(RootObj)).Obj.Obj;
@@ -116,7 +116,7 @@ namespace SBPDF
 				Result.Add(RootObj);
 
 				// Result grows while it is walked, so the bound is read on every pass. Children go
-				// right after their parent (j+i+1), which keeps a depth-first, pre-order layout.
+				// right after their parent, in Kids order, which keeps a depth-first, pre-order layout.
 				// For example, with root R and kids A and B, the list becomes R, A, B, and A's
 				// kids then land after A.
 				for (j = 0; j < Result.Count; j++)
@@ -129,6 +129,7 @@ namespace SBPDF
 					if (Obj is TElPDFArray)
 					{
                         int ci1 = (int)(((TElPDFArray)(Obj)).Count - 1);
+                        k = j + 1;
 						for (i = 0; i <= ci1; i++)
 						{
 							RootObj = ((TElPDFArray)(Obj))[i];
@@ -140,7 +141,7 @@ namespace SBPDF
 							// kid cannot loop forever or appear twice.
 							if ((RootObj is TElPDFDictionary) && 
 							(Result.IndexOf(RootObj) < 0))
-								Result.Insert(j+i+1, RootObj);
+								Result.Insert(k++, RootObj);
 						}
 					}
 				}
