@@ -360,7 +360,7 @@ public partial class TElPDFDocument : SBBaseClasses.TSBControlBase
                                                 entry.FCalculated = true;
                                                 entry.FObject = dss;
                                                 entry.FSignatureName = s1;
-                                                entry.FFullSignatureName = GetFullSignatureName(dss as SBPDFCore.TElPDFDictionary, s1);
+                                                entry.FFullSignatureName = GetFullSignatureName(sigRefItem as SBPDFCore.TElPDFDictionary, s1);
                                                 FSignatureEntries.Add(entry);
                                             }
                                             catch (System.Exception ex)
