@@ -161,6 +161,7 @@ namespace SBPDFCore
 			}
 			
 			FStreamLoaded = true;
+			SBUtils.__Global.SetLength(ref FDecompressed, 0);
 			SBUtils.__Global.SetLength(ref FData, (sp_before == null ? 0 : sp_before.Length) + (v == null ? 0 : v.Length) +
 				(fCR2 == null ? 0 : fCR2.Length) + 15);
 
