@@ -185,11 +185,6 @@ namespace SBPDFSecurity
 								try
 								{
 									MsgDecryptor.CryptoProviderManager = FParent.FCryptoProviderManager;
-									// This value is read from a decryptor that has not decrypted
-									// anything yet, and it overwrites any value set through
-									// KeyEncryptionAlgorithm.
-									FKeyEncryptionAlgorithm = MsgDecryptor.Algorithm;
-									
 									MsgDecryptor.CertStorage = Storage;
 									
 									OutputLen = 0;
@@ -200,6 +195,14 @@ namespace SBPDFSecurity
 									// the needed size; Output is then sized and this second call
 									// does the decryption, so only its result code is checked.
 									Result = MsgDecryptor.Decrypt(Data, ref Output, ref OutputLen);
+									
+									// This value is read from the decryptor once it has decrypted
+									// the envelope, and it overwrites any value set through
+									// KeyEncryptionAlgorithm.
+									if (Result == 0)
+									{
+										FKeyEncryptionAlgorithm = MsgDecryptor.Algorithm;
+									}
 								}
 								finally
 								{
