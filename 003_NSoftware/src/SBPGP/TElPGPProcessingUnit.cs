@@ -60,10 +60,9 @@ namespace SBPGP
                 {
                     return result;
                 }
-                // Detection scans the whole spool array, not just FInputSpoolLen bytes, so bytes
-                // past the valid length can be seen. pl receives the count of leading bytes to
-                // discard before the message proper.
-                FInputEncoding = SBPGPUtils.__Global.DetectMessageEncoding(FInputSpool, 0, FInputSpool != null ? FInputSpool.Length : 0, ref pl);
+                // Detection scans only the FInputSpoolLen buffered bytes. pl receives the count
+                // of leading bytes to discard before the message proper.
+                FInputEncoding = SBPGPUtils.__Global.DetectMessageEncoding(FInputSpool, 0, FInputSpoolLen, ref pl);
                 if (pl > 0)
                 {
                     // Drops the skipped prefix and adds it to FSkippedLength, so skipped plus
