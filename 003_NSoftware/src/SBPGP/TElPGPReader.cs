@@ -363,8 +363,8 @@ namespace SBPGP
 
 		/// <summary>
 		/// A non-empty KeyPassphrase property overrides the event. Cancel is set alongside the
-		/// supplied passphrase in that branch, so the decrypting stream decides what Cancel means
-		/// after a value is given. With neither a property nor a handler, the request is cancelled.
+		/// supplied passphrase in that branch, so the decrypting stream tries that value once and
+		/// does not ask again. With neither a property nor a handler, the request is cancelled.
 		/// </summary>
 		private void StreamKeyPassphrase(System.Object Sender, TElPGPCustomSecretKey Key, ref string Passphrase, ref System.Boolean Cancel)
 		{
@@ -684,10 +684,9 @@ namespace SBPGP
 					}
 					else
 					{
-						// With a known length, end of input is judged by the source position, not
-						// by FBytesLeft. A Count limit smaller than the remaining stream therefore
-						// does not finalize the first unit by itself.
-						if (StreamPosition(FSourceStream) >= StreamSize(FSourceStream))
+						// With a known length, end of input is reached when FBytesLeft runs out or
+						// the source position reaches the stream size.
+						if ((FBytesLeft <= 0) || (StreamPosition(FSourceStream) >= StreamSize(FSourceStream)))
 							(FProcessingUnits[0] as TElPGPProcessingUnit).NFinalize();
 					}
 				}
