@@ -783,7 +783,7 @@ namespace SBPGP
 					stop++;
 					do
 					{
-						if (SourceStreams != null && SourceStreams[i] != null)
+						if (SourceStreams != null && i < SourceStreams.Count && SourceStreams[i] != null)
 						{
 							// Only entries that come from caller streams keep their full path.
 							// Files opened from disk always use just the file name.
@@ -1535,8 +1535,8 @@ namespace SBPGP
 				}
 				else
 				{
-					// Unlike SignFiles and EncryptAndSignFiles, this goes through the file system
-					// adapter rather than opening a FileStream directly.
+					// This goes through the file system adapter rather than opening a FileStream
+					// directly.
 					FResult = FSAdapter.GetFileStream(ADestFileName, FileModeCreate, SBCustomFSAdapter.TSBFileShareMode.ssmDenyWrite, ref Stream1);
 					if (FResult != 0)
 					{
@@ -1601,9 +1601,14 @@ namespace SBPGP
 				}
 				else
 				{
-					// Opens a FileStream directly, bypassing the file system adapter.
-					// FileMode.Create overwrites an existing file.
-					Stream1 = new System.IO.FileStream(ADestFileName, System.IO.FileMode.Create);
+					// Opens the output through the file system adapter.
+					int FResult;
+					Stream1 = null;
+					FResult = CurrentFSAdapter().GetFileStream(ADestFileName, FileModeCreate, SBCustomFSAdapter.TSBFileShareMode.ssmDenyWrite, ref Stream1);
+					if (FResult != 0)
+					{
+						SBCustomFSAdapter.__Global.RaiseVFSAdapterError(FResult, ADestFileName);
+					}
 					strName = SBStrUtils.__Global.SBExtractFileName(ADestFileName);
 				}
 				try
@@ -1663,9 +1668,14 @@ namespace SBPGP
 				}
 				else
 				{
-					// Opens a FileStream directly, bypassing the file system adapter.
-					// FileMode.Create overwrites an existing file.
-					Stream1 = new System.IO.FileStream(ADestFileName, System.IO.FileMode.Create);
+					// Opens the output through the file system adapter.
+					int FResult;
+					Stream1 = null;
+					FResult = CurrentFSAdapter().GetFileStream(ADestFileName, FileModeCreate, SBCustomFSAdapter.TSBFileShareMode.ssmDenyWrite, ref Stream1);
+					if (FResult != 0)
+					{
+						SBCustomFSAdapter.__Global.RaiseVFSAdapterError(FResult, ADestFileName);
+					}
 					strName = SBStrUtils.__Global.SBExtractFileName(ADestFileName);
 				}
 				try
