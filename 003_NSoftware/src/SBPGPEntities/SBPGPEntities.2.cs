@@ -47,6 +47,7 @@ namespace SBPGPEntities
 				{
 					Last = true;
 					Written = 0;
+					SBUtils.Unit.SetLength(ref Buffer, 65536);
 					if (this.FOnRead != null)
 					{
 						this.FOnRead(this, this.FReadUserData, ref Buffer, 65536, ref Written, ref Last);
@@ -201,6 +202,7 @@ namespace SBPGPEntities
 		public override void SaveToStream(System.IO.Stream Stream)
 		{
 			TElPGPStreamingEntity __self = this;
+			this.FStream = Stream;
 			this.FSavingToStream = true;
 			this.SaveDeterminedPart();
 			__self.SaveUndeterminedPart();
