@@ -440,15 +440,15 @@ namespace SBPGPEntities
 	        FInternalBuffer[2] = (byte)FHashAlgorithm;
 	        FInternalBuffer[3] = (byte)FPublicKeyAlgorithm;
             SBUtils.__Global.SBMove(FKeyID, 0, FInternalBuffer, 4, 8);
-	        // The last byte is always written as 1 whatever FNested holds, so Nested set by the
-	        // caller, or read from a loaded packet, does not reach the output.
-	        FInternalBuffer[12] = Convert.ToByte(1);
+	        // The last byte carries FNested, as set by the caller or read from a loaded packet.
+	        FInternalBuffer[12] = FNested;
         }
 	    protected internal byte[] FKeyID = new byte[8];
 	    //Constructor/Destructor
         public TElPGPOnePassSignatureEntity():base()
         {
             FPacketType = 4;
+            FNested = 1;
         }
         public override void Destroy()
         {
