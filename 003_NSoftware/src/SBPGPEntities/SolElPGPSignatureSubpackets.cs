@@ -664,7 +664,8 @@ namespace SBPGPEntities
 	}
 
 	/// <summary>
-	/// Key flags subpacket: the six flags are taken from the low six bits of the first byte.
+	/// Key flags subpacket: five flags are taken from the low five bits of the first byte and the
+	/// group key flag from its top bit; bits 32 and 64 are written back as loaded.
 	/// </summary>
 	public class TElPGPKeyFlagsSignatureSubpacket : TElPGPSignatureSubpacket
 	{
@@ -674,6 +675,7 @@ namespace SBPGPEntities
 		internal bool FEncryptStorage;
 		internal bool FSplitKey;
 		internal bool FGroupKey;
+		internal byte FOtherFlags;
 		internal int FOctets;
 		internal override byte GetPacketType()
 		{
@@ -692,7 +694,9 @@ namespace SBPGPEntities
 				FEncryptData = (Value & 4) == 4;
 				FEncryptStorage = (Value & 8) == 8;
 				FSplitKey = (Value & 16) == 16;
-				FGroupKey = (Value & 32) == 32;
+				FGroupKey = (Value & 128) == 128;
+				// Bits no property covers (32, authentication, and 64) are kept for saving.
+				FOtherFlags = (byte)(Value & 96);
 				// Keeping the loaded length means a later save writes the same number of bytes;
 				// the first byte is rebuilt from the flags and the rest are zeroed.
 				FOctets = Size;
@@ -708,7 +712,7 @@ namespace SBPGPEntities
 				return;
 			}
 			// Example: CertifyOtherKeys and SignData together give 1 | 2 = 3.
-			Value = (byte)0;
+			Value = FOtherFlags;
 			if (FCertifyOtherKeys)
 				Value = (byte)((int)Value | 1);
 			if (FSignData)
@@ -720,7 +724,7 @@ namespace SBPGPEntities
 			if (FSplitKey)
 				Value = (byte)((int)Value | 16);
 			if (FGroupKey)
-				Value = (byte)((int)Value | 32);
+				Value = (byte)((int)Value | 128);
 			Buffer[0] = Value;
 			for (I = 1; I <= FOctets - 1; I++)
 				Buffer[I] = 0;
@@ -741,6 +745,7 @@ namespace SBPGPEntities
 			FEncryptStorage = (Source as TElPGPKeyFlagsSignatureSubpacket).FEncryptStorage;
 			FSplitKey = (Source as TElPGPKeyFlagsSignatureSubpacket).FSplitKey;
 			FGroupKey = (Source as TElPGPKeyFlagsSignatureSubpacket).FGroupKey;
+			FOtherFlags = (Source as TElPGPKeyFlagsSignatureSubpacket).FOtherFlags;
 			FOctets = (Source as TElPGPKeyFlagsSignatureSubpacket).FOctets;
 		}
 		public override void AssignTo(object Dest)
