@@ -80,10 +80,11 @@ protected internal override void SaveToBuffer(ref byte[] Buffer, ref int Size)
 	else {
 		currentLength = 0;
 	}
-	// When loaded data is present it is written verbatim and the three boolean fields are not
-	// consulted. The flag byte is built from the fields only when no data was loaded.
+	// When loaded data is present it is written verbatim, except that bits 0-2 of the first byte
+	// are taken from the three boolean fields. Otherwise the flag byte is built from the fields alone.
 	if (currentLength > 0) {
 		SBUtils.__Global.SBMove(FOrigData, 0, Buffer, 0, needed);
+		Buffer[0] = (byte)((Buffer[0] & 0xF8) | (FModificationDetection ? 1 : 0) | (FAEADDataPackets ? 2 : 0) | (FV5KeyPackets ? 4 : 0));
 	}
 	else {
 		// For example, ModificationDetection and V5KeyPackets set give 1 | 4 = 5.
