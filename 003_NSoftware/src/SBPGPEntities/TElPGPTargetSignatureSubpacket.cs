@@ -27,7 +27,7 @@ protected internal override void LoadFromBuffer(byte[] Buffer, int Size)
 	FPublicKeyAlgorithm = Buffer[0];
 	FHashAlgorithm = Buffer[1];
 	SBUtils.__Global.SetLength(ref FHash, Size - 2);
-	SBUtils.__Global.SBMove(Buffer, 0, FHash, 0, Size - 2);
+	SBUtils.__Global.SBMove(Buffer, 2, FHash, 0, Size - 2);
 }
 
 /// <summary>
