@@ -1386,6 +1386,9 @@ namespace SBPGPKeys
 					}
 					// Marks the key as filled, which every Verify overload requires.
 					FReadOnly = true;
+					// The key packet changed, so the cached key ID and fingerprint are derived again on next use.
+					FKeyID = new byte[8];
+					FKeyIDCalculated = false;
 				}
 			}
 			finally
