@@ -64,7 +64,10 @@ namespace SBPGPMD
 			// more text may follow it on the same line.
 			lastPos = ((FSpool != null) ? (FSpool.Length) : 0) - 1;
 			if (!FCompMode) while (((lastPos >= 0) && SBPGPUtils.__Global.IsWhitespace(FSpool[lastPos]))) lastPos--;
-			else lastPos = ((FSpool != null) ? (FSpool.Length) : 0);
+			else {
+				lastPos = ((FSpool != null) ? (FSpool.Length) : 0);
+				if ((lastPos > 0) && SBPGPUtils.__Global.IsEOL(FSpool[lastPos - 1])) lastPos--;
+			}
 			// lastPos is a count here, so a tail of exactly one non-whitespace byte (lastPos 0) is
 			// left spooled; it is still hashed later.
 			if (lastPos > 0) {
