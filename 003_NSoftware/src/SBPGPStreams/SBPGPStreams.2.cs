@@ -142,7 +142,7 @@ namespace SBPGPStreams
                             try
                             {
                                 SKESKEntity.OldPacket = FUseOldPackets;
-                                SKESKEntity.SymmetricAlgorithm = FAlgorithm;
+                                SKESKEntity.SymmetricAlgorithm = reallySecret ? FAlgorithm : FPassphraseAlgorithm;
                                 switch (FProtection)
                                 {
                                     case TSBPGPProtectionType.ptLow:
