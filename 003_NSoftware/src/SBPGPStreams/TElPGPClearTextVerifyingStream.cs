@@ -123,6 +123,10 @@ namespace SBPGPStreams
                         FBuffer, 0, ref SpoolLength);
 					SetLength(ref FBuffer, SpoolLength);
 					
+					if (SpoolStart < (FUnicodeSpool == null ? 0 : FUnicodeSpool.Length))
+						SBMove(FUnicodeSpool, SpoolStart, FUnicodeSpool, 0, (FUnicodeSpool == null ? 0 : FUnicodeSpool.Length) - SpoolStart);
+					SetLength(ref FUnicodeSpool, (FUnicodeSpool == null ? 0 : FUnicodeSpool.Length) - SpoolStart);
+
 					Written = (Int32)Min(MaxSize, (Int32)SpoolLength);
 					SBMove(FBuffer, 0, Buffer, 0, Written);
 					SBMove(FBuffer, Written, FBuffer, 0, (FBuffer == null ? 0 : FBuffer.Length) - Written);
@@ -143,6 +147,7 @@ namespace SBPGPStreams
 			// FProcessedLength counts bytes of the original input. With a 2-byte encoding, 100
 			// dearmored characters add 200.
 			FProcessedLength += FDearmoringStream.ProcessedLength*FASCIICharSize;
+			FState = PGP_VSS_DONE;
 
 			CheckSignatures();
 		}
@@ -543,9 +548,10 @@ namespace SBPGPStreams
 					}
 						
 						
-					// The input may end only after the signature block has finished. Ending
-					// earlier, including inside the signed text, raises an exception.
-					if (Last)
+					// The input may end only once the signature block has begun; the dearmoring
+					// stream then finishes it. Ending earlier, including inside the signed text,
+					// raises an exception.
+					if (Last && FState != PGP_VSS_SIGNATURE)
 					{
 		                if (FState != PGP_VSS_DONE)
 			                throw new EElPGPVerifyingStreamException("Unexpected end of data");
@@ -716,6 +722,7 @@ namespace SBPGPStreams
 						    // This limits buffering when the input has no line breaks.
 						    if (BufferLen > 1024)
 						        throw new EElPGPVerifyingStreamException("Invalid header line");
+						    Index = OldPos;
 						    break;
 						}
 						else
@@ -797,6 +804,13 @@ namespace SBPGPStreams
 						FDearmoringStream.Process(null, null);
 						
 						return;
+					}
+
+					if (FLineBeginning && Index >= BufferLen)
+					{
+						SetLength(ref FBuffer, 0);
+						FProcessedLength += BufferLen * FASCIICharSize;
+						break;
 					}
 						
 					OldPos = Index;
