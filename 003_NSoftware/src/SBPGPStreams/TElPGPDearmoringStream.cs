@@ -186,9 +186,12 @@ namespace SBPGPStreams
 					if ((FState != 255) && !((FState == 0) && (FMultiPart)))
 						throw new EElPGPDearmoringStreamException("Unexpected end of data");
 
-					NFinalize();
-					if (FOnFinish != null)
-						FOnFinish(this);
+					if (FState != 255)
+					{
+						NFinalize();
+						if (FOnFinish != null)
+							FOnFinish(this);
+					}
 				}
 			}
 			finally
