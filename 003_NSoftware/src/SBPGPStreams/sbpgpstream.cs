@@ -42,11 +42,11 @@ namespace SBPGPStreams {
                 FreeAndNil(ref TempObj0);
                 FLiteral = (TElPGPLiteral)TempObj0;
             }
-            FProcessor.OnRead += OnProcessorRead;
-            FProcessor.OnWrite += OnProcessorWrite;
-            FProcessor.OnPacket += OnProcessorPacket;
-            FProcessor.OnFinish += OnProcessorFinish;
-            FProcessor.OnPacketProcessed += OnProcessorPacketProcessed;
+            FProcessor.FOnRead = OnProcessorRead;
+            FProcessor.FOnWrite = OnProcessorWrite;
+            FProcessor.FOnPacket = OnProcessorPacket;
+            FProcessor.FOnFinish = OnProcessorFinish;
+            FProcessor.FOnPacketProcessed = OnProcessorPacketProcessed;
             // In async mode Process returns at once. Input is then pulled through OnProcessorRead
             // each time DataAvailable is called.
             FProcessor.AsyncMode = true;
@@ -370,6 +370,7 @@ namespace SBPGPStreams {
         protected internal override void Initialize()
         {
             FState = 0;
+            FNoMoreData = false;
             ClearESK();
             SetLength(ref FCFBPrefix, 0);
             SetLength(ref FProtCache, 0);
