@@ -1341,9 +1341,9 @@ namespace SBPKCS10
 		public Boolean SaveToBufferPEM(out Byte[] Buffer)
 		{
 			Buffer = null;
-			Int32 TempSize = -1;
+			Int32 TempSize = 0;
 			var Result = this.SaveToBufferPEM(ref Buffer, ref TempSize);
-			if (!(Result))
+			if (TempSize <= 0)
 			{
 				return Result;
 			}
@@ -2255,6 +2255,7 @@ namespace SBPKCS10
 				}
 				// The attribute value SET holds exactly one element: the encoded Extensions
 				// SEQUENCE.
+				SBUtils.__Global.SetLength(ref a.SetLst, 1);
 				a.SetLst[0] = Writer.WriteExtensions();
 				a.TmpLst[1] = SBASN1.__Global.WriteSet(a.SetLst);
 				a.Lst[((a.Lst != null) ? a.Lst.Length : 0) - 1] = SBASN1.__Global.WriteArraySequence(a.TmpLst);
