@@ -320,7 +320,7 @@ public class TElPKCS11WTLSCertificateObject : TElPKCS11CertificateObject {
 	protected internal string GetURL() {
 		string result;
 		if (!this.FUseCachedProperties) {
-			result = SBStrUtils.__Global.UTF8ToStr(TElPKCS11Utils.GetBufferTypeAttribute(this.FModule, this.FSession.Handle, this.FHandle, 136u, SBUtils.__Global.EmptyArray<byte>()));
+			result = SBStrUtils.__Global.UTF8ToStr(TElPKCS11Utils.GetBufferTypeAttribute(this.FModule, this.FSession.Handle, this.FHandle, 137u, SBUtils.__Global.EmptyArray<byte>()));
 		} else {
 			result = this.FPropURL;
 		}
@@ -361,7 +361,7 @@ public class TElPKCS11WTLSCertificateObject : TElPKCS11CertificateObject {
 		this.FPropSubject = TElPKCS11Utils.GetBufferTypeAttribute(this.FModule, this.FSession.Handle, this.FHandle, 257u, SBUtils.__Global.EmptyArray<byte>());
 		this.FPropIssuer = TElPKCS11Utils.GetBufferTypeAttribute(this.FModule, this.FSession.Handle, this.FHandle, 129u, SBUtils.__Global.EmptyArray<byte>());
 		this.FPropValue = TElPKCS11Utils.GetBufferTypeAttribute(this.FModule, this.FSession.Handle, this.FHandle, 17u, SBUtils.__Global.EmptyArray<byte>());
-		this.FPropURL = SBStrUtils.__Global.UTF8ToStr(TElPKCS11Utils.GetBufferTypeAttribute(this.FModule, this.FSession.Handle, this.FHandle, 136u, SBUtils.__Global.EmptyArray<byte>()));
+		this.FPropURL = SBStrUtils.__Global.UTF8ToStr(TElPKCS11Utils.GetBufferTypeAttribute(this.FModule, this.FSession.Handle, this.FHandle, 137u, SBUtils.__Global.EmptyArray<byte>()));
 		this.FPropSubjectPublicKeyHash = TElPKCS11Utils.GetBufferTypeAttribute(this.FModule, this.FSession.Handle, this.FHandle, 138u, SBUtils.__Global.EmptyArray<byte>());
 		this.FPropIssuerPublicKeyHash = TElPKCS11Utils.GetBufferTypeAttribute(this.FModule, this.FSession.Handle, this.FHandle, 139u, SBUtils.__Global.EmptyArray<byte>());
 	}
