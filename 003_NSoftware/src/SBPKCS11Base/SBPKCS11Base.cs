@@ -500,7 +500,7 @@ namespace SBPKCS11Base
 								Handle = GCHandle.Alloc(Mechanisms[I], GCHandleType.Pinned);
 								try
 								{
-									Code = SBPKCS11Base.__Global.PKCS11ProxyManager.C_GetMechanismInfo(FModule.@HLib, FSlotID, (uint)Handle.AddrOfPinnedObject(), pMechanismInfo);
+									Code = SBPKCS11Base.__Global.PKCS11ProxyManager.C_GetMechanismInfo(FModule.@HLib, FSlotID, Mechanisms[I], pMechanismInfo);
 								}
 								finally
 								{
