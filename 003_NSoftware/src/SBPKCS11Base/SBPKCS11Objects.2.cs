@@ -153,7 +153,7 @@ public class TElPKCS11X509CertificateObject : TElPKCS11CertificateObject
             // returns an empty string. The cached path returns FPropURL, which ReadProperties sets
             // to the same empty string in that mode, so both paths agree.
             if (!FCompatibleMode)
-                return (string)( SBStrUtils.__Global.UTF8ToStr(TElPKCS11Utils.GetBufferTypeAttribute(FModule, FSession.Handle, FHandle,  136u,   new byte[0]    )) );
+                return (string)( SBStrUtils.__Global.UTF8ToStr(TElPKCS11Utils.GetBufferTypeAttribute(FModule, FSession.Handle, FHandle,  137u,   new byte[0]    )) );
             else
                 return "";
         }
@@ -337,7 +337,7 @@ public class TElPKCS11X509CertificateObject : TElPKCS11CertificateObject
         if (!FCompatibleMode)
         {
             int V;
-            FPropURL = (string) ( SBStrUtils.__Global.UTF8ToStr(TElPKCS11Utils.GetBufferTypeAttribute(FModule, FSession.Handle, FHandle,  136u,  new byte[0] ))) ;
+            FPropURL = (string) ( SBStrUtils.__Global.UTF8ToStr(TElPKCS11Utils.GetBufferTypeAttribute(FModule, FSession.Handle, FHandle,  137u,  new byte[0] ))) ;
             FPropSubjectPublicKeyHash = (byte[]) (TElPKCS11Utils.GetBufferTypeAttribute(FModule, FSession.Handle, FHandle,  138u,    new byte[0]                                      ));
             FPropIssuerPublicKeyHash = (byte[]) (TElPKCS11Utils.GetBufferTypeAttribute(FModule, FSession.Handle, FHandle,  139u,       new byte[0]                                      ));
 
