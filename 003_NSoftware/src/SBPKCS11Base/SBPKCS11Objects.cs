@@ -66,6 +66,8 @@ namespace SBPKCS11Base
         protected internal override void Load()
         {
 		    base.Load();
+            FKeyType = TElPKCS11Utils.ConvertPKCS11KeyTypeToSBBKeyType((int)TElPKCS11Utils.GetULongAttribute(FModule, FSession.Handle,
+                FHandle, CKA_KEY_TYPE, 0));
         }
         
         #region Public members
