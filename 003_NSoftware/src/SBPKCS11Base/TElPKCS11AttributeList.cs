@@ -368,8 +368,9 @@ namespace SBPKCS11Base
           I++;
         }
         while (I != stop_I+1);
-      // Adds three spare bytes per item to cover the padding that aligns each value's start below.
-      RequiredSize += __this.Count * 3;
+      // Adds up to one less than the platform long size per item to cover the padding that aligns
+      // each value's start below.
+      RequiredSize += __this.Count * (FPlatformLongIntSize - 1);
       // A nonzero Size smaller than the requirement is rejected before anything is written, so the
       // buffer is never partly filled.
       if ((Size != 0) && (Size < RequiredSize))
