@@ -251,6 +251,10 @@ namespace SBPKCS11Base
 			SBUtils.__Global.FreeAndNil(ref Temp);
 			FSessionList = (ArrayList)(Temp);
 			SBUtils.__Global.ReleaseArray(ref FUniqueID);
+			if (gchSelf.IsAllocated)
+			{
+				gchSelf.Free();
+			}
 			base.Destroy();
 		}
 
