@@ -1237,9 +1237,12 @@ namespace SBPKCS11Base
 					PIN = "";
 					PINLength = 0;
 				}
-				__Global.PKCS11CheckError(FSlot.FModule.HLib, 18,
-					__Global.PKCS11ProxyManager.C_Login(FSlot.FModule.HLib, FHandle,
-					FUserType, PIN, (uint)PINLength));
+				int LoginRes = (int)__Global.PKCS11ProxyManager.C_Login(FSlot.FModule.HLib, FHandle,
+					FUserType, PIN, (uint)PINLength);
+				if ((LoginRes != CKR_USER_ALREADY_LOGGED_IN) && (LoginRes != CKR_OK))
+				{
+					__Global.PKCS11CheckError(FSlot.FModule.HLib, 18, (uint)LoginRes);
+				}
 
 				for (int i = 0; i <= FSlot.FConsumers.Count - 1; i++)
 				{
