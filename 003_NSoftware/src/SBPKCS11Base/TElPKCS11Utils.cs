@@ -252,13 +252,13 @@ namespace SBPKCS11Base
         }
 
         /// <summary>
-        /// Writes the value as four bytes with the lowest first; for example 0x01020304 becomes 04
-        /// 03 02 01.
+        /// Writes the value in the module's long integer size with the lowest byte first; for
+        /// example 0x01020304 becomes 04 03 02 01, followed by zero bytes for a wider long.
         /// </summary>
         public static void SetULongAttribute(TElPKCS11Module Module, uint hSession, uint hObject, uint Attribute, uint Value)
         {
             byte[] attrValue = null;
-            SBUtils.__Global.SetLength(ref attrValue, 4);
+            SBUtils.__Global.SetLength(ref attrValue, (int)Module.PlatformLongIntSize);
             attrValue[0] = (byte)(Value & 0xff);
             attrValue[1] = (byte)((Value >> 8) & 0xff);
             attrValue[2] = (byte)((Value >> 16) & 0xff);
