@@ -1773,16 +1773,16 @@ namespace SBPKCS11CertStorage
 						SBUtils.__Global.SetLength(ref CurrentCert, I);
 						Cert.SaveToBuffer(ref CurrentCert, ref I);
 						Attrs.Add(SBPKCS11Types.__Global.SB_PKCS11_CKA_VALUE, CurrentCert);
-						// With certificate-first or public-key-first order, the keys go in before
+						// With key-first or public-key-first order, the keys go in before
 						// the certificate object is created. The last argument makes the pair
-						// private-key-first only for csioCertificateFirst. With key-first order,
+						// private-key-first only for csioKeyFirst. With certificate-first order,
 						// the keys are written after the certificate further down.
-						if (ImportOrder == TSBPKCS11CertStorageImportOrder.csioCertificateFirst 
+						if (ImportOrder == TSBPKCS11CertStorageImportOrder.csioKeyFirst 
 							|| ImportOrder == TSBPKCS11CertStorageImportOrder.csioPublicKeyFirst)
 						{
 							if ( CopyPrivateKey && X509Certificate.PrivateKeyExists && X509Certificate.PrivateKeyExtractable )
 							{
-								__self.AddAsymmetricKeyPair(SessionIndex, X509Certificate.KeyMaterial, Buf, SKID, Exportable, ImportOrder == TSBPKCS11CertStorageImportOrder.csioCertificateFirst);
+								__self.AddAsymmetricKeyPair(SessionIndex, X509Certificate.KeyMaterial, Buf, SKID, Exportable, ImportOrder == TSBPKCS11CertStorageImportOrder.csioKeyFirst);
 							}
 							else
 							{
@@ -1806,7 +1806,7 @@ namespace SBPKCS11CertStorage
 						SBUtils.__Global.FreeAndNil(ref Tmp);
 						Attrs = (SBPKCS11Base.TElPKCS11AttributeList)Tmp;
 					}
-					if ( ImportOrder == TSBPKCS11CertStorageImportOrder.csioKeyFirst )
+					if ( ImportOrder == TSBPKCS11CertStorageImportOrder.csioCertificateFirst )
 					{
 						if ( CopyPrivateKey && X509Certificate.PrivateKeyExists && X509Certificate.PrivateKeyExtractable)
 						{
@@ -2338,9 +2338,14 @@ namespace SBPKCS11CertStorage
 			for (I = 0; I < SessionInfo.ObjectCount; I++)
 			{
 				// This pairs certificate objects with FCtxList entries by position. The Nth
-				// certificate object in the session gets the handle of the Nth context. The
+				// certificate object in the session gets the handle of the Nth context of
+				// this session. The
 				// pairing only holds while FCtxList follows the order in which
 				// RefreshCertificateContexts appended contexts from this session's object list.
+				while (Index < FCtxList.Count && (FCtxList[Index] as TElPKCS11StgCtx).Session != SessionInfo)
+				{
+					Index++;
+				}
 				if (Index < FCtxList.Count && SessionInfo[I] is SBPKCS11Base.TElPKCS11X509CertificateObject )
 				{
 					FoundCert = false;
@@ -2355,8 +2360,11 @@ namespace SBPKCS11CertStorage
 						{
 							// The private key is preferred. A public key supplies KeyHandle only
 							// when no private key matched, through FoundCert.
-							Ctx.Cert.KeyMaterial.KeyHandle = Key.Handle;
-							Ctx.Cert.KeyMaterial.SessionHandle = Ctx.Session.Handle;
+							if (Ctx.Cert != null)
+							{
+								Ctx.Cert.KeyMaterial.KeyHandle = Key.Handle;
+								Ctx.Cert.KeyMaterial.SessionHandle = Ctx.Session.Handle;
+							}
 							FoundCert = true;
 							Ctx.PrivKeyHandle = Key.Handle;
 							try
@@ -2382,7 +2390,7 @@ namespace SBPKCS11CertStorage
 						if ( Key != null )
 						{
 							Ctx.PubKeyHandle = Key.Handle;
-							if (!FoundCert)
+							if (!FoundCert && Ctx.Cert != null)
 							{
 								Ctx.Cert.KeyMaterial.KeyHandle = Key.Handle;
 								Ctx.Cert.KeyMaterial.SessionHandle = Ctx.Session.Handle;
@@ -2391,14 +2399,18 @@ namespace SBPKCS11CertStorage
 					}
 					Index++;
 				}
+				while (RIndex < FKeyCtxList.Count && (FKeyCtxList[RIndex] as TElPKCS11StgCtx).Session != SessionInfo)
+				{
+					RIndex++;
+				}
 				if (RIndex < FKeyCtxList.Count 
 					&& SessionInfo[I] is SBPKCS11Base.TElPKCS11KeyObject)
                 {
 					Ctx = FKeyCtxList[RIndex] as TElPKCS11StgCtx;
 					Obj = SessionInfo[I];
                     // This pairs key objects with FKeyCtxList entries by position. The Nth key
-                    // object found here updates the Nth key context, so the list must hold key
-                    // contexts in the same order as the session's key objects.
+                    // object found here updates the Nth key context of this session, so the list
+                    // must hold key contexts in the same order as the session's key objects.
                     // RefreshCertificateContexts builds it that way.
                     if (Obj is SBPKCS11Base.TElPKCS11SecretKeyObject)
                     {
