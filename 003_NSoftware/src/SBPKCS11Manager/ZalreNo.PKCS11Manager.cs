@@ -49,6 +49,9 @@ namespace SBPKCS11Manager
 		    // C_GetObjectSize still yields these attributes.
 		    ReadBinaryAttribute(CK.CKA_ID,out FID);
 		    ReadStringAttribute(CK.CKA_LABEL, "", out FLabel_);
+		    ReadBoolAttribute(CK.CKA_MODIFIABLE, true, out FModifiable);
+		    ReadBoolAttribute(CK.CKA_PRIVATE, false, out FPrivate_);
+		    ReadBoolAttribute(CK.CKA_TOKEN, false, out FToken);
 		}
 		
 		/// <summary>
