@@ -535,18 +535,16 @@ namespace SBPKCS7
                 // array is null, a length of 0 is passed in place of failing on the null.
                 Field.LoadFromBufferSingle(TSData, 0, (TSData != null ? TSData.Length : 0));
 
-                // The CRL field is added only when EncodedCRL holds at least one byte, so an empty
-                // array and a null both leave it out.
+                // The CRL follows the timestamp in the same sequence only when EncodedCRL holds at
+                // least one byte, so an empty array and a null both leave it out.
                 if ((Ts.EncodedCRL != null ? Ts.EncodedCRL.Length : 0) > 0)
                 {
                     TSData = Ts.EncodedCRL;
-                    Field = ((SBASN1Tree.TElASN1ConstrainedTag)((TST.GetField(TST.AddField(true)))));
                     Field.LoadFromBuffer(TSData, 0, (TSData != null ? TSData.Length : 0));
                 }
                 TempSize = 0;
-                // Only the field added last is encoded here, not the whole TST sequence: the CRL
-                // field when EncodedCRL is non-empty, otherwise the timestamp field. The two-pass
-                // size query works as in WriteMetadata.
+                // Field is the TimeStampAndCRL sequence: the timestamp, then the CRL when EncodedCRL
+                // is non-empty. The two-pass size query works as in WriteMetadata.
                 Field.SaveToBuffer(ref Result, 0, ref TempSize);
                 SBUtils.__Global.SetLength(ref Result, TempSize);
                 Field.SaveToBuffer(ref Result, 0, ref TempSize);
@@ -992,7 +990,7 @@ namespace SBPKCS7
                     // begins in the shared stream, so StartOffset 10 with FOffset 100 reads from
                     // stream position 110.
                     FStream.Position = StartOffset + FOffset;
-                    Result = FStream.Read(Buffer, StartIndex, Count);
+                    Result = FStream.Read(Buffer, StartIndex, (int)SBUtils.__Global.Min((long)Count, (long)(FSize - StartOffset)));
                 }
                 finally
                 {
