@@ -257,8 +257,8 @@ namespace SBGoogleDriveDataStorage
                 throw new EElGoogleDriveDataStorageError(129075, FHttpClient.ServerStatusCode, "Failed to complete the resumable upload\r\nStatus: {0}; message: {1}", FHttpClient.ServerStatusCode, FHttpClient.ServerReasonPhrase);
             TElJsonObject Response = ParseServerResponse();
             // RaiseServerError always throws and frees Response, so the Load below runs only for
-            // status 200.
-            if (ProviderRes != 200)
+            // status 200 or 201.
+            if (ProviderRes != 200 && ProviderRes != 201)
                 RaiseServerError(ProviderRes, ref Response);
             try
             {
