@@ -361,9 +361,9 @@ namespace SBGoogleDriveDataStorage
 								// request is not sent with the chunk.
 								FHttpClient.RequestParameters.CustomHeaders.Clear();
 								int num7 = FHttpClient.Put(text, tElProxyStream2, false);
-								// 200 marks the final chunk as accepted, and the loop ends with
-								// the file metadata in the response buffer.
-								if (num7 == 200)
+								// 200 or 201 marks the final chunk as accepted, and the loop ends
+								// with the file metadata in the response buffer.
+								if (num7 == 200 || num7 == 201)
 								{
 									break;
 								}
@@ -443,7 +443,8 @@ namespace SBGoogleDriveDataStorage
 						}
 						FHttpClient.RequestParameters.ContentType = (Obj as TElGoogleDriveDataStorageObject).MimeType;
 						FHttpClient.RequestParameters.CustomHeaders.Clear();
-						if (FHttpClient.Put(text, tElProxyStream, false) != 200)
+						int num9 = FHttpClient.Put(text, tElProxyStream, false);
+						if (num9 != 200 && num9 != 201)
 						{
 							throw new EElGoogleDriveDataStorageError(129029, FHttpClient.ServerStatusCode, "HTTP request to Google Drive server failed\r\nStatus: {0}; message: {1}", FHttpClient.ServerStatusCode, FHttpClient.ServerReasonPhrase);
 						}
