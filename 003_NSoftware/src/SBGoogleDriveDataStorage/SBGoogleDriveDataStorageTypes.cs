@@ -564,6 +564,8 @@ namespace SBGoogleDriveDataStorage
         {
             Clear();
             string PageToken = SBStrUtils.__Global.EmptyString;
+            try
+            {
             do
             {
                 // A page size of 0 is passed to CommentList, and the service reply decides how
@@ -572,7 +574,7 @@ namespace SBGoogleDriveDataStorage
                     0, PageToken, "kind,nextPageToken,comments(author,id,content,createdTime,deleted,htmlContent,kind,modifiedTime,resolved)");
                 try
                 {
-                    // If Load throws, the loop ends with the pages loaded so far kept in the list.
+                    // If Load throws, the list is cleared again, so the next access retries.
                     Load(Data);
                     PageToken = Data.GetStringValue("nextPageToken", SBStrUtils.__Global.EmptyString);
                 }
@@ -583,6 +585,12 @@ namespace SBGoogleDriveDataStorage
                 }
             }
             while (!SBStrUtils.__Global.StringIsEmpty(PageToken));
+            }
+            catch
+            {
+                Clear();
+                throw;
+            }
         }
     }
 
