@@ -487,12 +487,14 @@ namespace SBGoogleDriveDataStorage
 		{
 			string V1;
 			TElJsonObject V2;
-			// Clearing first means a failure mid-paging leaves only the pages loaded so far, not
-			// the previous contents.
+			// A failure mid-paging clears the list again, so the next access reloads it instead
+			// of keeping only the pages loaded so far.
 			this.Clear();
 			V1 = SBStrUtils.__Global.EmptyString;
 			// Pages are appended in order until the response carries no nextPageToken; the first
 			// request sends an empty token.
+			try
+			{
 			do
 			{
 				V2 = this.GetStorage().TeamDriveList("", 0, V1, "kind,nextPageToken,teamDrives");
@@ -508,6 +510,12 @@ namespace SBGoogleDriveDataStorage
 					V2 = (TElJsonObject) TempObj;
 				}
 			} while (!(SBStrUtils.__Global.StringIsEmpty(V1)));
+			}
+			catch
+			{
+				this.Clear();
+				throw;
+			}
 		}
 		
 		public int Count
