@@ -124,6 +124,75 @@ namespace NSoftware.Tests
 		{
 			Assert.Throws<SBHTTPSCommon.EElHTTPSError>(() => SBHTTPSCommon.TElHTTPUtils.HTTPTimeToDateTime("Sun, 06 Nov 1994 08:49 GMT"));
 		}
+
+		[Fact]
+		public void HttpDateWithAnOffsetKeepsTheWeekdayOfTheStatedDate()
+		{
+			// 01:00 +0200 on Monday is 23:00 UTC on Sunday; the weekday named is the stated one
+			Assert.Equal(new DateTime(1994, 11, 6, 23, 0, 0), SBHTTPSCommon.TElHTTPUtils.HTTPTimeToDateTime("Mon, 07 Nov 1994 01:00:00 +0200"));
+		}
+
+		[Fact]
+		public void DeflateEncoderFinishesTheStreamOnTheFlush()
+		{
+			byte[] text = Encoding.ASCII.GetBytes(string.Concat(System.Linq.Enumerable.Repeat("deflate-encoded response body ", 50)));
+			SBHTTPSCommon.TElHTTPCompressedProcessor p = new SBHTTPSCommon.TElHTTPCompressedProcessor();
+			p.Initialize(true);
+			p.Deflated = true;
+			MemoryStream body = new MemoryStream();
+			body.Write(p.EncodeData(text, 0, text.Length));
+			byte[] tail = p.EncodeData(text, 0, 0);
+			Assert.NotEmpty(tail);
+			body.Write(tail);
+			SBHTTPSCommon.TElHTTPCompressedProcessor d = new SBHTTPSCommon.TElHTTPCompressedProcessor();
+			d.Initialize(false);
+			d.Deflated = true;
+			bool end;
+			Assert.Equal(text, Decode(d, body.ToArray(), body.ToArray().Length, out end));
+		}
+
+		[Fact]
+		public void NestedMultipartIsSplitAtTheInnerBoundaryWhenReadFromAStream()
+		{
+			string body =
+				"--Outer\r\n" +
+				"Content-Disposition: form-data; name=\"field1\"\r\n\r\n" +
+				"value one\r\n" +
+				"--Outer\r\n" +
+				"Content-Type: multipart/mixed; boundary=Inner\r\n\r\n" +
+				"--Inner\r\n" +
+				"Content-Disposition: attachment; filename=\"a.txt\"\r\n\r\n" +
+				"first file\r\n" +
+				"--Inner\r\n" +
+				"Content-Disposition: attachment; filename=\"b.txt\"\r\n\r\n" +
+				"second file\r\n" +
+				"--Inner--\r\n" +
+				"--Outer--\r\n";
+			SBHTTPSCommon.TElHTTPMultipartReaderList list = new SBHTTPSCommon.TElHTTPMultipartReaderList();
+			list.ParseStream("multipart/form-data; boundary=Outer", new MemoryStream(Encoding.ASCII.GetBytes(body)));
+			Assert.Equal(2, list.Count);
+			Assert.Equal("value one", Encoding.ASCII.GetString(list["field1"].Content));
+			SBHTTPSCommon.TElHTTPMultipartReaderList inner = list.get_ValuesByIndex(1) as SBHTTPSCommon.TElHTTPMultipartReaderList;
+			Assert.NotNull(inner);
+			Assert.Equal(2, inner.Count);
+			Assert.Equal("first file", Encoding.ASCII.GetString(inner.get_ValuesByFileName("a.txt").Content));
+			Assert.Equal("second file", Encoding.ASCII.GetString(inner.get_ValuesByFileName("b.txt").Content));
+		}
+
+		[Fact]
+		public void CopiedRequestParametersKeepTheirOwnRanges()
+		{
+			SBHTTPSCommon.TElHTTPCustomRequestParams a = new SBHTTPSCommon.TElHTTPCustomRequestParams();
+			a.AcceptRanges.RangeCount = 1;
+			a.AcceptRanges.set_RangeStart(0, 100);
+			a.AcceptRanges[0] = 199;
+			SBHTTPSCommon.TElHTTPCustomRequestParams b = (SBHTTPSCommon.TElHTTPCustomRequestParams)a.Clone();
+			Assert.Equal(1, b.AcceptRanges.RangeCount);
+			Assert.Equal(100, b.AcceptRanges.get_RangeStart(0));
+			Assert.Equal(199, b.AcceptRanges[0]);
+			b.AcceptRanges.RangeCount = 0;
+			Assert.Equal(1, a.AcceptRanges.RangeCount);
+		}
 	}
 }
 
