@@ -72,6 +72,14 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void ImapTokenWithAnUnclosedQuoteRunsToTheNextSpace()
+		{
+			SBIMAPUtils.TElIMAPParser Parser = new SBIMAPUtils.TElIMAPParser("\"abc def");
+			Assert.Equal("\"abc", Parser.NextToken());
+			Assert.Equal("def", Parser.NextToken());
+		}
+
+		[Fact]
 		public void LdapMessageLengthTakesShortAndLongForms()
 		{
 			byte[] Short = new byte[] { 0x30, 0x0C, 0, 0, 0, 0 };
@@ -136,6 +144,35 @@ namespace NSoftware.Tests
 			Server.Receive("POST /up HTTP/1.1\r\nHost: a\r\nContent-Encoding: gzip\r\nContent-Length: " + Data.Length + "\r\n\r\n");
 			Server.Receive(Data);
 			Assert.Equal("compressed request body", Body.ToString());
+		}
+
+		[Fact]
+		public void MemorySessionManagerMakesASecondThreadWaitForTheLock()
+		{
+			SBHTTPSServer.TElHTTPMemorySessionManager Manager = new SBHTTPSServer.TElHTTPMemorySessionManager();
+			Manager.Lock();
+			System.Threading.Tasks.Task Other = System.Threading.Tasks.Task.Run(() => Manager.Add(new SBHTTPSServer.TElHTTPSession()));
+			Assert.False(Other.Wait(300));
+			Manager.Unlock();
+			Assert.True(Other.Wait(10000));
+			Assert.Equal(1, Manager.Count);
+		}
+
+		[Fact]
+		public void HttpsUserDataFitsABufferOfExactlyTheReportedSize()
+		{
+			SBHTTPSServer.TElHTTPSUser User = new SBHTTPSServer.TElHTTPSUser("alice");
+			User.Password = "secret";
+			byte[] Buffer = null;
+			int Size = 0;
+			User.GetData(ref Buffer, ref Size);
+			Buffer = new byte[Size];
+			User.GetData(ref Buffer, ref Size);
+			SBHTTPSServer.TElHTTPSUser Copy = new SBHTTPSServer.TElHTTPSUser("");
+			Copy.SetData(Buffer, Size);
+			Assert.Equal("alice", Copy.Name);
+			Assert.Equal(User.Password, Copy.Password);
+			Assert.Equal(User.PasswordHA1, Copy.PasswordHA1);
 		}
 
 		[Fact]
