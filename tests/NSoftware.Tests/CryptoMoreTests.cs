@@ -136,6 +136,19 @@ public class CryptoMoreTests
 		Assert.True(check.Validate(signed, check.CreateKey(pubText, true)));
 		Assert.Contains("\"ES256\"", SBJWCrypto.__Global.Base64UrlDecode(signed.Split('.')[0]));
 		Assert.Equal("{\"sub\":\"device\"}", check.PayloadAsString);
+
+		// a detached signature checked first does not keep the next, attached message's payload out
+		SBJWCrypto.TElJWSignature detached = new SBJWCrypto.TElJWSignature();
+		detached.PayloadAsString = "detached payload";
+		detached.DetachedContent = true;
+		string split = detached.SignToCompact(hmac);
+		Assert.Contains("..", split);
+		SBJWCrypto.TElJWSignature reader = new SBJWCrypto.TElJWSignature();
+		reader.PayloadAsString = "detached payload";
+		Assert.True(reader.Validate(split, hmac));
+		Assert.True(reader.Validate(rfc, hmac));
+		Assert.StartsWith("{\"iss\":\"joe\"", reader.PayloadAsString);
+		Assert.False(reader.DetachedContent);
 	}
 
 	[Fact]
