@@ -134,6 +134,11 @@ namespace NSoftware.Tests
 			Assert.Contains("ES256", copy.ProtectedHeader);
 			copy.ProtectedHeader = "";
 			Assert.Contains("ES256", js.ProtectedHeader);
+			js.KeyHeaderParams = "kid,x5t";
+			js.UnprotectedHeaderParams = "jku";
+			copy = (nsoftware.SecureBlackbox.JWSettings)js.Clone();
+			Assert.Equal("kid,x5t", copy.KeyHeaderParams);
+			Assert.Equal("jku", copy.UnprotectedHeaderParams);
 
 			// the core refuses text that is no JSON object; the wrapper raises its own exception with the core's code
 			var e = Assert.Throws<SecureBlackboxException>(() => js.ProtectedHeader = "not json");
