@@ -329,7 +329,7 @@ namespace SBKMIPMessageJSONEncoding {
 			// An enumeration or mask value with no resolvable attribute name cannot be turned into
 			// a number, so the message is rejected.
 			if ((AttrNameValue == null || AttrNameValue.Length == 0)
-				 && (AParentNode[AttrIndex].IsMask || AParentNode[J].TagType ==
+				 && (AParentNode[AttrIndex].IsMask || AParentNode[AttrIndex].TagType ==
 				(int)SBKMIPConstants.TKMIPDataType.dtEnumeration)
 			)
 			{
@@ -343,7 +343,7 @@ namespace SBKMIPMessageJSONEncoding {
 				{
 					AParentNode[AttrIndex].ValueAsInteger = SBKMIPEncodingCommon.__Global.GetMaskValue(AttrNameValue, AttributeJson.GetObject(AttrValueIndex).GetStringValue("value"), "|");
 				}
-				else if (AParentNode[J].TagType == (int)SBKMIPConstants.TKMIPDataType.dtEnumeration)
+				else if (AParentNode[AttrIndex].TagType == (int)SBKMIPConstants.TKMIPDataType.dtEnumeration)
 				{
 					AParentNode[AttrIndex].ValueAsInteger = SBKMIPEncodingCommon.__Global.GetEnumValue(AttrNameValue, AttributeJson.GetObject(AttrValueIndex).GetStringValue("value"), true, FEnumerationLiberalMode);
 				}
