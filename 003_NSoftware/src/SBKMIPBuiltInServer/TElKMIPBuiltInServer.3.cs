@@ -361,7 +361,7 @@ namespace SBKMIPBuiltInServer
 							// Dates, state, links, digest, identifiers and revocation data
 							// describe the old key only and are set afresh for the new one, so
 							// they are not copied.
-							if (!StringEquals(attr, "Unique Identifier") && !StringEquals(attr, "Initial Date") && !StringEquals(attr, "Activation Date") && !StringEquals(attr, "Deactivation Date") && !StringEquals(attr, "Destroy Date") && !StringEquals(attr, "Compromise Occurrence Date") && !StringEquals(attr, "Compromise  Date") && !StringEquals(attr, "Revocation Reason") && !StringEquals(attr, "Digest") && !StringEquals(attr, "State") && !StringEquals(attr, "Link") && !StringEquals(attr, "Last Change Date") && !StringEquals(attr, "Random Number Generator"))
+							if (!StringEquals(attr, "Unique Identifier") && !StringEquals(attr, "Initial Date") && !StringEquals(attr, "Activation Date") && !StringEquals(attr, "Deactivation Date") && !StringEquals(attr, "Destroy Date") && !StringEquals(attr, "Compromise Occurrence Date") && !StringEquals(attr, "Compromise Date") && !StringEquals(attr, "Revocation Reason") && !StringEquals(attr, "Digest") && !StringEquals(attr, "State") && !StringEquals(attr, "Link") && !StringEquals(attr, "Last Change Date") && !StringEquals(attr, "Random Number Generator"))
 							{
 								attribute = this.AttributeFromByteArray(attr, this.GetAttributeValue(ObjectInfo, KeyAttributesStorageIndex, attr, version), version);
 								if (attribute != null)
@@ -433,7 +433,7 @@ namespace SBKMIPBuiltInServer
 						for (int _ = 0; _ < list.Count; _++)
 						{
 							attr = this.KMIPAttributeName(list[_], ref version);
-							if (!StringEquals(attr, "Unique Identifier") && !StringEquals(attr, "Initial Date") && !StringEquals(attr, "Activation Date") && !StringEquals(attr, "Deactivation Date") && !StringEquals(attr, "Destroy Date") && !StringEquals(attr, "Compromise Occurrence Date") && !StringEquals(attr, "Compromise  Date") && !StringEquals(attr, "Revocation Reason") && !StringEquals(attr, "Digest") && !StringEquals(attr, "State") && !StringEquals(attr, "Link") && !StringEquals(attr, "Last Change Date") && !StringEquals(attr, "Random Number Generator"))
+							if (!StringEquals(attr, "Unique Identifier") && !StringEquals(attr, "Initial Date") && !StringEquals(attr, "Activation Date") && !StringEquals(attr, "Deactivation Date") && !StringEquals(attr, "Destroy Date") && !StringEquals(attr, "Compromise Occurrence Date") && !StringEquals(attr, "Compromise Date") && !StringEquals(attr, "Revocation Reason") && !StringEquals(attr, "Digest") && !StringEquals(attr, "State") && !StringEquals(attr, "Link") && !StringEquals(attr, "Last Change Date") && !StringEquals(attr, "Random Number Generator"))
 							{
 								attribute = this.AttributeFromByteArray(attr, this.GetAttributeValue(ObjectInfo, PublicKeyAttributesStorageIndex, attr, version), version);
 								if (attribute != null)
