@@ -45,7 +45,7 @@ namespace SBKMIPEncodingCommon
 		public const string SB_KMIP_TAGNAME_CERTIFICATE_TYPE = "Certificate Type";
 		public const string SB_KMIP_TAGNAME_CERTIFICATE_VALUE = "Certificate Value";
 		public const string SB_KMIP_TAGNAME_COMMON_TEMPLATE_ATTRIBUTE = "Common Template Attribute";
-		public const string SB_KMIP_TAGNAME_COMPROMISE_DATE = "Compromise  Date";
+		public const string SB_KMIP_TAGNAME_COMPROMISE_DATE = "Compromise Date";
 		public const string SB_KMIP_TAGNAME_COMPROMISE_OCCURRENCE_DATE = "Compromise Occurrence Date";
 		public const string SB_KMIP_TAGNAME_CONTACT_INFORMATION = "Contact Information";
 		public const string SB_KMIP_TAGNAME_CREDENTIAL = "Credential";
