@@ -316,6 +316,8 @@ namespace SBKMIPBuiltInServer {
 							}
 						}
 						catch (System.Exception ef) {
+							if ((encDataIndex != -1) && (RequestOperation.InitIndicator || RequestOperation.FinalIndicator))
+								FSavingEncryptList.Remove(encDataIndex);
 							FailureResponse(RequestOperation.Operation, 10, ef.Message, RequestOperation.UniqueID, null);
 							return ;
 						}
