@@ -596,6 +596,7 @@ public class TElKMIPModifyAttributeRequest : SBKMIPOperations.TElKMIPRequestBatc
 	protected internal void SetAttribute(SBKMIPAttributes.TElKMIPAttribute Value){
 		TElKMIPAttributeFactory Factory;
 		object o_t1;
+		if (Value == FAttribute) return;
 		// Any attribute held so far is freed first, so passing null simply clears it.
 		if (FAttribute != null) {
 			o_t1 = FAttribute;
