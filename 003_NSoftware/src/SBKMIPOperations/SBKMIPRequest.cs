@@ -21,6 +21,7 @@ public class TElKMIPAddAttributeResponse : TElKMIPResponseBatchItem
     protected internal void SetAttribute(TElKMIPAttribute Value)
     {
         TElKMIPAttributeFactory AFactory;
+        if (Value == FAttribute) return;
         if (FAttribute != null) {
             object TempObj = FAttribute;
             // Frees the attribute held so far before a copy of Value replaces it, so the item
@@ -215,6 +216,7 @@ public class TElKMIPModifyAttributeResponse : TElKMIPResponseBatchItem
     protected internal void SetAttribute(TElKMIPAttribute Value)
     {
         TElKMIPAttributeFactory AFactory;
+        if (Value == FAttribute) return;
         if (FAttribute != null) {
             object TempObj = FAttribute;
             SBUtils.__Global.FreeAndNil(ref TempObj);
