@@ -399,6 +399,7 @@ namespace SBKMIPOperations
       TElKMIPAttributeFactory Factory = default;
       Object tmpObj = default;
 
+      if (Value == FAttribute) return;
       if (FAttribute != null)
       {
         tmpObj = FAttribute;
