@@ -198,6 +198,49 @@ namespace NSoftware.Tests
 			Assert.Equal(C.SB_KMIP_RESULT_REASON_PERMISSION_DENIED, Resp[2].ResultReason);
 		}
 
+		[Fact]
+		public void RejectedRegisterEndsAStopBatchAndIsAnsweredAsAFailure()
+		{
+			TElKMIPBuiltInServer Server = NewServer();
+			Server.OnRequest += (object s, long id, int Operation, TElKMIPCredentialList a, ref bool Reject) => Reject = Operation == C.SB_KMIP_OPERATION_REGISTER;
+			TElKMIPRequestMessage Msg = NewMessage();
+			AddRegisterAes(Msg, 0x0C, "refused");
+			Msg.AddBatchItem(C.SB_KMIP_OPERATION_GET);
+			TElKMIPResponseMessage Resp = Exchange(Server, Msg);
+			// The failed Register reply carries no identifier and still goes out; under Stop the Get
+			// after it is not run.
+			Assert.Equal(1, Resp.BatchCount);
+			Assert.Equal(C.SB_KMIP_RESULT_STATUS_FAILED, Resp[0].ResultStatus);
+			Assert.Equal(C.SB_KMIP_RESULT_REASON_PERMISSION_DENIED, Resp[0].ResultReason);
+			Assert.Equal("", ((TElKMIPRegisterResponse)Resp[0]).UniqueIdentifier);
+		}
+
+		[Fact]
+		public void CompromisedKeyKeepsItsCompromiseDateUnderTheStandardName()
+		{
+			TElKMIPBuiltInServer Server = NewServer();
+			TElKMIPRequestMessage Msg = NewMessage();
+			AddRegisterAes(Msg, 0x0C, "leaked");
+			string ID = ((TElKMIPRegisterResponse)Exchange(Server, Msg)[0]).UniqueIdentifier;
+
+			Msg = NewMessage();
+			TElKMIPRevokeRequest Revoke = (TElKMIPRevokeRequest)Msg[Msg.AddBatchItem(C.SB_KMIP_OPERATION_REVOKE)];
+			Revoke.UniqueIdentifier = ID;
+			Revoke.RevocationReason.ReasonCode = C.SB_KMIP_REVOCATION_REASON_CODE_KEY_COMPROMISE;
+			Revoke.CompromiseOccurrenceDate = new DateTime(2024, 1, 2, 3, 4, 5);
+			TElKMIPGetAttributesRequest GA = (TElKMIPGetAttributesRequest)Msg[Msg.AddBatchItem(C.SB_KMIP_OPERATION_GET_ATTRIBUTES)];
+			GA.UniqueIdentifier = ID;
+			GA.AddAttributeName("Compromise Date");
+			TElKMIPResponseMessage Resp = Exchange(Server, Msg);
+			Assert.Equal(2, Resp.BatchCount);
+			Assert.Equal(0, Resp[0].ResultStatus);
+			Assert.Equal(0, Resp[1].ResultStatus);
+			TElKMIPAttributesList Attrs = ((TElKMIPGetAttributesResponse)Resp[1]).Attributes;
+			Assert.Equal(1, Attrs.Count);
+			Assert.Equal("Compromise Date", Attrs[0].Name);
+			Assert.IsType<TElKMIPCompromiseDateAttribute>(Attrs[0]);
+		}
+
 		// The simple server's HTTP transport, its HTTP server reachable for a connection fed by hand.
 		private sealed class TransportProbe : TElKMIPHTTPServerTransport
 		{
