@@ -120,6 +120,22 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void LongIntegersKeepTheirHighBitsThroughJson()
+		{
+			foreach (bool hex in new[] { false, true })
+			{
+				TElKMIPNode node = new TElKMIPNode(G.SB_KMIP_TAG_USAGE_LIMITS_TOTAL, (int)TKMIPDataType.dtLongInteger, 0x100000005L);
+				TElKMIPJSONEncoder json = new TElKMIPJSONEncoder();
+				json.ValuesAsHex = hex;
+				byte[] text = null;
+				json.Encode(node, ref text);
+				TElKMIPNode back = new TElKMIPNode();
+				json.Decode(text, back);
+				Assert.Equal(0x100000005L, back.ValueAsInt64);
+			}
+		}
+
+		[Fact]
 		public void FtpReplyTextIsLookedUpByCommandThenByCode()
 		{
 			SBFTPSServer.TElFTPSServerMessageTable t = new SBFTPSServer.TElFTPSServerMessageTable();
