@@ -50,6 +50,18 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void SearchFilterWrapsOnlyWhenTheOperatorChanges()
+		{
+			SBLDAPSClient.TElLDAPSSearchFilter f = new SBLDAPSClient.TElLDAPSSearchFilter();
+			f.AddCondition(SBLDAPSClient.TSBLDAPSLogicalOperator.loAnd, "a", SBLDAPSClient.TSBLDAPSEquality.leEqual, "1");
+			f.AddCondition(SBLDAPSClient.TSBLDAPSLogicalOperator.loOr, "b", SBLDAPSClient.TSBLDAPSEquality.leEqual, "2");
+			f.AddCondition(SBLDAPSClient.TSBLDAPSLogicalOperator.loOr, "c", SBLDAPSClient.TSBLDAPSEquality.leEqual, "3");
+			f.AddCondition(SBLDAPSClient.TSBLDAPSLogicalOperator.loAnd, "d", SBLDAPSClient.TSBLDAPSEquality.leEqual, "4");
+			// ((a or b or c) and d)
+			Assert.Equal("(&(|(&(a=1))(b=2)(c=3))(d=4))", f.ToString());
+		}
+
+		[Fact]
 		public void DeleteAndUnbindAreEmptyOrDnPrimitives()
 		{
 			byte[] del = Save(new SBLDAPSCore.TElLDAPDeleteMessage(7, "cn=Bob"));
