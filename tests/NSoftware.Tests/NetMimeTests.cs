@@ -59,5 +59,93 @@ namespace NSoftware.Tests
 			Assert.Equal("joerg@example.org", back.GetAddress(0).Address);
 			Assert.Equal("J\u00f6rg M\u00fcller", back.GetAddress(0).Alias);
 		}
+
+		[Fact]
+		public void AddressListWithAGroupHasCommasOnlyBetweenEntries()
+		{
+			SBMIME.TElMailAddressList list = NewList();
+			list.AddAddress("", "alice@example.org");
+			SBMIME.TElMailAddressGroup team = new SBMIME.TElMailAddressGroup();
+			team.Name = "Team";
+			team.AddAddress("", "bob@example.org");
+			team.AddAddress("", "carol@example.org");
+			list.AddGroup(team, false);
+			string header = Assemble(list, SBMIME.TElHeaderEncoding.heAutoDetect);
+			Console.WriteLine(header);
+			// RFC 5322 address-list: a comma between the mailbox and the group, none after the last entry.
+			Assert.Contains("<alice@example.org>, Team: <bob@example.org>, <carol@example.org>;", header);
+			Assert.EndsWith(";\r\n", header);
+		}
+
+		[Fact]
+		public void HeaderParametersKeepTheirNamesAndEachSplitOneIsJoined()
+		{
+			string charset = "utf-8";
+			SBMIME.TElMessageHeader header = new SBMIME.TElMessageHeader();
+			byte[] raw = Encoding.ASCII.GetBytes(
+				"Content-Type: text/plain; a=1;b;c=2\r\n" +
+				"Content-Disposition: attachment; filename*0=\"a \"; filename*1=\"b.txt\"; title*0=\"c \"; title*1=\"d\"\r\n\r\n");
+			header.Parse(raw, ref charset, false);
+
+			SBMIME.TElMessageHeaderField ct = header.GetField("Content-Type");
+			// A ';' without '=' joins its text to the value before it; the next parameter keeps its name.
+			Assert.Equal("2", ct.GetParamValue("c"));
+			Assert.Equal("1;b", ct.GetParamValue("a"));
+
+			// RFC 2231 continuations: both split parameters in a row are joined, not only the first.
+			SBMIME.TElMessageHeaderField cd = header.GetField("Content-Disposition");
+			Assert.Equal("a b.txt", cd.GetParamValue("filename"));
+			Assert.Equal("c d", cd.GetParamValue("title"));
+		}
+
+		[Fact]
+		public void HeaderQuotedPrintableStopsAtTheOutputLimit()
+		{
+			// An encoded word is cut by output length; every escaped byte takes three characters.
+			byte[] source = { 0xE9, 0xE9, 0xE9, 0xE9, 0xE9, 0xE9 };
+			int offset = 0;
+			byte[] dest = null;
+			SBMIMEEnc.__Global.EncodeQuotedPrintableBodyForHeader(source, ref offset, 12, ref dest);
+			Assert.Equal("=E9=E9=E9=E9", Encoding.ASCII.GetString(dest));
+			Assert.Equal(4, offset);
+		}
+
+		[Fact]
+		public void LineWithoutLineEndIsReadWhole()
+		{
+			System.IO.MemoryStream source = new System.IO.MemoryStream(Encoding.ASCII.GetBytes("first\r\nlast line"));
+			byte[] line = null;
+			Assert.True(SBMIMEStream.__Global.ReadLineFromStream(source, ref line));
+			Assert.Equal("first", Encoding.ASCII.GetString(line));
+			Assert.True(SBMIMEStream.__Global.ReadLineFromStream(source, ref line));
+			Assert.Equal("last line", Encoding.ASCII.GetString(line));
+		}
+
+		[Fact]
+		public void PartDataGivenAsAStreamIsSavedAndAttached()
+		{
+			byte[] data = Encoding.ASCII.GetBytes("attached bytes");
+
+			// A part holding a caller's stream writes that data out.
+			SBMIME.TElMessagePart part = new SBMIME.TElMessagePart();
+			part.SetData(new System.IO.MemoryStream(data), -1, false);
+			System.IO.MemoryStream saved = new System.IO.MemoryStream();
+			Assert.Equal(0, part.SaveDataToStream(saved));
+			Assert.Equal(data, saved.ToArray());
+
+			// A plain-text part asked to copy the stream holds its bytes.
+			SBMIME.TElPlainTextPart text = new SBMIME.TElPlainTextPart();
+			text.SetData(new System.IO.MemoryStream(data), int.MaxValue, true);
+			byte[] held = null;
+			int size = 0;
+			text.GetData(ref held, ref size);
+			Assert.Equal(data, held);
+
+			// A message without a main part gets a multipart container for a stream attachment.
+			SBMIME.TElMessage message = new SBMIME.TElMessage(false, "test");
+			SBMIME.TElMessagePart attached = message.AttachData("application/octet-stream", "a.bin", new System.IO.MemoryStream(data));
+			Assert.NotNull(attached);
+			Assert.True(message.MainPart.IsMultipart());
+		}
 	}
 }
