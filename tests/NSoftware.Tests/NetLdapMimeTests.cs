@@ -71,6 +71,17 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void SearchFilterWithBlanksBetweenItsPartsIsTheSameFilter()
+		{
+			// RFC 4515 puts no blanks between filters, but a typed "(&(cn=Alice) (mail=*))" must not hang the request.
+			System.Threading.Tasks.Task<byte[]> spaced = System.Threading.Tasks.Task.Run(() => Save(new SBLDAPSCore.TElLDAPSearchMessage(7, "dc=test",
+				SBLDAPSCore.TSBLDAPScope.scSubTree, "(&(cn=Alice) (mail=*))", null, false)));
+			Assert.True(spaced.Wait(TimeSpan.FromSeconds(10)));
+			byte[] plain = Save(new SBLDAPSCore.TElLDAPSearchMessage(7, "dc=test", SBLDAPSCore.TSBLDAPScope.scSubTree, "(&(cn=Alice)(mail=*))", null, false));
+			Assert.Equal(plain, spaced.Result);
+		}
+
+		[Fact]
 		public void ResultMessageReadsCodeDiagnosticAndReferral()
 		{
 			// modifyResponse: success, no referral
@@ -93,6 +104,16 @@ namespace NSoftware.Tests
 			Assert.Equal("bad", r.DiagnosticMessage);
 			Assert.True(r.HasReferal);
 			Assert.Equal("ldap://127.0.0.1/", r.Referal[0]);
+		}
+
+		[Fact]
+		public void MimeBase64IsSplitIntoLinesInOrder()
+		{
+			byte[] data = Encoding.ASCII.GetBytes("any carnal pleasure.");
+			string whole = Convert.ToBase64String(data);
+			// 28 characters in lines of 12: two full lines with CRLF, then the last 4 without one.
+			string expected = whole.Substring(0, 12) + "\r\n" + whole.Substring(12, 12) + "\r\n" + whole.Substring(24);
+			Assert.Equal(expected, Encoding.ASCII.GetString(SBMIMEEnc.__Global.ToBase64(data, 12)));
 		}
 
 		private static byte[] Concat(params byte[][] parts)
