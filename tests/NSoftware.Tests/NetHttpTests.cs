@@ -193,6 +193,42 @@ namespace NSoftware.Tests
 			b.AcceptRanges.RangeCount = 0;
 			Assert.Equal(1, a.AcceptRanges.RangeCount);
 		}
+
+		[Fact]
+		public void OAuthCodeFlowTakesTheRedirectAndTheJsonTokenReply()
+		{
+			SBOAuth2.TElOAuth2Client client = new SBOAuth2.TElOAuth2Client();
+			client.GrantType = SBOAuth2.TSBOAuth2GrantType.oauthAuthorizationCode;
+			client.AuthURL = "https://login.example.org/authorize";
+			client.TokenURL = "https://login.example.org/token";
+			client.RedirectURL = "http://localhost/cb";
+			client.ClientID = "app";
+			client.State = "xyz";
+			int method;
+			string url;
+			byte[] body;
+			client.Start(out method, out url, new SBStringList.TElStringList(), out body);
+			Assert.Equal(1, method);
+
+			// The redirect carries session_state before state and code (RFC 6749 4.1.2 allows extra parameters).
+			SBStringList.TElStringList redirect = new SBStringList.TElStringList();
+			redirect.Add("HTTP/1.1 302 Found");
+			redirect.Add("Location: http://localhost/cb?session_state=s1&state=xyz&code=abc");
+			System.Threading.Tasks.Task<bool> step = System.Threading.Tasks.Task.Run(() =>
+				client.Process(redirect, null, out method, out url, new SBStringList.TElStringList(), out body));
+			Assert.True(step.Wait(TimeSpan.FromSeconds(10)));
+			Assert.False(step.Result);
+			Assert.Equal(2, method);
+			Assert.Contains("code=abc", Encoding.ASCII.GetString(body));
+
+			// The token reply (RFC 6749 5.1) is JSON and carries no state.
+			SBStringList.TElStringList reply = new SBStringList.TElStringList();
+			reply.Add("HTTP/1.1 200 OK");
+			reply.Add("Content-Type: application/json;charset=UTF-8");
+			byte[] json = Encoding.ASCII.GetBytes("{\"access_token\":\"tok\",\"token_type\":\"Bearer\",\"expires_in\":3600}");
+			Assert.True(client.Process(reply, json, out method, out url, new SBStringList.TElStringList(), out body));
+			Assert.Equal("tok", client.AccessToken);
+		}
 	}
 }
 
