@@ -16,6 +16,62 @@ namespace NSoftware.Tests
 			return SBASN1.__Global.WriteListSequence(list);
 		}
 
+		// The binary-format RC4 CryptoAPI handler, driven the way the PowerPoint stream code drives it.
+		private sealed class Rc4Handler : SBOfficeSecurity.TElOfficeBinaryRC4CryptoAPIEncryptionHandler
+		{
+			private const SBOfficeCommon.TSBOfficeBinaryDocumentType Ppt = SBOfficeCommon.TSBOfficeBinaryDocumentType.dtPowerPoint;
+
+			public byte[] Run(bool encrypt, uint persistId, byte[] data)
+			{
+				MemoryStream output = new MemoryStream();
+				ResetBlock(Ppt, persistId, false);
+				if (encrypt)
+					EncryptBlock(new MemoryStream(data), output, data.Length);
+				else
+					DecryptBlock(new MemoryStream(data), output, data.Length);
+				return output.ToArray();
+			}
+
+			public byte[] Info()
+			{
+				MemoryStream info = new MemoryStream();
+				SaveToStream(info, Ppt);
+				return info.ToArray();
+			}
+
+			public void Info(byte[] info)
+			{
+				LoadFromStream(new MemoryStream(info), Ppt);
+			}
+		}
+
+		[Fact]
+		public void Rc4CryptoApiObjectKeyedByItsPersistIdDecryptsBack()
+		{
+			byte[] record = System.Text.Encoding.ASCII.GetBytes("persist object 5 of a slide deck");
+			Rc4Handler writer = new Rc4Handler();
+			writer.Password = "secret";
+			byte[] encrypted = writer.Run(true, 5, record);
+
+			// A reader that loads the header decrypts the object with the key of persist id 5, not of block 0.
+			Rc4Handler reader = new Rc4Handler();
+			reader.Info(writer.Info());
+			reader.Password = "secret";
+			Assert.Equal(record, reader.Run(false, 5, encrypted));
+		}
+
+		[Fact]
+		public void PersistIdJustBelowAnEntryExtendsItDownwards()
+		{
+			SBOfficeBinaryCore.TElOfficePowerPointPersistDirectoryAtom directory = new SBOfficeBinaryCore.TElOfficePowerPointPersistDirectoryAtom();
+			directory.AddPersistId(5, 500);
+			directory.AddPersistId(6, 600);
+			directory.AddPersistId(4, 400);
+			Assert.Equal(400u, directory.GetOffsetById(4));
+			Assert.Equal(500u, directory.GetOffsetById(5));
+			Assert.Equal(600u, directory.GetOffsetById(6));
+		}
+
 		[Fact]
 		public void TimestampVerifierSplitsMessageImprints()
 		{
