@@ -224,11 +224,15 @@ namespace SBPGPStreams
 				string Pass = "";
 				bool Cancel = false;
 				FOnKeyPassphrase(this, Key, ref Pass, ref Cancel);
-				if (Cancel)
+				// A passphrase given together with Cancel is still tried, once; Cancel only stops
+				// further requests (the reader answers its KeyPassphrase property this way).
+				if (Cancel && string.IsNullOrEmpty(Pass))
 					return false;
 				Key.Passphrase = Pass;
 				if (Key.PassphraseValid())
 					return true;
+				if (Cancel)
+					return false;
 			}
 		}
 
@@ -306,7 +310,8 @@ namespace SBPGPStreams
 				string Pass = "";
 				bool Cancel = false;
 				FOnPassphrase(this, ref Pass, ref Cancel);
-				if (Cancel)
+				// As in KeyOpened, a passphrase given together with Cancel is tried once.
+				if (Cancel && string.IsNullOrEmpty(Pass))
 					return false;
 				byte[] Derived = Skesk.S2K.GetSymmetricKey(Pass, KeyLen);
 				bool Ok;
@@ -329,6 +334,8 @@ namespace SBPGPStreams
 					}
 					return true;
 				}
+				if (Cancel)
+					return false;
 			}
 		}
 
