@@ -326,11 +326,12 @@ namespace SBXMLSOAP
 		}
 
 		/// <summary>
-		/// Only the parameters are cleared here. FAsyncMode is reset by Reset, which Sign reaches
-		/// through LoadFromXML.
+		/// Clears the parameters and leaves async mode, also when Sign failed before reaching
+		/// Reset through LoadFromXML.
 		/// </summary>
 		protected SBDC.TElDCAsyncState EndAsyncOperation()
 		{
+			FAsyncMode = false;
 			FAsyncPars = null;
 			return FAsyncState;
 		}
