@@ -45,10 +45,11 @@ public class TElTSLXMLSignature : SBBaseClasses.TSBDisposableBase {
     }
 
     /// <summary>
-    /// Only the parameters are cleared; FAsyncMode stays set until the next Reset, which the reload
-    /// after signing performs.
+    /// Clears the parameters and leaves async mode, also when Sign failed before the reload
+    /// after signing, which performs Reset.
     /// </summary>
     protected internal SBDC.TElDCAsyncState EndAsyncOperation() {
+      FAsyncMode = false;
       FAsyncPars = null;
       return FAsyncState;
     }
