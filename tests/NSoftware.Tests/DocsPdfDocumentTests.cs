@@ -135,6 +135,10 @@ namespace NSoftware.Tests
 
             public void ReadAttachments() => ExtractAttachedFilesInformation();
 
+            public void ReadPages() => ExtractPagesInformation();
+
+            public SBLists.ArrayList Kids(TElPDFObject root) => ExpandKids(root);
+
             public TElPDFFile File => FPDFFile;
 
             public TElPDFDictionary EncryptDict => (File.Trailer.GetItemByName("Encrypt") as TElPDFRef).Obj.Obj as TElPDFDictionary;
@@ -292,6 +296,54 @@ namespace NSoftware.Tests
             doc3.ReadAttachments();
             Assert.Equal(1, doc3.AttachedFileCount);
             Assert.Equal("b.bin", doc3.get_AttachedFiles(0).Filename);
+        }
+
+        [Fact]
+        public void PageTakesRotationAndCropBoxFromTheNearestNode()
+        {
+            // The media box and a rotation on the page tree node; the page turns by its own
+            // rotation and adds a crop box.
+            var doc = new FileDoc(Convert.FromBase64String(Plain));
+            var pages = doc.File.FindObj(2, 0).Obj.Obj as TElPDFDictionary;
+            var page = doc.File.FindObj(4, 0).Obj.Obj as TElPDFDictionary;
+            page.Remove(page.GetItemByName("MediaBox"));
+            SBPDFCore.__Global.AddRectangleObjectToDictionary(pages, "MediaBox", 0, 0, 612, 792);
+            SBPDFCore.__Global.AddIntObjectToDictionary(pages, "Rotate", 180);
+            SBPDFCore.__Global.AddIntObjectToDictionary(page, "Rotate", 90);
+            SBPDFCore.__Global.AddRectangleObjectToDictionary(page, "CropBox", 10, 20, 300, 400);
+            doc.ReadPages();
+            var info = doc.GetPageInfo(0);
+            Assert.Equal(612, info.Width);
+            Assert.Equal(90, info.Rotate);
+            Assert.Equal(10, info.CropLLX);
+            Assert.Equal(400, info.CropURY);
+        }
+
+        [Fact]
+        public void KidsAreExpandedAfterTheirParentPastOtherEntries()
+        {
+            // A field tree whose first kid is not a dictionary: R [7, A [C], B] gives R, A, C, B.
+            var doc = new FileDoc(Convert.FromBase64String(Plain));
+            TElPDFDictionary Node(string name, params TElPDFObject[] kids)
+            {
+                var d = new TElPDFDictionary(doc.File);
+                SBPDFCore.__Global.AddStringObjectToDictionary(d, "T", Encoding.ASCII.GetBytes(name), TPDFStringEncoding.seBinary);
+                if (kids.Length > 0)
+                {
+                    var arr = new TElPDFArray(doc.File);
+                    foreach (var k in kids)
+                        arr.Add(k);
+                    d.SetItemByName("Kids", arr);
+                }
+                return d;
+            }
+            var number = new TElPDFReal(doc.File) { IntValue = 7 };
+            var root = Node("R", number, Node("A", Node("C")), Node("B"));
+            var list = doc.Kids(root);
+            var names = new System.Collections.Generic.List<string>();
+            for (int i = 0; i < list.Count; i++)
+                names.Add(Encoding.ASCII.GetString(SBPDFCore.__Global.GetStringObjectFromDictionary(list[i] as TElPDFDictionary, "T", true)));
+            Assert.Equal(new[] { "R", "A", "C", "B" }, names);
         }
 
         private static int GetIntObjectFromDictionary(TElPDFDictionary d, string name) => SBPDFCore.__Global.GetIntObjectFromDictionary(d, name, 0, true);
