@@ -226,6 +226,17 @@ namespace NSoftware.Tests
         }
 
         [Fact]
+        public void RewrittenStreamDecompressesToTheNewData()
+        {
+            var f = Open(SamplePdf(), out _);
+            var contents = (Dict(f, 3).GetItemByName("Contents") as TElPDFRef).Obj.Obj as TElPDFStream;
+            Assert.Equal(Content, contents.DecompressedStream);
+            byte[] other = A("BT /F1 12 Tf 72 712 Td (Other) Tj ET\n");
+            contents.Stream = Zlib(other);
+            Assert.Equal(other, contents.DecompressedStream);
+        }
+
+        [Fact]
         public void BrokenXrefIsRebuiltAndFileWithoutTrailerRefused()
         {
             var f = Open(SamplePdf(brokenXref: true), out var ms);
