@@ -286,6 +286,33 @@ namespace NSoftware.Tests
         }
 
         [Fact]
+        public void PgpDecryptingStreamTriesAPassphraseGivenWithCancel()
+        {
+            // The reader answers with its Passphrase property this way: the value, and Cancel so it is not asked again.
+            byte[] literal = Packet(11, Encoding.ASCII.GetBytes("b\0\0\0\0\0Secret text for the reader."));
+            int asked = 0;
+            byte[] Run(byte[] message, string answer)
+            {
+                asked = 0;
+                var dec = new SBPGPStreams.TElPGPDecryptingStream();
+                dec.OnPassphrase += (object sender, ref string pass, ref bool cancel) =>
+                {
+                    asked++;
+                    pass = answer;
+                    cancel = true;
+                };
+                var output = new MemoryStream();
+                dec.ProcessStream(new MemoryStream(message), output);
+                return output.ToArray();
+            }
+
+            Assert.Equal(literal, Run(PassphraseMessage("open sesame", literal, false), "open sesame"));
+            Assert.Equal(1, asked);
+            Assert.Throws<EElPGPDecryptionStreamException>(() => Run(PassphraseMessage("open sesame", literal, false), "wrong"));
+            Assert.Equal(1, asked);
+        }
+
+        [Fact]
         public void PgpProcessingUnitsUnwrapArmourThenLiteralData()
         {
             // As the reader chains them: the first unit dearmours, the second takes the literal packet.
