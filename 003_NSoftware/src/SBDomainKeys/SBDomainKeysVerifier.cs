@@ -119,10 +119,10 @@ namespace SBDomainKeys
 								}
 								else
 								{
-									// The +1 skips one character after the colon; the relaxed form
-									// is then the lowercased name, the value with whitespace runs
+									// The value starts right after the colon; the relaxed form is
+									// then the lowercased name, the value with whitespace runs
 									// collapsed, and a CRLF.
-									ss = __Global.RemoveWhiteSpaces(SBStrUtils.__Global.StringSubstring(ss, ( fname_w_col!=null ? fname_w_col.Length : 0 ) +1));
+									ss = __Global.RemoveWhiteSpaces(SBStrUtils.__Global.StringSubstring(ss, ( fname_w_col!=null ? fname_w_col.Length : 0 )));
 									// A leading space left after canonicalization is dropped; an
 									// empty value is kept as is.
 									if (!SBStrUtils.__Global.StringIsEmpty(ss) && ss[0] == ' ')
@@ -190,7 +190,7 @@ namespace SBDomainKeys
 						s = JoinedHeader[i];
 					else
 					{
-						s = __Global.RemoveWhiteSpaces(SBStrUtils.__Global.StringSubstring(JoinedHeader[i], ( fname_w_col!=null ? fname_w_col.Length : 0 ) +1, ( JoinedHeader[i]!=null ? JoinedHeader[i].Length : 0 )));
+						s = __Global.RemoveWhiteSpaces(SBStrUtils.__Global.StringSubstring(JoinedHeader[i], ( fname_w_col!=null ? fname_w_col.Length : 0 ), ( JoinedHeader[i]!=null ? JoinedHeader[i].Length : 0 )));
 						if (!SBStrUtils.__Global.StringIsEmpty(s) && s[0] == ' ')
 							s = SBStrUtils.__Global.StringSubstring(s, 1, s.Length);
 
