@@ -111,6 +111,24 @@ public class CryptoMoreTests
 	}
 
 	[Fact]
+	public void EciesStreamEncryptionOfAnEmptyStreamGivesTheKeyAndTag()
+	{
+		SBPublicKeyCrypto.TElECKeyMaterial km = new SBPublicKeyCrypto.TElECKeyMaterial();
+		km.Curve = 25101;
+		km.Generate();
+		SBECIESCrypto.TElECIESCrypto enc = new SBECIESCrypto.TElECIESCrypto(28677, 28932, 29443, (TElCustomCryptoProvider)null);
+		enc.KeyMaterial = km;
+		var outp = new System.IO.MemoryStream();
+		enc.Encrypt(new System.IO.MemoryStream(new byte[0]), outp);
+		byte[] ct = outp.ToArray();
+		Assert.Equal(65 + 16 + 32, ct.Length); // ephemeral key, one padding block, tag
+		SBECIESCrypto.TElECIESCrypto dec = new SBECIESCrypto.TElECIESCrypto(28677, 28932, 29443, (TElCustomCryptoProvider)null);
+		dec.KeyMaterial = km;
+		Assert.Empty(EciesRun(dec, ct, false, out bool ok));
+		Assert.True(ok);
+	}
+
+	[Fact]
 	public void JwsValidatesTheRfc7515VectorAndSignsWithAJwkFromAKeyMaterial()
 	{
 		SBJWCrypto.TElJWSignature jws = new SBJWCrypto.TElJWSignature();
@@ -404,6 +422,31 @@ public class CryptoMoreTests
 				Q = new System.Security.Cryptography.ECPoint { X = own[1..(n + 1)], Y = own[(n + 1)..] } });
 			Assert.Equal(b.DeriveRawSecretAgreement(g.PublicKey), PkRun(ecdh, peer, false));
 		}
+	}
+
+	static System.Numerics.BigInteger F2mSquare(System.Numerics.BigInteger a, System.Numerics.BigInteger poly)
+	{
+		System.Numerics.BigInteger r = 0;
+		for (int i = 0; i < (int)a.GetBitLength(); i++)
+			if (!(a >> i).IsEven) r |= System.Numerics.BigInteger.One << (2 * i);
+		int m = (int)poly.GetBitLength() - 1;
+		for (int i = (int)r.GetBitLength() - 1; i >= m; i--)
+			if (!(r >> i).IsEven) r ^= poly << (i - m);
+		return r;
+	}
+
+	[Fact]
+	public void BinaryCurvePointWithZeroXDecompressesToTheRootOfB()
+	{
+		// sect163r2: x = 0 gives y^2 = b, so y is the square root of b in GF(2^163).
+		SBECCommon.TElECDomainParameters dp = new SBECCommon.TElECDomainParameters();
+		dp.Curve = 25110;
+		byte[] x = new byte[21], y = new byte[21];
+		int xs = 21, ys = 21;
+		Assert.True(SBECCommon.__Global.BufferToPoint(new byte[22] { 2, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 }, dp, ref x, ref xs, ref y, ref ys));
+		System.Numerics.BigInteger poly = (System.Numerics.BigInteger.One << 163) | 0xC9;
+		System.Numerics.BigInteger b = new System.Numerics.BigInteger(Convert.FromHexString("020A601907B8C953CA1481EB10512F78744A3205FD"), true, true);
+		Assert.Equal(b, F2mSquare(new System.Numerics.BigInteger(y.AsSpan(0, ys), true, true), poly));
 	}
 
 	[Fact]
