@@ -29,6 +29,38 @@ namespace NSoftware.Tests
 			public void Receive(string Text) { ((HttpProbe)FHTTPS).Receive(Text); }
 		}
 
+		// The DKIM signer's key as Sign would use it.
+		private sealed class DkimSignerProbe : SBDomainKeys.TElDomainKeysSigner
+		{
+			public byte[] SigningExponent { get { return FKeyExponent; } }
+		}
+
+		[Fact]
+		public void DkimSignerHashesTheCanonicalFormsAndKeepsThePrivateExponent()
+		{
+			// Sign itself is behind the licence check; the digests it signs are read before it.
+			DkimSignerProbe Signer = new DkimSignerProbe();
+			Signer.DigestAlgorithm = SBDomainKeys.__Global.SB_DOMAINKEYS_DIGEST_SHA256;
+			Signer.HeaderCanonicalization = SBDomainKeys.__Global.SB_DOMAINKEYS_CANONICALIZATION_RELAXED;
+			SBStringList.TElStringList Fields = new SBStringList.TElStringList();
+			Fields.Add("From");
+			Fields.Add("Subject");
+			Signer.HeaderFields = Fields;
+			Assert.Equal(0, Signer.ProcessMessage("From: a@example.test\r\nSubject:Hello\r\n  world\r\n\r\nline one\r\nline two\r\n"));
+			byte[] Hash;
+			Assert.Equal(0, Signer.GetHash(SBDomainKeys.__Global.SB_DOMAINKEYS_DIGEST_SHA256, true, out Hash));
+			Assert.Equal(System.Security.Cryptography.SHA256.HashData(Encoding.ASCII.GetBytes("line one\r\nline two\r\n")), Hash);
+			// Relaxed: the value from the first character after the colon, the folded last line joined.
+			Assert.Equal(0, Signer.GetHash(SBDomainKeys.__Global.SB_DOMAINKEYS_DIGEST_SHA256, false, out Hash));
+			Assert.Equal(System.Security.Cryptography.SHA256.HashData(Encoding.ASCII.GetBytes("from:a@example.test\r\nsubject:Hello world\r\n")), Hash);
+
+			using (System.Security.Cryptography.RSA Rsa = System.Security.Cryptography.RSA.Create(1024))
+			{
+				Assert.True(Signer.SetPrivateKey(Rsa.ExportRSAPrivateKey()));
+				Assert.Equal(new System.Numerics.BigInteger(Rsa.ExportParameters(true).D, true, true), new System.Numerics.BigInteger(Signer.SigningExponent, true, true));
+			}
+		}
+
 		[Fact]
 		public void Pop3OpenIsRefusedWithoutALicenceAndRepliesAreParsed()
 		{
