@@ -491,6 +491,41 @@ namespace NSoftware.Tests
 				ReceiveData();
 				return new[] { FDataInSpoolLen, FDataInSSLSpoolLen };
 			}
+			public string Command(string Verb, string Param)
+			{
+				FReplySent = false;
+				FReplySpool = null;
+				if (Verb == "USER") ProcessCommandUser(Param); else if (Verb == "PASS") ProcessCommandPass(Param); else ProcessCommandSyst(Param);
+				return Encoding.ASCII.GetString(FReplySpool ?? new byte[0]);
+			}
+		}
+
+		[Fact]
+		public void Server_AnotherUserCommandEndsTheSignedInSession()
+		{
+			ProbeServer S = new ProbeServer();
+			SBFTPSServer.TElFTPSServerMessageTable Table = new SBFTPSServer.TElFTPSServerMessageTable();
+			Table.SetDefaults();
+			S.MessageTable = Table;
+			S.SecurityOptions = 1; // sign-in over the plain control channel
+			S.OnUsernameReceived += (object Sender, string Login, ref bool Allow, ref bool NeedsPassword) => { Allow = Login == "alice"; NeedsPassword = true; };
+			S.OnPasswordAuth += (object Sender, string Login, string Password, ref bool Allow) => { Allow = Password == "secret"; };
+			Assert.StartsWith("331 ", S.Command("USER", "alice"));
+			Assert.StartsWith("230 ", S.Command("PASS", "secret"));
+			Assert.StartsWith("215 ", S.Command("SYST", ""));
+			// A new USER starts a new sign-in: until its PASS succeeds the session is not signed in.
+			Assert.StartsWith("331 ", S.Command("USER", "bob"));
+			Assert.StartsWith("530 ", S.Command("SYST", ""));
+			Assert.StartsWith("331 ", S.Command("USER", "alice"));
+			Assert.StartsWith("530 ", S.Command("PASS", "wrong"));
+			Assert.StartsWith("530 ", S.Command("SYST", ""));
+		}
+
+		[Fact]
+		public void Server_UnixModeFactIsWrittenInOctalDigits()
+		{
+			Assert.Equal("0755", SBFTPSCommon.__Global.UnixPermissionsToStringOct(0x1ED));
+			Assert.Equal("1777", SBFTPSCommon.__Global.UnixPermissionsToStringOct(0x3FF));
 		}
 
 		[Fact]
