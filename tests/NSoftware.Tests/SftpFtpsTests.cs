@@ -258,6 +258,26 @@ namespace NSoftware.Tests
 				new SBDataStorageUtils.TElProtectedObjectUploadStream(new MemoryStream(body), SBDataStorageUtils.TSBProtectedObjectMetadataLocation.omlUnknown, 16, 1500, 32, null, ""));
 		}
 
+		// A source that, like a network stream, hands out fewer bytes than asked for.
+		sealed class TrickleStream : MemoryStream
+		{
+			public TrickleStream(byte[] Data) : base(Data) { }
+			public override int Read(byte[] Buffer, int Offset, int Count) => base.Read(Buffer, Offset, Math.Min(Count, 7));
+		}
+
+		[Fact]
+		public void ProtectedObject_UploadFromAShortReadingSourceKeepsTheBody()
+		{
+			var body = Enumerable.Range(0, 1000).Select(i => (byte)(i * 7)).ToArray();
+			var up = new SBDataStorageUtils.TElProtectedObjectUploadStream(new TrickleStream(body), SBDataStorageUtils.TSBProtectedObjectMetadataLocation.omlBeginning, 16, 1500, 32, Encoding.ASCII.GetBytes("m"), "");
+			var outp = new MemoryStream();
+			up.CopyTo(outp, 100);
+			Assert.Equal(38 + 16 + 1500 + 32, outp.Length);
+			var (r, got) = Unwrap(outp.ToArray(), 64);
+			Assert.Equal(body, got);
+			Assert.Equal("m", Encoding.ASCII.GetString(r.Metadata));
+		}
+
 		[Fact]
 		public void ProtectedObject_InfoByBlockReadsAndDownloadStream()
 		{
