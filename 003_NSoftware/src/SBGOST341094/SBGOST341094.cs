@@ -947,6 +947,7 @@ namespace SBGOST341094 {
 			}
 			if (a.aPow2[N] == null) {
 				SBMath.__Global.LCreate(out a.aPow2[N]);
+				a.aPow2[N].Digits[0] = 1;
 				SBMath.__Global.LShlEx(ref a.aPow2[N], N);
 			}
 			result = a.aPow2[N];
@@ -979,6 +980,7 @@ namespace SBGOST341094 {
 			}
 			if (a.aPow2[N] == null) {
 				SBMath.__Global.LCreate(out a.aPow2[N]);
+				a.aPow2[N].Digits[0] = 1;
 				SBMath.__Global.LShlEx(ref a.aPow2[N], N);
 			}
 			result = a.aPow2[N];
