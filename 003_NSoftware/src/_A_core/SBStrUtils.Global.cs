@@ -351,7 +351,10 @@ namespace SBStrUtils
 
 		public static int StrToInt(string S)
 		{
-			return int.Parse((S ?? "").Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture);
+			S = (S ?? "").Trim();
+			if (S.StartsWith("$"))
+				return int.Parse(S.Substring(1), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture);
+			return int.Parse(S, NumberStyles.Integer, CultureInfo.InvariantCulture);
 		}
 
 		public static long StrToInt64(string S)
