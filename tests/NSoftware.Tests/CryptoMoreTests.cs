@@ -533,4 +533,23 @@ public class CryptoMoreTests
 		Array.Reverse(ks);
 		Assert.Equal("C6A7275EF85495D87CCD5D376705B7ED", Convert.ToHexString(ks));
 	}
+
+	[Fact]
+	public void Gost341094ParametersFromProcedureAPassTheirOwnCheck()
+	{
+		// GOST R 34.10-94 procedure A with the seeds x0 = 0x3DFC46F1, c = 0xD gives a 512-bit P
+		// and a 256-bit Q that the same seeds reproduce.
+		ulong x0 = 0x3DFC46F1, c = 0xD;
+		SBMath.TLInt p, q, a;
+		SBMath.__Global.LCreate(out p);
+		SBMath.__Global.LCreate(out q);
+		SBMath.__Global.LCreate(out a);
+		System.Threading.Tasks.Task<bool> run = System.Threading.Tasks.Task.Run(() =>
+			SBGOST341094.TElGOSTSigner.Generate_PQA(512, 0, ref x0, ref c, ref p, ref q, ref a));
+		Assert.True(run.Wait(TimeSpan.FromSeconds(30)));
+		Assert.True(run.Result);
+		Assert.Equal(512, SBMath.__Global.LBitCount(p));
+		Assert.Equal(256, SBMath.__Global.LBitCount(q));
+		Assert.True(SBGOST341094.TElGOSTSigner.Check_Params(512, p, q, a, x0, c));
+	}
 }
