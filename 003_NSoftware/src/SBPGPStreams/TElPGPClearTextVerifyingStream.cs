@@ -207,9 +207,9 @@ namespace SBPGPStreams
 			FLineBeginning = true;
 			SetLength(ref FSignatures, 0);
 			
-			FDearmoringStream.OnRead += new TSBPGPReadEvent(this.OnDearmoringStreamRead);
-			FDearmoringStream.OnWrite += new TSBPGPWriteEvent(this.OnDearmoringStreamWrite);
-			FDearmoringStream.OnFinish += new TNotifyEvent(this.OnDearmoringStreamFinish);
+			FDearmoringStream.FOnRead = new TSBPGPReadEvent(this.OnDearmoringStreamRead);
+			FDearmoringStream.FOnWrite = new TSBPGPWriteEvent(this.OnDearmoringStreamWrite);
+			FDearmoringStream.FOnFinish = new TNotifyEvent(this.OnDearmoringStreamFinish);
 			FDearmoringStream.InputEncoding = PGP_SE_UTF8;
 			
 			FState = PGP_VSS_PREHASH;
