@@ -58,13 +58,13 @@ namespace SBPGPStreams
 					FCompressed = ((SBPGPEntities.TElPGPCompressed)(temp));
 				}
 			}
-			// Handlers are attached on every Initialize, so a second call on the same instance
-			// adds a second set and each event then fires twice.
-			FProcessor.OnRead += new SBPGPEntities.TSBPGPReadEvent(OnProcessorRead);
-			FProcessor.OnWrite += new SBPGPEntities.TSBPGPWriteEvent(OnProcessorWrite);
-			FProcessor.OnPacket += new SBPGPEntities.TSBPGPPacketEvent(OnProcessorPacket);
-			FProcessor.OnFinish += new SBTypes.TNotifyEvent(OnProcessorFinish);
-			FProcessor.OnPacketProcessed += new SBPGPEntities.TSBPGPPacketProcessedEvent(OnProcessorPacketProcessed);
+			// Handlers are set, not added, on every Initialize, so a second run on the same
+			// instance does not fire each event twice.
+			FProcessor.FOnRead = new SBPGPEntities.TSBPGPReadEvent(OnProcessorRead);
+			FProcessor.FOnWrite = new SBPGPEntities.TSBPGPWriteEvent(OnProcessorWrite);
+			FProcessor.FOnPacket = new SBPGPEntities.TSBPGPPacketEvent(OnProcessorPacket);
+			FProcessor.FOnFinish = new SBTypes.TNotifyEvent(OnProcessorFinish);
+			FProcessor.FOnPacketProcessed = new SBPGPEntities.TSBPGPPacketProcessedEvent(OnProcessorPacketProcessed);
 			// Async mode makes the processor wait for DataAvailable instead of pulling all input
 			// in one call.
 			FProcessor.AsyncMode = true;
