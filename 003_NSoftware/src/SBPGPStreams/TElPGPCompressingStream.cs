@@ -88,10 +88,10 @@ namespace SBPGPStreams
 			}
 			FCompressed.OldPacket = FUseOldPackets;
 			FCompressed.AsyncMode = true;
-			FCompressed.OnRead += new TSBPGPReadEvent(OnEntityRead);
-			FCompressed.OnWrite += new TSBPGPWriteEvent(OnEntityWrite);
-			FCompressed.OnFinish += new TNotifyEvent(OnEntityFinish);
-			FCompressed.OnTemporaryStream += new TSBPGPTemporaryStreamEvent(OnEntityTempStream);
+			FCompressed.FOnRead = new TSBPGPReadEvent(OnEntityRead);
+			FCompressed.FOnWrite = new TSBPGPWriteEvent(OnEntityWrite);
+			FCompressed.FOnFinish = new TNotifyEvent(OnEntityFinish);
+			FCompressed.FOnTemporaryStream = new TSBPGPTemporaryStreamEvent(OnEntityTempStream);
 			// This assignment overrides the one above; both packet format and fixed length follow
 			// UseOldPackets.
 			FCompressed.OldPacket = UseOldPackets;
