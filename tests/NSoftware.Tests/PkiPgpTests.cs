@@ -313,6 +313,118 @@ namespace NSoftware.Tests
         }
 
         [Fact]
+        public void PgpEncryptingStreamNamesThePassphraseCipherInItsSessionKeyPackets()
+        {
+            // Two passphrases wrap a random AES-256 session key under AES-128 keys: each symmetric-key
+            // session key packet (RFC 4880, 5.3) names AES-128, the cipher its key is wrapped with.
+            var enc = new SBPGPStreams.TElPGPEncryptingStream { Algorithm = 9, PassphraseAlgorithm = 7, Protection = TSBPGPProtectionType.ptNormal };
+            enc.Passphrases.Add("first");
+            enc.Passphrases.Add("second");
+            var written = new MemoryStream();
+            enc.OnWrite += (object sender, object userData, byte[] buffer, int index, int size) => written.Write(buffer, index, size);
+            enc.Process(null, null);
+            byte[] output = written.ToArray();
+            for (int pos = 0, n = 0; n < 2; n++)
+            {
+                Assert.Equal(0xC3, output[pos]);
+                int len = output[pos + 1];
+                Assert.Equal(4, output[pos + 2]);
+                Assert.Equal(7, output[pos + 3]);
+                // Type 1 S2K (SHA-1, 8-octet salt), then the wrapped algorithm octet and 32-octet key.
+                Assert.Equal(2 + 2 + 8 + 33, len);
+                pos += 2 + len;
+            }
+        }
+
+        [Fact]
+        public void PgpSignatureSubpacketsReadAndWriteBackTheirBits()
+        {
+            // Version 4 signature whose hashed area holds key flags (certify, sign, authentication,
+            // group key), features (modification detection) and a target (RSA, SHA-256, 32-octet hash).
+            byte[] target = new byte[32];
+            for (int i = 0; i < target.Length; i++) target[i] = (byte)(i + 1);
+            var hashed = new MemoryStream();
+            hashed.Write(new byte[] { 5, 2, 0x66, 0x32, 0x2E, 0x00 });
+            hashed.Write(new byte[] { 2, 27, 0xA3 });
+            hashed.Write(new byte[] { 2, 30, 0x01 });
+            hashed.Write(new byte[] { 35, 31, 1, 8 });
+            hashed.Write(target);
+            var body = new MemoryStream();
+            body.Write(new byte[] { 4, 0x00, 1, 8, 0, (byte)hashed.Length });
+            body.Write(hashed.ToArray());
+            body.Write(new byte[] { 0, 0, 0xAB, 0xCD, 0x00, 0x08, 0xFF });
+            byte[] packet = Packet(2, body.ToArray());
+
+            var sig = new TElPGPSignature();
+            sig.LoadFromStream(new MemoryStream(packet));
+            var flags = (SBPGPEntities.TElPGPKeyFlagsSignatureSubpacket)sig.GetExtensionByType(SBPGPUtils.TSBPGPSignatureExtension.seKeyFlags);
+            Assert.True(flags.CertifyOtherKeys && flags.SignData && flags.GroupKey);
+            Assert.False(flags.EncryptData || flags.EncryptStorage || flags.SplitKey);
+            var tgt = (SBPGPEntities.TElPGPTargetSignatureSubpacket)sig.GetExtensionByType(SBPGPUtils.TSBPGPSignatureExtension.seTarget);
+            Assert.Equal(1, tgt.PublicKeyAlgorithm);
+            Assert.Equal(8, tgt.HashAlgorithm);
+            Assert.Equal(target, tgt.Hash);
+            // Saved as loaded, bit for bit (the signature covers these octets) ...
+            var saved = new MemoryStream();
+            sig.SaveToStream(saved);
+            Assert.Equal(packet, saved.ToArray());
+            // ... and a feature cleared on the loaded subpacket is cleared in what is saved.
+            ((SBPGPEntities.TElPGPFeaturesSignatureSubpacket)sig.GetExtensionByType(SBPGPUtils.TSBPGPSignatureExtension.seFeatures)).ModificationDetection = false;
+            saved = new MemoryStream();
+            sig.SaveToStream(saved);
+            byte[] expected = (byte[])packet.Clone();
+            expected[Array.IndexOf(packet, (byte)30, 8) + 1] = 0x00;
+            Assert.Equal(expected, saved.ToArray());
+        }
+
+        sealed class ChunkedStream : MemoryStream
+        {
+            // Hands the data out in reads of the given sizes, then in whole.
+            readonly System.Collections.Generic.Queue<int> sizes;
+            public ChunkedStream(byte[] data, params int[] sizes) : base(data) { this.sizes = new(sizes); }
+            public override int Read(byte[] buffer, int offset, int count) =>
+                base.Read(buffer, offset, sizes.Count > 0 ? Math.Min(count, sizes.Dequeue()) : count);
+        }
+
+        [Fact]
+        public void PgpClearTextVerifyingStreamReadsTheSignedTextWholeOrInPieces()
+        {
+            // Signature packet (class 1) with its issuer; no keyring, so it is reported without a key.
+            byte[] keyId = { 1, 2, 3, 4, 5, 6, 7, 8 };
+            var sigBody = new MemoryStream();
+            sigBody.Write(new byte[] { 4, 0x01, 1, 8, 0, 6, 5, 2, 0x66, 0x32, 0x2E, 0x00, 0, 10, 9, 16 });
+            sigBody.Write(keyId);
+            sigBody.Write(new byte[] { 0xAB, 0xCD, 0x00, 0x08, 0xFF });
+            var armour = new SBPGPStreams.TElPGPArmoringStream { Boundary = "PGP SIGNATURE" };
+            var armoured = new MemoryStream();
+            armour.ProcessStream(new MemoryStream(Packet(2, sigBody.ToArray())), armoured);
+            string head = "-----BEGIN PGP SIGNED MESSAGE-----\r\nHash: SHA256";
+            string text = "\r\n\r\nFirst line\r\n- -dashed line\r\n";
+            string message = head + text + Encoding.ASCII.GetString(armoured.ToArray()) + "\r\n";
+
+            // One stream object for every run: whole, then split inside the header block, right
+            // after a line break and right before the armour line.
+            var verifier = new SBPGPStreams.TElPGPClearTextVerifyingStream();
+            var validities = new System.Collections.Generic.List<SBPGPStreams.TSBPGPSignatureValidity>();
+            verifier.OnSignatures += (object sender, TElPGPSignature[] sigs, SBPGPStreams.TSBPGPSignatureValidity[] v) => validities.AddRange(v);
+            int firstLine = head.Length + 4 + "First line\r\n".Length;
+            int armourLine = firstLine + "- -dashed line\r\n".Length;
+            var inputs = new (Stream Input, int Encoding)[]
+            {
+                (new MemoryStream(Encoding.ASCII.GetBytes(message)), 2),
+                (new ChunkedStream(Encoding.ASCII.GetBytes(message), head.Length, firstLine - head.Length, armourLine - firstLine), 2),
+            };
+            foreach (var (input, encoding) in inputs)
+            {
+                validities.Clear();
+                var output = new MemoryStream();
+                verifier.ProcessStream(input, output);
+                Assert.Equal("First line\r\n-dashed line", Encoding.UTF8.GetString(output.ToArray()));
+                Assert.Equal(new[] { SBPGPStreams.TSBPGPSignatureValidity.svNoKey }, validities);
+            }
+        }
+
+        [Fact]
         public void PgpProcessingUnitsUnwrapArmourThenLiteralData()
         {
             // As the reader chains them: the first unit dearmours, the second takes the literal packet.
