@@ -1,6 +1,7 @@
 using System;
 using System.Formats.Asn1;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
@@ -138,6 +139,20 @@ namespace NSoftware.Tests
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => enc.Encrypt(data, ref output, ref size));
             var tsp = new SBTSPServer.TElFileTSPServer();
             Assert.Throws<SBBaseClasses.EElLicenseError>(() => tsp.LoadRequestFromStream(new MemoryStream(new byte[] { 0x30, 0x00 })));
+        }
+
+        [Fact]
+        public void TimestampAndCrlIsWrittenAsOneSequenceOfBoth()
+        {
+            // RFC 5544: TimeStampAndCRL ::= SEQUENCE { timeStamp, crl OPTIONAL }; a later timestamp of
+            // TimeStampedData covers this whole encoding.
+            byte[] token = { 0x30, 0x03, 0x02, 0x01, 0x05 };
+            byte[] crl = { 0x30, 0x03, 0x02, 0x01, 0x07 };
+            var data = new SBPKCS7.TElPKCS7TimestampedData();
+            var ts = new SBPKCS7.TElPKCS7TimestampAndCRL { EncodedTimestamp = token };
+            Assert.Equal(new byte[] { 0x30, 0x05 }.Concat(token), data.WriteTimestampAndCRL(ts));
+            ts.EncodedCRL = crl;
+            Assert.Equal(new byte[] { 0x30, 0x0A }.Concat(token).Concat(crl), data.WriteTimestampAndCRL(ts));
         }
 
         [Fact]
