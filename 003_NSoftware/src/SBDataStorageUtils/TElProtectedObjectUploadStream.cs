@@ -304,17 +304,7 @@ namespace SBDataStorageUtils
                         }
                     }
                     P = (int)SBUtils.__Global.Min((K + FDocLen) - FWritten, Count);
-                    F = 0;
-                    while (F < P)
-                    {
-                        int R = FSourceStream.Read(Buffer, O + F, P - F);
-                        if (R <= 0)
-                        {
-                            break;
-                        }
-                        F = F + R;
-                    }
-                    P = F;
+                    P = SBStreams.__Global.StreamRead(FSourceStream, ref Buffer, O, P);
                     if ((P > 0) && (FOnObjectWrite != null))
                     {
                         FOnObjectWrite(this, Buffer, O, P);

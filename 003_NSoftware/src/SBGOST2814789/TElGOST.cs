@@ -251,7 +251,7 @@ namespace SBGOST2814789
 			while (num2 < Count)
 			{
 				// Reads are repeated until the full chunk length has been filled.
-				ReadChunk(Source, array, num);
+				SBStreams.__Global.StreamRead(Source, ref array, 0, num);
 				if (IsEncrypt)
 				{
 					Encrypt_Block(array, 0, num, ref array2, out Out_Len, 0);
@@ -466,7 +466,7 @@ namespace SBGOST2814789
 			uint num2 = 0u;
 			while (num2 < Count)
 			{
-				ReadChunk(Source, array, (int)num);
+				SBStreams.__Global.StreamRead(Source, ref array, 0, (int)num);
 				MAC_Block(array, 0, (int)num);
 				num2 += num;
 				if (num2 + 16384 > Count)
@@ -546,20 +546,6 @@ namespace SBGOST2814789
 		private static void RoundN2(ref MacState state, int Idx)
 		{
 			state.N2 = state.N2 ^ state.Cipher.F(state.N1 + state.Cipher.fKey[Idx]);
-		}
-
-		private static void ReadChunk(Stream Source, byte[] Buffer, int Count)
-		{
-			int num = 0;
-			while (num < Count)
-			{
-				int num2 = Source.Read(Buffer, num, Count - num);
-				if (num2 <= 0)
-				{
-					break;
-				}
-				num += num2;
-			}
 		}
 
 		public class MetaClass : TElGOSTBase.MetaClass
