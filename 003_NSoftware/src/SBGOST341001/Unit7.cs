@@ -578,15 +578,7 @@ namespace SBGOST341001
 				SBMath.__Global.LMult( ukmValue, privateKey, ref product);
 				SBMath.__Global.LModEx( product, order, ref scalar);
 				// The other party's point must lie on the curve defined by A and B.
-				SBMath.__Global.LMult( publicY, publicY, ref product);
-				SBMath.__Global.LModEx( product, modulus, ref sharedY);
-				SBMath.__Global.LMult( publicX, publicX, ref product);
-				SBMath.__Global.LModEx( product, modulus, ref sharedX);
-				SBMath.__Global.LAdd( sharedX, curveA, ref product);
-				SBMath.__Global.LMult( product, publicX, ref sharedX);
-				SBMath.__Global.LAdd( sharedX, curveB, ref product);
-				SBMath.__Global.LModEx( product, modulus, ref sharedX);
-				if (!SBMath.__Global.LEqual( sharedX, sharedY))
+				if (!SBECMath.__Global.ECPFpPointOnCurve( publicX, publicY, curveA, curveB, modulus, Fld))
 				{
 					throw new SBECMath.EElECError(SInvalidECParameter);
 				}
