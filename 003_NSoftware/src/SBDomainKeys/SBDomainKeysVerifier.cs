@@ -12,7 +12,6 @@ namespace SBDomainKeys
 		
 		private TElDKSignature[] FSignatures;
 
-		private int FEmptyLines;
 		private int[] FSigEmptyLines;
 		private short FState;
 
@@ -723,7 +722,7 @@ namespace SBDomainKeys
 		/// </summary>
 		public void Reset()
 		{
-			FEmptyLines = 0;
+			FSigEmptyLines = null;
 			FState = TSBDomainKeysVerifierState.sdkvsafter_init;
 
 			FDomain = "";
