@@ -389,7 +389,17 @@ namespace SBPKCS7
 				SetLength(ref FData, i);
 			}
 			else
-				FData = (Tag as TElASN1SimpleTag).Content;
+			{
+				i = 0;
+
+				Tag.SaveToBuffer(ref FData, ref i);
+
+				SetLength(ref FData, i);
+
+				Tag.SaveToBuffer(ref FData, ref i);
+
+				SetLength(ref FData, i);
+			}
 
 			result = 0;
 			return result;
@@ -829,9 +839,13 @@ namespace SBPKCS7
 			SetLength(ref buf, i);
 
 			__Global.ProcessContentInfo(CTag.GetField(2) as TElASN1ConstrainedTag, ref buf, ref i, ref PrecomputedDigest);
+			SetLength(ref buf, i);
+			FDigestedData.FContent = buf;
 
 			if (CTag.GetField(3).IsConstrained || CTag.GetField(3).TagId != ASN1OCT)
 				return ERROR_INVALID_DIGESTED_DATA;
+
+			FDigestedData.FDigest = (CTag.GetField(3) as TElASN1SimpleTag).Content;
 
 			result = 0;
 			return result;
