@@ -293,7 +293,7 @@ namespace SBPKCS7
 				// The same tag object is reused for the revocation lists, so the certificate
 				// fields must be cleared first, otherwise both would be encoded together.
 				Tmp.Clear();
-				if (FCRLStorage.Count > 0)
+				if (FCRLStorage.Count > 0 || FOCSPStorage.Count > 0)
 				{
 					// Status responses are passed along with the revocation lists, so they end up
 					// inside the same [1] field.
