@@ -227,10 +227,10 @@ namespace SBPKCS8
 		public int LoadFromStream(System.IO.Stream Stream, int Count = 0)
 		{
 			byte[] buffer = null;
-			// A zero count means the whole stream length is read, cast to int, without regard to
-			// the current position.
+			// A zero count means the bytes from the current position to the end of the stream are
+			// read, cast to int.
 			if (Count == 0)
-				Count = (int)Stream.Length;
+				Count = (int)(Stream.Length - Stream.Position);
 			SetLength(ref buffer, Count);
 			int result;
 			if (Count > 0)
