@@ -23,6 +23,8 @@ namespace SBPublicKeyCrypto
 	[SBTypes.PopulateAsyncMethodsAttribute(true)]
 	public partial class TElGOST94KeyMaterial : TElPublicKeyMaterial
 	{
+		private static readonly string[] xmlGOST94ParamNames = new string[] { "P", "Q", "A", "Y", "X" };
+
 		protected internal void Reset()
 		{
 			FStoreFormat = TSBKeyStoreFormat.ksfRaw;
@@ -244,7 +246,7 @@ namespace SBPublicKeyCrypto
 			// The key is cleared first, so a failed parse leaves an empty key and not a half
 			// loaded one.
 			Clear();
-			byte[][] Values = __Global.ParseXmlString(Str, "GOSTKeyValue", __Global.xmlElGamalParamNames);
+			byte[][] Values = __Global.ParseXmlString(Str, "GOSTKeyValue", xmlGOST94ParamNames);
 			// The parser must return exactly five entries, in the order P, Q, A, Y, X.
 			if ((Values == null ? 0 : Values.Length) != 5)
 			{
