@@ -99,18 +99,18 @@ namespace SBPublicKeyCrypto
 			FAsyncOperationSucceeded = ((TElPublicKeyCryptoWorkingThread)FWorkingThread).Success;
 			FAsyncOperationError = ((TElPublicKeyCryptoWorkingThread)FWorkingThread).ErrorMessage;
 			FVerificationResult = ((TElPublicKeyCryptoWorkingThread)FWorkingThread).VerificationResult;
-			// The handler runs before FAsyncOperationFinished is set. An End* call waiting on
-			// another thread will not return until the handler has returned.
+			// The thread frees itself on termination (FreeOnTerminate), so the reference is
+			// dropped here rather than kept.
+			FWorkingThread = null;
+			// This flag is what every End* method and CancelAsyncOperation poll for. It must be
+			// set only after the results above are stored.
+			FAsyncOperationFinished = true;
+			// The handler runs after FAsyncOperationFinished is set, so it may call the matching
+			// End* method.
 			if (FOnAsyncOperationFinished != null)
 			{
 				FOnAsyncOperationFinished(this, FAsyncOperationSucceeded);
 			}
-			// This flag is what every End* method and CancelAsyncOperation poll for. It must be
-			// set only after the results above are stored.
-			FAsyncOperationFinished = true;
-			// The thread frees itself on termination (FreeOnTerminate), so the reference is
-			// dropped here rather than kept.
-			FWorkingThread = null;
 		}
 		
 		/// <summary>
@@ -1680,6 +1680,7 @@ namespace SBPublicKeyCrypto
 					throw new EElPublicKeyCryptoAsyncError("Async operation failed");
 				}
 			}
+			FBusy = false;
 		}
 		
 		public void BeginDecrypt(byte[] InBuffer, int InIndex, int InSize)
@@ -1817,6 +1818,7 @@ namespace SBPublicKeyCrypto
 					throw new EElPublicKeyCryptoAsyncError("Async operation failed");
 				}
 			}
+			FBusy = false;
 		}
 		
 		public void BeginSign(byte[] InBuffer, int InIndex, int InSize)
@@ -1954,6 +1956,7 @@ namespace SBPublicKeyCrypto
 					throw new EElPublicKeyCryptoAsyncError("Async operation failed");
 				}
 			}
+			FBusy = false;
 		}
 		
 		public void BeginSignDetached(byte[] InBuffer, int InIndex, int InSize)
@@ -2091,6 +2094,7 @@ namespace SBPublicKeyCrypto
 					throw new EElPublicKeyCryptoAsyncError("Async operation failed");
 				}
 			}
+			FBusy = false;
 		}
 		
 		public void BeginVerify(byte[] InBuffer, int InIndex, int InSize)
@@ -2233,6 +2237,7 @@ namespace SBPublicKeyCrypto
 				}
 			}
 			Result = FVerificationResult;
+			FBusy = false;
 			return Result;
 		}
 		
