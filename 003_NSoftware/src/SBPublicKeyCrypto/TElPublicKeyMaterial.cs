@@ -153,9 +153,8 @@ public partial class TElPublicKeyMaterial : TElKeyMaterial
     
     protected internal void SetCNGKeyHandle(IntPtr Value)
     {
-        // The handle is cast through int before widening, so on a 64-bit process only the low 32
-        // bits are stored.
-        FCryptoKey!.SetKeyProp(SB_KEYPROP_WIN32_CNG_KEY_HANDLE, GetBufferFromInt64((uint) (int) Value));
+        // The handle is widened to 64 bits before storing, so its full value is kept.
+        FCryptoKey!.SetKeyProp(SB_KEYPROP_WIN32_CNG_KEY_HANDLE, GetBufferFromInt64((long) Value));
     }
     
     protected internal IntPtr GetCNGProvHandle()
@@ -166,7 +165,7 @@ public partial class TElPublicKeyMaterial : TElKeyMaterial
     
     protected internal void SetCNGProvHandle(IntPtr Value)
     {
-        FCryptoKey!.SetKeyProp(SB_KEYPROP_WIN32_CNG_PROV_HANDLE, GetBufferFromInt64((uint) (int) Value));
+        FCryptoKey!.SetKeyProp(SB_KEYPROP_WIN32_CNG_PROV_HANDLE, GetBufferFromInt64((long) Value));
     }
     
     /// <summary>
