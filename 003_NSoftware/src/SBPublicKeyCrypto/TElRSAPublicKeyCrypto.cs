@@ -56,6 +56,11 @@ namespace SBPublicKeyCrypto {
 				// Adjust padding construction algorithm and other parameters.
 				if ( FCryptoType == TSBRSAPublicKeyCryptoType.rsapktOAEP ) {
 					Params.Add(SBCryptoProv.__Global.SB_CTXPROP_ALGORITHM_SCHEME, __Global.SB_ALGSCHEME_OAEP, 0);
+					
+					if ( !String.IsNullOrEmpty( FStrLabel ) )
+						Params.Add(SBCryptoProv.__Global.SB_CTXPROP_STR_LABEL, SBUtils.__Global.BytesOfString( FStrLabel ), 0);
+					if ( FMGFAlgorithm != 0 )
+						Params.Add(SBCryptoProv.__Global.SB_CTXPROP_MGF_ALGORITHM, SBConstants.__Global.GetOIDByAlgorithm( FMGFAlgorithm ), 0);
 				}
 				else if ( FCryptoType == TSBRSAPublicKeyCryptoType.rsapktPSS ) {
 					Params.Add(SBCryptoProv.__Global.SB_CTXPROP_ALGORITHM_SCHEME, __Global.SB_ALGSCHEME_PSS, 0);
