@@ -42,6 +42,7 @@ namespace SBRSA
 			{
 				PointerToLInt(ref M, FRSAM);
 				PointerToLInt(ref PE, FRSAE);
+				PointerToLInt(ref LZ, new byte[] { 1 });
 				do
 				{
 					LGenerate(ref FVF, M.Length - 1);
