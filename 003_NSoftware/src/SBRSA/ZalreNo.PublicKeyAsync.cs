@@ -282,7 +282,7 @@ namespace SBPKIAsync {
             try
             {
                 int Index;
-                for (Index = 0; Index <= FThreads.Count-1; Index++)
+                for (Index = FThreads.Count-1; Index >= 0; Index--)
                     (FThreads[Index] as TElPublicKeyComputationToken).Free();
                 FThreads.Clear();
             }
