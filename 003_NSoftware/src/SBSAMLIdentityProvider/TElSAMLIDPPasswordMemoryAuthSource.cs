@@ -269,11 +269,19 @@ namespace SBSAMLIdentityProvider
 		}
 
 		/// <summary>
-		/// Clears the dictionary without taking the lock.
+		/// Clears the dictionary under the write lock.
 		/// </summary>
 		public override void Clear()
 		{
-			FDict.Clear();
+			FLock.WaitToWrite();
+			try
+			{
+				FDict.Clear();
+			}
+			finally
+			{
+				FLock.Done();
+			}
 		}
 
 		public event TSBSAMLIDPGetAttributeEvent OnGetAttribute
