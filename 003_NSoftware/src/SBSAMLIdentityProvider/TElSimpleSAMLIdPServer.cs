@@ -228,8 +228,8 @@ namespace SBSAMLIdentityProvider
 				Metadata.URL = FURL;
 				Metadata.PreferredSingleSignOnResponseBinding = _this.PreferredSingleSignOnResponseBinding;
 				Metadata.PreferredSingleLogoutResponseBinding = _this.PreferredSingleLogoutResponseBinding;
-				// This value is overwritten by the property on the next line.
-				Metadata.SingleLogoutServiceBindings = FSLSBindings;
+				// Bindings published for single sign-on and single logout.
+				Metadata.SingleSignOnServiceBindings = FSSOBindings;
 				Metadata.SingleLogoutServiceBindings = _this.SingleLogoutServiceBindings;
 				Metadata.MetadataURL = FMetadataURL;
 				Metadata.SingleSignOnService = _this.SingleSignOnService;
