@@ -143,6 +143,7 @@ namespace SBXMLSAMLCommon
     {
         protected internal SBSharedResource.TElSharedResource FMtx;
         protected internal SBLists.ArrayList FSessions;
+        private Int32 FOwnerThread;
         protected internal override Int32 GetCount() {
             Lock();
             try {
@@ -206,8 +207,9 @@ namespace SBXMLSAMLCommon
         /// whole lock early.
         /// </summary>
         public override void Lock() {
-            if (!FLocked) {
+            if (!FLocked || (FOwnerThread != System.Threading.Thread.CurrentThread.ManagedThreadId)) {
                 FMtx.WaitToWrite();
+                FOwnerThread = System.Threading.Thread.CurrentThread.ManagedThreadId;
                 FLocked = true;
             }
         }
@@ -216,7 +218,8 @@ namespace SBXMLSAMLCommon
         /// Releases only when locked, so an extra Unlock is harmless.
         /// </summary>
         public override void Unlock() {
-            if (FLocked) {
+            if (FLocked && (FOwnerThread == System.Threading.Thread.CurrentThread.ManagedThreadId)) {
+                FOwnerThread = 0;
                 FLocked = false;
                 FMtx.Done();
             }
@@ -591,9 +594,10 @@ namespace SBXMLSAMLCommon
         /// previous one only through OldValue.
         /// </summary>
         protected internal void  DoSAMLChangeState(Int16 State) {
+            Int16 OldState = FSAMLSettings.State;
             FSAMLSettings.State = State;
             if (FOnSAMLStateChanged != null)
-                FOnSAMLStateChanged(this, State);
+                FOnSAMLStateChanged(this, OldState);
         }
         
         public TElSAMLAdapter() : base()
