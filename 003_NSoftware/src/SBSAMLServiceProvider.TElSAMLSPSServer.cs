@@ -130,11 +130,11 @@ public class sbx200ft : sbx200kg {
       };
     };
     // The action names are compared without regard to case.
-    if (SBStrUtils.__Global.StringEqualsIgnoreCase(samlAction, "reject")) {
+    if (SBStrUtils.__Global.StringEqualsIgnoreCase(action, "reject")) {
       data = null;
       return;
     };
-    if (SBStrUtils.__Global.StringEqualsIgnoreCase(samlAction, "override")) {
+    if (SBStrUtils.__Global.StringEqualsIgnoreCase(action, "override")) {
       // The override object carries the URL for later notifications. Its end flag starts as false,
       // so the first read asks the host for data.
       sbx200s7 special = new sbx200s7();
@@ -557,7 +557,7 @@ public class sbx200ft : sbx200kg {
             // namespace. A key with no dot gets an empty namespace.
             pos = SBStrUtils.__Global.StringLastIndexOf(rawKey, '.');
             if (pos >= 0) {
-              tagNamespace = SBStrUtils.__Global.StringSubstring(rawKey, 0, pos - 1);
+              tagNamespace = SBStrUtils.__Global.StringSubstring(rawKey, 0, pos);
               tagName = SBStrUtils.__Global.StringSubstring(rawKey, pos + 1);
             } else {
               tagNamespace = "";
@@ -2025,7 +2025,7 @@ public class sbx200ft : sbx200kg {
     pos = SBStrUtils.__Global.StringIndexOf(text, '|');
     if (pos >= 0) {
       bindingName = SBStrUtils.__Global.StringSubstring(text, 0, pos - 0);
-      location = SBStrUtils.__Global.StringSubstring(text, pos);
+      location = SBStrUtils.__Global.StringSubstring(text, pos + 1);
       try {
         info.Binding = sbx200ss.c(bindingName);
         result = location;
