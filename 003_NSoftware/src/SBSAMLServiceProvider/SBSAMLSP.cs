@@ -133,6 +133,7 @@ public class TElSAMLMemoryOneTimeUseCache : TElSAMLCustomOneTimeUseCache
 {
 	protected TElSharedResource FMtx;
 	protected ArrayList FList;
+	private int FLockOwner;
 	
 	public TElSAMLMemoryOneTimeUseCache() : base()
 	{
@@ -179,25 +180,27 @@ public class TElSAMLMemoryOneTimeUseCache : TElSAMLCustomOneTimeUseCache
 	}
 	
 	/// <summary>
-	/// FLocked makes Lock and Unlock non-reentrant: a second Lock while locked does nothing, and
-	/// one Unlock releases the lock whatever number of Lock calls came before.
+	/// FLocked makes Lock and Unlock non-reentrant: a second Lock by the holding thread does nothing,
+	/// and one Unlock by it releases the lock whatever number of Lock calls came before.
 	/// </summary>
 	public override void Lock()
 	{
-		if (!FLocked)
+		if (!FLocked || FLockOwner != Thread.CurrentThread.ManagedThreadId)
 		{
 			FMtx.WaitToWrite();
 			FLocked = true;
+			FLockOwner = Thread.CurrentThread.ManagedThreadId;
 		}
 	}
 	
 	public override void Unlock()
 	{
-		if (FLocked)
+		if (FLocked && FLockOwner == Thread.CurrentThread.ManagedThreadId)
 		{
 			// The flag is cleared before Done so that the state reads unlocked as soon as another
 			// thread can take the mutex.
 			FLocked = false;
+			FLockOwner = 0;
 			FMtx.Done();
 		}
 	}
