@@ -504,14 +504,19 @@ namespace SBSAMLServiceProvider
 						if ((SBDumper.__Global.Dumper != null) && (SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperLevel.dlNone))
 							SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, self.InternalObjectID, "SAMLSP", "SBSAMLServiceProvider", "TElSAMLServiceProvider", "SendResponse", "URL: " + resourceName);
 						self.SetResponseStatus(301);
-						// The target is decoded before checking so an encoded "//" or CR/LF cannot
-						// pass the check and reappear after decoding. If both RelayState and the
-						// request URL fail, the user goes to "/".
+						// The target is checked both as given and decoded so an encoded "//" or
+						// CR/LF cannot pass the check and reappear after decoding; the value as
+						// given is sent. If both RelayState and the request URL fail, the user
+						// goes to "/".
 						string location = SBEncoding.__Global.URLDecode(resourceName, false);
-						if (!IsLocalRedirectLocation(location))
+						if (IsLocalRedirectLocation(location) && IsLocalRedirectLocation(resourceName))
+							location = resourceName;
+						else
 						{
 							location = SBEncoding.__Global.URLDecode(FCurrentRequest.URL, false);
-							if (!IsLocalRedirectLocation(location))
+							if (IsLocalRedirectLocation(location) && IsLocalRedirectLocation(FCurrentRequest.URL))
+								location = FCurrentRequest.URL;
+							else
 								location = "/";
 						}
 						FCurrentResponse.Location = location;
