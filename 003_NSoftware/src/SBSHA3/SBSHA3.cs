@@ -134,7 +134,7 @@ public void Initialize()
 
         /// <summary>
         /// Pads with the SHA-3 domain suffix 0x06 and a final 0x80 bit. When exactly one byte is
-        /// free, both share that byte as 0x81.
+        /// free, both share that byte as 0x86.
         /// </summary>
         public static byte[] FinalizeSHA3(ref TSHA3Context Context)
         {
@@ -142,7 +142,7 @@ public void Initialize()
             byte[] Result = null;
             
             if (Context.BufSize == Context.BlockLen - 1)
-                Context.Buffer[(int) Context.BufSize] = 0x81;
+                Context.Buffer[(int) Context.BufSize] = 0x86;
             else
             {
                 Context.Buffer[(int) Context.BufSize] = 0x06;
