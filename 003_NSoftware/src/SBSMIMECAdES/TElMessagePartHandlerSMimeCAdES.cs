@@ -291,13 +291,16 @@ public class TElMessagePartHandlerSMimeCAdES : SBSMIMECore.TElMessagePartHandler
         // msgBody64 may have become the stream of the decoded part through DecodeEncrypted and
         // ProcessRecursive. In that case the part takes ownership through DisposeStream instead of
         // the stream being freed here, so the part's stream stays readable.
-        if ((fDecodedPart == null) || (!ReferenceEquals(msgBody64, fDecodedPart.Stream))) {
+        if (((fDecodedPart == null) || (!ReferenceEquals(msgBody64, fDecodedPart.Stream))) && ((fDecoderDecodedPart == null) || (!ReferenceEquals(msgBody64, fDecoderDecodedPart.Stream)))) {
           Temp = msgBody64;
           SBUtils.__Global.FreeAndNil(ref Temp);
           msgBody64 = (SBMIMEStream.TAnsiStringMIMEStream)Temp;
         }
-        else {
+        else if ((fDecodedPart != null) && ReferenceEquals(msgBody64, fDecodedPart.Stream)) {
           fDecodedPart.DisposeStream = true;
+        }
+        else {
+          fDecoderDecodedPart.DisposeStream = true;
         }
         Temp = msgBody;
         SBUtils.__Global.FreeAndNil(ref Temp);
