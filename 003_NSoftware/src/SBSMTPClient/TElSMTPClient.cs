@@ -1784,9 +1784,9 @@ namespace SBSMTPClient
 			bool includeORCPT;
 			byte[] buffer = null;
 			FSendBufferOffset = 0;
-			// Reset so that a dot in the first bytes of this message is never judged against bytes
-			// from an earlier message.
-			FSendBufferLastBytes = 0;
+			// Set as if a CR LF came just before, since the message data starts a new line, so a
+			// dot in the first bytes is never judged against bytes from an earlier message.
+			FSendBufferLastBytes = 0x0D0A;
 			// Total counts only what is left from the current position, and it becomes the SIZE
 			// value declared to the server. BCC lines removed below are taken off so the declared
 			// size matches what is sent.
