@@ -421,7 +421,7 @@ namespace SBSSHClient
 							SBDumper.__Global.Dumper.WriteString(SBDumper.TSBDumperDetailLevel.ddlDebug, InternalObjectID, "SSH", "SBSSHClient", "TElSSHClient", "SSHParseServerGlobalRequest", "Reply is requested");
 						index++;
 						if (index < Size)
-							data = SBSSHUtils.__Global.ReadBuffer(Buffer, index, Size - index);
+							data = SBSSHUtils.__Global.ReadBuffer(Buffer, index, Size);
 					}
 				}
 				catch (Exception E)
