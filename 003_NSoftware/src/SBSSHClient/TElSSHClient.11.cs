@@ -359,7 +359,7 @@ namespace SBSSHClient
 
 								// The body input holds the ciphertext followed by the tag. ds is
 								// the ciphertext part, and 16 tag bytes are read from offset ds.
-								digestSize = SBSSHConstants.__Global.SSH2MacDigestSizes[FSSH2Params.MacAlgorithmCS];
+								digestSize = SBSSHConstants.__Global.SSH2MacDigestSizes[FSSH2Params.MacAlgorithmSC];
 								ds = Size - digestSize;
 								SBUtils.__Global.SetLength(ref tag, 16);
 								SBUtils.__Global.SetLength(ref chunk, ds);
