@@ -271,7 +271,8 @@ namespace SBSSHClient
 
 								// For plain keys, the hash algorithm follows the negotiated RSA
 								// variant (40 or 39), so it matches the name chosen later for
-								// KeyID. X.509 keys always use the fixed algorithm.
+								// KeyID. X.509 keys use the fixed algorithm, except for the
+								// 2048-bit variant (23), which matches its KeyID.
 								if (FKeyStorage[KeyIndex].KeyFormat != TSBSSHKeyFormat.kfX509)
 								{
 									if (FPublicKeyAlgorithm == 23)
@@ -290,6 +291,10 @@ namespace SBSSHClient
 									{
 										RSAPubKeyCrypto.HashAlgorithm = 28929;
 									}
+								}
+								else if (FPublicKeyAlgorithm == 23)
+								{
+									RSAPubKeyCrypto.HashAlgorithm = 28932;
 								}
 								else
 								{
