@@ -740,7 +740,7 @@ namespace SBSSHClient
                 return;
             }
 
-            uint cId = SBSSHUtils.__Global.ReadLength(Buffer, 1, 4);
+            uint cId = SBSSHUtils.__Global.ReadLength(Buffer, 1, Size);
             TElSSHClientTunnelConnection conn = SSH1GetTunnelConnectionByLocalChannel(cId);
 
             if (conn == null)
@@ -769,7 +769,7 @@ namespace SBSSHClient
                 return;
             }
 
-            uint cId = SBSSHUtils.__Global.ReadLength(Buffer, 1, 4);
+            uint cId = SBSSHUtils.__Global.ReadLength(Buffer, 1, Size);
             SSH1CloseChannel(cId, true);
         }
 
