@@ -766,11 +766,11 @@ namespace SBSSHClient
 								{
 									result = true;
 									lp.DoKeyValidate(PubKey, ref result);
-									// IsValid is set to true and is not changed before it is
-									// tested, so only an empty store or a false result from either
-									// callback causes rejection.
+									// IsValid carries the certificate callback's result, so an
+									// empty store or a false result from either callback causes
+									// rejection.
 									IsValid = true;
-									lp.DoCertificateValidate(CertStore, OCSPStore, ref result);
+									lp.DoCertificateValidate(CertStore, OCSPStore, ref IsValid);
 
                                     if (CertStore.Count == 0 || !result || !IsValid)
                                     {
