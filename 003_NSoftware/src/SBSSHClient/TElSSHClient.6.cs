@@ -43,9 +43,9 @@ namespace SBSSHClient
 		private const int SSH2KeyAlgorithmECC = 2;
 		private const int SSH2ErrorInternal = 200;
 		private const int SSH2DigestSHA1 = 28929;
-		private const int SSH2DigestSHA256 = 28933;
-		private const int SSH2DigestSHA384 = 28934;
-		private const int SSH2DigestSHA512 = 28932;
+		private const int SSH2DigestSHA256 = 28932;
+		private const int SSH2DigestSHA384 = 28933;
+		private const int SSH2DigestSHA512 = 28934;
 
 		protected internal void SSH2SendKexInit()
 		{
