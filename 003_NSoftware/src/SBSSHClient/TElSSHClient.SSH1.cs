@@ -376,7 +376,10 @@ namespace SBSSHClient
 			FOutBuffer[16] = (byte) ((int)TSSH1TransportPacketType.sshpX11RequestForwarding);
 			protocol = SBUtils.__Global.BytesOfString("MIT-MAGIC-COOKIE-1");
 			protocolLen = SBUtils.__Global.GetBytes32((uint)(protocol != null ? protocol.Length : 0));
-			cookie = SBUtils.__Global.BytesOfString("abcd");
+			byte[] rnd = new byte[16];
+			using (System.Security.Cryptography.RandomNumberGenerator rng = System.Security.Cryptography.RandomNumberGenerator.Create())
+				rng.GetBytes(rnd);
+			cookie = SBUtils.__Global.BytesOfString(BitConverter.ToString(rnd).Replace("-", "").ToLower());
 			cookieLen = SBUtils.__Global.GetBytes32((uint)(cookie != null ? cookie.Length : 0));
 			screenNumber = SBUtils.__Global.GetBytes32(150);
 			buf = SBUtils.__Global.SBConcatMultipleArrays(new byte[][] {
@@ -489,7 +492,7 @@ namespace SBSSHClient
 				}
 				else
 				{
-					DoOpenConnection();
+					SSH1EstablishTunneling(0);
 				}
 			}
 		}
