@@ -521,7 +521,7 @@ namespace SBSSHClient
 				i += 4;
 				for (index = 1; index <= CertCount; index++)
 				{
-					CertSize = (int)SBSSHUtils.__Global.ReadLength(Blob, i, 4);
+					CertSize = (int)SBSSHUtils.__Global.ReadLength(Blob, i, Blob.Length);
 					i += 4;
 					// Each certificate and each OCSP response is limited to 0x8000 bytes. A larger
 					// size ends the connection.
@@ -558,7 +558,7 @@ namespace SBSSHClient
 					}
 				}
 
-				OCSPCount = (int)SBSSHUtils.__Global.ReadLength(Blob, i, OCSPSize - i);
+				OCSPCount = (int)SBSSHUtils.__Global.ReadLength(Blob, i, Blob.Length);
 				// There can be no more OCSP responses than certificates, and never more than 1000.
 				if (OCSPCount > 1000 || OCSPCount > CertCount)
 				{
@@ -570,7 +570,7 @@ namespace SBSSHClient
 				i += 4;
 				for (index = 1; index <= OCSPCount; index++)
 				{
-					CertSize = (int)SBSSHUtils.__Global.ReadLength(Blob, i, 4);
+					CertSize = (int)SBSSHUtils.__Global.ReadLength(Blob, i, Blob.Length);
 					if (CertSize > 0x8000)
 					{
 						pr.DoError(6);
