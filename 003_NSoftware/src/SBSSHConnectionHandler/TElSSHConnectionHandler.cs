@@ -72,6 +72,9 @@ public class TElSSHConnectionHandler : SBBaseClasses.TSBDisposableBase
 
     public override void Destroy()
     {
+        FConnection.OnData -= new TSSHDataEvent(ConnData);
+        FConnection.OnClose -= new TSSHChannelCloseEvent(ConnClose);
+        FConnection.OnError -= new TSSHErrorEvent(ConnError);
         object TempObj = FSharedResource; SBUtils.__Global.FreeAndNil(ref TempObj); FSharedResource = (TElSharedResource)TempObj;
         SBUtils.__Global.ReleaseArray(ref FInputSpool);
         base.Destroy();
