@@ -178,7 +178,10 @@ namespace SBSSHForwarding
             conn.FForwardedPort = (Sender as TElRemotePortForwardSSHTunnel).Port;
             conn.FDestHost = (Sender as TElRemotePortForwardSSHTunnel).ToHost;
             conn.FDestPort = (Sender as TElRemotePortForwardSSHTunnel).ToPort;
-            conn.UseOwnerProxySettings = (FOwner as TElSSHRemotePortForwarding).UseProxySettingsForForwardedConnections;
+            if (FOwner is TElSSHCombinedPortForwarding)
+                conn.UseOwnerProxySettings = (FOwner as TElSSHCombinedPortForwarding).UseProxySettingsForForwardedConnections;
+            else
+                conn.UseOwnerProxySettings = (FOwner as TElSSHRemotePortForwarding).UseProxySettingsForForwardedConnections;
             conn.Connection = TunnelConnection;
             // Data links the tunnel connection back to conn. OnTunnelClose and OnTunnelError use
             // it to find the thread to stop.
