@@ -251,9 +251,8 @@ public class TElSSHCustomForwarding : SBSocketClient.TElBaseSocketClient {
 			}
 			while (!(i == upper));
 		}
-		// Only kex indices 0 through 3 are set here. Entries 4 to 28 keep whatever the array
-		// already holds, which is false and priority 0 for a fresh instance.
-		upper = 3;
+		// Every kex index, 0 through 28, is enabled here with priority 0.
+		upper = 28;
 		i = 0;
 		if (i <= upper) {
 			upper++;
