@@ -1385,8 +1385,8 @@ namespace SBSSHForwarding
 
 		/// <summary>
 		/// base(true) creates the thread suspended, so the client, socket, locks and lists all
-		/// exist before Execute can run. Owner must not be null, because its speed limits are read
-		/// here.
+		/// exist before Execute can run. Owner may be null, in which case its speed limits and
+		/// client settings are not copied here.
 		/// </summary>
 		public TElSSHForwardingSession(TElSSHCustomForwarding Owner) : base(true)
 		{
@@ -1414,8 +1414,11 @@ namespace SBSSHForwarding
 
 			FSocket = new SBSocket.TElSocket();
 			FSocket.SocketType = 0;
-			FSocket.IncomingSpeedLimit = Owner.IncomingSpeedLimit;
-			FSocket.OutgoingSpeedLimit = Owner.OutgoingSpeedLimit;
+			if (Owner != null)
+			{
+				FSocket.IncomingSpeedLimit = Owner.IncomingSpeedLimit;
+				FSocket.OutgoingSpeedLimit = Owner.OutgoingSpeedLimit;
+			}
 
 			// The activity tick starts at construction, so keep-alive and inactivity timing count
 			// from when the session was created until the first traffic.
@@ -1435,12 +1438,13 @@ namespace SBSSHForwarding
 			FShellTunnel = new SBSSHCommon.TElShellSSHTunnel((SBBaseClasses.Component)null);
 			FScheduledSpecialMessages = new SBLists.ArrayList();
 
-			SetupSSHClient();
+			if (Owner != null)
+				SetupSSHClient();
 			Initialize();
 		}
 
         /// <summary>
-        /// This passes a null owner, which the main constructor dereferences.
+        /// This passes a null owner, so the main constructor skips the owner-dependent settings.
         /// </summary>
         public TElSSHForwardingSession(bool CreateSuspended) : this((TElSSHCustomForwarding)null) { }
 
