@@ -138,7 +138,7 @@ namespace SBSSHForwardingHandlers
 		/// </summary>
 		protected override void SocketWrite(byte[] Buffer, int Offset, int Size)
 		{
-			int P = 0;
+			int P = Offset;
 			int W = 0;    
 			while (Size > 0)
 			{
@@ -296,7 +296,7 @@ namespace SBSSHForwardingHandlers
 		/// </summary>
 		protected override void SocketWrite(byte[] Buffer, int Offset, int Size)
 		{
-			int P = 0;
+			int P = Offset;
 			int W = 0;    
 			while (Size > 0)
 			{
