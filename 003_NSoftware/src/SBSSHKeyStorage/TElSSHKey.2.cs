@@ -391,11 +391,11 @@ namespace SBSSHKeyStorage
 					}
 					else if (SBUtils.__Global.CompareMem(decoded, 0, SBSSHConstants.__Global.SSHKEY_PREFIX_ED25519, 0, SBUtils.__Global.ConstLength(SBSSHConstants.__Global.SSHKEY_PREFIX_ED25519)) || SBUtils.__Global.CompareMem(decoded, 0, SBSSHConstants.__Global.SSHKEY_PREFIX_ED448, 0, SBUtils.__Global.ConstLength(SBSSHConstants.__Global.SSHKEY_PREFIX_ED448)))
 					{
-						if (SBUtils.__Global.CompareMem(decoded, SBUtils.__Global.ConstLength(SBSSHConstants.__Global.SSHKEY_PREFIX_ED25519), curve, 0, curve != null ? curve.Length : 0))
+						if (SBUtils.__Global.CompareMem(decoded, 0, SBSSHConstants.__Global.SSHKEY_PREFIX_ED25519, 0, SBUtils.__Global.ConstLength(SBSSHConstants.__Global.SSHKEY_PREFIX_ED25519)))
 						{
 							FCurveID = SSH_CURVE_ED25519;
 						} 
-						else if (SBUtils.__Global.CompareMem(decoded, SBUtils.__Global.ConstLength(SBSSHConstants.__Global.SSHKEY_PREFIX_ED448), curve, 0, curve != null ? curve.Length : 0))
+						else if (SBUtils.__Global.CompareMem(decoded, 0, SBSSHConstants.__Global.SSHKEY_PREFIX_ED448, 0, SBUtils.__Global.ConstLength(SBSSHConstants.__Global.SSHKEY_PREFIX_ED448)))
 						{
 							FCurveID = SSH_CURVE_ED448;
 						}
