@@ -553,9 +553,13 @@ for (i1 = 0; i1 < tmpout.Length; i1++) tmpout[i1] ^= out1[i1];
 count = Convert.ToInt32(SBUtils.__Global.Min(count, amt));
 for (i1 = 0; i1 < count; i1++)
 {
+if (i1 * stride + (keyIndex - 1) >= KeyLength)
+{
+break;
+}
 result[i1 * stride + (keyIndex - 1)] = tmpout[i1];
 }
-amt -= count;
+amt -= i1;
 keyIndex++;
 }
 SBUtils.__Global.ReleaseArray(ref tmpout, true);
