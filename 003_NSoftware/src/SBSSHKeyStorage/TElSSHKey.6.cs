@@ -455,7 +455,7 @@ namespace SBSSHKeyStorage
                     }
                 }
                 else
-                    result = AllFields;
+                    result = SBUtils.__Global.CloneArray(AllFields);
             }
             finally
             {
