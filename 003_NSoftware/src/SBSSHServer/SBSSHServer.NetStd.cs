@@ -363,37 +363,24 @@ namespace SBSSHServer
 					uint sz1, sz2;
 					if (!((SBSSHServer.TElSSHServer) self.Parent).FNegotiationInProgress)
 					{
-						// Extended data queued earlier is sent first, as far as the window allows,
-						// so it goes out ahead of the new buffer.
-						if (this.GetExtWindowBufferLength() > 0)
+						// The new bytes are appended to the extended buffer, so data queued earlier goes
+						// out first. Each pass sends the largest chunk that fits the unsent data, the
+						// peer's remaining window and its maximum packet size. Example: Size 500 with a
+						// window of 200 sends 200 now and leaves 300 queued.
+						sz2 = (uint)this.GetExtWindowBufferLength();
+						this.SetExtWindowBufferLength((int)sz2 + Size);
+						SBUtils.__Global.SBMove(Buffer, Offset, this.FExtWindowBuffer, (int)sz2, Size);
+						while ((this.GetExtWindowBufferLength() > 0) && (self.WindowSize != 0))
 						{
-							sz1 = SBUtils.__Global.Min((uint)this.GetExtWindowBufferLength(), self.WindowSize
-								);
-							if (sz1 > 0)
-							{
-								((SBSSHServer.TElSSHServer) self.Parent).SendTunnelExtendedData(self.RemoteChannel
-									, this.FExtWindowBuffer, 0, (int)sz1);
-								SBUtils.__Global.SBMove(this.FExtWindowBuffer, (int)sz1, this.FExtWindowBuffer, 0
-									, this.GetExtWindowBufferLength() - (int)sz1);
-								this.SetExtWindowBufferLength(this.GetExtWindowBufferLength() - (int)sz1
-									);
-								self.WindowSize = self.WindowSize - sz1;
-							}
-						}
-						// Whatever does not fit the current window is appended to the extended
-						// buffer. Example: Size 500 with a window of 200 sends 200 now and queues
-						// 300. This path does not limit the chunk by MaxPacketSize.
-						sz1 = SBUtils.__Global.Min((uint)Size, self.WindowSize);
-						if (sz1 > 0)
-						{
+							sz1 = SBUtils.__Global.Min((uint)this.GetExtWindowBufferLength(), self.WindowSize);
+							sz1 = SBUtils.__Global.Min(sz1, (uint)self.MaxPacketSize);
 							((SBSSHServer.TElSSHServer) self.Parent).SendTunnelExtendedData(self.RemoteChannel
-								, Buffer, Offset, (int)sz1);
+								, this.FExtWindowBuffer, 0, (int)sz1);
+							SBUtils.__Global.SBMove(this.FExtWindowBuffer, (int)sz1, this.FExtWindowBuffer, 0
+								, this.GetExtWindowBufferLength() - (int)sz1);
+							this.SetExtWindowBufferLength(this.GetExtWindowBufferLength() - (int)sz1);
 							self.WindowSize = self.WindowSize - sz1;
 						}
-						sz2 = (uint)this.GetExtWindowBufferLength();
-						this.SetExtWindowBufferLength((int)sz2 + Size - (int)sz1);
-						SBUtils.__Global.SBMove(Buffer, Offset + (int)sz1, this.FExtWindowBuffer, (int)sz2
-							, Size - (int)sz1);
 					}
 					else
 					{
@@ -440,7 +427,7 @@ namespace SBSSHServer
 			FLockFlag = true;
 			try
 			{
-				if ((self.LocalChannelClosed || self.RemoteChannelClosed) || self.EOFSent)
+				if (self.LocalChannelClosed || self.RemoteChannelClosed)
 					return;
 				((SBSSHServer.TElSSHServer) self.Parent).GetSharedResource().WaitToWrite();
 				try
