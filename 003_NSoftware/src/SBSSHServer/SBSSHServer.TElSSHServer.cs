@@ -150,6 +150,7 @@ namespace SBSSHServer
 						{
 							FInBufferNeeded = 255;
 							FInBufferIndex = 0;
+							return;
 						}
 						// A CR before the LF is left out of the parsed line, so "SSH-2.0-x\r\n"
 						// and "SSH-2.0-x\n" give the same string.
