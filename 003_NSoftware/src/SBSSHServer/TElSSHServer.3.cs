@@ -576,6 +576,7 @@ namespace SBSSHServer
 						{
 							if (!Self.DoFurtherAuthNeeded(FUserName))
 							{
+								Self.DoAuthSucceeded(FSSH2LastUserauthMethod);
 								Self.SSH2SendUserauthSuccess();
 								this.DoOpenConnection();
 								FKexInitSent = false;
