@@ -596,7 +596,7 @@ namespace SBSSHServer
 						// are rejected before verification.
 						if ((buffer != null ? buffer.Length : 0) < (modulus != null ? modulus.Length : 0))
 							ReportInvalidSignature(ref ctx);
-						hash = ComputeUserauthHash(ref ctx, SBConstants.__Global.SB_ALGORITHM_DGST_SHA256, false);
+						hash = ComputeUserauthHash(ref ctx, SBConstants.__Global.SB_ALGORITHM_DGST_SHA256, true);
 						rsa = new TElRSAPublicKeyCrypto(TSBPublicKeyCryptoSystemType.cstRSAPKCS15, FCryptoProviderManager, null);
 						try
 						{
