@@ -108,7 +108,7 @@ namespace SBSSHServer
 					this.CloseByError(2, "Invalid packet");
 					return;
 				}
-				// Any channel type not matched below gets no reply at all.
+				// Any channel type not matched below gets an open failure reply.
 				if (ChannelType == "session")
 				{
 					// These defaults are set before the callback runs, so a refusal reports code 1
@@ -185,9 +185,9 @@ namespace SBSSHServer
 					try
 					{
 						// Reads the originator address and port of the X11 connection.
-						Host = SBSSHUtils.__Global.ReadString(Buffer, ptr, Size - ptr);
+						Host = SBSSHUtils.__Global.ReadString(Buffer, ptr, Size);
 						ptr += 4 + ((Host != null) ? Host.Length : 0);
-						Port = (int)SBSSHUtils.__Global.ReadLength(Buffer, ptr, Size - ptr);
+						Port = (int)SBSSHUtils.__Global.ReadLength(Buffer, ptr, Size);
 					}
 					catch (Exception E)
 					{
@@ -213,6 +213,10 @@ namespace SBSSHServer
 					{
 						SSH2SendChannelOpenFailure(RemoteChannel, FAdditionalSettings.FOperationStatusCode, SBStrUtils.__Global.StrToUTF8(FAdditionalSettings.FOperationStatusString), SBUtils.__Global.EmptyArray());
 					}
+				}
+				else
+				{
+					SSH2SendChannelOpenFailure(RemoteChannel, 3, SBStrUtils.__Global.StrToUTF8("Unknown channel type"), SBUtils.__Global.EmptyArray());
 				}
 			}
 			finally 
