@@ -320,7 +320,7 @@ namespace SBSSLClient
                     }
                     else if (Cert.KeyMaterial is TElECKeyMaterial)
                     {
-                        found = FExtensions.SignatureAlgorithms.get_TLS13Algorithms(index) == 1027 || FExtensions.SignatureAlgorithms.get_TLS13Algorithms(index) == 1027;
+                        found = SigSchemeMatchesKey(FExtensions.SignatureAlgorithms.get_TLS13Algorithms(index), Cert.KeyMaterial, EnforceExtendedReqs);
                     }
                     else if (Cert.KeyMaterial is TElEdDSAKeyMaterial)
                     {
