@@ -105,6 +105,10 @@ namespace SBSSLClient
 		
 			try
 			{
+				// Versions other than 32 may resume only after the session was closed.
+				// Otherwise this throws before any handshake state is touched.
+				if (FEnabled && (__self.FVersion != 32) && (!FSessionClosed))
+					throw new EElSecureClientError("Cannot renegotiate");
 				FTotalBytesSent = 0;
 				FTotalBytesReceived = 0;
 				FConnectionOpened = false;
@@ -168,10 +172,6 @@ namespace SBSSLClient
 	
 				if (FEnabled)
 				{
-					// Versions other than 32 may resume only after the session was closed.
-					// Otherwise this throws before any handshake state is touched.
-					if ((__self.FVersion != 32) && (!FSessionClosed))
-						throw new EElSecureClientError("Cannot renegotiate");
 					 
 					FRenegotiating = true;
 					FByteHandshakeBufferIndex = 0;
