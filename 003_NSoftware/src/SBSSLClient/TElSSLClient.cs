@@ -413,11 +413,11 @@ namespace SBSSLClient
 
 				FConnectionInfo.ClientAuthRequested = true;
 
-				if ((FClientCertStorage != null) && (FClientCertStorage.Count > 0))
-					self.CopyClientCertificates(); else
-				if (FOnCertificateNeededEx != null)
+				if (((FClientCertStorage != null) && (FClientCertStorage.Count > 0)) || (FOnCertificateNeededEx != null))
 				{
-					self.RequestCertificateChain();
+					if ((FClientCertStorage != null) && (FClientCertStorage.Count > 0))
+						self.CopyClientCertificates(); else
+						self.RequestCertificateChain();
 					if (FClientCertificates.Count > 0)
 						self.SSL2SendClientCertificate();
 					else
