@@ -549,16 +549,13 @@ namespace SBSSLCommon
 			byte[] result = null;
 			int LLen = 0;
 
-			// A null or empty ticket gives an empty extension body. Otherwise the ticket gets a
-			// two-byte big-endian length prefix; for example, 300 bytes become 0x01, 0x2C followed
-			// by the ticket.
+			// A null or empty ticket gives an empty extension body. Otherwise the extension body is
+			// the ticket itself.
 			LLen = FTicket == null ? 0 : FTicket.Length;
 			if (LLen > 0)
 			{
-				SBUtils.__Global.SetLength(ref result, 2 + LLen);
-				result[0] = (byte)((LLen >> 8) & 255);
-				result[1] = (byte)(LLen & 255);
-				SBUtils.__Global.SBMove(FTicket, 0, result, 2, LLen);
+				SBUtils.__Global.SetLength(ref result, LLen);
+				SBUtils.__Global.SBMove(FTicket, 0, result, 0, LLen);
 			}
 			else
 				SBUtils.__Global.SetLength(ref result, 0);
