@@ -1190,9 +1190,8 @@ return GetCount(); } }
         }
 
         /// <summary>
-        /// Responses are copied by index after the count has been resized. Requests are appended
-        /// with AddOCSPStatusRequest, so the default first request created here is kept in front of
-        /// the copied ones.
+        /// Responses are copied by index after the count has been resized. Existing requests are
+        /// removed first, then copies are appended with AddOCSPStatusRequest.
         /// </summary>
         public override void Assign (TElCustomSSLExtension Source)
         {
@@ -1218,6 +1217,8 @@ return GetCount(); } }
                 while (!( J == I_tests ));
             }
 			
+            while (FOCSPStatusRequestList.Count > 0)
+                RemoveOCSPStatusRequest(FOCSPStatusRequestList.Count - 1);
             int I_tests_2 = ((TElCertificateStatusSSLExtension)Source).GetOCSPStatusRequestCount() - 1;
             I = 0;
             if (I <= I_tests_2)
