@@ -33,9 +33,13 @@ public class TElCustomSSLExtension : TSBDisposableBase {
 	//---------------------------------------------------------
 	protected virtual void SetExtensionData(byte[] Value)
 	{
-		// Setting data first resets the object, so the type goes back to -1 and the retry flag is
-		// cleared before the new bytes are stored.
+		// Setting data first resets the object; the type and the retry flag are kept across the
+		// reset before the new bytes are stored.
+		int OldType = FExtensionType;
+		bool OldHelloRetryRequest = FHelloRetryRequest;
 		Clear();
+		FExtensionType = OldType;
+		FHelloRetryRequest = OldHelloRetryRequest;
 		// The stored bytes are a clone, so later changes to the caller's array do not reach this
 		// object.
 		FExtensionData = SBUtils.__Global.CloneArray(Value);
