@@ -202,6 +202,8 @@ public class TElCustomSSLExtensions : SBBaseClasses.TSBDisposableBase
 		this.FClientCertURLs.Assign(Source.FClientCertURLs);
 		this.FCertificateStatus.Assign(Source.FCertificateStatus);
 		this.FUserName.Assign(Source.FUserName);
+		this.FECCurves.Assign(Source.FECCurves);
+		this.FECPoints.Assign(Source.FECPoints);
 		this.FCertHashTypes.Assign(Source.FCertHashTypes);
 		this.FRenegotiationInfo.Assign(Source.FRenegotiationInfo);
 		this.FHeartbeat.Assign(Source.FHeartbeat);
