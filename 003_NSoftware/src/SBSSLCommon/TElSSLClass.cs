@@ -2477,7 +2477,8 @@ namespace SBSSLCommon
 
 		/// <summary>
 		/// Accepts a peer DH value only when it has the same length as the prime, is strictly less
-		/// than the prime (byte-wise big-endian), and has a nonzero byte before the last one.
+		/// than the prime minus one (byte-wise big-endian, the prime being odd), and has a nonzero
+		/// byte before the last one.
 		/// Values 0..255 therefore fail.
 		/// </summary>
 		private static bool TLSvAtLeastOneByteLessThan(byte[] Prime, byte[] PublicValue)
@@ -2492,12 +2493,12 @@ namespace SBSSLCommon
 
 			for (i = 0; i <= ((Prime != null) ? Prime.Length : 0 ) - 1; i++)
 			{
-				if ((((uint)(PublicValue[i]))) < (((uint)(Prime[i]))))
+				if ((((uint)(PublicValue[i]))) < (((uint)(Prime[i])) - ((i == Prime.Length - 1) ? 1u : 0u)))
 				{
 					result = true;
 					break;
 				}
-				else if ((((uint)(PublicValue[i]))) > (((uint)(Prime[i]))))
+				else if ((((uint)(PublicValue[i]))) > (((uint)(Prime[i])) - ((i == Prime.Length - 1) ? 1u : 0u)))
 				{
 					return result;
 				}
