@@ -656,8 +656,7 @@ public class TElSSLConnectionInfo : TSBDisposableBase {
 	public virtual void Reset() {
 		// Reset touches FClientChain and FServerChain, so the constructor must create both
 		// storages before calling it. The value -1 makes CiphersuiteName report "Unknown".
-		// FValidationLog and the two authentication flags are not cleared here; Initialize,
-		// InitializeNonSecure and Assign each overwrite them after calling Reset.
+		// FValidationLog is not cleared here.
 		this.FCiphersuite = -1;
 		this.FEncryptionAlgorithm = TSBEncryptAlgorithm.eaNULL;
 		this.FKeyExchangeAlgorithm = TSBKeyExchangeAlgorithm.kaNULL;
@@ -681,6 +680,8 @@ public class TElSSLConnectionInfo : TSBDisposableBase {
 		this.FPFSCipher = false;
 		this.FConnectionEstablished = false;
 		this.FSecureConnection = false;
+		this.FClientAuthenticated = false;
+		this.FServerAuthenticated = false;
 		this.FNamedECCurve = 0;
 		FClientAuthRequested = false;
 	}
