@@ -175,7 +175,7 @@ namespace SBSSLCommon
 
 		/// <summary>
 		/// Tops up the pool so every enabled group holds at least Depth shares. Shares for disabled
-		/// groups are counted but never removed, and this runs without taking FCS.
+		/// groups are counted but never removed, and the pool is read and extended under FCS.
 		/// </summary>
 		public void Actualize()
 		{
@@ -185,19 +185,27 @@ namespace SBSSLCommon
 			{
 				shcnt[i] = 0;
 			}
-			for (i = 0; i <= FShares.Count - 1; i++)
+			FCS.WaitToWrite();
+			try
 			{
-				// Each pooled share is counted against the slot of its group in
-				// SB_KSP_SUPPORTED_GROUPS; shares whose group is not in the table are not counted.
-				TElSSLKeyShareInfo ki = FShares[i] as TElSSLKeyShareInfo;
-				for (j = 0; j <= 9; j++)
+				for (i = 0; i <= FShares.Count - 1; i++)
 				{
-					if (SB_KSP_SUPPORTED_GROUPS[j] == ki.FKexAlgorithm)
+					// Each pooled share is counted against the slot of its group in
+					// SB_KSP_SUPPORTED_GROUPS; shares whose group is not in the table are not counted.
+					TElSSLKeyShareInfo ki = FShares[i] as TElSSLKeyShareInfo;
+					for (j = 0; j <= 9; j++)
 					{
-						shcnt[j]++;
-						break;
+						if (SB_KSP_SUPPORTED_GROUPS[j] == ki.FKexAlgorithm)
+						{
+							shcnt[j]++;
+							break;
+						}
 					}
 				}
+			}
+			finally
+			{
+				FCS.Done();
 			}
 			for (i = 0; i <= 9; i++)
 			{
@@ -219,7 +227,7 @@ namespace SBSSLCommon
 						ki = GenerateECDHEKeyShare(SB_KSP_SUPPORTED_GROUPS[i]);
 					}
 					shcnt[i]++;
-					FShares.Add(ki);
+					ReleaseKeyShare(ki);
 				}
 			}
 		}
