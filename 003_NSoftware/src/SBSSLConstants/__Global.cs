@@ -530,8 +530,8 @@ namespace SBSSLConstants
         public const int TLS_SS_ED25519 = 2055;
         public const int TLS_SS_ED448 = 2056;
         public const int TLS_SS_PSS_PSS_SHA256 = 2057;
-        public const int TLS_SS_PSS_PSS_SHA384 = 2064;
-        public const int TLS_SS_PSS_PSS_SHA512 = 2065;
+        public const int TLS_SS_PSS_PSS_SHA384 = 2058;
+        public const int TLS_SS_PSS_PSS_SHA512 = 2059;
         public const int TLS10_SS_SA_ANONYMOUS = 0;
         public const int TLS10_SS_SA_RSA = 1;
         public const int TLS10_SS_SA_DSA = 2;
