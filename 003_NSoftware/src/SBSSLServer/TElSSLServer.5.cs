@@ -383,8 +383,8 @@ namespace SBSSLServer
 						|| TLS13SigAlgorithm == 0x0806)
 					) || 
 					(SBX509.__Global.CertAlgorithmId(X509.PublicKeyAlgorithm) == 11 && (TLS13SigAlgorithm == 0x0809 || 
-					                                   TLS13SigAlgorithm == 0x0810 ||
-					                                   TLS13SigAlgorithm == 0x0811)
+					                                   TLS13SigAlgorithm == 0x080a ||
+					                                   TLS13SigAlgorithm == 0x080b)
 					) ||
 					(X509.PublicKeyAlgorithmIdentifier is TElECAlgorithmIdentifier && 
 						((TLS13SigAlgorithm == 0x0403 && CompareContent((X509.PublicKeyAlgorithmIdentifier as TElECAlgorithmIdentifier).Curve, SB_OID_EC_SECP256R1)) || 
@@ -688,9 +688,9 @@ namespace SBSSLServer
 							OurCrypto.HashAlgorithm = FCertHashAlgorithm;
 						}
 					    
-						// Remote signing is chosen whenever any remote certificate index is set,
-						// unlike DecryptRSA, which also requires it to equal FCertificateIndex.
-						if (FRemoteSigningParams.CertificateIndex < 0 || FOnRemoteSign == null)
+						// Remote signing is chosen only when the remote certificate index equals
+						// FCertificateIndex, as in DecryptRSA.
+						if (FRemoteSigningParams.CertificateIndex != FCertificateIndex || FOnRemoteSign == null)
 						{
 							OurCrypto.SignDetached(Buffer, StartIndex, Size, ref OutBuffer, OutStartIndex, ref OutSize);
 							result = true;
