@@ -276,9 +276,9 @@ namespace SBSSLServer
                 try
                 {
                     var ServerEnvironment = SBSSLServer.__Global.SSLServerEnvironment();
-                    // The shared server environment is read under its read lock. Its DH parameters
+                    // The shared server environment is accessed under its write lock. Its DH parameters
                     // can be regenerated here when they are shorter than FMinDHKeyLength.
-                    ServerEnvironment.FSharedResource.WaitToRead();
+                    ServerEnvironment.FSharedResource.WaitToWrite();
                     try
                     {
                         if (FMinDHKeyLength != 0 && SBSSLServer.__Global.SSLServerEnvironment().FBits < FMinDHKeyLength)
