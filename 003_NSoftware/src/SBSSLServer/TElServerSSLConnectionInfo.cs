@@ -235,7 +235,8 @@ namespace SBSSLServer
 			FKeyExchangeKeyBits = KeyExchangeBits;
 			FSignatureAlgorithm = SigAlgorithm;
 			FPublicKeyBits = PubKeyBits;
-			FNamedECCurve = ECCurve;
+			if (ECCurve != 25088)
+				FNamedECCurve = SBSSLCommon.__Global.GetTlsCurveByCurve(ECCurve);
 		}
 		
 		public override void Reset()
