@@ -313,12 +313,16 @@ namespace SBSSLServer
 		/// </summary>
 		public override void  Close(bool Silent)
 		{
+			if (FTransport == null)
+				return;
 			try
             {
                 FTransport.Close(Silent);
             }
             finally
             {
+                if ((object)FServer == (object)FTransport)
+                    FServer = null;
                 object __tempobj = FTransport;
                 SBUtils.__Global.FreeAndNil(ref __tempobj);
                 FTransport = (TElTransportControlBase)__tempobj;
