@@ -714,6 +714,12 @@ namespace SBSftp {
 				}
 				TSBSftpRequestInfo Info;
 				Self.PopRequest(id, out Info);
+				if (Info == null) {
+					for (k = 0; k <= ((int) (count) - 1); k++) {
+						Infos[k].Free();
+					}
+					return;
+				}
 				if ((Info.Request == 12) && (count == 0))
 					FLastSyncError = 1;
 				if ((Info.Request == 12) && (FOnDirectoryListing != null))
