@@ -673,8 +673,7 @@ namespace SBSftp
     /// <summary>
     /// For text-mode handles with differing conventions, the converted data can be longer or
     /// shorter than the source. So the write goes to the offset tracked per handle, not to the
-    /// caller's Offset. That offset then advances by the converted length. The offset is cast to
-    /// int, so tracked positions must stay within int range.
+    /// caller's Offset. That offset then advances by the converted length.
     /// </summary>
     private void HandleTransferManagerWriteRequest(object Sender, byte[] Handle, byte[] Buffer,
         int StartIndex, long Offset, int Size, ref uint Id, bool Last)
@@ -690,9 +689,9 @@ namespace SBSftp
             {
                 self.ConvertNewLine(FLocalNewLineConvention, FNewLineConvention, self.GetCacheForTextHandle(Handle), Buffer, StartIndex, Size, ref nbuf, ref nc);
                 self.SetCacheForTextHandle(Handle, nc);
-                int ra;
+                long ra;
                 
-                ra = (int)(self.GetRealOffsetForTextHandle(Handle));
+                ra = self.GetRealOffsetForTextHandle(Handle);
                 self.SendWrite(Handle, ra, nbuf, 0, nbuf != null ? (int)(((Array)nbuf).LongLength) : (int)(0), ref Id);
                 self.SetRealOffsetForTextHandle(Handle, ra + (nbuf != null ? (int)(((Array)nbuf).LongLength) : (int)(0)));
             }
