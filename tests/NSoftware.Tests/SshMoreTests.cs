@@ -249,7 +249,7 @@ namespace NSoftware.Tests
 			a.MimeType = "text/plain";
 			a.UntranslatedName = "notes.txt";
 			a.TextHint = SBSftpCommon.TSBSftpTextHint.thKnownText;
-			a.IncludedAttributes = 1 | 2 | 4 | 32 | 128 | 512 | 16384 | 65536 | 131072 | 262144 | -32768;
+			a.IncludedAttributes = 1 | 2 | 4 | 32 | 128 | 512 | 16384 | 65536 | 131072 | 262144 | 32768;
 			byte[] wire = a.SaveToBuffer(6);
 
 			SBSftpCommon.TElSftpFileAttributes b = new SBSftpCommon.TElSftpFileAttributes();

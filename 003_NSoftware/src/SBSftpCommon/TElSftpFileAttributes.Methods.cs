@@ -656,7 +656,7 @@ namespace SBSftpCommon {
           SBUtils.__Global.ReleaseArray(ref prev);
           SBUtils.__Global.ReleaseArray(ref part1);
         }
-        if (Ver > 5 && this.IsAttributeIncluded(-32768)) {
+        if (Ver > 5 && this.IsAttributeIncluded(32768)) {
           flags |= 2048;
           prev = result;
           result = SBUtils.__Global.SBConcatArrays(prev, __Global.TextHintToByte(this.TextHint));
@@ -821,9 +821,9 @@ namespace SBSftpCommon {
           if (Ver < 6) {
             throw new EElSFTPError("Invalid Packet");
           }
-          // The negative constant is a 32-bit int with only bit 15 set, so the match in
+          // The constant 32768 is a 32-bit int with only bit 15 set, so the match in
           // IsAttributeIncluded tests that single bit.
-          this.IncludedAttributes = this.IncludedAttributes | -32768;
+          this.IncludedAttributes = this.IncludedAttributes | 32768;
         }
         if ((flags & 4096) > 0) {
           if (Ver < 6) {
@@ -956,7 +956,7 @@ namespace SBSftpCommon {
             offset += 4;
           }
         }
-        if (this.IsAttributeIncluded(-32768)) {
+        if (this.IsAttributeIncluded(32768)) {
           this.TextHint = __Global.ByteToTextHint(Buffer[offset]);
           offset++;
         }
