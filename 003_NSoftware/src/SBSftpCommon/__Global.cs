@@ -177,11 +177,7 @@ namespace SBSftpCommon
 		public const short saExtended = 4096; 
 		public const short saCATime = 8192; 
 		public const short saASize = 16384; 
-		/// <summary>
-		/// Bit 15 written as a short, which makes it negative. Once widened to int it sign-extends,
-		/// so compare it against int masks with care.
-		/// </summary>
-		public const short saTextHint = -32768; 
+		public const int saTextHint = 32768; 
 		public const int saMimeType = 65536; 
 		public const int saLinkCount = 131072; 
 		public const int saUName = 262144; 
@@ -1001,7 +997,7 @@ namespace SBSftpCommon
 			}
 			if ((Value & 2048U) != 0U)
 			{
-				result |= -32768;
+				result |= 32768;
 			}
 			if ((Value & 4096U) != 0U)
 			{
@@ -1079,7 +1075,7 @@ namespace SBSftpCommon
 			{
 				result |= 1024U;
 			}
-			if ((-32768 & Value) != 0)
+			if ((32768 & Value) != 0)
 			{
 				result |= 2048U;
 			}
@@ -1139,13 +1135,12 @@ namespace SBSftpCommon
 			return result;
 		}
 		/// <summary>
-		/// Inverse of EncodeSFTPTime. Seconds is rounded to the nearest whole second, and NSeconds
+		/// Inverse of EncodeSFTPTime. Seconds is the whole second below the time, and NSeconds
 		/// is the sub-second part in 0..999999999.
 		/// </summary>
 		internal static void DecodeSFTPTime(DateTime Value, ref long Seconds, ref uint NSeconds)
 		{
 			int NS;
-			Seconds = (long)Math.Round(((SBUtils.__Global.DateTimeToOADate(Value) - 25569.0) * 86400.0));
 			NS = (int)((long)Math.Round(SBUtils.__Global.DateTimeToOADate(Value) * 1000000000 * 86400.0) % 1000000000);
 			// For dates before the OA epoch the remainder comes out negative. Adding one second's
 			// worth of nanoseconds brings it back into 0..999999999.
@@ -1154,6 +1149,7 @@ namespace SBSftpCommon
 				NS = NS + 1000000000;
 			}
 			NSeconds = (uint)(NS);
+			Seconds = (long)Math.Round(((SBUtils.__Global.DateTimeToOADate(Value) - 25569.0) * 86400.0) - NS / 1000000000.0);
 		}
 		/// <summary>
 		/// Wire text-hint byte to enum. Bytes above 3 are treated as guessed binary, the least
