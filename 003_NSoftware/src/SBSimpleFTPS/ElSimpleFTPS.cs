@@ -541,10 +541,10 @@ public class __Global {
                 }
 
                 // Two-digit years pivot at 50: "05" becomes 2005 and "98" becomes 1998. A
-                // four-digit year would be pushed past 3900.
+                // four-digit year is kept as is.
                 if (Year < 50)
                     Year = (UInt16)(Year + 2000);
-                else
+                else if (Year < 100)
                     Year = (UInt16)(Year + 1900);
 
                 /* Check if the second part has time in format hh:mm a/p */
