@@ -251,6 +251,8 @@ namespace SBSimpleFTPS
 					// The shared stream is extended by the byte count up front, so parts can write
 					// at any offset inside the new tail.
 					StreamAccess = new TElMultipartStreamAccess(FStream, StartPos);
+					// Part windows use range starts relative to the first range.
+					StreamAccess.FOrigSize = StreamAccess.FOrigSize - this.FStartPos;
 					try
 					{
 						// Integer division gives every range the same size and the last range
@@ -306,6 +308,7 @@ namespace SBSimpleFTPS
 								} catch (Exception) {
 									Result = 2;
 									CompletedTransfers = false;
+									currChunk.FState = TSBFTPSTransferChunkState.tcsFailed;
 									this.FChunksCS.WaitToWrite(); 
 									try {
 										this.FChunks.Add(currChunk);
