@@ -1462,7 +1462,7 @@ namespace SBSimpleFTPSServer
 		
 		protected internal virtual void Cleanup()
 		{
-			if (DataConnectionOpened)
+			if (DataConnectionOpened || FDataListeningSocket != null)
 				CloseDataConnection();
 			if (FFTPSServer.Active)
 				FFTPSServer.Close();
@@ -2383,7 +2383,7 @@ namespace SBSimpleFTPSServer
 					Address = FPassiveModeAddress;
 				else
 					if (FDataListeningSocket.BoundAddress == "0.0.0.0")
-					Address = "127.0.0.1";
+					Address = FSocket.BoundAddress;
 				else
 					Address = FDataListeningSocket.BoundAddress;
 				
@@ -3073,7 +3073,7 @@ namespace SBSimpleFTPSServer
 			FAutoAdjustPortAddress = false;
 			FAllowAnonymous = false;
 			FAnonymousLogin = false;
-			FDataAddress = Socket.RemoteIPAddress;
+			FDataAddress = (Socket != null) ? Socket.RemoteIPAddress : "";
 			FListenAddress = "";
 			FPassiveModeAddress = "";
 			FDataPort = 20;
@@ -3135,8 +3135,8 @@ namespace SBSimpleFTPSServer
 			FCloseDataConnection = false;
 			FFileSystemAdapter = null;
 			FReleaseFileSystemAdapter = false;
-			FRemoteAddress = Socket.RemoteIPAddress;
-			FRemotePort = Socket.Port;
+			FRemoteAddress = (Socket != null) ? Socket.RemoteIPAddress : "";
+			FRemotePort = (Socket != null) ? Socket.Port : 0;
 			FControlChannelLog = "";
 			FLocalBinding = new TElClientSocketBinding();
 			
