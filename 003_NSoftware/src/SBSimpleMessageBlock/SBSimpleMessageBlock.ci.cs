@@ -46,11 +46,11 @@ namespace SBSimpleMessageBlock
 		}
 
 		/// <summary>
-		/// Returns an sbx200cg (the mailbox list type), not this message list type.
+		/// Returns a new sbx200ci, this message list type.
 		/// </summary>
 		public override sbx200jp a()
 		{
-			sbx200jp result = new sbx200cg();
+			sbx200jp result = new sbx200ci();
 			return result;
 		}
 
