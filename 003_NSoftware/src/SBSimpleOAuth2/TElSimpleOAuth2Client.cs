@@ -535,6 +535,7 @@ namespace SBSimpleOAuth2
 			result.PKCEMode = FPKCEMode;
 			result.RedirectURL = FRedirectURL;
 			result.Scope = FScope;
+			result.State = FState;
 			result.TokenURL = FTokenURL;
 			result.UserName = FUsername;
 			result.UseURLParams = false;
@@ -1100,6 +1101,7 @@ namespace SBSimpleOAuth2
 			FAccessToken = FOAuthClient.AccessToken;
 			FExpiresAt = FOAuthClient.ExpiresAt;
 			FExpiresIn = FOAuthClient.ExpiresIn;
+			FIdToken = FOAuthClient.IDToken;
 			FTokenType = FOAuthClient.TokenType;
 
 			// The earlier refresh token is kept when the provider does not return a new one.
