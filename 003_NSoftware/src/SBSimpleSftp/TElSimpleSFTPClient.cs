@@ -3264,7 +3264,7 @@ namespace SBSimpleSftp
 								while (true)
 								{
 									if (FDefaultTransferBlock == 0)
-										BlockLen = SBUtils.__Global.Min(Remaining, 65535);
+										BlockLen = 65535;
 									else
 										BlockLen = FDefaultTransferBlock;
 
