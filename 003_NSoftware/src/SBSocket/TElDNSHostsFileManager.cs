@@ -252,8 +252,8 @@ namespace SBSocket
 
         /// <summary>
         /// Fills AddressList with every address mapped to the name, in file order. For "localhost"
-        /// both loopback addresses are appended without clearing the list. Every path shown returns
-        /// false.
+        /// both loopback addresses are appended without clearing the list. Returns true when any
+        /// address was found.
         /// </summary>
         public bool Resolve(
             String HostName,
@@ -271,7 +271,7 @@ namespace SBSocket
             {
                 AddressList.Add("127.0.0.1");
                 AddressList.Add("::1");
-                return false;
+                return true;
             }
 
             if (UpdateNeeded())
@@ -303,7 +303,7 @@ namespace SBSocket
                 FSynchronizer.Done();
             }
 
-            return false;
+            return AddressList.Count > 0;
         }
     }
 }
