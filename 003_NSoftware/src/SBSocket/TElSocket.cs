@@ -744,8 +744,8 @@ namespace SBSocket
 					if (Timeout == 0)
 						canReadWriteTimeout = 0;
 					else
-						canReadWriteTimeout = (Timeout - (int) remainingTime) * 1000; // Micro seconds
-					if (-1 == Send(sendBuf, 0, sendBufSize, canReadWriteTimeout, ref wasSent))
+						canReadWriteTimeout = Timeout - (int) remainingTime; // Milli seconds
+					if (0 != Send(sendBuf, 0, sendBufSize, canReadWriteTimeout, ref wasSent))
 						return false;
 					else
 						break;
@@ -763,10 +763,10 @@ namespace SBSocket
 					if (Timeout == 0)
 						canReadWriteTimeout = 0;
 					else
-						canReadWriteTimeout = (Timeout - (int) remainingTime) * 1000; // Micro seconds
+						canReadWriteTimeout = Timeout - (int) remainingTime; // Milli seconds
 					gotBytes = -1;
 					SBUtils.__Global.SetLength(ref temp, readBufSize);
-					if (-1 == Receive(ref temp, readBufSize, canReadWriteTimeout, ref gotBytes))
+					if (0 != Receive(ref temp, readBufSize, canReadWriteTimeout, ref gotBytes))
 						return false;
 					SBUtils.__Global.SBMove(temp, 0, readBuf, readPos, gotBytes);
 					readPos += gotBytes;
@@ -1345,11 +1345,11 @@ namespace SBSocket
 
 			if (parsedSize < bufSize)
 			{
-				// FBufStart is assumed to be 0 here, because FBuffer is replaced with only the
-				// leftover bytes.
-				FBufLen = bufSize - parsedSize;
-				SBUtils.__Global.SetLength(ref FBuffer, FBufLen);
-				SBUtils.__Global.SBMove(buf, parsedSize, FBuffer, 0, FBufLen); 
+				// The leftover bytes are placed before any still unread buffered bytes, and
+				// FBufStart is reset to 0.
+				FBuffer = SBUtils.__Global.SBConcatArrays(SBStrUtils.__Global.SBCopy(buf, parsedSize, bufSize - parsedSize), SBStrUtils.__Global.SBCopy(FBuffer, FBufStart, FBufLen - FBufStart));
+				FBufStart = 0;
+				FBufLen = FBuffer != null ? FBuffer.Length : 0;
 			}
 		}
 
@@ -1980,7 +1980,7 @@ namespace SBSocket
 			IPEndPoint RemoteEP;
 			IPAddress hIP;
 			string dstIP;
-			if (State != 2 /* created */ && State != 3 /* bound */)
+			if (State != 0 /* closed */ && State != 2 /* created */ && State != 3 /* bound */)
 				throw new EElSocketError(96258, "Wrong socket state {0} in {1}", State, "SendTo"); // wrong socket state
 
 			if (!SBStrUtils.__Global.StringIsEmpty(FLocalBinding.LocalIntfAddress) && State != 3 /* bound */)
@@ -2131,6 +2131,8 @@ namespace SBSocket
 			FBufLen = 0;
 			// The pending receive may complete later, so it writes into FBuffer from offset 0.
 			// That is why the buffered data counters are cleared first.
+			if ((FBuffer != null ? FBuffer.Length : 0) < (16 * 1024))
+				SBUtils.__Global.SetLength(ref FBuffer, (16 * 1024));
 			FSocketRecvArgs.SetBuffer(FBuffer, 0, (16 * 1024));
 			FRecvInProgress = true;
 			FRecvDoneFlag.Reset();
@@ -2320,7 +2322,7 @@ namespace SBSocket
 								Port++;
 								// With no upper bound, the search stops after port 65535.
 								// Otherwise it stops after PortRangeTo.
-								if (FListenBinding.PortRangeTo <= 0 && Port > 0xffff || Port > FListenBinding.PortRangeTo)
+								if ((FListenBinding.PortRangeTo <= 0 && Port > 0xffff) || (FListenBinding.PortRangeTo > 0 && Port > FListenBinding.PortRangeTo))
 									throw;
 							}
 							else
@@ -2329,7 +2331,7 @@ namespace SBSocket
 									throw;
 								
 								Port++;
-								if (FLocalBinding.PortRangeTo <= 0 && Port > 0xffff || Port > FLocalBinding.PortRangeTo)
+								if ((FLocalBinding.PortRangeTo <= 0 && Port > 0xffff) || (FLocalBinding.PortRangeTo > 0 && Port > FLocalBinding.PortRangeTo))
 									throw;
 							}
 						}
@@ -3190,13 +3192,15 @@ namespace SBSocket
 					start = DateTime.Now;
 					// The timeout passed on shrinks by the time already spent, so all the reads
 					// together stay within the Timeout budget.
-					err = Receive(ref BytesToRead, bytesRead, Timeout - remainingTime, ref received);
+					err = Receive(ref BytesToRead, bytesRead, Timeout == 0 ? 0 : Timeout - remainingTime, ref received);
 					if (err == 0 && received > 0)
 					{
 						size = Result != null ? Result.Length : 0;
 						SBUtils.__Global.SetLength(ref Result, size + received);
 						SBUtils.__Global.SBMove(BytesToRead, 0, Result, size, received);
 					}
+					else
+						break;
 					
 					size = Result != null ? Result.Length : 0;
 					// Chunked bodies are read until the data ends with the bytes "0" CR LF CR LF,
