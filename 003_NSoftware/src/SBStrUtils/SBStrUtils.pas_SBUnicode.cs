@@ -86,7 +86,7 @@ namespace SBStrUtils
           enc = System.Text.Encoding.UTF8;
         }
       }
-      return enc.GetBytes(Source);
+      return Source != null ? enc.GetBytes(Source) : SBUtils.Unit.EmptyArray();
     }
    
     public string DecodeStr(byte[] Source, string Encoding)
@@ -109,8 +109,8 @@ namespace SBStrUtils
           enc = System.Text.Encoding.UTF8;
         }
       }
-      // A null Source is passed on with a count of zero.
-      return enc.GetString(Source, 0, Source != null ? Source.Length : 0);
+      // A null Source gives an empty string.
+      return Source != null ? enc.GetString(Source, 0, Source.Length) : "";
     }
     
 	}
