@@ -70,15 +70,15 @@ namespace SBTCPServer
                         else
                             SBThreading.__Global.Sleep(1);
 
-                        // Both limits are compared with the same idle time, so the smaller nonzero
-                        // limit always fires first.
+                        // Both limits are compared with the same idle time; the handshake limit
+                        // applies only while the session is not yet active.
                         if ((FHandshakeTimeout != 0) || (FSessionTimeout != 0))
                         {
                             now = SBUtils.__Global.GetTickCount();
                             // TickDiff is used instead of plain subtraction so the idle time stays
                             // correct across a tick-counter wrap.
                             actDiff = SBUtils.__Global.TickDiff(FLastActivityTime, now);
-                            if ((FHandshakeTimeout != 0) && (actDiff > (uint)FHandshakeTimeout))
+                            if ((FHandshakeTimeout != 0) && (!Active()) && (actDiff > (uint)FHandshakeTimeout))
                             {
                                 // The forced protocol close comes before the socket close, and the
                                 // loop is left at once, so no further reads happen on the dead
