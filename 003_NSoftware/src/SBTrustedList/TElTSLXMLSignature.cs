@@ -156,7 +156,11 @@ public class TElTSLXMLSignature : SBBaseClasses.TSBDisposableBase {
             FSigner.GenerateSignature();
           DoBeforeSign(FSigner);
           if (FAsyncMode)
+          {
+            OutNode = FTSL.FXMLDocument.DocumentElement;
             FAsyncState = FSigner.InitiateAsyncSign(FAsyncPars, ref OutNode, FAsyncData);
+            FSignatureElement = FSigner.Signature.XMLElement;
+          }
           else {
             FSignatureElement = FSigner.SaveEnveloped(FTSL.FXMLDocument.DocumentElement);
           }
@@ -166,7 +170,9 @@ public class TElTSLXMLSignature : SBBaseClasses.TSBDisposableBase {
           // second Sign.
           FCalculated = true;
 
+          SBDC.TElDCAsyncState SavedAsyncState = FAsyncState;
           ReloadSignature();
+          FAsyncState = SavedAsyncState;
       } finally {
           object ToFree = FSigner;
           SBUtils.__Global.FreeAndNil(ref ToFree);
