@@ -570,7 +570,7 @@ public class TElTrustedListManager : TSBControlBase
             if (Item.TSL.SchemeInformation.TSLType == "http://uri.etsi.org/TrstSvc/TrustedList/TSLType/EUgeneric")
             {
                 TElTSLManagerItem lotl = GetEULOTLItem();
-                if (lotl != null)
+                if (lotl != null && lotl.State == 7 && !lotl.CustomTSL)
                 {
                     for (int i1 = 0; i1 <= lotl.TSL.SchemeInformation.PointersToOtherTSL.Count - 1; i1++)
                     {
@@ -1050,7 +1050,8 @@ public class TElTrustedListManager : TSBControlBase
         try
         {
             int i = 0;
-            while (i < FItems.Count)
+            int Remaining = FItems.Count;
+            while (i < FItems.Count && Remaining-- > 0)
             {
                 TElTSLManagerItem Item = FItems[i] as TElTSLManagerItem;
                 // States 1 and 2 show an earlier download that did not finish parsing, so they are
@@ -1058,7 +1059,7 @@ public class TElTrustedListManager : TSBControlBase
                 if (Item.State == 1 || Item.State == 2)
                 {
                     Item.State = 0;
-                    DownloadTSL(Item, AHTTPClient);
+                    InternalPreloadTSLItem(Item, AHTTPClient, ACertValidator, Item.CustomTSL, false);
                 }
                 // NextUpdate.Value is read only for states 5, 6 and 7, which have a parsed TSL.
                 // When the moment has passed, the item is removed without advancing i, so the next
