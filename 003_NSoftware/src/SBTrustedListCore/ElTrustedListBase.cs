@@ -52,7 +52,10 @@ namespace SBTrustedListCore
             }
 
             if (FX509Certificate == null)
+            {
                 FX509Certificate = new SBX509.TElX509Certificate(null);
+                FX509CertificateDataUpdated = true;
+            }
             
             // Reparses only after the bytes were replaced. A certificate set through
             // SetX509Certificate already matches the bytes, so no reload is needed.
