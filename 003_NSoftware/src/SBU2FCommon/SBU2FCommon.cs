@@ -484,10 +484,10 @@ namespace SBU2FCommon
 					EstimateStringSize(FPassword) + 
 					EstimateStringSize(FChallenge) + 4 + 
 					i;
-					// The body is written only when Buffer is strictly larger than Size. Otherwise
+					// The body is written only when Buffer is at least as large as Size. Otherwise
 					// only Size is set, so a caller can call once to learn the size and again with
 					// a big enough buffer.
-					if (Size < (Buffer != null ? Buffer.Length : 0))
+					if (Size <= (Buffer != null ? Buffer.Length : 0))
 					{
 						i = 0;
 						WriteStr(ref Buffer, ref i, FName);
