@@ -442,6 +442,7 @@ namespace SBUMAC
 				__Global.IP_Long(ref this.fHash, ref Tag, this.fStreams);
 			}
 			__Global.PDF_gen_XOR(ref this.fPDF, Nonce, ref Tag, this.fOutputLen);
+			this.Reset();
 
 			SBUtils.__Global.ReleaseArrays(ref padded, ref nh_result);
 		}
