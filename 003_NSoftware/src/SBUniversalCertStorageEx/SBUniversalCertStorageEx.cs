@@ -116,11 +116,11 @@ namespace SBUniversalCertStorageEx
 				Prms = new TElCPParameters();
 				try
 				{
-						// The test uses the ID the storage assigned, but the property added is the
-						// caller's KeyID.
+						// The test uses the ID the storage assigned, and the property added is that
+						// same ID.
 						if ((ID != null? ID.Length : 0) > 0)
 						{
-							Prms.Add(SBCryptoProv.__Global.SB_KEYPROP_ID, KeyID, 0);
+							Prms.Add(SBCryptoProv.__Global.SB_KEYPROP_ID, ID, 0);
 						}
 						CertTpl.SetKeyMaterial(GetKey(k) as SBPublicKeyCrypto.TElPublicKeyMaterial);
 						// Keeps the template holding the key material after generation, as the
