@@ -170,11 +170,24 @@ namespace SBUniversalKeyStorage
 							} 
 							while (!(i == stop + 1)); 
 						}
+
+						{
+							int stop = FObjectContexts.Count - 1;
+							i = 0;
+							if (i <= stop)
+							do 
+							{
+								((TElUniversalObjectStorageContext)FObjectContexts[i]).Free();
+								i ++;
+							} 
+							while (!(i == stop + 1)); 
+						}
 					}
 					finally 
 					{
 						FContexts.Clear();
 						FOrphanage.Clear();
+						FObjectContexts.Clear();
 					}
 				}
 				finally 
@@ -471,6 +484,7 @@ namespace SBUniversalKeyStorage
 		{
 			CheckStorageOpened();
 			FContainer.Update(null);
+			RefreshContent();
 		}
 
 		public bool IsTransactional()
