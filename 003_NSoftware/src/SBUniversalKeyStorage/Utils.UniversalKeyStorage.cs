@@ -249,10 +249,10 @@ namespace SBUniversalKeyStorage
 		{
 			byte[] Result = default(byte[]);
 			TElCustomCryptoObject Obj = default(TElCustomCryptoObject);
-			// The cache is filled only while FObject is null. The constructor and Invalidate set
-			// it to the empty array, so a context in either state keeps returning that array and
-			// does not query the container.
-			if (FObject == null)
+			// The cache is filled while FObject is null or empty. The constructor and Invalidate
+			// set it to the empty array, so a context in either state queries the container on
+			// the next read.
+			if (FObject == null || FObject.Length == 0)
 			{
 				Obj = FContainer.AcquireObject(FObjectID, null);
 				
