@@ -441,7 +441,7 @@ namespace SBUserStorage
 		protected internal int ecd;
 
 		/// <summary>
-		/// The attribute value is copied through sbx200jt.a, but the tag is not copied from the
+		/// The attribute value is copied through sbx200jt.a, and the tag is copied from the
 		/// source.
 		/// </summary>
 		public override void j(sbx200hl source)
@@ -452,6 +452,7 @@ namespace SBUserStorage
 			}
 			ecb = (source as sbx200hy).ecb;
 			ecc = sbx200jt.a((source as sbx200hy).ecc);
+			ecd = (source as sbx200hy).ecd;
 		}
 
 		public override sbx200hl i()
@@ -1140,9 +1141,9 @@ namespace SBUserStorage
 			{
 				for (index = 0; index < fields.Length; index++)
 				{
-					// Only dashes are removed from the requested names, not case, so a requested
-					// name matches only if it is already upper case.
-					candidate = SBStrUtils.__Global.StringReplace(fields[index], "-", "");
+					// Requested names are normalized the same way, so a requested name matches
+					// in any case.
+					candidate = SBStrUtils.__Global.StringToUpper(SBStrUtils.__Global.StringReplace(fields[index], "-", ""));
 					if (SBStrUtils.__Global.StringEquals(candidate, normalized))
 					{
 						matched = !self.a(normalized);
