@@ -672,7 +672,10 @@ namespace SBUtils {
 			// lengths; for example, lengths 10 and 8 with offsets 4 and 2 compare 6 bytes each.
 			if (((((Mem1 == null) ? 0 : Mem1.Length) - Offset1 != ((Mem2 == null) ? 0 : Mem2.Length) - Offset2)) || (Offset1 < 0) || (Offset2 < 0))
 			{return retval;}
-			// An offset equal to the length, which means an empty tail, is pulled back to the last
+			// Equal empty tails are equal.
+			if (((Mem1 == null) ? 0 : Mem1.Length) - Offset1 == 0)
+			{return true;}
+			// An offset past the length is pulled back to the last
 			// index. Because both tails have equal length, both offsets move together.
 			if ((((Mem1 == null) ? 0 : Mem1.Length) > 0) && (Offset1 > (((Mem1 == null) ? 0 : Mem1.Length) - 1)))
 			{
