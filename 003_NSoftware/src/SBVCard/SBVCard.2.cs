@@ -413,8 +413,8 @@ namespace SBVCard
                             {
                                 Prop.Value = SV[1];
                                 // Only a semicolon after position 0 starts attributes; each
-                                // attribute must be exactly "name=value", so a value that contains
-                                // another '=' is rejected.
+                                // attribute is either "name=value" or a bare name, so a value that
+                                // contains another '=' is rejected.
                                 if ((SBStrUtils.__Global.StringIndexOf(SV[0], ';') > 0))
                                 {
                                     A = SBStrUtils.__Global.StringSplit(SV[0], ';');
@@ -423,14 +423,14 @@ namespace SBVCard
                                     for (Na = 1; (Na <= c_t1); Na++)
                                     {
                                         SV = SBStrUtils.__Global.StringSplit(A[Na], '=');
-                                        if (((SV == null) || (SV.Length != 2)))
+                                        if (((SV == null) || (SV.Length < 1) || (SV.Length > 2)))
                                         {
                                             throw new EElVCardCalError((int)0x2, "Wrong vCard format");
                                         }
                                         
                                         Attr = new TElDirInfoAttribute();
                                         Attr.Name = SV[0];
-                                        Attr.Value = SV[1];
+                                        Attr.Value = ((SV.Length == 2) ? SV[1] : SBStrUtils.__Global.EmptyString);
                                         Prop.AddAttribute(Attr);
                                     }
                                     
