@@ -1391,7 +1391,7 @@ namespace SBWebDAVClient
 			{
 				throw new SBWebDAVCommon.EElWebDAVClientError(178433, "Collection object or URL is expected as a parameter");
 			}
-			Upload(FilePath, Dest.FullURL, Dest.Locks, Errors);
+			Upload(FilePath, Dest.FullURL + System.IO.Path.GetFileName(FilePath), Dest.Locks, Errors);
 		}
 
 		public void Upload(string FilePath, string DestURL, TElWebDAVLockList Locks = null, TElWebDAVErrorList Errors = null)
@@ -1705,9 +1705,6 @@ namespace SBWebDAVClient
 				// The cast makes this call the base HTTPS client's streaming Put, which takes a
 				// content length. A ContentLength of -1 is passed through unchanged.
 				status = ((SBHTTPSClient.TElHTTPSClient)FHTTPSWebDAVClient).Put(URLEncodeInt(DestURL), ContentLength);
-				// The handler is detached only on the success path. If Put throws, the handler
-				// stays attached to the HTTPS client.
-				FHTTPSWebDAVClient.OnDynamicDataNeeded -= FOnDynamicDataNeeded;
 				output.Position = 0L;
 				if (!__Global.HTTPSuccess(status))
 				{
@@ -1743,6 +1740,8 @@ namespace SBWebDAVClient
 			}
 			finally
 			{
+				// The handler is detached here, so it does not stay attached when Put throws.
+				FHTTPSWebDAVClient.OnDynamicDataNeeded -= FOnDynamicDataNeeded;
 				FHTTPSWebDAVClient.RequestParameters.CustomHeaders.Clear();
 				tmp = output;
 				SBUtils.__Global.FreeAndNil(ref tmp);
@@ -1793,7 +1792,6 @@ namespace SBWebDAVClient
 					FHTTPSWebDAVClient.RequestParameters.CustomHeaders.Add("If: " + ifHeader);
 				}
 				int status = FHTTPSWebDAVClient.Get(URLEncodeInt(URL));
-				FHTTPSWebDAVClient.OnData -= FOnData;
 				if (!__Global.HTTPSuccess(status))
 				{
 					throw new SBWebDAVCommon.EElWebDAVClientError(178441, status, "HTTP error", status);
@@ -1801,6 +1799,7 @@ namespace SBWebDAVClient
 			}
 			finally
 			{
+				FHTTPSWebDAVClient.OnData -= FOnData;
 				FHTTPSWebDAVClient.RequestParameters.CustomHeaders.Clear();
 				SBUtils.__Global.ReleaseString(ref ifHeader);
 			}
