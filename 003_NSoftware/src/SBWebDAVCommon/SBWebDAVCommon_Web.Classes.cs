@@ -518,7 +518,7 @@ namespace SBWebDAVCommon
 						if (SBStrUtils.__Global.StringEquals(Ch.NamespaceURI, "urn:ietf:params:xml:ns:carddav"))
 						{
 							if (SBStrUtils.__Global.StringEquals(Ch.LocalName, "text-match"))
-								Flt = new TElWebDAVTextMatchFilter(this);
+								Flt = new TElCardDavTextMatchFilter(this);
 							else if (SBStrUtils.__Global.StringEquals(Ch.LocalName, "param-filter"))
 								Flt = new TElCardDavParamFilter(this);
 							else
