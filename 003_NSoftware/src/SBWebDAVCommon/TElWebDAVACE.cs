@@ -144,7 +144,7 @@ namespace SBWebDAVCommon
 					tmpNodes = Element.SelectNodes("D:invert", ns);
 					if (tmpNodes.Count == 1 && tmpNodes[0] is SBXMLCore.TElXMLDOMElement)
 					{
-						Principal = (tmpNodes[0] as SBXMLCore.TElXMLDOMElement);
+						Principal = SBXMLUtils.__Global.FindChildElementByLocalName((tmpNodes[0] as SBXMLCore.TElXMLDOMElement), "principal");
 						FInvert = true;
 					}
 					else
