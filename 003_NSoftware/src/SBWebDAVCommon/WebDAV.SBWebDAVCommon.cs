@@ -164,10 +164,10 @@ namespace SBWebDAVCommon
 				if (SBStrUtils.__Global.TryStrToInt(ys, out y) && SBStrUtils.__Global.TryStrToInt(mons, out mon) && SBStrUtils.__Global.TryStrToInt(ds, out d) && SBStrUtils.__Global.TryStrToInt(hs, out h) && SBStrUtils.__Global.TryStrToInt(ms, out m) && SBStrUtils.__Global.TryStrToInt(ss, out s))
 				{
 					Result = SBUtils.__Global.SBEncodeDateTime(y, mon, d, h, m, s, 0);
-					// A trailing 'Z' passes the parsed value through LocalTimeToUTCTime. Without
-					// the 'Z' the value is returned exactly as parsed.
+					// A trailing 'Z' marks the parsed value as UTC without changing its fields.
+					// Without the 'Z' the value is returned exactly as parsed.
 					if ((Value != null ? Value[(Value != null ? Value.Length : 0) - 1] : '\0') == 'Z')
-						Result = SBUtils.__Global.LocalTimeToUTCTime(Result);
+						Result = DateTime.SpecifyKind(Result, DateTimeKind.Utc);
 				}
 			}
 			return Result;
