@@ -138,7 +138,7 @@ namespace SBWebDAVServer
 
 		public override int Compare(string S1, string S2)
 		{
-			return SBStrUtils.__Global.CompareText(S1, S2);
+			return string.CompareOrdinal(S1, S2);
 		}
 		public override bool StartsWith(string S, string SubS)
 		{
