@@ -133,7 +133,7 @@ namespace SBWebDAVServer
 									break;
 								case 'N' :
 									
-									if ((Buff[1] == 'o' ) && (Buff[2] == 't') && !PosFlag)
+									if ((j + 2 > Buff.Length - 1) || (Buff[j + 1] != 'o' ) || (Buff[j + 2] != 't') || !PosFlag)
 										return false;
 									
 									PosFlag = false;
