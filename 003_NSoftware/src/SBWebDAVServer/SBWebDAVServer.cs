@@ -454,6 +454,7 @@ SBDumper.TSBDumperDetailLevel.ddlOff))
 			{
 				return result;
 			}
+			result = false;
 			if (SBStrUtils.__Global.StringEquals(FReportName, "addressbook-query"))
 			{
 				limitElement = SBXMLUtils.__Global.FindChildElement(Element, "limit", "urn:ietf:params:xml:ns:carddav", 
@@ -827,6 +828,7 @@ SBDumper.TSBDumperDetailLevel.ddlOff) && (Element != null))
 			{
 				return result;
 			}
+			result = false;
 			if (SBStrUtils.__Global.StringEquals(FReportName, "calendar-query"))
 			{
 				filterElement = SBXMLUtils.__Global.FindChildElement(Element, "filter", "urn:ietf:params:xml:ns:caldav", 
