@@ -42,6 +42,7 @@ namespace SBWebDAVServer
 
 		public void Write(string AttrName, string AttrValue)
 		{
+			FAttributes.Remove(AttrName);
 			FAttributes.Add(AttrName, new TElDAVStringValue(AttrValue));
 		}
 
@@ -118,7 +119,7 @@ namespace SBWebDAVServer
 
 			for (i = 0; i < SL.Count; i++)
 			{
-				Vals = SBStrUtils.__Global.StringSplit(SL[i], '=', true);
+				Vals = SL[i].Split(new char[] { '=' }, 2);
 				if ((Vals == null) || ((Vals as Array).Length != 2))
 					throw new EElWebDAVError("Wrong metadata file content");
 
@@ -316,7 +317,7 @@ namespace SBWebDAVServer
 		{
 			object MetadataObj = null;
 
-			FLock.WaitToRead();
+			FLock.WaitToWrite();
 			try
 			{
 				Boolean Result;
