@@ -361,9 +361,9 @@ namespace SBWebDAVServer
 			// FCurrentRequest, and its URL is rewritten in place.
 			FCurrentRequest = RequestInfo;
 			FCurrentResponse = new SBHTTPSServer.TElHTTPServerResponseParams();
-			// The URL is decoded first and then reduced to its path, so later lookups compare
+			// The URL is reduced to its path first and then decoded, so later lookups compare
 			// plain decoded paths.
-			FCurrentRequest.URL = SBWebDAVCommon.__Global.URLExtractPath(SBEncoding.__Global.URLDecode(FCurrentRequest.URL, false));
+			FCurrentRequest.URL = SBEncoding.__Global.URLDecode(SBWebDAVCommon.__Global.URLExtractPath(FCurrentRequest.URL), false);
 			FCurrentResponse.ContentLength = 0;
 			FCurrentResponse.UseChunkedTransfer = false;
 			FData.SetLength(0);
@@ -494,9 +494,9 @@ namespace SBWebDAVServer
 		{
 			TElWebDAVServer localThis = this;
 			FData.Position = 0;
-			// OnRequest fires here for every request that reaches this point. For requests with no
+			// OnRequest fires here only for requests that carried a body. For requests with no
 			// body it has already fired in IntProcessHeaders.
-			if (FOnRequest != null)
+			if (FOnRequest != null && (FCurrentRequest.ContentLength > 0 || FCurrentRequest.Chunked))
 				FOnRequest(this, FCurrentRequest, FData);
 			// Only requests that carried a body are processed here, and only if the user is
 			// authorized and nothing has set FSkipData. A rejected request, or one whose upload
