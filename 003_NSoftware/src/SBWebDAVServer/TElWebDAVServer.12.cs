@@ -74,7 +74,7 @@ namespace SBWebDAVServer
 			{
 				result = Doc.CreateElementNS("DAV:", lpThis.AppendPrefix("DAV:", "response"));
 				RespElem = Doc.CreateElement(lpThis.AppendPrefix("DAV:", "href"));
-				RespElem.InnerXML = SBWebDAVCommon.__Global.URLEncodeEx(URL);
+				RespElem.TextContent = SBWebDAVCommon.__Global.URLEncodeEx(URL);
 				result.AppendChild(RespElem);
 				RespElem = Doc.CreateElement(lpThis.AppendPrefix("DAV:", "propstat"));
 				result.AppendChild(RespElem);
