@@ -310,6 +310,11 @@ namespace SBWebDAVServer
 			if (_self.ACLOptions.FOnReadOwner != null)
 			{
 				_self.ACLOptions.FOnReadOwner(this, URL, ref Owner);
+				if (Owner == null)
+				{
+					Success = false;
+					return;
+				}
 				if (Element != null)
 				{
 					E = Element.OwnerDocument.CreateElementNS("DAV:", _self.AppendPrefix("DAV:", "href"));
@@ -347,6 +352,11 @@ namespace SBWebDAVServer
 			if (_self.ACLOptions.FOnReadOwner != null)
 			{
 				_self.ACLOptions.FOnReadOwner(this, URL, ref Owner);
+				if (Owner == null)
+				{
+					Success = false;
+					return;
+				}
 				if (Owner.Groups.Count > 0)
 					if (Element != null)
 					{
