@@ -148,13 +148,15 @@ public partial class TElWebDAVServer : SBBaseClasses.TElTransportControlBase
 					// freed and owned entries are released.
 					if (ace.PrincipalType != default(SBWebDAVCommon.TSBPrincipalType))
 					{
-						// With Invert set, the principal description goes inside DAV:invert
-						// instead of DAV:principal. principalElement holds whichever of the two
-						// was created, so the branches below nest correctly in both cases.
+						// With Invert set, the DAV:principal element is wrapped in DAV:invert.
+						// principalElement always holds the DAV:principal element, so the
+						// branches below nest correctly in both cases.
 						if (ace.Invert)
 						{
-							principalElement = document.CreateElementNS("DAV:", server.AppendPrefix("DAV:", "invert"));
-							aceElement.AppendChild(principalElement);
+							item = document.CreateElementNS("DAV:", server.AppendPrefix("DAV:", "invert"));
+							aceElement.AppendChild(item);
+							principalElement = document.CreateElementNS("DAV:", server.AppendPrefix("DAV:", "principal"));
+							item.AppendChild(principalElement);
 						}
 						else
 						{
