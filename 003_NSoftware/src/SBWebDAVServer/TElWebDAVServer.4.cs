@@ -259,13 +259,13 @@ namespace SBWebDAVServer
             SBXMLCore.TElXMLDOMDocument doc = Element.OwnerDocument;
 
             SBXMLCore.TElXMLDOMElement ct = doc.CreateElementNS("urn:ietf:params:xml:ns:carddav", 
-                AppendPrefix("DAV:", "address-data-type"));
+                AppendPrefix("urn:ietf:params:xml:ns:carddav", "address-data-type"));
             ct.SetAttributeNS("urn:ietf:params:xml:ns:carddav", "content-type", "text/vcard");
             ct.SetAttributeNS("urn:ietf:params:xml:ns:carddav", "version", "3.0");
             Element.AppendChild(ct);
 
             ct = doc.CreateElementNS("urn:ietf:params:xml:ns:carddav", 
-                AppendPrefix("DAV:", "address-data-type"));
+                AppendPrefix("urn:ietf:params:xml:ns:carddav", "address-data-type"));
             ct.SetAttributeNS("urn:ietf:params:xml:ns:carddav", "content-type", "text/vcard");
             ct.SetAttributeNS("urn:ietf:params:xml:ns:carddav", "version", "4.0");
             Element.AppendChild(ct);
