@@ -284,9 +284,9 @@ namespace SBWebDAVServer
                 }
             }
 
-            // Time range takes priority over text match when both are set. A non-empty, defined
-            // filter that carries neither is treated as a malformed request and raises an error
-            // instead of returning a result.
+            // Time range takes priority over text match when both are set. A filter carrying
+            // neither matches once its parameter sub-filters have all held; with no sub-filters
+            // either, it is treated as a malformed request and raises an error.
             if (Filter.TimeRange != null)
             {
                 Result = EvaluateTimeRange(PropList, Filter.TimeRange);
@@ -294,6 +294,10 @@ namespace SBWebDAVServer
             else if (Filter.TextMatch != null)
             {
                 Result = EvaluateTextMatch(PropList, Filter.TextMatch);
+            }
+            else if (Filter.SubFilters.Count > 0)
+            {
+                Result = true;
             }
             else
             {
@@ -448,11 +452,14 @@ namespace SBWebDAVServer
             }
 
             // A missing property matches only when the filter asks for it to be absent; a present
-            // property with no sub-filters matches on existence alone, whatever IsNotDefined
-            // holds.
+            // property fails such a filter, and otherwise with no sub-filters matches on
+            // existence alone.
             SBVCard.TElDirInfoPropertiesList Properties = VCard[SubFilter.Name];
             if (Properties == null)
                 return SubFilter.IsNotDefined;
+
+            if (SubFilter.IsNotDefined)
+                return false;
 
             if (SubFilter.SubFilterCount == 0)
                 return true;
