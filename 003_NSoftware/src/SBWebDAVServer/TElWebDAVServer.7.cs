@@ -378,16 +378,16 @@ namespace SBWebDAVServer
                     Result = SBUtils.__Global.DateTimeCompare(TimeRange.Start, FBDTEnd) <= 0 && SBUtils.__Global.DateTimeCompare(TimeRange.End_, FBDTStart) > 0;
                 else if (HasTrigger)
                 {
-                    // Every FREEBUSY period must overlap the range. The first period that does not
-                    // overlap, or cannot be parsed, ends the check with false. A FREEBUSY list
-                    // with no periods leaves Result false.
+                    // The first FREEBUSY period that overlaps the range ends the check with true.
+                    // A period that cannot be parsed ends the check with false. A FREEBUSY list
+                    // with no periods, or with none overlapping, leaves Result false.
                     for (int i = 0; i <= P.SubPropertyCount - 1; i++)
                     {
                         SubProp = P[i];
                         if (!ParseCalDAVFreeBusyPeriod(SubProp.Value, ref FBDTStart, ref FBDTEnd))
                             return Result;
                         Result = SBUtils.__Global.DateTimeCompare(TimeRange.Start, FBDTEnd) < 0 && SBUtils.__Global.DateTimeCompare(TimeRange.End_, FBDTStart) > 0;
-                        if (!Result)
+                        if (Result)
                             return Result;
                     }
                 }
@@ -481,10 +481,8 @@ namespace SBWebDAVServer
                     return Result;
                 }
 
-                // A trigger relative to START is computed only when the alarm also has its own
-                // DURATION. Without one, a START-relative alarm has no trigger time and does not
-                // match.
-                if (SBStrUtils.__Global.StringEquals(DTPropRelatedType, "START") && HasStart && IsAlarmDuration)
+                // A trigger relative to START is computed from the parent's start.
+                if (SBStrUtils.__Global.StringEquals(DTPropRelatedType, "START") && HasStart)
                 {
                     TriggerDT = CalDAVDurationToDateTime(EventStart, HasDuration, Trg_Weeks, Trg_Days, Trg_Hours, Trg_Min, Trg_Sec);
                 }
@@ -510,9 +508,8 @@ namespace SBWebDAVServer
                 {
                     if (HasDue)
                     {
-                        // For a task related to END, the DUE time is used as the trigger time as
-                        // it stands, with no trigger offset added.
-                        TriggerDT = TaskEnd;
+                        // For a task related to END, the trigger offset is applied to the DUE time.
+                        TriggerDT = CalDAVDurationToDateTime(TaskEnd, HasDuration, Trg_Weeks, Trg_Days, Trg_Hours, Trg_Min, Trg_Sec);
                     }
                     else if (HasStart && IsDuration)
                     {
