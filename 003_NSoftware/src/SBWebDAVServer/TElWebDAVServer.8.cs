@@ -408,6 +408,11 @@ namespace SBWebDAVServer
 					setNode = setNode.FirstChild;
 					while (setNode != null)
 					{
+						if (!(setNode is TElXMLDOMElement))
+						{
+							setNode = setNode.NextSibling;
+							continue;
+						}
 						propObj = _self.GetProperty(setNode.NamespaceURI, setNode.LocalName);
 						// Protected DAV: properties and the three already written above are
 						// skipped. Names with no handler are still added, as null, beside their
