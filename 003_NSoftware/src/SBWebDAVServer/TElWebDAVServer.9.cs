@@ -164,8 +164,12 @@ namespace SBWebDAVServer
 				if (node != null)
 				{
 					node = SBXMLUtils.__Global.FindChildElementByLocalName(node as SBXMLCore.TElXMLDOMElement, "prop");
-					// Assumes set contains a prop element; a set without prop leaves node null
-					// here.
+					// A set without a prop element is answered with 400.
+					if (node == null)
+					{
+						DoStatusCode(400);
+						return;
+					}
 					node = node.FirstChild;
 					for (; node != null; node = node.NextSibling)
 					{
