@@ -432,9 +432,9 @@ namespace SBWebDAVServer
 					TmpH = FFSAdapter.DirectoryRemove(URL);
 				else
 					TmpH = 104448;
-			// Stored properties are removed even when the file or directory delete failed or the
-			// URL did not exist, so the returned code does not tell whether metadata survived.
-			if (DeleteWithProperties)
+			// Stored properties are removed only when the file or directory delete succeeded,
+			// so a resource that still exists keeps its metadata.
+			if (DeleteWithProperties && TmpH == 0)
 			{
 				int Count = PropertiesCount;
 				for (int I = 0; I < Count; I++)
