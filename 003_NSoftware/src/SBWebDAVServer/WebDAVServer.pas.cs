@@ -254,6 +254,8 @@ namespace SBWebDAVServer
 			// This must come before the checks, because the 201 test below is how a rejection is
 			// detected.
 			DoStatusCode(201);
+			try
+			{
 			if (!FSkipData)
 			{
 				TElDirInfoPropertiesList uid;
@@ -430,6 +432,9 @@ namespace SBWebDAVServer
 					SBUtils.__Global.ReleaseArray(ref hash);
 				}
 			}
+			}
+			finally
+			{
 			// The file is closed whether the upload was accepted, rejected or skipped.
 			if (FCurrentFile != null)
 			{
@@ -449,6 +454,7 @@ namespace SBWebDAVServer
 				{
 					FGlobalLockList.Done();
 				}
+			}
 			}
 		}
 
@@ -703,13 +709,12 @@ namespace SBWebDAVServer
 								for (int i = 0; i < entries.Count; i++)
 								{
 									string entryURL;
-									// With infinite depth, the entry's FullName becomes a URL by
-									// itself with a leading slash. With depth one it is joined to
-									// the request URL. For example, request /a and FullName b give
+									// At either depth the entry's FullName is joined to the
+									// request URL. For example, request /a and FullName b give
 									// /a/b, or /a/b/ for a subdirectory.
 									if (depth == SBWebDAVCommon.TSBWebDAVDepth.wddInfinity)
 									{
-										entryURL = SBWebDAVCommon.__Global.URLAddPrefixSlash(SBWebDAVCommon.__Global.URLFixSlashes(entries[i].FullName));
+										entryURL = SBWebDAVCommon.__Global.URLAddPostfixSlash(FCurrentRequest.URL) + SBWebDAVCommon.__Global.URLFixSlashes(entries[i].FullName);
 									}
 									else
 									{
