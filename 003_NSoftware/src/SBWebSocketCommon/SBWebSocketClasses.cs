@@ -335,11 +335,11 @@ namespace SBWebSocketCommon
 				{
 					if ((FList[i] as TElWebSocketExtension).Active)
 					{
+						if (Result.Length > 0)
+							Result += ", ";
 						Result += (FList[i] as TElWebSocketExtension).Name;
 						if ((((FList[i] as TElWebSocketExtension).ParamStr != null) ? (FList[i] as TElWebSocketExtension).ParamStr.Length : 0) > 0)
 							Result = Result + "; " + (FList[i] as TElWebSocketExtension).ParamStr;
-						if (i != FList.Count - 1)
-							Result += ", ";
 					}
 					i++;
 				} while (i != lastIndex);
@@ -426,10 +426,9 @@ namespace SBWebSocketCommon
 			object previousMsg;
 			int lastIndex;
 			lastIndex = FList.Count - 1;
-			i = 0;
-			if (i <= lastIndex)
+			i = lastIndex;
+			if (i >= 0)
 			{
-				lastIndex++;
 				do
 				{
 					if ((FList[i] as TElWebSocketExtension).Active)
@@ -440,8 +439,8 @@ namespace SBWebSocketCommon
 						Result = (TElWebSocketMessage) previousMsg;
 						Result = tmp;
 					}
-					i++;
-				} while (i != lastIndex);
+					i--;
+				} while (i >= 0);
 			}
 			return Result;
 		}
