@@ -73,6 +73,8 @@ namespace SBWebSocketCommon
 
 		protected TSBMsgType FCurrentMsgType;
 
+		private System.Text.Decoder FTextDecoder = new System.Text.UTF8Encoding().GetDecoder();
+
 		protected TSBWSBeforeMsgSendEvent FOnBeforeMsgSend;
 
 		protected TSBWSMsgReceivedEvent FOnMsgReceived;
@@ -136,7 +138,10 @@ namespace SBWebSocketCommon
 		{
 			if (FOnTextData != null)
 			{
-				string S = SBStrUtils.__Global.UTF8ToStr(Buffer);
+				byte[] Data = Buffer != null ? Buffer : new byte[0];
+				char[] Chars = new char[FTextDecoder.GetCharCount(Data, 0, Data.Length, Last)];
+				FTextDecoder.GetChars(Data, 0, Data.Length, Chars, 0, Last);
+				string S = new string(Chars);
 				FOnTextData(this, S, Last);
 			}
 		}
