@@ -146,8 +146,8 @@ namespace SBWinAzureDataStorage
 			Headers = new SBStringList.TElStringList();
 			try
 			{
-				// The copy source is always built without a SAS, even when SourceSAS is set.
-				Headers.Add("x-ms-copy-source: " + _.GetHTTPPrefix() + _.GetResourceURL(true, FAccountName, SourceContainerName, SourceName,  null, "", false));
+				// The copy source address carries SourceSAS when one is set.
+				Headers.Add("x-ms-copy-source: " + _.GetHTTPPrefix() + _.GetResourceURL(true, FAccountName, SourceContainerName, SourceName,  null, SourceSAS, false));
 				if ((LeaseID != null ? LeaseID.Length : 0) > 0)
 					Headers.Add("x-ms-lease-id: " + LeaseID);
 				// When metadata is not preserved, the source's content length is fetched first and
