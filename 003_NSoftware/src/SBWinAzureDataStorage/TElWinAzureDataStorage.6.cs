@@ -273,8 +273,8 @@ namespace SBWinAzureDataStorage
 		}
 
 		/// <summary>
-		/// Range read tied to Obj's handler. DSReadBlock receives Obj and a null read-params
-		/// argument, so the object supplies the name. readParams is built here, and its properties
+		/// Range read tied to Obj's handler. DSReadBlock receives Obj together with the read-params
+		/// argument. readParams is built here, and its properties
 		/// are what get copied to the ref outputs.
 		/// </summary>
 		public void ReadBlock(TElWinAzureDataStorageObject Obj, Stream Strm, Int64 Offset, Int64 Size, ref Int64 Read, TSBWinAzureObjectAccessCondition Condition,
@@ -293,7 +293,7 @@ namespace SBWinAzureDataStorage
 			{
 				// Obj's handler goes in through the ref, and DSReadBlock may return a replacement
 				// through it.
-				DSReadBlock(Offset, Size, Strm, ref Read, Obj, null, ref oldHandler);
+				DSReadBlock(Offset, Size, Strm, ref Read, Obj, readParams, ref oldHandler);
 				// Adopt a replacement handler: free the previous one first, then store the new
 				// one. Nothing is freed when the same instance is returned.
 				if (oldHandler != null && oldHandler != Obj.FHandler)
@@ -334,7 +334,7 @@ namespace SBWinAzureDataStorage
 			readParams = new TElWinAzureObjectReadParams(Obj.ContainerName, Obj.Name, Condition, DateTime, ETag, SeqNum, Headers, Metadata);
 			try
 			{
-				DSReadBlock(Offset, Size, Strm, ref Read, Obj, null, ref oldHandler);
+				DSReadBlock(Offset, Size, Strm, ref Read, Obj, readParams, ref oldHandler);
 				// Same ownership rule as the other object reads: Obj keeps exactly one handler,
 				// and a replaced handler is freed.
 				if (oldHandler != null && oldHandler != Obj.FHandler)
@@ -466,8 +466,8 @@ namespace SBWinAzureDataStorage
 		}
 
 		/// <summary>
-		/// Object range read with a shared access signature. The signature goes only into
-		/// readParams, and DSReadBlock receives Obj with a null params argument.
+		/// Object range read with a shared access signature. The signature goes into
+		/// readParams, and DSReadBlock receives Obj together with readParams.
 		/// </summary>
 		public void ReadBlock(TElWinAzureDataStorageObject Obj, String SharedAccessSignature, Stream Strm, Int64 Offset, Int64 Size, ref Int64 Read, TSBWinAzureObjectAccessCondition Condition,
 			DateTime DateTime, String ETag, Int64 SeqNum, SBStringList.TElStringList Metadata, SBStringList.TElStringList Headers, ref String ObjContentType, ref String ObjContentEncoding,
@@ -484,7 +484,7 @@ namespace SBWinAzureDataStorage
 			try
 			{
 				// The handler comes back through the ref, and the swap below applies.
-				DSReadBlock(Offset, Size, Strm, ref Read, Obj, null, ref oldHandler);
+				DSReadBlock(Offset, Size, Strm, ref Read, Obj, readParams, ref oldHandler);
 				if (oldHandler != null && oldHandler != Obj.FHandler)
 				{
 					if (Obj.FHandler != null)
@@ -523,7 +523,7 @@ namespace SBWinAzureDataStorage
 			readParams = new TElWinAzureObjectReadParams(Obj.ContainerName, Obj.Name, SharedAccessSignature, Condition, DateTime, ETag, SeqNum, Headers, Metadata);
 			try
 			{
-				DSReadBlock(Offset, Size, Strm, ref Read, Obj, null, ref oldHandler);
+				DSReadBlock(Offset, Size, Strm, ref Read, Obj, readParams, ref oldHandler);
 				if (oldHandler != null && oldHandler != Obj.FHandler)
 				{
 					if (Obj.FHandler != null)
