@@ -208,6 +208,8 @@ namespace SBWinCertStorage
             if (FStorageType != Value)
             {
                 FStorageType = Value;
+                if (FStorageType == TSBStorageType.stMemory)
+                    ClearInfo();
                 if (FStores.Count > 0 || FStorageType == TSBStorageType.stMemory)
                     HandleStoresChange(null);
             }
@@ -280,11 +282,21 @@ namespace SBWinCertStorage
                     {
                         // update certificate list without storage reopen
                         hStore = FSystemStoresCtx[0];
-                        // Because the memory path skips ClearInfo, the lists still hold the old
-                        // contexts here. Re-enumerating appends to them.
+                        // Because the memory path skips ClearInfo, the old contexts and wrappers
+                        // are freed here before the store is enumerated again.
                         if (hStore != IntPtr.Zero)
                         {
                             newStore = false;
+                            for (i = FList.Count - 1; i >= 0; i--)
+                            {
+                                if (FList[i] != null)
+                                    ((TElX509Certificate)FList[i]).Free();
+                                if (FCtxList[i] != null)
+                                    CertFreeCertificateContext((IntPtr)FCtxList[i]);
+                            }
+                            FList.Clear();
+                            FCtxList.Clear();
+                            FStoreIndexes.Clear();
                             Ctx = CertEnumCertificatesInStore(hStore, IntPtr.Zero);
                             // CertEnumCertificatesInStore frees the previous context it is passed.
                             // Each context is therefore duplicated before being kept, and the
@@ -1478,7 +1490,7 @@ namespace SBWinCertStorage
                             }
                             k++;
                         }
-                        if (k == storeIdx)
+                        if (result.StorageName.Length > 0)
                             break;
                     }
                 }
@@ -1824,11 +1836,11 @@ namespace SBWinCertStorage
             UInt32 dummy;
             String curContName = null;
             Prov2 = IntPtr.Zero;
-            lProvName = MetaClass.Instance.GetProviderString(FProvider);
-            if (FProvider == TSBStorageProviderType.ptDefault)
+            lProvName = MetaClass.Instance.GetProviderString(ProvType);
+            if (ProvType == TSBStorageProviderType.ptDefault)
                 ProvType2 = 1;
             else
-                ProvType2 = MetaClass.Instance.GetProviderType(FProvider, 0);
+                ProvType2 = MetaClass.Instance.GetProviderType(ProvType, 0);
             if ((lProvName == null) || (lProvName.Length == 0))
                 lProvName = null;
 
@@ -1920,6 +1932,8 @@ namespace SBWinCertStorage
                         break;
                 }
                 ProvNamePointer = MetaClass.Instance.GetProviderString(FProvider);
+                if ((ProvNamePointer == null) || (ProvNamePointer.Length == 0))
+                    ProvNamePointer = null;
                 provType = MetaClass.Instance.GetProviderType(FProvider, 0);
                 if (CryptAcquireContext(ref hProv, ContainerName, ProvNamePointer, provType,
                     16 | flags) == 0)
