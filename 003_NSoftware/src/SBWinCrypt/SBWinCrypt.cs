@@ -266,7 +266,9 @@ namespace SBWinCrypt
   /// Each CNG delegate returns a status code in which zero means success.
   /// </summary>
   internal delegate uint TSBNCryptCreatePersistedKey(System.IntPtr hProvider, ref System.IntPtr phKey,
-    string pszAlgId, string pszKeyName, uint dwLegacyKeySpec, uint dwFlags);
+    [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPWStr)] string pszAlgId,
+    [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPWStr)] string pszKeyName,
+    uint dwLegacyKeySpec, uint dwFlags);
 
 
   /// <summary>
