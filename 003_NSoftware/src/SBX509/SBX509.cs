@@ -421,7 +421,8 @@ namespace SBX509
           {
             Reason = (Reason & (~__Global.vrInvalidSignature));
             Reason = (Reason & (~__Global.vrUnknownCA));
-            Result = TSBCertificateValidity.cvOk;
+            if (Result != TSBCertificateValidity.cvInvalid)
+              Result = TSBCertificateValidity.cvOk;
           }
           else
           {
@@ -434,7 +435,7 @@ namespace SBX509
         }
         else if (Cert.SelfSigned)
         {
-          if (Result != TSBCertificateValidity.cvStorageError)
+          if ((Result != TSBCertificateValidity.cvStorageError) && (Result != TSBCertificateValidity.cvInvalid))
           {
             // ...self-signed certificate...
             Result = TSBCertificateValidity.cvSelfSigned;
