@@ -216,10 +216,9 @@ namespace SBX509
 			Byte[] buf = null;
 			int result;
 
-			// This branch uses the whole stream length and ignores Stream.Position, unlike the
-			// other stream loaders.
+			// This branch reads from Stream.Position to the end, like the other stream loaders.
 			if (Count == 0)
-				Count = (int)Stream.Length;
+				Count = (int)(Stream.Length - Stream.Position);
 			SBUtils.__Global.SetLength(ref buf, Count);
 			Stream.Read(buf, 0, Count);
 			result = LoadKeyFromBufferMS(buf);
