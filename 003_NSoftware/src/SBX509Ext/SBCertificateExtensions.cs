@@ -361,10 +361,9 @@ namespace SBX509Ext
 			// "example.com" matches "a.example.com" but not "badexample.com".
 			string DNSNameTpl2 = "." + DNSNameTpl;
 #line 519 "SBCertificateExtensions.pas"
-			// The exact comparison uses the two-argument StringEquals, while the suffix comparison
-			// passes true; casing can therefore affect the exact match and the suffix match
-			// differently.
-			result = SBStrUtils.__Global.StringEquals(DNSNameTpl, DNSName) || SBStrUtils.__Global.StringEndsWith(DNSName, DNSNameTpl2, true);
+			// Both the exact comparison and the suffix comparison pass true, so casing is ignored
+			// in each.
+			result = SBStrUtils.__Global.StringEquals(DNSNameTpl, DNSName, true) || SBStrUtils.__Global.StringEndsWith(DNSName, DNSNameTpl2, true);
 			
 #line 521 "SBCertificateExtensions.pas"
 			return result;
