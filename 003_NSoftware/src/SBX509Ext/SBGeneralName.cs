@@ -185,7 +185,7 @@ public class TElGeneralName : TSBDisposableBase
 				result = (CompareContent(OtherName.OID, Other.OtherName.OID) && CompareContent(OtherName.Value, Other.OtherName.Value));
 				break;
 			case TSBGeneralName.gnPermanentIdentifier:
-				result = ((PermanentIdentifier.Assigner == Other.PermanentIdentifier.Assigner) && (PermanentIdentifier.PermanentIdentifier == Other.PermanentIdentifier.PermanentIdentifier));
+				result = (CompareContent(PermanentIdentifier.Assigner, Other.PermanentIdentifier.Assigner) && CompareContent(PermanentIdentifier.PermanentIdentifier, Other.PermanentIdentifier.PermanentIdentifier));
 				break;
 			}
 		}
