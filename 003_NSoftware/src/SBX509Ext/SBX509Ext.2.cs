@@ -172,11 +172,10 @@ public class TElSubjectDirectoryAttributesExtension : TElCustomExtension
 									SBUtils.__Global.SetLength(ref content, len);
 									tv.GetField(j).SaveToBuffer(ref content, ref len);
 									SBUtils.__Global.SetLength(ref content, len);
-									// Values are added to the attribute at index i, the position
-									// in the outer sequence, not FAttributes.Count - 1; the two
-									// only agree while every earlier element was accepted, because
-									// skipped elements still advance i.
-									FAttributes.get_Values(i).Add(content);
+									// Values are added to the attribute just stored, at
+									// FAttributes.Count - 1, not at index i, because skipped
+									// elements still advance i.
+									FAttributes.get_Values(FAttributes.Count - 1).Add(content);
 								}
 							}
 						}					
