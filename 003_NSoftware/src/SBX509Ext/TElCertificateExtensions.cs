@@ -488,14 +488,15 @@ namespace SBX509Ext
 		}
 
 		/// <summary>
-		/// Copies only the value and the OID. Dest is cleared first so nothing else it held
-		/// remains.
+		/// Copies only the value, the OID and the critical flag. Dest is cleared first so nothing
+		/// else it held remains.
 		/// </summary>
 		private static void Copy(TElCustomExtension Src, TElCustomExtension Dest)
 		{
 			Dest.Clear();
 			Dest.SetValue(Src.GetValue());
 			Dest.SetOID(Src.GetOID());
+			Dest.Critical = Src.Critical;
 		}
 	}
 }
