@@ -410,8 +410,10 @@ namespace SBXMLAdES
 				{
                     if (SBBaseClasses.__Global.DefaultExceptionHandler(E, ""))
 						throw;
+					return result;
 				}
 			}
+			result = true;
 			return result;
 		}
 		
