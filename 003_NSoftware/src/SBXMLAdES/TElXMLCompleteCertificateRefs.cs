@@ -53,12 +53,12 @@ namespace SBXMLAdES
 				return typeof(TElXMLCompleteCertificateRefs);
 			}
 
-			public System.Object @new(short AVersion)
+			public override System.Object @new(short AVersion)
 			{
 				return new TElXMLCompleteCertificateRefs(AVersion);
 			}
 
-			public System.Object @new(short AVersion, System.String AName)
+			public override System.Object @new(short AVersion, System.String AName)
 			{
 				return new TElXMLCompleteCertificateRefs(AVersion, AName);
 			}
