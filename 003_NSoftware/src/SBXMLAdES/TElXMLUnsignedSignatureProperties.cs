@@ -793,6 +793,25 @@ namespace SBXMLAdES {
 					} while (i++ != stop5);
 				}
 			}
+			if (FArchiveTimestampsV141 != null) {
+				int stop6 = FArchiveTimestampsV141.Count - 1;
+				i = 0;
+				if (i <= stop6) {
+					do {
+						FArchiveTimestampsV141[i].FName = "ArchiveTimeStamp";
+						TElXMLCustomFormatter.AppendElement(Formatter, result, FArchiveTimestampsV141[i], Document);
+					} while (i++ != stop6);
+				}
+			}
+			if (FTimeStampValidationDataList != null) {
+				int stop7 = FTimeStampValidationDataList.Count - 1;
+				i = 0;
+				if (i <= stop7) {
+					do {
+						TElXMLCustomFormatter.AppendElement(Formatter, result, FTimeStampValidationDataList[i], Document);
+					} while (i++ != stop7);
+				}
+			}
 			return result;
 		}
 
