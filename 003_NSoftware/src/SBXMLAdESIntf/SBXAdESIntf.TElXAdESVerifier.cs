@@ -183,8 +183,8 @@ namespace SBXMLAdESIntf
 			}
 
 			if (!ssp.IsEmpty() &&
-				((!ssp.SigningCertificateV2.IsEmpty()) || (FProductionPlaceV2 != null))
-				&& (FSignerRoleV2 != null))
+				((!ssp.SigningCertificateV2.IsEmpty()) || (!FProductionPlaceV2.IsEmpty())
+				|| (!FSignerRoleV2.IsEmpty())))
 			{
 				FXAdESForm = SBXMLAdES.__Global.XAdESFormToExtendedForm(FXAdESForm);
 				
@@ -848,7 +848,7 @@ namespace SBXMLAdESIntf
 				throw new EElXMLAdESError(726285, "QualifyingProperties object not found (or signature is not calculated).");
 
 			int tstampIndex = AddUnsignedPropertiesTimestamp(ATSPClient,
-				TimestampArchive, Formatter);
+				TimestampArchiveV141, Formatter);
 
 			return tstampIndex;
 		}
