@@ -211,14 +211,14 @@ namespace SBXMLAdESIntf
             }
 
             unpropList = new ArrayList();
-            // An odd ID above 1 also covers earlier timestamps. ID 3 takes the earlier SigAndRefs
-            // timestamps, while 0x7, 0x27 and 0x41 take the SignatureTimeStamps.
+            // An odd ID above 1 also covers earlier timestamps. IDs 3, 0x7, 0x27 and 0x41 all
+            // take the SignatureTimeStamps.
             if (((TimestampID & 0x1) > 0) && (TimestampID > 1))
             {
-                int stop = (TimestampID == 3) ? (int) (UnsignedSigProp.SigAndRefsTimestamps.Count - 1) : (int) (UnsignedSigProp.SignatureTimestamps.Count - 1);
+                int stop = (int) (UnsignedSigProp.SignatureTimestamps.Count - 1);
                 for (index = 0; index <= stop; index++)
                 {
-                    temp = (TimestampID == 3) ? UnsignedSigProp.SigAndRefsTimestamps[index].XMLElement : UnsignedSigProp.SignatureTimestamps[index].XMLElement;
+                    temp = UnsignedSigProp.SignatureTimestamps[index].XMLElement;
                     if ((temp != null) && (temp.RelativeIndex < tsIndex))
                     {
                         unpropList.Add(temp);
@@ -910,7 +910,7 @@ namespace SBXMLAdESIntf
             }
 
             #endregion
-            result = TSBXAdESValidity.xsvValid;
+            result = TSBXAdESValidity.xsvIncomplete;
             LoadPKICache();
 
             TElMemoryCertStorage tmpCertStorage = new TElMemoryCertStorage(null);
