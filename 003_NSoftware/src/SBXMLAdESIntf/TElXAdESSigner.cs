@@ -98,10 +98,10 @@ namespace SBXMLAdESIntf
           }
           SelfRef.DoBeforeSaveUnsignedProperty(TimestampProp);
           // If the last child is a text node (type 3), the timestamp goes before it so trailing
-          // whitespace stays at the end of the element. This branch dereferences Node without a
-          // null check, unlike the case below.
+          // whitespace stays at the end of the element. An element with no children has no last
+          // child, so the timestamp is then appended.
           Node = FQualifyingProperties.SignedProperties.SignedDataObjectProperties.XMLElement.LastChild;
-          if (Node.NodeType == 3)
+          if (Node != null && Node.NodeType == 3)
             SBXMLCore.TElXMLCustomFormatter.InsertBefore(Formatter, FQualifyingProperties.SignedProperties.SignedDataObjectProperties.XMLElement, Node, TimestampProp, Doc);
           else
             SBXMLCore.TElXMLCustomFormatter.AppendElement(Formatter, FQualifyingProperties.SignedProperties.SignedDataObjectProperties.XMLElement, TimestampProp, Doc);
@@ -134,7 +134,7 @@ namespace SBXMLAdESIntf
           }
           SelfRef.DoBeforeSaveUnsignedProperty(TimestampProp_v1_2_2);
           Node = FQualifyingProperties.SignedProperties.SignedDataObjectProperties.XMLElement.LastChild;
-          if (Node.NodeType == 3)
+          if (Node != null && Node.NodeType == 3)
             SBXMLCore.TElXMLCustomFormatter.InsertBefore(Formatter, FQualifyingProperties.SignedProperties.SignedDataObjectProperties.XMLElement, Node, TimestampProp_v1_2_2, Doc);
           else
             SBXMLCore.TElXMLCustomFormatter.AppendElement(Formatter, FQualifyingProperties.SignedProperties.SignedDataObjectProperties.XMLElement, TimestampProp_v1_2_2, Doc);
