@@ -287,10 +287,16 @@ namespace SBXMLCharsets
 				fPosition = Offset;
 				result = Offset;
 			}
+			else if (Origin == System.IO.SeekOrigin.Current)
+			{
+				fPosition = fPosition + Offset;
+				result = fPosition;
+			}
 			else
 			{
 				// Other origins are resolved by fStream, so they move its position, and the result
 				// becomes the new logical position.
+				Flush();
 				result = fStream.Seek(Offset, Origin);
 				fPosition = result;
 			}
