@@ -694,7 +694,7 @@ namespace SBXMLCore
 			// NewChild is placed before OldChild first, then OldChild is removed and freed; a null
 			// OldChild just appends NewChild.
 			InsertBefore(NewChild, OldChild);
-			if (OldChild != null)
+			if (OldChild != null && OldChild != NewChild)
 				RemoveChild(OldChild);
 			TElXMLDOMNode Result = NewChild;
 			return Result;
