@@ -1590,7 +1590,7 @@ namespace SBXMLCore
 			for (int stop27 = fAttributes.Count - 1, i27 = 0; i27 <= stop27; i27 += 1)
 			{
 				a = fAttributes.get_ItemDefault(i27) as TElXMLDOMAttr;
-				if (a.NamespaceURI == aNSURI && a.NodeName == aName)
+				if (a.NamespaceURI == aNSURI && a.NodeName == ((aName == "xmlns") ? "xmlns:" : aName))
 				{
 				    a.NodeValue = aValue;
 				    if (a.Prefix == "xmlns" && ((a.fNodeName != null) ? a.fNodeName.Length : 0) == 0)
