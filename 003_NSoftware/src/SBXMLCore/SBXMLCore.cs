@@ -421,7 +421,7 @@ public abstract class TElXMLDOMCharacterData : TElXMLDOMNode
         if (((ofs > Length)) || ((Length < 0)))
             throw new EXMLDOMIndexSize(725054, "CharacterData.InsertData");
         fNodeValue = SBStrUtils.__Global.StringSubstring(fNodeValue, 0, ofs) +
-          arg + SBStrUtils.__Global.StringSubstring(fNodeValue, ofs + 1);
+          arg + SBStrUtils.__Global.StringSubstring(fNodeValue, ofs);
     }
 
     public void DeleteData(int ofs, int len)
@@ -429,7 +429,7 @@ public abstract class TElXMLDOMCharacterData : TElXMLDOMNode
         if (ofs > Length)
             throw new EXMLDOMIndexSize(725054, "CharacterData.DeleteData");
         fNodeValue = SBStrUtils.__Global.StringSubstring(fNodeValue, 0, ofs) +
-          SBStrUtils.__Global.StringSubstring(fNodeValue, ofs + len + 1, Length);
+          SBStrUtils.__Global.StringSubstring(fNodeValue, ofs + len, Length);
     }
 
     public void ReplaceData(int ofs, int len, string arg)
@@ -595,6 +595,9 @@ public class TElXMLDOMNamedNodeMap : SBLists.ArrayList, IDisposable, SBBaseClass
                         {
                             Result = this[Index];
                             Result.fParentNode = null;
+                            RemoveAt(Index);
+                            for (int J = Index; J < Count; J++)
+                                this[J].fRelativeIndex -= 1;
                             return Result;
                         }
                         ++Index;
@@ -698,6 +701,9 @@ public class TElXMLDOMNamedNodeMap : SBLists.ArrayList, IDisposable, SBBaseClass
                         {
                             Result = this[Index];
                             Result.fParentNode = null;
+                            RemoveAt(Index);
+                            for (int J = Index; J < Count; J++)
+                                this[J].fRelativeIndex -= 1;
                             return Result;
                         }
                         ++Index;
