@@ -206,8 +206,7 @@ namespace SBXMLCore
         }
 
         /// <summary>
-        /// Only canonical and C14N output keep the parsed quote character; every other mode writes
-        /// double quotes on both sides.
+        /// Every mode, including canonical and C14N output, writes double quotes on both sides.
         /// </summary>
         protected internal override void InternalSaveToStream(short aMethod)
         {
@@ -231,7 +230,7 @@ namespace SBXMLCore
             if ((aMethod == (short)TXMLSavingMode.smCanonical) || (aMethod == (short)TXMLSavingMode.smC14N))
             {
                 oThis.Parser().Write('=');
-                oThis.Parser().Write(fQuote);
+                oThis.Parser().Write('\"');
             }
             else
             {
@@ -249,7 +248,7 @@ namespace SBXMLCore
             }
 
             if ((aMethod == (short)TXMLSavingMode.smCanonical) || (aMethod == (short)TXMLSavingMode.smC14N))
-                oThis.Parser().Write(fQuote);
+                oThis.Parser().Write('\"');
             else
                 oThis.Parser().Write('\"');
         }
@@ -306,8 +305,8 @@ namespace SBXMLCore
         }
 
         /// <summary>
-        /// Marks the attribute as specified and puts the new text in place of the first child only;
-        /// any further children stay after it and are still joined by GetNodeValue.
+        /// Marks the attribute as specified and puts the new text in place of all existing
+        /// children.
         /// </summary>
         protected internal override void SetNodeValue(string aValue)
         {
@@ -318,7 +317,11 @@ namespace SBXMLCore
             // references.
             textNode.fNodeValue = aValue;
             if (fFirstChild != null)
+            {
                 ReplaceChild(textNode, fFirstChild);
+                while (textNode.NextSibling != null)
+                    RemoveChild(textNode.NextSibling);
+            }
             else
                 AppendChild(textNode);
         }
