@@ -316,12 +316,14 @@ namespace SBXMLCore
 							Parser().RaiseExc("TElXMLDOMDocumentType: entity value or external ID expected");
 						}
 						Parser().SkipBlank();
-						Parser().ExpectString("NDATA");
-						Parser().SkipBlank();
-						if (!(Parser().GetNMtok(ref vstr)))
-							Parser().RaiseExc("TElXMLDOMDocumentType: NDATA value expected");
-						
-						ent.fNotationName = vstr;
+						if (Parser().CheckFor("NDATA"))
+						{
+							Parser().SkipBlank();
+							if (!(Parser().GetNMtok(ref vstr)))
+								Parser().RaiseExc("TElXMLDOMDocumentType: NDATA value expected");
+							
+							ent.fNotationName = vstr;
+						}
 					}
 				}
 				Parser().SkipBlank();
