@@ -214,7 +214,7 @@ public class TElXMLDecryptionTransform : TElXMLCustomDecryptionTransform
 							do
 							{
 								loc_decryptedData = DecryptXML((TElXMLDOMElement) (loc_EncryptedDataElements[k]));
-								if (loc_EncryptedDataElements[k] == decryptedDataSet[j])
+								if (loc_EncryptedDataElements[k] == decryptedData[j])
 								{
 									if (decryptedData.Length == 0)
 									{
