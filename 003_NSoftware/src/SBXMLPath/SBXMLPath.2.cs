@@ -926,7 +926,7 @@ namespace SBXMLPath {
                 return Result;
             if ( sQuery[ 0 ] != '$' )
                 return Result;
-            Prefix = TElXPathNode.GetNCName( sQuery, ref sQuery );
+            Prefix = TElXPathNode.GetNCName( __Global.XElCopy( sQuery, 1, __Global.ElLength( sQuery ) - 1 ), ref sQuery );
             if ( __Global.ElLength( Prefix ) == 0 )
                 return Result;
             if ( __Global.ElLength( sQuery ) > 0 )
