@@ -64,8 +64,9 @@ TElXPathNode lpNode;
 		// follows it.
 		if (sQuery[0] == ':')
 		{
+			sQuery = __Global.XElCopy(sQuery, 1, __Global.ElLength(sQuery) - 1);
 			LocalPart = TElXPathNode.GetNCName(sQuery, ref sQuery);
-			if (__Global.ElLength(LocalPart) == 0)
+			if (__Global.ElLength(LocalPart) == 0 || __Global.ElLength(sQuery) == 0)
 			{
 				return null;
 			}
