@@ -85,14 +85,14 @@ namespace SBXMLPath
 
 			if (__Global.ElLength(m_sFraction) > 0)
 			{
-				Result = StrToInt(m_sFraction);
+				Result = double.Parse(m_sFraction, System.Globalization.CultureInfo.InvariantCulture);
 				i = __Global.ElLength(m_sFraction) - 1;
 				for (int _i = 0; _i <= i; _i++)
 					Result = Result / 10;
 			}
 
 			if (__Global.ElLength(m_sInt) > 0)
-				Result = Result + StrToInt(m_sInt);
+				Result = Result + double.Parse(m_sInt, System.Globalization.CultureInfo.InvariantCulture);
 
 			if (m_bIsNegatif)
 				Result = -Result;
@@ -108,6 +108,7 @@ namespace SBXMLPath
 		{
 			long lPos;
 
+			m_bIsNaN = double.IsNaN(Value);
 			m_bIsNegatif = Value < 0;
 			if (m_bIsNegatif == true)
 				Value = Value * -1;
