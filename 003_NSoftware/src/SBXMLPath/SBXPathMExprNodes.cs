@@ -606,7 +606,7 @@ namespace SBXMLPath
 						// and must lie at bracket depth zero, so names like "band" or "andy" stay
 						// intact.
 						if((i - iLastOperationType + 1 > 2)&&
-							(i < ElLength(sQuery) - 2)&&
+							(i < ElLength(sQuery) - 3)&&
 							(sQuery[i + 1] == 'n')&&
 							(sQuery[i + 2] == 'd')&&
 							((sQuery[i - 1] == ' ')||(sQuery[i - 1] == ')'))&&
