@@ -84,7 +84,7 @@ namespace SBXMLPath
                                     // The first top-level opening bracket separates the primary
                                     // expression from its predicates. Brackets inside parentheses
                                     // belong to the primary expression.
-                                    if ((iBrackets == 0) && (iLevel == 1)) // iLevel = 1, since predicates are not allowed within PrimaryExpr, while FilterExpr allows them.
+                                    if ((iBrackets == 0) && (iLevel == 1) && object.ReferenceEquals(sPrimaryExpr, null)) // iLevel = 1, since predicates are not allowed within PrimaryExpr, while FilterExpr allows them.
                                     {
                                         sPrimaryExpr = CutSpaceTail(__Global.XElCopy(sQuery, 0, iIndex - (0)));
                                     }
