@@ -51,12 +51,12 @@ public class TElPathExprNode	: TElXPathNode
 				Result = node2;
 			else if (sArgs[0] == '/')
 			{
-				// After "//" one slash is dropped and the rest parses as a relative path; a single
-				// slash after a non-parenthesised filter becomes a descendant-or-self step.
-				if (sArgs[1] == '/')
-					sArgs = __Global.XElCopy(sArgs,1,__Global.ElLength(sArgs) - 1);
+				// After "//" both slashes are replaced by a descendant-or-self step; after a single
+				// slash the rest parses as a relative path.
+				if ((__Global.ElLength(sArgs) > 1) && (sArgs[1] == '/'))
+					sArgs = "descendant-or-self::node()/" + __Global.XElCopy(sArgs,2,__Global.ElLength(sArgs) - 2);
 				else if (((node2) as TElXPathNode).m_iNodeType != TXPATH_NODE_TYPE.xnt_ParenthesisExpr)
-					sArgs = "descendant-or-self::node()" + __Global.XElCopy(sArgs,1,__Global.ElLength(sArgs) - 1);
+					sArgs = __Global.XElCopy(sArgs,1,__Global.ElLength(sArgs) - 1);
 				else 
                     sArgs = __Global.XElCopy(sArgs,1,__Global.ElLength(sArgs) - 1);
 
