@@ -140,14 +140,6 @@ namespace SBXMLPath
             for (i = 0; i <= (m_listChilds.Count - 1); i++)
             {
                 l = Res;
-                // Intermediate lists belong to this method and are freed here; the caller's input
-                // list is never freed.
-                if (!Object.ReferenceEquals(Res, List))
-                {
-                    jt1 = Res;
-                    SBUtils.__Global.FreeAndNil(ref jt1);
-                    Res = (ArrayList)jt1;
-                }
                 Res = new ArrayList();
                 for (a = 0; a <= l.Count - 1; a++)
                 {
@@ -277,6 +269,14 @@ namespace SBXMLPath
                             // does not silently skip it.
                             throw new EElXMLPathError(725082, "Invalid node type");
                     }
+                }
+                // Intermediate lists belong to this method and are freed here; the caller's input
+                // list is never freed.
+                if (!Object.ReferenceEquals(l, List))
+                {
+                    jt1 = l;
+                    SBUtils.__Global.FreeAndNil(ref jt1);
+                    l = (ArrayList)jt1;
                 }
             }
             // With no conditions the caller's own list is returned unchanged.
