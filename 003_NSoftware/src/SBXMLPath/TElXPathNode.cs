@@ -719,11 +719,12 @@ public class TElXPathNode : SBBaseClasses.TSBDisposableBase
     while (i < List.Count)
     {
         node = List[i] as SBXMLCore.TElXMLDOMNode;
-        // Compound nodes already built by an earlier pass are kept as they are. The shared
-        // RemoveAt below does not remove them, because i has already moved past them.
+        // Compound nodes already built by an earlier pass are kept as they are. The loop moves
+        // past them and skips the shared RemoveAt below.
         if (node.NodeType == COMPOUND_TEXT_NODE)
         {
             i++;
+            continue;
         }
         else
         if (node.NodeType != TEXT_NODE && node.NodeType != CDATA_SECTION_NODE && node.NodeType != ENTITY_REFERENCE_NODE)
@@ -1084,8 +1085,7 @@ public class TElXPathNode : SBBaseClasses.TSBDisposableBase
   }
   
   /// <summary>
-  /// A non-empty node set becomes the boolean string for whether the first node has a non-empty
-  /// value, not the node's text itself.
+  /// A non-empty node set becomes the string value of its first node.
   /// </summary>
   protected internal TElString string_func(SBLists.ArrayList Value)
   {
@@ -1093,7 +1093,7 @@ public class TElXPathNode : SBBaseClasses.TSBDisposableBase
     
     if (Value.Count > 0)
     {
-        res.m_sValue = SBConstants.__Global.BooleanStrings[__Global.ElLength(__Global.XGetNodeValue(Value[0] as SBXMLCore.TElXMLDOMNode)) > 0 == true ? 1 : 0];
+        res.m_sValue = __Global.XGetNodeValue(Value[0] as SBXMLCore.TElXMLDOMNode);
     }
     else
     {
@@ -2098,6 +2098,7 @@ public class TElXPathNode : SBBaseClasses.TSBDisposableBase
     switch (this.m_iNodeType)
     {
         case tnFilterExpr:
+        case tnPathExpr:
         case tnAbsoluteLocationPath:
         case tnRelativeLocationPath:
         case tnUnionExpr:
@@ -2117,7 +2118,7 @@ public class TElXPathNode : SBBaseClasses.TSBDisposableBase
         case tnEqualityExpr:
         case tnRelationalExpr:
             iType = XPATH_BOOLEAN;
-            Boolean = this.GetResultBoolean(Context, List);
+            Boolean = this.GetResultBoolean(Context, InList);
             break;
         case tnNumber:
         case tnAdditiveExpr:
