@@ -28,6 +28,8 @@ namespace SBXMLSAMLCore
 			SBUtils.__Global.ReleaseString(ref FRecipient);
 			SBUtils.__Global.ReleaseString(ref FInResponseTo);
 			SBUtils.__Global.ReleaseString(ref FAddress);
+			FNotBefore = SBUtils.__Global.EmptyDateTime();
+			FNotOnOrAfter = SBUtils.__Global.EmptyDateTime();
 		}
 		
 		protected TElXMLCustomElement GetArbitraryElement(int Index)
@@ -160,10 +162,11 @@ namespace SBXMLSAMLCore
 						len = 0;
 					}
 					// Only attributes with a non-empty namespace outside the SAML 2.0 assertion
-					// namespace are kept as extension attributes. Unqualified attributes such as
+					// namespace, other than xsi:type read above, are kept as extension attributes. Unqualified attributes such as
 					// Recipient or Address are read above and never land here, so they are not
 					// written twice on save.
-					if ((len > 0) && (!(attrsList.get_ItemDefault(i).NamespaceURI == "urn:oasis:names:tc:SAML:2.0:assertion"))) {
+					if ((len > 0) && (!(attrsList.get_ItemDefault(i).NamespaceURI == "urn:oasis:names:tc:SAML:2.0:assertion"))
+						&& !((attrsList.get_ItemDefault(i).NamespaceURI == "http://www.w3.org/2001/XMLSchema-instance") && (attrsList.get_ItemDefault(i).LocalName == "type"))) {
 						// Each attribute is deep-cloned rather than referenced, so the stored copy
 						// stays usable after the source document changes.
 						node = attrsList.get_ItemDefault(i).CloneNode(true);
