@@ -44,7 +44,7 @@ namespace SBXMLSAMLCore
 			SBUtils.__Global.FreeAndNil(ref Obj);
 			FAdvice = (TElSAMLAdviceElement)Obj;
 			FSigned = false;
-			SBUtils.__Global.ReleaseString(ref FVersion);
+			FVersion = "2.0";
 			SBUtils.__Global.ReleaseString(ref FID);
 			// Statements are owned by this assertion and freed here, so an object passed to
 			// AddStatement must not be freed by the caller.
