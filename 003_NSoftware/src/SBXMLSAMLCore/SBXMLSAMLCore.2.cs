@@ -469,9 +469,12 @@ namespace SBXMLSAMLCore
 			for (int stop = Element.Attributes.Count - 1, i = 0x0; i <= stop; ++i)
 			{
 				// Extra attributes are cloned, so they stay valid apart from the source element.
-				// Unprefixed attributes such as Name also have a namespace that is not the
-				// assertion one, so they are kept here as well.
-				if (Element.Attributes[i].NamespaceURI != __Global.xmlSAMLAssertionNamespace)
+				// The unprefixed Name, NameFormat and FriendlyName are held in their own fields
+				// and are not kept here.
+				if ((Element.Attributes[i].NamespaceURI != __Global.xmlSAMLAssertionNamespace) &&
+					(Element.Attributes[i].NodeName != "Name") &&
+					(Element.Attributes[i].NodeName != "NameFormat") &&
+					(Element.Attributes[i].NodeName != "FriendlyName"))
 					FArbitraryAttributes.Add(Element.Attributes[i].CloneNode(true));
 			}
 			TElXMLNodeSet nodeSet = null;
@@ -873,7 +876,18 @@ namespace SBXMLSAMLCore
 			// Name and values are filled from the decrypted element only when decryption
 			// succeeded. Otherwise the attribute stays empty.
 			if (FEncryptedElement.Decrypted)
-				base.LoadFromXML(FEncryptedElement.XMLElement);
+			{
+				TElSAMLEncryptedElement enc = FEncryptedElement;
+				FEncryptedElement = null;
+				try
+				{
+					base.LoadFromXML(enc.XMLElement);
+				}
+				finally
+				{
+					FEncryptedElement = enc;
+				}
+			}
 		}
 
 		public TElSAMLEncryptedElement EncryptedElement
