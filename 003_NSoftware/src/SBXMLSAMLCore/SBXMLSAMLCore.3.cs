@@ -518,6 +518,13 @@ namespace SBXMLSAMLCore
 						}
 					}
 
+					if (!Result)
+					{
+						if (this.FThrowExceptionOnFailure)
+							throw new EElSAMLError("Element signature is invalid");
+						return Result;
+					}
+
 					if (this.FValidateReferences)
 					{
 						xmlVerifier.IDAttrName = this.FIDAttrName;
