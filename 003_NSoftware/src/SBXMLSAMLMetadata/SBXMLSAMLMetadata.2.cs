@@ -582,13 +582,13 @@ namespace SBXMLSAMLMetadata
 				// element is rejected, and a missing attribute is rejected too.
 				Metadata = false;
 				Buf = SBStrUtils.__Global.StringSplit((Attr as TElXMLDOMAttr).Value, ' ', true);
+				FProtocolSupportEnumeration.Clear();
 				if (Buf != null)
 				{
 					for (i = 0; i < Buf.Length; i++)
 					{
-						// Values are appended after the default 2.0 protocol entry that Clear
-						// re-adds, so a loaded list always starts with that entry and may repeat
-						// it, e.g. "A urn:...2.0:protocol" loads as three items.
+						// Loaded values replace the default 2.0 protocol entry that Clear
+						// re-adds, so the list holds exactly the values of the attribute.
 						FProtocolSupportEnumeration.Add(Buf[i]);
 						if (SBStrUtils.__Global.StringEquals(Buf[i], "urn:oasis:names:tc:SAML:2.0:protocol") || SBStrUtils.__Global.StringEquals(Buf[i], "urn:oasis:names:tc:SAML:1.1:protocol"))
 						{
@@ -746,6 +746,13 @@ namespace SBXMLSAMLMetadata
 					Node.AppendChild(Node1);
 				}
 			}
+			/* Save key descriptors */
+			stop = FKeyDescriptors.Count - 1;
+			for (i = 0; i <= stop; i++)
+			{
+				Node = (FKeyDescriptors[i] as TElSAMLElement).SaveToXML(Document);
+				Result.AppendChild(Node);
+			}
 			/* Save organization if we have available */
 			if (FOrganization != null)
 			{
@@ -757,13 +764,6 @@ namespace SBXMLSAMLMetadata
 			for (i = 0; i <= stop; i++)
 			{
 				Node = (FContactPersons[i] as TElSAMLElement).SaveToXML(Document);
-				Result.AppendChild(Node);
-			}
-			/* Save key descriptors */
-			stop = FKeyDescriptors.Count - 1;
-			for (i = 0; i <= stop; i++)
-			{
-				Node = (FKeyDescriptors[i] as TElSAMLElement).SaveToXML(Document);
 				Result.AppendChild(Node);
 			}
 			/* Signing */
