@@ -1064,9 +1064,10 @@ namespace SBXMLSAMLMetadata
 				SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlTrace, "", "SAMLCommon", "SBXMLSAMLMetadata", "TElSAMLAdditionalMetadataLocationElement", "SaveToXML", "Document: " + Document.InnerXML);
 			}
 			TElXMLDOMElement result = SBXMLSAMLCore.__Global.CreateElementNS(Document, "urn:oasis:names:tc:SAML:2.0:metadata", "AdditionalMetadataLocation");
-			// namespace is always written, even when empty. The location text is not written by
-			// this method.
+			// namespace is always written, even when empty. The location text comes from the base
+			// class text value.
 			result.SetAttribute("namespace", FNamespace);
+			result.InnerXML = GetTextValue();
 			if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != 0 && result != null)
 			{
 				SBDumper.__Global.Dumper.WriteString(TSBDumperDetailLevel.ddlTrace, "", "SAMLCommon", "SBXMLSAMLMetadata", "TElSAMLAdditionalMetadataLocationElement", "SaveToXML", "Result: " + result.InnerXML);
