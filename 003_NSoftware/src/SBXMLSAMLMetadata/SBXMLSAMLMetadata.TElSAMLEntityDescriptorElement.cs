@@ -51,7 +51,8 @@ namespace SBXMLSAMLMetadata {
         protected ArrayList FAdditionalMetadataLocations;
 
         /// <summary>
-        /// Resets the scalar fields, frees the signature and passes the four lists to FreeList. The
+        /// Resets the scalar fields, frees the signature, affiliation descriptor and organization,
+        /// and passes the four lists to FreeList. The
         /// list objects themselves remain until Destroy.
         /// </summary>
         private void Cleanup() {
@@ -63,6 +64,12 @@ namespace SBXMLSAMLMetadata {
             object __tmpHolder0 = FSignature;
             SBUtils.__Global.FreeAndNil(ref __tmpHolder0);
             FSignature = (TElXMLSignature)__tmpHolder0;
+            __tmpHolder0 = FAffiliationDescriptor;
+            SBUtils.__Global.FreeAndNil(ref __tmpHolder0);
+            FAffiliationDescriptor = (TElSAMLAffiliationDescriptorElement)__tmpHolder0;
+            __tmpHolder0 = FOrganization;
+            SBUtils.__Global.FreeAndNil(ref __tmpHolder0);
+            FOrganization = (TElSAMLOrganizationElement)__tmpHolder0;
 
             FSigned = false;
 
