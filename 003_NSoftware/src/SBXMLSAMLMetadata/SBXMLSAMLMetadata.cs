@@ -35,6 +35,7 @@ public class TElSAMLRequestedAttributeElement : TElSAMLAttributeType
         this.FIsRequired = false;
         this.FUseIsRequired = false;
         SBUtils.__Global.ReleaseString(ref this.FName);
+        SBUtils.__Global.ReleaseString(ref this.FFriendlyName);
         SBUtils.__Global.ReleaseString(ref this.FNameFormat);
     }
 
@@ -44,6 +45,7 @@ public class TElSAMLRequestedAttributeElement : TElSAMLAttributeType
         this.FIsRequired = false;
         this.FUseIsRequired = false;
         this.FName = SBStrUtils.__Global.EmptyString;
+        this.FFriendlyName = SBStrUtils.__Global.EmptyString;
         this.FNameFormat = SBStrUtils.__Global.EmptyString;
     }
     public override void Destroy()
@@ -87,6 +89,10 @@ public class TElSAMLRequestedAttributeElement : TElSAMLAttributeType
         if (Node != null)
             this.FName = ((TElXMLDOMAttr)(Node)).Value;
 
+        Node = Element.Attributes.GetNamedItem("FriendlyName");
+        if (Node != null)
+            this.FFriendlyName = ((TElXMLDOMAttr)(Node)).Value;
+
         Node = Element.Attributes.GetNamedItem("NameFormat");
         if (Node != null)
             this.FNameFormat = ((TElXMLDOMAttr)(Node)).Value;
@@ -107,6 +113,9 @@ public class TElSAMLRequestedAttributeElement : TElSAMLAttributeType
         // Name and NameFormat are omitted from the output when they are null or empty.
         if ((this.FName != null ? this.FName.Length : 0) > 0)
             Result.SetAttribute("Name", this.FName);
+
+        if ((this.FFriendlyName != null ? this.FFriendlyName.Length : 0) > 0)
+            Result.SetAttribute("FriendlyName", this.FFriendlyName);
 
         if ((this.FNameFormat != null ? this.FNameFormat.Length : 0) > 0)
             Result.SetAttribute("NameFormat", this.FNameFormat);
