@@ -757,7 +757,7 @@ namespace SBXMLSAMLProtocol
             FIssueInstant = SBUtils.__Global.UTCNow();
             this.FConsent = SBStrUtils.__Global.EmptyString;
             this.FInResponseTo = SBStrUtils.__Global.EmptyString;
-            this.FInResponseTo = SBStrUtils.__Global.EmptyString;
+            this.FDestination = SBStrUtils.__Global.EmptyString;
             // Names of the children this base reads itself, in document order: Issuer, Signature,
             // Extensions, Status.
             SBUtils.__Global.SetLength(ref FBaseElementNames, 4);
