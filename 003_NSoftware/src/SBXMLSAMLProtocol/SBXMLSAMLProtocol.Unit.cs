@@ -69,7 +69,7 @@ namespace SBXMLSAMLProtocol {
         public const string xmlSAMLStatusUnsupportedBinding = "urn:oasis:names:tc:SAML:2.0:status:UnsupportedBinding";
 
         // SAML 2.0 NameID Policy Formats
-        public const string xmlSAMLNameIDPolicyFormatUnspecified = "urn:oasis:names:tc:SAML:2.0:nameidformat:unspecified";
+        public const string xmlSAMLNameIDPolicyFormatUnspecified = "urn:oasis:names:tc:SAML:1.1:nameid-format:unspecified";
         public const string xmlSAMLNameIDPolicyFormatEncrypted = "urn:oasis:names:tc:SAML:2.0:nameid-format:encrypted";
 
         // SAML 2.0 Subject Confirmation Methods
