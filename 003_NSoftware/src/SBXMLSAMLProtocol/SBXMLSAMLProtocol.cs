@@ -361,9 +361,9 @@ namespace SBXMLSAMLProtocol
 			
 			FXMLElement = Element;
 			
-			// The Comparison attribute is looked up in the protocol namespace, although SaveToXML
-			// writes it without one, so a saved element reloads with comparison 0.
-			TElXMLDOMNode AttrNode = Element.Attributes.GetNamedItemNS("urn:oasis:names:tc:SAML:2.0:protocol", "Comparison");
+			// The Comparison attribute is looked up without a namespace, matching how SaveToXML
+			// writes it.
+			TElXMLDOMNode AttrNode = Element.Attributes.GetNamedItem("Comparison");
 			if (AttrNode != null)
 				FComparison = StrToComparison(((TElXMLDOMAttr)(AttrNode)).Value);
 			
