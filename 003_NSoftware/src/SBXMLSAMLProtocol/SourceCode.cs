@@ -413,14 +413,14 @@ public class TElSAMLAuthzDecisionQueryElement : TElSAMLSubjectQueryAbstractType 
 			SBUtils.__Global.FreeAndNil(ref obj);
 			ns = null;
 		}
-		// Evidence is looked up only after the actions are read. A missing Evidence throws, but by
-		// that point the actions have already been loaded into FActions.
+		// Evidence is looked up only after the actions are read. Evidence is optional, and when it
+		// is missing FEvidence stays null.
 		ChildElement = SBXMLSAMLCore.__Global.SamlFindChildElement(Element, "Evidence", "urn:oasis:names:tc:SAML:2.0:assertion");
 		if (ChildElement != null) {
 			FEvidence = new SBXMLSAMLCore.TElSAMLEvidenceElement();
 			FEvidence.LoadFromXML(ChildElement);
 		} else {
-			throw new SBXMLSAMLCore.EElSAMLError("Missing required element");
+			FEvidence = null;
 		}
 	}
 	
