@@ -75,8 +75,8 @@ namespace SBXMLSAMLProtocol
 			TElXMLDOMElement res = base.SaveToXML(Document, Formatter);
 			if (FOptional != null)
 			{
-				// The stored node is appended as it is, without being imported into Document.
-				res.AppendChild(FOptional);
+				// A deep copy of the stored node is imported into Document and appended.
+				res.AppendChild(Document.ImportNode(FOptional, true));
 			}
 			DoAfterSave(Document, res);
 			if ((SBDumper.__Global.Dumper != null) && (SBDumper.__Global.Dumper.Level != SBDumper.TSBDumperDetailLevel.ddlNone) && (res != null))
