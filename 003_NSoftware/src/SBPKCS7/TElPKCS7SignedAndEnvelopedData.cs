@@ -102,7 +102,7 @@ namespace SBPKCS7
 				// The shared tag is cleared so that the certificate fields do not leak into the
 				// revocation-list encoding.
 				Tmp.Clear();
-				if (FCRLStorage.Count > 0)
+				if (FCRLStorage.Count > 0 || FOCSPStorage.Count > 0)
 				{
 					FOwner.SaveCRLs(FCRLStorage, FOCSPStorage, Tmp);
 					Tmp.TagId = 0xA1;
