@@ -58,20 +58,19 @@ public partial class TElPublicKeyMaterial : TElKeyMaterial
     }
     
     /// <summary>
-    /// Runs when the worker thread ends: copies its result and error, notifies the handler, then
-    /// sets the finished flag last so a waiter in EndGenerate or CancelAsyncOperation sees the
-    /// result fields already filled.
+    /// Runs when the worker thread ends: copies its result and error, sets the finished flag so a
+    /// waiter in EndGenerate or CancelAsyncOperation sees the result fields already filled, then
+    /// notifies the handler, which may call EndGenerate.
     /// </summary>
     protected internal void OnThreadTerminate(object Sender)
     {
         FAsyncOperationSucceeded = (FWorkingThread as TElPublicKeyMaterialWorkingThread)!.Success;
         FAsyncOperationError = (FWorkingThread as TElPublicKeyMaterialWorkingThread)!.ErrorMessage;
+        FWorkingThread = null;
+        // FBusy is left set here; EndGenerate or CancelAsyncOperation clears it.
+        FAsyncOperationFinished = true;
         if (FOnAsyncOperationFinished != null)
             FOnAsyncOperationFinished(this, FAsyncOperationSucceeded);
-        
-        FAsyncOperationFinished = true;
-        // FBusy is left set here; EndGenerate or CancelAsyncOperation clears it.
-        FWorkingThread = null;
     }
     
     protected internal IntPtr GetCertHandle()
