@@ -28,6 +28,16 @@ public class CryptoTests
 	}
 
 	[Fact]
+	public void Sha3OfAMessageLeavingOneFreeByteInTheBlockGivesTheFips202Digest()
+	{
+		// 135 bytes leave one byte of the 136-byte SHA3-256 block for the 0x06 suffix and the
+		// final 0x80 bit together.
+		byte[] data = Encoding.ASCII.GetBytes(new string('a', 135));
+		Assert.Equal("8094bb53c44cfb1e67b7c30447f9a1c33696d2463ecc1d9c92538913392843c9",
+			Hex(SBSHA3.__Global.HashSHA3(data, 0, (uint)data.Length, 32)));
+	}
+
+	[Fact]
 	public void HmacSha256GivesTheRfc4231Tag()
 	{
 		byte[] data = Encoding.ASCII.GetBytes("what do ya want for nothing?");

@@ -42,6 +42,40 @@ namespace NSoftware.Tests
             return msg.GetSignature(0).Validate();
         }
 
+        private static SBPKCS7.TElPKCS7Message SaveAndReload(SBPKCS7.TElPKCS7Message msg)
+        {
+            byte[] buf = null;
+            int size = 0;
+            msg.SaveToBuffer(ref buf, ref size);
+            Assert.True(msg.SaveToBuffer(ref buf, ref size));
+            var back = new SBPKCS7.TElPKCS7Message();
+            Assert.Equal(0, back.LoadFromBuffer(buf.Take(size).ToArray()));
+            return back;
+        }
+
+        [Fact]
+        public void DigestedAndUnknownPkcs7ContentSurvivesLoadAndSave()
+        {
+            byte[] content = Encoding.ASCII.GetBytes("hello");
+            var msg = new SBPKCS7.TElPKCS7Message();
+            msg.ContentType = SBPKCS7.TSBPKCS7ContentType.ctDigestedData;
+            msg.DigestedData.DigestAlgorithm = SBConstants.__Global.GetOIDByHashAlgorithm(SBConstants.__Global.SB_ALGORITHM_DGST_SHA256);
+            msg.DigestedData.Content = content;
+            msg.DigestedData.Digest = SHA256.HashData(content);
+            var back = SaveAndReload(msg);
+            Assert.Equal(content, back.DigestedData.Content);
+            Assert.Equal(SHA256.HashData(content), back.DigestedData.Digest);
+
+            // ContentInfo of type 1.2.3.4 whose content is the primitive OCTET STRING "hello".
+            byte[] inner = { 0x04, 0x05, 0x68, 0x65, 0x6C, 0x6C, 0x6F };
+            byte[] der = new byte[] { 0x30, 0x0E, 0x06, 0x03, 0x2A, 0x03, 0x04, 0xA0, 0x07 }.Concat(inner).ToArray();
+            var unknown = new SBPKCS7.TElPKCS7Message();
+            Assert.Equal(0, unknown.LoadFromBuffer(der));
+            back = SaveAndReload(unknown);
+            Assert.Equal(SBPKCS7.TSBPKCS7ContentType.ctUnknown, back.ContentType);
+            Assert.Equal(inner, back.Data);
+        }
+
         [Fact]
         public void SignedDataOfTheCmsClassesVerifiesWithDotNetAndReopens()
         {

@@ -242,6 +242,31 @@ namespace NSoftware.Tests
             Assert.Contains("BEGIN RSA PRIVATE KEY", System.Text.Encoding.ASCII.GetString(pem));
         }
 
+        [Fact]
+        public void ChainWhoseFirstCertificateHasExpiredIsInvalid()
+        {
+            var from = new DateTimeOffset(2020, 1, 1, 0, 0, 0, TimeSpan.Zero);
+            using var rootRsa = RSA.Create(2048);
+            using var caRsa = RSA.Create(2048);
+            using var leafRsa = RSA.Create(2048);
+            var rootReq = new CertificateRequest("CN=Test Root", rootRsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            rootReq.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
+            using var root = rootReq.CreateSelfSigned(from, from.AddYears(20));
+            var caReq = new CertificateRequest("CN=Test CA", caRsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            caReq.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
+            using var ca = caReq.Create(root, from, from.AddYears(15), new byte[] { 1 });
+            // Correctly signed by the CA, but expired a year after issue.
+            using var leaf = new CertificateRequest("CN=leaf.example.org", leafRsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+                .Create(ca.SubjectName, X509SignatureGenerator.CreateForRSA(caRsa, RSASignaturePadding.Pkcs1), from, from.AddYears(1), new byte[] { 2 });
+
+            var chain = new SBX509.TElX509CertificateChain(null);
+            Assert.True(chain.Add(Load(leaf.RawData), false));
+            Assert.True(chain.Add(Load(ca.RawData), false));
+            int reason = 0;
+            Assert.Equal(SBX509.TSBCertificateValidity.cvInvalid, chain.Validate(ref reason, DateTime.UtcNow));
+            Assert.Equal(SBX509.__Global.vrExpired, reason);
+        }
+
         private static int IndexOf(byte[] data, byte[] part)
         {
             for (int i = 0; i + part.Length <= data.Length; i++)
