@@ -148,5 +148,14 @@ namespace NSoftware.Tests
 			Assert.Equal((byte)'x', buffer.GetByte(stream, ref exists));
 			Assert.True(buffer.CheckString(stream, Encoding.ASCII.GetBytes("ab")));
 		}
+
+		[Fact]
+		public void CompareMemFindsEmptyTailsEqual()
+		{
+			// both tails empty, once with an empty second array
+			Assert.True(SBUtils.__Global.CompareMem(new byte[] { 1, 2 }, 2, new byte[] { 3 }, 1));
+			Assert.True(SBUtils.__Global.CompareMem(new byte[] { 1 }, 1, new byte[0], 0));
+			Assert.False(SBUtils.__Global.CompareMem(new byte[] { 1, 2 }, 1, new byte[] { 3 }, 0));
+		}
 	}
 }
