@@ -188,5 +188,16 @@ namespace NSoftware.Tests
             Assert.False(syntax.HasData);
             Assert.False(values.HasData);
         }
+
+        [Fact]
+        public void AssignedExtensionsKeepTheCriticalFlag()
+        {
+            var exts = RequestExtensions();
+            exts.KeyUsage.Critical = true;
+            var copy = new TElCertificateExtensions();
+            copy.Assign(exts);
+            Assert.True(copy.KeyUsage.Critical);
+            Assert.False(copy.ExtendedKeyUsage.Critical);
+        }
     }
 }
