@@ -36,6 +36,15 @@ namespace NSoftware.Tests
         }
 
         [Fact]
+        public void UniversalKeyStorageReadsBackAStoredObject()
+        {
+            var storage = new SBUniversalKeyStorage.TElUniversalKeyStorage();
+            storage.CreateNew(false);
+            int idx = storage.AddObject(new byte[] { 1, 2, 3 }, null);
+            Assert.Equal(new byte[] { 1, 2, 3 }, storage.get_Objects(idx));
+        }
+
+        [Fact]
         public void KeyVaultServerErrorCarriesTheStatusAndTheServerText()
         {
             var details = (SBJSON.TElJsonObject)SBJSON.TElJsonEntity.Read("{\"error\":{\"code\":\"KeyNotFound\",\"message\":\"A key with (name/id) k1 was not found\"}}");
