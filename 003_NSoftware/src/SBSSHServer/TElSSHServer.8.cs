@@ -569,7 +569,7 @@ namespace SBSSHServer
 				else
 					if ((SBStrUtils.__Global.StringIndexOf(KeyType, "x509v3-ssh-") == 0) || (SBStrUtils.__Global.StringIndexOf(KeyType, "x509v3-ecdsa-sha2-") == 0) || (SBStrUtils.__Global.StringEquals(KeyType, "x509v3-rsa2048-sha256")))
 				{
-					CertCount = (int)(SBSSHUtils.__Global.ReadLength(Blob, Offset, 4));
+					CertCount = (int)(SBSSHUtils.__Global.ReadLength(Blob, Offset, Size));
 					// Between 1 and 1000 certificates are accepted; any other count is refused
 					// before anything is allocated.
 					if ((CertCount == 0) || (CertCount > 1000))
@@ -582,7 +582,7 @@ namespace SBSSHServer
 						n++;
 						do
 						{
-							Len = (int)(SBSSHUtils.__Global.ReadLength(Blob, Offset, 4));
+							Len = (int)(SBSSHUtils.__Global.ReadLength(Blob, Offset, Size));
 							Offset = Offset + 4;
 							// Each certificate and each OCSP response is limited to 32768 bytes.
 							if (Len > 32768)
@@ -614,7 +614,7 @@ namespace SBSSHServer
 						}
 						while (i != n);
 					}
-					ResponseCount = (int)(SBSSHUtils.__Global.ReadLength(Blob, Offset, Size - Offset));
+					ResponseCount = (int)(SBSSHUtils.__Global.ReadLength(Blob, Offset, Size));
 					// The number of OCSP responses may not exceed 1000 or the number of
 					// certificates.
 					if ((ResponseCount > 1000) || (ResponseCount > CertCount))
@@ -627,7 +627,7 @@ namespace SBSSHServer
 						n++;
 						do
 						{
-							Len = (int)(SBSSHUtils.__Global.ReadLength(Blob, Offset, 4));
+							Len = (int)(SBSSHUtils.__Global.ReadLength(Blob, Offset, Size));
 							if (Len > 32768)
 								throw new SBSSHCommon.EElSSHError("Wrong request format");
 							Offset = Offset + 4;
