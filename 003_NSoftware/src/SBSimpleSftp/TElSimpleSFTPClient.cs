@@ -3290,7 +3290,7 @@ namespace SBSimpleSftp
 							while (true)
 							{
 								if (FDefaultTransferBlock == 0)
-									BlockLen = SBUtils.__Global.Min(Remaining, 32768);
+									BlockLen = SizeKnown ? SBUtils.__Global.Min(Remaining, 32768) : 32768;
 								else
 									BlockLen = FDefaultTransferBlock;
 
@@ -3403,9 +3403,9 @@ namespace SBSimpleSftp
 							while (true)
 							{
 								if (FDefaultTransferBlock == 0)
-									BlockLen = SBUtils.__Global.Min(Remaining, 32768);
+									BlockLen = 32768;
 								else
-									BlockLen = SBUtils.__Global.Min(Remaining, (long)FDefaultTransferBlock);
+									BlockLen = FDefaultTransferBlock;
 
 								FSR.WaitToWrite();
 								try
