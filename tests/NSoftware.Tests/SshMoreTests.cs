@@ -272,6 +272,45 @@ namespace NSoftware.Tests
 		}
 	
 		[Fact]
+		public void SftpV6TextHintAloneReadsNoAbsentFields()
+		{
+			// flags SIZE | TEXT_HINT, type byte, size, hint byte: nothing else follows
+			byte[] wire = Cat(new byte[] { 0, 0, 0x08, 0x01, 1 }, new byte[] { 0, 0, 0, 0, 0, 0, 0x10, 0 }, new byte[] { 1 });
+			SBSftpCommon.TElSftpFileAttributes b = new SBSftpCommon.TElSftpFileAttributes();
+			Assert.Equal(wire.Length, b.LoadFromBuffer(wire, wire.Length, 6));
+			Assert.Equal(4096L, b.Size);
+			Assert.True(b.IsAttributeIncluded(SBSftpCommon.__Global.saTextHint));
+			Assert.False(b.IsAttributeIncluded(SBSftpCommon.__Global.saMimeType));
+			Assert.Equal(wire, b.SaveToBuffer(6));
+		}
+
+		[Fact]
+		public void SftpTimeSetFromDateTimeKeepsItsSecond()
+		{
+			SBSftpCommon.TElSftpFileAttributes a = new SBSftpCommon.TElSftpFileAttributes();
+			// 1700000001 seconds after 1970, whole and with 750 ms
+			foreach (int ms in new int[] { 0, 750 })
+			{
+				a.MTime = new DateTime(2023, 11, 14, 22, 13, 21, ms);
+				long ns = a.MTimeInt64 * 1000000000L + a.MTimeMS;
+				Assert.InRange(ns, 1700000001000000000L + ms * 1000000L - 1000, 1700000001000000000L + ms * 1000000L + 1000);
+			}
+		}
+
+		[Fact]
+		public void Ed448KeyInTheSsh2EnvelopeLoadsAsEd448()
+		{
+			byte[] pub = new byte[57];
+			pub[0] = 7;
+			byte[] blob = Cat(SshString(Ascii("ssh-ed448")), SshString(pub));
+			int n;
+			string ietf = "---- BEGIN SSH2 PUBLIC KEY ----\r\n" + Lines(blob, out n) + "---- END SSH2 PUBLIC KEY ----\r\n";
+			TElSSHKey key = new TElSSHKey();
+			Assert.Equal(0, key.LoadPublicKey(Ascii(ietf), ietf.Length));
+			Assert.Equal(13, key.CurveID);
+		}
+
+		[Fact]
 		public void SftpServerStartsOnlyBehindTheLicenceCheck()
 		{
 			SBSftpServer.TElSFTPServer server = new SBSftpServer.TElSFTPServer();
