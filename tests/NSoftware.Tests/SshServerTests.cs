@@ -425,6 +425,64 @@ namespace NSoftware.Tests
 			Assert.Empty(other.Out);
 		}
 
+		// keyboard-interactive login (RFC 4256), then channel opens (RFC 4254 5.1, 6.3.2) and stderr
+		// data larger than the client's maximum packet (RFC 4254 5.2)
+		[Fact]
+		public void Session_KeyboardLoginIsReportedAndChannelOpensAreAnswered()
+		{
+			Session s = new Session();
+			(byte[] k, byte[] h, _) = EcdhHandshake(s, "aes128-ctr");
+			Ctr cs = new Ctr(Derive(k, h, 'C', 16), Derive(k, h, 'A', 16)), sc = new Ctr(Derive(k, h, 'D', 16), Derive(k, h, 'B', 16));
+			byte[] csMac = Derive(k, h, 'E', 32), scMac = Derive(k, h, 'F', 32);
+			uint cseq = 3, sseq = 3;
+			Action<byte[]> send = p =>
+			{
+				byte[] packet = Packet(p, 16);
+				s.Feed(cs.Transform(packet).Concat(HMACSHA256.HashData(csMac, U32(cseq++).Concat(packet).ToArray())).ToArray());
+			};
+			Func<byte[]> receive = () => s.ReadPacket(sc, scMac, sseq++);
+			List<int> succeeded = new List<int>();
+			SBSSHCommon.TElSSHTunnelConnection session = null;
+			s.Server.OnAuthAttempt += (object o, string u, int type, ref bool accept) => accept = true;
+			s.Server.OnAuthKeyboard += (object o, string u, SBStringList.TElStringList sub, ref string name, ref string instr, SBStringList.TElStringList req, SBUtils.TElBits echoes) => req.Add("Code: ");
+			s.Server.OnAuthKeyboardResponse += (object o, SBStringList.TElStringList req, SBStringList.TElStringList resp, ref string name, ref string instr, SBStringList.TElStringList newReq, SBUtils.TElBits echoes, ref bool accept) => accept = resp[0] == "1234";
+			s.Server.OnAuthSucceeded += (o, type) => succeeded.Add(type);
+			s.Server.OnBeforeOpenX11Forwarding += (object o, string ip, int port, ref bool accept) => accept = ip == "127.0.0.1" && port == 6010;
+			s.Server.OnOpenSession += (o, c) => session = c;
+
+			send(new byte[] { 5 }.Concat(Str("ssh-userauth")).ToArray());
+			Assert.Equal(6, receive()[0]);
+			send(new byte[] { 50 }.Concat(Str("alice")).Concat(Str("ssh-connection")).Concat(Str("keyboard-interactive")).Concat(Str("")).Concat(Str("")).ToArray());
+			Assert.Equal(60, receive()[0]);
+			send(new byte[] { 61 }.Concat(U32(1)).Concat(Str("1234")).ToArray());
+			Assert.Equal(new byte[] { 52 }, receive());
+			Assert.Equal(new[] { 16 }, succeeded);
+
+			// an x11 channel is confirmed, a type the server does not know is refused with reason 3
+			send(new byte[] { 90 }.Concat(Str("x11")).Concat(U32(7)).Concat(U32(1 << 20)).Concat(U32(16384)).Concat(Str("127.0.0.1")).Concat(U32(6010)).ToArray());
+			byte[] x11 = receive();
+			Assert.Equal(91, x11[0]);
+			Assert.Equal(7u, Be32(x11, 1));
+			send(new byte[] { 90 }.Concat(Str("unknown@example.org")).Concat(U32(8)).Concat(U32(1 << 20)).Concat(U32(16384)).ToArray());
+			byte[] refused = receive();
+			Assert.Equal(92, refused[0]);
+			Assert.Equal(new byte[] { 0, 0, 0, 8, 0, 0, 0, 3 }, refused.Skip(1).Take(8).ToArray());
+
+			// 40000 bytes of stderr go out whole, in packets of at most 16384 data bytes
+			send(new byte[] { 90 }.Concat(Str("session")).Concat(U32(9)).Concat(U32(1 << 20)).Concat(U32(16384)).ToArray());
+			Assert.Equal(91, receive()[0]);
+			session.SendExtendedData(new byte[40000]);
+			List<int> sizes = new List<int>();
+			while (s.HasOutput)
+			{
+				byte[] data = receive();
+				Assert.Equal(95, data[0]);
+				sizes.Add((int)Be32(data, 9));
+			}
+			Assert.Equal(new[] { 16384, 16384, 7232 }, sizes);
+			Assert.Empty(s.Errors);
+		}
+
 		[Fact]
 		public void Session_RefusesSsh1ClientsAndPacketsWithBadPadding()
 		{
