@@ -123,6 +123,76 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void SslExtensionsKeepTheirSettingsWhenCopiedOrFilled()
+		{
+			SBSSLCommon.TElCustomSSLExtensions Source = new SBSSLCommon.TElCustomSSLExtensions();
+			Source.ECCurves.SetCurves(24, true);
+			SBSSLCommon.TElCustomSSLExtensions Copy = new SBSSLCommon.TElCustomSSLExtensions();
+			Copy.Assign(Source);
+			Assert.True(Copy.ECCurves.IsCurveEnabled(24));
+
+			// RFC 5077 3.2: the extension body is the ticket itself, with no length in front.
+			SBSSLCommon.TElSessionTicketSSLExtension Ticket = new SBSSLCommon.TElSessionTicketSSLExtension();
+			Ticket.Ticket = new byte[] { 1, 2, 3 };
+			Assert.Equal(new byte[] { 1, 2, 3 }, Ticket.ExtensionData);
+
+			SBSSLCommon.TElCustomSSLExtension Raw = new SBSSLCommon.TElCustomSSLExtension();
+			Raw.ExtensionType = 0xFE01;
+			Raw.ExtensionData = new byte[] { 5 };
+			Assert.Equal(0xFE01, Raw.ExtensionType);
+		}
+
+		// A WebSocket endpoint fed with raw frames; nothing is sent.
+		private sealed class WsProbe : SBWebSocketCommon.TElWebSocketBase
+		{
+			protected override void IntDoSend(byte[] Buffer) { }
+			protected override void IntCloseControl(bool Silent) { }
+			public void Feed(byte[] Frames) { FBuffer = Frames; AnalyzeBuffer(); }
+		}
+
+		// Appends its tag byte when encoding and takes it off again when decoding.
+		private sealed class TagExtension : SBWebSocketCommon.TElWebSocketExtension
+		{
+			private readonly byte Tag;
+			public TagExtension(int Priority, byte Tag) { this.Priority = Priority; this.Tag = Tag; }
+			protected override string GetName() { return "x-tag" + Tag; }
+			public override SBWebSocketCommon.TElWebSocketMessage Encode(SBWebSocketCommon.TElWebSocketMessage Msg)
+			{
+				SBWebSocketCommon.TElWebSocketMessage R = Msg.Clone();
+				R.PayloadData = SBUtils.__Global.SBConcatArrays(Msg.PayloadData, new byte[] { Tag });
+				return R;
+			}
+			public override SBWebSocketCommon.TElWebSocketMessage Decode(SBWebSocketCommon.TElWebSocketMessage Msg)
+			{
+				SBWebSocketCommon.TElWebSocketMessage R = Msg.Clone();
+				if (Msg.PayloadData[Msg.PayloadData.Length - 1] == Tag)
+					R.PayloadData = SBStrUtils.__Global.SBCopy(Msg.PayloadData, 0, Msg.PayloadData.Length - 1);
+				return R;
+			}
+		}
+
+		[Fact]
+		public void WebSocketExtensionsAndSplitTextComeBackWhole()
+		{
+			SBWebSocketCommon.TElWebSocketExtensions Exts = new SBWebSocketCommon.TElWebSocketExtensions();
+			Exts.Add(new TagExtension(1, 1));
+			Exts.Add(new TagExtension(2, 2));
+			SBWebSocketCommon.TElWebSocketMessage Msg = new SBWebSocketCommon.TElWebSocketMessage();
+			Msg.PayloadData = Encoding.ASCII.GetBytes("ab");
+			Assert.Equal("ab", Encoding.ASCII.GetString(Exts.Decode(Exts.Encode(Msg)).PayloadData));
+			// the last extension is off, so the offer names only the first, with no separator left over
+			Exts[1].Active = false;
+			Assert.Equal("x-tag1", Exts.Name);
+
+			// a text message in two fragments, the two bytes of the accented letter split between them
+			WsProbe Ws = new WsProbe();
+			StringBuilder Text = new StringBuilder();
+			Ws.OnTextData += (s, t, Last) => Text.Append(t);
+			Ws.Feed(new byte[] { 0x01, 0x02, (byte)'h', 0xC3, 0x80, 0x02, 0xA9, (byte)'!' });
+			Assert.Equal("h\u00e9!", Text.ToString());
+		}
+
+		[Fact]
 		public void SocketClosesAfterAReceiveWaitTimedOut()
 		{
 			// The transports under the TLS client: a timed-out CanReceive leaves its receive
