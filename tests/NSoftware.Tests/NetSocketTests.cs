@@ -10,6 +10,14 @@ namespace NSoftware.Tests
 	public class NetSocketTests
 	{
 		[Fact]
+		public void HostsFileListLookupReportsTheAddressesItFound()
+		{
+			SBStringList.TElStringList List = new SBStringList.TElStringList();
+			Assert.True(SBSocket.__Global.DNSHostsFileManager().Resolve("localhost", List));
+			Assert.Equal(2, List.Count);
+		}
+
+		[Fact]
 		public void SocketListensAcceptsAndCarriesDataOverLoopback()
 		{
 			SBSocket.TElSocket listener = new SBSocket.TElSocket();
