@@ -391,6 +391,21 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void Listings_WindowsLineWithAFourDigitYearKeepsTheYear()
+		{
+			using (MiniFtpServer Server = new MiniFtpServer())
+			{
+				Server.Listing = "03-14-2022  10:37AM                12345 notes.txt\r\n";
+				TElSimpleFTPSClient Client = Connect(Server);
+				ArrayList Entries = new ArrayList();
+				Client.GetFileList("", Entries);
+				Assert.Single(Entries);
+				Assert.Equal(new DateTime(2022, 3, 14, 10, 37, 0), ((TElFTPFileInfo)Entries[0]).FileDate);
+				Client.Close(false);
+			}
+		}
+
+		[Fact]
 		public void Errors_UnacceptedReplyCarriesItsCode_ExplicitTlsStopsAtTheLicence()
 		{
 			using (MiniFtpServer Server = new MiniFtpServer())
