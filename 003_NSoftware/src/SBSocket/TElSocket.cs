@@ -766,7 +766,7 @@ namespace SBSocket
 						canReadWriteTimeout = Timeout - (int) remainingTime; // Milli seconds
 					gotBytes = -1;
 					SBUtils.__Global.SetLength(ref temp, readBufSize);
-					if (0 != Receive(ref temp, readBufSize, canReadWriteTimeout, ref gotBytes))
+					if (0 != Receive(ref temp, readBufSize, canReadWriteTimeout, ref gotBytes) || gotBytes == 0)
 						return false;
 					SBUtils.__Global.SBMove(temp, 0, readBuf, readPos, gotBytes);
 					readPos += gotBytes;
