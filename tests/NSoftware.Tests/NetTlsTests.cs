@@ -193,6 +193,26 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void ConnectionInfoDropsAuthenticatedPeersWhenReusedForAPlainConnection()
+		{
+			using (System.Security.Cryptography.RSA Rsa = System.Security.Cryptography.RSA.Create(2048))
+			{
+				byte[] Der = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=peer", Rsa,
+					System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1)
+					.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1)).RawData;
+				SBX509.TElX509Certificate Cert = new SBX509.TElX509Certificate(null);
+				Cert.LoadFromBuffer(Der);
+				SBCustomCertStorage.TElMemoryCertStorage Chain = new SBCustomCertStorage.TElMemoryCertStorage();
+				Chain.Add(Cert, true);
+				SBSSLCommon.TElSSLConnectionInfo Info = new SBSSLCommon.TElSSLConnectionInfo(null);
+				Info.Initialize(32, 1, Chain, Chain, new byte[0], false);
+				Assert.True(Info.ClientAuthenticated && Info.ServerAuthenticated);
+				Info.InitializeNonSecure();
+				Assert.False(Info.ClientAuthenticated || Info.ServerAuthenticated);
+			}
+		}
+
+		[Fact]
 		public void SocketClosesAfterAReceiveWaitTimedOut()
 		{
 			// The transports under the TLS client: a timed-out CanReceive leaves its receive
