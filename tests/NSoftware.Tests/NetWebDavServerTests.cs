@@ -19,6 +19,7 @@ namespace NSoftware.Tests
 			public SBStringList.TElStringList Headers { get { return FCurrentResponse.CustomHeaders; } }
 
 			public void Setup() { SetupStandardProperties(); SetupStandardMimeTypes(); }
+			public bool AllowInfinity { set { FAllowInfinity = value; } }
 			public bool FreeBusy(string P, ref DateTime S, ref DateTime E) { return ParseCalDAVFreeBusyPeriod(P, ref S, ref E); }
 
 			public int Run(string Method, string URL, string Body = null, params string[] Headers)
@@ -258,6 +259,37 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void PropfindOfInfiniteDepthListsMembersUnderTheRequestUrl()
+		{
+			Assert.Equal(201, Dav.Run("MKCOL", "/docs"));
+			Assert.Equal(201, Dav.Run("MKCOL", "/docs/sub"));
+			Assert.Equal(201, Dav.Run("PUT", "/docs/sub/a.txt", "hello"));
+			Dav.AllowInfinity = true;
+			Assert.Equal(207, Dav.Run("PROPFIND", "/docs", null, "Depth: infinity"));
+			Assert.Contains("<A:href>/docs/sub/</A:href>", Dav.Body);
+			Assert.Contains("<A:href>/docs/sub/a.txt</A:href>", Dav.Body);
+		}
+
+		[Fact]
+		public void AclWithAnInvertedPrincipalHandsOverThatPrincipal()
+		{
+			Assert.Equal(201, Dav.Run("MKCOL", "/docs"));
+			Dav.ACLOptions.UseACL = true;
+			List<string> Seen = new List<string>();
+			Dav.ACLOptions.OnSetACL += (object s, string U, SBWebDAVServer.TElWebDAVPrincipal P, SBLists.ArrayList L, ref SBWebDAVCommon.TSBWebDAVACLError Err, ref int Status) =>
+			{
+				foreach (object o in L)
+				{
+					SBWebDAVCommon.TElWebDAVACE Ace = (SBWebDAVCommon.TElWebDAVACE)o;
+					Seen.Add(Ace.PrincipalType + " " + Ace.Value + " " + Ace.Invert);
+				}
+			};
+			Assert.Equal(200, Dav.Run("ACL", "/docs", "<?xml version=\"1.0\"?><D:acl xmlns:D=\"DAV:\"><D:ace><D:invert><D:principal><D:href>/p/bob</D:href></D:principal></D:invert>" +
+				"<D:deny><D:privilege><D:write/></D:privilege></D:deny></D:ace></D:acl>"));
+			Assert.Equal(new[] { "wptHref /p/bob True" }, Seen);
+		}
+
+		[Fact]
 		public void ReportsAreDispatchedByTheirRootElement()
 		{
 			Assert.Equal(201, Dav.Run("MKCOL", "/docs"));
@@ -299,6 +331,41 @@ namespace NSoftware.Tests
 			Dav.CardDAVOptions.MaxResourceSize = 10;
 			Assert.Equal(423, Dav.Run("PUT", "/book/carol.vcf", Card, "Content-Type: text/vcard"));
 			Assert.Contains("max-resource-size", Dav.Body);
+		}
+
+		[Fact]
+		public void CardDavQueryWithIsNotDefinedSkipsCardsHavingTheProperty()
+		{
+			Dav.CardDAVOptions.UseCardDAV = true;
+			Dav.CardDAVOptions.AddressBookURLs.Add("/book/");
+			Dav.Setup();
+			Assert.Equal(201, Dav.Run("MKCOL", "/book"));
+			Assert.Equal(201, Dav.Run("PUT", "/book/alice.vcf", "BEGIN:VCARD\r\nVERSION:3.0\r\nUID:u-1\r\nFN:Alice\r\nN:;Alice;;;\r\nEMAIL:alice@example.org\r\nEND:VCARD\r\n", "Content-Type: text/vcard"));
+			Assert.Equal(201, Dav.Run("PUT", "/book/bob.vcf", "BEGIN:VCARD\r\nVERSION:3.0\r\nUID:u-2\r\nFN:Bob\r\nN:;Bob;;;\r\nEND:VCARD\r\n", "Content-Type: text/vcard"));
+			Assert.Equal(207, Dav.Run("REPORT", "/book", "<?xml version=\"1.0\"?><C:addressbook-query xmlns:D=\"DAV:\" xmlns:C=\"urn:ietf:params:xml:ns:carddav\"><D:prop><D:getetag/></D:prop>" +
+				"<C:filter><C:prop-filter name=\"EMAIL\"><C:is-not-defined/></C:prop-filter></C:filter></C:addressbook-query>", "Depth: 1"));
+			Assert.Contains("/book/bob.vcf", Dav.Body);
+			Assert.DoesNotContain("/book/alice.vcf", Dav.Body);
+		}
+
+		[Fact]
+		public void DiskResourceStorageReplacesAValueAndKeepsAnEqualsSignAcrossAFlush()
+		{
+			string Docs = Path.Combine(Root, "www"), Meta = Path.Combine(Root, "meta");
+			Directory.CreateDirectory(Docs);
+			Directory.CreateDirectory(Meta);
+			File.WriteAllText(Path.Combine(Docs, "a.txt"), "hello");
+			SBDiskFSAdapter.TElDiskFileSystemAdapter Fs = new SBDiskFSAdapter.TElDiskFileSystemAdapter(), MetaFs = new SBDiskFSAdapter.TElDiskFileSystemAdapter();
+			Fs.BasePath = Docs;
+			MetaFs.BasePath = Meta;
+			SBWebDAVServer.TElWebDAVDiskResourceStorage Store = new SBWebDAVServer.TElWebDAVDiskResourceStorage(Fs, MetaFs);
+			Store.Write("/a.txt", "color", "green");
+			Store.Write("/a.txt", "color", "a=b");
+			Store.Flush();
+			// a second storage reads the flushed metadata back
+			string Value = null;
+			Assert.True(new SBWebDAVServer.TElWebDAVDiskResourceStorage(Fs, MetaFs).Read("/a.txt", "color", ref Value));
+			Assert.Equal("a=b", Value);
 		}
 
 		[Fact]
