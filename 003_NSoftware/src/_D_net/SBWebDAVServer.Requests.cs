@@ -478,7 +478,7 @@ namespace SBWebDAVServer
 				DoStatusCode(400);
 				return;
 			}
-			string DestURL = SBWebDAVCommon.__Global.URLExtractPath(SBEncoding.__Global.URLDecode(Dest, false));
+			string DestURL = SBEncoding.__Global.URLDecode(SBWebDAVCommon.__Global.URLExtractPath(Dest), false);
 			bool Overwrite = !SBStrUtils.__Global.StringEquals(RequestHeader("Overwrite").ToUpperInvariant(), "F");
 			bool Restricted = false;
 			if (!ResourceExists(SrcURL, ref Restricted))
