@@ -271,6 +271,16 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void EncodedDelimitersInAbsoluteUrlsStayPartOfTheName()
+		{
+			Assert.Equal(201, Dav.Run("MKCOL", "/docs"));
+			Assert.Equal(201, Dav.Run("PUT", "http://127.0.0.1/docs/a%23b.txt", "hello"));
+			Assert.Equal("hello", File.ReadAllText(Path.Combine(Root, "docs", "a#b.txt")));
+			Assert.Equal(201, Dav.Run("COPY", "/docs/a#b.txt", null, "Destination: http://127.0.0.1/docs/c%3Fd.txt"));
+			Assert.Equal("hello", File.ReadAllText(Path.Combine(Root, "docs", "c?d.txt")));
+		}
+
+		[Fact]
 		public void AclWithAnInvertedPrincipalHandsOverThatPrincipal()
 		{
 			Assert.Equal(201, Dav.Run("MKCOL", "/docs"));
