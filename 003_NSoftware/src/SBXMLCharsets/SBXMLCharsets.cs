@@ -115,6 +115,7 @@ namespace SBXMLCharsets
 			{
 				if (fStream != null)
 				{
+					Flush();
 					return fStream.Length;
 				}
 				else
