@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using System.Text;
+using Xunit;
+
+namespace NSoftware.Tests
+{
+    /// <summary>
+    /// XML core of chunk F: edit a parsed TElXMLDOMDocument in place and select nodes from it
+    /// with XPath.
+    /// </summary>
+    public class DocsXmlDomTests
+    {
+        private static SBXMLCore.TElXMLDOMDocument Load(string xml)
+        {
+            var doc = new SBXMLCore.TElXMLDOMDocument();
+            doc.LoadFromStream(new MemoryStream(Encoding.UTF8.GetBytes(xml)));
+            return doc;
+        }
+
+        [Fact]
+        public void TextEditsAndSelfReplacementKeepTheSurroundingContent()
+        {
+            var doc = Load("<r><i>abcdef</i></r>");
+            var i = doc.DocumentElement.FirstChild;
+            var text = (SBXMLCore.TElXMLDOMText)i.FirstChild;
+            text.InsertData(2, "XY");
+            Assert.Equal("abXYcdef", text.NodeValue);
+            text.DeleteData(1, 2);
+            Assert.Equal("aYcdef", text.NodeValue);
+
+            Assert.Same(i, doc.DocumentElement.ReplaceChild(i, i));
+            Assert.Equal("<r><i>aYcdef</i></r>", doc.DocumentElement.GetOuterXMLCanonical(SBXMLDefs.__Global.xcmCanon));
+        }
+
+        [Fact]
+        public void XPathFiltersTakeEveryPredicateSlashStepAndElementText()
+        {
+            var r = Load("<r><i k=\"1\">a</i><i>2</i><i k=\"1\">3</i><i k=\"1\">b</i></r>").DocumentElement;
+            var second = r.SelectNodes("(i)[@k][2]");
+            Assert.Equal(1, second.Count);
+            Assert.Equal("3", second[0].FirstChild.NodeValue);
+            Assert.Equal(4, r.SelectNodes("(i)/self::*").Count);
+            var byText = r.SelectNodes("i[string(.) = 'b']");
+            Assert.Equal(1, byText.Count);
+            Assert.Equal("b", byText[0].FirstChild.NodeValue);
+        }
+    }
+}
