@@ -257,5 +257,67 @@ namespace NSoftware.Tests
 			Assert.Equal(30408706, Assert.Throws<sbx200n>(() => writer.Save()).a());
 			Assert.Equal(30408706, Assert.Throws<sbx200n>(() => writer.SetBinding(6)).a());
 		}
+
+		// ---- the library's SAML elements read from parsed XML and written again ----
+
+		private static SBXMLCore.TElXMLDOMDocument ParseXml(string xml)
+		{
+			var doc = new SBXMLCore.TElXMLDOMDocument();
+			doc.LoadFromStream(new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml)));
+			return doc;
+		}
+
+		[Fact]
+		public void ProtocolElementsReadFromADocumentKeepTheirContentAndSaveAgain()
+		{
+			const string P = "xmlns:samlp=\"urn:oasis:names:tc:SAML:2.0:protocol\" xmlns:saml=\"urn:oasis:names:tc:SAML:2.0:assertion\"";
+			var src = ParseXml("<samlp:ArtifactResponse " + P + " ID=\"_a1\" Version=\"2.0\" IssueInstant=\"2026-12-14T10:00:00Z\">" +
+				"<samlp:Status><samlp:StatusCode Value=\"urn:oasis:names:tc:SAML:2.0:status:Success\"/></samlp:Status>" +
+				"<samlp:LogoutRequest ID=\"_l1\" Version=\"2.0\" IssueInstant=\"2026-12-14T10:00:00Z\"><saml:NameID>bob</saml:NameID></samlp:LogoutRequest>" +
+				"</samlp:ArtifactResponse>");
+			var artifact = new SBXMLSAMLProtocol.TElSAMLArtifactResponseElement();
+			artifact.LoadFromXML(src.DocumentElement);
+			var doc = new SBXMLCore.TElXMLDOMDocument();
+			doc.AppendChild(artifact.SaveToXML(doc, null));
+			Assert.Contains(">bob</saml:NameID></samlp:LogoutRequest>", doc.DocumentElement.OuterXML);
+			// the payload stays in the document it was read from
+			Assert.Contains("LogoutRequest", src.DocumentElement.OuterXML);
+
+			var context = new SBXMLSAMLProtocol.TElSAMLRequestedAuthnContextElement();
+			context.LoadFromXML(ParseXml("<samlp:RequestedAuthnContext " + P + " Comparison=\"minimum\">" +
+				"<saml:AuthnContextClassRef>urn:oasis:names:tc:SAML:2.0:ac:classes:Password</saml:AuthnContextClassRef></samlp:RequestedAuthnContext>").DocumentElement);
+			Assert.Equal((short)2, context.Comparison);
+
+			// Evidence is optional in an authorization decision query
+			var query = new SBXMLSAMLProtocol.TElSAMLAuthzDecisionQueryElement();
+			query.LoadFromXML(ParseXml("<samlp:AuthzDecisionQuery " + P + " ID=\"_q1\" Version=\"2.0\" IssueInstant=\"2026-12-14T10:00:00Z\" Resource=\"https://sp.example.test/doc\">" +
+				"<saml:Subject><saml:NameID>bob</saml:NameID></saml:Subject><saml:Action Namespace=\"urn:oasis:names:tc:SAML:1.0:action:rwedc\">Read</saml:Action>" +
+				"</samlp:AuthzDecisionQuery>").DocumentElement);
+			Assert.Equal("https://sp.example.test/doc", query.Resource);
+			Assert.Null(query.Evidence);
+		}
+
+		[Fact]
+		public void EntityMetadataReadFromADocumentSavesItsProtocolsKeysAndLocationsAsRead()
+		{
+			var entity = new SBXMLSAMLMetadata.TElSAMLEntityDescriptorElement();
+			entity.LoadFromXML(ParseXml("<md:EntityDescriptor xmlns:md=\"urn:oasis:names:tc:SAML:2.0:metadata\" entityID=\"https://sp.example.test\">" +
+				"<md:SPSSODescriptor protocolSupportEnumeration=\"urn:oasis:names:tc:SAML:1.1:protocol\">" +
+				"<md:KeyDescriptor use=\"signing\"/>" +
+				"<md:Organization><md:OrganizationName xml:lang=\"en\">Example</md:OrganizationName>" +
+				"<md:OrganizationDisplayName xml:lang=\"en\">Example</md:OrganizationDisplayName><md:OrganizationURL xml:lang=\"en\">https://example.test</md:OrganizationURL></md:Organization>" +
+				"<md:AssertionConsumerService Binding=\"urn:oasis:names:tc:SAML:2.0:bindings:HTTP-POST\" Location=\"https://sp.example.test/acs\" index=\"0\"/>" +
+				"</md:SPSSODescriptor>" +
+				"<md:AdditionalMetadataLocation namespace=\"urn:example\">https://sp.example.test/md?a=1&amp;b=2</md:AdditionalMetadataLocation>" +
+				"</md:EntityDescriptor>").DocumentElement);
+			var doc = new SBXMLCore.TElXMLDOMDocument();
+			doc.AppendChild(entity.SaveToXML(doc, null));
+			string xml = doc.DocumentElement.OuterXML;
+			// a 1.1-only role does not claim 2.0 support
+			Assert.Contains("protocolSupportEnumeration=\"urn:oasis:names:tc:SAML:1.1:protocol\"", xml);
+			// the schema puts key descriptors before the organization
+			Assert.True(xml.IndexOf("KeyDescriptor") < xml.IndexOf("Organization>"));
+			Assert.Contains("namespace=\"urn:example\">https://sp.example.test/md?a=1&amp;b=2</", xml);
+		}
 	}
 }
