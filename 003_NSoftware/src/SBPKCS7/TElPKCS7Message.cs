@@ -360,8 +360,8 @@ namespace SBPKCS7
 		}
 
 		/// <summary>
-		/// Unlike ProcessData, this accepts any tag. A constructed tag is stored with its own
-		/// header through SaveToBuffer.
+		/// Unlike ProcessData, this accepts any tag. The tag, constructed or not, is stored with
+		/// its own header through SaveToBuffer.
 		/// </summary>
 		protected internal virtual int ProcessUnknownData(TElASN1CustomTag Tag)
 		{
@@ -376,30 +376,15 @@ namespace SBPKCS7
 				return 0;
 			}
 
-			if (Tag.IsConstrained)
-			{
-				i = 0;
+			i = 0;
 
-				(Tag as TElASN1ConstrainedTag).SaveToBuffer(ref FData, ref i);
+			Tag.SaveToBuffer(ref FData, ref i);
 
-				SetLength(ref FData, i);
+			SetLength(ref FData, i);
 
-				(Tag as TElASN1ConstrainedTag).SaveToBuffer(ref FData, ref i);
+			Tag.SaveToBuffer(ref FData, ref i);
 
-				SetLength(ref FData, i);
-			}
-			else
-			{
-				i = 0;
-
-				Tag.SaveToBuffer(ref FData, ref i);
-
-				SetLength(ref FData, i);
-
-				Tag.SaveToBuffer(ref FData, ref i);
-
-				SetLength(ref FData, i);
-			}
+			SetLength(ref FData, i);
 
 			result = 0;
 			return result;

@@ -376,10 +376,9 @@ namespace SBSSHClient
 			FOutBuffer[16] = (byte) ((int)TSSH1TransportPacketType.sshpX11RequestForwarding);
 			protocol = SBUtils.__Global.BytesOfString("MIT-MAGIC-COOKIE-1");
 			protocolLen = SBUtils.__Global.GetBytes32((uint)(protocol != null ? protocol.Length : 0));
-			byte[] rnd = new byte[16];
-			using (System.Security.Cryptography.RandomNumberGenerator rng = System.Security.Cryptography.RandomNumberGenerator.Create())
-				rng.GetBytes(rnd);
-			cookie = SBUtils.__Global.BytesOfString(BitConverter.ToString(rnd).Replace("-", "").ToLower());
+			byte[] rnd = null;
+			SBRandom.__Global.SBRndGenerate(ref rnd, 16);
+			cookie = SBUtils.__Global.BytesOfString(SBUtils.__Global.BinaryToString(rnd).ToLower());
 			cookieLen = SBUtils.__Global.GetBytes32((uint)(cookie != null ? cookie.Length : 0));
 			screenNumber = SBUtils.__Global.GetBytes32(150);
 			buf = SBUtils.__Global.SBConcatMultipleArrays(new byte[][] {

@@ -712,14 +712,7 @@ namespace SBWebDAVServer
 									// At either depth the entry's FullName is joined to the
 									// request URL. For example, request /a and FullName b give
 									// /a/b, or /a/b/ for a subdirectory.
-									if (depth == SBWebDAVCommon.TSBWebDAVDepth.wddInfinity)
-									{
-										entryURL = SBWebDAVCommon.__Global.URLAddPostfixSlash(FCurrentRequest.URL) + SBWebDAVCommon.__Global.URLFixSlashes(entries[i].FullName);
-									}
-									else
-									{
-										entryURL = SBWebDAVCommon.__Global.URLAddPostfixSlash(FCurrentRequest.URL) + SBWebDAVCommon.__Global.URLFixSlashes(entries[i].FullName);
-									}
+									entryURL = SBWebDAVCommon.__Global.URLAddPostfixSlash(FCurrentRequest.URL) + SBWebDAVCommon.__Global.URLFixSlashes(entries[i].FullName);
 									if (entries[i].FileType == SBCustomFSAdapter.TSBFileType.sftDirectory)
 									{
 										entryURL += "/";

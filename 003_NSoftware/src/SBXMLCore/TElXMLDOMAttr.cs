@@ -227,15 +227,7 @@ namespace SBXMLCore
                     oThis.Parser().Write(fNodeName);
             }
 
-            if ((aMethod == (short)TXMLSavingMode.smCanonical) || (aMethod == (short)TXMLSavingMode.smC14N))
-            {
-                oThis.Parser().Write('=');
-                oThis.Parser().Write('\"');
-            }
-            else
-            {
-                oThis.Parser().Write("=\"");
-            }
+            oThis.Parser().Write("=\"");
 
             for (TElXMLDOMNode dConvertedExpr4 = fFirstChild; dConvertedExpr4 != null; dConvertedExpr4 = dConvertedExpr4.NextSibling)
             {
@@ -247,10 +239,7 @@ namespace SBXMLCore
                     dConvertedExpr4.SafeSaveToStream(aMethod);
             }
 
-            if ((aMethod == (short)TXMLSavingMode.smCanonical) || (aMethod == (short)TXMLSavingMode.smC14N))
-                oThis.Parser().Write('\"');
-            else
-                oThis.Parser().Write('\"');
+            oThis.Parser().Write('\"');
         }
         #endregion
 

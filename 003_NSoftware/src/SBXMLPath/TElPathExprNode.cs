@@ -55,9 +55,7 @@ public class TElPathExprNode	: TElXPathNode
 				// slash the rest parses as a relative path.
 				if ((__Global.ElLength(sArgs) > 1) && (sArgs[1] == '/'))
 					sArgs = "descendant-or-self::node()/" + __Global.XElCopy(sArgs,2,__Global.ElLength(sArgs) - 2);
-				else if (((node2) as TElXPathNode).m_iNodeType != TXPATH_NODE_TYPE.xnt_ParenthesisExpr)
-					sArgs = __Global.XElCopy(sArgs,1,__Global.ElLength(sArgs) - 1);
-				else 
+				else
                     sArgs = __Global.XElCopy(sArgs,1,__Global.ElLength(sArgs) - 1);
 
 				Result = new TElPathExprNode(XPath);
