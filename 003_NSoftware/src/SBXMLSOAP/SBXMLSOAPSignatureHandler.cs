@@ -39,9 +39,9 @@ namespace SBXMLSOAP
 
         protected internal string GetHandlerName()
         {
-            // This always goes through the base MetaClass instance, so a subclass's handler name
-            // is not picked up here unless the call site changes.
-            string Result = TElXMLSOAPCustomSignatureHandler.MetaClass.Instance.GetName();
+            // This goes through the instance's own metaclass, so a subclass's handler name
+            // is picked up here.
+            string Result = GetMetaClass().GetName();
             return Result;
         }
 
