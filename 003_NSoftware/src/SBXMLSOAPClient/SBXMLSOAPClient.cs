@@ -123,7 +123,7 @@ protected internal virtual void LoadItemsFromXML(SBXMLCore.TElXMLDOMElement Elem
 				break;
 			Item = null;
 		}
-		if (TmpItem != null) {
+		if ((TmpItem != null) && (Item == null)) {
 			// The clone keeps the template's type and slots. If it fails to load, it is freed and
 			// the element falls through to the registry lookup below.
 			Item = TmpItem.Clone();
@@ -416,6 +416,8 @@ public void Delete(int Index) {
 	if ((Index >= 0) && (Index < FItems.Count)) {
 		((TElXMLSOAPCustomParameter)(FItems[Index])).Free();
 		FItems.RemoveAt(Index);
+		if (Index < FCustomParamsCount)
+			FCustomParamsCount--;
 	}
 	else
 		throw new SBXMLSOAPCore.EElXMLSOAPError(724995, "Index out of bounds ({0}).", Index);
