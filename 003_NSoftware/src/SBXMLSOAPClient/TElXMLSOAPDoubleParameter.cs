@@ -19,9 +19,9 @@ public class TElXMLSOAPDoubleParameter : TElXMLSOAPBaseParameter
 		double result = 0;
 		try
 		{
-			// Parsed with the current culture, so the accepted decimal separator depends on the
-			// machine's regional settings.
-			result = double.Parse(FStringValue);
+			// Parsed with the invariant culture, so the accepted decimal separator does not depend
+			// on the machine's regional settings.
+			result = double.Parse(FStringValue, System.Globalization.CultureInfo.InvariantCulture);
 		}
 		catch (Exception E0)
 		{
@@ -42,9 +42,9 @@ public class TElXMLSOAPDoubleParameter : TElXMLSOAPBaseParameter
 
 	private void SetValue(double Value)
 	{
-		// Written with the current culture too, so "1,5" or "1.5" may be produced depending on the
-		// machine.
-		FStringValue = System.Convert.ToString(Value);
+		// Written with the invariant culture too, so "1.5" is produced whatever the machine's
+		// settings.
+		FStringValue = System.Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	public static new TElXMLSOAPCustomParameter CreateFromXML(Element Element)
