@@ -105,11 +105,13 @@ namespace SBXMLSOAPClient
 				}
 				TElXMLDOMElement detail = FindChildElement(Element, "Detail", FNamespaceURI, "");
 				if (detail != null) {
-					// For version 2, the detail is read from a Text child of Detail. FaultActor is
-					// never filled for this version.
+					// For version 2, the detail is read from a Text child of Detail when present,
+					// otherwise from Detail itself. FaultActor is never filled for this version.
 					TElXMLDOMElement text = FindChildElement(detail, "Text", FNamespaceURI, "");
 					if (text != null)
 						FDetail = StringTrim(GetTextFromXMLElement(text));
+					else
+						FDetail = StringTrim(GetTextFromXMLElement(detail));
 				}
 			}
 			else 
