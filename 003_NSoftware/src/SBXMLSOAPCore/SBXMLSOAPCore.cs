@@ -15,7 +15,7 @@ namespace SBXMLSOAPCore
 		protected internal string FNamespaceURI;
 		protected internal short FVersion;
 		
-		public TElXMLSOAPElement(short AVersion, string ANamespaceURI) : this(AVersion, "", "")
+		public TElXMLSOAPElement(short AVersion, string ANamespaceURI) : this(AVersion, ANamespaceURI, "")
 		{
 		}
 		
