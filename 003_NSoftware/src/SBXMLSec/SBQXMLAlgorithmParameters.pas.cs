@@ -134,7 +134,7 @@ namespace SBXMLSec
 			TElXMLDOMElement TempEl;
 			
 			// Clear restores the defaults first, so every child that is missing keeps its default
-			// value.
+			// value; a missing SaltLength stands for the digest size in bytes, as SaveToXML writes.
 			Clear();
 			
 			if (Element == null)
@@ -164,6 +164,8 @@ namespace SBXMLSec
 			TempEl = SBXMLUtils.__Global.FindChildElement(Element, "SaltLength", "http://www.w3.org/2007/05/xmldsig-more#", "pss");
 			if (TempEl != null)
 				FSaltLength = SBStrUtils.__Global.StrToInt(SBStrUtils.__Global.StringTrim(SBXMLUtils.__Global.GetStrictTextFromXMLElement(TempEl)));
+			else
+				FSaltLength = GetDigestSizeBits(__Global.DigestMethodToHashAlgorithm(FDigestMethod)) >> 3;
 
 			TempEl = SBXMLUtils.__Global.FindChildElement(Element, "TrailerField", "http://www.w3.org/2007/05/xmldsig-more#", "pss");
 			if (TempEl != null)
