@@ -255,7 +255,15 @@ public class TElXMLDescriptorMap : TSBDisposableBase
 			return;
 		FCompatibilityMode = TElXMLRDNCompatibilityMode.Custom;
 		if (Index < 0)
+		{
+			for (i = FOrders.Count - 1; i >= 0; i--)
+			{
+				if (CompareContent(FOrders[i], OID))
+					FOrders.Delete(i);
+			}
 			FOrders.Add(OID);
+			Index = FOrders.Count - 1;
+		}
 		else if (Index < FOrders.Count)
 		{
 			if (!CompareContent(FOrders[Index], OID))
@@ -277,8 +285,8 @@ public class TElXMLDescriptorMap : TSBDisposableBase
 			}
 			FOrders.Add(OID);
 		}
-		// With Index = -1 this loop also covers position 0. It scans every slot, including the one
-		// just appended, and can delete that entry.
+		// A negative Index has been moved to the appended slot, so this loop only removes copies
+		// placed after the identifier's position.
 		for (i = FOrders.Count - 1; i >= Index + 1; i--)
 		{
 			if (CompareContent(FOrders[i], OID))
