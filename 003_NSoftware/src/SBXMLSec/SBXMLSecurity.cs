@@ -738,7 +738,7 @@ namespace SBXMLSec
 				    FURIStream.Position = FURIStreamOffset;
 				    if (self.TransformChain.Count == 0)
 				    {
-					    HashFunc.UpdateStream(FURIStream, 0);
+					    HashFunc.UpdateStream(FURIStream, (FURIStreamCount > 0 && FURIStreamCount < FURIStream.Length - FURIStream.Position) ? FURIStreamCount : 0);
 					    return;
 				    }
 
