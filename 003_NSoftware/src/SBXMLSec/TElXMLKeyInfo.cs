@@ -122,7 +122,8 @@ namespace SBXMLSec
 		{
 			if ((Index >= 0) && (Index < Count))
 			{
-				((TElXMLKeyInfoItem)FItems[Index]).Free();
+				if ((TElXMLKeyInfoItem)FItems[Index] != FKeyData)
+					((TElXMLKeyInfoItem)FItems[Index]).Free();
 				FItems.RemoveAt(Index);
 			}
 			else
