@@ -287,6 +287,10 @@ namespace SBXMLSec
 								}
 
 								FieldElementNode = SBXMLUtils.__Global.FindChildElement(FieldIDNode, "K1", "http://www.w3.org/2001/04/xmldsig-more#", FECDSAPrefix);
+								if (FieldElementNode == null)
+								{
+									FieldElementNode = SBXMLUtils.__Global.FindChildElement(FieldIDNode, "K", "http://www.w3.org/2001/04/xmldsig-more#", FECDSAPrefix);
+								}
 								if (FieldElementNode != null)
 								{
 									FECKeyMaterial.K1 = SBStrUtils.__Global.StrToIntDef(SBStrUtils.__Global.StringTrim(SBXMLUtils.__Global.GetStrictTextFromXMLElement(FieldElementNode)), 0);
@@ -647,9 +651,13 @@ namespace SBXMLSec
 									TElXMLCustomFormatter.AppendElementWithText(Context.Formatter, CurveNode, FieldElementNode, StrValue, 0);
 									SBUtils.__Global.ReleaseString(ref StrValue);
 								}
-								else if (FECKeyMaterial.M == 0 && FECKeyMaterial.K1 != 0 && FECKeyMaterial.K2 != 0 && FECKeyMaterial.K3 != 0)
+								else if (FECKeyMaterial.M != 0 && FECKeyMaterial.K1 != 0 && FECKeyMaterial.K2 != 0 && FECKeyMaterial.K3 != 0)
 								{
 									CurveNode.SetAttributeNS("http://www.w3.org/2001/XMLSchema-instance", "xsi:type", "ecdsa:PnBFieldParamsType");
+
+									FieldElementNode = Context.Document.CreateElementNS("http://www.w3.org/2001/04/xmldsig-more#", "M");
+									StrValue = SBStrUtils.__Global.IntToStr(FECKeyMaterial.M);
+									TElXMLCustomFormatter.AppendElementWithText(Context.Formatter, CurveNode, FieldElementNode, StrValue, 0);
 
 									FieldElementNode = Context.Document.CreateElementNS("http://www.w3.org/2001/04/xmldsig-more#", "K1");
 									StrValue = SBStrUtils.__Global.IntToStr(FECKeyMaterial.K1);
