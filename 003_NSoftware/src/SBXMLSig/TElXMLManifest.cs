@@ -81,6 +81,7 @@ namespace SBXMLSig
                     ("Invalid XML element: expected {0}:{1} element"), (@"ds"), ("Manifest"));
 
             FXMLElement = Element;
+            FID = Element.GetAttribute("Id");
 
             // Children that are not ds:Reference elements are skipped silently rather than
             // rejected, unlike in Properties loading.
