@@ -380,6 +380,7 @@ namespace SBXMLSig
 					try
 					{
 						o.LoadFromXML(node as TElXMLDOMElement);
+						TElXMLDOMNode nextChild = node.FirstChild;
 						// Qualifying properties are taken only from the first Object that carries
 						// any. Later Objects keep such elements as plain data.
 						if ((FQualifyingProperties == null) && (FQualifyingPropertiesReferences.Count == 0))
@@ -391,9 +392,9 @@ namespace SBXMLSig
 								{
 									siElement = o.DataList[i] as TElXMLDOMElement;
 									
-									var child = node.FirstChild;
+									var child = nextChild;
 										
-										while (child != null && child.NodeValue != siElement.NodeName && child.NamespaceURI != siElement.NamespaceURI)
+										while (child != null && (child.LocalName != siElement.LocalName || child.NamespaceURI != siElement.NamespaceURI))
 										{
 											child = child.NextSibling;
 										}
@@ -403,6 +404,7 @@ namespace SBXMLSig
 										continue;
 									}
 									
+									nextChild = child.NextSibling;
 									siElement = (TElXMLDOMElement)child;
 									deleteNode = false;
 									// Only the three listed ETSI namespaces are recognised. The
