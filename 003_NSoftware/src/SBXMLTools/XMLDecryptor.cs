@@ -738,6 +738,7 @@ namespace SBXMLTools {
 							// Data of type 2 is handed to the handler and its element is removed
 							// from the tree, because there is no node to put back in its place.
 							if ( decryptor.EncryptedDataType == 2 ) {
+								externalData = ByteUtils.Clone( decryptor.DecryptedData );
 								if ( eventHandler != null ) {
 									eventHandler.FireSaveExternalData( decryptor.DecryptedData );
 								}
