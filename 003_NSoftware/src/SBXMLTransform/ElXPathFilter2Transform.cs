@@ -109,7 +109,7 @@ namespace SBXMLTransform
                             // A selected node survives when the XPath picked it or any of its
                             // ancestors, so an intersect keeps whole subtrees under a matched
                             // node.
-                            if (!NodeSet.HasNode(with_1.SelectedNodes[j]) && !NodeInNodesExpandedButNotSelected(ref with_1, NodeSet, with_1.SelectedNodes[j].ParentNode))
+                            if (!NodeSet.HasNode(with_1.SelectedNodes[j]) && !NodeInNodesExpandedButNotSelected(ref with_1, NodeSet, (with_1.SelectedNodes[j] as TElXMLDOMAttr)?.OwnerElement ?? with_1.SelectedNodes[j].ParentNode))
                             {
                                 // A removed node that had been expanded only leaves the expanded
                                 // set; one not yet expanded first has its attributes and children
@@ -999,6 +999,16 @@ namespace SBXMLTransform
             else
             {
                 result = Node.CloneNode(false);
+                if ((Node.Attributes != null) && (result is TElXMLDOMElement))
+                {
+                    for (int i = Node.Attributes.Count - 1; i >= 0; i--)
+                    {
+                        if (!_with.Nodes.HasNode(Node.Attributes[i]))
+                        {
+                            (result as TElXMLDOMElement).RemoveAttribute(Node.Attributes[i].NodeName);
+                        }
+                    }
+                }
                 T = Node.FirstChild;
                 while (T != null)
                 {
