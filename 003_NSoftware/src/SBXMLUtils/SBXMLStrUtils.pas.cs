@@ -880,6 +880,7 @@ namespace SBXMLUtils
 
 				Result = Result.Replace("'", "");
 				Result = Result.Replace("\\\"", "");
+				Result = Result.Replace("\"", "");
 			}
 
 			return Result;
@@ -908,6 +909,7 @@ namespace SBXMLUtils
 
 				Buf = Buf.Replace("'", "");
 				Buf = Buf.Replace("\\\"", "");
+				Buf = Buf.Replace("\"", "");
 			}
 
 			Id = Buf;
