@@ -273,6 +273,8 @@ namespace SBZipEntities
                             Self.RemoveTag(i);
                             if (Index == 0)
                                 return;
+                            i--;
+                            stop--;
                         }
                         else
                             Index--;
@@ -872,6 +874,7 @@ namespace SBZipEntities
                     } while (I != stop);
                 }
             }
+            Size = bodySize;
             result = true;
             return result;
         }
