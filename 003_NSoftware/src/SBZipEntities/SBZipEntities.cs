@@ -570,9 +570,9 @@ public class TElZipEntityExtensions  : SBBaseClasses.TSBDisposableBase
       int Count = Source.ExtensionCount;
       for (int i = 0; i < Count; i++)
       {
-        // AddExtension returns an existing record of the same type, so a source holding two
-        // records of one type yields a single record here, assigned twice.
-        int Added = self.AddExtension(Source[i].ExtensionType);
+        // Each source record gets its own new record here, so several records of one type are
+        // all kept.
+        int Added = self.AppendExtension(Source[i].ExtensionType);
         self[Added].Assign(Source[i]);
       }
       FSize32Bit = Source.Size32Bit;
@@ -603,7 +603,7 @@ public class TElZipEntityExtensions  : SBBaseClasses.TSBDisposableBase
           // subtraction cannot go negative.
           if (Len > (uint)(Size - 4))
             break;
-          i = self.AddExtension(TypeCode);
+          i = self.AppendExtension(TypeCode);
           self[i].LoadFromBuffer(Buffer, Index + 4, (int)Len);
           Index = Index + 4 + (int)Len;
           Size = Size - 4 - (int)Len;
@@ -618,7 +618,7 @@ public class TElZipEntityExtensions  : SBBaseClasses.TSBDisposableBase
 					Len = SBZipUtils.__Global.BufferToUINT32(Buffer, Index + 2);
 					if (Len > (uint)(Size - 6))
 						break;
-					i = self.AddExtension(TypeCode);
+					i = self.AppendExtension(TypeCode);
 					self[i].LoadFromBuffer(Buffer, Index + 6, (int)Len);
 					Index = Index + 6 + (int)Len;
 					Size = Size - 6 - (int)Len;
@@ -668,6 +668,13 @@ public class TElZipEntityExtensions  : SBBaseClasses.TSBDisposableBase
       if (!(self.SaveToBuffer(ref Result, 0, ref Len)))
         throw new SBZipUtils.EElZipFatalError("Internal error");
       return Result;
+    }
+
+    private int AppendExtension(uint ExtensionType)
+    {
+      TElZipEntityExtension T = TElZipEntityExtension.CreateByType(ExtensionType);
+      T.Owner = this;
+      return FExtensions.Add(T);
     }
 
     /// <summary>
