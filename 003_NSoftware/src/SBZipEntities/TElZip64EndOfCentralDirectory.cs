@@ -50,7 +50,7 @@ namespace SBZipEntities
 
 		/// <summary>
 		/// The fixed 56 bytes are the 4-byte signature, the 8-byte size field and the 44 bytes of
-		/// version-1 fields. The extensible data follows them.
+		/// version-1 fields. Version 2 adds 28 fixed bytes and the hash; the extensible data follows.
 		/// </summary>
 		protected override uint GetBodySize()
 		{
@@ -67,6 +67,10 @@ namespace SBZipEntities
 			}
 
 			uint Result = (uint) (FixedSize + ExtLength);
+			if (FStructureVersion == 2)
+			{
+				Result += (uint) (28 + ((FHash != null) ? FHash.Length : 0));
+			}
 			return Result;
 		}
 
