@@ -65,6 +65,7 @@ namespace SBZipEntities
 		public override void Load(object UserData)
 		{
 			base.Load( UserData );
+			FWriteSignature = false;
 			// The first read assumes no signature; DataAvailable asks for 4 more bytes if the
 			// spool starts with one.
 			if (FZip64Used)
@@ -108,9 +109,9 @@ namespace SBZipEntities
 			base.DataAvailable();
 			if (FDataInSpool == FBytesNeeded)
 			{
-				// The signature check runs only on the first fill, when FBytesNeeded still equals
-				// the bare body size, so it cannot repeat once the signature is stripped.
-				if (FZip64Used && FBytesNeeded == 20 || !FZip64Used && FBytesNeeded == 12)
+				// The signature check runs only until a signature has been found, so it does not
+				// repeat on the body once the signature is stripped.
+				if (!FWriteSignature && (FZip64Used && FBytesNeeded == 20 || !FZip64Used && FBytesNeeded == 12))
 				{
 					uint SIG = SBZipUtils.Unit.BufferToUINT32( FInputSpool, 0 );
 					// A read descriptor with a signature keeps WriteSignature true, so saving it
