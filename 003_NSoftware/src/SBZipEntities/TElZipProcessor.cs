@@ -206,7 +206,7 @@ namespace SBZipEntities
       FProcessedCentralDirData += (UInt64)BytesRead;
       // After the last input, the handler is called with zero input bytes until it returns
       // nothing, so that buffered decoded output is flushed.
-      if (!FinalFlag || (FProcessedCentralDirData == FZip64EndOfCentralDir.CompressedSize))
+      if (FinalFlag || (FProcessedCentralDirData == FZip64EndOfCentralDir.CompressedSize))
       {
         ToRead = 65536;
         SBUtils.__Global.SetLength(ref DecData, ToRead);
@@ -221,6 +221,8 @@ namespace SBZipEntities
           }
         } while (ToRead != 0);
       }
+      if (BytesRead == 0)
+        break;
     }
     Written = (int)SBUtils.__Global.Min((long)NeededSize, (long)(FCentralDirSpool == null ? 0 : FCentralDirSpool.Length));
     if (Written > 0)
