@@ -349,9 +349,10 @@ namespace SecureBlackbox
 				FCacheProvider = new SBCryptoProvPKCS11.TElPKCS11CryptoProvider();
 				InternalSetPKCS11Options(FCacheProvider as SBCryptoProvPKCS11.TElPKCS11CryptoProvider);
 				FCacheProvider.SetProviderProp((byte[])SBCryptoProv.__Global.SB_PROVPROP_DLL_PATH, SBStrUtils.__Global.StrToUTF8(ModulePath));
-				// Session.Handle is used without a null check. When no session was opened
-				// (slot=-1), this line throws, and the catch blocks below clean up.
-				FCacheProvider.SetProviderProp((byte[])SBCryptoProv.__Global.SB_PROVPROP_SESSION_HANDLE, SBCryptoProvUtils.__Global.GetBufferFromInt64((long)(ulong)Session.Handle));
+				// The session handle is passed only when a session was opened; with slot=-1
+				// no session exists and the provider gets no handle.
+				if (Session != null)
+					FCacheProvider.SetProviderProp((byte[])SBCryptoProv.__Global.SB_PROVPROP_SESSION_HANDLE, SBCryptoProvUtils.__Global.GetBufferFromInt64((long)(ulong)Session.Handle));
 				FCache = new SBUniversalKeyStorage.TElUniversalKeyStorage();
 				FCache.CryptoProvider = FCacheProvider;
 				FCache.Open();
@@ -1701,12 +1702,14 @@ namespace SecureBlackbox
 			InternalClearKeysSelection();
 			CryptoKeyManager KeyManager;
 			string S;
+			byte[] Buf = null;
 			bool Result = false;
 			if (Type == KeyFormatJWK && SBStrUtils.__Global.StringIsEmpty(Password))
 			{
 				// The stream is read to its end here. If JWK parsing fails, the fallback importer
-				// gets the stream at its end position.
-				S = SBStrUtils.__Global.UTF8ToStr(SBStreams.__Global.StreamReadAllFromCurrentPosition(Stream));
+				// gets the data that was read, in a memory stream.
+				Buf = SBStreams.__Global.StreamReadAllFromCurrentPosition(Stream);
+				S = SBStrUtils.__Global.UTF8ToStr(Buf);
 				Result = InternalImportFromJWK(S);
 			}
 
@@ -1715,7 +1718,7 @@ namespace SecureBlackbox
 				KeyManager = new CryptoKeyManager(null, null);
 				try
 				{
-					KeyManager.ImportFromStream(Stream, Type, Password, ContainerPassword, FriendlyName, ContainerType);
+					KeyManager.ImportFromStream(Buf != null ? new System.IO.MemoryStream(Buf) : Stream, Type, Password, ContainerPassword, FriendlyName, ContainerType);
 					InternalCacheKeysAdd(KeyManager.Key.NativeKey);
 					InternalCacheSynchronizeChanges();
 				}
