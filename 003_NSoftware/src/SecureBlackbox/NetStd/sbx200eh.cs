@@ -1327,7 +1327,7 @@ namespace SecureBlackbox.NetStd
                                                     // DateTimeAfter test decides which of several such
                                                     // timestamps wins. The chain validation below then
                                                     // uses that time instead of the current time.
-                                                    if ((tsaChainValidity == 0 && SBUtils.__Global.DateTimeAfter(validationTime, cmsTimestamp.Info.Time)))
+                                                    if ((tsaChainValidity == 0 && (SBUtils.__Global.IsEmptyDateTime(validationTime) || SBUtils.__Global.DateTimeAfter(validationTime, cmsTimestamp.Info.Time))))
                                                     {
                                                         validationTime = cmsTimestamp.Info.Time;
                                                     }
