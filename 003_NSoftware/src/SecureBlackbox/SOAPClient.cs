@@ -952,6 +952,7 @@ namespace SecureBlackbox
 					WriterPart = new TElHTTPMultipartWriterPart();
 					Writers.Insert(0, WriterPart);
 					WriterPart.ContentID = AttachmentContentID;
+					SOAPClient_PrepareRequest();
 					WriterPart.ContentType = FHTTPSClient.RequestParameters.ContentType;
 					WriterPart.ContentTransferEncoding = "8bit";
 					WriterPart.Stream = InStream;
