@@ -764,7 +764,7 @@ namespace SecureBlackbox
 
 		/// <summary>
 		/// Raises the owner's ExternalSign event and returns the signature it supplies. With no
-		/// owner, or on any exception, an empty buffer is returned instead of raising.
+		/// owner an empty buffer is returned; any exception is passed on to the caller.
 		/// </summary>
 		protected byte[] DefaultRemoteSignProc(SBXMLSig.TElXMLSigner ASigner, byte[] AData)
 		{
@@ -876,7 +876,7 @@ namespace SecureBlackbox
 			}
 			catch (Exception)
 			{
-				result = Utils_Intern.EmptyBuffer();
+				throw;
 			}
 			
 			return result;
