@@ -324,7 +324,7 @@ namespace SecureBlackbox
             if (nativeUser != null)
             {
               wrappedUser = new TElWrappedUser();
-              wrappedUser.NativeUser = nativeUser;
+              wrappedUser.NativeUser = (TElUniversalUser)nativeUser.Clone();
               FUsers.Add(wrappedUser);
             }
             i++;
@@ -366,7 +366,7 @@ namespace SecureBlackbox
             if (nativeUser != null)
             {
               wrappedUser = new TElWrappedUser();
-              wrappedUser.NativeUser = nativeUser;
+              wrappedUser.NativeUser = (TElUniversalUser)nativeUser.Clone();
               FUsers.Add(wrappedUser);
             }
             i++;
