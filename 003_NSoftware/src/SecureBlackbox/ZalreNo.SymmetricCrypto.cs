@@ -794,9 +794,9 @@ namespace SecureBlackbox
 				if (Value != null)
 				{
 					FKey = new TSBCryptoKey();
-					// Only the public part of the given key is copied, and the component owns that
-					// copy and frees it in SetKey or Destroy.
-					FKey.AssignPublic(Value);
+					// The whole given key, secret material included, is copied, and the component
+					// owns that copy and frees it in SetKey or Destroy.
+					FKey.Assign(Value);
 				}
 				
 			}
