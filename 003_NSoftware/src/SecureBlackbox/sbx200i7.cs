@@ -1355,6 +1355,7 @@ namespace SecureBlackbox
         {
             // Items are taken positionally from the three comma lists; their count is the smaller
             // of the expression and filter counts, so extra entries in either list are ignored.
+            filter2.Clear();
             string[] filters = SBStrUtils.__Global.StringSplit(context.Owner.xpathFilter2Filters, ',', false);
             string[] expressions = SBStrUtils.__Global.StringSplit(context.Owner.xpathFilter2Expressions, ',', false);
             string[] prefixLists = SBStrUtils.__Global.StringSplit(context.Owner.xpathFilter2PrefixList, ',', false);
