@@ -74,12 +74,13 @@
                     tmpEntry.Vacant = false;
                     tmpEntry.ConnectionID = connectionID;
                     tmpEntry.Handle = handle;
-                    // With a null fileEntry the old entry is passed to sbx200jo.a but the field
-                    // itself is left as it was.
+                    // With a null fileEntry the old entry is passed to sbx200jo.a and the field
+                    // is cleared.
                     if (fileEntry == null) {
                         if (tmpEntry.FileEntry != null) {
                             object oldEntry = tmpEntry.FileEntry;
                             sbx200jo.a(ref oldEntry);
+                            tmpEntry.FileEntry = null;
                         }
                     } else {
                         if (tmpEntry.FileEntry == null) {
