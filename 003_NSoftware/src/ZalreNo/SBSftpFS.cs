@@ -877,13 +877,25 @@ using System.Text;
 				FRequestAttributes = Source.FRequestAttributes;
 				FAutoAdjustRequestAttributes = Source.FAutoAdjustRequestAttributes;
 				FSupportedAvailable = Source.FSupportedAvailable;
-				FSupportedExtension.Assign(Source.FSupportedExtension);
+				if (FSupportedExtension == null && Source.FSupportedExtension != null)
+					FSupportedExtension = new TElSftpSupportedExtension();
+				if (Source.FSupportedExtension != null)
+					FSupportedExtension.Assign(Source.FSupportedExtension);
 				FNewlineAvailable = Source.FNewlineAvailable;
-				FNewlineExtension.Assign(Source.FNewlineExtension);
+				if (FNewlineExtension == null && Source.FNewlineExtension != null)
+					FNewlineExtension = new TElSftpNewlineExtension();
+				if (Source.FNewlineExtension != null)
+					FNewlineExtension.Assign(Source.FNewlineExtension);
 				FVersionsAvailable = Source.FVersionsAvailable;
-				FVersionsExtension.Assign(Source.FVersionsExtension);
+				if (FVersionsExtension == null && Source.FVersionsExtension != null)
+					FVersionsExtension = new TElSftpVersionsExtension();
+				if (Source.FVersionsExtension != null)
+					FVersionsExtension.Assign(Source.FVersionsExtension);
 				FVendorIDAvailable = Source.FVendorIDAvailable;
-				FVendorIDExtension.Assign(Source.FVendorIDExtension);
+				if (FVendorIDExtension == null && Source.FVendorIDExtension != null)
+					FVendorIDExtension = new TElSftpVendorIDExtension();
+				if (Source.FVendorIDExtension != null)
+					FVendorIDExtension.Assign(Source.FVendorIDExtension);
 			}
 
 			public void AssignTo(TElSftpExtendedProperties Dest)
