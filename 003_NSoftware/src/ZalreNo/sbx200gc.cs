@@ -882,7 +882,7 @@ namespace ZalreNo
             }
             catch (System.Exception)
             {
-                result = sbx200jo.h();
+                throw;
             }
             return result;
         }
