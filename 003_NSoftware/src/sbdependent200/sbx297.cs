@@ -7,7 +7,7 @@ namespace sbdependent200{/*begin SAML*/using System.Collections.Generic;using SB
 public class sbx200e7: sbx200kg{
 /// <summary>
 /// This is null when the constructor's owner object is not an sbx200e6. The socket and error
-/// handlers check for that, but the session handler uses the owner without checking.
+/// handlers and the session handler check for that.
 /// </summary>
 protected sbx200e6 owner;//TElSAMLIdentityProviderServer
 protected SBSAMLIdentityProvider.TElSimpleSAMLIdPServer server;//TElSimpleSAMLIdPServer
@@ -81,7 +81,8 @@ if(owner!=((object)null)){owner.FireError(errorCode,"");}
 /*!
  * Processes OnSessionCreate and OnSessionDestroy
  */
-protected void HandleSession(object sender,SBXMLSAMLCommon.TElSAMLSession session){SBSAMLIdentityProvider.TElSAMLIDPSession idpSession=(session as SBSAMLIdentityProvider.TElSAMLIDPSession);SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread thread=(sender as SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread);if((int)(idpSession.Stage)==((int)(0))){owner.FireSessionEstablished(thread.ThreadId,idpSession.Login);}
+protected void HandleSession(object sender,SBXMLSAMLCommon.TElSAMLSession session){if(owner==((object)null)){return;}
+SBSAMLIdentityProvider.TElSAMLIDPSession idpSession=(session as SBSAMLIdentityProvider.TElSAMLIDPSession);SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread thread=(sender as SBXMLSAMLCommon.TElSimpleSAMLServerSessionThread);if((int)(idpSession.Stage)==((int)(0))){owner.FireSessionEstablished(thread.ThreadId,idpSession.Login);}
 else if((int)(idpSession.Stage)==((int)(13))){owner.FireSessionClosed(thread.ThreadId);}
 }
 /*!
