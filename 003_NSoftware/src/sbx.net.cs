@@ -619,7 +619,9 @@ public partial class StreamUtils {
 	public static Stream byteStream(byte[] data) {
 		Stream result = new MemoryStream();
 		// A null array produces an empty stream.
-		result.Write(data, 0, data != null ? data.Length : 0);
+		if (data != null) {
+			result.Write(data, 0, data.Length);
+		}
 		result.Position = 0;
 		return result;
 	}
