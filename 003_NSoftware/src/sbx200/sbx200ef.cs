@@ -203,9 +203,13 @@ namespace sbx200
             index++;
           } while (index != last);
         }
-        // With three pages and only page 0 flagged, this produces "0,2", because the final index
-        // is appended whatever its flag holds.
-        cok = cok + sbx200jo.a(signature.WidgetProps.PagesToPlaceOnCount - 1);
+        // The final index is appended only when its flag is set; otherwise the trailing comma is
+        // dropped. With three pages and only page 0 flagged, this produces "0".
+        if (signature.WidgetProps[signature.WidgetProps.PagesToPlaceOnCount - 1]) {
+          cok = cok + sbx200jo.a(signature.WidgetProps.PagesToPlaceOnCount - 1);
+        } else if (cok.Length > 0) {
+          cok = cok.Substring(0, cok.Length - 1);
+        }
       }
       // The simple font name is never read back from the signature. It always starts empty after
       // this copy.
