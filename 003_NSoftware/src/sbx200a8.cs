@@ -1967,7 +1967,7 @@ public partial class sbx200a8 : sbx200kg
   /// The attribute and value are a result code from CompleteValidation; 3 is set while no
   /// validation has finished.
   /// </summary>
-  [sbx200jl("CertificateValidationDetails")]
+  [sbx200jl("ChainValidity")]
   public int ChainValidationResult
   {
     get
