@@ -258,9 +258,9 @@ public class sbx200b5 : sbx200bq
 	protected void a(Object sender, SBStringList.TElStringList headers)
 	{
 		sbx200b5 self = this;
-		// Received headers are appended without clearing. The list was already emptied at session
-		// start, so headers from every response of a redirect chain build up here.
-		self.a(headers, this.bpo, false);
+		// Received headers replace the list, so after a redirect chain only the headers of the
+		// final response remain here.
+		self.a(headers, this.bpo, true);
 		if (this.bpa != null)
 		{
 			this.bpa.FireHeadersReceived();
