@@ -941,6 +941,7 @@ public class sbx200fm : sbx200hl {
     cyr = (A_0 as sbx200fm).URIRef;
     cyx = (A_0 as sbx200fm).IDRef;
     cyu = (A_0 as sbx200fm).AdviceAssertionCount;
+    cyv = (A_0 as sbx200fm).AssertionType;
 
     czb = (A_0 as sbx200fm).ChainValidationResult;
     czc = (A_0 as sbx200fm).SignatureValidationResult;
