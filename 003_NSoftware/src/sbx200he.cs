@@ -502,7 +502,8 @@ public class sbx200he :  sbx200kg
 		// cryptographic check runs, and no SignatureValidated event is raised.
 		if (!localSignatureValid)
 		{
-			dyf = 1;
+			if (dyf != 3)
+				dyf = 1;
 			return;
 		}
 		
