@@ -172,7 +172,7 @@ public class sbx200kw : sbx200k2
 		if (len1_0 > 0)
 		{
 			string s_3 = s;
-			int start_0 = sbx200jo.k();
+			int start_0 = sbx200jo.k() + 1;
 			string s_4 = s;
 			int len_4 = 0;
 			if (s != null)
