@@ -822,7 +822,7 @@ using System;
         
         /// <summary>
         /// The first vacant slot is reused before the list grows. With a null file entry, a reused
-        /// slot's old entry is freed but its FileEntry field still refers to it.
+        /// slot's old entry is freed and its FileEntry field is cleared.
         /// </summary>
         public void a(long A_0, sbx200bw A_1)
         {
@@ -861,6 +861,7 @@ using System;
                        
                             sbx200jo.a(ref item);
                             fileEntry = (sbx200bw) (item);
+                            entry.FileEntry = null;
                         }
                     }
                     else
