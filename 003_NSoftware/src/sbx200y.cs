@@ -2059,7 +2059,7 @@ public class sbx200y : sbx200kg
                 }
                 // Entries are looked up by archive path with case. A hit on an entry added since
                 // the last load is left alone.
-                sbx200hq ent = FindFile(SBStrUtils.__Global.PathConcatenate(basePath, list[m].FullName));
+                sbx200hq ent = FindFile(SBStrUtils.__Global.ZipPathConcatenate(basePath, list[m].FullName));
                 if (ent != null)
                 {
                     if (ent.ebx)
