@@ -27,7 +27,7 @@ namespace Secure.Auth.Suite.Common.Extensions
                 {
                     RevocationMode = offline ? X509RevocationMode.Offline : X509RevocationMode.Online,
                     RevocationFlag = X509RevocationFlag.EntireChain,
-                    UrlRetrievalTimeout = TimeSpan.FromSeconds(1000),
+                    UrlRetrievalTimeout = TimeSpan.FromMilliseconds(1000),
                     VerificationTime = DateTime.Now
                 }
             };
