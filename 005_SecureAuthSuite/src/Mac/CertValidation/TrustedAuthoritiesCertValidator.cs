@@ -43,8 +43,7 @@ namespace Secure.Auth.Suite.Mac.CertValidation
         {
             var cert = new SecCertificate(iCert.RawData);
             var policyFlags = GetPolicyFlags(revocationFlag);
-            var dict = new NSDictionary(SecPolicyPropertyKey.RevocationFlags, policyFlags);
-            var policy = SecPolicy.CreatePolicy(SecPolicyIdentifier.AppleRevocation, dict);
+            var policy = policyFlags;
 
             var secTrust = new SecTrust(cert, policy);
             secTrust.SetAnchorCertificates(anchorCertificates.ToArray());
