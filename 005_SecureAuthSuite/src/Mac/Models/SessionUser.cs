@@ -132,7 +132,7 @@ namespace Secure.Auth.Suite.Mac.Models
 			{
 				foreach (var cert in device.Certificates ?? new List<SessionCertificate>())
 				{
-					if (cert.Profile.Id == p.Id)
+					if (cert.Profile?.Id == p.Id)
 						cert.Profile = p;
 				}
 			}
