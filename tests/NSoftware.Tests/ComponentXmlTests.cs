@@ -148,6 +148,61 @@ namespace NSoftware.Tests
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => encryptor.Encrypt());
 		}
 
+		[Fact]
+		public void SoapDoubleParameterUsesADotWhateverTheCulture()
+		{
+			var saved = System.Globalization.CultureInfo.CurrentCulture;
+			var comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+			comma.NumberFormat.NumberDecimalSeparator = ",";
+			comma.NumberFormat.NumberGroupSeparator = ".";
+			System.Globalization.CultureInfo.CurrentCulture = comma;
+			try
+			{
+				var p = new SBXMLSOAPClient.TElXMLSOAPDoubleParameter();
+				p.Value = 1.5;
+				Assert.Equal("1.5", p.StringValue);
+				p.StringValue = "2.25";
+				Assert.Equal(2.25, p.Value);
+			}
+			finally
+			{
+				System.Globalization.CultureInfo.CurrentCulture = saved;
+			}
+		}
+
+		[Fact]
+		public void SoapCompoundParameterFillsEachSlotOnceAndClearsAfterDelete()
+		{
+			var list = new SBXMLSOAPClient.TElXMLSOAPCompoundParameter();
+			list.AddString("item", "", "");
+			list.AddString("item", "", "");
+			list.LoadFromXML(ParseXml("<list><item>a</item><item>b</item></list>"));
+			Assert.Equal(2, list.Count);
+			Assert.Equal("b", ((SBXMLSOAPClient.TElXMLSOAPStringParameter)list[1]).StringValue);
+			list.Delete(1);
+			list.Clear();
+			Assert.Equal(1, list.Count);
+		}
+
+		[Fact]
+		public void Soap12FaultReadsTheDetailText()
+		{
+			const string ns = "http://www.w3.org/2003/05/soap-envelope";
+			var fault = new SBXMLSOAPClient.TElXMLSOAPFault(2, ns);
+			fault.LoadFromXML(ParseXml("<env:Fault xmlns:env=\"" + ns + "\"><env:Code><env:Value>env:Sender</env:Value></env:Code>" +
+				"<env:Reason><env:Text xml:lang=\"en\">Bad request</env:Text></env:Reason><env:Detail>Amount is missing</env:Detail></env:Fault>"));
+			Assert.Equal("env:Sender", fault.FaultCode);
+			Assert.Equal("Bad request", fault.FaultString);
+			Assert.Equal("Amount is missing", fault.Detail);
+		}
+
+		static SBXMLCore.TElXMLDOMElement ParseXml(string xml)
+		{
+			var doc = new SBXMLCore.TElXMLDOMDocument();
+			doc.LoadFromStream(new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml)));
+			return doc.DocumentElement;
+		}
+
 		const string SoapEnvelope = "<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Header/><soap:Body><m:Ping xmlns:m=\"urn:test\">1</m:Ping></soap:Body></soap:Envelope>";
 	}
 }
