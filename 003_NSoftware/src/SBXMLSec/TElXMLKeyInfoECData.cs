@@ -150,6 +150,12 @@ namespace SBXMLSec
 									FieldElementNode = SBXMLUtils.__Global.FindChildElement(CurveNode, "TnB", "http://www.w3.org/2009/xmldsig11#", FDSIG11Prefix);
 									if (FieldElementNode != null)
 									{
+										FieldIDNode = SBXMLUtils.__Global.FindChildElement(FieldElementNode, "M", "http://www.w3.org/2009/xmldsig11#", FDSIG11Prefix);
+										if (FieldIDNode != null)
+										{
+											FECKeyMaterial.M = SBStrUtils.__Global.StrToIntDef(SBStrUtils.__Global.StringTrim(SBXMLUtils.__Global.GetStrictTextFromXMLElement(FieldIDNode)), 0);
+										}
+
 										FieldIDNode = SBXMLUtils.__Global.FindChildElement(FieldElementNode, "K", "http://www.w3.org/2009/xmldsig11#", FDSIG11Prefix);
 										if (FieldIDNode != null)
 										{
@@ -161,6 +167,12 @@ namespace SBXMLSec
 										FieldElementNode = SBXMLUtils.__Global.FindChildElement(CurveNode, "PnB", "http://www.w3.org/2009/xmldsig11#", FDSIG11Prefix);
 										if (FieldElementNode != null)
 										{
+											FieldIDNode = SBXMLUtils.__Global.FindChildElement(FieldElementNode, "M", "http://www.w3.org/2009/xmldsig11#", FDSIG11Prefix);
+											if (FieldIDNode != null)
+											{
+												FECKeyMaterial.M = SBStrUtils.__Global.StrToIntDef(SBStrUtils.__Global.StringTrim(SBXMLUtils.__Global.GetStrictTextFromXMLElement(FieldIDNode)), 0);
+											}
+
 											FieldIDNode = SBXMLUtils.__Global.FindChildElement(FieldElementNode, "K1", "http://www.w3.org/2009/xmldsig11#", FDSIG11Prefix);
 											if (FieldIDNode != null)
 											{
@@ -455,20 +467,28 @@ namespace SBXMLSec
 								TElXMLCustomFormatter.AppendElementWithText(Context.Formatter, CurveNode, FieldElementNode, StrValue, 0);
 								SBUtils.__Global.ReleaseString(ref StrValue);
 							}
-							else if (FECKeyMaterial.M == 0 && FECKeyMaterial.K1 != 0 && FECKeyMaterial.K2 == 0 && FECKeyMaterial.K3 == 0)
+							else if (FECKeyMaterial.M != 0 && FECKeyMaterial.K1 != 0 && FECKeyMaterial.K2 == 0 && FECKeyMaterial.K3 == 0)
 							{
 								// Write TnB node
 								CurveNode = Context.Document.CreateElementNS("http://www.w3.org/2009/xmldsig11#", "TnB");
+								FieldElementNode = Context.Document.CreateElementNS("http://www.w3.org/2009/xmldsig11#", "M");
+
+								StrValue = SBStrUtils.__Global.IntToStr(FECKeyMaterial.M);
+								TElXMLCustomFormatter.AppendElementWithText(Context.Formatter, CurveNode, FieldElementNode, StrValue, 0);
 								FieldElementNode = Context.Document.CreateElementNS("http://www.w3.org/2009/xmldsig11#", "K");
 
 								StrValue = SBStrUtils.__Global.IntToStr(FECKeyMaterial.K1);
 								TElXMLCustomFormatter.AppendElementWithText(Context.Formatter, CurveNode, FieldElementNode, StrValue, 0);
 								SBUtils.__Global.ReleaseString(ref StrValue);
 							}
-							else if (FECKeyMaterial.M == 0 && FECKeyMaterial.K1 != 0 && FECKeyMaterial.K2 != 0 && FECKeyMaterial.K3 != 0)
+							else if (FECKeyMaterial.M != 0 && FECKeyMaterial.K1 != 0 && FECKeyMaterial.K2 != 0 && FECKeyMaterial.K3 != 0)
 							{
 								// Write PnB node
 								CurveNode = Context.Document.CreateElementNS("http://www.w3.org/2009/xmldsig11#", "PnB");
+
+								FieldElementNode = Context.Document.CreateElementNS("http://www.w3.org/2009/xmldsig11#", "M");
+								StrValue = SBStrUtils.__Global.IntToStr(FECKeyMaterial.M);
+								TElXMLCustomFormatter.AppendElementWithText(Context.Formatter, CurveNode, FieldElementNode, StrValue, 0);
 
 								FieldElementNode = Context.Document.CreateElementNS("http://www.w3.org/2009/xmldsig11#", "K1");
 								StrValue = SBStrUtils.__Global.IntToStr(FECKeyMaterial.K1);
