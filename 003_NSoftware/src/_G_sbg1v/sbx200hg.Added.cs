@@ -487,6 +487,7 @@ namespace DevClr
 				}
 				if (decryptor.EncryptedDataType == 2)
 				{
+					this.externalData = sbx200jt.a(decryptor.DecryptedData);
 					if (this.ownerComponent != null)
 						this.ownerComponent.FireSaveExternalData(decryptor.DecryptedData);
 					element.ParentNode.RemoveChild(element);
