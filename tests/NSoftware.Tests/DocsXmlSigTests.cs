@@ -59,6 +59,40 @@ namespace NSoftware.Tests
         }
 
         [Fact]
+        public void StreamReferenceDigestCoversOnlyTheCountedBytes()
+        {
+            // Without transforms the stream is hashed directly: offset 2 and count 3 take "cde".
+            var reference = new SBXMLSec.TElXMLReference();
+            reference.DigestMethod = SBXMLSec.__Global.xdmSHA256;
+            reference.URIStream = new MemoryStream(Encoding.ASCII.GetBytes("abcdefgh"));
+            reference.URIStreamOffset = 2;
+            reference.URIStreamCount = 3;
+            reference.UpdateDigestValue();
+            Assert.Equal(SHA256.HashData(Encoding.ASCII.GetBytes("cde")), reference.DigestValue);
+        }
+
+        [Fact]
+        public void PssParametersKeepTheirSaltLengthThroughSaveAndLoad()
+        {
+            // A salt as long as the SHA-512 digest is left out when written and read back as 64.
+            var saved = new SBXMLSec.TElXMLRSAPSSParameters();
+            saved.DigestMethod = SBXMLSec.__Global.xdmSHA512;
+            saved.SaltLength = 64;
+            var loaded = new SBXMLSec.TElXMLRSAPSSParameters();
+            loaded.LoadFromXML(saved.SaveToXML(new SBXMLCore.TElXMLDOMDocument(), null));
+            Assert.Equal(SBXMLSec.__Global.xdmSHA512, loaded.DigestMethod);
+            Assert.Equal(64, loaded.SaltLength);
+        }
+
+        [Fact]
+        public void XPointerReferenceGivesTheBareId()
+        {
+            Assert.Equal("obj1", SBXMLUtils.__Global.ExtractIdFromLocalURI("#xpointer(id(\"obj1\"))"));
+            Assert.True(SBXMLUtils.__Global.ExtractIdFromLocalURI("#xpointer(id(\"obj1\"))", out string id));
+            Assert.Equal("obj1", id);
+        }
+
+        [Fact]
         public void SigningAndVerifyingRefuseWithoutLicence()
         {
             var doc = Load("<doc><item>v</item></doc>");
