@@ -134,6 +134,52 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void ZipExtraFieldKeepsEverySignatureRecord()
+		{
+			// two file signature records (type 0x0015) in one extra field, as an entry signed twice has
+			// (version 1, hash, block length, issuer 30 00, serial b, signature b b)
+			var field = new MemoryStream();
+			foreach (byte b in new byte[] { 1, 2 })
+			{
+				var rec = new byte[] { 0x15, 0, 29, 0, 1, 0, 4, 0x80, 15, 0, 15, 0, 0, 0, 15, 0, 0, 0, 2, 0, 0, 0, 0x30, 0, 1, 0, 0, 0, b, 2, 0, b, b };
+				field.Write(rec, 0, rec.Length);
+			}
+			var exts = new SBZipEntities.TElZipEntityExtensions();
+			exts.LoadFromBuffer(field.ToArray(), 0, (int)field.Length);
+			var copy = new SBZipEntities.TElZipEntityExtensions();
+			copy.Assign(exts);
+			foreach (var e in new[] { exts, copy })
+			{
+				Assert.Equal(2, e.SignatureCount);
+				Assert.Equal(new byte[] { 1, 1 }, e.get_Signatures(0).Signature);
+				Assert.Equal(new byte[] { 2, 2 }, e.get_Signatures(1).Signature);
+			}
+		}
+
+		[Fact]
+		public void ZipDataDescriptorReadWithItsSignatureIsWrittenBackWithIt()
+		{
+			byte[] rec = { 0x50, 0x4B, 0x07, 0x08, 0x11, 0x22, 0x33, 0x44, 5, 0, 0, 0, 9, 0, 0, 0 };
+			int pos = 0;
+			var dd = new SBZipEntities.TElZipDataDescriptor();
+			dd.OnRead = (object s, object u, ref byte[] buf, int index, int needed, ref int written, ref bool last) =>
+			{
+				written = Math.Min(needed, rec.Length - pos);
+				Array.Copy(rec, pos, buf, index, written);
+				pos += written;
+				last = pos == rec.Length;
+			};
+			dd.Load(null);
+			while (!dd.Loaded)
+				dd.DataAvailable();
+			Assert.Equal(0x44332211u, dd.CRC32);
+			Assert.Equal(5ul, dd.CompressedSize);
+			Assert.Equal(9ul, dd.OriginalSize);
+			Assert.True(dd.WriteSignature);
+			Assert.Equal(rec, dd.SaveToBuffer());
+		}
+
+		[Fact]
 		public void CompoundFileStorageNeedsALicence()
 		{
 			var storage = new SBCompoundFile.TElCompoundFileStorage();
