@@ -618,7 +618,7 @@ public partial class sbx200ds : sbx200do
 
 	/// <summary>
 	/// The owner's ExternalSign event signs the data; the DC modes (3, 4) wrap the data into a request and
-	/// unwrap the answer. No owner, or any failure, gives an empty signature.
+	/// unwrap the answer. No owner gives an empty signature; any failure is passed on to the caller.
 	/// </summary>
 	protected byte[] ExternalSign(SBXMLSig.TElXMLSigner signer, byte[] data)
 	{
@@ -667,7 +667,7 @@ public partial class sbx200ds : sbx200do
 		}
 		catch (Exception)
 		{
-			return sbx200jo.h();
+			throw;
 		}
 	}
 
