@@ -84,6 +84,30 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void SoapCoreGivesTheMainPartOfAMessageWithAttachmentsTheSoapContentType()
+		{
+			using (var owner = new Soapclient())
+			{
+				var soap = new global::SecureBlackbox.SOAPClient(owner, null);
+				string mainPartType = null;
+				owner.OnSupercoreIntercept += (s, e) =>
+				{
+					if (e.Obj is SBHTTPSCommon.TElHTTPMultipartWriterList parts)
+						mainPartType = parts[0].ContentType;
+				};
+				soap.SetInputBytes(System.Text.Encoding.UTF8.GetBytes("<m:Ping xmlns:m=\"urn:test\"/>"));
+				soap.SetSOAPAction("urn:test#Ping");
+				soap.SetAttachmentBytes(new byte[] { 1, 2, 3 });
+				// the first send, and a second one after the client's content type became multipart/related
+				Assert.Throws<sbx200n>(() => soap.SendMessageWithAttachments("http://127.0.0.1:1/", "main"));
+				Assert.Equal("application/soap+xml; charset=utf-8; action=\"urn:test#Ping\"", mainPartType);
+				soap.SetSOAPVersion(1);
+				Assert.Throws<sbx200n>(() => soap.SendMessageWithAttachments("http://127.0.0.1:1/", "main"));
+				Assert.Equal("text/xml; charset=utf-8", mainPartType);
+			}
+		}
+
+		[Fact]
 		public void ReceivedBodyGoesToTheFileOrStreamElseIsReturned()
 		{
 			byte[] body = System.Text.Encoding.ASCII.GetBytes("response body");

@@ -73,6 +73,19 @@ namespace NSoftware.Tests
 			Assert.Equal("", sbx200ky.a("#default"));
 			Assert.Equal("ds", sbx200ky.a("ds"));
 		}
+
+		[Fact]
+		public void XmlReferenceResolvedForEachSignKeepsOneItemPerXPathFilter2Expression()
+		{
+			var reference = new global::SecureBlackbox.sbx200i7();
+			reference.SetUseXPathFilter2Transform(true);
+			reference.SetXPathFilter2Expressions("//a,//b");
+			reference.SetXPathFilter2Filters("intersect,subtract");
+			// each sign resolves the reference list again
+			reference.a(new sbx200ge());
+			reference.a(new sbx200ge());
+			Assert.Equal("//a,//b", reference.GetXPathFilter2Expressions());
+		}
 	
 
 		[Fact]
