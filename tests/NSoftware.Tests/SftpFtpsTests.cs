@@ -77,6 +77,25 @@ namespace NSoftware.Tests
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => c.Open());
 		}
 
+		[Fact]
+		public void SftpClient_TakesExtendedPropertiesAsACopy()
+		{
+			var c = new TElSftpClient();
+			var props = new TElSftpExtendedProperties { DesiredAccess = 7, AutoAdjustDesiredAccess = false };
+			props.NewlineExtension = new TElSftpNewlineExtension { Newline = new byte[] { 13, 10 } };
+			props.NewlineAvailable = true;
+			c.ExtendedProperties = props;
+			Assert.Equal(7u, c.ExtendedProperties.DesiredAccess);
+			Assert.True(c.ExtendedProperties.NewlineAvailable);
+			Assert.Equal(new byte[] { 13, 10 }, c.ExtendedProperties.NewlineExtension.Newline);
+			Assert.NotSame(props.NewlineExtension, c.ExtendedProperties.NewlineExtension);
+
+			// properties without any extension data replace those that have some
+			c.ExtendedProperties = new TElSftpExtendedProperties();
+			Assert.False(c.ExtendedProperties.NewlineAvailable);
+			Assert.True(c.ExtendedProperties.AutoAdjustDesiredAccess);
+		}
+
 		sealed class DynamicConn : TElSSHForwardedConnection
 		{
 			public DynamicConn(TElSSHForwardingSession s, TElLocalPortForwardSSHTunnel t) : base(s)
