@@ -101,5 +101,31 @@ namespace NSoftware.Tests
 			Assert.True(copy.Certification);
 			Assert.Equal(2, copy.Page);
 		}
+
+		sealed class PagedDocument : SBPDF.TElPDFDocument
+		{
+			public PagedDocument(int pages)
+			{
+				for (int i = 0; i < pages; i++)
+					FPageInfos.Add(new SBPDF.TElPDFPageInfo());
+			}
+		}
+
+		[Fact]
+		public void PdfSignatureGlueListsOnlyTheFlaggedPages()
+		{
+			var sig = new SBPDF.TElPDFSignature(new PagedDocument(3));
+			var glue = new sbx200.sbx200ef();
+			// a new signature is placed on the first page only
+			glue.a(sig);
+			Assert.Equal("0", glue.co());
+			sig.WidgetProps[1] = true;
+			glue.a(sig);
+			Assert.Equal("0,1", glue.co());
+			sig.WidgetProps[0] = false;
+			sig.WidgetProps[2] = true;
+			glue.a(sig);
+			Assert.Equal("1,2", glue.co());
+		}
 	}
 }
