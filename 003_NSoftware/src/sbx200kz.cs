@@ -376,7 +376,7 @@ public class sbx200kz : sbx200k2
 		if (length > 0)
 		{
 			string source = result;
-			int start = sbx200jo.k();
+			int start = sbx200jo.k() + 1;
 			string text = result;
 			int textLength;
 			if (result != null)
