@@ -25,6 +25,32 @@ namespace NSoftware.Tests
 			}
 		}
 
+		// Hands the core each response head as the HTTPS engine does, one per response of a redirect chain.
+		sealed class HttpClientCoreProbe : sbx200b4
+		{
+			public HttpClientCoreProbe() : base(null, null)
+			{
+			}
+
+			public void Receive(params string[] lines)
+			{
+				var headers = new SBStringList.TElStringList();
+				foreach (string line in lines)
+					headers.Add(line);
+				a(this, headers);
+			}
+		}
+
+		[Fact]
+		public void ResponseHeadersAfterARedirectAreThoseOfTheFinalResponse()
+		{
+			var core = new HttpClientCoreProbe();
+			core.Receive("Location: http://127.0.0.1/final", "Content-Type: text/html", "Set-Cookie: a=1");
+			core.Receive("Content-Length: 2", "Content-Type: application/json");
+			Assert.Equal("application/json", core.ck().a("Content-Type"));
+			Assert.Equal("", core.ck().a("Set-Cookie"));
+		}
+
 		[Fact]
 		public void HttpServerCoreHandsEachRequestToTheComponentEventOfItsMethod()
 		{
