@@ -45,6 +45,15 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void AssertionInfoCopyKeepsTheAssertionType()
+		{
+			var info = new SAMLAssertionInfo();
+			info.AssertionType = SAMLAssertionTypes.csatAssertion;
+			var copy = (SAMLAssertionInfo)info.Clone();
+			Assert.Equal(SAMLAssertionTypes.csatAssertion, copy.AssertionType);
+		}
+
+		[Fact]
 		public void AuthnQueryContextReachesTheProtocolElementAndBack()
 		{
 			var query = new SAMLAuthnQuery();
