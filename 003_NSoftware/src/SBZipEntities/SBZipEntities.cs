@@ -685,7 +685,6 @@ public class TElZipEntityExtensions  : SBBaseClasses.TSBDisposableBase
     {
     	TElZipEntityExtensions self = this;
       int Result = 0;
-      TElZipEntityExtension T;
       int Count = self.ExtensionCount;
       for (int i = 0; i < Count; i++)
       {
@@ -695,9 +694,7 @@ public class TElZipEntityExtensions  : SBBaseClasses.TSBDisposableBase
           return Result;
         }
       }
-      T = TElZipEntityExtension.CreateByType(ExtensionType);
-      T.Owner = this;
-      Result = FExtensions.Add(T);
+      Result = AppendExtension(ExtensionType);
       return Result;
     }
 
