@@ -3460,3 +3460,9 @@ namespace sbx200int { }
 namespace sbx200j7 { }
 namespace sbxcommon { }
 namespace secureblackbox { }
+// Namespaces the PKI files name in using directives that nothing declares (declared empty so the directives resolve).
+namespace SBUtils.Trace { }
+// Namespaces the Dropbox storage files name in using directives and that no unit declares.
+namespace SBErrorCodes { }
+// Namespaces that the KMIP units name in using directives and that no unit declares.
+namespace SysUtils { }

@@ -1,2 +1,0 @@
-// Namespaces the Dropbox storage files name in using directives and that no unit declares.
-namespace SBErrorCodes { }
