@@ -6,7 +6,7 @@ using System;
 
 // Moved from SBOpenPGPImpl.Repeat.cs (class text unchanged): the glue-side Office signed part object ("OfficeSignedPart" 4354,
 // the item of the glue list sbx200dz), declared under the public wrapper's name. It stands in its own namespace so that it
-// builds beside the wrapper; the glue names it sbx200ig (see _G_sbg1g/Aliases.cs).
+// builds beside the wrapper; the glue names it sbx200ig (see GlobalUsings.DocumentComponents.cs).
 namespace nsoftware.SecureBlackbox.GlueObjects
 {
 	[sbx200jd("OfficeSignedPart", 4354, "")]

@@ -6,7 +6,7 @@ using System;
 
 // Moved from SBOpenPGPImpl.Repeat.cs (class text unchanged): the glue-side PDF permissions list ("PDFPermissionsList" of sbx200ea),
 // declared under the public wrapper's name. It stands in its own namespace so that it builds beside the wrapper; the glue names it
-// sbx200ih (see _G_sbg1g/Aliases.cs).
+// sbx200ih (see GlobalUsings.DocumentComponents.cs).
 namespace nsoftware.SecureBlackbox.GlueObjects
 {
 	[sbx200jf("PDFPermissionsList", "PDFPermissions")]

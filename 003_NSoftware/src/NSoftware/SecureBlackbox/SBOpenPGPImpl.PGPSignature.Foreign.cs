@@ -6,7 +6,7 @@ using System;
 
 // Moved from SBOpenPGPImpl.Repeat.cs (class text unchanged): the glue-side PGP signature object ("PGPSignature" 518, the item of
 // the glue list sbx200er), declared under the public wrapper's name. It stands in its own namespace so that it builds beside the
-// wrapper; the glue names it sbx200ii (see _G_sbg1h/GlueListNames.Added.cs).
+// wrapper; the glue names it sbx200ii (see GlobalUsings.SSHKeyUtilsLists.cs).
 namespace nsoftware.SecureBlackbox.GlueObjects
 {
 	[sbx200jd("PGPSignature", 518, "")]
