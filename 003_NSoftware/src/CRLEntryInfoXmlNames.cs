@@ -2,7 +2,7 @@
 /// The short names the OCSP manager core (SBX200t/OCSPManager.cs) and the OCSP server core (sbx200dl) call on the
 /// glue's CRL entry (CRLEntryInfo, sbx200bc): a(element) = LoadFromXML, a(document, element) = SaveToXML; the entry's
 /// fields in their order (CertStatus, ThisUpdate, NextUpdate, RevocationDate, RevocationReason, SerialNumber,
-/// IssuerName, IssuerKey) as G1's CRLEntryInfo wrapper names the others (c/a(int), g/c(string), h/b(int),
+/// IssuerName, IssuerKey) as the CRLEntryInfo wrapper names the others (c/a(int), g/c(string), h/b(int),
 /// j/a(byte[])): e/a(string) ThisUpdate, f/b(string) NextUpdate, k/b(byte[]) IssuerName, m/c(byte[]) IssuerKey.
 /// </summary>
 public static class CRLEntryInfoXmlNames

@@ -14,7 +14,7 @@ public interface sbx200a2 {
 public interface sbx200a9 {
 }
 
-/// <summary>Events of Asicverifier the ASiC verifier core raises (members in _G_sbg1m/sbx200ai.Added.cs).</summary>
+/// <summary>Events of Asicverifier the ASiC verifier core raises (members in sbx200ai.cs).</summary>
 public partial interface sbx200ah {
 }
 
@@ -57,7 +57,7 @@ public interface sbx200b3 {
 	void FireRedirection(string oldURL, string[] newURL, bool[] allowRedirection);
 }
 
-/// <summary>Events of Restserver (the HTTP server core base sbx200cb raises them; members in _G_sbg1p).</summary>
+/// <summary>Events of Restserver (the HTTP server core base sbx200cb raises them; members in HttpServerRequestEvents.cs).</summary>
 public partial interface sbx200b9 {
 }
 
@@ -173,7 +173,7 @@ public interface sbx200d4 {
 	void FireKeyNeeded(bool[] cancel);
 }
 
-/// <summary>Events of Pdfdecryptor (members: _G_sbg1k/sbx200d6.Added.cs).</summary>
+/// <summary>Events of Pdfdecryptor (members: sbx200d6.cs).</summary>
 public partial interface sbx200d6 {
 }
 
@@ -216,7 +216,7 @@ public interface sbx200dp {
 	void FireNotification(string eventID, string eventParam);
 }
 
-/// <summary>Events of Officequicksigner/Officesigner the quick-signer core raises (members in _G_sbg1m/OfficeEvents.Added.cs).</summary>
+/// <summary>Events of Officequicksigner/Officesigner the quick-signer core raises (members in OfficeEvents.cs).</summary>
 public partial interface sbx200dr {
 }
 

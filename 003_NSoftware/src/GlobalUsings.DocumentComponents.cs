@@ -1,9 +1,9 @@
-// Joins of the document-side components (sbg1g): names the glue and the wrappers use for objects that stand elsewhere.
-// G1's certificate-validation helpers (nsoftware.SecureBlackbox), named unqualified by the root glue cores.
+// Joins of the document-side components: names the glue and the wrappers use for objects that stand elsewhere.
+// The certificate-validation helpers (nsoftware.SecureBlackbox), named unqualified by the root glue cores.
 global using sbx200k2 = global::nsoftware.SecureBlackbox.sbx200k2;
 global using sbx200kx = global::nsoftware.SecureBlackbox.sbx200kx;
 // Glue objects and lists of SBUserStorage (sbx200hx.cs) named unqualified: the signature attribute ("SignatureAttribute" 276)
-// and its list item, the JWS settings list ("JWSettingsList"); the user account's alias stands in _G_sbg1f.
+// and its list item, the JWS settings list ("JWSettingsList"); the user account's alias stands in NSoftware/SecureBlackbox/.
 global using sbx200hy = global::SBUserStorage.sbx200hy;
 global using sbx200h3 = global::SBUserStorage.sbx200h3;
 global using SignatureAttributeImpl = global::SBUserStorage.sbx200hy;
@@ -16,7 +16,7 @@ global using OfficeSignatureCore = global::sbx200dx;
 global using ASiCSignatureImpl = global::ASiCSignature;
 global using CoreASiCSignature = global::ASiCSignature;
 global using CoreASiCSignatureList = global::ASiCSignatureList;
-// The CAdES signer core ("CAdESSigner" 281, G1's CAdESSigner.cs), which the Cadessigner component names sbx200ax.
+// The CAdES signer core ("CAdESSigner" 281, CAdESSigner.cs), which the Cadessigner component names sbx200ax.
 global using sbx200ax = global::nsoftware.SecureBlackbox.CAdESSigner;
 // The Authenticode signature glue object and its list (Nsoftware.DNSSDK200), item of the signer/verifier cores.
 global using sbx200au = global::Nsoftware.DNSSDK200.AuthenticodeSignatureInfo;

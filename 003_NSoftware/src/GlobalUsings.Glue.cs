@@ -24,16 +24,16 @@ global using sbx200hp = SBSSHKeyUtils.sbx200hp;
 global using sbx200hq = SBSSHKeyUtils.sbx200hq;
 global using CertificateImpl = global::sbx200w;
 global using sbx200br = global::ConnectionInfo;
-// The G1 wrappers name the glue connection summary ConnectionInfoCore (new ConnectionInfo(core) of the wrapper).
+// The component wrappers name the glue connection summary ConnectionInfoCore (new ConnectionInfo(core) of the wrapper).
 global using ConnectionInfoCore = global::ConnectionInfo;
 // The WebDAV listing entry glue object (item of "WebDAVListEntryList", sbx200ja) is the readable SimpleWebDAVEntry
 // (same "WebDAVListEntry" 2050 attribute).
 global using sbx200g0 = SecureBlackbox.SimpleWebDAVEntry;
 // The PGP key object (item of "PGPKeyList", sbx200eo) is the readable root PGPKey (same "PGPKey" 513 attribute); the
-// names its callers use stand in PGPKey.Names.Added.cs.
+// names its callers use stand in PGPKey.Names.cs.
 global using sbx200el = global::PGPKey;
 // The JSON web signature settings glue object (item of "JWSettingsList", SBUserStorage.sbx200h3) is the readable root
 // JWSettings (same "JWSettings" 5380 attribute).
 global using sbx200b1 = global::JWSettings;
-// D's TLS server handle, named unqualified by the glue's WebDAV server core (namespace SecureBlackbox).
+// The TLS server handle, named unqualified by the glue's WebDAV server core (namespace SecureBlackbox).
 global using sbx200cc = global::SBTLSServerHandle.sbx200cc;

@@ -1,4 +1,4 @@
-// Joins of the SAML item wrappers (sbg1i): the short names the wrappers give their glue objects, which stand in sbx200fi.cs.
+// Joins of the SAML item wrappers: the short names the wrappers give their glue objects, which stand in sbx200fi.cs.
 global using SAMLAuthzDecisionQueryCore = global::sbx200fi;
 global using SAMLLogoutRequestImpl = global::sbx200fj;
 global using SAMLManageNameIDRequestImpl = global::sbx200fk;

@@ -1,4 +1,4 @@
-// Root names of the glue's typed item lists (SBSSHKeyUtils) that G1's sbclasslists.cs wraps unqualified:
+// Root names of the glue's typed item lists (SBSSHKeyUtils) that sbclasslists.cs wraps unqualified:
 // sbx200hr external crypto, sbx200hs proxy settings, sbx200ht socket settings, sbx200hu TLS settings,
 // sbx200hv timestamp info, sbx200hw auth info.
 global using sbx200hr = global::SBSSHKeyUtils.sbx200hr;

@@ -3,7 +3,7 @@
 global using sbx200bn = SBX200B.sbx200bn;
 // The glue's list of server connection entries ("TLSClientEntryList"), named unqualified by the TLSClientEntryList wrapper.
 global using sbx200h0 = global::SBUserStorage.sbx200h0;
-// The TLS client core base (G1's NSoftware/SecureBlackbox/sbx200bq.cs, namespace nsoftware.SecureBlackbox), the base
+// The TLS client core base (NSoftware/SecureBlackbox/sbx200bq.cs, namespace nsoftware.SecureBlackbox), the base
 // root/SB* client cores derive from (sbx200bp DTLS client, sbx200dh OCSP manager, sbx200gt TLS client, FTPClientImpl).
 global using sbx200bq = global::nsoftware.SecureBlackbox.sbx200bq;
 // The DTLS client core (SBX200B namespace), named unqualified by the Dtlsclient component.

@@ -1,4 +1,4 @@
-// Kmipclient's core is the readable KMIPClientCore (G2 file KMIPClientCore.cs); its object list is the glue's
+// Kmipclient's core is the readable KMIPClientCore (root KMIPClientCore.cs); its object list is the glue's
 // SecureBlackbox.KMIPObjectList ("KMIPObjectList" of "KMIPObject", sbkmip.custom.cs), its items the glue's
 // KMIP object SBUserStorage.sbx200ic ("KMIPObject" 4865).
 global using sbx200cl = KMIPClientCore;

@@ -6,7 +6,7 @@ global using sbx200ci = global::SBSimpleMessageBlock.sbx200ci;
 global using sbx200cg = global::SBSimpleMessageBlock.sbx200cg;
 
 // The mail writer core (sbx200cw) and the mail client cores name the simple message block's address list, address,
-// attachment list (SecureBlackbox namespace) unqualified (sbx200h4, the name/value pair, is aliased by _G_sbg2h).
+// attachment list (SecureBlackbox namespace) unqualified (sbx200h4, the name/value pair, is aliased in OAuthGlue.cs).
 global using sbx200cs = global::SecureBlackbox.sbx200cs;
 global using sbx200cu = global::SecureBlackbox.sbx200cu;
 global using sbx200cr = global::SecureBlackbox.sbx200cr;

@@ -5,7 +5,7 @@ public partial interface sbx200dr
 	void FireNotification(string eventID, string eventParam);
 }
 
-/// <summary>Officesigner's events are the quick signer's and more (F's SBXMLAdES.OfficeSigner keeps such an owner as the quick signer's).</summary>
+/// <summary>Officesigner's events are the quick signer's and more (SBXMLAdES.OfficeSigner keeps such an owner as the quick signer's).</summary>
 public partial interface sbx200dt : sbx200dr
 {
 }

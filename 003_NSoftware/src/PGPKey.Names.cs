@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// The names the glue's callers use for the PGP key object (sbx200el, "PGPKey" 513; joined in GlobalAliases.cs):
+/// The names the glue's callers use for the PGP key object (sbx200el, "PGPKey" 513; joined in GlobalUsings.Glue.cs):
 /// the keyring core (SBUtils/sbx200en.cs) fills its key lists through a/b. Each hands on to the readable member of PGPKey.cs.
 /// </summary>
 public partial class PGPKey

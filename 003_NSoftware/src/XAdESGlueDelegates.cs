@@ -21,7 +21,7 @@ public delegate void sbx200lk(string A_0);
 public delegate void sbx200ll(string A_0);
 
 // Events of the XAdES verifier core (sbx200hd): the same shapes as its settings object's (it forwards those to its owner).
-// (sbx200lb, the time-stamp validated event, is sbg1k's: _G_sbg1k/PdfVerifierGlue.Added.cs.)
+// (sbx200lb, the time-stamp validated event, stands in PdfVerifierGlue.cs.)
 
 /// <summary>A time-stamp was found (as sbx200lg).</summary>
 public delegate void sbx200la(string A_0, byte[] A_1, byte[] A_2, bool A_3, bool[] A_4, bool[] A_5);

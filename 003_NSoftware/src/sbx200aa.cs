@@ -5,7 +5,7 @@ using System.IO;
 /// The ASiC signer core ("ASiCSigner"): makes or extends an ASiC-S / ASiC-E container (the library's
 /// TElASiCContainer) with a CAdES or XAdES signature or a time-stamp, signs directly, through the owner's
 /// ExternalSign event or in two asynchronous steps, and time-stamps or upgrades a signature it holds. Written
-/// from its caller (G1 Asicsigner.cs, short names) and its readable twin Net/_209/ElASiCSigner.cs (other
+/// from its caller (Asicsigner.cs, short names) and its readable twin Net/_209/ElASiCSigner.cs (other
 /// framework). The validation, time-stamping, policy and XAdES settings are kept by the XAdES signing helper
 /// sbx200kw (the twin's validator object); XAdES signatures are time-stamped/upgraded through sbx200kz.
 /// </summary>

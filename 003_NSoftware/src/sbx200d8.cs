@@ -3,7 +3,7 @@ using System.IO;
 using SBPDF;
 
 /// <summary>
-/// Base of the PDF components' cores (the PDF decryptor of SBDecryptor; G1's PDF signer/verifier/decryptor name it
+/// Base of the PDF components' cores (the PDF decryptor of SBDecryptor; the PDF signer/verifier/decryptor name it
 /// too): a component core (sbx200t) with the input (file, stream or bytes), the output (file, stream or bytes)
 /// and the PDF document it works on. InitDecryptor copies the input into the working stream the document is
 /// opened on (FInputFileName); FreeDecryptor writes the working stream to the output when the work succeeded.

@@ -1,7 +1,7 @@
 using System.IO;
 
 /// <summary>
-/// The Office base's fields under the names its derived cores use (the quick signer sbx200ds, F's
+/// The Office base's fields under the names its derived cores use (the quick signer sbx200ds,
 /// SBXMLAdES.OfficeSigner, the root OfficeVerifier sbx200dw): cfa the work/document stream, cfb the input
 /// file, cfc the input bytes, cfd the input stream, cfe the temporary directory ("TempPath").
 /// </summary>

@@ -5,9 +5,9 @@ using System.IO;
 /// The Office quick-signer core ("OfficeQuickSigner"): signs an Office document (binary, Open XML, XPS or
 /// OpenDocument) through the library's Office signature handlers, directly, through the owner's ExternalSign
 /// event, or in two asynchronous steps (DC async state). Written from its callers (Officequicksigner.2.cs,
-/// Officesigner.cs, F's SBXMLAdES/OfficeSigner.cs, which derives from it) and its readable twin
+/// Officesigner.cs, SBXMLAdES/OfficeSigner.cs, which derives from it) and its readable twin
 /// SecureBlackbox/TElOfficeQuickSigner_Internal.cs (other framework). The input and temporary-directory
-/// fields are the Office base's (sbx200do: cfa work stream, cfb..cfe); the short field names F's OfficeSigner
+/// fields are the Office base's (sbx200do: cfa work stream, cfb..cfe); the short field names SBXMLAdES's OfficeSigner
 /// reads are kept: cfv owner, cfx/cfy output file/stream, cga/cgb signing certificate/chain, cge hash algorithm.
 /// </summary>
 public partial class sbx200ds : sbx200do

@@ -4,8 +4,8 @@ using SBPGPKeys;
 using nsoftware.SecureBlackbox;
 
 /// <summary>
-/// The key manager core's operations (G1's Pgpkeymanager calls them by these short names): generate, import/export,
-/// user IDs, subkeys, passphrase, validate. The logic is that of G2's readable SecureBlackbox/PGPKeyManager.cs, on the
+/// The key manager core's operations (Pgpkeymanager calls them by these short names): generate, import/export,
+/// user IDs, subkeys, passphrase, validate. The logic is that of the readable SecureBlackbox/PGPKeyManager.cs, on the
 /// library's PGP key classes. The glue key (sbx200el = PGPKey) keeps its own copies, so every change is made on a
 /// working copy that is then set back into the key. The engine has no revocation signatures: the Revoke* members
 /// refuse as unsupported.

@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// The glue's PGP key manager core (G1's Pgpkeymanager wraps it; PGPKey.cs loads a key file through it): the key it
+/// The glue's PGP key manager core (Pgpkeymanager wraps it; PGPKey.cs loads a key file through it): the key it
 /// works on as the glue's key object (sbx200el = PGPKey). Written here: the key and the import from a file, the members
 /// its built callers use.
 /// </summary>

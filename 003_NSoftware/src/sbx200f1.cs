@@ -1,9 +1,9 @@
 using System;
 
 /// <summary>
-/// The glue's SSH settings object ("SSHSettings", item of the list sbx200i4; SSHSettingsImpl of G1's SSHSettings wrapper,
+/// The glue's SSH settings object ("SSHSettings", item of the list sbx200i4; SSHSettingsImpl of the SSHSettings wrapper,
 /// the settings the SSH client/SFTP client cores hand out). Fields, defaults and the algorithm-list rules are those of its
-/// readable twin, the core-side SSHSettings of G1's SSHSettings.cs (LeftOut: declared under the wrapper's name, on the
+/// readable twin, the core-side SSHSettings of SSHSettings.cs (LeftOut: declared under the wrapper's name, on the
 /// other framework's component base): versions keep bits 1 and 2 only, base configuration 0..3, and a(TElSSHClass)
 /// pushes the algorithm lists ("-all;x;+y", ',' or ';', earlier names higher priority), software name (when not empty),
 /// compression and obfuscation into a connection. GSS, TrustAllKeys and UseAuthAgent are kept for the cores to read.

@@ -2,7 +2,7 @@ using System;
 
 /// <summary>
 /// The SSH client entry glue object (one connection of the SSH/SFTP servers, filled from the simple server's connection
-/// info) under the names G1's SSHClientEntry wrapper reads (SSHClientEntryCore). As a(connection info) stores it, the
+/// info) under the names the SSHClientEntry wrapper reads (SSHClientEntryCore). As a(connection info) stores it, the
 /// client's software name stands in the connection info's server software slot.
 /// </summary>
 public partial class sbx200f4

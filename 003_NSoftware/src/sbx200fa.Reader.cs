@@ -2,7 +2,7 @@ using nsoftware.async.ZalreNo;
 
 /// <summary>
 /// The SAML core base's text setting and its ID helpers, as the Samlreader component calls them on its core (Profile
-/// dv/ad; CompareIDs b(id, id); GetIDProp a(id, property)). The ID helpers are those of G1's SAMLNameIDConverter
+/// dv/ad; CompareIDs b(id, id); GetIDProp a(id, property)). The ID helpers are those of SAMLNameIDConverter
 /// (SBSAML.cs), the readable twin of this base: the work is handed to it.
 /// </summary>
 public partial class sbx200fa

@@ -6,7 +6,7 @@ using System;
 /// an sbx200s5 (<c>sbx200fa.ot.cwu.a(text, id)</c>, as the SAML items' ID setters call it). The keys
 /// are Format, NameQualifier, IDType, SPNameQualifier, SPProvidedID and Value, in any case; a segment
 /// with no '=' is the Value; only the first '=' splits; an unknown key is refused. An empty text leaves
-/// the ID as it is, any other text clears it first. G1's SBSAML.cs (NotYetBuilt) holds the same rule
+/// the ID as it is, any other text clears it first. NSoftware/async/ZalreNo/SBSAML.cs holds the same rule
 /// under the name SAMLNameIDConverter.
 /// </summary>
 public partial class sbx200fa : sbx200kg

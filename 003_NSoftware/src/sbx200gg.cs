@@ -2,7 +2,7 @@ using System;
 
 /// <summary>
 /// The SOAP signer core (Soapsigner's): the SOAP quick signer (ZalreNo.sbx200gc: message, references, WSS/SOAP-SEC signing) with XAdES
-/// over the glue's XAdES signing settings object sbx200kw (as F's OfficeSigner does over the Office quick signer): with EnableXAdES
+/// over the glue's XAdES signing settings object sbx200kw (as SBXMLAdES's OfficeSigner does over the Office quick signer): with EnableXAdES
 /// the signature handler gets a XAdES signer prepared from those settings; Timestamp/Upgrade load the message and time-stamp or
 /// upgrade the XAdES signature at SignatureIndex through the XAdES verifying settings object sbx200kz.
 /// </summary>

@@ -1,4 +1,4 @@
-// The SSH terminal glue object: G1's SSHTerm wrapper names it SSHTermImpl, its list InternalSSHTerm / SSHTermInternalList
+// The SSH terminal glue object: the SSHTerm wrapper names it SSHTermImpl, its list InternalSSHTerm / SSHTermInternalList
 // (the typed glue list SecureBlackbox.sbx200i9, "SSHTermList" of "SSHTerm").
 global using SSHTermImpl = global::sbx200gn;
 global using InternalSSHTerm = global::sbx200gn;

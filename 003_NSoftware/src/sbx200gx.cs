@@ -1,4 +1,4 @@
-// Chunk G1 (sbg1f): the Usermanager component's core ("UserManager" 606 in the component's licence check), on the
+// The Usermanager component's core ("UserManager" 606 in the component's licence check), on the
 // component-core base sbx200kg. It keeps the accounts as the glue's user-account list (sbx200ap of sbx200hx) and stores
 // them through the library's user store (SBUsers.TElUniversalUsers: RC4-protected users file under a password) and one
 // user through the universal user's own data blob, as the readable TElUserManagerComponent (other framework) does.

@@ -1,4 +1,4 @@
-/// <summary>The glue PGP signature's certification type read from the library signature (G1's PGPValueConverter: 1..3 kept, else 0).</summary>
+/// <summary>The glue PGP signature's certification type read from the library signature (PGPValueConverter: 1..3 kept, else 0).</summary>
 public static partial class sbx200qx
 {
 	public static int b(int A_0)

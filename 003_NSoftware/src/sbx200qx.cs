@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// The glue's PGP value names: G1's NSoftware/SecureBlackbox/sbx200qx.cs holds this table under its readable name
+/// The glue's PGP value names: NSoftware/SecureBlackbox/sbx200qx.cs holds this table under its readable name
 /// (nsoftware.SecureBlackbox.PGPValueConverter); each member hands on to the same conversion there (the overload
 /// picked by the argument's type, as the callers PGPKey.cs, sbx200eq.cs and SBOpenPGPImpl write them).
 /// </summary>

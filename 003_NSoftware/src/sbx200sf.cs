@@ -1,4 +1,4 @@
-// The certificate/CRL/OCSP retriever registrar (nsoftware.SecureBlackbox.sbx200k8, in G1's sbx200k1.cs) under the name
+// The certificate/CRL/OCSP retriever registrar (nsoftware.SecureBlackbox.sbx200k8, in sbx200k1.cs) under the name
 // root callers use, and the holder of its one process-wide instance. In the build together with sbx200k1.cs.
 global using sbx200k8 = global::nsoftware.SecureBlackbox.sbx200k8;
 

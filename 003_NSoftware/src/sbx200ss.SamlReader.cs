@@ -1,6 +1,6 @@
 using SBXMLSAMLBind;
 
-/// <summary>SAML values the reader core converts (beside the bindings of sbx200ss.SAMLBindings.Added.cs).</summary>
+/// <summary>SAML values the reader core converts (beside the bindings of sbx200ss.SAMLBindings.cs).</summary>
 public static partial class sbx200ss
 {
 	/// <summary>The POST binding's mode (component constants: client 0, server 1) as the library's mode (same order).</summary>

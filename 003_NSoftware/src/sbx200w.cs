@@ -6,7 +6,7 @@ using System.IO;
 /// certificate, with or without its private key, held in a native TElX509CertificateEx (akr). The key
 /// algorithm (aks) and curve (akt) names are kept as set or as first worked out from the key. Loading goes
 /// through the security object loader (sbx200rj); failures raise the core exception. The members that turn
-/// algorithm codes into names stand in sbx200w.Names.Added.cs (they need the name tables of sbx200kj).
+/// algorithm codes into names stand in sbx200w.Names.cs (they need the name tables of sbx200kj).
 /// </summary>
 public partial class sbx200w : sbx200hl
 {
