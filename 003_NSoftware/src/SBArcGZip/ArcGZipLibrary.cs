@@ -12,7 +12,7 @@ using SBTypes;
 namespace SBArcGZip
 {
 	
-	// TSBGZipFileSystem is declared once, in SBASN1/SBASN1.3.cs.
+	// TSBGZipFileSystem is declared once, in SBASN1/SBASN1.Types.cs.
 	
 	public class __Global
 	{
