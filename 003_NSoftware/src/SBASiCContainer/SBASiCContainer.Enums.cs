@@ -1,6 +1,6 @@
 using System;
 
-// Declarations of chunk F units that stood in SBASN1/SBASN1.3.Foreign.cs (moved here unchanged): the enums.
+// Declarations of units that stood in SBASN1/SBASN1.Types.Foreign.cs (moved here unchanged): the enums.
 namespace SBASiCContainer
 {
     public enum TSBASiCSignatureForm : int

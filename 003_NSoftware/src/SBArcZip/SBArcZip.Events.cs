@@ -81,15 +81,24 @@ using SBPDFGraphicRenderer;
 using SBPDFRenderingInfo;
 using SBPDFSecurity;
 
-// Declarations of chunk F units that stood in SBASN1/SBASN1.3.Foreign.cs (moved here unchanged): the event delegates, which wait on the archive/ASiC/XML-signature types they name.
-namespace SBASiCContainer
+// Declarations of units that stood in SBASN1/SBASN1.Types.Foreign.cs (moved here unchanged): the event delegates, which wait on the archive/ASiC/XML-signature types they name.
+namespace SBArcZip
 {
-    public delegate void TSBASiCBeforeManifestPreparedEvent(System.Object Sender, TElOpenDocumentXMLManifest Manifest);
-    public delegate void TSBASiCCAdESExternalSignEvent(System.Object Sender, SBCMS.TElCMSSignature Signature, SBX509.TElX509Certificate SigningCertificate, SBCustomCertStorage.TElCustomCertStorage Chain);
-    public delegate void TSBASiCManifestPreparedEvent(System.Object Sender, SBXMLCore.TElXMLDOMDocument Manifest);
+    /// <summary>
+    /// The counts are ulong, unlike the long counts in the public progress events, so converting
+    /// between them can overflow once a count goes past long.MaxValue.
+    /// </summary>
+    internal delegate void TSBLzmaOnProgressFunc(ulong Processed, ulong Total, ref bool Cancel);
 
-    public delegate void TSBASiCXAdESAfterSignEvent(System.Object Sender, SBXMLSig.TElXMLSigner Signer, SBXMLAdESIntf.TElXAdESSigner XAdESSigner);
-    public delegate void TSBASiCXAdESBeforeSignEvent(System.Object Sender, SBXMLSig.TElXMLSigner Signer, SBXMLAdESIntf.TElXAdESSigner XAdESSigner);
-    public delegate void TSBASiCXAdESExternalSignEvent(System.Object Sender, SBXMLSig.TElXMLSigner Signer, SBXMLAdESIntf.TElXAdESSigner XAdESSigner, SBXMLCore.TElXMLDOMElement ParentElement);
-    public delegate void TSBASiCXAdESPrepareSignatureEvent(System.Object Sender, SBXMLSig.TElXMLSigner Signer, SBXMLAdESIntf.TElXAdESSigner XAdESSigner);
+    public delegate void TSBZipCompressionFinishedEvent(Object Sender, TElZipArchiveDirectoryEntry Entry);
+
+    public delegate void TSBZipCompressionStartEvent(Object Sender, TElZipArchiveDirectoryEntry Entry, ref bool Compress);
+
+    public delegate void TSBZipCompressionStreamNeededEvent(Object Sender, TElZipArchiveDirectoryEntry Entry, ref System.IO.Stream Stream);
+
+    public delegate void TSBZipExtractionFinishedEvent(Object Sender, TElZipArchiveDirectoryEntry Entry);
+
+    public delegate void TSBZipExtractionMakeDirectoryEvent(Object Sender, TElZipArchiveDirectoryEntry Entry);
+
+    public delegate void TSBZipExtractionStartEvent(Object Sender, TElZipArchiveDirectoryEntry Entry, ref bool Extract);
 }
