@@ -1,8 +1,8 @@
-// Chunk F: SBBzip2 unit globals (bzip2 compress/decompress over the SBBzlib units).
-// Taken from the namespace SBBzip2 block of SBAppleCommon/SBAppleCommon.cs (chunk C), where they
+// SBBzip2 unit globals (bzip2 compress/decompress over the SBBzlib units).
+// Taken from the namespace SBBzip2 block of SBAppleCommon/SBAppleCommon.cs, where they
 // named their context under SBBzip2Types, which holds no such type; here they take
-// SBBzip2.TBzip2Context and SBBzip2.TSBBzip2OutputFunc as every caller does. The block in
-// SBAppleCommon.cs is to go (request in /work/brief/sbc-requests.md).
+// SBBzip2.TBzip2Context and SBBzip2.TSBBzip2OutputFunc as every caller does. That block
+// now stands, left out of the build, in SBAppleCommon/SBAppleCommon.Repeat.cs.
 using System;
 namespace SBBzip2
 {
