@@ -1,4 +1,4 @@
-// Chunk G1 (sbg1f): a C-chunk type written here because only the glue's MessageCompressorImpl uses it; no file defines it.
+// A type written here because only the glue's MessageCompressorImpl uses it; no other file defines it.
 // The counterpart of TElMessageDecompressor: CMS CompressedData (RFC 3274) with the zlib algorithm, written through the
 // library's own PKCS#7 message (SaveCompressedData), the zlib stream made by .NET's ZLibStream.
 using System;

@@ -3,8 +3,8 @@ using System;
 namespace SBPGPKeys
 {
 	/// <summary>
-	/// The S2K hash of a secret key's protection, beside its EncryptionAlgorithm and Protection (C's
-	/// _C_pki/SBPGPCustomSecretKey.Added.cs); the glue's PGP key object (PGPKey.cs) reads the three together.
+	/// The S2K hash of a secret key's protection, beside its EncryptionAlgorithm and Protection
+	/// (TElPGPCustomSecretKey.cs); the glue's PGP key object (PGPKey.cs) reads the three together.
 	/// </summary>
 	public partial class TElPGPCustomSecretKey
 	{
