@@ -2,7 +2,7 @@ using System;
 using System.Security;
 
 // The SBBzip2 and SBZlib unit blocks that stood at the end of SBAppleCommon/SBAppleCommon.cs (moved here unchanged).
-// Repeat: both units are built from SBBzip2/SBBzip2.Global.cs and _F_docs/SBZlibGlobal.cs.
+// Repeat: both units are built from SBBzip2/SBBzip2.Global.cs and SBZlib/SBZlib.Global.cs.
 namespace SBBzip2
 {
   #region begin unit Unit

@@ -1,5 +1,5 @@
-// The Officesigner component's core is F's SBXMLAdES.OfficeSigner ("OfficeSigner" 4355, the quick signer with XAdES),
-// named sbx200du by the wrapper (G1 Officesigner.cs), which calls its members under short names; they are declared on
+// The Officesigner component's core is SBXMLAdES.OfficeSigner ("OfficeSigner" 4355, the quick signer with XAdES),
+// named sbx200du by the wrapper (NSoftware/SecureBlackbox/Officesigner.cs), which calls its members under short names; they are declared on
 // the class (with `new` where the Office base has a static of that name) so that they, not the base's, answer.
 global using sbx200du = global::SBXMLAdES.OfficeSigner;
 

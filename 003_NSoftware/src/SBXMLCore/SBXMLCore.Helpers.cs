@@ -1,4 +1,4 @@
-// Chunk F: XML core helper classes split out of SBXMLCore/SecureBlackboxCore.cs (whose TSP
+// XML core helper classes split out of SBXMLCore/SecureBlackboxCore.cs (whose TSP
 // client part waits on SBTSPClient types) and TElXMLCustomElement split out of
 // SBASiCContainer/SBASiCPS.Internal.cs, so the XML core can build on its own.
 using System;

@@ -1,7 +1,6 @@
-// Chunk F: the XPath selection methods of TElXMLDOMNode, split out of
+// The XPath selection methods of TElXMLDOMNode, split out of
 // SBXMLCore/SBXMLCore.Node.cs. They need SBXMLPath.TElXPath, which stands in
-// SBWinAzureDataStorage/SBWinAzureDataStorageImpl.cs (chunk E), so they wait for it while the
-// rest of the XML core builds.
+// SBXMLPath/SBXMLPath.XPath.cs.
 using System;
 using SBXMLDefs;
 using SBxCanon;

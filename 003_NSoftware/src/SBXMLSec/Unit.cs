@@ -1,4 +1,4 @@
-// Chunk F: SBXMLSec additions that need SBXMLSec.__Global (which waits on the crypto core).
+// SBXMLSec additions that need SBXMLSec.__Global (which waits on the crypto core).
 namespace SBXMLSec
 {
 	/// <summary>

@@ -1,4 +1,4 @@
-// Chunk F: the one SBXMLUtils global that needs SBX509/SBDC, split out of
+// The one SBXMLUtils global that needs SBX509/SBDC, split out of
 // SBXMLUtils/SBXMLStrUtils.pas.cs so the rest of SBXMLUtils builds before those types do.
 using System;
 

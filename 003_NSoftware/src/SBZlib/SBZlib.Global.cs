@@ -1,8 +1,8 @@
-// Chunk F: SBZlib unit globals (zlib compress/decompress over the SBZ* units).
-// Taken from the namespace SBZlib block of SBAppleCommon/SBAppleCommon.cs (chunk C), where they
+// SBZlib unit globals (zlib compress/decompress over the SBZ* units).
+// Taken from the namespace SBZlib block of SBAppleCommon/SBAppleCommon.cs, where they
 // named their context under SBZlibTypes, a namespace that holds no such type; here they take
-// SBZlib.TZlibContext and SBZlib.TSBZLibOutputFunc as every caller does. The block in
-// SBAppleCommon.cs is to go (request in /work/brief/sbc-requests.md).
+// SBZlib.TZlibContext and SBZlib.TSBZLibOutputFunc as every caller does. The block stands,
+// left out of the build, in SBAppleCommon/SBAppleCommon.Repeat.cs.
 using System;
 using SBZCommonUnit;
 using SBZCompressUnit;

@@ -7,7 +7,7 @@ global using WebDAVListEntryInternalList = global::SecureBlackbox.sbx200ja;
 namespace SecureBlackbox
 {
 	/// <summary>
-	/// The listing entry as the WebDAV client fills it (one resource of a PROPFIND answer) and as G1's WebDAVListEntry
+	/// The listing entry as the WebDAV client fills it (one resource of a PROPFIND answer) and as the WebDAVListEntry wrapper
 	/// reads it: the entry's own fields under the client's names (CTime = creation date, MTime = last modified,
 	/// Directory = collection, Size = content length, FullURL = href, URL = name), plus what a client listing also
 	/// tells (access time, parent URL, the lock scopes the resource supports); and the copy the glue's lists and the

@@ -1,4 +1,4 @@
-// Root callers (sbx200be.cs, SBCryptoProv.Instances.cs ...) name the crypto key object unqualified, G1's CryptoKey wrapper as
+// Root callers (sbx200be.cs, SBCryptoProv.Instances.cs ...) name the crypto key object unqualified, the CryptoKey wrapper as
 // sbx200.sbx200bf.
 global using sbx200bf = sbx200.sbx200bf;
 
@@ -11,7 +11,7 @@ namespace sbx200
 	/// and subject. The algorithm name comes from the material when there is one (symmetric, public-key, HMAC by hash or
 	/// else by MAC code), otherwise from the name set before any material. Copies clone the material (an HMAC key is
 	/// rebuilt with its key bytes only). Readable twin: SecureBlackbox.NetStd.CryptoKey (SBCryptoKey.cs, other framework).
-	/// G1's CryptoKey wrapper calls the getters/setters below by their glue names.
+	/// The CryptoKey wrapper calls the getters/setters below by their glue names.
 	/// </summary>
 	[sbx200jd("CryptoKey", 5377, "")]
 	public class sbx200bf : sbx200hl

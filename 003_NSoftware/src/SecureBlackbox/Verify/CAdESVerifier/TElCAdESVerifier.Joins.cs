@@ -49,7 +49,7 @@ namespace SecureBlackbox.Verify.CAdESVerifier
 		void FireTLSCertValidate(string ServerHostname, string CertificateInfo, bool[] Accept);
 	}
 
-	// The component's event types, on the G1 Cadesverifier event arguments (the same fields as the owner's Fire* parameters).
+	// The component's event types, on the Cadesverifier event arguments (the same fields as the owner's Fire* parameters).
 	public delegate void TElSignatureFoundEventHandler(object sender, nsoftware.SecureBlackbox.CadesverifierSignatureFoundEventArgs e);
 	public delegate void TElSignatureValidatedEventHandler(object sender, nsoftware.SecureBlackbox.CadesverifierSignatureValidatedEventArgs e);
 	public delegate void TElChainValidatedEventHandler(object sender, nsoftware.SecureBlackbox.CadesverifierChainValidatedEventArgs e);
