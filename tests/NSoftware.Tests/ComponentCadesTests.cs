@@ -9,7 +9,7 @@ using Xunit;
 
 namespace NSoftware.Tests
 {
-	// The readable CAdES verifier (G2 TElCAdESVerifier on the glue's CAdES base, sbg2j); no licence key is set. Its chain path
+	// The readable CAdES verifier (TElCAdESVerifier on the glue's CAdES base); no licence key is set. Its chain path
 	// (certificate validation) is licence-gated; the signature check alone is not, so with the chain left out (the owner trusts
 	// the signer, no deep time-stamp/countersignature validation) it verifies what the library's own CMS signer makes.
 	public class ComponentCadesTests

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace NSoftware.Tests
 {
-	// G1 documents side (sbg1g): components over their glue cores; no licence key is set in these tests.
+	// Document components over their glue cores; no licence key is set in these tests.
 	public class ComponentDocsTests
 	{
 		[Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace NSoftware.Tests
 {
-	// KMIP, authentication and crypto-key components (sbg1q): components over their cores, no licence key is set.
+	// KMIP, authentication and crypto-key components: components over their cores, no licence key is set.
 	public class ComponentKmipAuthTests
 	{
 		[Fact]

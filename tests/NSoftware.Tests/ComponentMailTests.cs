@@ -4,7 +4,7 @@ using Xunit;
 
 namespace NSoftware.Tests
 {
-	// G1 mail/PKI side (sbg1f): components over their glue cores, item wrappers over the glue objects; no licence key is set.
+	// Mail and PKI components over their glue cores, item wrappers over the glue objects; no licence key is set.
 	public class ComponentMailTests
 	{
 		[Fact]
@@ -117,7 +117,7 @@ namespace NSoftware.Tests
 			Assert.Equal(1048578, err.a());
 		}
 
-		// sbg1x: the Mailwriter component; its address wrappers stand on the glue's address (sbx200cu) and list (sbx200cs).
+		// The Mailwriter component; its address wrappers stand on the glue's address (sbx200cu) and list (sbx200cs).
 		[Fact]
 		public void MailwriterTakesMessageAndAddressesThenRefusesToAttachOrSaveWithoutLicence()
 		{

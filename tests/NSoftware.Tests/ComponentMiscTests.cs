@@ -4,7 +4,7 @@ using Xunit;
 
 namespace NSoftware.Tests
 {
-	// G1 misc components (sbg1h): the qualified-info settings of the glue (sbx200lf over sbx200qn), the FTP listing struct.
+	// Miscellaneous components: the qualified-info settings of the glue (sbx200lf over sbx200qn), the FTP listing struct.
 	public class ComponentMiscTests
 	{
 		[Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace NSoftware.Tests
 {
-	// Office, ASiC and time-stamp verifier components over their glue cores (sbg1m); no licence key is set.
+	// Office, ASiC and time-stamp verifier components over their glue cores; no licence key is set.
 	public class ComponentOfficeTests
 	{
 		private static byte[] Seq(params byte[][] items)

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace NSoftware.Tests
 {
-	// PDF components, Archivewriter and the SAML wrappers (sbg1k); no licence key is set in these tests.
+	// PDF components, Archivewriter and the SAML wrappers; no licence key is set in these tests.
 	public class ComponentPdfTests
 	{
 		[Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace NSoftware.Tests
 {
-	// Mail, PGP and message components (sbg1o): components over their glue cores, item wrappers over the glue objects;
+	// Mail, PGP and message components: components over their glue cores, item wrappers over the glue objects;
 	// no licence key is set, so every gated call ends in the licence error.
 	public class ComponentPgpMailTests
 	{
@@ -41,7 +41,7 @@ namespace NSoftware.Tests
 		[Fact]
 		public void PgpreaderOverItsCoreRefusesWithoutLicence()
 		{
-			// the PGP reader component over G2's core secureblackbox.sbx200eq
+			// the PGP reader component over its glue core secureblackbox.sbx200eq
 			using var reader = new Pgpreader();
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => reader.DecryptAndVerify(new byte[] { 1, 2, 3 }, 0, 3));
 		}

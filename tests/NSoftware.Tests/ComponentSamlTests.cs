@@ -4,7 +4,7 @@ using Xunit;
 
 namespace NSoftware.Tests
 {
-	// G1 SAML side (sbg1i): SAML item wrappers over their glue objects and the library's SAML elements; no licence key is set.
+	// SAML item wrappers over their glue objects and the library's SAML elements; no licence key is set.
 	public class ComponentSamlTests
 	{
 		[Fact]
@@ -90,7 +90,7 @@ namespace NSoftware.Tests
 			}
 		}
 	
-		// ---- Samlwriter (sbg1y): its core writes through the library's SAML engine; the SAML reader core reads it back ----
+		// ---- Samlwriter: its core writes through the library's SAML engine; the SAML reader core reads it back ----
 
 		[Fact]
 		public void WriterComponentRefusesWithoutLicence()

@@ -10,8 +10,8 @@ using Xunit;
 
 namespace NSoftware.Tests
 {
-	// The readable SFTP server component SBSFTPServer (sbg2i) on the simple SFTP server, with the glue it stands on
-	// (_G_sbg2i). No licence key is set: the component starts and serves the SSH transport, while SFTP clients and
+	// The readable SFTP server component SBSFTPServer on the simple SFTP server, with the glue it stands on.
+	// No licence key is set: the component starts and serves the SSH transport, while SFTP clients and
 	// the SFTP subsystem stop at the licence check; the owner-event paths are driven through a probe.
 	public class ComponentSftpServerTests
 	{

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace NSoftware.Tests
 {
-	// SSH/SFTP components (sbg1n): the SSH key manager core and the glue SSH key over the native TElSSHKey; no licence key is set.
+	// SSH/SFTP components: the SSH key manager core and the glue SSH key over the native TElSSHKey; no licence key is set.
 	public class ComponentSshTests
 	{
 		[Fact]

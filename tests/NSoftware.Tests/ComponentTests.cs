@@ -5,7 +5,7 @@ using Xunit;
 
 namespace NSoftware.Tests
 {
-	// G1: a component (Rnd) over its core class (RndCore); no licence key is set in these tests.
+	// A component (Rnd) over its core class (RndCore); no licence key is set in these tests.
 	public class ComponentTests
 	{
 		[Fact]

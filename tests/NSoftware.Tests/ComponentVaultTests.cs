@@ -4,7 +4,7 @@ using Xunit;
 
 namespace NSoftware.Tests
 {
-	// Password vault (sbg1r): the vault core sbx200d5 over its entry sbx200v4 and key derivation sbx200v5.
+	// Password vault: the vault core sbx200d5 over its entry sbx200v4 and key derivation sbx200v5.
 	// No licence key is set: the message encryptor/decryptor behind encrypted values refuse, so the
 	// round trips run on plain documents and the entry's own encoding.
 	public class ComponentVaultTests

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace NSoftware.Tests
 {
-	// Xadesverifier over the XAdES verifier core sbx200hd (sbg1t); no licence key is set in these tests.
+	// Xadesverifier over the XAdES verifier core sbx200hd; no licence key is set in these tests.
 	public class ComponentXadesVerifierTests
 	{
 		[Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace NSoftware.Tests
 {
-	// XML components and SOAP signing (sbg1l): the glue's XML formatting object and the XML components over their cores;
+	// XML components and SOAP signing: the glue's XML formatting object and the XML components over their cores;
 	// no licence key is set in these tests.
 	public class ComponentXmlTests
 	{

@@ -5,9 +5,9 @@ using Xunit;
 using SBCryptoProv;
 using SBSymmetricCrypto;
 
-// Chunk B pieces written in issue #9: IDEA in the extended built-in provider, ECIES (TElECIESCrypto),
+// IDEA in the extended built-in provider, ECIES (TElECIESCrypto),
 // JSON Web Key / Encryption (TElJWKey, TElJWEncryption) under the JWS and JWE classes, RSA private key from N, E, D and signature from N, D, GCM and CCM in the built-in engine;
-// (sbb5) ECDH shared secrets through TElECDHPublicKeyCrypto, GCM with the nonce set after initialisation, the chacha20-poly1305 tag.
+// ECDH shared secrets through TElECDHPublicKeyCrypto, GCM with the nonce set after initialisation, the chacha20-poly1305 tag.
 public class CryptoMoreTests
 {
 	static byte[] Run(TElSymmetricCrypto c, byte[] data, bool encrypt)

@@ -3,7 +3,7 @@ using Xunit;
 using SBPKCS11Base;
 using SBPKCS11Manager;
 
-// Chunk B, PKCS#11 (issue #9, sbb4): the function-name table behind the units' error messages
+// PKCS#11: the function-name table behind the units' error messages
 // (PKCS#11 v2.40 function list order, CKR names), the token manager's own checks, and the licence
 // gate of the PKCS#11 certificate storage. The token calls themselves go through the library's native
 // PKCS#11 proxy, which is not on this machine, so no module is opened here.

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using Xunit;
 
-// Chunk B crypto units against published vectors: hashes and HMAC (FIPS 180-4, RFC 4231),
+// Crypto units against published vectors: hashes and HMAC (FIPS 180-4, RFC 4231),
 // AES (FIPS 197) and RSA key generation with PKCS#1 v1.5 signing.
 public class CryptoTests
 {

@@ -6,7 +6,7 @@ using Xunit;
 namespace NSoftware.Tests
 {
     /// <summary>
-    /// Chunk F: LZMA encoder and decoder through the library's LZMA wrapper (zip-style header +
+    /// LZMA encoder and decoder through the library's LZMA wrapper (zip-style header +
     /// properties + range-coded stream).
     /// </summary>
     public class DocsLzmaTests

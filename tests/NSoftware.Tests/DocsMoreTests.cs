@@ -5,7 +5,7 @@ using Xunit;
 namespace NSoftware.Tests
 {
     /// <summary>
-    /// Chunk F: charset conversion (table charsets decoded and encoded through the converter).
+    /// Charset conversion (table charsets decoded and encoded through the converter).
     /// </summary>
     public class DocsMoreTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace NSoftware.Tests
 {
     /// <summary>
-    /// Chunk F: PDF public-key and PAdES signature handlers, and the message signer's asynchronous
+    /// PDF public-key and PAdES signature handlers, and the message signer's asynchronous
     /// (remote) signing and time-stamping they call. Signing and verifying a PDF signature value are
     /// licence-gated, in the handlers and in the signer, so both end in the licence error here.
     /// </summary>

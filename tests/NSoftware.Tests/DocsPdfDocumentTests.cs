@@ -9,7 +9,7 @@ using Xunit;
 namespace NSoftware.Tests
 {
     /// <summary>
-    /// Chunk F: the PDF document layer. Opening a document is licence-gated; the standard
+    /// The PDF document layer. Opening a document is licence-gated; the standard
     /// (password) security handler's key derivation and string/stream ciphers are not, and are
     /// checked on files another PDF library encrypted (revisions 2, 3 with 128- and 40-bit keys, 4 and 6) and by an
     /// encrypt/decrypt round trip through the handler. Attached files go into and come out of the

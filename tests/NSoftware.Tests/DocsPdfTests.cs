@@ -9,7 +9,7 @@ using Xunit;
 namespace NSoftware.Tests
 {
     /// <summary>
-    /// Chunk F: the PDF core (TElPDFFile and its objects): cross-reference tables and streams,
+    /// The PDF core (TElPDFFile and its objects): cross-reference tables and streams,
     /// object streams, stream filters, incremental and whole writing, repair of broken files.
     /// </summary>
     public class DocsPdfTests

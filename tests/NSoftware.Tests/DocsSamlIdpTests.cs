@@ -13,7 +13,7 @@ using Xunit;
 namespace NSoftware.Tests
 {
 	/// <summary>
-	/// The SAML identity provider engine (chunk F): an AuthnRequest as the service provider engine
+	/// The SAML identity provider engine: an AuthnRequest as the service provider engine
 	/// builds it is answered by the IdP's message layer and the Response read back as the service
 	/// provider reads it; metadata both ways; refusals; and the gated parts (signing, encryption,
 	/// the session's HTTPS engine) ending in the licence error.

@@ -7,7 +7,7 @@ using Xunit;
 namespace NSoftware.Tests
 {
     /// <summary>
-    /// TAR header classes of chunk F read a ustar header written by System.Formats.Tar and
+    /// TAR header classes read a ustar header written by System.Formats.Tar and
     /// compute the same checksum the writer stored.
     /// </summary>
     public class DocsTarTests

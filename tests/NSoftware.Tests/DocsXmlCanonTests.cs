@@ -6,7 +6,7 @@ using Xunit;
 namespace NSoftware.Tests
 {
     /// <summary>
-    /// XML core of chunk F: parse a document with TElXMLDOMDocument and write it canonicalised
+    /// XML core: parse a document with TElXMLDOMDocument and write it canonicalised
     /// (inclusive C14N 1.0 and exclusive C14N), the way XML signatures digest it.
     /// </summary>
     public class DocsXmlCanonTests

@@ -6,7 +6,7 @@ using Xunit;
 namespace NSoftware.Tests
 {
     /// <summary>
-    /// The XML component layer of chunk F (SBXMLTools / SBXMLEX): the key-info list read from a KeyInfo the
+    /// The XML component layer (SBXMLTools / SBXMLEX): the key-info list read from a KeyInfo the
     /// library parsed, the typed lists' copy rule (items copied by their class, a list of another class
     /// refused), and the licence gate of the XML decryptor component; the PDF decryptor component's input check and licence gate.
     /// </summary>

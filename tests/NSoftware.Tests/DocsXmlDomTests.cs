@@ -6,7 +6,7 @@ using Xunit;
 namespace NSoftware.Tests
 {
     /// <summary>
-    /// XML core of chunk F: edit a parsed TElXMLDOMDocument in place and select nodes from it
+    /// XML core: edit a parsed TElXMLDOMDocument in place and select nodes from it
     /// with XPath.
     /// </summary>
     public class DocsXmlDomTests

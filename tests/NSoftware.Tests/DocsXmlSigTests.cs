@@ -7,7 +7,7 @@ using Xunit;
 namespace NSoftware.Tests
 {
     /// <summary>
-    /// XML signature layer of chunk F: the enveloped reference digest (enveloped-signature and
+    /// XML signature layer: the enveloped reference digest (enveloped-signature and
     /// C14N transforms over a parsed document) and the licence gate of signing and verifying
     /// (XML signer/verifier, Office Open XML signature handler, ASiC container).
     /// </summary>

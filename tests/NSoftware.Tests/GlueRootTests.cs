@@ -4,7 +4,7 @@ using Xunit;
 
 namespace NSoftware.Tests
 {
-	// G2 (sbg2h): the SAML ID object (sbx200s5) and its text parser (sbx200fa.ot), through the SAML items that use them;
+	// The SAML ID object (sbx200s5) and its text parser (sbx200fa.ot), through the SAML items that use them;
 	// the public-key crypto core's verification-result mapping (sbx200mw).
 	public class GlueRootTests
 	{

@@ -1,4 +1,4 @@
-// Chunk C's messaging, time-stamp and one-time-password units of the 003 build.
+// The messaging, time-stamp and one-time-password units of the 003 library.
 using System;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;

@@ -1,4 +1,4 @@
-// Chunk C's OpenPGP keys and streams of the 003 build.
+// The OpenPGP keys and streams of the 003 library.
 using System;
 using System.IO;
 using System.Linq;

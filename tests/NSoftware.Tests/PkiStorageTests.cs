@@ -1,4 +1,4 @@
-// Chunk C's storages, retrievers and Key Vault client of the 003 build.
+// The storages, retrievers and Key Vault client of the 003 library.
 using System;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;

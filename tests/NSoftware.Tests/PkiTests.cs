@@ -1,4 +1,4 @@
-// Chunk C's certificate, PKCS#10/#12 and extension units of the 003 build.
+// The certificate, PKCS#10/#12 and extension units of the 003 library.
 using System;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
