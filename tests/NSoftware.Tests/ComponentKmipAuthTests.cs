@@ -240,7 +240,7 @@ namespace NSoftware.Tests
 		[Fact]
 		public void KeyStorageCoreKeepsKeysInAFileAndImportsJwkSets()
 		{
-			string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sbg1q-keys-" + Guid.NewGuid().ToString("N") + ".bin");
+			string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "key-storage-" + Guid.NewGuid().ToString("N") + ".bin");
 			try
 			{
 				using (var core = new sbx200bh(null, null))

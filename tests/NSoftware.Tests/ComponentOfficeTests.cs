@@ -143,7 +143,7 @@ namespace NSoftware.Tests
 			fromBytes.WriteByte(9);
 			Assert.Equal(new byte[] { 9, 2, 3, 4 }, sbx200ki.b(fromBytes));
 			Assert.Equal(new byte[] { 1, 2 }, input);
-			string file = Path.Combine(Path.GetTempPath(), "sbg1m-" + Guid.NewGuid().ToString("N") + ".bin");
+			string file = Path.Combine(Path.GetTempPath(), "office-document-" + Guid.NewGuid().ToString("N") + ".bin");
 			try
 			{
 				Assert.Empty(sbx200ki.a(work, file, output, ""));

@@ -264,7 +264,7 @@ namespace NSoftware.Tests
 			Assert.False(core.GetOpened());
 
 			// a new file storage is written as PKCS#12 with the password asked for, and reads back
-			string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sbg1c-store-" + Guid.NewGuid().ToString("N") + ".pfx");
+			string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "file-store-" + Guid.NewGuid().ToString("N") + ".pfx");
 			try
 			{
 				core.CreateNew("file", path);
@@ -354,7 +354,7 @@ namespace NSoftware.Tests
 			using var core = new sbx200c1(null, new object());
 			// nothing given: the core's own parameter error
 			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.s()).a());
-			core.c(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sbg1e-no-such-file.p7z"));
+			core.c(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "decompressor-no-such-file.p7z"));
 			Assert.Equal(28311553, Assert.Throws<sbx200n>(() => core.s()).a());
 			// a file and a stream at once are refused
 			core.a(new System.IO.MemoryStream());
@@ -371,7 +371,7 @@ namespace NSoftware.Tests
 		public void CrlWrapperReadsTheGlueCrlThroughItsList()
 		{
 			using var key = System.Security.Cryptography.ECDsa.Create(System.Security.Cryptography.ECCurve.NamedCurves.nistP256);
-			var req = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=G1 Test CA", key,
+			var req = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=CRL Test CA", key,
 				System.Security.Cryptography.HashAlgorithmName.SHA256);
 			req.CertificateExtensions.Add(new System.Security.Cryptography.X509Certificates.X509BasicConstraintsExtension(true, false, 0, true));
 			req.CertificateExtensions.Add(new System.Security.Cryptography.X509Certificates.X509SubjectKeyIdentifierExtension(req.PublicKey, false));
@@ -386,7 +386,7 @@ namespace NSoftware.Tests
 			list.Add(new CRL(der, 0, der.Length));
 			var crl = (CRL)list[0];
 			Assert.Equal(2, crl.EntryCount);
-			Assert.Contains("G1 Test CA", crl.Issuer);
+			Assert.Contains("CRL Test CA", crl.Issuer);
 			Assert.StartsWith("2030-01-02", crl.NextUpdate);
 			Assert.Equal(der, crl.Bytes);
 		}

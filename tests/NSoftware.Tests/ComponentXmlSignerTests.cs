@@ -22,7 +22,7 @@ namespace NSoftware.Tests
 			// no input at all
 			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.ex()).a());
 			// input file and input stream both given
-			string missing = Path.Combine(Path.GetTempPath(), "sbg1s-" + Guid.NewGuid().ToString("N") + ".xml");
+			string missing = Path.Combine(Path.GetTempPath(), "xml-signer-input-" + Guid.NewGuid().ToString("N") + ".xml");
 			core.au(missing);
 			core.a(new MemoryStream(new byte[] { 60 }));
 			Assert.Equal(1048578, Assert.Throws<sbx200n>(() => core.ex()).a());

@@ -22,7 +22,7 @@ namespace NSoftware.Tests
 	{
 		private const string IdPURL = "http://127.0.0.1:8090";
 		private const string SPURL = "http://127.0.0.1:8080";
-		private readonly string MetaFile = Path.Combine(Path.GetTempPath(), "sbf8-sp-" + Guid.NewGuid().ToString("N") + ".xml");
+		private readonly string MetaFile = Path.Combine(Path.GetTempPath(), "saml-sp-metadata-" + Guid.NewGuid().ToString("N") + ".xml");
 
 		public void Dispose()
 		{

@@ -311,7 +311,7 @@ namespace NSoftware.Tests
 		[Fact]
 		public void SimpleSftpSession_BuiltInFileHandlingUnderTheBaseDir()
 		{
-			string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sbe10-sftp-" + Guid.NewGuid().ToString("N"));
+			string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sftp-base-dir-" + Guid.NewGuid().ToString("N"));
 			System.IO.Directory.CreateDirectory(root);
 			try
 			{

@@ -63,7 +63,7 @@ namespace NSoftware.Tests
 			}
 		}
 
-		private readonly string Root = Path.Combine(Path.GetTempPath(), "sbd6-dav-" + Guid.NewGuid().ToString("N"));
+		private readonly string Root = Path.Combine(Path.GetTempPath(), "webdav-root-" + Guid.NewGuid().ToString("N"));
 		private readonly Dictionary<string, string> Tags = new Dictionary<string, string>();
 		private readonly DavProbe Dav = new DavProbe();
 
