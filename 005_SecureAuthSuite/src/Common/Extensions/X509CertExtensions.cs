@@ -48,7 +48,7 @@ namespace Secure.Auth.Suite.Common.Extensions
                 }
                 // Handled like RevocationStatusUnknown: recorded only if nothing worse was seen,
                 // and it never downgrades INVALID.
-                if ((int)chainStatus.Status == 0x01000000 ||
+                if (chainStatus.Status == X509ChainStatusFlags.OfflineRevocation ||
                     chainStatus.Status == X509ChainStatusFlags.RevocationStatusUnknown)
                 {
                     if (result == CertificateStatus.VALID)
