@@ -148,7 +148,7 @@ namespace Secure.Auth.Suite.Mac.Views
             // the caller decides when to save.
             var dbDevice = dbCtx.Devices
                                   .Where(x => x.DeviceId == SystemInformation.Instance.VendorDeviceId &&
-                                              (int)x.Product == (int)Product.STRONG_DEVICE_AUTHENTICATION &&
+                                              x.Product == Product.STRONG_DEVICE_AUTHENTICATION &&
                                               x.UserId == _sharedActions.SessionUser.Id)
                                   .FirstOrDefault();
 
