@@ -31,8 +31,7 @@ namespace Secure.Auth.Suite.Mac.CertValidation
         {
             var cert = new SecCertificate(iCert.RawData);
 
-            var policyFlags = GetPolicyFlags(revocationFlag);
-            var policy = policyFlags;
+            var policy = GetPolicyFlags(revocationFlag);
 
 
             var iTrust = new SecTrust(cert, policy);

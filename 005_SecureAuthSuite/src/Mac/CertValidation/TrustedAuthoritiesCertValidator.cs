@@ -42,8 +42,7 @@ namespace Secure.Auth.Suite.Mac.CertValidation
         public bool CheckRevocation(RevocationFlags revocationFlag)
         {
             var cert = new SecCertificate(iCert.RawData);
-            var policyFlags = GetPolicyFlags(revocationFlag);
-            var policy = policyFlags;
+            var policy = GetPolicyFlags(revocationFlag);
 
             var secTrust = new SecTrust(cert, policy);
             secTrust.SetAnchorCertificates(anchorCertificates.ToArray());
