@@ -84,16 +84,12 @@ namespace Secure.Auth.Suite.Mac.Models
                 {
                     // The old identifier is freed before new ones are created for the requested
                     // algorithms.
-                    var oldSignatureAlgorithm = signatureAlgorithmId;
-                    oldSignatureAlgorithm.FreeAndNil();
-                    signatureAlgorithmId = oldSignatureAlgorithm;
+                    signatureAlgorithmId.FreeAndNil();
                 }
 
                 if (publicKeyAlgorithmId != null)
                 {
-                    var oldPublicKeyAlgorithm = publicKeyAlgorithmId;
-                    oldPublicKeyAlgorithm.FreeAndNil();
-                    publicKeyAlgorithmId = oldPublicKeyAlgorithm;
+                    publicKeyAlgorithmId.FreeAndNil();
                 }
 
                 // For DSA the signature algorithm may be replaced according to the key size before
@@ -109,9 +105,7 @@ namespace Secure.Auth.Suite.Mac.Models
                 {
                     if (keyMaterial != null)
                     {
-                        var oldKeyMaterial = keyMaterial;
-                        oldKeyMaterial.FreeAndNil();
-                        keyMaterial = oldKeyMaterial;
+                        keyMaterial.FreeAndNil();
                     }
 
                     // Codes 0 and 11 both produce RSA key material.
@@ -251,9 +245,7 @@ namespace Secure.Auth.Suite.Mac.Models
                 LoadFromBuffer(requestData);
                 if (keyMaterial != null)
                 {
-                    var currentKeyMaterial = keyMaterial;
-                    currentKeyMaterial.FreeAndNil();
-                    keyMaterial = currentKeyMaterial;
+                    keyMaterial.FreeAndNil();
                 }
 
                 keyMaterial = clonedKeyMaterial;
@@ -369,9 +361,7 @@ namespace Secure.Auth.Suite.Mac.Models
             }
             finally
             {
-                var currentTag = tag;
-                currentTag.FreeAndNil();
-                tag = currentTag;
+                tag.FreeAndNil();
             }
         }
 
@@ -435,9 +425,7 @@ namespace Secure.Auth.Suite.Mac.Models
             }
             finally
             {
-                var currentFactory = factory;
-                currentFactory.FreeAndNil();
-                factory = currentFactory;
+                factory.FreeAndNil();
             }
 
             if (crypto == null)
@@ -466,9 +454,7 @@ namespace Secure.Auth.Suite.Mac.Models
             }
             finally
             {
-                var currentCrypto = crypto;
-                currentCrypto.FreeAndNil();
-                crypto = currentCrypto;
+                crypto.FreeAndNil();
             }
         }
 
