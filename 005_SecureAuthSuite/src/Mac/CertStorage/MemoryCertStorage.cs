@@ -118,7 +118,7 @@ namespace Secure.Auth.Suite.Mac.CertStorage
             if (user.CountryCode.IsNotNullNorEmpty())
                 csr.Subject.Add(SBConstants.__Global.SB_CERT_OID_COUNTRY, SBStrUtils.__Global.StrToUTF8(user.CountryCode));
 
-            csr.Generate(0, keyBits, 8);
+            csr.Generate(SBConstants.__Global.SB_CERT_ALGORITHM_ID_RSA_ENCRYPTION, keyBits, 8);
             return csr;
         }
 

@@ -94,7 +94,7 @@ namespace Secure.Auth.Suite.Mac.Models
 
                 // For DSA the signature algorithm may be replaced according to the key size before
                 // the identifier is created.
-                if (PublicKeyAlgorithm == 4)
+                if (PublicKeyAlgorithm == SBConstants.__Global.SB_CERT_ALGORITHM_ID_DSA)
                     SignatureAlgorithm = AdjustDSASignatureAlgorithm(Bits, SignatureAlgorithm);
                 signatureAlgorithmId = TElAlgorithmIdentifier.CreateByAlgorithm(SignatureAlgorithm);
                 publicKeyAlgorithmId = TElAlgorithmIdentifier.CreateByAlgorithm(PublicKeyAlgorithm);
@@ -108,15 +108,15 @@ namespace Secure.Auth.Suite.Mac.Models
                         keyMaterial.FreeAndNil();
                     }
 
-                    // Codes 0 and 11 both produce RSA key material.
-                    if (PublicKeyAlgorithm == 0 || PublicKeyAlgorithm == 11)
+                    // RSA encryption and code 11 both produce RSA key material.
+                    if (PublicKeyAlgorithm == SBConstants.__Global.SB_CERT_ALGORITHM_ID_RSA_ENCRYPTION || PublicKeyAlgorithm == 11)
                     {
                         keyMaterial = new TElRSAKeyMaterial();
                     }
                     else
                         switch (PublicKeyAlgorithm)
                         {
-                            case 4:
+                            case SBConstants.__Global.SB_CERT_ALGORITHM_ID_DSA:
                                 keyMaterial = new TElDSAKeyMaterial();
                                 break;
                             case 21:
@@ -175,7 +175,7 @@ namespace Secure.Auth.Suite.Mac.Models
                                         case 23:
                                             keyMaterial = new TElGOST94KeyMaterial();
                                             break;
-                                        case 24:
+                                        case SBConstants.__Global.SB_CERT_ALGORITHM_ID_GOST2001:
                                             keyMaterial = new TElGOST2001KeyMaterial();
                                             break;
                                         default:
@@ -199,13 +199,13 @@ namespace Secure.Auth.Suite.Mac.Models
                     // a missing key.
                     if (keyMaterial != null && !keyMaterial.SecretKey)
                         throw new EElCertificateRequestError("Private key is not available");
-                    if (PublicKeyAlgorithm == 0 || PublicKeyAlgorithm == 11)
+                    if (PublicKeyAlgorithm == SBConstants.__Global.SB_CERT_ALGORITHM_ID_RSA_ENCRYPTION || PublicKeyAlgorithm == 11)
                     {
                         if (!(keyMaterial is TElRSAKeyMaterial))
                             throw new EElCertificateRequestError("Invalid public key algorithm");
                     }
 
-                    if (PublicKeyAlgorithm == 4)
+                    if (PublicKeyAlgorithm == SBConstants.__Global.SB_CERT_ALGORITHM_ID_DSA)
                     {
                         if (!(keyMaterial is TElDSAKeyMaterial))
                             throw new EElCertificateRequestError("Invalid public key algorithm");
@@ -226,7 +226,7 @@ namespace Secure.Auth.Suite.Mac.Models
                             throw new EElCertificateRequestError("Invalid public key algorithm");
                     }
 
-                    if (PublicKeyAlgorithm == 24)
+                    if (PublicKeyAlgorithm == SBConstants.__Global.SB_CERT_ALGORITHM_ID_GOST2001)
                     {
                         if (!(keyMaterial is TElGOST2001KeyMaterial))
                             throw new EElCertificateRequestError("Invalid public key algorithm");
