@@ -20,7 +20,7 @@ namespace IRP.Net
                 ContinueOnDnsError = true,
                 ContinueOnEmptyResponse = true,
                 EnableAuditTrail = true,
-                Timeout = TimeSpan.FromSeconds(15)
+                Timeout = TimeSpan.FromSeconds(Common.Constants.LOOKUP_TIMEOUT)
             };
 
             var queryString = string.Format("_{0}._{1}.{2}", type.ToLower(), protocol.ToString().ToLower(), domain);

@@ -59,7 +59,7 @@ namespace IRP.Message.Base
         public T Execute(Net.ITcp client, byte[] request, TimeSpan timeout = default)
         {
             // A zero or omitted timeout becomes 5 seconds.
-            timeout = timeout == default ? TimeSpan.FromSeconds(5) : timeout;
+            timeout = timeout == default ? TimeSpan.FromSeconds(Common.Constants.SHORT_TIMEOUT) : timeout;
             client.Send(request, 0, request.Length);
             using MemoryStream ms = new MemoryStream();
             int LastMemorySteamPosition = 0;

@@ -24,7 +24,7 @@ namespace IRP.Message.Request
             var requestXml = serializer.Serialize(this);
             var requestPayload = ASCIIEncoding.UTF8.GetBytes(requestXml);
 
-            return Execute(client, requestPayload, TimeSpan.FromSeconds(5));
+            return Execute(client, requestPayload, TimeSpan.FromSeconds(Common.Constants.SHORT_TIMEOUT));
         }
 
         public GetCapabilities():base(MessageTypes.Default.GetCapabilities)

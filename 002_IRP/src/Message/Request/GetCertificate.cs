@@ -85,7 +85,7 @@ namespace IRP.Message.Request
             var requestXml = serializer.Serialize(this);
             var requestPayload = ASCIIEncoding.UTF8.GetBytes(requestXml);
 
-            return Execute(client, requestPayload, TimeSpan.FromSeconds(50));
+            return Execute(client, requestPayload, TimeSpan.FromSeconds(Common.Constants.LONG_TIMEOUT));
         }
     }
 }

@@ -80,7 +80,7 @@ namespace IRP.Message.Request
             byte[] req = System.Text.Encoding.UTF8.GetBytes(request);
             // Allows 50 seconds for the acknowledgement instead of the 5 second default in the
             // base Execute.
-            return Execute(client, req, TimeSpan.FromSeconds(50));
+            return Execute(client, req, TimeSpan.FromSeconds(Common.Constants.LONG_TIMEOUT));
 
         }
     }

@@ -132,7 +132,7 @@ namespace IRP.Message.Request
             MessageSerializer<PutKeyArchive> messageSerializer = new MessageSerializer<PutKeyArchive>();
             string request = messageSerializer.Serialize(this);
             byte[] req = Encoding.UTF8.GetBytes(request);
-            return Execute(client, req, TimeSpan.FromSeconds(50));
+            return Execute(client, req, TimeSpan.FromSeconds(Common.Constants.LONG_TIMEOUT));
 
         }
     }

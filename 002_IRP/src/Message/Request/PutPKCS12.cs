@@ -28,7 +28,7 @@ namespace IRP.Message.Request
             MessageSerializer<PutPKCS12> messageSerializer = new MessageSerializer<PutPKCS12>();
             string request = messageSerializer.Serialize(this);
             byte[] req = System.Text.Encoding.UTF8.GetBytes(request);
-            return Execute(client, req, TimeSpan.FromSeconds(50));
+            return Execute(client, req, TimeSpan.FromSeconds(Common.Constants.LONG_TIMEOUT));
 
         }
     }

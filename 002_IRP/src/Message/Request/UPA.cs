@@ -56,7 +56,7 @@ namespace IRP.Message.Request
             string request = messageSerializer.Serialize(this);
             byte[] req = System.Text.Encoding.UTF8.GetBytes(request);
             // Waits up to 50 seconds for the acknowledgement.
-            return Execute(client, req, TimeSpan.FromSeconds(50));
+            return Execute(client, req, TimeSpan.FromSeconds(Common.Constants.LONG_TIMEOUT));
 
         }
     }

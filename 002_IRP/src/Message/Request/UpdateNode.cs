@@ -38,7 +38,7 @@ namespace IRP.Message.Request
             string request = messageSerializer.Serialize(this);
             byte[] req = System.Text.Encoding.UTF8.GetBytes(request);
             // Uses an explicit 5 second timeout, equal to the base default.
-            return Execute(client, req, TimeSpan.FromSeconds(5));
+            return Execute(client, req, TimeSpan.FromSeconds(Common.Constants.SHORT_TIMEOUT));
         }
     }
 }
