@@ -68,7 +68,7 @@ namespace IRP.Infrastructure
             try
             {
                 uint len = stream.GetIRPMessageLength();
-                pos = len == MAX_LENGTH ? 0 : 4;
+                pos = len == MAX_LENGTH ? POS_IRPV1_2 : POS_IRPV1_3;
 
                 stream.Position = pos;
                 // XmlReader.Create over the stream closes it on Dispose by default, so the stream
