@@ -183,7 +183,7 @@ namespace IRP.Net
             if (_ownersocket != null && _connected == true)
             {
                 Console.WriteLine("Socket is already connected");
-                throw new SocketException(10056); // socket already connected
+                throw new SocketException((int)SocketError.IsConnected);
             }
 
             var taskList = new List<Task<Socket>>();
@@ -204,7 +204,7 @@ namespace IRP.Net
             if (_ownersocket == null || !_ownersocket.Connected)
             {
                 Console.WriteLine("None of the connection is succeful.");
-                throw new SocketException(10057); // socket not connected
+                throw new SocketException((int)SocketError.NotConnected);
             }
             _connected = true;
 
