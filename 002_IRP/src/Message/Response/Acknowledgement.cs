@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using IRP.Message.Base;
-using Interface = IRP.Infrastructure.MessageTypes;
+using MessageTypes = IRP.Infrastructure.MessageTypes;
 using ProtocolVersion = IRP.Common.Enumerator.ProtocolVersion;
 
 namespace IRP.Message.Response
@@ -32,7 +32,7 @@ namespace IRP.Message.Response
 
         public bool ShouldSerializeUserId()
         {
-            return Version == ProtocolVersion.V1_2 && MessageRequestType == Interface.Default.Upa;
+            return Version == ProtocolVersion.V1_2 && MessageRequestType == MessageTypes.Default.Upa;
         }
     }
 }
