@@ -48,10 +48,9 @@ namespace IRP.Message.Response
             }
             set
             {
-                var item = value;
                 var dict = Attributes ?? new Dictionary<string, string>();
                 Attributes = dict;
-                item.CopyTo(dict);
+                value.CopyTo(dict);
             }
         }
 
