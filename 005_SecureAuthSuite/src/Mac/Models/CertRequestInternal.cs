@@ -271,9 +271,7 @@ namespace Secure.Auth.Suite.Mac.Models
             signatureValue = Sign(parts[0]);
             parts[1] = WriteSignatureAlgorithm();
             parts[2] = WriteSignature();
-            var result = SBASN1.__Global.WriteArraySequence(parts);
-            parts = null;
-            return result;
+            return SBASN1.__Global.WriteArraySequence(parts);
         }
 
         protected byte[] WriteCertificationRequestInfo()
@@ -286,9 +284,7 @@ namespace Secure.Auth.Suite.Mac.Models
             parts[1] = WriteName(Subject);
             parts[2] = WriteSubjectPublicKeyInfo();
             parts[3] = WriteAttributes();
-            var result = SBASN1.__Global.WriteArraySequence(parts);
-            parts = null;
-            return result;
+            return SBASN1.__Global.WriteArraySequence(parts);
         }
 
         /// <summary>
