@@ -81,8 +81,7 @@ namespace Secure.Auth.Suite.Mac.Extensions {
             // fails early.
             if (!_certRequest.GetPrivateKey(out var privateKey))
             {
-                var e = new Exception("Failed to retrive private key from certificate request");
-                throw e;
+                throw new Exception("Failed to retrive private key from certificate request");
             }
 
             _userCert.LoadKeyFromBuffer(privateKey);
