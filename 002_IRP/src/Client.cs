@@ -588,13 +588,13 @@ namespace IRP
                 $"Failed to get key archive ({archiveName}): Invalid key escrow certificate");
                 // Only the form encrypted with the escrow agent certificate is sent. The plain
                 // passphrase stays in this process for ParseCertificate.
-                string excrypted = CryptoExtension.Excrypt(keaCert, secureRandom);
+                string encrypted = CryptoExtension.Encrypt(keaCert, secureRandom);
 
                 // Prepare the certificate
                 GetKeyArchive certReq = new GetKeyArchive
                 {
                     ArchiveName = archiveName,
-                    Passphrase = excrypted
+                    Passphrase = encrypted
                 };
                 KeyArchive res = certReq.Execute(_tcpClient);
                 res.ThrowIfError($"Failed to fetch archive ({archiveName})");
@@ -825,15 +825,15 @@ namespace IRP
                 ValidationExtension.ThrowIfNull(keaCert,
                 $"Failed to get key archive ({archiveName}): Invalid key escrow certificate");
                 // The passphrase reaches the server only encrypted to the escrow agent
-                // certificate. A null passphrase here goes straight to Excrypt, because this
+                // certificate. A null passphrase here goes straight to Encrypt, because this
                 // overload does not generate one.
-                string excrypted = CryptoExtension.Excrypt(keaCert, passphrase);
+                string encrypted = CryptoExtension.Encrypt(keaCert, passphrase);
 
                 // Prepare the certificate
                 PutKeyArchive certReq = new PutKeyArchive
                 {
                     ArchiveName = archiveName,
-                    Passphrase = excrypted,
+                    Passphrase = encrypted,
                     CreationTime = creationTime,
                     Archive = certContent
                 };

@@ -29,13 +29,13 @@ namespace IRP.Common.Extension
         }
 
         /// <summary>
-        /// Excrypt
+        /// Encrypt
         /// <para>Extension method to perform RSA or Elliptic Curve key based encryption.</para>
         /// </summary>
         /// <param name="cert">X509Certificate2 as public key for encryption</param>
         /// <param name="content">content to be encrypted</param>
         /// <returns>base 64 string of the encrypted content</returns>
-        internal static string Excrypt(this X509Certificate2 cert, string content)
+        internal static string Encrypt(this X509Certificate2 cert, string content)
         {
             string response;
             // ASCII encoding turns every non-ASCII character into '?', so only ASCII content
