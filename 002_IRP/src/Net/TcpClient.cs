@@ -129,7 +129,7 @@ namespace IRP.Net
                 throw new ArgumentNullException("hostname");
 
             _hostname = host;
-            if ((port < 0) || (port > 65535))
+            if ((port < IPEndPoint.MinPort) || (port > IPEndPoint.MaxPort))
             {
                 throw new ArgumentOutOfRangeException("port");
             }
