@@ -12,9 +12,9 @@ namespace Secure.Auth.Suite.Mac.Extensions {
 		public static NSColor ToNSColor(this int hexValue)
 		{
 			return NSColor.FromRgb(
-                (float)((hexValue & 0xFF0000) >> 16) / 255.0f,
-                (float)((hexValue & 0xFF00) >> 8) / 255.0f,
-                (float)(hexValue & 0xFF) / 255.0f);
+                ((hexValue & 0xFF0000) >> 16) / 255.0f,
+                ((hexValue & 0xFF00) >> 8) / 255.0f,
+                (hexValue & 0xFF) / 255.0f);
 		}
 
         public static CoreGraphics.CGColor ToCGColor(this int hexValue) {
