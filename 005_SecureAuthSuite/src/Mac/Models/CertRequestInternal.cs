@@ -411,7 +411,7 @@ namespace Secure.Auth.Suite.Mac.Models
                 throw new EElCertificateRequestError("Private key is not available");
             if (!signatureAlgorithmId.IsSignatureAlgorithm)
                 throw new EElCertificateRequestError("Invalid signature algorithm");
-            TElPublicKeyCryptoFactory factory = new TElPublicKeyCryptoFactory((SBCryptoProv.TElCustomCryptoProvider)null);
+            TElPublicKeyCryptoFactory factory = new TElPublicKeyCryptoFactory(null);
             TElPublicKeyCrypto crypto;
             try
             {
