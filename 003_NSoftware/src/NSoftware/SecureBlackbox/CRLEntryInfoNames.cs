@@ -1,4 +1,4 @@
-// The CRL entry object of the glue ("CRLEntryInfo", SecureBlackbox.CRLEntryInfo): G2's OCSP manager and G1's CRLEntryInfo
+// The CRL entry object of the glue ("CRLEntryInfo", SecureBlackbox.CRLEntryInfo): the OCSP manager and the CRLEntryInfo
 // wrapper and Crlmanager name it sbx200bc.
 global using sbx200bc = global::SecureBlackbox.CRLEntryInfo;
 

@@ -1,4 +1,4 @@
-// InternalError: one more of the component files' names of the core exception (sshclient_ex.cs), as in CoreException.Added.cs.
+// InternalError: one more of the component files' names of the core exception (sshclient_ex.cs), as in CoreException.cs.
 global using InternalError = nsoftware.SecureBlackbox.sbx200n;
 
 using System;

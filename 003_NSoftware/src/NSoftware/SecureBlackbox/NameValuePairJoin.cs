@@ -4,7 +4,7 @@ global using StringNameValuePairImpl = global::SBUserStorage.sbx200h4;
 global using NameValuePairCore = global::SBUserStorage.sbx200h4;
 // The FTP listing entry wrapper's core: the glue's listing entry (carrying "FTPListEntry"), which has the GetXxx/SetXxx it calls.
 global using FTPListEntryImpl = global::sbx200bw;
-// The glue list under the StringNameValuePairList wrapper: G2's sbx200b6 (the glue's "StringNameValuePairList" of
+// The glue list under the StringNameValuePairList wrapper: sbx200b6 (the glue's "StringNameValuePairList" of
 // sbx200h4 pairs; the HTTP client core hands its header lists to the wrapper as sbx200b6).
 global using NameValuePairCoreList = global::sbx200b6;
 

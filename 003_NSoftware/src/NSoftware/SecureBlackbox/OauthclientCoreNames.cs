@@ -3,8 +3,7 @@
 global using ChainValidationCore = global::SecureBlackbox.sbx200df;
 global using CRLListCore = global::NSoftware.SecureBlackbox.LightChange.sbx200ac;
 global using OCSPResponseListCore = global::NSoftware.SecureBlackbox.LightChange.sbx200ad;
-// The core base under the name Oauthclient and Imapclient give it (moved here from _G_sbg1f/ImapclientJoin.Added.cs,
-// which is not built yet, so that Oauthclient can come in).
+// The core base under the name Oauthclient and Imapclient give it.
 global using CoreComponent = global::sbx200t;
 
 namespace nsoftware.SecureBlackbox

@@ -1,10 +1,10 @@
-// The glue list of PGP keys ("PGPKeyList", in A's SBUtils/sbx200en.cs) under the name the PGPKeyList wrapper gives it.
+// The glue list of PGP keys ("PGPKeyList", in SBUtils/sbx200en.cs) under the name the PGPKeyList wrapper gives it.
 global using sbx200eo = global::SBUtils.sbx200eo;
 
 namespace nsoftware.SecureBlackbox
 {
 	/// <summary>
-	/// The short names the PGPKey wrapper calls on its core, the glue PGP key object (root PGPKey, joined as sbx200el by G2):
+	/// The short names the PGPKey wrapper calls on its core, the glue PGP key object (root PGPKey, joined as sbx200el):
 	/// the object's own GetXxx/SetXxx under them (the wrapper's property of each call named beside it).
 	/// </summary>
 	internal static class PGPKeyCoreNames

@@ -1,5 +1,5 @@
 // The list names the Samlwriter component casts its list wrappers' underlying objects to: the glue lists the SAML
-// list wrappers stand on (SamlItems.Added.cs aliases them under their Internal*/…InternalList names).
+// list wrappers stand on (SamlItems.cs aliases them under their Internal*/…InternalList names).
 global using SamlAttributeListImpl = global::nsoftware.async.ZalreNo.SAMLAttributeList;
 global using SamlConditionListImpl = global::nsoftware.async.ZalreNo.SAMLAssertionConditionsList;
 global using SamlStatementListImpl = global::sbx200fn;

@@ -8,7 +8,7 @@ using System.IO;
 namespace nsoftware.SecureBlackbox
 {
 	/// <summary>
-	/// HTTP client core: the readable HTTP client glue (G2's HTTPClient.cs, on the HTTPS client core sbx200b5) under the
+	/// HTTP client core: the readable HTTP client glue (HTTPClient.cs, on the HTTPS client core sbx200b5) under the
 	/// short names its wrappers call. Every request goes to the readable verb of HTTPClient, which hands it to the
 	/// library's HTTPS client (TElHTTPSClient).
 	/// </summary>
