@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 
-// Moved from Samlreader.cs (text unchanged): repeats of the Samlreader*EventArgs that Samlreader.2.cs declares with the component.
+// Moved from Samlreader.cs (text unchanged): repeats of the Samlreader*EventArgs that Samlreader.Component.cs declares with the component.
 namespace nsoftware.SecureBlackbox {
 	/// <summary>
 	/// Provides data for an intercepted internal operation.
