@@ -1,4 +1,4 @@
-// Names of SAMLPOSTBinding.2.cs (seven wrapper lists over the typed glue lists of SecureBlackbox_NetStd.cs)
+// Names of SAMLPOSTBinding.Lists.cs (seven wrapper lists over the typed glue lists of SecureBlackbox_NetStd.cs)
 // and of the SSH settings / SSH client entry wrappers: each is the glue class already standing under its short name.
 global using Wrapper = global::nsoftware.SecureBlackbox.WrapDelegate;
 global using InternalObjectList = global::nsoftware.SecureBlackbox.ObjectList;

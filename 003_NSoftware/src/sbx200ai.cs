@@ -10,7 +10,7 @@ using System.IO;
 /// checks every CAdES signature entry, XAdES signature entry and time-stamp it holds (the container's own Validate:
 /// signature value and the hashes of the signed documents/manifest), validates the signer's chain with the
 /// validation settings, and extracts the documents (none, all, the signed ones, or those signed by a valid
-/// signature). Written from its caller, Asicverifier.2.cs (no readable twin in the tree); the settings and the
+/// signature). Written from its caller, Asicverifier.Component.cs (no readable twin in the tree); the settings and the
 /// XAdES-specific checks are the XAdES verifying helper sbx200kz's, used as the root Office verifier uses it.
 /// </summary>
 public partial class sbx200ai : sbx200kg

@@ -4,7 +4,7 @@ using System.IO;
 /// <summary>
 /// The Office quick-signer core ("OfficeQuickSigner"): signs an Office document (binary, Open XML, XPS or
 /// OpenDocument) through the library's Office signature handlers, directly, through the owner's ExternalSign
-/// event, or in two asynchronous steps (DC async state). Written from its callers (Officequicksigner.2.cs,
+/// event, or in two asynchronous steps (DC async state). Written from its callers (Officequicksigner.Component.cs,
 /// Officesigner.cs, SBXMLAdES/OfficeSigner.cs, which derives from it) and its readable twin
 /// SecureBlackbox/TElOfficeQuickSigner_Internal.cs (other framework). The input and temporary-directory
 /// fields are the Office base's (sbx200do: cfa work stream, cfb..cfe); the short field names SBXMLAdES's OfficeSigner
