@@ -1,4 +1,4 @@
-// The SSH glue objects of the component layer are the readable classes of SBSSHTypes_2340_2780.cs (SSH key,
+// The SSH glue objects of the component layer are the readable classes of SBSSHTypes/SBSSHTypes.cs (SSH key,
 // SFTP listing entry): the obfuscated callers name them sbx200f0 / sbx200fz, the component wrappers SSHKeyImpl /
 // SFTPListEntryImpl (same "SSHKey" 2352 / "SFTPListEntry" 1282 attributes as the lists sbx200f5 / sbx200i3 name).
 global using sbx200f0 = global::SBSSHTypes.SSHKey;
