@@ -1,4 +1,4 @@
-// TElSSLEnvironment (SBSSLCommon) stood at the end of SBSymmetricCrypto.2.cs; it is kept apart
+// TElSSLEnvironment (SBSSLCommon) stood at the end of SBSymmetricCrypto/SBSymmetricCrypto.StreamCiphers.cs; it is kept apart
 // so the symmetric classes there can build before the SSL units it needs.
 namespace SBSSLCommon
 {
