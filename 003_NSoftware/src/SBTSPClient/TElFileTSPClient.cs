@@ -8,7 +8,7 @@ namespace SBTSPClient
 	/// the request and hands it to the OnTimestampNeeded handler, which carries it to a time-stamp service and writes
 	/// the reply; the reply is then processed as the HTTP client does. With HashOnlyNeeded the handler is given the
 	/// hashed data itself instead of a time-stamp request.
-	/// (A C-chunk type, written here because only the glue's timestamp settings use it.)
+	/// (Only the glue's timestamp settings use it.)
 	/// </summary>
 	public class TElFileTSPClient : TElCustomTSPClient
 	{
