@@ -1,5 +1,5 @@
-// Namespaces the files name in using directives: declared empty here so the directives resolve while the files
-// declaring them are not yet built (and for good where nothing declares them).
+// Namespaces the files name in using directives: declared empty here so that every directive resolves, also where
+// no file declares the namespace.
 // Left out: names whose first part is also a global type name or a file-level alias name (they would clash).
 namespace Base { }
 namespace BytesIO { }

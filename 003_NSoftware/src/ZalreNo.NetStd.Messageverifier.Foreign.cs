@@ -1,4 +1,4 @@
-// Moved, text unchanged, out of ZalreNo.NetStd.cs (G2, waits on the timestamp verifier core sbx200db): the Messageverifier
+// Moved, text unchanged, out of ZalreNo.NetStd.cs: the Messageverifier
 // component's exception and event args, which the Messageverifier component needs.
 using System;
 using System.Diagnostics.CodeAnalysis;

@@ -4,9 +4,8 @@ using System;
 
 #endregion
 
-// Moved, text unchanged, out of SBOpenPGPImpl.cs: the SAML attribute glue object (named sbx200in by its callers), which
-// builds while the rest of that file waits. It stands in namespace GlueObjects so that it builds beside the public
-// wrapper SAMLAttribute (sbg1k).
+// Moved, text unchanged, out of SBOpenPGPImpl.cs: the SAML attribute glue object (named sbx200in by its callers).
+// It stands in namespace GlueObjects so that it builds beside the public wrapper SAMLAttribute.
 namespace nsoftware.SecureBlackbox.GlueObjects
 {
 	public class SAMLAttribute : sbx200hl
