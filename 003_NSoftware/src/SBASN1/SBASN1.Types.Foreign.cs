@@ -84,7 +84,7 @@ using SBPDFGraphicRenderer;
 using SBPDFRenderingInfo;
 using SBPDFSecurity;
 
-// Declarations of other units that stood in SBASN1.Types.cs (moved here unchanged); they wait for those units' types.
+// Declarations of other units that stood in SBASN1.Types.cs (moved here unchanged).
 
 public delegate void sbx200ta(Object A_0, int A_1, String A_2, String A_3, ref bool A_4, ref bool A_5);
 

@@ -81,7 +81,7 @@ using SBPDFGraphicRenderer;
 using SBPDFRenderingInfo;
 using SBPDFSecurity;
 
-// Declarations of units that stood in SBASN1/SBASN1.Types.Foreign.cs (moved here unchanged): the event delegates, which wait on the archive/ASiC/XML-signature types they name.
+// Declarations of units that stood in SBASN1/SBASN1.Types.Foreign.cs (moved here unchanged): the event delegates.
 namespace SBArcTar
 {
     public delegate void TSBTarCompressionFinishedEvent(Object Sender, TElTarArchiveDirectoryEntry Entry);

@@ -15,7 +15,7 @@ using SBDateTime;
 using SBPEM;
 using SBValueArrays;
 
-// Declarations of another unit that stood in Messages.pas.cs (moved here unchanged); they wait for that unit's types.
+// Declarations of another unit that stood in Messages.pas.cs (moved here unchanged).
 namespace SBDC
 {
 	public class TElDCAsyncState : TSBDisposableBase

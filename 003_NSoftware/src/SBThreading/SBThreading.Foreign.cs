@@ -1,4 +1,4 @@
-// Declaration of another unit that stood in SBThreading.cs (moved here unchanged); it waits for that unit's types.
+// Declaration of another unit that stood in SBThreading.cs (moved here unchanged).
 
 /// <summary>
 /// A queued outgoing datagram, linked with its neighbours in a doubly linked list.

@@ -1,6 +1,5 @@
-// XML core helper classes split out of SBXMLCore/SecureBlackboxCore.cs (whose TSP
-// client part waits on SBTSPClient types) and TElXMLCustomElement split out of
-// SBASiCContainer/SBASiCPS.Internal.cs, so the XML core can build on its own.
+// XML core helper classes split out of SBXMLCore/SecureBlackboxCore.cs and TElXMLCustomElement split out of
+// SBASiCContainer/SBASiCPS.Internal.cs.
 using System;
 namespace SBXMLCore {
     internal class tRandomData : SBBaseClasses.TSBDisposableBase {

@@ -1,5 +1,5 @@
 // The event delegates of SBXMLSAMLCore.Intf.cs that name the certificate validator and the XML signer/verifier/
-// encryptor/decryptor (moved here unchanged, so the unit's enums build while these wait on those types).
+// encryptor/decryptor (moved here unchanged).
 namespace SBXMLSAMLCore
 {
 using SBX509;

@@ -1,4 +1,4 @@
-// SBXMLSec additions that need SBXMLSec.__Global (which waits on the crypto core).
+// SBXMLSec additions that need SBXMLSec.__Global.
 namespace SBXMLSec
 {
 	/// <summary>
