@@ -46,6 +46,18 @@ namespace IRP.Tests
         }
 
         [Fact]
+        public void TcpClient_ByDefault_RefusesAServerCertificateItCannotTrust()
+        {
+            Servers.NewClient(_servers.Full);
+            var tcp = new IRP.Net.TcpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Parse(_servers.Full.Settings.Host), _servers.Full.Port));
+            tcp.Connect();
+            Assert.Equal(ResponseStatus.SUCCESS, new IRP.Message.Request.StartTls().Execute(tcp).Status);
+
+            Assert.Throws<AuthenticationException>(() => tcp.StartTLS());
+            Assert.False(tcp.Issecure);
+        }
+
+        [Fact]
         public void Connect_WrongPassword_ThrowsInvalidCredential()
         {
             var client = Servers.NewClient(_servers.Full);

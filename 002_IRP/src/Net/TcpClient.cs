@@ -27,7 +27,7 @@ namespace IRP.Net
         private X509Certificate2 _clientcert;
         private bool _connected;
         private bool _issecure;
-        private bool _verifypeercert = false;
+        private bool _verifypeercert = true;
         private string _hostname = "";
         private ITrustValidation _trustValidation;
         #endregion
