@@ -169,7 +169,7 @@ namespace SBCertValidator
 		/// <summary>
 		/// Checks the trust sources in this fixed order: user trusted storages, acquired trusted
 		/// certificates, then the system stores. System stores are used only when
-		/// FUseSystemStorages is set and, for the flag-gated ones, when FIgnoreSystemTrust is off.
+		/// FUseSystemStorages is set and FIgnoreSystemTrust is off.
 		/// </summary>
 		protected internal bool CheckIfTrusted(TElX509Certificate Certificate)
 		{
@@ -213,9 +213,8 @@ namespace SBCertValidator
 				}
 			}
 
-			// The NetStd trust store is not gated by a flag bit, and it is also not gated by
-			// FIgnoreSystemTrust.
-			if (FUseSystemStorages)
+			// The NetStd trust store is not gated by a flag bit, only by FIgnoreSystemTrust.
+			if (FUseSystemStorages && (!FIgnoreSystemTrust))
 			{
 				idx = FindCertificateInStorage(Certificate, FNetStdStorageTrust);
 				if (idx > -1)
@@ -453,7 +452,7 @@ namespace SBCertValidator
 				return;
 			}
 			
-			AddCertificatesToStoreLocal(ref recDOA, FChainCertificates, true);
+			AddCertificatesToStoreLocal(ref recDOA, FChainCertificates, false);
 			if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 			{
 				return;
