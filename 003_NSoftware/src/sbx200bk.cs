@@ -727,7 +727,9 @@ public class sbx200bk : sbx200kg
 
 	protected void HandleCertificateValidate(object sender, TElX509Certificate certificate, TElMemoryCertStorage storage, ref bool valid)
 	{
-		valid = true;
+		// No trusted request signers are configured here, so a certificate-signed request cannot
+		// be authenticated; requests are authenticated with the pre-shared key.
+		valid = false;
 	}
 
 	protected void HandleKeySecretNeeded(object sender, string keyId, ref string keySecret)

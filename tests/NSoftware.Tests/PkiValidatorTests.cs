@@ -1,4 +1,4 @@
-// The certificate validator of the 003 library.
+// The certificate validator and the request-signature certificate check of the 003 library.
 using System;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -7,8 +7,9 @@ using Xunit;
 namespace NSoftware.Tests
 {
     /// <summary>
-    /// Which sources the certificate validator's trust and signer lookups count as trusted. A
-    /// subclass reaches the lookups and storages, which are protected.
+    /// Which sources the certificate validator's trust and signer lookups count as trusted, and
+    /// which request-signing certificates the DC authentication core accepts. Subclasses reach
+    /// the lookups, storages and handlers, which are protected.
     /// </summary>
     public class PkiValidatorTests
     {
@@ -22,6 +23,17 @@ namespace NSoftware.Tests
                 bool trusted = false;
                 Assert.NotNull(FindSignerCertificate(null, Cert.SubjectRDN, null, ref trusted));
                 return trusted;
+            }
+        }
+
+        class DcAuthCore : sbx200bk
+        {
+            public DcAuthCore() : base(null, null) { }
+            public void CheckRequestSignature(byte[] Signature, byte[] Hash, byte[] SigningCert)
+            {
+                var pars = new SBStringList.TElStringList();
+                pars.Add("SigningCertificate=" + Convert.ToHexString(SigningCert));
+                pkcs1Handler.ValidateSignature(Signature, Hash, SBConstants.__Global.SB_ALGORITHM_DGST_SHA256, pars);
             }
         }
 
@@ -58,6 +70,19 @@ namespace NSoftware.Tests
             v.UseSystemStorages = false;
             v.AddChainCertificate(cert);
             Assert.False(v.FindsTrustedSigner(cert));
+        }
+
+        [Fact]
+        public void DcAuthRefusesARequestSignedWithACertificateNothingVouchesFor()
+        {
+            using var key = RSA.Create(2048);
+            var req = new CertificateRequest("CN=Request Signer", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            using var made = req.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
+            byte[] hash = SHA256.HashData(new byte[] { 1, 2, 3 });
+            byte[] signature = key.SignHash(hash, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            var core = new DcAuthCore();
+            var error = Assert.Throws<SBDCServer.EElDCServerError>(() => core.CheckRequestSignature(signature, hash, made.RawData));
+            Assert.Equal("Originator's certificate is not valid", error.Message);
         }
     }
 }
