@@ -228,5 +228,19 @@ namespace NSoftware.Tests
             uint expected = sum + (uint)data.Length;
             Assert.Equal(expected, whole.Finish((uint)data.Length));
         }
+
+        private sealed class AuthenticodeManager : SBAuthenticode.TElAuthenticodeManager
+        {
+            public void LoadNested(byte[] der) { var l = new SBLists.TElByteArrayList(); l.Add(der); LoadNestedAuthenticode(l); }
+        }
+
+        [Fact]
+        public void AuthenticodeNestedSignatureThatFailsToLoadIsNotListed()
+        {
+            // The default exception handler swallows the load error; the freed signature must not stay in the list.
+            var m = new AuthenticodeManager();
+            m.LoadNested(new byte[] { 0x30, 0x03, 0x02, 0x01, 0x05 });
+            Assert.Equal(0, m.SignatureCount);
+        }
     }
 }

@@ -422,6 +422,7 @@ namespace SBAuthenticode
 			        }
 			        catch (Exception E)
 			        {
+			            FSignatures.Remove(Signature);
 			            object copy_Signature;
 			            copy_Signature = Signature;
 			            FreeAndNil(ref copy_Signature);
