@@ -123,6 +123,62 @@ namespace NSoftware.Tests
             der[at] ^= 1;
             Assert.Equal(SBPKICommon.TSBCMSSignatureValidity.csvInvalid, Reopen(der));
         }
+
+        [Theory]
+        [InlineData(SBCMS.TSBCMSSignerAttributesVersion.saVersion1, "1.2.840.113549.1.9.16.2.18")]
+        [InlineData(SBCMS.TSBCMSSignerAttributesVersion.saVersion2, "0.4.0.19122.1.1")]
+        public void SignerAttributesAreWrittenUnderTheOidOfTheirVersion(SBCMS.TSBCMSSignerAttributesVersion version, string oid)
+        {
+            // RFC 5126 id-aa-ets-signerAttr carries SignerAttribute, ETSI EN 319 122 id-aa-ets-signerAttrV2 carries SignerAttributeV2.
+            using RSA key = RSA.Create(2048);
+            var req = new CertificateRequest("CN=cms signer", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            using X509Certificate2 c = req.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
+            byte[] data = Encoding.ASCII.GetBytes("signed with signer attributes");
+            var msg = new SBCMS.TElSignedCMSMessage();
+            msg.CreateNew(data, 0, data.Length);
+            var sig = msg.GetSignature(msg.AddSignature());
+            sig.DigestAlgorithm = SBConstants.__Global.SB_ALGORITHM_DGST_SHA256;
+            sig.SigningOptions = sig.SigningOptions | 1 | 4;
+            sig.SignerAttributes.Included = true;
+            sig.SignerAttributes.Version = version;
+            sig.SignerAttributes.ClaimedAttributes.Count = 1;
+            sig.SignerAttributes.ClaimedAttributes[0] = new byte[] { 0x55, 0x04, 0x0C }; // id-at-title
+            sig.SignerAttributes.ClaimedAttributes.get_Values(0).Add(new byte[] { 0x0C, 0x03, 0x43, 0x45, 0x4F });
+            sig.Sign(LoadWithKey(c, key));
+            var ms = new MemoryStream();
+            msg.Save(ms);
+
+            var back = new SBCMS.TElSignedCMSMessage();
+            back.Open(new MemoryStream(ms.ToArray()), null);
+            var read = back.GetSignature(0);
+            Assert.Equal(SBPKICommon.TSBCMSSignatureValidity.csvValid, read.Validate());
+            Assert.True(read.SignerAttributes.Included);
+            Assert.Equal(version, read.SignerAttributes.Version);
+            Assert.Equal(1, read.SignerAttributes.ClaimedAttributes.Count);
+            Assert.Contains(oid, SignedAttributeOids(ms.ToArray()));
+        }
+
+        private static string[] SignedAttributeOids(byte[] der)
+        {
+            var sd = new AsnReader(der, AsnEncodingRules.BER).ReadSequence();
+            sd.ReadObjectIdentifier();
+            sd = sd.ReadSequence(new Asn1Tag(TagClass.ContextSpecific, 0)).ReadSequence();
+            sd.ReadInteger();
+            sd.ReadSetOf();
+            sd.ReadSequence();
+            if (sd.PeekTag().HasSameClassAndValue(new Asn1Tag(TagClass.ContextSpecific, 0)))
+                sd.ReadEncodedValue();
+            var si = sd.ReadSetOf().ReadSequence();
+            si.ReadInteger();
+            si.ReadSequence();
+            si.ReadSequence();
+            var attrs = si.ReadSetOf(new Asn1Tag(TagClass.ContextSpecific, 0));
+            var oids = new System.Collections.Generic.List<string>();
+            while (attrs.HasData)
+                oids.Add(attrs.ReadSequence().ReadObjectIdentifier());
+            return oids.ToArray();
+        }
+
             private sealed class Encryptor : SBMessages.TElMessageEncryptor
         {
             public bool Recipient(SBPKCS7.TElPKCS7Recipient r, SBX509.TElX509Certificate cert, byte[] key) { return FillRecipient(r, cert, key); }

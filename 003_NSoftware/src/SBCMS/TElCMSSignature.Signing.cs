@@ -447,9 +447,9 @@ namespace SBCMS
             if (FSignerAttributes.Included)
             {
                 Value = FSignerAttributes.GetValue();
-                // Version 1 of signer attributes is written under the V2 OID, and every other
+                // Version 2 of signer attributes is written under the V2 OID, and every other
                 // version under the plain OID.
-                if (FSignerAttributes.Version == TSBCMSSignerAttributesVersion.saVersion1)
+                if (FSignerAttributes.Version == TSBCMSSignerAttributesVersion.saVersion2)
                     AddSignedAttribute(ref Ctx, SBConstants.__Global.SB_OID_SIGNER_ATTRIBUTESV2, Value);
                 else
                     AddSignedAttribute(ref Ctx, SBConstants.__Global.SB_OID_SIGNER_ATTRIBUTES, Value);
