@@ -12,7 +12,7 @@ namespace NSoftware.Tests
     /// </summary>
     public class DocsTarTests
     {
-        private static byte[] FirstHeaderBlock(string name, byte[] data)
+        private static byte[] FirstHeaderBlock(string name, byte[] data, UnixFileMode? mode = null)
         {
             var ms = new MemoryStream();
             using (var w = new TarWriter(ms, TarEntryFormat.Ustar, leaveOpen: true))
@@ -20,6 +20,8 @@ namespace NSoftware.Tests
                 var e = new UstarTarEntry(TarEntryType.RegularFile, name);
                 e.DataStream = new MemoryStream(data);
                 e.UserName = "alice";
+                if (mode != null)
+                    e.Mode = mode.Value;
                 w.WriteEntry(e);
             }
             var block = new byte[512];
@@ -56,6 +58,30 @@ namespace NSoftware.Tests
             // Saving gives back the 257-byte base block and the 243-byte ustar block unchanged.
             Assert.Equal(block[..257], hdr.Base.SaveToBuffer());
             Assert.Equal(ustarPart, hdr.UStar.SaveToBuffer());
+        }
+
+        [Fact]
+        public void PermissionFlagsFollowTheOctalModeBits()
+        {
+            // 04754: set-user-ID, rwx for the owner, r-x for the group, r-- for others.
+            var mode = UnixFileMode.SetUser | UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute
+                | UnixFileMode.GroupRead | UnixFileMode.GroupExecute | UnixFileMode.OtherRead;
+            byte[] block = FirstHeaderBlock("run.sh", new byte[0], mode);
+            var hdr = new SBTarEntities.TElTarFileHeader();
+            hdr.Base.LoadFromBuffer(block);
+            var attrs = new SBArcTar.TElTarFileAttributes();
+            attrs.Mode = (uint)SBTarUtils.__Global.Oct2Dec(Encoding.ASCII.GetString(hdr.Base.Mode));
+            Assert.Equal(Convert.ToUInt32("4754", 8), attrs.Mode);
+            Assert.Equal(new[] { true, false, true, true, true, true, false, true, true, false, false },
+                new[] { attrs.SUID, attrs.SGID, attrs.OwnerRead, attrs.OwnerWrite, attrs.OwnerExecute,
+                    attrs.GroupRead, attrs.GroupWrite, attrs.GroupExecute, attrs.OtherRead, attrs.OtherWrite, attrs.OtherExecute });
+
+            // Setting rw-r--r-- and SGID gives 02644.
+            attrs = new SBArcTar.TElTarFileAttributes();
+            attrs.OwnerRead = attrs.OwnerWrite = attrs.GroupRead = attrs.OtherRead = attrs.SGID = true;
+            Assert.Equal("0002644", SBTarUtils.__Global.Dec2Oct(attrs.Mode, 7));
+            attrs.OtherRead = false;
+            Assert.Equal(Convert.ToUInt32("2640", 8), attrs.Mode);
         }
     }
 }

@@ -251,53 +251,37 @@ namespace SBArcTar
 		{
 			bool result;
 
-			// Bit 4096 in FMode, which is 0o10000 in octal. The permission getters and setters
-			// below each use one power of two: SGID is 2048, and the owner, group and other
-			// read/write/execute bits run from 512 down to 2. These values are one bit higher than
-			// the usual octal mode layout, so any code that reads or writes Mode as a raw number
-			// must agree with them.
-			result = ((FMode & (uint)(4096)) != (uint)(0));
+			// Bit 2048 in FMode, which is 0o4000 in octal. The permission getters and setters
+			// below each use one power of two: SGID is 1024 (0o2000), and the owner, group and
+			// other read/write/execute bits run from 0o400 (256) down to 0o1 (1), the usual octal
+			// mode layout that the header's Mode field holds.
+			result = ((FMode & (uint)(2048)) != (uint)(0));
 			return result;
 		}
 		
 		protected void SetSUID(bool Value)
 		{
 			if (Value)
-				FMode = FMode | (uint)(4096);
+				FMode = FMode | (uint)(2048);
 			else
-				FMode = FMode & ~(uint)(4096);		}
+				FMode = FMode & ~(uint)(2048);		}
 		
 		protected bool GetSGID()
 		{
 			bool result;
 
-			result = ((FMode & (uint)(2048)) != (uint)(0));
+			result = ((FMode & (uint)(1024)) != (uint)(0));
 			return result;
 		}
 		
 		protected void SetSGID(bool Value)
 		{
 			if (Value)
-				FMode = FMode | (uint)(2048);
+				FMode = FMode | (uint)(1024);
 			else
-				FMode = FMode & ~(uint)(2048);		}
+				FMode = FMode & ~(uint)(1024);		}
 		
 		protected bool GetOwnerRead()
-		{
-			bool result;
-
-			result = ((FMode & (uint)(512)) != (uint)(0));
-			return result;
-		}
-		
-		protected void SetOwnerRead(bool Value)
-		{
-			if (Value)
-				FMode = FMode | (uint)(512);
-			else
-				FMode = FMode & ~(uint)(512);		}
-		
-		protected bool GetOwnerWrite()
 		{
 			bool result;
 
@@ -305,14 +289,14 @@ namespace SBArcTar
 			return result;
 		}
 		
-		protected void SetOwnerWrite(bool Value)
+		protected void SetOwnerRead(bool Value)
 		{
 			if (Value)
 				FMode = FMode | (uint)(256);
 			else
 				FMode = FMode & ~(uint)(256);		}
 		
-		protected bool GetOwnerExecute()
+		protected bool GetOwnerWrite()
 		{
 			bool result;
 
@@ -320,14 +304,14 @@ namespace SBArcTar
 			return result;
 		}
 		
-		protected void SetOwnerExecute(bool Value)
+		protected void SetOwnerWrite(bool Value)
 		{
 			if (Value)
 				FMode = FMode | (uint)(128);
 			else
 				FMode = FMode & ~(uint)(128);		}
 		
-		protected bool GetGroupRead()
+		protected bool GetOwnerExecute()
 		{
 			bool result;
 
@@ -335,14 +319,14 @@ namespace SBArcTar
 			return result;
 		}
 		
-		protected void SetGroupRead(bool Value)
+		protected void SetOwnerExecute(bool Value)
 		{
 			if (Value)
 				FMode = FMode | (uint)(64);
 			else
 				FMode = FMode & ~(uint)(64);		}
 		
-		protected bool GetGroupWrite()
+		protected bool GetGroupRead()
 		{
 			bool result;
 
@@ -350,14 +334,14 @@ namespace SBArcTar
 			return result;
 		}
 		
-		protected void SetGroupWrite(bool Value)
+		protected void SetGroupRead(bool Value)
 		{
 			if (Value)
 				FMode = FMode | (uint)(32);
 			else
 				FMode = FMode & ~(uint)(32);		}
 		
-		protected bool GetGroupExecute()
+		protected bool GetGroupWrite()
 		{
 			bool result;
 
@@ -365,14 +349,14 @@ namespace SBArcTar
 			return result;
 		}
 		
-		protected void SetGroupExecute(bool Value)
+		protected void SetGroupWrite(bool Value)
 		{
 			if (Value)
 				FMode = FMode | (uint)(16);
 			else
 				FMode = FMode & ~(uint)(16);		}
 		
-		protected bool GetOtherRead()
+		protected bool GetGroupExecute()
 		{
 			bool result;
 
@@ -380,14 +364,14 @@ namespace SBArcTar
 			return result;
 		}
 		
-		protected void SetOtherRead(bool Value)
+		protected void SetGroupExecute(bool Value)
 		{
 			if (Value)
 				FMode = FMode | (uint)(8);
 			else
 				FMode = FMode & ~(uint)(8);		}
 		
-		protected bool GetOtherWrite()
+		protected bool GetOtherRead()
 		{
 			bool result;
 
@@ -395,14 +379,14 @@ namespace SBArcTar
 			return result;
 		}
 		
-		protected void SetOtherWrite(bool Value)
+		protected void SetOtherRead(bool Value)
 		{
 			if (Value)
 				FMode = FMode | (uint)(4);
 			else
 				FMode = FMode & ~(uint)(4);		}
 		
-		protected bool GetOtherExecute()
+		protected bool GetOtherWrite()
 		{
 			bool result;
 
@@ -410,12 +394,27 @@ namespace SBArcTar
 			return result;
 		}
 		
-		protected void SetOtherExecute(bool Value)
+		protected void SetOtherWrite(bool Value)
 		{
 			if (Value)
 				FMode = FMode | (uint)(2);
 			else
 				FMode = FMode & ~(uint)(2);		}
+		
+		protected bool GetOtherExecute()
+		{
+			bool result;
+
+			result = ((FMode & (uint)(1)) != (uint)(0));
+			return result;
+		}
+		
+		protected void SetOtherExecute(bool Value)
+		{
+			if (Value)
+				FMode = FMode | (uint)(1);
+			else
+				FMode = FMode & ~(uint)(1);		}
 		
 		/// <summary>
 		/// Setting the time also marks it available, so the default time set by the constructor is
