@@ -36,9 +36,9 @@ namespace SBChSCJK
 		}
 		protected internal override SBChSConvBase.TPlCharset.MetaClass GetCharsetClass(int Index)
 		{
-			// JIS 0201 appears twice, at indexes 0 and 2; both entries use shift 0, and indexes 1
-			// and 3 are the two-byte tables.
-			SBChSConvBase.TPlCharset.MetaClass[] a = new SBChSConvBase.TPlCharset.MetaClass[]{csJIS_0201.TPlJIS_0201.MetaClass.Instance, csJIS_0208.TPlJIS_0208.MetaClass.Instance, csJIS_0201.TPlJIS_0201.MetaClass.Instance, csJIS_0212.TPlJIS_0212.MetaClass.Instance};
+			// ASCII comes first, as in the other EUC charsets, so bytes 0xA1-0xDF are not taken as
+			// JIS 0201 katakana ahead of the two-byte JIS 0208 table at index 1.
+			SBChSConvBase.TPlCharset.MetaClass[] a = new SBChSConvBase.TPlCharset.MetaClass[]{SBChSConvBase.TPlASCII.MetaClass.Instance, csJIS_0208.TPlJIS_0208.MetaClass.Instance, csJIS_0201.TPlJIS_0201.MetaClass.Instance, csJIS_0212.TPlJIS_0212.MetaClass.Instance};
 			SBChSConvBase.TPlCharset.MetaClass result = a[Index];
 			return result;
 		}
