@@ -1,4 +1,5 @@
 using System;
+using System.Security.Cryptography;
 using SBAlgorithmIdentifier;
 using Xunit;
 
@@ -10,6 +11,8 @@ namespace NSoftware.Tests
     /// </summary>
     public class PkiAlgorithmIdentifierTests
     {
+        private const int FieldTypeFp = 24577;
+
         private static byte[] Save(TElAlgorithmIdentifier id)
         {
             byte[] buf = null;
@@ -34,6 +37,34 @@ namespace NSoftware.Tests
             byte[] md5 = Convert.FromHexString("300C06082A864886F70D02050500");
             var copy = TElAlgorithmIdentifier.CreateFromBuffer(md5, 0, md5.Length).Clone();
             Assert.Equal(md5, Save(copy));
+        }
+
+        private static TElECAlgorithmIdentifier ExplicitP256(out ECParameters p)
+        {
+            using var ec = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+            p = ec.ExportExplicitParameters(false);
+            var id = new TElECAlgorithmIdentifier();
+            id.SpecifiedCurve = true;
+            id.FieldType = FieldTypeFp;
+            id.P = p.Curve.Prime;
+            id.A = p.Curve.A;
+            id.B = p.Curve.B;
+            id.Base = SBUtils.__Global.SBConcatArrays((byte)0x04, p.Curve.G.X, p.Curve.G.Y);
+            id.N = p.Curve.Order;
+            return id;
+        }
+
+        [Fact]
+        public void ExplicitCurveWithoutCofactorKeepsItsHash()
+        {
+            var id = ExplicitP256(out _);
+            id.HashAlgorithm = SBConstants.__Global.SB_ALGORITHM_DGST_SHA256;
+            byte[] der = Save(id);
+
+            var back = (TElECAlgorithmIdentifier)TElAlgorithmIdentifier.CreateFromBuffer(der, 0, der.Length);
+            Assert.True(back.SpecifiedCurve);
+            Assert.Equal(0, back.H);
+            Assert.Equal(SBConstants.__Global.SB_ALGORITHM_DGST_SHA256, back.HashAlgorithm);
         }
     }
 }

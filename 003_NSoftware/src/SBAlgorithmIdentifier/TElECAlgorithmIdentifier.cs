@@ -350,12 +350,12 @@ namespace SBAlgorithmIdentifier
 				if (FHashAlgorithm != HashAlgorithmUnknown)
 				{
 					CurveTag.AddField(true);
-					((TElASN1ConstrainedTag)CurveTag.GetField(6)).TagId = 48;
-					((TElASN1ConstrainedTag)CurveTag.GetField(6)).AddField(false);
-					((TElASN1ConstrainedTag)CurveTag.GetField(6)).AddField(false);
-					((TElASN1CustomTag)((TElASN1ConstrainedTag)CurveTag.GetField(6)).GetField(0)).TagId = 6;
-					((TElASN1SimpleTag)((TElASN1ConstrainedTag)CurveTag.GetField(6)).GetField(0)).Content = SBConstants.__Global.GetOIDByHashAlgorithm(FHashAlgorithm);
-					((TElASN1CustomTag)((TElASN1ConstrainedTag)CurveTag.GetField(6)).GetField(1)).TagId = 5;
+					((TElASN1ConstrainedTag)CurveTag.GetField(CurveTag.Count - 1)).TagId = 48;
+					((TElASN1ConstrainedTag)CurveTag.GetField(CurveTag.Count - 1)).AddField(false);
+					((TElASN1ConstrainedTag)CurveTag.GetField(CurveTag.Count - 1)).AddField(false);
+					((TElASN1CustomTag)((TElASN1ConstrainedTag)CurveTag.GetField(CurveTag.Count - 1)).GetField(0)).TagId = 6;
+					((TElASN1SimpleTag)((TElASN1ConstrainedTag)CurveTag.GetField(CurveTag.Count - 1)).GetField(0)).Content = SBConstants.__Global.GetOIDByHashAlgorithm(FHashAlgorithm);
+					((TElASN1CustomTag)((TElASN1ConstrainedTag)CurveTag.GetField(CurveTag.Count - 1)).GetField(1)).TagId = 5;
 				}
 			}
 		}
