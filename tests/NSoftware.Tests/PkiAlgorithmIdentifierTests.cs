@@ -1,4 +1,6 @@
 using System;
+using System.Formats.Asn1;
+using System.Numerics;
 using System.Security.Cryptography;
 using SBAlgorithmIdentifier;
 using Xunit;
@@ -6,7 +8,8 @@ using Xunit;
 namespace NSoftware.Tests
 {
     /// <summary>
-    /// Algorithm identifiers written by the library and read back by it. These paths are not
+    /// Algorithm identifiers written by the library and read back, by the library and by
+    /// System.Formats.Asn1 (X9.62 / RFC 3279 explicit EC parameters). These paths are not
     /// licence-gated.
     /// </summary>
     public class PkiAlgorithmIdentifierTests
@@ -65,6 +68,38 @@ namespace NSoftware.Tests
             Assert.True(back.SpecifiedCurve);
             Assert.Equal(0, back.H);
             Assert.Equal(SBConstants.__Global.SB_ALGORITHM_DGST_SHA256, back.HashAlgorithm);
+        }
+
+        [Fact]
+        public void ExplicitCurveIsWrittenAsX962Parameters()
+        {
+            var id = ExplicitP256(out var p);
+            byte[] seed = Convert.FromHexString("C49D360886E704936A6678E1139D26B7819F7E90");
+            id.H = 1;
+            id.Seed = seed;
+            byte[] der = Save(id);
+
+            var alg = new AsnReader(der, AsnEncodingRules.DER).ReadSequence();
+            Assert.Equal("1.2.840.10045.2.1", alg.ReadObjectIdentifier());
+            var ecParams = alg.ReadSequence();
+            Assert.Equal(1, (int)ecParams.ReadInteger());
+            var field = ecParams.ReadSequence();
+            Assert.Equal("1.2.840.10045.1.1", field.ReadObjectIdentifier());
+            Assert.Equal(new BigInteger(p.Curve.Prime, true, true), field.ReadInteger());
+            var curve = ecParams.ReadSequence();
+            Assert.Equal(p.Curve.A, curve.ReadOctetString());
+            Assert.Equal(p.Curve.B, curve.ReadOctetString());
+            Assert.Equal(seed, curve.ReadBitString(out int unused));
+            Assert.Equal(0, unused);
+            ecParams.ReadOctetString();
+            Assert.Equal(new BigInteger(p.Curve.Order, true, true), ecParams.ReadInteger());
+            Assert.Equal(1, (int)ecParams.ReadInteger());
+
+            var back = (TElECAlgorithmIdentifier)TElAlgorithmIdentifier.CreateFromBuffer(der, 0, der.Length);
+            Assert.Equal(seed, back.Seed);
+            Assert.Equal(p.Curve.Prime, back.P);
+            Assert.Equal(p.Curve.Order, back.N);
+            Assert.Equal(der, Save(back));
         }
     }
 }

@@ -189,8 +189,9 @@ namespace SBAlgorithmIdentifier
 
 				FA = ((TElASN1SimpleTag)CurveTag.GetField(0)).Content;
 				FB = ((TElASN1SimpleTag)CurveTag.GetField(1)).Content;
+				// The seed BIT STRING's leading unused-bits byte is not part of the seed.
 				if (CurveTag.Count == 3)
-					this.Seed = ((TElASN1SimpleTag)CurveTag.GetField(2)).Content;
+					this.Seed = SBUtils.__Global.CloneArray(((TElASN1SimpleTag)CurveTag.GetField(2)).Content, 1, int.MaxValue);
 
 				CurveTag = (TElASN1ConstrainedTag)Tag.GetField(1);
 				FBase = ((TElASN1SimpleTag)CurveTag.GetField(3)).Content;
@@ -266,7 +267,7 @@ namespace SBAlgorithmIdentifier
 					((TElASN1SimpleTag)CurveTag.GetField(0)).Content = SBConstants.__Global.SB_OID_FLD_TYPE_FP;
 					CurveTag.AddField(false);
 					((TElASN1CustomTag)CurveTag.GetField(1)).TagId = 2;
-					((TElASN1SimpleTag)CurveTag.GetField(1)).Content = FP;
+					SBAlgorithmIdentifier.__Global.WriteASN1TagData((TElASN1SimpleTag)CurveTag.GetField(1), FP);
 				}
 				else
 				{
@@ -323,8 +324,8 @@ namespace SBAlgorithmIdentifier
 				if (this.Seed != null && this.Seed.Length > 0)
 				{
 					CurveTag.AddField(false);
-					CurveTag.GetField(2).TagId = 4;
-					((TElASN1SimpleTag)CurveTag.GetField(2)).Content = FSeed;
+					CurveTag.GetField(2).TagId = 3;
+					((TElASN1SimpleTag)CurveTag.GetField(2)).Content = SBUtils.__Global.SBConcatArrays((byte)0, FSeed);
 				}
 
 				CurveTag = (TElASN1ConstrainedTag)Tag.GetField(1);
@@ -334,7 +335,7 @@ namespace SBAlgorithmIdentifier
 
 				CurveTag.AddField(false);
 				((TElASN1CustomTag)CurveTag.GetField(4)).TagId = 2;
-				((TElASN1SimpleTag)CurveTag.GetField(4)).Content = FN;
+				SBAlgorithmIdentifier.__Global.WriteASN1TagData((TElASN1SimpleTag)CurveTag.GetField(4), FN);
 
 				// The cofactor is written only when it is positive, so the default of zero leaves
 				// it out.
