@@ -173,6 +173,27 @@ namespace NSoftware.Tests
         }
 
         [Fact]
+        public void AttributeCertificateTargetNamesReadBack()
+        {
+            var target = new SBAttrCert.TElACTarget();
+            target.TargetName = new TElGeneralName();
+            target.TargetName.NameType = TSBGeneralName.gnDNSName;
+            target.TargetName.DNSName = "host.example.org";
+            var targets = new SBAttrCert.TElACTargets();
+            Assert.Equal(0, targets.AddTarget(target));
+            Assert.Same(target, targets[0]);
+
+            // targetName [0] is explicit, as the tag of a CHOICE always is
+            byte[] der = AttrCertDer(targets.SaveToTag);
+            var name = new AsnReader(der, AsnEncodingRules.DER).ReadSequence().ReadSequence(new Asn1Tag(TagClass.ContextSpecific, 0, true));
+            Assert.Equal("host.example.org", name.ReadCharacterString(UniversalTagNumber.IA5String, new Asn1Tag(TagClass.ContextSpecific, 2)));
+            var back = new SBAttrCert.TElACTargets();
+            back.LoadFromTag(AttrCertTag(der));
+            Assert.Equal(1, back.TargetCount);
+            Assert.Equal("host.example.org", back[0].TargetName.DNSName);
+        }
+
+        [Fact]
         public void GroupAttributeSavedTwiceHoldsOneValue()
         {
             var group = new SBAttrCert.TElACGroupAttribute();

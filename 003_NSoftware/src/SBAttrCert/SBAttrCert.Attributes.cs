@@ -591,7 +591,7 @@ namespace SBAttrCert
 		/// The list is freed as TElACTarget objects in Destroy and read back through GetTarget with
 		/// an "as TElACTarget" cast.
 		/// </summary>
-		public int AddTarget(TElACSecurityCategory Value)
+		public int AddTarget(TElACTarget Value)
 		{
 			return FList.Add(Value);
 		}
@@ -650,7 +650,7 @@ namespace SBAttrCert
 					FTargetName = new TElGeneralName();
 					try
 					{
-						FTargetName.LoadFromTag((TElASN1ConstrainedTag)Tag);
+						FTargetName.LoadFromTag(((TElASN1ConstrainedTag)Tag).GetField(0));
 					}
 					catch (Exception)
 					{
@@ -664,7 +664,7 @@ namespace SBAttrCert
 					FTargetGroup = new TElGeneralName();
 					try
 					{
-						FTargetGroup.LoadFromTag((TElASN1ConstrainedTag)Tag);
+						FTargetGroup.LoadFromTag(((TElASN1ConstrainedTag)Tag).GetField(0));
 					}
 					catch (Exception)
 					{
@@ -705,15 +705,18 @@ namespace SBAttrCert
 			int l = 0;
 			if (FTargetName != null)
 			{
-				Tag.TagId = 160;
 				FTargetName.SaveToTag(Tag);
+				// The name is wrapped whole, header included, in the explicit [0] tag.
+				Tag.Content = SBUtils.__Global.SBConcatArrays(SBASN1Tree.__Global.ASN1WriteTagAndLength(Tag.TagId, Tag.Content.Length), Tag.Content);
+				Tag.TagId = 160;
 			}
 			else
 			{
 				if (FTargetGroup != null)
 				{
-					Tag.TagId = 161;
 					FTargetGroup.SaveToTag(Tag);
+					Tag.Content = SBUtils.__Global.SBConcatArrays(SBASN1Tree.__Global.ASN1WriteTagAndLength(Tag.TagId, Tag.Content.Length), Tag.Content);
+					Tag.TagId = 161;
 				}
 				else
 				{
