@@ -194,6 +194,32 @@ namespace NSoftware.Tests
         }
 
         [Fact]
+        public void ObjectDigestInfoTypesFollowRfc5755()
+        {
+            // digestedObjectType ENUMERATED { publicKey (0), publicKeyCert (1), otherObjectTypes (2) }
+            foreach (var (value, type) in new[] { (0, SBAttrCert.TSBDigestedObjectType.dotPublicKey), (1, SBAttrCert.TSBDigestedObjectType.dotPublicKeyCert) })
+            {
+                var w = new AsnWriter(AsnEncodingRules.DER);
+                using (w.PushSequence())
+                {
+                    w.WriteEncodedValue(new byte[] { 0x0A, 0x01, (byte)value });
+                    using (w.PushSequence())
+                    {
+                        w.WriteObjectIdentifier("1.2.840.113549.1.1.11");
+                        w.WriteNull();
+                    }
+                    w.WriteBitString(new byte[32]);
+                }
+                var info = new SBAttrCert.TElACObjectDigestInfo();
+                info.LoadFromTag(AttrCertTag(w.Encode()));
+                Assert.Equal(type, info.DigestedObjType);
+
+                byte[] der = AttrCertDer(info.SaveToTag);
+                Assert.Equal(new byte[] { (byte)value }, new AsnReader(der, AsnEncodingRules.DER).ReadSequence().ReadEnumeratedBytes().ToArray());
+            }
+        }
+
+        [Fact]
         public void GroupAttributeSavedTwiceHoldsOneValue()
         {
             var group = new SBAttrCert.TElACGroupAttribute();

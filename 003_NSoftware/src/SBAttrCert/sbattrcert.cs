@@ -220,10 +220,10 @@ namespace SBAttrCert
 			    throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_WRONG_FORMAT, __Global.SWrongAttrCertFormat);
 		    switch (SBASN1Tree.__Global.ASN1ReadInteger(SimpTag))
 		    {
-			    case 1:
+			    case 0:
 				    FDigestedObjType = TSBDigestedObjectType.dotPublicKey;
 				    break;
-			    case 2:
+			    case 1:
 				    FDigestedObjType = TSBDigestedObjectType.dotPublicKeyCert;
 				    break;
 			    default:
@@ -244,9 +244,9 @@ namespace SBAttrCert
 		    TElASN1SimpleTag SimpTag = (TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
 		    SimpTag.TagId = 10;
 		    if (FDigestedObjType == TSBDigestedObjectType.dotPublicKey)
-			    SimpTag.Content = SBUtils.__Global.GetByteArrayFromByte((byte)(1));
+			    SimpTag.Content = SBUtils.__Global.GetByteArrayFromByte((byte)(0));
 		    else if (FDigestedObjType == TSBDigestedObjectType.dotPublicKeyCert)
-			    SimpTag.Content = SBUtils.__Global.GetByteArrayFromByte((byte)(2));
+			    SimpTag.Content = SBUtils.__Global.GetByteArrayFromByte((byte)(1));
 		    else
 			    throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_WRONG_FIELD, __Global.SWrongFieldValue);
 		    if (FDigestAlg != null)
