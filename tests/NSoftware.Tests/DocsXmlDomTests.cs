@@ -45,5 +45,18 @@ namespace NSoftware.Tests
             Assert.Equal(1, byText.Count);
             Assert.Equal("b", byText[0].FirstChild.NodeValue);
         }
+
+        [Fact]
+        public void EntitiesDefinedByEarlierOnesExpandWithinABoundedTotal()
+        {
+            var doc = Load("<!DOCTYPE r [<!ENTITY a \"xy\"><!ENTITY b \"&a;-&a;\">]><r>&b;</r>");
+            Assert.Equal("xy-xy", doc.LookupEntityByRef("b"));
+
+            // each level repeats the one before ten times; six levels put in more than ten million characters
+            var dtd = new StringBuilder("<!DOCTYPE r [<!ENTITY e0 \"0123456789\">");
+            for (int i = 1; i <= 6; i++)
+                dtd.Append("<!ENTITY e" + i + " \"" + string.Concat(System.Linq.Enumerable.Repeat("&e" + (i - 1) + ";", 10)) + "\">");
+            Assert.Throws<SBXMLCore.EXMLDOMSyntax>(() => Load(dtd + "]><r/>"));
+        }
     }
 }

@@ -33,6 +33,9 @@ namespace SBXMLCore
 		/// <summary> List of default attributes values. </summary>
 		protected internal ArrayList fDefAttrs;
 		
+		/// <summary> Characters put in by entity references so far; bounded like .NET's MaxCharactersFromEntities. </summary>
+		protected internal long fEntityChars;
+		
 		protected internal override int GetNodeType()
 		{
 			int Result = 10;
@@ -243,7 +246,14 @@ namespace SBXMLCore
 					{
 						tmp = LookupEntityByRef(SBStrUtils.__Global.StringSubstring(hs,I + 1, LinkPos - I - 1));
 						if (((tmp != null) ? tmp.Length : 0) > 0)
+						{
+							// entity values are stored expanded, so nested definitions grow
+							// geometrically; the total put in is bounded
+							fEntityChars += tmp.Length;
+							if (fEntityChars > 10000000)
+								Parser().RaiseExc("TElXMLDOMDocumentType: too many characters from entities");
 							hs = SBStrUtils.__Global.StringSubstring(hs, 0, I - 0) + tmp + SBStrUtils.__Global.StringSubstring(hs, LinkPos + 1);
+						}
 					}
 				}
 			}
@@ -841,6 +851,7 @@ namespace SBXMLCore
 				fIntEnts[i] = null;
 			}
 			fIntEnts.Clear();
+			fEntityChars = 0;
 		}
 		
 		/// <summary> Frees memory allocated for internal default attributes. </summary>
