@@ -127,5 +127,20 @@ namespace NSoftware.Tests
 			signer.d("1,2,30");
 			Assert.Equal("1,2,30", signer.f());
 		}
+
+		[Fact]
+		public void CountersigningAtATimestampedLevelAsksForATimestampServer()
+		{
+			using RSA key = RSA.Create(2048);
+			var req = new CertificateRequest("CN=cades countersigner", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+			using X509Certificate2 c = req.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
+			byte[] pfx = c.Export(X509ContentType.Pfx, "pw");
+			using var signer = new nsoftware.SecureBlackbox.CAdESSigner(null, null);
+			signer.a(new sbx200w(pfx, 0, pfx.Length, "pw"));
+			signer.a(Sign(Encoding.ASCII.GetBytes("content"), false));
+			// Countersign (not adding a signature) at level T with no TimestampServer set
+			var err = Assert.Throws<nsoftware.SecureBlackbox.sbx200n>(() => signer.d(3, false));
+			Assert.Equal(1048578, err.a());
+		}
 	}
 }

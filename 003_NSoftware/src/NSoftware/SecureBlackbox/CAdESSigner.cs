@@ -286,9 +286,8 @@ public class CAdESSigner : sbx200ay
     if (!external && !signingCertificate.NativeCertificate.PrivateKeyExists)
       sbx200jo.b(1048581, "The certificate does not have an associated private key");
 
-    // A countersignature (mode c) is allowed with no timestamp server even at a timestamped level,
-    // so its tsp may be null.
-    if (sbx200jo.y(timestampServer) && mode != sbx200re.c && IsTimestampedLevel(level))
+    // Every timestamped level, a countersignature's too, needs a timestamp server.
+    if (sbx200jo.y(timestampServer) && IsTimestampedLevel(level))
       sbx200jo.b(1048578, "No timestamp server specified");
 
     // Output is cleared first, so a failed call never leaves the bytes of an earlier run in
