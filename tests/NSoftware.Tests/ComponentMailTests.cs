@@ -181,5 +181,20 @@ namespace NSoftware.Tests
 			var err = Assert.Throws<SecureBlackboxException>(() => dan.Address = " ");
 			Assert.Equal(1048577, err.Code);
 		}
+
+		[Fact]
+		public void DisposingAnAddressReadFromTheMailwriterLeavesItsEntry()
+		{
+			using var w = new Mailwriter();
+			w.SendTo.Add(new MailAddress("Ann", "ann@example.test"));
+			w.Message.Sender = "desk@example.test";
+			w.SendTo[0].Dispose();
+			foreach (MailAddress a in w.SendTo)
+				a.Dispose();
+			w.Sender.Dispose();
+			Assert.Equal("ann@example.test", w.SendTo[0].Address);
+			Assert.Equal("Ann", w.SendTo[0].DisplayName);
+			Assert.Equal("desk@example.test", w.Sender.Address);
+		}
 	}
 }

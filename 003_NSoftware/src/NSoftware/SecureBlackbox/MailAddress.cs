@@ -9,6 +9,7 @@ namespace nsoftware.SecureBlackbox {
 	/// </summary>
 	public class MailAddress:ICloneable,IDisposable,IDescriptiveProps {
 		private MailAddressCore obj;
+		private bool ownsObj = true;
 		public MailAddress(string address) {obj = new MailAddressCore(address);}
 		public MailAddress(string displayName, string address) {obj = new MailAddressCore(displayName, address);}
 		/// <summary>
@@ -16,7 +17,12 @@ namespace nsoftware.SecureBlackbox {
 		/// </summary>
 		internal MailAddress(MailAddressCore obj) {this.obj = obj;}
 		/// <summary>
-		/// Hands out the held core itself. It stays owned by this wrapper and is disposed with it.
+		/// Wraps a core that its holder (a list or a message) keeps; Dispose on this wrapper then
+		/// leaves the core alone.
+		/// </summary>
+		internal MailAddress(MailAddressCore obj, bool ownsObj) {this.obj = obj; this.ownsObj = ownsObj;}
+		/// <summary>
+		/// Hands out the held core itself. It stays with this wrapper and, when owned, is disposed with it.
 		/// </summary>
 		internal MailAddressCore Unwrap() {return obj;}
 		
@@ -80,7 +86,7 @@ namespace nsoftware.SecureBlackbox {
 		/// a disposed core.
 		/// </summary>
 		public void Dispose() {
-			if (obj != null && obj is IDisposable)
+			if (ownsObj && obj != null && obj is IDisposable)
 				((IDisposable)(obj)).Dispose();
 			obj = null;
 		}

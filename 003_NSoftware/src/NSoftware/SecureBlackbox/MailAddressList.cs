@@ -107,11 +107,11 @@ namespace nsoftware.SecureBlackbox {
 
         /// <summary>
         /// Items already public pass through; anything else must be a Core item or the cast throws
-        /// InvalidCastException.
+        /// InvalidCastException. The list keeps the Core item, so disposing the wrapper leaves it.
         /// </summary>
         private static object Wrap(object o) {
             if (o is MailAddress) {return o;}
-            return new MailAddress((MailAddressCore)o);
+            return new MailAddress((MailAddressCore)o, false);
         }
         /// <summary>
         /// Values that are neither Core items nor public items make the cast throw

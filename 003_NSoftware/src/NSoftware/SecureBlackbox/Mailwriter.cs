@@ -1008,7 +1008,7 @@ namespace nsoftware.SecureBlackbox {
       get {
         try {
               sbx200cu ret = ((sbx200cw)obj).x();
-              return ret == null ? null : new MailAddress(ret);
+              return ret == null ? null : new MailAddress(ret, false);
             }
             catch (sbx200n ex) {
           throw new SecureBlackboxMailwriterException(ex);
