@@ -209,6 +209,9 @@ public class sbx200gk : sbx200kg
    validationResult = ValidityUnknown;
    return;
   }
+  // References are copied before validation, because HandleResolveReference, called during
+  // Validate, looks entries up by position in this list.
+  sbx200ky.a(handler.References,references,true);
   if (handler.Verifier.SignatureMethodType == HmacSignatureMethodType) {
    hmacData = new TElXMLKeyInfoHMACData(true);
    // A copy of the configured key is handed to the verifier, so nothing done during validation
@@ -229,7 +232,7 @@ public class sbx200gk : sbx200kg
    }
   }
   // A chain that could not be validated gets one retry against the certificate storage. If it
-  // still fails, the signer counts as not found and no certificate or references are captured.
+  // still fails, the signer counts as not found and no certificate is captured.
   if (status == TSBXMLSOAPSignatureValidationStatus.ssvsCertificateChainNotValidated) {
    status = handler.Validate(GetCertificateStorage());
    if (status == TSBXMLSOAPSignatureValidationStatus.ssvsCertificateChainNotValidated) {
@@ -242,9 +245,6 @@ public class sbx200gk : sbx200kg
    signingCertificate = new sbx200w();
    handler.SignerCertificate.Clone((TElX509Certificate)signingCertificate.NativeCertificate,true);
   }
-  // References are copied here, before the result is mapped. HandleResolveReference looks entries
-  // up by position in this list.
-  sbx200ky.a(handler.References,references,true);
   if (status == TSBXMLSOAPSignatureValidationStatus.ssvsValid) {
    validationResult = ValidityValid;
   }
