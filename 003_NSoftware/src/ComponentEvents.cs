@@ -123,11 +123,8 @@ public interface ISFTPServerEvents {
     /// write and close events quote that string back.
     /// </summary>
     void FireOpenFile(long ConnectionId, string Path, int Modes, int Access, int[] OperationStatus, string[] Handle);
-    /// <summary>
-    /// Offset is an int, so it cannot express a position past int.MaxValue, 2,147,483,647 bytes.
-    /// </summary>
-    void FireWriteFile(long ConnectionId, string Handle, int Offset, int[] OperationStatus);
-    void FireReadFile(long ConnectionId, string Handle, int Offset, int Size, int[] OperationStatus);
+    void FireWriteFile(long ConnectionId, string Handle, long Offset, int[] OperationStatus);
+    void FireReadFile(long ConnectionId, string Handle, long Offset, int Size, int[] OperationStatus);
     void FireCloseFile(long ConnectionId, string Handle, int[] OperationStatus);
     void FireRemove(long ConnectionID, string Path, int[] OperationStatus);
     void FireRenameFile(long ConnectionID, string OldPath, string NewPath, int[] OperationStatus);

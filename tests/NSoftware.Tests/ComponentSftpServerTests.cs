@@ -30,19 +30,19 @@ namespace NSoftware.Tests
 				return code;
 			}
 
-			public int Read(byte[] buffer, ref int read)
+			public int Read(byte[] buffer, ref int read, long offset = 0)
 			{
 				int code = 0;
 				string message = "";
-				FireOnSFTPReadFile(null, "h", null, 0, ref buffer, 2, 16, ref read, ref code, ref message);
+				FireOnSFTPReadFile(null, "h", null, offset, ref buffer, 2, 16, ref read, ref code, ref message);
 				return code;
 			}
 
-			public int Write(byte[] data)
+			public int Write(byte[] data, long offset = 0)
 			{
 				int code = 0;
 				string message = "";
-				FireOnSFTPWriteFile(null, "h", null, 0, data, 1, 3, ref code, ref message);
+				FireOnSFTPWriteFile(null, "h", null, offset, data, 1, 3, ref code, ref message);
 				return code;
 			}
 
@@ -287,6 +287,15 @@ namespace NSoftware.Tests
 				Assert.Equal(SBSftpCommon.__Global.SSH_FX_WRITE_PROTECT, component.Write(new byte[] { 1, 2, 3, 4, 5 }));
 				Assert.Equal(new byte[] { 2, 3, 4 }, written);
 				Assert.Null(component.GetConnBuffer(-1, "h"));
+
+				// offsets past 4 GiB reach the handler whole
+				long offset = 0;
+				owner.On["FireReadFile"] = a => offset = (long)a[2];
+				component.Read(buffer, ref read, 0x100000005L);
+				Assert.Equal(0x100000005L, offset);
+				owner.On["FireWriteFile"] = a => offset = (long)a[2];
+				component.Write(new byte[] { 1, 2, 3, 4, 5 }, 0x200000007L);
+				Assert.Equal(0x200000007L, offset);
 
 				// set-attributes: the handler reads the requested attributes under the handle it is given
 				SBSSHTypes.SFTPListEntry seen = null;

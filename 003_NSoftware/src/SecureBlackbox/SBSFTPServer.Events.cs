@@ -24,8 +24,8 @@ namespace SecureBlackbox
 	public delegate void TSBSFTPServerBeforeRequestAttributesEvent(object Sender, long ConnectionID, string Path, ref int Action);
 	public delegate void TSBSFTPServerCreateDirectoryEvent(object Sender, long ConnectionID, string Path, ref int OperationStatus);
 	public delegate void TSBSFTPServerOpenFileEvent(object Sender, long ConnectionID, string Path, int Modes, int Access, ref int OperationStatus, ref string Handle);
-	public delegate void TSBSFTPServerWriteFileEvent(object Sender, long ConnectionID, string Handle, int Offset, ref int OperationStatus);
-	public delegate void TSBSFTPServerReadFileEvent(object Sender, long ConnectionID, string Handle, int Offset, int Size, ref int OperationStatus);
+	public delegate void TSBSFTPServerWriteFileEvent(object Sender, long ConnectionID, string Handle, long Offset, ref int OperationStatus);
+	public delegate void TSBSFTPServerReadFileEvent(object Sender, long ConnectionID, string Handle, long Offset, int Size, ref int OperationStatus);
 	public delegate void TSBSFTPServerCloseFileEvent(object Sender, long ConnectionID, string Handle, ref int OperationStatus);
 	public delegate void TSBSFTPServerRemoveEvent(object Sender, long ConnectionID, string Path, ref int OperationStatus);
 	public delegate void TSBSFTPServerRenameFileEvent(object Sender, long ConnectionID, string OldPath, string NewPath, ref int OperationStatus);

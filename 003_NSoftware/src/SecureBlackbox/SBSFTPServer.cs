@@ -753,7 +753,7 @@ public class SBSFTPServer : SBComponent
 
             try
             {
-                FOwnPartProxy.FireReadFile(ID, APath, (int)FileOffset, MaxNumberOfBytesToRead, TempErrorCode);
+                FOwnPartProxy.FireReadFile(ID, APath, FileOffset, MaxNumberOfBytesToRead, TempErrorCode);
 
                 byte[] Buf = FConnBufMgr.GetData(ID, APath);
                 // The byte count comes from the stored buffer length. When nothing is stored, the
@@ -815,7 +815,7 @@ public class SBSFTPServer : SBComponent
             FConnBufMgr.SetData(ID, APath, Buffer, BufferOffset, NumberOfBytesToWrite);
             try
             {
-                FOwnPartProxy.FireWriteFile(ID, APath, (int)FileOffset, TempErrorCode);
+                FOwnPartProxy.FireWriteFile(ID, APath, FileOffset, TempErrorCode);
             }
             finally
             {

@@ -17,11 +17,8 @@ namespace nsoftware.SecureBlackbox {
 		public string Handle {
 			get {return _Handle;}
 		}
-		internal int _Offset;
-		/// <summary>
-		/// Held as an int, so offsets are limited to int's range.
-		/// </summary>
-		public int Offset {
+		internal long _Offset;
+		public long Offset {
 			get {return _Offset;}
 		}
 		internal int _OperationStatus;
