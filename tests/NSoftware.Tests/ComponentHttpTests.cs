@@ -41,6 +41,43 @@ namespace NSoftware.Tests
 			}
 		}
 
+		// Feeds received bytes to the HTTPS server engine as its TLS layer would.
+		sealed class HttpsServerProbe : SBHTTPSServer.TElHTTPSServer
+		{
+			public void Receive(string text) { IntDoData(this, System.Text.Encoding.ASCII.GetBytes(text)); }
+		}
+
+		[Fact]
+		public void OAuth2AuthorizationCodeIsExchangedForTokensOnlyOnce()
+		{
+			var sessions = new SBHTTPSServer.TElHTTPMemorySessionManager();
+			var apps = new SBHTTPSServer.TElHTTPOAuth2MemoryApplicationStorage();
+			var app = new SBHTTPSServer.TElHTTPOAuth2ApplicationInfo("app", "");
+			app.ClientID = "app1";
+			app.ClientSecret = "s1";
+			apps.Add(app);
+			var session = new SBHTTPSServer.TElHTTPSession();
+			session.AuthCode = "code1";
+			session.AccessToken = "token1";
+			sessions.Add(session);
+
+			// each token request on a new connection; the answer, tokens or error, goes out through the
+			// licence-gated response path, and the token expiry is set only when tokens are issued
+			Action<string> exchange = code =>
+			{
+				var server = new HttpsServerProbe { SessionManager = sessions, ApplicationInfoStorage = apps, UseOAuth2 = true };
+				string form = "grant_type=authorization_code&code=" + code + "&client_id=app1&client_secret=s1";
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => server.Receive("POST /token HTTP/1.1\r\nHost: a\r\nContent-Type: application/x-www-form-urlencoded\r\nContent-Length: " + form.Length + "\r\n\r\n" + form));
+			};
+			exchange("code1");
+			Assert.False(SBUtils.__Global.IsEmptyDateTime(session.TokenExpires));
+			// the same code again, or no code at all, issues nothing
+			session.TokenExpires = SBUtils.__Global.EmptyDateTime();
+			exchange("code1");
+			exchange("");
+			Assert.True(SBUtils.__Global.IsEmptyDateTime(session.TokenExpires));
+		}
+
 		[Fact]
 		public void ResponseHeadersAfterARedirectAreThoseOfTheFinalResponse()
 		{

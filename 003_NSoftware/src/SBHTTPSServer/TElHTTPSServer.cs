@@ -1270,7 +1270,7 @@ namespace SBHTTPSServer
 									return;
 								}
 
-								session = FSessionManager.FindByAuthCode(authCode);
+								session = SBStrUtils.__Global.StringIsEmpty(authCode) ? null : FSessionManager.FindByAuthCode(authCode);
 								if (session == null)
 								{
 									self.SendJsonError();
@@ -1281,6 +1281,8 @@ namespace SBHTTPSServer
 									self.SendJsonError();
 									return;
 								}
+								// An authorization code is good for one exchange only.
+								session.AuthCode = SBStrUtils.__Global.EmptyString;
 								session.TokenExpires = SBUtils.__Global.DateTimeAddMillis(SBUtils.__Global.UTCNow(), self.TokenTTL * 1000);
 
 								self.SendAccessToken(session.AccessToken, session.RefreshToken, FTokenTTL);
