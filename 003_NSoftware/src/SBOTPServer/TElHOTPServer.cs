@@ -93,16 +93,6 @@ namespace SBOTPServer
                         result = true;
                         break;
                     }
-
-                    if (Counter - I >= 0)
-                    {
-                        Res = FHOTPPasswordGenerator.GeneratePassword(Counter - I);
-                        if (Res == Password)
-                        {
-                            result = true;
-                            break;
-                        }
-                    }
                 }
             }
             return result;
@@ -142,16 +132,6 @@ namespace SBOTPServer
                         result = true;
                         break;
                     }
-
-                    if (Counter - I >= 0)
-                    {
-                        Res = FHOTPPasswordGenerator.GeneratePassword(Counter - I);
-                        if (Res == Password)
-                        {
-                            result = true;
-                            break;
-                        }
-                    }
                 }
             }
             return result;
@@ -188,15 +168,6 @@ namespace SBOTPServer
                     {
                         result = true;
                         break;
-                    }
-                    if (Counter - I >= 0)
-                    {
-                        Res = FHOTPPasswordGenerator.GeneratePassword(Counter - I);
-                        if (Res == Password)
-                        {
-                            result = true;
-                            break;
-                        }
                     }
                 }
             }
