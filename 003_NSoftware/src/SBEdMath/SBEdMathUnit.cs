@@ -10,14 +10,19 @@ namespace SBEdMath
 		internal static void GE448_ConstantTimeLookupTwistedNiels(ref TSBGroupElement448_TwistedNiels OutP, TSBGroupElement448_TwistedNiels[] InP, int inidx, int nin, int idx)
 		{
 			// A selector at or past nin yields the zero element rather than reading outside the
-			// nin entries.
-			if (idx < nin)
+			// nin entries; every entry is read and conditionally swapped in, so access timing does
+			// not depend on idx.
+			TSBGroupElement448_TwistedNiels tmp = new TSBGroupElement448_TwistedNiels();
+			uint d, swap;
+			GE448_TwistedNiels_Zero(ref OutP);
+			for (int i = 0; i < nin; i++)
 			{
-				GE448_TwistedNiels_Copy(ref OutP, InP[inidx + idx]);
-			}
-			else
-			{
-				GE448_TwistedNiels_Zero(ref OutP);
+				GE448_TwistedNiels_Copy(ref tmp, InP[inidx + i]);
+				d = (uint)(i ^ idx);
+				swap = ((d | (0u - d)) >> 31) ^ 1u;
+				FE448_CondSwap(ref OutP.A, ref tmp.A, swap);
+				FE448_CondSwap(ref OutP.B, ref tmp.B, swap);
+				FE448_CondSwap(ref OutP.C, ref tmp.C, swap);
 			}
 		}
 
