@@ -41,40 +41,55 @@ namespace NSoftware.Tests
 			}
 		}
 
-		// Feeds received bytes to the HTTPS server engine as its TLS layer would.
+		// Feeds received bytes to the HTTPS server engine as its TLS layer would, and asks it for a
+		// code on a visitor's behalf.
 		sealed class HttpsServerProbe : SBHTTPSServer.TElHTTPSServer
 		{
 			public void Receive(string text) { IntDoData(this, System.Text.Encoding.ASCII.GetBytes(text)); }
+			public void RequestCode(SBHTTPSServer.TElHTTPSession session, string clientID)
+			{
+				var request = new SBStringList.TElStringList();
+				request.Add("client_id=" + clientID);
+				FCurrentSession = session;
+				FCurrentRequestParams = new SBHTTPSServer.TElHTTPServerRequestParams();
+				ProcessOAuth2CodeRequest(request);
+			}
 		}
 
 		[Fact]
-		public void OAuth2AuthorizationCodeIsExchangedForTokensOnlyOnce()
+		public void OAuth2AuthorizationCodeIsExchangedForTokensOnceByTheClientItWasIssuedTo()
 		{
 			var sessions = new SBHTTPSServer.TElHTTPMemorySessionManager();
 			var apps = new SBHTTPSServer.TElHTTPOAuth2MemoryApplicationStorage();
-			var app = new SBHTTPSServer.TElHTTPOAuth2ApplicationInfo("app", "");
-			app.ClientID = "app1";
-			app.ClientSecret = "s1";
-			apps.Add(app);
-			var session = new SBHTTPSServer.TElHTTPSession();
-			session.AuthCode = "code1";
-			session.AccessToken = "token1";
-			sessions.Add(session);
-
-			// each token request on a new connection; the answer, tokens or error, goes out through the
-			// licence-gated response path, and the token expiry is set only when tokens are issued
-			Action<string> exchange = code =>
+			foreach (string id in new[] { "app1", "app2" })
 			{
-				var server = new HttpsServerProbe { SessionManager = sessions, ApplicationInfoStorage = apps, UseOAuth2 = true };
-				string form = "grant_type=authorization_code&code=" + code + "&client_id=app1&client_secret=s1";
-				Assert.Throws<SBBaseClasses.EElLicenseError>(() => server.Receive("POST /token HTTP/1.1\r\nHost: a\r\nContent-Type: application/x-www-form-urlencoded\r\nContent-Length: " + form.Length + "\r\n\r\n" + form));
+				var app = new SBHTTPSServer.TElHTTPOAuth2ApplicationInfo(id, "");
+				app.ClientID = id;
+				app.ClientSecret = "s-" + id;
+				apps.Add(app);
+			}
+			var session = new SBHTTPSServer.TElHTTPSession();
+			sessions.Add(session);
+			Func<HttpsServerProbe> server = () => new HttpsServerProbe { SessionManager = sessions, ApplicationInfoStorage = apps, UseOAuth2 = true };
+			// the confirmation page, like every answer, goes out through the licence-gated response path
+			Assert.Throws<SBBaseClasses.EElLicenseError>(() => server().RequestCode(session, "app1"));
+			string code = session.AuthCode;
+
+			// each token request on a new connection; the token expiry is set only when tokens are issued
+			Action<string, string> exchange = (clientID, authCode) =>
+			{
+				string form = "grant_type=authorization_code&code=" + authCode + "&client_id=" + clientID + "&client_secret=s-" + clientID;
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => server().Receive("POST /token HTTP/1.1\r\nHost: a\r\nContent-Type: application/x-www-form-urlencoded\r\nContent-Length: " + form.Length + "\r\n\r\n" + form));
 			};
-			exchange("code1");
+			// another registered client's exchange issues nothing
+			exchange("app2", code);
+			Assert.True(SBUtils.__Global.IsEmptyDateTime(session.TokenExpires));
+			exchange("app1", code);
 			Assert.False(SBUtils.__Global.IsEmptyDateTime(session.TokenExpires));
 			// the same code again, or no code at all, issues nothing
 			session.TokenExpires = SBUtils.__Global.EmptyDateTime();
-			exchange("code1");
-			exchange("");
+			exchange("app1", code);
+			exchange("app1", "");
 			Assert.True(SBUtils.__Global.IsEmptyDateTime(session.TokenExpires));
 		}
 

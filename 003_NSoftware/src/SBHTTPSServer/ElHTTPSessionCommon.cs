@@ -295,6 +295,8 @@ public class TElHTTPSession : TSBDisposableBase
 	protected internal bool FOAuth2Authenticated;
 	protected internal string FRedirectURL;
 	protected internal string FAuthCode;
+	/// <summary> The application the authorization code was issued to. </summary>
+	protected internal string FAuthCodeClientID;
 	protected internal string FAccessToken;
 	protected internal string FRefreshToken;
 	protected internal DateTime FTokenExpires;

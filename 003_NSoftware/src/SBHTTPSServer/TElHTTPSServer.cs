@@ -1271,7 +1271,7 @@ namespace SBHTTPSServer
 								}
 
 								session = SBStrUtils.__Global.StringIsEmpty(authCode) ? null : FSessionManager.FindByAuthCode(authCode);
-								if (session == null)
+								if ((session == null) || !SBStrUtils.__Global.StringEquals(clientID, session.FAuthCodeClientID))
 								{
 									self.SendJsonError();
 									return;
@@ -2710,6 +2710,7 @@ namespace SBHTTPSServer
 				appScope = scope;
 
 			FCurrentSession.AuthCode = SBRandom.__Global.SBRndString(FTokenLength);
+			FCurrentSession.FAuthCodeClientID = clientID;
 			FCurrentSession.AccessToken = SBRandom.__Global.SBRndString(FTokenLength);
 			FCurrentSession.RefreshToken = SBRandom.__Global.SBRndString(FTokenLength);
 			FCurrentSession.ConfirmPostfix = SBRandom.__Global.SBRndString(32);
