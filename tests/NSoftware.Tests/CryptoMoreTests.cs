@@ -552,4 +552,19 @@ public class CryptoMoreTests
 		Assert.Equal(256, SBMath.__Global.LBitCount(q));
 		Assert.True(SBGOST341094.TElGOSTSigner.Check_Params(512, p, q, a, x0, c));
 	}
+
+	[Fact]
+	public void Ed448GivesTheRfc8032BlankVector()
+	{
+		// RFC 8032 section 7.4, "-----Blank": public key, signature of the empty message, and
+		// verification, which a changed message fails.
+		byte[] sk = Convert.FromHexString("6c82a562cb808d10d632be89c8513ebf6c929f34ddfa8c9f63c9960ef6e348a3528c8a3fcc2f044e39a3fc5b94492f8f032e7549a20098f95b");
+		byte[] pk = new byte[57], sig = new byte[114];
+		SBEdDSA.__Global.Ed448_DerivePublicFromPrivateKey(sk, pk);
+		Assert.Equal("5FD7449B59B461FD2CE787EC616AD46A1DA1342485A70E1F8A0EA75D80E96778EDF124769B46C7061BD6783DF1E50F6CD1FA1ABEAFE8256180", Convert.ToHexString(pk));
+		SBEdDSA.__Global.Ed448_Sign(new byte[0], 0, 0, null, pk, sk, sig);
+		Assert.Equal("533A37F6BBE457251F023C0D88F976AE2DFB504A843E34D2074FD823D41A591F2B233F034F628281F2FD7A22DDD47D7828C59BD0A21BFD3980FF0D2028D4B18A9DF63E006C5D1C2D345B925D8DC00B4104852DB99AC5C7CDDA8530A113A0F4DBB61149F05A7363268C71D95808FF2E652600", Convert.ToHexString(sig));
+		Assert.True(SBEdDSA.__Global.Ed448_Verify(new byte[0], 0, 0, null, pk, sig));
+		Assert.False(SBEdDSA.__Global.Ed448_Verify(new byte[] { 1 }, 0, 1, null, pk, sig));
+	}
 }

@@ -17,7 +17,8 @@ namespace SBEdMath
 
 		/// <summary>
 		/// The Ed25519 constants the point formulas read: d, 2d, sqrt(-1), and the odd multiples
-		/// B, 3B, ..., 15B of the base point in precomputed form (y+x, y-x, 2dxy).
+		/// B, 3B, ..., 15B of the base point in precomputed form (y+x, y-x, 2dxy); then the Ed448
+		/// base points, sqrt(d - 1), the low words of the group order and the window adjustment.
 		/// </summary>
 		static __Global()
 		{
@@ -38,6 +39,35 @@ namespace SBEdMath
 				Set(ref GE25519_PRECOMP_TABLE2[i].xy2d, 2 * d * px * py);
 				EdAdd(ref px, ref py, b2x, b2y, d);
 			}
+
+			// Ed448 (d = -39081): the RFC 8032 base point, the Goldilocks base point (odd x, y = 19),
+			// sqrt(d - 1), and the low part of the group order L = 2^446 - low.
+			Set(ref BASE_POINT448_X, BigInteger.Parse("224580040295924300187604334099896036246789641632564134246125461686950415467406032909029192869357953282578032075146446173674602635247710"));
+			Set(ref BASE_POINT448_Y, BigInteger.Parse("298819210078481492676017930443930673437544040154080242095928241372331506189835876003536878655418784733982303233503462500531545062832660"));
+			BigInteger gx = Sqrt448(Mod((1 - 19 * 19) * BigInteger.ModPow(1 + 39081 * 19 * 19, P448 - 2, P448), P448));
+			Set(ref BASE_POINT448_GOLDILOCKS_X, gx.IsEven ? P448 - gx : gx);
+			Set(ref FE448_D_SQRTM1, Sqrt448(P448 - 39082));
+			BigInteger low = BigInteger.Parse("13818066809895115352007386748515426880336692474882178609894547503885");
+			CURVE448_PRIME_ORDER_LOW = Words(low, 7);
+			// The 5-bit window recoding needs 2^450 - 1 modulo L: the even one of it and it + L
+			// first, the odd one second.
+			BigInteger l448 = (BigInteger.One << 446) - low, adj = Mod((BigInteger.One << 450) - 1, l448);
+			SCALARMUL448_FIXED_WINDOW_ADJUSTMENT = new uint[28];
+			Array.Copy(Words(adj.IsEven ? adj : adj + l448, 14), 0, SCALARMUL448_FIXED_WINDOW_ADJUSTMENT, 0, 14);
+			Array.Copy(Words(adj.IsEven ? adj + l448 : adj, 14), 0, SCALARMUL448_FIXED_WINDOW_ADJUSTMENT, 14, 14);
+		}
+
+		static BigInteger Sqrt448(BigInteger V)
+		{
+			return BigInteger.ModPow(V, (P448 + 1) / 4, P448);
+		}
+
+		static uint[] Words(BigInteger V, int Count)
+		{
+			uint[] w = new uint[Count];
+			for (int i = 0; i < Count; i++)
+				w[i] = (uint)((V >> (32 * i)) & uint.MaxValue);
+			return w;
 		}
 
 		static void BasePoint25519(BigInteger d, out BigInteger bx, out BigInteger by)
