@@ -567,4 +567,107 @@ public class CryptoMoreTests
 		Assert.True(SBEdDSA.__Global.Ed448_Verify(new byte[0], 0, 0, null, pk, sig));
 		Assert.False(SBEdDSA.__Global.Ed448_Verify(new byte[] { 1 }, 0, 1, null, pk, sig));
 	}
+
+	[Fact]
+	public void Ed448FixedBaseMultiplicationReportsSuccessAsTheSchedulerDoes()
+	{
+		// The comb scheduler returns all ones on success and zero on failure; a completed run must not read as failed.
+		SBEdMath.TSBGroupElement448_TwistedExtensible p = default(SBEdMath.TSBGroupElement448_TwistedExtensible);
+		uint[] scalar = new uint[14];
+		scalar[0] = 5;
+		Assert.Equal(0xFFFFFFFFu, SBEdMath.__Global.GE448_ScalarMultTwistedFixedBase(ref p, scalar, 448, SBEdMath.TElFixedBaseTable448.GetGoldilocksInstance()));
+	}
+
+	[Fact]
+	public void EcdsaWithSha224OidSignsOverTheSha224Digest()
+	{
+		SBCryptoProv.TElCustomCryptoKey key = new SBCryptoProvBuiltIn.TElBuiltInCryptoProvider().CreateKey(SBConstants.__Global.SB_ALGORITHM_PK_EC, 0);
+		key.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT, SBCryptoProvUtils.__Global.GetBufferFromInteger(25101)); // secp256r1
+		key.Generate(0);
+		SBCryptoProvBuiltInPKI.TElBuiltInECDSAPublicKeyCrypto ecdsa = new SBCryptoProvBuiltInPKI.TElBuiltInECDSAPublicKeyCrypto((byte[])SBConstants.__Global.SB_OID_ECDSA_SHA224);
+		ecdsa.KeyMaterial = key;
+		byte[] data = Encoding.ASCII.GetBytes("signed with ecdsa-with-SHA224");
+		byte[] sig = null;
+		int size = 0;
+		ecdsa.SignInit(true);
+		ecdsa.SignUpdate(data, 0, data.Length);
+		ecdsa.SignFinal(ref sig, 0, ref size);
+		sig = new byte[size];
+		ecdsa.SignFinal(ref sig, 0, ref size);
+		Array.Resize(ref sig, size);
+		using System.Security.Cryptography.ECDsa net = System.Security.Cryptography.ECDsa.Create(new System.Security.Cryptography.ECParameters { Curve = System.Security.Cryptography.ECCurve.NamedCurves.nistP256,
+			Q = new System.Security.Cryptography.ECPoint { X = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QX, null), Y = key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QY, null) } });
+		byte[] digest = SBHashFunction.TElHashFunction.Hash(SBConstants.__Global.SB_ALGORITHM_DGST_SHA224, data);
+		Assert.True(net.VerifyHash(digest, sig, System.Security.Cryptography.DSASignatureFormat.Rfc3279DerSequence));
+	}
+
+	class GostOfb : SBGOST2814789.TElGOST
+	{
+		public byte[] Encrypt(byte[] data)
+		{
+			byte[] o = new byte[data.Length];
+			for (int i = 0; i < data.Length; i += 8)
+				OFB_Block(data, i, ref o, i, true);
+			return o;
+		}
+	}
+
+	[Fact]
+	public void Gost28147OfbCountersStepAsRfc5830SaysAcrossTheWrap()
+	{
+		// RFC 5830 counter mode: N3 += 0x01010101 mod 2^32, N4 += 0x01010104 mod 2^32 - 1. 256 blocks take
+		// both counters past 2^32. CryptoPro-A S-box (the default table); values from a second GOST
+		// implementation (BouncyCastle's GOFBBlockCipher).
+		GostOfb g = new GostOfb();
+		byte[] key = new byte[32];
+		for (int i = 0; i < 32; i++) key[i] = (byte)(i * 7 + 1);
+		g.Key = key;
+		g.IV = Convert.FromHexString("0102030405060708");
+		g.Mode = SBGOST2814789.__Global.GOSTMode_OFB;
+		g.Reset();
+		byte[] ks = g.Encrypt(new byte[8 * 256]);
+		Assert.Equal("BE13CE98F681EB09", Convert.ToHexString(ks, 0, 8));
+		Assert.Equal("6A4D019118DF088A", Convert.ToHexString(ks, ks.Length - 8, 8));
+	}
+
+	[Fact]
+	public void GalneRioOtpDecryptsItsInputAndHashesTheSeed()
+	{
+		// Input: 4-byte T, 4-byte IV, then 3DES-CBC of "count:seed" under keys from 1000 rounds of
+		// MD5(value || password); the result is the seed under SHA-1 count - 1 times.
+		byte[] t = { 1, 2, 3, 4 }, iv = { 5, 6, 7, 8 }, pw = Encoding.ASCII.GetBytes("secret");
+		for (int i = 0; i < 1000; i++)
+		{
+			t = System.Security.Cryptography.MD5.HashData(t.Concat(pw).ToArray());
+			iv = System.Security.Cryptography.MD5.HashData(iv.Concat(pw).ToArray());
+		}
+		using System.Security.Cryptography.TripleDES des = System.Security.Cryptography.TripleDES.Create();
+		des.Key = t.Concat(iv[..8]).ToArray();
+		byte[] ct = des.EncryptCbc(Encoding.ASCII.GetBytes("5:seed"), iv[8..]);
+		string input = Convert.ToBase64String(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }.Concat(ct).ToArray());
+		byte[] h = Encoding.ASCII.GetBytes("seed");
+		for (int i = 0; i < 4; i++) h = System.Security.Cryptography.SHA1.HashData(h);
+		Assert.Equal(Convert.ToBase64String(h), SBPKCS5.__Global.DeriveGalneRioOTP(input, "secret"));
+	}
+
+	[Fact]
+	public void DetachedVerifyDecodesBase64DataAsSigningDoes()
+	{
+		// Data and signature (768-bit key) are whole 3-byte groups, so their Base64 has no padding.
+		SBPublicKeyCrypto.TElRSAKeyMaterial km = new SBPublicKeyCrypto.TElRSAKeyMaterial();
+		km.Generate(768);
+		SBPublicKeyCrypto.TElRSAPublicKeyCrypto crypto = new SBPublicKeyCrypto.TElRSAPublicKeyCrypto((byte[])SBConstants.__Global.SB_OID_SHA256_RSAENCRYPTION);
+		crypto.KeyMaterial = km;
+		byte[] data = Encoding.ASCII.GetBytes("detached data, sent as Base64.");
+		byte[] sig = null;
+		int size = 0;
+		crypto.SignDetached(data, 0, data.Length, ref sig, 0, ref size);
+		sig = new byte[size];
+		crypto.SignDetached(data, 0, data.Length, ref sig, 0, ref size);
+		crypto.InputEncoding = SBPublicKeyCrypto.TSBPublicKeyCryptoEncoding.pkeBase64;
+		byte[] data64 = Encoding.ASCII.GetBytes(Convert.ToBase64String(data)), sig64 = Encoding.ASCII.GetBytes(Convert.ToBase64String(sig, 0, size));
+		Assert.Equal(SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrSuccess,
+			crypto.VerifyDetached(new System.IO.MemoryStream(data64), new System.IO.MemoryStream(sig64)));
+		Assert.Equal(SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrSuccess, crypto.VerifyDetached(data64, 0, data64.Length, sig64, 0, sig64.Length));
+	}
 }

@@ -342,15 +342,13 @@ namespace SBCryptoProvBuiltInPKI
                 }
                 // The 4-byte MAC produced by the wrap is kept in CEKMAC for the caller to
                 // transmit. DecryptFinal requires exactly this length.
-                FCEKMAC = FTempParam;
+                FCEKMAC = SBUtils.__Global.CloneArray(FTempParam);
                 WriteToOutput(FTempOut, 0, OutSize);
             }
             finally
             {
                 SBUtils.__Global.ReleaseArray(ref KEK);
                 SBUtils.__Global.ReleaseArray(ref FTempOut);
-                // FTempParam now also backs FCEKMAC, so releasing it here affects the CEKMAC value
-                // just stored.
                 SBUtils.__Global.ReleaseArray(ref FTempParam);
             }
         }

@@ -243,8 +243,8 @@ namespace SBEdMath
 			}
 			SBUtils.__Global.SetLength(ref scalar2, k_1);
 			success = SC448_ScheduleScalarForCombs(ref scalar2, scalar, nbits, table);
-			// A zero result from scheduling is returned at once and OutV is left as it was; note
-			// that a completed run also returns zero.
+			// A zero result from scheduling is returned at once and OutV is left as it was; a
+			// completed run returns all ones, as scheduling does on success.
 			if (success == 0)
 			{
 				return success;
@@ -291,7 +291,7 @@ namespace SBEdMath
 					}
 				}
 			}
-			success = 0;
+			success = 0xFFFFFFFF;
 			return success;
 		}
 		public static void GE448_LinearComboVarFixedVartime(ref TSBGroupElement448_TwistedExtensible working, uint[] scalar_var, int nbits_var, uint[] scalar_pre, int nbits_pre, TElFixedBaseTable448 table)

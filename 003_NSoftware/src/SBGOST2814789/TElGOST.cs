@@ -86,17 +86,13 @@ namespace SBGOST2814789
 
 		protected internal void OFB_Block(byte[] InBuf, int In_StartIdx, ref byte[] OutBuf, int Out_StartIdx, bool IsEncrypt)
 		{
-			// Counter step for OFB. N3 is advanced by C1 modulo 2^32. N4 is advanced by C2 modulo
+			// Counter step for OFB. N3 is advanced by C2 modulo 2^32. N4 is advanced by C1 modulo
 			// 2^32 - 1: when the addition wraps, the extra increment folds the carry back in. For
-			// example, if fN4 = 0xFFFFFFFF, adding 0x01010101 gives 0x01010100, which is below C2,
-			// so the result becomes 0x01010101.
-			fN3 += 16843012u;
-			fN4 += 16843009u;
-			if (fN3 < 16843012u)
-			{
-				fN3++;
-			}
-			if (fN4 < 16843009u)
+			// example, if fN4 = 0xFFFFFFFF, adding 0x01010104 gives 0x01010103, which is below C1,
+			// so the result becomes 0x01010104.
+			fN3 += 16843009u;
+			fN4 += 16843012u;
+			if (fN4 < 16843012u)
 			{
 				fN4++;
 			}

@@ -355,11 +355,12 @@ namespace SBPKCS5
 				{
 					tdes.KeyMaterial = tdesKM;
 					Count = 0;
-					SBUtils.__Global.SetLength(ref A, 0);
-					tdes.Decrypt(A, 0, (A != null? A.Length :  (int) (0)), ref A, 0, ref Count);
-					SBUtils.__Global.SetLength(ref A, Count);
-					tdes.Decrypt(A, 0, (A != null? A.Length :  (int) (0)), ref A, 0, ref Count);
-					SBUtils.__Global.SetLength(ref A, Count);
+					SBUtils.__Global.SetLength(ref Tmp, 0);
+					tdes.Decrypt(A, 0, (A != null? A.Length :  (int) (0)), ref Tmp, 0, ref Count);
+					SBUtils.__Global.SetLength(ref Tmp, Count);
+					tdes.Decrypt(A, 0, (A != null? A.Length :  (int) (0)), ref Tmp, 0, ref Count);
+					SBUtils.__Global.SetLength(ref Tmp, Count);
+					A = Tmp;
 				}
 				finally
 				{

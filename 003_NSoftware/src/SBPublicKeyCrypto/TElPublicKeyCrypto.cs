@@ -671,9 +671,9 @@ namespace SBPublicKeyCrypto
 				SBEncoding.__Global.B64InitializeDecoding(ref FInB64Ctx);
 			}
 			VerifyInit(true, FInputSpool, 0, FInputSpool == null? 0 : FInputSpool.Length);
-			// Base64 stays false in this method, so the data stream is always passed to
-			// VerifyUpdate as raw bytes.
-			Base64 = false;
+			// Unless it is a ready hash, Base64 data is decoded before VerifyUpdate, as in
+			// InternalSignDetached.
+			Base64 = !FInputIsHash && FInputEncoding == TSBPublicKeyCryptoEncoding.pkeBase64;
 			SBUtils.__Global.SetLength(ref Buffer, __Global.SB_PKC_BUFFER_SIZE);
 			try
 			{
@@ -1121,7 +1121,7 @@ namespace SBPublicKeyCrypto
 		
 		/// <summary>
 		/// The signature is decoded into FInputSpool and passed to VerifyInit. Only then is the
-		/// spool overwritten with the raw data, so the order of these steps must stay.
+		/// spool overwritten with the data, so the order of these steps must stay.
 		/// </summary>
 		public TSBPublicKeyVerificationResult VerifyDetached(byte[] InBuffer, int InIndex, int InSize, byte[] SigBuffer, int SigIndex, int SigSize)
 		{
@@ -1153,10 +1153,16 @@ namespace SBPublicKeyCrypto
 			{
 				throw;
 			}
-			// Data is copied unchanged, so InputEncoding only applies to the signature in this
-			// overload.
-			SBUtils.__Global.SetLength(ref FInputSpool, InSize);
-			SBUtils.__Global.SBMove(InBuffer, InIndex, FInputSpool, 0, InSize);
+			// A ready hash is copied raw, as in SignDetached.
+			if (!FInputIsHash)
+			{
+				DecodeInput(InBuffer, InIndex, InSize);
+			}
+			else
+			{
+				SBUtils.__Global.SetLength(ref FInputSpool, InSize);
+				SBUtils.__Global.SBMove(InBuffer, InIndex, FInputSpool, 0, InSize);
+			}
 			Result = InternalVerifyDetached();
 			return Result;
 		}
