@@ -1675,7 +1675,7 @@ namespace SBPGPKeys
 				FKey.Timestamp = Certificate.ValidFrom;
 				FKey.Expires = 0;
 				FKey.Version = 4;
-				switch (Certificate.PublicKeyAlgorithm)
+				switch (SBX509.__Global.CertAlgorithmId(Certificate.PublicKeyAlgorithm))
 				{
 					case 0:
 					case 1:
@@ -1759,29 +1759,29 @@ namespace SBPGPKeys
 				object Obj;
 				try
 				{
-					// The user ID name is taken from the issuer name. The fallback order is common
+					// The user ID name is taken from the subject name. The fallback order is common
 					// name, then organization, then organizational unit. An email address is added
 					// in angle brackets, or used alone if there is no name.
-					cn = Certificate.IssuerName.CommonName;
+					cn = Certificate.SubjectName.CommonName;
 					if ((cn == null || cn.Length == 0))
 					{
-						cn = Certificate.IssuerName.Organization;
+						cn = Certificate.SubjectName.Organization;
 					}
 
 					if ((cn == null || cn.Length == 0))
 					{
-						cn = Certificate.IssuerName.OrganizationUnit;
+						cn = Certificate.SubjectName.OrganizationUnit;
 					}
 
-					if (((Certificate.IssuerName.EMailAddress != null) && (Certificate.IssuerName.EMailAddress.Length > 0)))
+					if (((Certificate.SubjectName.EMailAddress != null) && (Certificate.SubjectName.EMailAddress.Length > 0)))
 					{
 						if ((cn == null || cn.Length == 0))
 						{
-							cn = Certificate.IssuerName.EMailAddress;
+							cn = Certificate.SubjectName.EMailAddress;
 						}
 						else
 						{
-							cn = cn + " <" + Certificate.IssuerName.EMailAddress + ">";
+							cn = cn + " <" + Certificate.SubjectName.EMailAddress + ">";
 						}
 					}
 
