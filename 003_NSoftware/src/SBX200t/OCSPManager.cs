@@ -485,10 +485,9 @@ public class sbx200dh : sbx200bq
                 }
               }
             }
-            // This check runs after every access entry. If an OCSP entry's location is not http or
-            // https, no response was stored, so the error is raised straight away, even when later
-            // entries could have worked.
-            if (responderFound && response == null)
+            // Checked after the last access entry, so an OCSP entry whose location is not http or
+            // https is passed over and a later usable responder is still tried.
+            if (responderFound && response == null && index + 1 == last)
             {
               sbx200jo.b(28311572, "No usable OCSP responders identified");
             }
