@@ -24,6 +24,7 @@ namespace NSoftware.Tests
 		{
 			public readonly MemoryStream Sent = new MemoryStream();
 			public readonly List<int> Errors = new List<int>();
+			public readonly MemoryStream Received = new MemoryStream();
 
 			public Probe(short Versions, string Host)
 			{
@@ -31,6 +32,7 @@ namespace NSoftware.Tests
 				FRemoteHost = Host;
 				OnSend += (s, b) => Sent.Write(b, 0, b.Length);
 				OnError += (s, code, fatal, remote) => Errors.Add(code);
+				OnData += (s, b) => Received.Write(b, 0, b.Length);
 			}
 
 			public void SendHello()
@@ -78,6 +80,43 @@ namespace NSoftware.Tests
 				TLS1SendClientKeyExchange();
 				return Sent.ToArray();
 			}
+
+			// SSL 3.0: the suite the ServerHello named and the state reached.
+			public void Ssl3Start(byte First, byte Second, SBSSLClient.TSSL3State State)
+			{
+				FVersion = SBSSLConstants.__Global.sbSSL3;
+				SSL3GetCipherSuite(First, Second);
+				FSSL3State = State;
+			}
+
+			// SSL 3.0 connection open: the server's write key, IV and MAC secret in force (the decryptor
+			// is built while a secure handshake runs), sequence number 0.
+			public void Ssl3Open(byte[] Key, byte[] IV, byte[] MacKey)
+			{
+				FSSL3ServerWriteKey = Key;
+				FSSL3ServerWriteIV = IV;
+				FSSL3TempServerWriteMACSecret = MacKey;
+				FSecureHandshake = true;
+				SSL3SetInputKeys();
+				FSecureHandshake = false;
+				FSSL3State = SBSSLClient.TSSL3State.st3EncryptedDataTransfer;
+				FSSL3ServerSeqNum = 0;
+			}
+
+			public byte[] Ssl3ServerMac(byte[] Data, SBSSLCommon.TSSL3ContentType Type)
+			{
+				byte[] Mac = new byte[20];
+				int Size = Mac.Length;
+				SSL3CalculateMACData(Data, 0, Data.Length, Type, SBSSLClient.TSBRole.sServer, ref Mac, 0, ref Size);
+				return Mac;
+			}
+
+			public void Ssl3Record(SBSSLCommon.TSSL3ContentType Type, byte[] Body)
+			{
+				SSL3ParseOnRecordLayer(Body, Body.Length, Type);
+			}
+
+			public SBSSLClient.TSSL3State Ssl3State => FSSL3State;
 
 			public byte[] EcPremaster => FTLS1ECPreMasterSecret;
 			public byte[] Transcript => SBUtils.__Global.CloneArray(FByteHandshakeBuffer, 0, FByteHandshakeBufferIndex);
@@ -424,6 +463,52 @@ namespace NSoftware.Tests
 			// a second HelloRetryRequest is refused
 			probe.Handshake(hrr.ToArray());
 			Assert.NotEmpty(probe.Errors);
+		}
+
+		[Fact]
+		public void Ssl3RecordsAreDecryptedOnlyOnceTheServerKeysAreInForce()
+		{
+			var probe = new Probe(SBSSLConstants.__Global.sbSSL3, "localhost");
+			probe.AutoValidateCertificates = false;
+			probe.OnCertificateValidate += (object s, SBX509.TElX509Certificate c, ref SBX509.TSBCertificateValidity v, ref int r) => { v = SBX509.TSBCertificateValidity.cvOk; r = 0; };
+			// The server's Certificate right after its ServerHello (TLS_RSA_WITH_AES_128_CBC_SHA) is plaintext.
+			probe.Ssl3Start(0x00, 0x2F, SBSSLClient.TSSL3State.st3ServerHelloReceived);
+			byte[] der;
+			using (X509Certificate2 cert = MakeServerCert())
+				der = cert.RawData;
+			int n = der.Length;
+			byte[] msg = new byte[10 + n];
+			new byte[] { 11, 0, (byte)((n + 6) >> 8), (byte)(n + 6), 0, (byte)((n + 3) >> 8), (byte)(n + 3), 0, (byte)(n >> 8), (byte)n }.CopyTo(msg, 0);
+			der.CopyTo(msg, 10);
+			probe.Ssl3Record(SBSSLCommon.TSSL3ContentType.ctHandshake, msg);
+			Assert.Empty(probe.Errors);
+			Assert.Equal(SBSSLClient.TSSL3State.st3CertificateReceived, probe.Ssl3State);
+			// So is its ChangeCipherSpec after the client's Finished.
+			probe.Ssl3Start(0x00, 0x2F, SBSSLClient.TSSL3State.st3FinishedSent);
+			probe.Ssl3Record(SBSSLCommon.TSSL3ContentType.ctChangeCipherSpec, new byte[] { 1 });
+			Assert.Empty(probe.Errors);
+			Assert.Equal(SBSSLClient.TSSL3State.st3ServerChangeCipherSpecReceived, probe.Ssl3State);
+
+			// Application data once the connection is open: AES-CBC over the data, its MAC and the padding.
+			byte[] key = new byte[16], iv = new byte[16], macKey = new byte[20];
+			RandomNumberGenerator.Fill(key);
+			RandomNumberGenerator.Fill(iv);
+			RandomNumberGenerator.Fill(macKey);
+			probe.Ssl3Open(key, iv, macKey);
+			byte[] data = System.Text.Encoding.ASCII.GetBytes("hello");
+			byte[] plain = new byte[32];
+			data.CopyTo(plain, 0);
+			probe.Ssl3ServerMac(data, SBSSLCommon.TSSL3ContentType.ctApplicationData).CopyTo(plain, 5);
+			plain[31] = 6;
+			byte[] record;
+			using (Aes aes = Aes.Create())
+			{
+				aes.Key = key;
+				record = aes.EncryptCbc(plain, iv, PaddingMode.None);
+			}
+			probe.Ssl3Record(SBSSLCommon.TSSL3ContentType.ctApplicationData, record);
+			Assert.Empty(probe.Errors);
+			Assert.Equal(data, probe.Received.ToArray());
 		}
 	}
 }

@@ -579,10 +579,10 @@ public partial class TElSSLClient : TElSSLClass
 		int IVSize, HashSize;
 		bool IVCheckOK;
 		bool MACCheckOK;
-		// Records are decrypted and MAC-checked unless the connection is in the encrypted-transfer
-		// or finished-sent state with no secure handshake in progress; during a secure handshake
-		// the previous suite applies.
-		if (!((int) FSSL3State == (int)SBSSLClient.TSSL3State.st3EncryptedDataTransfer || (int) FSSL3State == (int)SBSSLClient.TSSL3State.st3FinishedSent) || FSecureHandshake)
+		// Records are decrypted and MAC-checked once the server's ChangeCipherSpec has been received
+		// (its Finished, then application data), or throughout a secure handshake, where the
+		// previous suite applies. Records before that, its ChangeCipherSpec too, are plaintext.
+		if ((int) FSSL3State == (int)SBSSLClient.TSSL3State.st3EncryptedDataTransfer || (int) FSSL3State == (int)SBSSLClient.TSSL3State.st3ServerChangeCipherSpecReceived || FSecureHandshake)
 		{
 			IVCheckOK = true;
 
