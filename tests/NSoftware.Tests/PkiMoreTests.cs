@@ -249,5 +249,42 @@ namespace NSoftware.Tests
             Assert.True(nonce.SaveToBuffer(ref buf, 1, ref size));
             Assert.Equal(new byte[] { 0xEE, 0x04, 0x02, 9, 9, 1, 2, 3 }, buf);
         }
+
+        [Fact]
+        public void PgpKeyFromCaIssuedCertificateNamesItsSubject()
+        {
+            using var caKey = RSA.Create(2048);
+            using var key = RSA.Create(2048);
+            var req = new CertificateRequest("E=alice@example.com, CN=Alice", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            using var made = req.Create(new X500DistinguishedName("E=ca@example.com, CN=Issuing CA"), X509SignatureGenerator.CreateForRSA(caKey, RSASignaturePadding.Pkcs1),
+                new DateTimeOffset(2024, 1, 1, 0, 0, 0, TimeSpan.Zero), new DateTimeOffset(2030, 1, 1, 0, 0, 0, TimeSpan.Zero), new byte[] { 0x05 });
+            var cert = new SBX509.TElX509Certificate();
+            cert.LoadFromBuffer(made.RawData);
+
+            var pgp = new SBPGPKeys.TElPGPPublicKey();
+            pgp.AssignFromX509(cert);
+            Assert.Equal(1, pgp.UserIDCount);
+            Assert.Equal("Alice <alice@example.com>", pgp.get_UserIDs(0).Name);
+        }
+
+        [Fact]
+        public void OcspRequestPassesOverAResponderThatIsNotHttp()
+        {
+            // Two OCSP locations: an LDAP one, then HTTP on a port nothing listens on. The HTTP one is tried.
+            using var caKey = RSA.Create(2048);
+            using var key = RSA.Create(2048);
+            var from = new DateTimeOffset(2024, 1, 1, 0, 0, 0, TimeSpan.Zero);
+            var caReq = new CertificateRequest("CN=Issuing CA", caKey, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            using var ca = caReq.CreateSelfSigned(from, from.AddYears(6));
+            var req = new CertificateRequest("CN=Leaf", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            req.CertificateExtensions.Add(new X509AuthorityInformationAccessExtension(new[] { "ldap://ocsp.example/", "http://127.0.0.1:1/" }, null));
+            using var leaf = req.Create(ca.SubjectName, X509SignatureGenerator.CreateForRSA(caKey, RSASignaturePadding.Pkcs1), from, from.AddYears(5), new byte[] { 0x07 });
+
+            var manager = new SBX200t.sbx200dh(null, null);
+            manager.b(new sbx200w(leaf.RawData, 0, leaf.RawData.Length));
+            manager.a(new sbx200w(ca.RawData, 0, ca.RawData.Length));
+            var error = Assert.ThrowsAny<Exception>(() => manager.m());
+            Assert.Contains("http://127.0.0.1:1/", error.Message);
+        }
     }
 }
