@@ -130,6 +130,23 @@ namespace NSoftware.Tests
 			Assert.Contains("File not found: abc.", e.Message);
 		}
 
+		sealed class DriveFile : SBGoogleDriveDataStorage.TElGoogleDriveFile
+		{
+			public DriveFile() : base(null) { }
+			public void LoadText(string Json) => Load((SBJSON.TElJsonObject)SBJSON.TElJsonEntity.Read(Json), false);
+		}
+
+		[Fact]
+		public void GoogleDrive_FileSizeIsContentLengthNotQuotaUsed()
+		{
+			// a file with kept revisions uses more quota than its content length
+			var f = new DriveFile();
+			f.LoadText("{\"kind\":\"drive#file\",\"id\":\"abc\",\"name\":\"a.txt\",\"size\":1234,\"quotaBytesUsed\":5678}");
+			Assert.Equal(1234, f.FileSize);
+			Assert.Equal(5678, f.QuotaBytesUsed);
+			Assert.Equal(1234, f.Size);
+		}
+
 		[Fact]
 		public void Box_ServerErrorReadsErrorObject()
 		{

@@ -968,13 +968,14 @@ namespace SBGoogleDriveDataStorage
 		}
 
 		/// <summary>
-		/// Size returns QuotaBytesUsed, not FileSize; both come from separate keys in the reply.
+		/// Size returns FileSize, the content length; QuotaBytesUsed comes from a separate key in
+		/// the reply.
 		/// </summary>
 		public long Size
 		{
 			get
 			{
-				return FQuotaBytesUsed;
+				return FFileSize;
 			}
 		}
 		public override TElGoogleDriveDataStorageObject.MetaClass GetMetaClass()
