@@ -609,17 +609,19 @@ namespace SBWinAzureDataStorage
                     int SlashPos;
 
                     // Parses a header of the form "bytes First-Last/Total". "bytes 100-149/1000"
-                    // yields First 100 and Last 149, so Read becomes 50. The parse relies on the
-                    // first '-' separating First from Last. StrToIntDef is used here, so the
-                    // bounds are read as int values, not long ones.
+                    // yields First 100 and Last 149, so Read becomes 50. The unit before the
+                    // space is skipped; the parse then relies on the first '-' separating First
+                    // from Last. The bounds are read as long values.
+                    SlashPos = SBStrUtils.__Global.StringIndexOf(Value, ' ');
+                    Value = SBStrUtils.__Global.StringSubstring(Value, SlashPos + 1);
                     SlashPos = SBStrUtils.__Global.StringIndexOf(Value, '-');
                     s = SBStrUtils.__Global.StringSubstring(Value, 0, SlashPos - 0);
-                    First = SBStrUtils.__Global.StrToIntDef(s, -1);
+                    First = SBStrUtils.__Global.StrToInt64Def(s, -1);
                     Value = SBStrUtils.__Global.StringSubstring(Value, SlashPos + 1, Value.Length - SlashPos);
 
                     SlashPos = SBStrUtils.__Global.StringIndexOf(Value, '/');
                     s = SBStrUtils.__Global.StringSubstring(Value, 0, SlashPos - 0);
-                    Last = SBStrUtils.__Global.StrToIntDef(s, -1);
+                    Last = SBStrUtils.__Global.StrToInt64Def(s, -1);
                     Value = SBStrUtils.__Global.StringSubstring(Value, SlashPos + 1, Value.Length - SlashPos);
 
                     // This overrides the Stream.Length value assigned earlier. A ranged (206)
