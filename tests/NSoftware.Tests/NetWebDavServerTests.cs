@@ -359,6 +359,49 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void AclSavedToXmlKeepsEachAce()
+		{
+			SBXMLCore.TElXMLDOMDocument Doc = new SBXMLCore.TElXMLDOMDocument();
+			Doc.LoadFromStream(new MemoryStream(Encoding.UTF8.GetBytes("<?xml version=\"1.0\"?><D:acl xmlns:D=\"DAV:\"><D:ace><D:principal><D:href>/p/alice</D:href></D:principal>" +
+				"<D:grant><D:privilege><D:write/></D:privilege></D:grant></D:ace><D:ace><D:principal><D:all/></D:principal>" +
+				"<D:deny><D:privilege><D:write/></D:privilege></D:deny></D:ace></D:acl>")));
+			SBWebDAVCommon.TElWebDAVACL Acl = new SBWebDAVCommon.TElWebDAVACL();
+			Acl.LoadFromXML(Doc.DocumentElement);
+			SBXMLCore.TElXMLDOMDocument Out = new SBXMLCore.TElXMLDOMDocument();
+			SBXMLCore.TElXMLDOMElement Root = Out.CreateElementNS("DAV:", "acl");
+			Out.AppendChild(Root);
+			Acl.SaveToXML(Root);
+			// read back, the saved ACL gives the same entries
+			SBWebDAVCommon.TElWebDAVACL Back = new SBWebDAVCommon.TElWebDAVACL();
+			Back.LoadFromXML(Root);
+			Assert.Equal(2, Back.Count);
+			Assert.Equal(SBWebDAVCommon.TSBPrincipalType.wptHref, Back[0].PrincipalType);
+			Assert.Equal("/p/alice", Back[0].Value);
+			Assert.Equal(Acl[0].Grant, Back[0].Grant);
+			Assert.NotEqual(0, Back[0].Grant);
+			Assert.Equal(SBWebDAVCommon.TSBPrincipalType.wptAll, Back[1].PrincipalType);
+			Assert.Equal(Acl[1].Deny, Back[1].Deny);
+			Assert.NotEqual(0, Back[1].Deny);
+		}
+
+		[Fact]
+		public void MemoryPrincipalBackendRefusesATakenDisplayNameWithoutAddingAnything()
+		{
+			SBWebDAVServer.TElWebDAVPrincipalMemoryBackend Backend = new SBWebDAVServer.TElWebDAVPrincipalMemoryBackend();
+			SBWebDAVServer.TElWebDAVInMemoryPrincipal Alice = new SBWebDAVServer.TElWebDAVInMemoryPrincipal { Username = "alice", DisplayName = "Sam" };
+			SBWebDAVServer.TElWebDAVInMemoryPrincipal Bob = new SBWebDAVServer.TElWebDAVInMemoryPrincipal { Username = "bob", DisplayName = "Sam" };
+			Assert.Equal(0, Backend.AddPrincipal(Alice));
+			Assert.Equal(-1, Backend.AddPrincipal(Bob));
+			Assert.False(Backend.PrincipalExists("/users/bob/"));
+			Assert.Equal(0, Bob.AddressBookHomeSet.Count);
+			Assert.False(Backend.RemovePrincipal("/users/bob/"));
+			Assert.Same(Alice, Backend.FindPrincipalByName("Sam"));
+			SBStringList.TElStringList All = new SBStringList.TElStringList();
+			Backend.EnumPrincipals("", All);
+			Assert.Equal("/users/alice/", All.Text.Trim());
+		}
+
+		[Fact]
 		public void DiskResourceStorageReplacesAValueAndKeepsAnEqualsSignAcrossAFlush()
 		{
 			string Docs = Path.Combine(Root, "www"), Meta = Path.Combine(Root, "meta");

@@ -443,6 +443,7 @@ namespace SBWebDAVCommon
         // Each ACE produces one DAV:ace element appended in list order.
         Node = Element.OwnerDocument.CreateElementNS("DAV:", "ace");
         Element.AppendChild(Node);
+        (FList[i] as TElWebDAVACE).SaveToXML(Node);
       }
       
       if (SBDumper.__Global.Dumper != null && SBDumper.__Global.Dumper.Level != TSBDumperDetailLevel.ddlNone)

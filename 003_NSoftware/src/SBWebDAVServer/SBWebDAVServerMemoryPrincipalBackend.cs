@@ -158,8 +158,8 @@ namespace SBWebDAVServer
                 // URLConcat, calendar home "/caldav/users/alice/calendars/".
                 string URL = GetPrincipalURL(Principal);
 
-                // A duplicate URL returns -1 and leaves the principal unchanged.
-                if (FByURLMap.TryGetValue(URL, ref Value))
+                // A duplicate URL or display name returns -1 and leaves the principal unchanged.
+                if (FByURLMap.TryGetValue(URL, ref Value) || FByNameMap.ContainsKey((Principal.DisplayName == null || Principal.DisplayName.Length == 0) ? Principal.Username : Principal.DisplayName))
                 {
                     ret = -1;
                     return ret;
@@ -180,8 +180,7 @@ namespace SBWebDAVServer
                 }
 
                 FByURLMap.Add(Principal.URL, Principal);
-                // Display names must also be unique; a second principal with the same name reaches
-                // this Add after the URL index was already updated.
+                // Display names are unique too; a taken name was refused above.
                 FByNameMap.Add(Principal.DisplayName, Principal);
 
                 // Returns the list index of the new principal.
