@@ -207,13 +207,7 @@ namespace SBDCServer
 			Request = BeginProcess(InStream, InEncoding);
 			try
 			{
-				// BeginProcess has already raised OnParametersReceived when parameters were
-				// present, so handlers attached here see the event twice.
-				if ((FOnParametersReceived != null) && Request.Parameters.Count > 0)
-				{
-					FOnParametersReceived(this, Request.Parameters);
-				}
-
+				// BeginProcess has already raised OnParametersReceived when parameters were present.
 				EndProcess(Request, OutStream, OutEncoding);
 			}
 			finally
