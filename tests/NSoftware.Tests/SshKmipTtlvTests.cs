@@ -84,5 +84,23 @@ namespace NSoftware.Tests
 			back[0].ValueAsInteger = (int)TKMIPCredentialType.ctDevice;
 			Assert.Throws<EElKMIPError>(() => new SBKMIPCommon.TElKMIPPasswordCredential().LoadFromNode(back));
 		}
+
+		[Fact]
+		public void RequestWithSeveralAttestationTypesLoadsBack()
+		{
+			SBKMIPMessage.TElKMIPRequestMessage msg = new SBKMIPMessage.TElKMIPRequestMessage(1, 2);
+			msg.AddAttestationType(1);
+			msg.AddAttestationType(3);
+			((SBKMIPOperations.TElKMIPGetRequest)msg[msg.AddBatchItem(SBKMIPConstants.__Global.SB_KMIP_OPERATION_GET)]).UniqueIdentifier = "key-1";
+			TElKMIPNode node = new TElKMIPNode();
+			msg.SaveToNode(node);
+
+			SBKMIPMessage.TElKMIPRequestMessage back = new SBKMIPMessage.TElKMIPRequestMessage();
+			back.LoadFromNode(node, false);
+			Assert.Equal(2, back.AttestationTypeCount);
+			Assert.Equal(3, ((SBKMIPMessage.TElKMIPMessage)back)[1]);
+			back.LoadFromNode(node, true);
+			Assert.Equal(1, back.LoadResult);
+		}
 	}
 }

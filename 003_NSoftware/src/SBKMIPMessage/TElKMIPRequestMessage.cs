@@ -159,8 +159,7 @@ namespace SBKMIPMessage
 			{
 				ANode[HeaderIndex].AddChildNode(new TElKMIPNode(SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_ATTESTATION_CAPABLE_INDICATOR, FAttestationCapableIndicator));
 			}
-			// Each attestation type is written as its own header child, so loading more than one
-			// of them hits the duplicate-field check in LoadFromNode.
+			// Each attestation type is written as its own header child; the field may repeat.
 			int __ForEndVar1 = ((FAttestationTypes.Count - 1));
 			for (I = 0; I <= __ForEndVar1; I++)
 			{
@@ -232,7 +231,6 @@ namespace SBKMIPMessage
 			int AuthenticationChildCount = 0;
 			int CredentialChildCount = 0;
 			int ProtocolVersionNodesCount = 0;
-			int AttestationTypeNodesCount = 0;
 			int AttestationType = 0;
 			int CredentialNodesCount = 0;
 			int BatchErrorContinuationNodesCount = 0;
@@ -342,11 +340,6 @@ namespace SBKMIPMessage
 										{
 											if (SBUtils.__Global.CompareContent(RequestHeader[I].TagName, SBKMIPEncodingCommon.__Global.SB_KMIP_TAG_ATTESTATION_TYPE))
 											{
-												AttestationTypeNodesCount = AttestationTypeNodesCount + 1;
-												if (AttestationTypeNodesCount > 1)
-												{
-													SBKMIPCommon.__Global.ParsingError(3, "Message contains duplicate fields", LiberalMode, ref FLoadResult, ref FLoadErrorMessage);
-												}
 												// The value is added before the range check, so an
 												// unknown type stays in the list even when the check
 												// fails.
