@@ -74,7 +74,8 @@ namespace SBMIME {
                 { object tempRefParam3 = St; SBUtils.__Global.FreeAndNil(ref tempRefParam3); St = (System.Text.StringBuilder)tempRefParam3; }
             }
             // The scan left of '@' prepends characters until an unquoted, unbracketed '<'. Quote
-            // marks are kept, and parentheses are kept only inside quotes.
+            // marks are kept, and parentheses are kept only inside quotes. Going leftward, ')'
+            // opens a comment and '(' closes it.
             St = new System.Text.StringBuilder();
             try {
                 i = Pos - 1;
@@ -92,14 +93,14 @@ namespace SBMIME {
                         break;
                     case '(':
                         if (!q) {
-                            qq = true;
+                            qq = false;
                         } else {
                             AAddress = SBStrUtils.__Global.StringInsert(AAddress, 0, "(");
                         }
                         break;
                     case ')':
                         if (!q) {
-                            qq = false;
+                            qq = true;
                         } else {
                             AAddress = SBStrUtils.__Global.StringInsert(AAddress, 0, ")");
                         }
