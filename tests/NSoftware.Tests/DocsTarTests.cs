@@ -8,7 +8,7 @@ namespace NSoftware.Tests
 {
     /// <summary>
     /// TAR header classes read a ustar header written by System.Formats.Tar and
-    /// compute the same checksum the writer stored.
+    /// compute the same checksum the writer stored; the low-level reader reports a cut archive.
     /// </summary>
     public class DocsTarTests
     {
@@ -82,6 +82,27 @@ namespace NSoftware.Tests
             Assert.Equal("0002644", SBTarUtils.__Global.Dec2Oct(attrs.Mode, 7));
             attrs.OtherRead = false;
             Assert.Equal(Convert.ToUInt32("2640", 8), attrs.Mode);
+        }
+
+        [Fact]
+        public void ArchiveCutInsideAHeaderIsReportedAsCorrupt()
+        {
+            var ms = new MemoryStream();
+            using (var w = new TarWriter(ms, TarEntryFormat.Ustar, leaveOpen: true))
+            {
+                foreach (var name in new[] { "a.txt", "b.txt" })
+                {
+                    var e = new UstarTarEntry(TarEntryType.RegularFile, name);
+                    e.DataStream = new MemoryStream(Encoding.ASCII.GetBytes("data of " + name));
+                    w.WriteEntry(e);
+                }
+            }
+            byte[] whole = ms.ToArray();
+            Assert.Equal(2, new SBTar.TElTarReaderLow(new MemoryStream(whole)).FilesCount);
+
+            // The first entry (header and one data block) is whole; the second header stops after 200 bytes.
+            byte[] cut = whole[..(1024 + 200)];
+            Assert.ThrowsAny<SBBaseClasses.ESecureBlackboxError>(() => new SBTar.TElTarReaderLow(new MemoryStream(cut)));
         }
     }
 }

@@ -268,7 +268,7 @@ namespace SBTar
 		}
 
 		/// <summary>
-		/// Appends entries until ReadNextItem returns 0 or -1, then drops that last slot.
+		/// Appends entries until ReadNextItem returns 0 or -1; -1 throws, 0 drops that last slot.
 		/// </summary>
 		public void LoadLibrary()
 		{
@@ -286,13 +286,13 @@ namespace SBTar
 				FTarContent[((FTarContent != null) ? (FTarContent.Length) : 0) - 1].FilePos = ReadNextItem(ref FTarContent[((FTarContent != null) ? (FTarContent.Length) : 0) - 1], true);
 			}
 
-			content = FTarContent;
-			SBUtils.__Global.SetLength(ref content, ((FTarContent != null) ? (FTarContent.Length) : 0) - 1);
-			FTarContent = (TElTarEntryLow[])content;
-			// A -1 left in the last kept entry means a truncated header.
+			// A -1 in the last slot, instead of the 0 of the end blocks, means a truncated header.
 			if (((FTarContent != null) ? (FTarContent.Length) : 0) > 0 && FTarContent[((FTarContent != null) ? (FTarContent.Length) : 0) - 1].FilePos == -1) {
 				throw new EElTarErrorLow(string.Format("Corrupted data", ""));
 			}
+			content = FTarContent;
+			SBUtils.__Global.SetLength(ref content, ((FTarContent != null) ? (FTarContent.Length) : 0) - 1);
+			FTarContent = (TElTarEntryLow[])content;
 		}
 
 		[System.Runtime.CompilerServices.IndexerName("Files")]
