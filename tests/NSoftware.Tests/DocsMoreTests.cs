@@ -5,7 +5,8 @@ using Xunit;
 namespace NSoftware.Tests
 {
     /// <summary>
-    /// Charset conversion (table charsets decoded and encoded through the converter).
+    /// Charset conversion (table charsets decoded and encoded through the converter) and an XPath
+    /// primary expression of blanks.
     /// </summary>
     public class DocsMoreTests
     {
@@ -32,6 +33,14 @@ namespace NSoftware.Tests
             string ascii = Decode("us-ascii", new byte[] { 0x41, 0xE9 });
             Assert.StartsWith("A", ascii);
             Assert.DoesNotContain("\u00e9", ascii);
+        }
+
+        [Fact]
+        public void XPathPrimaryExpressionOfOnlyBlanksIsNoExpression()
+        {
+            // Loading a document sets up the XML character tables the parser relies on.
+            new SBXMLCore.TElXMLDOMDocument().LoadFromStream(new System.IO.MemoryStream(Encoding.ASCII.GetBytes("<r/>")));
+            Assert.Null(SBXMLPath.TElPrimaryExprNode.CreateNode(" \t ", new SBXMLPath.TElXPath()));
         }
     }
 }

@@ -574,13 +574,12 @@ namespace SBXMLPath
 		public static TElXPathNode CreateNode(string sQuery, TElXPath XPath)
 		{			
 			TElXPathNode tmpResult = null;
-			// Checked before trimming, so a query of only spaces passes this test and reaches the
-			// indexing below.
+			// Checked after trimming, so a query of only spaces is empty too.
+			sQuery = TElXPathNode.CutSpaceHead(TElXPathNode.CutSpaceTail(sQuery));
 			if (__Global.ElLength(sQuery) == 0)
 			{
 				return tmpResult;
 			}
-			sQuery = TElXPathNode.CutSpaceHead(TElXPathNode.CutSpaceTail(sQuery));
 			// Tried in this order: variable reference, parenthesised expression, literal, number,
 			// then function call. The first that parses wins, so a quoted string is never tried as
 			// a function call.
