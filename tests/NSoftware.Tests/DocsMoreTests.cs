@@ -5,8 +5,8 @@ using Xunit;
 namespace NSoftware.Tests
 {
     /// <summary>
-    /// Charset conversion (table charsets decoded and encoded through the converter) and an XPath
-    /// primary expression of blanks.
+    /// Charset conversion (table charsets decoded and encoded through the converter), an XPath
+    /// primary expression of blanks, and the validUntil date of a SAML affiliation descriptor.
     /// </summary>
     public class DocsMoreTests
     {
@@ -41,6 +41,22 @@ namespace NSoftware.Tests
             // Loading a document sets up the XML character tables the parser relies on.
             new SBXMLCore.TElXMLDOMDocument().LoadFromStream(new System.IO.MemoryStream(Encoding.ASCII.GetBytes("<r/>")));
             Assert.Null(SBXMLPath.TElPrimaryExprNode.CreateNode(" \t ", new SBXMLPath.TElXPath()));
+        }
+
+        [Fact]
+        public void AffiliationDescriptorValidUntilReadsBackAsTheSameDate()
+        {
+            var aff = new SBXMLSAMLMetadata.TElSAMLAffiliationDescriptorElement();
+            aff.AffiliationOwnerID = "https://owner.test";
+            aff.AffiliateMembers.Add("https://member.test");
+            aff.ValidUntil = new DateTime(2030, 1, 2, 3, 4, 5);
+            var doc = new SBXMLCore.TElXMLDOMDocument();
+            doc.AppendChild(aff.SaveToXML(doc));
+            Assert.Equal("2030-01-02T03:04:05Z", doc.DocumentElement.GetAttribute("validUntil"));
+
+            var back = new SBXMLSAMLMetadata.TElSAMLAffiliationDescriptorElement();
+            back.LoadFromXML(doc.DocumentElement);
+            Assert.Equal(aff.ValidUntil, back.ValidUntil);
         }
     }
 }

@@ -303,7 +303,7 @@ namespace SBXMLSAMLMetadata
 			// appears.
 			if (!SBUtils.__Global.DateTimeEquals(FValidUntil, SBUtils.__Global.EmptyDateTime()))
 			{
-				result.SetAttribute("validUntil", SBUtils.__Global.DateTimeToString(FValidUntil));
+				result.SetAttribute("validUntil", SBXMLSAMLCore.__Global.DateTimeToString(FValidUntil));
 			}
 			else
 			{
