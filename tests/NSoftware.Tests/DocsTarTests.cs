@@ -103,6 +103,8 @@ namespace NSoftware.Tests
             // The first entry (header and one data block) is whole; the second header stops after 200 bytes.
             byte[] cut = whole[..(1024 + 200)];
             Assert.ThrowsAny<SBBaseClasses.ESecureBlackboxError>(() => new SBTar.TElTarReaderLow(new MemoryStream(cut)));
+            // Ending where the second header would start, with no end blocks, is not a cut header.
+            Assert.Equal(1, new SBTar.TElTarReaderLow(new MemoryStream(whole[..1024])).FilesCount);
         }
     }
 }

@@ -125,6 +125,8 @@ namespace SBTar
 			header = null;
 			SBUtils.__Global.SetLength(ref header, 257);
 			bytesRead = FTarStream.Read(header, 0, 257);
+			// A stream that ends where a header would start ends the archive, as the end blocks do.
+			if (bytesRead == 0) return 0;
 			if (bytesRead != 257) return result;
 			__Global.ByteToBaseHeader(header, ref Item.Base);
 			probe = null;
