@@ -101,6 +101,17 @@ namespace NSoftware.Tests
 			Assert.Equal(3, ((SBKMIPMessage.TElKMIPMessage)back)[1]);
 			back.LoadFromNode(node, true);
 			Assert.Equal(1, back.LoadResult);
+
+			// The response header takes repeated attestation types the same way.
+			SBKMIPMessage.TElKMIPResponseMessage resp = new SBKMIPMessage.TElKMIPResponseMessage(1, 2, new DateTime(2030, 1, 2));
+			resp.AddAttestationType(1);
+			resp.AddAttestationType(3);
+			resp[resp.AddBatchItem(SBKMIPConstants.__Global.SB_KMIP_OPERATION_GET, 1)].ResultReason = 1;
+			node = new TElKMIPNode();
+			resp.SaveToNode(node);
+			SBKMIPMessage.TElKMIPResponseMessage respBack = new SBKMIPMessage.TElKMIPResponseMessage();
+			respBack.LoadFromNode(node, false);
+			Assert.Equal(2, respBack.AttestationTypeCount);
 		}
 	}
 }

@@ -237,7 +237,6 @@ namespace SBKMIPMessage
       bool ProtocolVerionFound = false;
       bool TimeStampFound = false;
       bool NonceFound = false;
-      bool AttestationTypeFound = false;
       bool BatchCountFound = false;
 
 
@@ -337,14 +336,6 @@ namespace SBKMIPMessage
               else if (SBUtils.Unit.CompareContent(RespHeaderNode[J].TagName,
                 SB_KMIP_TAG_ATTESTATION_TYPE))
               {
-                // AttestationTypeFound makes any second attestation type count as a duplicate
-                // field, even though each one is still added.
-                if (AttestationTypeFound)
-                  SBKMIPCommon.Unit.ParsingError(SB_KMIP_LOAD_RESULT_PARSING_STOPPED,
-                    "Message contains duplicate fields", LiberalMode, 
-                    ref FLoadResult, ref FLoadErrorMessage);
-                else
-                  AttestationTypeFound = true;
                 Attestation = RespHeaderNode[J].ValueAsInteger;
                 // The value is added before its range is checked, so unknown types are kept in the
                 // list.
