@@ -264,7 +264,7 @@ namespace SBXMLSAMLMetadata
 			/* Fill attributes */
 			if (!SBUtils.__Global.DateTimeEquals(FValidUntil, SBUtils.__Global.EmptyDateTime()))
 			{
-				Result.SetAttribute("validUntil", SBUtils.__Global.DateTimeToString(FValidUntil));
+				Result.SetAttribute("validUntil", SBXMLSAMLCore.__Global.DateTimeToString(FValidUntil));
 			}
 			else if ((FCacheDuration) != null && (FCacheDuration).Length > 0)
 			{
@@ -720,7 +720,7 @@ namespace SBXMLSAMLMetadata
 			// As in the entities descriptor, a set validUntil suppresses cacheDuration on output.
 			if (!SBUtils.__Global.DateTimeEquals(FValidUntil, SBUtils.__Global.EmptyDateTime()))
 			{
-				Result.SetAttribute("validUntil", SBUtils.__Global.DateTimeToString(FValidUntil));
+				Result.SetAttribute("validUntil", SBXMLSAMLCore.__Global.DateTimeToString(FValidUntil));
 			}
 			else if ((FCacheDuration) != null && (FCacheDuration).Length > 0)
 			{

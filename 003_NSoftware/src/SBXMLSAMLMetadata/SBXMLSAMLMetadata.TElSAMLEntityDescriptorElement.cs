@@ -360,7 +360,7 @@ namespace SBXMLSAMLMetadata {
             // validUntil is written whenever it is set, and cacheDuration only when validUntil is
             // empty. When both are set, only validUntil is written.
             if (!SBUtils.__Global.DateTimeEquals(FValidUntil, SBUtils.__Global.EmptyDateTime())) {
-                R.SetAttribute("validUntil", SBUtils.__Global.DateTimeToString(FValidUntil));
+                R.SetAttribute("validUntil", SBXMLSAMLCore.__Global.DateTimeToString(FValidUntil));
             }
             else if (FCacheDuration != null && FCacheDuration.Length > 0) {
                 R.SetAttribute("cacheDuration", FCacheDuration);
