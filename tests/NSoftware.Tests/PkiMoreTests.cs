@@ -265,6 +265,12 @@ namespace NSoftware.Tests
             pgp.AssignFromX509(cert);
             Assert.Equal(1, pgp.UserIDCount);
             Assert.Equal("Alice <alice@example.com>", pgp.get_UserIDs(0).Name);
+
+            // With the private key loaded, the secret key takes the RSA key through the same algorithm id.
+            Assert.Equal(0, cert.LoadKeyFromBufferPKCS8(key.ExportPkcs8PrivateKey(), ""));
+            var secret = new SBPGPKeys.TElPGPSecretKey();
+            secret.AssignFromX509(cert);
+            Assert.Equal(pgp.KeyID(), secret.KeyID());
         }
 
         [Fact]

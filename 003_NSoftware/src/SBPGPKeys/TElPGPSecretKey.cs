@@ -968,7 +968,7 @@ namespace SBPGPKeys
 					SBUtils.__Global.SetLength(ref Buff1, DSize);
 					Certificate.SaveKeyToBuffer(ref Buff1, ref DSize);
 					SBUtils.__Global.SetLength(ref Buff1, DSize);
-					switch(Certificate.PublicKeyAlgorithm)
+					switch(SBX509.__Global.CertAlgorithmId(Certificate.PublicKeyAlgorithm))
 					{
 						case 0:
 						case 1:
