@@ -570,9 +570,9 @@ FEmailAddresses = (TElStringList)tmpVar;
 
 		/// <summary>
 		/// Lookup public key size range.
-		/// To specify a lower limit, assign a minimum size value to this property and set KeySizeLookupOption to klMinimum. 
-		/// To specify a high limit, set KeySizeLookupOption to klMaximum and assign the maximum allowed size to this property. 
-		/// To specify a range, set KeySizeLookupOption to klRange and assign minimum allowed key size to this property and
+		/// To specify a lower limit, assign a minimum size value to this property and set KeySizeLookupOption to ksloGreater. 
+		/// To specify a high limit, set KeySizeLookupOption to ksloSmaller and assign the maximum allowed size to PublicKeySizeMax. 
+		/// To specify a range, set KeySizeLookupOption to ksloBetween and assign minimum allowed key size to this property and
 		/// PublicKeySizeMax to maximum allowed key size.
 		/// </summary>
 		public int PublicKeySizeMin
