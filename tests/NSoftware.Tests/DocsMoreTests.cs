@@ -6,7 +6,8 @@ namespace NSoftware.Tests
 {
     /// <summary>
     /// Charset conversion (table charsets decoded and encoded through the converter), an XPath
-    /// primary expression of blanks, and the validUntil date of a SAML affiliation descriptor.
+    /// primary expression of blanks, and SAML metadata descriptors written
+    /// and read back.
     /// </summary>
     public class DocsMoreTests
     {
@@ -57,6 +58,45 @@ namespace NSoftware.Tests
             var back = new SBXMLSAMLMetadata.TElSAMLAffiliationDescriptorElement();
             back.LoadFromXML(doc.DocumentElement);
             Assert.Equal(aff.ValidUntil, back.ValidUntil);
+        }
+
+        private static SBXMLCore.TElXMLDOMElement SaveAlone(SBXMLSAMLCore.TElSAMLElement e)
+        {
+            var doc = new SBXMLCore.TElXMLDOMDocument();
+            doc.AppendChild(e.SaveToXML(doc));
+            return doc.DocumentElement;
+        }
+
+        private static T Endpoint<T>(string location) where T : SBXMLSAMLMetadata.TElSAMLEndpointType, new()
+        {
+            var e = new T();
+            e.Binding = "urn:oasis:names:tc:SAML:2.0:bindings:SOAP";
+            e.Location = location;
+            return e;
+        }
+
+        [Fact]
+        public void MetadataDescriptorsWriteTheirServicesInSchemaOrderUnderTheirOwnNames()
+        {
+            // IDPSSODescriptorType: SingleSignOnService, NameIDMappingService, AssertionIDRequestService.
+            var idp = new SBXMLSAMLMetadata.TElSAMLIDPSSODescriptorElement();
+            idp.ProtocolSupportEnumeration.Add("urn:oasis:names:tc:SAML:2.0:protocol");
+            idp.SingleSignOnServices.Add(Endpoint<SBXMLSAMLMetadata.TElSAMLSingleSignOnServiceElement>("https://idp.test/sso"));
+            idp.AssertionIDRequestServices.Add(Endpoint<SBXMLSAMLMetadata.TElSAMLAssertionIDRequestServiceElement>("https://idp.test/aid"));
+            idp.NameIDMappingServices.Add(Endpoint<SBXMLSAMLMetadata.TElSAMLNameIDMappingServiceElement>("https://idp.test/map"));
+            var names = new System.Collections.Generic.List<string>();
+            for (var n = SaveAlone(idp).FirstChild; n != null; n = n.NextSibling)
+                names.Add(n.LocalName);
+            Assert.Equal(new[] { "SingleSignOnService", "NameIDMappingService", "AssertionIDRequestService" }, names);
+
+            var pdp = new SBXMLSAMLMetadata.TElSAMLPDPDescriptorElement();
+            pdp.ProtocolSupportEnumeration.Add("urn:oasis:names:tc:SAML:2.0:protocol");
+            pdp.AuthzServices.Add(Endpoint<SBXMLSAMLMetadata.TElSAMLAuthzServiceElement>("https://pdp.test/authz"));
+            var saved = SaveAlone(pdp);
+            Assert.Equal("AuthzService", saved.FirstChild.LocalName);
+            var back = new SBXMLSAMLMetadata.TElSAMLPDPDescriptorElement();
+            back.LoadFromXML(saved);
+            Assert.Equal("https://pdp.test/authz", ((SBXMLSAMLMetadata.TElSAMLEndpointType)back.AuthzServices[0]).Location);
         }
     }
 }

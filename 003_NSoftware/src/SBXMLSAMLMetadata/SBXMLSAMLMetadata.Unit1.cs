@@ -464,8 +464,8 @@ namespace SBXMLSAMLMetadata
             // therefore throws instead of returning a partial element.
             if (FSingleSignOnServices.Count < 1)
                 throw new SBXMLSAMLCore.EElSAMLError(725009, "Invalid XML element.");
-            // Children are written in a fixed order: sign-on services, assertion ID request
-            // services, name ID mapping services, profiles, then attributes. On load the children
+            // Children are written in the schema order: sign-on services, name ID mapping
+            // services, assertion ID request services, profiles, then attributes. On load the children
             // are looked up by name, so their order in the input does not matter.
             for (I = 0; I <= FSingleSignOnServices.Count - 1; I++)
             {
@@ -473,15 +473,15 @@ namespace SBXMLSAMLMetadata
                 Result.AppendChild(E);
             }
 
-            for (I = 0; I <= FAssertionIDRequestServices.Count - 1; I++)
-            {
-                E = (FAssertionIDRequestServices[I]as SBXMLSAMLCore.TElSAMLElement).SaveToXML(Document);
-                Result.AppendChild(E);
-            }
-
             for (I = 0; I <= FNameIDMappingServices.Count - 1; I++)
             {
                 E = (FNameIDMappingServices[I]as SBXMLSAMLCore.TElSAMLElement).SaveToXML(Document);
+                Result.AppendChild(E);
+            }
+
+            for (I = 0; I <= FAssertionIDRequestServices.Count - 1; I++)
+            {
+                E = (FAssertionIDRequestServices[I]as SBXMLSAMLCore.TElSAMLElement).SaveToXML(Document);
                 Result.AppendChild(E);
             }
 

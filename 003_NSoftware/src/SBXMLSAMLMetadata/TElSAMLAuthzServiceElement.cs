@@ -5,12 +5,13 @@
 namespace SBXMLSAMLMetadata
 {
 	/// <summary>
-	/// Unlike its siblings, this constructor sets no element name and keeps the base default.
+	/// Endpoint written as an AuthzService element.
 	/// </summary>
 	public class TElSAMLAuthzServiceElement : TElSAMLEndpointType
 	{
 		public TElSAMLAuthzServiceElement() : base()
 		{
+			FElementName = "AuthzService";
 		}
 	}
 }
