@@ -6,8 +6,8 @@ namespace NSoftware.Tests
 {
     /// <summary>
     /// Charset conversion (table charsets decoded and encoded through the converter), an XPath
-    /// primary expression of blanks, and SAML metadata descriptors written
-    /// and read back.
+    /// primary expression of blanks, SAML metadata descriptors written and read back, and OTP
+    /// users saved and loaded.
     /// </summary>
     public class DocsMoreTests
     {
@@ -97,6 +97,31 @@ namespace NSoftware.Tests
             var back = new SBXMLSAMLMetadata.TElSAMLPDPDescriptorElement();
             back.LoadFromXML(saved);
             Assert.Equal("https://pdp.test/authz", ((SBXMLSAMLMetadata.TElSAMLEndpointType)back.AuthzServices[0]).Location);
+        }
+
+        [Fact]
+        public void OtpUserKeySecretReadsBackByteForByte()
+        {
+            // A 20-byte secret holding a carriage return and a zero byte, as a random key may.
+            var key = new byte[20];
+            for (int i = 0; i < key.Length; i++) key[i] = (byte)(i * 13);
+            var hotp = new SBOTPServer.TElHOTPUser { UserID = "alice", KeySecret = key, PasswordLen = 6 };
+            var totp = new SBOTPServer.TElTOTPUser { UserID = "bob", KeySecret = key, PasswordLen = 8 };
+            foreach (var (user, back) in new (SBOTPServer.TElOTPUser, SBOTPServer.TElOTPUser)[] { (hotp, new SBOTPServer.TElHOTPUser()), (totp, new SBOTPServer.TElTOTPUser()) })
+            {
+                var ms = new System.IO.MemoryStream();
+                user.SaveToStream(ms);
+                ms.Position = 0;
+                back.LoadFromStream(ms);
+                Assert.Equal(key, back.KeySecret);
+                Assert.Equal(user.PasswordLen, back.PasswordLen);
+            }
+
+            // A file written before, with the secret as raw text, still loads.
+            var xml = "<?xml version=\"1.0\" encoding=\"utf-8\"?><USER Type=\"HOTPUser\"><UserID>alice</UserID><KeySecret>12345678901234567890</KeySecret><PasswordLen>6</PasswordLen><Counter>3</Counter></USER>";
+            var old = new SBOTPServer.TElHOTPUser();
+            old.LoadFromStream(new System.IO.MemoryStream(Encoding.UTF8.GetBytes(xml)));
+            Assert.Equal(Encoding.ASCII.GetBytes("12345678901234567890"), old.KeySecret);
         }
     }
 }

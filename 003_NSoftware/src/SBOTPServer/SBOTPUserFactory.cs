@@ -55,7 +55,7 @@ public class TElHOTPUser : SBOTPServer.TElOTPUser {
             // Child names are compared after upper-casing, so "userid" and "UserID" both match.
             // When a name repeats, the last one read wins.
             if (SBStrUtils.__Global.StringEquals(SBStrUtils.__Global.StringToUpper(TmpNode.NodeName), "USERID")) FUserID = ((TElXMLDOMElement) TmpNode).TextContent;
-            if (SBStrUtils.__Global.StringEquals(SBStrUtils.__Global.StringToUpper(TmpNode.NodeName), "KEYSECRET")) FKeySecret = SBUtils.__Global.BytesOfString(((TElXMLDOMElement) TmpNode).TextContent);
+            if (SBStrUtils.__Global.StringEquals(SBStrUtils.__Global.StringToUpper(TmpNode.NodeName), "KEYSECRET")) FKeySecret = ((TElXMLDOMElement) TmpNode).GetAttribute("Encoding") == "base64" ? SBEncoding.__Global.Base64Decode(((TElXMLDOMElement) TmpNode).TextContent) : SBUtils.__Global.BytesOfString(((TElXMLDOMElement) TmpNode).TextContent);
             // An unparsable or missing PasswordLen text becomes 0 rather than raising an error.
             if (SBStrUtils.__Global.StringEquals(SBStrUtils.__Global.StringToUpper(TmpNode.NodeName), "PASSWORDLEN")) FPasswordLen = SBStrUtils.__Global.StrToIntDef(((TElXMLDOMElement) TmpNode).TextContent, (int) (0));
             // An unparsable Counter becomes -1, the same value the constructor and Clear use.
@@ -85,7 +85,8 @@ public class TElHOTPUser : SBOTPServer.TElOTPUser {
     TmpNode = Node.AppendChild(Node.OwnerDocument.CreateElement("UserID"));
     ((TElXMLDOMElement) TmpNode).TextContent = FUserID;
     TmpNode = Node.AppendChild(Node.OwnerDocument.CreateElement("KeySecret"));
-    ((TElXMLDOMElement) TmpNode).TextContent = SBUtils.__Global.StringOfBytes(FKeySecret);
+    ((TElXMLDOMElement) TmpNode).SetAttribute("Encoding", "base64");
+    ((TElXMLDOMElement) TmpNode).TextContent = SBEncoding.__Global.Base64Encode(FKeySecret);
     TmpNode = Node.AppendChild(Node.OwnerDocument.CreateElement("PasswordLen"));
     ((TElXMLDOMElement) TmpNode).TextContent = SBStrUtils.__Global.IntToStr(FPasswordLen);
     TmpNode = Node.AppendChild(Node.OwnerDocument.CreateElement("Counter"));
@@ -223,7 +224,7 @@ public class TElTOTPUser : SBOTPServer.TElOTPUser {
           try
           {
             if (SBStrUtils.__Global.StringEquals(SBStrUtils.__Global.StringToUpper(TmpNode.NodeName), "USERID")) FUserID = ((TElXMLDOMElement) TmpNode).TextContent;
-            if (SBStrUtils.__Global.StringEquals(SBStrUtils.__Global.StringToUpper(TmpNode.NodeName), "KEYSECRET")) FKeySecret = SBUtils.__Global.BytesOfString(((TElXMLDOMElement) TmpNode).TextContent);
+            if (SBStrUtils.__Global.StringEquals(SBStrUtils.__Global.StringToUpper(TmpNode.NodeName), "KEYSECRET")) FKeySecret = ((TElXMLDOMElement) TmpNode).GetAttribute("Encoding") == "base64" ? SBEncoding.__Global.Base64Decode(((TElXMLDOMElement) TmpNode).TextContent) : SBUtils.__Global.BytesOfString(((TElXMLDOMElement) TmpNode).TextContent);
             // Unlike the HOTP loader, these fields use StrToInt with no default, so bad text
             // throws into the handler below. The field then keeps its previous value.
             if (SBStrUtils.__Global.StringEquals(SBStrUtils.__Global.StringToUpper(TmpNode.NodeName), "PASSWORDLEN")) FPasswordLen = SBStrUtils.__Global.StrToInt(((TElXMLDOMElement) TmpNode).TextContent);
@@ -250,7 +251,8 @@ public class TElTOTPUser : SBOTPServer.TElOTPUser {
     TmpNode = Node.AppendChild(Node.OwnerDocument.CreateElement("UserID"));
     ((TElXMLDOMElement) TmpNode).TextContent = FUserID;
     TmpNode = Node.AppendChild(Node.OwnerDocument.CreateElement("KeySecret"));
-    ((TElXMLDOMElement) TmpNode).TextContent = SBUtils.__Global.StringOfBytes(FKeySecret);
+    ((TElXMLDOMElement) TmpNode).SetAttribute("Encoding", "base64");
+    ((TElXMLDOMElement) TmpNode).TextContent = SBEncoding.__Global.Base64Encode(FKeySecret);
     TmpNode = Node.AppendChild(Node.OwnerDocument.CreateElement("PasswordLen"));
     ((TElXMLDOMElement) TmpNode).TextContent = SBStrUtils.__Global.IntToStr(FPasswordLen);
     TmpNode = Node.AppendChild(Node.OwnerDocument.CreateElement("TimeInterval"));

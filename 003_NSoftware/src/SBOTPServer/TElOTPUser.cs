@@ -43,7 +43,7 @@ namespace SBOTPServer
                         }
                         if (StringEquals(StringToUpper(SubNode.NodeName), "KEYSECRET"))
                         {
-                            FKeySecret = BytesOfString((SubNode as TElXMLDOMElement).TextContent);
+                            FKeySecret = (SubNode as TElXMLDOMElement).GetAttribute("Encoding") == "base64" ? SBEncoding.__Global.Base64Decode((SubNode as TElXMLDOMElement).TextContent) : BytesOfString((SubNode as TElXMLDOMElement).TextContent);
                         }
                         if (StringEquals(StringToUpper(SubNode.NodeName), "PASSWORDLEN"))
                         {
@@ -70,7 +70,8 @@ namespace SBOTPServer
             SubNode = Node.AppendChild(Node.OwnerDocument.CreateElement("UserID"));
             (SubNode as TElXMLDOMElement).TextContent = FUserID;
             SubNode = Node.AppendChild(Node.OwnerDocument.CreateElement("KeySecret"));
-            (SubNode as TElXMLDOMElement).TextContent = StringOfBytes(FKeySecret);
+            (SubNode as TElXMLDOMElement).SetAttribute("Encoding", "base64");
+            (SubNode as TElXMLDOMElement).TextContent = SBEncoding.__Global.Base64Encode(FKeySecret);
             SubNode = Node.AppendChild(Node.OwnerDocument.CreateElement("PasswordLen"));
             (SubNode as TElXMLDOMElement).TextContent = IntToStr(FPasswordLen);
 
