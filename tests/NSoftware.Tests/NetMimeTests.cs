@@ -41,6 +41,22 @@ namespace NSoftware.Tests
 			Assert.Equal("bob@example.org", back.GetAddress(1).Address);
 		}
 
+		[Fact]
+		public void MailboxGivenOnlyAsTheAliasIsWrittenAsTheAddress()
+		{
+			NewList(); // registers the charsets the converter uses
+			SBMIME.TElMailAddress entry = new SBMIME.TElMailAddress("bob@example.org", "");
+			byte[] raw = null;
+			entry.Assemble("To", ref raw, "utf-8", null);
+			Assert.Contains("<bob@example.org>", Encoding.ASCII.GetString(raw));
+			Assert.Equal("bob@example.org", entry.Address);
+
+			// Through the list the entry also reaches the header.
+			SBMIME.TElMailAddressList list = NewList();
+			list.AddAddress("bob@example.org", "");
+			Assert.Contains("bob@example.org", Assemble(list, SBMIME.TElHeaderEncoding.heAutoDetect));
+		}
+
 		[Theory]
 		[InlineData(SBMIME.TElHeaderEncoding.heBase64, "?B?")]
 		[InlineData(SBMIME.TElHeaderEncoding.heQuotedPrintable, "?Q?")]

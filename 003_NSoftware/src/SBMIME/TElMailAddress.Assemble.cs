@@ -111,8 +111,8 @@ namespace SBMIME
 
 		/// <summary>
 		/// True whenever either field holds text, so an entry carrying only a display name still
-		/// gets assembled. The alias check swaps fAddress and puts it back, so the object ends up
-		/// unchanged.
+		/// gets assembled. When only the alias holds an e-mail address, the alias and the address
+		/// are swapped, so the mailbox is written as the address.
 		/// </summary>
 		public bool IsAddress()
 		{
@@ -129,7 +129,7 @@ namespace SBMIME
 					TempStr = fAddress;
 					fAddress = fAlias;
 					result = true;
-					fAddress = TempStr;
+					fAlias = TempStr;
 				}
 				else
 				{
