@@ -430,6 +430,7 @@ public class sbx200eq : sbx200kg
 	protected string destFile;
 	protected Stream outputStream;
 	protected bool processFile;
+	protected bool armored;
 	#endregion
 	#region Private Methods
 	protected void PrepareReader()
@@ -483,6 +484,7 @@ public class sbx200eq : sbx200kg
 		// destFile is cleared here; DecryptAndVerifyFile sets it again after calling
 		// PrepareReader, so that order must be kept.
 		this.destFile = "";
+		this.armored = false;
 		self.a(0, "PGPReader.AfterPrepareReader.PGPReader", this.reader);
 	}
 	
@@ -533,6 +535,11 @@ public class sbx200eq : sbx200kg
 		}
 	}
 	
+	
+	protected void HandleArmored(object sender, string boundary, SBStringList.TElStringList headers)
+	{
+		this.armored = true;
+	}
 	
 	protected void HandleEncrypted(object sender, byte[][] keyIDs, bool isSymmetric, bool isPasswordBased)
 	{
@@ -858,9 +865,8 @@ public class sbx200eq : sbx200kg
 	
 	public bool p()
 	{
-		// Armored means any protection other than none, as reported by the reader after
-		// processing.
-		bool result = this.reader.Protection != TSBPGPProtectionType.ptNone;
+		// Set when the reader reports an ASCII armor while processing.
+		bool result = this.armored;
 		return result;
 	}
 	
@@ -1269,6 +1275,7 @@ public class sbx200eq : sbx200kg
 		this.reader.DecryptingKeys = this.decryptingKeyring;
 		this.reader.VerifyingKeys = this.verifyingKeyring;
 		this.reader.OnSignatures += this.HandleSignatures;
+		this.reader.OnArmored += this.HandleArmored;
 		this.reader.OnEncrypted += this.HandleEncrypted;
 		this.reader.OnFileExtractionStart += this.HandleFileExtractionStart;
 		this.reader.OnKeyPassphrase += this.HandleKeyPassphrase;
