@@ -282,11 +282,11 @@ public class sbx200cw : sbx200kg
 			part.SetContentID(attachment.ID, false);
 		if (!sbx200jo.y(attachment.Description))
 			part.SetContentDescription(attachment.Description, false);
-		// With no content type, the model is set to "application" through b(), but the part's own
-		// type is not set here. The subtype defaults to octet-stream when it too is empty.
+		// With no content type, the part is typed "application". The subtype defaults to
+		// octet-stream when it too is empty.
 		if (sbx200jo.y(attachment.ContentType))
 		{
-			attachment.b("application");
+			part.SetContentType("application", false);
 			if (sbx200jo.y(attachment.ContentSubtype))
 				part.SetContentSubtype("octet-stream", false);
 			else

@@ -196,5 +196,43 @@ namespace NSoftware.Tests
 			Assert.Equal("Ann", w.SendTo[0].DisplayName);
 			Assert.Equal("desk@example.test", w.Sender.Address);
 		}
+
+		/// <summary>The mail writer core with its structure step opened for the test.</summary>
+		private sealed class OpenMailWriterCore : sbx200cw
+		{
+			public OpenMailWriterCore() : base(null, null) { }
+			public SBMIME.TElMessagePart Structure()
+			{
+				var msg = new SBMIME.TElMessage(false, "");
+				SetupStructure(msg);
+				return msg.MainPart;
+			}
+		}
+
+		[Fact]
+		public void MailWriterCoreTypesAnUntypedAttachmentAsApplicationOnEveryWrite()
+		{
+			// an attachment with no content type, written alone and then beside another one, twice over
+			var core = new OpenMailWriterCore();
+			var attachment = new global::sbx200id();
+			attachment.Data = new byte[] { 1, 2, 3 };
+			core.k().Add(attachment);
+			for (int pass = 0; pass < 2; pass++)
+			{
+				SBMIME.TElMessagePart alone = core.Structure();
+				Assert.Equal("application/octet-stream", alone.ContentType + "/" + alone.ContentSubtype);
+			}
+			Assert.Equal("", attachment.ContentType);
+			var other = new global::sbx200id();
+			other.Data = new byte[] { 4 };
+			other.ContentSubtype = "pdf";
+			core.k().Add(other);
+			for (int pass = 0; pass < 2; pass++)
+			{
+				SBMIME.TElMessagePart mixed = core.Structure();
+				Assert.Equal("application/octet-stream", mixed.GetPart(0).ContentType + "/" + mixed.GetPart(0).ContentSubtype);
+				Assert.Equal("application/pdf", mixed.GetPart(1).ContentType + "/" + mixed.GetPart(1).ContentSubtype);
+			}
+		}
 	}
 }
