@@ -311,8 +311,8 @@ namespace SBOffice
             FPackage = new SBOfficePackage.TElOfficeZipPackage();
             FPackage.OnCreateTemporaryStream += HandleCreateTemporaryStream;
             FPackage.OnCloseTemporaryStream += HandleCloseTemporaryStream;
-            (FPackage as TElOfficeZipPackage).Open(Stream, OwnStream, ReadOnly);
             FOpened = true;
+            (FPackage as TElOfficeZipPackage).Open(Stream, OwnStream, ReadOnly);
             ExtractDocumentInfo();
         }
 
