@@ -32,7 +32,7 @@ namespace NSoftware.Tests
 			public void FireTLSCertValidate(string ServerHostname, string CertificateInfo, bool[] Accept) { }
 		}
 
-		private static byte[] Sign(byte[] data, bool detached)
+		private static byte[] Sign(byte[] data, bool detached, DateTime signingTime = default)
 		{
 			using RSA key = RSA.Create(2048);
 			var req = new CertificateRequest("CN=cades signer", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
@@ -46,6 +46,11 @@ namespace NSoftware.Tests
 			var sig = msg.GetSignature(msg.AddSignature());
 			sig.DigestAlgorithm = SBConstants.__Global.SB_ALGORITHM_DGST_SHA256;
 			sig.SigningOptions = sig.SigningOptions | 1 | 4; // signed attributes, content type
+			if (signingTime != default)
+			{
+				sig.SigningTime = signingTime;
+				sig.SigningOptions = sig.SigningOptions | 2; // signing time
+			}
 			sig.Sign(cert);
 			var ms = new MemoryStream();
 			msg.Save(ms);
@@ -141,6 +146,32 @@ namespace NSoftware.Tests
 			// Countersign (not adding a signature) at level T with no TimestampServer set
 			var err = Assert.Throws<nsoftware.SecureBlackbox.sbx200n>(() => signer.d(3, false));
 			Assert.Equal(1048578, err.a());
+		}
+
+		[Fact]
+		public void TimestampingAnExistingSignatureLeavesItsDigestAlgorithmAndSigningTime()
+		{
+			var signedAt = new DateTime(2024, 3, 1, 10, 0, 0);
+			using var owner = new nsoftware.SecureBlackbox.Cadessigner();
+			int digest = 0;
+			DateTime time = default;
+			owner.OnSupercoreIntercept += (sender, e) =>
+			{
+				if (e.Id == "CAdESSigner.BeforeUpdate.CMSSignature")
+				{
+					digest = ((SBCMS.TElCMSSignature)e.Obj).DigestAlgorithm;
+					time = ((SBCMS.TElCMSSignature)e.Obj).SigningTime;
+				}
+			};
+			using var signer = new nsoftware.SecureBlackbox.CAdESSigner(owner, null);
+			signer.a(Sign(Encoding.ASCII.GetBytes("content"), false, signedAt));
+			// another hash algorithm and no claimed signing time set on the component
+			signer.HashAlgorithm = "SHA512";
+			signer.TimestampServer = "virtual://";
+			// the time-stamp itself fails here (nobody answers the request)
+			Assert.ThrowsAny<Exception>(() => signer.b(1));
+			Assert.Equal(SBConstants.__Global.SB_ALGORITHM_DGST_SHA256, digest);
+			Assert.Equal(signedAt, time);
 		}
 	}
 }

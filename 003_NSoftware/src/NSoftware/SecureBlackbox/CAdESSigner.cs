@@ -513,10 +513,9 @@ public class CAdESSigner : sbx200ay
         try
         {
           SetupProcessor(sp, false);
-          // The digest algorithm, signing time and custom attributes are set again on the existing
-          // signature before the processor runs, so the current settings apply to what it adds.
-          sig.DigestAlgorithm = sbx200kj.e(hashAlgorithm);
-          sig.SigningTime = claimedSigningTime;
+          // The custom attributes are set again on the existing signature before the processor
+          // runs, so the current settings apply to what it adds. Its digest algorithm and signing
+          // time stay as they were signed.
           a(signedAttributes, sig.CustomSignedAttributes, true);
           a(unsignedAttributes, sig.CustomUnsignedAttributes, true);
 
