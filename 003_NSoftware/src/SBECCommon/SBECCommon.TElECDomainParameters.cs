@@ -480,11 +480,11 @@ namespace SBECCommon
 					Field = SB_CURVE_FIELD_CUSTOM;
 					P = __Global.HexStrToFieldElement("FFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFEFFFFFFFFFFFFFFFF", false, 0);
 					A = __Global.HexStrToFieldElement("FFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFEFFFFFFFFFFFFFFFC", false, GetPLength());
-					B = __Global.HexStrToFieldElement("64210519E59C80E70FA7E9AB72243049FEB8DEECC146B9B1", false, GetPLength());
-					N = __Global.HexStrToFieldElement("FFFFFFFFFFFFFFFFFFFFFFFF99DEF836146BC9B1B4D22831", false, 0);
+					B = __Global.HexStrToFieldElement("CC22D6DFB95C6B25E49C0D6364A4E5980C393AA21668D953", false, GetPLength());
+					N = __Global.HexStrToFieldElement("FFFFFFFFFFFFFFFFFFFFFFFE5FB1A724DC80418648D8DD31", false, 0);
 					H = 1;
-					X = __Global.HexStrToFieldElement("188DA80EB03090F67CBF20EB43A18800F4FF0AFD82FF1012", false, GetPLength());
-					Y = __Global.HexStrToFieldElement("07192B95FFC8DA78631011ED6B24CDD573F977A11E794811", false, GetPLength());
+					X = __Global.HexStrToFieldElement("EEA2BAE7E1497842F2DE7769CFE9C989C072AD696F48034A", false, GetPLength());
+					Y = __Global.HexStrToFieldElement("6574D11D69B6EC7A672BB82A083DF2F2B0847DE970B2DE15", false, GetPLength());
 					Seed = __Global.HexStrToFieldElement("31A92EE2029FD10D901B113E990710F0D21AC6B6", false, 0);
 					break;
 				case 25123:
