@@ -976,7 +976,7 @@ namespace SBPGPKeys
 
 		/// <summary>
 		/// Rewrites the trust flags of the whole key tree. A secret key ignores Value and uses the
-		/// flags for its own keys. Any Value other than 1, 2 or 4 clears all the flags.
+		/// flags for its own keys. Any Value other than 1, 2 or 3 clears all the flags.
 		/// </summary>
 		protected internal void SetKeyTrust(int Value)
 		{
@@ -994,7 +994,7 @@ namespace SBPGPKeys
 			}
 			else
 			{
-				if (Value == 4)
+				if (Value == 3)
 				{
 					UIDTrustByte = 0x67;
 					OwnerTrust = 0x3;
