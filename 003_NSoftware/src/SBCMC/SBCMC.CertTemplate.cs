@@ -543,13 +543,13 @@ namespace SBCMC
 				if (FNotBefore.Year < 2050)
 				{
 					// Years before 2050 are written as UTCTime and later years as GeneralizedTime;
-					// the encoder's leading tag byte is then replaced with 128 (context tag 0) so
-					// the field carries the template's own tag.
-					TAG.Content = ReplaceTagByte(128, SBASN1.__Global.WriteUTCTime(SBUtils.__Global.DateTimeToUTCTime(FNotBefore, false)));
+					// the time is then wrapped in the explicit context tag [0] (160), as the Time
+					// CHOICE of RFC 4211 requires.
+					TAG.Content = SBASN1.__Global.WritePrimitive(160, SBASN1.__Global.WriteUTCTime(SBUtils.__Global.DateTimeToUTCTime(FNotBefore, false)));
 				}
 				else
 				{
-					TAG.Content = ReplaceTagByte(128, SBASN1.__Global.WriteGeneralizedTime(FNotBefore));
+					TAG.Content = SBASN1.__Global.WritePrimitive(160, SBASN1.__Global.WriteGeneralizedTime(FNotBefore));
 				}
 				Flag = true;
 			}
@@ -559,13 +559,13 @@ namespace SBCMC
 				TAG.WriteHeader = false;
 				if (FNotAfter.Year < 2050)
 				{
-					// Same year split as NotBefore, but re-tagged with 129 (context tag 1) so a
-					// reader can tell the two dates apart when only one of them is present.
-					TAG.Content = ReplaceTagByte(129, SBASN1.__Global.WriteUTCTime(SBUtils.__Global.DateTimeToUTCTime(FNotAfter, false)));
+					// Same year split as NotBefore, but wrapped in [1] (161) so a reader can tell
+					// the two dates apart when only one of them is present.
+					TAG.Content = SBASN1.__Global.WritePrimitive(161, SBASN1.__Global.WriteUTCTime(SBUtils.__Global.DateTimeToUTCTime(FNotAfter, false)));
 				}
 				else
 				{
-					TAG.Content = ReplaceTagByte(129, SBASN1.__Global.WriteGeneralizedTime(FNotAfter));
+					TAG.Content = SBASN1.__Global.WritePrimitive(161, SBASN1.__Global.WriteGeneralizedTime(FNotAfter));
 				}
 				Flag = true;
 			}
@@ -596,13 +596,13 @@ namespace SBCMC
 				do
 				{
 					TAG = Tag.GetField(i);
-					if (TAG.CheckType(128, false))
+					if (TAG.CheckType(160, true) && (((SBASN1Tree.TElASN1ConstrainedTag)(TAG)).Count == 1))
 					{
-						FNotBefore = __inst.ReadTime(TAG);
+						FNotBefore = __inst.ReadTime(((SBASN1Tree.TElASN1ConstrainedTag)(TAG)).GetField(0));
 					}
-					else if (TAG.CheckType(129, false))
+					else if (TAG.CheckType(161, true) && (((SBASN1Tree.TElASN1ConstrainedTag)(TAG)).Count == 1))
 					{
-						FNotAfter = __inst.ReadTime(TAG);
+						FNotAfter = __inst.ReadTime(((SBASN1Tree.TElASN1ConstrainedTag)(TAG)).GetField(0));
 					}
 					else
 					{
@@ -746,10 +746,9 @@ namespace SBCMC
 				throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
 			}
 			FAlgorithm = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag(((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(0))));
-			// The stored bytes are the raw bit-string content, unused-bits byte included;
-			// SaveToTag encodes them again as a new bit string, so a load-then-save round trip
-			// does not give back the same bytes.
-			FPublicKey = ((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(1))).Content;
+			// The bit string's leading unused-bits byte is not part of the key; SaveToTag writes
+			// it again.
+			FPublicKey = SBUtils.__Global.CloneArray(((SBASN1Tree.TElASN1SimpleTag)(Tag.GetField(1))).Content, 1, int.MaxValue);
 		}
 		
 		public TElPublicKeyInfo() : base()
@@ -893,9 +892,9 @@ namespace SBCMC
 			if (FSubject != null)
 			{
 				TAG = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
-				FSubject.SaveToTag(TAG);
-				// Set after FSubject.SaveToTag for the same reason as the validity tag above.
+				// Name is a CHOICE, so the subject's SEQUENCE is wrapped in the explicit tag [5].
 				TAG.TagId = 165;
+				FSubject.SaveToTag(((SBASN1Tree.TElASN1ConstrainedTag)(TAG.GetField(TAG.AddField(true)))));
 			}
 			// The public key field is always emitted, even when no algorithm has been set.
 			TAG = ((SBASN1Tree.TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true))));
@@ -985,7 +984,7 @@ namespace SBCMC
 					else if (TAG.TagId == 165)
 					{
 						FSubject = new SBRDN.TElRelativeDistinguishedName();
-						FSubject.LoadFromTag(((SBASN1Tree.TElASN1ConstrainedTag)(TAG)), false);
+						FSubject.LoadFromTag(((SBASN1Tree.TElASN1ConstrainedTag)(((SBASN1Tree.TElASN1ConstrainedTag)(TAG)).GetField(0))), false);
 					}
 					else if (TAG.TagId == 166)
 					{
