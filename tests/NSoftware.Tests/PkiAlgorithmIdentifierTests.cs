@@ -101,5 +101,32 @@ namespace NSoftware.Tests
             Assert.Equal(p.Curve.Order, back.N);
             Assert.Equal(der, Save(back));
         }
+
+        [Fact]
+        public void EcdsaIdentifierIsAssignedOnlyFromAnEcdsaIdentifier()
+        {
+            var ecdsa = new TElECDSAAlgorithmIdentifier();
+            Assert.Throws<EElAlgorithmIdentifierError>(() => ecdsa.Assign(new TElECAlgorithmIdentifier()));
+
+            var source = (TElECDSAAlgorithmIdentifier)TElAlgorithmIdentifier.CreateByAlgorithmOID(SBConstants.__Global.SB_OID_ECDSA_SHA256);
+            ecdsa.Assign(source);
+            Assert.Equal((byte[])SBConstants.__Global.SB_OID_ECDSA_SHA256, ecdsa.AlgorithmOID);
+            Assert.Equal(SBConstants.__Global.SB_ALGORITHM_DGST_SHA256, ecdsa.HashAlgorithm);
+        }
+
+        [Fact]
+        public void NamedCurvePrime192v2HasItsX962Parameters()
+        {
+            // ANSI X9.62 prime192v2 (1.2.840.10045.3.1.2)
+            var dp = new SBECCommon.TElECDomainParameters();
+            dp.Curve = 25122;
+            BigInteger Num(byte[] v) => new BigInteger(v, true, true);
+            BigInteger p = Num(dp.P), x = Num(dp.X), y = Num(dp.Y);
+            Assert.Equal(Num(Convert.FromHexString("CC22D6DFB95C6B25E49C0D6364A4E5980C393AA21668D953")), Num(dp.B));
+            Assert.Equal(Num(Convert.FromHexString("FFFFFFFFFFFFFFFFFFFFFFFE5FB1A724DC80418648D8DD31")), Num(dp.N));
+            Assert.Equal(Num(Convert.FromHexString("EEA2BAE7E1497842F2DE7769CFE9C989C072AD696F48034A")), x);
+            // the base point lies on y^2 = x^3 + ax + b
+            Assert.Equal(BigInteger.ModPow(y, 2, p), (BigInteger.ModPow(x, 3, p) + Num(dp.A) * x + Num(dp.B)) % p);
+        }
     }
 }

@@ -246,5 +246,34 @@ namespace NSoftware.Tests
             Assert.True(copy.KeyUsage.Critical);
             Assert.False(copy.ExtendedKeyUsage.Critical);
         }
+        [Fact]
+        public void CertTemplateIsWrittenAsRfc4211AndReadBack()
+        {
+            // validity [4] OptionalValidity { notBefore [0] Time, notAfter [1] Time }, subject [5] Name,
+            // publicKey [6]; Time and Name are CHOICEs, so their tags are explicit.
+            var notBefore = new DateTime(2024, 1, 2, 3, 4, 5);
+            var notAfter = new DateTime(2060, 6, 7, 8, 9, 10);
+            byte[] key = { 0x30, 0x03, 0x02, 0x01, 0x05 };
+            byte[] cn = SBStrUtils.__Global.StrToOID("2.5.4.3");
+            var template = new SBCMC.TElCertTemplate { Validity = new SBCMC.TElOptionalValidity { NotBefore = notBefore, NotAfter = notAfter }, Subject = new SBRDN.TElRelativeDistinguishedName() };
+            template.Subject.Add(cn, System.Text.Encoding.UTF8.GetBytes("Alice"), 0x0C);
+            template.SubjectPublicKeyInfo.Algorithm = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateByAlgorithmOID(SBConstants.__Global.SB_OID_RSAENCRYPTION);
+            template.SubjectPublicKeyInfo.PublicKey = key;
+            byte[] der = AttrCertDer(template.SaveToTag);
+
+            var seq = new AsnReader(der, AsnEncodingRules.DER).ReadSequence();
+            var validity = seq.ReadSequence(new Asn1Tag(TagClass.ContextSpecific, 4, true));
+            Assert.Equal(notBefore, validity.ReadSequence(new Asn1Tag(TagClass.ContextSpecific, 0, true)).ReadUtcTime().UtcDateTime);
+            Assert.Equal(notAfter, validity.ReadSequence(new Asn1Tag(TagClass.ContextSpecific, 1, true)).ReadGeneralizedTime().UtcDateTime);
+            byte[] name = seq.ReadSequence(new Asn1Tag(TagClass.ContextSpecific, 5, true)).ReadEncodedValue().ToArray();
+            Assert.Equal("CN=Alice", new X500DistinguishedName(name).Name);
+
+            var back = new SBCMC.TElCertTemplate();
+            back.LoadFromTag(AttrCertTag(der));
+            Assert.Equal(notBefore, back.Validity.NotBefore);
+            Assert.Equal(notAfter, back.Validity.NotAfter);
+            Assert.Equal("Alice", back.Subject.GetStringValuesByOID(cn));
+            Assert.Equal(key, back.SubjectPublicKeyInfo.PublicKey);
+        }
     }
 }

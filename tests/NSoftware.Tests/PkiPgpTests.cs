@@ -511,5 +511,17 @@ namespace NSoftware.Tests
             handler.EncryptionType = SBPGP.TSBPGPEncryptionType.etPassphrase;
             Assert.Throws<SBBaseClasses.EElLicenseError>(assemble);
         }
+        [Fact]
+        public void PgpPublicKeyTrustReadsBackAsSet()
+        {
+            // ktNone, ktMarginal and ktTrusted on a key without a secret part: owner trust 2, 5 and 6.
+            var key = new TElPGPPublicKey();
+            foreach (var (level, ownerTrust) in new[] { (SBPGPKeys.__Global.ktNone, 2), (SBPGPKeys.__Global.ktMarginal, 5), (SBPGPKeys.__Global.ktTrusted, 6) })
+            {
+                key.KeyTrust = level;
+                Assert.Equal(level, key.KeyTrust);
+                Assert.Equal(ownerTrust, key.Trust.OwnerTrust);
+            }
+        }
     }
 }
