@@ -37,6 +37,24 @@ namespace NSoftware.Tests
 			Assert.Null(new TElBackBlazeCorsRule().SaveToJSON());
 		}
 
+		class B2Key : TElBackBlazeDataStorageKey
+		{
+			public B2Key() : base(null) { }
+			public void Load(string json) => LoadFromJSON((TElJsonObject)TElJsonEntity.Read(json));
+		}
+
+		[Fact]
+		public void BackBlaze_KeyKeepsTheMillisecondExpiration()
+		{
+			var key = new B2Key();
+			// 2026-01-01T00:00:00Z in milliseconds, as b2_create_key and b2_list_keys send it.
+			key.Load("{\"applicationKeyId\":\"k1\",\"keyName\":\"n\",\"capabilities\":[\"listFiles\"],\"expirationTimestamp\":1767225600000}");
+			Assert.Equal(1767225600000L, key.ExpirationTimestamp);
+			Assert.Equal(new DateTime(2026, 1, 1, 0, 0, 0, DateTimeKind.Utc), DateTimeOffset.FromUnixTimeMilliseconds(key.Clone().ExpirationTimestamp).UtcDateTime);
+			key.Load("{\"applicationKeyId\":\"k2\"}");
+			Assert.Equal(0L, key.ExpirationTimestamp);
+		}
+
 		[Fact]
 		public void BackBlaze_RequestIsLicenceGated()
 		{

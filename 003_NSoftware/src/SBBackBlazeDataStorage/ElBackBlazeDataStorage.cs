@@ -563,7 +563,7 @@ namespace SBBackBlazeDataStorage
 
 		protected internal TElSet FCapabilities;
 
-		protected internal uint FExpirationTimestamp;
+		protected internal long FExpirationTimestamp;
 
 		protected internal string FBucketId;
 
@@ -588,7 +588,7 @@ namespace SBBackBlazeDataStorage
 			FApplicationKey = SBStrUtils.__Global.EmptyString;
 			FKeyName = SBStrUtils.__Global.EmptyString;
 			FCapabilities = (TElSet)new object[0];
-			FExpirationTimestamp = 0u;
+			FExpirationTimestamp = 0L;
 			FBucketId = SBStrUtils.__Global.EmptyString;
 			FNamePrefix = SBStrUtils.__Global.EmptyString;
 		}
@@ -603,9 +603,9 @@ namespace SBBackBlazeDataStorage
 			FApplicationKey = Obj.GetStringValue("applicationKey", SBStrUtils.__Global.EmptyString);
 			FKeyName = Obj.GetStringValue("keyName", SBStrUtils.__Global.EmptyString);
 			FCapabilities = __Global.CapabilitiesFromJsonArray(Obj.GetArrayIfExists("capabilities"));
-			// The JSON integer is cast straight to uint; zero means the field was missing, as
+			// The JSON integer (milliseconds) is kept whole; zero means the field was missing, as
 			// Clear also sets.
-			FExpirationTimestamp = (uint)Obj.GetIntegerValue("expirationTimestamp", 0L);
+			FExpirationTimestamp = Obj.GetIntegerValue("expirationTimestamp", 0L);
 			FBucketId = Obj.GetStringValue("bucketId", SBStrUtils.__Global.EmptyString);
 			FNamePrefix = Obj.GetStringValue("namePrefix", SBStrUtils.__Global.EmptyString);
 		}
@@ -666,7 +666,7 @@ namespace SBBackBlazeDataStorage
 
 		public TElSet Capabilities => FCapabilities;
 
-		public uint ExpirationTimestamp => FExpirationTimestamp;
+		public long ExpirationTimestamp => FExpirationTimestamp;
 
 		public string BucketId => FBucketId;
 
