@@ -102,6 +102,37 @@ namespace NSoftware.Tests
 			}
 		}
 
+		class VaultKey : SBKeyVault.TElKeyVaultKey
+		{
+			public VaultKey(SBKeyVault.TElKeyVault v) : base(v) { }
+			public void Read(string json) => ReadJson((TElJsonObject)TElJsonEntity.Read(json));
+		}
+
+		[Fact]
+		public void KeyVaultProvider_ContextsEstimateAFullBlockOfTheKey()
+		{
+			var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+			var prov = new SBCryptoProvKeyVault.TElKeyVaultCryptoProvider();
+			var vault = (SBKeyVault.TElKeyVault)typeof(SBCryptoProvKeyVault.TElKeyVaultCryptoProvider).GetField("FVault", flags).GetValue(prov);
+			// A vault RSA key with a 2048-bit modulus, known to the vault's key list.
+			byte[] n = new byte[256];
+			n[0] = 0xC5;
+			n[255] = 0x01;
+			var vk = new VaultKey(vault);
+			vk.Read("{\"key\":{\"kid\":\"https://v.vault.azure.net/keys/k1/v1\",\"kty\":\"RSA\",\"n\":\"" +
+				Convert.ToBase64String(n).TrimEnd('=').Replace('+', '-').Replace('/', '_') + "\",\"e\":\"AQAB\"}}");
+			((System.Collections.ArrayList)typeof(SBKeyVault.TElKeyVaultObjectList).GetField("FItems", flags).GetValue(vault.Keys)).Add(vk);
+			var asm = typeof(SBCryptoProvKeyVault.TElKeyVaultCryptoProvider).Assembly;
+			var key = Activator.CreateInstance(asm.GetType("SBCryptoProvKeyVault.TElKeyVaultCryptoKey"), prov);
+			key.GetType().GetField("FName", flags).SetValue(key, "k1");
+			foreach (int operation in new[] { 1, 2, 4 }) // encrypt, decrypt, sign
+			{
+				var ctx = (SBCryptoProv.TElCustomCryptoContext)Activator.CreateInstance(asm.GetType("SBCryptoProvKeyVault.TElKeyVaultCryptoContext"),
+					flags | System.Reflection.BindingFlags.Public, null, new object[] { operation, key, null }, null);
+				Assert.Equal((2048, 257L), (ctx.KeySize, ctx.EstimateOutputSize(100)));
+			}
+		}
+
 		[Fact]
 		public void Kmip_RecommendedCurveTable()
 		{

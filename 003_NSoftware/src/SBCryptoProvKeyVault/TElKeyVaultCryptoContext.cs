@@ -261,8 +261,9 @@ namespace SBCryptoProvKeyVault
             FResult = SBUtils.__Global.EmptyArray();
             FKeyAlgorithm = Key.Algorithm;
             FKeyName = Key.GetKeyHandle();
-            // Operations 4 and 6 select a signature algorithm and record the hash and key size.
-            // All other operations are treated as encryption and zero those fields.
+            // Operations 4 and 6 select a signature algorithm and record the hash. All other
+            // operations are treated as encryption and zero the hash and key algorithm. Both
+            // record the key size.
             if (Operation == 4 || Operation == 6)
             {
                 FHashAlgorithm = GetHashAlgorithm(Params);
@@ -273,7 +274,7 @@ namespace SBCryptoProvKeyVault
             {
                 FHashAlgorithm = 0;
                 FKeyAlgorithm = 0;
-                FKeyBits = 0;
+                FKeyBits = Key.Bits;
                 // Key algorithm 0 is passed here, which is harmless because
                 // DetermineEncryptionAlgorithm ignores that argument.
                 FEncryptionAlgorithm = DetermineEncryptionAlgorithm(FKeyAlgorithm, Params);
@@ -304,7 +305,7 @@ namespace SBCryptoProvKeyVault
         {
             long R = 0;
             // The estimate is the key size in bytes plus one. For example, a 2048-bit key gives
-            // 257. Encryption contexts have a key size of 0, so they estimate 1.
+            // 257.
             R = (GetKeySize() >> 3) + 1;
             return R;
         }
