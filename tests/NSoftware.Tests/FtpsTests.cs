@@ -506,6 +506,7 @@ namespace NSoftware.Tests
 				ReceiveData();
 				return new[] { FDataInSpoolLen, FDataInSSLSpoolLen };
 			}
+			public string ListLine(SBFTPSServer.TElFTPSServerFileInfo Info) => ListLineForFile(Info);
 			public string Command(string Verb, string Param)
 			{
 				FReplySent = false;
@@ -541,6 +542,25 @@ namespace NSoftware.Tests
 		{
 			Assert.Equal("0755", SBFTPSCommon.__Global.UnixPermissionsToStringOct(0x1ED));
 			Assert.Equal("1777", SBFTPSCommon.__Global.UnixPermissionsToStringOct(0x3FF));
+		}
+
+		[Fact]
+		public void Server_ListLineTypeComesFromTheDirectoryModeBit()
+		{
+			// S_IFDIR (040000) marks a directory; the sticky bit (01000) does not.
+			Assert.Equal("drwxr-xr-x", SBFTPSCommon.__Global.UnixPermissionsToStringRwx(0x41ED));
+			Assert.Equal("-rwxrwxrwx", SBFTPSCommon.__Global.UnixPermissionsToStringRwx(0x3FF));
+			ProbeServer S = new ProbeServer();
+			var Dir = new SBFTPSServer.TElFTPSServerFileInfo { Name = "sub", FileType = SBFTPSServer.TSBFTPSServerFileType.fstDirectory };
+			Assert.StartsWith("drwxrwxrwx ", S.ListLine(Dir));
+			Dir.IncludeAttribute(32);
+			Dir.UnixPermissions = 0x41C0;
+			Assert.StartsWith("drwx------ ", S.ListLine(Dir));
+			var File = new SBFTPSServer.TElFTPSServerFileInfo { Name = "a.txt" };
+			Assert.StartsWith("-rwxrwxrwx ", S.ListLine(File));
+			File.IncludeAttribute(32);
+			File.UnixPermissions = 0x81A4 | 0x200;
+			Assert.StartsWith("-rw-r--r-- ", S.ListLine(File));
 		}
 
 		[Fact]

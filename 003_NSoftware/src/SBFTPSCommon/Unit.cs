@@ -58,8 +58,8 @@ namespace SBFTPSCommon
                 }
                 /// <summary>
                 /// Turns the low nine permission bits into an ls-style string of ten characters: a
-                /// leading type character, then owner, group and others. For example, 0x1ED gives
-                /// "-rwxr-xr-x".
+                /// leading type character ("d" when the S_IFDIR bit 0x4000 is set), then owner,
+                /// group and others. For example, 0x1ED gives "-rwxr-xr-x".
                 /// </summary>
                 public static string UnixPermissionsToStringRwx(uint Permissions)
                 {
@@ -70,7 +70,7 @@ namespace SBFTPSCommon
                         result = UnixPermissionFor3Bits((Permissions >> 6))
                                 + UnixPermissionFor3Bits((Permissions >> 3))
                                 + UnixPermissionFor3Bits((Permissions));
-                        if ((Permissions & 512) != 0)
+                        if ((Permissions & 0x4000) != 0)
                         result = "d" + result;
                         else
                         result = "-" + result;

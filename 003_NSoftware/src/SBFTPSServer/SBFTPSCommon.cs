@@ -241,13 +241,13 @@ namespace SBFTPSServer
       {
         string s = "";
         // Attribute flag 32 means real Unix permissions are supplied. Otherwise fixed defaults are
-        // used: 1023 for directories and 511 for other entries.
+        // used: 040777 (16895) for directories and 511 for other entries.
         if (FileInfo.AttributeIncluded(32))
           result = SBFTPSCommon.__Global.UnixPermissionsToStringRwx((uint)FileInfo.UnixPermissions);
         else
         {
           if (FileInfo.FileType == TSBFTPSServerFileType.fstDirectory)
-            result = SBFTPSCommon.__Global.UnixPermissionsToStringRwx(1023u);
+            result = SBFTPSCommon.__Global.UnixPermissionsToStringRwx(16895u);
           else
             result = SBFTPSCommon.__Global.UnixPermissionsToStringRwx(511u);
         }
