@@ -180,6 +180,27 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void WebDavAclSendsNoHeadersLeftByAnEarlierRequest()
+		{
+			var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			listener.Start();
+			try
+			{
+				string url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port + "/dav/";
+				var client = new SBHTTPSWebDAVClient.TElHTTPSWebDAVClient();
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => client.Copy(url + "a.txt", url + "b.txt", SBWebDAVCommon.TSBWebDAVDepth.wddZero, false, true, "(<urn:uuid:t1>)"));
+				Assert.Equal(4, client.RequestParameters.CustomHeaders.Count); // Destination, Depth, Overwrite, If
+				Assert.Throws<SBBaseClasses.EElLicenseError>(() => client.Acl(url + "a.txt", new SBWebDAVCommon.TElWebDAVACL()));
+				Assert.Equal(0, client.RequestParameters.CustomHeaders.Count);
+				Assert.False(listener.Pending());
+			}
+			finally
+			{
+				listener.Stop();
+			}
+		}
+
+		[Fact]
 		public void CopiedRequestParametersKeepTheirOwnRanges()
 		{
 			SBHTTPSCommon.TElHTTPCustomRequestParams a = new SBHTTPSCommon.TElHTTPCustomRequestParams();

@@ -758,11 +758,13 @@ namespace SBHTTPSWebDAVClient
         }
 
         /// <summary>
-        /// No custom headers are cleared here, so any left over from an earlier call go out with
-        /// the ACL request. NewAcl must be non-null.
+        /// Custom headers left over from an earlier call are cleared, so none go out with the ACL
+        /// request. NewAcl must be non-null.
         /// </summary>
         public int Acl(string URL, TElWebDAVACL NewAcl)
         {
+            FRequestParameters.CustomHeaders.Clear();
+
             var data = new System.IO.MemoryStream();
             try
             {
