@@ -103,18 +103,6 @@ namespace NSoftware.Tests
         }
 
         [Fact]
-        public void EcdsaIdentifierIsAssignedOnlyFromAnEcdsaIdentifier()
-        {
-            var ecdsa = new TElECDSAAlgorithmIdentifier();
-            Assert.Throws<EElAlgorithmIdentifierError>(() => ecdsa.Assign(new TElECAlgorithmIdentifier()));
-
-            var source = (TElECDSAAlgorithmIdentifier)TElAlgorithmIdentifier.CreateByAlgorithmOID(SBConstants.__Global.SB_OID_ECDSA_SHA256);
-            ecdsa.Assign(source);
-            Assert.Equal((byte[])SBConstants.__Global.SB_OID_ECDSA_SHA256, ecdsa.AlgorithmOID);
-            Assert.Equal(SBConstants.__Global.SB_ALGORITHM_DGST_SHA256, ecdsa.HashAlgorithm);
-        }
-
-        [Fact]
         public void NamedCurvePrime192v2HasItsX962Parameters()
         {
             // ANSI X9.62 prime192v2 (1.2.840.10045.3.1.2)

@@ -535,12 +535,11 @@ byte[] KeyID = new byte[8];
   NoSuchEntry = false;
     // Two attribute sets are built: a replace set, used to update an existing entry, and a plain
     // set, used to create a new one. Both depend on FPGPKeyStr, which is set by the base DN
-    // lookup.
+    // lookup, so the lookup is done first.
+    FindBaseKeyspaceDN();
     Attrs = BuildAttrs(Key, TSBLDAPModifyOperation.moReplace);
     Attrs2 = BuildAttrs(Key, TSBLDAPModifyOperation.moNone);
     KeyID = Key.KeyID();
-    // The DN is built from FBaseKeyspaceDN without calling FindBaseKeyspaceDN first. It is filled
-    // in only if BuildAttrs triggered the lookup, which happens through IsPGPUniversalServer.
     DN = "pgpCertID=" + KeyID2Str(KeyID, false) + "," + FBaseKeyspaceDN;
     try {
       // An update is attempted first. If the server reports noSuchObject, the entry is created
