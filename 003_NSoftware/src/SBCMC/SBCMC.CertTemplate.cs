@@ -650,19 +650,6 @@ namespace SBCMC
 			}
 		}
 		
-		private static byte[] ReplaceTagByte(byte TagId, byte[] Buf)
-		{
-			// Builds a copy of Buf with only its first byte (the tag byte) swapped for TagId, so a
-			// universal-time encoding can be re-tagged as a context-specific field. Buf must be
-			// non-empty: a null or zero-length Buf gives a zero-length result and the write to
-			// index 0 throws.
-			byte[] result = null;
-			SBUtils.__Global.SetLength(ref result, (Buf != null) ? ((System.Array)Buf).Length : 0);
-			result[0] = TagId;
-			SBUtils.__Global.SBMove(Buf, 1, result, 1, ((Buf != null) ? ((System.Array)Buf).Length : 0) - 1);
-			return result;
-		}
-		
 	}
 }
 namespace SBCMC
