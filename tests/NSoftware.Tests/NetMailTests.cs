@@ -301,5 +301,38 @@ namespace NSoftware.Tests
 				Other.Receive("GET / HTTP/1.1\r\nHost: a\r\nAuthorization: Basic " + Wrong + "\r\n\r\n"));
 			Assert.Single(Seen);
 		}
-	}
+	
+		// The POP3 client's receive buffer, filled as ReceiveMessage leaves it before copying a line.
+		private sealed class Pop3BufferProbe : SBPOP3Client.TElPOP3Client
+		{
+			public byte[] CopyLine(string Line, int Consumed)
+			{
+				byte[] B = Encoding.ASCII.GetBytes(Line);
+				Array.Copy(B, FBuffer, B.Length);
+				FBufferFirst = Consumed;
+				FBufferLast = B.Length;
+				byte[] Target = new byte[B.Length - Consumed];
+				CopyBinary(Target, 0, Target.Length);
+				return Target;
+			}
+		}
+
+		[Fact]
+		public void Pop3DotStuffedLineKeepsItsSecondDotWhenCopiedIntoAnArray()
+		{
+			// "..x" on the wire is ".x"; ReceiveMessage has already consumed the stuffing dot
+			Assert.Equal(".x\r\n", Encoding.ASCII.GetString(new Pop3BufferProbe().CopyLine("..x\r\n", 1)));
+		}
+
+		[Fact]
+		public void Pop3SaslMechanismSelectionSurvivesClose()
+		{
+			SBPOP3Client.TElPOP3Client Client = new SBPOP3Client.TElPOP3Client();
+			Client["PLAIN"] = true;
+			Client.set_SASLMechanismPriorities("PLAIN", 5);
+			Client.Close(true);
+			Assert.True(Client["PLAIN"]);
+			Assert.Equal(5, Client.get_SASLMechanismPriorities("PLAIN"));
+		}
+}
 }

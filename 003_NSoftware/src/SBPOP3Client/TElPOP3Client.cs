@@ -128,15 +128,8 @@ namespace SBPOP3Client {
 			if (StartIndex + Count > (Target == null ? 0 : Target.Length)) {
 				throw new EElPOP3Error(108553, "Insufficient buffer space");
 			}
-			// A line starting with a dot is dot-stuffed: the leading byte is dropped, so one byte
-			// fewer than Count reaches Target. FBufferFirst still advances by the full Count,
-			// which consumes the stuffing byte as well.
-			if (FBuffer[FBufferFirst] == 46) {
-				SBUtils.SBMove(FBuffer, FBufferFirst + 1, Target, StartIndex, Count - 1);
-			}
-			else {
-				SBUtils.SBMove(FBuffer, FBufferFirst, Target, StartIndex, Count);
-			}
+			// The caller has already dropped a stuffing dot, so all Count bytes are copied.
+			SBUtils.SBMove(FBuffer, FBufferFirst, Target, StartIndex, Count);
 			if (LogNeeded()) {
 				// Count - 2 leaves the trailing CR LF out of the logged text.
 				DoLog(TSBPOP3LogDirection.popReceived, SBUtils.StringOfBytes(FBuffer, FBufferFirst, Count - 2));
@@ -838,8 +831,8 @@ namespace SBPOP3Client {
 			}
 			finally {
 				// The cleanup always runs, so a failed close still leaves the client in
-				// authorization state with an empty buffer. Clearing the SASL list also removes
-				// the user's mechanism selection.
+				// authorization state with an empty buffer. The user's SASL mechanism selection is
+				// kept for the next connection.
 				FClient.Enabled = FSSLMode == TSBSSLMode.smImplicit;
 				FExtUIDLSupported = true;
 				FExtUSERSupported = true;
@@ -848,7 +841,6 @@ namespace SBPOP3Client {
 				FBufferLast = 0;
 				FState = TSBPOP3State.popAuthorization;
 				System.Array.Clear(FBuffer, 0, FBuffer.Length);
-				FSASLMechanismsList.Clear();
 			}
 		}
 
@@ -1236,8 +1228,7 @@ namespace SBPOP3Client {
 					FBufferFirst += 3;
 					break;
 				}
-				// The stuffing dot is consumed here, so CopyBinary then sees the next byte. If
-				// that byte is also a dot, it is dropped again.
+				// The stuffing dot is consumed here, so CopyBinary copies the rest of the line as is.
 				if (FBuffer[FBufferFirst] == 46) {
 					FBufferFirst++;
 					i--;
