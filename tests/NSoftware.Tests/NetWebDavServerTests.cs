@@ -478,5 +478,40 @@ namespace NSoftware.Tests
 				Server.Active = false;
 			}
 		}
-	}
+	
+		private static SBWebDAVCommon.TElWebDAVACLRestrictions LoadRestrictions(string Inner)
+		{
+			SBXMLCore.TElXMLDOMDocument Doc = new SBXMLCore.TElXMLDOMDocument();
+			Doc.LoadFromStream(new MemoryStream(Encoding.UTF8.GetBytes("<D:acl-restrictions xmlns:D=\"DAV:\"><D:required-principal>" + Inner + "</D:required-principal></D:acl-restrictions>")));
+			SBWebDAVCommon.TElWebDAVACLRestrictions R = new SBWebDAVCommon.TElWebDAVACLRestrictions();
+			R.LoadFromXML(Doc.DocumentElement);
+			return R;
+		}
+
+		[Fact]
+		public void AclRestrictionsLoadHrefsAndPropertiesInsideRequiredPrincipal()
+		{
+			SBWebDAVCommon.TElWebDAVACLRestrictions R = LoadRestrictions("<D:href>/users/a/</D:href><D:href>/users/b/</D:href>");
+			Assert.Equal(SBWebDAVCommon.TSBPrincipalType.wptHref, R.RequiredPrincipal);
+			Assert.Equal("/users/a/\r\n/users/b/", R.Hrefs.Text.Trim());
+
+			R = LoadRestrictions("<D:property><D:owner/></D:property>");
+			Assert.Equal(SBWebDAVCommon.TSBPrincipalType.wptPropertyOwner, R.RequiredPrincipal);
+			R = LoadRestrictions("<D:property><x:manager xmlns:x=\"urn:x\"/></D:property>");
+			Assert.Equal(SBWebDAVCommon.TSBPrincipalType.wptProperty, R.RequiredPrincipal);
+			Assert.Equal("urn:x|manager", R.Properties[0].NS + "|" + R.Properties[0].Name);
+		}
+
+		[Fact]
+		public void MemoryPrincipalBackendAddsAPlainPrincipal()
+		{
+			SBWebDAVServer.TElWebDAVPrincipalMemoryBackend Backend = new SBWebDAVServer.TElWebDAVPrincipalMemoryBackend();
+			SBWebDAVServer.TElWebDAVPrincipal Plain = new SBWebDAVServer.TElWebDAVPrincipal { Username = "carol" };
+			Assert.Equal(0, Backend.AddPrincipal(Plain));
+			Assert.Equal("/users/carol/", Plain.URL);
+			Assert.Same(Plain, Backend.FindPrincipalByName("carol"));
+			SBStringList.TElStringList Homes = new SBStringList.TElStringList();
+			Assert.False(Backend.GetPrincipalAddressBookHomeSet("/users/carol/", Homes));
+		}
+}
 }

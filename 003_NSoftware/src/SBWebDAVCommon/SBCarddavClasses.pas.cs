@@ -551,10 +551,9 @@ namespace SBWebDAVCommon
         {
           TElWebDAVPropertyInfo PropInfo;
           ND.AddNamespace("D", "DAV:");
-          // The href search runs from the acl-restrictions element, not from the
-          // required-principal child, so it only finds D:href elements directly under
-          // acl-restrictions.
-          Nodes = Element.SelectNodes("D:href", ND);
+          // The href search runs from the required-principal element, the parent of the child
+          // found above.
+          Nodes = RequiredPrincipal.ParentNode.SelectNodes("D:href", ND);
           if (Nodes.Count > 0)
           {
             FRequiredPrincipal = TSBPrincipalType.wptHref;
@@ -569,26 +568,29 @@ namespace SBWebDAVCommon
 
           // Reassigning Nodes here replaces the href node set; only the set held at the end is
           // freed in the finally block.
-          Nodes = Element.SelectNodes("D:property", ND);
+          Nodes = RequiredPrincipal.ParentNode.SelectNodes("D:property", ND);
           if (Nodes.Count > 0)
           {
             FRequiredPrincipal = TSBPrincipalType.wptProperty;
             FProperties.Clear();
             for (int i = 0; i <= Nodes.Count - 1; i++)
             {
-              // The property info records the namespace and local name of each DAV:property node
-              // itself, with an empty value.
-              PropInfo = new TElWebDAVPropertyInfo(Nodes[i].NamespaceURI, Nodes[i].LocalName, "");
+              // The property info records the namespace and local name of the element inside each
+              // DAV:property node, with an empty value.
+              TElXMLDOMElement PropEl = __Global.SingleChildElement(Nodes[i]);
+              if (PropEl == null)
+                throw new EElWebDAVError(178177, "Invalid XML structure");
+              PropInfo = new TElWebDAVPropertyInfo(PropEl.NamespaceURI, PropEl.LocalName, "");
               FProperties.Add(PropInfo);
             }
             // A single DAV:group or DAV:owner property is narrowed to its dedicated principal
             // type, which SaveToXML writes back without consulting FProperties. Any other single
             // property, or two or more properties, stay wptProperty.
-            if (Nodes.Count == 1 && StringEquals(Nodes[0].NamespaceURI, "DAV:"))
+            if (Nodes.Count == 1 && StringEquals(FProperties[0].NS, "DAV:"))
             {
-              if (StringEquals(Nodes[0].LocalName, "group"))
+              if (StringEquals(FProperties[0].Name, "group"))
                 FRequiredPrincipal = TSBPrincipalType.wptPropertyGroup;
-              else if (StringEquals(Nodes[0].LocalName, "owner"))
+              else if (StringEquals(FProperties[0].Name, "owner"))
                 FRequiredPrincipal = TSBPrincipalType.wptPropertyOwner;
             }
           }

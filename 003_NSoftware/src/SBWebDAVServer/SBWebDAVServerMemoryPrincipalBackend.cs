@@ -169,8 +169,8 @@ namespace SBWebDAVServer
 
                 Principal.Address = URLConcat(URLConcat(FCardDAVPrefix, URL), FContactFileName);
 
-                (Principal as TElWebDAVInMemoryPrincipal).AddressBookHomeSet.Add(URLConcat(URLConcat(FCardDAVPrefix, URL), "addressbooks/"));
-                (Principal as TElWebDAVInMemoryPrincipal).CalendarHomeSet.Add(URLConcat(URLConcat(FCalDAVPrefix, URL), "calendars/"));
+                (Principal as TElWebDAVInMemoryPrincipal)?.AddressBookHomeSet.Add(URLConcat(URLConcat(FCardDAVPrefix, URL), "addressbooks/"));
+                (Principal as TElWebDAVInMemoryPrincipal)?.CalendarHomeSet.Add(URLConcat(URLConcat(FCalDAVPrefix, URL), "calendars/"));
 
                 // An empty display name falls back to the user name, since display name is the
                 // second index key.
