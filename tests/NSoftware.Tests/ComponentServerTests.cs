@@ -244,5 +244,28 @@ namespace NSoftware.Tests
 			Assert.Null(buffers.a(7, ""));
 			Assert.NotNull(buffers.a(8, ""));
 		}
-	}
+	
+		// The FTP server core's read handler, as the library server calls it for a download.
+		private sealed class FtpCoreReadProbe : sbx200int.sbx200by
+		{
+			public FtpCoreReadProbe(object owner) : base(owner, null) { }
+			public int Read(byte[] buffer, int size)
+			{
+				int read, error = 0;
+				a(this, ref buffer, size, out read, ref error);
+				return read;
+			}
+		}
+
+		[Fact]
+		public void FtpServerCoreReadCopiesNoMoreThanTheRequestedSize()
+		{
+			var owner = (ComponentSftpServerTests.Owner)(object)System.Reflection.DispatchProxy.Create<sbx200bx, ComponentSftpServerTests.Owner>();
+			var core = new FtpCoreReadProbe(owner);
+			owner.On["FireReadFile"] = a => core.a((long)a[0], new byte[] { 1, 2, 3, 4, 5, 6 });
+			byte[] buffer = new byte[4];
+			Assert.Equal(4, core.Read(buffer, 4));
+			Assert.Equal(new byte[] { 1, 2, 3, 4 }, buffer);
+		}
+}
 }

@@ -762,9 +762,9 @@ namespace sbx200int
 					}
 					else
 					{
-						// The host fills the per-connection buffer during FireReadFile. Its whole
-						// length is copied into the server's buffer, and a null buffer counts as 0
-						// bytes.
+						// The host fills the per-connection buffer during FireReadFile. At most the
+						// requested size is copied into the server's buffer, and a null buffer counts
+						// as 0 bytes.
 						byte[] bc = this.bnu.a(bg.b(A_0), "");
 						int bf;
 
@@ -777,7 +777,7 @@ namespace sbx200int
 							bf = 0;
 						}
 
-						A_3 = bf;
+						A_3 = bf < A_2 ? bf : A_2;
 						SBUtils.__Global.SBMove(bc, 0, A_1, 0, A_3);
 						A_4 = sbx200ki.a(bb);
 					}
