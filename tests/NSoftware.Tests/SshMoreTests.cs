@@ -523,5 +523,18 @@ namespace NSoftware.Tests
 				peer.Stop();
 			}
 		}
+	
+		[Fact]
+		public void PublicKeyClientRemoveWithAnUnwritableKeyLeavesTheClientFree()
+		{
+			SBSSHPubKeyClient.TElSSHPublicKeyClient client = new SBSSHPubKeyClient.TElSSHPublicKeyClient();
+			TElSSHKey key = new TElSSHKey();
+			key.Algorithm = 2;
+			key.CurveID = 99; // no curve has this number: the blob cannot be written
+			Exception first = Assert.ThrowsAny<Exception>(() => client.Remove(key));
+			Exception second = Assert.ThrowsAny<Exception>(() => client.Remove(key));
+			Assert.Equal(first.GetType(), second.GetType());
+			Assert.NotEqual("Component is busy", second.Message);
+		}
 	}
 }

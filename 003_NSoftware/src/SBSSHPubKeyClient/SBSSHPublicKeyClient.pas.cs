@@ -547,9 +547,6 @@ namespace SBSSHPubKeyClient {
         throw new SBSSHPubKeyCommon.EElSSHPublicKeyError("Component is busy");
       int Error = default(int);
       try {
-        // Unlike Add, the busy flag is set before the blob is built, so an invalid key throws
-        // while the flag stays set.
-        FProcessingRequest = true;
         BufferSize = 0;
         Key.SavePublicKeyToBlob(ref Algorithm, Blob, 0, ref BufferSize);
         SBUtils.__Global.SetLength(ref Blob, BufferSize);
@@ -557,6 +554,9 @@ namespace SBSSHPubKeyClient {
         SBUtils.__Global.SetLength(ref Blob, BufferSize);
         if (Error != 0)
           throw new SBSSHPubKeyCommon.EElSSHPublicKeyError("Invalid public key");
+        // As in Add, the busy flag is set only once the request is built, so a bad key leaves
+        // the component free to retry.
+        FProcessingRequest = true;
         self.SendOnTransportLayer(SBUtils.__Global.SBConcatMultipleArrays(new byte[][]{SBSSHUtils.__Global.WriteString(SBUtils.__Global.BytesOfString("remove"), false), SBSSHUtils.__Global.WriteString(SBUtils.__Global.BytesOfString(Algorithm), false), SBSSHUtils.__Global.WriteString(Blob, false)}));
       } finally {
         SBUtils.__Global.ReleaseArray(ref Blob);
