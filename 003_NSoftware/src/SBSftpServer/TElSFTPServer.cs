@@ -514,6 +514,8 @@ namespace SBSftpServer
 		protected virtual void DispatchDataPacket(int Size)
 		{
 			UInt32 Id = 0;
+			FErrorCode = 0;
+			FComment = "";
 			try
 			{
 				if (FInBuffer[0] == 1)
