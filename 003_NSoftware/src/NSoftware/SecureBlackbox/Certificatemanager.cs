@@ -970,8 +970,8 @@ public class Certificatemanager : IDisposable, sbx200a2, sbx200p {
       throw new InvalidOperationException("The previous call to \'" + asyncMethodName + "' has not yet completed.");
     }
     asyncMethodName = "ValidateAsync";
-    // If the call fails, the task still completes normally with a result of 0, so callers must
-    // read ValidateCompleted's error fields to tell a failure from a zero result.
+    // If the call fails, a ValidateCompleted handler gets the error fields and the task still
+    // completes with 0; with no handler attached the task faults with the component's exception.
     return Task.Factory.StartNew<int>(() => {
     sbx200n exception_out = null;
     int returnValue = 0;
@@ -990,6 +990,9 @@ public class Certificatemanager : IDisposable, sbx200a2, sbx200p {
           e._Description = exception_out.b();
         }
         ValidateCompleted(this, e);
+      }
+      else if (exception_out != null) {
+        throw new SecureBlackboxCertificatemanagerException(exception_out);
       }
     }
       // This runs after the finally block, so ValidateCompleted has already been raised by the
