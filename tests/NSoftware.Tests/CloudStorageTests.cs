@@ -261,5 +261,23 @@ namespace NSoftware.Tests
 			Assert.Equal("team", list[1].Metadata[0]);
 			Assert.Equal("ops", list[1].Metadata.get_Values(0));
 		}
+	
+		sealed class KeptAdapter : SBDiskFSAdapter.TElDiskFileSystemAdapter
+		{
+			public bool Destroyed;
+			public override void Destroy() { Destroyed = true; base.Destroy(); }
+		}
+
+		[Fact]
+		public void FileDataStorage_DestroyLeavesTheCallersAdapterAlone()
+		{
+			var adapter = new KeptAdapter();
+			var storage = new SBFileDataStorage.TElFileDataStorage();
+			storage.FileSystemAdapter = adapter;
+			storage.Dispose();
+			Assert.False(adapter.Destroyed);
+			adapter.Dispose();
+			Assert.True(adapter.Destroyed);
+		}
 	}
 }

@@ -1241,9 +1241,7 @@ namespace SBFileDataStorage
             object __localFDefaultFSAdapter = FDefaultFSAdapter;
             SBUtils.__Global.FreeAndNil(ref __localFDefaultFSAdapter);
             FDefaultFSAdapter = (SBCustomFSAdapter.TElCustomFileSystemAdapter) __localFDefaultFSAdapter;
-            object __localFFileSystemAdapter = FFileSystemAdapter;
-            SBUtils.__Global.FreeAndNil(ref __localFFileSystemAdapter);
-            FFileSystemAdapter = (SBCustomFSAdapter.TElCustomFileSystemAdapter) __localFFileSystemAdapter;
+            FFileSystemAdapter = null;
             SBUtils.__Global.ReleaseString(ref FDirectory);
             base.Destroy();
         }
