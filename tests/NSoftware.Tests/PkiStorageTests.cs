@@ -95,5 +95,39 @@ namespace NSoftware.Tests
                 listener.Stop();
             }
         }
+
+        private static SBX509.TElX509Certificate UsageCertificate(int bits, X509KeyUsageFlags usage)
+        {
+            using var rsa = RSA.Create(bits);
+            var req = new CertificateRequest("CN=Lookup test", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            req.CertificateExtensions.Add(new X509KeyUsageExtension(usage, true));
+            using var c = req.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
+            var cert = new SBX509.TElX509Certificate(null);
+            cert.LoadFromBuffer(c.RawData);
+            return cert;
+        }
+
+        [Fact]
+        public void UniversalLookupMatchesAllRequestedUsagesAndKeySizeBounds()
+        {
+            var storage = new SBUniversalCertStorage.TElUniversalCertStorage();
+            storage.CreateNew(false);
+            storage.Add(UsageCertificate(2048, X509KeyUsageFlags.DigitalSignature), true);
+            storage.Add(UsageCertificate(1024, X509KeyUsageFlags.DigitalSignature | X509KeyUsageFlags.KeyEncipherment | X509KeyUsageFlags.KeyCertSign), true);
+
+            var lookup = new SBUniversalCertStorage.TElUniversalCertificateLookup();
+            lookup.Criteria = 256;
+            lookup.Options = 2;
+            lookup.KeyUsage = 1 | 4;
+            lookup.KeyUsageLookupOptions = 1;
+            Assert.Equal(1, storage.FindFirst(lookup));
+            Assert.Equal(-1, storage.FindNext(lookup));
+
+            lookup.Criteria = 32;
+            lookup.KeySizeLookupOption = SBCustomCertStorage.TSBKeySizeLookupOption.ksloSmaller;
+            lookup.PublicKeySizeMax = 1024;
+            Assert.Equal(1, storage.FindFirst(lookup));
+            Assert.Equal(-1, storage.FindNext(lookup));
+        }
     }
 }

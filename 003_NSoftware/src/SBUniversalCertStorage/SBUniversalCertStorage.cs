@@ -638,11 +638,11 @@ namespace SBUniversalCertStorage
 				if ((FCriteria & 256) == 256)
 				{
 					if ((FKeyUsageLookupOptions & 1) == 1)
-						ok = ((4 & _cert.Extensions.Included) == 4 && (FKeyUsage & 1) == 1 && _cert.Extensions.KeyUsage.DigitalSignature &&
-							(FKeyUsage & 2) == 2 && _cert.Extensions.KeyUsage.NonRepudiation && (FKeyUsage & 4) == 4 && _cert.Extensions.KeyUsage.KeyEncipherment &&
-							(FKeyUsage & 8) == 8 && _cert.Extensions.KeyUsage.DataEncipherment && (FKeyUsage & 16) == 16 && _cert.Extensions.KeyUsage.KeyAgreement &&
-							(FKeyUsage & 32) == 32 && _cert.Extensions.KeyUsage.KeyCertSign && (FKeyUsage & 64) == 64 && _cert.Extensions.KeyUsage.CRLSign && (FKeyUsage & 128) == 128 && _cert.Extensions.KeyUsage.EncipherOnly &&
-							(FKeyUsage & 256) == 256 && _cert.Extensions.KeyUsage.DecipherOnly
+						ok = ((4 & _cert.Extensions.Included) == 4 && ((FKeyUsage & 1) != 1 || _cert.Extensions.KeyUsage.DigitalSignature) &&
+							((FKeyUsage & 2) != 2 || _cert.Extensions.KeyUsage.NonRepudiation) && ((FKeyUsage & 4) != 4 || _cert.Extensions.KeyUsage.KeyEncipherment) &&
+							((FKeyUsage & 8) != 8 || _cert.Extensions.KeyUsage.DataEncipherment) && ((FKeyUsage & 16) != 16 || _cert.Extensions.KeyUsage.KeyAgreement) &&
+							((FKeyUsage & 32) != 32 || _cert.Extensions.KeyUsage.KeyCertSign) && ((FKeyUsage & 64) != 64 || _cert.Extensions.KeyUsage.CRLSign) && ((FKeyUsage & 128) != 128 || _cert.Extensions.KeyUsage.EncipherOnly) &&
+							((FKeyUsage & 256) != 256 || _cert.Extensions.KeyUsage.DecipherOnly)
 						);
 					else
 						ok =
