@@ -275,5 +275,30 @@ namespace NSoftware.Tests
             Assert.Equal("Alice", back.Subject.GetStringValuesByOID(cn));
             Assert.Equal(key, back.SubjectPublicKeyInfo.PublicKey);
         }
+
+        [Fact]
+        public void GenericAttributeKeepsEachOfItsValues()
+        {
+            var w = new AsnWriter(AsnEncodingRules.DER);
+            using (w.PushSequence())
+            {
+                w.WriteObjectIdentifier("1.2.3.4");
+                using (w.PushSetOf())
+                {
+                    w.WriteCharacterString(UniversalTagNumber.UTF8String, "ab");
+                    w.WriteCharacterString(UniversalTagNumber.UTF8String, "cd");
+                }
+            }
+            var strings = new SBAttrCert.TElACAttribute();
+            strings.LoadFromTag(AttrCertTag(w.Encode()));
+            Assert.Equal(new byte[] { 0x0C, 0x02, (byte)'a', (byte)'b' }, strings.Values[0]);
+            Assert.Equal(new byte[] { 0x0C, 0x02, (byte)'c', (byte)'d' }, strings.Values[1]);
+
+            byte[] der = { 0x30, 0x0C, 0x06, 0x03, 0x2A, 0x03, 0x04, 0x31, 0x05, 0x30, 0x03, 0x02, 0x01, 0x07 };
+            var sequences = new SBAttrCert.TElACAttribute();
+            sequences.LoadFromTag(AttrCertTag(der));
+            Assert.Equal(new byte[] { 0x30, 0x03, 0x02, 0x01, 0x07 }, sequences.Values[0]);
+            Assert.Equal(der, AttrCertDer(sequences.SaveToTag));
+        }
     }
 }

@@ -338,14 +338,14 @@ namespace SBAttrCert
 		    TElASN1ConstrainedTag SetTag = (TElASN1ConstrainedTag)(Tag.GetField(1));
 		    if ((SetTag.TagId != 49) || (SetTag.Count == 0))
 			    throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_WRONG_FORMAT, __Global.SWrongAttrCertFormat);
-		    byte[] Buf = null;
 		    for (int i = 0, b__1 = SetTag.Count - 1; i <= b__1; i++)
 		    {
-			    SimpTag = (TElASN1SimpleTag)(SetTag.GetField(i));
+			    byte[] Buf = null;
+			    TElASN1CustomTag ValueTag = SetTag.GetField(i);
 			    int Size = 0;
-			    SimpTag.SaveToBuffer(ref Buf, 0, ref Size);
+			    ValueTag.SaveToBuffer(ref Buf, 0, ref Size);
 			    SBUtils.__Global.SetLength(ref Buf, Size);
-			    SimpTag.SaveToBuffer(ref Buf, 0, ref Size);
+			    ValueTag.SaveToBuffer(ref Buf, 0, ref Size);
 			    SBUtils.__Global.SetLength(ref Buf, Size);
 			    FValues.Add(Buf);
 		    }
