@@ -84,5 +84,24 @@ namespace NSoftware.Tests
             var error = Assert.Throws<SBDCServer.EElDCServerError>(() => core.CheckRequestSignature(signature, hash, made.RawData));
             Assert.Equal("Originator's certificate is not valid", error.Message);
         }
+
+        class CachingValidator : Validator
+        {
+            public void CacheAsInvalid(SBX509.TElX509Certificate Cert) { AddCertificateToCache(Cert, DateTime.UtcNow, SBX509.TSBCertificateValidity.cvInvalid, 0); }
+        }
+
+        [Fact]
+        public void OptimisticSignerSearchPassesAnUncleanCacheEntryToTheTrustedStores()
+        {
+            var cert = MakeCertificate("CN=Cached Invalid Signer, O=Example Org");
+            var trusted = new SBCustomCertStorage.TElMemoryCertStorage();
+            trusted.Add(cert, true);
+            var v = new CachingValidator();
+            v.UseSystemStorages = false;
+            v.CrossCertificationValidationStrategy = SBCertValidator.TSBX509CrossCertificationValidationStrategy.csvsOptimistic;
+            v.AddTrustedCertificates(trusted);
+            v.CacheAsInvalid(cert);
+            Assert.True(v.FindsTrustedSigner(cert));
+        }
     }
 }

@@ -434,9 +434,8 @@ namespace SBCertValidator
 					{
 						recDOA.Res.Add(storage[recDOA.SearchResult], true, true);
 					}
-					// Under csvsOptimistic the loop ends after the first cache hit, whether or
-					// not that hit was added to Res.
-					if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic)
+					// Under csvsOptimistic the loop ends after the first cache hit added to Res.
+					if (FCrossCertificationValidationStrategy == TSBX509CrossCertificationValidationStrategy.csvsOptimistic && recDOA.Res.Count > 0)
 					{
 						return;
 					}
