@@ -102,4 +102,29 @@ public class CryptoProviderTests
 		Assert.True(key.Equals(pub, true));
 		Assert.False(key.Equals(pub, false));
 	}
+
+	[Fact]
+	public void BuiltInEcKeyGivesTheNewPointAfterItsCoordinatesAreSet()
+	{
+		using var first = System.Security.Cryptography.ECDsa.Create(System.Security.Cryptography.ECCurve.NamedCurves.nistP256);
+		using var second = System.Security.Cryptography.ECDsa.Create(System.Security.Cryptography.ECCurve.NamedCurves.nistP256);
+		var p1 = first.ExportParameters(false).Q;
+		var p2 = second.ExportParameters(false).Q;
+		byte[] q1 = new byte[65];
+		q1[0] = 0x04;
+		p1.X.CopyTo(q1, 1);
+		p1.Y.CopyTo(q1, 33);
+		byte[] q2 = new byte[65];
+		q2[0] = 0x04;
+		p2.X.CopyTo(q2, 1);
+		p2.Y.CopyTo(q2, 33);
+		SBCryptoProvBuiltIn.TElBuiltInCryptoProvider prov = new SBCryptoProvBuiltIn.TElBuiltInCryptoProvider();
+		SBCryptoProv.TElCustomCryptoKey key = prov.CreateKey(SBConstants.__Global.SB_ALGORITHM_PK_EC, 0);
+		key.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE, SBConstants.__Global.SB_OID_EC_SECP256R1);
+		key.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q, q1);
+		Assert.Equal(q1, key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q, null));
+		key.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QX, p2.X);
+		key.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QY, p2.Y);
+		Assert.Equal(q2, key.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q, null));
+	}
 }

@@ -1233,6 +1233,7 @@ namespace SBCryptoProvBuiltInPKI
 			if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_EC_QX))
 			{
 				FQX = SBUtils.__Global.CloneArray(Value);
+				SBUtils.__Global.SetLength(ref FQ, 0);
 				// The key counts as public only once both coordinates are non-empty, so the order
 				// QX then QY does not matter.
 				FPublicKey = ((((FQX != null?FQX.Length:0) > 0 && (FQY != null?FQY.Length:0) > 0))?true:false);
@@ -1241,6 +1242,7 @@ namespace SBCryptoProvBuiltInPKI
 			if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_KEYPROP_EC_QY))
 			{
 				FQY = SBUtils.__Global.CloneArray(Value);
+				SBUtils.__Global.SetLength(ref FQ, 0);
 				FPublicKey = ((((FQX != null?FQX.Length:0) > 0 && (FQY != null?FQY.Length:0) > 0))?true:false);
 			}
 			else
