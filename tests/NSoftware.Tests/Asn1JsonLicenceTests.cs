@@ -97,5 +97,15 @@ namespace NSoftware.Tests
 			Assert.Throws<SBBaseClasses.EElLicenseError>(() => SBUtils.__Global.CheckLicenseKey());
 			Assert.Equal(0u, SBUtils.__Global.GetTimeLen());
 		}
+
+		[Fact]
+		public void IntegerWriterGivesTwosComplementForNegativeNumbers()
+		{
+			Assert.Equal(new byte[] { 0x02, 0x01, 0xFF }, SBASN1.__Global.WriteInteger(-1));
+			Assert.Equal(new byte[] { 0x02, 0x01, 0x80 }, SBASN1.__Global.WriteInteger(-128));
+			Assert.Equal(new byte[] { 0x02, 0x02, 0xFF, 0x7F }, SBASN1.__Global.WriteInteger(-129));
+			Assert.Equal(new byte[] { 0x02, 0x04, 0x80, 0x00, 0x00, 0x00 }, SBASN1.__Global.WriteInteger(int.MinValue));
+			Assert.Equal(new byte[] { 0x02, 0x02, 0x00, 0x80 }, SBASN1.__Global.WriteInteger(128));
+		}
 	}
 }

@@ -300,7 +300,7 @@ namespace SBASN1 {
     /// <summary>
     /// Writes the value into a 4-byte big-endian buffer and passes only the used tail to the
     /// byte-array overload. For 0x1234 the buffer is {00,00,12,34}, the loop stops with i=1, and
-    /// bytes 2..3 are cloned.
+    /// bytes 2..3 are cloned. A negative value's tail is its two's complement and is written as is.
     /// </summary>
     public static byte[] WriteInteger(int Number, byte TagID = asn1Integer) {
         byte[] array, temp;
@@ -316,7 +316,8 @@ namespace SBASN1 {
             SBUtils.__Global.SetLength(ref array, 4);
             SBUtils.__Global.FillChar(array, (((array)==null)?0:array.Length), 0, 0);
             i = (((array) == null) ? 0 : array.Length) - 1;
-            while (Number != 0) {
+            // A negative value stops once only sign bits remain and the last byte written carries the sign.
+            while (Number != 0 && !(Number == -1 && i < array.Length - 1 && array[i + 1] >= 0x80)) {
                 array[i] = (byte)(Number & 0xFF);
                 Number >>= 8;
                 i--;
@@ -324,7 +325,7 @@ namespace SBASN1 {
 
             temp = SBUtils.__Global.CloneArray(array, i + 1, (((array) == null) ? 0 : array.Length) - i - 1);
             
-            array = WriteInteger(temp, TagID);
+            array = (Number < 0) ? WritePrimitive(TagID, temp) : WriteInteger(temp, TagID);
             SBUtils.__Global.ReleaseArray(ref temp);
         }
 
