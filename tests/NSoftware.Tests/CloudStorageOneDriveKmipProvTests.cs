@@ -134,6 +134,25 @@ namespace NSoftware.Tests
 		}
 
 		[Fact]
+		public void KeyVaultProvider_OaepNamesTheVaultAlgorithmOfItsHash()
+		{
+			var ctxType = typeof(SBCryptoProvKeyVault.TElKeyVaultCryptoProvider).Assembly.GetType("SBCryptoProvKeyVault.TElKeyVaultCryptoContext");
+			var ctx = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(ctxType);
+			var determine = ctxType.GetMethod("DetermineEncryptionAlgorithm", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			// OAEP without a hash is OAEP with SHA-1 (vault RSA-OAEP); only SHA-256 is RSA-OAEP-256.
+			foreach (var (hash, expected) in new[] { ((byte[])null, SBKeyVault.TSBKeyVaultEncryptionAlgorithm.vaultRSA_OAEP),
+				((byte[])SBConstants.__Global.SB_OID_SHA1, SBKeyVault.TSBKeyVaultEncryptionAlgorithm.vaultRSA_OAEP),
+				((byte[])SBConstants.__Global.SB_OID_SHA256, SBKeyVault.TSBKeyVaultEncryptionAlgorithm.vaultRSA_OAEP_256) })
+			{
+				var pars = new SBCryptoProv.TElCPParameters();
+				pars.Add(SBCryptoProv.__Global.SB_CTXPROP_ALGORITHM_SCHEME, SBCryptoProv.__Global.SB_ALGSCHEME_OAEP, 0);
+				if (hash != null)
+					pars.Add(SBCryptoProv.__Global.SB_CTXPROP_HASH_ALGORITHM, hash, 0);
+				Assert.Equal(expected, determine.Invoke(ctx, new object[] { 29697, pars }));
+			}
+		}
+
+		[Fact]
 		public void Kmip_RecommendedCurveTable()
 		{
 			Assert.Equal(7, SBKMIPCommon.__Global.KMIPEllipticCurve(SBECCommon.__Global.GetCurveByOID(SBConstants.__Global.SB_OID_EC_PRIME256V1)));

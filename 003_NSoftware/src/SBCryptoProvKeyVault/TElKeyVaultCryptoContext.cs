@@ -42,15 +42,15 @@ namespace SBCryptoProvKeyVault
                 {
                     // OAEP scheme.
                     HashID = Params.GetFirstValueByOID(SBCryptoProv.__Global.SB_CTXPROP_HASH_ALGORITHM);
-                    // Only an explicit SHA-1 hash selects plain OAEP. A missing hash or any other
-                    // hash selects OAEP-256.
-                    if (((HashID != null) ? HashID.Length : 0) > 0 && SBUtils.__Global.CompareContent(HashID, SBConstants.__Global.SB_OID_SHA1))
+                    // Only an explicit SHA-256 hash selects OAEP-256. A missing hash or any other
+                    // hash selects plain OAEP, whose hash is SHA-1.
+                    if (((HashID != null) ? HashID.Length : 0) > 0 && SBUtils.__Global.CompareContent(HashID, SBConstants.__Global.SB_OID_SHA256))
                     {
-                        R = TSBKeyVaultEncryptionAlgorithm.vaultRSA_OAEP;
+                        R = TSBKeyVaultEncryptionAlgorithm.vaultRSA_OAEP_256;
                     }
                     else
                     {
-                        R = TSBKeyVaultEncryptionAlgorithm.vaultRSA_OAEP_256;
+                        R = TSBKeyVaultEncryptionAlgorithm.vaultRSA_OAEP;
                     }
                 }
             }
