@@ -721,6 +721,9 @@ namespace SBAppleCertStorage
 
 		string FLastPassword;
 
+		[DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFRetain")]
+		static extern IntPtr CFRetain(IntPtr Obj);
+
 		#endregion
 
 		#region Properties...
@@ -2288,6 +2291,12 @@ namespace SBAppleCertStorage
 									throw new EElCertStorageError(18, 3, "Failed to open keychain due to Apple Security Framework error: No result objects from Apple Security Framework API");
 								}
 
+								// The search list is released below, so FKeychainsRefs takes its own
+								// retain of the keychain reference; ClearInfo releases it.
+								int kcRefsCount = FKeychainsRefs != null ? FKeychainsRefs.Length : 0;
+								SetLength(ref FKeychainsRefs, kcRefsCount + 1);
+								FKeychainsRefs[kcRefsCount] = CFRetain(pCertificateRef);
+
 								UInt32 bufSize = 1024;
 								SetLength(ref rawKeychainPath, (int)bufSize);
 								pKeychainRef = Marshal.AllocHGlobal((IntPtr)bufSize);
@@ -2339,7 +2348,7 @@ namespace SBAppleCertStorage
 										int certRefsCount = FCertRefs != null ? FCertRefs.Length : 0;
 										SetLength(ref FCertRefs, certRefsCount + 1);
 										FCertRefs[certRefsCount] = SB_CFArrayGetValueAtIndex(pCertData, n);
-										FKeychainIndexes.Add(kcIdx);
+										FKeychainIndexes.Add(kcRefsCount);
 									}
 								}
 								FreeCF(pKeychainsArray);
