@@ -302,6 +302,9 @@ namespace SBCryptoProvWin32
                 {
                      H.Free();
                 }
+                // The export key is derived from the password hash as an exportable GOST 28147
+                // key (26142); its algorithm is then switched to the export algorithm.
+                SBWinCrypt.__Global.CryptDeriveKey(Prov, 26142, HHash, 1, ref HKey);
 
                 AlgID = EXPORT_KEY_ALG_ID;
                 SBUtils.__Global.SetLength(ref TempBuf, 4);
