@@ -108,7 +108,7 @@ namespace NSoftware.Tests
         }
 
         [Fact]
-        public void UniversalLookupMatchesAllRequestedUsagesAndKeySizeBounds()
+        public void LookupsMatchAllRequestedUsagesAndKeySizeBounds()
         {
             var storage = new SBUniversalCertStorage.TElUniversalCertStorage();
             storage.CreateNew(false);
@@ -122,6 +122,17 @@ namespace NSoftware.Tests
             lookup.KeyUsageLookupOptions = 1;
             Assert.Equal(1, storage.FindFirst(lookup));
             Assert.Equal(-1, storage.FindNext(lookup));
+
+            var memory = new SBCustomCertStorage.TElMemoryCertStorage(null);
+            memory.Add(UsageCertificate(2048, X509KeyUsageFlags.DigitalSignature), true);
+            memory.Add(UsageCertificate(1024, X509KeyUsageFlags.DigitalSignature | X509KeyUsageFlags.KeyEncipherment | X509KeyUsageFlags.KeyCertSign), true);
+            var plain = new SBCustomCertStorage.TElCertificateLookup(null);
+            plain.Criteria = 256;
+            plain.Options = 2;
+            plain.KeyUsage = 1 | 4;
+            plain.KeyUsageLookupOptions = 1;
+            Assert.Equal(1, memory.FindFirst(plain));
+            Assert.Equal(-1, memory.FindNext(plain));
 
             lookup.Criteria = 32;
             lookup.KeySizeLookupOption = SBCustomCertStorage.TSBKeySizeLookupOption.ksloSmaller;
